@@ -1,0 +1,8 @@
+namespace BelveTra.BimCore;
+
+/// <summary>
+/// Empty class with no members; nothing in this file depends on it.
+/// </summary>
+public class BimCoreHack
+{
+}

@@ -1,0 +1,204 @@
+using BelveTra.CommonControls.HelperClasses;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+
+namespace BelveTra.CommonControls.UI.ToolTipModlessWindow
+{
+    public class HelpItem
+    {
+        public string ProductName { get; set; }
+        public string Key { get; set; }
+        public string AreaName { get; set; }
+        public string Content { get; set; }
+    }
+
+    public class HelpItemsList
+    {
+        public DateTime? LastSyncDate { get; set; }
+        public bool IsOfflineMode { get; set; }
+        public List<HelpItem> Items { get; set; }
+    }
+    public class HelpProvider
+    {
+        /// <summary>
+        /// Every lookup and every sync downloads the whole tooltip list from this single endpoint.
+        /// </summary>
+        private string _url = "https://api.helpdocs.example/public/vendors/vendor/content/tooltips";
+
+        public string GetHelpOnlinePageSource(string key, string imagePath)
+        {
+
+            var result = string.Empty;
+            try
+            {
+                // An empty key shows the default welcome page without any network call.
+                if (string.IsNullOrEmpty(key)) return GetDefaultPageContent(imagePath);
+                var helpItems = JsonDeserializer<List<HelpItem>>.DeserializeJsonFromUrl(_url);
+                // Keys match case-insensitively. Any failure, including a download error, leaves
+                // an empty string rather than the default page.
+                var itemFromHelp = helpItems.FirstOrDefault(x => x.Key.ToUpper() == key.ToUpper());
+                result = itemFromHelp?.Content ?? GetDefaultPageContent(imagePath);
+            }
+            catch (Exception)
+            {
+            }
+
+            return result;
+        }
+        public string GetHelpOfflinePageSource(HelpItemsList itemsList, string key, string helpFilesPath, string imagePath)
+        {
+            var result = string.Empty;
+            try
+            {
+                if (string.IsNullOrEmpty(key)) return GetDefaultPageContent(imagePath);
+                var helpItems = itemsList.Items;
+                // A list without Items, such as one that was never synced, falls back to the
+                // default page.
+                var itemFromHelp = itemsList.Items?.FirstOrDefault(x => x.Key.ToUpper() == key.ToUpper());
+                result = itemFromHelp?.Content ?? GetDefaultPageContent(imagePath);
+            }
+            catch (Exception)
+            {
+            }
+
+            return result;
+        }
+
+        public HelpItemsList GetHelpOnlineContent()
+        {
+            var itemsList = new HelpItemsList();
+
+            try
+            {
+                // On failure Items and LastSyncDate stay null, and IsOfflineMode stays false.
+                var helpItems = JsonDeserializer<List<HelpItem>>.DeserializeJsonFromUrl(_url);
+                itemsList.Items = helpItems;
+                itemsList.LastSyncDate = DateTime.Now;
+                itemsList.IsOfflineMode = true;
+            }
+            catch (Exception)
+            {
+            }
+
+            return itemsList;
+        }
+
+        public static string PageTop { get; set; }
+        public static string PageBottom { get; set; }
+
+        public static string GetPageTop()
+        {
+            // Built once and cached in static properties, so a value assigned to PageTop applies
+            // to every instance.
+            if (string.IsNullOrEmpty(PageTop))
+            {
+                PageTop = @"<html>
+<head>
+<style>
+body {
+font-family:""Segoe UI""/, Arial, sans-serif;
+}
+</style>
+</ head>
+<body>
+";
+            }
+
+            return PageTop;
+        }
+
+        public static string GetPageBottom()
+        {
+            if (string.IsNullOrEmpty(PageBottom))
+            {
+                PageBottom = @"
+</body>
+</html>";
+            }
+
+            return PageBottom;
+        }
+
+        /// <summary>
+        /// Each src="..." value that is followed by a quote and a space is downloaded into
+        /// folderPath and replaced by the local path. For example, a link ending in /img/pic.png
+        /// becomes folderPath\pic.png.
+        /// </summary>
+        public string ChangeToOfflineImages(string fullPageContent, string folderPath)
+        {
+            var startcell = "src=\"";
+            var endcell = "\" ";
+            var replaced = fullPageContent;
+            int startIndex = 0;
+
+            while (true)
+            {
+                int titleStart = fullPageContent.IndexOf(startcell, startIndex);
+                if (titleStart < 0)
+                    break;
+
+                startIndex = titleStart + endcell.Length;
+
+                int titleEnd = fullPageContent.IndexOf(endcell, startIndex);
+                if (titleEnd < 0)
+                    break;
+
+                startIndex = titleEnd + endcell.Length;
+
+                // The length spans from src=" up to and including the closing quote and space.
+                int length = (titleEnd - titleStart + endcell.Length);
+
+                var textToBeReplaced = fullPageContent.Substring(titleStart, length);
+
+                // 5 is the length of the src=" prefix, so the link starts right after it.
+                var n = 5;
+
+                var newLength = textToBeReplaced.Substring(n).IndexOf('"');
+
+                var link = textToBeReplaced.Substring(n, newLength);
+
+                var sourceToChange = link;
+
+                // A relative or malformed src makes the Uri constructor throw. Nothing in this
+                // method catches it.
+                var uri = new Uri(sourceToChange);
+                var fileName = Path.GetFileName(uri.LocalPath);
+
+                var fullPath = Path.Combine(folderPath, fileName);
+
+                try
+                {
+                    using (var client = new WebClient())
+                    {
+                        client.DownloadFile(new Uri(sourceToChange), fullPath);
+                    }
+                }
+                catch
+                {
+                    // A failed download leaves the online link in the page.
+                    fullPath = string.Empty;
+                }
+
+                if (!string.IsNullOrEmpty(fullPath))
+                {
+                    // String.Replace swaps every occurrence of this link in the page, not just the
+                    // current one.
+                    replaced = replaced.Replace(link, fullPath);
+                }
+            }
+
+            return replaced;
+        }
+
+        public static string GetDefaultPageContent(string imagePath)
+        {
+            // imagePath is inserted unescaped into the src attribute.
+            var defaultContent = "<p><strong>Welcome to Sample Tools Helper!</strong><br /><br />Here you will find information about each function so that you can get the most out of the software. Go ahead and have a look &ndash; we&rsquo;re here to help!</p><p><img src=\"" + imagePath + "\" /></p>";
+
+            return GetPageTop() + defaultContent + GetPageBottom();
+        }
+    }
+}

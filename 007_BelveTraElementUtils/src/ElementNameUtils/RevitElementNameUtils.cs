@@ -1,0 +1,16 @@
+namespace BelveTra.ElementUtils.ElementNameUtils
+{
+    public static class RevitElementNameUtils
+    {
+        public readonly static char[] InvalidRevitElementNameCharacters = { '\\', ':', '{', '}', '[', ']', '|', ';', '<', '>', '?', '\'', '~' };
+
+        /// <summary>
+        /// A null name gives false, because the lifted comparison with null is false.
+        /// </summary>
+        public static bool IsContainingInvalidRevitNameCharacters(string name)
+        {
+            bool isIncluded = name?.IndexOfAny(InvalidRevitElementNameCharacters) >= 0;
+            return isIncluded;
+        }
+    }
+}

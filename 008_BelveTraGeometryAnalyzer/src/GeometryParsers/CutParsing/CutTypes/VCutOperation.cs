@@ -1,0 +1,161 @@
+using BelveTra.CollectionExtensions;
+using BelveTra.Geometry;
+using BelveTra.GeometryAnalyzer.Models;
+using BelveTra.ElementExtentions;
+using BelveTra.GeometryParsers.CutParser;
+using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
+using BelveTra.GeometryAnalyzer.GeometryParsers.CutParser;
+using BelveTra.TextResources;
+using BelveTra.Utilities;
+using Autodesk.Revit.DB;
+using System;
+using System.Collections.Generic;
+using FT = System.Tuple<Autodesk.Revit.DB.Face, System.Collections.Generic.List<Autodesk.Revit.DB.Edge>, System.Collections.Generic.List<Autodesk.Revit.DB.Edge>>;
+using FEL = System.Tuple<Autodesk.Revit.DB.Face, System.Collections.Generic.List<Autodesk.Revit.DB.Element>, System.Collections.Generic.List<Autodesk.Revit.DB.Element>>;
+using static BelveTra.ElementExtentions.ElementIdExtensionMethods;
+using static BelveTra.ElementExtentions.ElementExtensionMethods;
+using static BelveTra.ElementExtentions.FaceExtensionMethods;
+using static BelveTra.ElementExtentions.ResourceGeometricObjectExtensionMethods;
+using static BelveTra.ElementExtentions.ResourceElementIdExtensionMethodsM;
+using static BelveTra.ElementExtentions.ResourceElementExtensionMethodsM;
+using static BelveTra.Geometry.VectorExtentions;
+using static BelveTra.Geometry.VectorExtentions2;
+using static BelveTra.CollectionExtensions.CollectionExtensionMethods;
+using static BelveTra.Geometry.GeometryExtensionMethods;
+using static BelveTra.Utilities.DoubleUtilities;
+using static BelveTra.Utilities.StringUtilities;
+
+using FI = BelveTra.GeometryAnalyzer.Models.FaceInfo;
+using FIL = System.Collections.Generic.List<BelveTra.GeometryAnalyzer.Models.FaceInfo>;
+using ET = System.Tuple<BelveTra.GeometryAnalyzer.Models.ElementData, BelveTra.GeometryAnalyzer.Models.ElementData, BelveTra.GeometryAnalyzer.Models.ElementData>;
+using CF = BelveTra.GeometryParsers.CutParser.Cuts.CutFunctions;
+using RC = BelveTra.Names.ResourceConstants;
+using RC2 = BelveTra.Names.ResourceConstantsCutPosition;
+using RGE = BelveTra.Utilities.GeometryExceptions;
+using RGE2 = BelveTra.GeometryAnalyzer.Resources.ResourceExceptions;
+using BelveTra.GeometryAnalyzer.Repository;
+using BelveTra.Repository;
+using BelveTra.TextResources.ResExceptions;
+ 
+
+using BelveTra.GeometryAnalyzer.Enums;
+using BelveTra.GeometryAnalyzer.Extentions;
+using BelveTra.GeometryAnalyzer.ValueObjects;
+
+namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
+{
+    /// <summary>
+    /// Record of a V-cut with paired values suffixed 1 and 2. Type, CutFaces and Position live in
+    /// the CutInfo, so two operations built on the same CutInfo see each other's changes.
+    /// </summary>
+    public class VCutOperation :  ICut
+    {
+        public string GUID { get; set; } = Guid.NewGuid().ToString();
+        /// <summary>
+        /// this cut data
+        /// </summary>
+        public CutInfo CutData { get; set; }
+
+        public CutType Type
+        {
+            get => CutData.Type;
+            set => CutData.Type = value;
+        }
+
+        public List<FI> CutFaces
+        {
+            get => CutData.CutFaces;
+            set { CutData.CutFaces = value; }
+        }
+        /// <summary>
+        /// Read-only view of CutData.MainFace; it cannot be replaced through this record.
+        /// </summary>
+        public FI CutPositionFace
+        {
+            get => CutData.MainFace;
+        }
+
+        #region specific cut data
+        public CutPosition Position
+        {
+            get => CutData.Position;
+            set => CutData.Position = value;
+        }
+
+
+        public CutPosition ReferenceSide1 = CutPosition.None;
+        public CutPosition ReferenceSide2 = CutPosition.None;
+        public double DistanceFromStart1 { get; set; }
+        public double DistanceFromEnd1 { get; set; }
+
+        public double DistanceFromStart2 { get; set; }
+        public double DistanceFromEnd2 { get; set; }
+
+        public double Bevel1 { get; set; }
+        public double Bevel2 { get; set; }
+        public double Angle1 { get; set; }
+        public double Angle2 { get; set; }
+
+        /// <summary>
+        /// Public field defaulting to ZAxis, compared in AreEqual.
+        /// </summary>
+        public VectorDirection Orientation = VectorDirection.ZAxis;
+        public double CrossMeas1 { get; set; }
+        public double CrossMeas2 { get; set; }
+        public double CutCenterDistanceFromLeftSide { get; set; }
+        public double CutCenterDistanceFromRightSide { get; set; }
+
+        #endregion
+        /// <summary>
+        /// cutInfo is stored as given, not copied. If it is null, Type, Position, CutFaces and
+        /// ToString throw later.
+        /// </summary>
+        public VCutOperation(CutInfo cutInfo)
+        {
+            CutData = cutInfo;
+        }
+        public override string ToString()
+        {
+            return CutData.Type.ToString();
+        }
+
+        /// <summary>
+        /// Value comparison. From the second set only Bevel2 and Angle2 take part. ReferenceSide2,
+        /// DistanceFromStart2, DistanceFromEnd2, CrossMeas2 and CutCenterDistanceFromLeftSide can
+        /// differ between records that compare equal.
+        /// </summary>
+        public bool AreEqual(ICut other)
+        {
+            if (other is VCutOperation vcutOperation)
+                return
+                    Position == vcutOperation.Position &&
+                    Type == vcutOperation.Type &&
+                    ReferenceSide1 == vcutOperation.ReferenceSide1 &&
+                    Orientation == vcutOperation.Orientation &&
+                    IsDoublesEqual(DistanceFromStart1, vcutOperation.DistanceFromStart1) &&
+                    IsDoublesEqual(DistanceFromEnd1, vcutOperation.DistanceFromEnd1) &&
+                    IsDoublesEqual(Bevel1, vcutOperation.Bevel1) &&
+                    IsDoublesEqual(Bevel2, vcutOperation.Bevel2) &&
+                    IsDoublesEqual(Angle1, vcutOperation.Angle1) &&
+                    IsDoublesEqual(Angle2, vcutOperation.Angle2) &&
+                    IsDoublesEqual(CrossMeas1, vcutOperation.CrossMeas1) &&
+                    IsDoublesEqual(CutCenterDistanceFromRightSide, vcutOperation.CutCenterDistanceFromRightSide);
+
+            return false;
+        }
+        /// <summary>
+        /// Identity comparison by GUID.
+        /// </summary>
+        public bool Equals(ICut other)
+        {
+            return GUID == other?.GUID;
+        }
+
+        public override int GetHashCode()
+        {
+            return GUID.GetHashCode();
+        }
+
+        public override bool Equals(object obj) => Equals(obj as ICut);
+    }
+}

@@ -1,0 +1,50 @@
+using BelveTra.CollectionExtensions;
+using BelveTra.Repository.Data.Xml.Interfaces;
+using BelveTra.Repository.Repositories.Interfaces;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace BelveTra.Repository.Repositories.Implementations
+{
+    public class XmlFileRepositoryWithMaybe<T> : IRepositoryWithMaybe<T>
+    {
+        public string RepositoryFullPath { get; private set; }
+
+        IXmlReaderWithMaybe<T> _xmlReader;
+
+        public XmlFileRepositoryWithMaybe(string repositoryFullPath, IXmlReaderWithMaybe<T> xmlReader)
+        {
+            RepositoryFullPath = repositoryFullPath;
+            _xmlReader = xmlReader;
+        }
+
+        public List<T> Get()
+        {
+            // Get is called with the bare file name, but that id is never used; the stored path is
+            // always read.
+            return Get(Path.GetFileNameWithoutExtension(RepositoryFullPath)).ToList();
+        }
+
+        public Maybe<T> Get(string id)
+        {
+            return _xmlReader.DeserializeItem(RepositoryFullPath);
+        }
+
+        public void Delete(T configuration)
+        {
+            // Deletes the stored path with ".xml" appended, while Get and Save use the path as
+            // given.
+            string configurationPath = RepositoryFullPath + ".xml";
+            if (File.Exists(configurationPath))
+            {
+                File.Delete(configurationPath);
+            }
+        }
+
+        public void Save(T configuration)
+        {
+            _xmlReader.SerializeItem(configuration, RepositoryFullPath);
+        }
+    }
+}

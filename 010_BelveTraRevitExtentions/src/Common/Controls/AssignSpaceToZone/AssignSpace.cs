@@ -1,0 +1,9 @@
+namespace BelveTra.Revit.Extentions.Common.Controls.AssignSpaceToZone
+{
+    /// <summary>
+    /// No members are declared, so instances carry no state or behaviour.
+    /// </summary>
+    public class AssignSpace
+    {
+    }
+}

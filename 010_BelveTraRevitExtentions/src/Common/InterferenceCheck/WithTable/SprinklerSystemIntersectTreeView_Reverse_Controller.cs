@@ -1,0 +1,224 @@
+using BelveTra.ElementExtentions;
+using BelveTra.ElementUtils;
+using BelveTra.Revit.Extentions.Common.Controls.Modify3.Classes;
+using BelveTra.Revit.Extentions.Utilities;
+using Autodesk.Revit.DB.Mechanical;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
+{
+	/// <summary>
+	/// Tree controller showing each clashing element under its grouping fields, with the rows it
+	/// interferes with listed beneath it.
+	/// </summary>
+	internal class SprinklerSystemIntersectTreeView_Reverse_Controller : Controls.Modify3.Interfaces.ITreeViewController
+    {
+		public Controls.BidBrowserModify2 bidBrowser;
+
+		/// <summary>
+		/// Clears the rows map and the nodes together, so no stale node keys stay in _treeRows.
+		/// </summary>
+		public void UpdateTree(List<string> groupFields)
+		{
+			
+			this.bidBrowser._treeRows.Clear();
+			this.bidBrowser.treeView.Nodes.Clear();
+			TreeNode treeNode;
+			
+			if (this.bidBrowser._uidoc != null && this.bidBrowser._uidoc.Document != null && this.bidBrowser._uidoc.Document.ProjectInformation != null && !string.IsNullOrEmpty(this.bidBrowser._uidoc.Document.ProjectInformation.Name))
+			{
+				treeNode = this.bidBrowser.treeView.Nodes.Add(this.bidBrowser._uidoc.Document.ProjectInformation.Name);
+			}
+			else
+			{
+				treeNode = this.bidBrowser.treeView.Nodes.Add   (Ac.Mui.Localization.GetString("globalCaptionDocument"));
+			}
+			TreeNode       treeNode2 = treeNode;
+			HashSet<string> dictionaryElem = new HashSet<string>();
+			
+			foreach (DataRow dataRow in this.bidBrowser.ElementRelations.Rows)
+				{
+					
+
+					string text = dataRow["JoinsToElementID"].ToString();
+
+					
+					// One branch per JoinsToElementID; repeated relation rows are skipped.
+					if (!dictionaryElem.Contains(text))
+						dictionaryElem.Add(text);
+					else
+						continue;
+					DataRow dataRowUniqueID = this.bidBrowser.GetDataRowUniqueID(this.bidBrowser._dataTable, text);
+						treeNode2 = treeNode;
+						List<DataRow> relatedRowsInterferenceReverse = this.bidBrowser.GetRelatedRowsInterferenceReverse(text, ref this.bidBrowser._dataTable);
+						// Spatial fields take the room found from relations for this uid; the row
+						// is attached to the instance node, not the group node.
+						treeNode2 = this.CreateNode(groupFields, treeNode2, dataRowUniqueID, false, text);
+						treeNode2 = this.CreateInsatnceNode(treeNode2, dataRowUniqueID);
+                        if (relatedRowsInterferenceReverse!=null && relatedRowsInterferenceReverse.Count > 0)
+						{
+							foreach (DataRow dataRow2 in relatedRowsInterferenceReverse)
+							{
+								TreeNode treeNode3 = null;
+								TreeViewTag tag;
+								// Without an ElementInfoCS, the unique id itself is the label.
+								if (dataRow2["AGAElementHid"] is ElementInfoCS)
+								{
+									string text2 = "";
+									string text3 = "";
+									string text4 = "";
+									Space space = null;
+									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref text2, ref text3, ref text4, ref space, false);
+									treeNode3 = treeNode2.Nodes.Add(string.Concat(new string[]
+									{
+										text4,
+										";  ID : ",
+										((ElementInfoCS)dataRow2["AGAElementHid"]).Element.Id.IntegerValue.ToString()
+									}));
+									tag = new TreeViewTag(dataRow2["UNIQUE_ID"].ToString(), dataRow2["UNIQUE_ID"].ToString());
+								}
+								else
+								{
+									treeNode3 = treeNode2.Nodes.Add(dataRow2["UNIQUE_ID"].ToString());
+									tag = new TreeViewTag(dataRow2["UNIQUE_ID"].ToString(), dataRow2["UNIQUE_ID"].ToString());
+								}
+								treeNode3.Tag = tag;
+								if (!this.bidBrowser._treeRows.ContainsKey(treeNode3))
+								{
+									this.bidBrowser._treeRows.Add(treeNode3, new List<DataRow>());
+								}
+								this.bidBrowser._treeRows[treeNode3].Add(dataRow2);
+							}
+						}
+				}
+			
+			
+
+			
+			treeNode.Expand();
+            // Opens the single child only when there is exactly one, so large trees start
+            // collapsed.
+            if (treeNode.Nodes.Count == 1)
+            {
+				treeNode.Nodes[0].Expand();
+            }
+			this.bidBrowser.treeView.SelectedNode = treeNode;
+			if (this.bidBrowser.SortTreeView)
+			{
+				this.bidBrowser._dataTable.DefaultView.Sort = "";
+			}
+		}
+		/// <summary>
+		/// Returns the deepest group node for the row, creating any missing levels. A null row
+		/// returns the parent unchanged. The node always gets an entry in _treeRows, even when the
+		/// row is not added to it.
+		/// </summary>
+		private TreeNode CreateNode(List<string> groupingFields, TreeNode parent, DataRow dr, bool addToTreeRows = true, string uid = "")
+		{
+			if (dr != null)
+			{
+				foreach (string text in groupingFields)
+				{
+					if (this.bidBrowser._dataTable.Columns.Contains(text))
+					{
+						object                    obj = dr[text];
+						
+						if (!string.IsNullOrEmpty(uid) && (text.Equals("Space Name") || text.Equals("Space Number") || text.Equals("Room Name") || text.Equals("Room Number")))
+						{
+							Autodesk.Revit.DB.SpatialElement spatialeElementFromReletions = this.bidBrowser.GetSpatialElementFromReletions(uid);
+							if (spatialeElementFromReletions != null)
+								obj = spatialeElementFromReletions.Name;
+						}
+						TreeNode       treeNode = null;
+						foreach (TreeNode treeNode2 in parent.Nodes)
+						{
+							TreeViewTag treeViewTag;
+							if ((treeViewTag = (treeNode2.Tag as TreeViewTag)) != null)
+							{
+								// Values are compared with object.Equals on the tag's stored
+								// value, not on the displayed text.
+								if (obj.Equals(treeViewTag.FieldValue))
+								{
+									treeNode = treeNode2;
+									break;
+								}
+							}
+						}
+						if (treeNode == null)
+						{
+							TreeViewTag treeViewTag = null;
+							string      text2       = "";
+							Color       foreColor   = Color.Black;
+							// Empty values share one localized "empty" node.
+							if (obj == null || string.IsNullOrEmpty(obj.ToString()))
+							{
+								treeNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
+								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+							}
+							else if (text2 != "")
+							{
+								treeNode = parent.Nodes.Add(text2);
+								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+							}
+							else
+							{
+								treeNode = parent.Nodes.Add(obj.ToString());
+								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+							}
+							treeNode.Tag = treeViewTag;
+							treeNode.ForeColor = foreColor;
+						}
+						parent = treeNode;
+					}
+				}
+				if (!this.bidBrowser._treeRows.ContainsKey(parent))
+				{
+					this.bidBrowser._treeRows.Add(parent, new List<DataRow>());
+				}
+				if (addToTreeRows)
+				{
+					this.bidBrowser._treeRows[parent].Add(dr);
+				}
+			}
+			return parent;
+		}
+		
+		/// <summary>
+		/// Appends a node for the element and returns it, or returns the parent if the element is
+		/// missing or an error occurs.
+		/// </summary>
+		private TreeNode CreateInsatnceNode(TreeNode parent, DataRow dr)
+		{
+            try
+            {
+                if (dr["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dr["AGAElementHid"]).Element != null)
+                {
+                    string text = "";
+                    string text2 = "";
+                    string text3 = "";
+                    Space space = null;
+                    ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dr["AGAElementHid"]).Element, ref text, ref text2, ref text3, ref space, false);
+                    parent = parent.Nodes.Add(string.Concat(new string[]
+                    {
+                                text3,
+                                ";  ID : ",
+                                ((ElementInfoCS)dr["AGAElementHid"]).Element.Id.IntegerValue.ToString()
+                    }));
+                    parent.Tag = new TreeViewTag(dr["UNIQUE_ID"].ToString(), dr["UNIQUE_ID"].ToString());
+                    if (!this.bidBrowser._treeRows.ContainsKey(parent))
+                    {
+                        this.bidBrowser._treeRows.Add(parent, new List<DataRow>());
+                    }
+                    this.bidBrowser._treeRows[parent].Add(dr);
+                }
+            }
+            catch { }
+			return parent;
+		}
+		
+	}
+}

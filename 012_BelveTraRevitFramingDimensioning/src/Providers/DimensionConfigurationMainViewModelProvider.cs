@@ -1,0 +1,78 @@
+using Ac.Mui;
+using BelveTra.CommonControls.ErrorDialog;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
+using BelveTra.Revit.FramingDimensioning.Util;
+using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BelveTra.Common.ValueProviders.Interfaces;
+using BelveTra.Revit.FramingDimensioning.Util.AsyncUtils;
+using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
+using BelveTra.Revit.FramingDimensioning.Common.Executors;
+using BelveTra.Utilities.MultiThreadUtils;
+using BelveTra.Utilities.AppDomainUtils;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.ConfigurationPaths;
+using BelveTra.Collections.Repositories.InMemoryRepositories;
+using BelveTra.Repository.RepositoryProviders.Implementations;
+using BelveTra.Repository.RepositoryProviders;
+using BelveTra.Repository.Repositories.Interfaces;
+using BelveTra.Repository.Identification.Implementations;
+using BelveTra.Collections.Repositories.InMemoryRepositories.CacheSets;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
+using BelveTra.Collections.Repositories.TextRepositories.DataSerializers;
+using BelveTra.Revit.FramingDimensioning.Common.Messaging;
+using BelveTra.Repository.Entities;
+using BelveTra.Repository.Exceptions;
+using CustomMessagingManager = BelveTra.Revit.FramingDimensioning.Common.Messaging.CustomMessagingManager;
+using BelveTra.CommonControls.PopupWindowCustom;
+using BelveTra.Repository.RepositoryProviders.Extensions;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Entities.Model;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Dimension;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Symbol;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.DartDimensions;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.SettingsRepositories;
+using BelveTra.Collections.Repositories.InMemoryRepositories.StorageSets;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories.Converters;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories.Converters.ToDataObject;
+using BelveTra.Revit.FramingDimensioning.Common.Utils;
+using BelveTra.Collections.Repositories.InMemoryRepositories.TextItemActions;
+
+using BelveTra.Repository.DataSerializers;
+using BelveTra.Repository.Repositories;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service.Interfaces;
+
+namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers {
+    /// <summary>
+    /// Builds the configuration editor view model from the repositories and event aggregator held
+    /// by one ItemsProvider.
+    /// </summary>
+    public class DimensionConfigurationMainViewModelProvider : IProvider<DimensionConfigurationMainViewModel>
+    {
+        private ItemsProvider _provider;
+
+        public DimensionConfigurationMainViewModelProvider(ItemsProvider provider) {
+            _provider = provider;
+        }
+
+        public DimensionConfigurationMainViewModel Provide() {
+
+            // A rule is created only so its default Name can be read and passed as the name of the
+            // configuration being edited.
+            ElementMeasureRule rule = new ElementMeasureRule();
+            // This child view model and the main view model share the same event aggregator, so
+            // messages published by one reach the other.
+            DimensionConfigurationViewModel dimConfigVM = new DimensionConfigurationViewModel(_provider.EventAggregator, _provider.DimensionTypeRepository, _provider.TagTypeRepository);
+            DimensionConfigurationMainViewModel viewModel = new DimensionConfigurationMainViewModel(dimConfigVM, 
+                _provider.ElementMeasureConfigRepository, _provider.ElementMeasureConfigProvider, _provider.EventAggregator, rule.Name);
+            // A new UIApplication wraps the application of the provided document, which means
+            // DocumentProvider must return a document here.
+            viewModel.DocHolder = new ElementExtentions.DocumentContainer(new UIApplication(_provider.DocumentProvider.Provide().Application));
+
+            return viewModel;
+        }
+    }
+
+}

@@ -1,0 +1,20 @@
+using BelveTra.Revit.FramingExtensions4D.UI.Views;
+using System.Windows.Controls;
+using static BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig.MarkingByParametersSettings;
+
+//===========================================
+namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig
+//===========================================
+{
+    public partial class MarkingByParametersView : UserControl
+    {
+        //------------
+        public MarkingByParametersView()
+        //------------
+        {
+            // Loads this view's XAML markup into the control, so any code that reads or changes
+            // its content must run after this call.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
+using Autodesk.Revit.DB;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
+{
+    /// <summary>
+    /// Groups the trimmer stud managers placed between two openings. The Uid is made lazily and
+    /// stays fixed once read or set.
+    /// </summary>
+    public class InBetweenTrimmers
+    {
+        private string _uid;
+        public string Uid
+        {
+            get
+            {
+                // A new GUID is made on first read, so an instance that is never assigned an id
+                // still gets a stable one.
+                if (_uid == null)
+                {
+                    _uid = System.Guid.NewGuid().ToString();
+                }
+                return _uid;
+            }
+            set
+            {
+                _uid = value;
+            }
+        }
+        public SingleTrimmerStudManager Left { get; set; }
+        public SingleTrimmerStudManager Middle { get; set; }
+        public SingleTrimmerStudManager Right { get; set; }
+        public SingleTrimmerStudManager RotatedCenter { get; set; }
+        public InBetweenTrimmers()
+        {
+        }
+
+        public List<FamilyInstance> GetAllBeams(Document doc)
+        {
+            List<FamilyInstance> result = new List<FamilyInstance>();
+            // If any manager is null or throws, the loop stops there. Beams already added from
+            // earlier managers are still returned, so the list can be partial.
+            try
+            {
+                result.AddRange(Left.GetAllBeams(doc, null));
+                result.AddRange(Middle.GetAllBeams(doc, null));
+                result.AddRange(Right.GetAllBeams(doc, null));
+                result.AddRange(RotatedCenter.GetAllBeams(doc, null));
+            }
+            catch
+            {
+            }
+            return result;
+        }
+
+        public bool HasTrimmer(string trimmerUid)
+        {
+            // Any failure, including a null manager, is reported as false, meaning not present.
+            try
+            {
+                List<VerticalFrameSegment> allSegments = new List<VerticalFrameSegment>();
+                allSegments.AddRange(Left.GetAllSegments());
+                allSegments.AddRange(Middle.GetAllSegments());
+                allSegments.AddRange(Right.GetAllSegments());
+                allSegments.AddRange(RotatedCenter.GetAllSegments());
+
+                // Segments without framing beams are skipped before their ProfileCurve beam
+                // manager is checked.
+                bool present = allSegments
+                    .Where(x => VerticalFrameSegment.HasFramingBeams(x))
+                    .FirstOrDefault(x => x.ProfileCurve.FramingBeamsMngr.IsBeamPresent(trimmerUid)) != null;
+                return present;
+            }
+            catch
+            {
+            }
+            return false;
+        }
+    }
+}

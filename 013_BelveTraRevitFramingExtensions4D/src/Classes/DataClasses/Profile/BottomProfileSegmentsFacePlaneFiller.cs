@@ -1,0 +1,64 @@
+using BelveTra.Geometry;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
+using BelveTra.Utilities;
+
+using Autodesk.Revit.DB;
+using BelveTra.GeometryAnalyzer.Analyzers;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
+{
+    /// <summary>
+    /// Supplies bottom plate face-plane normals. Each is the reverse of the matching top filler
+    /// normal.
+    /// </summary>
+    public class BottomProfileSegmentsFacePlaneFiller : ProfileSegmentsFacePlaneFillerBase
+    {
+        public BottomProfileSegmentsFacePlaneFiller(TotalFrame frame) : base(frame)
+        {
+        }
+
+        public void Fill(BottomProfileModel model)
+        {
+            try
+            {
+                Fill(model?.LeftSegmentGroup?.Segments);
+                Fill(model?.RightSegmentGroup?.Segments);
+            }
+            catch
+            {
+            }
+        }
+
+        public override XYZ GetNormal(ProfileSegment segment)
+        {
+            // A stored sloped-face normal takes priority and is used reversed.
+            bool c = segment.GetSetting("ThisProfileCurveJoinsToSlopedFaceWithNormal",
+                out SerializableXYZ serNorm);
+            
+            if (c)
+            {
+                return serNorm.GetXYZ().Negate();
+            }
+            else
+            {
+                bool isRotatedBySlope = TotalFrameExtensionMethods.IsBottomRotateBySlope(_frame, segment);
+                if (!isRotatedBySlope)
+                {
+                    // When not rotated by the slope, the normal from BeamCreator is used,
+                    // reversed.
+                    return BeamCreator.GetVectorPerpendicularWithGround(_frame.CommonWallFrameInfo.FrameV, segment.ProfileCurve.GetVector()).Negate();
+                }
+                else
+                {
+                    // When rotated, the normal is the segment direction crossed with the frame
+                    // normal and then reversed, so it tilts with the segment.
+                    XYZ result = segment.ProfileCurve.GetVector()
+                        .CrossProduct(_frame.CommonWallFrameInfo.FrameV.Normal)
+                        .Negate();
+                    return result;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
+using BelveTra.Revit.FramingExtensions4D.Frame;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
+{
+    /// <summary>
+    /// Starts with an empty segment list and Side set to Right.
+    /// </summary>
+    public class BottomRightProfileSegmentGroup : RightProfileSegmentGroup<BottomProfileSegment>
+    {
+        public BottomRightProfileSegmentGroup()
+        {
+            Segments = new System.Collections.Generic.List<BottomProfileSegment>();
+            Side = FrameSide.Right;
+        }
+    }
+}

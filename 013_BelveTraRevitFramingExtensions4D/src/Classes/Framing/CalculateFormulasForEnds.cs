@@ -1,0 +1,28 @@
+using System;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
+{
+    [Flags]
+    public enum CalculateFormulasForEnds
+    {
+        None = 0,
+        Start = 1,
+        End = 1 << 1
+    }
+
+    public static class CalculateFormulasForEndsExtensions
+    {
+        /// <summary>
+        /// None means both ends are calculated. The combined Start | End value matches neither
+        /// check, so both return false for it.
+        /// </summary>
+        public static bool IsStartCalculatable(this CalculateFormulasForEnds enu)
+        {
+            return enu == CalculateFormulasForEnds.None || enu == CalculateFormulasForEnds.Start;
+        }
+        public static bool IsEndCalculatable(this CalculateFormulasForEnds enu)
+        {
+            return enu == CalculateFormulasForEnds.None || enu == CalculateFormulasForEnds.End;
+        }
+    }
+}

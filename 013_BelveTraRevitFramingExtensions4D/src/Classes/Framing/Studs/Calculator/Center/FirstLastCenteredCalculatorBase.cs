@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.SideCutOutOpening;
+using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.Revit.FramingExtensions4D.Extentions;
+using BelveTra.Revit.FramingExtensions4D.Frame;
+using BelveTra.Geometry;
+using BelveTra.Utilities;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Center
+{
+  public class FirstLastCenteredCalculatorBase : BySpacingStudCalculator
+  {
+    public FirstLastCenteredCalculatorBase(WallFramingManager frameManager)
+      : base(frameManager)
+    {
+    }
+
+    /// <summary>
+    /// Half the width of the end member on this side: a custom beam first, else a side cut-out
+    /// family; 0 when neither exists.
+    /// </summary>
+    protected double GetFrameEndBeamOffset(Frame.FrameSide side)
+    {
+      double num1 = 0.0;
+      EndFrameSegment sideSegment = this.djs.Frame.GetSideSegment(side);
+      if (sideSegment.ConnectionConfig.CustomConnection.HasDefinedBeams())
+      {
+        num1 = sideSegment.ConnectionConfig.CustomConnection.Definition.GetFirstItemSideWidth(this.djs.FrameHost.Document, this.djs.Frame.GetCurrentLayerWidth()) / 2.0;
+      }
+      else
+      {
+        BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening frameOpening = this.djs.Frame.FrameOpenings.FirstOrDefault<BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening>((Func<BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening, bool>) (x => x.OpeningInfo.IsSideCutOutOpening(side, false)));
+        if (frameOpening != null)
+        {
+          FamilySymbol sideCutOutProperties = SideCutOutOpeningManager.GetFamilySymbolOnFrameSide(frameOpening, this.djs.FrameHost.Document, this.djs.Frame);
+          num1 = FramingBeamUtils.GetB(sideCutOutProperties) / 2.0;
+        }
+      }
+      return num1;
+    }
+
+    /// <summary>
+    /// Next free stud number on the right: max number plus 1, or 0 when the group is empty.
+    /// </summary>
+    protected static int GetNumber(VerticalFrameSegmentGroup rightVerticalSegmentGroup)
+    {
+      int num = 0;
+      try
+      {
+        if (rightVerticalSegmentGroup.Segments.Any<VerticalFrameSegment>())
+          num = rightVerticalSegmentGroup.Segments.Max<VerticalFrameSegment>((Func<VerticalFrameSegment, int>) (x => x.Number)) + 1;
+      }
+      catch
+      {
+      }
+      return num;
+    }
+
+    /// <summary>
+    /// Re-trims a moved stud to the stud profile and links it again to top and bottom; with fewer
+    /// than two hits the stud stays as it is.
+    /// </summary>
+    protected void Reconnect(VerticalFrameSegment segment)
+    {
+      try
+      {
+        CurveArray profileForStuds = TopBottomProfileDetector.GetFrameFrameHostProfileForStuds(this.djs);
+        IntersectManager intersectManager = new IntersectManager(profileForStuds, this.djs.DatumPlane);
+        Line line = segment.ProfileCurve.GetLine();
+        double oppositeDir = 0.0;
+        List<XYZ> unboundLine = intersectManager.GetIntersectionsFromUnboundLine(line, this.djs.Frame.CommonWallFrameInfo.FrameV.BottomToTop, oppositeDir);
+        if (unboundLine.Count < 2)
+          return;
+        Line line1 = LineUtils.NewLineBound(unboundLine.First<XYZ>(), unboundLine.Last<XYZ>());
+        // The links are found from the end points before the curve is replaced, so they use the
+        // moved, untrimmed line.
+        segment.TopUID = this._connectedSegmentsHelper.GetConnectedTopSegmentUid(segment.ProfileCurve.GetEndPoint());
+        segment.BottomUID = this._connectedSegmentsHelper.GetConnectedBottomSegmentUid(segment.ProfileCurve.GetStartPoint());
+        segment.ProfileCurve.SetCurve((Curve) line1);
+      }
+      catch
+      {
+      }
+    }
+  }
+}

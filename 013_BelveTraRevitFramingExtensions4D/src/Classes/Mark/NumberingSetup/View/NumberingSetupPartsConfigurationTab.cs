@@ -1,0 +1,20 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.Mark.NumberingSetup.View.ViewModel;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.NumberingSetup.View
+{
+	/// <summary>
+	/// Tab for parts numbering; TAG identifies it and the caption comes from the framing
+	/// localization table.
+	/// </summary>
+	public class NumberingSetupPartsConfigurationTab : MouseMoveChangeImageTabBase
+	{
+		public NumberingSetupPartsConfigurationTab()
+		{
+			TAG = "NumberingSetupPartsConfigurationTab";
+			DisplayName = FramingLocalizationUtils.GetString("globalCaptionPartsNumberingSetup");
+		}
+
+	}
+}

@@ -1,0 +1,67 @@
+using BelveTra.ElementUtils;
+using BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport;
+using BelveTra.Revit.FramingExtensions4D.Resources.ML;
+using Autodesk.Revit.DB;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
+{
+  public class ViewConfigItem
+  {
+    public bool SetViewName (View view
+                            ,string name
+                            ,string viewNamePrefix = ""
+                            ,bool tryToSetOtherNameIfFailedToSetPassedOne = false
+                            ,bool addErrorsToLog = true
+                            )
+    {
+      try
+      {
+        if (view != null &&
+          !string.IsNullOrWhiteSpace (viewNamePrefix + name)
+          )
+        {
+          if (tryToSetOtherNameIfFailedToSetPassedOne)
+          {
+            string viewName = name;
+            // Five attempts at most: with prefix "P-" and name "Plan", it tries "P-Plan", then
+            // "P-Plan1" to "P-Plan4". The prefix always stays in front.
+            for (int i = 1; i <= 5; i++)
+            {
+              try
+              {
+                view.SetViewName (viewNamePrefix + viewName);
+                break; // setting is successful -> break
+              }
+              catch
+              {
+                viewName = name + i;
+              }
+            }
+          }
+          else
+          {
+            view.SetViewName (viewNamePrefix + name);
+          }
+          // The check is against the requested name only, so a numbered variant set by the retry
+          // still counts as a failure and is logged.
+          if (string.Equals (view.GetViewName (), viewNamePrefix + name) == false)
+          {
+            if (addErrorsToLog)
+              AssemblyErrorLoger.Log (_ReportItemType: ReportItemType.SettingAssemblyViewNameFailed
+                                    ,_Element: view
+                                    ,_Description:
+                                      string.Format (Resources.ML.SmartAssembliesML.GetString (SmartAssemblies.warnSettingAssemblyViewNameFailed)
+                                                    ,viewNamePrefix + name
+                                                    )
+                                    );
+            return false;
+          }
+        }
+      }
+      catch { }
+      // Also reached when view is null, when the combined name is blank, or when any call above
+      // threw.
+      return true;
+    }
+  }
+}

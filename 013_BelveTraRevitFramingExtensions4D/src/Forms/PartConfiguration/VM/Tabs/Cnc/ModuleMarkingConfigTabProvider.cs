@@ -1,0 +1,30 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Cnc
+{
+    /// <summary>
+    /// Marking tab for modules. The caller supplies the tag and caption, and the tab shares the
+    /// CNC_Mark_Tab images with the frame and plate tabs.
+    /// </summary>
+    public class ModuleMarkingConfigTabProvider : MouseMoveChangeImageTabBase
+    {
+        public ModuleMarkingConfigTabProvider(string tagName, string displayName)
+        {
+            TAG = tagName;
+            DisplayName = displayName;
+            BaseImagePath = @"pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component\Forms\PartConfiguration\Resources\Images\Tabs\CNC\";
+            BaseImageName = "CNC_Mark_Tab";
+            // Called only after the image path and base name are set.
+            SetDefaultImages();
+        }
+
+        public void RefreshTabImages(MarkingConfigVM settings)
+        {
+            try
+            {
+
+            }
+            catch { }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.CNC.ExportConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.Revit.WPFStyles.EventsHandlers.WeakAction;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Cnc
+{
+    /// <summary>
+    /// Tab for rotated plates nailing. Its caption comes from localization, with "Rotated Plates"
+    /// as the fallback.
+    /// </summary>
+    public class RotatedPlatesNailingConfigTab : MouseMoveChangeImageTabBase
+    {
+        public RotatedPlatesNailingConfigTab()
+        {
+            TAG = "RotatedPlatesNailingConfigTab";
+            BaseImagePath = @"pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component\Forms\PartConfiguration\Resources\Images\Tabs\CNC\";
+            DisplayName = FramingLocalizationUtils.GetString("globalCaptionRotatedPlatesConfigTab", "Rotated Plates");
+            BaseImageName = "RotatedPlatesNailing_Tab";
+            // Called only after the image path and base name are set.
+            SetDefaultImages();
+        }
+
+        public void RefreshTabImages(AdvancedConfigVM settings)
+        {
+            try
+            {
+
+            }
+            catch { }
+        }
+    }
+}

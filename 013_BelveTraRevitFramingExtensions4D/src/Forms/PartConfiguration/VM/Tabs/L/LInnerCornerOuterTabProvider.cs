@@ -1,0 +1,33 @@
+using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM;
+using System.Text;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.L
+{
+    public class LInnerCornerOuterTabProvider : MouseMoveChangeImageTabBase
+    {
+        /// <summary>
+        /// This tab shares the tag "PartConnectionSettingsTab" and is told apart only by its
+        /// caption and its image folder Inner-Corner-Outer-Sheating.
+        /// </summary>
+        public LInnerCornerOuterTabProvider()
+            : base()
+        {
+            this.TAG = "PartConnectionSettingsTab";
+            this.DisplayName = Ac.Mui.Localization.GetString("globalCaptionInnerOuterSheating");
+
+            this.BaseImagePath = @"pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component\Forms\PartConfiguration\Resources\Images\Tabs\L\Inner-Corner-Outer-Sheating\";
+            this.BaseImageName = "LConnectionTree_Tab4";
+            this.SetDefaultImages();
+        }
+
+        public void RefreshTabImages(SheathingConfigurationVM settings)
+        {
+            try
+            {
+            }
+            catch
+            {
+            }
+        }
+    }
+}

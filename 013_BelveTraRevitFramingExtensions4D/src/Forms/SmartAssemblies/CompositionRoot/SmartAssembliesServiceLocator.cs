@@ -1,0 +1,26 @@
+using BelveTra.ElementUtils.SelectionFilter;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.ExternalAssemblyToSmartAssembly.Filter;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.Selection;
+
+using Autodesk.Revit.UI.Selection;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.CompositionRoot;
+
+public class SmartAssembliesServiceLocator
+{
+    /// <summary>
+    /// Creating accepts existing SmartAssemblies as well as plain assemblies, but updating accepts
+    /// SmartAssemblies only.
+    /// </summary>
+    public static ISelectionFilter GetCreateAssembliesSelectionFilter()
+    {
+        return new LogicalOrSelectionFilter(
+            new SmartAssemblySelectionFilter(false),
+            new NotZaltezaAssemblySelectionFilter());
+    }
+
+    public static ISelectionFilter GetUpdateAssembliesSelectionFilter()
+    {
+        return new SmartAssemblySelectionFilter(true);
+    }
+}

@@ -1,0 +1,23 @@
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
+using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM;
+using BelveTra.Revit.FramingExtensions4D.Helpers;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
+{
+    using BelveTra.CollectionExtensions;
+    using BelveTra.Utilities.AppDomainUtils;
+    using Model.Dimensions;
+    using Autodesk.Revit.DB;
+
+    /// <summary>
+    /// Holds no state or behaviour.
+    /// </summary>
+    public class ConfigurationGroupsManager
+    {
+        public ConfigurationGroupsManager()
+        {
+        }
+    }
+}

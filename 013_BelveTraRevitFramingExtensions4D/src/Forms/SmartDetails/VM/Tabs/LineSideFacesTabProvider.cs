@@ -1,0 +1,42 @@
+using System;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using System.Windows;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs
+{
+    /// <summary>
+    /// Priority 1 tab for line-based side faces, with no priority suffix in its caption.
+    /// </summary>
+    public class LineSideFacesTabProvider : MouseMoveChangeImageTabBase
+    {
+        /// <summary>
+        /// GDI import that releases a GDI object handle such as a bitmap handle.
+        /// </summary>
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
+
+        public LineSideFacesTabProvider() : base()
+        {
+            // The tag is "LineSideFacesTab", not the class name, so anything matching on the tag
+            // must use this string.
+            TAG = "LineSideFacesTab";
+
+            // Pack URI into this assembly's resources, pointing at the localized side-faces
+            // preview image.
+            TabInnerImage = @"pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component\"
+                 + @"Forms\SmartDetails\Resources\Images\Tabs\" + LocalizedFileNameProvider.GetLocalizedFileName("LineBasedSideFacesTree_Tab1_2D_X.png");
+        }
+
+        public void RefreshTabImages(SmartDetailsConfiguration settings)
+        {
+            try
+            {
+
+            }
+            catch (Exception ex)
+            { }
+        }
+    }
+}

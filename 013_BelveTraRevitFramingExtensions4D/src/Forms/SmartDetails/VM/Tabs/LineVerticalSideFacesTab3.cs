@@ -1,0 +1,42 @@
+using System;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using System.Windows;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs
+{
+	/// <summary>
+	/// Vertical-side-faces tab for detail priority 3.
+	/// </summary>
+	public class LineVerticalSideFacesTab3 : MouseMoveChangeImageTabBase
+	{
+		/// <summary>
+		/// GDI import that releases a GDI object handle such as a bitmap handle.
+		/// </summary>
+		[DllImport("gdi32.dll")]
+		public static extern bool DeleteObject(IntPtr hObject);
+
+		public LineVerticalSideFacesTab3() : base()
+		{
+			TAG = "LineVerticalSideFacesTab3";
+			// Localized caption with the level appended, giving "Detail Priority 3" in the
+			// fallback language.
+			DisplayName = Ac.Mui.Localization.GetString("labelDetailPriority", "Detail Priority") + " 3";
+
+			// Same vertical-side-faces preview image as priorities 1, 2 and 4.
+			TabInnerImage = @"pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component\"
+				 + @"Forms\SmartDetails\Resources\Images\Tabs\" + LocalizedFileNameProvider.GetLocalizedFileName("LineBasedVerticalSideFaces_Tab1_2D_X.png");
+		}
+
+		public void RefreshTabImages(SmartDetailsConfiguration settings)
+		{
+			try
+			{
+
+			}
+			catch (Exception ex)
+			{ }
+		}
+	}
+}

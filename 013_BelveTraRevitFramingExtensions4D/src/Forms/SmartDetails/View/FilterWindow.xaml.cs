@@ -1,0 +1,27 @@
+using System.Windows;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View
+{
+    /// <summary>
+    /// Interaction logic for FilterWindow.xaml
+    /// </summary>
+    public partial class FilterWindow : Window
+    {
+        public FilterWindow() => InitializeComponent();
+
+        /// <summary>
+        /// Setting DialogResult throws unless the window was opened with ShowDialog; true signals
+        /// confirmation.
+        /// </summary>
+        private void OkClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+            Close();
+        }
+
+        /// <summary>
+        /// Closing without a DialogResult makes ShowDialog report false.
+        /// </summary>
+        private void CancelClick(object sender, RoutedEventArgs e) => Close();
+    }
+}

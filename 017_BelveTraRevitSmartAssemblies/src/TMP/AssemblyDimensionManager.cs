@@ -1,0 +1,336 @@
+using BelveTra.Common.Persistance;
+using BelveTra.CollectionExtensions;
+using BelveTra.ElementUtils;
+using BelveTra.WorkshopDrawings.Dimensioning.Text;
+using BelveTra.WorkshopDrawings.Model;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
+using BelveTra.Revit.FramingDimensioning.Classes.Settings.SmartAssemblies.DimensioningConfig;
+using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Settings;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
+using BelveTra.Revit.SmartAssemblies.SmartDimensions;
+using BelveTra.Revit.SmartAssemblies.TMP.Annotate;
+using BelveTra.Revit.SmartAssemblies.TMP.Cache;
+using BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem;
+using BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.Config;
+using BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.DimensionComments;
+using BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.GeometryParsing;
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+using System.Linq;
+
+#pragma warning disable CA1416, ARG004, CA1806, S1066, S6966, S1215
+
+using UnitExtensions = BelveTra.Revit.UnitUtilities.UnitExtensions;
+using BelveTra.Revit.FramingDimensioning.Classes.Scopes;
+
+namespace BelveTra.Revit.SmartAssemblies.TMP
+{
+    /// <summary>
+    /// Builds every dimension, tag and annotation for one section view of an assembly, then saves
+    /// them to the view; the returned list holds each dimension placed, including pieces produced
+    /// by equality splitting.
+    /// </summary>
+    public class AssemblyDimensionManager
+    {
+        private SmartAssembliesSettingsVM _settings;
+        private ElementCuts _ec;
+        private ElementCutsParser _cp;
+        private readonly DetailLineStyleSetter _detailLineStyleSetter;
+        private readonly ISmartDimensionsAvailableParameterFilters _documentParameterProvider;
+        private MainConfig _config;
+
+        /// <summary>
+        /// Each stage sits in its own empty catch, so a failing stage leaves later stages running
+        /// on whatever earlier ones produced; the save and the text adjustment at the end run even
+        /// when everything before them threw.
+        /// </summary>
+        public List<Dimension> CreateDetailSectionDimension(ViewSection view, List<Element> elements, Element mainElement, PositionVectors pv, AssemblyViewConfigItem c, bool topview = false, bool isSectionB = false)
+        {
+            List<Dimension> ret = new List<Dimension>();
+            List<Element> createdTags = new List<Element>();
+
+            try
+            {
+                var cache = new SmartAssmebliesMostDistantPointsInViewCache(elements, view, _cp);
+
+                var mfr = new List<FaceAndReference>();
+                var dimIdb = new List<DimensionInfo>();
+                // dim collects the top width dimensions and dimIdb the bottom ones; the
+                // placeholder references and cache produced here feed the side and rebar stages
+                // below.
+                var dim = CreateDetailSectionDimensionsWidth(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, out dimIdb, pv, out mfr, out var mrp, out var mrpb, cache, topview);
+
+                Line rebarPlaceholderLineTop = null;
+                Line rebarPlaceholderLineBottom = null;
+
+                DimensionsPair dp = new DimensionsPair();
+                DimensionsPair dpb = new DimensionsPair();
+
+                List<FaceAndReference> sr = new List<FaceAndReference>();
+
+                var sdSettingsPersister = new DimensionSettingsPersister();
+                SmartAssembliesToSmartDimensionsHellper smh = new SmartAssembliesToSmartDimensionsHellper(sdSettingsPersister, view, _documentParameterProvider);
+
+                DimensionPersister dp1 = null;
+
+                try
+                {
+                    List<FaceAndReference> srb = new List<FaceAndReference>();
+
+                    // The literal 0 asks for the first side pass and 1 for the second; each fills
+                    // its own placeholder line and reference list, which the smart and rebar
+                    // placement read next.
+                    dp = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, dim, pv, 0, out rebarPlaceholderLineTop, out sr, mfr, cache);
+
+                    dpb = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, dimIdb, pv, 1, out rebarPlaceholderLineBottom, out srb, mfr, cache);
+
+                    // dp1 stays null if this call throws, which is why the split stage later saves
+                    // through dp1 with a null check.
+                    smh.PlaceSmartDimensionsInPlaceholders(view, dim, dimIdb, dp, dpb, mrp, mrpb, rebarPlaceholderLineTop, rebarPlaceholderLineBottom, mainElement, _settings, out dp1);
+                    
+                    AddSmartDimensionTagsToCreatedCollection(createdTags, dimIdb, dim, dp, dpb);
+                    
+                    ret.AddRange(dp.TopOrLeftDimensions.Select(x=>x.Dimension));
+                    ret.AddRange(dp.BottomOrRightDimensions.Select(x => x.Dimension));
+                    ret.AddRange(dpb.TopOrLeftDimensions.Select(x => x.Dimension));
+                    ret.AddRange(dpb.BottomOrRightDimensions.Select(x => x.Dimension));
+                }
+                catch
+                {
+                    
+                }
+
+                var rebarDimensionType = _settings.CommonDimensionType.GetDimensionType(view.Document);
+
+                // Rebar dimensions are placed here only when the smart dimension configuration is
+                // switched off for rebars, so the two placements never both run.
+                if (!_config.Settings.RebarSettings.UseSmartDimensionCofiguration)
+                {
+                    PlaceRebarDimensionsInPlaceholders(view, dim, dimIdb, dp, dpb, mrp, mrpb, rebarPlaceholderLineTop, rebarPlaceholderLineBottom, mfr, sr, rebarDimensionType, createdTags, ret);
+                }
+
+                try
+                {
+                    // Removing entries with no dimension comes before the shifts and the Id
+                    // lookups below, because those read x.Dimension without a null check.
+                    dim.RemoveAll(x => x.Dimension == null);
+                    dimIdb.RemoveAll(x => x.Dimension == null);
+                    dp.BottomOrRightDimensions.RemoveAll(x => x.Dimension == null);
+                    dp.TopOrLeftDimensions.RemoveAll(x => x.Dimension == null);
+                    dpb.BottomOrRightDimensions.RemoveAll(x => x.Dimension == null);
+                    dpb.TopOrLeftDimensions.RemoveAll(x => x.Dimension == null);
+                }
+                catch
+                {
+
+                }
+                try
+                {
+                    // Each group is pushed away from the element along its own side: top up,
+                    // bottom down, and the side pairs right or left by which list they are in.
+                    if (dim.Count > 0)
+                    {
+                        ShiftDimensionsInPlace(dim, view.UpDirection, view);
+                    }
+
+                    if (dimIdb.Count > 0)
+                    {
+                        ShiftDimensionsInPlace(dimIdb, view.UpDirection.Negate(), view);
+                    }
+
+                    if (dp.BottomOrRightDimensions.Count > 0)
+                    {
+                        ShiftDimensionsInPlace(dp.BottomOrRightDimensions, view.RightDirection, view);
+                    }
+
+                    if (dp.TopOrLeftDimensions.Count > 0)
+                    {
+                        ShiftDimensionsInPlace(dp.TopOrLeftDimensions, view.RightDirection.Negate(), view);
+                    }
+
+                    if (dpb.BottomOrRightDimensions.Count > 0)
+                    {
+                        ShiftDimensionsInPlace(dpb.BottomOrRightDimensions, view.RightDirection, view);
+                    }
+
+                    if (dpb.TopOrLeftDimensions.Count > 0)
+                    {
+                        ShiftDimensionsInPlace(dpb.TopOrLeftDimensions, view.RightDirection.Negate(), view);
+                    }
+                }
+                catch
+                {
+                }
+
+                try
+                {
+                    var rebarDimensions = new List<DimensionInfo>();
+                    rebarDimensions.AddRange(dim);
+                    rebarDimensions.AddRange(dimIdb);
+
+                    var mainElementDimensions = new List<DimensionInfo>();
+                    mainElementDimensions.AddRange(dp.BottomOrRightDimensions);
+                    mainElementDimensions.AddRange(dp.TopOrLeftDimensions);
+                    mainElementDimensions.AddRange(dpb.BottomOrRightDimensions);
+                    mainElementDimensions.AddRange(dpb.TopOrLeftDimensions);
+
+                    var allDimensions = new List<DimensionInfo>();
+                    allDimensions.AddRange(rebarDimensions);
+                    allDimensions.AddRange(mainElementDimensions);
+
+                    // The smart dimension entries are appended last, so the annotater and the
+                    // splits see rebar, main element and smart dimensions together.
+                    allDimensions.AddRange(smh.GetByMeasureDimensions());
+                    
+                    try
+                    {
+                        var el = _ec.planes;
+
+                        // When the cut planes have no top plane, planes are rebuilt from the
+                        // bounding box of all elements in the view axes, so the annotater always
+                        // gets four bounding planes.
+                        if (el.Top?.Plane == null)
+                        {
+                            el = new ElementPlanes(SixBoundingPlanes.GetBoundingPlanesOfElements(elements,
+                                view.UpDirection, view.RightDirection, view.ViewDirection));
+                        }
+
+                        var dann = new DimensionsAnnotater(_settings,
+                            GetElementPlanes(el, dim, dimIdb, new DimensionsPair(dp, dpb), view).ToFourBoundingPlanes(), 
+                            GetlastDimensionPlanes(el, dim, dimIdb, new DimensionsPair(dp, dpb)).ToFourBoundingPlanes(), 
+                            view, _detailLineStyleSetter, _documentParameterProvider);
+
+                        createdTags.AddRange(dann.CreateTextNotesJoinCornersAndTexNoteLines(mainElement, allDimensions, rebarDimensions, mainElementDimensions));
+                    }
+                    catch
+                    {
+                    }
+
+                    // Each category is split only when its own setting asks for it; the main
+                    // element split uses every type not handled by another branch and is skipped
+                    // on section B views.
+                    if (!isSectionB && _settings.MainElementSplitOnEquality.SplitDimensionsOnEquality)
+                    {
+                        var splitByEquality = SplitByEquality(allDimensions.FindAll(x => (x.DimensionType != DimensioningType.HostedMassesConrete) && (x.DimensionType != DimensioningType.HostedDetailsSteel) && (x.DimensionType != DimensioningType.Rebar) && (x.DimensionType != DimensioningType.SmartDimensions)).ToList(), view, _settings.MainElementSplitOnEquality, rebarDimensionType, null);
+                        ret.AddRange(splitByEquality);
+                    }
+
+                    if (_settings.HostedConcreteSplitOnEquality.SplitDimensionsOnEquality)
+                    {
+                        var splitByEquality = SplitByEquality(allDimensions.FindAll(x => x.DimensionType == DimensioningType.HostedMassesConrete).ToList(), view, _settings.HostedConcreteSplitOnEquality, rebarDimensionType, null);
+                        ret.AddRange(splitByEquality);
+                    }
+
+                    if (_settings.HostedSteelSplitOnEquality.SplitDimensionsOnEquality)
+                    {
+                        var splitByEquality = SplitByEquality(allDimensions.FindAll(x => x.DimensionType == DimensioningType.HostedDetailsSteel).ToList(), view, _settings.HostedSteelSplitOnEquality, rebarDimensionType, null);
+                        ret.AddRange(splitByEquality);
+                    }
+
+                    if (_settings.RebarsSplitOnEquality.SplitDimensionsOnEquality)
+                    {
+                        var splitByEquality = SplitByEquality(allDimensions.FindAll(x => x.DimensionType == DimensioningType.Rebar).ToList(), view, _settings.RebarsSplitOnEquality, rebarDimensionType, null);
+                        ret.AddRange(splitByEquality);
+                    }
+
+
+                    try
+                    {
+                        var smartDimensions = allDimensions.FindAll(x => x.IsSmartDimensionsDimension).ToList();
+
+                        var sdSettingsProvider = new DimensionSettingsPersister();
+
+                        foreach (var sd in smartDimensions)
+                        {
+                            var smartDimensionInfo = sdSettingsProvider.Provide(sd.Dimension);
+
+                            // Smart dimensions carry their own split settings stored on the
+                            // dimension, not the shared ones from _settings.
+                            if (smartDimensionInfo?.SplitSettings?.SplitDimensionsOnEquality == true)
+                            {
+                                // Indexes are looked up before the split because the split may
+                                // replace the source dimension, after which its Id can no longer
+                                // be matched.
+                                var sw = allDimensions.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
+                                var tf = dim.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
+                                var tr = dimIdb.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
+                                
+                                var changedAfterMove = SplitDimensionOnEqualitySettings.SplitByEquality(new List<Dimension>() { sd.Dimension }, view, smartDimensionInfo.SplitSettings);
+
+                                // Lists are changed only when the split produced new dimensions;
+                                // an empty result leaves the original dimension in every list.
+                                if (changedAfterMove.Any())
+                                {
+                                    if (sw != -1)
+                                        allDimensions.RemoveAt(sw);
+                                    if (tf != -1)
+                                        dim.RemoveAt(tf);
+                                    if (tr != -1)
+                                        dimIdb.RemoveAt(tr);
+
+                                    // New pieces receive the source dimension's stored settings
+                                    // and are saved through dp1, so they stay linked as smart
+                                    // dimensions.
+                                    changedAfterMove.ForEach(newDim => sdSettingsProvider.SetValue(newDim, smartDimensionInfo));
+                                    dp1?.SaveDimensions(changedAfterMove);
+
+                                    ret.AddRange(changedAfterMove);
+                                }
+                            }
+                            else
+                            {
+                                if (smartDimensionInfo?.SplitSettings?.UseEqualityFormula == true)
+                                {
+                                    // Size - 1 is used as the segment count checked against the
+                                    // minimum; with a minimum of 3, a run of Size 4 qualifies and
+                                    // Size 3 does not.
+                                    if (sd.Dimension != null && SplitDimensionOnEqualitySettings.GetEqualSegments(sd.Dimension).Any(x => x.Size - 1 >= smartDimensionInfo.SplitSettings.MinimumNumberOfEqualSegmentsToSplit))
+                                    {
+                                        // Switches the equality display parameter to 2 on the
+                                        // dimension instead of splitting it into separate pieces.
+                                        sd.Dimension.SetParameterValue(BuiltInParameter.DIM_DISPLAY_EQ, 2);
+                                    }
+                                }
+                                
+                            }
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+                catch
+                {
+                }
+
+
+                // Top and bottom dimensions are added only here, after splitting has removed any
+                // source dimensions that were replaced, so those are not returned twice.
+                ret.AddRange(dim.Select(x =>x.Dimension).ToList());
+                ret.AddRange(dimIdb.Select(x => x.Dimension).ToList());
+                ret.AddRange(smh.GetByMeasureDimensions().Select(x => x.Dimension));
+            }
+            catch
+            {
+
+            }
+
+            // Saving runs outside the main try, so whatever was gathered before an error is still
+            // written to the view.
+            PesistDimensionsToView(view, ret, createdTags);
+
+            // Text is moved out only after saving and after all splits, so it acts on the final
+            // set of dimensions.
+            if (_settings.MoveOutIntersectedDimensionText)
+            {
+                var adjuster = new DimensionTextAdjuster();
+                ret.ForEachExt(x => adjuster.MoveOutOverlaidText(x));
+            }
+
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using Autodesk.Revit.DB;
+using System;
+
+
+using System.Windows.Data;
+
+using BelveTra.Revit.UnitUtilities;
+using System.Windows.Markup;
+
+namespace BelveTra.Revit.WPFStyles.Converters
+{
+    /// <summary>
+    /// Multi-binding converter: values[0] is the length, values[1] the Document. Passes false where
+    /// the other length converters pass true.
+    /// </summary>
+    public class ToProjectUnitsConverter : MarkupExtension, IMultiValueConverter
+    {
+
+        public Document Document { get; set; }
+
+        public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+
+            try
+            {
+                // Exactly two values are required, and values[1] must already be a Document.
+                if ((values.Length == 2) && (values[1] != null) && (values[1] is Document) && (values[0] != System.Windows.DependencyProperty.UnsetValue))
+                {
+                    double val = (double)values[0];
+
+
+                    var doc = values[1] as Document;
+
+                    if (doc != null)
+                    {
+
+                        // The document is remembered so ConvertBack, which receives no document,
+                        // can parse in the same units.
+                        Document = doc;
+                        string s = MyUnit.ConvertLengthFromApiToVisibleStringValue(val, doc, false, null, -1d);
+                        return s;
+                    }
+
+
+
+
+
+                }
+
+
+            }
+            catch
+            {
+
+            }
+
+            // A "0" string is returned for any rejected input or exception.
+            return "0";
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
+        {
+            try
+            {
+                string s = value.ToString();
+
+                // If Convert never succeeded, Document is still null here.
+                double v = MyUnit.ConvertLengthToApiFromVisibleStringValue(s, Document);
+                return new object[] { v };
+
+            }
+
+            catch
+            {
+
+            }
+
+            // ConvertBack returns a one-element array whatever the number of bindings.
+            return new object[] { 0 };
+
+
+
+        }
+
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return this;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Drawing;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Media.Imaging;
+
+namespace BelveTra.Utilities.Extensions
+{
+    public static class BitmapExtensions
+    {
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(System.IntPtr hObject);
+
+        /// <summary>
+        /// Copies a GDI+ bitmap into a WPF BitmapSource for use in WPF image controls.
+        /// </summary>
+        public static BitmapSource ToSource(this Bitmap image)
+        {
+            System.IntPtr ip = image.GetHbitmap();
+            try
+            {
+                BitmapSource bs =
+                    Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, Int32Rect.Empty,
+                        BitmapSizeOptions.FromEmptyOptions());
+                return bs;
+            }
+            finally
+            {
+                // GetHbitmap creates a GDI handle that the garbage collector does not release, so
+                // it is deleted here even if the conversion throws.
+                DeleteObject(ip);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BelveTra.Geometry
+{
+    /// <summary>
+    /// Shape of an element's geometry.
+    /// </summary>
+    public enum ElementGeometryType
+    {
+        Undefined = 0,
+        Solid = 1,
+        Instance =2
+    }
+}
