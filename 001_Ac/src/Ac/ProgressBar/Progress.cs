@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Interop;
 using System.Windows.Threading;
+using Tallenex.ProgressBar;
 
 namespace Ac.ProgressBar
 {

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using Tallenex.Mui;
+using Localization = Ac.Mui.Localization;
 
 namespace Tallenex.ProgressBar
 {

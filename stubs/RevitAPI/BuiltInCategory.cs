@@ -1,0 +1,24 @@
+// Stand-in for the Revit host (RevitAPI): ids of the built-in categories the suite uses.
+namespace Autodesk.Revit.DB
+{
+    public enum BuiltInCategory
+    {
+        INVALID = -1,
+        OST_Walls = -2000011,
+        OST_Floors = -2000032,
+        OST_Roofs = -2000035,
+        OST_Doors = -2000023,
+        OST_Windows = -2000014,
+        OST_Levels = -2000240,
+        OST_Views = -2000279,
+        OST_Rooms = -2000160,
+        OST_StructuralFraming = -2001320,
+        OST_StructuralColumns = -2001330,
+        OST_GenericModel = -2000151,
+        OST_Assemblies = -2000267,
+        OST_Parts = -2002000,
+        OST_Dimensions = -2000260,
+        OST_TextNotes = -2000300,
+        OST_Lines = -2000051,
+    }
+}

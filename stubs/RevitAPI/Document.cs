@@ -1,0 +1,82 @@
+// Stand-in for the Revit host (RevitAPI): Document keeps its elements in memory by ElementId.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Document
+    {
+        private readonly Dictionary<ElementId, Element> _elements = new Dictionary<ElementId, Element>();
+        private int _nextId = 100000;
+
+        public Document(string title = "Project1")
+        {
+            Title = title;
+            Settings = new Settings(this);
+        }
+
+        public string Title { get; set; }
+        public string PathName { get; set; } = string.Empty;
+        public bool IsFamilyDocument { get; set; }
+        public bool IsLinked { get; set; }
+        public bool IsModifiable => Transaction.IsOpen(this);
+        public Settings Settings { get; }
+
+        /// <summary>Every element in the order it was added (the stand-in's own view of the model).</summary>
+        public IEnumerable<Element> Elements => _elements.Values;
+
+        internal void AddElement(Element element)
+        {
+            element.Id = new ElementId(_nextId++);
+            _elements[element.Id] = element;
+        }
+
+        public Element GetElement(ElementId id) =>
+            id != null && _elements.TryGetValue(id, out var e) ? e : null;
+
+        public Element GetElement(string uniqueId) =>
+            _elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
+
+        public Element GetElement(Reference reference) => GetElement(reference?.ElementId);
+
+        public ICollection<ElementId> Delete(ElementId id)
+        {
+            var removed = new List<ElementId>();
+            if (id != null && _elements.Remove(id))
+                removed.Add(id);
+            return removed;
+        }
+
+        public ICollection<ElementId> Delete(ICollection<ElementId> ids) =>
+            ids.ToList().SelectMany(Delete).ToList();
+
+        public void Regenerate() { }
+
+        public bool IsValidObject => true;
+    }
+
+    public class Settings
+    {
+        internal Settings(Document document) { Categories = new Categories(document); }
+        public Categories Categories { get; }
+    }
+
+    public class Categories : IEnumerable<Category>
+    {
+        private readonly Dictionary<BuiltInCategory, Category> _items = new Dictionary<BuiltInCategory, Category>();
+
+        internal Categories(Document document)
+        {
+            foreach (BuiltInCategory bic in Enum.GetValues(typeof(BuiltInCategory)))
+                if (bic != BuiltInCategory.INVALID)
+                    _items[bic] = new Category(document, bic, bic.ToString().Replace("OST_", ""));
+        }
+
+        public int Size => _items.Count;
+        public Category get_Item(BuiltInCategory category) => _items.TryGetValue(category, out var c) ? c : null;
+        public Category get_Item(string name) => _items.Values.FirstOrDefault(c => c.Name == name);
+        public IEnumerator<Category> GetEnumerator() => _items.Values.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

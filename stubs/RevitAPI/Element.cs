@@ -1,0 +1,59 @@
+// Stand-in for the Revit host (RevitAPI): Element, the base of everything a Document holds.
+// Parameters are stored values; the element belongs to the document that created it.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Element
+    {
+        private readonly List<Parameter> _parameters = new List<Parameter>();
+
+        public Element(Document document)
+        {
+            Document = document;
+            document?.AddElement(this);
+        }
+
+        public ElementId Id { get; internal set; }
+        public Document Document { get; }
+        public virtual string Name { get; set; } = string.Empty;
+        public Category Category { get; set; }
+        public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+        public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
+        public string UniqueId { get; } = System.Guid.NewGuid().ToString();
+        public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+
+        public virtual ElementId GetTypeId() => TypeId;
+
+        public ParameterSet Parameters
+        {
+            get
+            {
+                var set = new ParameterSet();
+                foreach (var p in _parameters) set.Insert(p);
+                return set;
+            }
+        }
+
+        public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
+
+        public Parameter LookupParameter(string name) =>
+            _parameters.FirstOrDefault(p => p.Definition.Name == name);
+
+        public Parameter get_Parameter(BuiltInParameter parameterId) =>
+            _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
+
+        public Parameter get_Parameter(System.Guid guid) =>
+            _parameters.FirstOrDefault(p => p.GUID == guid);
+
+        /// <summary>Adds a parameter to this element (the stand-in's way of giving it one).</summary>
+        public Parameter AddParameter(Parameter parameter)
+        {
+            parameter.Element = this;
+            _parameters.Add(parameter);
+            return parameter;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for the Revit host (RevitAPI): FilteredElementCollector filters what a Document holds.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class FilteredElementCollector : IEnumerable<Element>
+    {
+        private IEnumerable<Element> _items;
+
+        public FilteredElementCollector(Document document) { _items = document.Elements; }
+        public FilteredElementCollector(Document document, ElementId viewId)
+        {
+            _items = document.Elements.Where(e => e.OwnerViewId == viewId || e.OwnerViewId == ElementId.InvalidElementId);
+        }
+        public FilteredElementCollector(Document document, ICollection<ElementId> ids)
+        {
+            _items = ids.Select(document.GetElement).Where(e => e != null);
+        }
+
+        private FilteredElementCollector Where(Func<Element, bool> predicate) { _items = _items.Where(predicate).ToList(); return this; }
+
+        public FilteredElementCollector OfClass(Type type) => Where(type.IsInstanceOfType);
+        public FilteredElementCollector OfCategory(BuiltInCategory category) => OfCategoryId(new ElementId((int)category));
+        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Where(e => e.Category?.Id == categoryId);
+        public FilteredElementCollector WhereElementIsNotElementType() => Where(e => !(e is ElementType));
+        public FilteredElementCollector WhereElementIsElementType() => Where(e => e is ElementType);
+        public FilteredElementCollector Excluding(ICollection<ElementId> ids) => Where(e => !ids.Contains(e.Id));
+
+        public IList<Element> ToElements() => _items.ToList();
+        public ICollection<ElementId> ToElementIds() => _items.Select(e => e.Id).ToList();
+        public Element FirstElement() => _items.FirstOrDefault();
+        public ElementId FirstElementId() => _items.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
+        public int GetElementCount() => _items.Count();
+
+        public IEnumerator<Element> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

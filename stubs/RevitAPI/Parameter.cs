@@ -1,0 +1,75 @@
+// Stand-in for the Revit host (RevitAPI): Parameter, Definition and ParameterSet; values are stored.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public enum StorageType { None = 0, Integer = 1, Double = 2, String = 3, ElementId = 4 }
+
+    public abstract class Definition
+    {
+        public string Name { get; set; }
+    }
+
+    public class InternalDefinition : Definition
+    {
+        public BuiltInParameter BuiltInParameter { get; set; } = BuiltInParameter.INVALID;
+    }
+
+    public class Parameter
+    {
+        private object _value;
+
+        public Parameter(string name, StorageType storageType, object value = null)
+            : this(new InternalDefinition { Name = name }, storageType, value) { }
+
+        public Parameter(BuiltInParameter builtIn, string name, StorageType storageType, object value = null)
+            : this(new InternalDefinition { Name = name, BuiltInParameter = builtIn }, storageType, value) { }
+
+        public Parameter(Definition definition, StorageType storageType, object value = null)
+        {
+            Definition = definition;
+            StorageType = storageType;
+            _value = value;
+        }
+
+        public Definition Definition { get; }
+        public StorageType StorageType { get; }
+        public Element Element { get; internal set; }
+        public Guid GUID { get; set; } = Guid.Empty;
+        public bool IsShared => GUID != Guid.Empty;
+        public bool IsReadOnly { get; set; }
+        public bool HasValue => _value != null;
+        public ElementId Id => Definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID
+            ? new ElementId((int)d.BuiltInParameter) : new ElementId(Definition.Name.GetHashCode());
+
+        public double AsDouble() => _value is double d ? d : 0.0;
+        public int AsInteger() => _value is int i ? i : 0;
+        public string AsString() => _value as string;
+        public ElementId AsElementId() => _value as ElementId ?? ElementId.InvalidElementId;
+        public string AsValueString() => _value?.ToString();
+
+        public bool Set(double value) => SetValue(StorageType.Double, value);
+        public bool Set(int value) => SetValue(StorageType.Integer, value);
+        public bool Set(string value) => SetValue(StorageType.String, value);
+        public bool Set(ElementId value) => SetValue(StorageType.ElementId, value);
+
+        private bool SetValue(StorageType type, object value)
+        {
+            if (IsReadOnly || type != StorageType)
+                return false;
+            _value = value;
+            return true;
+        }
+    }
+
+    public class ParameterSet : IEnumerable
+    {
+        private readonly List<Parameter> _items = new List<Parameter>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public bool Insert(Parameter item) { _items.Add(item); return true; }
+        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the Revit host (RevitAPI): Transaction tracks its status; a model changes only inside one.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+
+    public class Transaction : IDisposable
+    {
+        private static readonly Dictionary<Document, int> _open = new Dictionary<Document, int>();
+        private readonly Document _document;
+
+        public Transaction(Document document) : this(document, string.Empty) { }
+        public Transaction(Document document, string name) { _document = document; Name = name; }
+
+        public string Name { get; set; }
+        public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
+
+        internal static bool IsOpen(Document document) => _open.TryGetValue(document, out var n) && n > 0;
+
+        public TransactionStatus Start() { return Start(Name); }
+        public TransactionStatus Start(string name)
+        {
+            Name = name;
+            _open[_document] = (_open.TryGetValue(_document, out var n) ? n : 0) + 1;
+            return Status = TransactionStatus.Started;
+        }
+
+        public TransactionStatus Commit() { Close(); return Status = TransactionStatus.Committed; }
+        public TransactionStatus RollBack() { Close(); return Status = TransactionStatus.RolledBack; }
+        public bool HasStarted() => Status == TransactionStatus.Started;
+        public bool HasEnded() => Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack;
+        public TransactionStatus GetStatus() => Status;
+
+        private void Close()
+        {
+            if (Status == TransactionStatus.Started) _open[_document]--;
+        }
+
+        public void Dispose() { if (Status == TransactionStatus.Started) RollBack(); }
+    }
+}
