@@ -2,7 +2,7 @@ using System.Reflection;
 using Ac.Mui;
 using Xunit;
 
-namespace BelveTra.Tests.Ac
+namespace BelveTra.Tests.AcFramework
 {
     public class LocalizationTests
     {

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using Ac.ProgressBar;
+using Tallenex.ProgressBar;
+using Xunit;
+
+namespace BelveTra.Tests.AcFramework
+{
+    public class ProgressViewModelTests
+    {
+        [Fact]
+        public void TextsNotifyTheViewAndNullKeepsThePreviousText()
+        {
+            var vm = new ProgressViewModel("Work");
+            var changed = new List<string>();
+            vm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            vm.StatusMessage = "1 of 3";
+            vm.StatusMessage = null;
+            vm.CommentsMessage = "";
+
+            Assert.Equal("1 of 3", vm.StatusMessage);
+            Assert.Equal(new[] { "StatusMessage", "CommentsMessage" }, changed);
+        }
+
+        [Fact]
+        public void RevitWindowHandleIsTheMainWindowOfTheProcess()
+        {
+            Assert.Equal(Process.GetCurrentProcess().MainWindowHandle, new RevitWindowHandle().Handle);
+        }
+    }
+}
