@@ -10,7 +10,7 @@ using System.Collections;
 using BelveTra.CollectionExtensions;
 using BelveTra.Utilities;
 using BelveTra.Revit.UnitUtilities;
-using static BelveTra.Revit.UnitUtilities.RevitUnitUtils;
+using static BelveTra.Revit.UnitUtilities.MyUnit;
 namespace BelveTra.ElementUtils
 {
     /// <summary>

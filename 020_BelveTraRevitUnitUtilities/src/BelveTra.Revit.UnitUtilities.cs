@@ -347,7 +347,7 @@ namespace BelveTra.Revit.UnitUtilities
             if (dut == UnitTypeId.KilowattHours)
                 return 2.58064e-8;
             if (dut == UnitTypeId.Kips)
-                return 0.224808943099711;
+                return 0.0000685217658567918;
             if (dut == UnitTypeId.KipsPerCubicFoot)
                 return 0.0000685217658567918;
             if (dut == UnitTypeId.KipsPerCubicInch)
@@ -423,7 +423,7 @@ namespace BelveTra.Revit.UnitUtilities
             if (dut == UnitTypeId.Percentage)
                 return 100;
             if (dut == UnitTypeId.PoundsForce)
-                return 224.80894309971;
+                return 0.0685217658567918;
             if (dut == UnitTypeId.PoundsForcePerCubicFoot)
                 return 0.0685217658567918;
             if (dut == UnitTypeId.PoundsForcePerFoot)
@@ -1000,7 +1000,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// The document's unit for ut becomes the target, and the flags keep their defaults, so
         /// rounding uses the document's precision.
         /// </summary>
-        public static double ConvertFromApiWithRounding(double number, ForgeTypeId ut, Document document)
+        public static double ConvertFromApiWithRounding(this double number, ForgeTypeId ut, Document document)
         {
             return ConvertFromApiWithRounding(number, document.GetUnits().GetFormatOptions(ut).GetUnitTypeId(), ut, document);
         }
@@ -1531,7 +1531,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// <summary>
         /// Reverses CovertFromAPI for the same unit. Offsets are undone before scaling.
         /// </summary>
-        public static double CovertToAPI(double value, ForgeTypeId from)
+        public static double CovertToAPI(this double value, ForgeTypeId from)
         {
             if(from == UnitTypeId.Fahrenheit)
             {

@@ -9,7 +9,7 @@ using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Geometry
 {
-    public class CurveUtils
+    public static class CurveUtils
     {
         /// <summary>
         /// Offsets the arc so it moves toward its centre, or away from it when reversed is true. If
@@ -69,7 +69,7 @@ namespace BelveTra.Geometry
         /// the arc's own radius. Example: r = 10, arcRadiusOffset = 2 and offset = 12 give an angle
         /// of 1 rad and a result of 10.
         /// </summary>
-        public static double GetDistanceOnArc(Arc arc, double offset, double arcRadiusOffset)
+        public static double GetDistanceOnArc(this Arc arc, double offset, double arcRadiusOffset)
         {
             var pi = 3.14159265358979;
             var angle = offset / (arc.Radius + arcRadiusOffset);
@@ -174,7 +174,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// Only works properly when leftP and rightP are equally distant form arc center
         /// </summary>
-        public static double GetDistanceOnArc(Arc arc, XYZ leftP, XYZ rightP)
+        public static double GetDistanceOnArc(this Arc arc, XYZ leftP, XYZ rightP)
         {
             var t_arcPlane = GetArcPlane(arc);
 
@@ -705,7 +705,7 @@ namespace BelveTra.Geometry
         /// Like IsCurvesEqual, but reversed curves also match. The middle point is compared first
         /// because it does not depend on direction.
         /// </summary>
-        public static bool IsCurvesEqualAnyDirection(Curve curve, Curve curve_2, double treshold = 0.0001)
+        public static bool IsCurvesEqualAnyDirection(this Curve curve, Curve curve_2, double treshold = 0.0001)
         {
             try
             {
@@ -769,7 +769,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsCurvesEqualAnyDirection(Curve c, List<Curve> curves)
+        public static bool IsCurvesEqualAnyDirection(this Curve c, List<Curve> curves)
         {
             try
             {
@@ -814,7 +814,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static XYZ GetMiddlePointOfCurve(Curve curve)
+        public static XYZ GetMiddlePointOfCurve(this Curve curve)
         {
             try
             {
@@ -1481,7 +1481,7 @@ namespace BelveTra.Geometry
             return isOk;
         }
 
-        public static Curve ReverseCurve(Curve c)
+        public static Curve ReverseCurve(this Curve c)
         {
             if (c != null)
             {
@@ -1628,7 +1628,7 @@ namespace BelveTra.Geometry
         /// otherwise it gives its ends, plus its middle when requested. Unbound arcs give
         /// tessellated points, and other unbound curves give null entries.
         /// </summary>
-        public static List<XYZ> GetPointsOfCurves(List<Curve> curves, bool includeMidPointOfArc = false, bool distinct = false, bool includeAllHermitSplineControlPoints = false, bool includeMidPoint = false)
+        public static List<XYZ> GetPointsOfCurves(this List<Curve> curves, bool includeMidPointOfArc = false, bool distinct = false, bool includeAllHermitSplineControlPoints = false, bool includeMidPoint = false)
         {
             var result = new List<XYZ>();
             if (!CollectionUtils.IsNullOrEmptyIList(curves))
@@ -1657,7 +1657,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static List<XYZ> GetCurvePoints(Curve c, bool includeMidPointOfArc = false, bool includeMidPoint = false)
+        public static List<XYZ> GetCurvePoints(this Curve c, bool includeMidPointOfArc = false, bool includeMidPoint = false)
         {
             List<XYZ> result = new List<XYZ>();
             if (c != null)

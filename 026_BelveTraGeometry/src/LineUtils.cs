@@ -12,7 +12,7 @@ using System;
 
 namespace BelveTra.Geometry
 {
-	public class LineUtils
+	public static class LineUtils
 	{
 		/// <summary>
 		/// Read by NewLine as the minimum bound length. It is a static field, so the caller must
@@ -54,7 +54,7 @@ namespace BelveTra.Geometry
         /// null when either point is null, when the bound length is zero or below
         /// ShortCurveTolerance, or when the API throws. Callers must expect null.
         /// </summary>
-        public static Line NewLine(XYZ point, XYZ endOrDirection, bool bound)
+        public static Line NewLine(XYZ point, XYZ endOrDirection, bool bound = true)
         {
             Line oLine = null;
             try
@@ -196,7 +196,7 @@ namespace BelveTra.Geometry
         /// A bound line becomes an unbound one through its start, along its normalised direction.
         /// Unbound lines and null are returned unchanged.
         /// </summary>
-        public static Line MakeLineUnbound(Line line)
+        public static Line MakeLineUnbound(this Line line)
         {
             if (line?.IsBound ?? false)
             {

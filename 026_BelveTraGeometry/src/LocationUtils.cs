@@ -87,7 +87,7 @@ namespace BelveTra.Geometry
             return c?.GetEndPoint(0);
         }
 
-        public static LocationPoint GetLocationPoint(Element element)
+        public static LocationPoint GetLocationPoint(this Element element)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace BelveTra.Geometry
 {
 
 
-	public class PointUtils
+	public static class PointUtils
 	{
 		public static bool IsTwoPointsEqual(XYZ p1, XYZ p2)
 		{
@@ -345,7 +345,7 @@ namespace BelveTra.Geometry
 		/// <param name="p"></param>
 		/// <param name="z"></param>
 		/// <returns></returns>
-		public static XYZ GetXYZWithZ(XYZ p, double z)
+		public static XYZ GetXYZWithZ(this XYZ p, double z)
 		{
 			if (p != null)
 			{
@@ -444,7 +444,7 @@ namespace BelveTra.Geometry
 		/// <param name="p2"></param>
 		/// <param name="defaultValue"></param>
 		/// <returns></returns>
-		public static double GetDistance(XYZ p1, XYZ p2, double defaultValue)
+		public static double GetDistance(this XYZ p1, XYZ p2, double defaultValue)
 		{
 			try
 			{
@@ -563,7 +563,7 @@ namespace BelveTra.Geometry
 		/// <param name="vec"></param>
 		/// <param name="defaultValue"></param>
 		/// <returns></returns>
-		public static double GetDistance(XYZ p1, XYZ p2, XYZ vec, double defaultValue = 0)
+		public static double GetDistance(this XYZ p1, XYZ p2, XYZ vec, double defaultValue = 0)
 		{
 			try
 			{

@@ -7,7 +7,7 @@ using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Geometry;
 
-public class ProjectionUtils
+public static class ProjectionUtils
 {
     public static XYZ? PointProjectionOnPlane(XYZ n, XYZ? p, XYZ? tp)
     {
@@ -46,7 +46,7 @@ public class ProjectionUtils
         return null;
     }
 
-    public static XYZ? GetPointProjected(Curve curve, XYZ? point)
+    public static XYZ? GetPointProjected(this Curve curve, XYZ? point)
     {
         try
         {

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace BelveTra.Geometry
 {
-    public class SolidUtilities
+    public static class SolidUtilities
     {
         public static XYZ ComputeCentroid(Element element, bool includeNotVisible = false)
         {
@@ -194,7 +194,7 @@ namespace BelveTra.Geometry
 
             return solids;
         }
-        public static List<Face> GetSolidFaces(Solid solid)
+        public static List<Face> GetSolidFaces(this Solid solid)
         {
             List<Face> faces = new();
             try

@@ -6,7 +6,7 @@ using BelveTra.Utilities;
 
 namespace BelveTra.Geometry
 {
-    public class VectorUtils
+    public static class VectorUtils
     {
         public static XYZ NegateVector(XYZ v) => v.Negate();
 
@@ -31,7 +31,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static XYZ GetVectorOfCurve(Curve curve)
+        public static XYZ GetVectorOfCurve(this Curve curve)
         {
             try
             {
@@ -269,7 +269,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsVectorsPerpendicular(XYZ vec1, XYZ vec2)
+        public static bool IsVectorsPerpendicular(this XYZ vec1, XYZ vec2)
         {
             try
             {
@@ -381,7 +381,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsVectorsEqual(XYZ vector1, XYZ vector2) => PointUtils.IsTwoPointsEqual(vector1, vector2);
+        public static bool IsVectorsEqual(this XYZ vector1, XYZ vector2) => PointUtils.IsTwoPointsEqual(vector1, vector2);
 
         /// <summary>
         /// Also true when vector1 alone is zero, whatever vector2 is.
@@ -421,7 +421,7 @@ namespace BelveTra.Geometry
         /// The test is strict: a dot product equal to tolerance, such as perpendicular vectors with
         /// the default of 0, is false.
         /// </summary>
-        public static bool IsVectorPointingToSide(XYZ vector, XYZ side, double tolerance = 0)
+        public static bool IsVectorPointingToSide(this XYZ vector, XYZ side, double tolerance = 0)
         {
             try
             {
@@ -451,7 +451,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsVectorsEqual(XYZ vector1, XYZ vector2, double treshold)
+        public static bool IsVectorsEqual(this XYZ vector1, XYZ vector2, double treshold)
         {
             try
             {
@@ -488,7 +488,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsVectorsEqualAnySideByPointCompare(XYZ vector1, XYZ vector2, double treshold = 0.0001)
+        public static bool IsVectorsEqualAnySideByPointCompare(this XYZ vector1, XYZ vector2, double treshold = 0.0001)
         {
             try
             {
@@ -639,7 +639,7 @@ namespace BelveTra.Geometry
         /// The threshold is 0.01 on |v1 × v2|. For unit vectors this is sin(angle), about 0.57°.
         /// IsParallel below uses 0.0001 by default, and opposite vectors count as parallel in both.
         /// </summary>
-        public static bool AreParallel(XYZ v1, XYZ v2)
+        public static bool AreParallel(this XYZ v1, XYZ v2)
         {
             var result = false;
             try
@@ -658,7 +658,7 @@ namespace BelveTra.Geometry
         /// Both points are projected before the direction is taken, so the result lies in the
         /// plane. Points whose projections coincide give null.
         /// </summary>
-        public static XYZ GetVectorOnPlane(XYZ p0, XYZ p1, Plane tspPlane)
+        public static XYZ GetVectorOnPlane(this XYZ p0, XYZ p1, Plane tspPlane)
         {
             try
             {
@@ -678,7 +678,7 @@ namespace BelveTra.Geometry
         /// projected, and the normalized difference is the in-plane direction. A vec normal to the
         /// plane collapses to one point and gives null.
         /// </summary>
-        public static XYZ GetVectorOnPlane(XYZ vec, Plane tspPlane)
+        public static XYZ GetVectorOnPlane(this XYZ vec, Plane tspPlane)
         {
             try
             {

@@ -20,5 +20,9 @@ namespace Autodesk.Revit.DB
         OST_Dimensions = -2000260,
         OST_TextNotes = -2000300,
         OST_Lines = -2000051,
+        OST_Truss = -2001336,
+        OST_Rebar = -2009000,
+        OST_CLines = -2000083,
+        OST_Grids = -2000220,
     }
 }

@@ -10,5 +10,8 @@ namespace Autodesk.Revit.DB
         ELEM_FAMILY_PARAM = -1002052,
         ELEM_TYPE_PARAM = -1002051,
         SYMBOL_NAME_PARAM = -1002002,
+        WALL_BASE_CONSTRAINT = -1001107,
+        WALL_BASE_OFFSET = -1001108,
+        WALL_USER_HEIGHT_PARAM = -1001300,
     }
 }

@@ -14,6 +14,7 @@ namespace Autodesk.Revit.DB
         {
             Title = title;
             Settings = new Settings(this);
+            Create = new Autodesk.Revit.Creation.Document(this);
         }
 
         public string Title { get; set; }
@@ -22,6 +23,11 @@ namespace Autodesk.Revit.DB
         public bool IsLinked { get; set; }
         public bool IsModifiable => Transaction.IsOpen(this);
         public Settings Settings { get; }
+        public Autodesk.Revit.ApplicationServices.Application Application { get; } = new Autodesk.Revit.ApplicationServices.Application();
+        public Autodesk.Revit.Creation.Document Create { get; }
+        public Autodesk.Revit.Creation.FamilyItemFactory FamilyCreate => IsFamilyDocument ? new Autodesk.Revit.Creation.FamilyItemFactory(this) : null;
+        public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
+        public View ActiveView { get; set; }
 
         /// <summary>Every element in the order it was added (the stand-in's own view of the model).</summary>
         public IEnumerable<Element> Elements => _elements.Values;
@@ -54,6 +60,12 @@ namespace Autodesk.Revit.DB
         public void Regenerate() { }
 
         public bool IsValidObject => true;
+
+        private Units _units = new Units(UnitSystem.Metric);
+        /// <summary>A copy of the document's units; a new document is metric.</summary>
+        public Units GetUnits() => new Units(_units);
+        public void SetUnits(Units units) => _units = new Units(units);
+        public DisplayUnit DisplayUnitSystem => _units.UnitSystem == UnitSystem.Imperial ? DisplayUnit.IMPERIAL : DisplayUnit.METRIC;
     }
 
     public class Settings

@@ -24,8 +24,21 @@ namespace Autodesk.Revit.DB
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
         public string UniqueId { get; } = System.Guid.NewGuid().ToString();
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+        private Location _location;
+        public Location Location { get => _location; internal set { _location = value; if (value != null) value.Element = this; } }
 
         public virtual ElementId GetTypeId() => TypeId;
+
+        /// <summary>The element's geometry objects (the stand-in's way of giving it some); get_Geometry hands them out.</summary>
+        public List<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
+        public virtual GeometryElement get_Geometry(Options options) => GeometryObjects.Count == 0 ? null : new GeometryElement(GeometryObjects);
+
+        /// <summary>Elements that hang on this one: instances it hosts and parts made from it.</summary>
+        public IList<ElementId> GetDependentElements(ElementFilter filter) =>
+            Document.Elements.Where(e => (e is FamilyInstance fi && fi.Host == this) || (e is Part p && p.GetSourceElementIds().Any(s => s.HostElementId == Id)))
+                .Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList();
+        public BoundingBoxXYZ get_BoundingBox(View view) => get_Geometry(null)?.GetBoundingBox();
+        public GeometryObject GetGeometryObjectFromReference(Reference reference) => reference?.ElementId == Id ? reference.GeometryObject : null;
 
         public ParameterSet Parameters
         {

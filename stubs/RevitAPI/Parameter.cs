@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB
     public abstract class Definition
     {
         public string Name { get; set; }
+        /// <summary>The spec of the values (the stand-in's way of giving a definition one).</summary>
+        public ForgeTypeId DataType { get; set; } = new ForgeTypeId();
+        public ForgeTypeId GetDataType() => DataType;
     }
 
     public class InternalDefinition : Definition
@@ -43,6 +46,9 @@ namespace Autodesk.Revit.DB
         public bool HasValue => _value != null;
         public ElementId Id => Definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID
             ? new ElementId((int)d.BuiltInParameter) : new ElementId(Definition.Name.GetHashCode());
+
+        /// <summary>The document's display unit for the parameter's spec.</summary>
+        public ForgeTypeId GetUnitTypeId() => Element.Document.GetUnits().GetFormatOptions(Definition.GetDataType()).GetUnitTypeId();
 
         public double AsDouble() => _value is double d ? d : 0.0;
         public int AsInteger() => _value is int i ? i : 0;

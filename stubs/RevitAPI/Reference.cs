@@ -4,7 +4,16 @@ namespace Autodesk.Revit.DB
     public class Reference
     {
         public Reference(Element element) { ElementId = element.Id; }
+        /// <summary>A reference to one geometry object of the element.</summary>
+        public Reference(Element element, GeometryObject geometryObject) : this(element) { GeometryObject = geometryObject; }
+        internal GeometryObject GeometryObject { get; }
         public ElementId ElementId { get; }
         public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;
+        /// <summary>The element's unique id, and the index of the geometry object among the element's when there is one.</summary>
+        public string ConvertToStableRepresentation(Document document)
+        {
+            var element = document.GetElement(ElementId);
+            return GeometryObject == null ? element.UniqueId : element.UniqueId + ":" + GeometryObject.Id;
+        }
     }
 }

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using BelveTra.Geometry;
 using BelveTra.Revit.UnitUtilities;
-using UnitUtils = BelveTra.Revit.UnitUtilities.UnitUtils;
+using UnitUtils = BelveTra.Revit.UnitUtilities.MyUnit;
 
 namespace BelveTra.ElementUtils.GeometryUtils
 {

@@ -883,7 +883,7 @@ namespace BelveTra.Revit.Extentions.CalculateValue {
 											if (!string.IsNullOrWhiteSpace(this.FormulaParts[i]) &&
 												!availableFunctionNames.Contains(this.FormulaParts[i].Trim().ToLower()) &&
 												!mathChars.Contains(this.FormulaParts[i].Trim()) &&
-												!DoubleUtilities.TryParse(this.FormulaParts[i].Trim(), ref doubleResult)) {
+												!DoubleUtilities.TryParse(this.FormulaParts[i].Trim(), out doubleResult)) {
 												flagContinue = true;
 												break;
 											}

@@ -48,7 +48,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
             if (collapsableView)
             {
                 _view = new CollapsableAsyncMainView(_viewModel, _vm.Title);
-                string applicationExternalSettingsFolder = BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName();
+                string applicationExternalSettingsFolder = BelveTra.Utilities.AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder();
                 applicationExternalSettingsFolder = System.IO.Path.Combine(applicationExternalSettingsFolder, "Tool Settings");
                 if (!System.IO.Directory.Exists(applicationExternalSettingsFolder))
                 {

@@ -1,4 +1,3 @@
-using BelveTra.Revit.MenuBuilder.Utils;
 using System;
 using System.Collections.Generic;
 

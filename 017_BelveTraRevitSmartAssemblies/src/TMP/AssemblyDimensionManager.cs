@@ -23,7 +23,7 @@ using System.Linq;
 
 #pragma warning disable CA1416, ARG004, CA1806, S1066, S6966, S1215
 
-using UnitExtensions = BelveTra.Revit.UnitUtilities.UnitExtensions;
+using UnitExtensions = BelveTra.Revit.UnitUtilities.MyUnit;
 using BelveTra.Revit.FramingDimensioning.Classes.Scopes;
 
 namespace BelveTra.Revit.SmartAssemblies.TMP

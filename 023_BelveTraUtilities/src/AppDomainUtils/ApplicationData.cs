@@ -3,7 +3,6 @@ using System.IO;
 using Autodesk.Revit.UI;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using A4RWindowsApplication.Utilities;
 using BelveTra.Utilities.SerializationUtils;
 using BelveTra.Utilities.Properties;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using A4RWindowsApplication.Utilities;
 using Ac.Gui.Controls;
 using Ac.Products;
 using Ac.ProgressBar;

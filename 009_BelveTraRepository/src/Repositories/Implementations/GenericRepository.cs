@@ -5,6 +5,7 @@ using BelveTra.Repository.Common;
 using BelveTra.Repository.Configuration;
 using BelveTra.Repository.Repositories.Interfaces;
 using BelveTra.Utilities;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Repository.Repositories.Implementations
 {

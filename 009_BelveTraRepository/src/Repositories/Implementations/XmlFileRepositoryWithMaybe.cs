@@ -33,9 +33,7 @@ namespace BelveTra.Repository.Repositories.Implementations
 
         public void Delete(T configuration)
         {
-            // Deletes the stored path with ".xml" appended, while Get and Save use the path as
-            // given.
-            string configurationPath = RepositoryFullPath + ".xml";
+            string configurationPath = RepositoryFullPath;
             if (File.Exists(configurationPath))
             {
                 File.Delete(configurationPath);

@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using static BelveTra.Revit.UnitUtilities.UnitUtils_Revit;
+using static BelveTra.Revit.UnitUtilities.MyUnit;
 
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {

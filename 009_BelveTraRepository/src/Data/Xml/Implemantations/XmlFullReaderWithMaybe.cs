@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using BelveTra.CollectionExtensions;
 using BelveTra.Repository.Data.Xml.Interfaces;
 using BelveTra.Utilities;
+using SerializationUtils = BelveTra.Utilities.SerializationUtils;
 using System;
 
 namespace BelveTra.Repository.Data.Xml.Implemantations

@@ -1,5 +1,6 @@
 using BelveTra.Repository.Data.Xml.Interfaces;
 using BelveTra.Utilities;
+using SerializationUtils = BelveTra.Utilities.SerializationUtils;
 using System;
 using System.IO;
 using System.Text;

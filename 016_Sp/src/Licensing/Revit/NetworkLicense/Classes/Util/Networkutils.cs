@@ -6,7 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.ComponentModel;
 
-namespace Licensing.Revit.NetworkLicense.Classes.Util
+namespace BelveTra.Revit.NetworkLicense.Classes.Util
 {
     /// <summary>
     /// Resolves an IPv4 address to a MAC through SendARP.

@@ -10,7 +10,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 
-namespace Licensing.Revit.NetworkLicense.Classes.Util
+namespace BelveTra.Revit.NetworkLicense.Classes.Util
 {
     /// <summary>
     /// Helpers to read local adapter MACs, resolve a server MAC by ARP, and check connectivity.

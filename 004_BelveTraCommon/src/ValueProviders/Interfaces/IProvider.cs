@@ -1,0 +1,10 @@
+namespace BelveTra.Common.ValueProviders.Interfaces
+{
+    /// <summary>
+    /// Provides a value without input.
+    /// </summary>
+    public interface IProvider<out T>
+    {
+        T Provide();
+    }
+}

@@ -1,0 +1,11 @@
+namespace BelveTra.Revit.NetworkLicense.Interfaces
+{
+    /// <summary>
+    /// Releases the licence after a time without activity.
+    /// </summary>
+    public interface ILicenseTimer
+    {
+        void ResetTimer();
+        void CheckTimer();
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelveTra.Revit.WPFStyles.Interfaces
+{
+    /// <summary>
+    /// Settings that decide what an item-selection view shows; its callers only hold it.
+    /// </summary>
+    public interface IVisibilitySettings
+    {
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace BelveTra.Utilities
+{
+    /// <summary>
+    /// Helpers for DataGridView selections, row lists and column widths.
+    /// </summary>
+    public static class DgvUtils
+    {
+        /// <summary>
+        /// The rows holding a selected cell, each once, top to bottom.
+        /// </summary>
+        public static List<DataGridViewRow> GetSelectedRows(DataGridView dataGridView)
+            => dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => c.OwningRow).Distinct().OrderBy(r => r.Index).ToList();
+
+        /// <summary>
+        /// All data rows, without the empty row for new entries.
+        /// </summary>
+        public static List<DataGridViewRow> GetDataGridViewRows(DataGridView dataGridView)
+            => dataGridView.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).ToList();
+
+        public static List<string> GetSelectedColumnsNames(DataGridView dataGridView)
+            => dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => c.OwningColumn.Name).Distinct().ToList();
+
+        /// <summary>
+        /// True when there are selected cells and they all lie in one row.
+        /// </summary>
+        public static bool IsSelectedCellsOnSameRow(DataGridViewSelectedCellCollection cells)
+            => cells.Cast<DataGridViewCell>().Select(c => c.RowIndex).Distinct().Count() == 1;
+
+        public static bool IsSelectedCellsOnSameColumn(DataGridViewSelectedCellCollection cells)
+            => cells.Cast<DataGridViewCell>().Select(c => c.ColumnIndex).Distinct().Count() == 1;
+
+        /// <summary>
+        /// Shows the number of data rows in the label.
+        /// </summary>
+        public static void SetDataGridViewRowCount(DataGridView dataGridView, Label label)
+            => label.Text = GetDataGridViewRows(dataGridView).Count.ToString();
+
+        /// <summary>
+        /// Sizes each visible column to its content (with or without its header), except the named
+        /// ones, and never below minWidth pixels.
+        /// </summary>
+        public static void SetAutoColumnWidths(DataGridView dataGridView, List<string> excludedColumns, int minWidth, bool includeHeaders)
+        {
+            var mode = includeHeaders ? DataGridViewAutoSizeColumnMode.AllCells : DataGridViewAutoSizeColumnMode.AllCellsExceptHeader;
+            foreach (DataGridViewColumn column in dataGridView.Columns)
+            {
+                if (!column.Visible || (excludedColumns != null && excludedColumns.Contains(column.Name))) continue;
+                dataGridView.AutoResizeColumn(column.Index, mode);
+                column.Width = Math.Max(column.Width, minWidth);
+            }
+        }
+    }
+}

@@ -1,0 +1,55 @@
+namespace BelveTra.Wpf.UI
+{
+  /// <summary>
+  /// Keys of the theme-dependent resources; Theme writes each under its name as a string.
+  /// </summary>
+  public enum ThemeResourceKey
+  {
+    ControlDisabledOpacity,
+    WindowBorder,
+    WindowActiveBorder,
+    WindowControlMouseOverBackground,
+    WindowHeaderBackground,
+    WindowHeaderForeground,
+    ContentControlMargin,
+    ControlBorderRadius,
+    ButtonContentPadding,
+    ButtonMargin,
+    ComboBoxMargin,
+    CommonItemHeight,
+    ButtonMinHeight,
+    ButtonMinWidth,
+    Button_BigIcon,
+    IconButtonContentPadding,
+    SingleValueTextBoxHeight,
+    ValueChangedBackgroundBrush,
+    HasErrorBorderBrush,
+    HasErrorBackgroundBrush,
+    OkButtonBorderBrush,
+    ContentBackground,
+    ContentForeground,
+    ButtonBackground,
+    TabSecondaryBackground,
+    ControlForeground,
+    ControlBackground,
+    ControlContentBackground,
+    ControlHighlightBackground,
+    ControlMouseOverBackground,
+    ControlPressedBackground,
+    ControlBorder,
+    ControlDefaultBorder,
+    ControlMouseOverBorder,
+    ControlPressedBorder,
+    ControlFocusBorder,
+    ControlDisabledBackground,
+    ControlDisabledBorder,
+    GroupBoxHeaderBorder,
+    GroupBoxHeaderForeground,
+    ListMouseOverBackground,
+    ListMouseOverBorder,
+    ListSelectedBackground,
+    ListSelectedBorder,
+    ListSelectedForeground,
+    GlyphForeground
+  }
+}

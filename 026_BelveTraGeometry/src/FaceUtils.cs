@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace BelveTra.Geometry
+{
+    /// <summary>
+    /// Faces of elements and solids: collecting them, their normals, centres, edges, and
+    /// whether points, curves or other faces lie on them.
+    /// </summary>
+    public static class FaceUtils
+    {
+        private const double Tolerance = 1e-6;
+
+        #region collecting
+
+        /// <summary>All faces of the element in model coordinates (instance geometry transformed).</summary>
+        public static List<Face> GetFacesAll(Element element) => GetFacesAll(element, (View)null);
+
+        public static List<Face> GetFacesAll(Element element, View view)
+        {
+            var geometry = GeometryObjectUtils.GetGeometryElement(element, null, true, false, ViewDetailLevel.Fine, view);
+            if (geometry == null) return new List<Face>();
+            return geometry.SelectMany(g => g is GeometryInstance gi ? gi.GetInstanceGeometry().AsEnumerable() : new[] { g })
+                .OfType<Solid>().SelectMany(GetFacesAll).ToList();
+        }
+
+        public static List<Face> GetFacesAll(Solid solid) => solid?.Faces.Cast<Face>().ToList() ?? new List<Face>();
+
+        /// <summary>
+        /// The faces of the element's own solids, or else of its instance's symbol solids; then the instance
+        /// transform to the model is handed back (null for the element's own solids).
+        /// </summary>
+        public static List<Face> GetFacesAll(Element element, out Transform transform, bool onlyMaxVolumeSolid = false, bool includeNotVisible = false)
+        {
+            transform = null;
+            var geometry = GeometryObjectUtils.GetGeometryElement(element, null, true, includeNotVisible);
+            if (geometry == null) return new List<Face>();
+            var solids = geometry.OfType<Solid>().Where(s => s.Faces.Size > 0).ToList();
+            if (solids.Count == 0)
+            {
+                var instance = geometry.OfType<GeometryInstance>().FirstOrDefault();
+                if (instance != null)
+                {
+                    transform = instance.Transform;
+                    solids = instance.GetSymbolGeometry().OfType<Solid>().Where(s => s.Faces.Size > 0).ToList();
+                }
+            }
+            if (onlyMaxVolumeSolid) solids = solids.OrderByDescending(s => s.Volume).Take(1).ToList();
+            return solids.SelectMany(GetFacesAll).ToList();
+        }
+
+        public static bool HasFaces(Element element) => GetFacesAll(element).Count > 0;
+
+        /// <summary>The face the reference points at, with the transform of its element's instance.</summary>
+        public static FaceAndTransfom GetFaceFromReference(Reference reference, Document doc)
+        {
+            var element = doc?.GetElement(reference);
+            if (!(element?.GetGeometryObjectFromReference(reference) is Face face)) return null;
+            return new FaceAndTransfom(face, (element as Instance)?.GetTransform()) { Element = element };
+        }
+
+        /// <summary>Planar faces whose normal (taken by the transform when given) points along the direction.</summary>
+        public static List<PlanarFace> FindPlannarFacesByDirection(XYZ direction, Transform transform, List<Face> faces) =>
+            faces.OfType<PlanarFace>().Where(f => (transform == null ? f.FaceNormal : transform.OfVector(f.FaceNormal))
+                .Normalize().IsAlmostEqualTo(direction.Normalize(), Tolerance)).ToList();
+
+        public static List<PlanarFace> FindPlannarFacesByDirection(XYZ direction, List<Face> faces) =>
+            FindPlannarFacesByDirection(direction, null, faces);
+
+        /// <summary>The face and point nearest to the line's start, and the one nearest to its end (two items), or null.</summary>
+        public static List<Tuple<Face, XYZ>> FindNearestFacesToLineEndPoints(Line line, List<Tuple<Face, XYZ>> data)
+        {
+            if (line == null || data == null || data.Count < 2) return null;
+            var start = data.OrderBy(d => d.Item2.DistanceTo(line.GetEndPoint(0))).First();
+            var end = data.Where(d => d != start).OrderBy(d => d.Item2.DistanceTo(line.GetEndPoint(1))).First();
+            return new List<Tuple<Face, XYZ>> { start, end };
+        }
+
+        #endregion
+
+        #region normals and points
+
+        private static UV CenterUV(Face face)
+        {
+            var pts = GetPointsOfFaceEadges(face);
+            var center = pts.Aggregate(XYZ.Zero, (a, p) => a + p) / Math.Max(1, pts.Count);
+            return face.Project(center)?.UVPoint ?? UV.Zero;
+        }
+
+        public static XYZ GetNormal(Face face) =>
+            face is PlanarFace pf ? pf.FaceNormal : face?.ComputeNormal(CenterUV(face));
+
+        /// <summary>The normal at the point's projection on the face.</summary>
+        public static XYZ GetNormal(Face face, XYZ point)
+        {
+            if (face is PlanarFace pf) return pf.FaceNormal;
+            var uv = point == null ? null : face.Project(point)?.UVPoint;
+            return face.ComputeNormal(uv ?? CenterUV(face));
+        }
+
+        public static XYZ GetNormal(Face face, Transform transform, bool normalize)
+        {
+            var n = GetNormal(face);
+            if (n == null) return null;
+            if (transform != null) n = transform.OfVector(n);
+            return normalize ? n.Normalize() : n;
+        }
+
+        /// <summary>The face's own origin (a planar face's origin, else its point at UV zero), before any instance transform.</summary>
+        public static XYZ GetNotTransformedOrigin(Face face) => face is PlanarFace pf ? pf.Origin : face?.Evaluate(UV.Zero);
+
+        /// <summary>The middle of the face's edge points, brought onto the face.</summary>
+        public static XYZ GetFaceCenter(Face face)
+        {
+            if (face == null) return null;
+            var pts = GetPointsOfFaceEadges(face);
+            var center = pts.Aggregate(XYZ.Zero, (a, p) => a + p) / Math.Max(1, pts.Count);
+            return face is PlanarFace pf ? center - pf.FaceNormal * (center - pf.Origin).DotProduct(pf.FaceNormal) : face.Evaluate(CenterUV(face));
+        }
+
+        public static XYZ GetFaceCenter(Face face, Transform transform)
+        {
+            var c = GetFaceCenter(face);
+            return c == null || transform == null ? c : transform.OfPoint(c);
+        }
+
+        public static XYZ GetMiddlePointOfFace(Face face) => GetFaceCenter(face);
+
+        /// <summary>A point inside the face: its centre when that lies on the face, else a point of its edges.</summary>
+        public static XYZ GetAnyPointOnFace(Face face)
+        {
+            var center = GetFaceCenter(face);
+            return center != null && face.Project(center) != null ? center : GetPointsOfFaceEadges(face).FirstOrDefault();
+        }
+
+        /// <summary>The direction across the line, in the face, from the point into the face.</summary>
+        public static XYZ GetVectorToFaceInsideFromPointAndLine(XYZ point, Line line, Face face, double shortCurveTolerance)
+        {
+            var normal = GetNormal(face, point);
+            var across = line.Direction.CrossProduct(normal).Normalize();
+            var test = point + across * shortCurveTolerance * 2;
+            var projected = face.Project(test);
+            return projected != null && projected.Distance < shortCurveTolerance ? across : across.Negate();
+        }
+
+        public static double GetCylindricalFaceRadius(CylindricalFace face) => face.get_Radius(0).GetLength();
+
+        #endregion
+
+        #region edges
+
+        public static List<Edge> GetEdges(Face face) =>
+            face?.EdgeLoops.Cast<EdgeArray>().SelectMany(l => l.Cast<Edge>()).ToList() ?? new List<Edge>();
+
+        public static List<Edge> GetEdges(List<Face> faces) => faces?.SelectMany(GetEdges).ToList() ?? new List<Edge>();
+
+        public static List<Curve> GetEdgesAsCurves(Face face) => GetEdges(face).Select(e => e.AsCurve()).ToList();
+
+        public static List<XYZ> GetPointsOfFaceEadges(Face face) => GetEdges(face).SelectMany(e => e.Tessellate()).ToList();
+
+        public static List<XYZ> GetPointsOfFaceEadges(IEnumerable<Face> faces) => faces.SelectMany(GetPointsOfFaceEadges).ToList();
+
+        /// <summary>The outer edge loop of the face as a curve array.</summary>
+        public static CurveArray GetCurveArray(Document doc, Face face)
+        {
+            var array = new CurveArray();
+            foreach (var c in face.GetEdgesAsCurveLoops().FirstOrDefault() ?? new CurveLoop()) array.Append(c);
+            return array;
+        }
+
+        #endregion
+
+        #region on face
+
+        private static bool IsPointOnFace(Face face, XYZ point, double treshold)
+        {
+            var r = face.Project(point);
+            return r != null && r.Distance <= treshold;
+        }
+
+        /// <summary>Both ends and the middle of the curve lie on the face.</summary>
+        public static bool IsOnFace(Face face, Curve curve, double treshold = Tolerance) =>
+            face != null && curve != null && curve.IsBound &&
+            new[] { curve.GetEndPoint(0), curve.GetEndPoint(1), curve.Evaluate(0.5, true) }.All(p => IsPointOnFace(face, p, treshold));
+
+        /// <summary>The other face's edges lie on the face.</summary>
+        public static bool IsOnFace(Face face, Face other) => IsOnFaceByPointDoubleCompare(face, other, Tolerance);
+
+        public static bool IsOnFaceByPointDoubleCompare(Face mainFace, Face face, double treshold) =>
+            mainFace != null && face != null && GetPointsOfFaceEadges(face).All(p => IsPointOnFace(mainFace, p, treshold));
+
+        /// <summary>Same normal, same area and each lies on the other.</summary>
+        public static bool IsFacesEqual(Face face1, Face face2) =>
+            face1 != null && face2 != null && Math.Abs(face1.Area - face2.Area) < Tolerance &&
+            GetNormal(face1).IsAlmostEqualTo(GetNormal(face2), Tolerance) && IsOnFace(face1, face2) && IsOnFace(face2, face1);
+
+        #endregion
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for WPF's PresentationCore under Mono (see PresentationCore.csproj): bitmap images made
+// from a GDI bitmap or a stream. They keep the picture as a System.Drawing bitmap and report its size.
+using System;
+using System.Drawing;
+using System.IO;
+
+namespace System.Windows.Media
+{
+    public abstract class ImageSource
+    {
+    }
+}
+
+namespace System.Windows.Media.Imaging
+{
+    public enum BitmapCacheOption { Default, OnDemand, OnLoad, None }
+
+    public class BitmapSizeOptions
+    {
+        public static BitmapSizeOptions FromEmptyOptions() => new BitmapSizeOptions();
+    }
+
+    public class BitmapSource : ImageSource
+    {
+        internal Bitmap Bitmap { get; set; }
+        public int PixelWidth => Bitmap.Width;
+        public int PixelHeight => Bitmap.Height;
+        public bool IsFrozen { get; private set; }
+        public void Freeze() => IsFrozen = true;
+    }
+
+    public class BitmapImage : BitmapSource
+    {
+        public BitmapCacheOption CacheOption { get; set; }
+        public Stream StreamSource { get; set; }
+        public void BeginInit() { }
+        public void EndInit() => Bitmap = new Bitmap(Image.FromStream(StreamSource));
+    }
+}
+
+namespace System.Windows.Interop
+{
+    public static class Imaging
+    {
+        public static Media.Imaging.BitmapSource CreateBitmapSourceFromHBitmap(IntPtr bitmap, IntPtr palette, Int32Rect sourceRect, Media.Imaging.BitmapSizeOptions sizeOptions)
+            => new Media.Imaging.BitmapSource { Bitmap = Image.FromHbitmap(bitmap) };
+    }
+}

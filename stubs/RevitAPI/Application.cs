@@ -1,0 +1,21 @@
+// Stand-in for the Revit host (RevitAPI): the running application (its geometry tolerances, in feet and radians)
+// and its creation object.
+namespace Autodesk.Revit.ApplicationServices
+{
+    public class Application
+    {
+        public double ShortCurveTolerance => Autodesk.Revit.DB.Line.ShortCurveTolerance;
+        public double VertexTolerance => 0.0005233832795;
+        public double AngleTolerance => 0.00174532925199433;
+        public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+    }
+}
+
+namespace Autodesk.Revit.Creation
+{
+    public class Application
+    {
+        internal Application() { }
+        public Autodesk.Revit.DB.Options NewGeometryOptions() => new Autodesk.Revit.DB.Options();
+    }
+}

@@ -1,0 +1,28 @@
+// Stand-in for the Revit host (RevitAPI): the creation calls shared by project (Document.Create) and family
+// (Document.FamilyCreate) documents; each adds the new element to the document.
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.Creation
+{
+    public abstract class ItemFactoryBase
+    {
+        protected readonly Autodesk.Revit.DB.Document Doc;
+        internal ItemFactoryBase(Autodesk.Revit.DB.Document document) { Doc = document; }
+
+        public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane) =>
+            curve is Line line ? new ModelLine(Doc, line, sketchPlane) : new ModelCurve(Doc, curve, sketchPlane);
+
+        public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
+            new ReferencePlane(Doc, bubbleEnd, freeEnd, cutVec);
+
+        public Dimension NewDimension(View view, Line line, ReferenceArray references) => new Dimension(Doc, view, line, references, null);
+
+        public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType) =>
+            new Dimension(Doc, view, line, references, dimensionType);
+    }
+
+    public class FamilyItemFactory : ItemFactoryBase
+    {
+        internal FamilyItemFactory(Autodesk.Revit.DB.Document document) : base(document) { }
+    }
+}

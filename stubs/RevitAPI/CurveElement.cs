@@ -1,0 +1,35 @@
+// Stand-in for the Revit host (RevitAPI): model curves drawn on a sketch plane (Document.Create.NewModelCurve adds them),
+// and the sketch plane itself.
+namespace Autodesk.Revit.DB
+{
+    public class SketchPlane : Element
+    {
+        private SketchPlane(Document document, Plane plane) : base(document) { Plane = plane; }
+        private Plane Plane { get; }
+        public Plane GetPlane() => Plane;
+        public static SketchPlane Create(Document document, Plane plane) => new SketchPlane(document, plane);
+    }
+
+    public class CurveElement : Element
+    {
+        internal CurveElement(Document document, Curve curve, SketchPlane sketchPlane) : base(document)
+        {
+            GeometryCurve = curve; SketchPlane = sketchPlane; Location = new LocationCurve(curve);
+            Category = Category.GetCategory(document, BuiltInCategory.OST_Lines);
+        }
+
+        public Curve GeometryCurve { get; set; }
+        public SketchPlane SketchPlane { get; set; }
+        public Element LineStyle { get; set; }
+    }
+
+    public class ModelCurve : CurveElement
+    {
+        internal ModelCurve(Document document, Curve curve, SketchPlane sketchPlane) : base(document, curve, sketchPlane) { }
+    }
+
+    public class ModelLine : ModelCurve
+    {
+        internal ModelLine(Document document, Line line, SketchPlane sketchPlane) : base(document, line, sketchPlane) { }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the Revit host (RevitAPI): GeometryObject, the base of curves, faces, edges, solids and geometry elements.
+namespace Autodesk.Revit.DB
+{
+    public abstract class GeometryObject
+    {
+        public int Id { get; internal set; } = -1;
+        public ElementId GraphicsStyleId { get; internal set; } = ElementId.InvalidElementId;
+        public Visibility Visibility { get; internal set; } = Visibility.Visible;
+        public bool IsElementGeometry { get; internal set; }
+        public bool IsValidObject => true;
+        public void SetGraphicsStyleId(ElementId id) => GraphicsStyleId = id;
+    }
+
+    public enum Visibility { Invisible = 0, Visible = 1, AlwaysVisible = 2 }
+}

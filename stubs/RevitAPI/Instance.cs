@@ -1,0 +1,44 @@
+// Stand-in for the Revit host (RevitAPI): Instance, the base of placed instances (family instances, links, direct
+// shapes), with its placement transform; Viewport places a view on a sheet.
+namespace Autodesk.Revit.DB
+{
+    public class Instance : Element
+    {
+        public Instance(Document document) : base(document) { }
+        public Transform Transform { get; set; } = Transform.Identity;
+        public virtual Transform GetTransform() => new Transform(Transform);
+        public Transform GetTotalTransform() => GetTransform();
+    }
+
+    public class DirectShape : Element
+    {
+        public DirectShape(Document document) : base(document) { }
+    }
+
+    public class Viewport : Element
+    {
+        public Viewport(Document document, ElementId sheetId, ElementId viewId, XYZ center, XYZ halfSize) : base(document)
+        {
+            SheetId = sheetId; ViewId = viewId; _center = center; _halfSize = halfSize;
+        }
+
+        private readonly XYZ _center, _halfSize;
+        public ElementId SheetId { get; }
+        public ElementId ViewId { get; }
+        public XYZ GetBoxCenter() => _center;
+        public Outline GetBoxOutline() => new Outline(_center - _halfSize, _center + _halfSize);
+    }
+
+    public enum FamilyInstanceReferenceType { CenterLeftRight = 0, CenterFrontBack = 1, CenterElevation = 2, Left = 3, Right = 4, Front = 5, Back = 6, Bottom = 7, Top = 8, StrongReference = 9, WeakReference = 10, NotAReference = 11 }
+}
+
+namespace Autodesk.Revit.DB.Analysis
+{
+    /// <summary>A closed loop of points (energy analysis).</summary>
+    public class Polyloop
+    {
+        private readonly System.Collections.Generic.List<XYZ> _points;
+        public Polyloop(System.Collections.Generic.IEnumerable<XYZ> points) { _points = new System.Collections.Generic.List<XYZ>(points); }
+        public System.Collections.Generic.IList<XYZ> GetPoints() => _points.ToArray();
+    }
+}

@@ -1,0 +1,63 @@
+// Stand-in for the Revit host (RevitAPI): views and their types. ViewPlan.Create and
+// View3D.CreateIsometric add a view of the given ViewFamilyType to the document.
+namespace Autodesk.Revit.DB
+{
+    public enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, DraftingView = 10, Legend = 11, EngineeringPlan = 115, Section = 117, Detail = 118 }
+
+    public enum ViewFamily { Invalid = 0, ThreeDimensional = 102, Schedule = 105, Legend = 109, StructuralPlan = 112, Elevation = 113, Section = 114, Detail = 115, FloorPlan = 116, CeilingPlan = 117, Drafting = 119, Sheet = 120 }
+
+    public class ViewFamilyType : ElementType
+    {
+        public ViewFamilyType(Document document, ViewFamily viewFamily) : base(document) { ViewFamily = viewFamily; }
+        public ViewFamily ViewFamily { get; }
+    }
+
+    public class View : Element
+    {
+        protected View(Document document, ViewType viewType, ElementId typeId) : base(document)
+        {
+            ViewType = viewType;
+            TypeId = typeId;
+            Category = Category.GetCategory(document, BuiltInCategory.OST_Views);
+        }
+
+        public ViewType ViewType { get; }
+        public Level GenLevel { get; protected set; }
+        public int Scale { get; set; } = 100;
+        public bool IsTemplate { get; set; }
+        public XYZ Origin { get; set; } = XYZ.Zero;
+        public SketchPlane SketchPlane { get; set; }
+        public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
+        public XYZ UpDirection { get; set; } = XYZ.BasisY;
+        public XYZ RightDirection { get; set; } = XYZ.BasisX;
+    }
+
+    public class ViewPlan : View
+    {
+        private ViewPlan(Document document, ElementId typeId, Level level)
+            : base(document, PlanType(((ViewFamilyType)document.GetElement(typeId)).ViewFamily), typeId)
+        {
+            GenLevel = level;
+            LevelId = level.Id;
+            Name = level.Name;
+        }
+
+        private static ViewType PlanType(ViewFamily family) =>
+            family == ViewFamily.CeilingPlan ? ViewType.CeilingPlan : family == ViewFamily.StructuralPlan ? ViewType.EngineeringPlan : ViewType.FloorPlan;
+
+        public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId) =>
+            new ViewPlan(document, viewFamilyTypeId, (Level)document.GetElement(levelId));
+    }
+
+    public class View3D : View
+    {
+        private View3D(Document document, ElementId typeId) : base(document, ViewType.ThreeD, typeId) { Name = "{3D}"; }
+
+        public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId) => new View3D(document, viewFamilyTypeId);
+
+        private BoundingBoxXYZ _sectionBox;
+        public bool IsSectionBoxActive { get; set; }
+        public BoundingBoxXYZ GetSectionBox() => _sectionBox;
+        public void SetSectionBox(BoundingBoxXYZ boundingBox) { _sectionBox = boundingBox; IsSectionBoxActive = boundingBox != null; }
+    }
+}

@@ -1,0 +1,61 @@
+// Stand-in for the Revit host (RevitAPI): walls and wall types. Wall.Create adds a wall along a
+// curve on a level, with its height, base offset and base level stored as its parameters.
+namespace Autodesk.Revit.DB
+{
+    public class HostObject : Element
+    {
+        public HostObject(Document document) : base(document) { }
+    }
+
+    public class WallType : HostObjAttributes
+    {
+        public WallType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Walls); }
+        public double Width { get; set; }
+        public WallKind Kind { get; set; } = WallKind.Basic;
+    }
+
+    public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
+
+    public class Wall : HostObject
+    {
+        private Wall(Document document, Curve curve, WallType type, Level level, bool structural) : base(document)
+        {
+            Category = Category.GetCategory(document, BuiltInCategory.OST_Walls);
+            Location = new LocationCurve(curve);
+            TypeId = type?.Id ?? ElementId.InvalidElementId;
+            LevelId = level.Id;
+            Structural = structural;
+            Name = type?.Name ?? string.Empty;
+        }
+
+        public WallType WallType => Document.GetElement(TypeId) as WallType;
+        public double Width => WallType?.Width ?? 0.0;
+        public bool Flipped { get; private set; }
+        public bool Structural { get; }
+
+        public void Flip() => Flipped = !Flipped;
+
+        /// <summary>The exterior side: left of the location line looking down from above (right when flipped).</summary>
+        public XYZ Orientation
+        {
+            get
+            {
+                var c = ((LocationCurve)Location).Curve;
+                var o = XYZ.BasisZ.CrossProduct((c.GetEndPoint(1) - c.GetEndPoint(0)).Normalize());
+                return Flipped ? o.Negate() : o;
+            }
+        }
+
+        public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural) =>
+            Create(document, curve, ElementId.InvalidElementId, levelId, 10.0, 0.0, false, structural);
+
+        public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
+        {
+            var wall = new Wall(document, curve, document.GetElement(wallTypeId) as WallType, (Level)document.GetElement(levelId), structural) { Flipped = flip };
+            wall.AddParameter(new Parameter(BuiltInParameter.WALL_BASE_CONSTRAINT, "Base Constraint", StorageType.ElementId, levelId));
+            wall.AddParameter(new Parameter(BuiltInParameter.WALL_BASE_OFFSET, "Base Offset", StorageType.Double, offset));
+            wall.AddParameter(new Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM, "Unconnected Height", StorageType.Double, height));
+            return wall;
+        }
+    }
+}

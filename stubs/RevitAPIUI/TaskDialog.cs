@@ -1,0 +1,19 @@
+// Stand-in for the Revit host (RevitAPIUI): Revit's message dialog. It keeps what is set and added.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.UI
+{
+    public enum TaskDialogCommandLinkId { CommandLink1 = 1001, CommandLink2 = 1002 }
+
+    public class TaskDialog
+    {
+        public TaskDialog(string title) { Title = title; }
+
+        public string Title { get; set; }
+        public string MainInstruction { get; set; }
+        public string MainContent { get; set; }
+        public IDictionary<TaskDialogCommandLinkId, string> CommandLinks { get; } = new Dictionary<TaskDialogCommandLinkId, string>();
+
+        public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => CommandLinks[id] = mainContent;
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Revit host (RevitAPIUI): an open document with its active view and the user's selection.
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Selection;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIDocument
+    {
+        public UIDocument(Document document) { Document = document; }
+
+        public Document Document { get; }
+        public Selection.Selection Selection { get; } = new Selection.Selection();
+        public View ActiveView { get; set; }
+        public void RefreshActiveView() { }
+    }
+}

@@ -1,0 +1,255 @@
+// Stand-in for the Revit host: RevitHost plays Revit's part for the suite's add-ins, in a console.
+// It reads the .addin manifests it is given, loads each assembly and looks up the class each entry
+// names (a missing assembly or class is reported as not built yet), calls OnStartup of each
+// IExternalApplication with the stand-in UIControlledApplication and reports the Result, prints the
+// ribbon that was built (tabs, panels, buttons and the class each names), opens a model from a plain
+// XML file through the stand-in's own creation calls (Level.Create, ViewPlan.Create, Wall.Create,
+// Document.Create.NewFamilyInstance, ...), prints it, runs a named command's Execute with that model
+// and a selection, and prints the result and what changed in the model. Lengths are in feet.
+//
+//   mono RevitHost.exe [--model Model.xml] [--command ClassName] [--select id,id,...] Manifest.addin ...
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Xml.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+
+namespace RevitHost
+{
+    internal static class Program
+    {
+        private class AddIn { public string Type, FullClassName, AssemblyPath; public Type Class; }
+
+        private static int Main(string[] args)
+        {
+            string model = null, command = null;
+            var selection = new List<ElementId>();
+            var manifests = new List<string>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--model" && i + 1 < args.Length) model = args[++i];
+                else if (args[i] == "--command" && i + 1 < args.Length) command = args[++i];
+                else if (args[i] == "--select" && i + 1 < args.Length) selection.AddRange(args[++i].Split(',').Select(s => new ElementId(int.Parse(s))));
+                else manifests.Add(args[i]);
+            }
+            if (manifests.Count == 0 && model == null)
+            {
+                Console.WriteLine("usage: RevitHost.exe [--model Model.xml] [--command ClassName] [--select id,id,...] Manifest.addin ...");
+                return 2;
+            }
+
+            List<AddIn> addIns = manifests.SelectMany(ReadManifest).ToList();
+            var application = new UIControlledApplication();
+            foreach (AddIn addIn in addIns.Where(a => a.Type == "Application" && a.Class != null))
+                Console.WriteLine("OnStartup " + addIn.FullClassName + ": " + Call(() => ((IExternalApplication)Activator.CreateInstance(addIn.Class, true)).OnStartup(application)));
+            PrintRibbon(application);
+
+            Document document = model != null ? OpenModel(model) : new Document();
+            Console.WriteLine("Model \"" + document.Title + "\":");
+            foreach (Element element in document.Elements)
+                Console.WriteLine("  " + Describe(element));
+            return command == null ? 0 : RunCommand(addIns, command, document, selection);
+        }
+
+        private static IEnumerable<AddIn> ReadManifest(string path)
+        {
+            Console.WriteLine("Manifest " + path + ":");
+            string folder = Path.GetDirectoryName(Path.GetFullPath(path));
+            var result = new List<AddIn>();
+            foreach (XElement entry in XDocument.Load(path).Root.Elements("AddIn"))
+            {
+                var addIn = new AddIn { Type = (string)entry.Attribute("Type"), FullClassName = (string)entry.Element("FullClassName"), AssemblyPath = Path.Combine(folder, (string)entry.Element("Assembly")) };
+                string state;
+                if (!File.Exists(addIn.AssemblyPath))
+                    state = "not built yet (no " + Path.GetFileName(addIn.AssemblyPath) + " beside the manifest)";
+                else
+                {
+                    try
+                    {
+                        addIn.Class = Assembly.LoadFrom(addIn.AssemblyPath).GetType(addIn.FullClassName);
+                        Type expected = addIn.Type == "Application" ? typeof(IExternalApplication) : typeof(IExternalCommand);
+                        state = addIn.Class == null ? "not built yet (not in " + Path.GetFileName(addIn.AssemblyPath) + ")"
+                            : expected.IsAssignableFrom(addIn.Class) ? "loaded" : "is no " + expected.Name;
+                        if (state != "loaded") addIn.Class = null;
+                    }
+                    catch (Exception e) { state = "cannot be loaded: " + Reason(e); }
+                }
+                Console.WriteLine("  " + addIn.Type + " " + addIn.FullClassName + ": " + state);
+                result.Add(addIn);
+            }
+            return result;
+        }
+
+        private static void PrintRibbon(UIControlledApplication application)
+        {
+            Console.WriteLine("Ribbon:");
+            foreach (Autodesk.Windows.RibbonTab tab in Autodesk.Windows.ComponentManager.Ribbon.Tabs)
+            {
+                Console.WriteLine("  Tab \"" + tab.Title + "\"");
+                foreach (RibbonPanel panel in application.GetRibbonPanels(tab.Id))
+                {
+                    Console.WriteLine("    Panel \"" + panel.Name + "\"");
+                    foreach (RibbonItem item in panel.GetItems())
+                    {
+                        Console.WriteLine("      " + Button(item));
+                        if (item is PulldownButton pulldown)
+                            foreach (PushButton button in pulldown.GetItems())
+                                Console.WriteLine("        " + Button(button));
+                    }
+                }
+            }
+        }
+
+        private static string Button(RibbonItem item) =>
+            item.GetType().Name + " \"" + item.ItemText + "\"" + (item is PushButton push ? " -> " + push.ClassName + " (" + Path.GetFileName(push.AssemblyName) + ")" : "");
+
+        private static string Call(Func<Result> call)
+        {
+            try { return call().ToString(); }
+            catch (Exception e) { return "Failed, " + Reason(e); }
+        }
+
+        /// <summary>The chain of an exception, outermost first, through reflection and type initializer wrappers.</summary>
+        private static string Reason(Exception e)
+        {
+            var parts = new List<string>();
+            for (; e != null; e = e.InnerException)
+                if (!(e is TargetInvocationException))
+                    parts.Add(e.GetType().Name + ": " + e.Message);
+            return string.Join(" <- ", parts);
+        }
+
+        private static Document OpenModel(string path)
+        {
+            XElement root = XDocument.Load(path).Root;
+            var document = new Document((string)root.Attribute("Title") ?? Path.GetFileNameWithoutExtension(path)) { PathName = Path.GetFullPath(path) };
+            var byName = new Dictionary<string, Element>();
+            var marked = new Dictionary<string, Element>();
+            using (var transaction = new Transaction(document, "Open model"))
+            {
+                transaction.Start();
+                foreach (XElement x in root.Elements())
+                {
+                    string name = (string)x.Attribute("Name");
+                    Element element = Create(document, x, byName, marked);
+                    if (name != null) element.Name = name;
+                    if (x.Name == "FamilyType") byName["FamilyType:" + ((FamilySymbol)element).FamilyName + ":" + name] = element;
+                    else if (name != null) byName[x.Name + ":" + name] = element;
+                    string mark = (string)x.Attribute("Mark");
+                    if (mark != null)
+                    {
+                        element.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, mark));
+                        marked[mark] = element;
+                    }
+                    foreach (XElement p in x.Elements("Parameter"))
+                    {
+                        var type = (StorageType)Enum.Parse(typeof(StorageType), (string)p.Attribute("Type") ?? "String");
+                        string value = (string)p.Attribute("Value");
+                        element.AddParameter(new Parameter((string)p.Attribute("Name"), type,
+                            type == StorageType.Double ? double.Parse(value, CultureInfo.InvariantCulture) : type == StorageType.Integer ? int.Parse(value) : type == StorageType.ElementId ? new ElementId(int.Parse(value)) : (object)value));
+                    }
+                }
+                transaction.Commit();
+            }
+            return document;
+        }
+
+        private static Element Create(Document document, XElement x, Dictionary<string, Element> byName, Dictionary<string, Element> marked)
+        {
+            Func<string, XYZ> point = a => { double[] v = ((string)x.Attribute(a)).Split(',').Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray(); return new XYZ(v[0], v[1], v[2]); };
+            Func<string, double> number = a => double.Parse((string)x.Attribute(a) ?? "0", CultureInfo.InvariantCulture);
+            Func<string, string, Element> find = (kind, a) => byName.TryGetValue(kind + ":" + (string)x.Attribute(a), out Element e) ? e
+                : throw new InvalidDataException(x.Name + ": no " + kind + " \"" + (string)x.Attribute(a) + "\"");
+            switch (x.Name.LocalName)
+            {
+                case "Level":
+                    return Level.Create(document, number("Elevation"));
+                case "ViewPlan":
+                    return ViewPlan.Create(document, ViewType(document, ViewFamily.FloorPlan).Id, find("Level", "Level").Id);
+                case "View3D":
+                    return View3D.CreateIsometric(document, ViewType(document, ViewFamily.ThreeDimensional).Id);
+                case "WallType":
+                    return new WallType(document) { Width = number("Width") };
+                case "Wall":
+                    return Wall.Create(document, Line.CreateBound(point("Start"), point("End")), find("WallType", "Type").Id, find("Level", "Level").Id,
+                        number("Height"), number("Offset"), false, (string)x.Attribute("Structural") == "true");
+                case "FamilyType":
+                    var category = (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), "OST_" + (string)x.Attribute("Category"));
+                    string familyName = (string)x.Attribute("Family");
+                    var family = document.Elements.OfType<Family>().FirstOrDefault(f => f.Name == familyName) ?? new Family(document, familyName, category);
+                    return new FamilySymbol(family, (string)x.Attribute("Name"));
+                case "FamilyInstance":
+                    var symbol = (FamilySymbol)find("FamilyType", "Type");
+                    symbol.Activate();
+                    var level = (Level)find("Level", "Level");
+                    var structuralType = (StructuralType)Enum.Parse(typeof(StructuralType), (string)x.Attribute("Structural") ?? "NonStructural");
+                    if (x.Attribute("Start") != null)
+                        return document.Create.NewFamilyInstance(Line.CreateBound(point("Start"), point("End")), symbol, level, structuralType);
+                    string host = (string)x.Attribute("Host");
+                    return host == null ? document.Create.NewFamilyInstance(point("Point"), symbol, level, structuralType)
+                        : document.Create.NewFamilyInstance(point("Point"), symbol, marked[host], level, structuralType);
+                default:
+                    throw new InvalidDataException("Unknown model element <" + x.Name + ">");
+            }
+        }
+
+        /// <summary>The view type of the family, made the first time (a new project has one of each).</summary>
+        private static ViewFamilyType ViewType(Document document, ViewFamily family) =>
+            document.Elements.OfType<ViewFamilyType>().FirstOrDefault(t => t.ViewFamily == family) ?? new ViewFamilyType(document, family) { Name = family.ToString() };
+
+        private static string Describe(Element e)
+        {
+            Document document = e.Document;
+            var text = new StringBuilder(e.Id + " " + e.GetType().Name + " \"" + e.Name + "\"");
+            if (e.Category != null) text.Append(" [" + e.Category.Name + "]");
+            if (e is Level level) text.Append(" elevation " + Format(level.Elevation));
+            if (e is View view) text.Append(" " + view.ViewType);
+            if (e is FamilySymbol symbol) text.Append(" family \"" + symbol.FamilyName + "\"");
+            if (e.GetTypeId() != ElementId.InvalidElementId) text.Append(" type \"" + document.GetElement(e.GetTypeId())?.Name + "\"");
+            if (e.LevelId != ElementId.InvalidElementId) text.Append(" level \"" + document.GetElement(e.LevelId)?.Name + "\"");
+            if (e.Location is LocationPoint at) text.Append(" at " + Format(at.Point));
+            if (e.Location is LocationCurve along) text.Append(" from " + Format(along.Curve.GetEndPoint(0)) + " to " + Format(along.Curve.GetEndPoint(1)));
+            if (e is FamilyInstance instance && instance.Host != null) text.Append(" in " + instance.Host.Id);
+            foreach (Parameter p in e.Parameters)
+                text.Append(" " + p.Definition.Name + "=" + (p.StorageType == StorageType.Double ? Format(p.AsDouble()) : p.AsValueString()));
+            return text.ToString();
+        }
+
+        private static string Format(double value) => value.ToString("0.###", CultureInfo.InvariantCulture);
+        private static string Format(XYZ p) => "(" + Format(p.X) + ", " + Format(p.Y) + ", " + Format(p.Z) + ")";
+
+        private static int RunCommand(List<AddIn> addIns, string command, Document document, List<ElementId> selection)
+        {
+            AddIn addIn = addIns.FirstOrDefault(a => a.Type == "Command" && (a.FullClassName == command || a.FullClassName.EndsWith("." + command)));
+            if (addIn?.Class == null)
+            {
+                Console.WriteLine("Command " + command + ": " + (addIn == null ? "no manifest names it" : "not built yet"));
+                return 1;
+            }
+            var uiDocument = new UIDocument(document) { ActiveView = document.Elements.OfType<View>().FirstOrDefault() };
+            uiDocument.Selection.SetElementIds(selection);
+            var data = new ExternalCommandData(new UIApplication { ActiveUIDocument = uiDocument });
+            Dictionary<ElementId, string> before = document.Elements.ToDictionary(e => e.Id, Describe);
+            string message = string.Empty;
+            var elements = new ElementSet();
+            Console.WriteLine("Execute " + addIn.FullClassName + " with selection [" + string.Join(", ", selection) + "]:");
+            string result = Call(() => ((IExternalCommand)Activator.CreateInstance(addIn.Class, true)).Execute(data, ref message, elements));
+            Console.WriteLine("  Result: " + result + (message.Length > 0 ? ", message: " + message : ""));
+            foreach (Element e in elements)
+                Console.WriteLine("  Named element: " + e.Id);
+            Dictionary<ElementId, string> after = document.Elements.ToDictionary(e => e.Id, Describe);
+            Console.WriteLine("Changes in the model:");
+            foreach (var e in after.Where(e => !before.ContainsKey(e.Key))) Console.WriteLine("  added   " + e.Value);
+            foreach (var e in before.Where(e => !after.ContainsKey(e.Key))) Console.WriteLine("  deleted " + e.Value);
+            foreach (var e in after.Where(e => before.TryGetValue(e.Key, out string old) && old != e.Value)) Console.WriteLine("  changed " + before[e.Key] + Environment.NewLine + "       to " + e.Value);
+            if (after.Count == before.Count && after.All(e => before.TryGetValue(e.Key, out string old) && old == e.Value)) Console.WriteLine("  none");
+            return result == "Succeeded" ? 0 : 1;
+        }
+    }
+}
