@@ -12,7 +12,7 @@ namespace BelveTra.Geometry
     /// Angle helpers in radians for vectors, lines and curves; most methods swallow exceptions and
     /// return 0 (or the given default) instead of throwing.
     /// </summary>
-    public class AngleUtils
+    public static class AngleUtils
     {
         /// <summary>
         /// Signed plane angle from v to to, in [0, 2π) as AngleOnPlaneTo gives it; flags fold
@@ -116,7 +116,7 @@ namespace BelveTra.Geometry
             return angle;
         }
 
-        public static bool IsValid(double angleTan)
+        public static bool IsValid(this double angleTan)
         {
             try
             {

@@ -13,13 +13,13 @@ namespace BelveTra.Geometry
 
 	public static class PointUtils
 	{
-		public static bool IsTwoPointsEqual(XYZ p1, XYZ p2)
+		public static bool IsTwoPointsEqual(this XYZ p1, XYZ p2)
 		{
 			// 0.0001 is the shared tolerance for point equality in this class.
 			return IsTwoPointsEqualByDoubleComparison(p1, p2, 0.0001);
 		}
 
-		public static bool IsTwoPointsEqualByDoubleComparison(XYZ p1, XYZ p2, double treshold = 0.0001)
+		public static bool IsTwoPointsEqualByDoubleComparison(this XYZ p1, XYZ p2, double treshold = 0.0001)
 		{
 			// Two nulls count as equal, and a single null never does.
 			if (p1 == null && p2 == null) return true;

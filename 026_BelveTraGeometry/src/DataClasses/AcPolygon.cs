@@ -1,4 +1,3 @@
-using BelveTra.CollectionExtensions.CollectionUtilities;
 
 using Autodesk.Revit.DB;
 using System;
@@ -6,10 +5,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using BelveTra.Utilities;
-using BelveTra.Geometry.Structs;
 using BelveTra.Geometry.Comparers;
-using BelveTra.Utilities.GeometryUtils;
-using BelveTra.Utilities.CollectionUtilities;
 
 
 namespace BelveTra.Geometry.DataClasses

@@ -59,6 +59,9 @@ namespace BelveTra.Tests.MenuBuilder
             var split = Assert.IsType<RibbonSplitButton>(source.Items[3]);
             Assert.False(split.IsSynchronizedWithCurrentItem);
             Assert.EndsWith("%RightCommand", Assert.Single(split.Items).Id);
+
+            builder.UpdateMenuItemVisibility("MB.Tab", "MB.Panel", "ExportCommand");
+            Assert.False(export.Visible);
         }
     }
 }

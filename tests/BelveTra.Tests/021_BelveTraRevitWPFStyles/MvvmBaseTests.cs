@@ -89,20 +89,22 @@ namespace BelveTra.Tests.WPFStyles
         {
             WeakAction kept = null, dropped = null;
             WeakFunc<string, int, string> func = null;
-            WeakReference target = null;
+            WeakReference target = null, held = null;
             var source = new Item();
+            var unregistered = 0;
             // Built on another thread, so no stack slot of this one still points at the targets.
             var thread = new Thread(() =>
             {
                 var alive = new Item();
                 var gone = new Item();
                 target = new WeakReference(gone);
+                held = new WeakReference(alive);
                 kept = new WeakAction(alive.Touch, true);
                 dropped = new WeakAction(gone.Touch);
                 func = new WeakFunc<string, int, string>(gone.Check);
                 Assert.Equal("a1", func.Execute("a", 1));
                 source.PropertyChanged += EventHandlerUtils.MakeWeakSpecial<PropertyChangedEventHandler>(
-                    (s, e) => gone.Touch(), h => source.PropertyChanged -= h);
+                    (s, e) => gone.Touch(), h => { source.PropertyChanged -= h; unregistered++; });
             });
             thread.Start();
             thread.Join();
@@ -113,11 +115,14 @@ namespace BelveTra.Tests.WPFStyles
             }
 
             Assert.False(target.IsAlive);
+            Assert.True(held.IsAlive);
             kept.Execute();
+            Assert.Equal(1, ((Item)held.Target).Calls);
             dropped.Execute();
             Assert.Null(func.Execute("a", 1));
             source.Name = "first";
             source.Name = "second";
+            Assert.Equal(1, unregistered);
         }
 
         [Fact]

@@ -48,7 +48,7 @@ namespace Ac.Products
         public string Id { get; set; }
         public string Owner { get; set; }
         public string Solution { get; set; }
-        public string Language { get; set; }
+        internal string Language { get; set; }
     }
 
     public class Components : List<Component>
