@@ -8,7 +8,7 @@ using Autodesk.Revit.DB.Structure;
 
 namespace BelveTra.ElementUtils
 {
-    public class SelectionFilter
+    namespace SelectionFilter
     {
         /// <summary>
         /// Wraps an optional inner filter and additionally rejects any element whose UniqueId is in

@@ -1280,7 +1280,7 @@ namespace BelveTra.ElementUtils
                 XYZ vectorPoint;
                 // One unit here is one internal Revit length unit, which is one foot.
                 vectorPoint = point + vector * 1;
-                SpatialElement spatialElementAtPointA = CollectorUtils.GetSpatialElementAtPoint(spatialElement.Document, vectorPoint, false);
+                SpatialElement spatialElementAtPointA = GetSpatialElementAtPoint(spatialElement.Document, vectorPoint, false);
                 if (spatialElementAtPointA != null)
                 {
                     if (spatialElementAtPointA.UniqueId == spatialElement.UniqueId)
@@ -1290,7 +1290,7 @@ namespace BelveTra.ElementUtils
                     }
                 }
                 vectorPoint = point + vector * -1;
-                SpatialElement spatialElementAtPointB = CollectorUtils.GetSpatialElementAtPoint(spatialElement.Document, vectorPoint, false);
+                SpatialElement spatialElementAtPointB = GetSpatialElementAtPoint(spatialElement.Document, vectorPoint, false);
                 if (spatialElementAtPointB != null)
                 {
                     if (spatialElementAtPointB.UniqueId == spatialElement.UniqueId)

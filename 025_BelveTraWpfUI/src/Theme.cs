@@ -41,7 +41,7 @@ namespace BelveTra.Wpf.UI
         // Assign before loading: LoadThemeType reads this property again, and the null check would
         // otherwise recurse.
         _resourceDictionary = new ResourceDictionary();
-        LoadThemeType(ThemeType.Light);
+        LoadThemeType(ThemeType);
         // Re-reads the property, which now returns the stored field.
         return ResourceDictionary;
       }

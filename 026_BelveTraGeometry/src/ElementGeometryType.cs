@@ -7,6 +7,10 @@ namespace BelveTra.Geometry
     {
         Undefined = 0,
         Solid = 1,
-        Instance =2
+        Instance =2,
+        solid = Solid,
+        geometryReference = 3,
+        HorizontalFace = 4,
+        VerticalFace = 5
     }
 }

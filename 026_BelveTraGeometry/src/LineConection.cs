@@ -8,5 +8,12 @@ namespace BelveTra.Geometry
         Undefined = 0,
         Start = 1,
         End = 2,
+        None = Undefined,
+        START = Start,
+        END = End,
+        ANY = 3,
+        Origin = 4,
+        EndToEnd = 5,
+        EndToStart = 6,
     }
 }

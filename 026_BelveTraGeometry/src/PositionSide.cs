@@ -15,6 +15,11 @@ namespace BelveTra.Geometry
         Left = 2, // 0010
         Bottom = 4, // 0100
         Top = 8, // 1000
-        Center = 16
+        Center = 16,
+        None = Undefined,
+        NoSide = Undefined,
+        NotCalculated = 32,
+        Start = 64,
+        End = 128
     }
 }

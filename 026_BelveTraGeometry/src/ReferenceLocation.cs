@@ -10,5 +10,8 @@ namespace BelveTra.Geometry
         Edge = 2,
         Face = 3,
         ReferencePlane = 4,
+        Top = 5,
+        Left = 6,
+        FaceEdge = 7,
     }
 }

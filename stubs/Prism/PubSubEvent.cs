@@ -1,28 +1,67 @@
-// Stand-in for Prism.Events (Prism library): events with and without payload. Subscribers are held
-// strongly (Prism's default) and called synchronously on the publishing thread.
+// Stand-in for Prism.Events (Prism library): events with and without payload. As in Prism's
+// default subscription, a subscriber is held by a weak reference to its target (static methods
+// strongly), so subscribing does not keep it alive; it is called synchronously on the publishing
+// thread, and dropped once its target has been collected.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace Prism.Events
 {
     public abstract class EventBase
     {
-        protected readonly List<Delegate> Subscriptions = new List<Delegate>();
+        private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
         protected void Add(Delegate action)
         {
             if (action == null) throw new ArgumentNullException(nameof(action));
-            lock (Subscriptions) Subscriptions.Add(action);
+            lock (_subscriptions) _subscriptions.Add(new Subscription(action));
         }
 
         protected void Remove(Delegate action)
         {
-            lock (Subscriptions) Subscriptions.Remove(action);
+            lock (_subscriptions) _subscriptions.RemoveAll(s => s.Matches(action));
         }
 
-        protected Delegate[] Current()
+        protected List<Delegate> Current()
         {
-            lock (Subscriptions) return Subscriptions.ToArray();
+            var live = new List<Delegate>();
+            lock (_subscriptions)
+            {
+                _subscriptions.RemoveAll(s =>
+                {
+                    var action = s.Get();
+                    if (action != null) live.Add(action);
+                    return action == null;
+                });
+            }
+            return live;
+        }
+
+        private sealed class Subscription
+        {
+            private readonly WeakReference _target;
+            private readonly MethodInfo _method;
+            private readonly Type _delegateType;
+            private readonly Delegate _static;
+
+            public Subscription(Delegate action)
+            {
+                _method = action.Method;
+                _delegateType = action.GetType();
+                if (action.Target == null) _static = action;
+                else _target = new WeakReference(action.Target);
+            }
+
+            public Delegate Get()
+            {
+                if (_static != null) return _static;
+                var target = _target.Target;
+                return target == null ? null : Delegate.CreateDelegate(_delegateType, target, _method);
+            }
+
+            public bool Matches(Delegate action) =>
+                action.Method == _method && (_static != null ? action.Target == null : ReferenceEquals(action.Target, _target.Target));
         }
     }
 

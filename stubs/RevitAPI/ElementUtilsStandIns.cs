@@ -70,6 +70,9 @@ namespace Autodesk.Revit.DB
         public static void AddCutBetweenSolids(Document document, Element solidToBeCut, Element cuttingSolid) =>
             Of(document).Add((solidToBeCut.Id, cuttingSolid.Id));
 
+        public static void AddCutBetweenSolids(Document document, Element solidToBeCut, Element cuttingSolid, bool splitFacesOfCuttingSolid) =>
+            AddCutBetweenSolids(document, solidToBeCut, cuttingSolid);
+
         public static void RemoveCutBetweenSolids(Document document, Element first, Element second)
         {
             Of(document).Remove((first.Id, second.Id));

@@ -59,6 +59,7 @@ namespace Autodesk.Revit.DB
         public void AddCoping(FamilyInstance cutter) => _copingIds.Add(cutter.Id);
         public void RemoveCoping(FamilyInstance cutter) => _copingIds.Remove(cutter.Id);
         public StructuralMaterialType StructuralMaterialType { get; set; }
+        public MEPModel MEPModel { get; internal set; }
     }
 }
 

@@ -59,9 +59,10 @@ namespace RevitHost
 
         private static IEnumerable<AddIn> ReadManifest(string path)
         {
-            Console.WriteLine("Manifest " + path + ":");
+            Console.WriteLine("Manifest " + path + ":" + (File.Exists(path) ? "" : " not found (its part is not built yet)"));
             string folder = Path.GetDirectoryName(Path.GetFullPath(path));
             var result = new List<AddIn>();
+            if (!File.Exists(path)) return result;
             foreach (XElement entry in XDocument.Load(path).Root.Elements("AddIn"))
             {
                 var addIn = new AddIn { Type = (string)entry.Attribute("Type"), FullClassName = (string)entry.Element("FullClassName"), AssemblyPath = Path.Combine(folder, (string)entry.Element("Assembly")) };

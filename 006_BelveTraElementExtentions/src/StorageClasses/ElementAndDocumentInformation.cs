@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using Ac = Autodesk.Revit.DB;
 using Ut = BelveTra.Utilities;
 
 namespace BelveTra.ElementExtentions.StorageClasses
 {
+    using Ac = Autodesk.Revit.DB;
     /// <summary>
     /// Pairs an element with information about its document.
     /// </summary>

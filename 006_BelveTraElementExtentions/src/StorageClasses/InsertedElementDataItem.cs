@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Ac = Autodesk.Revit.DB;
 
 namespace BelveTra.ElementExtentions.StorageClasses
 {
+    using Ac = Autodesk.Revit.DB;
     /// <summary>
     /// Links an inserted element with its related room or space, its host and its connectors.
     /// </summary>

@@ -9,7 +9,7 @@ namespace BelveTra.ElementUtils.StorageClasses
     /// Groups the elements meeting at one structural hub together with the hub origin and an
     /// optional reference point.
     /// </summary>
-    public class ZaltezaHub
+    public class AgaHub
     {
         #region Fields
 
@@ -26,19 +26,19 @@ namespace BelveTra.ElementUtils.StorageClasses
 
         #region ctors
 
-        public ZaltezaHub()
+        public AgaHub()
         { }
 
         /// <summary>
         /// The list is kept by reference, not copied, so later AddElement calls change the caller's
         /// list as well.
         /// </summary>
-        public ZaltezaHub(Hub hub, List<Element> elementsInHub) : this(hub)
+        public AgaHub(Hub hub, List<Element> elementsInHub) : this(hub)
         {
             _elementsInHub = elementsInHub;
         }
 
-        public ZaltezaHub(Hub hub)
+        public AgaHub(Hub hub)
         {
             _hub = hub;
             // The point is read once here; later changes to the hub do not update it.

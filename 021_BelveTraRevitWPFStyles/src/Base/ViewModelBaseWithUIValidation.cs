@@ -1,9 +1,9 @@
 namespace BelveTra.Revit.WPFStyles.Base
 {
     /// <summary>
-    /// Base of the view models behind the suite's windows; callers use only its BindableBase part.
+    /// Base of the view models behind the suite's windows; callers use only its ViewModelBase part.
     /// </summary>
-    public class ViewModelBaseWithUIValidation : BindableBase
+    public class ViewModelBaseWithUIValidation : ViewModelBase
     {
     }
 }

@@ -16,7 +16,51 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationPoint(location), level, host, structuralType);
 
+        /// <summary>A view-specific instance (annotation, detail item) owned by the view.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView) =>
+            new FamilyInstance(_document, symbol, new LocationPoint(origin), null, null, StructuralType.NonStructural) { OwnerViewId = specView.Id };
+
         public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationCurve(curve), level, null, structuralType);
+
+        // MEP fittings: the fitting type comes from the routing preferences of the first connector's pipe or duct
+        // type; the new fitting gets one connector on each given connector, facing it, and is connected to it.
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) =>
+            NewFitting(RoutingPreferenceRuleGroupType.Elbows, PartType.Elbow, connector1, connector2);
+
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) =>
+            NewFitting(RoutingPreferenceRuleGroupType.Junctions, PartType.Tee, connector1, connector2, connector3);
+
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) =>
+            NewFitting(RoutingPreferenceRuleGroupType.Crosses, PartType.Cross, connector1, connector2, connector3, connector4);
+
+        public FamilyInstance NewTransitionFitting(Connector connector1, Connector connector2) =>
+            NewFitting(RoutingPreferenceRuleGroupType.Transitions, PartType.Transition, connector1, connector2);
+
+        public FamilyInstance NewUnionFitting(Connector connector1, Connector connector2) =>
+            NewFitting(RoutingPreferenceRuleGroupType.Unions, PartType.Union, connector1, connector2);
+
+        public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve) =>
+            NewFitting(RoutingPreferenceRuleGroupType.Junctions, PartType.Tee, connector);
+
+        private FamilyInstance NewFitting(RoutingPreferenceRuleGroupType group, PartType partType, params Connector[] connectors)
+        {
+            var type = _document.GetElement(connectors[0].Owner.GetTypeId()) as MEPCurveType;
+            var symbol = _document.GetElement(type?.RoutingPreferenceManager.GetMEPPartId(group, null)) as FamilySymbol
+                ?? throw new Autodesk.Revit.Exceptions.InvalidOperationException("No fitting is set in the routing preferences.");
+            var fitting = NewFamilyInstance(connectors[0].Origin, symbol, null, StructuralType.NonStructural);
+            fitting.MEPModel = new MechanicalFitting(fitting, partType);
+            foreach (var c in connectors)
+            {
+                var frame = new Transform(c.CoordinateSystem) { BasisY = c.CoordinateSystem.BasisY.Negate(), BasisZ = c.CoordinateSystem.BasisZ.Negate() };
+                var own = fitting.MEPModel.ConnectorManager.Add(ConnectorType.End, () => frame);
+                own.Shape = c.Shape;
+                own.Radius = c.Radius;
+                own.Width = c.Width;
+                own.Height = c.Height;
+                own.ConnectTo(c);
+            }
+            return fitting;
+        }
     }
 }

@@ -1,4 +1,4 @@
-namespace BelveTra.Common.Filtering.Interfaces
+namespace BelveTra.Common.Filtering.Model
 {
     /// <summary>
     /// How a filter joins the next one.

@@ -1,7 +1,7 @@
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Geometry.DataClasses;
-using BelveTra.Geometry.Extentions;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using Autodesk.Revit.DB;
 using System;

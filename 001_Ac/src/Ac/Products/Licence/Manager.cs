@@ -7,8 +7,6 @@ namespace Ac.Products.Licence
     {
         public static bool CheckLicence(Package package, InstalledPackageBase installedPackage, string componentId)
         {
-            if (package?.Definition == null || installedPackage?.InstalledComponents.GetInstalledComponent(componentId) == null)
-                return false;
             return LicenceServer.Server.RequestLicence(package.Definition.Id, componentId, out string message);
         }
     }

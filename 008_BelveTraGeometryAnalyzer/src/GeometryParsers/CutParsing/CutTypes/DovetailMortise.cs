@@ -42,7 +42,7 @@ using RGE = BelveTra.Utilities.GeometryExceptions;
 using RGE2 = BelveTra.GeometryAnalyzer.Resources.ResourceExceptions;
 using SRLinq = BelveTra.Resources.ResourceSelectFilter;
 using BelveTra.Geometry.Planes;
-using BelveTra.Geometry.Extentions;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Names;
 using BelveTra.Utilities.Extensions;
 using BelveTra.Utilities.ValueObjects;

@@ -35,7 +35,7 @@ using RGE = BelveTra.Utilities.GeometryExceptions;
 using RGE2 = BelveTra.TextResources.ResExceptions.ResourceExceptions2;
 using SRLinq = BelveTra.Resources.ResourceSelectFilter;
 using BelveTra.Geometry.Planes;
-using BelveTra.Geometry.Extentions;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Names;
 using BelveTra.Utilities.Extensions;
 using BelveTra.Utilities.ValueObjects;

@@ -13,7 +13,7 @@ using Autodesk.Revit.DB;
 using IModelParameter = BelveTra.Revit.Extentions.Interfaces.IModelParameter;
 using ParameterSetItem = BelveTra.Revit.FramingDimensioning.Model.ParameterSetItem;
 
-using BelveTra.Geometry.Extentions;
+using BelveTra.Geometry.Extensions;
 using System;
 
 namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.DimensionComments

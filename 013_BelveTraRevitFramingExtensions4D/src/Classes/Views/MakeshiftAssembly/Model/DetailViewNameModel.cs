@@ -1,5 +1,6 @@
 using BelveTra.Revit.WPFStyles.Base;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
+using BelveTra.Revit.WPFStyles.Collections;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;

@@ -1,0 +1,10 @@
+namespace BelveTra.Common.Ordering.Interfaces
+{
+    /// <summary>
+    /// Puts items in order.
+    /// </summary>
+    public interface IOrderBy<T>
+    {
+        T Order(T items);
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Mechanical;
+
+namespace BelveTra.ElementUtils
+{
+    /// <summary>
+    /// Element lookups: one element by id or unique id, and elements of a class or category
+    /// (instances or types) collected from a document.
+    /// </summary>
+    public static class CollectorUtils
+    {
+        #region single elements
+
+        public static Element GetElement(Document doc, ElementId id) =>
+            doc == null || id == null || id == ElementId.InvalidElementId ? null : doc.GetElement(id);
+
+        public static Element GetElement(Document doc, int id) => GetElement(doc, new ElementId(id));
+
+        public static Element GetElement(Document doc, string uniqueId) =>
+            doc == null || string.IsNullOrEmpty(uniqueId) ? null : doc.GetElement(uniqueId);
+
+        /// <summary>The type of the element, or null.</summary>
+        public static ElementType GetObjectType(Element element) =>
+            element == null ? null : GetElement(element.Document, element.GetTypeId()) as ElementType;
+
+        public static Category GetCategory(Document doc, ElementId categoryId) =>
+            categoryId == null ? null : Category.GetCategory(doc, categoryId);
+
+        public static Category GetCategory(Document doc, int categoryId) => GetCategory(doc, new ElementId(categoryId));
+
+        #endregion
+
+        #region instances
+
+        public static List<Element> GetElements(Document doc, ICollection<ElementId> ids) =>
+            ids == null || ids.Count == 0 ? new List<Element>() : new FilteredElementCollector(doc, ids).ToElements().ToList();
+
+        public static List<T> GetElements<T>(Document doc) where T : Element =>
+            new FilteredElementCollector(doc).OfClass(typeof(T)).WhereElementIsNotElementType().Cast<T>().ToList();
+
+        public static List<Element> GetElementsOfClass(Document doc, Type type) =>
+            new FilteredElementCollector(doc).OfClass(type).WhereElementIsNotElementType().ToElements().ToList();
+
+        public static List<T> GetElementsOfClass<T>(Document doc) where T : Element => GetElements<T>(doc);
+
+        /// <summary>Elements of the class whose category is set (views, sheets, model elements...).</summary>
+        public static List<Element> GetElementsOfCategoryClass(Document doc, Type type) =>
+            GetElementsOfClass(doc, type).Where(e => e.Category != null).ToList();
+
+        public static List<Element> GetElementsOfCategory(Document doc, BuiltInCategory category) =>
+            new FilteredElementCollector(doc).OfCategory(category).WhereElementIsNotElementType().ToElements().ToList();
+
+        /// <summary>Elements of the category, leaving out the given ids.</summary>
+        public static List<Element> GetElementsOfCategory(Document doc, Category category, ICollection<ElementId> excludingIds = null)
+        {
+            var collector = new FilteredElementCollector(doc).OfCategoryId(category.Id).WhereElementIsNotElementType();
+            if (excludingIds != null && excludingIds.Count > 0) collector = collector.Excluding(excludingIds);
+            return collector.ToElements().ToList();
+        }
+
+        public static HashSet<Element> GetElementsByTypeAndCategory(Document doc, Type type, BuiltInCategory category) =>
+            new HashSet<Element>(new FilteredElementCollector(doc).OfClass(type).OfCategory(category).ToElements());
+
+        /// <summary>Elements whose bounding box holds the point.</summary>
+        public static List<Element> GetElementsByPointContains(Document doc, XYZ point) =>
+            new FilteredElementCollector(doc).WhereElementIsNotElementType().Where(e =>
+            {
+                var box = e.get_BoundingBox(null);
+                return box != null && new Outline(box.Min, box.Max).Contains(point, 1e-9);
+            }).ToList();
+
+        /// <summary>Rooms and spaces holding the point, or the point raised by distanceUp (feet).</summary>
+        public static List<SpatialElement> GetSpatialElementsAtPoint(Document doc, XYZ point, double distanceUp)
+        {
+            var raised = point + XYZ.BasisZ * distanceUp;
+            return GetElements<SpatialElement>(doc).Where(s =>
+                (s is Room r && (r.IsPointInRoom(point) || r.IsPointInRoom(raised))) ||
+                (s is Space sp && (sp.IsPointInSpace(point) || sp.IsPointInSpace(raised)))).ToList();
+        }
+
+        /// <summary>Leaves out of the list the elements no longer valid (deleted).</summary>
+        public static void CheckElementListForDestroyesElements(ref List<Element> elements) =>
+            elements = elements?.Where(e => e != null && e.IsValidObject).ToList();
+
+        #endregion
+
+        #region types and families
+
+        public static List<Element> GetElementTypesOfClass(Document doc, Type type) =>
+            new FilteredElementCollector(doc).OfClass(type).WhereElementIsElementType().ToElements().ToList();
+
+        public static List<Element> GetElementTypesOfCategory(Document doc, BuiltInCategory category) =>
+            new FilteredElementCollector(doc).OfCategory(category).WhereElementIsElementType().ToElements().ToList();
+
+        public static List<T> GetElementTypes<T>(Document doc) where T : ElementType =>
+            new FilteredElementCollector(doc).OfClass(typeof(T)).WhereElementIsElementType().Cast<T>().ToList();
+
+        public static List<Element> GetElementTypes(Document doc, ElementFilter filter) =>
+            new FilteredElementCollector(doc).WhereElementIsElementType().WherePasses(filter).ToElements().ToList();
+
+        public static ViewFamilyType GetViewFamilyType(Document doc, ViewFamily viewFamily) =>
+            GetElementTypes<ViewFamilyType>(doc).FirstOrDefault(t => t.ViewFamily == viewFamily);
+
+        public static List<FamilySymbol> GetTitleBlocksFamilySymbols(Document doc) =>
+            new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_TitleBlocks).Cast<FamilySymbol>().ToList();
+
+        public static List<Family> GetFamilies(Document doc) => GetElements<Family>(doc);
+
+        public static List<Family> GetFamiliesByNameStart(Document doc, string nameStart) =>
+            GetFamilies(doc).Where(f => f.Name.StartsWith(nameStart)).ToList();
+
+        public static FamilySymbol GetFamilySymbolBySymbolNameFamilyNameAndCategory(Document doc, string symbolName, string familyName, Category category) =>
+            GetElementTypes<FamilySymbol>(doc).FirstOrDefault(s => s.Name == symbolName && s.FamilyName == familyName && s.Category?.Id == category?.Id);
+
+        #endregion
+    }
+}

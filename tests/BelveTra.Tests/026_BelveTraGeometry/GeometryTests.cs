@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using BelveTra.Geometry;
+using BelveTra.Geometry.Comparers;
+using Xunit;
+
+namespace BelveTra.Tests.Geometry
+{
+    public class GeometryTests
+    {
+        private static XYZ P(double x, double y, double z = 0) => new XYZ(x, y, z);
+
+        [Fact]
+        public void CrossingLinesMeetAndAPointProjectsOntoTheLine()
+        {
+            var l1 = Line.CreateBound(P(0, 0), P(10, 0));
+            var l2 = Line.CreateBound(P(5, -5), P(5, 5));
+            Assert.True(IntersectionUtils.GetCurvesIntersectionPoint(l1, l2).IsAlmostEqualTo(P(5, 0)));
+            Assert.True(ProjectionUtils.GetPointProjected(l1, P(3, 4, 2)).IsAlmostEqualTo(P(3, 0)));
+        }
+
+        [Fact]
+        public void PlaneIsHitPastTheLineEndsOnlyWhenTheLineMayBeExtended()
+        {
+            var line = Line.CreateBound(P(0, 0), P(1, 0));
+            var plane = Plane.CreateByNormalAndOrigin(XYZ.BasisX, P(5, 0));
+            Assert.Null(IntersectionUtils.CurvePlaneIntersection(line, plane, false));
+            Assert.True(IntersectionUtils.CurvePlaneIntersection(line, plane).IsAlmostEqualTo(P(5, 0)));
+            Assert.Null(IntersectionUtils.PlanePlaneIntersection(plane, Plane.CreateByNormalAndOrigin(XYZ.BasisX, P(7, 0))));
+        }
+
+        [Fact]
+        public void CollinearLinesJoinAndACurveIsLengthened()
+        {
+            var joined = CurveUtils.ConnectCurves(Line.CreateBound(P(0, 0), P(2, 0)), Line.CreateBound(P(2, 0), P(5, 0)));
+            Assert.True(joined.GetEndPoint(0).IsAlmostEqualTo(P(0, 0)) && joined.GetEndPoint(1).IsAlmostEqualTo(P(5, 0)));
+            var curves = CurveArrayUtils.ConnectecConnectedParallelCurves(new List<Curve>
+                { Line.CreateBound(P(0, 0), P(2, 0)), Line.CreateBound(P(2, 0), P(5, 0)), Line.CreateBound(P(5, 0), P(5, 3)) });
+            Assert.Equal(2, curves.Count);
+            var longer = CurveUtils.LenthenCurve(Line.CreateBound(P(0, 0), P(2, 0)), 1, 3);
+            Assert.True(longer.GetEndPoint(0).IsAlmostEqualTo(P(-1, 0)) && longer.GetEndPoint(1).IsAlmostEqualTo(P(5, 0)));
+        }
+
+        [Fact]
+        public void SideOfAVectorIsLeftBelowHalfTurnRightAboveAndUndefinedWhenParallel()
+        {
+            Assert.Equal(VectorDirection.Left, VectorUtils.GetVectorDirection(XYZ.BasisX, XYZ.BasisY));
+            Assert.Equal(VectorDirection.Right, VectorUtils.GetVectorDirection(XYZ.BasisX, -XYZ.BasisY));
+            Assert.Equal(VectorDirection.Undefined, VectorUtils.GetVectorDirection(XYZ.BasisX, -XYZ.BasisX));
+        }
+
+        [Fact]
+        public void PlaneThroughThreePointsTakesProjectedPoints()
+        {
+            XYZ a = P(0, 0, 2), b = P(4, 0, 2), c = P(0, 3, 2);
+            var plane = PlaneUtils.NewPlane(b - a, c - a, a);
+            Assert.True(plane.Normal.IsAlmostEqualTo(XYZ.BasisZ));
+            Assert.True(ProjectionUtils.PointProjectionOnPlane(plane, P(7, 8, -5)).IsAlmostEqualTo(P(7, 8, 2)));
+            Assert.True(PlaneUtils.IsPointOnPlane(P(9, 9, 2.00001), plane, 0.0001));
+        }
+
+        [Fact]
+        public void ComparersTreatPointsWithinTheToleranceAsEqualAndSortAlongADirection()
+        {
+            Assert.Equal(2, new[] { P(1, 1), P(1.00005, 1), P(2, 1) }.Distinct(new PointEqualityComparer()).Count());
+            var anyDirection = new VectorsEqualityComparer(true);
+            Assert.True(anyDirection.Equals(XYZ.BasisX, -XYZ.BasisX));
+            Assert.False(new VectorsEqualityComparer(false).Equals(XYZ.BasisX, -XYZ.BasisX));
+            var sorted = new List<XYZ> { P(3, 0), P(1, 0), P(2, 0) };
+            sorted.Sort(new XYZ_ByDirectionComparer(XYZ.BasisX));
+            Assert.Equal(new[] { 1.0, 2, 3 }, sorted.Select(p => p.X));
+        }
+    }
+}
