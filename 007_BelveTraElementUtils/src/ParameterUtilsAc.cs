@@ -1,8 +1,5 @@
-using IxneLio;
 using Autodesk.Revit.DB;
 using BelveTra.ElementUtils.Properties;
-using BelveTra.Revit.CollectorUtilities;
-using BelveTra.Revit.ElementUtilities;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.Utilities;
 using BelveTra.Utilities.Comparers;

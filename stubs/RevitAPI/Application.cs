@@ -8,6 +8,8 @@ namespace Autodesk.Revit.ApplicationServices
         public double VertexTolerance => 0.0005233832795;
         public double AngleTolerance => 0.00174532925199433;
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+        /// <summary>The open documents: the project and the models loaded as its links.</summary>
+        public Autodesk.Revit.DB.DocumentSet Documents { get; } = new Autodesk.Revit.DB.DocumentSet();
     }
 }
 

@@ -35,5 +35,6 @@ namespace Autodesk.Revit.DB
         OST_DuctAccessory = -2008016,
         OST_DuctSystem = -2008015,
         OST_ConnectorElem = -2000072,
+        OST_RvtLinks = -2001352,
     }
 }

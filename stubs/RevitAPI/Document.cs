@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Document
+    public partial class Document
     {
         private readonly Dictionary<ElementId, Element> _elements = new Dictionary<ElementId, Element>();
         private int _nextId = 100000;
@@ -15,6 +15,7 @@ namespace Autodesk.Revit.DB
             Title = title;
             Settings = new Settings(this);
             Create = new Autodesk.Revit.Creation.Document(this);
+            Application.Documents.Insert(this);
         }
 
         public string Title { get; set; }

@@ -32,6 +32,9 @@ namespace Autodesk.Revit.DB
         public bool HasStarted() => Status == TransactionStatus.Started;
         public bool HasEnded() => Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack;
         public TransactionStatus GetStatus() => Status;
+        private FailureHandlingOptions _failureHandlingOptions = new FailureHandlingOptions();
+        public FailureHandlingOptions GetFailureHandlingOptions() => _failureHandlingOptions;
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => _failureHandlingOptions = options;
 
         private void Close()
         {

@@ -1,5 +1,3 @@
-using BelveTra.Common.FirstLevelApiObjectsProvider;
-using BelveTra.Common.Multiselect.Model;
 
 namespace BelveTra.CommonControls.DTO
 {

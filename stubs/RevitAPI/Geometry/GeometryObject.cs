@@ -5,11 +5,8 @@ namespace Autodesk.Revit.DB
     {
         public int Id { get; internal set; } = -1;
         public ElementId GraphicsStyleId { get; internal set; } = ElementId.InvalidElementId;
-        public Visibility Visibility { get; internal set; } = Visibility.Visible;
         public bool IsElementGeometry { get; internal set; }
         public bool IsValidObject => true;
         public void SetGraphicsStyleId(ElementId id) => GraphicsStyleId = id;
     }
-
-    public enum Visibility { Invisible = 0, Visible = 1, AlwaysVisible = 2 }
 }

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.Common.Filtering.Interfaces;
 using BelveTra.Repository.Configuration.Interfaces;
-using BelveTra.Repository.Data.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using BelveTra.CommonControls.Interfaces.Dimensions;
 using BelveTra.Revit.WPFStyles.Base;
 using System.ComponentModel;
 using System.Xml.Serialization;

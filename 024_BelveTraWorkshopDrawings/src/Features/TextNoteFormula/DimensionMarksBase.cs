@@ -1,6 +1,5 @@
 using BelveTra.Revit.WPFStyles.Base;
 using BelveTra.Revit.WPFStyles.Collections;
-using BelveTra.CommonControls.Interfaces.Dimensions;
 using System.Windows.Input;
 using System;
 using System.Collections.Generic;

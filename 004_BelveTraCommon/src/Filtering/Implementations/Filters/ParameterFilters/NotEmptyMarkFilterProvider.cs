@@ -1,5 +1,4 @@
 using BelveTra.Repository.Data.Factory.Interfaces;
-using BelveTra.Repository.Data.Interfaces;
 using Autodesk.Revit.DB;
 using BelveTra.Common.Filtering.Implementations.Filters;
 using BelveTra.Common.Filtering.Implementations.CriteriaComparers.StringComparers;
@@ -7,10 +6,8 @@ using BelveTra.Common.Filtering.Implementations.CriteriaComparers.BooleanCompare
 using BelveTra.Common.ValueConverter.Implementations;
 using BelveTra.Common.Filtering.Implementations.Filters.ParameterFilters;
 using BelveTra.Common.ValueProviders.Implementations.Parameters;
-using BelveTra.Common.ValueProviders.Implementations.ParameterValues.Boolean;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues.Double;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer;
-using BelveTra.Common.ValueProviders.Implementations.ParameterValues.String.FamilyValueProviders;
 using BelveTra.Common.Filtering.Interfaces;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues.String;
 

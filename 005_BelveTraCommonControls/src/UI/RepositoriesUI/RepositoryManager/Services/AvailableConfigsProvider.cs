@@ -10,6 +10,8 @@ using BelveTra.Repository.Configuration.Interfaces;
 using BelveTra.Repository.Data.Factory.Interfaces;
 using BelveTra.Repository.Repositories.Interfaces;
 using BelveTra.Utilities;
+using FileUtils = BelveTra.Utilities.FileUtils;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.CommonControls.UI.RepositoriesUI.RepositoryManager.Services
 {
