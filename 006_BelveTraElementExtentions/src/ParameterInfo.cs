@@ -124,7 +124,7 @@ namespace BelveTra.ElementExtentions
             {
                 ParameterInfo pi = parameterLists.Where(l => l != null).SelectMany(l => l).FirstOrDefault(x => GetParameterInfoName(x) == field);
                 if (pi == null) continue;
-                ElementId id = pi.IsBuiltinParameter ? new ElementId(pi.BuiltinParam) : new ElementId(pi.ParameterId);
+                ElementId id = pi.IsBuiltinParameter ? new ElementId((int)pi.BuiltinParam) : new ElementId(pi.ParameterId);
                 if (id.IntegerValue != -1) ids.Add(id);
             }
             return ids;

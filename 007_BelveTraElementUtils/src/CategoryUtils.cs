@@ -9,7 +9,7 @@ using BelveTra.ElementUtils.ExtensionMethods;
 
 namespace BelveTra.ElementUtils
 {
-    public class CategoryUtils
+    public static class CategoryUtils
     {
         private static Dictionary<int, string> _modelCategoryIds = null;
         public static readonly int[] additionalCategoryIds = { -2003200, -2005301, -2000340, -2001370, -2000051, -2000560, -2000160, -2003600, -2005204, -2005210, -2005200, -2003100, -2000267, -2008043, -2000220 };
@@ -267,7 +267,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static bool IsElementOfCategory(Element element, BuiltInCategory bic)
+        public static bool IsElementOfCategory(this Element element, BuiltInCategory bic)
         {
             if (element?.IsValidObject == true && element?.Category != null)
             {
@@ -276,7 +276,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool IsElementOfCategory(Element element, IEnumerable<BuiltInCategory> bics)
+        public static bool IsElementOfCategory(this Element element, IEnumerable<BuiltInCategory> bics)
         {
             foreach(BuiltInCategory bic in bics)
             {
@@ -288,7 +288,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool IsElementOfCategory(Element element, params BuiltInCategory[] bics)
+        public static bool IsElementOfCategory(this Element element, params BuiltInCategory[] bics)
         {
             foreach(BuiltInCategory bic in bics)
             {

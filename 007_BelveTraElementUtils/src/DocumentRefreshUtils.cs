@@ -4,7 +4,7 @@ using System;
 
 namespace BelveTra.ElementUtils
 {
-    public class DocumentRefreshUtils
+    public static class DocumentRefreshUtils
     {
         /// <summary>
         /// QUICKFIX
@@ -33,7 +33,7 @@ namespace BelveTra.ElementUtils
         #endregion
 
         #region Regenerate
-        public static void RegenerateDocument(Document document)
+        public static void RegenerateDocument(this Document document)
         {
             try
             {
@@ -88,7 +88,7 @@ namespace BelveTra.ElementUtils
         /// Wraps a fresh UIDocument around the document, so the refresh applies only when that
         /// document is the active one.
         /// </summary>
-        public static void RegenerateWithRefreshActiveView(Document document)
+        public static void RegenerateWithRefreshActiveView(this Document document)
         {
             try
             {

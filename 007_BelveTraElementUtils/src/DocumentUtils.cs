@@ -6,7 +6,7 @@ using Autodesk.Revit.UI;
 
 namespace BelveTra.ElementUtils
 {
-    public class DocumentUtils
+    public static class DocumentUtils
     {
         /// <summary>
         /// Returns the file name with extension of the central model for a workshared document,
@@ -714,7 +714,7 @@ namespace BelveTra.ElementUtils
         /// <param name="firstDocument"></param>
         /// <param name="secondDocument"></param>
         /// <returns>true if documets are equal (Document.PathName == Document.PathName)</returns>
-        public static bool IsDocumentsEqual(Document firstDocument, Document secondDocument)
+        public static bool IsDocumentsEqual(this Document firstDocument, Document secondDocument)
         {
             try
             {

@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace BelveTra.ElementUtils
 {
-    public class ElementInfoUtils
+    public static class ElementInfoUtils
     {
         #region Geometry Family Name And Type
 
@@ -472,7 +472,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        public static Element GetObjectTypeAsElement(Element element, Document doc = null)
+        public static Element GetObjectTypeAsElement(this Element element, Document doc = null)
         {
             try
             {
@@ -495,14 +495,14 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static ElementType GetObjectTypeAsElementType(Element element)
+        public static ElementType GetObjectTypeAsElementType(this Element element)
         {
             ElementType type = GetObjectTypeAsElement(element) as ElementType;
 
             return type;
         }
 
-        public static ElementType GetElementType(Element element)
+        public static ElementType GetElementType(this Element element)
         {
             try
             {
@@ -1107,7 +1107,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static List<FamilySymbol> Symbols(Family family)
+        public static List<FamilySymbol> Symbols(this Family family)
         {
             List<FamilySymbol> symbols = new List<FamilySymbol>();
             try

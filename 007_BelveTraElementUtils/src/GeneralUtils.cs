@@ -44,6 +44,11 @@ namespace BelveTra.ElementUtils
             return elements.Select(e => e.Id).ToList();
         }
 
+        public static ISet<ElementId> GetElementIds(this ElementSet elementSet)
+        {
+            return new HashSet<ElementId>(elementSet.Cast<Element>().Select(e => e.Id));
+        }
+
         public static List<int> GetElementIds<T>(IEnumerable<T> elements) where T : Element
         {
             return elements.Select(e => e.Id.IntegerValue).ToList();

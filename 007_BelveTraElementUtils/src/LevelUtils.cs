@@ -14,7 +14,7 @@ namespace BelveTra.ElementUtils
     /// elevation, proximity and type. Most lookups catch all exceptions and return null, so callers
     /// must treat null as "not found or failed".
     /// </summary>
-    public class LevelUtils
+    public static class LevelUtils
     {
         /// <summary>
         /// Returns the level from the element's own LevelId, or null for a null element, an invalid
@@ -71,7 +71,7 @@ namespace BelveTra.ElementUtils
         /// Instance member, unlike the rest of the class; it discards the resolved Level and
         /// returns only the name.
         /// </summary>
-        public string GetLevelNameByRefLevel(Element element)
+        public static string GetLevelNameByRefLevel(Element element)
         {
             Level level_ = null;
             return GetLevelName(element, ref level_);
@@ -242,7 +242,7 @@ namespace BelveTra.ElementUtils
         /// Resolves the level, and when only a name was found, looks up the first level whose name
         /// parameter matches exactly, case-insensitively (the false argument).
         /// </summary>
-        public static Level GetLevel(Element element, bool checkAssemblyMembers = false)
+        public static Level GetLevel(this Element element, bool checkAssemblyMembers = false)
         {
             Level level_ = null;
             string levelName_ = null;
@@ -486,7 +486,7 @@ namespace BelveTra.ElementUtils
         /// Returns levels sorted by ascending elevation, or null on any exception. Callers must
         /// handle null here, unlike GetAllLevels.
         /// </summary>
-        public static List<Level> GetDocumentLevels(Document document)
+        public static List<Level> GetDocumentLevels(this Document document)
         {
             try
             {

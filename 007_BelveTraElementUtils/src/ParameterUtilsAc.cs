@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace BelveTra.ElementUtils
 {
-    public class ParameterUtilsAc
+    public static class ParameterUtilsAc
     {
         /// <summary>
         /// This returns an empty ForgeTypeId instead of throwing, so callers can compare it without
@@ -72,7 +72,7 @@ namespace BelveTra.ElementUtils
             return builtIn;
         }
 
-        public static bool IsVisible(Parameter p)
+        public static bool IsVisible(this Parameter p)
         {
             try
             {
@@ -245,7 +245,7 @@ namespace BelveTra.ElementUtils
                 return false;
         }
 
-        public static Parameter GetParameter(Element element, BuiltInParameter oBuiltInParameter)
+        public static Parameter GetParameter(this Element element, BuiltInParameter oBuiltInParameter)
         {
             Parameter oParameter = null;
             try
@@ -260,7 +260,7 @@ namespace BelveTra.ElementUtils
             return oParameter;
         }
 
-        public static Parameter GetParameter(Element elem, string name, string alternativeName)
+        public static Parameter GetParameter(this Element elem, string name, string alternativeName)
         {
             Parameter p = null;
             p = GetParameter(elem, name);
@@ -295,7 +295,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static Parameter GetParameter(Element element, string parameterName)
+        public static Parameter GetParameter(this Element element, string parameterName)
         {
             Parameter p = element?.LookupParameter(parameterName);
             return p;
@@ -318,7 +318,7 @@ namespace BelveTra.ElementUtils
         /// <param name="element"></param>
         /// <param name="builtInParameter"></param>
         /// <returns></returns>
-        public static Parameter GetParameter_InstanceOrType(Element element, BuiltInParameter builtInParameter)
+        public static Parameter GetParameter_InstanceOrType(this Element element, BuiltInParameter builtInParameter)
         {
             try
             {
@@ -346,7 +346,7 @@ namespace BelveTra.ElementUtils
         /// <param name="element"></param>
         /// <param name="parameterName"></param>
         /// <returns></returns>
-        public static Parameter GetParameter_InstanceOrType(Element element, string parameterName)
+        public static Parameter GetParameter_InstanceOrType(this Element element, string parameterName)
         {
             bool isType = false;
             return GetParameter_InstanceOrType(element, parameterName, ref isType);
@@ -359,7 +359,7 @@ namespace BelveTra.ElementUtils
         /// <param name="element"></param>
         /// <param name="parameterNames"></param>
         /// <returns></returns>
-        public static Parameter GetParameter_InstanceOrType(Element element, List<string> parameterNames)
+        public static Parameter GetParameter_InstanceOrType(this Element element, List<string> parameterNames)
         {
             try
             {
@@ -387,7 +387,7 @@ namespace BelveTra.ElementUtils
         /// <param name="element"></param>
         /// <param name="parameterName"></param>
         /// <returns></returns>
-        public static Parameter GetParameter_InstanceOrType(Element element, string parameterName, ref bool isType)
+        public static Parameter GetParameter_InstanceOrType(this Element element, string parameterName, ref bool isType)
         {
             try
             {
@@ -421,7 +421,7 @@ namespace BelveTra.ElementUtils
         /// <param name="element"></param>
         /// <param name="bic"></param>
         /// <returns></returns>
-        public static Parameter GetParameter_InstanceOrType(Element element, BuiltInParameter bic, ref bool isType)
+        public static Parameter GetParameter_InstanceOrType(this Element element, BuiltInParameter bic, ref bool isType)
         {
             try
             {
@@ -446,7 +446,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static object GetParameterValue(Element element, BuiltInParameter builtInParameter)
+        public static object GetParameterValue(this Element element, BuiltInParameter builtInParameter)
         {
             if (element != null && builtInParameter != BuiltInParameter.INVALID)
             {
@@ -536,7 +536,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
         
-        public static Element GetParameterValueAsElement(Element element, BuiltInParameter oBuiltInParameter)
+        public static Element GetParameterValueAsElement(this Element element, BuiltInParameter oBuiltInParameter)
         {
             Parameter p = element.get_Parameter(oBuiltInParameter);
 
@@ -565,7 +565,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static Element GetParameterValueAsElement(Element element, string parameterName)
+        public static Element GetParameterValueAsElement(this Element element, string parameterName)
         {
             Parameter p = GetParameter(element, parameterName);
 
@@ -741,7 +741,7 @@ namespace BelveTra.ElementUtils
             return defaultValue;
         }
 
-        public static double GetParameterValueAsDoubleNotNullable(Element oElement, BuiltInParameter paramName)
+        public static double GetParameterValueAsDoubleNotNullable(this Element oElement, BuiltInParameter paramName)
         {
             try
             {
@@ -1139,7 +1139,7 @@ namespace BelveTra.ElementUtils
         }
         #endregion
 
-        public static Parameter GetParameter(Element oBeam, List<string> parameterNames)
+        public static Parameter GetParameter(this Element oBeam, List<string> parameterNames)
         {
             try
             {
@@ -1372,7 +1372,7 @@ namespace BelveTra.ElementUtils
                 return false;
         }
 
-        public static bool SetParameterValue(Element element, BuiltInParameter builtInParameter, double value)
+        public static bool SetParameterValue(this Element element, BuiltInParameter builtInParameter, double value)
         {
             Parameter p = element.get_Parameter(builtInParameter);
             if (p != null)
@@ -2111,7 +2111,7 @@ namespace BelveTra.ElementUtils
             return "";
         }
 
-        public static string GetParameterValueString(Element element, string parameterName)
+        public static string GetParameterValueString(this Element element, string parameterName)
         {
             try
             {
@@ -2154,7 +2154,7 @@ namespace BelveTra.ElementUtils
             return "";
         }
 
-        public static string GetParameterValueString(Element element, BuiltInParameter builtInParameter)
+        public static string GetParameterValueString(this Element element, BuiltInParameter builtInParameter)
         {
             try
             {
@@ -2216,7 +2216,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static double GetParameterValueAsDoubleNotNullable(Element oElement, string paramName)
+        public static double GetParameterValueAsDoubleNotNullable(this Element oElement, string paramName)
         {
             try
             {
@@ -2321,7 +2321,7 @@ namespace BelveTra.ElementUtils
                 // converted to internal units.
                 if (MyUnit.IsValidUnitType(parameterType))
                 {
-                    MyUnit.ConvertToApiFromVisibleStringValue(value, doc, parameterType, out canBeAConvertedVisibleValue);
+                    MyUnit.ConvertToApiFromVisibleStringValue(value, doc, parameterType, ref canBeAConvertedVisibleValue);
                 }
 
                 if (!canBeAConvertedVisibleValue)
@@ -2394,7 +2394,7 @@ namespace BelveTra.ElementUtils
                 // The resource holds alternative names separated by ";". The first one that exists
                 // with Double storage wins. A match with another storage type is passed over, and
                 // the search continues.
-                string[] parameterNames = Resources.mlLength.Split(';');
+                string[] parameterNames = Properties.Resources.mlLength.Split(';');
                 Parameter p = null;
                 foreach (string parameterName in parameterNames)
                 {
@@ -2415,7 +2415,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
         #region PARAMETERS
-        public static Parameter GetParameter(Element element, Definition definition)
+        public static Parameter GetParameter(this Element element, Definition definition)
         {
             Parameter p = null;
             try
@@ -3044,7 +3044,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        public static ParameterSet ParametersSet(Element e)
+        public static ParameterSet ParametersSet(this Element e)
         {
             try
             {

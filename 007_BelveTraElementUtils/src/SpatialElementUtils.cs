@@ -18,7 +18,7 @@ namespace BelveTra.ElementUtils
     /// methods catch exceptions and return null, false, 0 or -1 instead of throwing, so callers
     /// must check the result.
     /// </summary>
-    public class SpatialElementUtils
+    public static class SpatialElementUtils
     {
         private static double _defaulHeight = 13.123359580052494;
 
@@ -542,7 +542,7 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// Uses 'nested' groups that stores info about subelement nested within topmost group
         /// </summary>
-        public static Room GetRoom(Element element, Boolean checkGroup, Boolean skipIfPhasesNull = false)
+        public static Room GetRoom(this Element element, Boolean checkGroup, Boolean skipIfPhasesNull = false)
         {
             // The lookup order is as follows. First, the host room id parameter. Next, for family
             // instances, the phased Room or FromRoom property, then the room at the bounding-box

@@ -21,7 +21,7 @@ namespace BelveTra.ElementUtils
                 ElementTransformUtils.RotateElement(document, elementToRotate, axis, angle);
                 // Regeneration happens only after a successful rotate, so geometry read afterwards
                 // reflects the new position.
-                if (regenerate) BelveTra.Utilities.DocumentRefreshUtils.RegenerateDocument(document);
+                if (regenerate) DocumentRefreshUtils.RegenerateDocument(document);
             }
             catch (Exception)
             {
@@ -33,7 +33,7 @@ namespace BelveTra.ElementUtils
             {
                 Document document = elementToRotate.Document;
                 ElementTransformUtils.RotateElement(document, elementToRotate.Id, axis, angle);
-                if (regenerate) BelveTra.Utilities.DocumentRefreshUtils.RegenerateDocument(document);
+                if (regenerate) DocumentRefreshUtils.RegenerateDocument(document);
             }
             catch (Exception)
             {
@@ -52,7 +52,7 @@ namespace BelveTra.ElementUtils
                     ids.Add(e.Id);
                 }
                 ElementTransformUtils.MoveElements(document, ids, translation);
-                if (regenerate) BelveTra.Utilities.DocumentRefreshUtils.RegenerateDocument(document);
+                if (regenerate) DocumentRefreshUtils.RegenerateDocument(document);
             }
             catch (Exception)
             {
@@ -130,7 +130,7 @@ namespace BelveTra.ElementUtils
             {
                 Document document = element.Document;
                 ElementTransformUtils.MoveElement(document, element.Id, translation);
-                if (regenerate) BelveTra.Utilities.DocumentRefreshUtils.RegenerateDocument(document);
+                if (regenerate) DocumentRefreshUtils.RegenerateDocument(document);
                 return true;
             }
             catch (Exception)

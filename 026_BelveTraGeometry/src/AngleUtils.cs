@@ -171,7 +171,7 @@ namespace BelveTra.Geometry
             return v1.AngleTo(vec);
         }
 
-        public static double GetAngleWithHorizontalPlain(Element element)
+        public static double GetAngleWithHorizontalPlain(this Element element)
         {
             Line location = LocationUtils.GetLocationCurveCurve(element) as Line;
             if (location != null)

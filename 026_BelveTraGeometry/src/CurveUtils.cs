@@ -872,7 +872,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// Tolerance is 0.001 in Z. A null or unbound curve gives null end points and throws here.
         /// </summary>
-        public static bool IsHorizontal(Curve curve)
+        public static bool IsHorizontal(this Curve curve)
         {
             var p0 = GetEndPoint(curve, 0);
             var p1 = GetEndPoint(curve, 1);
@@ -886,7 +886,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// Only lines can be reported vertical; arcs and splines always give false.
         /// </summary>
-        public static bool IsCurveVertical(Curve curve)
+        public static bool IsCurveVertical(this Curve curve)
         {
             try
             {
@@ -1357,7 +1357,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static double GetLength(Curve insertCurve)
+        public static double GetLength(this Curve insertCurve)
         {
             try
             {
@@ -1921,7 +1921,7 @@ namespace BelveTra.Geometry
         /// Returns the unit tangent at the point projected onto the arc. The parameter comes from
         /// the chord-based estimate in GetRawParameterByPoint. Returns null on failure.
         /// </summary>
-        public static XYZ GetArcTangetVectorAtPoint(Arc hostArc, XYZ pointOnArc)
+        public static XYZ GetArcTangetVectorAtPoint(this Arc hostArc, XYZ pointOnArc)
         {
             try
             {

@@ -10,7 +10,7 @@ namespace BelveTra.Geometry
     /// </summary>
     public static class GeometryObjectUtils
     {
-        public static GeometryElement GetGeometryElement(Element element, Autodesk.Revit.Creation.Application appCreate, bool computeReferences = false,
+        public static GeometryElement GetGeometryElement(this Element element, Autodesk.Revit.Creation.Application appCreate, bool computeReferences = false,
             bool includeNotVisible = false, ViewDetailLevel detailLevel = ViewDetailLevel.Fine, View view = null)
         {
             if (element == null) return null;
@@ -32,7 +32,7 @@ namespace BelveTra.Geometry
             return geometry.Any(g => g is GeometryInstance) ? ElementGeometryType.Instance : ElementGeometryType.Undefined;
         }
 
-        public static GeometryElement GetInstanceGeometryElementFromGeometryInstance(GeometryObject geometryObject) =>
+        public static GeometryElement GetInstanceGeometryElementFromGeometryInstance(this GeometryObject geometryObject) =>
             (geometryObject as GeometryInstance)?.GetInstanceGeometry();
 
         /// <summary>The symbol geometry of the instance; the transform to the model is handed back.</summary>

@@ -17,7 +17,7 @@ namespace BelveTra.Geometry
         #region curve and plane
 
         /// <summary>The intersection of the curve with the plane nearest to the curve's start, or null.</summary>
-        public static XYZ CurvePlaneIntersection(Curve curve, Plane plane, bool includeFacesOutSide = true)
+        public static XYZ CurvePlaneIntersection(this Curve curve, Plane plane, bool includeFacesOutSide = true)
         {
             var points = CurvePlaneIntersections(curve, plane, includeFacesOutSide);
             if (points.Count < 2 || !curve.IsBound) return points.FirstOrDefault();
@@ -227,14 +227,14 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static List<XYZ> GetIntersections(Curve curve, Face face) => FindIntersectionMethod(curve, face);
+        public static List<XYZ> GetIntersections(this Curve curve, Face face) => FindIntersectionMethod(curve, face);
 
         /// <summary>Every face crossed by the line, with the crossing point.</summary>
         public static List<Tuple<Face, XYZ>> GetIntersectingFaces(Line line, List<Face> faces) =>
             faces.SelectMany(f => FindIntersectionMethod(line, f).Select(p => Tuple.Create(f, p))).ToList();
 
         /// <summary>Points where the curve crosses the element's faces (in the model); the crossed faces are handed back, one per point.</summary>
-        public static List<XYZ> GetIntersections(Curve curve, Element element, ref List<Face> faces)
+        public static List<XYZ> GetIntersections(this Curve curve, Element element, ref List<Face> faces)
         {
             faces = new List<Face>();
             var points = new List<XYZ>();

@@ -93,7 +93,7 @@ namespace BelveTra.Geometry
             return NewLine(point, endPoint, true);
         }
 
-        public static XYZ GetLineMiddle(Line line)
+        public static XYZ GetLineMiddle(this Line line)
         {
             return PointUtils.GetLineMiddle(LineUtils.GetEndPoint(line, 0), LineUtils.GetEndPoint(line, 1));
         }
@@ -138,7 +138,7 @@ namespace BelveTra.Geometry
         /// The new line goes through NewLineBound, so the result is null if the lengthened line
         /// falls below the tolerance.
         /// </summary>
-        public static Line LengthenLine(Line sourceLine, double lengthenStart, double lengthenEnd)
+        public static Line LengthenLine(this Line sourceLine, double lengthenStart, double lengthenEnd)
         {
             // First save the start and end point
             XYZ pStart = LineUtils.GetEndPoint(sourceLine, 0);
@@ -239,7 +239,7 @@ namespace BelveTra.Geometry
         /// The end point takes the start point's Z, so the line is flattened onto the horizontal
         /// plane through the start. A vertical line collapses and gives null.
         /// </summary>
-        public static Line GetHorizontalLineFromStartPoint(Line line)
+        public static Line GetHorizontalLineFromStartPoint(this Line line)
         {
             var ep1 = LineUtils.GetEndPoint(line, 0);
             var ep2 = LineUtils.GetEndPoint(line, 1);

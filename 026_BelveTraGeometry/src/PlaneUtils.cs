@@ -8,7 +8,7 @@ using DB = Autodesk.Revit.DB;
 
 namespace BelveTra.Geometry
 {
-    public class PlaneUtils
+    public static class PlaneUtils
     {
         /// <summary>
         /// The default distance limit used by IsPointOnPlane and matched by several default
@@ -835,7 +835,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static Plane GetCurvePlane(Curve curve, XYZ normal)
+        public static Plane GetCurvePlane(this Curve curve, XYZ normal)
         {
             try
             {

@@ -112,7 +112,7 @@ public static class ProjectionUtils
         return GetPointProjected(line, point);
     }
 
-    public static XYZ? PointProjectionOnPlane(Plane p, XYZ? tp)
+    public static XYZ? PointProjectionOnPlane(this Plane p, XYZ? tp)
     {
         try { return PointProjectionOnPlane(p.Normal, p.Origin, tp); }
         catch { return null; }

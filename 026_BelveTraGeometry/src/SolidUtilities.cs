@@ -122,7 +122,7 @@ namespace BelveTra.Geometry
             catch { }
             return null;
         }
-        public static List<Solid> GetSolids(Element oElement, bool includeNotVisible = false)
+        public static List<Solid> GetSolids(this Element oElement, bool includeNotVisible = false)
         {
             GeometryElement geometryElement = GeometryObjectUtils.GetGeometryElement(oElement, null, true, includeNotVisible: includeNotVisible);
             return GetSolids(geometryElement);

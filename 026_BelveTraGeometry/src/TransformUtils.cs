@@ -579,7 +579,7 @@ namespace BelveTra.Geometry
             }
             return input;
         }
-        public static XYZ TransformPointByProjectLocation(XYZ point, Document doc, bool inverseTransform)
+        public static XYZ TransformPointByProjectLocation(XYZ point, Document doc, bool inverseTransform = false)
         {
             try
             {

@@ -101,7 +101,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static XYZ GetVectorOfCurveByToPositiveDirection(Curve curve)
+        public static XYZ GetVectorOfCurveByToPositiveDirection(this Curve curve)
         {
             try
             {
@@ -256,7 +256,7 @@ namespace BelveTra.Geometry
         /// Only |Z| &lt; 0.001 is checked. That is an angle test only for unit vectors, so a long
         /// vector can pass while sloped.
         /// </summary>
-        public static bool IsHorizontal(XYZ vector)
+        public static bool IsHorizontal(this XYZ vector)
         {
             try
             {
@@ -283,7 +283,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static XYZ GetFamilyInstanceCrossProduct(FamilyInstance familyInstance)
+        public static XYZ GetFamilyInstanceCrossProduct(this FamilyInstance familyInstance)
         {
             try
             {
@@ -617,7 +617,7 @@ namespace BelveTra.Geometry
         /// For a non-vertical location line, vectorX = main × Z is horizontal, and vectorY =
         /// vectorX × main lies in the vertical plane of the line. A vertical line leaves both null.
         /// </summary>
-        public static void GetVectorsOfElementCrossSection(Element element, out XYZ vectorX, out XYZ vectorY)
+        public static void GetVectorsOfElementCrossSection(Element element, ref XYZ vectorX, ref XYZ vectorY)
         {
             vectorX = vectorY = null;
             try

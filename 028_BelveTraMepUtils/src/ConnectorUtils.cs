@@ -11,7 +11,7 @@ using BelveTra.Geometry;
 
 namespace BelveTra.MepUtils
 {
-    public class ConnectorUtils
+    public static class ConnectorUtils
     {
         /// <summary>
         /// Получить все остальные коннекторы, находящиеся на той же точке где находится текущий коннектор.
@@ -184,7 +184,7 @@ namespace BelveTra.MepUtils
         /// connector goes into the first group holding any collinear member. Opposite-facing
         /// connectors count as collinear only if IsCollinearVectors treats them so.
         /// </summary>
-        public static List<List<Connector>> GetConnectorsCollinear(FamilyInstance familyInstance)
+        public static List<List<Connector>> GetConnectorsCollinear(this FamilyInstance familyInstance)
         {
             try
             {

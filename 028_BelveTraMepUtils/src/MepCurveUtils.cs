@@ -37,7 +37,7 @@ namespace BelveTra.MepUtils
                 {
                     // The display text is produced per size in the document's units, so the same
                     // pipe type can show different labels in different documents.
-                    string displayValue = MyUnit.ConvertPipeSizeFromApiToVisibleStringValue(el.NominalDiameter, doc);
+                    string displayValue = MyUnit.ConvertPipeSizeFromApiToVisibleStringValue(el.NominalDiameter, doc, true);
                     table.Rows.Add(el.NominalDiameter.ToString(), displayValue);
                 }
                 return table;

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using BelveTra.ElementUtils;
+using BelveTra.MepUtils.MepExtensionMethods;
 using System.Collections.Generic;
 using System.Linq;
 using System;

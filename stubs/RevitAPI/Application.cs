@@ -10,6 +10,14 @@ namespace Autodesk.Revit.ApplicationServices
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
         /// <summary>The open documents: the project and the models loaded as its links.</summary>
         public Autodesk.Revit.DB.DocumentSet Documents { get; } = new Autodesk.Revit.DB.DocumentSet();
+        /// <summary>The open document with that path, or a new (empty) document opened from it.</summary>
+        public Autodesk.Revit.DB.Document OpenDocumentFile(string filePath)
+        {
+            foreach (Autodesk.Revit.DB.Document d in Documents) if (d.PathName == filePath) return d;
+            var document = new Autodesk.Revit.DB.Document(System.IO.Path.GetFileNameWithoutExtension(filePath)) { PathName = filePath };
+            Documents.Insert(document);
+            return document;
+        }
     }
 }
 
@@ -19,5 +27,6 @@ namespace Autodesk.Revit.Creation
     {
         internal Application() { }
         public Autodesk.Revit.DB.Options NewGeometryOptions() => new Autodesk.Revit.DB.Options();
+        public Autodesk.Revit.DB.CategorySet NewCategorySet() => new Autodesk.Revit.DB.CategorySet();
     }
 }

@@ -3,6 +3,11 @@ namespace Autodesk.Revit.DB
 {
     public enum BuiltInCategory
     {
+        OST_Cornices = -2900039,
+        OST_Cameras = -2900040,
+        OST_StructuralFoundation = -2900034,
+        OST_Ceilings = -2900035,
+        OST_StructConnections = -2900033,
         INVALID = -1,
         OST_Walls = -2000011,
         OST_Floors = -2000032,
@@ -36,5 +41,8 @@ namespace Autodesk.Revit.DB
         OST_DuctSystem = -2008015,
         OST_ConnectorElem = -2000072,
         OST_RvtLinks = -2001352,
+        OST_RoomSeparationLines = -2000066,
+        OST_MEPSpaceSeparationLines = -2003603,
+        OST_ElemParamAssemblyViewNamingInstances = -2000990,
     }
 }

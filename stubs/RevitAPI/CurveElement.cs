@@ -1,5 +1,8 @@
 // Stand-in for the Revit host (RevitAPI): model curves drawn on a sketch plane (Document.Create.NewModelCurve adds them),
 // and the sketch plane itself.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public class SketchPlane : Element
@@ -21,6 +24,8 @@ namespace Autodesk.Revit.DB
         public Curve GeometryCurve { get; set; }
         public SketchPlane SketchPlane { get; set; }
         public Element LineStyle { get; set; }
+        /// <summary>The graphics styles the curve may take: the document's line styles.</summary>
+        public ICollection<ElementId> GetLineStyleIds() => Document.Elements.Where(e => e.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Lines && e != this && !(e is CurveElement)).Select(e => e.Id).ToList();
     }
 
     public class ModelCurve : CurveElement

@@ -29,6 +29,7 @@ namespace Autodesk.Revit.DB
         public Autodesk.Revit.Creation.FamilyItemFactory FamilyCreate => IsFamilyDocument ? new Autodesk.Revit.Creation.FamilyItemFactory(this) : null;
         public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
         public View ActiveView { get; set; }
+        public void AutoJoinElements() { }
 
         /// <summary>Every element in the order it was added (the stand-in's own view of the model).</summary>
         public IEnumerable<Element> Elements => _elements.Values;
@@ -60,6 +61,11 @@ namespace Autodesk.Revit.DB
 
         public void Regenerate() { }
 
+        /// <summary>The first type of the group in the document (the stand-in keeps no separate default).</summary>
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup group) =>
+            Elements.FirstOrDefault(e => group == ElementTypeGroup.TextNoteType ? e is TextNoteType
+                : e is DimensionType d && d.StyleType == DimensionStyleType.Linear)?.Id ?? ElementId.InvalidElementId;
+
         public bool IsValidObject => true;
 
         private Units _units = new Units(UnitSystem.Metric);
@@ -88,6 +94,7 @@ namespace Autodesk.Revit.DB
 
         public int Size => _items.Count;
         public Category get_Item(BuiltInCategory category) => _items.TryGetValue(category, out var c) ? c : null;
+        [System.Runtime.CompilerServices.IndexerName("Items")] public Category this[BuiltInCategory category] => get_Item(category);
         public Category get_Item(string name) => _items.Values.FirstOrDefault(c => c.Name == name);
         public IEnumerator<Category> GetEnumerator() => _items.Values.GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

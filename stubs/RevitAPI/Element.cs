@@ -7,7 +7,7 @@ namespace Autodesk.Revit.DB
 {
     public class Element
     {
-        private readonly List<Parameter> _parameters = new List<Parameter>();
+        private List<Parameter> _parameters = new List<Parameter>();
 
         public Element(Document document)
         {
@@ -22,22 +22,41 @@ namespace Autodesk.Revit.DB
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
-        public string UniqueId { get; } = System.Guid.NewGuid().ToString();
+        public string UniqueId { get; private set; } = System.Guid.NewGuid().ToString();
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
+        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
+        public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
+        public ElementId DemolishedPhaseId { get; set; } = ElementId.InvalidElementId;
+        public ElementId ChangeTypeId(ElementId typeId) { TypeId = typeId; return typeId; }
+        public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
         private Location _location;
         public Location Location { get => _location; internal set { _location = value; if (value != null) value.Element = this; } }
 
         public virtual ElementId GetTypeId() => TypeId;
 
         /// <summary>The element's geometry objects (the stand-in's way of giving it some); get_Geometry hands them out.</summary>
-        public List<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
+        public List<GeometryObject> GeometryObjects { get; private set; } = new List<GeometryObject>();
+
+        /// <summary>A copy of the element (own unique id, parameters, location and geometry list) added to its document.</summary>
+        internal Element CopyInDocument()
+        {
+            var copy = (Element)MemberwiseClone();
+            copy.UniqueId = System.Guid.NewGuid().ToString();
+            copy._parameters = new List<Parameter>();
+            foreach (var p in _parameters) copy.AddParameter(p.Copy());
+            copy.GeometryObjects = GeometryObjects.ToList();
+            copy.Location = Location is LocationPoint lp ? new LocationPoint(lp.Point) { Rotation = lp.Rotation }
+                : Location is LocationCurve lc ? new LocationCurve(lc.Curve.Clone()) : (Location)null;
+            Document.AddElement(copy);
+            return copy;
+        }
         public virtual GeometryElement get_Geometry(Options options) => GeometryObjects.Count == 0 ? null : new GeometryElement(GeometryObjects);
 
         /// <summary>Elements that hang on this one: instances it hosts and parts made from it.</summary>
         public IList<ElementId> GetDependentElements(ElementFilter filter) =>
             Document.Elements.Where(e => (e is FamilyInstance fi && fi.Host == this) || (e is Part p && p.GetSourceElementIds().Any(s => s.HostElementId == Id)))
                 .Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList();
-        public BoundingBoxXYZ get_BoundingBox(View view) => get_Geometry(null)?.GetBoundingBox();
+        public virtual BoundingBoxXYZ get_BoundingBox(View view) => get_Geometry(null)?.GetBoundingBox();
         public GeometryObject GetGeometryObjectFromReference(Reference reference) => reference?.ElementId == Id ? reference.GeometryObject : null;
 
         public ParameterSet Parameters
@@ -52,11 +71,18 @@ namespace Autodesk.Revit.DB
 
         public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
 
+        public IList<Parameter> GetParameters(string name) =>
+            _parameters.Where(p => p.Definition.Name == name).ToList();
+
         public Parameter LookupParameter(string name) =>
             _parameters.FirstOrDefault(p => p.Definition.Name == name);
 
         public Parameter get_Parameter(BuiltInParameter parameterId) =>
             _parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == parameterId);
+
+        public Parameter get_Parameter(Definition definition) =>
+            _parameters.FirstOrDefault(p => p.Definition == definition) ??
+            (definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID ? get_Parameter(d.BuiltInParameter) : null);
 
         public Parameter get_Parameter(System.Guid guid) =>
             _parameters.FirstOrDefault(p => p.GUID == guid);

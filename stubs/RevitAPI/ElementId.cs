@@ -9,6 +9,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId(int id) { IntegerValue = id; }
         public ElementId(long id) { IntegerValue = (int)id; }
+        public ElementId(BuiltInParameter parameterId) { IntegerValue = (int)parameterId; }
+        public ElementId(BuiltInCategory categoryId) { IntegerValue = (int)categoryId; }
 
         public int IntegerValue { get; }
         public long Value => IntegerValue;

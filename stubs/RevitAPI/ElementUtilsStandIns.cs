@@ -20,12 +20,39 @@ namespace Autodesk.Revit.DB
             foreach (var id in elementsToMove) MoveElement(document, id, translation);
         }
 
+        public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation)
+        {
+            var copy = document.GetElement(elementToCopy).CopyInDocument();
+            MoveElement(document, copy.Id, translation);
+            return new List<ElementId> { copy.Id };
+        }
+
         public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle)
         {
             var e = document.GetElement(elementToRotate);
             e.Location?.Rotate(axis, angle);
             if (e is Instance i && !(e.Location is LocationPoint)) i.Transform = Location.RotationAbout(axis, angle).Multiply(i.Transform);
         }
+    }
+
+    public enum ArrayAnchorMember { Second = 0, Last = 1 }
+
+    /// <summary>Arrays: copies of elements in a row (the translation reaches the second copy, or the last one).</summary>
+    public static class LinearArray
+    {
+        public static ICollection<ElementId> ArrayElementsWithoutAssociation(Document document, View view, ICollection<ElementId> ids, int count,
+            XYZ translationToAnchorMember, ArrayAnchorMember anchorMember)
+        {
+            var step = anchorMember == ArrayAnchorMember.Last ? translationToAnchorMember / (count - 1) : translationToAnchorMember;
+            var result = new List<ElementId>();
+            for (int i = 1; i < count; i++)
+                foreach (var id in ids) result.AddRange(ElementTransformUtils.CopyElement(document, id, step * i));
+            return result;
+        }
+
+        public static ICollection<ElementId> ArrayElementWithoutAssociation(Document document, View view, ElementId id, int count,
+            XYZ translationToAnchorMember, ArrayAnchorMember anchorMember) =>
+            ArrayElementsWithoutAssociation(document, view, new List<ElementId> { id }, count, translationToAnchorMember, anchorMember);
     }
 
     public enum ShellLayerType { Exterior = 1, Interior = 2 }

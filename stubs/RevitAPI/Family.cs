@@ -1,7 +1,16 @@
 // Stand-in for the Revit host (RevitAPI): a loaded family and its types (FamilySymbol). Loading a
 // family file is not played here: the host stand-in makes them from its model file.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
+    public enum FamilyPlacementType { Invalid = -1, OneLevelBased = 0, OneLevelBasedHosted = 1, TwoLevelsBased = 2, ViewBased = 3, WorkPlaneBased = 4, CurveBased = 5, CurveBasedDetail = 6, CurveDrivenStructural = 7, Adaptive = 8 }
+
+    public enum FamilyHostingBehavior { None = 0, NotHosted = None, Wall = 1, Floor = 2, Ceiling = 3, Roof = 4, Face = 5 }
+
+    public enum ViewDiscipline { Architectural = 1, Structural = 2, Mechanical = 4, Electrical = 8, Plumbing = 16, Coordination = 4095 }
+
     public class Family : Element
     {
         public Family(Document document, string name, BuiltInCategory category) : base(document)
@@ -12,6 +21,10 @@ namespace Autodesk.Revit.DB
         }
 
         public Category FamilyCategory { get; }
+        public FamilyPlacementType FamilyPlacementType { get; set; } = FamilyPlacementType.OneLevelBased;
+        public FamilyHostingBehavior HostingBehavior { get; set; } = FamilyHostingBehavior.None;
+        public ISet<ElementId> GetFamilySymbolIds() =>
+            new HashSet<ElementId>(Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
     }
 
     public class FamilySymbol : ElementType

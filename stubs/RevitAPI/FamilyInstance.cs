@@ -6,7 +6,7 @@ using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.DB
 {
-    public class FamilyInstance : Instance
+    public partial class FamilyInstance : Instance
     {
         internal FamilyInstance(Document document, FamilySymbol symbol, Location location, Level level, Element host, StructuralType structuralType) : base(document)
         {
@@ -45,7 +45,15 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Its own geometry when it has some, else its type's geometry placed by its transform.</summary>
         public override GeometryElement get_Geometry(Options options) =>
-            base.get_Geometry(options) ?? (Symbol?.GeometryObjects.Count > 0 ? new GeometryElement(new[] { new GeometryInstance(new GeometryElement(Symbol.GeometryObjects), GetTransform()) }) : null);
+            base.get_Geometry(options) ?? (Symbol?.GeometryObjects.Count > 0 ? new GeometryElement(new[] { new GeometryInstance(new GeometryElement(Symbol.GeometryObjects), GetTransform()) { Symbol = Symbol } }) : null);
+
+        /// <summary>The face the instance is hosted on; the stand-in's instances are hosted on none.</summary>
+        public Reference HostFace => null;
+        /// <summary>Room calculation points of the family; the stand-in's families define none.</summary>
+        public bool HasSpatialElementCalculationPoint => false;
+        public bool HasSpatialElementFromToCalculationPoints => false;
+        public XYZ GetSpatialElementCalculationPoint() => null;
+        public IList<XYZ> GetSpatialElementFromToCalculationPoints() => null;
 
         public GeometryElement GetOriginalGeometry(Options options) =>
             Symbol?.GeometryObjects.Count > 0 ? new GeometryElement(Symbol.GeometryObjects).GetTransformed(GetTransform()) : null;
@@ -53,6 +61,21 @@ namespace Autodesk.Revit.DB
         /// <summary>Named references of the family; the stand-in's families define none.</summary>
         public IList<Reference> GetReferences(FamilyInstanceReferenceType referenceType) => new List<Reference>();
         public Reference GetReferenceByName(string name) => null;
+
+        /// <summary>Nested instances: the stand-in's families nest none.</summary>
+        public ICollection<ElementId> GetSubComponentIds() => new List<ElementId>();
+        public bool CanHaveTypeAssigned() => true;
+        public bool FacingFlipped { get; private set; }
+        public bool HandFlipped { get; private set; }
+        public bool CanFlipFacing => true;
+        public bool CanFlipHand => true;
+        public bool flipFacing() { FacingFlipped = !FacingFlipped; return true; }
+        public bool flipHand() { HandFlipped = !HandFlipped; return true; }
+        public StructuralInstanceUsage StructuralUsage { get; set; } = StructuralInstanceUsage.Undefined;
+
+        /// <summary>End extensions of framing along a curve; null for instances placed at a point.</summary>
+        public IExtension ExtensionUtility => Location is LocationCurve ? _extension ?? (_extension = new FramingExtension()) : null;
+        private IExtension _extension;
 
         private readonly HashSet<ElementId> _copingIds = new HashSet<ElementId>();
         public ICollection<ElementId> GetCopingIds() => _copingIds.ToList();
@@ -63,7 +86,44 @@ namespace Autodesk.Revit.DB
     }
 }
 
+namespace Autodesk.Revit.DB
+{
+    public interface IExtension
+    {
+        bool get_Extended(int end);
+        void set_Extended(int end, bool extended);
+        double get_Extension(int end);
+        void set_Extension(int end, double extension);
+        bool get_IsMiterLocked(int end);
+        void set_IsMiterLocked(int end, bool locked);
+    }
+
+    internal class FramingExtension : IExtension
+    {
+        private readonly bool[] _extended = new bool[2], _miter = new bool[2];
+        private readonly double[] _extension = new double[2];
+        public bool get_Extended(int end) => _extended[end];
+        public void set_Extended(int end, bool extended) => _extended[end] = extended;
+        public double get_Extension(int end) => _extension[end];
+        public void set_Extension(int end, double extension) => _extension[end] = extension;
+        public bool get_IsMiterLocked(int end) => _miter[end];
+        public void set_IsMiterLocked(int end, bool locked) => _miter[end] = locked;
+    }
+}
+
 namespace Autodesk.Revit.DB.Structure
 {
+    public enum StructuralInstanceUsage { Undefined = -1, Wall = 0, Column = 1, Girder = 2, Joist = 3, Purlin = 4, Brace = 5, HorizontalBracing = 6, KickerBracing = 7, Other = 8, TrussChord = 9, TrussWeb = 10, Automatic = 11 }
+
+    /// <summary>Whether framing ends join others; kept per instance end in memory.</summary>
+    public static class StructuralFramingUtils
+    {
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<FamilyInstance, bool[]> Disallowed =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<FamilyInstance, bool[]>();
+        public static bool IsJoinAllowedAtEnd(FamilyInstance familyInstance, int end) => !Disallowed.GetValue(familyInstance, _ => new bool[2])[end];
+        public static void DisallowJoinAtEnd(FamilyInstance familyInstance, int end) => Disallowed.GetValue(familyInstance, _ => new bool[2])[end] = true;
+        public static void AllowJoinAtEnd(FamilyInstance familyInstance, int end) => Disallowed.GetValue(familyInstance, _ => new bool[2])[end] = false;
+    }
+
     public enum StructuralType { NonStructural = 0, Beam = 1, Brace = 2, Column = 3, Footing = 4, UnknownFraming = 5 }
 }

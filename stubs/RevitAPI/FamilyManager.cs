@@ -14,5 +14,6 @@ namespace Autodesk.Revit.DB
         public int? AsInteger(FamilyParameter parameter) => Values.TryGetValue(parameter, out var v) && v is int i ? i : (int?)null;
         public string AsString(FamilyParameter parameter) => Values.TryGetValue(parameter, out var v) ? v as string : null;
         public ElementId AsElementId(FamilyParameter parameter) => Values.TryGetValue(parameter, out var v) ? v as ElementId : null;
+        public string AsValueString(FamilyParameter parameter) => Values.TryGetValue(parameter, out var v) ? v?.ToString() : null;
     }
 }

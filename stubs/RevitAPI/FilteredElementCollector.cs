@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class FilteredElementCollector : IEnumerable<Element>
+    public class FilteredElementCollector : IEnumerable<Element>, IDisposable
     {
         private IEnumerable<Element> _items;
 
@@ -29,6 +29,7 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector WhereElementIsElementType() => Where(e => e is ElementType);
         public FilteredElementCollector Excluding(ICollection<ElementId> ids) => Where(e => !ids.Contains(e.Id));
         public FilteredElementCollector WherePasses(ElementFilter filter) => Where(filter.PassesFilter);
+        public FilteredElementCollector WhereElementIsCurveDriven() => Where(e => e.Location is LocationCurve);
 
         public IList<Element> ToElements() => _items.ToList();
         public ICollection<ElementId> ToElementIds() => _items.Select(e => e.Id).ToList();
@@ -37,6 +38,7 @@ namespace Autodesk.Revit.DB
         public int GetElementCount() => _items.Count();
 
         public IEnumerator<Element> GetEnumerator() => _items.GetEnumerator();
+        public void Dispose() { }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

@@ -6,9 +6,97 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public abstract class ElementFilter
+    public abstract class ElementFilter : IDisposable
     {
         public abstract bool PassesFilter(Element element);
+        public void Dispose() { }
+    }
+
+    public class LogicalOrFilter : ElementFilter
+    {
+        private readonly List<ElementFilter> _filters;
+        public LogicalOrFilter(IList<ElementFilter> filters) { _filters = filters.ToList(); }
+        public override bool PassesFilter(Element element) => _filters.Any(f => f.PassesFilter(element));
+    }
+
+    public class LogicalAndFilter : ElementFilter
+    {
+        private readonly List<ElementFilter> _filters;
+        public LogicalAndFilter(IList<ElementFilter> filters) { _filters = filters.ToList(); }
+        public override bool PassesFilter(Element element) => _filters.All(f => f.PassesFilter(element));
+    }
+
+    /// <summary>Passes element types, or (inverted) everything but element types.</summary>
+    public class ElementIsElementTypeFilter : ElementFilter
+    {
+        private readonly bool _inverted;
+        public ElementIsElementTypeFilter() : this(false) { }
+        public ElementIsElementTypeFilter(bool inverted) { _inverted = inverted; }
+        public override bool PassesFilter(Element element) => (element is ElementType) != _inverted;
+    }
+
+    public class ElementMulticategoryFilter : ElementFilter
+    {
+        private readonly HashSet<int> _categories; private readonly bool _inverted;
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) : this(categories, false) { }
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) { _categories = new HashSet<int>(categories.Select(c => (int)c)); _inverted = inverted; }
+        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) { _categories = new HashSet<int>(categoryIds.Select(c => c.IntegerValue)); }
+        public override bool PassesFilter(Element element) => (element.Category != null && _categories.Contains(element.Category.Id.IntegerValue)) != _inverted;
+    }
+
+    public class ElementCategoryFilter : ElementFilter
+    {
+        private readonly int _category; private readonly bool _inverted;
+        public ElementCategoryFilter(BuiltInCategory category) : this(category, false) { }
+        public ElementCategoryFilter(BuiltInCategory category, bool inverted) { _category = (int)category; _inverted = inverted; }
+        public ElementCategoryFilter(ElementId categoryId) { _category = categoryId.IntegerValue; }
+        public override bool PassesFilter(Element element) => (element.Category?.Id.IntegerValue == _category) != _inverted;
+    }
+
+    /// <summary>Where a parameter's value passes rules.</summary>
+    public class ElementParameterFilter : ElementFilter
+    {
+        private readonly List<FilterRule> _rules; private readonly bool _inverted;
+        public ElementParameterFilter(FilterRule rule) : this(new List<FilterRule> { rule }, false) { }
+        public ElementParameterFilter(FilterRule rule, bool inverted) : this(new List<FilterRule> { rule }, inverted) { }
+        public ElementParameterFilter(IList<FilterRule> rules, bool inverted = false) { _rules = rules.ToList(); _inverted = inverted; }
+        public override bool PassesFilter(Element element) => _rules.All(r => r.Passes(element)) != _inverted;
+    }
+
+    public abstract class FilterRule
+    {
+        internal abstract bool Passes(Element element);
+    }
+
+    public class ParameterValueProvider
+    {
+        public ParameterValueProvider(ElementId parameter) { Parameter = parameter; }
+        public ElementId Parameter { get; }
+        internal Parameter Find(Element e) => e.Parameters.Cast<Parameter>().FirstOrDefault(p => p.Id == Parameter);
+    }
+
+    public abstract class FilterStringRuleEvaluator
+    {
+        internal abstract bool Evaluate(string value, string ruleString, bool caseSensitive);
+    }
+
+    public class FilterStringEquals : FilterStringRuleEvaluator
+    {
+        internal override bool Evaluate(string value, string ruleString, bool caseSensitive) =>
+            string.Equals(value, ruleString, caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
+    }
+
+    public class FilterStringRule : FilterRule
+    {
+        private readonly ParameterValueProvider _provider; private readonly FilterStringRuleEvaluator _evaluator; private readonly string _value; private readonly bool _caseSensitive;
+        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString, bool caseSensitive)
+        { _provider = valueProvider; _evaluator = evaluator; _value = ruleString; _caseSensitive = caseSensitive; }
+        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString) : this(valueProvider, evaluator, ruleString, false) { }
+        internal override bool Passes(Element element)
+        {
+            var p = _provider.Find(element);
+            return p != null && _evaluator.Evaluate(p.AsString() ?? p.AsValueString(), _value, _caseSensitive);
+        }
     }
 
     public class ElementClassFilter : ElementFilter

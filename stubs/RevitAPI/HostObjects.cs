@@ -12,11 +12,17 @@ namespace Autodesk.Revit.DB
         public CeilingAndFloor(Document document) : base(document) { }
     }
 
+    public class Ceiling : CeilingAndFloor
+    {
+        public Ceiling(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Ceilings); }
+    }
+
     public class Floor : CeilingAndFloor
     {
         public Floor(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Floors); }
 
         public double SpanDirectionAngle { get; set; }
+        public FloorType FloorType => Document.GetElement(TypeId) as FloorType;
 
         private PlanarFace FaceAbove(XYZ point, FloorFace side) =>
             GeometryObjects.OfType<Solid>().SelectMany(s => s.Faces.Cast<Face>()).OfType<PlanarFace>()
@@ -37,6 +43,17 @@ namespace Autodesk.Revit.DB
     public class RoofBase : HostObject
     {
         public RoofBase(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Roofs); }
+        public RoofType RoofType => Document.GetElement(TypeId) as RoofType;
+    }
+
+    public class FloorType : HostObjAttributes
+    {
+        public FloorType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Floors); }
+    }
+
+    public class RoofType : HostObjAttributes
+    {
+        public RoofType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Roofs); }
     }
 
     public class FootPrintRoof : RoofBase
@@ -52,6 +69,47 @@ namespace Autodesk.Revit.DB
         public ElementId LinkInstanceId => ElementId.InvalidElementId;
     }
 
+    /// <summary>The element that makes the parts of its source elements.</summary>
+    public class PartMaker : Element
+    {
+        internal PartMaker(Document document, ICollection<ElementId> sources) : base(document) { Sources = sources.ToList(); }
+        internal List<ElementId> Sources { get; }
+        public ICollection<LinkElementId> GetSourceElementIds() => Sources.Select(id => new LinkElementId(id)).ToList();
+    }
+
+    /// <summary>Parts: CreateParts makes one part per source element, with a part maker; parts can be divided further.</summary>
+    public static class PartUtils
+    {
+        public static bool AreElementsValidForCreateParts(Document document, ICollection<ElementId> elementIds) =>
+            elementIds.All(id => document.GetElement(id) is HostObject || document.GetElement(id) is Part);
+
+        public static void CreateParts(Document document, ICollection<ElementId> elementIds)
+        {
+            new PartMaker(document, elementIds);
+            foreach (var id in elementIds)
+            {
+                var source = document.GetElement(id);
+                var part = new Part(document, new[] { id });
+                part.GeometryObjects.AddRange(source.GeometryObjects);
+            }
+        }
+
+        public static PartMaker GetAssociatedPartMaker(Document document, ElementId elementId) =>
+            document.Elements.OfType<PartMaker>().FirstOrDefault(m => m.Sources.Contains(elementId));
+
+        public static bool HasAssociatedParts(Document document, ElementId elementId) => GetAssociatedParts(document, elementId, false, false).Count > 0;
+
+        /// <summary>The parts made from the element, and (with includeAllChildren) the parts made from those.</summary>
+        public static ICollection<ElementId> GetAssociatedParts(Document document, ElementId elementId, bool includePartsWithAssociatedParts, bool includeAllChildren)
+        {
+            var direct = document.Elements.OfType<Part>().Where(p => p.GetSourceElementIds().Any(s => s.HostElementId == elementId)).Select(p => p.Id).ToList();
+            var result = direct.Where(id => includePartsWithAssociatedParts || !HasAssociatedParts(document, id)).ToList();
+            if (includeAllChildren)
+                foreach (var id in direct) result.AddRange(GetAssociatedParts(document, id, includePartsWithAssociatedParts, true));
+            return result;
+        }
+    }
+
     public class Part : Element
     {
         private readonly List<LinkElementId> _sources;
@@ -63,5 +121,7 @@ namespace Autodesk.Revit.DB
         }
 
         public ICollection<LinkElementId> GetSourceElementIds() => _sources.ToList();
+        /// <summary>Gives the part back the shape of its source (drops its own shape edits).</summary>
+        public void ResetPartShape() { }
     }
 }

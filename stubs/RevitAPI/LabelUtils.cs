@@ -5,6 +5,9 @@ namespace Autodesk.Revit.DB
     public static class LabelUtils
     {
         public static string GetLabelForUnit(ForgeTypeId unitTypeId) => UnitTypeId.Info(unitTypeId).Label;
+
+        /// <summary>The user-visible name of a built-in parameter: here its id's name.</summary>
+        public static string GetLabelFor(BuiltInParameter parameterId) => parameterId.ToString();
         public static string GetLabelForSymbol(ForgeTypeId symbolTypeId) => UnitTypeId.SymbolLabel(symbolTypeId);
         public static string GetLabelForSpec(ForgeTypeId specTypeId) =>
             SpecTypeId.Info(specTypeId)?.Label ?? throw new System.ArgumentException("Not a spec.", nameof(specTypeId));

@@ -13,16 +13,35 @@ namespace Autodesk.Revit.DB
         /// <summary>The spec of the values (the stand-in's way of giving a definition one).</summary>
         public ForgeTypeId DataType { get; set; } = new ForgeTypeId();
         public ForgeTypeId GetDataType() => DataType;
+        /// <summary>The parameter group the definition shows under.</summary>
+        public ForgeTypeId GroupTypeId { get; set; } = new ForgeTypeId();
+        public ForgeTypeId GetGroupTypeId() => GroupTypeId;
     }
 
     public class InternalDefinition : Definition
     {
         public BuiltInParameter BuiltInParameter { get; set; } = BuiltInParameter.INVALID;
+        public bool Visible { get; set; } = true;
+        public bool VariesAcrossGroups { get; private set; }
+        public ICollection<ElementId> SetAllowVaryBetweenGroups(Document document, bool allowVaryBetweenGroups)
+        {
+            VariesAcrossGroups = allowVaryBetweenGroups;
+            return new List<ElementId>();
+        }
+    }
+
+    /// <summary>A shared parameter's definition from a shared parameter file.</summary>
+    public class ExternalDefinition : Definition
+    {
+        public Guid GUID { get; set; }
+        public bool Visible { get; set; } = true;
+        public string Description { get; set; } = string.Empty;
     }
 
     public class Parameter
     {
         private object _value;
+        internal Parameter Copy() => new Parameter(Definition, StorageType, _value) { GUID = GUID, IsReadOnly = IsReadOnly };
 
         public Parameter(string name, StorageType storageType, object value = null)
             : this(new InternalDefinition { Name = name }, storageType, value) { }
@@ -61,6 +80,18 @@ namespace Autodesk.Revit.DB
         public bool Set(string value) => SetValue(StorageType.String, value);
         public bool Set(ElementId value) => SetValue(StorageType.ElementId, value);
 
+        /// <summary>Reads the text as a number for numeric parameters (internal units), as is for text.</summary>
+        public bool SetValueString(string valueString)
+        {
+            switch (StorageType)
+            {
+                case StorageType.Double: return double.TryParse(valueString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out var d) && Set(d);
+                case StorageType.Integer: return int.TryParse(valueString, out var i) && Set(i);
+                case StorageType.String: return Set(valueString);
+                default: return false;
+            }
+        }
+
         private bool SetValue(StorageType type, object value)
         {
             if (IsReadOnly || type != StorageType)
@@ -68,6 +99,20 @@ namespace Autodesk.Revit.DB
             _value = value;
             return true;
         }
+    }
+
+    public abstract class ParameterValue { }
+
+    public class StringParameterValue : ParameterValue
+    {
+        public StringParameterValue(string value) { Value = value; }
+        public string Value { get; set; }
+    }
+
+    public class DoubleParameterValue : ParameterValue
+    {
+        public DoubleParameterValue(double value) { Value = value; }
+        public double Value { get; set; }
     }
 
     public class ParameterSet : IEnumerable

@@ -9,6 +9,8 @@ namespace Autodesk.Revit.DB
         internal GeometryObject GeometryObject { get; }
         public ElementId ElementId { get; }
         public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;
+        /// <summary>The picked point, for a reference the user picked.</summary>
+        public XYZ GlobalPoint { get; set; }
         /// <summary>The element's unique id, and the index of the geometry object among the element's when there is one.</summary>
         public string ConvertToStableRepresentation(Document document)
         {

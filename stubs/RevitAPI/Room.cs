@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class SpatialElement : Element
+    public partial class SpatialElement : Element
     {
         public SpatialElement(Document document) : base(document) { }
 
@@ -30,7 +30,7 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Architecture
 {
-    public class Room : SpatialElement
+    public partial class Room : SpatialElement
     {
         public Room(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Rooms); }
 
@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB.Architecture
 
 namespace Autodesk.Revit.DB.Mechanical
 {
-    public class Space : SpatialElement
+    public partial class Space : SpatialElement
     {
         public Space(Document document, IEnumerable<Curve> boundary, double baseElevation, double height) : base(document)
         {

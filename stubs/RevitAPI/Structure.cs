@@ -40,6 +40,8 @@ namespace Autodesk.Revit.DB.Structure
             _members.TryGetValue(elementId, out var t) ? new TrussMemberInfo { hostTrussId = Id, memberTypeKey = t, lockedToTruss = true } : null;
     }
 
+    public enum RebarLayoutRule { Single = 0, FixedNumber = 1, MaximumSpacing = 2, NumberWithSpacing = 3, MinimumClearSpacing = 4 }
+
     public enum MultiplanarOption { IncludeOnlyPlanarCurves = 0, IncludeAllMultiplanarCurves = 1 }
 
     public class Rebar : Element
@@ -55,8 +57,85 @@ namespace Autodesk.Revit.DB.Structure
 
         private ElementId HostId { get; }
         public ElementId GetHostId() => HostId;
+        public ElementId RebarShapeId { get; set; } = ElementId.InvalidElementId;
+        public ElementId GetShapeId() => RebarShapeId;
+        public RebarLayoutRule LayoutRule { get; set; } = RebarLayoutRule.Single;
+        public int Quantity { get; set; } = 1;
+        public int NumberOfBarPositions => Quantity;
+        public bool DoesBarExistAtPosition(int barPosition) => barPosition >= 0 && barPosition < NumberOfBarPositions;
+        /// <summary>Shape-driven when it has a shape; else free form.</summary>
+        public bool IsRebarShapeDriven() => RebarShapeId != ElementId.InvalidElementId;
+        public RebarShapeDrivenAccessor GetShapeDrivenAccessor() => IsRebarShapeDriven() ? new RebarShapeDrivenAccessor(this) : null;
+        public RebarFreeFormAccessor GetFreeFormAccessor() => IsRebarShapeDriven() ? null : new RebarFreeFormAccessor(this);
+
+        /// <summary>The value of the parameter for the bar at the index: the stand-in's bars share their rebar's values.</summary>
+        public ParameterValue GetParameterValueAtIndex(ElementId paramId, int barPositionIndex)
+        {
+            var p = Parameters.Cast<Parameter>().FirstOrDefault(x => x.Id == paramId);
+            return p == null ? null : p.StorageType == StorageType.String ? new StringParameterValue(p.AsString()) : (ParameterValue)new DoubleParameterValue(p.AsDouble());
+        }
+
+        internal Curve Path => _centerline.FirstOrDefault();
 
         public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius,
             MultiplanarOption multiplanarOption, int barPositionIndex) => _centerline.Select(c => c.Clone()).ToList();
+
+    }
+
+    public class RebarShapeDrivenAccessor
+    {
+        private readonly Rebar _rebar;
+        internal RebarShapeDrivenAccessor(Rebar rebar) { _rebar = rebar; }
+        /// <summary>The normal of the bar's plane.</summary>
+        public XYZ Normal => CurveLoop.Create(_rebar.GetCenterlineCurves(false, false, false, MultiplanarOption.IncludeOnlyPlanarCurves, 0)).HasPlane()
+            ? CurveLoop.Create(_rebar.GetCenterlineCurves(false, false, false, MultiplanarOption.IncludeOnlyPlanarCurves, 0)).GetPlane().Normal : XYZ.BasisZ;
+        public Line GetDistributionPath() => _rebar.Path is Curve c ? Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1)) : null;
+    }
+
+    public class RebarFreeFormAccessor
+    {
+        private readonly Rebar _rebar;
+        internal RebarFreeFormAccessor(Rebar rebar) { _rebar = rebar; }
+        public IList<Curve> GetCustomDistributionPath() => _rebar.GetCenterlineCurves(false, false, false, MultiplanarOption.IncludeOnlyPlanarCurves, 0);
+    }
+
+    public class RebarShape : ElementType
+    {
+        public RebarShape(Document document) : base(document) { }
+    }
+
+    /// <summary>A bar set laid by area or path reinforcement: its curves and its distribution path.</summary>
+    public class RebarInSystem : Element
+    {
+        private readonly List<Curve> _centerline;
+        public RebarInSystem(Document document, IEnumerable<Curve> centerlineCurves) : base(document) { _centerline = centerlineCurves.ToList(); }
+        public ElementId RebarShapeId { get; set; } = ElementId.InvalidElementId;
+        public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius, MultiplanarOption multiplanarOption, int barPositionIndex) =>
+            _centerline.Select(c => c.Clone()).ToList();
+        public Line GetDistributionPath() => _centerline.Count == 0 ? null : Line.CreateBound(_centerline[0].GetEndPoint(0), _centerline[0].GetEndPoint(1));
+        public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius) =>
+            GetCenterlineCurves(adjustForSelfIntersection, suppressHooks, suppressBendRadius, MultiplanarOption.IncludeOnlyPlanarCurves, 0);
+        /// <summary>The normal of the plane of the bars.</summary>
+        public XYZ Normal => _centerline.Count > 1 && CurveLoop.Create(_centerline).HasPlane() ? CurveLoop.Create(_centerline).GetPlane().Normal : XYZ.BasisZ;
+    }
+
+    /// <summary>A bar set inside a rebar container.</summary>
+    public class RebarContainerItem
+    {
+        private readonly List<Curve> _centerline;
+        public RebarContainerItem(IEnumerable<Curve> centerlineCurves) { _centerline = centerlineCurves.ToList(); }
+        public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius) => _centerline.Select(c => c.Clone()).ToList();
+        public Line GetDistributionPath() => _centerline.Count == 0 ? null : Line.CreateBound(_centerline[0].GetEndPoint(0), _centerline[0].GetEndPoint(1));
+    }
+
+    /// <summary>The rebars hosted by an element.</summary>
+    public class RebarHostData
+    {
+        private readonly Element _host;
+        private RebarHostData(Element host) { _host = host; }
+        public static RebarHostData GetRebarHostData(Element host) => host == null ? null : new RebarHostData(host);
+        public bool IsValidHost() => _host.IsValidObject;
+        public IList<Rebar> GetRebarsInHost() => _host.Document.Elements.OfType<Rebar>().Where(r => r.GetHostId() == _host.Id).ToList();
+
     }
 }

@@ -5,6 +5,9 @@ namespace Autodesk.Revit.DB
     public class HostObject : Element
     {
         public HostObject(Document document) : base(document) { }
+        /// <summary>The instances and openings placed in this host.</summary>
+        public System.Collections.Generic.IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts) =>
+            System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(Document.Elements, e => (e as FamilyInstance)?.Host == this || (e as Opening)?.Host == this), e => e.Id));
     }
 
     public class WallType : HostObjAttributes

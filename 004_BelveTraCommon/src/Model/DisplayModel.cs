@@ -32,6 +32,22 @@ namespace BelveTra.Common.Model
             set => SetProperty(ref _name, value);
         }
 
+        private bool _isSelected;
+
+        /// <summary>
+        /// Whether the item is selected in its list (bound to the list's item selection).
+        /// </summary>
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set => SetProperty(ref _isSelected, value);
+        }
+
+        /// <summary>
+        /// Position of the item in its original list.
+        /// </summary>
+        public int Index { get; set; }
+
         /// <summary>
         /// The "nothing chosen" item; its id is "-1".
         /// </summary>

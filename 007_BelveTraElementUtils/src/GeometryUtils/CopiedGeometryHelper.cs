@@ -109,7 +109,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             }
 
             var solidsAndTransforms = new List<System.Tuple<Transform, Solid>>();
-            SolidExtensionUtils.GetSolidsAndTransforms(oElement, ref solidsAndTransforms, get_names: true, opt, null);
+            SolidExtensionUtils.GetSolidsAndTransforms(oElement, ref solidsAndTransforms, recursive: true, opt, null);
 
             // When two solids have the same volume, the first one in collection order is kept,
             // because OrderByDescending is a stable sort.
@@ -434,7 +434,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             }
 
             var solidsAndTransforms = new List<System.Tuple<Transform, Solid>>();
-            SolidExtensionUtils.GetSolidsAndTransforms(oElement, ref solidsAndTransforms, get_names: true, opt, null);
+            SolidExtensionUtils.GetSolidsAndTransforms(oElement, ref solidsAndTransforms, recursive: true, opt, null);
 
             var tuple = solidsAndTransforms.OrderByDescending(x => x.Item2.Volume).FirstOrDefault();
 

@@ -58,7 +58,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             try
             {
                 List<Tuple<Transform, Solid>> solids = new List<Tuple<Transform, Solid>>();
-                SolidExtensionUtils.GetSolidsAndTransforms(el, ref solids, recursivePredicate: recursivePredicate, options: opt);
+                SolidExtensionUtils.GetSolidsAndTransforms(el, ref solids, true, opt, recursivePredicate);
                 curves = GetCurvesFromSolid(solids);
 
                 if (forceGettingCurvesIfCantFindNormally)

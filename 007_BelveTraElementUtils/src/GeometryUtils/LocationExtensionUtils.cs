@@ -2,20 +2,19 @@ using System;
 using BelveTra.Geometry;
 using BelveTra.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 
 namespace BelveTra.ElementUtils.GeometryUtils
 {
-    public class LocationExtensionUtils
+    public static class LocationExtensionUtils
     {
         /// <summary>
         ///      GetLocationCurve
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        public static Curve GetLocationCurveCurveRecalculated(Element element)
+        public static Curve GetLocationCurveCurveRecalculated(this Element element)
         {
             try
             {

@@ -4,7 +4,6 @@ using System.Linq;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Geometry.Extensions;
-using BelveTra.ResultClasses;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

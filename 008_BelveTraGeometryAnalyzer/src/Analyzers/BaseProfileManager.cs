@@ -9,8 +9,6 @@ using BelveTra.Geometry;
 using BelveTra.Utilities;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.Geometry.Comparers;
-using BelveTra.Geometry.EdgeLoopHelpers;
-using BelveTra.Geometry.EdgeLoopHelpers.Crosses;
 
 namespace BelveTra.GeometryAnalyzer.Analyzers
 {

@@ -1,4 +1,3 @@
-using BelveTra.Common.RevitUtils;
 using BelveTra.ElementExtentions;
 using System;
 using System.Collections.Generic;

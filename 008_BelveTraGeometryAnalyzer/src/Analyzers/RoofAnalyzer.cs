@@ -6,13 +6,10 @@ using BelveTra.GeometryAnalyzer.HostModel;
 using BelveTra.Utilities;
 using BelveTra.Repository;
 using System.Xml.Serialization;
-using KBacD47.GeometryAnalyzer;
 using BelveTra.ElementUtils;
 using BelveTra.ElementExtentions;
 using BelveTra.GeometryAnalyzer.Models;
-using BelveTra.ApplicationObjects;
 using BelveTra.Geometry;
-using DataUtils;
 using BelveTra.Revit.UnitUtilities;
 
 namespace BelveTra.GeometryAnalyzer.Analyzers

@@ -1,4 +1,3 @@
-using BelveTra.Utilities.Attributes;
 using BelveTra.GeometryAnalyzer.Utils.Attributes.NamedValue;
 
 namespace BelveTra.GeometryAnalyzer.Enums

@@ -10,9 +10,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.Utilities;
-using BelveTra.Geometry.Lines;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers;
-using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts.MultipleFaces.PrismaticCuts.Interfaces;
 
 namespace BelveTra.GeometryAnalyzer.Models
 {

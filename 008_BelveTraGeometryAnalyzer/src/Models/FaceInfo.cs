@@ -3,7 +3,6 @@ using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Geometry.Extensions;
-using BelveTra.GeometryAnalyzer.ExtensionMethods;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Utilities;
 using BelveTra.Utilities.Extensions;

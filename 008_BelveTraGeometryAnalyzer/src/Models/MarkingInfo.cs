@@ -5,7 +5,6 @@ namespace BelveTra.GeometryAnalyzer.Models
     using BelveTra.Geometry;
     using BelveTra.GeometryAnalyzer.Enums;
     using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
-    using BelveTra.GeometryAnalyzer.GeometryParsers.MEPParsers;
     using BelveTra.GeometryAnalyzer.ValueObjects;
     using BelveTra.Utilities;
     using Autodesk.Revit.DB;

@@ -3,7 +3,6 @@ using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.GeometryAnalyzer.Enums;
-using BelveTra.GeometryAnalyzer.Extensions;
 using System.Collections.Generic;
 using BelveTra.Utilities;
 using BelveTra.Geometry.Extensions;

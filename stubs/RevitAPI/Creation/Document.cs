@@ -16,6 +16,12 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationPoint(location), level, host, structuralType);
 
+        /// <summary>A space on the level at the point (no boundary yet).</summary>
+        public Autodesk.Revit.DB.Mechanical.Space NewSpace(Level level, UV point) =>
+            new Autodesk.Revit.DB.Mechanical.Space(_document, new Curve[0], level?.Elevation ?? 0, 8) { LevelId = level?.Id ?? ElementId.InvalidElementId };
+
+        public Autodesk.Revit.DB.Mechanical.Space NewSpace(Level level, Phase phase, UV point) => NewSpace(level, point);
+
         /// <summary>A view-specific instance (annotation, detail item) owned by the view.</summary>
         public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView) =>
             new FamilyInstance(_document, symbol, new LocationPoint(origin), null, null, StructuralType.NonStructural) { OwnerViewId = specView.Id };

@@ -54,8 +54,9 @@ namespace Autodesk.Revit.DB
     public class GeometryInstance : GeometryObject
     {
         public GeometryInstance(GeometryElement symbolGeometry, Transform transform) { SymbolGeometry = symbolGeometry; Transform = transform; }
-        internal GeometryElement SymbolGeometry { get; }
+        public GeometryElement SymbolGeometry { get; }
         public Transform Transform { get; }
+        public ElementType Symbol { get; internal set; }
         public GeometryElement GetSymbolGeometry() => SymbolGeometry;
         public GeometryElement GetSymbolGeometry(Transform transform) => SymbolGeometry.GetTransformed(transform);
         public GeometryElement GetInstanceGeometry() => SymbolGeometry.GetTransformed(Transform);

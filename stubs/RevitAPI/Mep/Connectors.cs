@@ -125,3 +125,18 @@ namespace Autodesk.Revit.DB
         public PartType PartType { get; }
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A connector as placed in a family document.</summary>
+    public class ConnectorElement : Element
+    {
+        public ConnectorElement(Document document, ConnectorProfileType shape) : base(document)
+        {
+            Shape = shape;
+            Category = Category.GetCategory(document, BuiltInCategory.OST_ConnectorElem);
+        }
+
+        public ConnectorProfileType Shape { get; }
+    }
+}

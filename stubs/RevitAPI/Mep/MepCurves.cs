@@ -89,6 +89,7 @@ namespace Autodesk.Revit.DB
     {
         public MEPSystemType(Document document, MEPSystemClassification classification) : base(document) { SystemClassification = classification; }
         public MEPSystemClassification SystemClassification { get; }
+        public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
     }
 
     /// <summary>A system: the elements whose connectors were added to it.</summary>
@@ -119,7 +120,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public void Remove(ICollection<ElementId> elementIds)
+        public void Remove(ISet<ElementId> elementIds)
         {
             foreach (var id in elementIds)
             {
@@ -182,6 +183,11 @@ namespace Autodesk.Revit.DB.Plumbing
         public PipingSystemType(Document document, MEPSystemClassification classification) : base(document, classification) { }
     }
 
+    public class PipingSystem : MEPSystem
+    {
+        public PipingSystem(Document document) : base(document) { }
+    }
+
     public class PipeSegment : Segment
     {
         public PipeSegment(Document document) : base(document) { }
@@ -204,7 +210,11 @@ namespace Autodesk.Revit.DB.Plumbing
             new Pipe(document, systemTypeId, pipeTypeId, levelId, startPoint, endPoint, true);
 
         public bool IsPlaceholder { get; }
-        public PipeType PipeType => Document.GetElement(TypeId) as PipeType;
+        public PipeType PipeType
+        {
+            get => Document.GetElement(TypeId) as PipeType;
+            set => TypeId = value.Id;
+        }
     }
 
     /// <summary>Placeholders are turned into fittings only where a fitting type is set in the routing

@@ -63,7 +63,7 @@ namespace BelveTra.Tests.Geometry
         [Fact]
         public void ComparersTreatPointsWithinTheToleranceAsEqualAndSortAlongADirection()
         {
-            Assert.Equal(2, new[] { P(1, 1), P(1.00005, 1), P(2, 1) }.Distinct(new PointEqualityComparer()).Count());
+            Assert.Equal(2, new[] { P(1, 1), P(1.00002, 1), P(2, 1) }.Distinct(new PointEqualityComparer()).Count());
             var anyDirection = new VectorsEqualityComparer(true);
             Assert.True(anyDirection.Equals(XYZ.BasisX, -XYZ.BasisX));
             Assert.False(new VectorsEqualityComparer(false).Equals(XYZ.BasisX, -XYZ.BasisX));

@@ -11,18 +11,13 @@ using BelveTra.Revit.UnitUtilities;
 using Element = Autodesk.Revit.DB.Element;
 using BelveTra.Common.ValueConverter.Interfaces;
 using BelveTra.Common.ValueChecking.Implementations;
-using BelveTra.ElementUtils.Extensions;
 using BelveTra.BimCore.Comparers;
 using BelveTra.Common.ValueChecking.Interfaces;
-using BelveTra.Common.Filtering.Implementations.FilterableValueGetting;
-using BelveTra.Common.Utilities.Extensions;
 using BelveTra.Common.Filtering.Interfaces;
 using BelveTra.Common.ValueProviders.Implementations;
 using Autodesk.Revit.UI;
 using BelveTra.ElementUtils;
-using BelveTra.Common.ValueProviders.Implementations.ParameterValueGetting;
 using Parameter = Autodesk.Revit.DB.Parameter;
-using BelveTra.Common.ValueProviders.Implementations.ParameterValueSetting;
 
 namespace BelveTra.BimCore.Models.Parameters
 {

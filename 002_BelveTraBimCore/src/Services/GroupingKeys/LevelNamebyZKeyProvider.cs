@@ -1,5 +1,4 @@
 using BelveTra.BimCore.Models.BimElement;
-using BelveTra.BimCore.Renders.ElementPropertiesProps;
 using BelveTra.BimCore.Services.ElementPropertiesProviders;
 using BelveTra.Common.Grouping;
 using BelveTra.Common.ValueProviders.Interfaces;

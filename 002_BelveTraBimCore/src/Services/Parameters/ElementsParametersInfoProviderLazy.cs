@@ -7,7 +7,6 @@ using BelveTra.BimCore.Models.BimElement;
 using BelveTra.BimCore.Models.Parameters;
 using BelveTra.Common.Grouping;
 using BelveTra.Common.ValueProviders.Interfaces;
-using BelveTra.CommonControls.ComboBoxTransformAll;
 namespace BelveTra.BimCore.Services.Parameters;
 
 /// <summary>

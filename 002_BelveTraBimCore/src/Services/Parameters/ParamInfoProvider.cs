@@ -5,7 +5,6 @@ using BelveTra.BimCore.Models.Parameters;
 using BelveTra.CommonControls.Filtering.Implementations.FiltersBy;
 using BelveTra.Common.Filtering.Implementations.CriteriaComparers;
 using BelveTra.Common.Filtering.Interfaces;
-using BelveTra.Common.Orderers;
 using BelveTra.Common.ValueConverter.Implementations;
 using BelveTra.Common.ValueConverter.Interfaces;
 using BelveTra.Common.ValueProviders.Implementations;

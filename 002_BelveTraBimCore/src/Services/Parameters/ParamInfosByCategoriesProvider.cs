@@ -5,7 +5,6 @@ using BelveTra.BimCore.Models.Parameters;
 using BelveTra.BimCore.Services.ElementIdProviders;
 using BelveTra.BimCore.Services.ElementProviders;
 using BelveTra.Common.Filtering.Interfaces;
-using BelveTra.Common.Orderers;
 using BelveTra.Common.ValueProviders.Implementations;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues;
 using BelveTra.Common.ValueProviders.Interfaces;

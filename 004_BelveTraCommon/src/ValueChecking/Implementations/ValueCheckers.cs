@@ -1,4 +1,4 @@
-using System.Globalization;
+using BelveTra.Utilities;
 using BelveTra.Common.ValueChecking.Interfaces;
 
 namespace BelveTra.Common.ValueChecking.Implementations
@@ -22,13 +22,11 @@ namespace BelveTra.Common.ValueChecking.Implementations
     }
 
     /// <summary>
-    /// Accepts numbers, in the current or the invariant culture.
+    /// Accepts numbers, with '.' or ',' as the decimal separator.
     /// </summary>
     public class DoubleValueChecker : IValueCheckForObject
     {
         public string CheckMessage => "Enter a number.";
-        public bool CheckValue(object value) =>
-            double.TryParse(value?.ToString(), NumberStyles.Float, CultureInfo.CurrentCulture, out _)
-            || double.TryParse(value?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+        public bool CheckValue(object value) => DoubleUtilities.TryParse(value?.ToString(), out _);
     }
 }

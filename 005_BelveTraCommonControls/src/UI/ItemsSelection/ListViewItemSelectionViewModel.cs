@@ -1,4 +1,4 @@
-using BelveTra.Revit.Utilities;
+using Visibility = System.Windows.Visibility;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

@@ -550,7 +550,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // A connection type of NONE means the connected element is a fixed command marker.
                 // Its own code is placed at the connection instead of deriving commands from
                 // geometry.
-                if (connectedMember.TypeOfConnection != CncConnectionType.NONE)
+                if (connectedMember.TypeOfConnection != CncConnectionType.INVALID)
                 {
                     bool couldBeStudIfStud = false;
                     bool isStud = IsStud(MemberType);
@@ -664,7 +664,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                                     else { }
                                     if ((connectedMember.TypeOfConnection.IsEndToEndConnection() || studDecidedPlateToStudNotchConnection) 
                                         || (connectedMember.TypeOfConnection.IsPlateSwageConnection() && isPlateAndPlateLogic) 
-                                        || (connectedMember.TypeOfConnection.CommandIsAtElementStartOrEnd(isInverseConnection, command, 
+                                        || (CncConnectionTypeUtils.CommandIsAtElementStartOrEnd(isInverseConnection, command, 
                                         connectedMember.TypeOfConnection, isStud))
                                         )
                                     {
@@ -720,7 +720,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                                     // A lip cut goes through the middle unless the joint is
                                     // end-to-end, a plate start/end lip-cut joint under plate
                                     // logic, or pinned to an end by the connection type.
-                                    if (!connectedMember.TypeOfConnection.IsEndToEndConnection() && !(connectedMember.TypeOfConnection.IsPlateLipCutStartendConnection() && isPlateAndPlateLogic) && !connectedMember.TypeOfConnection.CommandIsAtElementStartOrEnd(isInverseConnection, command, connectedMember.TypeOfConnection, isStud))
+                                    if (!connectedMember.TypeOfConnection.IsEndToEndConnection() && !(connectedMember.TypeOfConnection.IsPlateLipCutStartendConnection() && isPlateAndPlateLogic) && !CncConnectionTypeUtils.CommandIsAtElementStartOrEnd(isInverseConnection, command, connectedMember.TypeOfConnection, isStud))
                                     {
                                         AddAndIfNeededRecalulate(distanceFromStartAPI, lipCutOffset, output, commandConfig, connectedMember, this, LeftDirection, upDirection);
                                     }
@@ -750,7 +750,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                                         && connectedMember.TypeOfConnection.IsPlateStartNotchConnection() && !isInverseConnection
                                         && isPlateAndPlateLogic
                                         )
-                                        || connectedMember.TypeOfConnection.CommandIsAtElementStartOrEnd(isInverseConnection, command, connectedMember.TypeOfConnection, isStud)
+                                        || CncConnectionTypeUtils.CommandIsAtElementStartOrEnd(isInverseConnection, command, connectedMember.TypeOfConnection, isStud)
                                         )
                                     {
                                         // Rotated, off-centre members get no end notch.

@@ -1,13 +1,7 @@
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
-using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutValidation;
-using BelveTra.GeometryAnalyzer.GeometryParsers.LogChecks;
-using BelveTra.GeometryAnalyzer.Logging;
 using BelveTra.GeometryAnalyzer.Models;
-using BelveTra.GeometryAnalyzer.Revit.Utils;
-using BelveTra.Utils;
-using BelveTra.Utils.LogChecking.Utils;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using BelveTra.Utilities;

@@ -1,7 +1,6 @@
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
-using BelveTra.GeometryAnalyzer.Logging;
 using BelveTra.GeometryAnalyzer.Models;
 using System.Collections.Generic;
 

@@ -1,10 +1,7 @@
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
-using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutValidation;
-using BelveTra.GeometryAnalyzer.GeometryParsers.StructuralConnectorsParsing.ConnectionTypes;
 using BelveTra.GeometryAnalyzer.Models;
-using BelveTra.GeometryAnalyzer.Revit.Utils;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
-using BelveTra.GeometryAnalyzer.GeometryParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using Autodesk.Revit.DB;

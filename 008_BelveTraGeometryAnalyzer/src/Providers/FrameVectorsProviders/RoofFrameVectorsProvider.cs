@@ -8,5 +8,9 @@ namespace BelveTra.GeometryAnalyzer.Providers.FrameVectorsProviders
 
     public partial class RoofFrameVectorsProvider : IValueProvider<Element, FrameVectorBase>
     {
+        /// <summary>
+        /// The roof's frame as for any host object; non-host elements give null.
+        /// </summary>
+        public FrameVectorBase Provide(Element item) => item is HostObject host ? new FrameVectorBase(host) : null;
     }
 }

@@ -5,7 +5,6 @@ using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
-using BelveTra.GeometryAnalyzer.Legacy;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Utilities;
@@ -13,7 +12,6 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static BelveTra.ElementUtils.GeometryUtils.ElementBoundingFaceUtils;
 
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
 {

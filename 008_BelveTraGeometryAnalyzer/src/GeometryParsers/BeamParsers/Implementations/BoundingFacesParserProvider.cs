@@ -1,6 +1,5 @@
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
-using BelveTra.GeometryAnalyzer.Legacy;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

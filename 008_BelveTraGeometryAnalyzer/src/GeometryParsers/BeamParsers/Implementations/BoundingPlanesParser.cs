@@ -1,15 +1,12 @@
 using BelveTra.ElementUtils.GeometryUtils;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
-using BelveTra.GeometryAnalyzer.GlobalSettings;
-using BelveTra.GeometryAnalyzer.LegacyFaceInfoMethods;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System.Collections.Generic;
-using static BelveTra.ElementUtils.GeometryUtils.ElementBoundingFaceUtils;
 
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
 {

@@ -7,14 +7,10 @@ using System.Collections.Generic;
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Common.Filtering.Implementations;
 using BelveTra.Common.Filtering.Interfaces;
-using BelveTra.Common.Filtering.Implementations.Filters.SolidFilters;
-using BelveTra.Common.Filtering.Implementations.Filters.FaceFilters;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing;
 using BelveTra.GeometryAnalyzer.Enums;
-using BelveTra.Geometry.Intersection.PlanePolygon;
-using BelveTra.Geometry.Intersection;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.Utils;
 

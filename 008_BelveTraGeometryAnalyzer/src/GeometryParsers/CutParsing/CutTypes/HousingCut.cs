@@ -1,4 +1,3 @@
-using BelveTra.GeometryAnalyzer.Interfaces;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Geometry;
 using BelveTra.Utilities;

@@ -2,10 +2,7 @@ using BelveTra.CollectionExtensions;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.ElementExtentions;
-using BelveTra.GeometryParsers.CutParser;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
-using BelveTra.GeometryAnalyzer.GeometryParsers.CutParser;
-using BelveTra.TextResources;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using System;
@@ -13,69 +10,21 @@ using System.Collections.Generic;
 using System.Linq;
 using FT = System.Tuple<Autodesk.Revit.DB.Face, System.Collections.Generic.List<Autodesk.Revit.DB.Edge>, System.Collections.Generic.List<Autodesk.Revit.DB.Edge>>;
 using FEL = System.Tuple<Autodesk.Revit.DB.Face, System.Collections.Generic.List<Autodesk.Revit.DB.Element>, System.Collections.Generic.List<Autodesk.Revit.DB.Element>>;
-using static BelveTra.ElementExtentions.ElementIdExtensionMethods;
-using static BelveTra.ElementExtentions.ElementExtensionMethods;
-using static BelveTra.ElementExtentions.FaceExtensionMethods;
-using static BelveTra.ElementExtentions.ResourceGeometricObjectExtensionMethods;
-using static BelveTra.ElementExtentions.ResourceElementIdExtensionMethodsM;
-using static BelveTra.ElementExtentions.ResourceElementExtensionMethodsM;
-using static BelveTra.Geometry.VectorExtentions;
-using static BelveTra.Geometry.VectorExtentions2;
-using static BelveTra.CollectionExtensions.CollectionExtensionMethods;
-using static BelveTra.Geometry.GeometryExtensionMethods;
 using static BelveTra.Utilities.DoubleUtilities;
-using static BelveTra.Utilities.StringUtilities;
 
 using FI = BelveTra.GeometryAnalyzer.Models.FaceInfo;
 using FIL = System.Collections.Generic.List<BelveTra.GeometryAnalyzer.Models.FaceInfo>;
-using ET = System.Tuple<BelveTra.GeometryAnalyzer.Models.ElementData, BelveTra.GeometryAnalyzer.Models.ElementData, BelveTra.GeometryAnalyzer.Models.ElementData>;
-using CF = BelveTra.GeometryParsers.CutParser.Cuts.CutFunctions;
-using RC = BelveTra.Names.ResourceConstants;
-using RC2 = BelveTra.Names.ResourceConstantsCutPosition;
-using RAR = BelveTra.Resources.ActionResources;
-using RRM = BelveTra.Resources.ResourceMethods;
-using RGE = BelveTra.Utilities.GeometryExceptions;
-using RGE2 = BelveTra.GeometryAnalyzer.Resources.ResourceExceptions;
-using SRLinq = BelveTra.Resources.ResourceSelectFilter;
 
-using BelveTra.Geometry.Planes;
 using BelveTra.Geometry.Extensions;
-using BelveTra.Names;
 using BelveTra.Utilities.Extensions;
-using BelveTra.Utilities.ValueObjects;
-using BelveTra.Utilities.Extensions2.Collections;
-using BelveTra.Utilities.Extensions2.Comparers;
-using static BelveTra.Geometry.Extentions.CurveExtentions;
-using static BelveTra.Geometry.Extentions.PointExtentions;
-using static BelveTra.Geometry.Extentions.GeometryObjectExtentions;
-using static BelveTra.Geometry.Extentions.VectorExtentions;
-using static BelveTra.Geometry.Extentions.VectorExtentions2;
-using static BelveTra.Utilities.Extensions.CollectionExtensionMethods;
 using static BelveTra.Utilities.Extensions.DoubleExtensionMethods;
-using static BelveTra.Utilities.Extensions.StringExtensionMethods;
-using static BelveTra.Utilities.Extensions.BoolExtensionMethods;
-using static BelveTra.Utilities.Extensions.ExMethods;
 
-using BelveTra.GeometryAnalyzer.Repository;
 using BelveTra.Repository;
-using BelveTra.TextResources.ResExceptions;
-using BelveTra.GeometryParsers.CutParser.Exceptions;
 
 using BelveTra.GeometryAnalyzer.Enums;
-using BelveTra.GeometryAnalyzer.Extentions;
 using BelveTra.GeometryAnalyzer.ValueObjects;
-using BelveTra.Utilities.Extensions2.MathUtils;
 
-using static BelveTra.GeometryAnalyzer.Extentions.CutInfoExtentions;
-using static BelveTra.GeometryAnalyzer.Extentions.CutExtentions;
-using static BelveTra.GeometryAnalyzer.Extentions.Cut_2Extentions;
-using static BelveTra.GeometryAnalyzer.Extentions.CollectionExtensions;
-using static BelveTra.GeometryAnalyzer.Extentions.RegionExtentions;
-using static BelveTra.GeometryAnalyzer.Extentions.ProfileContourCutExtentions;
-using static BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutProducer.TenonMortiseProcessor ;
-using static BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.CutFunctions;
 
-using static BelveTra.GeometryAnalyzer.Extentions.MachineOperationExtentions;
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
 {
     /// <summary>

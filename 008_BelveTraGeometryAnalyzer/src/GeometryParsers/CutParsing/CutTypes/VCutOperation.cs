@@ -2,44 +2,21 @@ using BelveTra.CollectionExtensions;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.ElementExtentions;
-using BelveTra.GeometryParsers.CutParser;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
-using BelveTra.GeometryAnalyzer.GeometryParsers.CutParser;
-using BelveTra.TextResources;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using FT = System.Tuple<Autodesk.Revit.DB.Face, System.Collections.Generic.List<Autodesk.Revit.DB.Edge>, System.Collections.Generic.List<Autodesk.Revit.DB.Edge>>;
 using FEL = System.Tuple<Autodesk.Revit.DB.Face, System.Collections.Generic.List<Autodesk.Revit.DB.Element>, System.Collections.Generic.List<Autodesk.Revit.DB.Element>>;
-using static BelveTra.ElementExtentions.ElementIdExtensionMethods;
-using static BelveTra.ElementExtentions.ElementExtensionMethods;
-using static BelveTra.ElementExtentions.FaceExtensionMethods;
-using static BelveTra.ElementExtentions.ResourceGeometricObjectExtensionMethods;
-using static BelveTra.ElementExtentions.ResourceElementIdExtensionMethodsM;
-using static BelveTra.ElementExtentions.ResourceElementExtensionMethodsM;
-using static BelveTra.Geometry.VectorExtentions;
-using static BelveTra.Geometry.VectorExtentions2;
-using static BelveTra.CollectionExtensions.CollectionExtensionMethods;
-using static BelveTra.Geometry.GeometryExtensionMethods;
 using static BelveTra.Utilities.DoubleUtilities;
-using static BelveTra.Utilities.StringUtilities;
 
 using FI = BelveTra.GeometryAnalyzer.Models.FaceInfo;
 using FIL = System.Collections.Generic.List<BelveTra.GeometryAnalyzer.Models.FaceInfo>;
-using ET = System.Tuple<BelveTra.GeometryAnalyzer.Models.ElementData, BelveTra.GeometryAnalyzer.Models.ElementData, BelveTra.GeometryAnalyzer.Models.ElementData>;
-using CF = BelveTra.GeometryParsers.CutParser.Cuts.CutFunctions;
-using RC = BelveTra.Names.ResourceConstants;
-using RC2 = BelveTra.Names.ResourceConstantsCutPosition;
-using RGE = BelveTra.Utilities.GeometryExceptions;
-using RGE2 = BelveTra.GeometryAnalyzer.Resources.ResourceExceptions;
-using BelveTra.GeometryAnalyzer.Repository;
 using BelveTra.Repository;
-using BelveTra.TextResources.ResExceptions;
  
 
 using BelveTra.GeometryAnalyzer.Enums;
-using BelveTra.GeometryAnalyzer.Extentions;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes

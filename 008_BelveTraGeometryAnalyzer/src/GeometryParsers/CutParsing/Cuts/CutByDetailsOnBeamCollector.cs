@@ -10,7 +10,6 @@ using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.ArcCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseShoulderCuts;
-using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RipCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RoundHoleCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.ShoulderCuts;

@@ -1,7 +1,6 @@
 using BelveTra.ElementExtentions;
 using BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses;
 using BelveTra.GeometryAnalyzer.Enums;
-using BelveTra.GeometryAnalyzer.Extensions;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts;
@@ -18,7 +17,6 @@ using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts.CltP
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseShoulderCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.ProfileCutParsers;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RectangularHoleCuts;
-using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RipCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RoundHoleCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.BTL;

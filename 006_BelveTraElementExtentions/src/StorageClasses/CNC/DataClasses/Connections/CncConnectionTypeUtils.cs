@@ -15,7 +15,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// the caller gets whatever was added before it, possibly an empty list. INVALID and any
         /// type not listed give an empty list.
         /// </summary>
-        public static List<CncCommand> GetCncCommandsFromConnection(CncConnectionType connection, bool isStud, CNCElement member, CNCElement connectedMember, XYZ leftDirection, XYZ upDirection)
+        public static List<CncCommand> GetCncCommandsFromConnection(this CncConnectionType connection, bool isStud, CNCElement member, CNCElement connectedMember, XYZ leftDirection, XYZ upDirection)
         {
             List<CncCommand> list = new List<CncCommand>();
             try
@@ -282,7 +282,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// cases listed here differ from the plain table. Every other type is answered by the plain
         /// table with the stud and plate roles swapped.
         /// </summary>
-        public static List<CncCommand> GetCncCommandsFromConnectionInversed(CncConnectionType connection, bool isStud, CNCElement member, CNCElement connectedMember, XYZ leftDirection, XYZ upDirection)
+        public static List<CncCommand> GetCncCommandsFromConnectionInversed(this CncConnectionType connection, bool isStud, CNCElement member, CNCElement connectedMember, XYZ leftDirection, XYZ upDirection)
         {
             List<CncCommand> list = new List<CncCommand>();
             try
@@ -440,7 +440,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// middle-point types are excluded. This result is what the PE_PE branch uses to detect a
         /// neighbouring end-to-end stud.
         /// </summary>
-        public static bool IsEndToEndConnection(CncConnectionType connection)
+        public static bool IsEndToEndConnection(this CncConnectionType connection)
         {
             try
             {
@@ -459,7 +459,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// <summary>
         /// True only for the six SM joints where both members are studs.
         /// </summary>
-        public static bool IsStudWithStudConnection(CncConnectionType connection)
+        public static bool IsStudWithStudConnection(this CncConnectionType connection)
         {
             try
             {
@@ -478,7 +478,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// <summary>
         /// Only EEPP and EESS count as end to end on the same line.
         /// </summary>
-        public static bool IsEndToEndOnSameLineConnection(CncConnectionType connection)
+        public static bool IsEndToEndOnSameLineConnection(this CncConnectionType connection)
         {
             try
             {
@@ -497,7 +497,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// <summary>
         /// Includes the stud-end to plate-middle types and the SM end-to-middle group.
         /// </summary>
-        public static bool IsEndPointToMiddleConnection(CncConnectionType cncConnectionType)
+        public static bool IsEndPointToMiddleConnection(this CncConnectionType cncConnectionType)
         {
             try
             {
@@ -516,7 +516,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// <summary>
         /// The SM types ending in EL with P or S first. The N variants are excluded.
         /// </summary>
-        internal static bool IsPlateSwageConnection(CncConnectionType cncConnectionType)
+        internal static bool IsPlateSwageConnection(this CncConnectionType cncConnectionType)
         {
             try
             {
@@ -536,7 +536,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// Stud-end to plate-middle types plus the SM stud-with-stud end types, in both the L and N
         /// variants.
         /// </summary>
-        internal static bool IsStudStartEndSwageConnection(CncConnectionType cncConnectionType)
+        internal static bool IsStudStartEndSwageConnection(this CncConnectionType cncConnectionType)
         {
             try
             {
@@ -556,7 +556,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         /// Same set of types as IsPlateLipCutStartendConnection and IsPlateEndToMiddleConnection.
         /// Changing one does not change the others.
         /// </summary>
-        internal static bool IsPlateStartNotchConnection(CncConnectionType cncConnectionType)
+        internal static bool IsPlateStartNotchConnection(this CncConnectionType cncConnectionType)
         {
             try
             {
@@ -572,7 +572,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
             return false;
         }
 
-        public static bool IsPlateLipCutStartendConnection(CncConnectionType cncConnectionType)
+        public static bool IsPlateLipCutStartendConnection(this CncConnectionType cncConnectionType)
         {
             try
             {
@@ -634,5 +634,16 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
         {
             return IsPlateEndToMiddleConnection(cncConnectionType) || cncConnectionType.IsPlateOneOfEndPoints();
         }
+
+        // Which member end a connection is at, read from the type names: SBE/STE a stud's bottom
+        // (start) or top (end) on a plate, SM_PSE/SM_PEE a plate's start or end on a stud, SM_SSE/SM_SEE
+        // a stud's start or end on a stud; PE_PE and EEPP join two plates at their ends.
+        public static bool IsStudStartPoint(this CncConnectionType c) => c == CncConnectionType.SBE_PEL || c == CncConnectionType.SBE_PEN || c == CncConnectionType.SBE_PML || c == CncConnectionType.SBE_PMN;
+        public static bool IsStudEndPoint(this CncConnectionType c) => c == CncConnectionType.STE_PEL || c == CncConnectionType.STE_PEN || c == CncConnectionType.STE_PML || c == CncConnectionType.STE_PMN;
+        public static bool IsPlateStartPoint(this CncConnectionType c) => c == CncConnectionType.SM_PSEL || c == CncConnectionType.SM_PSEN;
+        public static bool IsPlateEndPoint(this CncConnectionType c) => c == CncConnectionType.SM_PEEL || c == CncConnectionType.SM_PEEN;
+        public static bool IsStudWithStudStartPoint(this CncConnectionType c) => c == CncConnectionType.SM_SSEL || c == CncConnectionType.SM_SSEN;
+        public static bool IsStudWithStudEndPoint(this CncConnectionType c) => c == CncConnectionType.SM_SEEL || c == CncConnectionType.SM_SEEN;
+        public static bool IsPlateOneOfEndPoints(this CncConnectionType c) => c == CncConnectionType.PE_PE || c == CncConnectionType.EEPP;
     }
 }

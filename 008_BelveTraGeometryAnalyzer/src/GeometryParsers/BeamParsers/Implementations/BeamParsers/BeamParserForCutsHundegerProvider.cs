@@ -2,7 +2,6 @@ using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.BoundingFaceParsers;
-using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.FaceInfos;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.PositionVectorsCalculators;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.PositionVectorsCalculators.PositionVectorsByFrameCorrection;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;

@@ -6,7 +6,6 @@ using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.Utilities;
 using BelveTra.Geometry;
 using System.Linq;
-using BelveTra.GeometryAnalyzer.Extentions;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.IntersectingBeamsCollectors

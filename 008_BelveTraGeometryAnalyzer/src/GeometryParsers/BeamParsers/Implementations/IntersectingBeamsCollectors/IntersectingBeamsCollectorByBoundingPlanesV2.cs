@@ -1,5 +1,4 @@
 using BelveTra.GeometryAnalyzer.Enums;
-using BelveTra.GeometryAnalyzer.Extentions;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Utilities;

@@ -9,7 +9,6 @@ using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.ElementUtils;
-using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RipCuts;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB.Structure;
 

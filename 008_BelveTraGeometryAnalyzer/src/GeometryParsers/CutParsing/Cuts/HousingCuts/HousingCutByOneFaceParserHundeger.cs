@@ -4,7 +4,6 @@ using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
-using BelveTra.GeometryAnalyzer.Helpers;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Repository;
 using BelveTra.Utilities;

@@ -14,8 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BelveTra.ElementUtils;
 using Autodesk.Revit.DB;
-using BelveTra.GeometryAnalyzer.Models.CutModels.HelperClasses;
-using BelveTra.GeometryAnalyzer.Models.CutModels.CutModelTypes;
 
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
 {

@@ -12,8 +12,6 @@ using BelveTra.Utilities;
 using System.Collections.Generic;
 using BelveTra.ElementUtils;
 using Autodesk.Revit.DB;
-using BelveTra.GeometryAnalyzer.Models.CutModels.HelperClasses;
-using BelveTra.GeometryAnalyzer.Models.CutModels.CutModelTypes;
 
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
 {

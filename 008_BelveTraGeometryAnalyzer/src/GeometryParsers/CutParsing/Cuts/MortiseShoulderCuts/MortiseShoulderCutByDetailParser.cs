@@ -1,13 +1,10 @@
-using BelveTra.Common.Extentions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
-using BelveTra.GeometryAnalyzer.Extentions.CNCExportExtentions;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
-using BelveTra.GeometryAnalyzer.GeometryParsers.FamilieParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;

@@ -4,7 +4,6 @@ using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
-using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts.RectangularHoleCuts;
 using BelveTra.GeometryAnalyzer.Models;
 using Autodesk.Revit.DB;
 using BelveTra.Geometry.Extensions;

@@ -1,13 +1,10 @@
 using Autodesk.Revit.DB;
-using BelveTra.Common.ExceptionUtilities;
-using BelveTra.Common.ReadF.ReadHelp;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
-using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts.CutHelper;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Utilities;
 using BelveTra.Utilities.Extensions;

@@ -1,5 +1,4 @@
 using BelveTra.ElementExtentions;
-using BelveTra.ElementExtentions.Extentions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Extensions;

@@ -4,7 +4,6 @@ using System.Linq;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
-using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RipCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Geometry;

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using BelveTra.Common.Filtering.Implementations.FiltersBy;
+using BelveTra.Common.Filtering.Model;
+using BelveTra.CommonControls.Filtering.Implementations.Persistance;
+using BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model;
+using BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.ModelView;
+using BelveTra.CommonControls.UI.ToolTipModlessWindow;
+using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
+using BelveTra.Revit.WPFStyles.EventsHandlers.WeakAction;
+using Xunit;
+
+namespace BelveTra.Tests.CommonControls
+{
+    public class CommonControlsTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "bt005_" + Guid.NewGuid().ToString("N"));
+
+        public CommonControlsTests() => Directory.CreateDirectory(_dir);
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        [Fact]
+        public void FolderSettingsStartPersonalAndSaveTheChosenSharedFolder()
+        {
+            string file = Path.Combine(_dir, "paths.xml"), shared = Directory.CreateDirectory(Path.Combine(_dir, "shared")).FullName;
+            var vm = new ConfigurePathsViewModel(ConfigurationPathConfig.ConstructRepository(file, _dir), null);
+            Assert.Equal(_dir, vm.Config.GetPath());
+
+            vm.Config.Personal = false;
+            vm.Config.Shared3 = true;
+            vm.Config.SharedPath3 = shared;
+            Assert.True(vm.Save());
+            Assert.Equal(shared, ConfigurationPathConfig.ConstructRepository(file, _dir).Load().GetPath());
+        }
+
+        [Fact]
+        public void FolderPathSkipsSwitchedOffAndMissingLocations()
+        {
+            var config = new ConfigurationPathConfig { PersonalPath = _dir, Shared = true, SharedPath = Path.Combine(_dir, "missing") };
+            Assert.Null(config.GetPath());
+            config.Shared6 = true;
+            config.SharedPath6 = _dir;
+            Assert.Equal(_dir, config.GetPath());
+        }
+
+        [Fact]
+        public void FilteringRulesSurviveXmlAndReportSetFilters()
+        {
+            var rules = new FilteringRules();
+            Assert.False(rules.HasFilters());
+            rules.Filters[1].FilterByGuid = "Mark";
+            rules.Filters[1].Criteria = "A1";
+            rules.Filters[1].BooleanOperation = FilterBooleanOperation.Or;
+
+            var serializer = new XmlSerializer(typeof(FilteringRules));
+            var writer = new StringWriter();
+            serializer.Serialize(writer, rules);
+            var read = (FilteringRules)serializer.Deserialize(new StringReader(writer.ToString()));
+
+            Assert.True(read.HasFilters());
+            Assert.Equal(3, read.Filters.Count);
+            Assert.Equal(rules.Filters.Select(f => f.GetUid()), read.Filters.Select(f => f.GetUid()));
+            Assert.Equal(FilterByConstants.EmptyFilterByGuid, read.Filters[0].FilterByGuid);
+        }
+
+        [Fact]
+        public void TabAddAndRemoveCommandsHandTheTabToTheirActions()
+        {
+            TreeViewTabProviderWithAddRemove added = null, removed = null;
+            var tab = new TreeViewTabProviderWithAddRemove(new WeakAction<TreeViewTabProviderWithAddRemove>(t => added = t, true),
+                new WeakAction<TreeViewTabProviderWithAddRemove>(t => removed = t, true));
+            tab.AddTabCommand.Execute(null);
+            Assert.Same(tab, added);
+            Assert.Null(removed);
+            tab.RemoveTabCommand.Execute(null);
+            Assert.Same(tab, removed);
+        }
+
+        [Fact]
+        public void OfflineHelpFindsItsPageByKeyAndFallsBackToTheDefaultPage()
+        {
+            var list = new HelpItemsList { Items = new[] { new HelpItem { Key = "SplitWall", Content = "<p>split</p>" } }.ToList() };
+            var provider = new HelpProvider();
+            Assert.Equal("<p>split</p>", provider.GetHelpOfflinePageSource(list, "splitwall", _dir, "img.png"));
+            Assert.Equal(HelpProvider.GetDefaultPageContent("img.png"), provider.GetHelpOfflinePageSource(list, "other", _dir, "img.png"));
+        }
+    }
+}
