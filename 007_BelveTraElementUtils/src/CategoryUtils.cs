@@ -29,7 +29,7 @@ namespace BelveTra.ElementUtils
             return dic;
         }
 
-        public static BuiltInCategory GetBuiltInCategory(Category category)
+        public static BuiltInCategory GetBuiltInCategory(this Category category)
         {
             // Minus one is returned when the cast fails, for example when the category is null.
             BuiltInCategory biCategory = (BuiltInCategory)(-1);

@@ -39,7 +39,7 @@ namespace BelveTra.ElementUtils
 			return null;
 		}
 
-		public static XYZ GetNormal(Ceiling ceiling)
+		public static XYZ GetNormal(this Ceiling ceiling)
 		{
 			try
 			{
@@ -54,7 +54,7 @@ namespace BelveTra.ElementUtils
 			return null;
 		}
 
-		public static XYZ GetOrigin(Ceiling ceiling)
+		public static XYZ GetOrigin(this Ceiling ceiling)
 		{
 			try
 			{
@@ -154,7 +154,7 @@ namespace BelveTra.ElementUtils
 		/// </summary>
 		/// <param name="ceiling"></param>
 		/// <returns></returns>
-		public static XYZ GetStartToEndDirection(Ceiling ceiling)
+		public static XYZ GetStartToEndDirection(this Ceiling ceiling)
 		{
 			try
 			{

@@ -51,7 +51,7 @@ namespace BelveTra.ElementUtils
         public static List<Element> GetElementsOfCategoryClass(Document doc, Type type) =>
             GetElementsOfClass(doc, type).Where(e => e.Category != null).ToList();
 
-        public static List<Element> GetElementsOfCategory(Document doc, BuiltInCategory category) =>
+        public static List<Element> GetElementsOfCategory(this Document doc, BuiltInCategory category) =>
             new FilteredElementCollector(doc).OfCategory(category).WhereElementIsNotElementType().ToElements().ToList();
 
         /// <summary>Elements of the category, leaving out the given ids.</summary>
@@ -102,7 +102,7 @@ namespace BelveTra.ElementUtils
         public static List<Element> GetElementTypes(Document doc, ElementFilter filter) =>
             new FilteredElementCollector(doc).WhereElementIsElementType().WherePasses(filter).ToElements().ToList();
 
-        public static ViewFamilyType GetViewFamilyType(Document doc, ViewFamily viewFamily) =>
+        public static ViewFamilyType GetViewFamilyType(this Document doc, ViewFamily viewFamily) =>
             GetElementTypes<ViewFamilyType>(doc).FirstOrDefault(t => t.ViewFamily == viewFamily);
 
         public static List<FamilySymbol> GetTitleBlocksFamilySymbols(Document doc) =>

@@ -282,7 +282,7 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// The document itself is appended after its linked documents.
         /// </summary>
-        public static List<Document> GetAllDocuments(Document document)
+        public static List<Document> GetAllDocuments(this Document document)
         {
             List<Document> allDocs = GetLinkedDocuments(document);
             allDocs.Add(document);
@@ -295,7 +295,7 @@ namespace BelveTra.ElementUtils
         /// <param name="document"></param>
         /// <param name="curentDocFirst">List[0] == document if true</param>
         /// <returns></returns>
-        public static List<Document> GetAllDocuments(Document document, bool curentDocFirst)
+        public static List<Document> GetAllDocuments(this Document document, bool curentDocFirst)
         {
             List<Document> allDocs = GetLinkedDocuments(document);
             if (curentDocFirst)

@@ -18,7 +18,7 @@ namespace BelveTra.ElementUtils
         /// Returns the combined "family : type" name, or an empty string when it cannot be read;
         /// the space lookup is discarded.
         /// </summary>
-        public static string GetFamilyAndTypeName(Element element, bool skipSpace = false)
+        public static string GetFamilyAndTypeName(this Element element, bool skipSpace = false)
         {
             string familyName = string.Empty;
             string typeName = string.Empty;
@@ -156,7 +156,7 @@ namespace BelveTra.ElementUtils
             return strFamilyName;
         }
 
-        public static void GetFamilyAndTypeName(Element element, ref string familyName, ref string typeName)
+        public static void GetFamilyAndTypeName(this Element element, ref string familyName, ref string typeName)
         {
             if (element is FamilyInstance)
             {

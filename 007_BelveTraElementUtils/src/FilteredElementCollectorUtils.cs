@@ -13,7 +13,7 @@ namespace BelveTra.ElementUtils
 	/// Each method returns a collector that callers can narrow further, or null where building it
 	/// failed.
 	/// </summary>
-	public class FilteredElementCollectorUtils
+	public static class FilteredElementCollectorUtils
 	{
 		/// <summary>verilen noktayı içerenler listesi</summary>
 		public static FilteredElementCollector GetFilteredElementCollectorByPointContains(Document document, XYZ point)
@@ -156,7 +156,7 @@ namespace BelveTra.ElementUtils
 		}
 
 		public static FilteredElementCollector GetFilteredElementCollectorByBoundingBoxXYZ(
-			Element element, bool justNotElementTypes = false)
+			this Element element, bool justNotElementTypes = false)
 		{
 			try
 			{

@@ -17,7 +17,7 @@ using ElementId = Autodesk.Revit.DB.ElementId;
 
 namespace BelveTra.ElementUtils
 {
-    public class FloorUtils
+    public static class FloorUtils
     {
         public static bool SearchForHostedLineBasedSpanDirectionElement = false;
         public static bool RotateRoofSpanDirection90DegreeClockwise = false;
@@ -68,7 +68,7 @@ namespace BelveTra.ElementUtils
         /// A shape-edited slab is measured on its bottom face, since the top is no longer planar;
         /// the bottom is used only when HostObjectUtilities allows it.
         /// </summary>
-        public static FloorFace GetFloorFace(Floor floor)
+        public static FloorFace GetFloorFace(this Floor floor)
         {
             if (IsFloorSlabShapeEdited(floor))
                 return FloorFace.Bottom;
@@ -76,7 +76,7 @@ namespace BelveTra.ElementUtils
                 return FloorFace.Top;
         }
 
-        public static bool IsFloorSlabShapeEdited(Floor floor)
+        public static bool IsFloorSlabShapeEdited(this Floor floor)
         {
             try
             {
@@ -96,7 +96,7 @@ namespace BelveTra.ElementUtils
         /// point on the face. A later sample is used only when the earlier projection returned
         /// null.
         /// </summary>
-        public static XYZ GetFloorOrigin(Floor floor)
+        public static XYZ GetFloorOrigin(this Floor floor)
         {
             FloorFace floorface = GetFloorFace(floor);
             XYZ sample = XYZ.Zero;
@@ -241,7 +241,7 @@ namespace BelveTra.ElementUtils
             return XYZ.Zero;
         }
 
-        public static XYZ GetFloorStartToEndDirection(Floor floor)
+        public static XYZ GetFloorStartToEndDirection(this Floor floor)
         {
             try
             {
@@ -646,7 +646,7 @@ namespace BelveTra.ElementUtils
             return Transform.Identity;
         }
 
-        public static Floor NewFloor(Autodesk.Revit.DB.Document doc, CurveArray footPrint, Level level, FloorType floorType, bool structural)
+        public static Floor NewFloor(this Autodesk.Revit.DB.Document doc, CurveArray footPrint, Level level, FloorType floorType, bool structural)
         {
             try
             {
@@ -658,7 +658,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static Floor NewSlab(Autodesk.Revit.DB.Document doc, FloorType floorType, CurveArray profile, Level level, Line slopeArrow, double slope, bool isStructural)
+        public static Floor NewSlab(this Autodesk.Revit.DB.Document doc, FloorType floorType, CurveArray profile, Level level, Line slopeArrow, double slope, bool isStructural)
         {
             try
             {

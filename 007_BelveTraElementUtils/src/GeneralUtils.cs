@@ -14,6 +14,11 @@ namespace BelveTra.ElementUtils
             return elementSet.Cast<Element>().ToList();
         }
 
+        public static List<Category> ConvertToList(CategorySet categorySet)
+        {
+            return categorySet.Cast<Category>().ToList();
+        }
+
         /// <summary>
         /// Keeps the family instances among the elements.
         /// </summary>

@@ -9,7 +9,7 @@ using BelveTra.ElementUtils.GeometryUtils;
 
 namespace BelveTra.ElementUtils
 {
-	public class HostUtils
+	public static class HostUtils
 	{
 		public static Element GetHost(FamilyInstance familyInstance)
 		{
@@ -78,7 +78,7 @@ namespace BelveTra.ElementUtils
 			return fhb;
 		}
 
-		public static List<Element> GetInserts(Element hostElement)
+		public static List<Element> GetInserts(this Element hostElement)
 		{
 			List<Element> retInserts = new List<Element>();
 
@@ -105,7 +105,7 @@ namespace BelveTra.ElementUtils
 			return retInserts;
 		}
 
-		public static List<Element> GetInserts(Element hostElement, bool includeShadows = true)
+		public static List<Element> GetInserts(this Element hostElement, bool includeShadows = true)
 		{
 			List<Element> retInserts = new List<Element>();
 
@@ -651,7 +651,7 @@ namespace BelveTra.ElementUtils
 			}
 		}
 		
-		public static List<Element> FindElementsHostetByElement(Element element, Document doc)
+		public static List<Element> FindElementsHostetByElement(this Element element, Document doc)
 		{
 			var retList = new List<Element>();
 			try

@@ -41,7 +41,7 @@ namespace BelveTra.ElementUtils
             return new ForgeTypeId();
         }
 
-        public static ForgeTypeId GetParameterGroupForgeId(Definition definition)
+        public static ForgeTypeId GetParameterGroupForgeId(this Definition definition)
         {
             try
             {
@@ -53,7 +53,7 @@ namespace BelveTra.ElementUtils
             return new ForgeTypeId();
         }
 
-        public static BuiltInParameter GetBuiltInParameterEnum(Parameter p)
+        public static BuiltInParameter GetBuiltInParameterEnum(this Parameter p)
         {
             var builtIn = BuiltInParameter.INVALID;
             try
@@ -482,7 +482,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="p"></param>
         /// <returns></returns>
-        public static object GetParameterValue(Parameter p)
+        public static object GetParameterValue(this Parameter p)
         {
             try
             {
@@ -646,7 +646,7 @@ namespace BelveTra.ElementUtils
             return defaultValue;
         }
 
-        public static int GetParameterValueAsInteger(Parameter p, int defaultValue)
+        public static int GetParameterValueAsInteger(this Parameter p, int defaultValue)
         {
             try
             {
@@ -670,7 +670,7 @@ namespace BelveTra.ElementUtils
             return defaultValue;
         }
 
-        public static string GetParameterValueAsStringNotNullable(Parameter p, string defaultValue)
+        public static string GetParameterValueAsStringNotNullable(this Parameter p, string defaultValue)
         {
             try
             {
@@ -690,7 +690,7 @@ namespace BelveTra.ElementUtils
             return defaultValue;
         }
 
-        public static string GetParameterValueAsValueStringNotNullable(Parameter p, string defaultValue)
+        public static string GetParameterValueAsValueStringNotNullable(this Parameter p, string defaultValue)
         {
             try
             {
@@ -772,7 +772,7 @@ namespace BelveTra.ElementUtils
             return defaultValue;
         }
 
-        public static bool GetParameterValueAsBooleanNotNullable(Element oElement, string name)
+        public static bool GetParameterValueAsBooleanNotNullable(this Element oElement, string name)
         {
             try
             {
@@ -808,7 +808,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool GetParameterValueAsBooleanNotNullable(Element oElement, BuiltInParameter builtInParameter)
+        public static bool GetParameterValueAsBooleanNotNullable(this Element oElement, BuiltInParameter builtInParameter)
         {
             try
             {
@@ -1177,7 +1177,7 @@ namespace BelveTra.ElementUtils
             return null;         
         }
 
-        public static bool SetParameterValue(Parameter p, string value)
+        public static bool SetParameterValue(this Parameter p, string value)
         {
             try
             {
@@ -1193,7 +1193,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool SetParameterValue(Parameter p, int value)
+        public static bool SetParameterValue(this Parameter p, int value)
         {
             try
             {
@@ -1209,7 +1209,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool SetParameterValue(Parameter p, ElementId value)
+        public static bool SetParameterValue(this Parameter p, ElementId value)
         {
             try
             {
@@ -1225,7 +1225,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool SetParameterValue(Parameter p, double value)
+        public static bool SetParameterValue(this Parameter p, double value)
         {
             try
             {
@@ -1242,7 +1242,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool SetParameterValue(Parameter p, object value)
+        public static bool SetParameterValue(this Parameter p, object value)
         {
             try
             {
@@ -2238,7 +2238,7 @@ namespace BelveTra.ElementUtils
             return 0;
         }
 
-        public static double GetParameterValueAsDoubleNotNullable(Parameter param)
+        public static double GetParameterValueAsDoubleNotNullable(this Parameter param)
         {
             try
             {
@@ -2790,7 +2790,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool HasParameter(Element elem, string parameterName)
+        public static bool HasParameter(this Element elem, string parameterName)
         {
             try
             {
@@ -2820,7 +2820,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool HasParameter(Element elem, BuiltInParameter bic)
+        public static bool HasParameter(this Element elem, BuiltInParameter bic)
         {
             try
             {

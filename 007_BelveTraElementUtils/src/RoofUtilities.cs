@@ -12,7 +12,7 @@ using System.Linq;
 
 namespace BelveTra.ElementUtils
 {
-    public class RoofUtilities
+    public static class RoofUtilities
     {
         public static bool SearchForHostedLineBasedSpanDirectionElement = false;
 
@@ -422,7 +422,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static XYZ GetRoofOrigin(RoofBase roof)
+        public static XYZ GetRoofOrigin(this RoofBase roof)
         {
             if (IsRoofSlabShapeEdited(roof))
             {
@@ -464,7 +464,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static XYZ GetBottomToTopVector(RoofBase roof)
+        public static XYZ GetBottomToTopVector(this RoofBase roof)
         {
             // The slope arrow direction is used first; otherwise it falls back to the Y vector of
             // the largest top face.

@@ -17,7 +17,7 @@ namespace BelveTra.ElementUtils
             return !DoubleUtilities.IsDoublesEqual(0, volume);
         }
 
-        public static bool IsNonZeroVolumeByThreshold(Element e, double threshold)
+        public static bool IsNonZeroVolumeByThreshold(this Element e, double threshold)
         {
             double volume = VolumeUtils.GetElementVolume(e);
 

@@ -11,7 +11,7 @@ namespace BelveTra.Geometry {
     /// <summary>
     /// Working with Revit.DB.BoundingBoxXYZ
     /// </summary>
-    public class BoundingBoxUtils {
+    public static class BoundingBoxUtils {
 
         /// <summary>
         /// Get projected center point on created
@@ -31,7 +31,7 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Return Revit outline from given <paramref name="boundingBox"/>.
         /// </summary>
-        public static Outline GetOutline( BoundingBoxXYZ boundingBox ) {
+        public static Outline GetOutline( this BoundingBoxXYZ boundingBox ) {
             try {
                 if ( boundingBox != null ) {
                     return new Outline( boundingBox.Min, boundingBox.Max );
@@ -104,7 +104,7 @@ namespace BelveTra.Geometry {
         /// <param name="view">
         /// If omitted get box in host model
         /// </param>
-        public static BoundingBoxXYZ GetBoundingBox( Element element, View view = null ) {
+        public static BoundingBoxXYZ GetBoundingBox( this Element element, View view = null ) {
             try {
                 // A null view asks for the box in the model rather than in a view. A failure
                 // returns null.
@@ -494,7 +494,7 @@ namespace BelveTra.Geometry {
         /// Expand <see cref="BoundingBoxXYZ"/>
         /// - based on given sign <paramref name="expandVector0"/>, <paramref name="expandVector1"/>
         /// </summary>
-        public static void Expand3( BoundingBoxXYZ bbox, XYZ expandVector0, XYZ expandVector1, double lengthenDistance ) {
+        public static void Expand3( this BoundingBoxXYZ bbox, XYZ expandVector0, XYZ expandVector1, double lengthenDistance ) {
 
             // Expand X dimension * expandVector0
             var centerX = ( bbox.Min + bbox.Max ) / 2;
@@ -543,7 +543,7 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Extend all sides <see cref="BoundingBoxXYZ"/> depends on given <paramref name="lengthenDistance"/>.
         /// </summary>
-        public static void Expand3( BoundingBoxXYZ bbox, double lengthenDistance ) {
+        public static void Expand3( this BoundingBoxXYZ bbox, double lengthenDistance ) {
             // A box with Min equal to Max gives a zero vector here, and Normalize has no direction
             // to return.
             var centerX = ( bbox.Min + bbox.Max ) / 2;
@@ -557,7 +557,7 @@ namespace BelveTra.Geometry {
         /// based on given vectors relative to original dimension lenght.
         /// Multiplies original <see cref="BoundingBoxXYZ"/> dimensions *times*.
         /// </summary>
-        public static void Expand3( BoundingBoxXYZ bbox, int times ) {
+        public static void Expand3( this BoundingBoxXYZ bbox, int times ) {
             // The growth is measured on the Min–Max diagonal, not per axis. For example, a
             // diagonal of 10 with times 3 gives (30 - 10) / 2 = 10 for each end.
             var wholeLenght = bbox.Min.DistanceTo( bbox.Max );

@@ -1107,7 +1107,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsOnCurveByDistance(Curve curve, XYZ point)
+        public static bool IsOnCurveByDistance(this Curve curve, XYZ point)
         {
             try
             {
@@ -1905,7 +1905,7 @@ namespace BelveTra.Geometry
         /// Returns the second derivative direction at the point. For a circle that direction points
         /// toward the centre. Returns null if the projection or evaluation fails.
         /// </summary>
-        public static XYZ GetArcNormalAtPoint(Arc hostArc, XYZ pointOnArc)
+        public static XYZ GetArcNormalAtPoint(this Arc hostArc, XYZ pointOnArc)
         {
             try
             {

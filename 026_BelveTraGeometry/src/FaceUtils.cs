@@ -16,9 +16,9 @@ namespace BelveTra.Geometry
         #region collecting
 
         /// <summary>All faces of the element in model coordinates (instance geometry transformed).</summary>
-        public static List<Face> GetFacesAll(Element element) => GetFacesAll(element, (View)null);
+        public static List<Face> GetFacesAll(this Element element) => GetFacesAll(element, (View)null);
 
-        public static List<Face> GetFacesAll(Element element, View view)
+        public static List<Face> GetFacesAll(this Element element, View view)
         {
             var geometry = GeometryObjectUtils.GetGeometryElement(element, null, true, false, ViewDetailLevel.Fine, view);
             if (geometry == null) return new List<Face>();
@@ -32,7 +32,7 @@ namespace BelveTra.Geometry
         /// The faces of the element's own solids, or else of its instance's symbol solids; then the instance
         /// transform to the model is handed back (null for the element's own solids).
         /// </summary>
-        public static List<Face> GetFacesAll(Element element, out Transform transform, bool onlyMaxVolumeSolid = false, bool includeNotVisible = false)
+        public static List<Face> GetFacesAll(this Element element, out Transform transform, bool onlyMaxVolumeSolid = false, bool includeNotVisible = false)
         {
             transform = null;
             var geometry = GeometryObjectUtils.GetGeometryElement(element, null, true, includeNotVisible);

@@ -249,7 +249,7 @@ namespace BelveTra.Geometry
             }
         }
 
-        public static Line GetLocationCurveLine(Element element)
+        public static Line GetLocationCurveLine(this Element element)
         {
             try
             {
@@ -284,7 +284,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static Curve GetLocationCurveCurveAsCopy(Element element)
+        public static Curve GetLocationCurveCurveAsCopy(this Element element)
         {
             try
             {

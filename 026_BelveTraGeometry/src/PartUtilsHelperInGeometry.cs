@@ -208,7 +208,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static XYZ GetRoofNormal(RoofBase roof)
+        public static XYZ GetRoofNormal(this RoofBase roof)
         {
             try
             {
@@ -250,7 +250,7 @@ namespace BelveTra.Geometry
         }
 
 
-        public static bool IsRoofSlabShapeEdited(RoofBase roof)
+        public static bool IsRoofSlabShapeEdited(this RoofBase roof)
         {
             return false;
         }

@@ -810,7 +810,7 @@ namespace BelveTra.Geometry
             return 0;
         }
 
-        public static Plane GetPerpendicularPlaneOnArcInPoint(Arc arc, XYZ p, bool negate = false)
+        public static Plane GetPerpendicularPlaneOnArcInPoint(this Arc arc, XYZ p, bool negate = false)
         {
             try
             {

@@ -169,7 +169,7 @@ namespace BelveTra.Geometry
 		/// </summary>
 		/// <param name="allPoints"></param>
 		/// <returns></returns>
-		public static List<XYZ> GetDistinctPoints(List<XYZ> allPoints)
+		public static List<XYZ> GetDistinctPoints(this List<XYZ> allPoints)
 		{
 			var retValue = new List<XYZ>();
 

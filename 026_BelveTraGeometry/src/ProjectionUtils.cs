@@ -406,7 +406,7 @@ public static class ProjectionUtils
     /// <summary>
     /// Method projects vector on plane with defined normal.
     /// </summary>
-    public static XYZ? VectorProjectionOnPlane(XYZ vector, XYZ planeNormal)
+    public static XYZ? VectorProjectionOnPlane(this XYZ vector, XYZ planeNormal)
     {
         try
         {

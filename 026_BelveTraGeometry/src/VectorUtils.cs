@@ -713,7 +713,7 @@ namespace BelveTra.Geometry
         /// reverse Orientation, and Flipped reverses it back. All other walls return Orientation
         /// unchanged.
         /// </summary>
-        public static XYZ GetWallNormal(Wall wall, bool negateArcNormal = false)
+        public static XYZ GetWallNormal(this Wall wall, bool negateArcNormal = false)
         {
             try
             {
@@ -812,7 +812,7 @@ namespace BelveTra.Geometry
         /// Rotates +X about +Z by SpanDirectionAngle. For example, an angle of π/2 gives +Y. On
         /// failure it returns XYZ.Zero, not null, as does GetFloorNormal.
         /// </summary>
-        public static XYZ GetFloorSpanDirection(Floor floor)
+        public static XYZ GetFloorSpanDirection(this Floor floor)
         {
             try
             {
@@ -825,7 +825,7 @@ namespace BelveTra.Geometry
             return XYZ.Zero;
         }
 
-        public static XYZ GetFloorNormal(Floor floor)
+        public static XYZ GetFloorNormal(this Floor floor)
         {
             try
             {

@@ -3,6 +3,19 @@ namespace Autodesk.Revit.DB
 {
     public enum BuiltInCategory
     {
+        OST_SWallRectOpening = -2900049,
+        OST_RoofOpening = -2900050,
+        OST_FloorOpening = -2900051,
+        OST_CeilingOpening = -2900052,
+        OST_ArcWallRectOpening = -2900053,
+        OST_PointLoads = -2900054,
+        OST_ShaftOpening = -2900046,
+        OST_Conduit = -2900047,
+        OST_CableTray = -2900048,
+        OST_BuildingPad = -2900041,
+        OST_ProjectBasePoint = -2900042,
+        OST_SharedBasePoint = -2900043,
+        OST_WallsStructural = -2900044,
         OST_Cornices = -2900039,
         OST_Cameras = -2900040,
         OST_StructuralFoundation = -2900034,
@@ -44,5 +57,6 @@ namespace Autodesk.Revit.DB
         OST_RoomSeparationLines = -2000066,
         OST_MEPSpaceSeparationLines = -2003603,
         OST_ElemParamAssemblyViewNamingInstances = -2000990,
+        OST_Sweeps = -2000996,
     }
 }

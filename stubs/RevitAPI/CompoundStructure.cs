@@ -84,5 +84,9 @@ namespace Autodesk.Revit.DB
     public class Material : Element
     {
         public Material(Document document) : base(document) { }
+        public Color Color { get; set; } = new Color(127, 127, 127);
+        public Color CutBackgroundPatternColor { get; set; } = new Color(255, 255, 255);
+        public Color SurfaceBackgroundPatternColor { get; set; } = new Color(255, 255, 255);
+        public static ElementId Create(Document document, string name) => new Material(document) { Name = name }.Id;
     }
 }

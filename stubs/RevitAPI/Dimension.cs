@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB
 {
     public enum DimensionStyleType { Linear = 0, Angular = 1, Radial = 2, ArcLength = 3, SpotElevation = 4, SpotCoordinate = 5, LinearFixed = 6, Diameter = 7, SpotSlope = 8, AlignmentStationLabel = 9 }
 
+    /// <summary>Values of a linear dimension type's DIM_LINEAR_DIM_TYPE (dimension string type).</summary>
+    public enum DimLinearDimensionType { DLDT_CONTINUOUS = 0, DLDT_BASELINE = 1, DLDT_ORDINATE = 2 }
+
     public class DimensionType : ElementType
     {
         public DimensionType(Document document) : base(document) { }

@@ -30,6 +30,8 @@ namespace Autodesk.Revit.DB
         public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
         public View ActiveView { get; set; }
         public void AutoJoinElements() { }
+        private ProjectInfo _projectInformation;
+        public ProjectInfo ProjectInformation => IsFamilyDocument ? null : _projectInformation ?? (_projectInformation = new ProjectInfo(this));
 
         /// <summary>Every element in the order it was added (the stand-in's own view of the model).</summary>
         public IEnumerable<Element> Elements => _elements.Values;

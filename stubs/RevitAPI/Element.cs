@@ -28,6 +28,11 @@ namespace Autodesk.Revit.DB
         public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
         public ElementId DemolishedPhaseId { get; set; } = ElementId.InvalidElementId;
         public ElementId ChangeTypeId(ElementId typeId) { TypeId = typeId; return typeId; }
+        public bool Pinned { get; set; }
+        public bool IsTransient => false;
+        /// <summary>The materials of the element: its structural material when it has one.</summary>
+        public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials) =>
+            returnPaintMaterials || !(this is FamilyInstance fi) || fi.StructuralMaterialId == ElementId.InvalidElementId ? new List<ElementId>() : new List<ElementId> { fi.StructuralMaterialId };
         public ElementId AssemblyInstanceId { get; set; } = ElementId.InvalidElementId;
         private Location _location;
         public Location Location { get => _location; internal set { _location = value; if (value != null) value.Element = this; } }

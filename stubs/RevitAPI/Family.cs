@@ -23,6 +23,7 @@ namespace Autodesk.Revit.DB
         public Category FamilyCategory { get; }
         public FamilyPlacementType FamilyPlacementType { get; set; } = FamilyPlacementType.OneLevelBased;
         public FamilyHostingBehavior HostingBehavior { get; set; } = FamilyHostingBehavior.None;
+        public Structure.StructuralMaterialType StructuralMaterialType { get; set; }
         public ISet<ElementId> GetFamilySymbolIds() =>
             new HashSet<ElementId>(Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
     }

@@ -4,6 +4,25 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
+    public class FamilyTypeSet : System.Collections.IEnumerable
+    {
+        private readonly List<FamilyType> _items;
+        internal FamilyTypeSet(IEnumerable<FamilyType> items) { _items = new List<FamilyType>(items); }
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public FamilyTypeSetIterator ForwardIterator() => new FamilyTypeSetIterator(_items);
+        public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
+    public class FamilyTypeSetIterator
+    {
+        private readonly List<FamilyType> _items; private int _index = -1;
+        internal FamilyTypeSetIterator(List<FamilyType> items) { _items = items; }
+        public bool MoveNext() => ++_index < _items.Count;
+        public void Reset() => _index = -1;
+        public object Current => _items[_index];
+    }
+
     public class FamilyType
     {
         internal readonly Dictionary<FamilyParameter, object> Values = new Dictionary<FamilyParameter, object>();

@@ -15,6 +15,10 @@ namespace Autodesk.Revit.DB
 
         public Definition Definition { get; }
         public StorageType StorageType { get; }
+        public bool IsInstance { get; set; }
+        public bool IsShared { get; set; }
+        public string Formula { get; set; }
+        public bool IsDeterminedByFormula => !string.IsNullOrEmpty(Formula);
         public ForgeTypeId GetUnitTypeId() => _document.GetUnits().GetFormatOptions(Definition.GetDataType()).GetUnitTypeId();
     }
 }

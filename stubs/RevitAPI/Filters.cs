@@ -23,6 +23,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<ElementFilter> _filters;
         public LogicalAndFilter(IList<ElementFilter> filters) { _filters = filters.ToList(); }
+        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) { _filters = new List<ElementFilter> { filter1, filter2 }; }
         public override bool PassesFilter(Element element) => _filters.All(f => f.PassesFilter(element));
     }
 

@@ -22,6 +22,9 @@ namespace Autodesk.Revit.DB
         public Floor(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Floors); }
 
         public double SpanDirectionAngle { get; set; }
+        public IList<ElementId> GetSpanDirectionSymbolIds() => new List<ElementId>();
+        /// <summary>Shape edits of the slab; the stand-in's floors have none.</summary>
+        public SlabShapeEditor SlabShapeEditor { get; } = new SlabShapeEditor();
         public FloorType FloorType => Document.GetElement(TypeId) as FloorType;
 
         private PlanarFace FaceAbove(XYZ point, FloorFace side) =>
@@ -46,8 +49,20 @@ namespace Autodesk.Revit.DB
         public RoofType RoofType => Document.GetElement(TypeId) as RoofType;
     }
 
+    public class SlabShapeEditor
+    {
+        public bool IsEnabled { get; set; }
+        public void ResetSlabShape() => IsEnabled = false;
+    }
+
+    public class CeilingType : HostObjAttributes
+    {
+        public CeilingType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Ceilings); }
+    }
+
     public class FloorType : HostObjAttributes
     {
+        public bool IsFoundationSlab { get; set; }
         public FloorType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Floors); }
     }
 

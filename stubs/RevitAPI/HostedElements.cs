@@ -2,6 +2,7 @@
 // fabrication parts, fabric sheets and rebar containers), detail curves drawn in a view, groups, the
 // wall function, and the filter for elements whose bounding box meets an outline.
 using System.Collections.Generic;
+using System;
 using System.Linq;
 
 namespace Autodesk.Revit.DB
@@ -12,6 +13,11 @@ namespace Autodesk.Revit.DB
     {
         public Opening(Document document, Element host) : base(document) { Host = host; }
         public Element Host { get; }
+
+        /// <summary>A rectangular opening from two corners (BoundaryRect), or one bounded by curves.</summary>
+        public bool IsRectBoundary => BoundaryRect != null;
+        public IList<XYZ> BoundaryRect { get; set; }
+        public CurveArray BoundaryCurves { get; set; } = new CurveArray();
     }
 
     public class DividedSurface : Element
@@ -45,6 +51,78 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>A model group; its members are the elements whose GroupId is the group's.</summary>
+    /// <summary>Passes elements whose geometry meets the given element's (their boxes overlap).</summary>
+    public class ElementIntersectsElementFilter : ElementFilter
+    {
+        private readonly Element _element; private readonly bool _inverted;
+        public ElementIntersectsElementFilter(Element element) : this(element, false) { }
+        public ElementIntersectsElementFilter(Element element, bool inverted) { _element = element; _inverted = inverted; }
+        public override bool PassesFilter(Element element)
+        {
+            BoundingBoxXYZ a = _element.get_BoundingBox(null), b = element.get_BoundingBox(null);
+            var meets = element.Id != _element.Id && a != null && b != null && new Outline(a.Min, a.Max).Intersects(new Outline(b.Min, b.Max), 0);
+            return meets != _inverted;
+        }
+    }
+
+    public class ElementStructuralTypeFilter : ElementFilter
+    {
+        private readonly Structure.StructuralType _type; private readonly bool _inverted;
+        public ElementStructuralTypeFilter(Structure.StructuralType structuralType) : this(structuralType, false) { }
+        public ElementStructuralTypeFilter(Structure.StructuralType structuralType, bool inverted) { _type = structuralType; _inverted = inverted; }
+        public override bool PassesFilter(Element element) => (element is FamilyInstance fi && fi.StructuralType == _type) != _inverted;
+    }
+
+    /// <summary>Panels of curtain walls and systems.</summary>
+    public class Panel : FamilyInstance
+    {
+        public Panel(Document document, FamilySymbol symbol, XYZ point) : base(document, symbol, new LocationPoint(point), null, null, Structure.StructuralType.NonStructural) { }
+    }
+
+    /// <summary>The project's base point or survey point.</summary>
+    public class BasePoint : Element
+    {
+        public BasePoint(Document document, bool isShared) : base(document)
+        {
+            IsShared = isShared;
+            Category = Category.GetCategory(document, isShared ? BuiltInCategory.OST_SharedBasePoint : BuiltInCategory.OST_ProjectBasePoint);
+        }
+        public bool IsShared { get; }
+        public XYZ Position { get; set; } = XYZ.Zero;
+    }
+
+    public class ProjectInfo : Element
+    {
+        public ProjectInfo(Document document) : base(document) { }
+        public string Number { get; set; } = string.Empty;
+        public string Address { get; set; } = string.Empty;
+        public string ClientName { get; set; } = string.Empty;
+    }
+
+    /// <summary>Whether walls join others at their ends (0 start, 1 end).</summary>
+    public static class WallUtils
+    {
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Wall, bool[]> Disallowed = new System.Runtime.CompilerServices.ConditionalWeakTable<Wall, bool[]>();
+        public static bool IsWallJoinAllowedAtEnd(Wall wall, int end) => !Disallowed.GetValue(wall, _ => new bool[2])[end];
+        public static void AllowWallJoinAtEnd(Wall wall, int end) => Disallowed.GetValue(wall, _ => new bool[2])[end] = false;
+        public static void DisallowWallJoinAtEnd(Wall wall, int end) => Disallowed.GetValue(wall, _ => new bool[2])[end] = true;
+    }
+
+    public static class ParameterFilterRuleFactory
+    {
+        public static FilterRule CreateEqualsRule(ElementId parameter, int value) => new ValueRule(new ParameterValueProvider(parameter), p => p.StorageType == StorageType.Integer && p.AsInteger() == value);
+        public static FilterRule CreateEqualsRule(ElementId parameter, ElementId value) => new ValueRule(new ParameterValueProvider(parameter), p => p.StorageType == StorageType.ElementId && p.AsElementId() == value);
+        public static FilterRule CreateEqualsRule(ElementId parameter, string value, bool caseSensitive) =>
+            new FilterStringRule(new ParameterValueProvider(parameter), new FilterStringEquals(), value, caseSensitive);
+    }
+
+    internal class ValueRule : FilterRule
+    {
+        private readonly ParameterValueProvider _provider; private readonly Func<Parameter, bool> _test;
+        internal ValueRule(ParameterValueProvider provider, Func<Parameter, bool> test) { _provider = provider; _test = test; }
+        internal override bool Passes(Element element) { var p = _provider.Find(element); return p != null && _test(p); }
+    }
+
     public class Group : Element
     {
         public Group(Document document) : base(document) { }

@@ -62,6 +62,7 @@ namespace Autodesk.Revit.DB
         public Guid GUID { get; set; } = Guid.Empty;
         public bool IsShared => GUID != Guid.Empty;
         public bool IsReadOnly { get; set; }
+        public bool UserModifiable => !IsReadOnly;
         public bool HasValue => _value != null;
         public ElementId Id => Definition is InternalDefinition d && d.BuiltInParameter != BuiltInParameter.INVALID
             ? new ElementId((int)d.BuiltInParameter) : new ElementId(Definition.Name.GetHashCode());

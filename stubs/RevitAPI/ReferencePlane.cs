@@ -36,6 +36,8 @@ namespace Autodesk.Revit.DB
     public class ProjectLocation
     {
         public ProjectPosition GetProjectPosition(XYZ point) => new ProjectPosition(point.X, point.Y, point.Z, 0);
+        /// <summary>From internal to shared coordinates: the same here (survey point at the origin).</summary>
+        public Transform GetTotalTransform() => Transform.Identity;
     }
 
     public class ProjectPosition

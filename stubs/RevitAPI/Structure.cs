@@ -40,6 +40,44 @@ namespace Autodesk.Revit.DB.Structure
             _members.TryGetValue(elementId, out var t) ? new TrussMemberInfo { hostTrussId = Id, memberTypeKey = t, lockedToTruss = true } : null;
     }
 
+    /// <summary>An analytical node where framing meets; connections are made through its connector manager.</summary>
+    public class Hub : Element
+    {
+        private readonly XYZ _origin;
+        private ConnectorManager _connectors;
+        public Hub(Document document, XYZ origin) : base(document) { _origin = origin; }
+        public XYZ GetOrigin() => _origin;
+        public ConnectorManager GetHubConnectorManager() => _connectors ?? (_connectors = new ConnectorManager(this));
+    }
+
+    /// <summary>The analytical model of a structural element.</summary>
+    public class AnalyticalModel : Element
+    {
+        private readonly ElementId _elementId;
+        public AnalyticalModel(Document document, Element element) : base(document) { _elementId = element.Id; }
+        public ElementId GetElementId() => _elementId;
+        /// <summary>The analytical curves: the element's location curve.</summary>
+        public IList<Curve> GetCurves(AnalyticalCurveType curveType) =>
+            Document.GetElement(_elementId)?.Location is LocationCurve lc ? new List<Curve> { lc.Curve } : new List<Curve>();
+    }
+
+    /// <summary>A beam system: beams laid in a sketched profile; it keeps the ids of its beams.</summary>
+    public class BeamSystem : Element
+    {
+        private readonly List<ElementId> _beamIds;
+        public BeamSystem(Document document, IEnumerable<Curve> profile, IEnumerable<ElementId> beamIds) : base(document)
+        {
+            Profile = new CurveArray();
+            foreach (var c in profile) Profile.Append(c);
+            _beamIds = beamIds.ToList();
+        }
+        public CurveArray Profile { get; }
+        public FamilySymbol BeamType { get; set; }
+        public ICollection<ElementId> GetBeamIds() => _beamIds.ToList();
+    }
+
+    public enum AnalyticalCurveType { ActiveCurves = 0, RigidLinkHead = 1, RigidLinkTail = 2, RawCurves = 3, ApproximatedCurves = 4 }
+
     public enum RebarLayoutRule { Single = 0, FixedNumber = 1, MaximumSpacing = 2, NumberWithSpacing = 3, MinimumClearSpacing = 4 }
 
     public enum MultiplanarOption { IncludeOnlyPlanarCurves = 0, IncludeAllMultiplanarCurves = 1 }

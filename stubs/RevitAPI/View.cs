@@ -27,6 +27,7 @@ namespace Autodesk.Revit.DB
         public bool IsTemplate { get; set; }
         public XYZ Origin { get; set; } = XYZ.Zero;
         public SketchPlane SketchPlane { get; set; }
+        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
         public XYZ RightDirection { get; set; } = XYZ.BasisX;

@@ -1,5 +1,8 @@
 // Stand-in for the Revit host (RevitAPI): walls and wall types. Wall.Create adds a wall along a
 // curve on a level, with its height, base offset and base level stored as its parameters.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public class HostObject : Element
@@ -15,6 +18,7 @@ namespace Autodesk.Revit.DB
         public WallType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Walls); }
         public double Width { get; set; }
         public WallKind Kind { get; set; } = WallKind.Basic;
+        public WallFunction Function { get; set; } = WallFunction.Exterior;
     }
 
     public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
@@ -47,6 +51,16 @@ namespace Autodesk.Revit.DB
                 var o = XYZ.BasisZ.CrossProduct((c.GetEndPoint(1) - c.GetEndPoint(0)).Normalize());
                 return Flipped ? o.Negate() : o;
             }
+        }
+
+        /// <summary>A wall from a profile in a vertical plane: along the profile's lowest curve, as high as the profile.</summary>
+        public static Wall Create(Document document, IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural, XYZ normal)
+        {
+            var points = profile.SelectMany(c => new[] { c.GetEndPoint(0), c.GetEndPoint(1) }).ToList();
+            double bottom = points.Min(p => p.Z), top = points.Max(p => p.Z);
+            var baseCurve = profile.Where(c => System.Math.Abs(c.GetEndPoint(0).Z - bottom) < 1e-9 && System.Math.Abs(c.GetEndPoint(1).Z - bottom) < 1e-9)
+                .OrderByDescending(c => c.Length).First();
+            return Create(document, baseCurve, wallTypeId, levelId, top - bottom, 0, false, structural);
         }
 
         public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural) =>

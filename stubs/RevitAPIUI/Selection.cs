@@ -10,5 +10,40 @@ namespace Autodesk.Revit.UI.Selection
 
         public ICollection<ElementId> GetElementIds() => new List<ElementId>(_ids);
         public void SetElementIds(ICollection<ElementId> elementIds) { _ids = new List<ElementId>(elementIds); }
+
+        /// <summary>What the user will pick next (the stand-in's way of playing the user); an empty queue means the user cancels.</summary>
+        public Queue<object> Picks { get; } = new Queue<object>();
+
+        private T Next<T>() where T : class =>
+            Picks.Count > 0 && Picks.Peek() is T ? (T)Picks.Dequeue() : throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user aborted the pick operation.");
+
+        public Reference PickObject(ObjectType objectType) => Next<Reference>();
+        public Reference PickObject(ObjectType objectType, string statusPrompt) => Next<Reference>();
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter) => PickObject(objectType, selectionFilter, null);
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+        {
+            var reference = Next<Reference>();
+            return selectionFilter == null || selectionFilter.AllowReference(reference, null) ? reference : throw new Autodesk.Revit.Exceptions.OperationCanceledException();
+        }
+        public IList<Reference> PickObjects(ObjectType objectType) => PickObjects(objectType, null, null);
+        public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType, null, statusPrompt);
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) => PickObjects(objectType, selectionFilter, null);
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+        {
+            var picked = new List<Reference>();
+            while (Picks.Count > 0 && Picks.Peek() is Reference r) { Picks.Dequeue(); if (selectionFilter == null || selectionFilter.AllowReference(r, null)) picked.Add(r); }
+            return picked;
+        }
+        public XYZ PickPoint() => Next<XYZ>();
+        public XYZ PickPoint(string statusPrompt) => Next<XYZ>();
+        public XYZ PickPoint(ObjectSnapTypes snapSettings) => Next<XYZ>();
+        public XYZ PickPoint(ObjectSnapTypes snapSettings, string statusPrompt) => Next<XYZ>();
     }
+}
+
+namespace Autodesk.Revit.UI.Selection
+{
+    /// <summary>Snaps offered while picking points.</summary>
+    [System.Flags]
+    public enum ObjectSnapTypes { None = 0, Endpoints = 1, Midpoints = 2, Nearest = 4, WorkPlaneGrid = 8, Intersections = 16, Centers = 32, Perpendicular = 64, Tangents = 128, Quadrants = 256, Points = 512, CodePoints = 1024 }
 }

@@ -12,5 +12,7 @@ namespace Autodesk.Revit.UI
         public Selection.Selection Selection { get; } = new Selection.Selection();
         public View ActiveView { get; set; }
         public void RefreshActiveView() { }
+        private UIApplication _application;
+        public UIApplication Application => _application ?? (_application = new UIApplication { ActiveUIDocument = this });
     }
 }

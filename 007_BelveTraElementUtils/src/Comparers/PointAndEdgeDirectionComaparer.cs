@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.ElementUtils.StorageClasses;
+using BelveTra.Geometry.DataClasses;
 using BelveTra.Geometry.Comparers;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;

@@ -16,7 +16,7 @@ namespace BelveTra.ElementUtils.ElementTypeUtils
         /// Returns null when the type is null, has no preview, or conversion fails. The image is
         /// frozen so other WPF threads can use it.
         /// </summary>
-        public static ImageSource GetPreviewImage(ElementType elementType, System.Drawing.Size size)
+        public static ImageSource GetPreviewImage(this ElementType elementType, System.Drawing.Size size)
         {
             ImageSource imageSource = null;
             try

@@ -1,4 +1,6 @@
 // Stand-in for the Revit host (RevitAPI): Document.Create, the creation calls of a project document.
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
@@ -15,6 +17,19 @@ namespace Autodesk.Revit.Creation
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationPoint(location), level, host, structuralType);
+
+        /// <summary>A floor over the closed profile, its geometry the profile extruded down by its type's thickness (or 1 foot).</summary>
+        public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural)
+        {
+            var floor = new Floor(_document) { TypeId = floorType?.Id ?? ElementId.InvalidElementId, LevelId = level?.Id ?? ElementId.InvalidElementId };
+            var loop = CurveLoop.Create(profile.Cast<Curve>().ToList());
+            floor.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, -XYZ.BasisZ, 1.0));
+            return floor;
+        }
+
+        public Floor NewFloor(CurveArray profile, bool structural) => NewFloor(profile, null, null, structural);
+
+        public Floor NewSlab(CurveArray profile, Level level, Line slopedArrow, double slope, bool isStructural) => NewFloor(profile, null, level, isStructural);
 
         /// <summary>A space on the level at the point (no boundary yet).</summary>
         public Autodesk.Revit.DB.Mechanical.Space NewSpace(Level level, UV point) =>

@@ -19,6 +19,10 @@ namespace BelveTra.BimCore.Models.BimElement
         public Instance DocInst { get; set; }
         public Element E { get; set; }
         public Document Doc => E?.Document;
+        /// <summary>
+        /// The family of a family instance; null for other elements.
+        /// </summary>
+        public Family F => (E as FamilyInstance)?.Symbol?.Family;
         private string _uGUID = "";
         public string UGUID
         {

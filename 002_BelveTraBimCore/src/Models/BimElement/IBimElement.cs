@@ -12,6 +12,7 @@ namespace BelveTra.BimCore.Models.BimElement
 	{
 		Instance DocInst { get; set; }
 		Element E { get; set; }
+		Family F { get; }
 		Document Doc { get; }
 		string UGUID { get; }
 		object this[ParamInfo p] { get; set; }

@@ -59,7 +59,7 @@ public class ElementsParametersInfoProviderLazy : IIBimElementsParamInfosProvide
         if (elements != null)
         {
             var seenElements = new HashSet<Element>(new ElementEqualityComparer());
-            var seenFamilyEls = new HashSet<Family>(new FamilyEqualityComparer());
+            var seenFamilyEls = new HashSet<Family>(new ElementEqualityComparer());
 
             foreach (var element in elements)
             {

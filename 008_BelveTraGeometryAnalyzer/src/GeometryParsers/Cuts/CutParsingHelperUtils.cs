@@ -418,7 +418,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
                         // source face itself. Then some hit must also lie off every edge of the
                         // other face, so grazing an edge or corner does not count. The two Any
                         // checks are separate and may be met by different points.
-                        if ((!(CollectionUtils.IsNullOrEmptyIList(otherIntersectionsCenter)) && otherIntersectionsCenter.Any(x => !PointUtils.IsTwoPointsEqualByDoubleComparison(x, pointCenter, 0.0001) && !PointUtils.IsPointOnFaceByPointDoubleCompare(fi.F, x, 0.0001)))
+                        if ((!(Utilities.CollectionUtils.IsNullOrEmptyIList(otherIntersectionsCenter)) && otherIntersectionsCenter.Any(x => !PointUtils.IsTwoPointsEqualByDoubleComparison(x, pointCenter, 0.0001) && !PointUtils.IsPointOnFaceByPointDoubleCompare(fi.F, x, 0.0001)))
                             && otherIntersectionsCenter.Any(x => !fiOther.EdgesAll.Any(e => CurveUtils.IsOnCurve(e.AsCurve(), x, 0.001))))
                             return true;
                     }
@@ -444,7 +444,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
                     otherIntersections = IntersectionUtils.FindIntersectionMethod(hitTestLine, fiOther.F);
                     // Hits that lie on an edge of the face (within 0.001) are ignored, so a line
                     // touching only borders does not count.
-                    if ((!(CollectionUtils.IsNullOrEmptyIList(otherIntersections)) && otherIntersections.Any(x => !fiOther.EdgesAll.Any(e => CurveUtils.IsOnCurve(e.AsCurve(), x, 0.001)))))
+                    if ((!(Utilities.CollectionUtils.IsNullOrEmptyIList(otherIntersections)) && otherIntersections.Any(x => !fiOther.EdgesAll.Any(e => CurveUtils.IsOnCurve(e.AsCurve(), x, 0.001)))))
                         return true;
                 }
 
@@ -474,7 +474,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
                         if (fiOther.GUID != fi.GUID)
                         {
                             var otherIntersections = IntersectionUtils.FindIntersectionMethod(lineCenter, fiOther.F);
-                            if ((!(CollectionUtils.IsNullOrEmptyIList(otherIntersections)) && otherIntersections.Any(x => !PointUtils.IsTwoPointsEqualByDoubleComparison(x, point, 0.0001) && !PointUtils.IsPointOnFaceByPointDoubleCompare(fi.F, x, 0.0001)))
+                            if ((!(Utilities.CollectionUtils.IsNullOrEmptyIList(otherIntersections)) && otherIntersections.Any(x => !PointUtils.IsTwoPointsEqualByDoubleComparison(x, point, 0.0001) && !PointUtils.IsPointOnFaceByPointDoubleCompare(fi.F, x, 0.0001)))
                                 && otherIntersections.Any(x => !fiOther.EdgesAll.Any(e => CurveUtils.IsOnCurve(e.AsCurve(), x, 0.001))))
                                 return true;
                         }
@@ -500,7 +500,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
                     if (fiOther.GUID != fi.GUID)
                     {
                         var otherIntersectionsCenter = IntersectionUtils.FindIntersectionMethod(lineCenter, fiOther.F);
-                        if ((!(CollectionUtils.IsNullOrEmptyIList(otherIntersectionsCenter)) && otherIntersectionsCenter.Any(x => !fiOther.EdgesAll.Any(e => CurveUtils.IsOnCurve(e.AsCurve(), x, 0.001)))))
+                        if ((!(Utilities.CollectionUtils.IsNullOrEmptyIList(otherIntersectionsCenter)) && otherIntersectionsCenter.Any(x => !fiOther.EdgesAll.Any(e => CurveUtils.IsOnCurve(e.AsCurve(), x, 0.001)))))
                             return true;
                     }
                 }
@@ -555,7 +555,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
                     // An edge is collected when it equals an edge of any bounding face. An edge
                     // shared by two cut faces can appear twice.
                     List<Autodesk.Revit.DB.Edge> tempList = fi.EdgesAll.FindAll(e => boundingFaces.Any(bF => bF.EdgesAll.Any(me => e.IsEqual(me))));
-                    if (!CollectionUtils.IsNullOrEmptyIList(tempList))
+                    if (!Utilities.CollectionUtils.IsNullOrEmptyIList(tempList))
                     {
                         list.AddRange(tempList);
                     }
@@ -575,7 +575,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
                 foreach (var fiOther in faces)
                 {
                     otherIntersections = IntersectionUtils.FindIntersectionMethod(hitTestLine, fiOther.F);
-                    if ((!(CollectionUtils.IsNullOrEmptyIList(otherIntersections)) && otherIntersections.Any(x => !fiOther.EdgesAll.Any(e => CurveUtils.IsOnCurve(e.AsCurve(), x, 0.001)))))
+                    if ((!(Utilities.CollectionUtils.IsNullOrEmptyIList(otherIntersections)) && otherIntersections.Any(x => !fiOther.EdgesAll.Any(e => CurveUtils.IsOnCurve(e.AsCurve(), x, 0.001)))))
                         return true;
                 }
 
@@ -718,7 +718,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             List<ICut> startTenons = analyzedBeam.Cuts.FindAll(x => x is IDovetailTenonBaseCut && (x as IDovetailTenonBaseCut).Orientation == VectorDirection.Start);
             List<ICut> endTenons = analyzedBeam.Cuts.FindAll(x => x is IDovetailTenonBaseCut && (x as IDovetailTenonBaseCut).Orientation == VectorDirection.End);
 
-            if (!IsNullOrEmptyIList(startTenons))
+            if (!Utilities.CollectionUtils.IsNullOrEmptyIList(startTenons))
             {
                 // The flag is set whenever a start tenon exists, even if nothing is removed.
                 detailCutsOnStart = true;
@@ -728,7 +728,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
                 analyzedBeam.Cuts.RemoveAll(x => IsCandidateForInterferenceWithDovetailTennon(x, CutPosition.Left) && startTenons.Any(st => x.CutData.AllFaces.Any(f => IsOnFace(f, st as IDovetailTenonBaseCut))));
             }
 
-            if (!IsNullOrEmptyIList(endTenons))
+            if (!Utilities.CollectionUtils.IsNullOrEmptyIList(endTenons))
             {
                 detailCutsOnEnd = true;
                 analyzedBeam.Cuts.RemoveAll(x => IsCandidateForInterferenceWithDovetailTennon(x, CutPosition.Right) && endTenons.Any(et => x.CutData.AllFaces.Any(f => IsOnFace(f, et as IDovetailTenonBaseCut))));

@@ -95,16 +95,16 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
                     Position == BirdMouthHipValley.Position &&
                     Type == BirdMouthHipValley.Type &&
                     Orientation == BirdMouthHipValley.Orientation &&
-                    IsDoublesEqual(DistanceFromStart1, BirdMouthHipValley.DistanceFromStart1) &&
-                    IsDoublesEqual(DistanceFromEnd1, BirdMouthHipValley.DistanceFromEnd1) &&
-                    IsDoublesEqual(Bevel, BirdMouthHipValley.Bevel) &&
-                    IsDoublesEqual(AngleRight, BirdMouthHipValley.AngleRight) &&
-                    IsDoublesEqual(AngleLeft, BirdMouthHipValley.AngleLeft) &&
-                    IsDoublesEqual(CutCenterDistanceFromRightSide, BirdMouthHipValley.CutCenterDistanceFromRightSide) &&
-                    IsDoublesEqual(RidgeHeight, BirdMouthHipValley.RidgeHeight) &&
-                    IsDoublesEqual(BMPlumbDepth, BirdMouthHipValley.BMPlumbDepth) &&
-                    IsDoublesEqual(PurlinLeft, BirdMouthHipValley.PurlinLeft) &&
-                    IsDoublesEqual(PurlinRight, BirdMouthHipValley.PurlinRight) ;
+                    DoubleUtilities.IsDoublesEqual(DistanceFromStart1, BirdMouthHipValley.DistanceFromStart1) &&
+                    DoubleUtilities.IsDoublesEqual(DistanceFromEnd1, BirdMouthHipValley.DistanceFromEnd1) &&
+                    DoubleUtilities.IsDoublesEqual(Bevel, BirdMouthHipValley.Bevel) &&
+                    DoubleUtilities.IsDoublesEqual(AngleRight, BirdMouthHipValley.AngleRight) &&
+                    DoubleUtilities.IsDoublesEqual(AngleLeft, BirdMouthHipValley.AngleLeft) &&
+                    DoubleUtilities.IsDoublesEqual(CutCenterDistanceFromRightSide, BirdMouthHipValley.CutCenterDistanceFromRightSide) &&
+                    DoubleUtilities.IsDoublesEqual(RidgeHeight, BirdMouthHipValley.RidgeHeight) &&
+                    DoubleUtilities.IsDoublesEqual(BMPlumbDepth, BirdMouthHipValley.BMPlumbDepth) &&
+                    DoubleUtilities.IsDoublesEqual(PurlinLeft, BirdMouthHipValley.PurlinLeft) &&
+                    DoubleUtilities.IsDoublesEqual(PurlinRight, BirdMouthHipValley.PurlinRight) ;
             return false;
         }
         /// <summary>

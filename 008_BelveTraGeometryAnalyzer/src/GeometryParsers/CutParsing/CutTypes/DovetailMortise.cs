@@ -102,23 +102,23 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
                     SplinterFree == d.SplinterFree &&
                     ReferenceEdge == d.ReferenceEdge &&
     
-                    IsDoublesEqual(DistanceFromStart1, d.DistanceFromStart1) &&
-                    IsDoublesEqual(DistanceFromEnd1, d.DistanceFromEnd1) &&
+                    DoubleUtilities.IsDoublesEqual(DistanceFromStart1, d.DistanceFromStart1) &&
+                    DoubleUtilities.IsDoublesEqual(DistanceFromEnd1, d.DistanceFromEnd1) &&
     
-                    IsDoublesEqual(CrossMeas, d.CrossMeas) &&
-                    IsDoublesEqual(CrossMeas2, d.CrossMeas2) &&
+                    DoubleUtilities.IsDoublesEqual(CrossMeas, d.CrossMeas) &&
+                    DoubleUtilities.IsDoublesEqual(CrossMeas2, d.CrossMeas2) &&
     
-                    IsDoublesEqual(Angle, d.Angle) &&
-                    IsDoublesEqual(Bevel, d.Bevel) &&
-                    IsDoublesEqual(Rotation, d.Rotation) &&
-                    IsDoublesEqual(Offset, d.Offset) &&
+                    DoubleUtilities.IsDoublesEqual(Angle, d.Angle) &&
+                    DoubleUtilities.IsDoublesEqual(Bevel, d.Bevel) &&
+                    DoubleUtilities.IsDoublesEqual(Rotation, d.Rotation) &&
+                    DoubleUtilities.IsDoublesEqual(Offset, d.Offset) &&
     
-                    IsDoublesEqual(CutLength, d.CutLength) &&
-                    IsDoublesEqual(CutWidth, d.CutWidth) &&
-                    IsDoublesEqual(Cone, d.Cone) &&
-                    IsDoublesEqual(AddDepth, d.AddDepth) &&
-                    IsDoublesEqual(CutDepth, d.CutDepth) &&
-                    IsDoublesEqual(MiddlePlane, d.MiddlePlane);
+                    DoubleUtilities.IsDoublesEqual(CutLength, d.CutLength) &&
+                    DoubleUtilities.IsDoublesEqual(CutWidth, d.CutWidth) &&
+                    DoubleUtilities.IsDoublesEqual(Cone, d.Cone) &&
+                    DoubleUtilities.IsDoublesEqual(AddDepth, d.AddDepth) &&
+                    DoubleUtilities.IsDoublesEqual(CutDepth, d.CutDepth) &&
+                    DoubleUtilities.IsDoublesEqual(MiddlePlane, d.MiddlePlane);
             return false;
         }
         /// <summary>

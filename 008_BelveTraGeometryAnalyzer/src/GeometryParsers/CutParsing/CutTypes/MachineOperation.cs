@@ -150,7 +150,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
                     // A linear search over the existing keys is used because an exact dictionary
                     // lookup would miss near-equal angles. The cost grows with the number of cuts
                     // times the number of groups.
-                    KeyValuePair<double, List<MachineOperation>> group = groupedEndCuts.FirstOrDefault((x) => IsDoublesEqual(mo.Angle, x.Key));
+                    KeyValuePair<double, List<MachineOperation>> group = groupedEndCuts.FirstOrDefault((x) => DoubleUtilities.IsDoublesEqual(mo.Angle, x.Key));
                     // A default KeyValuePair has a null Value, which marks that no group matched.
                     // Group lists are never null once added.
                     if (group.Value == null) groupedEndCuts.Add(mo.Angle, new List<MachineOperation>() { mo });
@@ -167,7 +167,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
             if (!CollectionUtils.IsNullOrEmptyIList(endCuts))
                 foreach (MachineOperation mo in endCuts)
                 {
-                    KeyValuePair<double, List<MachineOperation>> group = groupedEndCuts.FirstOrDefault((x) => IsDoublesEqual(mo.Bevel, x.Key));
+                    KeyValuePair<double, List<MachineOperation>> group = groupedEndCuts.FirstOrDefault((x) => DoubleUtilities.IsDoublesEqual(mo.Bevel, x.Key));
                     if (group.Value == null) groupedEndCuts.Add(mo.Bevel, new List<MachineOperation>() { mo });
                     else group.Value.Add(mo);
                 }
@@ -191,24 +191,24 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
                     PointUtils.IsTwoPointsEqualByDoubleComparison(this.InsertionPoint, machineOperation.InsertionPoint, 0.0001) &&
                     PointUtils.IsTwoPointsEqualByDoubleComparison(this.InsertionPointOnOpositeSide, machineOperation.InsertionPointOnOpositeSide, 0.0001) &&
                     PointUtils.IsTwoPointsEqualByDoubleComparison(this.DepthPoint, machineOperation.DepthPoint, 0.0001) &&
-                    IsDoublesEqual(this.DistanceFromStart1, machineOperation.DistanceFromStart1) &&
-                    IsDoublesEqual(this.DistanceFromStartOnOposideSide, machineOperation.DistanceFromStartOnOposideSide) &&
-                    IsDoublesEqual(this.DistanceFromEnd1, machineOperation.DistanceFromEnd1) &&
-                    IsDoublesEqual(this.Angle, machineOperation.Angle) &&
-                    IsDoublesEqual(this.CutAngleInRespectToRightSide, machineOperation.CutAngleInRespectToRightSide) &&
-                    IsDoublesEqual(this.Bevel, machineOperation.Bevel) &&
-                    IsDoublesEqual(this.SlopeAngle, machineOperation.SlopeAngle) &&
-                    IsDoublesEqual(this.RotationAngle, machineOperation.RotationAngle) &&
-                    IsDoublesEqual(this.CutDepth, machineOperation.CutDepth) &&
-                    IsDoublesEqual(this.DepthByOppositeSide, machineOperation.DepthByOppositeSide) &&
-                    IsDoublesEqual(this.DepthV, machineOperation.DepthV) &&
-                    IsDoublesEqual(this.CutLenght, machineOperation.CutLenght) &&
-                    IsDoublesEqual(this.Radius, machineOperation.Radius) &&
-                    IsDoublesEqual(this.Diameter, machineOperation.Diameter) &&
-                    IsDoublesEqual(this.CrossMeas1, machineOperation.CrossMeas1) &&
-                    IsDoublesEqual(this.CrossMeas2, machineOperation.CrossMeas2) &&
-                    IsDoublesEqual(this.CutWidth, machineOperation.CutWidth) &&
-                    IsDoublesEqual(this.CutWidthByOppositeSide, machineOperation.CutWidthByOppositeSide));
+                    DoubleUtilities.IsDoublesEqual(this.DistanceFromStart1, machineOperation.DistanceFromStart1) &&
+                    DoubleUtilities.IsDoublesEqual(this.DistanceFromStartOnOposideSide, machineOperation.DistanceFromStartOnOposideSide) &&
+                    DoubleUtilities.IsDoublesEqual(this.DistanceFromEnd1, machineOperation.DistanceFromEnd1) &&
+                    DoubleUtilities.IsDoublesEqual(this.Angle, machineOperation.Angle) &&
+                    DoubleUtilities.IsDoublesEqual(this.CutAngleInRespectToRightSide, machineOperation.CutAngleInRespectToRightSide) &&
+                    DoubleUtilities.IsDoublesEqual(this.Bevel, machineOperation.Bevel) &&
+                    DoubleUtilities.IsDoublesEqual(this.SlopeAngle, machineOperation.SlopeAngle) &&
+                    DoubleUtilities.IsDoublesEqual(this.RotationAngle, machineOperation.RotationAngle) &&
+                    DoubleUtilities.IsDoublesEqual(this.CutDepth, machineOperation.CutDepth) &&
+                    DoubleUtilities.IsDoublesEqual(this.DepthByOppositeSide, machineOperation.DepthByOppositeSide) &&
+                    DoubleUtilities.IsDoublesEqual(this.DepthV, machineOperation.DepthV) &&
+                    DoubleUtilities.IsDoublesEqual(this.CutLenght, machineOperation.CutLenght) &&
+                    DoubleUtilities.IsDoublesEqual(this.Radius, machineOperation.Radius) &&
+                    DoubleUtilities.IsDoublesEqual(this.Diameter, machineOperation.Diameter) &&
+                    DoubleUtilities.IsDoublesEqual(this.CrossMeas1, machineOperation.CrossMeas1) &&
+                    DoubleUtilities.IsDoublesEqual(this.CrossMeas2, machineOperation.CrossMeas2) &&
+                    DoubleUtilities.IsDoublesEqual(this.CutWidth, machineOperation.CutWidth) &&
+                    DoubleUtilities.IsDoublesEqual(this.CutWidthByOppositeSide, machineOperation.CutWidthByOppositeSide));
             return false;
         }
         /// <summary>

@@ -83,9 +83,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
                         Type == other3d.Type &&
   
                         ProfileCurves.Count == other3d.ProfileCurves.Count &&
-                        IsDoubleEqual(DistanceFromStart1, other3d.DistanceFromStart1) &&
-                        IsDoubleEqual(DistanceFromEnd1, other3d.DistanceFromEnd1) &&
-                        IsDoubleEqual(DistanceFromReferenceSide, other3d.DistanceFromReferenceSide);
+                        DoubleExtensionMethods.IsDoubleEqual(DistanceFromStart1, other3d.DistanceFromStart1) &&
+                        DoubleExtensionMethods.IsDoubleEqual(DistanceFromEnd1, other3d.DistanceFromEnd1) &&
+                        DoubleExtensionMethods.IsDoubleEqual(DistanceFromReferenceSide, other3d.DistanceFromReferenceSide);
   
             }
             catch

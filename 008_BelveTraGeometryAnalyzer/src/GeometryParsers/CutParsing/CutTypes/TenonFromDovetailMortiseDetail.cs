@@ -83,18 +83,18 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
                     Type == d.Type &&
                     Orientation == d.Orientation &&
                     PointUtils.IsTwoPointsEqualByDoubleComparison(Point, d.Point, 0.0001) &&
-                    IsDoublesEqual(DistanceFromStart1, d.DistanceFromStart1) &&
-                    IsDoublesEqual(DistanceFromEnd1, d.DistanceFromEnd1) &&
-                    IsDoublesEqual(CrossMeas, d.CrossMeas) &&
-                    IsDoublesEqual(Angle, d.Angle) &&
-                    IsDoublesEqual(Bevel, d.Bevel) &&
-                    IsDoublesEqual(Rotation, d.Rotation) &&
-                    IsDoublesEqual(Offset, d.Offset) &&
-                    IsDoublesEqual(CutLength, d.CutLength) &&
-                    IsDoublesEqual(Width, d.Width) &&
-                    IsDoublesEqual(Cone, d.Cone) &&
-                    IsDoublesEqual(Depth, d.Depth) &&
-                    IsDoublesEqual(MiddlePlane, d.MiddlePlane);
+                    DoubleUtilities.IsDoublesEqual(DistanceFromStart1, d.DistanceFromStart1) &&
+                    DoubleUtilities.IsDoublesEqual(DistanceFromEnd1, d.DistanceFromEnd1) &&
+                    DoubleUtilities.IsDoublesEqual(CrossMeas, d.CrossMeas) &&
+                    DoubleUtilities.IsDoublesEqual(Angle, d.Angle) &&
+                    DoubleUtilities.IsDoublesEqual(Bevel, d.Bevel) &&
+                    DoubleUtilities.IsDoublesEqual(Rotation, d.Rotation) &&
+                    DoubleUtilities.IsDoublesEqual(Offset, d.Offset) &&
+                    DoubleUtilities.IsDoublesEqual(CutLength, d.CutLength) &&
+                    DoubleUtilities.IsDoublesEqual(Width, d.Width) &&
+                    DoubleUtilities.IsDoublesEqual(Cone, d.Cone) &&
+                    DoubleUtilities.IsDoublesEqual(Depth, d.Depth) &&
+                    DoubleUtilities.IsDoublesEqual(MiddlePlane, d.MiddlePlane);
             return false;
         }
         /// <summary>

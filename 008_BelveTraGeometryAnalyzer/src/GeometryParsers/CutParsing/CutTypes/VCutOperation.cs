@@ -109,14 +109,14 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes
                     Type == vcutOperation.Type &&
                     ReferenceSide1 == vcutOperation.ReferenceSide1 &&
                     Orientation == vcutOperation.Orientation &&
-                    IsDoublesEqual(DistanceFromStart1, vcutOperation.DistanceFromStart1) &&
-                    IsDoublesEqual(DistanceFromEnd1, vcutOperation.DistanceFromEnd1) &&
-                    IsDoublesEqual(Bevel1, vcutOperation.Bevel1) &&
-                    IsDoublesEqual(Bevel2, vcutOperation.Bevel2) &&
-                    IsDoublesEqual(Angle1, vcutOperation.Angle1) &&
-                    IsDoublesEqual(Angle2, vcutOperation.Angle2) &&
-                    IsDoublesEqual(CrossMeas1, vcutOperation.CrossMeas1) &&
-                    IsDoublesEqual(CutCenterDistanceFromRightSide, vcutOperation.CutCenterDistanceFromRightSide);
+                    DoubleUtilities.IsDoublesEqual(DistanceFromStart1, vcutOperation.DistanceFromStart1) &&
+                    DoubleUtilities.IsDoublesEqual(DistanceFromEnd1, vcutOperation.DistanceFromEnd1) &&
+                    DoubleUtilities.IsDoublesEqual(Bevel1, vcutOperation.Bevel1) &&
+                    DoubleUtilities.IsDoublesEqual(Bevel2, vcutOperation.Bevel2) &&
+                    DoubleUtilities.IsDoublesEqual(Angle1, vcutOperation.Angle1) &&
+                    DoubleUtilities.IsDoublesEqual(Angle2, vcutOperation.Angle2) &&
+                    DoubleUtilities.IsDoublesEqual(CrossMeas1, vcutOperation.CrossMeas1) &&
+                    DoubleUtilities.IsDoublesEqual(CutCenterDistanceFromRightSide, vcutOperation.CutCenterDistanceFromRightSide);
 
             return false;
         }

@@ -31,7 +31,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
             try
             {
                 var elementsRange = parsedBeam.FindElementsByBeamBoundingBox();
-                if (!IsNullOrEmptyIList(elementsRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(elementsRange))
                 {
                     // Keeps only family instances recognised by one of the eight detail parsers.
                     // Non-family elements become null through the as cast, so each predicate must
@@ -56,7 +56,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                     );
                     // The filter may empty the list, so it is checked again before the geometry
                     // work.
-                    if (!IsNullOrEmptyIList(elementsRange))
+                    if (!Utilities.CollectionUtils.IsNullOrEmptyIList(elementsRange))
                     {
                         AddConnectorsOnEnds(parsedBeam, elementsRange);
                     }
@@ -86,7 +86,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 var dovtailsMortiseDetailsRange =
                     DovtailMortiseByDetailCutParser
                         .FindDovtailMortises(elementsRange);
-                if (!IsNullOrEmptyIList(dovtailsMortiseDetailsRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(dovtailsMortiseDetailsRange))
                 {
                     foreach (var dovtailMortise in dovtailsMortiseDetailsRange)
                     {
@@ -167,7 +167,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 dovtailsMortiseDetailsRange =
                     DovtailRectangleMortiseByDetailCutParser
                         .FindDovtailRectangleMortises(elementsRange);
-                if (!IsNullOrEmptyIList(dovtailsMortiseDetailsRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(dovtailsMortiseDetailsRange))
                 {
                     foreach (var dovtailMortise in dovtailsMortiseDetailsRange)
                     {
@@ -233,7 +233,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 var tenonMortiseDetailsRange =
                     MortiseByMortiseDetailCutParser
                         .FindTenonMortises(elementsRange);
-                if (!IsNullOrEmptyIList(tenonMortiseDetailsRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(tenonMortiseDetailsRange))
                 {
                     foreach (var tenonMortise in tenonMortiseDetailsRange)
                     {
@@ -300,7 +300,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 var dovtailsTenonsDetailsRange = DovtailTenonByDovtailDetailCutParser
                         .FindDovtailTenons(
                             elementsRange);
-                if (!IsNullOrEmptyIList(dovtailsTenonsDetailsRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(dovtailsTenonsDetailsRange))
                 {
                     foreach (var dovtailTenon in dovtailsTenonsDetailsRange)
                     {
@@ -346,7 +346,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 var tenonDetailsRange =
                     TenonByDetailCutParser
                         .FindRoundedTenons(elementsRange);
-                if (!IsNullOrEmptyIList(tenonDetailsRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(tenonDetailsRange))
                 {
                     foreach (var tenon in tenonDetailsRange)
                     {
@@ -384,7 +384,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 var profileContourByDetailsRange = ProfileContourByDetailCutParserHundeger
                         .FindProfileContourByDetails(
                             elementsRange);
-                if (!IsNullOrEmptyIList(profileContourByDetailsRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(profileContourByDetailsRange))
                 {
                     foreach (var profileByDetail in profileContourByDetailsRange)
                     {
@@ -427,7 +427,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 var BraceShoulderByDetialRange = BraceShoulderByDetailHundeger
                         .FindBraceShoulderByDetails(
                             elementsRange);
-                if (!IsNullOrEmptyIList(BraceShoulderByDetialRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(BraceShoulderByDetialRange))
                 {
                     foreach (var braceShoulderByDetailElement in BraceShoulderByDetialRange)
                     {
@@ -470,7 +470,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 var simpleScarfBpyDetailsRange = SimpleScarfByDetailBtl
                         .FindSimpleScarfByDetails(
                             elementsRange);
-                if (!IsNullOrEmptyIList(simpleScarfBpyDetailsRange))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(simpleScarfBpyDetailsRange))
                 {
                     foreach (var simpleScarfByDetailElement in simpleScarfBpyDetailsRange)
                     {
@@ -514,11 +514,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 // The start and end lists are handed over only when non-empty, so DetailsOnStart
                 // and DetailsOnEnd are never called with an empty list. Left maps to the beam
                 // start and Right to its end.
-                if (!IsNullOrEmptyIList(detailsOnLeft))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(detailsOnLeft))
                 {
                     parsedBeam.DetailsOnStart(detailsOnLeft);
                 }
-                if (!IsNullOrEmptyIList(detailsOnRight))
+                if (!Utilities.CollectionUtils.IsNullOrEmptyIList(detailsOnRight))
                 {
                     parsedBeam.DetailsOnEnd(detailsOnRight);
                 }

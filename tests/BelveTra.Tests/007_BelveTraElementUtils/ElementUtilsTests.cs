@@ -1,0 +1,60 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using BelveTra.ElementUtils;
+using BelveTra.ElementUtils.CreateElementUtils;
+using Xunit;
+
+namespace BelveTra.Tests.ElementUtils
+{
+    public class ElementUtilsTests
+    {
+        /// <summary>A framing type with b and h set on the type, and a level.</summary>
+        private static (Document doc, FamilySymbol type, Level level) Model()
+        {
+            var doc = new Document();
+            var type = new FamilySymbol(new Family(doc, "Timber", BuiltInCategory.OST_StructuralFraming), "45x195");
+            type.AddParameter(new Parameter("b", StorageType.Double, 0.15));
+            type.AddParameter(new Parameter("h", StorageType.Double, 0.64));
+            return (doc, type, Level.Create(doc, 0));
+        }
+
+        [Fact]
+        public void ElementsAreCollectedByClassCategoryAndIdInstancesApartFromTypes()
+        {
+            var (doc, type, level) = Model();
+            var beam = CreateFamilyInstanceUtils.NewFamilyInstance(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type, level, StructuralType.Beam);
+            var wallType = new WallType(doc);
+            var wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(0, 10, 0)), wallType.Id, level.Id, 10, 0, false, false);
+            Assert.Equal(new Element[] { wall }, CollectorUtils.GetElementsOfCategory(doc, BuiltInCategory.OST_Walls));
+            Assert.Equal(new Element[] { type }, CollectorUtils.GetElementTypesOfClass(doc, typeof(FamilySymbol)));
+            Assert.Equal(new[] { level }, CollectorUtils.GetElements<Level>(doc));
+            Assert.Same(beam, CollectorUtils.GetElement(doc, beam.UniqueId));
+            Assert.Same(type, CollectorUtils.GetObjectType(beam));
+            Assert.Null(CollectorUtils.GetElement(doc, ElementId.InvalidElementId));
+        }
+
+        [Fact]
+        public void BeamCreatedAlongALineReadsItsSizesFromItsTypeAndRunsAlongTheLine()
+        {
+            var (doc, type, level) = Model();
+            var beam = CreateFamilyInstanceUtils.NewFamilyInstance(doc, Line.CreateBound(new XYZ(1, 1, 3), new XYZ(1, 6, 3)), type, level, StructuralType.Beam);
+            Assert.True(type.IsActive);
+            Assert.True(BeamUtils.isBeam(beam));
+            Assert.Equal(0.15, BeamUtils.GetBeamB(beam), 9);
+            Assert.Equal(0.64, BeamUtils.GetBeamH(beam), 9);
+            Assert.True(BeamUtils.GetBeamLocationLineVector(beam).IsAlmostEqualTo(XYZ.BasisY));
+        }
+
+        [Fact]
+        public void InstanceSizeWinsOverTypeSizeAndAPointPlacedInstanceIsNoBeam()
+        {
+            var (doc, type, level) = Model();
+            var beam = CreateFamilyInstanceUtils.NewFamilyInstance(doc, Line.CreateBound(XYZ.Zero, new XYZ(4, 0, 0)), type, level, StructuralType.Beam);
+            beam.AddParameter(new Parameter("h", StorageType.Double, 0.8));
+            Assert.Equal(0.8, BeamUtils.GetBeamH(beam), 9);
+            var post = CreateFamilyInstanceUtils.NewFamilyInstance(doc, XYZ.Zero, type, level, StructuralType.Column);
+            Assert.False(BeamUtils.isBeam(post));
+        }
+    }
+}
