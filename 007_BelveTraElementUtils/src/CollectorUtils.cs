@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.UI;
 
 namespace BelveTra.ElementUtils
 {
@@ -22,6 +23,16 @@ namespace BelveTra.ElementUtils
 
         public static Element GetElement(Document doc, string uniqueId) =>
             doc == null || string.IsNullOrEmpty(uniqueId) ? null : doc.GetElement(uniqueId);
+
+        public static Element GetElement(UIDocument uiDoc, ElementId id) => GetElement(uiDoc?.Document, id);
+
+        /// <summary>The element a reference points at, looked up in each of the documents (the host and its links) in turn.</summary>
+        public static Element GetElement(this List<Document> docs, Reference reference) =>
+            docs == null || reference == null ? null : docs.Select(d => d.GetElement(reference)).FirstOrDefault(e => e != null);
+
+        /// <summary>The element with the id in the first of the documents that holds one.</summary>
+        public static Element GetElement(this List<Document> docs, ElementId id) =>
+            docs?.Select(d => GetElement(d, id)).FirstOrDefault(e => e != null);
 
         /// <summary>The type of the element, or null.</summary>
         public static ElementType GetObjectType(Element element) =>

@@ -1,4 +1,5 @@
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Utilities;
 using BelveTra.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
@@ -13,7 +14,7 @@ namespace BelveTra.ElementUtils
     /// and return null, false or 0 instead, so callers must check the result rather than rely on a
     /// throw.
     /// </summary>
-    public class HostObjectUtilities
+    public static class HostObjectUtilities
     {
         /// <summary>
         /// Process-wide switch with no reader in this class; changing it affects every caller in
@@ -413,7 +414,7 @@ namespace BelveTra.ElementUtils
         /// Returns 0 for unsupported types or on any failure, so 0 cannot be told apart from a real
         /// zero thickness.
         /// </summary>
-        public static double GetThickness(HostObject frameHost)
+        public static double GetThickness(this HostObject frameHost)
         {
             double thickness = 0;
 
@@ -598,7 +599,7 @@ namespace BelveTra.ElementUtils
             return faces;
         }
 
-        public static List<PlanarFace> GetPlanarFaces(HostObject ho, LayerType layerType)
+        public static List<PlanarFace> GetPlanarFaces(this HostObject ho, LayerType layerType)
         {
             List<PlanarFace> planarFaces = null;
 

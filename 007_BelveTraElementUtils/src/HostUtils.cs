@@ -174,7 +174,7 @@ namespace BelveTra.ElementUtils
 			return null;
 		}
 
-		public static List<FamilyInstance> GetHostedFamilyInstanceElementsSimple(Element hostElement)
+		public static List<FamilyInstance> GetHostedFamilyInstanceElementsSimple(this Element hostElement)
 		{
 			var retList = new List<FamilyInstance>();
 			try

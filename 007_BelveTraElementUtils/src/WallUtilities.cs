@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;

@@ -674,7 +674,7 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Return an <see cref="Outline"/> from <see cref="List{Curve}"/>
         /// </summary>
-        public static Outline GetOutline( List<Curve> curves ) {
+        public static Outline GetOutline( this List<Curve> curves ) {
             var vertices = new Outline( XYZ.Zero, XYZ.Zero );
             try {
                 foreach( var e in curves ) {

@@ -909,7 +909,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsPointOnCurve(Curve curve, XYZ point)
+        public static bool IsPointOnCurve(this Curve curve, XYZ point)
         {
             try
             {
@@ -929,7 +929,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsPointOnCurve(Curve curve, XYZ point, double distanceToPoint)
+        public static bool IsPointOnCurve(this Curve curve, XYZ point, double distanceToPoint)
         {
             try
             {
@@ -2390,7 +2390,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static List<XYZ> GetEndPoints(Curve curve)
+        public static List<XYZ> GetEndPoints(this Curve curve)
         {
             var result = new List<XYZ>();
             try
@@ -2818,7 +2818,7 @@ namespace BelveTra.Geometry
         /// Arcs are rebuilt through their three projected points. Spline control points are set to
         /// Z 0 rather than projected onto the given plane. All other curves are handled as lines.
         /// </summary>
-        public static Curve CurveProjectionOnPlane(Curve curve, Plane plane)
+        public static Curve CurveProjectionOnPlane(this Curve curve, Plane plane)
         {
             try
             {

@@ -192,7 +192,7 @@ namespace BelveTra.Geometry
             mainFace != null && face != null && GetPointsOfFaceEadges(face).All(p => IsPointOnFace(mainFace, p, treshold));
 
         /// <summary>Same normal, same area and each lies on the other.</summary>
-        public static bool IsFacesEqual(Face face1, Face face2) =>
+        public static bool IsFacesEqual(this Face face1, Face face2) =>
             face1 != null && face2 != null && Math.Abs(face1.Area - face2.Area) < Tolerance &&
             GetNormal(face1).IsAlmostEqualTo(GetNormal(face2), Tolerance) && IsOnFace(face1, face2) && IsOnFace(face2, face1);
 

@@ -345,7 +345,7 @@ namespace BelveTra.Geometry
 		/// <param name="p"></param>
 		/// <param name="z"></param>
 		/// <returns></returns>
-		public static XYZ GetXYZWithZ(this XYZ p, double z)
+		public static XYZ GetXYZWithZ(this XYZ p, double z = 0)
 		{
 			if (p != null)
 			{
@@ -661,7 +661,7 @@ namespace BelveTra.Geometry
 		/// <param name="point"></param>
 		/// <param name="treshold"></param>
 		/// <returns></returns>
-		public static bool IsPointOnFace(Face face, XYZ point, double treshold = 0.0001)
+		public static bool IsPointOnFace(this Face face, XYZ point, double treshold = 0.0001)
 		{
 			var projPoint = ProjectionUtils.GetPointProjected(face, point);
 

@@ -28,6 +28,16 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> GetLineStyleIds() => Document.Elements.Where(e => e.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Lines && e != this && !(e is CurveElement)).Select(e => e.Id).ToList();
     }
 
+    public class ModelCurveArray : System.Collections.IEnumerable
+    {
+        private readonly List<ModelCurve> _items = new List<ModelCurve>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public ModelCurve get_Item(int index) => _items[index];
+        public void Append(ModelCurve item) => _items.Add(item);
+        public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
     public class ModelCurve : CurveElement
     {
         internal ModelCurve(Document document, Curve curve, SketchPlane sketchPlane) : base(document, curve, sketchPlane) { }

@@ -5,5 +5,7 @@ namespace Autodesk.Revit.DB
     {
         public ElementType(Document document) : base(document) { }
         public string FamilyName { get; set; } = string.Empty;
+        /// <summary>The type's preview picture; the stand-in's types have none.</summary>
+        public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => null;
     }
 }

@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The user-visible name of a built-in parameter: here its id's name.</summary>
         public static string GetLabelFor(BuiltInParameter parameterId) => parameterId.ToString();
+        /// <summary>The user-visible name of a built-in category: the category's name (its id without OST_).</summary>
+        public static string GetLabelFor(BuiltInCategory categoryId) => categoryId.ToString().Replace("OST_", "");
         public static string GetLabelForSymbol(ForgeTypeId symbolTypeId) => UnitTypeId.SymbolLabel(symbolTypeId);
         public static string GetLabelForSpec(ForgeTypeId specTypeId) =>
             SpecTypeId.Info(specTypeId)?.Label ?? throw new System.ArgumentException("Not a spec.", nameof(specTypeId));

@@ -1,5 +1,6 @@
 // Stand-in for the Revit host (RevitAPIUI): the ids of the elements the user has selected.
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI.Selection
@@ -32,6 +33,13 @@ namespace Autodesk.Revit.UI.Selection
         {
             var picked = new List<Reference>();
             while (Picks.Count > 0 && Picks.Peek() is Reference r) { Picks.Dequeue(); if (selectionFilter == null || selectionFilter.AllowReference(r, null)) picked.Add(r); }
+            return picked;
+        }
+        /// <summary>The queued elements (the user's rectangle); empty when none are queued.</summary>
+        public IList<Element> PickElementsByRectangle(string statusPrompt)
+        {
+            var picked = new List<Element>();
+            while (Picks.Count > 0 && Picks.Peek() is Element e) { Picks.Dequeue(); picked.Add(e); }
             return picked;
         }
         public XYZ PickPoint() => Next<XYZ>();

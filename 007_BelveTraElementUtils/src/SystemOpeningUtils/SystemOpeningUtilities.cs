@@ -1,4 +1,5 @@
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Utilities;
 using BelveTra.Utilities.Comparers;
@@ -207,7 +208,7 @@ namespace BelveTra.ElementUtils.SystemOpeningUtils {
                         return opening.BoundaryCurves.ToList()
                                .SelectMany(x => x.GetEndPoints())
                                .Select(x => x.Z)
-                               .Distinct(new DoubleEqualityComparer())
+                               .Distinct(new DoubleEqualityComparerWithTolerance())
                                .Count() == 1;
                     }
                 }

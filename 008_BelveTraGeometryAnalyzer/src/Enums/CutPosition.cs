@@ -14,6 +14,10 @@ namespace BelveTra.GeometryAnalyzer.Enums
         TopSide = 4,
         TableSide = 8,
         FenceSide = 16,
-        FenceOpSide = 32
+        FenceOpSide = 32,
+        /// <summary>
+        /// Other names of None: no position found or set yet.
+        /// </summary>
+        Unset = None, Undefined = None, Unknown = None, NotInitialized = None
     }
 }

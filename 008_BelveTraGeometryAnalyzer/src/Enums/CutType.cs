@@ -58,6 +58,14 @@ namespace BelveTra.GeometryAnalyzer.Enums
         NailingLine,
         ProfileCotour,
         BraceShoulder,
-        SimpleScarf
+        SimpleScarf,
+        /// <summary>
+        /// Square mortise made by a tenon detail (the counterpart of RoundedTenonMortise).
+        /// </summary>
+        TenonMortiseSquare,
+        /// <summary>
+        /// Other name of Undifiend.
+        /// </summary>
+        Unknown = Undifiend
     }
 }

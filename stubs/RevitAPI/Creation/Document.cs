@@ -29,6 +29,16 @@ namespace Autodesk.Revit.Creation
 
         public Floor NewFloor(CurveArray profile, bool structural) => NewFloor(profile, null, null, structural);
 
+        /// <summary>A footprint roof over the footprint; each footprint curve is mapped to a model curve of the roof's sketch.</summary>
+        public FootPrintRoof NewFootPrintRoof(CurveArray footPrint, Level level, RoofType roofType, out ModelCurveArray footPrintToModelCurvesMapping)
+        {
+            var roof = new FootPrintRoof(_document) { TypeId = roofType?.Id ?? ElementId.InvalidElementId, LevelId = level?.Id ?? ElementId.InvalidElementId };
+            footPrintToModelCurvesMapping = new ModelCurveArray();
+            foreach (Curve c in footPrint)
+                footPrintToModelCurvesMapping.Append(NewModelCurve(c, SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, c.GetEndPoint(0)))));
+            return roof;
+        }
+
         public Floor NewSlab(CurveArray profile, Level level, Line slopedArrow, double slope, bool isStructural) => NewFloor(profile, null, level, isStructural);
 
         /// <summary>A space on the level at the point (no boundary yet).</summary>

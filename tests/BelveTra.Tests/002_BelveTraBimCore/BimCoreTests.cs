@@ -3,6 +3,15 @@ using System.Data.SqlClient;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.BimCore.Models.BimElement;
+using BelveTra.BimCore.Models.Parameters;
+using BelveTra.BimCore.Services.GroupingKeys;
+using BelveTra.Common.ValueProviders.Implementations.ParameterValues.Double;
+using BelveTra.Common.ValueProviders.Implementations.ParameterValues.String;
+using BelveTra.Common.ValueProviders.Implementations.Parameters;
+using BelveTra.BimCore.Services.ElementFilterProviders;
+using BelveTra.BimCore.Services.ElementProviders;
+using BelveTra.Common.Filtering.Implementations.Filters.ElementFilters;
+using BelveTra.ElementExtentions;
 using BelveTra.BimCore.Services.SortingByGrouping;
 using BelveTra.Common.Grouping;
 using BelveTra.Common.ValueProviders.Implementations;
@@ -42,6 +51,62 @@ namespace BelveTra.Tests.BimCore
             });
 
             Assert.Equal(new[] { a2Long, a2Short, a10, b1 }, sorter.Provide(new[] { a10, a2Short, b1, a2Long }).ToArray());
+        }
+
+        [Fact]
+        public void ElementsOfCategoriesAreInstancesOfThoseCategoriesPassingTheFilter()
+        {
+            var doc = new Document();
+            var wallA = Wall(doc, "A", 1).E;
+            var wallB = Wall(doc, "B", 1).E;
+            new WallType(doc);
+            new Element(doc) { Category = Category.GetCategory(doc, BuiltInCategory.OST_Doors) };
+
+            var byCategories = new ElementsProviderByCategories(new List<DocumentInfo> { new DocumentInfo(doc, null) },
+                new CategoryNotTypeElementsFilterProvider());
+            var walls = new BimElementsByCategoriesProvider(new List<BuiltInCategory> { BuiltInCategory.OST_Walls }, byCategories);
+            Assert.Equal(new[] { wallA, wallB }, walls.Provide().Select(x => x.E));
+
+            var named = new IBimElementsProviderWithFilter(walls, new ElementPredicateFilter(e => e.Name == "B"));
+            Assert.Equal(new[] { wallB }, named.Provide().Select(x => x.E));
+        }
+
+        [Fact]
+        public void ElementsOfAViewLeaveOutTypesAndElementsOwnedByOtherViews()
+        {
+            var doc = new Document();
+            var view = ViewDrafting.Create(doc, ElementId.InvalidElementId);
+            var other = ViewDrafting.Create(doc, ElementId.InvalidElementId);
+            var wall = Wall(doc, "A", 1).E;
+            var note = new Element(doc) { OwnerViewId = view.Id };
+            new Element(doc) { OwnerViewId = other.Id };
+            new WallType(doc);
+
+            var items = new ElementsProviderByView(view).Provide().Select(x => x.E).ToList();
+            Assert.Contains(wall, items);
+            Assert.Contains(note, items);
+            Assert.Equal(2, items.Count(e => !(e is View)));
+        }
+
+        [Fact]
+        public void GroupingKeysRoundLengthsAndCutMarksToTheChosenPart()
+        {
+            var doc = new Document();
+            var wall = Wall(doc, "W-A10-3", 1.234567);
+            var length = new ParamInfo { Name = "Length", Guid = "L", P = wall.E.LookupParameter("Length"),
+                ParameterProvider = new DoubleByParamValueProvider(new ParameterByParameterNameProvider("Length")) };
+            var mark = new ParamInfo { Name = "Mark", Guid = "M", P = wall.E.LookupParameter("Mark"),
+                ParameterProvider = new StringByParamValueProvider(new ParameterByParameterNameProvider("Mark")) };
+
+            var keys = new GroupingKeyProvidersByParamInfoProvider<IBimElement>(new KeyValueFormatterProvider()).Provide(new[] { length, mark }).ToList();
+            Assert.Equal(1.2346, keys[0].Provide(wall));
+            Assert.Equal("W-A10-3", keys[1].Provide(wall));
+
+            var markPart = (ParamInfoKeyProvider<IBimElement>)keys[1];
+            markPart.SplitValueCharacter = "-";
+            markPart.TakeSplitMember = 2;
+            markPart.NumberOfLetters = 2;
+            Assert.Equal("A1", markPart.Provide(wall));
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using BelveTra.Common.Filtering.Implementations.FiltersBy;
 using BelveTra.Common.Filtering.Model;
+using BelveTra.CommonControls.DTO;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model;
 using BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.ModelView;
@@ -34,6 +35,22 @@ namespace BelveTra.Tests.CommonControls
             vm.Config.SharedPath3 = shared;
             Assert.True(vm.Save());
             Assert.Equal(shared, ConfigurationPathConfig.ConstructRepository(file, _dir).Load().GetPath());
+        }
+
+        [Fact]
+        public void LocationListStartsWithPersonalAndCompanyAndSavesTheSelectedOne()
+        {
+            string file = Path.Combine(_dir, "PathConfigurationNew.xml");
+            var vm = new ConfigurationPathsViewModel(ConfigPaths.ConstructRepository(file));
+            Assert.Equal(new[] { PathType.Personal, PathType.Company }, vm.Configs.Select(c => c.Type));
+            Assert.Null(ConfigPaths.ConstructRepository(file).Load().GetSelected());
+
+            vm.Configs[1].IsSelected = true;
+            vm.Configs[1].PathText = _dir;
+            Assert.True(vm.Save());
+            var selected = ConfigPaths.ConstructRepository(file).Load().GetSelected();
+            Assert.Equal(PathType.Company, selected.Type);
+            Assert.Equal(_dir, selected.PathText);
         }
 
         [Fact]

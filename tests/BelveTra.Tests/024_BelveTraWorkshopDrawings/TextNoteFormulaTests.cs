@@ -13,9 +13,9 @@ namespace BelveTra.Tests.WorkshopDrawings
         {
             var formula = new Formula();
             formula.SynchronizeSelectedWithAvailabale();
-            Assert.Equal(new[] { DimensionMarkMajorItemType.DimensionName }, formula.SelectedItems.Select(i => i.Parameter));
+            Assert.Equal(new[] { DimensionMarkMajorItemType.DimensionName }, formula.SelectedItems.Select(i => i.Parameter).ToArray());
             Assert.Equal(new[] { DimensionMarkMajorItemType.Quantity, DimensionMarkMajorItemType.DimensionComment },
-                formula.AvailableItems.Select(i => i.Parameter));
+                formula.AvailableItems.Select(i => i.Parameter).ToArray());
 
             formula.SelectedItems.Add(new DimensionMarkMajorItemBase { Parameter = DimensionMarkMajorItemType.DimensionName });
             formula.SynchronizeSelectedWithAvailabale();
@@ -30,7 +30,7 @@ namespace BelveTra.Tests.WorkshopDrawings
             formula.Add.Execute(null);
             formula.AvailableItems[0].IsSelected = true;
             formula.Add.Execute(null);
-            Assert.Equal(new[] { DimensionMarkMajorItemType.Quantity, DimensionMarkMajorItemType.DimensionName }, formula.SelectedItems.Select(i => i.Parameter));
+            Assert.Equal(new[] { DimensionMarkMajorItemType.Quantity, DimensionMarkMajorItemType.DimensionName }, formula.SelectedItems.Select(i => i.Parameter).ToArray());
 
             formula.SelectedItems[1].IsSelectedSelected = true;
             Assert.False(formula.MoveDown.CanExecute(null));

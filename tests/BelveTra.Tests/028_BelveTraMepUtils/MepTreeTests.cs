@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
+using BelveTra.MepUtils;
 using BelveTra.MepUtils.TraverseMep;
 using BelveTra.MepUtils.TraverseMep.Calculation;
 using Xunit;
@@ -9,27 +11,44 @@ namespace BelveTra.Tests.MepUtils
 {
     public class MepTreeTests
     {
+        private readonly Document _doc = new Document();
+        private readonly Pipe _pipe1, _pipe2, _branch;
+        private readonly FamilyInstance _elbow;
+
+        // Pipe 1 runs 10 along X, an elbow joins its end to pipe 2 (5 along Y, starting 1 off in X and Y);
+        // a branch pipe starts where pipe 1 ends but is not connected.
+        public MepTreeTests()
+        {
+            var pipeType = new PipeType(_doc);
+            var elbow = new FamilySymbol(new Family(_doc, "Elbow", BuiltInCategory.OST_PipeFitting), "Standard");
+            pipeType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Elbows, new RoutingPreferenceRule(elbow.Id, ""));
+            var none = ElementId.InvalidElementId;
+            _pipe1 = Pipe.Create(_doc, none, pipeType.Id, none, new XYZ(0, 0, 0), new XYZ(10, 0, 0));
+            _pipe2 = Pipe.Create(_doc, none, pipeType.Id, none, new XYZ(11, 1, 0), new XYZ(11, 6, 0));
+            _branch = Pipe.Create(_doc, none, pipeType.Id, none, new XYZ(10, 0, 0), new XYZ(10, -7, 0));
+            _elbow = FittingUtils.NewElbowFitting(_doc, _pipe1.ConnectorManager.Lookup(1), _pipe2.ConnectorManager.Lookup(0));
+        }
+
+        [Fact]
+        public void ConnectedElementsFollowTheConnectors()
+        {
+            Assert.Equal(new[] { _elbow.Id }, ConnectorUtils.GetConnectedElements(_pipe1).Select(e => e.Id).ToArray());
+            Assert.Equal(new[] { _pipe1.Id, _pipe2.Id }, ConnectorUtils.GetConnectedElements(_elbow).Select(e => e.Id).ToArray());
+            Assert.Empty(ConnectorUtils.GetConnectedElements(_branch));
+            Assert.Equal(new[] { 1 }, ConnectorUtils.GetUsedConnectors(_pipe1).Select(c => c.Id).ToArray());
+        }
+
         [Fact]
         public void RunLengthCountsPipesAndTheGapAcrossAFittingOnTheFirstBranchOnly()
         {
-            var doc = new Document();
-            var pipeType = new PipeType(doc);
-            var elbow = new FamilySymbol(new Family(doc, "Elbow", BuiltInCategory.OST_PipeFitting), "Standard");
-            pipeType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Elbows, new RoutingPreferenceRule(elbow.Id, ""));
-            var invalid = ElementId.InvalidElementId;
-            var pipe1 = Pipe.Create(doc, invalid, pipeType.Id, invalid, new XYZ(0, 0, 0), new XYZ(10, 0, 0));
-            var pipe2 = Pipe.Create(doc, invalid, pipeType.Id, invalid, new XYZ(11, 1, 0), new XYZ(11, 6, 0));
-            var branch = Pipe.Create(doc, invalid, pipeType.Id, invalid, new XYZ(10, 0, 0), new XYZ(10, -7, 0));
-            var fitting = doc.Create.NewElbowFitting(pipe1.ConnectorManager.Lookup(1), pipe2.ConnectorManager.Lookup(0));
+            var root = new MepTreeNode(_pipe1.Id);
+            var fittingNode = new MepTreeNode(_elbow.Id, root);
+            new MepTreeNode(_pipe2.Id, fittingNode);
+            new MepTreeNode(_branch.Id, fittingNode);
 
-            var root = new MepTreeNode(pipe1.Id);
-            var fittingNode = new MepTreeNode(fitting.Id, root);
-            new MepTreeNode(pipe2.Id, fittingNode);
-            new MepTreeNode(branch.Id, fittingNode);
-
-            Assert.Equal(10 + Math.Sqrt(2) + 5, new LengthOfMepTreeCalculator(root, doc).CalculateLength(), 9);
-            Assert.Equal(10, new LengthOfMepTreeCalculator(new MepTreeNode(pipe1.Id, new MepTreeNode(fitting.Id)), doc).CalculateLength(), 9);
-            Assert.Equal(0, new LengthOfMepTreeCalculator(null, doc).CalculateLength());
+            Assert.Equal(10 + Math.Sqrt(2) + 5, new LengthOfMepTreeCalculator(root, _doc).CalculateLength(), 9);
+            Assert.Equal(10, new LengthOfMepTreeCalculator(new MepTreeNode(_pipe1.Id, new MepTreeNode(_elbow.Id)), _doc).CalculateLength(), 9);
+            Assert.Equal(0, new LengthOfMepTreeCalculator(null, _doc).CalculateLength());
         }
     }
 }
