@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.Geometry;
 using BelveTra.MepUtils;
+using BelveTra.MepUtils.MepExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

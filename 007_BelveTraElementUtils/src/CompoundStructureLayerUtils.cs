@@ -9,7 +9,7 @@ namespace BelveTra.ElementUtils
     /// <summary>
     /// Simplify working with CompoundStructureLayer in Revit family
     /// </summary>
-    public class CompoundStructureLayerUtils
+    public static class CompoundStructureLayerUtils
     {
         /// <summary>
         /// Gets CompoundStructure from underlyign family HostObjAttributes
@@ -198,7 +198,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="element"></param>
         /// <returns>0 if cannot be found</returns>
-        public static double GetThicknessFromLayers(HostObjAttributes element)
+        public static double GetThicknessFromLayers(this HostObjAttributes element)
         {
             double thickness = 0;
             try

@@ -47,7 +47,7 @@ namespace BelveTra.ElementUtils
             return cylindricalFaceFinal;
         }
 
-        public static CylindricalFace GetCylindricalFaceOnArc(Arc arc)
+        public static CylindricalFace GetCylindricalFaceOnArc(this Arc arc)
         {
             CylindricalFace cylindricalFaceFinal = null;
 
@@ -117,7 +117,7 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// Uniwersalna funkcja sprawdzająca, czym jest podany obiekt i zwracająca jego normalną.
         /// </summary>
-        public static XYZ GetHostObjectNormal(Element hostObject)
+        public static XYZ GetHostObjectNormal(this Element hostObject)
         {
             try
             {
@@ -147,7 +147,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static XYZ GetHostObjectBottomToTopVector(HostObject hostObject)
+        public static XYZ GetHostObjectBottomToTopVector(this HostObject hostObject)
         {
             try
             {
@@ -186,7 +186,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static HostObjAttributes GetHostObjectType(HostObject hostObject)
+        public static HostObjAttributes GetHostObjectType(this HostObject hostObject)
         {
             try
             {
@@ -240,7 +240,7 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// Wyciąga punkt zaczepienia obiektu. Gdzie host uznaje się za prostopadłościan.
         /// </summary>
-        public static XYZ GetHostObjectOrigin(HostObject frameHost)
+        public static XYZ GetHostObjectOrigin(this HostObject frameHost)
         {
             try
             {
@@ -353,7 +353,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static XYZ GetHostObjectStartToEndDirectionFraming(HostObject frameHost)
+        public static XYZ GetHostObjectStartToEndDirectionFraming(this HostObject frameHost)
         {
             try
             {
@@ -742,7 +742,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool IsCurtainWall(HostObjAttributes hostObjectType)
+        public static bool IsCurtainWall(this HostObjAttributes hostObjectType)
         {
             if (hostObjectType is WallType)
             {
@@ -757,7 +757,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool IsExteriorWallType(HostObjAttributes hostObjectType)
+        public static bool IsExteriorWallType(this HostObjAttributes hostObjectType)
         {
             if (hostObjectType is WallType)
             {
@@ -772,7 +772,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool IsInteriorWallType(HostObjAttributes hostObjectType)
+        public static bool IsInteriorWallType(this HostObjAttributes hostObjectType)
         {
             if (hostObjectType is WallType)
             {

@@ -473,7 +473,7 @@ namespace BelveTra.Geometry
         /// Same or opposite direction both count, using the Revit default tolerance of
         /// IsAlmostEqualTo.
         /// </summary>
-        public static bool IsVectorsEqualAnySide(XYZ vector1, XYZ vector2)
+        public static bool IsVectorsEqualAnySide(this XYZ vector1, XYZ vector2)
         {
             try
             {

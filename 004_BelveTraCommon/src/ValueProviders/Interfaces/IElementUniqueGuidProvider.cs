@@ -1,6 +1,8 @@
 using Autodesk.Revit.DB;
+using BelveTra.Common.ValueProviders.Interfaces;
 
-namespace BelveTra.Common.ValueProviders.Interfaces
+// All its users import the ElementUniqueIds namespace (002 CategoryFamilyGuidProvider imports no other).
+namespace BelveTra.Common.ValueProviders.Implementations.ElementUniqueIds
 {
     /// <summary>
     /// Provides a key that is the same for elements that count as one.

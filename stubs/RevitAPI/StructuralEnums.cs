@@ -1,0 +1,19 @@
+// Stand-in for the Revit host (RevitAPI): enumerations whose names are shown for integer parameters
+// (fabric sheet justification, wall usage, rebar style, stick symbol location).
+namespace Autodesk.Revit.DB.Structure
+{
+    public enum YJustification { Left = 0, Center = 1, Origin = 2, Right = 3 }
+
+    public enum YZJustificationOption { Uniform = 0, Independent = 1 }
+
+    public enum ZJustification { Top = 0, Center = 1, Origin = 2, Bottom = 3 }
+
+    public enum StructuralWallUsage { NonBearing = 0, Bearing = 1, Shear = 2, Combined = 3 }
+
+    public enum RebarStyle { Standard = 0, StirrupTie = 1 }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public enum StickSymbolLocation { StickViewTop = 0, StickViewCenter = 1, StickViewBottom = 2, StickViewLocLine = 3 }
+}
