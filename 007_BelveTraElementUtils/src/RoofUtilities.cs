@@ -176,7 +176,7 @@ namespace BelveTra.ElementUtils
                 Element element = SelectionUtils.PromptUserToSelectInModel(uiDoc, ObjectType.Element, new SelectionFilter.ElementCategoryFilter(new BuiltInCategory[1]
                 {
                     BuiltInCategory.OST_Roofs
-                }, allowComposite: false), Localization.GetString("messageSelectRoof", "Please select roof."));
+                }), Localization.GetString("messageSelectRoof", "Please select roof."));
                 // The prompt's filter already limits picks to roofs; the RoofBase check keeps the
                 // cast below from producing null entries.
                 if (element != null && element != null && element is RoofBase)
@@ -236,7 +236,7 @@ namespace BelveTra.ElementUtils
                 // Roofs are ordered by level elevation, then by element id to keep ties stable; if
                 // any roof throws, for example with no level, the input list is returned unsorted.
                 selectedFloors = (from x in selectedFloors
-                                  orderby x.GetLevel(checkForAssosiatedLevel: false).Elevation, x.Id.IntegerValue
+                                  orderby x.GetLevel().Elevation, x.Id.IntegerValue
                                   select x).ToList();
             }
             catch
@@ -330,6 +330,12 @@ namespace BelveTra.ElementUtils
             {
             }
             return null;
+        }
+
+        /// <summary>All model curves of the roof's profiles, profile after profile.</summary>
+        public static List<ModelCurve> ToList(this ModelCurveArrArray profiles)
+        {
+            return profiles.Cast<ModelCurveArray>().SelectMany(x => x.Cast<ModelCurve>()).ToList();
         }
 
         public static ModelCurve FindSlopeArrowCurve(FootPrintRoof host, bool takeSlopeArrowCurveIfManySameDirectionCurvesAreFound = true)

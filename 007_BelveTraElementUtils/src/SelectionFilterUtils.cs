@@ -119,8 +119,8 @@ namespace BelveTra.ElementUtils
 
         public RoofFaceSelectionFilter(
             List<Document> docs,
-            LayerType selectionLayer,
-            Func<Document, string, LayerType, LayerType> extractPersistedLayerType,
+            LayerType selectionLayer = LayerType.Top,
+            Func<Document, string, LayerType, LayerType> extractPersistedLayerType = null,
             List<string> excludingReferenceUIDs = null,
             List<Face> excludingFaces = null)
         {

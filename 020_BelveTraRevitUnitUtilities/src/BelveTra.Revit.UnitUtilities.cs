@@ -727,7 +727,7 @@ namespace BelveTra.Revit.UnitUtilities
 
 
         
-        public static string GetLenghtUnitsSymbol(ForgeTypeId dut)
+        public static string GetLenghtUnitsSymbol(this ForgeTypeId dut)
         {
             try
             {

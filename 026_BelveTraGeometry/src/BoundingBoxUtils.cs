@@ -120,7 +120,7 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Return point in bb middle
         /// </summary>
-        public static XYZ GetBoundingBoxMidPoint( Element element ) {
+        public static XYZ GetBoundingBoxMidPoint(this Element element ) {
             try {
                 // The box is always read from the model, never from a view.
                 var oBoundingBox = element.get_BoundingBox( null );

@@ -69,6 +69,15 @@ namespace BelveTra.Geometry
         public static List<PlanarFace> FindPlannarFacesByDirection(XYZ direction, List<Face> faces) =>
             FindPlannarFacesByDirection(direction, null, faces);
 
+        /// <summary>The element's biggest planar face whose normal, in model coordinates, points along the direction, or null;
+        /// onlyMaxVolumeSolid searches only its biggest solid.</summary>
+        public static PlanarFace GetBiggestFaceByDirection(this Element element, XYZ direction, bool onlyMaxVolumeSolid = false)
+        {
+            if (element == null || direction == null) return null;
+            var faces = element.GetFacesAll(out Transform transform, onlyMaxVolumeSolid);
+            return FindPlannarFacesByDirection(direction, transform, faces).OrderByDescending(f => f.Area).FirstOrDefault();
+        }
+
         /// <summary>The face and point nearest to the line's start, and the one nearest to its end (two items), or null.</summary>
         public static List<Tuple<Face, XYZ>> FindNearestFacesToLineEndPoints(Line line, List<Tuple<Face, XYZ>> data)
         {

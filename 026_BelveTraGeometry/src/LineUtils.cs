@@ -178,7 +178,7 @@ namespace BelveTra.Geometry
             return LineUtils.NewLineBound(start, end);
         }
 
-        public static Line MoveLine(Line sourceline, XYZ dv)
+        public static Line MoveLine(this Line sourceline, XYZ dv)
         {
             XYZ pStart = CurveUtils.GetEndPoint(sourceline, 0) + dv;
             XYZ pEnd = CurveUtils.GetEndPoint(sourceline, 1) + dv;

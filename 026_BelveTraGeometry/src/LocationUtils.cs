@@ -394,7 +394,7 @@ namespace BelveTra.Geometry
         /// Gives XYZ.Zero when the element has no location curve, but null when an exception is
         /// thrown. Callers may get either one.
         /// </summary>
-        public static XYZ GetVectorOfElementLocationLine(Element element)
+        public static XYZ GetVectorOfElementLocationLine(this Element element)
         {
             try
             {
@@ -411,7 +411,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static XYZ GetVectorOfElementLocationCurve(Element element)
+        public static XYZ GetVectorOfElementLocationCurve(this Element element)
         {
             try
             {
@@ -449,7 +449,7 @@ namespace BelveTra.Geometry
         /// when the location is neither of those, and it uses the middle of the first planar
         /// centerline curve.
         /// </summary>
-        public static XYZ GelLocationMiddlePoint(Element element)
+        public static XYZ GelLocationMiddlePoint(this Element element)
         {
             try
             {

@@ -436,7 +436,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// A zero vector counts as pointing to any side.
         /// </summary>
-        public static bool IsVectorPointingToSideOrZero(XYZ vector, XYZ side)
+        public static bool IsVectorPointingToSideOrZero(this XYZ vector, XYZ side)
         {
             try
             {

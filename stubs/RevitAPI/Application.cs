@@ -8,6 +8,9 @@ namespace Autodesk.Revit.ApplicationServices
         public double VertexTolerance => 0.0005233832795;
         public double AngleTolerance => 0.00174532925199433;
         public Autodesk.Revit.Creation.Application Create { get; } = new Autodesk.Revit.Creation.Application();
+        /// <summary>The path of the shared parameter file; OpenSharedParameterFile reads it (null when there is none).</summary>
+        public string SharedParametersFilename { get; set; } = string.Empty;
+        public Autodesk.Revit.DB.DefinitionFile OpenSharedParameterFile() => Autodesk.Revit.DB.DefinitionFile.Open(SharedParametersFilename);
         /// <summary>The open documents: the project and the models loaded as its links.</summary>
         public Autodesk.Revit.DB.DocumentSet Documents { get; } = new Autodesk.Revit.DB.DocumentSet();
         /// <summary>The open document with that path, or a new (empty) document opened from it.</summary>

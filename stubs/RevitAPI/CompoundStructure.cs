@@ -67,6 +67,11 @@ namespace Autodesk.Revit.DB
 
         public IList<int> GetAdjacentRegions(int segmentId) =>
             throw new ArgumentException("No such segment.", nameof(segmentId));
+
+        public bool IsVerticallyCompound => false;
+        private readonly List<WallSweepInfo> _sweeps = new List<WallSweepInfo>();
+        public IList<WallSweepInfo> GetWallSweepsInfo(WallSweepType type) => _sweeps.Where(w => w.WallSweepType == type).ToList();
+        public void ClearWallSweeps(WallSweepType type) => _sweeps.RemoveAll(w => w.WallSweepType == type);
     }
 
     /// <summary>The type of a wall, floor, ceiling or roof: it holds the compound structure.</summary>

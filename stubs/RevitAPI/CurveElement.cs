@@ -38,6 +38,15 @@ namespace Autodesk.Revit.DB
         public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
+    public class ModelCurveArrArray : System.Collections.IEnumerable
+    {
+        private readonly List<ModelCurveArray> _items = new List<ModelCurveArray>();
+        public int Size => _items.Count;
+        public ModelCurveArray get_Item(int index) => _items[index];
+        public void Append(ModelCurveArray item) => _items.Add(item);
+        public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
+
     public class ModelCurve : CurveElement
     {
         internal ModelCurve(Document document, Curve curve, SketchPlane sketchPlane) : base(document, curve, sketchPlane) { }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Element
+    public partial class Element
     {
         private List<Parameter> _parameters = new List<Parameter>();
 
@@ -48,6 +48,7 @@ namespace Autodesk.Revit.DB
             var copy = (Element)MemberwiseClone();
             copy.UniqueId = System.Guid.NewGuid().ToString();
             copy._parameters = new List<Parameter>();
+            copy._entities = new Dictionary<System.Guid, ExtensibleStorage.Entity>(_entities);
             foreach (var p in _parameters) copy.AddParameter(p.Copy());
             copy.GeometryObjects = GeometryObjects.ToList();
             copy.Location = Location is LocationPoint lp ? new LocationPoint(lp.Point) { Rotation = lp.Rotation }

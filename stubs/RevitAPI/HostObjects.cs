@@ -47,6 +47,8 @@ namespace Autodesk.Revit.DB
     {
         public RoofBase(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Roofs); }
         public RoofType RoofType => Document.GetElement(TypeId) as RoofType;
+        /// <summary>Shape edits of the slab; the stand-in's roofs have none.</summary>
+        public SlabShapeEditor SlabShapeEditor { get; } = new SlabShapeEditor();
     }
 
     public class SlabShapeEditor
@@ -74,6 +76,9 @@ namespace Autodesk.Revit.DB
     public class FootPrintRoof : RoofBase
     {
         public FootPrintRoof(Document document) : base(document) { }
+        internal ModelCurveArray Footprint { get; set; } = new ModelCurveArray();
+        /// <summary>The model curves of the roof's footprint sketch, as one profile.</summary>
+        public ModelCurveArrArray GetProfiles() { var profiles = new ModelCurveArrArray(); profiles.Append(Footprint); return profiles; }
     }
 
     public class LinkElementId

@@ -177,3 +177,13 @@ namespace Autodesk.Revit.DB.Structure
 
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public partial class Element
+    {
+        /// <summary>The analytical model made for this element in its document, or null.</summary>
+        public Structure.AnalyticalModel GetAnalyticalModel() =>
+            Document.Elements.OfType<Structure.AnalyticalModel>().FirstOrDefault(a => a.GetElementId() == Id);
+    }
+}

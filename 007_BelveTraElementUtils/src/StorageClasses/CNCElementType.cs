@@ -14,6 +14,8 @@ namespace BelveTra.ElementUtils.StorageClasses
         log,
         frameBeam,
         detail,
-        panel
+        panel,
+        BEAM,
+        BEAM_L
     }
 }

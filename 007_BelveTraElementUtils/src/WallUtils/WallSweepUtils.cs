@@ -4,7 +4,6 @@ using System.Linq;
 
 
 using BelveTra.CollectionExtensions;
-using BelveTra.ElementUtils.FilteredElementColectorUtils;
 
 namespace BelveTra.ElementUtils.WallUtils
 {

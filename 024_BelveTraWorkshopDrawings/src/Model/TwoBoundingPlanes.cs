@@ -76,11 +76,16 @@ namespace BelveTra.WorkshopDrawings.Model
 		}
 
 		/// <summary>
-		/// Moves the chosen end point onto the bound plane closer to it, along the bounds' normal.
+		/// Moves the chosen end point along the bounds' normal onto the bound plane that lies on its
+		/// side, away from the other end point.
 		/// </summary>
 		public Curve LengthenCurveEndPointToBound(Curve curve, int endPoint)
 		{
-			XYZ moved = ProjectOnCloserPlane(curve.GetEndPoint(endPoint));
+			GetRange(out double min, out double max);
+			XYZ end = curve.GetEndPoint(endPoint);
+			double position = Position(end);
+			double target = position >= Position(curve.GetEndPoint(1 - endPoint)) ? max : min;
+			XYZ moved = end + Plane1.Normal.Normalize() * (target - position);
 			return endPoint == 0 ? Line.CreateBound(moved, curve.GetEndPoint(1)) : Line.CreateBound(curve.GetEndPoint(0), moved);
 		}
 

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using BelveTra.CollectionExtensions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Utilities;

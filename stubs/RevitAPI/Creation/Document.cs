@@ -36,6 +36,7 @@ namespace Autodesk.Revit.Creation
             footPrintToModelCurvesMapping = new ModelCurveArray();
             foreach (Curve c in footPrint)
                 footPrintToModelCurvesMapping.Append(NewModelCurve(c, SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, c.GetEndPoint(0)))));
+            roof.Footprint = footPrintToModelCurvesMapping;
             return roof;
         }
 
@@ -48,7 +49,7 @@ namespace Autodesk.Revit.Creation
         public Autodesk.Revit.DB.Mechanical.Space NewSpace(Level level, Phase phase, UV point) => NewSpace(level, point);
 
         /// <summary>A view-specific instance (annotation, detail item) owned by the view.</summary>
-        public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView) =>
+        public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView) => symbol is AnnotationSymbolType ast ? new AnnotationSymbol(_document, ast, origin, specView) :
             new FamilyInstance(_document, symbol, new LocationPoint(origin), null, null, StructuralType.NonStructural) { OwnerViewId = specView.Id };
 
         public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) =>

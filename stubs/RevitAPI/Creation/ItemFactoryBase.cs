@@ -1,5 +1,6 @@
 // Stand-in for the Revit host (RevitAPI): the creation calls shared by project (Document.Create) and family
 // (Document.FamilyCreate) documents; each adds the new element to the document.
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.Creation
@@ -24,5 +25,8 @@ namespace Autodesk.Revit.Creation
     public class FamilyItemFactory : ItemFactoryBase
     {
         internal FamilyItemFactory(Autodesk.Revit.DB.Document document) : base(document) { }
+
+        public System.Collections.Generic.ICollection<ElementId> NewFamilyInstances2(System.Collections.Generic.List<FamilyInstanceCreationData> dataList) =>
+            dataList.Select(d => new FamilyInstance(Doc, d.Symbol, new LocationPoint(d.Location), null, null, d.StructuralType).Id).ToList();
     }
 }

@@ -1,5 +1,9 @@
 using System;
 using Autodesk.Revit.DB;
+using BelveTra.Common.Filtering.Implementations.CriteriaComparers;
+using BelveTra.Common.Filtering.Implementations.CriteriaComparers.DoubleComparers;
+using BelveTra.Common.Filtering.Implementations.CriteriaComparers.StringComparers;
+using BelveTra.Common.Filtering.Implementations.Filters.ParameterFilters;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues.Double;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues.String;
@@ -56,6 +60,35 @@ namespace BelveTra.Tests.Common
             var value = new ParameterValueProviderFactory().Construct(category);
             value.ParameterProvider = new ParameterByBuiltInProvider(BuiltInParameter.ELEM_CATEGORY_PARAM);
             Assert.Equal("Walls", ((Category)value.Provide(_wall)).Name);
+        }
+
+        [Fact]
+        public void ValueFilterComparesTheValueReadWithTheCriteria()
+        {
+            var byMark = new ParameterValueFilter<Element, Parameter>
+            {
+                Criteria = "W1",
+                ValueProvider = new StringByParamValueProvider(new ParameterByBuiltInProvider(BuiltInParameter.ALL_MODEL_MARK)),
+                CriteriaComparer = new IsStringEqual<Element, Parameter>(),
+            };
+            Assert.True(byMark.Belongs(_wall));
+            byMark.Criteria = "W2";
+            Assert.False(byMark.Belongs(_wall));
+
+            var byWidth = new ParameterValueFilter<Element, Parameter>
+            {
+                Criteria = "0,2",
+                ValueProvider = new DoubleByParamValueProvider(new ParameterByTypeParameterNameProvider("Width")),
+                CriteriaComparer = new IsDoubleEqual<Element, Parameter>(),
+            };
+            Assert.True(byWidth.Belongs(_wall));
+
+            var withoutHeight = new ParameterValueFilter<Element, Parameter>
+            {
+                ValueProvider = new StringByParamValueProvider(new ParameterByParameterNameProvider("Height")),
+                CriteriaComparer = new ParameterNullCriteriaComparer<Element, Parameter>(),
+            };
+            Assert.True(withoutHeight.Belongs(_wall));
         }
     }
 }

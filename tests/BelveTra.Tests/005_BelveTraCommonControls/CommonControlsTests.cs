@@ -5,6 +5,11 @@ using System.Xml.Serialization;
 using BelveTra.Common.Filtering.Implementations.FiltersBy;
 using BelveTra.Common.Filtering.Model;
 using BelveTra.CommonControls.DTO;
+using BelveTra.CommonControls.Filtering.Implementations.FiltersBy;
+using Autodesk.Revit.DB;
+using BelveTra.Common.Filtering.Implementations.CriteriaComparers.StringComparers;
+using BelveTra.Common.Filtering.Interfaces;
+using System.Collections.Generic;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model;
 using BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.ModelView;
@@ -42,7 +47,7 @@ namespace BelveTra.Tests.CommonControls
         {
             string file = Path.Combine(_dir, "PathConfigurationNew.xml");
             var vm = new ConfigurationPathsViewModel(ConfigPaths.ConstructRepository(file));
-            Assert.Equal(new[] { PathType.Personal, PathType.Company }, vm.Configs.Select(c => c.Type));
+            Assert.Equal(new[] { PathType.Personal, PathType.Company }, vm.Configs.Select(c => c.Type).ToArray());
             Assert.Null(ConfigPaths.ConstructRepository(file).Load().GetSelected());
 
             vm.Configs[1].IsSelected = true;
@@ -103,6 +108,48 @@ namespace BelveTra.Tests.CommonControls
             var provider = new HelpProvider();
             Assert.Equal("<p>split</p>", provider.GetHelpOfflinePageSource(list, "splitwall", _dir, "img.png"));
             Assert.Equal(HelpProvider.GetDefaultPageContent("img.png"), provider.GetHelpOfflinePageSource(list, "other", _dir, "img.png"));
+        }
+
+        private static Element Marked(Document doc, string mark)
+        {
+            var e = new Element(doc);
+            e.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, mark));
+            return e;
+        }
+
+        private static PersistedFilterWithBooleanOperation Rule(IFilterBy<Element, Parameter, object> by, string value, FilterBooleanOperation op) =>
+            new PersistedFilterWithBooleanOperation { FilterByGuid = by.Guid, FilterCriteriaGuid = new IsStringEqual<Element, Parameter>().Guid, CriteriaApi = value, BooleanOperation = op };
+
+        [Fact]
+        public void PersistedRulesBecomeOneFilterJoinedByTheirOperation()
+        {
+            var doc = new Document();
+            var mark = ElementFilterByFactory.GetBuiltinParameterFilter(BuiltInParameter.ALL_MODEL_MARK, doc, StorageType.String);
+            var available = new List<IFilterBy<Element, Parameter, object>> { new EmptyFilterBy<Element, Parameter>(), mark };
+            var rules = new FilteringRules();
+            rules.Filters[0] = Rule(mark, "A1", FilterBooleanOperation.Or);
+            rules.Filters[1] = Rule(mark, "B2", FilterBooleanOperation.And);
+
+            var filter = FilteringRulesConverterToFilter<Element, Parameter>.ConstructFilter(rules, available);
+            Assert.True(filter.Belongs(Marked(doc, "A1")));
+            Assert.True(filter.Belongs(Marked(doc, "B2")));
+            Assert.False(filter.Belongs(Marked(doc, "C3")));
+        }
+
+        [Fact]
+        public void TypesFilterWithAnEmptyFirstRowJoinedByOrKeepsOnlyWhatTheOtherRowsAllow()
+        {
+            var doc = new Document();
+            var empty = new EmptyFilterBy<Element, Parameter>();
+            var mark = ElementFilterByFactory.GetBuiltinParameterFilter(BuiltInParameter.ALL_MODEL_MARK, doc, StorageType.String);
+            var types = new TypesFilter();
+            types.Filters[0].BooleanOperation = FilterBooleanOperation.Or;
+            types.Filters[1] = Rule(mark, "B2", FilterBooleanOperation.And);
+
+            var instance = TypesFilterInstance.GetTypesFilterInstance(types, doc, new List<IFilterBy<Element, Parameter, object>> { empty, mark });
+            Assert.Equal(3, instance.Filters.Count);
+            Assert.True(instance.AllowElement(Marked(doc, "B2")));
+            Assert.False(instance.AllowElement(Marked(doc, "A1")));
         }
     }
 }

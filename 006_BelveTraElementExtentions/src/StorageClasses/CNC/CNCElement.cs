@@ -6,6 +6,7 @@ using static BelveTra.ElementUtils.ParameterUtilsAc;
 using static BelveTra.ElementUtils.BeamUtils;
 using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using static BelveTra.Geometry.CurveUtils;
 using static BelveTra.ElementUtils.StorageClasses.CNCElementTypeUtils;
 using BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses;
@@ -34,7 +35,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         /// <summary>
         /// Gets the FM SortMark parameter.
         /// </summary>
-        public string FM_SortMark => GetParameterValueString(InstanceElement, "FM SortMark");
+        public string FM_SortMark => ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "FM SortMark");
         /// <summary>
         /// Gets the Specification parameter.
         /// </summary>
@@ -47,7 +48,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     if (!(InstanceElement.Symbol is null))
                     {
-                        return GetParameterValueString(InstanceElement.Symbol, "Specification");
+                        return ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement.Symbol, "Specification");
                     }
                     else { }
                 }
@@ -66,7 +67,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     if (!(InstanceElement.Symbol is null))
                     {
-                        return GetParameterValueAsBooleanNotNullable(InstanceElement.Symbol, "Add Cut Ends");
+                        return ElementUtils.ParameterUtilsAc.GetParameterValueAsBooleanNotNullable(InstanceElement.Symbol, "Add Cut Ends");
                     }
                     else { }
                 }
@@ -86,7 +87,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     if (!(InstanceElement.Symbol is null))
                     {
                         // Gated on the type existing, but the value is read from the instance.
-                        return GetParameterValueAsBooleanNotNullable(InstanceElement, "Cut Start End");
+                        return ElementUtils.ParameterUtilsAc.GetParameterValueAsBooleanNotNullable(InstanceElement, "Cut Start End");
                     }
                     else { }
                 }
@@ -105,7 +106,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     if (!(InstanceElement.Symbol is null))
                     {
-                        return GetParameterValueAsBooleanNotNullable(InstanceElement, "Cut End End");
+                        return ElementUtils.ParameterUtilsAc.GetParameterValueAsBooleanNotNullable(InstanceElement, "Cut End End");
                     }
                     else { }
                 }
@@ -116,7 +117,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         /// <summary>
         /// Gets the Framing Member Type parameter.
         /// </summary>
-        public string FramingMemberType => GetParameterValueString(InstanceElement, "Framing Member Type");
+        public string FramingMemberType => ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "Framing Member Type");
         /// <summary>
         /// Gets the FM HostMemberSortMark or FM HostSortMark parameter.
         /// </summary>
@@ -124,11 +125,11 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         {
             get
             {
-                string fmHostMemberSortMark = GetParameterValueString(InstanceElement, "FM HostMemberSortMark");
+                string fmHostMemberSortMark = ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "FM HostMemberSortMark");
                 // A blank HostMemberSortMark falls back to the older HostSortMark name.
                 if (string.IsNullOrWhiteSpace(fmHostMemberSortMark))
                 {
-                    fmHostMemberSortMark = GetParameterValueString(InstanceElement, "FM HostSortMark");
+                    fmHostMemberSortMark = ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "FM HostSortMark");
                 }
                 return fmHostMemberSortMark;
             }
@@ -136,27 +137,27 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         /// <summary>
         /// Gets the Priority parameter.
         /// </summary>
-        public string Priority => GetParameterValueString(InstanceElement, "Priority");
+        public string Priority => ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "Priority");
         /// <summary>
         /// Gets the Pack parameter.
         /// </summary>
-        public string Pack => GetParameterValueString(InstanceElement, "Pack");
+        public string Pack => ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "Pack");
         /// <summary>
         /// Gets the Crown Name parameter.
         /// </summary>
-        public string CrownName => GetParameterValueString(InstanceElement, "Crown Name");
+        public string CrownName => ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "Crown Name");
         /// <summary>
         /// Gets the Crown parameter.
         /// </summary>
-        public string Crown => GetParameterValueString(InstanceElement, "Crown");
+        public string Crown => ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "Crown");
         /// <summary>
         /// Gets the Number in Crown parameter.
         /// </summary>
-        public string NumberInCrown => GetParameterValueString(InstanceElement, "Number in Crown");
+        public string NumberInCrown => ElementUtils.ParameterUtilsAc.GetParameterValueString(InstanceElement, "Number in Crown");
         /// <summary>
         /// Gets the Cutting Length.
         /// </summary>
-        public double CuttingLenght => GetParameterValueAsDoubleNotNullable(InstanceElement, BuiltInParameter.STRUCTURAL_FRAME_CUT_LENGTH);
+        public double CuttingLenght => ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, BuiltInParameter.STRUCTURAL_FRAME_CUT_LENGTH);
         /// <summary>
         /// Gets the beam width.
         /// </summary>
@@ -174,13 +175,13 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             {
                 // "CNC Cross-Meas 2" on the instance wins, then Cut Depth on the instance, then
                 // Cut Depth on the type. If none exist, 0 is returned.
-                var parameter = GetParameter(InstanceElement, "CNC Cross-Meas 2");
+                var parameter = ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement, "CNC Cross-Meas 2");
                 if(parameter is null)
                 {
-                    parameter = GetParameter(InstanceElement, "Cut Depth");
+                    parameter = ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement, "Cut Depth");
                     if (parameter is null && InstanceElement.Symbol is not null)
                     {
-                        parameter = GetParameter(InstanceElement.Symbol, "Cut Depth");
+                        parameter = ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement.Symbol, "Cut Depth");
                     }
                 }
                 if (!(parameter is null))
@@ -198,10 +199,10 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         {
             get
             {
-                Parameter parameter = GetParameter(InstanceElement, "Hole Diameter");
+                Parameter parameter = ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement, "Hole Diameter");
                 if (parameter is null && InstanceElement.Symbol is not null)
                 {
-                    parameter = GetParameter(InstanceElement.Symbol, "Hole Diameter");
+                    parameter = ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement.Symbol, "Hole Diameter");
                 }
                 if (!(parameter is null))
                 {
@@ -212,10 +213,10 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     // radius 0.1 gives 0.2.
                     if (parameter is null)
                     {
-                        parameter = GetParameter(InstanceElement, "Hole Radius");
+                        parameter = ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement, "Hole Radius");
                         if (parameter is null && InstanceElement.Symbol is not null)
                         {
-                            parameter = GetParameter(InstanceElement.Symbol, "Hole Radius");
+                            parameter = ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement.Symbol, "Hole Radius");
                         }
                         if (!(parameter is null))
                         {
@@ -229,7 +230,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         /// <summary>
         /// Gets the Family and Type name.
         /// </summary>
-        public string FamilyAndType => GetFamilyAndTypeName(InstanceElement, false);
+        public string FamilyAndType => ElementUtils.ElementInfoUtils.GetFamilyAndTypeName(InstanceElement, false);
         #endregion
 
         #region Fields
@@ -407,12 +408,12 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             Curve curveCurve = instance.GetLocationCurveCurve();
             if (!(curveCurve is null))
             {
-                double b = instance.GetB();
+                double b = ElementUtils.BeamUtils.GetB(instance);
                 // Only sections narrower than this width are shifted by Face Offset. Wider ones
                 // keep their location line.
                 if (b < 0.032808399)
                 {
-                    double faceOffsetValueDouble = instance.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset");
+                    double faceOffsetValueDouble = ElementUtils.ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(instance, "Face Offset");
                     double moveLenght = 0;
                     XYZ moveVector = XYZ.Zero;
                     if (faceOffsetValueDouble != 0)
@@ -443,40 +444,40 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             {
                 // All ends read 0 when a parameter is absent, so missing parameters neither
                 // lengthen nor shorten the member.
-                bStart = GetParameterValueAsDoubleNotNullable((Element)InstanceElement, "B_Start");
-                bEnd = GetParameterValueAsDoubleNotNullable((Element)InstanceElement, "B_End");
+                bStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable((Element)InstanceElement, "B_Start");
+                bEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable((Element)InstanceElement, "B_End");
                 bool flag = false;
                 // The presence of the _True parameter, not its value, selects it. Only for
                 // wall/floor BEAM_L exports is that value then used directly as the end length.
-                if (GetParameter(InstanceElement, "Lengthen_Start_True") is not null)
+                if (ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement, "Lengthen_Start_True") is not null)
                 {
                     flag = true;
-                    lengthenStart = GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_Start_True");
+                    lengthenStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_Start_True");
                 }
                 else
                 {
-                    lengthenStart = GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_Start");
+                    lengthenStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_Start");
                 }
                 bool flag2 = false;
-                if (GetParameter(InstanceElement, "Lengthen_End_True") is not null)
+                if (ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement, "Lengthen_End_True") is not null)
                 {
                     flag2 = true;
-                    lengthenEnd = GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_End_True");
+                    lengthenEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_End_True");
                 }
                 else
                 {
-                    lengthenEnd = GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_End");
+                    lengthenEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_End");
                 }
-                flangeStart = GetParameterValueAsDoubleNotNullable(InstanceElement, "Start Flange");
+                flangeStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Start Flange");
                 // Flange values are halved once here. Only log exports subtract them, so calling
                 // this method twice would halve them again.
-                if (!IsDoublesEqual(flangeStart, 0))
+                if (!Utilities.DoubleUtilities.IsDoublesEqual(flangeStart, 0))
                     flangeStart /= 2;
-                flangeEnd = GetParameterValueAsDoubleNotNullable(InstanceElement, "End Flange");
-                if (!IsDoublesEqual(flangeEnd, 0))
+                flangeEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "End Flange");
+                if (!Utilities.DoubleUtilities.IsDoublesEqual(flangeEnd, 0))
                     flangeEnd /= 2;
-                shStart = GetParameterValueAsDoubleNotNullable(InstanceElement, "Sh_Start");
-                shEnd = GetParameterValueAsDoubleNotNullable(InstanceElement, "Sh_End");
+                shStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Sh_Start");
+                shEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Sh_End");
                 if (isWallFloorExport && MemberType == CNCElementType.BEAM_L)
                 {
                     if (flag)
@@ -631,7 +632,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                                         // Mid-member dimples exactly at either end of the
                                         // lengthened length are skipped. End-to-end dimples are
                                         // placed at a fixed distance in from the end instead.
-                                        if (!IsDoublesEqual(distanceFromStartAPI, 0) && !IsDoublesEqual(distanceFromStartAPI, lenthenedLength))
+                                        if (!Utilities.DoubleUtilities.IsDoublesEqual(distanceFromStartAPI, 0) && !Utilities.DoubleUtilities.IsDoublesEqual(distanceFromStartAPI, lenthenedLength))
                                         {
                                             output.Add(new Tuple<double, string>(distanceFromStartAPI, commandConfig.CommandCode));
                                         }
@@ -767,7 +768,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                                         // to exactly 1 is treated as a marker. The connection
                                         // distance is used instead, and it is not mirrored from
                                         // the far end below.
-                                        if (cncExportType.IsAMS_XL206() && IsDoublesEqual(givenDistance, 1))
+                                        if (cncExportType.IsAMS_XL206() && Utilities.DoubleUtilities.IsDoublesEqual(givenDistance, 1))
                                         {
                                             givenDistance = distanceFromStartAPI;
                                             overridenDistance = true;
@@ -812,7 +813,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                                 // A dimple marker is dropped only when it lies exactly at either
                                 // end of the lengthened length. All other marker commands are
                                 // always kept.
-                                if (IsDoublesEqual(distanceFromStartAPI, 0) || IsDoublesEqual(distanceFromStartAPI, lenthenedLength))
+                                if (Utilities.DoubleUtilities.IsDoublesEqual(distanceFromStartAPI, 0) || Utilities.DoubleUtilities.IsDoublesEqual(distanceFromStartAPI, lenthenedLength))
                                 {
                                     preventDimple = false;
                                 }
@@ -903,11 +904,11 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // commands use the cut offset. For example, an offset of 0.1 at 45° adds 0.1.
                 if (commandConfig.Command == CncCommand.Notch)
                 {
-                    added2 = (member.GetFaceOffset() / SafeTan(value));
+                    added2 = (member.GetFaceOffset() / Utilities.DoubleUtilities.SafeTan(value));
                 }
                 else
                 {
-                    added2 = (member.GetCutOffset() / SafeTan(value));
+                    added2 = (member.GetCutOffset() / Utilities.DoubleUtilities.SafeTan(value));
                 }
                 double added1; 
                 // The sin term uses the connected member's cut offset when its connection vector
@@ -919,22 +920,22 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     {
                         if (connectedMember.VectorFromConnection.DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
                         {
-                            added1 = (connectedMember.GetCutOffset() / SafeSin(value));
+                            added1 = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
                         }
                         else
                         {
-                            added1 = (connectedMember.GetFaceOffset() / SafeSin(value));
+                            added1 = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
                         }
                     }
                     else
                     {
                         if (connectedMember.VectorFromConnection.DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
                         {
-                            added1 = (connectedMember.GetCutOffset() / SafeSin(value));
+                            added1 = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
                         }
                         else
                         {
-                            added1 = (connectedMember.GetFaceOffset() / SafeSin(value));
+                            added1 = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
                         }
                     }
                 }
@@ -942,11 +943,11 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     if (member.InstanceElement.GetVectorOfElementLocationLine().DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
                     {
-                        added1 = (connectedMember.GetCutOffset() / SafeSin(value));
+                        added1 = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
                     }
                     else
                     {
-                        added1 = (connectedMember.GetFaceOffset() / SafeSin(value));
+                        added1 = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
                     }
                 }
                 double added;
@@ -958,7 +959,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     if (commandConfig.Command == CncCommand.Notch)
                     {
-                        added = added1 - added2 + (member.GetTf() / SafeTan(value));
+                        added = added1 - added2 + (member.GetTf() / Utilities.DoubleUtilities.SafeTan(value));
                     }
                     else
                     {
@@ -973,7 +974,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     }
                     else
                     {
-                        added = added1 - added2 + (member.GetTf() / SafeTan(value));
+                        added = added1 - added2 + (member.GetTf() / Utilities.DoubleUtilities.SafeTan(value));
                     }
                 }
                 double calculated = 0;
@@ -1095,19 +1096,19 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // The facing direction is classed by quadrant. Angles between π/2 and 3π/2 point
                 // back toward the connected member, and the rest point away. The boundary values
                 // fall into whichever range IsBetween accepts first.
-                if (IsBetween(radsToLeft, 0, Math.PI / 2))
+                if (Utilities.DoubleUtilities.IsBetween(radsToLeft, 0, Math.PI / 2))
                 {
                     isFacingVectorFromStud = false;
                 }
-                else if (IsBetween(radsToLeft, Math.PI / 2, Math.PI))
+                else if (Utilities.DoubleUtilities.IsBetween(radsToLeft, Math.PI / 2, Math.PI))
                 {
                     isFacingVectorFromStud = true;
                 }
-                else if (IsBetween(radsToLeft, Math.PI, 3 * Math.PI / 2))
+                else if (Utilities.DoubleUtilities.IsBetween(radsToLeft, Math.PI, 3 * Math.PI / 2))
                 {
                     isFacingVectorFromStud = true;
                 }
-                else if (IsBetween(radsToLeft, 3 * Math.PI / 2, 2 * Math.PI))
+                else if (Utilities.DoubleUtilities.IsBetween(radsToLeft, 3 * Math.PI / 2, 2 * Math.PI))
                 {
                     isFacingVectorFromStud = false;
                 }
@@ -1126,11 +1127,11 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             // no tf, because their frame-plane offsets do not apply.
             if (IsRotatatedAndNotInFrameCenter())
             {
-                return InstanceElement.GetH() / 2;
+                return ElementUtils.BeamUtils.GetH(InstanceElement) / 2;
             }
             else
             {
-                return InstanceElement.GetParameterValueInstaceOrTypeDoubleNotNulable("Face Offset");
+                return ElementUtils.ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(InstanceElement, "Face Offset");
             }
         }
         /// <summary>
@@ -1141,11 +1142,11 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         {
             if (IsRotatatedAndNotInFrameCenter())
             {
-                return InstanceElement.GetH() / 2;
+                return ElementUtils.BeamUtils.GetH(InstanceElement) / 2;
             }
             else
             {
-                return InstanceElement.GetCutOffset();
+                return ElementUtils.BeamUtils.GetCutOffset(InstanceElement);
             }
         }
         /// <summary>
@@ -1160,7 +1161,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             }
             else
             {
-                return InstanceElement.Symbol.GetParameterValueInstaceOrTypeDoubleNotNulable("tf");
+                return ElementUtils.ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(InstanceElement.Symbol, "tf");
             }
         }
         /// <summary>
@@ -1342,8 +1343,8 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // offset, b is the connected member's offset and θ is the angle between the two
                 // lines. With a = b = 1 and θ = 90°, "other" is atan(1 / 1) = 45°, so the result
                 // is 1 / tan 45° = 1.
-                other = Math.Atan(memberOffsetPointingToMinSlope * SafeSin(memberOffsetPointingToMinSlopeAngle) / (memberOffsetOtherPointingToMinSlope + memberOffsetPointingToMinSlope * SafeCos(memberOffsetPointingToMinSlopeAngle)));
-                double added7 = memberOffsetPointingToMinSlope / SafeTan(other);
+                other = Math.Atan(memberOffsetPointingToMinSlope * Utilities.DoubleUtilities.SafeSin(memberOffsetPointingToMinSlopeAngle) / (memberOffsetOtherPointingToMinSlope + memberOffsetPointingToMinSlope * Utilities.DoubleUtilities.SafeCos(memberOffsetPointingToMinSlopeAngle)));
+                double added7 = memberOffsetPointingToMinSlope / Utilities.DoubleUtilities.SafeTan(other);
                 distanceFromConnection = added7;
             }
             catch
@@ -1458,7 +1459,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             else { }
             // When the crossing sits on an end of the connected curve, the half-distance would be
             // zero, so half the whole curve length is used instead.
-            if (IsDoublesEqual(front, 0))
+            if (Utilities.DoubleUtilities.IsDoublesEqual(front, 0))
             {
                 front = connectedMemberCurveOfInstance.Length / 2;
             }
@@ -1529,7 +1530,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // decides which side of the crossing also needs the flange-thickness addition.
                 var slopeFromTFAddition = GetSlopeFromTFAddition(connectedMember, member, leftDirection, upDirection);
                 double value = Math.Abs(connectedMember.Slope);
-                double added1 = member.GetTf() / SafeTan(value);
+                double added1 = member.GetTf() / Utilities.DoubleUtilities.SafeTan(value);
                 added1 = Math.Abs(added1);
                 bool firstPlusCommand = false;
                 bool secondPlusCommand = false;
@@ -1565,13 +1566,13 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // correct side of the crossing.
                 if (member.InstanceElement.GetVectorOfElementLocationLine().DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
                 {
-                    first = connectedMember.GetFaceOffset() / SafeSin(value) - commandConfig.CommandLength / 2;
-                    second = connectedMember.GetCutOffset() / SafeSin(value) - commandConfig.CommandLength / 2;
+                    first = connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value) - commandConfig.CommandLength / 2;
+                    second = connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value) - commandConfig.CommandLength / 2;
                 }
                 else
                 {
-                    first = connectedMember.GetCutOffset() / SafeSin(value) - commandConfig.CommandLength / 2;
-                    second = connectedMember.GetFaceOffset() / SafeSin(value) - commandConfig.CommandLength / 2;
+                    first = connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value) - commandConfig.CommandLength / 2;
+                    second = connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value) - commandConfig.CommandLength / 2;
                 }
                 if (firstPlusCommand)
                     first += added1;
@@ -1631,7 +1632,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             // The connected vector is oriented upward when its ends differ in height, and toward
             // LeftDirection when it is level. This makes the angle below independent of how the
             // connected curve was drawn.
-            if (!IsDoublesEqual(endPoint0.Z, endPoint1.Z))
+            if (!Utilities.DoubleUtilities.IsDoublesEqual(endPoint0.Z, endPoint1.Z))
             {
                 if (endPoint0.Z > endPoint1.Z)
                 {

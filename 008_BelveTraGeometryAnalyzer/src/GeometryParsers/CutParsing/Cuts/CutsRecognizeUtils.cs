@@ -618,7 +618,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
 
                 Plane leftSidePlane = null;
                 Plane rightSidePlane = null;
-                _ = beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPosition, out leftSidePlane, out rightSidePlane);
+                _ = beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPosition, ref leftSidePlane, ref rightSidePlane);
                 if (rightSidePlane != null && leftSidePlane != null)
                 {
                     foreach (var item in cut.CutFaces)

@@ -1,5 +1,6 @@
 using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -94,7 +95,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                             if (member.ConnectedElements.Count > 1)
                             {
                                 // Only studs count here. Other connected elements are ignored.
-                                List<CNCElement> list4 = member.ConnectedElements.FindAll((CNCElement x) => x.MemberType.IsStud());
+                                List<CNCElement> list4 = member.ConnectedElements.FindAll((CNCElement x) => CNCElementTypeUtils.IsStud(x.MemberType));
                                 if (list4.Count > 0)
                                 {
                                     list4 = (from x in list4

@@ -94,7 +94,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.
                                             // Edges whose intersection fails are dropped silently,
                                             // and nothing is stretched if either side plane is
                                             // missing.
-                                            parsedBeam.BP.FindLeftRightSidePlanesForCutPossition(plane, out leftSide, out rightSide);
+                                            parsedBeam.BP.FindLeftRightSidePlanesForCutPossition(plane, ref leftSide, ref rightSide);
 
                                             if (leftSide != null && rightSide != null)
                                             {

@@ -71,7 +71,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                                 {
                                     Plane leftSidePlane = null;
                                     Plane rightSidePlane = null;
-                                    element.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, out leftSidePlane, out rightSidePlane);
+                                    element.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, ref leftSidePlane, ref rightSidePlane);
                                     if(leftSidePlane != null && rightSidePlane != null)
                                     {
                                         // Steps from the location point into the material by the
@@ -129,7 +129,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                                     {
                                         Plane leftSidePlane = null;
                                         Plane rightSidePlane = null;
-                                        element.BP.FindLeftRightSidePlanesForCutPossition(referenceSide, out leftSidePlane, out rightSidePlane);
+                                        element.BP.FindLeftRightSidePlanesForCutPossition(referenceSide, ref leftSidePlane, ref rightSidePlane);
                                         if (leftSidePlane != null && rightSidePlane != null)
                                         {
                                             // Zero or negative sizes, or missing parameters (null

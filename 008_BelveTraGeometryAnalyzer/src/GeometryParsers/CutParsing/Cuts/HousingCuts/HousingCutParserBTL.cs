@@ -80,7 +80,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                 Plane sidePlane1 = null;
                 Plane sidePlane2 = null;
 
-                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPossition, out sidePlane1, out sidePlane2);
+                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPossition, ref sidePlane1, ref sidePlane2);
 
                 if (sidePlane1 == null || sidePlane2 == null)
                     return new List<ICut>();

@@ -37,7 +37,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                 var mainPlane = beamM.BP.GetBoundingPlaneByPosition(cutPossition);
                 Plane sidePlane1 = null;
                 Plane sidePlane2 = null;
-                beamM.BP.FindLeftRightSidePlanesForCutPossition(mainPlane, out sidePlane1, out sidePlane2);
+                beamM.BP.FindLeftRightSidePlanesForCutPossition(mainPlane, ref sidePlane1, ref sidePlane2);
 
                 // Only sidePlane2 is needed later as the reference side, so sidePlane1 is not
                 // checked.

@@ -79,7 +79,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
               Plane LeftPlane = null;
               Plane RightPlane = null;
 
-              beamM.BP.FindLeftRightSidePlanesForCutPossition(CutPositionPlane, out LeftPlane, out RightPlane);
+              beamM.BP.FindLeftRightSidePlanesForCutPossition(CutPositionPlane, ref LeftPlane, ref RightPlane);
 
               if (LeftPlane != null && RightPlane != null)
               {

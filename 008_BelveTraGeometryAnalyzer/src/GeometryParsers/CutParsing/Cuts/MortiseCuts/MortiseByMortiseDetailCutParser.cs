@@ -91,7 +91,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                             if (cutPossition != CutPosition.NotInitialized)
                             {
                                 Plane leftPlane = null, rightPlane = null;
-                                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPlane, out leftPlane, out rightPlane);
+                                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPlane, ref leftPlane, ref rightPlane);
                                 if (leftPlane != null && rightPlane != null)
                                 {
                                     // Depth is measured from the cut face: the gap between the

@@ -91,7 +91,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RectangularR
             Plane posPlane1 = beamM.BP.FindPlaneByNormal(posPlane.Normal.Negate(), false);
             Plane posPlane2 = null;
             Plane posPlane3 = null;
-            beamM.BP.FindLeftRightSidePlanesForCutPossition(posPlane, out posPlane2, out posPlane3);
+            beamM.BP.FindLeftRightSidePlanesForCutPossition(posPlane, ref posPlane2, ref posPlane3);
             if (posPlane2 != null && posPlane3 != null)
             {
                 List<XYZ> allHoleCurvesPoints = CurveUtils.GetAllPointsOfCurves(openingCurvesOnCutPlane, true);

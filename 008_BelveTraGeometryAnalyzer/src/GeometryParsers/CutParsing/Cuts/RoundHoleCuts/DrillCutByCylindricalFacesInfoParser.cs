@@ -165,7 +165,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RoundHoleCut
                                         // Find Side Planes
                                         Plane sideLeft = null;
                                         Plane sideRight = null;
-                                        beamM.BP.FindLeftRightSidePlanesForCutPossition(bPlane, out sideLeft, out sideRight);
+                                        beamM.BP.FindLeftRightSidePlanesForCutPossition(bPlane, ref sideLeft, ref sideRight);
 
                                         if (sideLeft != null && sideRight != null)
                                         {

@@ -61,7 +61,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.ShoulderCuts
                                         Plane leftPlane = null;
                                         Plane rightPlane = null;
 
-                                        element.BP.FindLeftRightSidePlanesForCutPossition(cutPlane, out leftPlane, out rightPlane);
+                                        element.BP.FindLeftRightSidePlanesForCutPossition(cutPlane, ref leftPlane, ref rightPlane);
                                         if (leftPlane != null && rightPlane != null)
                                         {
                                             var centerFaceInfo = cutInfo.CutFaces.Find(fi => fi.P.IsOnPlane(cuttinElementLocationPoint));

@@ -91,7 +91,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SlotCuts
                                     {
                                         Plane lsP = null;
                                         Plane rsP = null;
-                                        element.BP.FindLeftRightSidePlanesForCutPossition(sideP, out lsP, out rsP);
+                                        element.BP.FindLeftRightSidePlanesForCutPossition(sideP, ref lsP, ref rsP);
 
                                         if (lsP != null && rsP != null)
                                         {

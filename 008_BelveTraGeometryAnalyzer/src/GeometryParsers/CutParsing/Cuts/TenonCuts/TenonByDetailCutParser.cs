@@ -116,7 +116,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                             {
                                 Plane lP = null;
                                 Plane rP = null;
-                                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPlane, out lP, out rP);
+                                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPlane, ref lP, ref rP);
 
                                 if (lP != null && rP != null)
                                 {

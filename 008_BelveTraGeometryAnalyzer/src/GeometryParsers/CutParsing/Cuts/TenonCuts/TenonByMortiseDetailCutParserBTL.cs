@@ -353,7 +353,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                                     Plane lSidPl = null;
                                     // Gets the left and right side planes that belong to this cut
                                     // position. Both are required.
-                                    beamM.BP.FindLeftRightSidePlanesForCutPossition(sidePlaneForShoulder, out lSidPl, out rSidPl);
+                                    beamM.BP.FindLeftRightSidePlanesForCutPossition(sidePlaneForShoulder, ref lSidPl, ref rSidPl);
 
                                     if (rSidPl != null && lSidPl != null)
                                     {
@@ -497,7 +497,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                                                             // получить боковую плоскость с учетом направления резов
                                                             Plane extraRSidPl = null;
                                                             Plane extraLSidPl = null;
-                                                            beamM.BP.FindLeftRightSidePlanesForCutPossition(extraSidePlForShoulder, out extraLSidPl, out extraRSidPl);
+                                                            beamM.BP.FindLeftRightSidePlanesForCutPossition(extraSidePlForShoulder, ref extraLSidPl, ref extraRSidPl);
 
                                                             if (extraRSidPl != null && extraLSidPl != null)
                                                             {

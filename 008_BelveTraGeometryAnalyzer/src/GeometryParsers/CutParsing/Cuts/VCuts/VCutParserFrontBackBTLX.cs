@@ -53,7 +53,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                 Autodesk.Revit.DB.Plane leftReferencePlane = null;
                                 Autodesk.Revit.DB.Plane rightReferencePlane = null;
 
-                                beamM.BP.FindLeftRightSidePlanesForCutPossition(refP, out leftReferencePlane, out rightReferencePlane);
+                                beamM.BP.FindLeftRightSidePlanesForCutPossition(refP, ref leftReferencePlane, ref rightReferencePlane);
                                 if (leftReferencePlane != null && rightReferencePlane != null)
                                 {
                                     var refPosition1 = beamM.BP.FindPositionByNormal(leftReferencePlane.Normal);

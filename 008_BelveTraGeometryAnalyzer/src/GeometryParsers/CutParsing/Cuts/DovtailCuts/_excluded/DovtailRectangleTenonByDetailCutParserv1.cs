@@ -43,7 +43,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.DovtailCuts.
                                 {
                                     Plane leftPlaneForWidthSide = null;
                                     Plane rightPlaneForWidthSide = null;
-                                    beamM.BP.FindLeftRightSidePlanesForCutPossition(cutWidthPlane, out leftPlaneForWidthSide, out rightPlaneForWidthSide);
+                                    beamM.BP.FindLeftRightSidePlanesForCutPossition(cutWidthPlane, ref leftPlaneForWidthSide, ref rightPlaneForWidthSide);
                                     if (leftPlaneForWidthSide != null&& rightPlaneForWidthSide != null)
                                     {
                                         var cncOffset = element.GetParameter_InstanceOrType("CNC Offset").GetParameterValueAsDoubleNotNullable();

@@ -75,7 +75,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts.
                                         SwapUtills.Swap<Plane>(ref plane, ref plane1);
                                     CutPosition cutPossition = element.BP.FindPositionByNormal(plane.Normal);
                                     Plane leftPlane = null, rightPlane = null;
-                                    element.BP.FindLeftRightSidePlanesForCutPossition(plane, out leftPlane, out rightPlane);
+                                    element.BP.FindLeftRightSidePlanesForCutPossition(plane, ref leftPlane, ref rightPlane);
                                     if (cutPossition != CutPosition.NotInitialized && leftPlane != null && rightPlane != null)
                                     {
                                         // The second edge goes along the hand direction, or the

@@ -107,7 +107,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
 
                 Plane planeLeft = null;
                 Plane planeRight = null;
-                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPossition, out planeLeft, out planeRight);
+                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPossition, ref planeLeft, ref planeRight);
 
                 // planeLeft and planeRight are dereferenced here before the null check further
                 // down, so the finder is expected to always return both planes.
@@ -369,7 +369,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
 
                 Plane planeLeft = null;
                 Plane planeRight = null;
-                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPossition, out planeLeft, out planeRight);
+                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPossition, ref planeLeft, ref planeRight);
 
                 var cutTypesL = beamM.BP.FindPositionByNormal(planeLeft.Normal);
                 var cutTypesR = beamM.BP.FindPositionByNormal(planeRight.Normal);
