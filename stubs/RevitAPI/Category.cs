@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty => _items.Count == 0;
         public bool Insert(Category item) { if (Contains(item)) return false; _items.Add(item); return true; }
         public bool Contains(Category item) => _items.Exists(c => c.Id == item.Id);
+        public int Erase(Category item) => _items.RemoveAll(c => c.Id == item.Id);
         public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
