@@ -133,7 +133,7 @@ namespace BelveTra.ElementUtils
 							list.Add(element.Id);
 						}
 					}
-					if (!CollectionUtils.IsNullOrEmptyIList((IList)list))
+					if (!CollectionUtils.IsNullOrEmptyIList(list))
 					{
 						ViewUtils.HideElements(view, list);
 					}
@@ -227,7 +227,7 @@ namespace BelveTra.ElementUtils
 							list.Add(element.Id);
 						}
 					}
-					if (!CollectionUtils.IsNullOrEmptyIList((IList)list))
+					if (!CollectionUtils.IsNullOrEmptyIList(list))
 					{
 						ViewUtils.HideElements(view, list);
 					}
@@ -618,7 +618,7 @@ namespace BelveTra.ElementUtils
 			try
 			{
 				List<View> viewsOnSheet = ViewUtils.GetViewsOnSheet(sheet);
-				if (!CollectionUtils.IsNullOrEmptyIList((IList)viewsOnSheet))
+				if (!CollectionUtils.IsNullOrEmptyIList(viewsOnSheet))
 				{
 					foreach (View view in viewsOnSheet)
 					{
@@ -642,7 +642,7 @@ namespace BelveTra.ElementUtils
 		{
 			try
 			{
-				if (view != null && !CollectionUtils.IsNullOrEmptyIList((IList)elements))
+				if (view != null && !CollectionUtils.IsNullOrEmptyIList(elements))
 				{
 					view.IsolateElementsTemporary(GeneralUtils.GetElementIdsAsElementId(elements));
 				}
@@ -855,7 +855,7 @@ namespace BelveTra.ElementUtils
 		public static List<Element> GetLegendViews(Document doc)
 		{
 			List<Element> elementsOfCategoryClass = CollectorUtils.GetElementsOfCategoryClass(doc, typeof(View));
-			if (!CollectionUtils.IsNullOrEmptyIList((IList)elementsOfCategoryClass))
+			if (!CollectionUtils.IsNullOrEmptyIList(elementsOfCategoryClass))
 			{
 				return elementsOfCategoryClass.FindAll((Element x) => (x as View).ViewType == ViewType.Legend);
 			}

@@ -77,7 +77,7 @@ namespace BelveTra.Geometry
         /// Unsigned plane angle between two directions in [0, π]; opposite vectors count as
         /// parallel and give 0, unlike GetAngleOnPlane.
         /// </summary>
-        public static double GetSmallestAngleOnPlane(XYZ v, XYZ to, XYZ planeNormal)
+        public static double GetSmallestAngleOnPlane(this XYZ v, XYZ to, XYZ planeNormal)
         {
             try
             {
@@ -107,7 +107,7 @@ namespace BelveTra.Geometry
         /// Folds an angle past π back into [0, π] by 2π − angle, e.g. 270° becomes 90°; both
         /// branches apply the same formula.
         /// </summary>
-        public static double RecalculateAngle(double angle)
+        public static double RecalculateAngle(this double angle)
         {
             if (angle > 1.5 * Math.PI)
                 angle = 2 * Math.PI - angle;
@@ -535,7 +535,7 @@ namespace BelveTra.Geometry
         /// The smaller of the two AngleTo calls; when directions face apart it keeps the obtuse
         /// angle, otherwise it falls back to the direction-free minimum.
         /// </summary>
-        public static double GetRealAngle(XYZ v1, XYZ v2)
+        public static double GetRealAngle(this XYZ v1, XYZ v2)
         {
             var test = v1.DotProduct(v2);
             if (test > 0 || test.IsDoublesEqual(0))
@@ -766,7 +766,7 @@ namespace BelveTra.Geometry
         /// True when the two angles differ by 0 or by π, i.e. the directions are parallel or
         /// opposite.
         /// </summary>
-        public static bool IsAngleDifference0Or180(double angle1, double angle2)
+        public static bool IsAngleDifference0Or180(this double angle1, double angle2)
         {
             var diff = Math.Abs(angle1 - angle2);
             return diff.IsDoublesEqual(0) || diff.IsDoublesEqual(Math.PI);

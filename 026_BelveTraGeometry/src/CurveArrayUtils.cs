@@ -37,7 +37,7 @@ namespace BelveTra.Geometry
         /// Joins lines that lie on one line and meet end to end into one line. No joint is made where a curve of
         /// curvesOnCurves ends, nor at one of the kept points.
         /// </summary>
-        public static List<Curve> ConnectecConnectedParallelCurves(List<Curve> curves, List<Curve> curvesOnCurves = null, List<XYZ> keepPoints = null)
+        public static List<Curve> ConnectecConnectedParallelCurves(this List<Curve> curves, List<Curve> curvesOnCurves = null, List<XYZ> keepPoints = null)
         {
             if (curves == null) return null;
             var kept = (keepPoints ?? new List<XYZ>()).Concat((curvesOnCurves ?? new List<Curve>()).Where(c => c.IsBound)
@@ -115,7 +115,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static List<Curve> DivideCurvesByIntersections(List<Curve> curves, double shortCurveTolerance, Document doc = null) =>
+        public static List<Curve> DivideCurvesByIntersections(this List<Curve> curves, double shortCurveTolerance, Document doc = null) =>
             curves.SelectMany(c => DivideCurveByIntersections(c, curves, shortCurveTolerance, doc)).ToList();
 
         /// <summary>The curves ordered by where their middle (the origin of unbound lines) lies along the direction.</summary>
@@ -196,10 +196,10 @@ namespace BelveTra.Geometry
         }
 
         /// <summary>Both ends and the middle inside the loop or on it.</summary>
-        public static bool IsCurveInsideLoopCompletelyOrEndPoint(Curve curve, List<Curve> loop, Document doc = null) =>
+        public static bool IsCurveInsideLoopCompletelyOrEndPoint(this Curve curve, List<Curve> loop, Document doc = null) =>
             new[] { curve.GetEndPoint(0), curve.Evaluate(0.5, true), curve.GetEndPoint(1) }.All(p => IsPointInsideLoop(p, loop));
 
-        public static bool IsLoopInsideLoopByCurveInsideCompletelyOrEndPoint(List<Curve> innerLoop, List<Curve> loop) =>
+        public static bool IsLoopInsideLoopByCurveInsideCompletelyOrEndPoint(this List<Curve> innerLoop, List<Curve> loop) =>
             innerLoop.All(c => IsCurveInsideLoopCompletelyOrEndPoint(c, loop));
 
         #endregion

@@ -392,7 +392,7 @@ namespace BelveTra.Geometry
             return arcAngleOffset;
         }
 
-        public static double GetArcAngle(Arc arc)
+        public static double GetArcAngle(this Arc arc)
         {
             return arc.ApproximateLength / arc.Radius;
         }
@@ -658,7 +658,7 @@ namespace BelveTra.Geometry
         /// parametrised, not only on its shape. Same-direction comparison: start, end and middle
         /// must all match.
         /// </summary>
-        public static bool IsCurvesEqual(Curve curve, Curve curve_2, double treshold = 0.0001)
+        public static bool IsCurvesEqual(this Curve curve, Curve curve_2, double treshold = 0.0001)
         {
             if (curve != null && curve_2 != null)
             {
@@ -756,7 +756,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsCurvesEqual(Curve c, List<Curve> curves)
+        public static bool IsCurvesEqual(this Curve c, List<Curve> curves)
         {
             try
             {
@@ -1380,7 +1380,7 @@ namespace BelveTra.Geometry
         /// points cannot be read, including null and unbound curves, are skipped and do not fail
         /// the check.
         /// </summary>
-        public static bool CheckIfLoopIsClosed(List<Curve> curves, Document doc = null, double tolerance = 0.0001)
+        public static bool CheckIfLoopIsClosed(this List<Curve> curves, Document doc = null, double tolerance = 0.0001)
         {
             var isOk = true;
             if (CollectionUtils.IsNullOrEmptyIList(curves))
@@ -1506,7 +1506,7 @@ namespace BelveTra.Geometry
         /// Returns null when the loop check fails or not every curve could be chained. Duplicate
         /// curves (in either direction) can never all be added, so they also give null.
         /// </summary>
-        public static List<Curve> GetContiguosCurves(List<Curve> curves, bool recheckEndPoints = false)
+        public static List<Curve> GetContiguosCurves(this List<Curve> curves, bool recheckEndPoints = false)
         {
             try
             {
@@ -1604,7 +1604,7 @@ namespace BelveTra.Geometry
         /// Curves are appended in the given order, so they must already be contiguous; otherwise
         /// CurveLoop.Append throws and false is returned.
         /// </summary>
-        public static bool IsRectangular(List<Curve> curves)
+        public static bool IsRectangular(this List<Curve> curves)
         {
             try
             {
@@ -1681,7 +1681,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static List<XYZ> GetAllPointsOfCurves(IEnumerable<Curve> curves, bool distinct = true)
+        public static List<XYZ> GetAllPointsOfCurves(this IEnumerable<Curve> curves, bool distinct = true)
         {
             var result = new List<XYZ>();
             if (curves != null)
@@ -1730,7 +1730,7 @@ namespace BelveTra.Geometry
         /// curves give start, middle and end. For an unbound line the ends are null while the
         /// middle is still evaluated.
         /// </summary>
-        public static List<XYZ> GetCurvePointsAll(Curve c)
+        public static List<XYZ> GetCurvePointsAll(this Curve c)
         {
             var result = new List<XYZ>();
             if (c != null)
@@ -1819,7 +1819,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static Curve GetCurveByEndPointEqualToPoint(List<Curve> curves, XYZ point, double tolerance = 0.0001)
+        public static Curve GetCurveByEndPointEqualToPoint(this List<Curve> curves, XYZ point, double tolerance = 0.0001)
         {
             try
             {
@@ -2188,7 +2188,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static List<Curve> GetCurvesWithEndPoint(List<Curve> curves, XYZ point, double treshold = 0.0001)
+        public static List<Curve> GetCurvesWithEndPoint(this List<Curve> curves, XYZ point, double treshold = 0.0001)
         {
             if (curves != null && point != null)
             {
@@ -2558,7 +2558,7 @@ namespace BelveTra.Geometry
         /// their free ends is added only if it meets no other curve apart from at those ends. The
         /// input list itself is changed and returned; otherwise null is returned.
         /// </summary>
-        public static List<Curve> TryToCloseLoopByOneMissing(List<Curve> curves)
+        public static List<Curve> TryToCloseLoopByOneMissing(this List<Curve> curves)
         {
             try
             {
@@ -2741,7 +2741,7 @@ namespace BelveTra.Geometry
         /// Every pair of curves, including each curve with itself, must be at 0° or 90° to each
         /// other.
         /// </summary>
-        public static bool AreCurveDirectionWithAngle0or90(List<Curve> curves)
+        public static bool AreCurveDirectionWithAngle0or90(this List<Curve> curves)
         {
             try
             {
@@ -2808,7 +2808,7 @@ namespace BelveTra.Geometry
         /// <param name="curve"></param>
         /// <param name="point"></param>
         /// <returns></returns>
-        public static int CloserEndToPoint(Curve curve, XYZ point)
+        public static int CloserEndToPoint(this Curve curve, XYZ point)
         {
             // Ties go to the start (0). The curve must be bound.
             return curve.GetEndPoint(0).DistanceTo(point) <= curve.GetEndPoint(1).DistanceTo(point) ? 0 : 1;

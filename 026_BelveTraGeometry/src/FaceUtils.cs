@@ -118,7 +118,7 @@ namespace BelveTra.Geometry
         }
 
         /// <summary>The face's own origin (a planar face's origin, else its point at UV zero), before any instance transform.</summary>
-        public static XYZ GetNotTransformedOrigin(Face face) => face is PlanarFace pf ? pf.Origin : face?.Evaluate(UV.Zero);
+        public static XYZ GetNotTransformedOrigin(this Face face) => face is PlanarFace pf ? pf.Origin : face?.Evaluate(UV.Zero);
 
         /// <summary>The middle of the face's edge points, brought onto the face.</summary>
         public static XYZ GetFaceCenter(Face face)
@@ -154,16 +154,16 @@ namespace BelveTra.Geometry
             return projected != null && projected.Distance < shortCurveTolerance ? across : across.Negate();
         }
 
-        public static double GetCylindricalFaceRadius(CylindricalFace face) => face.get_Radius(0).GetLength();
+        public static double GetCylindricalFaceRadius(this CylindricalFace face) => face.get_Radius(0).GetLength();
 
         #endregion
 
         #region edges
 
-        public static List<Edge> GetEdges(Face face) =>
+        public static List<Edge> GetEdges(this Face face) =>
             face?.EdgeLoops.Cast<EdgeArray>().SelectMany(l => l.Cast<Edge>()).ToList() ?? new List<Edge>();
 
-        public static List<Edge> GetEdges(List<Face> faces) => faces?.SelectMany(GetEdges).ToList() ?? new List<Edge>();
+        public static List<Edge> GetEdges(this List<Face> faces) => faces?.SelectMany(GetEdges).ToList() ?? new List<Edge>();
 
         public static List<Curve> GetEdgesAsCurves(Face face) => GetEdges(face).Select(e => e.AsCurve()).ToList();
 
@@ -197,7 +197,7 @@ namespace BelveTra.Geometry
         /// <summary>The other face's edges lie on the face.</summary>
         public static bool IsOnFace(Face face, Face other) => IsOnFaceByPointDoubleCompare(face, other, Tolerance);
 
-        public static bool IsOnFaceByPointDoubleCompare(Face mainFace, Face face, double treshold) =>
+        public static bool IsOnFaceByPointDoubleCompare(this Face mainFace, Face face, double treshold) =>
             mainFace != null && face != null && GetPointsOfFaceEadges(face).All(p => IsPointOnFace(mainFace, p, treshold));
 
         /// <summary>Same normal, same area and each lies on the other.</summary>

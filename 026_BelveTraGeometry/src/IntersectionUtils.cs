@@ -105,7 +105,7 @@ namespace BelveTra.Geometry
         #endregion
 
         /// <summary>The unbound line where the two planes meet, or null when they are parallel.</summary>
-        public static Line PlanePlaneIntersection(Plane plane1, Plane plane2)
+        public static Line PlanePlaneIntersection(this Plane plane1, Plane plane2)
         {
             if (plane1 == null || plane2 == null) return null;
             XYZ n1 = plane1.Normal, n2 = plane2.Normal, dir = n1.CrossProduct(n2);
@@ -119,7 +119,7 @@ namespace BelveTra.Geometry
         #region curve and curve
 
         /// <summary>All points where the curves (as they are, bound or not) cross; empty when they don't or when they overlap.</summary>
-        public static List<XYZ> GetIntersectPointsReal(Curve curve1, Curve curve2)
+        public static List<XYZ> GetIntersectPointsReal(this Curve curve1, Curve curve2)
         {
             var result = new List<XYZ>();
             if (curve1 == null || curve2 == null) return result;
@@ -140,17 +140,17 @@ namespace BelveTra.Geometry
         public static XYZ GetCurvesIntersectionPointOnPlane(Plane plane, Curve curve1, Curve curve2) =>
             GetCurvesIntersectionPoint(ProjectOnPlane(plane, curve1), ProjectOnPlane(plane, curve2));
 
-        public static XYZ GetLinesIntersectionPoint(Line line1, Line line2) => GetCurvesIntersectionPoint(line1, line2);
+        public static XYZ GetLinesIntersectionPoint(this Line line1, Line line2) => GetCurvesIntersectionPoint(line1, line2);
 
         /// <summary>The crossing point with its coordinates rounded to the given digits.</summary>
-        public static XYZ GetLinesIntersectionPoint(Line line1, Line line2, int digits)
+        public static XYZ GetLinesIntersectionPoint(this Line line1, Line line2, int digits)
         {
             var p = GetCurvesIntersectionPoint(line1, line2);
             return p == null ? null : new XYZ(Math.Round(p.X, digits), Math.Round(p.Y, digits), Math.Round(p.Z, digits));
         }
 
         /// <summary>The crossing point; the comparison result of the curves is handed back.</summary>
-        public static XYZ GetLinesIntersectionPoint(Curve curve1, Curve curve2, ref SetComparisonResult compareResult)
+        public static XYZ GetLinesIntersectionPoint(this Curve curve1, Curve curve2, ref SetComparisonResult compareResult)
         {
             compareResult = curve1.Intersect(curve2, out var results);
             return compareResult == SetComparisonResult.Overlap && results != null ? results.get_Item(0).XYZPoint : null;
@@ -180,14 +180,14 @@ namespace BelveTra.Geometry
             IsCurvesIntersectingInAnyWay(ProjectOnPlane(plane, curve1), ProjectOnPlane(plane, curve2));
 
         /// <summary>Crossings of the curve with the curves of the list, leaving out the given points.</summary>
-        public static List<XYZ> GetIntersectionsWithCurves(List<Curve> curves, Curve curve, List<XYZ> excludedPoints)
+        public static List<XYZ> GetIntersectionsWithCurves(this List<Curve> curves, Curve curve, List<XYZ> excludedPoints)
         {
             return curves.SelectMany(c => GetIntersectPointsReal(c, curve))
                 .Where(p => excludedPoints == null || !excludedPoints.Any(e => e.IsAlmostEqualTo(p, 1e-6))).ToList();
         }
 
         /// <summary>Each crossing point once, with the curve of the list it lies on (both projected on the plane when given).</summary>
-        public static List<Tuple<XYZ, Curve>> GetIntersectionPointsAndCurvesWithCurve(List<Curve> curves, Curve curve, Plane plane = null)
+        public static List<Tuple<XYZ, Curve>> GetIntersectionPointsAndCurvesWithCurve(this List<Curve> curves, Curve curve, Plane plane = null)
         {
             var result = new List<Tuple<XYZ, Curve>>();
             foreach (var item in GetAllIntersectionPointsAndCurvesWithCurve(curves, curve, plane))
@@ -219,7 +219,7 @@ namespace BelveTra.Geometry
         #region curve and faces
 
         /// <summary>Points where the curve crosses the face.</summary>
-        public static List<XYZ> FindIntersectionMethod(Curve curve, Face face)
+        public static List<XYZ> FindIntersectionMethod(this Curve curve, Face face)
         {
             var result = new List<XYZ>();
             if (curve != null && face != null && face.Intersect(curve, out var results) == SetComparisonResult.Overlap && results != null)
@@ -230,7 +230,7 @@ namespace BelveTra.Geometry
         public static List<XYZ> GetIntersections(this Curve curve, Face face) => FindIntersectionMethod(curve, face);
 
         /// <summary>Every face crossed by the line, with the crossing point.</summary>
-        public static List<Tuple<Face, XYZ>> GetIntersectingFaces(Line line, List<Face> faces) =>
+        public static List<Tuple<Face, XYZ>> GetIntersectingFaces(this Line line, List<Face> faces) =>
             faces.SelectMany(f => FindIntersectionMethod(line, f).Select(p => Tuple.Create(f, p))).ToList();
 
         /// <summary>Points where the curve crosses the element's faces (in the model); the crossed faces are handed back, one per point.</summary>

@@ -83,12 +83,12 @@ namespace BelveTra.Geometry
             return oLine;
         }
 
-        public static Line NewLineUnbound(XYZ point, XYZ direction)
+        public static Line NewLineUnbound(this XYZ point, XYZ direction)
         {
             return NewLine(point, direction, false);
         }
 
-        public static Line NewLineBound(XYZ point, XYZ endPoint)
+        public static Line NewLineBound(this XYZ point, XYZ endPoint)
         {
             return NewLine(point, endPoint, true);
         }
@@ -159,7 +159,7 @@ namespace BelveTra.Geometry
         /// ends (0,0,0) and (10,0,0) with point (12,0,0) give (0,0,0)-(12,0,0). The point is not
         /// required to lie on the line.
         /// </summary>
-        public static Line LengthenLineToPoint(Line oLine, XYZ oPoint)
+        public static Line LengthenLineToPoint(this Line oLine, XYZ oPoint)
         {
             XYZ start = LineUtils.GetEndPoint(oLine, 0);
             XYZ end = LineUtils.GetEndPoint(oLine, 1);
@@ -334,7 +334,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsLinesPerpendicular(Curve curve1, Curve curve2)
+        public static bool IsLinesPerpendicular(this Curve curve1, Curve curve2)
         {
             try
             {

@@ -159,7 +159,7 @@ namespace BelveTra.Geometry
         /// <param name="p1"></param>
         /// <param name="p2"></param>
         /// <returns></returns>
-        public static bool IsTheSamePlane(DB.Plane p1, DB.Plane p2)
+        public static bool IsTheSamePlane(this DB.Plane p1, DB.Plane p2)
         {
             if (p1 != null && p2 != null)
             {
@@ -394,7 +394,7 @@ namespace BelveTra.Geometry
         /// <param name="plane1"></param>
         /// <param name="plane2"></param>
         /// <returns></returns>
-        public static double GetDistanceBetweenPlanes(DB.Plane plane1, DB.Plane plane2)
+        public static double GetDistanceBetweenPlanes(this DB.Plane plane1, DB.Plane plane2)
         {
             // Measures only from plane2's origin to plane1. The result is meaningful as a
             // plane-to-plane gap only when the planes are parallel. A failure, such as a null
@@ -528,7 +528,7 @@ namespace BelveTra.Geometry
         /// <param name="point"></param>
         /// <param name="p"></param>
         /// <returns></returns>
-        public static bool IsPointInFrontOfPlaneByNormal(DB.XYZ point, DB.Plane p, bool checkIfPointIsOnPlane = false, double treshold = 0.017)
+        public static bool IsPointInFrontOfPlaneByNormal(this DB.XYZ point, DB.Plane p, bool checkIfPointIsOnPlane = false, double treshold = 0.017)
         {
             bool result = true;
             if (point != null && p != null)
@@ -595,7 +595,7 @@ namespace BelveTra.Geometry
         /// touches the plane passes. Otherwise every edge point must lie within tollerance. An
         /// empty point list or a failure returns false.
         /// </summary>
-        public static bool IsFaceOnPlane(DB.Face face, DB.Plane p, bool onlyParallel = false, double tollerance = 0.001)
+        public static bool IsFaceOnPlane(this DB.Face face, DB.Plane p, bool onlyParallel = false, double tollerance = 0.001)
         {
             try
             {
@@ -667,7 +667,7 @@ namespace BelveTra.Geometry
         /// This is stricter than IsCurveOnPlane, because each coordinate of the projection must
         /// match within 0.0001 instead of a distance of 0.017.
         /// </summary>
-        public static bool IsCurveOnPlaneEntirely(Plane p, Curve c)
+        public static bool IsCurveOnPlaneEntirely(this Plane p, Curve c)
         {
             try
             {
@@ -686,7 +686,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsCurveInFrontOfPlaneByAnyEndPoint(Plane p, Curve c, bool checkIfPointIsOnPlane = false)
+        public static bool IsCurveInFrontOfPlaneByAnyEndPoint(this Plane p, Curve c, bool checkIfPointIsOnPlane = false)
         {
             try
             {

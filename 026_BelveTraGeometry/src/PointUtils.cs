@@ -882,7 +882,7 @@ namespace BelveTra.Geometry
 		/// </summary>
 		/// <param name="points"></param>
 		/// <returns></returns>
-		public static XYZ GetMeanPoint(List<XYZ> points)
+		public static XYZ GetMeanPoint(this List<XYZ> points)
 		{
 			XYZ p = null;
 
@@ -982,7 +982,7 @@ namespace BelveTra.Geometry
 		/// <param name="secondaryDir"></param>
 		/// <param name="thirdDir"></param>
 		/// <returns></returns>
-		public static XYZ FindPoint(List<XYZ> points, XYZ primaryDir, XYZ secondaryDir, XYZ thirdDir)
+		public static XYZ FindPoint(this List<XYZ> points, XYZ primaryDir, XYZ secondaryDir, XYZ thirdDir)
 		{
 			// Halving narrows the candidates: after sorting by primaryDir only the first
 			// floor(n/2) points are kept, then the first half again after sorting by secondaryDir,
@@ -1053,7 +1053,7 @@ namespace BelveTra.Geometry
 		/// <param name="points"></param>
 		/// <param name="dir"></param>
 		/// <returns></returns>
-		public static List<XYZ> SortPointsInDirection(List<XYZ> points, XYZ dir)
+		public static List<XYZ> SortPointsInDirection(this List<XYZ> points, XYZ dir)
 		{
 			var comparer = new XYZ_ByDirectionComparer(dir);
 			// Sorts the given list in place and returns the same instance.
@@ -1068,7 +1068,7 @@ namespace BelveTra.Geometry
 		/// <param name="primaryDir"></param>
 		/// <param name="secondaryDir"></param>
 		/// <returns></returns>
-		public static List<XYZ> SortPointsByMultipleDirections(List<XYZ> points, XYZ primaryDir, XYZ secondaryDir)
+		public static List<XYZ> SortPointsByMultipleDirections(this List<XYZ> points, XYZ primaryDir, XYZ secondaryDir)
 		{
 			var comparer = new XYZ_ByMultipleDirectionComparer(primaryDir, secondaryDir, null);
 			points.Sort(comparer);

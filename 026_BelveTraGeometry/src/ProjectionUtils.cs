@@ -107,7 +107,7 @@ public static class ProjectionUtils
     }
 
     [Obsolete("Verilen noktı bir düzlemden dik geçen bir düzlemin verilen çizgi ile kesişimi olarak alınır")]
-    public static XYZ? GetPointProjectedWith90Deg(Line line, XYZ point)
+    public static XYZ? GetPointProjectedWith90Deg(this Line line, XYZ point)
     {
         return GetPointProjected(line, point);
     }
@@ -118,7 +118,7 @@ public static class ProjectionUtils
         catch { return null; }
     }
 
-    public static List<XYZ?>? PointsProjectionOnPlane(Plane p, IEnumerable<XYZ?> points)
+    public static List<XYZ?>? PointsProjectionOnPlane(this Plane p, IEnumerable<XYZ?> points)
     {
         try
         {

@@ -451,7 +451,7 @@ namespace BelveTra.Geometry
             return sphere;
         }
 
-        public static List<Element> GetSolidCuttingElements(Element e)
+        public static List<Element> GetSolidCuttingElements(this Element e)
         {
             try
             {
@@ -462,7 +462,7 @@ namespace BelveTra.Geometry
             return new List<Element>();
         }
 
-        public static List<Element> GetInstanceVoidCuttingElements(Element e)
+        public static List<Element> GetInstanceVoidCuttingElements(this Element e)
         {
             try
             {

@@ -187,7 +187,7 @@ namespace BelveTra.Geometry
         /// within the DoubleUtilities tolerance. Any exception, such as a null argument, gives
         /// false.
         /// </summary>
-        public static bool isOnTheLeftByCrossProduct(XYZ isOnLeftVector, XYZ cross, XYZ plane)
+        public static bool isOnTheLeftByCrossProduct(this XYZ isOnLeftVector, XYZ cross, XYZ plane)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace BelveTra.Geometry
         /// Same test as above, with cross = v1 × v2. A null v1 or v2 makes cross null, and the
         /// method returns false.
         /// </summary>
-        public static bool isOnTheLeftByCrossProduct(XYZ isOnLeftVector, XYZ v1, XYZ v2, XYZ plane)
+        public static bool isOnTheLeftByCrossProduct(this XYZ isOnLeftVector, XYZ v1, XYZ v2, XYZ plane)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool isOnTheLeftByPlane(XYZ isOnLeftVector, XYZ vectorBy, XYZ plane)
+        public static bool isOnTheLeftByPlane(this XYZ isOnLeftVector, XYZ vectorBy, XYZ plane)
         {
             try
             {

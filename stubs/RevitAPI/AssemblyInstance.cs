@@ -15,5 +15,13 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> GetMemberIds() => _members.ToList();
         public void AddMemberIds(ICollection<ElementId> memberIds) => _members.AddRange(memberIds.Where(id => !_members.Contains(id)));
         public Transform GetTransform() => new Transform(Transform);
+        public void SetTransform(Transform transform) => Transform = new Transform(transform);
+        public void RemoveMemberIds(ICollection<ElementId> memberIds) => _members.RemoveAll(memberIds.Contains);
+        /// <summary>Assembly views can be made once the assembly has members.</summary>
+        public bool AllowsAssemblyViewCreation() => _members.Count > 0;
+        /// <summary>Valid when every element is in the document, is no type, and belongs to no other assembly.</summary>
+        public static bool AreElementsValidForAssembly(Document document, ICollection<ElementId> elementIds, ElementId assemblyId) =>
+            elementIds.All(id => document.GetElement(id) is Element e && !(e is ElementType)
+                && (e.AssemblyInstanceId == ElementId.InvalidElementId || e.AssemblyInstanceId == assemblyId));
     }
 }

@@ -42,6 +42,8 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
         public string Name { get; }
         public BuiltInCategory BuiltInCategory => (BuiltInCategory)Id.IntegerValue;
+        public bool get_Visible(View view) => !view.GetCategoryHidden(Id);
+        public void set_Visible(View view, bool visible) => view.SetCategoryHidden(Id, !visible);
         public CategoryType CategoryType { get; set; } = CategoryType.Model;
         public bool AllowsBoundParameters { get; set; } = true;
         public bool IsTagCategory => Name.EndsWith("Tags");

@@ -27,6 +27,12 @@ namespace Autodesk.Revit.DB
         public ElementId ViewId { get; }
         public XYZ GetBoxCenter() => _center;
         public Outline GetBoxOutline() => new Outline(_center - _halfSize, _center + _halfSize);
+        /// <summary>A view goes on a sheet once, and no view goes on two sheets (schedules aside).</summary>
+        public static bool CanAddViewToSheet(Document document, ElementId viewSheetId, ElementId viewId) =>
+            document.GetElement(viewSheetId) is ViewSheet && document.GetElement(viewId) is View v && !(v is ViewSheet)
+            && !System.Linq.Enumerable.Any(System.Linq.Enumerable.OfType<Viewport>(document.Elements), p => p.ViewId == viewId);
+        public static Viewport Create(Document document, ElementId viewSheetId, ElementId viewId, XYZ point) =>
+            new Viewport(document, viewSheetId, viewId, point, XYZ.Zero) { OwnerViewId = viewSheetId, Category = Category.GetCategory(document, BuiltInCategory.OST_Viewports) };
     }
 
     public enum FamilyInstanceReferenceType { CenterLeftRight = 0, CenterFrontBack = 1, CenterElevation = 2, Left = 3, Right = 4, Front = 5, Back = 6, Bottom = 7, Top = 8, StrongReference = 9, WeakReference = 10, NotAReference = 11 }

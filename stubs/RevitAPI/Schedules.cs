@@ -106,5 +106,6 @@ namespace Autodesk.Revit.DB
         private ViewSchedule(Document document, ElementId categoryId) : base(document, ViewType.Schedule, ElementId.InvalidElementId) { Definition = new ScheduleDefinition(categoryId); }
         public static ViewSchedule CreateSchedule(Document document, ElementId categoryId) => new ViewSchedule(document, categoryId);
         public ScheduleDefinition Definition { get; }
+        public bool IsTitleblockRevisionSchedule { get; set; }
     }
 }

@@ -14,6 +14,7 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Start() => Status = TransactionStatus.Started;
         public TransactionStatus Commit() => Status = TransactionStatus.Committed;
         public TransactionStatus RollBack() => Status = TransactionStatus.RolledBack;
+        public TransactionStatus GetStatus() => Status;
         public bool HasStarted() => Status == TransactionStatus.Started;
         public bool HasEnded() => Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack;
         public void Dispose() { if (HasStarted()) RollBack(); }

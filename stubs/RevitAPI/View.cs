@@ -8,11 +8,12 @@ namespace Autodesk.Revit.DB
 
     public class ViewFamilyType : ElementType
     {
+        public bool ViewSpecific { get; set; }
         public ViewFamilyType(Document document, ViewFamily viewFamily) : base(document) { ViewFamily = viewFamily; }
         public ViewFamily ViewFamily { get; }
     }
 
-    public class View : Element
+    public partial class View : Element
     {
         protected View(Document document, ViewType viewType, ElementId typeId) : base(document)
         {
@@ -22,6 +23,8 @@ namespace Autodesk.Revit.DB
         }
 
         public ViewType ViewType { get; }
+        /// <summary>The assembly the view was made for (AssemblyViewUtils), or invalid.</summary>
+        public ElementId AssociatedAssemblyInstanceId { get; internal set; } = ElementId.InvalidElementId;
         public Level GenLevel { get; protected set; }
         public int Scale { get; set; } = 100;
         public bool IsTemplate { get; set; }
@@ -50,7 +53,7 @@ namespace Autodesk.Revit.DB
             new ViewPlan(document, viewFamilyTypeId, (Level)document.GetElement(levelId));
     }
 
-    public class View3D : View
+    public partial class View3D : View
     {
         private View3D(Document document, ElementId typeId) : base(document, ViewType.ThreeD, typeId) { Name = "{3D}"; }
 

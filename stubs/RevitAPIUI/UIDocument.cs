@@ -12,6 +12,8 @@ namespace Autodesk.Revit.UI
         public Selection.Selection Selection { get; } = new Selection.Selection();
         public View ActiveView { get; set; }
         public void RefreshActiveView() { }
+        /// <summary>Zooms the view to the elements; the stand-in has no screen, so nothing changes.</summary>
+        public void ShowElements(ElementSet elements) { }
         private UIApplication _application;
         public UIApplication Application => _application ?? (_application = new UIApplication { ActiveUIDocument = this });
     }

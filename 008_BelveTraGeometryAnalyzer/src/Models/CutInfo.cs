@@ -366,6 +366,8 @@ namespace BelveTra.GeometryAnalyzer.Models
         }
 
         // Mortise & Tenon Cut Recognition
+        public CutType DefinePosibleOpeningCutTypeByFaces() => DefinePosibleOpeningCutTypeByFaces(this);
+
         public static CutType DefinePosibleOpeningCutTypeByFaces(CutInfo cut)
         {
             CutType computedCutType = CutType.Undifiend;

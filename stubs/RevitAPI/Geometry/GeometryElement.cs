@@ -84,6 +84,8 @@ namespace Autodesk.Revit.DB
     {
         public static Solid CreateTransformed(Solid solid, Transform transform) =>
             new Solid(solid.Faces.Cast<PlanarFace>().Select(f => new PlanarFace(f.GetEdgesAsCurveLoops().Select(l => CurveLoop.CreateViaTransform(l, transform)).ToList())));
+
+        public static Solid Clone(Solid solid) => CreateTransformed(solid, Transform.Identity);
     }
 
     /// <summary>A coordinate system: origin and three axes.</summary>

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using BelveTra.BimCore.Models.BimElement;
 using BelveTra.BimCore.Models.Parameters;
 using BelveTra.BimCore.Enums;
+using BelveTra.BimCore.Filtering;
 using BelveTra.BimCore.Services.GroupingKeys;
 using BelveTra.BimCore.Services.Parameters;
 using Autodesk.Revit.UI;
@@ -110,6 +111,44 @@ namespace BelveTra.Tests.BimCore
             markPart.TakeSplitMember = 2;
             markPart.NumberOfLetters = 2;
             Assert.Equal("A1", markPart.Provide(wall));
+        }
+
+        [Fact]
+        public void ParametersOfElementsAreListedOnceInstanceBeforeTypeAndReadTheirValues()
+        {
+            var doc = new Document();
+            var type = new WallType(doc) { Name = "Generic" };
+            type.AddParameter(new Parameter("Fire Rating", StorageType.String, "EI60"));
+            var first = Wall(doc, "A2", 4.5);
+            var second = Wall(doc, "A10", 2.0);
+            first.E.TypeId = second.E.TypeId = type.Id;
+
+            var docH = new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
+            var infos = new ParamInfosByElementsProvider(docH).Provide(new[] { first, second }).ToList();
+
+            Assert.Equal(new[] { "Length", "Mark", "Fire Rating" }, infos.Select(p => p.Name));
+            Assert.Equal(new[] { ParameterSource.Instance, ParameterSource.Instance, ParameterSource.Type }, infos.Select(p => p.Source).ToArray());
+            Assert.Equal(2.0, infos[0][second.E]);
+            Assert.Equal("A10", second[infos[1]]);
+        }
+
+        [Fact]
+        public void FilterChoicesOfTheParametersFilterElementsByTheChosenValue()
+        {
+            var doc = new Document();
+            var a2 = Wall(doc, "A2", 4.5);
+            var a10 = Wall(doc, "A10", 2.0);
+            var docH = new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
+            var infos = new ParamInfosByElementsProvider(docH).Provide(new[] { a2, a10 }).ToList();
+
+            var choices = new AvailableFiltersByParamInfoProvider(docH).Provide(infos).ToList();
+            Assert.Equal(new[] { "", "Length : Instance", "Mark : Instance" }, choices.Select(c => c.Name));
+
+            var mark = choices[2];
+            var filter = new ParameterValueIBimElemFilter { ValueProvider = mark.ValueProvider, CriteriaComparer = mark.Criterias[0],
+                Criteria = "A10", CriteriaValueConverterToApi = mark.CriteriaValueConverterToApi };
+            Assert.True(filter.Belongs(a10));
+            Assert.False(filter.Belongs(a2));
         }
     }
 }

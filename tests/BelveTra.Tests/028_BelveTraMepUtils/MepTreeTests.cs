@@ -39,6 +39,22 @@ namespace BelveTra.Tests.MepUtils
         }
 
         [Fact]
+        public void PipeSizesComeFromAllSegmentRulesOnceEachInAscendingOrder()
+        {
+            var pipeType = new PipeType(_doc);
+            foreach (var diameters in new[] { new[] { 0.1, 0.05 }, new[] { 0.05, 0.2 } })
+            {
+                var segment = new PipeSegment(_doc);
+                foreach (var d in diameters) segment.AddSize(new MEPSize(d, d * 0.9, d * 1.1, true, true));
+                pipeType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Segments, new RoutingPreferenceRule(segment.Id, ""));
+            }
+
+            Assert.Equal(new[] { 0.05, 0.1, 0.2 }, MepCurveUtils.GetMepSizes(pipeType).Select(s => s.NominalDiameter).ToArray());
+            pipeType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Segments, new RoutingPreferenceRule(_pipe1.Id, ""));
+            Assert.Null(MepCurveUtils.GetMepSizes(pipeType));
+        }
+
+        [Fact]
         public void RunLengthCountsPipesAndTheGapAcrossAFittingOnTheFirstBranchOnly()
         {
             var root = new MepTreeNode(_pipe1.Id);

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using BelveTra.CommonControls.Resources;
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
+using BelveTra.ElementExtentions;
 
 namespace BelveTra.CommonControls.UI.TreeConfiguration
 {
@@ -22,10 +23,7 @@ namespace BelveTra.CommonControls.UI.TreeConfiguration
 
         public object VisibilitySettings { get; set; }
 
-        /// <summary>
-        /// The document container (006 DocumentContainer) of the callers, kept for them.
-        /// </summary>
-        public object DocHolder { get; set; }
+        public DocumentContainer DocHolder { get; set; }
 
         public string HelpUrl { get; set; }
 

@@ -15,7 +15,7 @@ using static BelveTra.Utilities.CollectionUtils;
 
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
 {
-    public class CutParsingHelperUtils
+    public static class CutParsingHelperUtils
     {
         public static int GetRederenceSide(CutPosition position, bool includeLeftRightPositions = false)
         {
@@ -43,7 +43,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
                 return -1;
         }
 
-        public static double DistanceFromStart(Autodesk.Revit.DB.XYZ p, Autodesk.Revit.DB.Plane startPlane)
+        public static double DistanceFromStart(this Autodesk.Revit.DB.XYZ p, Autodesk.Revit.DB.Plane startPlane)
         {
             try
             {
@@ -94,7 +94,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             return 0;
         }
 
-        public static bool CheckIfFacesOfEdgesArePerpendicularToPositionPlane(List<Autodesk.Revit.DB.Edge> loopEdges, List<FaceInfo> cutFaces, Autodesk.Revit.DB.Plane cutPositionPlane)
+        public static bool CheckIfFacesOfEdgesArePerpendicularToPositionPlane(this List<Autodesk.Revit.DB.Edge> loopEdges, List<FaceInfo> cutFaces, Autodesk.Revit.DB.Plane cutPositionPlane)
         {
             try
             {
@@ -207,7 +207,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             return referencePlane;
         }
 
-        public static double CalculateCutLenghtByLocationLine(IParsedElement beamData, ICut cut)
+        public static double CalculateCutLenghtByLocationLine(this IParsedElement beamData, ICut cut)
         {
             double lenght = 0;
             try
@@ -237,7 +237,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             return lenght;
         }
 
-        public static double CalculateDepth(List<FaceInfo> cutFaces, Autodesk.Revit.DB.Plane cutBoundingPlane, ref XYZ deepestPoint)
+        public static double CalculateDepth(this List<FaceInfo> cutFaces, Autodesk.Revit.DB.Plane cutBoundingPlane, ref XYZ deepestPoint)
         {
             double depth = 0;
             try
@@ -400,11 +400,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             }
         }
 
-        public static bool IsUnboundLineFromFaceCenterIntersecting(FaceInfo fi, XYZ dir, List<FaceInfo> faces, Transform centerPointTransform)
+        public static bool IsUnboundLineFromFaceCenterIntersecting(this FaceInfo fi, XYZ dir, List<FaceInfo> faces, Transform centerPointTransform = null)
         {
             try
             {
-                XYZ pointCenter = centerPointTransform.OfPoint(fi.C);
+                XYZ pointCenter = (centerPointTransform ?? Transform.Identity).OfPoint(fi.C);
                 // The ray is 1,000,000 internal units long, so it stands in for an unbounded line
                 // across any beam.
                 Autodesk.Revit.DB.Line lineCenter = LineUtils.NewLine(pointCenter, pointCenter + dir * 1000000, true);
@@ -457,14 +457,14 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             // class.
             return true;
         }
-        public static bool IsUnboundLineFromFaceEdgesIntersecting(FaceInfo fi, XYZ dir, List<FaceInfo> faces, Transform centerPointTransform)
+        public static bool IsUnboundLineFromFaceEdgesIntersecting(this FaceInfo fi, XYZ dir, List<FaceInfo> faces, Transform centerPointTransform = null)
         {
             try
             {
                 // Every distinct edge point plus the transformed face centre is tested, so one
                 // clear ray is not enough: any hit from any point returns true.
                 List<XYZ> points = fi.EdgesAll.GetPoints().GetDistinctPoints();
-                points.Add(centerPointTransform.OfPoint(fi.C));
+                points.Add((centerPointTransform ?? Transform.Identity).OfPoint(fi.C));
                 foreach (var point in points)
                 {
                     Autodesk.Revit.DB.Line lineCenter = LineUtils.NewLine(point, point + dir * 1000000, true);
@@ -489,7 +489,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             return true;
         }
 
-        public static bool IsLenghtenedLineFromFaceCenterIntersecting(FaceInfo fi, XYZ dir, List<FaceInfo> faces)
+        public static bool IsLenghtenedLineFromFaceCenterIntersecting(this FaceInfo fi, XYZ dir, List<FaceInfo> faces)
         {
             try
             {
@@ -629,7 +629,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             return depthPoint;
         }
 
-        public static void GetWHCurves(List<Curve> possibleWHCurves, List<Curve> curves, ref Curve lenghtCurveCenter, ref Curve widthCurveCenter)
+        public static void GetWHCurves(this List<Curve> possibleWHCurves, List<Curve> curves, ref Curve lenghtCurveCenter, ref Curve widthCurveCenter)
         {
             // This needs at least two candidate curves, otherwise it throws. The ref curves stay
             // unchanged unless both opposite lines are found.

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.Common.ValueProviders.Interfaces;
 
-// All its users import the ElementUniqueIds namespace (002 CategoryFamilyGuidProvider imports no other).
 namespace BelveTra.Common.ValueProviders.Implementations.ElementUniqueIds
 {
     /// <summary>

@@ -1,0 +1,27 @@
+// Stand-in for the Revit host (RevitAPI): views made for an assembly (AssemblyViewUtils). Each call adds
+// a view, schedule or sheet to the document, tied to the assembly by its AssociatedAssemblyInstanceId.
+namespace Autodesk.Revit.DB
+{
+    public enum AssemblyDetailViewOrientation { ElevationTop = 0, ElevationBottom = 1, ElevationLeft = 2, ElevationRight = 3, ElevationFront = 4, ElevationBack = 5, DetailSectionA = 6, DetailSectionB = 7, HorizontalDetail = 8 }
+
+    public class ViewSection : View
+    {
+        internal ViewSection(Document document, AssemblyDetailViewOrientation orientation) : base(document, ViewType.Detail, ElementId.InvalidElementId) { Name = orientation.ToString(); }
+    }
+
+    public static class AssemblyViewUtils
+    {
+        private static T For<T>(T view, ElementId assemblyInstanceId) where T : View { view.AssociatedAssemblyInstanceId = assemblyInstanceId; return view; }
+
+        public static View3D Create3DOrthographic(Document document, ElementId assemblyInstanceId) =>
+            For(View3D.CreateIsometric(document, ElementId.InvalidElementId), assemblyInstanceId);
+        public static ViewSection CreateDetailSection(Document document, ElementId assemblyInstanceId, AssemblyDetailViewOrientation direction) =>
+            For(new ViewSection(document, direction), assemblyInstanceId);
+        public static ViewSchedule CreatePartList(Document document, ElementId assemblyInstanceId) =>
+            For(ViewSchedule.CreateSchedule(document, ElementId.InvalidElementId), assemblyInstanceId);
+        public static ViewSchedule CreateMaterialTakeoff(Document document, ElementId assemblyInstanceId) =>
+            For(ViewSchedule.CreateSchedule(document, ElementId.InvalidElementId), assemblyInstanceId);
+        public static ViewSheet CreateSheet(Document document, ElementId assemblyInstanceId, ElementId titleBlockId) =>
+            For(ViewSheet.Create(document, titleBlockId), assemblyInstanceId);
+    }
+}
