@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
     public enum ScheduleFieldDisplayType { Standard = 0, Totals = 1, MinMax = 2, Max = 3, Min = 4 }
     public enum ScheduleHeadingOrientation { Horizontal = 0, Vertical = 1 }
     public enum ScheduleHorizontalAlignment { Left = 0, Center = 1, Right = 2 }
+    public enum ScheduleSortOrder { Ascending = 0, Descending = 1 }
 
     public class ScheduleFieldId
     {
@@ -80,7 +81,9 @@ namespace Autodesk.Revit.DB
     public class ScheduleSortGroupField
     {
         public ScheduleSortGroupField(ScheduleFieldId fieldId) { FieldId = fieldId; }
+        public ScheduleSortGroupField(ScheduleFieldId fieldId, ScheduleSortOrder sortOrder) { FieldId = fieldId; SortOrder = sortOrder; }
         public ScheduleFieldId FieldId { get; }
+        public ScheduleSortOrder SortOrder { get; set; } = ScheduleSortOrder.Ascending;
     }
 
     public class ScheduleDefinition
