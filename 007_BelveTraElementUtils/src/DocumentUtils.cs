@@ -349,7 +349,7 @@ namespace BelveTra.ElementUtils
         /// DELETE ELEMENTS
         /// </summary>
         /// <returns>List of Deleting Elements Ids</returns>
-        public static ICollection<ElementId> DeleteElement(Element element)
+        public static ICollection<ElementId> DeleteElement(this Element element)
         {
             try
             {

@@ -540,7 +540,7 @@ namespace BelveTra.ElementUtils
 
 
 
-        public static GeometryObject GetFaceForOpeningAnalysis(Element hostObject, XYZ fallbackNormal = null)
+        public static GeometryObject GetFaceForOpeningAnalysis(this Element hostObject, XYZ fallbackNormal = null)
         {
             GeometryObject face;
             // Default case: search against the negated normal, which is the inner side, unless the
@@ -627,7 +627,7 @@ namespace BelveTra.ElementUtils
             return planarFaces;
         }
 
-        public static IList<Reference> GetFaceReferences(HostObject ho, LayerType layerType)
+        public static IList<Reference> GetFaceReferences(this HostObject ho, LayerType layerType)
         {
             IList<Reference> faceReferencesLocal = null;
 
@@ -953,7 +953,7 @@ namespace BelveTra.ElementUtils
             return outputs;
         }
 
-        public static HostObject GetParentHostObject(Element frameHost)
+        public static HostObject GetParentHostObject(this Element frameHost)
         {
             if (frameHost is Part)
             {

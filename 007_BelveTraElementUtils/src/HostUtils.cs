@@ -336,7 +336,7 @@ namespace BelveTra.ElementUtils
 			return retList;
 		}
 		
-		public static List<Element> GetHostedElements(Element hostElement,
+		public static List<Element> GetHostedElements(this Element hostElement,
 			Func<Element, Element> getHostElementCS, bool skipParts, bool skipWindowsDoors)
 		{
 			var rebars = new List<Element>();
@@ -459,14 +459,14 @@ namespace BelveTra.ElementUtils
 			return rebars;
 		}
 
-		public static List<Element> GetHostedElements(Element hostElement, 
+		public static List<Element> GetHostedElements(this Element hostElement, 
 			Func<Element, Element> getHostElementCS, bool skipParts = false)
 		{
 			// This overload always skips doors and windows.
 			return GetHostedElements(hostElement, getHostElementCS, skipParts, true);
 		}
 		
-		public static List<Element> GetHostedElements(Element hostElement, List<Element> allElements,
+		public static List<Element> GetHostedElements(this Element hostElement, List<Element> allElements,
 			Func<Element, Element> getHostElementCS, bool skipParts = false)
 		{
 			// Wraps the single host in a list and searches only the supplied elements instead of

@@ -131,7 +131,7 @@ namespace BelveTra.Geometry
         public static XYZ GetIntersectPointFirst(Curve curve1, Curve curve2) => GetIntersectPointsReal(curve1, curve2).FirstOrDefault();
 
         /// <summary>The crossing point of the curves; of several, the one nearest to the given point.</summary>
-        public static XYZ GetCurvesIntersectionPoint(Curve curve1, Curve curve2, XYZ nearPoint = null)
+        public static XYZ GetCurvesIntersectionPoint(this Curve curve1, Curve curve2, XYZ nearPoint = null)
         {
             var points = GetIntersectPointsReal(curve1, curve2);
             return nearPoint == null ? points.FirstOrDefault() : points.OrderBy(p => p.DistanceTo(nearPoint)).FirstOrDefault();

@@ -207,7 +207,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         /// </summary>
         /// <param name="part"></param>
         /// <returns></returns>
-        public static Part GetPartsMostParentPart(Part part)
+        public static Part GetPartsMostParentPart(this Part part)
         {
             Part result = part;
 

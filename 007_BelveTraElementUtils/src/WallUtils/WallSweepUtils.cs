@@ -66,7 +66,7 @@ namespace BelveTra.ElementUtils.WallUtils
         /// at both ends, and reports true if any wall lost a sweep or reveal. Any exception is
         /// swallowed and the result so far is returned.
         /// </summary>
-        public static bool RemoveSweepsAndReveals(HostObject wall, bool checkForWallSeepsAndReveals = false)
+        public static bool RemoveSweepsAndReveals(this HostObject wall, bool checkForWallSeepsAndReveals = false)
         {
             var sweepsRemoved = false;
             try

@@ -150,5 +150,21 @@ namespace BelveTra.Tests.BimCore
             Assert.True(filter.Belongs(a10));
             Assert.False(filter.Belongs(a2));
         }
+
+        [Fact]
+        public void ScheduleElementsComeInTheScheduleSortOrder()
+        {
+            var doc = new Document();
+            var b1 = Wall(doc, "B1", 1).E;
+            var a10 = Wall(doc, "A10", 1).E;
+            var a2 = Wall(doc, "A2", 1).E;
+            var schedule = ViewSchedule.CreateSchedule(doc, new ElementId(BuiltInCategory.OST_Walls));
+            var field = schedule.Definition.AddField(new SchedulableField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.ALL_MODEL_MARK)));
+            schedule.Definition.AddSortGroupField(new ScheduleSortGroupField(field.FieldId, ScheduleSortOrder.Descending));
+
+            var docH = new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
+            var walls = new ScheduleElementsProvider(docH).Provide(schedule).Select(x => x.E).Where(e => !(e is View)).ToList();
+            Assert.Equal(new[] { b1, a10, a2 }, walls);
+        }
     }
 }

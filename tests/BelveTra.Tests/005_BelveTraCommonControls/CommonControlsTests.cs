@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model;
 using BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.ModelView;
+using BelveTra.CommonControls.UI.ItemsSelection;
 using BelveTra.CommonControls.UI.ToolTipModlessWindow;
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
 using BelveTra.Revit.WPFStyles.EventsHandlers.WeakAction;
@@ -150,6 +151,23 @@ namespace BelveTra.Tests.CommonControls
             Assert.Equal(3, instance.Filters.Count);
             Assert.True(instance.AllowElement(Marked(doc, "B2")));
             Assert.False(instance.AllowElement(Marked(doc, "A1")));
+        }
+
+        [Fact]
+        public void TypeComboListsEachTypeOnceAndCopiesKeepTheChosenType()
+        {
+            var doc = new Document();
+            var family = new Family(doc, "Stud", BuiltInCategory.OST_StructuralFraming);
+            var wood = new List<FamilySymbol> { new FamilySymbol(family, "45x95"), new FamilySymbol(family, "45x145") };
+            var combo = new ComboBoxRevitVM();
+            combo.SetItems(wood, doc);
+            combo.SetItems(new List<FamilySymbol> { wood[1], new FamilySymbol(family, "C100") }, doc);
+            Assert.Equal(new[] { "45x95", "45x145", "C100" }, combo.Items.Select(x => x.Name));
+            Assert.True(combo.CanBeLoaded);
+
+            var copy = new ComboBoxRevitVM(combo.Items, wood[1].UniqueId);
+            Assert.Equal("45x145", copy.SelectedItem.Name);
+            Assert.Equal(3, copy.Items.Count);
         }
     }
 }

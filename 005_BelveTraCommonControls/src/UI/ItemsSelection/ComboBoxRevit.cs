@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BelveTra.Utilities;
-using BelveTra.Revit.Utilities;
-using BelveTra.Revit.ElementUtils;
 using Ac.Mui;
 using Autodesk.Revit.ApplicationServices;
 using BelveTra.Revit.WPFStyles.Interfaces;
