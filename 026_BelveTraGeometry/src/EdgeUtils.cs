@@ -11,7 +11,7 @@ namespace BelveTra.Geometry
 {
     public class EdgeUtils
     {
-        public static bool IsEqual(Edge e1, Edge e2)
+        public static bool IsEqual(this Edge e1, Edge e2)
         {
             // Equal in either direction within 0.0001, so an edge and its reversed copy count as
             // the same edge.
@@ -110,7 +110,7 @@ namespace BelveTra.Geometry
             return curves;
         }
 
-        public static List<Curve> GetEdgesAsCurves(List<Edge> edges)
+        public static List<Curve> GetEdgesAsCurves(this List<Edge> edges)
         {
             var curves = new List<Curve>();
             try
@@ -173,7 +173,7 @@ namespace BelveTra.Geometry
         /// True only when every non-null edge has both end points within 0.0001 of an end point of
         /// some other edge in the list; an empty list or a list of only nulls also gives true.
         /// </summary>
-        public static bool CheckIfLoopIsClosed(List<Edge> edges)
+        public static bool CheckIfLoopIsClosed(this List<Edge> edges)
         {
             bool edgesEndPointConnected = true;
 

@@ -109,7 +109,7 @@ namespace BelveTra.Geometry
             return face.ComputeNormal(uv ?? CenterUV(face));
         }
 
-        public static XYZ GetNormal(Face face, Transform transform, bool normalize)
+        public static XYZ GetNormal(this Face face, Transform transform, bool normalize)
         {
             var n = GetNormal(face);
             if (n == null) return null;
@@ -129,7 +129,7 @@ namespace BelveTra.Geometry
             return face is PlanarFace pf ? center - pf.FaceNormal * (center - pf.Origin).DotProduct(pf.FaceNormal) : face.Evaluate(CenterUV(face));
         }
 
-        public static XYZ GetFaceCenter(Face face, Transform transform)
+        public static XYZ GetFaceCenter(this Face face, Transform transform)
         {
             var c = GetFaceCenter(face);
             return c == null || transform == null ? c : transform.OfPoint(c);

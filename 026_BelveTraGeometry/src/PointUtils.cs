@@ -982,7 +982,7 @@ namespace BelveTra.Geometry
 		/// <param name="secondaryDir"></param>
 		/// <param name="thirdDir"></param>
 		/// <returns></returns>
-		public static XYZ FindPoint(this List<XYZ> points, XYZ primaryDir, XYZ secondaryDir, XYZ thirdDir)
+		public static XYZ FindPoint(this List<XYZ> points, XYZ primaryDir, XYZ secondaryDir = null, XYZ thirdDir = null)
 		{
 			// Halving narrows the candidates: after sorting by primaryDir only the first
 			// floor(n/2) points are kept, then the first half again after sorting by secondaryDir,

@@ -523,7 +523,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// A null or empty list gives an empty list, never null.
         /// </summary>
-        public static List<Curve> GetCurvesTransformed(List<Curve> curves, Transform t)
+        public static List<Curve> GetCurvesTransformed(this List<Curve> curves, Transform t)
         {
             List<Curve> transformed = new List<Curve>();
             if (curves.IsNullOrEmptyIList() == false)

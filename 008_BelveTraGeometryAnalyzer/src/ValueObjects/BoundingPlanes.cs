@@ -1310,28 +1310,28 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
             // Angles equal to zero are skipped, so a plane already facing the given direction is
             // never chosen.
             if (Top != null && Top.Normal.GetAngleOnPlane(normal, Left)
-                .IsLessOrEqualAndNotEqual(minAngle, 0))
+                .IsLessAndNotEqual(minAngle, 0))
             {
                 minAngle = Top.Normal.GetAngleOnPlane(normal, Left);
                 p = Top;
             }
 
             if (Bottom != null && Bottom.Normal.GetAngleOnPlane(normal, Left)
-                .IsLessOrEqualAndNotEqual(minAngle, 0))
+                .IsLessAndNotEqual(minAngle, 0))
             {
                 minAngle = Bottom.Normal.GetAngleOnPlane(normal, Left);
                 p = Bottom;
             }
 
             if (Front != null && Front.Normal.GetAngleOnPlane(normal, Left)
-                .IsLessOrEqualAndNotEqual(minAngle, 0))
+                .IsLessAndNotEqual(minAngle, 0))
             {
                 minAngle = Front.Normal.GetAngleOnPlane(normal, Left);
                 p = Front;
             }
 
             if (Back != null && Back.Normal.GetAngleOnPlane(normal, Left)
-                .IsLessOrEqualAndNotEqual(minAngle, 0))
+                .IsLessAndNotEqual(minAngle, 0))
             {
                 p = Back;
             }
@@ -1345,28 +1345,28 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
             double minAngle = double.MaxValue;
 
             if (Top != null && normal.GetAngleOnPlane(Top.Normal, Left)
-                .IsLessOrEqualAndNotEqual(minAngle, 0))
+                .IsLessAndNotEqual(minAngle, 0))
             {
                 minAngle = normal.GetAngleOnPlane(Top.Normal, Left);
                 p = Top;
             }
 
             if (Bottom != null && normal.GetAngleOnPlane(Bottom.Normal, Left)
-                .IsLessOrEqualAndNotEqual(minAngle, 0))
+                .IsLessAndNotEqual(minAngle, 0))
             {
                 minAngle = normal.GetAngleOnPlane(Bottom.Normal, Left);
                 p = Bottom;
             }
 
             if (Front != null && normal.GetAngleOnPlane(Front.Normal, Left)
-                .IsLessOrEqualAndNotEqual(minAngle, 0))
+                .IsLessAndNotEqual(minAngle, 0))
             {
                 minAngle = normal.GetAngleOnPlane(Front.Normal, Left);
                 p = Front;
             }
 
             if (Back != null && normal.GetAngleOnPlane(Back.Normal, Left)
-                .IsLessOrEqualAndNotEqual(minAngle, 0))
+                .IsLessAndNotEqual(minAngle, 0))
             {
                 p = Back;
             }
