@@ -12,6 +12,12 @@ namespace BelveTra.ElementUtils
 {
     public static class ElementInfoUtils
     {
+        /// <summary>
+        /// The element's materials (paint left out), in the order of their ids.
+        /// </summary>
+        public static List<Material> GetMaterials(this Element element) =>
+            element.GetMaterialIds(false).Select(id => element.Document.GetElement(id) as Material).Where(m => m != null).ToList();
+
         #region Geometry Family Name And Type
 
         /// <summary>

@@ -2247,7 +2247,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static List<Curve> GetConnectedCurveOnEndPoint(List<Curve> curves, Curve c, XYZ endPoint)
+        public static List<Curve> GetConnectedCurveOnEndPoint(this List<Curve> curves, Curve c, XYZ endPoint)
         {
             if (curves != null && c != null)
             {

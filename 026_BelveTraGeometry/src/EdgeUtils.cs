@@ -9,7 +9,7 @@ using BelveTra.Geometry.Comparers;
 
 namespace BelveTra.Geometry
 {
-    public class EdgeUtils
+    public static class EdgeUtils
     {
         public static bool IsEqual(this Edge e1, Edge e2)
         {

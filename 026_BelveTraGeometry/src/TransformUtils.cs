@@ -7,7 +7,7 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 namespace BelveTra.Geometry
 {
-    public class TransformUtils
+    public static class TransformUtils
     {
         // http://forums.autodesk.com/t5/API/Rotate-Point-Angle-and-Origin/qaq-p/5897113#U5897113
         // set the origin to 0,0,0 if rotate around global axis at base point

@@ -1644,12 +1644,12 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
                     // with its own plane gives no single cut point.
                     if (!item.IsOnPlane(curve, 0.0001))
                     {
-                        var intersection = item.Intersect(curve, includeFacesOutSide: false);
+                        var intersection = item.Intersect(curve, projection: false);
                         if (intersection != null)
                         {
                             // Splits the curve at the intersection point; only an exact two-piece
                             // split is used, so a hit at an end of the curve leaves it untouched.
-                            var cut = curve.SplitCurve(intersection, treshold: 0.0025602645572916664, onlyFirst: false);
+                            var cut = curve.SplitCurve(intersection, shortCurveTolerance: 0.0025602645572916664);
                             if (!cut.IsNullOrEmptyIList() && cut.Count == 2)
                             {
                                 foreach (var item1 in cut)

@@ -17,6 +17,18 @@ namespace BelveTra.Geometry.Extensions
         public static XYZ GetFaceCenter(this Face f)
             => FaceUtils.GetFaceCenter(f);
 
+        /// <summary>
+        /// The rectangle in the face's plane, along its X and Y vectors, that bounds its edges.
+        /// </summary>
+        public static PlanarFace GetBoundingPlanarFaceByFacePlaneVectors(this PlanarFace face)
+        {
+            var pts = face.GetEdgesAsCurves().SelectMany(c => c.Tessellate()).ToList();
+            double u0 = pts.Min(p => (p - face.Origin).DotProduct(face.XVector)), u1 = pts.Max(p => (p - face.Origin).DotProduct(face.XVector));
+            double v0 = pts.Min(p => (p - face.Origin).DotProduct(face.YVector)), v1 = pts.Max(p => (p - face.Origin).DotProduct(face.YVector));
+            var center = face.Origin + face.XVector * ((u0 + u1) / 2) + face.YVector * ((v0 + v1) / 2);
+            return Plane.CreateByOriginAndBasis(center, face.XVector, face.YVector).ConvertToPlanarFace(u1 - u0, v1 - v0);
+        }
+
         public static IEnumerable<Curve> GetEdgesAsCurves(this Face face)
         {
             foreach (EdgeArray eaa in face.EdgeLoops)

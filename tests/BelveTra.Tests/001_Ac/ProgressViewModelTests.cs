@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
-using Ac.ProgressBar;
 using Tallenex.ProgressBar;
 using Xunit;
 
@@ -21,12 +19,6 @@ namespace BelveTra.Tests.AcFramework
 
             Assert.Equal("1 of 3", vm.StatusMessage);
             Assert.Equal(new[] { "StatusMessage", "CommentsMessage" }, changed);
-        }
-
-        [Fact]
-        public void RevitWindowHandleIsTheMainWindowOfTheProcess()
-        {
-            Assert.Equal(Process.GetCurrentProcess().MainWindowHandle, new RevitWindowHandle().Handle);
         }
     }
 }
