@@ -154,7 +154,7 @@ namespace BelveTra.Revit.UnitUtilities
             return val;
         }
 
-        public static double MillimetersToFeet(double mm)
+        public static double MillimetersToFeet(this double mm)
         {
             // 304.8 mm per foot, so 609.6 gives 2.
             return mm / 304.8;

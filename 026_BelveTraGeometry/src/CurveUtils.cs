@@ -1235,7 +1235,7 @@ namespace BelveTra.Geometry
         /// The angle is compared with 0 and π inside the tolerance (0.01 rad by default), so
         /// opposite directions also count as parallel.
         /// </summary>
-        public static bool AreParallel(Curve oCurve1, Curve oCurve2, double tollerance = 0.01)
+        public static bool AreParallel(this Curve oCurve1, Curve oCurve2, double tollerance = 0.01)
         {
             if (oCurve1 != null && oCurve2 != null)
             {
@@ -1246,7 +1246,7 @@ namespace BelveTra.Geometry
                 return false;
         }
 
-        public static bool AreParallel(Curve oCurve1, XYZ dir, double tollerance = 0.01)
+        public static bool AreParallel(this Curve oCurve1, XYZ dir, double tollerance = 0.01)
         {
             if (oCurve1 != null && dir != null)
             {

@@ -197,7 +197,7 @@ namespace BelveTra.Geometry
         /// <summary>The other face's edges lie on the face.</summary>
         public static bool IsOnFace(Face face, Face other) => IsOnFaceByPointDoubleCompare(face, other, Tolerance);
 
-        public static bool IsOnFaceByPointDoubleCompare(this Face mainFace, Face face, double treshold) =>
+        public static bool IsOnFaceByPointDoubleCompare(this Face mainFace, Face face, double treshold = 0.0001) =>
             mainFace != null && face != null && GetPointsOfFaceEadges(face).All(p => IsPointOnFace(mainFace, p, treshold));
 
         /// <summary>Same normal, same area and each lies on the other.</summary>

@@ -24,6 +24,10 @@ namespace BelveTra.Geometry
             return points.OrderBy(p => p.DistanceTo(curve.GetEndPoint(0))).First();
         }
 
+        /// <summary>The intersection of each curve with the plane, where there is one.</summary>
+        public static List<XYZ> CurvePlaneIntersection(this IEnumerable<Curve> curves, Plane plane, bool includeFacesOutSide = true) =>
+            curves.Select(c => c.CurvePlaneIntersection(plane, includeFacesOutSide)).Where(p => p != null).ToList();
+
         public static List<XYZ> CurvePlaneIntersections(Curve curve, Plane plane, bool includeFacesOutSide = true)
         {
             var result = new List<XYZ>();

@@ -1710,7 +1710,7 @@ namespace BelveTra.GeometryAnalyzer.Models
         /// <param name="faces">faces to group</param>
         /// <param name="compareByAnyDirecrtion">if conpare by any direction</param>
         /// <returns>dictionary where key is normal value, value is list of faces by that normal</returns>
-        public static Dictionary<XYZ, List<FaceInfo>> GroupFacesByNormals(List<FaceInfo> faces, bool compareByAnyDirecrtion)
+        public static Dictionary<XYZ, List<FaceInfo>> GroupFacesByNormals(List<FaceInfo> faces, bool compareByAnyDirecrtion = false)
         {
             // Each key is the normal of the first face that opened the group, under the comparer's
             // notion of equality.

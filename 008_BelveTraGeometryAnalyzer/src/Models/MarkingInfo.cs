@@ -3,6 +3,7 @@ namespace BelveTra.GeometryAnalyzer.Models
     using System.Collections.Generic;
     using System.Linq;
     using BelveTra.Geometry;
+    using BelveTra.Geometry.Extensions;
     using BelveTra.GeometryAnalyzer.Enums;
     using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
     using BelveTra.GeometryAnalyzer.ValueObjects;
@@ -123,11 +124,11 @@ namespace BelveTra.GeometryAnalyzer.Models
 
                 if (faceInfo != null)
                 {
-                    Plane plane = bp.FindPlaneBySmallestAngleToDirInRegardsOfRightPlane(faceInfo.N, out position, allowCylindricalSides: true);
+                    Plane plane = bp.FindPlaneBySmallestAngleToDirInRegardsOfRightPlane(faceInfo.N, out position, getMinAngle: true);
 
                     if (plane != null && position != CutPosition.Left && position != CutPosition.Right)
                     {
-                        List<Curve> curveLoop = faceInfo.F.GetEdgesAsCurves();
+                        List<Curve> curveLoop = faceInfo.F.GetEdgesAsCurves().ToList();
 
                         if (!curveLoop.IsNullOrEmptyIList())
                         {
@@ -195,7 +196,7 @@ namespace BelveTra.GeometryAnalyzer.Models
             {
                 if (fI != null)
                 {
-                    markingCurves = fI.F.GetEdgesAsCurves();
+                    markingCurves = fI.F.GetEdgesAsCurves().ToList();
 
                     if (!markingCurves.IsNullOrEmptyIList())
                     {
@@ -207,7 +208,7 @@ namespace BelveTra.GeometryAnalyzer.Models
             {
                 if (fI != null)
                 {
-                    List<Curve> crvs = fI.F.GetEdgesAsCurves();
+                    List<Curve> crvs = fI.F.GetEdgesAsCurves().ToList();
                     // Edges are projected onto the matched plane so that they can be tested
                     // against the side faces. The out parameters can keep the face and position
                     // even when the method returns false.

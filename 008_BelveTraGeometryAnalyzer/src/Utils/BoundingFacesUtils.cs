@@ -4,6 +4,7 @@ namespace BelveTra.GeometryAnalyzer.Utils
     using System.Linq;
     using Autodesk.Revit.DB;
     using BelveTra.Geometry;
+    using BelveTra.Geometry.Extensions;
     using BelveTra.GeometryAnalyzer.Models;
     using BelveTra.GeometryAnalyzer.ValueObjects;
     using BelveTra.Utilities;

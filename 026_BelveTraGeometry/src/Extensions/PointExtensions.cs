@@ -301,6 +301,8 @@ namespace BelveTra.Geometry.Extensions
 				p);
 		}
 
+		public static XYZ AddVector(this XYZ p, XYZ v) => p + v;
+
 		public static bool IsPointOnPlaneOrInFront(this XYZ p, Plane plane, double treshold = 0.017)
 		{
 			return plane.IsOnPlane(p, treshold)

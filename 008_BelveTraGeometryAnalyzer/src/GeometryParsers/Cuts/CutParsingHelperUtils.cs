@@ -463,7 +463,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             {
                 // Every distinct edge point plus the transformed face centre is tested, so one
                 // clear ray is not enough: any hit from any point returns true.
-                List<XYZ> points = fi.EdgesAll.GetPoints().GetDistinctPoints();
+                List<XYZ> points = fi.EdgesAll.GetPoints().GetDistinctPoints().ToList();
                 points.Add((centerPointTransform ?? Transform.Identity).OfPoint(fi.C));
                 foreach (var point in points)
                 {

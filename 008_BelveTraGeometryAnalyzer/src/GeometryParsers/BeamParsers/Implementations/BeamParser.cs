@@ -1,6 +1,7 @@
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.PositionVectorsCalculators.PositionVectorsByFrameCorrection;
 using BelveTra.GeometryAnalyzer.Models;

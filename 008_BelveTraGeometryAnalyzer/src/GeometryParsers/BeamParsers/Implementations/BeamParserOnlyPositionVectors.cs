@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.ElementUtils;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts;

@@ -6,6 +6,7 @@ using BelveTra.ElementUtils;
 using System.Linq;
 using BelveTra.Utilities;
 using BelveTra.Geometry;
+using BelveTra.Revit.UnitUtilities;
 
 namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
 {

@@ -1,6 +1,7 @@
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Utilities;
+using BelveTra.Geometry;
 using Autodesk.Revit.DB;
 using System;
 

@@ -4,6 +4,7 @@ using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Utilities;
 using System.Collections.Generic;
 using System.Linq;

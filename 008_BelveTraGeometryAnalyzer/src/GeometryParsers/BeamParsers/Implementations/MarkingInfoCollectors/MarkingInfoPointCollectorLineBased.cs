@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.Utilities;
 using System.Collections.Generic;
