@@ -11,5 +11,9 @@ namespace BelveTra.ElementUtils
         Interior,
         Exterior,
         Side,
+        /// <summary>
+        /// Other name of Undifiend.
+        /// </summary>
+        None = Undifiend,
     }
 }

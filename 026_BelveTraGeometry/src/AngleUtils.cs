@@ -103,6 +103,13 @@ namespace BelveTra.Geometry
         /// </summary>
         public const double Degres89 = 1.55334303;
 
+        /// <summary>90 degrees in radians (π / 2); HalfPiAngle is its other name.</summary>
+        public const double PI_Div_2 = Math.PI / 2;
+        public const double HalfPiAngle = PI_Div_2;
+        public const double FullCircle = 2 * Math.PI;
+
+        public static double FromDegreesToRadians(double degrees) => degrees * Math.PI / 180;
+
         /// <summary>
         /// Folds an angle past π back into [0, π] by 2π − angle, e.g. 270° becomes 90°; both
         /// branches apply the same formula.

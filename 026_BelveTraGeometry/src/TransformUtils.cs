@@ -47,7 +47,7 @@ namespace BelveTra.Geometry
             XYZ result = new XYZ(xO, yO, zO);
             return result;
         }
-        public static Line GetLineTransformed(Transform transform, Line line)
+        public static Line GetLineTransformed(this Transform transform, Line line)
         {
             try
             {

@@ -64,8 +64,8 @@ namespace BelveTra.GeometryAnalyzer.Enums
         /// </summary>
         TenonMortiseSquare,
         /// <summary>
-        /// Other name of Undifiend.
+        /// Other names of Undifiend.
         /// </summary>
-        Unknown = Undifiend
+        Unknown = Undifiend, None = Undifiend
     }
 }

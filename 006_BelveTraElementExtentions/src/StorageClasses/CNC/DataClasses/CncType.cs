@@ -104,6 +104,8 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses
 		/// <summary>
 		/// New machine types must go at the end to keep existing numbers stable.
 		/// </summary>
-		SpidaCncMachine
+		SpidaCncMachine,
+
+		CMS_NIKKEN
 	}
 }

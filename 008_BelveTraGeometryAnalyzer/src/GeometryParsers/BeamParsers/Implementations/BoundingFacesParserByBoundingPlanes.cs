@@ -145,7 +145,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
                     faces.RemoveAll(
                         f => boundingFaces.Any(
                             x => f.N.IsTwoPointsEqualByDoubleComparison(x.N)
-                                && !f.C.IsPointInFrontOfPlaneByNormal(x.P, point_check:false)
+                                && !f.C.IsPointInFrontOfPlaneByNormal(x.P, false)
                         )
                     );
                 }

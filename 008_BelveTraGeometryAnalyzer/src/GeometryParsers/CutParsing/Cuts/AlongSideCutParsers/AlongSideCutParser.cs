@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;

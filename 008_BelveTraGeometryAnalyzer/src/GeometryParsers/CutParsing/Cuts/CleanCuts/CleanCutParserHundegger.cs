@@ -3,6 +3,7 @@ using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -83,7 +84,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.CleanCuts
                         // direction, not the centre's own position.
                         var direction1 = faceCenter + lineDirectionNormalized2 * 1e6;
                         var direction2 = faceCenter + lineDirectionNormalized * 1e6;
-                        if (!PlaneUtils.IsPointInFrontOfPlaneByNormal(direction2, parsedElement.BP.Front, normalizeLenghts: false, geometricalAcurancy: 0.017))
+                        if (!PlaneUtils.IsPointInFrontOfPlaneByNormal(direction2, parsedElement.BP.Front, false, 0.017))
                         {
                             lineDirectionNormalized = lineDirectionNormalized.Negate();
                         }
@@ -91,7 +92,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.CleanCuts
                         // left-end cuts keep it as returned.
                         if (cut.Position == CutPosition.Right)
                         {
-                            if (!PlaneUtils.IsPointInFrontOfPlaneByNormal(direction1, parsedElement.BP.Left, normalizeLenghts: false, geometricalAcurancy: 0.017))
+                            if (!PlaneUtils.IsPointInFrontOfPlaneByNormal(direction1, parsedElement.BP.Left, false, 0.017))
                             {
                                 lineDirectionNormalized2 = lineDirectionNormalized2.Negate();
                             }

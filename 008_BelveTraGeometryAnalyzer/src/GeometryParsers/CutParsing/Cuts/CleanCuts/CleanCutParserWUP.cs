@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Utilities;
 
 
@@ -63,7 +64,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.CleanCuts
                         var intesectionLineSide_XCuttingPlane = IntersectionUtils.PlanePlaneIntersection(cuttingPlane, fencePlane);
                         var lineDirectionNormalized2 = intesectionLineSide_XCuttingPlane.Direction.Normalize();
                         var direction2 = faceCenter + lineDirectionNormalized * 1e6;
-                        if (!PlaneUtils.IsPointInFrontOfPlaneByNormal(direction2, beamM.BP.Front, normalizeLenghts: false, geometricalAcurancy: 0.017))
+                        if (!PlaneUtils.IsPointInFrontOfPlaneByNormal(direction2, beamM.BP.Front, false, 0.017))
                         {
                             lineDirectionNormalized = lineDirectionNormalized.Negate();
                         }
@@ -96,7 +97,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.CleanCuts
                         // The edge direction is flipped to point towards the top plane, so the
                         // angle to the right side has a fixed sign.
                         var p = co.InsertionPoint + intLine_faceSideF_X_orientationPlane.Direction * 10;
-                        if (!PlaneUtils.IsPointInFrontOfPlaneByNormal(p, topPlane, normalizeLenghts: false, geometricalAcurancy: 0.017))
+                        if (!PlaneUtils.IsPointInFrontOfPlaneByNormal(p, topPlane, false, 0.017))
                         {
                             direction = direction.Negate();
                         }

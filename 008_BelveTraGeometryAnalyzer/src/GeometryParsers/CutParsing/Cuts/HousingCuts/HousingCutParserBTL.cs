@@ -100,10 +100,10 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                 XYZ pointWithShortestDistanceToMainPlane = null;
                 // The same out variable is reused for the width call, so its value after the depth
                 // call is dropped.
-                housingCut.CutDepth = cut.CutFaces.CalculateDepth(mainPlane, out pointWithShortestDistanceToMainPlane);
+                housingCut.CutDepth = cut.CutFaces.CalculateDepth(mainPlane, ref pointWithShortestDistanceToMainPlane);
                 housingCut.CutLenght = beamM.CalculateCutLenghtByLocationLine(housingCut);
                 pointWithShortestDistanceToMainPlane = null;
-                housingCut.CutWidth = cut.CutFaces.CalculateDepth(sidePlane1Shift_2, out pointWithShortestDistanceToMainPlane);
+                housingCut.CutWidth = cut.CutFaces.CalculateDepth(sidePlane1Shift_2, ref pointWithShortestDistanceToMainPlane);
                 Geometry.Comparers.XYZ_ByDirectionComparer comparer = new Geometry.Comparers.XYZ_ByDirectionComparer(beamM.LoctionLineDirection());
                 // Sorting along the beam location line puts the point nearest the start first;
                 // that point becomes the insertion point.

@@ -62,7 +62,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                 housingCut.Bevel = 0;
 
                 XYZ pointWithShortestDistanceToMainPlane = null;
-                housingCut.CutDepth = cutInfo.CutFaces.CalculateDepth(mainPlane, out pointWithShortestDistanceToMainPlane);
+                housingCut.CutDepth = cutInfo.CutFaces.CalculateDepth(mainPlane, ref pointWithShortestDistanceToMainPlane);
 
                 housingCut.CutLenght = beamM.CalculateCutLenghtByLocationLine(housingCut);
 

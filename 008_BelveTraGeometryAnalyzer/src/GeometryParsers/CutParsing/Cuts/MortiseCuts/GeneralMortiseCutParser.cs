@@ -7,7 +7,9 @@ using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Utilities;
+using BelveTra.CollectionExtensions;
 
 using System;
 using System.Collections.Generic;
@@ -66,7 +68,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
           CutType cType = cut.DefinePosibleOpeningCutTypeByFaces();
           if (cType == CutType.Mortise)
           {
-            var edges = cut.MainFace.ExtractEagesOnFace(cut.CutFaces);
+            var edges = FaceInfo.ExtractEagesOnFace(cut.MainFace, cut.CutFaces);
 
             // The bounding plane on the cut's side is the reference surface: the insertion point
             // is projected onto it, and the depth ray starts from it.
@@ -88,7 +90,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                 if (!cutCurves.IsNullOrEmptyIList())
                 {
                   var RefPossitionOposite = CutPosition.None;
-                  var OppositePlane = CutParsingHelperUtils.GetOpositePlane(beamM, cut.Position, out RefPossitionOposite);
+                  var OppositePlane = CutParsingHelperUtils.GetOpositePlane(beamM, cut.Position, ref RefPossitionOposite);
 
                   if (OppositePlane != null)
                   {
@@ -97,7 +99,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                     // The mean of the edge points is a usable centre only when the edges form a
                     // closed loop on the main face. With an open loop the insertion point stays
                     // null and the cut is rejected.
-                    if (cut.MainFace.IsClosedLoopOnMainFace(cut.CutFaces))
+                    if (FaceInfo.IsClosedLoopOnMainFace(cut.MainFace, cut.CutFaces))
                     {
                       GeometricInsPoint = EdgeUtils.GetPoints(edges).GetMeanPoint();
                     }

@@ -8,6 +8,7 @@ using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Geometry;
 using BelveTra.Utilities;
+using BelveTra.CollectionExtensions;
 
 using System;
 using System.Collections.Generic;
@@ -36,7 +37,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
           CutType cType = cut.DefinePosibleOpeningCutTypeByFaces();
           if (cType == CutType.MortiseRadius)
           {
-            var edges = cut.MainFace.ExtractEagesOnFace(cut.CutFaces);
+            var edges = FaceInfo.ExtractEagesOnFace(cut.MainFace, cut.CutFaces);
 
             var CutPositionPlane = beamM.BP.GetBoundingPlaneByPosition(cut.Position);
 
@@ -56,13 +57,13 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                   var RefPossitionOposite = CutPosition.None;
                   // The opposite face sets the fallback depth when the downward ray hits no cut
                   // face exactly once.
-                  var OppositePlane = CutParsingHelperUtils.GetOpositePlane(beamM, cut.Position, out RefPossitionOposite);
+                  var OppositePlane = CutParsingHelperUtils.GetOpositePlane(beamM, cut.Position, ref RefPossitionOposite);
 
                   if (OppositePlane != null)
                   {
 
                     XYZ GeometricInsPoint = null;
-                    if (cut.MainFace.IsClosedLoopOnMainFace(cut.CutFaces))
+                    if (FaceInfo.IsClosedLoopOnMainFace(cut.MainFace, cut.CutFaces))
                     {
                       GeometricInsPoint = EdgeUtils.GetPoints(edges).GetMeanPoint();
                     }
@@ -203,7 +204,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
               if (retArc != null)
               {
                 radius = retArc.Radius;
-                CutParsingHelperUtils.GetWHCurves(connectedCurves, curves, out lenghtCurve, out widthCurve);
+                CutParsingHelperUtils.GetWHCurves(connectedCurves, curves, ref lenghtCurve, ref widthCurve);
               }
             }
           }
@@ -239,7 +240,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
 
           if (connectedCurves.Count == 2)
           {
-            CutParsingHelperUtils.GetWHCurves(connectedCurves, curves, out lenghtCurve, out widthCurve);
+            CutParsingHelperUtils.GetWHCurves(connectedCurves, curves, ref lenghtCurve, ref widthCurve);
           }
         }
     }

@@ -117,7 +117,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RectangularH
 											// For a closed loop the insertion point is the mean of
 											// the loop edge points, which is the centre only when
 											// the points are spread evenly.
-											insertionPoint = cutEdgePoints.GetMeanPoint();
+											insertionPoint = cutEdgePoints.ToList().GetMeanPoint();
 										}
 										else if (type == CutType.RoundOpening)
 										{
@@ -471,7 +471,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RectangularH
 							var vec = hole.LengthCurve.GetVectorOfCurve();
 							// Unlike the BTL variant, the angle is measured against the left side
 							// normal, not the location line direction.
-							hole.Angle = vec.GetAngleOnPlane(hole.LeftSidePlane.Normal, hole.CutPositionPlane.Normal, negate: false, pinpoint1: false, pinpoint2: false);
+							hole.Angle = vec.GetAngleOnPlane(hole.LeftSidePlane.Normal, hole.CutPositionPlane.Normal, false, false, false);
 							cuts.Add(hole);
 						}
 					}

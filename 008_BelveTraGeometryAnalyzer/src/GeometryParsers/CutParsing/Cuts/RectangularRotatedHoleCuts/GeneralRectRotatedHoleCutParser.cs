@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
+using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RectangularHoleCuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
 using BelveTra.GeometryAnalyzer.Models;
@@ -103,7 +104,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RectangularR
                         0.0001);
                 Curve hCurve = null;
                 Curve wCurve = null;
-                CutParsingHelperUtils.GetWHCurves(pointCurvesNeededCoordinat, openingCurvesOnCutPlane, out hCurve, out wCurve);
+                CutParsingHelperUtils.GetWHCurves(pointCurvesNeededCoordinat, openingCurvesOnCutPlane, ref hCurve, ref wCurve);
                 if (hCurve != null && wCurve != null)
                 {
                     List<XYZ> lengthHistPoints = CurveUtils.GetEndPoints(hCurve);

@@ -54,7 +54,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RoundHoleCut
                     Plane alignMentPlane = null;
 
                     // Get Plane For Calculating Distance From Side For Left Particularly
-                    Plane fencePlane = CutParsingHelperUtils.GetPlaneForOpeningCenterDistanceFromSide(beamM, cut.Position, out alignMentPlane);
+                    Plane fencePlane = CutParsingHelperUtils.GetPlaneForOpeningCenterDistanceFromSide(beamM, cut.Position, ref alignMentPlane);
 
                     // For Left And Right Cut
                     if (cut.Position == CutPosition.Left

@@ -53,11 +53,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RoundHoleCut
                             CutPosition opositePlanePosition = CutPosition.None;
                             // The opposite side plane bounds a through hole, so without it no
                             // depth can be set and the cut is skipped.
-                            Plane crossMeasPlane2 = CutParsingHelperUtils.GetOpositePlane(beamData, cut.Position, out opositePlanePosition);
+                            Plane crossMeasPlane2 = CutParsingHelperUtils.GetOpositePlane(beamData, cut.Position, ref opositePlanePosition);
                             if (crossMeasPlane2 != null)
                             {
                                 Plane measurePlane = null;
-                                Plane crossMeasPlane1 = CutParsingHelperUtils.GetPlaneForOpeningCenterDistanceFromSide(beamData, cut.Position, out measurePlane);
+                                Plane crossMeasPlane1 = CutParsingHelperUtils.GetPlaneForOpeningCenterDistanceFromSide(beamData, cut.Position, ref measurePlane);
                                 // For end drills the cross measures are taken from FenceOpSide and
                                 // TopSide, replacing whatever the helper returned for Left or
                                 // Right.

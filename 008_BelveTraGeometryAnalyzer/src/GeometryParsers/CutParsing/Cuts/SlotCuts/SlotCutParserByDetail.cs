@@ -97,7 +97,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SlotCuts
                                         {
                                             Plane esP1 = null;
                                             Plane esP2 = null;
-                                            element.BP.FindEndSidePlanesForCutPossition(sideP, lsP, out esP1, out esP2);
+                                            element.BP.FindEndSidePlanesForCutPossition(sideP, lsP, ref esP1, ref esP2);
                                             if (esP1 != null && esP2 != null)
                                             {
                                                 XYZ cutV = spT.OfVector(fi.FacingOrientation);

@@ -1,4 +1,5 @@
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
@@ -37,7 +38,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                         {
                             var connectionVector = VectorUtils.GetVectorOfCurve(projected);
                             var referenceSide1 = CutPosition.None;
-                            var refP = beamM.BP.FindPlaneByNormal(connectionVector, out referenceSide1);
+                            var refP = beamM.BP.FindPlaneByNormal(connectionVector, ref referenceSide1);
                             if (refP != null && referenceSide1 != CutPosition.None)
                             {
                                 // A fence-opposite or table reference is folded onto its fence or
@@ -177,7 +178,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                         {
                             var connectionVector = VectorUtils.GetVectorOfCurve(projected);
                             var referenceSide1 = CutPosition.None;
-                            var refP = beamM.BP.FindPlaneByNormal(connectionVector, out referenceSide1);
+                            var refP = beamM.BP.FindPlaneByNormal(connectionVector, ref referenceSide1);
                             if (refP != null && referenceSide1 != CutPosition.None)
                             {
                                 var direction = beamM.LoctionLineDirection();
@@ -230,7 +231,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                         // The curve tolerance comes from the Revit application, so
                                         // "connected" matches the document's own limit for short
                                         // edges.
-                                        FaceInfo.GetVectorsOnConnectedFaces(face1SFace, face2SFace, out vertical1, out vertical2, tollerance: beamM.E.Document.Application.ShortCurveTolerance);
+                                        FaceInfo.GetVectorsOnConnectedFaces(face1SFace, face2SFace, ref vertical1, ref vertical2, beamM.E.Document.Application.ShortCurveTolerance);
 
                                         var operation = new VCutOperation(cut);
                                         operation.Orientation = (referenceSide2 == CutPosition.Left) ? VectorDirection.Start : VectorDirection.End;

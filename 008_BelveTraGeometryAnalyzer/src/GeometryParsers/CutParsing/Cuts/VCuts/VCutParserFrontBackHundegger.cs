@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
@@ -104,7 +105,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                 CutPosition cutPosition = CutPosition.None;
                                 // cutPosition reports which bounding plane has the edge direction
                                 // as its normal, and it drives the choice of reference side below.
-                                Plane plane = beamM.BP.FindPlaneByNormal(edgeVec, out cutPosition);
+                                Plane plane = beamM.BP.FindPlaneByNormal(edgeVec, ref cutPosition);
                                 // A None position means the edge matches no bounding plane, and
                                 // such a cut is not parsed as a V-cut.
                                 if (plane != null && cutPosition != CutPosition.None)
@@ -202,7 +203,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                             // ShortCurveTolerance from the Revit application is
                                             // passed as the length tolerance when the in-face
                                             // vectors are taken along the shared edge.
-                                            FaceInfo.GetVectorsOnConnectedFaces(cutFace1, cutFace2, out faceVec1, out faceVec2, beamM.E.Document.Application.ShortCurveTolerance);
+                                            FaceInfo.GetVectorsOnConnectedFaces(cutFace1, cutFace2, ref faceVec1, ref faceVec2, beamM.E.Document.Application.ShortCurveTolerance);
 
                                             //
                                             // For Hundegger Machine Each Cut
@@ -395,7 +396,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                 XYZ edgeVec = projected.GetVectorOfCurve();
                                 // Plane To Which Connecting Edge Is Perpendicular
                                 CutPosition cutPosition = CutPosition.None;
-                                Plane plane = bp.FindPlaneByNormal(edgeVec, out cutPosition);
+                                Plane plane = bp.FindPlaneByNormal(edgeVec, ref cutPosition);
                                 // Boundaing Plane Of The expected Position
                                 Plane boundaingPlane = bp.GetBoundingPlaneByPosition(position);
 
@@ -411,7 +412,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                     // f11 and f22 are swapped as needed into left and right order
                                     // relative to the position plane, so that the angle sign below
                                     // tells which way the V opens.
-                                    FaceInfo.GetAndDefineLeftRightFaceAndVector(plane.Normal, boundaingPlane.Normal, ref f11, ref f22, out vecFaceN1, out vecFaceN2);
+                                    FaceInfo.GetAndDefineLeftRightFaceAndVector(plane.Normal, boundaingPlane.Normal, ref f11, ref f22, ref vecFaceN1, ref vecFaceN2);
                                     // AngleOnPlaneTo is taken as a signed, directional angle
                                     // around plane.Normal, so a result under pi means the opening
                                     // faces the given position. An angle of exactly pi, meaning

@@ -170,10 +170,10 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
                                     // sideMain receives the side plane used for distance
                                     // calculation, and the opposite plane is looked up from that
                                     // side.
-                                    var secondarySidePlane = CutParsingHelperUtils.GetPlaneForLapCutForDistanceCalculation(beamM, cutPossition, out sideMain);
+                                    var secondarySidePlane = CutParsingHelperUtils.GetPlaneForLapCutForDistanceCalculation(beamM, cutPossition, ref sideMain);
                                     
                                     var sideOposite = CutPosition.None;
-                                    var secondarySideOpositePlane = CutParsingHelperUtils.GetOpositePlane(beamM, sideMain, out sideOposite);
+                                    var secondarySideOpositePlane = CutParsingHelperUtils.GetOpositePlane(beamM, sideMain, ref sideOposite);
 
                                     if (secondarySidePlane != null && secondarySideOpositePlane != null)
                                     {
@@ -412,10 +412,10 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
                                     var cutAngle = AngleUtils.RecalculateAngle(directionToRight.AngleOnPlaneTo(planeRight.Normal, surface.Normal));
 
                                     var sideMain = CutPosition.None;
-                                    var secondarySidePlane = CutParsingHelperUtils.GetPlaneForLapCutForDistanceCalculation(beamM, cutPossition, out sideMain);
+                                    var secondarySidePlane = CutParsingHelperUtils.GetPlaneForLapCutForDistanceCalculation(beamM, cutPossition, ref sideMain);
                                     
                                     var sideOposite = CutPosition.None;
-                                    var secondarySideOpositePlane = CutParsingHelperUtils.GetOpositePlane(beamM, sideMain, out sideOposite);
+                                    var secondarySideOpositePlane = CutParsingHelperUtils.GetOpositePlane(beamM, sideMain, ref sideOposite);
 
                                     if (secondarySidePlane != null && secondarySideOpositePlane != null)
                                     {
@@ -615,7 +615,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
                             Plane planeLeft = null;
                             Plane planeRight = null;
 
-                            CutParsingHelperUtils.GetCutSidePlanes(cutPossition, BeamData.BP, out planeLeft, out planeRight);
+                            CutParsingHelperUtils.GetCutSidePlanes(cutPossition, BeamData.BP, ref planeLeft, ref planeRight);
 
                             var surface = BeamData.BP.GetBoundingPlaneByPosition(cutPossition);
                             if (surface != null)
