@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using System;
 using BelveTra.Geometry;
+using BelveTra.Utilities.Comparers;
 
 namespace BelveTra.Revit.InsertExtensions.Common.EqualityComparers
 {

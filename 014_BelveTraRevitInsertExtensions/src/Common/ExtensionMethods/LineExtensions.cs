@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.Revit.InsertExtensions.Common.EqualityComparers;
+using BelveTra.Utilities.Comparers;
 using System.Collections.Generic;
 using BelveTra.Geometry;
 

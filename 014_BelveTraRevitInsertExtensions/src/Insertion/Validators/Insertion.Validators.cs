@@ -10,6 +10,7 @@ using BelveTra.Revit.InsertExtensions.Common.ExtensionMethods;
 using System.Collections;
 using BelveTra.Revit.InsertExtensions.Intersections;
 using BelveTra.Revit.InsertExtensions.Common.EqualityComparers;
+using BelveTra.Utilities.Comparers;
 
 namespace BelveTra.Revit.InsertExtensions.Insertion.Validators
 {

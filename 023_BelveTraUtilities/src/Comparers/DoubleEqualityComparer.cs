@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace BelveTra.Revit.InsertExtensions.Common.EqualityComparers
+namespace BelveTra.Utilities.Comparers
 {
     /// <summary>
     /// Doubles are equal when they round to the same value at Decimals places (4 by default). For
