@@ -11,9 +11,18 @@ namespace BelveTra.ElementUtils
         Interior,
         Exterior,
         Side,
+        Model,
+        Structure,
+        Finish1,
+        Roof,
+        ValleySlope,
         /// <summary>
         /// Other name of Undifiend.
         /// </summary>
         None = Undifiend,
+        /// <summary>
+        /// Other name of Roof.
+        /// </summary>
+        ROOF = Roof,
     }
 }

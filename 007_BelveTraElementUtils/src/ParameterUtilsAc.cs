@@ -646,7 +646,7 @@ namespace BelveTra.ElementUtils
             return defaultValue;
         }
 
-        public static int GetParameterValueAsInteger(this Parameter p, int defaultValue)
+        public static int GetParameterValueAsInteger(this Parameter p, int defaultValue = 0)
         {
             try
             {
@@ -670,7 +670,7 @@ namespace BelveTra.ElementUtils
             return defaultValue;
         }
 
-        public static string GetParameterValueAsStringNotNullable(this Parameter p, string defaultValue)
+        public static string GetParameterValueAsStringNotNullable(this Parameter p, string defaultValue = "")
         {
             try
             {
@@ -2007,7 +2007,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="p"></param>
         /// <returns></returns>
-        public static string GetParameterValueString(Parameter p, bool returnApiValueAsString = false)
+        public static string GetParameterValueString(this Parameter p, bool returnApiValueAsString = false)
         {
             try
             {

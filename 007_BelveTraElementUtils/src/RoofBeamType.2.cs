@@ -16,6 +16,16 @@ namespace BelveTra.ElementUtils
         Trimer = 16,
         Girder = 32,
         Sleeper = 64,
+        /// <summary>Edge where one face ends at its top and the other at its bottom.</summary>
+        SlopeChangeLine = 128,
+        /// <summary>Edge on the side of a valley slope face.</summary>
+        Rake = 256,
+        /// <summary>Other names of Hip, Valley, Ridge, Trimer and Rafter.</summary>
+        HipRafter = Hip,
+        ValleyRafter = Valley,
+        RidgeBeam = Ridge,
+        TrimmerRafter = Trimer,
+        RoofBeam = Rafter,
     }
 
 }

@@ -12,7 +12,7 @@ namespace BelveTra.ElementUtils
     /// Most methods swallow exceptions and return false, null or a partial list instead of
     /// throwing.
     /// </summary>
-    public class SubComponentsUtils
+    public static class SubComponentsUtils
     {
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace BelveTra.ElementUtils
         /// <param name="parent"></param>
         /// <param name="component"></param>
         /// <returns></returns>
-        public static bool IsSubcomponent(FamilyInstance parent, Element component)
+        public static bool IsSubcomponent(this FamilyInstance parent, Element component)
         {
             try
             {
@@ -66,7 +66,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static List<Element> GetSubComponents(FamilyInstance fi)
+        public static List<Element> GetSubComponents(this FamilyInstance fi)
         {
             // Stays null when there are no valid sub-components, so callers must check for null as
             // well as for an empty list.

@@ -576,7 +576,7 @@ namespace BelveTra.Geometry
         /// Direction-free angle between the vectors, negated when the turn from current to next
         /// measured on their common plane exceeds π/2; parallel vectors give a zero normal.
         /// </summary>
-        public static double GetMinSlopeWithSign(XYZ current, XYZ next)
+        public static double GetMinSlopeWithSign(this XYZ current, XYZ next)
         {
             double slope = GetMinAngle(current, next);
 

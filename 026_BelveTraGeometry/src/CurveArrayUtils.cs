@@ -64,6 +64,9 @@ namespace BelveTra.Geometry
             return result;
         }
 
+        /// <summary>Each curve once (see Distinct), then lines on one line that meet end to end joined into one.</summary>
+        public static List<Curve> ConnectAndRemoveRedundantLines(List<Curve> curves) => ConnectecConnectedParallelCurves(Distinct(curves));
+
         /// <summary>Points where lines on one line meet end to end.</summary>
         public static List<XYZ> CollectAllConnectionPointsFromConnectedParallelCurves(List<Curve> curves)
         {
@@ -193,6 +196,21 @@ namespace BelveTra.Geometry
             XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
             return (IsOnLoop(a, loop) && !IsOnLoop(b, loop) && IsPointInsideLoop(b, loop)) ||
                    (IsOnLoop(b, loop) && !IsOnLoop(a, loop) && IsPointInsideLoop(a, loop));
+        }
+
+        /// <summary>
+        /// For a line with one end on the loop and the other inside it: the nearest point where the line, continued
+        /// past its inner end, meets the loop (null if none); outIntersectionPoint is the end on the loop.
+        /// </summary>
+        public static XYZ GetNearestIntersectingPointForPointInsideLoopByCurveBeingInsideWithOneEndPointOnLoop(Curve curve, List<Curve> loop, ref XYZ outIntersectionPoint)
+        {
+            XYZ onLoop = curve.GetEndPoint(0), inside = curve.GetEndPoint(1);
+            if (!IsOnLoop(onLoop, loop)) { onLoop = inside; inside = curve.GetEndPoint(0); }
+            if (!(curve is Line) || !IsOnLoop(onLoop, loop) || IsOnLoop(inside, loop)) return null;
+            outIntersectionPoint = onLoop;
+            var ray = Line.CreateBound(inside, inside + (inside - onLoop).Normalize() * loop.Sum(c => c.Length));
+            return loop.SelectMany(c => IntersectionUtils.GetIntersectPointsReal(ray, c)).Where(p => !Same(p, inside))
+                .OrderBy(p => p.DistanceTo(inside)).FirstOrDefault();
         }
 
         /// <summary>Both ends and the middle inside the loop or on it.</summary>

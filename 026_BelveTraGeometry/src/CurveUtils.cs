@@ -547,7 +547,7 @@ namespace BelveTra.Geometry
         /// through. Example: the same curve passed twice fails the first test and matches both ends
         /// in the second, so it returns false.
         /// </summary>
-        public static bool AreConnected(Curve c1, Curve c2, double tolerance = 0.0001)
+        public static bool AreConnected(this Curve c1, Curve c2, double tolerance = 0.0001)
         {
             try
             {
@@ -596,7 +596,7 @@ namespace BelveTra.Geometry
         /// end to end. When several match, the first wins. Curves equal in either direction never
         /// have a connection point.
         /// </summary>
-        public static XYZ GetConnectionPoint(Curve c1, Curve c2, double treshold = 0.0001)
+        public static XYZ GetConnectionPoint(this Curve c1, Curve c2, double treshold = 0.0001)
         {
             try
             {
@@ -803,6 +803,8 @@ namespace BelveTra.Geometry
         /// Returns null for a null or unbound curve, and for an index the API rejects, instead of
         /// throwing.
         /// </summary>
+        public static XYZ GetEndPoint(Curve curve, bool start) => GetEndPoint(curve, start ? 0 : 1);
+
         public static XYZ GetEndPoint(Curve curve, int index)
         {
             try
@@ -1628,6 +1630,8 @@ namespace BelveTra.Geometry
         /// otherwise it gives its ends, plus its middle when requested. Unbound arcs give
         /// tessellated points, and other unbound curves give null entries.
         /// </summary>
+        public static List<XYZ> GetPointsOfCurves(this Curve curve) => GetPointsOfCurves(new List<Curve> { curve });
+
         public static List<XYZ> GetPointsOfCurves(this List<Curve> curves, bool includeMidPointOfArc = false, bool distinct = false, bool includeAllHermitSplineControlPoints = false, bool includeMidPoint = false)
         {
             var result = new List<XYZ>();
@@ -1755,7 +1759,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static List<XYZ> GetEndPoints(List<Curve> curves, bool distinct = true)
+        public static List<XYZ> GetEndPoints(this List<Curve> curves, bool distinct = true)
         {
             var result = new List<XYZ>();
             if (!CollectionUtils.IsNullOrEmptyIList(curves))

@@ -26,7 +26,7 @@ namespace BelveTra.Geometry
             return SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(normal, p0));
         }
 
-        public static ModelCurve DrawCurve(Document doc, Curve curve)
+        public static ModelCurve DrawCurve(this Document doc, Curve curve)
         {
             if (doc == null || curve == null || !curve.IsBound) return null;
             return doc.Create.NewModelCurve(curve, GetSketchPlane(doc, curve));

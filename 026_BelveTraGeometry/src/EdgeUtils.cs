@@ -11,6 +11,10 @@ namespace BelveTra.Geometry
 {
     public static class EdgeUtils
     {
+        /// <summary>The loop with the greatest total edge length (a face's outer loop), or null.</summary>
+        public static EdgeArray GetLongestEdgeLoop(this EdgeArrayArray loops) =>
+            loops.Cast<EdgeArray>().OrderByDescending(l => l.Cast<Edge>().Sum(e => e.ApproximateLength)).FirstOrDefault();
+
         public static bool IsEqual(this Edge e1, Edge e2)
         {
             // Equal in either direction within 0.0001, so an edge and its reversed copy count as

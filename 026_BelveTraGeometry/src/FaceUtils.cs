@@ -26,6 +26,21 @@ namespace BelveTra.Geometry
                 .OfType<Solid>().SelectMany(GetFacesAll).ToList();
         }
 
+        /// <summary>
+        /// The faces of the element's geometry read with the options. With useSymbolGeometry, instance geometry gives
+        /// its symbol's faces with the instance transform; otherwise faces in model coordinates with no transform.
+        /// </summary>
+        public static List<FaceAndTransfom> GetFacesAll(this Element element, Options options, bool useSymbolGeometry)
+        {
+            var geometry = element?.get_Geometry(options);
+            if (geometry == null) return new List<FaceAndTransfom>();
+            return geometry.SelectMany(g => !(g is GeometryInstance gi) ? new[] { Tuple.Create(g, (Transform)null) }
+                    : useSymbolGeometry ? gi.GetSymbolGeometry().Select(x => Tuple.Create(x, gi.Transform))
+                    : gi.GetInstanceGeometry().Select(x => Tuple.Create(x, (Transform)null)))
+                .Where(x => x.Item1 is Solid).SelectMany(x => GetFacesAll((Solid)x.Item1).Select(f => new FaceAndTransfom(f, x.Item2)))
+                .ToList();
+        }
+
         public static List<Face> GetFacesAll(Solid solid) => solid?.Faces.Cast<Face>().ToList() ?? new List<Face>();
 
         /// <summary>
@@ -144,11 +159,10 @@ namespace BelveTra.Geometry
             return center != null && face.Project(center) != null ? center : GetPointsOfFaceEadges(face).FirstOrDefault();
         }
 
-        /// <summary>The direction across the line, in the face, from the point into the face.</summary>
+        /// <summary>The direction of the line (which lies in the face), from the point into the face.</summary>
         public static XYZ GetVectorToFaceInsideFromPointAndLine(XYZ point, Line line, Face face, double shortCurveTolerance)
         {
-            var normal = GetNormal(face, point);
-            var across = line.Direction.CrossProduct(normal).Normalize();
+            var across = line.Direction.Normalize();
             var test = point + across * shortCurveTolerance * 2;
             var projected = face.Project(test);
             return projected != null && projected.Distance < shortCurveTolerance ? across : across.Negate();

@@ -184,7 +184,7 @@ namespace BelveTra.Geometry
             IsCurvesIntersectingInAnyWay(ProjectOnPlane(plane, curve1), ProjectOnPlane(plane, curve2));
 
         /// <summary>Crossings of the curve with the curves of the list, leaving out the given points.</summary>
-        public static List<XYZ> GetIntersectionsWithCurves(this List<Curve> curves, Curve curve, List<XYZ> excludedPoints)
+        public static List<XYZ> GetIntersectionsWithCurves(this List<Curve> curves, Curve curve, List<XYZ> excludedPoints = null)
         {
             return curves.SelectMany(c => GetIntersectPointsReal(c, curve))
                 .Where(p => excludedPoints == null || !excludedPoints.Any(e => e.IsAlmostEqualTo(p, 1e-6))).ToList();

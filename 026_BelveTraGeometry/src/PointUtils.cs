@@ -13,6 +13,9 @@ namespace BelveTra.Geometry
 
 	public static class PointUtils
 	{
+		// Tolerance for comparing directions of planar faces; the class's shared 0.0001.
+		public const double defaultPlanarTolerance = 0.0001;
+
 		public static bool IsTwoPointsEqual(this XYZ p1, XYZ p2)
 		{
 			// 0.0001 is the shared tolerance for point equality in this class.
@@ -301,7 +304,7 @@ namespace BelveTra.Geometry
 		/// <param name="points"></param>
 		/// <param name="point"></param>
 		/// <returns></returns>
-		public static XYZ GetMostDistantPoint(List<XYZ> points, XYZ point)
+		public static XYZ GetMostDistantPoint(this List<XYZ> points, XYZ point)
 		{
 			try
 			{

@@ -642,5 +642,8 @@ namespace BelveTra.Geometry
             }
             return null;
         }
+
+        /// <summary>True when both transforms match within Revit's tolerance.</summary>
+        public static bool IsEqual(this Transform t1, Transform t2) => t1.AlmostEqual(t2);
     }
 }

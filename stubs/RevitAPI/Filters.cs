@@ -16,6 +16,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<ElementFilter> _filters;
         public LogicalOrFilter(IList<ElementFilter> filters) { _filters = filters.ToList(); }
+        public LogicalOrFilter(ElementFilter filter1, ElementFilter filter2) { _filters = new List<ElementFilter> { filter1, filter2 }; }
         public override bool PassesFilter(Element element) => _filters.Any(f => f.PassesFilter(element));
     }
 
@@ -25,6 +26,31 @@ namespace Autodesk.Revit.DB
         public LogicalAndFilter(IList<ElementFilter> filters) { _filters = filters.ToList(); }
         public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2) { _filters = new List<ElementFilter> { filter1, filter2 }; }
         public override bool PassesFilter(Element element) => _filters.All(f => f.PassesFilter(element));
+    }
+
+    /// <summary>Passes elements one of whose solids meets the solid: a corner of one lies inside the other,
+    /// or an edge of one crosses a face of the other (solids of planar faces).</summary>
+    public class ElementIntersectsSolidFilter : ElementFilter
+    {
+        private readonly Solid _solid; private readonly bool _inverted;
+        public ElementIntersectsSolidFilter(Solid solid) : this(solid, false) { }
+        public ElementIntersectsSolidFilter(Solid solid, bool inverted) { _solid = solid; _inverted = inverted; }
+        public override bool PassesFilter(Element element) =>
+            Solids(element.get_Geometry(new Options())).Any(s => Meet(s, _solid)) != _inverted;
+
+        private static IEnumerable<Solid> Solids(IEnumerable<GeometryObject> objects) =>
+            objects == null ? Enumerable.Empty<Solid>()
+            : objects.SelectMany(o => o is Solid s && s.Faces.Size > 0 ? new[] { s } : o is GeometryInstance gi ? Solids(gi.GetInstanceGeometry()) : Enumerable.Empty<Solid>());
+
+        private static bool Meet(Solid a, Solid b)
+        {
+            BoundingBoxXYZ ba = a.GetBoundingBox(), bb = b.GetBoundingBox();
+            if (!new Outline(ba.Min, ba.Max).Intersects(new Outline(bb.Min, bb.Max), 0)) return false;
+            return Enters(a, b) || Enters(b, a);
+        }
+
+        private static bool Enters(Solid a, Solid b) =>
+            a.Edges.Cast<Edge>().Any(e => b.IsInside(e.Evaluate(0)) || b.Faces.Cast<Face>().Any(f => f.Intersect(e.AsCurve()) == SetComparisonResult.Overlap));
     }
 
     /// <summary>Passes element types, or (inverted) everything but element types.</summary>

@@ -9,6 +9,7 @@ using BelveTra.Geometry;
 using BelveTra.Utilities;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.Geometry.Comparers;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.GeometryAnalyzer.Analyzers
 {

@@ -350,7 +350,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                                 // Each added curve is turned to run from the shared point onward,
                                 // so the returned loop is consistently oriented, and the caller's
                                 // list is changed in place.
-                                curves[i] = CurveUtils.MakeCurveGoDirection(curves[i], VectorUtils.GetVector(connectionPoint, cP), ref isClosestEndStart);
+                                curves[i] = CurveUtils.MakeCurveGoDirection(curves[i], VectorUtils.GetVector(connectionPoint, cP), out isClosestEndStart);
                                 loop.Add(curves[i]);
                                 e = curves[i];
                                 i = -1;
@@ -510,7 +510,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                             // When no unused curve shares curveP, the gap is bridged by jumping to
                             // the nearest unused curve and starting it from its end closer to
                             // curveP, so every curve is eventually appended even across breaks.
-                            Curve nearestEndCurve = curves.FindAll(x => !orderedCurves.Any(c => x.IsCurvesEqualAnyDirection(c, curvesTolerance))).GetNearestCurve(curveP);
+                            Curve nearestEndCurve = CurveUtils.GetNearestCurveToPoint(curveP, curves.FindAll(x => !orderedCurves.Any(c => x.IsCurvesEqualAnyDirection(c, curvesTolerance))));
                             if (nearestEndCurve != null)
                             {
                                 XYZ newP = nearestEndCurve.EndPoint(nearestEndCurve.CloserEndToPoint(curveP));

@@ -1,6 +1,7 @@
 using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.Geometry.Comparers;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;

@@ -1,5 +1,6 @@
 using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;

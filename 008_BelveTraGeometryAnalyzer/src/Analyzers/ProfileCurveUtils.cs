@@ -753,10 +753,10 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 
             Curve curve1 = null;
             Curve curve2 = null;
-            CurveUtils.FindConnectedCurves(sideToReorder, primarySideFrom, out curve1, out curve2);
+            CurveUtils.FindConnectedCurves(sideToReorder, primarySideFrom, ref curve1, ref curve2);
             if(curve1 == null && curve2 == null)
             {
-                CurveUtils.FindConnectedCurves(sideToReorder, secondarySideFrom, out curve1, out curve2);
+                CurveUtils.FindConnectedCurves(sideToReorder, secondarySideFrom, ref curve1, ref curve2);
             }            
 
             if (curve1 != null && curve2 != null)

@@ -4,6 +4,7 @@ using System.Linq;
 using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
+using BelveTra.Geometry.Extensions;
 using Autodesk.Revit.DB;
 
 namespace BelveTra.GeometryAnalyzer.Analyzers
@@ -60,7 +61,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                     // returned.
                     if (cutSolid != null)
                         return FaceUtils
-                            .FindFacesByDirection(currentLayerPlane.Normal, Transform.Identity,
+                            .FindPlannarFacesByDirection(currentLayerPlane.Normal, Transform.Identity,
                                 FaceUtils.GetFacesAll(cutSolid)).OrderBy(face => face.Area).FirstOrDefault();
                 }
             }

@@ -54,9 +54,9 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                     if (!CollectionUtils.IsNullOrEmptyIList(RoofEdgeBeams))
                     {
                         var beamTypes = BeamUtils.GetValidBeamTypes(DocH.Doc,
-                            eliminateDuplicatesFromStandartBeamTypes: false,
-                            useSlantedVerticalBeams: true,
-                            useMaterialProjectionForEndAnglesTaken: true);
+                            allowGenericModel: false,
+                            onlyLineBased: true,
+                            orderByName: true);
 
                         RoofEdgeBeams.ForEach(x => InserBeamTest(x, beamTypes));
                     }
@@ -100,9 +100,9 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
             {
 
                 var beamTypes = BeamUtils.GetValidBeamTypes(DocH.Doc,
-                    eliminateDuplicatesFromStandartBeamTypes: false,
-                    useSlantedVerticalBeams: true,
-                    useMaterialProjectionForEndAnglesTaken: true);
+                    allowGenericModel: false,
+                    onlyLineBased: true,
+                    orderByName: true);
 
                 RoofEdgeBeams.ForEach(x => InserBeamTest(x, beamTypes));
             }
@@ -392,8 +392,8 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                             {
                                 double angle = 0;
                                 double angleHorizontal = 0;
-                                if (RoofBeamM.CalculateEndAngleRotatedAndHorizontal(lc: lc, ce: c, side: side, hostFace: hostFace,
-                                    angle: out angle, angleHorizonatal: out angleHorizontal))
+                                if (RoofBeamM.CalculateEndAngleRotatedAndHorizontal(lc: lc, c: c, side: side, hostSide: hostFace,
+                                    angle: out angle, horAngle: out angleHorizontal))
                                 {
                                     if (exludeZeroAngles && DoubleUtilities.IsDoublesEqual(angle, 0.0))
                                     {

@@ -102,7 +102,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
             {
                 if (index1 > index2)
                 {
-                    index1.Swap(ref index2);
+                    SwapUtills.Swap(ref index1, ref index2);
                 }
 
                 List<Curve> result1 = new List<Curve>();

@@ -5,6 +5,10 @@ namespace BelveTra.GeometryAnalyzer.Enums
     [System.SerializableAttribute()]
     public enum ReferenceEnumerationType {
         Qmin,
-        Qmax
+        Qmax,
+        Left,
+        Right,
+        Edge1,
+        Edge2
     }
 }

@@ -38,7 +38,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers
             {
                 try
                 {
-                    var outsideCurves = faceAV.Face.GetOuterLoopsFromFace();
+                    var outsideCurves = BaseProfileManager.GetOuterLoopsFromFace(faceAV.Face);
 
                     // A face whose outer boundary shares any curve, in either direction within
                     // 0.0001, with some face's inner loop lines an opening, so it counts as an
@@ -70,7 +70,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers
 
             foreach (var face in faces)
             {
-                var innerLoops = face.Face.GetInnerLoopsFromFace();
+                var innerLoops = BaseProfileManager.GetInnerLoopsFromFace(face.Face);
 
                 if (innerLoops.Any())
                 {

@@ -479,7 +479,7 @@ namespace BelveTra.GeometryAnalyzer.Models
             try
             {
                 var lineConnection = LineConection.Undefined;
-                var po = CurveUtils.GetConnectionPointAndPosition(lc, c, ref lineConnection);
+                var po = CurveUtils.GetConnectionPointAndPosition(lc, c, out lineConnection);
                 if (po != null && lineConnection != 0)
                 {
                     XYZ v1 = VectorUtils.GetVectorFromPoint(lc, po);

@@ -5,7 +5,7 @@ namespace BelveTra.Geometry.Extensions
 {
 	public static class EdgeExtensions
 	{
-		public static IEnumerable<XYZ> GetPoints(this IEnumerable<Edge> edges)
+		public static List<XYZ> GetPoints(this IEnumerable<Edge> edges)
 		{
 			return EdgeUtils.GetPoints(edges);
 		}

@@ -216,6 +216,11 @@ namespace BelveTra.Geometry.Extensions
 			return PointUtils.GetMostDistantPoint(points.ToList(), p);
 		}
 
+		public static List<XYZ> Project(this IEnumerable<XYZ> points, Plane plane)
+		{
+			return plane.Project(points);
+		}
+
 		public static List<XYZ> OrderPoints(this IEnumerable<XYZ> points, XYZ dir)
 		{
 			return PointUtils.SortPointsInDirection(

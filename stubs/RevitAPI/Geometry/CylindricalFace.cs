@@ -18,6 +18,8 @@ namespace Autodesk.Revit.DB
         public XYZ Origin { get; }
         public XYZ Axis { get; }
         public XYZ get_Radius(int index) => index == 0 ? _rx : _ry;
+        /// <summary>Period of the parametrization: 2*pi around the axis (direction 0), none along it.</summary>
+        public double get_Period(int direction) => direction == 0 ? 2 * Math.PI : 0;
 
         public override double Area => _rx.GetLength() * (_u1 - _u0) * (_v1 - _v0);
         public override XYZ Evaluate(UV params_) => Origin + _rx * Math.Cos(params_.U) + _ry * Math.Sin(params_.U) + Axis * params_.V;

@@ -1,5 +1,5 @@
 // Stand-in for the Revit host (RevitAPI): GeometryElement (what Element.get_Geometry returns), GeometryInstance,
-// Options, SolidCurveIntersection(+Options) and GeometryCreationUtilities.CreateExtrusionGeometry (planar profiles of lines).
+// Options, SolidCurveIntersection(+Options) and GeometryCreationUtilities.CreateExtrusionGeometry (planar profiles; arcs give faceted sides).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,6 +111,42 @@ namespace Autodesk.Revit.DB
                 throw new Exceptions.InvalidOperationException("Failed to perform the Boolean operation for the two solids.");
             return new Solid(solid0.Faces.Cast<PlanarFace>().Concat(solid1.Faces.Cast<PlanarFace>()));
         }
+
+        /// <summary>
+        /// The part of a convex solid on the side the plane's normal points to: its faces clipped by the plane and
+        /// the cut closed by a face in the plane; null when nothing is left.
+        /// </summary>
+        public static Solid CutWithHalfSpace(Solid solid, Plane plane)
+        {
+            double D(XYZ p) => (p - plane.Origin).DotProduct(plane.Normal);
+            var faces = new List<PlanarFace>();
+            var cut = new List<XYZ>();
+            foreach (PlanarFace f in solid.Faces)
+            {
+                var poly = f.EdgeLoops.get_Item(0).Cast<Edge>().SelectMany(e => e.Tessellate().Skip(1)).ToList();
+                var kept = new List<XYZ>();
+                for (int i = 0; i < poly.Count; i++)
+                {
+                    XYZ p = poly[i], q = poly[(i + 1) % poly.Count];
+                    if (D(p) >= -1e-9) kept.Add(p);
+                    if (Math.Abs(D(p)) <= 1e-9) cut.Add(p);
+                    if (D(p) * D(q) < 0 && Math.Abs(D(p)) > 1e-9 && Math.Abs(D(q)) > 1e-9) { var x = p + (q - p) * (D(p) / (D(p) - D(q))); kept.Add(x); cut.Add(x); }
+                }
+                if (kept.Count > 2 && kept.Any(p => D(p) > 1e-9)) faces.Add(Polygon(kept));
+            }
+            cut = cut.Where((p, i) => !cut.Take(i).Any(q => q.IsAlmostEqualTo(p, 1e-9))).ToList();
+            if (faces.Count == 0) return null;
+            if (cut.Count > 2)
+            {
+                var c = cut.Aggregate(XYZ.Zero, (a, p) => a + p) / cut.Count;
+                XYZ x = plane.XVec, y = plane.YVec.Negate();
+                faces.Add(Polygon(cut.OrderBy(p => Math.Atan2((p - c).DotProduct(y), (p - c).DotProduct(x))).ToList()));
+            }
+            return new Solid(faces);
+        }
+
+        private static PlanarFace Polygon(List<XYZ> pts) =>
+            new PlanarFace(new List<CurveLoop> { CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Count])).ToList()) });
     }
 
     public static class GeometryCreationUtilities
@@ -130,7 +166,7 @@ namespace Autodesk.Revit.DB
                 {
                     XYZ p = profile[i], q = profile[(i + 1) % profile.Count];
                     var pts = new List<XYZ> { r0.OfPoint(p), r0.OfPoint(q), r1.OfPoint(q), r1.OfPoint(p) };
-                    pts = pts.Where((x, j) => !x.IsAlmostEqualTo(pts[(j + 1) % pts.Count], 1e-6)).ToList();
+                    pts = pts.Where((x, j) => x.DistanceTo(pts[(j + 1) % pts.Count]) >= Line.ShortCurveTolerance).ToList();
                     if (pts.Count < 3) continue;
                     var loop = CurveLoop.Create(pts.Select((x, j) => (Curve)Line.CreateBound(x, pts[(j + 1) % pts.Count])).ToList());
                     var mid = pts.Aggregate(XYZ.Zero, (s, x) => s + x) / pts.Count;
@@ -141,7 +177,7 @@ namespace Autodesk.Revit.DB
             return new Solid(faces);
         }
 
-        /// <summary>A prism: the profile (loops of lines, outer first) swept along the direction by the distance.</summary>
+        /// <summary>A prism: the profile (loops of curves, outer first; sides faceted along arcs) swept along the direction by the distance.</summary>
         public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist)
         {
             var d = extrusionDir.Normalize();
@@ -153,9 +189,10 @@ namespace Autodesk.Revit.DB
                 new PlanarFace(loops.Select(l => { var c = CurveLoop.CreateViaCopy(l); c.Flip(); return c; }).ToList()),
                 new PlanarFace(loops.Select(l => CurveLoop.CreateViaTransform(l, shift)).ToList()),
             };
-            foreach (var c in loops.SelectMany(l => l))
+            foreach (var pts in loops.SelectMany(l => l).Select(c => c.Tessellate()))
+                for (int k = 0; k + 1 < pts.Count; k++)
             {
-                XYZ p0 = c.GetEndPoint(0), p1 = c.GetEndPoint(1), h = d * extrusionDist;
+                XYZ p0 = pts[k], p1 = pts[k + 1], h = d * extrusionDist;
                 faces.Add(new PlanarFace(new List<CurveLoop> { CurveLoop.Create(new List<Curve>
                     { Line.CreateBound(p0, p1), Line.CreateBound(p1, p1 + h), Line.CreateBound(p1 + h, p0 + h), Line.CreateBound(p0 + h, p0) }) }));
             }

@@ -7,6 +7,7 @@ using BelveTra.Common.Filtering.Implementations;
 using BelveTra.Common.Filtering.Interfaces;
 using BelveTra.Common.ValueProviders.Implementations.ElementValues;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Analyzers.PositionAnalyzers.BeamPositionAnalyzer.AllRaftersByNama;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.Repository.Data.Factory.Interfaces;

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.GeometryAnalyzer.ValueObjects;

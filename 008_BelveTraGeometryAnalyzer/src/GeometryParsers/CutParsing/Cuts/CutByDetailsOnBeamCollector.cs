@@ -53,7 +53,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 elements.AddRange(parsedBeam.E.GetInstanceVoidCuttingElements()
                     .FindAll(x => !elements.Any(e => e.UniqueId == x.UniqueId)));
 
-                elements.AddRange(parsedBeam.E.GetHostedElements(true)
+                elements.AddRange(ElementInfoCS.GetHostedElements(parsedBeam.E, true)
                     .FindAll(x => !elements.Any(e => e.UniqueId == x.UniqueId)));
 
                 elements.AddRange(parsedBeam.FindElementsByLocationPointInsideBoundary()

@@ -1,4 +1,5 @@
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;

@@ -220,8 +220,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
         /// </summary>
         public static bool IntersectingPlaneToOneOrOtherSideFromFaceCenter(FaceInfo fi, XYZ dir, Plane p)
         {
-            Line l1 = fi.C.NewLine(fi.C + dir * 1000000.0, true);
-            Line l2 = fi.C.NewLine(fi.C + dir.Negate() * 1000000.0, true);
+            Curve l1 = fi.C.NewLine(fi.C + dir * 1000000.0, true);
+            Curve l2 = fi.C.NewLine(fi.C + dir.Negate() * 1000000.0, true);
             return IntersectionUtils.CurvePlaneIntersection(l1, p, false) != null || IntersectionUtils.CurvePlaneIntersection(l2, p, false) != null;
         }
 
@@ -231,7 +231,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
         /// </summary>
         public static bool IntersectingPlaneFromFaceCenter(FaceInfo fi, XYZ dir, Plane p)
         {
-            Line l1 = fi.C.NewLine(fi.C + dir * 1000000.0, true);
+            Curve l1 = fi.C.NewLine(fi.C + dir * 1000000.0, true);
             return IntersectionUtils.CurvePlaneIntersection(l1, p, false) != null;
         }
 
@@ -316,7 +316,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                     if (CutInfo.CheckIfCutGoesThrough(cut, cutPoss, ref cp, false))
                     {
                         Plane cutPositionPlane = beam.BP.GetBoundingPlaneByPosition(cp);
-                        _ = beam.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, out Plane leftSidePlane, out Plane rightSidePlane);
+                        Plane leftSidePlane = null, rightSidePlane = null; beam.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, ref leftSidePlane, ref rightSidePlane);
 
                         var leftSidePosition = beam.BP.FindPositionByNormal(leftSidePlane.Normal);
                         var rightSidePosition = beam.BP.FindPositionByNormal(rightSidePlane.Normal);
@@ -364,7 +364,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                     if (CutInfo.CheckIfCutGoesThrough(cut, cutPoss, ref cp, false))
                     {
                         Plane cutPositionPlane = beam.BP.GetBoundingPlaneByPosition(cp);
-                        _ = beam.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, out Plane leftSidePlane, out Plane rightSidePlane);
+                        Plane leftSidePlane = null, rightSidePlane = null; beam.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, ref leftSidePlane, ref rightSidePlane);
 
                         var leftSidePosition = beam.BP.FindPositionByNormal(leftSidePlane.Normal);
                         var rightSidePosition = beam.BP.FindPositionByNormal(rightSidePlane.Normal);
@@ -389,7 +389,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
         public static bool IsPosibleRectangularOpening(IParsedElement beam, CutInfo cut)
         {
             List<Edge> openingLoop = null;
-            bool result = FaceInfo.IsClosedLoopOnMainFace(cut.MainFace, cut.CutFaces, out openingLoop)
+            bool result = FaceInfo.IsClosedLoopOnMainFace(cut.MainFace, cut.CutFaces, ref openingLoop)
                 && (cut.CutFaces.Count == 4 || cut.CutFaces.Count == 5)
                 && cut.CutFaces.All(x => x.F is PlanarFace);
 
@@ -402,7 +402,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 if (CutInfo.CheckIfCutGoesThrough(cut, cutPoss, ref cp, false))
                 {
                     Plane cutPositionPlane = beam.BP.GetBoundingPlaneByPosition(cp);
-                    _ = beam.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, out Plane leftSidePlane, out Plane rightSidePlane);
+                    Plane leftSidePlane = null, rightSidePlane = null; beam.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, ref leftSidePlane, ref rightSidePlane);
 
                     var leftSidePosition = beam.BP.FindPositionByNormal(leftSidePlane.Normal);
                     var rightSidePosition = beam.BP.FindPositionByNormal(rightSidePlane.Normal);
@@ -420,7 +420,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
             else if (!result && !IsPosibleHousingCutTypeByFaces(beam, cut) && cut.CutFaces.Count == 4 && cut.CutFaces.All(x => x.F is PlanarFace)
                 && FaceInfo.CheckIfConnectedFacesArePerpendicular(cut.CutFaces))
             {
-                var cfGroups = FaceInfo.GroupFacesByNormalsList(cut.CutFaces);
+                var cfGroups = FaceInfo.GroupFacesByNormalsList(cut.CutFaces, true);
                 if (cfGroups.Count == 2)
                 {
                     // Any geometry exception leaves the result false. Removal only happens after
@@ -484,7 +484,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                     if (CutInfo.CheckIfCutGoesThrough(cut, cutPoss, ref cp, false))
                     {
                         Plane cutPositionPlane = beam.BP.GetBoundingPlaneByPosition(cp);
-                        _ = beam.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, out Plane leftSidePlane, out Plane rightSidePlane);
+                        Plane leftSidePlane = null, rightSidePlane = null; beam.BP.FindLeftRightSidePlanesForCutPossition(cutPositionPlane, ref leftSidePlane, ref rightSidePlane);
 
                         var leftSidePosition = beam.BP.FindPositionByNormal(leftSidePlane.Normal);
                         var rightSidePosition = beam.BP.FindPositionByNormal(rightSidePlane.Normal);
@@ -550,7 +550,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
         {
             bool result = false;
             List<Edge> openingLoop = null;
-            if (FaceInfo.IsClosedLoopOnMainFace(cut.MainFace, cut.CutFaces, out openingLoop))
+            if (FaceInfo.IsClosedLoopOnMainFace(cut.MainFace, cut.CutFaces, ref openingLoop))
             {
                 result = (cut.CutFaces.Count == 4 && cut.CutFaces.Count(x => x.F is CylindricalFace) == 2 && cut.CutFaces.Count(x => x.F is PlanarFace) == 2)
                     || (cut.CutFaces.Count == 5 && cut.CutFaces.Count(x => x.F is CylindricalFace) == 2 && cut.CutFaces.Count(x => x.F is PlanarFace) == 3)
@@ -582,7 +582,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
 
                         if (cut.CutFaces.All(x => !x.N.IsVectorsEqualAnySideByPointCompare(cutPositionPlane.Normal, PointUtils.defaultPlanarTolerance)))
                         {
-                            _ = beam.BP.FindLeftRightSidePlanesForCutPossition(cut.Position, out Plane leftSidePlane, out _);
+                            Plane leftSidePlane = null, rightSidePlane = null; beam.BP.FindLeftRightSidePlanesForCutPossition(cut.Position, ref leftSidePlane, ref rightSidePlane);
                             // Every face normal must be at a right angle to the left side plane's
                             // normal.
                             return cut.CutFaces.All(x => x.F is PlanarFace)
@@ -618,7 +618,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
 
                 Plane leftSidePlane = null;
                 Plane rightSidePlane = null;
-                _ = beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPosition, ref leftSidePlane, ref rightSidePlane);
+                beamM.BP.FindLeftRightSidePlanesForCutPossition(cutPosition, ref leftSidePlane, ref rightSidePlane);
                 if (rightSidePlane != null && leftSidePlane != null)
                 {
                     foreach (var item in cut.CutFaces)
@@ -756,7 +756,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
         public static bool IsPosibleProfileOpening(IParsedElement beam, CutInfo cut)
         {
             List<Edge> openingLoop = null;
-            if (FaceInfo.IsClosedLoopOnMainFace(cut.MainFace, cut.CutFaces, out openingLoop)
+            if (FaceInfo.IsClosedLoopOnMainFace(cut.MainFace, cut.CutFaces, ref openingLoop)
                 && cut.CutFaces.All(x => x.F is PlanarFace)
                 && (cut.Position == CutPosition.FenceOpSide || cut.Position == CutPosition.FenceSide || cut.Position == CutPosition.TableSide || cut.Position == CutPosition.TopSide)
               )

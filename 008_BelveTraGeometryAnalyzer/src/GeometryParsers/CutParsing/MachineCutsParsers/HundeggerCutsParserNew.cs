@@ -50,9 +50,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			// One shared VoidParser is the provisional Next of every rule. After linking, only the
 			// last rule keeps it, so the chain always ends in this VoidParser.
 			VoidParser next = new VoidParser();
-			// This is the only place the machine type is read. Only bvxclt gets the panel
+			// This is the only place the machine type is read. Only BririnexCltPanels gets the panel
 			// clean-cut parser; every other CncType value gets the beam one.
-			ICutParser cutParser = (bririnexMachine != CncType.bvxclt)
+			ICutParser cutParser = (bririnexMachine != CncType.BririnexCltPanels)
 				? ((ICutParser)new CleanCutParserHundegger())
 				: ((ICutParser)new CleanCutParserBririnexClt());
 			// Start and end cuts are matched on CutType alone, so this rule stays at the head of
@@ -201,12 +201,12 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 				CutParser = new AlongSideCutParser(),
 				Next = next
 			});
-			// This is the same one-face seat-cut parser used further down, but with correctNear
+			// This is the same one-face seat-cut parser used further down, but with tryProfileCut
 			// false. The later rule uses true.
 			list.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.LongitudinalRipCut && LongitudinalRipCutBtlParser.IsLongitudinalRipCutElement(x?.CuttingElement),
-				CutParser = new LongitudinalRipCutHundegerParser(docH, new GeneralSeatCutHundeggerParser(new GeneralSeatCutByOneFaceParser(), correctNear: false)),
+				CutParser = new LongitudinalRipCutHundegerParser(docH, new GeneralSeatCutHundeggerParser(new GeneralSeatCutByOneFaceParser(), tryProfileCut: false)),
 				Next = next
 			});
 			// Round holes are matched by CutType before the face-based round opening test that
@@ -317,15 +317,15 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			list.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x != null && x.CutFaces?.Count > 2,
-				CutParser = new GeneralSeatCutHundeggerParser(new GeneralSeveralSimpleSeatCutsParser(), correctNear: false),
+				CutParser = new GeneralSeatCutHundeggerParser(new GeneralSeveralSimpleSeatCutsParser(), tryProfileCut: false),
 				Next = next
 			});
-			// This is the only seat rule with correctNear true. It also carries a profile contour
+			// This is the only seat rule with tryProfileCut true. It also carries a profile contour
 			// parser backed by an along-side parser.
 			list.Add(new ChainedParser
 			{
 				Predicate = GeneralSeatCutByOneFaceParser.IsPossibleSeatCutsByOneFace,
-				CutParser = new GeneralSeatCutHundeggerParser(new GeneralSeatCutByOneFaceParser(), correctNear: true)
+				CutParser = new GeneralSeatCutHundeggerParser(new GeneralSeatCutByOneFaceParser(), tryProfileCut: true)
 				{
 					ProfileContourParser = new ProfileContourCutParser(new AlongSideCutParser())
 				},

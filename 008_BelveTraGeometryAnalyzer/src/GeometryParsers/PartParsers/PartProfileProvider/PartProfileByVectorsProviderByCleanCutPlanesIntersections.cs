@@ -46,9 +46,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.PartParsers.PartProfileProvi
                     // Uses the same list for both candidates and context, so every face of the
                     // part is considered as a possible clean cut.
                     List<FaceInfo> cleanCutFacesByTopAndInteriorPlanes = CutInfo.FindCleanCutFaces(
-                        inputCleanCutFaces: faceInfoList,
-                        faceInfoList: faceInfoList,
-                        cleanCutStartPlanes: new ValueObjects.BoundingPlanes() { Front = d1, Back = d2 });
+                        facesToSearchIn: faceInfoList,
+                        allGeometryFaces: faceInfoList,
+                        bp: new ValueObjects.BoundingPlanes() { Front = d1, Back = d2 });
 
                     if (!CollectionUtils.IsNullOrEmptyIList(cleanCutFacesByTopAndInteriorPlanes))
                     {

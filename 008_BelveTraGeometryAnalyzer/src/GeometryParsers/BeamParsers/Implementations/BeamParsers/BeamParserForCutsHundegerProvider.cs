@@ -35,7 +35,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.
                     BoundaryFacesParserProvider = new BoundingFacesParserProviderFactory(_docH).Provide(),
                 },
                 InitialCutsCollector = new CutsPrecollector(_docH, false),
-                CutsParser = HundeggerCutsParserNew.CreateHundeggerCutsParser(_docH, CncType.Hundegger),
+                CutsParser = HundeggerCutsParserNew.CreateHundeggerCutsParser(_docH, CncType.HundeggerSC1),
             };
 
             return beamParser;

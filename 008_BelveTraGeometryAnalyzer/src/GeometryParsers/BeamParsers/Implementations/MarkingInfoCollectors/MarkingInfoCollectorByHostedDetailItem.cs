@@ -5,6 +5,7 @@ using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Utilities;
 using BelveTra.GeometryAnalyzer.Enums;
 using System;
@@ -70,7 +71,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.
                         {
                             // The width b sets the outline: its two long edges are offset by b/2
                             // on each side of the centre line, so b = 0.1 puts them 0.05 apart.
-                            double b = e.GetBeam_b_true();
+                            double b = BeamUtils.GetBeam_b_true(e);
                             if (!DoubleUtilities.IsDoublesEqual(b, 0))
                             {
                                 Plane leftPlane = null, rightPlane = null;

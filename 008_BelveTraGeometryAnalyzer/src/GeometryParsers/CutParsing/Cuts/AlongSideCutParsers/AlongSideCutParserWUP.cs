@@ -1,4 +1,5 @@
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;

@@ -40,7 +40,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.BirdMouths
 
                 if (CorrectPosition)
                 {
-                    CutInfo.CheckIfCutGoesThrough(cut, cutPositions, ref currentCutPos, isBTLx: false);
+                    CutInfo.CheckIfCutGoesThrough(cut, cutPositions, ref currentCutPos, false);
                 }
 
                 Plane leftSidePlane = null;
@@ -279,8 +279,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.BirdMouths
                                             // meets both side planes even when it is shorter than
                                             // the beam width; the distance between those hits is
                                             // the cut width.
-                                            XYZ intPlusYDir = connectionEdge.AsCurve().CurvePlaneIntersection(leftSidePlane, curveIsInfinity: true);
-                                            XYZ intPlusYDirNeg = connectionEdge.AsCurve().CurvePlaneIntersection(rightSidePlane, curveIsInfinity: true);
+                                            XYZ intPlusYDir = connectionEdge.AsCurve().CurvePlaneIntersection(leftSidePlane, includeFacesOutSide: true);
+                                            XYZ intPlusYDirNeg = connectionEdge.AsCurve().CurvePlaneIntersection(rightSidePlane, includeFacesOutSide: true);
 
                                             birdMouth.CutWidth = intPlusYDir.DistanceTo(intPlusYDirNeg);
                                             birdMouth.DistanceFromStart1 = CutParsingHelperUtils.DistanceFromStart(curveMiddlePoint, beamM.BP.StartPlaneForDistance);

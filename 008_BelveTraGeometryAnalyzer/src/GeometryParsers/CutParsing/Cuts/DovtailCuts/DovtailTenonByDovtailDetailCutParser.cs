@@ -93,12 +93,12 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.DovtailCuts
 
                                     // Bevel
                                     if (orientation == VectorDirection.Right) {
-                                        dt.Angle = AngleUtils.GetAngleOnPlane(tenonLenghtDirection.Negate(), beamM.BP.Right.Normal, sideTwo.Normal, useRightPlaneAsBase:false);
-                                        dt.Bevel = AngleUtils.GetAngleOnPlane(beamOppositePlane.Normal, tenonWidthDirection, tenonLenghtDirection, useRightPlaneAsBase:false);
+                                        dt.Angle = AngleUtils.GetAngleOnPlane(tenonLenghtDirection.Negate(), beamM.BP.Right.Normal, sideTwo.Normal);
+                                        dt.Bevel = AngleUtils.GetAngleOnPlane(beamOppositePlane.Normal, tenonWidthDirection, tenonLenghtDirection);
                                     }
                                     else {
-                                        dt.Angle = AngleUtils.GetAngleOnPlane(beamM.BP.Left.Normal.Negate(), tenonLenghtDirection, sideTwo.Normal, useRightPlaneAsBase:false);
-                                        dt.Bevel = AngleUtils.GetAngleOnPlane(tenonWidthDirection, beamOppositePlane.Normal.Negate(), tenonLenghtDirection, useRightPlaneAsBase:false);
+                                        dt.Angle = AngleUtils.GetAngleOnPlane(beamM.BP.Left.Normal.Negate(), tenonLenghtDirection, sideTwo.Normal);
+                                        dt.Bevel = AngleUtils.GetAngleOnPlane(tenonWidthDirection, beamOppositePlane.Normal.Negate(), tenonLenghtDirection);
                                     }
 
                                     // Brings bevels above π/2 into the negative range, e.g. 3π/2

@@ -63,9 +63,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                             if (normalPlaneDir.AreEqualInAnyDirection(element.BP.Right, 0.0001))
                             {
                                 var cutPossition = CutPosition.None;
-                                var cutPositionPlane = element.BP.FindPlaneByNormal((-lenghtDir), out cutPossition);
+                                var cutPositionPlane = element.BP.FindPlaneByNormal((-lenghtDir), ref cutPossition);
                                 var originSidePossition = CutPosition.None;
-                                var referevceSide = element.BP.FindPlaneByNormal(normalPlaneDir, out originSidePossition);
+                                var referevceSide = element.BP.FindPlaneByNormal(normalPlaneDir, ref originSidePossition);
                                 if (cutPositionPlane != null
                                     && cutPossition != CutPosition.None)
                                 {
@@ -97,7 +97,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                                         if (originSidePossition == CutPosition.Left)
                                             cut.Angle *= -1;
                                         cut.Bevel = cutPositionPlane.Normal.Negate().GetAngleOnPlane(lenghtDir, referevceSide, true, true, false);
-                                        var rightAngle = AngleUtils.GetAngleOnPlane(element.BP.Right.Normal, lenghtDir, leftSidePlane.Normal, editAngleToInstallationDegrees: false, checkContraDirection: true, doNotCalcualteAnglesGreaterThanPi: true);
+                                        var rightAngle = AngleUtils.GetAngleOnPlane(element.BP.Right.Normal, lenghtDir, leftSidePlane.Normal, returnMin: true, return0if180: true);
                                         // Angles above 90 degrees are wrapped to negative, so 3π/4
                                         // becomes 3π/4 − 2π = −5π/4.
                                         if (rightAngle > Math.PI / 2)
@@ -154,9 +154,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                                                 cut.InsertionPoint = loctionPoint;
                                                 cut.DistanceFromStart1 = CutParsingHelperUtils.DistanceFromStart(loctionPoint, element.BP.StartPlaneForDistance);
                                                 cut.DistanceFromReferenceSide = loctionPoint.DistanceTo(ProjectionUtils.PointProjectionOnPlane(rightSidePlane, loctionPoint));
-                                                cut.Angle = AngleUtils.GetAngleOnPlane(lenghtDir, leftSidePlane.Normal, referenceSide.Normal, editAngleToInstallationDegrees: false, checkContraDirection: false, doNotCalcualteAnglesGreaterThanPi: false);
+                                                cut.Angle = AngleUtils.GetAngleOnPlane(lenghtDir, leftSidePlane.Normal, referenceSide.Normal);
                                                 cut.Bevel = 0;
-                                                var rightAngle = AngleUtils.GetAngleOnPlane(element.BP.Right.Normal, lenghtDir, leftSidePlane.Normal, editAngleToInstallationDegrees: false, checkContraDirection: true, doNotCalcualteAnglesGreaterThanPi: false);
+                                                var rightAngle = AngleUtils.GetAngleOnPlane(element.BP.Right.Normal, lenghtDir, leftSidePlane.Normal, return0if180: true);
                                                 if (rightAngle > Math.PI / 2)
                                                     rightAngle -= Math.PI * 2;
                                                 cut.RotationAngle = rightAngle;

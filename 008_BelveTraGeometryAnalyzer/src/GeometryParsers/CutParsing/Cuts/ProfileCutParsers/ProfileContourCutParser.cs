@@ -108,7 +108,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.ProfileCutPa
                         // Continues only when the outlines on both faces span the same length
                         // along the beam, within the given tolerance. Otherwise the method returns
                         // null.
-                        if (cutFacePoints[0].DistanceTo(cutFacePoints.LastOrDefault()).IsDoublesEqualWithTolerance(cutFaceOpPoints[0].DistanceTo(cutFaceOpPoints.LastOrDefault()), 0.016404199475065617))
+                        if (cutFacePoints[0].DistanceTo(cutFacePoints.LastOrDefault()).IsDoublesEqual(cutFaceOpPoints[0].DistanceTo(cutFaceOpPoints.LastOrDefault()), 0.016404199475065617))
                         {
                             double cutSideDepth = 0, cutSideOpDepth = 0;
                             // Depth is a sum of point distances, not an average, so the number of

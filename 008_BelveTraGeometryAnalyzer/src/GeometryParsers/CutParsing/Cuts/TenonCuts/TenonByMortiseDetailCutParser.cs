@@ -511,8 +511,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                                                     beamM.BP.StartPlaneForDistance, true);
                                                 seatCut.DistanceFromReferenceSide = mdp.DistanceTo(rightSidePlane);
                                                 seatCut.Angle = mpsV.GetAngleOnPlane(
-                                                    rightSidePlane.Normal, leftPlane.Normal,
-                                                    stayInPlane: true);
+                                                    rightSidePlane.Normal, leftPlane.Normal);
                                                 seatCut.Bevel = 0;
                                                 seatCut.RotationAngle = 0;
                                                 results.Add(seatCut);
@@ -600,8 +599,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                                                         beamM.BP.StartPlaneForDistance, true);
                                                     seatCut1.DistanceFromReferenceSide = mdp1.DistanceTo(rightSidePlane);
                                                     seatCut1.Angle = mpsV.GetAngleOnPlane(
-                                                        rightSidePlane.Normal, leftPlane.Normal,
-                                                        stayInPlane: true);
+                                                        rightSidePlane.Normal, leftPlane.Normal);
                                                     seatCut1.Bevel = 0;
                                                     seatCut1.RotationAngle = 0;
                                                     results.Add(seatCut1);
@@ -648,8 +646,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                                                         plane_ = rightSidePlane;
                                                     }
                                                     seatCut2.RotationAngle = fenceSide.Normal.GetAngleOnPlane(
-                                                        baseFace.N, plane_,
-                                                        stayInPlane: true);
+                                                        baseFace.N, plane_);
                                                     // Folds the rotation into (-π, π], so that 270° is
                                                     // reported as -90°.
                                                     if (seatCut2.RotationAngle > Math.PI)

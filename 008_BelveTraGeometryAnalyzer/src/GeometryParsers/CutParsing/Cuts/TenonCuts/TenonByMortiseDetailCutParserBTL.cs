@@ -591,8 +591,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                                                             Plane extraLSidPlBt = null;
                                                             beamM.BP.FindLeftRightSidePlanesForCutPossition(
                                                                 extraSidePlForShoulderBt, 
-                                                                out extraLSidPlBt, 
-                                                                out extraRSidPlBt);
+                                                                ref extraLSidPlBt, 
+                                                                ref extraRSidPlBt);
 
                                                             if (extraRSidPlBt != null && extraLSidPlBt != null)
                                                             {

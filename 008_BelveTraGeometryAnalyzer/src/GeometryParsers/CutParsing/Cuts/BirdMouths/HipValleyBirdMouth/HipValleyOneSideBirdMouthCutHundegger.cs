@@ -1,11 +1,13 @@
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
 using BelveTra.GeometryAnalyzer.GeometryParsers.Cuts;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Utilities;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using static System.Math;
@@ -179,7 +181,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.BirdMouths.H
                         if (!CutParsingHelperUtils.IsLineIntersectingAnyFaceNotOnEdge(connectionEdgeUnbound, beam.Faces))
                         {
                             // определения плоскости импоста
-                            var intersectigPlanesByConnectioEdge = beam.BP.FindIntersectingPlanes(connectionEdgeUnbound, withThreeAndTwoPoints: true, withOneByTwoPoints: true);
+                            var intersectigPlanesByConnectioEdge = beam.BP.FindIntersectingPlanes(connectionEdgeUnbound, true, true);
 
                             // плоскости должны быть параллельно друг другу
                             if (intersectigPlanesByConnectioEdge.Count == 2 && intersectigPlanesByConnectioEdge[0].Item2.Normal.IsTwoPointsEqualByDoubleComparison(intersectigPlanesByConnectioEdge[1].Item2.Normal.Negate(), 0.0001))
@@ -204,14 +206,14 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.BirdMouths.H
                                 var lin3 = LineUtils.NewLineBound(cut.CutFaces[0].C, cut.CutFaces[0].C + vonCopFliL * 1000000);
                                 var lin4 = LineUtils.NewLineBound(cut.CutFaces[1].C, cut.CutFaces[1].C + vonCopFliR * 1000000);
 
-                                var iL1 = beam.BP.FindIntersectingPlanes(lin1, withThreeAndTwoPoints: true, withOneByTwoPoints: true);
-                                var iL2 = beam.BP.FindIntersectingPlanes(lin2, withThreeAndTwoPoints: true, withOneByTwoPoints: true);
+                                var iL1 = beam.BP.FindIntersectingPlanes(lin1, true, true);
+                                var iL2 = beam.BP.FindIntersectingPlanes(lin2, true, true);
 
-                                iL1.AddRange(beam.BP.FindIntersectingPlanes(lin3, withThreeAndTwoPoints: true, withOneByTwoPoints: true));
-                                iL2.AddRange(beam.BP.FindIntersectingPlanes(lin4, withThreeAndTwoPoints: true, withOneByTwoPoints: true));
+                                iL1.AddRange(beam.BP.FindIntersectingPlanes(lin3, true, true));
+                                iL2.AddRange(beam.BP.FindIntersectingPlanes(lin4, true, true));
 
-                                var iL1V = beam.BP.FindIntersectingPlanes(lin3, withThreeAndTwoPoints: true, withOneByTwoPoints: true);
-                                var iL2V = beam.BP.FindIntersectingPlanes(lin4, withThreeAndTwoPoints: true, withOneByTwoPoints: true);
+                                var iL1V = beam.BP.FindIntersectingPlanes(lin3, true, true);
+                                var iL2V = beam.BP.FindIntersectingPlanes(lin4, true, true);
                                 if (iL1.Count > 0 && iL2.Count > 0)
                                 {
                                     // Left and right hits are removed, so only another beam plane

@@ -47,11 +47,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts.
                     cuttingElement != null &&
                     IsDovetailMortiseAlongSideCutElement(cuttingElement) == true)
                 {
-                    double cutWidth = cuttingElement.GetTypeElement().GetParameter("t").GetValueAsDoubleNotNullable();
+                    double cutWidth = cuttingElement.GetTypeElement().GetParameter("t").GetParameterValueAsDoubleNotNullable();
                     // Half of the type's CNC Depth is used as the cut depth, so a CNC Depth of 40
                     // gives a depth of 20.
-                    double cutDepth = cuttingElement.GetTypeElement().GetParameter("CNC Depth").GetValueAsDoubleNotNullable() / 2;
-                    double cutLength = cuttingElement.GetParameter("CNC Length").GetValueAsDoubleNotNullable();
+                    double cutDepth = cuttingElement.GetTypeElement().GetParameter("CNC Depth").GetParameterValueAsDoubleNotNullable() / 2;
+                    double cutLength = cuttingElement.GetParameter("CNC Length").GetParameterValueAsDoubleNotNullable();
 
                     // A zero width, depth or length means the family is not dimensioned, so no cut
                     // is reported.
@@ -91,8 +91,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts.
 
                                     CutPosition ketPossition = element.BP.FindPositionByNormal(normalPlane1.Normal);
 
-                                    if (ketPossition == CutPosition.Top ||
-                                        ketPossition == CutPosition.Bottom ||
+                                    if (ketPossition == CutPosition.FenceSide ||
+                                        ketPossition == CutPosition.FenceOpSide ||
                                         ketPossition == CutPosition.Left ||
                                         ketPossition == CutPosition.Right)
                                     {
@@ -158,7 +158,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts.
                                             else
                                             {
                                                 Plane es = element.BP.GetBoundingPlaneByPosition(ketPossition);
-                                                angle = rp.Normal.GetAngleOnPlane(locationLineVector, es, includeRotationCorrection: true);
+                                                angle = rp.Normal.GetAngleOnPlane(locationLineVector, es);
                                             }
 
                                             DovetailMortise dv = new DovetailMortise();
