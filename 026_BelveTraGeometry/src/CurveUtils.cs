@@ -799,12 +799,12 @@ namespace BelveTra.Geometry
             return currentCurves;
         }
 
+        public static XYZ GetEndPoint(Curve curve, bool start) => GetEndPoint(curve, start ? 0 : 1);
+
         /// <summary>
         /// Returns null for a null or unbound curve, and for an index the API rejects, instead of
         /// throwing.
         /// </summary>
-        public static XYZ GetEndPoint(Curve curve, bool start) => GetEndPoint(curve, start ? 0 : 1);
-
         public static XYZ GetEndPoint(Curve curve, int index)
         {
             try
@@ -1625,13 +1625,13 @@ namespace BelveTra.Geometry
             return false;
         }
 
+        public static List<XYZ> GetPointsOfCurves(this Curve curve) => GetPointsOfCurves(new List<Curve> { curve });
+
         /// <summary>
         /// A spline contributes all its control points only when asked and when it has any;
         /// otherwise it gives its ends, plus its middle when requested. Unbound arcs give
         /// tessellated points, and other unbound curves give null entries.
         /// </summary>
-        public static List<XYZ> GetPointsOfCurves(this Curve curve) => GetPointsOfCurves(new List<Curve> { curve });
-
         public static List<XYZ> GetPointsOfCurves(this List<Curve> curves, bool includeMidPointOfArc = false, bool distinct = false, bool includeAllHermitSplineControlPoints = false, bool includeMidPoint = false)
         {
             var result = new List<XYZ>();

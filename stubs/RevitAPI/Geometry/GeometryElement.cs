@@ -145,7 +145,8 @@ namespace Autodesk.Revit.DB
             return new Solid(faces);
         }
 
-        private static PlanarFace Polygon(List<XYZ> pts) =>
+        /// <summary>A planar face bounded by the closed polygon through the points, in their order.</summary>
+        internal static PlanarFace Polygon(List<XYZ> pts) =>
             new PlanarFace(new List<CurveLoop> { CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Count])).ToList()) });
     }
 
@@ -189,13 +190,10 @@ namespace Autodesk.Revit.DB
                 new PlanarFace(loops.Select(l => { var c = CurveLoop.CreateViaCopy(l); c.Flip(); return c; }).ToList()),
                 new PlanarFace(loops.Select(l => CurveLoop.CreateViaTransform(l, shift)).ToList()),
             };
+            var h = d * extrusionDist;
             foreach (var pts in loops.SelectMany(l => l).Select(c => c.Tessellate()))
                 for (int k = 0; k + 1 < pts.Count; k++)
-            {
-                XYZ p0 = pts[k], p1 = pts[k + 1], h = d * extrusionDist;
-                faces.Add(new PlanarFace(new List<CurveLoop> { CurveLoop.Create(new List<Curve>
-                    { Line.CreateBound(p0, p1), Line.CreateBound(p1, p1 + h), Line.CreateBound(p1 + h, p0 + h), Line.CreateBound(p0 + h, p0) }) }));
-            }
+                    faces.Add(BooleanOperationsUtils.Polygon(new List<XYZ> { pts[k], pts[k + 1], pts[k + 1] + h, pts[k] + h }));
             return new Solid(faces);
         }
     }
