@@ -148,7 +148,7 @@ namespace BelveTra.ElementExtentions
 		/// Pagrindinio elemento nuosaka, kadangi i
 		/// </summary>
 		public Element Element => _Element;
-		public Level LevelObject => _levelObject;
+		public Level LevelObject { get => _levelObject; protected set => _levelObject = value; }
 		public Document ElementDocument => elementDocument;
 
 		public Element HostElement

@@ -26,6 +26,8 @@ namespace BelveTra.ElementExtentions
         public bool IsReadOnly { get; set; }
         public string Value { get; set; }
         public double ApiValueDouble { get; set; }
+        /// <summary>Extra settings kept with the parameter, such as whether its column shows a total.</summary>
+        public List<StorageClasses.KeyValue> KeyValueList { get; set; }
 
         public ParameterInfo() { }
 

@@ -14,7 +14,7 @@ namespace BelveTra.ElementUtils
     using BelveTra.ElementUtils.GeometryUtils;
     using BelveTra.Utilities.Comparers;
 
-    public class BeamUtils
+    public static class BeamUtils
     {
         /// <summary>
         /// End indices 0 and 1 are the start and end of the framing element. A failure at one end
@@ -94,7 +94,7 @@ namespace BelveTra.ElementUtils
             return oParam;
         }
 
-        public static bool isBeam(FamilyInstance beam)
+        public static bool isBeam(this FamilyInstance beam)
         {
             if (beam.Location == null)
             {
@@ -156,7 +156,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static double Angle(FamilyInstance oBeam1, FamilyInstance oBeam2)
+        public static double Angle(this FamilyInstance oBeam1, FamilyInstance oBeam2)
         {
             Curve curve1 = LocationUtils.GetLocationCurveCurve(oBeam1);
             Curve curve2 = LocationUtils.GetLocationCurveCurve(oBeam2);
@@ -168,7 +168,7 @@ namespace BelveTra.ElementUtils
         /// Instance parameters take priority over type parameters, in the order h, d, H, D. This is
         /// a different order from the private GetBeamH overload.
         /// </summary>
-        public static double GetBeamH(Element oBeam)
+        public static double GetBeamH(this Element oBeam)
         {
             try
             {
@@ -1344,7 +1344,7 @@ namespace BelveTra.ElementUtils
         /// Returns the larger visible dimension. When GetBeamTransformedWay reports the section as
         /// turned, the roles of width and height are swapped.
         /// </summary>
-        public static double GetBeamBTransformed(Element oBeam)
+        public static double GetBeamBTransformed(this Element oBeam)
         {
             double biggerValue = 0;
             bool isNotTransformed = GetBeamTransformedWay(oBeam);
@@ -2794,7 +2794,7 @@ namespace BelveTra.ElementUtils
         /// Returns true when a cut is possible, despite the name. Both elements must be non-null
         /// and pass the solid-cut checks. Exceptions give false.
         /// </summary>
-        public static bool CantCutSolids(Element elementToBeCut, Element cuttingElement)
+        public static bool CantCutSolids(this Element elementToBeCut, Element cuttingElement)
         {
             CutFailureReason cutFailureReason;
             bool result;
@@ -2815,7 +2815,7 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// Also returns true when a void cut is possible.
         /// </summary>
-        public static bool CantCutVoids(Element elementToBeCut, Element cuttingElement)
+        public static bool CantCutVoids(this Element elementToBeCut, Element cuttingElement)
         {
             bool result;
             try

@@ -746,7 +746,7 @@ namespace BelveTra.ElementUtils
         /// This is a stricter set than GetAllModelCategories. It requires bindable, non-tag
         /// categories that are shown in the UI.
         /// </summary>
-        public static IEnumerable<BuiltInCategory> GetAllModelCategoriesApi(Document doc)
+        public static IEnumerable<BuiltInCategory> GetAllModelCategoriesApi(this Document doc)
         {
             foreach (Category c in doc.Settings.Categories)
             {

@@ -127,6 +127,14 @@ namespace BelveTra.ElementUtils
         public static FamilySymbol GetFamilySymbolBySymbolNameFamilyNameAndCategory(Document doc, string symbolName, string familyName, Category category) =>
             GetElementTypes<FamilySymbol>(doc).FirstOrDefault(s => s.Name == symbolName && s.FamilyName == familyName && s.Category?.Id == category?.Id);
 
+        public static FamilySymbol GetFamilySymbolBySymbolNameAndFamilyName(this Document doc, string symbolName, string familyName) =>
+            GetElementTypes<FamilySymbol>(doc).FirstOrDefault(s => s.Name == symbolName && s.FamilyName == familyName);
+
+        /// <summary>The line styles: graphics styles of the subcategories of Lines.</summary>
+        public static List<GraphicsStyle> GetLineStyles(Document doc) =>
+            new FilteredElementCollector(doc).OfClass(typeof(GraphicsStyle)).Cast<GraphicsStyle>()
+                .Where(g => g.GraphicsStyleCategory?.Parent?.Id.IntegerValue == (int)BuiltInCategory.OST_Lines).ToList();
+
         #endregion
     }
 }

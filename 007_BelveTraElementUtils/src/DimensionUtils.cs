@@ -289,7 +289,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static bool HasMinusSegments(Dimension dimension)
+        public static bool HasMinusSegments(this Dimension dimension)
         {
             try
             {

@@ -107,7 +107,7 @@ namespace BelveTra.ElementUtils
         /// An element is linked when its owning document's path differs from the project's path; a
         /// null element, or any exception, gives false.
         /// </summary>
-        public static bool IsElementLinked(Element element, Document projectDocument)
+        public static bool IsElementLinked(this Element element, Document projectDocument)
         {
             try
             {
@@ -219,7 +219,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="document"></param>
         /// <returns></returns>
-        public static List<Element> GetLinkedDocumentsInstances(Document document)
+        public static List<Element> GetLinkedDocumentsInstances(this Document document)
         {
             FilteredElementCollector allLinkedModel =
                 new FilteredElementCollector(document);

@@ -43,7 +43,7 @@ namespace BelveTra.ElementUtils
 			return null;
 		}
 
-		public static FamilyHostingBehavior GetFamilyHostingBehavior(FamilySymbol familySymbol)
+		public static FamilyHostingBehavior GetFamilyHostingBehavior(this FamilySymbol familySymbol)
 		{
 			FamilyHostingBehavior fhb = FamilyHostingBehavior.None;
 			try

@@ -16,10 +16,13 @@ namespace BelveTra.ElementUtils
         Finish1,
         Roof,
         ValleySlope,
+        WallCoreCenterline,
         /// <summary>
         /// Other name of Undifiend.
         /// </summary>
         None = Undifiend,
+        Undefined = Undifiend,
+        Kein = Undifiend,
         /// <summary>
         /// Other name of Roof.
         /// </summary>

@@ -527,7 +527,7 @@ namespace BelveTra.ElementUtils
         /// Returns levels in collector order, unsorted. A null document gives an empty list, never
         /// null.
         /// </summary>
-        public static List<Level> GetAllLevels(Document document)
+        public static List<Level> GetAllLevels(this Document document)
         {
             List<Level> levels = new List<Level>();
             if (document != null)

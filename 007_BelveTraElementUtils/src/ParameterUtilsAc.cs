@@ -228,7 +228,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="oParameter"></param>
         /// <returns></returns>
-        public static bool IsParameterValid(Parameter oParameter)
+        public static bool IsParameterValid(this Parameter oParameter)
         {
             if (oParameter != null)
             {
@@ -277,7 +277,7 @@ namespace BelveTra.ElementUtils
         /// <param name="element"></param>
         /// <param name="parameterName"></param>
         /// <returns>Returns NULL if no parameter is found.</returns>
-        public static Parameter GetTypeParameter(Element element, string parameterName)
+        public static Parameter GetTypeParameter(this Element element, string parameterName)
         {
             try
             {
@@ -572,7 +572,7 @@ namespace BelveTra.ElementUtils
             return GetParameterValueAsElement(element.Document, p);
         }
 
-        public static ElementId GetParameterValueAsElementId(Element element, BuiltInParameter oBuiltInParameter)
+        public static ElementId GetParameterValueAsElementId(this Element element, BuiltInParameter oBuiltInParameter)
         {
             try
             {
@@ -759,7 +759,7 @@ namespace BelveTra.ElementUtils
             return 0;
         }
 
-        public static int GetParameterValueAsInteger(Element element, BuiltInParameter builtInParameter, int defaultValue)
+        public static int GetParameterValueAsInteger(this Element element, BuiltInParameter builtInParameter, int defaultValue)
         {
             try
             {
@@ -790,7 +790,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool GetParameterValueAsBooleanNotNullableInstanceOrType(Element oElement, string name)
+        public static bool GetParameterValueAsBooleanNotNullableInstanceOrType(this Element oElement, string name)
         {
             try
             {
@@ -1421,7 +1421,7 @@ namespace BelveTra.ElementUtils
                 return false;
         }
 
-        public static bool SetParameterValue(Element element, string parameterName, double value)
+        public static bool SetParameterValue(this Element element, string parameterName, double value)
         {
             Parameter p = GetParameter(element, parameterName);
 
@@ -2202,7 +2202,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static object GetValue(Element elem, string name, string alternativeName)
+        public static object GetValue(this Element elem, string name, string alternativeName)
         {
             Parameter p = GetParameter(elem, name, alternativeName);
 
@@ -2268,7 +2268,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="element"></param>
         /// <param name="parameters"></param>
-        public static void SetParameterValues(Element element, Dictionary<string, object> parameters)
+        public static void SetParameterValues(this Element element, Dictionary<string, object> parameters)
         {
             foreach (KeyValuePair<string, object> parametername in parameters)
             {

@@ -20,6 +20,8 @@ namespace BelveTra.ElementUtils
         SlopeChangeLine = 128,
         /// <summary>Edge on the side of a valley slope face.</summary>
         Rake = 256,
+        Sash = 512,
+        Angle = 1024,
         /// <summary>Other names of Hip, Valley, Ridge, Trimer and Rafter.</summary>
         HipRafter = Hip,
         ValleyRafter = Valley,

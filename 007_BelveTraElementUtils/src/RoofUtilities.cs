@@ -333,6 +333,11 @@ namespace BelveTra.ElementUtils
         }
 
         /// <summary>All model curves of the roof's profiles, profile after profile.</summary>
+        public static List<ModelCurve> ToList(this ModelCurveArray curves)
+        {
+            return curves.Cast<ModelCurve>().ToList();
+        }
+
         public static List<ModelCurve> ToList(this ModelCurveArrArray profiles)
         {
             return profiles.Cast<ModelCurveArray>().SelectMany(x => x.Cast<ModelCurve>()).ToList();

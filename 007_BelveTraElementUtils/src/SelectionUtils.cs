@@ -124,6 +124,13 @@ el.Category.Id != ElementId.InvalidElementId
             return selectionSetElements;
         }
         /// <summary>
+        /// Selected elements of the allowed categories. The selection holds elements of the
+        /// document itself only, so with useLinked no linked element can come from it either.
+        /// </summary>
+        public static List<Element> GetElementsFromSelection(UIDocument activeUiDocument, bool useLinked, ICollection<int> allowedBuiltInCategories) =>
+            GetElementsFromSelection(activeUiDocument, allowedBuiltInCategories);
+
+        /// <summary>
         /// Keeps only elements the filter allows. A filter that throws leaves the list as it stood
         /// at that point.
         /// </summary>

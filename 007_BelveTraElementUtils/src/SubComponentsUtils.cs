@@ -285,7 +285,7 @@ namespace BelveTra.ElementUtils
         /// it has no owner, and null when the argument is null or the owner is not a
         /// FamilyInstance.
         /// </summary>
-        public static FamilyInstance GetSuperComponentFromElement(FamilyInstance familyInstance)
+        public static FamilyInstance GetSuperComponentFromElement(this FamilyInstance familyInstance)
         {
 
             try

@@ -12,7 +12,7 @@ namespace BelveTra.ElementUtils
     /// Wrappers over ElementTransformUtils and LinearArray that swallow exceptions, so callers see
     /// failure only as a false or null return or as no change.
     /// </summary>
-    public class TransformationUtils
+    public static class TransformationUtils
     {
         public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle, bool regenerate)
         {
@@ -27,7 +27,7 @@ namespace BelveTra.ElementUtils
             {
             }
         }
-        public static void RotateElement(Element elementToRotate, Line axis, double angle, bool regenerate)
+        public static void RotateElement(this Element elementToRotate, Line axis, double angle, bool regenerate = true)
         {
             try
             {
@@ -124,7 +124,7 @@ namespace BelveTra.ElementUtils
             }
             catch (Exception) { }
         }
-        public static bool MoveElement(Element element, XYZ translation, bool regenerate)
+        public static bool MoveElement(this Element element, XYZ translation, bool regenerate)
         {
             try
             {

@@ -16,7 +16,7 @@ namespace BelveTra.ElementUtils
 	/// Static helpers for truss members, joints, member types and flange sizes; most methods
 	/// swallow exceptions and return an empty, null, false or default result instead of throwing.
 	/// </summary>
-	public class TrussUtils
+	public static class TrussUtils
 	{
 
 		#region Get/Set Truss Member Types
@@ -82,7 +82,7 @@ namespace BelveTra.ElementUtils
 			return nonZeroVolumeAllMembers;
 		}
 
-		public static void GetTrussMembers(Autodesk.Revit.DB.Structure.Truss truss, ref List<Autodesk.Revit.DB.FamilyInstance> allMembers, ref List<Autodesk.Revit.DB.FamilyInstance> nonZeroVolumeAllMembers, ref List<Autodesk.Revit.DB.FamilyInstance> nonZeroVolumeChords, ref List<int> nonZeroVolumeChordsIds, ref List<Autodesk.Revit.DB.FamilyInstance> nonZeroVolumeWebs)
+		public static void GetTrussMembers(this Autodesk.Revit.DB.Structure.Truss truss, ref List<Autodesk.Revit.DB.FamilyInstance> allMembers, ref List<Autodesk.Revit.DB.FamilyInstance> nonZeroVolumeAllMembers, ref List<Autodesk.Revit.DB.FamilyInstance> nonZeroVolumeChords, ref List<int> nonZeroVolumeChordsIds, ref List<Autodesk.Revit.DB.FamilyInstance> nonZeroVolumeWebs)
 		{
 			// Every output is reassigned, so any lists passed in are dropped rather than filled.
 			allMembers = new List<Autodesk.Revit.DB.FamilyInstance>();
@@ -185,7 +185,7 @@ namespace BelveTra.ElementUtils
 			return false;
 		}
 
-		public static bool IsMetalTrussByMetalTrussParam(Autodesk.Revit.DB.Structure.TrussType trussType)
+		public static bool IsMetalTrussByMetalTrussParam(this Autodesk.Revit.DB.Structure.TrussType trussType)
 		{
 			bool toRet = false;
 			try
@@ -416,7 +416,7 @@ namespace BelveTra.ElementUtils
 		/// </summary>
 		/// <param name="truss"></param>
 		/// <returns></returns>
-		public static Plane GetTrussLocationLinePlane(Truss truss)
+		public static Plane GetTrussLocationLinePlane(this Truss truss)
 		{
 			Line trussLocationLine = truss.GetLocationCurveLine();
 			// The plane passes through the start point of the location line, with a normal

@@ -11,7 +11,7 @@ using UIDocument = Autodesk.Revit.UI.UIDocument;
 
 namespace BelveTra.ElementUtils
 {
-    public class WallUtilities
+    public static class WallUtilities
     {
         /// <summary>
         /// Both branches return Orientation, so Flipped has no effect on the result. Null is
@@ -171,7 +171,7 @@ namespace BelveTra.ElementUtils
         /// location curve is written back, so this needs an open transaction. Returns the new end
         /// point, or null when the distance is zero or the wall has no location curve.
         /// </summary>
-        public static XYZ MakeWallShorter(Wall wall, int wallEnd, double distanceToShorthenInFeet)
+        public static XYZ MakeWallShorter(this Wall wall, int wallEnd, double distanceToShorthenInFeet)
         {
             if (!DoubleUtilities.IsDoublesEqual(distanceToShorthenInFeet, 0))
             {
@@ -196,7 +196,7 @@ namespace BelveTra.ElementUtils
         /// This is the mirror of MakeWallShorter with positive extensions, but there is no zero
         /// check, so a zero distance still rewrites the curve.
         /// </summary>
-        public static XYZ MakeWallLonger(Wall wall, int wallEnd, double distanceToLenthenInFeet)
+        public static XYZ MakeWallLonger(this Wall wall, int wallEnd, double distanceToLenthenInFeet)
         {
             LocationCurve lc = wall.GetLocationCurve();
             if (lc != null)
@@ -211,7 +211,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static XYZ GetWallEndPoint(Wall w, int endPoint)
+        public static XYZ GetWallEndPoint(this Wall w, int endPoint)
         {
             LocationCurve lc = w.GetLocationCurve();
             if (lc != null)
@@ -226,7 +226,7 @@ namespace BelveTra.ElementUtils
         /// The first planar face found becomes sidePlane0 and each later one overwrites sidePlane1.
         /// A planar side is not found, its plane stays null.
         /// </summary>
-        public static void GetWallSideFacesPlanes(Wall wall, out Plane sidePlane0, out Plane sidePlane1)
+        public static void GetWallSideFacesPlanes(this Wall wall, out Plane sidePlane0, out Plane sidePlane1)
         {
             sidePlane0 = null;
             sidePlane1 = null;
@@ -364,7 +364,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static void DisallowWallJoinAtEnd(Wall wall, WallUtils.WallEndType endType)
+        public static void DisallowWallJoinAtEnd(this Wall wall, WallUtils.WallEndType endType)
         {
             if (WallUtilities.IsWallEndValid(endType))
             {
@@ -372,7 +372,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static void AllowWallJoinAtEnd(Wall wall, WallUtils.WallEndType endType)
+        public static void AllowWallJoinAtEnd(this Wall wall, WallUtils.WallEndType endType)
         {
             if (WallUtilities.IsWallEndValid(endType))
             {

@@ -2,7 +2,6 @@ namespace BelveTra.Revit.Extentions
 {
     using System;
     using System.Windows;
-    using BelveTra.Revit.NetworkLicense.LicenseManagement.Models;
     using BelveTra.Utilities;
 
     public class InstallationTypeManager

@@ -1,5 +1,5 @@
 using BelveTra.SplitExtentions.Enums;
-using BelveTra.Utilities;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 using System.ComponentModel;
 using System.Xml.Serialization;
 

@@ -22,6 +22,20 @@ namespace BelveTra.Utilities
         public static List<DataGridViewRow> GetDataGridViewRows(DataGridView dataGridView)
             => dataGridView.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).ToList();
 
+        /// <summary>
+        /// A click on a combo box cell opens its list at once instead of only selecting the cell.
+        /// </summary>
+        public static void DataGridViewComboBox_CellClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (!(sender is DataGridView dataGridView) || e.RowIndex < 0 || e.ColumnIndex < 0)
+                return;
+            if (!(dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex] is DataGridViewComboBoxCell))
+                return;
+            dataGridView.BeginEdit(true);
+            if (dataGridView.EditingControl is ComboBox comboBox)
+                comboBox.DroppedDown = true;
+        }
+
         public static List<string> GetSelectedColumnsNames(DataGridView dataGridView)
             => dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(c => c.OwningColumn.Name).Distinct().ToList();
 

@@ -249,7 +249,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// Only straight location curves are measured; any other element gives 0.
         /// </summary>
-        public static double GetAngleWithPlain(Element element, Plane plane)
+        public static double GetAngleWithPlain(this Element element, Plane plane)
         {
             Line location = LocationUtils.GetLocationCurveCurve(element) as Line;
             if (location != null)
@@ -361,7 +361,7 @@ namespace BelveTra.Geometry
             }
         }
 
-        public static double SlopeAngle(Curve curve)
+        public static double SlopeAngle(this Curve curve)
         {
             XYZ direction = CurveUtils.GetEndPoint(curve, 1) - CurveUtils.GetEndPoint(curve, 0);
             return SlopeAngle(direction);

@@ -29,6 +29,30 @@ namespace BelveTra.Geometry {
         }
 
         /// <summary>
+        /// The other elements of the element's document whose bounding boxes meet its bounding
+        /// box; with onlyNotElementTypes, element types are left out.
+        /// </summary>
+        public static List<Element> GetElementsByBoundingBoxXYZ( this Element element, bool onlyNotElementTypes ) {
+            var outline = element.GetOutline();
+            if ( outline == null ) {
+                return new List<Element>();
+            }
+            var collector = new FilteredElementCollector( element.Document );
+            IEnumerable<Element> candidates = onlyNotElementTypes ? collector.WhereElementIsNotElementType() : collector.WhereElementIsElementType().Concat( new FilteredElementCollector( element.Document ).WhereElementIsNotElementType() );
+            return candidates
+                .Where( e => e.Id != element.Id )
+                .Where( e => e.get_BoundingBox( null ) is BoundingBoxXYZ box && outline.Intersects( new Outline( box.Min, box.Max ), 0 ) )
+                .ToList();
+        }
+
+        /// <summary>Elevations of the bottom face, the middle and the top face of a box, in model coordinates.</summary>
+        public static double Calc_BottomFaceZ( this BoundingBoxXYZ box ) => box.Transform.OfPoint( box.Min ).Z;
+
+        public static double Calc_TopFaceZ( this BoundingBoxXYZ box ) => box.Transform.OfPoint( box.Max ).Z;
+
+        public static double Calc_CenterZ( this BoundingBoxXYZ box ) => ( box.Calc_BottomFaceZ() + box.Calc_TopFaceZ() ) / 2;
+
+        /// <summary>
         /// Return Revit outline from given <paramref name="boundingBox"/>.
         /// </summary>
         public static Outline GetOutline( this BoundingBoxXYZ boundingBox ) {
@@ -47,7 +71,7 @@ namespace BelveTra.Geometry {
         /// Return Revit outline from given <paramref name="element"/>.
         /// <para>Based on <see cref="Element.get_BoundingBox(View)"/></para>
         /// </summary>
-        public static Outline GetOutline( Element element ) {
+        public static Outline GetOutline( this Element element ) {
             return GetOutline( GetBoundingBox( element ) );
         }
 

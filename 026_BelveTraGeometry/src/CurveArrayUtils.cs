@@ -150,7 +150,7 @@ namespace BelveTra.Geometry
         public static CurveArray GetCurveArray(List<Curve> curves) => ConvertToArray(curves);
 
         /// <summary>End points of the curves (and middles of arcs), each once when distinct.</summary>
-        public static List<XYZ> GetAllPoints(List<Curve> curves, bool includeMidPointOfArc = false, bool distinct = false)
+        public static List<XYZ> GetAllPoints(this List<Curve> curves, bool includeMidPointOfArc = false, bool distinct = false)
         {
             var points = new List<XYZ>();
             foreach (var c in curves.Where(c => c.IsBound))

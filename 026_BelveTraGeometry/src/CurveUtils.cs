@@ -53,7 +53,7 @@ namespace BelveTra.Geometry
         /// = 2·r·sin(s / (2r)). Example: r = 10 and s = 10.472 give an angle of 1.047 rad and a
         /// chord of 10.
         /// </summary>
-        public static double GetLinearDistanceFromArDistance(Arc arc, double arcDistance)
+        public static double GetLinearDistanceFromArDistance(this Arc arc, double arcDistance)
         {
             var angle = arcDistance / arc.Radius;
             var pi = Math.PI;
@@ -69,7 +69,7 @@ namespace BelveTra.Geometry
         /// the arc's own radius. Example: r = 10, arcRadiusOffset = 2 and offset = 12 give an angle
         /// of 1 rad and a result of 10.
         /// </summary>
-        public static double GetDistanceOnArc(this Arc arc, double offset, double arcRadiusOffset)
+        public static double GetDistanceOnArc(this Arc arc, double offset, double arcRadiusOffset = 0)
         {
             var pi = 3.14159265358979;
             var angle = offset / (arc.Radius + arcRadiusOffset);
@@ -196,7 +196,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// Fows same as GetDistanceOnArc, but in rare cases, when leftP and rightP are equally distant form arc center, it returs stright distance between that points projected on arc plane
         /// </summary>
-        public static double GetDistanceOnArcWithCoincidentError(Arc arc, XYZ leftP, XYZ rightP)
+        public static double GetDistanceOnArcWithCoincidentError(this Arc arc, XYZ leftP, XYZ rightP)
         {
             try
             {
@@ -1069,7 +1069,7 @@ namespace BelveTra.Geometry
         /// are sampled by tessellation, splines by their control points, and anything else by its
         /// ends and middle.
         /// </summary>
-        public static bool IsOnCurves(Curve curve1, List<Curve> curves, double tolerance = 0.001)
+        public static bool IsOnCurves(this Curve curve1, List<Curve> curves, double tolerance = 0.001)
         {
             try
             {
@@ -1151,12 +1151,12 @@ namespace BelveTra.Geometry
             return arc;
         }
 
-        public static Arc NewArc(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis)
+        public static Arc NewArc(XYZ center, double radius, double startAngle, double endAngle, XYZ xDirection, XYZ yDirection)
         {
             Arc arc = null;
             try
             {
-                arc = Arc.Create(center, radius, startAngle, endAngle, xAxis, yAxis);
+                arc = Arc.Create(center, radius, startAngle, endAngle, xDirection, yDirection);
             }
             catch
             {
@@ -1847,7 +1847,7 @@ namespace BelveTra.Geometry
         /// Stops at the first pair found, in the order curves1 then curves2. Pairs equal in either
         /// direction are never reported.
         /// </summary>
-        public static bool FindConnectedCurves(List<Curve> curves1, List<Curve> curves2, ref Curve curve1, ref Curve curve2)
+        public static bool FindConnectedCurves(this List<Curve> curves1, List<Curve> curves2, ref Curve curve1, ref Curve curve2)
         {
             var curvesWereFound = false;
             try
@@ -1937,7 +1937,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static double GetDistanceOnSurface(Curve curve, XYZ leftP, XYZ rightP)
+        public static double GetDistanceOnSurface(this Curve curve, XYZ leftP, XYZ rightP)
         {
             try
             {
@@ -1951,7 +1951,7 @@ namespace BelveTra.Geometry
             return PointUtils.Get2DDistance(leftP, rightP);
         }
 
-        public static XYZ OffsetPointOnCurve(Curve curve, XYZ point, XYZ direction, double offset)
+        public static XYZ OffsetPointOnCurve(this Curve curve, XYZ point, XYZ direction, double offset)
         {
             try
             {
@@ -2272,7 +2272,7 @@ namespace BelveTra.Geometry
         /// merge their control points; collinear lines span their far ends in c1's direction.
         /// Returns null for any other combination or on failure.
         /// </summary>
-        public static Curve ConnectCurves(Curve c1, Curve c2)
+        public static Curve ConnectCurves(this Curve c1, Curve c2)
         {
             Curve result = null;
             try

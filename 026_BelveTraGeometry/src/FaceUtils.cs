@@ -66,6 +66,17 @@ namespace BelveTra.Geometry
             return solids.SelectMany(GetFacesAll).ToList();
         }
 
+        /// <summary>The faces of the element's solids, or of its instance's symbol solids taken into the model.</summary>
+        public static List<Face> GetFacesInstanceAll(Element element)
+        {
+            GetFacesAll(element, out Transform transform);
+            if (transform == null)
+                return GetFacesAll(element);
+            var geometry = GeometryObjectUtils.GetGeometryElement(element, null, true);
+            return geometry.OfType<GeometryInstance>().SelectMany(i => i.GetSymbolGeometry().OfType<Solid>())
+                .Select(s => SolidUtils.CreateTransformed(s, transform)).SelectMany(GetFacesAll).ToList();
+        }
+
         public static bool HasFaces(Element element) => GetFacesAll(element).Count > 0;
 
         /// <summary>The face the reference points at, with the transform of its element's instance.</summary>
@@ -150,7 +161,7 @@ namespace BelveTra.Geometry
             return c == null || transform == null ? c : transform.OfPoint(c);
         }
 
-        public static XYZ GetMiddlePointOfFace(Face face) => GetFaceCenter(face);
+        public static XYZ GetMiddlePointOfFace(this Face face) => GetFaceCenter(face);
 
         /// <summary>A point inside the face: its centre when that lies on the face, else a point of its edges.</summary>
         public static XYZ GetAnyPointOnFace(Face face)

@@ -23,6 +23,10 @@ namespace BelveTra.Geometry
             return element.get_Geometry(options);
         }
 
+        /// <summary>The geometry under the given options; null options read it as the overload above does.</summary>
+        public static GeometryElement GetGeometryElement(this Element element, Options options) =>
+            options == null ? GetGeometryElement(element, (Autodesk.Revit.Creation.Application)null) : element?.get_Geometry(options);
+
         /// <summary>Solid when the element's geometry holds a solid, Instance when it holds an instance, else Undefined.</summary>
         public static ElementGeometryType GetElementGeometryType(Element element)
         {

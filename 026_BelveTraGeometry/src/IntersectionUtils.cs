@@ -210,6 +210,14 @@ namespace BelveTra.Geometry
         public static XYZ FindIntersectionReal(Line line, List<Curve> curves) =>
             curves.SelectMany(c => GetIntersectPointsReal(line, c)).OrderBy(p => p.DistanceTo(line.Origin)).FirstOrDefault();
 
+        /// <summary>The crossing of the curve with the curves nearest to the curve's start (a line's origin), other than the excluded point.</summary>
+        public static XYZ FindIntersectionReal(this Curve curve, List<Curve> curves, XYZ excludedPoint)
+        {
+            var start = curve is Line line ? line.Origin : curve.GetEndPoint(0);
+            return curves.SelectMany(c => GetIntersectPointsReal(curve, c)).Where(p => excludedPoint == null || !p.IsAlmostEqualTo(excludedPoint))
+                .OrderBy(p => p.DistanceTo(start)).FirstOrDefault();
+        }
+
         private static Curve ProjectOnPlane(Plane plane, Curve curve)
         {
             if (plane == null || !(curve is Line line)) return curve;
@@ -290,6 +298,9 @@ namespace BelveTra.Geometry
             }
             return points;
         }
+
+        public static List<XYZ> FindIntersectionsMethodEPP(Curve curve, Element element, ref List<Face> faces, ref Transform transform, Application app) =>
+            FindIntersectionsMethodEPP(curve, element, ref faces, app, ref transform);
 
         /// <summary>Crossings of a curve given in the instance's own coordinates with its symbol faces, in those coordinates.</summary>
         public static List<XYZ> GetIntersectionsGeometryInstanceLocal(Curve curve, Element element, ref List<Face> faces)

@@ -611,7 +611,7 @@ namespace BelveTra.Geometry
             return oLinesAll;
         }
 
-        public static List<Tuple<Line, Transform>> GetLinesAntTransformsAll(Element oElement, out Transform t, bool includeNotVisible = false, View view = null)
+        public static List<Tuple<Line, Transform>> GetLinesAntTransformsAll(this Element oElement, out Transform t, bool includeNotVisible = false, View view = null)
         {
             var oGeometry = GeometryObjectUtils.GetGeometryElement(oElement, null, true, includeNotVisible, ViewDetailLevel.Fine, view);
             var result = LineUtils.GetLinesAntTransformsAll(oGeometry, out t);
@@ -700,7 +700,7 @@ namespace BelveTra.Geometry
         /// A bound line swaps its ends. An unbound line keeps the point at parameter 0 and negates
         /// its direction. Null or failure gives null.
         /// </summary>
-        public static Line ReverseLine(Line line)
+        public static Line ReverseLine(this Line line)
         {
             try
             {
@@ -1327,7 +1327,7 @@ namespace BelveTra.Geometry
             return maxLine;
         }
 
-        public static bool IsPointInLine(Line line, XYZ point)
+        public static bool IsPointInLine(this Line line, XYZ point)
         {
             return DoubleUtilities.IsDoublesEqual(line.Distance(point), 0);
         }

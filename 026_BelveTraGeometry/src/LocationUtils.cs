@@ -67,7 +67,7 @@ namespace BelveTra.Geometry
             return element?.Location is LocationCurve;
         }
 
-        public static bool IsElementPointBased(Element element)
+        public static bool IsElementPointBased(this Element element)
         {
             return element?.Location is LocationPoint;
         }

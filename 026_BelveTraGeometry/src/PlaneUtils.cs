@@ -557,7 +557,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static bool IsPointOnPlane(DB.XYZ point, DB.Plane p)
+        public static bool IsPointOnPlane(this DB.XYZ point, DB.Plane p)
         {
             try
             {

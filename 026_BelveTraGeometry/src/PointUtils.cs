@@ -447,7 +447,7 @@ namespace BelveTra.Geometry
 		/// <param name="p2"></param>
 		/// <param name="defaultValue"></param>
 		/// <returns></returns>
-		public static double GetDistance(this XYZ p1, XYZ p2, double defaultValue)
+		public static double GetDistance(this XYZ p1, XYZ p2, double defaultValue = 0)
 		{
 			try
 			{
@@ -498,7 +498,7 @@ namespace BelveTra.Geometry
 		/// <param name="p2"></param>
 		/// <param name="positiveVec"></param>
 		/// <returns></returns>
-		public static double GetDistanceInVerctorWithSign(XYZ p1, XYZ p2, XYZ positiveVec)
+		public static double GetDistanceInVerctorWithSign(this XYZ p1, XYZ p2, XYZ positiveVec)
 		{
 			try
 			{

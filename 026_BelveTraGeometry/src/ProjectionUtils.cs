@@ -19,7 +19,7 @@ public static class ProjectionUtils
         return projected;
     }
 
-    public static XYZ? GetPointProjectedPerpendicular(Curve line, XYZ point)
+    public static XYZ? GetPointProjectedPerpendicular(this Curve line, XYZ point)
     {
         try
         {
@@ -80,7 +80,7 @@ public static class ProjectionUtils
         return null;
     }
 
-    public static XYZ? GetPointProjected(Face face, XYZ? point)
+    public static XYZ? GetPointProjected(this Face face, XYZ? point)
     {
         if (face != null && point != null)
         {
@@ -308,7 +308,7 @@ public static class ProjectionUtils
         return null;
     }
 
-    public static List<XYZ>? GetPointsProjectedPerpendicular(Curve line, List<XYZ> points)
+    public static List<XYZ>? GetPointsProjectedPerpendicular(this Curve line, List<XYZ> points)
     {
         List<XYZ>? projected = null;
         try
@@ -427,7 +427,7 @@ public static class ProjectionUtils
     /// <param name="c">Curve for projection</param>
     /// <param name="projectionArc">Arc to project on</param>
     /// <param name="makeProjectedToGoByArc">If true - projection ends will be sorted along the projection arc.</param>
-    public static Arc? ProjectLineToArcByArcCenter(Curve c, Arc projectionArc, bool makeProjectedToGoByArc)
+    public static Arc? ProjectLineToArcByArcCenter(this Curve c, Arc projectionArc, bool makeProjectedToGoByArc = false)
     {
         try
         {

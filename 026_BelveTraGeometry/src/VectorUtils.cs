@@ -238,7 +238,7 @@ namespace BelveTra.Geometry
         /// The angle to +Z must be within 0.001 rad of 0 or π, so both up and down count as
         /// vertical.
         /// </summary>
-        public static bool IsVertical(XYZ vector)
+        public static bool IsVertical(this XYZ vector)
         {
             try
             {
@@ -506,7 +506,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static XYZ GetFacingOrientation(Element element)
+        public static XYZ GetFacingOrientation(this Element element)
         {
             try
             {
@@ -583,7 +583,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static XYZ Get2DVector(XYZ vec)
+        public static XYZ Get2DVector(this XYZ vec)
         {
             try
             {
@@ -1035,7 +1035,7 @@ namespace BelveTra.Geometry
             return perpendicularVector;
         }
 
-        public static bool IsVectorOnZPlane(XYZ vector)
+        public static bool IsVectorOnZPlane(this XYZ vector)
         {
             if (vector != null)
                 return DoubleUtilities.IsZero(vector.Z);

@@ -9,7 +9,7 @@ using BelveTra.Revit.Extentions.InsertElements.InsertElements;
 using BelveTra.ElementExtentions.StorageClasses;
 using OrientationMode = BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.LayoutDirection;
 using HostingType = BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType;
-using BelveTra.Revit.Extentions.Calculate.Heating.RadiatorParameters;
+using static BelveTra.Revit.Extentions.Calculate.Heating.RadiatorParameters;
 
 namespace BelveTra.Revit.Extentions.VB
 {

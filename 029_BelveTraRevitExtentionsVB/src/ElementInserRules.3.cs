@@ -11,9 +11,9 @@ using BelveTra.Revit.Extentions.InsertElements.ByCategory;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.Geometry;
 using BelveTra.ElementExtentions;
-using BelveTra.Revit.Extentions.ElementExtentions;
 using BelveTra.ElementExtentions.StorageClasses;
 using BelveTra.ElementUtils;
+using CreateElementUtils = BelveTra.ElementUtils.CreateElementUtils;
 
 namespace BelveTra.Revit.Extentions.VB
 {
@@ -198,10 +198,10 @@ namespace BelveTra.Revit.Extentions.VB
 									oElement.Category.Id.IntegerValue == BuiltInCategory_OST_SecurityDevices ||
 									oElement.Category.Id.IntegerValue == BuiltInCategory_OST_NurseCallDevices
 									)
-									base.ProceedFaceFamilyInstance(uiApp, oElement, oInstance, oElementSet, PC_doc1, true);
+									this.ProceedFaceFamilyInstance(uiApp, oElement, oInstance, oElementSet, PC_doc1, true);
 							else
 							{
-								base.ProceedFaceFamilyInstance(uiApp, ref oElement, ref oInstance, ref PC_doc1, oElementSet, true, rewriteParameters);
+								this.ProceedFaceFamilyInstance(uiApp, ref oElement, ref oInstance, ref PC_doc1, oElementSet, true, rewriteParameters);
 							}
 
 							

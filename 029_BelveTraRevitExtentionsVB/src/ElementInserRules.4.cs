@@ -34,9 +34,9 @@ namespace BelveTra.Revit.Extentions.VB
       string sLayoutRuleValue = oRuleParameterSet.GetValueString("LayoutRuleValue");
       string sJustification = oRuleParameterSet.GetValueString("Justification");
 
-      var oLayoutRule = (InsertElements.ByCategory.RulesConfiguration.LayoutRule)Conversions.ToInteger(sLayoutRule);
-      var oJustification = (InsertElements.InsertElements.Justification)Conversions.ToInteger(sJustification);
-      var oLayoutDirection = (InsertElements.ByCategory.RulesConfiguration.LayoutDirection)checked((int)Math.Round(dLayoutDirection));
+      var oLayoutRule = (BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.LayoutRule)Conversions.ToInteger(sLayoutRule);
+      var oJustification = (BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification)Conversions.ToInteger(sJustification);
+      var oLayoutDirection = (BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.LayoutDirection)checked((int)Math.Round(dLayoutDirection));
 
       object vLayoutValue_Min = 0.0d;
       object vLayoutValue_Num = 0;
@@ -47,10 +47,10 @@ namespace BelveTra.Revit.Extentions.VB
         return;
       switch (oLayoutRule)
       {
-        case InsertElements.ByCategory.RulesConfiguration.LayoutRule.MinPartLength:
+        case BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.LayoutRule.MinPartLength:
           vLayoutValue_Min = Conversions.ToDouble(sLayoutRuleValue);
           break;
-        case InsertElements.ByCategory.RulesConfiguration.LayoutRule.NumberOfParts:
+        case BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.LayoutRule.NumberOfParts:
           vLayoutValue_Num = Conversions.ToInteger(sLayoutRuleValue);
           bLayoutValue_Num = true;
           break;
@@ -163,7 +163,7 @@ namespace BelveTra.Revit.Extentions.VB
                                        select c.item).ToList();
           List<Element> connectors = new List<Element>();
           List<ConnectorConnectedToElementConnector> lstConnection = MepCurveUtils.GetMepCurvesSideElementsWithInCurveConnectorType((MEPCurve)oMepFirst);
-          if (CollectionUtils.IsNullOrEmptyIList((System.Collections.IList)lstConnection) == false)
+          if (CollectionUtils.IsNullOrEmptyIList(lstConnection) == false)
           {
             // If the run has connected side elements, points within SEExtension of either end are
             // dropped, so no union lands on top of an existing connection. The run is disconnected
@@ -199,7 +199,7 @@ namespace BelveTra.Revit.Extentions.VB
             try
             {
               newMEPCurve = LocationExtensionUtils.SplitElement(oMepFirst, ptNext);
-              if ((oMepFirst is object) && (newMEPCurve is object) && (CollectionUtils.IsNullOrEmptyIList((System.Collections.IList)lstConnection) == false))
+              if ((oMepFirst is object) && (newMEPCurve is object) && (CollectionUtils.IsNullOrEmptyIList(lstConnection) == false))
                 connectors.Add(newMEPCurve);
 
               DocumentRefreshUtils.RegenerateDocument(d);
@@ -270,7 +270,7 @@ namespace BelveTra.Revit.Extentions.VB
           ConnectorUtils.ConnectAtPoint(d, ptSecondLinePointOriginal);
 
           // restore connectors
-          if (CollectionUtils.IsNullOrEmptyIList((System.Collections.IList)connectors) == false && CollectionUtils.IsNullOrEmptyIList((System.Collections.IList)lstConnection) == false)
+          if (CollectionUtils.IsNullOrEmptyIList(connectors) == false && CollectionUtils.IsNullOrEmptyIList(lstConnection) == false)
             ConnectorConnectedToElementConnector.Reconnect(lstConnection, connectors);
         }
         catch (Exception)

@@ -18,7 +18,7 @@ using BelveTra.Revit.Extentions.MEP.Common;
 
 namespace BelveTra.Revit.Extentions.VB
 {
-    public partial class ElementInserRules : InsertElements.InsertElements.ElementInserRules
+    public partial class ElementInserRules : BelveTra.Revit.Extentions.InsertElements.InsertElements.ElementInserRules
     {
         /// <summary>
         /// Links the fitting to the nearest element of the chosen categories, found along a
@@ -79,7 +79,7 @@ namespace BelveTra.Revit.Extentions.VB
                 // are skipped.
                 if (cC2C_int == -1)
                 {
-                    var dt = InsertElements.InsertElements.InsertElementsControler.GetConnect2CategoryData(_uiApp.ActiveUIDocument.Document, cType.ValueString);
+                    var dt = BelveTra.Revit.Extentions.InsertElements.InsertElements.InsertElementsControler.GetConnect2CategoryData(_uiApp.ActiveUIDocument.Document, cType.ValueString);
 
                     foreach (System.Data.DataRow dr in dt.Rows)
                     {
@@ -475,7 +475,7 @@ namespace BelveTra.Revit.Extentions.VB
         /// Chooses insertion points either by even spacing or at crossing curves, depending on
         /// IntersectionCategory. The rest and segmentLength arguments are not written here.
         /// </summary>
-        private List<XYZ> GetPointsOnLineByRuleParameters(Element relatedElement, Curve oCurve, double startExtention, double endExtention, bool fixNumber, int number, double distance, InsertElements.InsertElements.Justification _justification, [Optional(), DefaultParameterValue(0d)] ref double rest, [Optional(), DefaultParameterValue(0d)] ref double segmentLength)
+        private List<XYZ> GetPointsOnLineByRuleParameters(Element relatedElement, Curve oCurve, double startExtention, double endExtention, bool fixNumber, int number, double distance, BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification _justification, [Optional(), DefaultParameterValue(0d)] ref double rest, [Optional(), DefaultParameterValue(0d)] ref double segmentLength)
         {
             try
             {
@@ -488,7 +488,7 @@ namespace BelveTra.Revit.Extentions.VB
                 {
                     double rest0 = 0;
                     double segmentLength0 = 0;
-                    InsertElements.InsertElements.SEExtensionOption extensionOption0 = InsertElements.InsertElements.SEExtensionOption.NotSet;
+                    BelveTra.Revit.Extentions.InsertElements.InsertElements.SEExtensionOption extensionOption0 = BelveTra.Revit.Extentions.InsertElements.InsertElements.SEExtensionOption.NotSet;
                     oPoints = GetPointsOnLine_new(oCurve, startExtention, endExtention, fixNumber, number, distance, _justification, ref rest0, ref segmentLength0, ref extensionOption0);
                     return oPoints;
                 }
@@ -524,7 +524,7 @@ namespace BelveTra.Revit.Extentions.VB
 
                         double rest1 = 0;
                         double segmentLength1 = 0;
-                        InsertElements.InsertElements.SEExtensionOption extensionOption1 = InsertElements.InsertElements.SEExtensionOption.NotSet;
+                        BelveTra.Revit.Extentions.InsertElements.InsertElements.SEExtensionOption extensionOption1 = BelveTra.Revit.Extentions.InsertElements.InsertElements.SEExtensionOption.NotSet;
                         oPoints = GetPointsOnLine_new(oCurve, startExtention, endExtention, fixNumber, number, distance, _justification, ref rest1, ref segmentLength1, ref extensionOption1);
                     }
 

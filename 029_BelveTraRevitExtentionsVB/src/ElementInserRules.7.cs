@@ -68,7 +68,7 @@ namespace BelveTra.Revit.Extentions.VB
                             // The maximum distance is entered in document display units and must
                             // be converted to internal API length before it can be added to
                             // bounding box coordinates.
-                            var maxDistance2 = Document_Length_DUT_ToApi(maxDistance, _uiApp.ActiveUIDocument.Document);
+                            var maxDistance2 = UnitsToApiConversionExtensionMethods.Document_Length_DUT_ToApi(maxDistance, _uiApp.ActiveUIDocument.Document);
 
                             // The bounding box is widened only along Z, downward by the maximum
                             // distance, so the search reaches elements above and below the element
@@ -167,7 +167,7 @@ namespace BelveTra.Revit.Extentions.VB
                         var maxDistance =
                             ruleParameterSet.GetValueDouble("IntersectionMaxDistance", 0);
 
-                        var maxDistance2 = Document_Length_DUT_ToApi(maxDistance, _uiApp.ActiveUIDocument.Document);
+                        var maxDistance2 = UnitsToApiConversionExtensionMethods.Document_Length_DUT_ToApi(maxDistance, _uiApp.ActiveUIDocument.Document);
 
                         var boundingBoxXyzMin =
                             new XYZ(boundingBoxXyz.Min.X, boundingBoxXyz.Min.Y, boundingBoxXyz.Min.Z - maxDistance2);
@@ -390,13 +390,13 @@ namespace BelveTra.Revit.Extentions.VB
                             // Extension, elevation and offset come from the rule in display units
                             // and are converted to internal length before placement.
                             var extension2 =
-                                Document_Length_DUT_ToApi(extension, uiApp.ActiveUIDocument.Document);
+                                UnitsToApiConversionExtensionMethods.Document_Length_DUT_ToApi(extension, uiApp.ActiveUIDocument.Document);
 
                             var elevation2 =
-                                Document_Length_DUT_ToApi(elevation, uiApp.ActiveUIDocument.Document);
+                                UnitsToApiConversionExtensionMethods.Document_Length_DUT_ToApi(elevation, uiApp.ActiveUIDocument.Document);
 
                             var offset2 =
-                                Document_Length_DUT_ToApi(offset, uiApp.ActiveUIDocument.Document);
+                                UnitsToApiConversionExtensionMethods.Document_Length_DUT_ToApi(offset, uiApp.ActiveUIDocument.Document);
 
                             var just = (Justification) Conversions.ToInteger(justification);
 

@@ -6,11 +6,10 @@ using System.Runtime.InteropServices;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementExtentions.StorageClasses;
 using BelveTra.ElementUtils;
+using CreateElementUtils = BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;
 using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
-using BelveTra.Revit.Extentions.InsertElements.ElementInserterBase;
-using BelveTra.Revit.Extentions.InsertElements.ElementInserterBase.InsertRules1;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Microsoft.VisualBasic.CompilerServices;
@@ -154,10 +153,10 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                 return null;
 
             FamilyInstance familyInstance = null;
-            var calculateCoordinates = new CalculateCoordinates(uiApp);
+            var calculateCoordinates = new CalculateCoordinates(uiApp, false);
             // The XY position comes from the element's location point, but Z is replaced with the
             // project elevation computed for the element.
-            var elevation2 = calculateCoordinates.CalculateProjectElevation(oElement);
+            var elevation2 = calculateCoordinates.CalculateProjectElevation(oElement, null, CalculateCoordinates.ElevationPositionType.Bottom);
             var xYZ2 = new XYZ(xYZ.X, xYZ.Y, elevation2);
             var level = LevelUtils.Level(oElement);
             if (Operators.CompareString(HostType.Face.ToString(), oHostType, false) == 0)

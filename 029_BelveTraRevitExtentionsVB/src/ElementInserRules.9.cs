@@ -6,7 +6,7 @@ using System.Data;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.Extentions.Calculate.Heating.RadiatorParameters;
+using static BelveTra.Revit.Extentions.Calculate.Heating.RadiatorParameters;
 using BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses;
 using BelveTra.MepUtils;
 using BelveTra.Revit.UnitUtilities;

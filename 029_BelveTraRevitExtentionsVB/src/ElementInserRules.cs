@@ -458,7 +458,7 @@ namespace BelveTra.Revit.Extentions.VB
 							{
 								paraChanger.Change(element, familyInstance, true);
 								paraChanger.Change(beamData.Beam, familyInstance, GroupTypeId.Structural, true);
-								paraChanger.Change_(beamData.Beam, familyInstance, GroupTypeId.Structural);
+								paraChanger.Change(beamData.Beam, familyInstance, GroupTypeId.Structural);
 								base._relatedElementsParametersChanged = true;
 								// The beam id is stored so the connection can be traced back to
 								// its beam, and the column is recorded as the host in oElementSet.

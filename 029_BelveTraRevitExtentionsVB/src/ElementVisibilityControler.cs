@@ -184,7 +184,7 @@ namespace BelveTra.Revit.Extentions.VB
             {
                 // The cast to IList throws for sequences that are not lists, and the catch then
                 // makes the call select nothing.
-                if (!CollectionUtils.IsNullOrEmptyIList((System.Collections.IList)elementsToSelect))
+                if (!CollectionUtils.IsNullOrEmptyIList(elementsToSelect))
                 {
                     SelectionUtils.SelectElements(doc, elementsToSelect.ToList(), true);
                     doc.RefreshActiveView();

@@ -20,17 +20,24 @@ using BelveTra.MepUtils;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Mechanical;
 using BelveTra.Revit.Extentions.InsertElements;
+using BelveTra.Revit.Extentions.InsertElements.InsertElements;
 using BelveTra.ElementUtils.CreateElementUtils;
+using TransformUtils = BelveTra.Geometry.TransformUtils;
 using SEExtensionOption = BelveTra.Revit.Extentions.InsertElements.InsertElements.SEExtensionOption;
 
 namespace BelveTra.Revit.Extentions.VB
 {
-    public partial class ElementInserRules : InsertElements.InsertElements.ElementInserRules
+    public partial class ElementInserRules : BelveTra.Revit.Extentions.InsertElements.InsertElements.ElementInserRules
     {
 
         public static Func<Element, FamilySymbol, FamilyInstance> CreateFunctionForDebug;
 
         private InsertElementsControler _controler;
+
+        public ElementInserRules(InsertElementsControler controler)
+        {
+            _controler = controler;
+        }
 
         public RuleParameterSet _ruleParameterSet;
 

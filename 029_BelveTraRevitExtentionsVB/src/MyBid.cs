@@ -200,7 +200,7 @@ namespace BelveTra.Revit.Extentions.VB
                 {
                     // This call creates the Walls, HostedObjects, Doors, Windows and GenericModels
                     // tables that all later steps read by name.
-                    if (MyBid.GetRoomsWalls1(uiApp, ref dsDisplyData, ref dsCalculation, ref dtSelection, MyBid.WallCalculationMetod.Room) == false) { return; }
+                    if (MyBid.GetRoomsWalls1(uiApp, ref dsDisplyData, ref dsCalculation, ref dtSelection, WallCalculationMetod.Room) == false) { return; }
 
                     #region CurtainWalls
                     if (oRuleParameterSet != null)
@@ -1632,12 +1632,5 @@ namespace BelveTra.Revit.Extentions.VB
             return true;
         }
         #endregion
-
-        internal enum WallCalculationMetod : int
-        {
-            Room = 1,
-            LessWall = 2,
-            CeilingHeight = 3,
-        }
     }
 }

@@ -8,17 +8,17 @@ namespace BelveTra.Revit.Extentions.VB
     /// <summary>
     /// Groups point-located elements into numbered rows by Y, then orders each row by X.
     /// </summary>
-    public class zaltezaElementsLocationPoints
+    public class agaElementsLocationPoints
     {
         System.Data.DataTable dtElements;
         
 
-        public zaltezaElementsLocationPoints()
+        public agaElementsLocationPoints()
         {
 
         }
 
-        public zaltezaElementsLocationPoints(Dictionary<int, Autodesk.Revit.DB.Element> oElementDictionary, double tolerance)
+        public agaElementsLocationPoints(Dictionary<int, Autodesk.Revit.DB.Element> oElementDictionary, double tolerance)
         {
             
             dtElements = new System.Data.DataTable();

@@ -2,6 +2,8 @@
 // and its creation object.
 namespace Autodesk.Revit.ApplicationServices
 {
+    public enum LanguageType { Unknown = -1, English_USA = 0, German = 1, Spanish = 2, French = 3, Italian = 4, Dutch = 5, Chinese_Simplified = 6, Chinese_Traditional = 7, Japanese = 8, Korean = 9, Russian = 10, Czech = 11, Polish = 12, Hungarian = 13, Brazilian_Portuguese = 14, English_GB = 15 }
+
     public class Application
     {
         public double ShortCurveTolerance => Autodesk.Revit.DB.Line.ShortCurveTolerance;
@@ -13,6 +15,7 @@ namespace Autodesk.Revit.ApplicationServices
         public Autodesk.Revit.DB.DefinitionFile OpenSharedParameterFile() => Autodesk.Revit.DB.DefinitionFile.Open(SharedParametersFilename);
         /// <summary>The open documents: the project and the models loaded as its links.</summary>
         public Autodesk.Revit.DB.DocumentSet Documents { get; } = new Autodesk.Revit.DB.DocumentSet();
+        public LanguageType Language { get; set; } = LanguageType.English_USA;
         /// <summary>The open document with that path, or a new (empty) document opened from it.</summary>
         public Autodesk.Revit.DB.Document OpenDocumentFile(string filePath)
         {
@@ -21,6 +24,10 @@ namespace Autodesk.Revit.ApplicationServices
             Documents.Insert(document);
             return document;
         }
+
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosingEventArgs> DocumentClosing;
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosedEventArgs> DocumentClosed;
+        public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSavedAsEventArgs> DocumentSavedAs;
     }
 }
 

@@ -39,6 +39,24 @@ namespace Autodesk.Revit.DB
             Name = name;
         }
 
+        /// <summary>A subcategory of parent: its id is that of its projection graphics style.</summary>
+        internal Category(Document document, Category parent, string name)
+        {
+            Name = name;
+            Parent = parent;
+            CategoryType = parent.CategoryType;
+            _projectionStyle = new GraphicsStyle(document, this, GraphicsStyleType.Projection);
+            Id = _projectionStyle.Id;
+            parent.SubCategories.Insert(name, this);
+        }
+
+        private readonly GraphicsStyle _projectionStyle;
+        public GraphicsStyle GetGraphicsStyle(GraphicsStyleType styleType) => styleType == GraphicsStyleType.Projection ? _projectionStyle : null;
+        public Color LineColor { get; set; } = new Color(0, 0, 0);
+        private readonly System.Collections.Generic.Dictionary<GraphicsStyleType, int> _lineWeights = new System.Collections.Generic.Dictionary<GraphicsStyleType, int>();
+        public int? GetLineWeight(GraphicsStyleType styleType) => _lineWeights.TryGetValue(styleType, out var w) ? w : (int?)null;
+        public void SetLineWeight(int lineWeight, GraphicsStyleType styleType) => _lineWeights[styleType] = lineWeight;
+
         public ElementId Id { get; }
         public string Name { get; }
         public BuiltInCategory BuiltInCategory => (BuiltInCategory)Id.IntegerValue;

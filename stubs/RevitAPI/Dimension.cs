@@ -26,9 +26,13 @@ namespace Autodesk.Revit.DB
 
     public class DimensionSegment
     {
-        internal DimensionSegment(double value, XYZ origin) { Value = value; Origin = origin; }
+        private readonly Dimension _owner;
+        private readonly int _index;
+        internal DimensionSegment(Dimension owner, int index, double value, XYZ origin) { _owner = owner; _index = index; Value = value; Origin = origin; }
         public double? Value { get; }
         public XYZ Origin { get; }
+        /// <summary>Where the value's text stands; at the segment's middle until moved.</summary>
+        public XYZ TextPosition { get => _owner.GetTextPosition(_index) ?? Origin; set => _owner.SetTextPosition(_index, value); }
     }
 
     public class DimensionSegmentArray : IEnumerable
@@ -39,7 +43,8 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty => _items.Count == 0;
         public DimensionSegment get_Item(int index) => _items[index];
         [System.Runtime.CompilerServices.IndexerName("Items")] public DimensionSegment this[int index] => _items[index];
-        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+        public List<DimensionSegment>.Enumerator GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => _items.GetEnumerator();
     }
 
     public class Dimension : Element
@@ -54,17 +59,40 @@ namespace Autodesk.Revit.DB
 
         public Curve Curve { get; }
         public ReferenceArray References { get; }
+
+        private readonly Dictionary<int, XYZ> _textPositions = new Dictionary<int, XYZ>();
+        internal XYZ GetTextPosition(int segment) => _textPositions.TryGetValue(segment, out var p) ? p : null;
+        internal void SetTextPosition(int segment, XYZ position) => _textPositions[segment] = position;
+        /// <summary>Where the text of a one-segment dimension stands; at its middle until moved.</summary>
+        public XYZ TextPosition { get => GetTextPosition(-1) ?? Origin; set => SetTextPosition(-1, value); }
         public DimensionType DimensionType => Document.GetElement(TypeId) as DimensionType;
         public View View => Document.GetElement(OwnerViewId) as View;
 
-        /// <summary>Positions of the references along the line, in order.</summary>
+        /// <summary>Positions of the references along the line, in order: a planar face's or an edge's own place (in model
+        /// coordinates, through the owner's instance transform), else the referenced element's location.</summary>
         private List<double> Positions()
         {
             var line = (Line)Curve;
-            return References.Cast<Reference>().Select(r => Document.GetElement(r.ElementId)?.Location).Select(l =>
-                    l is LocationPoint p ? p.Point : l is LocationCurve c ? c.Curve.Evaluate(0.5, true) : line.Origin)
+            return References.Cast<Reference>().Select(r => PlaceOf(r, line))
                 .Select(p => (p - line.Origin).DotProduct(line.Direction)).OrderBy(t => t).ToList();
         }
+
+        private XYZ PlaceOf(Reference reference, Line line)
+        {
+            var element = Document.GetElement(reference.ElementId);
+            var toModel = (element as Instance)?.GetTransform() ?? Transform.Identity;
+            if (reference.GeometryObject is PlanarFace face)
+                return (SymbolHolds(element, face) ? toModel : Transform.Identity).OfPoint(face.Origin);
+            if (reference.GeometryObject is Edge edge)
+                return (SymbolHolds(element, edge) ? toModel : Transform.Identity).OfPoint(edge.Evaluate(0.5));
+            var location = element?.Location;
+            return location is LocationPoint p ? p.Point : location is LocationCurve c ? c.Curve.Evaluate(0.5, true) : line.Origin;
+        }
+
+        /// <summary>True when the geometry object belongs to the instance's family symbol (so it is in symbol coordinates).</summary>
+        private static bool SymbolHolds(Element element, GeometryObject geometryObject) =>
+            element is FamilyInstance fi && fi.Symbol != null && fi.Symbol.GeometryObjects.OfType<Solid>()
+                .Any(s => s.Faces.Cast<Face>().Any(f => ReferenceEquals(f, geometryObject) || f.EdgeLoops.Cast<EdgeArray>().Any(l => l.Cast<Edge>().Any(e => ReferenceEquals(e, geometryObject)))));
 
         private XYZ At(double t) => ((Line)Curve).Origin + ((Line)Curve).Direction * t;
 
@@ -96,7 +124,7 @@ namespace Autodesk.Revit.DB
                 var t = Positions();
                 var segments = new List<DimensionSegment>();
                 if (NumberOfSegments > 0)
-                    for (int i = 0; i + 1 < t.Count; i++) segments.Add(new DimensionSegment(t[i + 1] - t[i], At((t[i] + t[i + 1]) / 2)));
+                    for (int i = 0; i + 1 < t.Count; i++) segments.Add(new DimensionSegment(this, i, t[i + 1] - t[i], At((t[i] + t[i + 1]) / 2)));
                 return new DimensionSegmentArray(segments);
             }
         }
@@ -108,6 +136,7 @@ namespace Autodesk.Revit.DB
         public int Size => _items.Count;
         public bool IsEmpty => _items.Count == 0;
         public void Append(Reference reference) => _items.Add(reference);
+        public void Clear() => _items.Clear();
         public Reference get_Item(int index) => _items[index];
         [System.Runtime.CompilerServices.IndexerName("Items")] public Reference this[int index] => _items[index];
         public IEnumerator GetEnumerator() => _items.GetEnumerator();

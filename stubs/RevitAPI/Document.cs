@@ -86,9 +86,14 @@ namespace Autodesk.Revit.DB
     public class Categories : IEnumerable<Category>
     {
         private readonly Dictionary<BuiltInCategory, Category> _items = new Dictionary<BuiltInCategory, Category>();
+        private readonly Document _document;
+
+        /// <summary>A new subcategory of the category, with its graphics style added to the document.</summary>
+        public Category NewSubcategory(Category parentCategory, string name) => new Category(_document, parentCategory, name);
 
         internal Categories(Document document)
         {
+            _document = document;
             foreach (BuiltInCategory bic in Enum.GetValues(typeof(BuiltInCategory)))
                 if (bic != BuiltInCategory.INVALID)
                     _items[bic] = new Category(document, bic, bic.ToString().Replace("OST_", ""));

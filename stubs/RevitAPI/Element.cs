@@ -16,12 +16,15 @@ namespace Autodesk.Revit.DB
         }
 
         public ElementId Id { get; internal set; }
-        public Document Document { get; }
+        public Document Document { get; private set; }
         public virtual string Name { get; set; } = string.Empty;
         public Category Category { get; set; }
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+        public Level Level => Document?.GetElement(LevelId) as Level;
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
+        /// <summary>True for an element drawn in one view only (dimensions, text notes, tags).</summary>
+        public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
         public string UniqueId { get; private set; } = System.Guid.NewGuid().ToString();
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
         public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
@@ -42,10 +45,11 @@ namespace Autodesk.Revit.DB
         /// <summary>The element's geometry objects (the stand-in's way of giving it some); get_Geometry hands them out.</summary>
         public List<GeometryObject> GeometryObjects { get; private set; } = new List<GeometryObject>();
 
-        /// <summary>A copy of the element (own unique id, parameters, location and geometry list) added to its document.</summary>
-        internal Element CopyInDocument()
+        /// <summary>A copy of the element (own unique id, parameters, location and geometry list) added to its document, or to another one.</summary>
+        internal Element CopyInDocument(Document destination = null)
         {
             var copy = (Element)MemberwiseClone();
+            copy.Document = destination ?? Document;
             copy.UniqueId = System.Guid.NewGuid().ToString();
             copy._parameters = new List<Parameter>();
             copy._entities = new Dictionary<System.Guid, ExtensibleStorage.Entity>(_entities);
@@ -53,10 +57,10 @@ namespace Autodesk.Revit.DB
             copy.GeometryObjects = GeometryObjects.ToList();
             copy.Location = Location is LocationPoint lp ? new LocationPoint(lp.Point) { Rotation = lp.Rotation }
                 : Location is LocationCurve lc ? new LocationCurve(lc.Curve.Clone()) : (Location)null;
-            Document.AddElement(copy);
+            copy.Document.AddElement(copy);
             return copy;
         }
-        public virtual GeometryElement get_Geometry(Options options) => GeometryObjects.Count == 0 ? null : new GeometryElement(GeometryObjects);
+        public virtual GeometryElement get_Geometry(Options options) => GeometryObjects.Count == 0 ? null : new GeometryElement(GeometryObjects).WithReferences(this, options);
 
         /// <summary>Elements that hang on this one: instances it hosts and parts made from it.</summary>
         public IList<ElementId> GetDependentElements(ElementFilter filter) =>

@@ -27,6 +27,20 @@ namespace Autodesk.Revit.DB
             return new List<ElementId> { copy.Id };
         }
 
+        /// <summary>Copies the elements into the destination document, moved by the transform's translation.</summary>
+        public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument,
+            Transform transform, CopyPasteOptions options)
+        {
+            var result = new List<ElementId>();
+            foreach (var id in elementsToCopy)
+            {
+                var copy = sourceDocument.GetElement(id).CopyInDocument(destinationDocument);
+                if (transform != null) MoveElement(destinationDocument, copy.Id, transform.Origin);
+                result.Add(copy.Id);
+            }
+            return result;
+        }
+
         public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle)
         {
             var e = document.GetElement(elementToRotate);
@@ -76,7 +90,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public enum CutFailureReason { CutAllowed = 0, CutNotAllowed = 1 }
+    public enum CutFailureReason { None = -1, CutAllowed = 0, CutNotAllowed = 1 }
 
     /// <summary>Solid-solid cuts: pairs (cut element, cutting element) per document.</summary>
     public static class SolidSolidCutUtils

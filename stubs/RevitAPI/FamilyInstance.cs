@@ -18,6 +18,9 @@ namespace Autodesk.Revit.DB
             LevelId = level?.Id ?? ElementId.InvalidElementId;
             Host = host;
             StructuralType = structuralType;
+            // A point-placed instance on a level carries its height above that level.
+            if (location is LocationPoint point && level != null)
+                AddParameter(new Parameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM, "Elevation from Level", StorageType.Double, point.Point.Z - level.Elevation));
         }
 
         public FamilySymbol Symbol { get; }
@@ -45,7 +48,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Its own geometry when it has some, else its type's geometry placed by its transform.</summary>
         public override GeometryElement get_Geometry(Options options) =>
-            base.get_Geometry(options) ?? (Symbol?.GeometryObjects.Count > 0 ? new GeometryElement(new[] { new GeometryInstance(new GeometryElement(Symbol.GeometryObjects), GetTransform()) { Symbol = Symbol } }) : null);
+            (base.get_Geometry(options) ?? (Symbol?.GeometryObjects.Count > 0 ? new GeometryElement(new[] { new GeometryInstance(new GeometryElement(Symbol.GeometryObjects), GetTransform()) { Symbol = Symbol } }) : null)).WithReferences(this, options);
 
         /// <summary>The face the instance is hosted on; the stand-in's instances are hosted on none.</summary>
         public Reference HostFace => null;
@@ -61,6 +64,12 @@ namespace Autodesk.Revit.DB
         /// <summary>Named references of the family; the stand-in's families define none.</summary>
         public IList<Reference> GetReferences(FamilyInstanceReferenceType referenceType) => new List<Reference>();
         public Reference GetReferenceByName(string name) => null;
+        /// <summary>The family's named references hold none of the stand-in's references.</summary>
+        public FamilyInstanceReferenceType GetReferenceType(Reference reference) => FamilyInstanceReferenceType.NotAReference;
+        public string GetReferenceName(Reference reference) => null;
+        /// <summary>Hand and facing before any flip; the stand-in's instances are never flipped.</summary>
+        public XYZ GetOriginalHandOrientation() => HandOrientation;
+        public XYZ GetOriginalFacingOrientation() => FacingOrientation;
 
         /// <summary>Nested instances: the stand-in's families nest none.</summary>
         public ICollection<ElementId> GetSubComponentIds() => new List<ElementId>();
@@ -70,6 +79,8 @@ namespace Autodesk.Revit.DB
         public bool HandFlipped { get; private set; }
         public bool CanFlipFacing => true;
         public bool CanFlipHand => true;
+        public bool CanFlipWorkPlane => true;
+        public bool IsWorkPlaneFlipped { get; set; }
         public bool flipFacing() { FacingFlipped = !FacingFlipped; return true; }
         public bool flipHand() { HandFlipped = !HandFlipped; return true; }
         public StructuralInstanceUsage StructuralUsage { get; set; } = StructuralInstanceUsage.Undefined;
@@ -80,8 +91,8 @@ namespace Autodesk.Revit.DB
 
         private readonly HashSet<ElementId> _copingIds = new HashSet<ElementId>();
         public ICollection<ElementId> GetCopingIds() => _copingIds.ToList();
-        public void AddCoping(FamilyInstance cutter) => _copingIds.Add(cutter.Id);
-        public void RemoveCoping(FamilyInstance cutter) => _copingIds.Remove(cutter.Id);
+        public bool AddCoping(FamilyInstance cutter) => _copingIds.Add(cutter.Id);
+        public bool RemoveCoping(FamilyInstance cutter) => _copingIds.Remove(cutter.Id);
         public StructuralMaterialType StructuralMaterialType { get; set; }
         public MEPModel MEPModel { get; internal set; }
     }

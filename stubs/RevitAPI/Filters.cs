@@ -126,11 +126,36 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    public class ElementMulticlassFilter : ElementFilter
+    {
+        private readonly IList<Type> _types; private readonly bool _inverted;
+        public ElementMulticlassFilter(IList<Type> types) : this(types, false) { }
+        public ElementMulticlassFilter(IList<Type> types, bool inverted) { _types = types; _inverted = inverted; }
+        public override bool PassesFilter(Element element) => _types.Any(t => t.IsInstanceOfType(element)) != _inverted;
+    }
+
+    /// <summary>Elements owned by the view (annotations drawn in it).</summary>
+    public class ElementOwnerViewFilter : ElementFilter
+    {
+        private readonly ElementId _viewId;
+        public ElementOwnerViewFilter(ElementId viewId) { _viewId = viewId; }
+        public override bool PassesFilter(Element element) => element.OwnerViewId == _viewId;
+    }
+
     public class ElementClassFilter : ElementFilter
     {
         private readonly Type _type; private readonly bool _inverted;
         public ElementClassFilter(Type type) : this(type, false) { }
         public ElementClassFilter(Type type, bool inverted) { _type = type; _inverted = inverted; }
         public override bool PassesFilter(Element element) => _type.IsInstanceOfType(element) != _inverted;
+    }
+
+    /// <summary>Elements located by a curve.</summary>
+    public class ElementIsCurveDrivenFilter : ElementFilter
+    {
+        private readonly bool _inverted;
+        public ElementIsCurveDrivenFilter() : this(false) { }
+        public ElementIsCurveDrivenFilter(bool inverted) { _inverted = inverted; }
+        public override bool PassesFilter(Element element) => (element.Location is LocationCurve) != _inverted;
     }
 }

@@ -73,12 +73,55 @@ namespace Autodesk.Revit.DB
         public RoofType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Roofs); }
     }
 
+    /// <summary>How a roof's eave is cut (read from ROOF_EAVE_CUT_PARAM as an integer).</summary>
+    public enum EaveCutterType
+    {
+    }
+
     public class FootPrintRoof : RoofBase
     {
         public FootPrintRoof(Document document) : base(document) { }
         internal ModelCurveArray Footprint { get; set; } = new ModelCurveArray();
         /// <summary>The model curves of the roof's footprint sketch, as one profile.</summary>
         public ModelCurveArrArray GetProfiles() { var profiles = new ModelCurveArrArray(); profiles.Append(Footprint); return profiles; }
+        private readonly Dictionary<ElementId, double> _slopes = new Dictionary<ElementId, double>();
+        /// <summary>Whether the footprint curve defines a slope; its slope is the rise over run.</summary>
+        public bool get_DefinesSlope(ModelCurve curve) => _slopes.ContainsKey(curve.Id);
+        public void set_DefinesSlope(ModelCurve curve, bool definesSlope) { if (!definesSlope) _slopes.Remove(curve.Id); else if (!_slopes.ContainsKey(curve.Id)) _slopes[curve.Id] = 0; }
+        public double get_SlopeAngle(ModelCurve curve) => _slopes.TryGetValue(curve.Id, out var s) ? s : 0;
+        public void set_SlopeAngle(ModelCurve curve, double slope) => _slopes[curve.Id] = slope;
+
+        /// <summary>
+        /// The footprint at the level's elevation plus ROOF_LEVEL_OFFSET_PARAM, its top rising inward from the first
+        /// slope-defining curve by that curve's slope, 1 foot thick (vertically); without a footprint, the geometry given.
+        /// </summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            if (Footprint.Size == 0) return base.get_Geometry(options);
+            var pts = Footprint.Cast<ModelCurve>().Select(m => m.GeometryCurve.GetEndPoint(0)).Select(p => new XYZ(p.X, p.Y, 0)).ToList();
+            double z0 = ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0) + (get_Parameter(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM)?.AsDouble() ?? 0);
+            System.Func<XYZ, XYZ> top = p => p + XYZ.BasisZ * z0;
+            var sloped = Footprint.Cast<ModelCurve>().FirstOrDefault(m => _slopes.ContainsKey(m.Id));
+            if (sloped != null)
+            {
+                XYZ a = sloped.GeometryCurve.GetEndPoint(0), along = (sloped.GeometryCurve.GetEndPoint(1) - a).Normalize();
+                var inward = XYZ.BasisZ.CrossProduct(along);
+                var centre = pts.Aggregate(XYZ.Zero, (sum, p) => sum + p) / pts.Count;
+                if ((centre - new XYZ(a.X, a.Y, 0)).DotProduct(inward) < 0) inward = inward.Negate();
+                double slope = _slopes[sloped.Id];
+                top = p => p + XYZ.BasisZ * (z0 + slope * (p - new XYZ(a.X, a.Y, 0)).DotProduct(inward));
+            }
+            var upper = pts.Select(top).ToList();
+            var lower = upper.Select(p => p - XYZ.BasisZ).ToList();
+            if (CurveLoop.Create(upper.Select((p, i) => (Curve)Line.CreateBound(p, upper[(i + 1) % upper.Count])).ToList()).GetPlane().Normal.Z < 0) { upper.Reverse(); lower.Reverse(); }
+            var faces = new List<PlanarFace> { BooleanOperationsUtils.Polygon(upper), BooleanOperationsUtils.Polygon(Enumerable.Reverse(lower).ToList()) };
+            for (int i = 0; i < upper.Count; i++)
+            {
+                int j = (i + 1) % upper.Count;
+                faces.Add(BooleanOperationsUtils.Polygon(new List<XYZ> { lower[i], lower[j], upper[j], upper[i] }));
+            }
+            return new GeometryElement(new GeometryObject[] { new Solid(faces) });
+        }
     }
 
     public class LinkElementId

@@ -123,9 +123,17 @@ namespace Autodesk.Revit.DB
         internal override bool Passes(Element element) { var p = _provider.Find(element); return p != null && _test(p); }
     }
 
+    public class GroupType : ElementType
+    {
+        public GroupType(Document document) : base(document) { }
+        internal List<ElementId> MemberIds { get; set; } = new List<ElementId>();
+        internal XYZ Origin { get; set; } = XYZ.Zero;
+    }
+
     public class Group : Element
     {
         public Group(Document document) : base(document) { }
+        public GroupType GroupType => Document.GetElement(GetTypeId()) as GroupType;
         public IList<ElementId> GetMemberIds() => Document.Elements.Where(e => e.GroupId == Id).Select(e => e.Id).ToList();
     }
 
@@ -166,10 +174,14 @@ namespace Autodesk.Revit.DB.Structure
         public ElementId HostId { get; }
     }
 
-    public class RebarContainer : Element
+    public class RebarContainer : Element, System.Collections.Generic.IEnumerable<RebarContainerItem>
     {
         private readonly ElementId _hostId;
+        private readonly System.Collections.Generic.List<RebarContainerItem> _items = new System.Collections.Generic.List<RebarContainerItem>();
         public RebarContainer(Document document, Element host) : base(document) { _hostId = host.Id; }
         public ElementId GetHostId() => _hostId;
+        public RebarContainerItem AppendItem(System.Collections.Generic.IEnumerable<Curve> centerlineCurves) { var item = new RebarContainerItem(centerlineCurves); _items.Add(item); return item; }
+        public System.Collections.Generic.IEnumerator<RebarContainerItem> GetEnumerator() => _items.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

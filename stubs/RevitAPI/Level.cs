@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
         }
 
         public double Elevation { get; set; }
+        /// <summary>The reference of the level's plane, to dimension to.</summary>
+        public Reference GetPlaneReference() => new Reference(this);
         public double ProjectElevation => Elevation;
 
         public static Level Create(Document document, double elevation) => new Level(document, elevation);

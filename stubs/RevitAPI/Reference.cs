@@ -17,5 +17,23 @@ namespace Autodesk.Revit.DB
             var element = document.GetElement(ElementId);
             return GeometryObject == null ? element.UniqueId : element.UniqueId + ":" + GeometryObject.Id;
         }
+
+        /// <summary>The reference of the element whose unique id leads the representation; null when none has it.</summary>
+        public static Reference ParseFromStableRepresentation(Document document, string representation)
+        {
+            string uniqueId = representation?.Split(':')[0];
+            foreach (Element element in document.Elements)
+                if (element.UniqueId == uniqueId) return new Reference(element);
+            return null;
+        }
+
+        /// <summary>The same reference, seen through the link instance.</summary>
+        public Reference CreateLinkReference(RevitLinkInstance linkInstance) =>
+            new Reference(ElementId, GeometryObject) { LinkedElementId = ElementId, GlobalPoint = GlobalPoint };
+
+        /// <summary>Same element and same geometry object.</summary>
+        public bool EqualTo(Reference other) => other != null && other.ElementId == ElementId && ReferenceEquals(other.GeometryObject, GeometryObject);
+
+        private Reference(ElementId elementId, GeometryObject geometryObject) { ElementId = elementId; GeometryObject = geometryObject; }
     }
 }

@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
         internal List<Curve> Boundary { get; set; } = new List<Curve>();
         public double BaseElevation { get; set; }
         public double UnboundedHeight { get; set; } = 8;
+        public string Number => get_Parameter(BuiltInParameter.ROOM_NUMBER)?.AsString();
 
         /// <summary>Inside the boundary in plan (even-odd rule on its points) and between the base and the top.</summary>
         internal bool Holds(XYZ point)

@@ -11,6 +11,9 @@ namespace Autodesk.Revit.DB.Structure
     public enum StructuralWallUsage { NonBearing = 0, Bearing = 1, Shear = 2, Combined = 3 }
 
     public enum RebarStyle { Standard = 0, StirrupTie = 1 }
+
+    /// <summary>Which bars of a set a view shows.</summary>
+    public enum RebarPresentationMode { All = 0, FirstLast = 1, Middle = 2, Select = 3 }
 }
 
 namespace Autodesk.Revit.DB

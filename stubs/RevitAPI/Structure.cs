@@ -118,6 +118,13 @@ namespace Autodesk.Revit.DB.Structure
         public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius,
             MultiplanarOption multiplanarOption, int barPositionIndex) => _centerline.Select(c => c.Clone()).ToList();
 
+        private readonly RebarViewSettings _viewSettings = new RebarViewSettings();
+        public void SetUnobscuredInView(View view, bool unobscured) => _viewSettings.SetUnobscuredInView(view, unobscured);
+        public bool IsUnobscuredInView(View view) => _viewSettings.IsUnobscuredInView(view);
+        public void SetSolidInView(View3D view, bool solid) => _viewSettings.SetSolidInView(view, solid);
+        public void SetPresentationMode(View view, RebarPresentationMode mode) => _viewSettings.SetPresentationMode(view, mode);
+        public RebarPresentationMode GetPresentationMode(View view) => _viewSettings.GetPresentationMode(view);
+
     }
 
     public class RebarShapeDrivenAccessor
@@ -140,6 +147,26 @@ namespace Autodesk.Revit.DB.Structure
     public class RebarShape : ElementType
     {
         public RebarShape(Document document) : base(document) { }
+        public RebarStyle RebarStyle { get; set; } = RebarStyle.Standard;
+        /// <summary>True for a shape of one straight segment.</summary>
+        public bool SimpleLine { get; set; }
+        /// <summary>The shape's segments as the rebar browser draws them.</summary>
+        public List<Curve> Segments { get; } = new List<Curve>();
+        public IList<Curve> GetCurvesForBrowser() => Segments;
+    }
+
+    /// <summary>How a bar set shows in views: kept per view id.</summary>
+    public class RebarViewSettings
+    {
+        private readonly Dictionary<ElementId, bool> _unobscured = new Dictionary<ElementId, bool>();
+        private readonly Dictionary<ElementId, bool> _solid = new Dictionary<ElementId, bool>();
+        private readonly Dictionary<ElementId, RebarPresentationMode> _presentation = new Dictionary<ElementId, RebarPresentationMode>();
+        public void SetUnobscuredInView(View view, bool unobscured) => _unobscured[view.Id] = unobscured;
+        public bool IsUnobscuredInView(View view) => _unobscured.TryGetValue(view.Id, out var v) && v;
+        public void SetSolidInView(View3D view, bool solid) => _solid[view.Id] = solid;
+        public bool IsSolidInView(View3D view) => _solid.TryGetValue(view.Id, out var v) && v;
+        public void SetPresentationMode(View view, RebarPresentationMode mode) => _presentation[view.Id] = mode;
+        public RebarPresentationMode GetPresentationMode(View view) => _presentation.TryGetValue(view.Id, out var v) ? v : RebarPresentationMode.All;
     }
 
     /// <summary>A bar set laid by area or path reinforcement: its curves and its distribution path.</summary>
@@ -155,6 +182,27 @@ namespace Autodesk.Revit.DB.Structure
             GetCenterlineCurves(adjustForSelfIntersection, suppressHooks, suppressBendRadius, MultiplanarOption.IncludeOnlyPlanarCurves, 0);
         /// <summary>The normal of the plane of the bars.</summary>
         public XYZ Normal => _centerline.Count > 1 && CurveLoop.Create(_centerline).HasPlane() ? CurveLoop.Create(_centerline).GetPlane().Normal : XYZ.BasisZ;
+        /// <summary>The area or path reinforcement that laid the bars.</summary>
+        public ElementId SystemId { get; set; } = ElementId.InvalidElementId;
+
+        private readonly RebarViewSettings _viewSettings = new RebarViewSettings();
+        public void SetUnobscuredInView(View view, bool unobscured) => _viewSettings.SetUnobscuredInView(view, unobscured);
+        public bool IsUnobscuredInView(View view) => _viewSettings.IsUnobscuredInView(view);
+        public void SetSolidInView(View3D view, bool solid) => _viewSettings.SetSolidInView(view, solid);
+        public void SetPresentationMode(View view, RebarPresentationMode mode) => _viewSettings.SetPresentationMode(view, mode);
+        public RebarPresentationMode GetPresentationMode(View view) => _viewSettings.GetPresentationMode(view);
+    }
+
+    /// <summary>Reinforcement laid over an area; its bars are RebarInSystem elements.</summary>
+    public class AreaReinforcement : Element
+    {
+        public AreaReinforcement(Document document) : base(document) { }
+    }
+
+    /// <summary>Reinforcement laid along a path; its bars are RebarInSystem elements.</summary>
+    public class PathReinforcement : Element
+    {
+        public PathReinforcement(Document document) : base(document) { }
     }
 
     /// <summary>A bar set inside a rebar container.</summary>

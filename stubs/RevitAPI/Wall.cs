@@ -42,6 +42,22 @@ namespace Autodesk.Revit.DB
 
         public void Flip() => Flipped = !Flipped;
 
+        /// <summary>
+        /// A box along the straight location line, as wide as the type and as high as the
+        /// unconnected height, from the base offset up; the given geometry when it has some.
+        /// </summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            if (GeometryObjects.Count > 0 || !(((LocationCurve)Location).Curve is Line line) || Width <= 0) return base.get_Geometry(options);
+            double bottom = ((Document.GetElement(LevelId) as Level)?.Elevation ?? 0) + (get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0);
+            double height = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
+            XYZ side = XYZ.BasisZ.CrossProduct(line.Direction) * (Width / 2);
+            XYZ a = new XYZ(line.GetEndPoint(0).X, line.GetEndPoint(0).Y, bottom), b = new XYZ(line.GetEndPoint(1).X, line.GetEndPoint(1).Y, bottom);
+            var profile = CurveLoop.Create(new List<Curve> { Line.CreateBound(a - side, b - side), Line.CreateBound(b - side, b + side), Line.CreateBound(b + side, a + side), Line.CreateBound(a + side, a - side) });
+            var solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { profile }, XYZ.BasisZ, height);
+            return new GeometryElement(new GeometryObject[] { solid }).WithReferences(this, options);
+        }
+
         /// <summary>The exterior side: left of the location line looking down from above (right when flipped).</summary>
         public XYZ Orientation
         {

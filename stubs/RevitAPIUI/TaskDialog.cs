@@ -4,6 +4,7 @@ using System.Collections.Generic;
 namespace Autodesk.Revit.UI
 {
     public enum TaskDialogCommandLinkId { CommandLink1 = 1001, CommandLink2 = 1002 }
+    public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Yes = 6, No = 7, CommandLink1 = 1001, CommandLink2 = 1002 }
 
     public class TaskDialog
     {

@@ -19,6 +19,17 @@ namespace Autodesk.Revit.UI
         }
 
         public event System.EventHandler<Events.ViewActivatedEventArgs> ViewActivated;
-        public Autodesk.Revit.ApplicationServices.Application Application => ActiveUIDocument?.Document?.Application;
+        public Autodesk.Revit.ApplicationServices.Application Application => _application ?? ActiveUIDocument?.Document?.Application;
+        private readonly Autodesk.Revit.ApplicationServices.Application _application;
+
+        public UIApplication() { }
+        /// <summary>A session of the application, with no active document.</summary>
+        public UIApplication(Autodesk.Revit.ApplicationServices.Application application) { _application = application; }
+
+        public event System.EventHandler<Events.IdlingEventArgs> Idling;
+        /// <summary>Host side: Revit has nothing to do and raises Idling.</summary>
+        public void RaiseIdling() => Idling?.Invoke(this, new Events.IdlingEventArgs());
+        /// <summary>The id of the add-in whose command or application is running.</summary>
+        public Autodesk.Revit.DB.AddInId ActiveAddInId { get; set; } = new Autodesk.Revit.DB.AddInId(System.Guid.Empty);
     }
 }

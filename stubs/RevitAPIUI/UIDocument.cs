@@ -9,7 +9,10 @@ namespace Autodesk.Revit.UI
         public UIDocument(Document document) { Document = document; }
 
         public Document Document { get; }
-        public Selection.Selection Selection { get; } = new Selection.Selection();
+        /// <summary>The user's selection in the document: every UIDocument of one document shares it.</summary>
+        public Selection.Selection Selection => Selections.GetValue(Document, _ => new Selection.Selection());
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection> Selections =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection>();
         public View ActiveView { get; set; }
         public void RefreshActiveView() { }
         /// <summary>Zooms the view to the elements; the stand-in has no screen, so nothing changes.</summary>

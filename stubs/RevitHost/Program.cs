@@ -5,7 +5,8 @@
 // ribbon that was built (tabs, panels, buttons and the class each names), opens a model from a plain
 // XML file through the stand-in's own creation calls (Level.Create, ViewPlan.Create, Wall.Create,
 // Document.Create.NewFamilyInstance, ...), prints it, runs a named command's Execute with that model
-// and a selection, and prints the result and what changed in the model. Lengths are in feet.
+// and a selection, and prints the result and what changed in the model, and the dialogs the command opened, each
+// answered with its default button (run it under xvfb-run for those). Lengths are in feet.
 //
 //   mono RevitHost.exe [--model Model.xml] [--command ClassName] [--select id,id,...] Manifest.addin ...
 using System;
@@ -222,6 +223,20 @@ namespace RevitHost
             return text.ToString();
         }
 
+        /// <summary>Plays the user at a dialog the command opens (needs a display, e.g. xvfb-run): prints its caption and
+        /// text (a message box's text is read from Mono's form) and presses its default button.</summary>
+        private static void AnswerDialog(object sender, EventArgs e)
+        {
+            foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Visible).ToList())
+            {
+                string text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string
+                    ?? string.Join(" ", form.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.Text).Where(t => t.Length > 0));
+                Console.WriteLine("  Dialog \"" + form.Text + "\": " + text);
+                if (form.AcceptButton != null) form.AcceptButton.PerformClick();
+                else form.Close();
+            }
+        }
+
         private static string Format(double value) => value.ToString("0.###", CultureInfo.InvariantCulture);
         private static string Format(XYZ p) => "(" + Format(p.X) + ", " + Format(p.Y) + ", " + Format(p.Z) + ")";
 
@@ -240,8 +255,10 @@ namespace RevitHost
             string message = string.Empty;
             var elements = new ElementSet();
             Console.WriteLine("Execute " + addIn.FullClassName + " with selection [" + string.Join(", ", selection) + "]:");
+            System.Windows.Forms.Application.Idle += AnswerDialog;
             string result = Call(() => ((IExternalCommand)Activator.CreateInstance(addIn.Class, true)).Execute(data, ref message, elements));
-            Console.WriteLine("  Result: " + result + (message.Length > 0 ? ", message: " + message : ""));
+            System.Windows.Forms.Application.Idle -= AnswerDialog;
+            Console.WriteLine("  Result: " + result + (!string.IsNullOrEmpty(message) ? ", message: " + message : ""));
             foreach (Element e in elements)
                 Console.WriteLine("  Named element: " + e.Id);
             Dictionary<ElementId, string> after = document.Elements.ToDictionary(e => e.Id, Describe);

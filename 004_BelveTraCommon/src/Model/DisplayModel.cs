@@ -7,7 +7,7 @@ namespace BelveTra.Common.Model
     /// </summary>
     public class DisplayModel : BindableBase
     {
-        private string _id;
+        private string _id = string.Empty;
         private string _name;
 
         public DisplayModel()

@@ -39,6 +39,29 @@ namespace BelveTra.ElementUtils.CreateElementUtils
             return doc.Create.NewFamilyInstance(origin, symbol, view);
         }
 
+        /// <summary>A face-based instance on the referenced face, at the point or along the line.</summary>
+        public static FamilyInstance NewFamilyInstance(Document doc, Reference faceReference, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
+        {
+            ActivateSymbolIfNeeded(symbol);
+            return doc.Create.NewFamilyInstance(faceReference, location, referenceDirection, symbol);
+        }
+
+        public static FamilyInstance NewFamilyInstance(Document doc, Reference faceReference, Line position, FamilySymbol symbol)
+        {
+            ActivateSymbolIfNeeded(symbol);
+            return doc.Create.NewFamilyInstance(faceReference, position, symbol);
+        }
+
+        public static FamilyInstance NewFamilyInstance(Document doc, Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol) =>
+            NewFamilyInstance(doc, face.Reference, location, referenceDirection, symbol);
+
+        /// <summary>An instance hosted by the element, on the host's level.</summary>
+        public static FamilyInstance NewFamilyInstance(Document doc, XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType) =>
+            NewFamilyInstance(doc, location, symbol, host, LevelUtils.Level(host), structuralType);
+
+        public static FamilyInstance NewFamilyInstance(Document doc, XYZ location, FamilySymbol symbol, StructuralType structuralType) =>
+            NewFamilyInstance(doc, location, symbol, (Level)null, structuralType);
+
         public static FamilyInstance NewFamilyInstance(Document doc, XYZ location, FamilySymbol symbol) =>
             NewFamilyInstance(doc, location, symbol, (Level)null, StructuralType.NonStructural);
     }

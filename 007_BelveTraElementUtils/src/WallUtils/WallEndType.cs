@@ -9,5 +9,16 @@ namespace BelveTra.ElementUtils.WallUtils
         Start,
         End,
         Midlle,
+        // Other names of the same ends, as the wall-join tools call them.
+        Neither = Invalid,
+        Begin = Start,
+        StartingEnd = Start,
+        BottomEnd = Start,
+        WallStart = Start,
+        EndEnd = End,
+        TopEnd = End,
+        WallEnd = End,
+        Middle = Midlle,
+        WallsMidlePoint = Midlle,
     }
 }

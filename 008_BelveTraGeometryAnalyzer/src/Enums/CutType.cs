@@ -64,6 +64,10 @@ namespace BelveTra.GeometryAnalyzer.Enums
         /// </summary>
         TenonMortiseSquare,
         /// <summary>
+        /// A cut by a cutting plane through the whole section.
+        /// </summary>
+        CuttingPlane,
+        /// <summary>
         /// Other names of Undifiend.
         /// </summary>
         Unknown = Undifiend, None = Undifiend

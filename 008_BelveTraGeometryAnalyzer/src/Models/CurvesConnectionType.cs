@@ -8,6 +8,12 @@ namespace BelveTra.GeometryAnalyzer.Models
     {
         None,
         AreEqual,
-        Common
+        Common,
+        ByVariantPoints,
+        /// <summary>Other names of AreEqual (a shared edge) and Common (edges lying on one another).</summary>
+        Full = AreEqual,
+        MULTIPLE = AreEqual,
+        Partial = Common,
+        LATERAL = Common,
     }
 }

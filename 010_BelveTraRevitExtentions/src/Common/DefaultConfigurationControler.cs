@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using BelveTra.Revit.Extentions.Common.Interfaces;
 using BelveTra.Utilities;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.Extentions.Common
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.Extentions.Utilities;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.Extentions.ElementsFilter
 {

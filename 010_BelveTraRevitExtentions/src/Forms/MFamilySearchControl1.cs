@@ -1,4 +1,3 @@
-using BelveTra.Common.Extentions;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using Autodesk.Revit.DB;

@@ -3,9 +3,7 @@ using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.Extentions.Common.Controls;
 using BelveTra.Revit.Extentions.Common.Forms;
-using BelveTra.Revit.Extentions.SelectionFilters;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Revit.Extentions.UValue.Utils;
 using BelveTra.Utilities.AppDomainUtils;
 using System;
 using System.Collections.Generic;
@@ -14,10 +12,7 @@ using BelveTra.ElementUtils;
 using System.Data;
 using BelveTra.ElementExtentions;
 using System.Linq;
-using BelveTra.Utilities.TextUtils;
 using System.ComponentModel;
-using BelveTra.Revit.Extentions.UValue.ElementBrowserInh;
-using BelveTra.Collections;
 
 namespace BelveTra.Revit.Extentions.UValue
 {

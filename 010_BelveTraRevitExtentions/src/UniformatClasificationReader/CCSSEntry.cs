@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Autodesk.Revit.DB;
 
 namespace BelveTra.Revit.Extentions.UniformatClasificationReader
 {

@@ -1,4 +1,3 @@
-using BelveTra.Common.StorageClasses;
 using Autodesk.Revit.DB;
 using BelveTra.ElementUtils;
 using System.Collections.Generic;
@@ -9,9 +8,6 @@ using BelveTra.Geometry;
 using BelveTra.Revit.Extentions.Common.StorageClasses;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Utilities;
-using BelveTra.Utilities.Strings;
-using BelveTra.Geometry.Enums;
-using BelveTra.Utilities.Navigate;
 using Autodesk.Revit.UI;
 using DocumentUtils = BelveTra.ElementUtils.DocumentUtils;
 

@@ -4,9 +4,9 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands.OrientationForm;
 using Csg = BelveTra.Revit.Extentions.Common.Controls;
 using Ac.Mui;
+using BelveTra.CommonControls.HelperClasses;
 
 namespace BelveTra.Revit.Extentions.Utilities
 {

@@ -284,6 +284,22 @@ namespace BelveTra.Revit.SortAndCope.Classes
         }
 
         /// <summary>
+        /// A member counts as a chord when it is in the given list of chords.
+        /// </summary>
+        public static bool IsItAChord(List<FamilyInstance> beamsToProceed, FamilyInstance element)
+        {
+            if (beamsToProceed != null && beamsToProceed.Count > 0)
+            {
+                if (beamsToProceed.Contains(element))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
         /// Starts from half the section height; chords adjust it by the "TCH Ax" or "BCH Ax"
         /// factor, and when the main beam names a flange parameter that exists, by its offset too,
         /// which also flips the sign of the base half depth.

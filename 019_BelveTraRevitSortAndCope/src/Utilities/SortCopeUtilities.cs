@@ -20,7 +20,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 		/// instance is unpinned for the edit and pinned again afterwards. If unpinning fails, the
 		/// set is still attempted, and any error is swallowed.
 		/// </summary>
-		public static void SetStartExtension(FamilyInstance oFamilyInstance, double delta1) {
+		public static void SetStartExtension(this FamilyInstance oFamilyInstance, double delta1) {
 			try {
 				var pinned = false;
 				if (oFamilyInstance.Pinned) {
@@ -49,7 +49,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 		/// This mirrors SetStartExtension for the end extension parameter, again with a negated
 		/// value.
 		/// </summary>
-		public static void SetEndExtension(FamilyInstance oFamilyInstance, double delta1) {
+		public static void SetEndExtension(this FamilyInstance oFamilyInstance, double delta1) {
 			try {
 				var pinned = false;
 				if (oFamilyInstance.Pinned) {

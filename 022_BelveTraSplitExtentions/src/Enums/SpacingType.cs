@@ -59,6 +59,8 @@ namespace BelveTra.SplitExtentions.Enums
         Horizontally,
 
         [Description("Split by Door")]
-        SplitByDoor
+        SplitByDoor,
+        [Description("Split on Opening Sides")]
+        SplitOnOpeningSides
     }
 }

@@ -5,7 +5,6 @@ using BelveTra.SplitExtentions.Enums;
 using BelveTra.SplitExtentions.Persistance.Schemas;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Structure.StructuralSections;
 using BelveTra.Utilities;
 using System;
 using System.Collections.Generic;
@@ -42,7 +41,7 @@ namespace BelveTra.SplitExtentions.Models
 
 		}
 
-		public void SaveInfo( Document doc, string guid, LayerType layerType, LayoutCurvePersistanceSchema curvePersistanceSchema )
+		public void SaveInfo( Document doc, string guid, LayerType layerType, LayoutCurvePersistanceSchema curvePersistanceSchema = null )
 		{
 			try
 			{
@@ -95,7 +94,7 @@ namespace BelveTra.SplitExtentions.Models
 		{
 			HostInfo hostInfo = null;
 			var hostInfos = persistanceSchema?.GetAll( doc );
-			if( Utilities.CollectionUtils.IsNullOrEmptyIList( hostInfos ) is false )
+			if( CollectionUtils.IsNullOrEmptyIList( hostInfos ) is false )
 			{
 				// Returns null when the schema is null, nothing is stored, or no record has this
 				// guid.

@@ -7,13 +7,12 @@ using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.GeometryAnalyzer.Analyzers;
-using BelveTra.GeometryAnalyzer.Core;
 using BelveTra.GeometryAnalyzer.HostModel;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.GeometryAnalyzer.Services;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.SplitExtentions.Enums;
-using BelveTra.SplitExtentions.Extentions;
+using BelveTra.Geometry.Extensions;
 using BelveTra.SplitExtentions.Persistance;
 using BelveTra.SplitExtentions.Persistance.Schemas;
 using BelveTra.SplitExtentions.Providers;
@@ -28,7 +27,7 @@ using System.Xml.Serialization;
 using BelveTra.SplitExtentions.View.ProfileSplitSettings;
 using BelveTra.SplitExtentions.Selection.SelectionFilters;
 using PDocument = Autodesk.Revit.DB.Document;
-using LayoutCurve = BelveTra.SplitExtentions.Persistance.LayoutCurve;
+using LayoutCurve = BelveTra.SplitExtentions.Models.LayoutCurve;
 
 
 namespace BelveTra.SplitExtentions.Models

@@ -1,9 +1,8 @@
-using BelveTra.Common.Extentions.Values;
 using BelveTra.ElementUtils;
+using CreateElementUtils = BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.GeometryAnalyzer.Models;
-using BelveTra.Repository.Helpers;
 using BelveTra.SplitExtentions.Enums;
 using BelveTra.SplitExtentions.Persistance.Schemas;
 using BelveTra.Utilities;

@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.SplitExtentions.Enums;
-using BelveTra.SplitExtentions.Helpers;
 using BelveTra.Utilities;
 using BelveTra.Geometry;
 using System.Xml.Serialization;

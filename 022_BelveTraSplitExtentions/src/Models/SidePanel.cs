@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Geometry.Comparers;
 using BelveTra.SplitExtentions.Enums;

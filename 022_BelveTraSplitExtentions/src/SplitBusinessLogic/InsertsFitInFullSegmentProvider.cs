@@ -2,7 +2,6 @@ using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Extensions;
 using BelveTra.SplitExtentions.Models;
-using BelveTra.SplitExtentions.SplitBusinessLogic.ValueProviderArgs;
 using BelveTra.SplitExtentions.Utilities;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;

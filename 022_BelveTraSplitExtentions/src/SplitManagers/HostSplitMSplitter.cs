@@ -1,5 +1,4 @@
 using BelveTra.ElementExtentions;
-using BelveTra.Revit.Extentions.WallExtentions;
 using BelveTra.SplitExtentions;
 using BelveTra.SplitExtentions.Enums;
 using BelveTra.SplitExtentions.Models;

@@ -70,7 +70,7 @@ namespace BelveTra.SplitExtentions.Utilities
                     HostObject hostObj = null;
                     PlanarFace face = null;
                     if (hostCategory == BuiltInCategory.OST_Roofs)
-                        face = RoofUtilities.GetFaceAndRoofByReference(allDocs,r, LayerType.Top, ref hostObj, ref t);
+                        face = RoofUtilities.GetFaceAndRoofByReference(allDocs,r, LayerType.Top, out hostObj, out t);
                     else
                     {
                         // Only the floor category is treated as a slab; any other non-roof

@@ -1,4 +1,3 @@
-using BelveTra.Common.Data.Utils;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Utilities;
@@ -7,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.GeometryAnalyzer.ValueObjects;
-using BelveTra.Common.Extensions;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry;
 using BelveTra.SplitExtentions.Enums;
 using BelveTra.SplitExtentions.Models;

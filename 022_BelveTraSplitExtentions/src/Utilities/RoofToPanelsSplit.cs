@@ -21,6 +21,7 @@ using BelveTra.SplitExtentions.Enums;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BelveTra.Utilities;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.SplitExtentions.Utilities
 {
@@ -40,7 +41,7 @@ namespace BelveTra.SplitExtentions.Utilities
             {
                 Transform? tLinked = null;
                 HostObject? host = null;
-                Face? f = RoofUtilities.GetFaceAndRoofByReference(docH.AllDocuments, facePlanarReferencePicked, layer, ref host, ref tLinked);
+                Face? f = RoofUtilities.GetFaceAndRoofByReference(docH.AllDocuments, facePlanarReferencePicked, layer, out host, out tLinked);
 
                 if (host != null &&
                     host.Category != null &&
@@ -245,7 +246,7 @@ namespace BelveTra.SplitExtentions.Utilities
                             {
                                 Plane p = PlaneUtils.NewPlane(XYZ.BasisZ, new XYZ(0, 0, level.Elevation));
                                 var createdRoof = RoofUtilities.NewFootPrintRoof(roofM.DocH.Doc, roofClone,
-                                    level, roofType, ref modelCurveArray);
+                                    level, roofType, out modelCurveArray);
 
                                 if (createdRoof != null)
                                 {

@@ -6,7 +6,7 @@ using BelveTra.Utilities;
 using BelveTra.SplitExtentions.Enums;
 using Autodesk.Revit.DB;
 using BelveTra.SplitExtentions.Models;
-using BelveTra.ElementUtils.WallHosted;
+using BelveTra.Geometry.Extensions;
 
 
 
@@ -16,7 +16,7 @@ namespace BelveTra.SplitExtentions.Utilities
     /// Splits Line and Arc curves into segment lists. Public methods return null for any other
     /// curve type instead of throwing.
     /// </summary>
-    public class SplitUtilities
+    public static class SplitUtilities
     {
         /// <summary>
         /// Upper bound, as a multiple of the spacing step, up to which RecalculateDglrFromSpacing
@@ -412,7 +412,7 @@ namespace BelveTra.SplitExtentions.Utilities
 		/// Tails under the tolerance are dropped. When starting from the end, the pieces run from
 		/// the curve's end and are reversed curves.
 		/// </summary>
-		public static List<Curve> SplitBySpacing (Curve c, double spacing, double gap, bool fromStart = true, double shortCurveTollerance = 0.0025602645572916664)
+		public static List<Curve> SplitBySpacing (this Curve c, double spacing, double gap, bool fromStart = true, double shortCurveTollerance = 0.0025602645572916664)
 		{
 			List<Curve> result = new List<Curve>();   
 			try

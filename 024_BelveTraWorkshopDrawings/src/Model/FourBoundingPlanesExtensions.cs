@@ -71,7 +71,7 @@ namespace BelveTra.WorkshopDrawings.Model
 		/// Each pair's planes share the same normal, unlike FourBoundingPlanes, which flips one.
 		/// Returns null if any step throws.
 		/// </summary>
-		public static HeightAndWidthBoundingPlanes GetFromPointsByDirection(List<XYZ> points, XYZ heightDirection, XYZ widthDirection)
+		public static HeightAndWidthBoundingPlanes GetFromPointsByDirection(this List<XYZ> points, XYZ heightDirection, XYZ widthDirection)
 		{
 			try
 			{

@@ -19,6 +19,15 @@ namespace BelveTra.WorkshopDrawings.Model
 		/// </summary>
 		public int IndexOfThisElementInOriginal { get; set; }
 
+		/// <summary>
+		/// The plane halfway between the two, parallel to the first.
+		/// </summary>
+		public Plane GetMidPlane()
+		{
+			double distance = Plane1.Normal.DotProduct(Plane2.Origin - Plane1.Origin);
+			return Plane.CreateByNormalAndOrigin(Plane1.Normal, Plane1.Origin + Plane1.Normal * (distance / 2));
+		}
+
 		public TwoBoundingPlanes()
 		{
 		}

@@ -8,6 +8,14 @@ using Microsoft.VisualBasic.CompilerServices;
 
 namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
 {
+    /// <summary>Where a listed parameter lives: a built-in field, the type or the instance.</summary>
+    public enum ParameterType
+    {
+        System,
+        Type,
+        Instance,
+    }
+
     public class ElementsViewer
     {
         public List<ParameterGroup> ParameterGroups;
@@ -30,20 +38,6 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
         public const string Id = "Id";
     }
 
-
-    public class KeyValue
-    {
-        public string Key;
-        public string Value;
-
-        public KeyValue() { }
-
-        public KeyValue(string Key, string Value)
-        {
-            this.Key = Key;
-            this.Value = Value;
-        }
-    }
 
     public class Parameter
     {

@@ -8,6 +8,7 @@ using BelveTra.Utilities.SerializationUtils;
 using BelveTra.Utilities.AppDomainUtils;
 using BelveTra.Revit.Extentions;
 using Ac.Mui;
+using BelveTra.ElementExtentions.StorageClasses;
 
 namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
 {

@@ -10,7 +10,6 @@ using System.Xml.Serialization;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.IFC;
 using Autodesk.Revit.UI;
 
 using BelveTra.ElementExtentions;
@@ -18,8 +17,6 @@ using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.MepUtils;
 using BelveTra.Revit.UnitUtilities;
-using BelveTra.Revit.Extentions.Revit;
-using BelveTra.Revit.Extentions.Revit.DB;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Utilities;
 

@@ -7,7 +7,7 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
     /// Snapshot of a form's position, size, splitter and per-form settings; public fields and the
     /// empty constructor let XmlSerializer round-trip it.
     /// </summary>
-    public class zaltezaFormData
+    public class agaFormData
     {
 
         public int X;
@@ -20,9 +20,9 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
         public SerializableDictionary<string, object> FormSpecificSettings;
 
 
-        public zaltezaFormData() { }
+        public agaFormData() { }
 
-        public zaltezaFormData(Form form)
+        public agaFormData(Form form)
         {
             // get current data of the FORM
             X = form.Location.X;

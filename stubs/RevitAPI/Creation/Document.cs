@@ -18,6 +18,27 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationPoint(location), level, host, structuralType);
 
+        /// <summary>A group of the elements, of a new group type whose origin is the first member's location point.</summary>
+        public Group NewGroup(ICollection<ElementId> elementIds)
+        {
+            var groupType = new GroupType(_document) { Name = "Group " + (_document.Elements.OfType<GroupType>().Count() + 1) };
+            var origin = elementIds.Select(id => _document.GetElement(id).Location).OfType<LocationPoint>().Select(l => l.Point).FirstOrDefault() ?? XYZ.Zero;
+            groupType.MemberIds = elementIds.ToList();
+            groupType.Origin = origin;
+            var group = new Group(_document) { TypeId = groupType.Id, Location = new LocationPoint(origin) };
+            foreach (var id in elementIds) _document.GetElement(id).GroupId = group.Id;
+            return group;
+        }
+
+        /// <summary>A new group of the type at the point: copies of the type's members, moved from its origin to the point.</summary>
+        public Group PlaceGroup(XYZ location, GroupType groupType)
+        {
+            var group = new Group(_document) { TypeId = groupType.Id, Location = new LocationPoint(location) };
+            foreach (var id in ElementTransformUtils.CopyElements(_document, groupType.MemberIds, _document, Transform.CreateTranslation(location - groupType.Origin), null))
+                _document.GetElement(id).GroupId = group.Id;
+            return group;
+        }
+
         /// <summary>A floor over the closed profile, its geometry the profile extruded down by its type's thickness (or 1 foot).</summary>
         public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural)
         {
@@ -37,6 +58,7 @@ namespace Autodesk.Revit.Creation
             foreach (Curve c in footPrint)
                 footPrintToModelCurvesMapping.Append(NewModelCurve(c, SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, c.GetEndPoint(0)))));
             roof.Footprint = footPrintToModelCurvesMapping;
+            roof.AddParameter(new Parameter(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM, "Base Offset From Level", StorageType.Double, 0.0));
             return roof;
         }
 
@@ -54,6 +76,13 @@ namespace Autodesk.Revit.Creation
 
         public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationCurve(curve), level, null, structuralType);
+
+        /// <summary>Face-based instances: hosted by the element of the referenced face, at the point or along the line.</summary>
+        public FamilyInstance NewFamilyInstance(Reference reference, XYZ location, XYZ referenceDirection, FamilySymbol symbol) =>
+            new FamilyInstance(_document, symbol, new LocationPoint(location), null, _document.GetElement(reference.ElementId), StructuralType.NonStructural);
+
+        public FamilyInstance NewFamilyInstance(Reference reference, Line position, FamilySymbol symbol) =>
+            new FamilyInstance(_document, symbol, new LocationCurve(position), null, _document.GetElement(reference.ElementId), StructuralType.NonStructural);
 
         // MEP fittings: the fitting type comes from the routing preferences of the first connector's pipe or duct
         // type; the new fitting gets one connector on each given connector, facing it, and is connected to it.

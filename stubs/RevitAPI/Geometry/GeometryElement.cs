@@ -102,9 +102,19 @@ namespace Autodesk.Revit.DB
 
     public static class BooleanOperationsUtils
     {
-        /// <summary>Union of solids that do not overlap (their faces together); overlapping solids are not merged here.</summary>
+        /// <summary>
+        /// Union of solids that do not overlap (their faces together); overlapping solids are not merged here.
+        /// Intersect of convex solids: the first cut by the inner side of each face of the second (null when nothing is common).
+        /// </summary>
         public static Solid ExecuteBooleanOperation(Solid solid0, Solid solid1, BooleanOperationsType booleanType)
         {
+            if (booleanType == BooleanOperationsType.Intersect)
+            {
+                var result = solid0;
+                foreach (PlanarFace f in solid1.Faces)
+                    if (result != null) result = CutWithHalfSpace(result, Plane.CreateByNormalAndOrigin(f.FaceNormal.Negate(), f.Origin));
+                return result;
+            }
             BoundingBoxXYZ a = solid0.GetBoundingBox(), b = solid1.GetBoundingBox();
             var overlap = new Outline(a.Min, a.Max).Intersects(new Outline(b.Min, b.Max), -1e-9);
             if (booleanType != BooleanOperationsType.Union || overlap)

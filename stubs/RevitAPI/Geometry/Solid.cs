@@ -78,10 +78,19 @@ namespace Autodesk.Revit.DB
         public override XYZ Evaluate(UV params_) => Origin + XVector * params_.U + YVector * params_.V;
         public override XYZ ComputeNormal(UV point) => FaceNormal;
 
-        /// <summary>Even-odd rule over all loops.</summary>
+        /// <summary>Even-odd rule over all loops; a point on an edge is inside.</summary>
         public override bool IsInside(UV point)
         {
             bool inside = false;
+            foreach (var poly in Polygons())
+                for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
+                {
+                    UV a = poly[j], b = poly[i];
+                    double du = b.U - a.U, dv = b.V - a.V, len2 = du * du + dv * dv;
+                    double t = len2 < 1e-24 ? 0 : Math.Max(0, Math.Min(1, ((point.U - a.U) * du + (point.V - a.V) * dv) / len2));
+                    double eu = a.U + du * t - point.U, ev = a.V + dv * t - point.V;
+                    if (eu * eu + ev * ev <= 1e-18) return true;
+                }
             foreach (var poly in Polygons())
                 for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
                     if ((poly[i].V > point.V) != (poly[j].V > point.V) &&

@@ -12,9 +12,10 @@ namespace Autodesk.Revit.DB
 
     public enum ConnectorProfileType { Invalid = -1, Round = 0, Rectangular = 1, Oval = 2 }
 
-    public enum FlowDirectionType { Bidirectional = 0, In = 1, Out = 2 }
+    public enum FlowDirectionType { Undefined = -1, Bidirectional = 0, In = 1, Out = 2 }
 
-    public enum PartType { Undefined = 0, Normal = 1, Elbow = 5, Tee = 6, Cross = 8, Cap = 9, Transition = 7, Union = 10, Damper = 26 }
+    public enum PartType { Undefined = 0, Normal = 1, Elbow = 5, Tee = 6, Cross = 8, Cap = 9, Transition = 7, Union = 10, Damper = 26, BreaksInto = 27 }
+    public enum Domain { DomainUndefined = 0, DomainHvac = 1, DomainElectrical = 2, DomainPiping = 3, DomainCableTrayConduit = 4 }
 
     public class ConnectorSet : IEnumerable
     {
@@ -54,6 +55,16 @@ namespace Autodesk.Revit.DB
         public Plumbing.PipeSystemType PipeSystemType { get; set; }
         public Mechanical.DuctSystemType DuctSystemType { get; set; }
         public MEPSystem MEPSystem => (Owner as MEPCurve)?.MEPSystem;
+        private Domain? _domain;
+        /// <summary>Piping for a pipe's connectors, HVAC for a duct's, unless set.</summary>
+        public Domain Domain
+        {
+            get => _domain ?? (Owner is Plumbing.Pipe ? Domain.DomainPiping : Owner is Mechanical.Duct ? Domain.DomainHvac : Domain.DomainUndefined);
+            set => _domain = value;
+        }
+        /// <summary>The bend angle of a fitting connector, in radians.</summary>
+        public double Angle { get; set; }
+        public double PressureDrop { get; set; }
 
         public ConnectorSet AllRefs
         {

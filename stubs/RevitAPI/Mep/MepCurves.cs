@@ -257,3 +257,12 @@ namespace Autodesk.Revit.DB.Mechanical
         public DuctType DuctType => Document.GetElement(TypeId) as DuctType;
     }
 }
+
+namespace Autodesk.Revit.DB.Electrical
+{
+    public class CableTray : MEPCurve
+    {
+        private CableTray(Document document, ElementId typeId, ElementId levelId, XYZ start, XYZ end)
+            : base(document, typeId, levelId, start, end) { }
+    }
+}

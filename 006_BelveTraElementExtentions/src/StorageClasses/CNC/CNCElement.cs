@@ -165,7 +165,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         /// <summary>
         /// Gets the beam height.
         /// </summary>
-        public double h => GetBeamH(InstanceElement);
+        public double h => ElementUtils.BeamUtils.GetBeamH(InstanceElement);
         /// <summary>
         /// Gets the Cut Depth.
         /// </summary>

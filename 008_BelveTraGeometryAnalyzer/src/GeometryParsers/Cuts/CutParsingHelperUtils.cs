@@ -687,7 +687,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             return null;
         }
 
-        public static bool IsOpeningCut(ICut cut)
+        public static bool IsOpeningCut(this ICut cut)
         {
             try
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using BelveTra.Revit.Extentions.ModifyElements2.Interfaces;
 using BelveTra.ElementUtils;
 using BelveTra.ElementExtentions;
 using Ac.Mui;
@@ -10,7 +9,6 @@ using BelveTra.Revit.Extentions.Common.Controls;
 using BelveTra.Revit.Extentions.Common.Interfaces;
 using BelveTra.Revit.Extentions.Common.Controls.DefineConnections;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers;
-using BelveTra.Revit.Extentions.SysF;
 
 namespace BelveTra.Revit.Extentions.BID.Controllers
 {

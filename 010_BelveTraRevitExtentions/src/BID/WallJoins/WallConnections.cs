@@ -1,6 +1,7 @@
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.Extentions.BID.WallJoins.Enums;
+using WallUtils = BelveTra.ElementUtils.WallUtils;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

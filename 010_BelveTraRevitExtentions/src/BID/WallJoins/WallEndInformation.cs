@@ -4,7 +4,7 @@ using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
-using static BelveTra.ElementUtils.WallUtils;
+using BelveTra.ElementUtils.WallUtils;
 using static BelveTra.ElementUtils.WallUtilities;
 
 namespace BelveTra.Revit.Extentions.BID.WallJoins

@@ -9,12 +9,10 @@ using BelveTra.Revit.Extentions.Common;
 using BelveTra.Revit.Extentions.BID.WallJoins;
 using BelveTra.Revit.Extentions.BID.WallJoins.Enums;
 using BelveTra.Utilities;
-using BelveTra.Utilities.ExtensibleStorageUtils;
 using BelveTra.Utilities.SerializationUtils;
 using System;
 using BelveTra.Common.Extensions;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.Extentions.FloorAttachment;
 
 namespace BelveTra.Revit.Extentions.BID.WallJoins
 {
@@ -446,7 +444,7 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins
 
             //Wall1 - wall1 is a wall, which we are orienting to
             Plane p1A = default, p1B = default;
-            wall1.GetWallSideFacesPlanes(ref p1A, ref p1B);
+            wall1.GetWallSideFacesPlanes(out p1A, out p1B);
 
             Curve unboundCurve = WallUtilities.MakeCurveUnbound(lc0.Curve, uiApp.ActiveUIDocument.Document);
             XYZ p0A = unboundCurve.Evaluate(0, false);

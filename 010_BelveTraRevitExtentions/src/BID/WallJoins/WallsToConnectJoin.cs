@@ -3,7 +3,6 @@ using BelveTra.Revit.Extentions.BID.WallJoins.Enums;
 using BelveTra.ElementUtils.WallUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Extensions;
-using BelveTra.Geometry.ProjectionXYZ;
 using System;
 
 namespace BelveTra.Revit.Extentions.BID.WallJoins

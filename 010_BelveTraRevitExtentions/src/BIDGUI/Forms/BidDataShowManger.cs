@@ -1,15 +1,11 @@
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.Global;
-using BelveTra.Repository.UiDatabase;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
-using BelveTra.Revit.Extentions.CommonInterface;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Utilities.LocalHistoryStore;
 using BelveTra.Revit.Extentions.Common;
 using BelveTra.Revit.Extentions.BIDGUI.BidDataFormInfoPersistance;
 using BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration;
-using BelveTra.Revit.Extentions.BIDGUI.Controllers;
 using BelveTra.Revit.Extentions.BIDGUI.UpdateTriggers;
 using BelveTra.Revit.Extentions.BIDGUI.CommandsController;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers;
@@ -23,7 +19,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using System.Windows.Forms;
-using BelveTra.Revit.Extentions.Contracts;
 
 
 namespace BelveTra.Revit.Extentions.BIDGUI.Forms

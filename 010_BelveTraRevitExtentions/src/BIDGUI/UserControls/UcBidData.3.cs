@@ -1,6 +1,5 @@
 using BelveTra.Common.Excecutors.AppDomainBasedStatic;
 using BelveTra.ElementExtentions;
-using BelveTra.ElementExtentions.ParameterProvider;
 using BelveTra.ElementExtentions.StorageClasses;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.StorageClasses;
@@ -16,7 +15,6 @@ using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
 using BelveTra.Revit.Extentions.Common.Normatives;
 using BelveTra.Revit.Extentions.Forms;
 using BelveTra.Revit.Extentions.Migrate2013.Schedules;
-using BelveTra.Revit.Extentions.Migrate2014.ElementHelpers;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.Extentions.UniformatClasificationReader;
 using BelveTra.Revit.Extentions.UniformatClasificationReader.Forms;

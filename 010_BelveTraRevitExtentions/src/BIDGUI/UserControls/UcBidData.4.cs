@@ -1,10 +1,8 @@
 using Autodesk.Revit.DB;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
-using BelveTra.Revit.Extentions.BIDDIALOG.Utils;
 using BelveTra.Revit.Extentions.Common.Controls;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;
-using BelveTra.Revit.Extentions.Common.Controls.PreviewControl;
 using BelveTra.Revit.Extentions.UniformatClasificationReader;
 using BelveTra.Revit.Extentions.UniformatClasificationReader.Forms;
 using BelveTra.Revit.Extentions.Utilities;
@@ -18,14 +16,8 @@ using System.Windows.Forms;
 using BelveTra.Common.Excecutors;
 
 using System.Collections.Generic;
-using BelveTra.MepUtils.FastReconstruction;
-using Ac.Mui.Controls;
 using BelveTra.Common;
-using BelveTra.Common.Controllers;
-using BelveTra.Common.Models;
-using BelveTra.ElementUtils.Hosts.Model.AppDomainRequests;
 using BelveTra.Revit.Extentions.BIDGUI.Utils;
-using BelveTra.Revit.Extentions.BIDGUI.Models;
 
 namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 {

@@ -11,14 +11,12 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using BelveTra.Common.Excecutors;
-using BelveTra.Revit.Extentions.BIDGUI.Constants;
 using BelveTra.Revit.Extentions.BIDGUI.CommandsController;
 using BelveTra.Revit.Extentions.BIDGUI.Utils;
 
 using BelveTra.Utilities.DataGridViewUtils;
 using BelveTra.Utilities.Comparers;
 using BelveTra.ElementUtils;
-using BelveTra.Common.Msg;
 using BelveTra.ElementExtentions;
 using BelveTra.Revit.Extentions.BIDGUI.ElementViewController;
 using BelveTra.Global;
@@ -26,19 +24,15 @@ using BelveTra.Global;
 using BelveTra.Revit.Extentions.Common.Forms;
 using BelveTra.Utilities;
 using BelveTra.Revit.Extentions.Common;
-using BelveTra.Revit.Extentions.BIDGUI.TreeViewControllers;
 using BelveTra.Revit.Extentions.BIDGUI.BidDataFormInfoPersistance;
 using BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration;
-using BelveTra.Revit.Extentions.BIDGUI.Interfaces;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
 using BelveTra.Revit.Extentions.Common.Controls;
-using BelveTra.Revit.Extentions.IFCTools;
 
 using Common;
 using Common.Controls.Sort;
 
 using Ac.Products;
-using Ac.Products.ElementEditors.Exceptions;
 using BelveTra.Revit.Extentions.Migrate2013.Schedules;
 
 namespace BelveTra.Revit.Extentions.BIDGUI.UserControls {

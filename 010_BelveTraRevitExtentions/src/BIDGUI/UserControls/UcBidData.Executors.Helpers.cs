@@ -1,21 +1,15 @@
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.StorageClasses;
-using BelveTra.ExcelReader;
 
 using BelveTra.Revit.Extentions.BID.ModifyElementsMenuItems;
 using BelveTra.Revit.Extentions.BIDGUI.Utils;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
-using BelveTra.Revit.Extentions.Common.Excel;
 using BelveTra.Revit.Extentions.Forms;
-using BelveTra.Revit.Extentions.MenuItemsCommands;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Revit.Extentions.Utilities.CategoryUtilities;
-using BelveTra.Revit.Extentions.Utilities.JumpList;
 
 using BelveTra.Utilities;
-using BelveTra.Utilities.Extentions;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;

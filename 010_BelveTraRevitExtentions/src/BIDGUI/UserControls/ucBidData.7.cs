@@ -8,7 +8,6 @@ using BelveTra.ElementExtentions;
 
 using BelveTra.Common.Excecutors.AppDomainBasedStatic;
 
-using BelveTra.Revit.ExcelReader.ExcelExportImport;
 
 using BelveTra.Revit.Extentions.BIDGUI.BidDataFormInfoPersistance;
 
@@ -35,7 +34,6 @@ using    BelveTra.Revit.Extentions.Common.Controls;
 
 using    BelveTra.Revit.Extentions.Utilities;
 
-using    BelveTra.Revit.Extentions.BIDGUI.Enums;
 
 namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 {    

@@ -1,6 +1,5 @@
 using BelveTra.ElementExtentions;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
-using BelveTra.Revit.Extentions.Common.Utils;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using System;

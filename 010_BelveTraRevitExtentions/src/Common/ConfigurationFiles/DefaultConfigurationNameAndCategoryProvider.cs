@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.Extentions.Common.Configuration;
 using BelveTra.Utilities.AppDomainUtils;
 using System.IO;
 using System.Windows.Forms;

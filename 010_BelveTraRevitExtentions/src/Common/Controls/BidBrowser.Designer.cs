@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using BelveTra.Revit.Extentions.Enums;
 using BelveTra.Revit.Extentions.Properties;
 using Ac.Mui;
 

@@ -17,12 +17,10 @@ using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.Extentions.Common.Interfaces;
 using BelveTra.Revit.Extentions.Common.Controls.DataSerializations;
 using BelveTra.Revit.Extentions.Properties;
-using BelveTra.Revit.Extentions.Enums;
 using BelveTra.Revit.Extentions.Export;
 using BelveTra.Revit.Extentions.DrawDataTable;
 using Ac;
 using Ac.ProgressBar;
-using BelveTra.Revit.Extentions.Utilities.General;
 using ElementFilter = BelveTra.Revit.Extentions.Common.Controls.DataSerializations.ElementFilter;
 
 namespace BelveTra.Revit.Extentions.Common.Controls

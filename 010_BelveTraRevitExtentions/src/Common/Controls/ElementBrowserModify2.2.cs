@@ -3,7 +3,6 @@ using BelveTra.Common.Excecutors.AppDomainBasedStatic;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.Repository;
-using BelveTra.Repository.FamilyParameterRepositories;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;
 using BelveTra.Revit.Extentions.Common.Forms;
 using BelveTra.Revit.Extentions.Forms;

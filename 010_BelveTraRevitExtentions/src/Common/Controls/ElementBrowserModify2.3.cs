@@ -16,18 +16,11 @@ using BelveTra.Revit.Extentions.Common.Forms;
 using BelveTra.Revit.Extentions.Forms;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Utilities.FileHelpers;
-using BelveTra.Revit.Extentions.Common.Controls.ParameterInfoFormating;
-using BelveTra.Revit.ExtentionsNet;
-using BelveTra.GeometryUtils;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers;
 using BelveTra.Utilities;
 using BelveTra.Utilities.AppDomainUtils;
-using BelveTra.ElementExtentions.Extensions;
-using BelveTra.Collections.Extensions;
 using static BelveTra.Utilities.InMemoryProperties.InMemoryProperties;
-using BelveTra.Revit.GlobalConstantsNet.Helpers;
 using BelveTra.Common.Excecutors.AppDomainBasedStatic;
 
 namespace BelveTra.Revit.Extentions.Common.Controls

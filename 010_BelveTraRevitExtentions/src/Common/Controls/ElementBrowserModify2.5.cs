@@ -13,45 +13,25 @@ using BelveTra.Revit.Extentions.Common.Forms;
 using BelveTra.Global;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.Extentions.BID;
-using BelveTra.CommonControls.Excecutors.UiThreadExecutors;
 using Autodesk.Revit.DB.Electrical;
-using BelveTra.Common.Wpf.Controls.ParameterCreator;
-using BelveTra.GlobalMessages;
 using BelveTra.Revit.Extentions.Common;
 using Ac.Mui;
-using BelveTra.Common.Wpf.Controls.ExternalFileHandler;
 using Application = System.Windows.Forms.Application;
-using LocalizationResources = BelveTra.Revit.Extentions.Common.Properties.LocalizationResources;
 
 // ReSharper disable once CheckNamespace
 namespace BelveTra.Revit.Extentions.Common.Controls
 {
     using BelveTra.Common.Excecutors;
     using BelveTra.ElementExtentions;
-    using BelveTra.GlobalConstants;
     using BelveTra.Revit.Extentions.BID;
-    using BelveTra.Revit.Extentions.BID.Interfaces;
-    using BelveTra.Revit.Extentions.Common.Controls.BidBrowser.TelerikElements;
     using BelveTra.Revit.Extentions.Common.Controls.DataReader;
     using BelveTra.Revit.Extentions.Common.Controls.Modify2;
     using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers;
     using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
-    using BelveTra.Revit.Extentions.Common.Controls.Modify2.FormsControlStates;
-    using BelveTra.Revit.Extentions.Common.Controls.SelectedElementBrowser;
-    using BelveTra.Revit.Extentions.Common.Excecutors;
-    using BelveTra.Revit.Extentions.Common.FilterStorages;
     using BelveTra.Revit.Extentions.Common.Interfaces;
     using BelveTra.Revit.Extentions.Common.Normatives;
-    using BelveTra.Revit.Extentions.Common.Properties;
-    using BelveTra.Revit.Extentions.Common.Selection;
-    using BelveTra.Revit.Extentions.Common.Selection.Commands;
-    using BelveTra.Revit.Extentions.Common.Selection.Filters;
-    using BelveTra.Revit.Extentions.FormsTargetCreateElements.Selection;
     using BelveTra.Revit.Extentions.Utilities;
     using BelveTra.Utilities;
-    using BelveTra.Utilities.ExchangeConfiguratoionClasses;
-    using BelveTra.Utilities.ParameterValueCalculator;
-    using BelveTra.WPFStyles;
 
     public partial class ElementBrowserModify2 : UserControl
     {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Ac.Mui;
-using Ac.TreeListView;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
@@ -13,18 +12,14 @@ using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.Revit.WPFStyles.VIewModels;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
-using BelveTra.Revit.ExcelReader;
 using Autodesk.Revit.DB.Events;
 using System.Diagnostics;
-using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands.CutCopyHandlers;
 using BelveTra.Revit.WPFStyles.Common;
 
 namespace BelveTra.Revit.Extentions.Common.Controls
 {
 	using Autodesk.Revit.DB;
 	using Autodesk.Revit.UI;
-	using BelveTra.Common.Utilities;
-	using BelveTra.Revit.Extentions.Common.Controls.CutCopyHandlers;
 
 	public partial class ElementBrowserModify2 : UserControl
 	{

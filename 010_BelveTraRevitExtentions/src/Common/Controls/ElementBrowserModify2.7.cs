@@ -1,9 +1,6 @@
-using BelveTra.CollectionExtesions;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
-using BelveTra.Revit.Common.Revit;
-using BelveTra.Utilities.Extentions.Collections;
 using BelveTra.ElementExtentions.StorageClasses;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
@@ -19,12 +16,10 @@ using System.Xml.XPath;
 using System.Resources;
 using BelveTra.Revit.Extentions;
 using System.Security.Policy;
-using BelveTra.ElementUtils.Export;
 using BelveTra.Revit.NetworkLicense;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Autodesk.Revit.UI.Events;
-using BelveTra.ElementUtils.Modifiers;
 using Autodesk.Revit.DB.Mechanical;
 
 namespace BelveTra.Revit.Extentions.Common.Controls

@@ -3,18 +3,14 @@ namespace BelveTra.Revit.Extentions.Common.Controls
     #region Namespaces
     using Ac.Mui;
     using Ac.ProgressBar;
-    using ACD47TABLE;
     using BelveTra.ElementExtentions;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Structure;
     using Autodesk.Revit.UI;
-    using CustomParameterFilter;
     using global::BelveTra.CommonControls;
     using global::BelveTra.Global;
-    using global::BelveTra.Revit.Extentions.ConfigurationComponents;
     using global::BelveTra.Revit.Extentions.Common.Controls.DataSerializations;
     using global::BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers;
-    using global::BelveTra.Revit.Extentions.Utils;
     using global::BelveTra.Revit.NetworkLicense;
     using global::BelveTra.Revit.WPFStyles;
     using global::BelveTra.Utilities;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Forms;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementUtils;
-using BelveTra.Revit.Controls;
 using BelveTra.Revit.Extentions.Forms;
 using BelveTra.ElementExtentions;
 using BelveTra.Utilities;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using BelveTra.Revit.Extentions.Common.Utils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 

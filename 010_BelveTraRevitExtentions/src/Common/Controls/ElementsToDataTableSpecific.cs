@@ -6,7 +6,6 @@ using System.Data;
 using Autodesk.Revit.DB;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
-using Tallenex.Mui;
 using Tallenex.ProgressBar;
 using BelveTra.Revit.UnitUtilities;
 

@@ -145,7 +145,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                         case "System.Int16":
                         case "System.Integer":
                             // Integer types allow ±1e8 and no decimals.
-                            return BelveTra.Revit.Extentions.MyGUI.CheckNumber(ref ctrl, -1e+08, 1e+08, showErr, 0);
+                            return MyGUI.CheckNumber(ref ctrl, -1e+08, 1e+08, showErr, 0);
                     }
                     break;
                 default:
@@ -171,7 +171,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             {
                 comboBoxValues.Enabled = false;
             }
-            BelveTra.Revit.Extentions.MyGUI.SetFormLocationByMouse(this);
+            MyGUI.SetFormLocationByMouse(this);
         }
 
         public void OpenHelp(object sender, HelpEventArgs hlpevent)

@@ -1,5 +1,6 @@
 using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands.OrientationForm;
 using BelveTra.Revit.WPFStyles.Attributes;
+using BelveTra.CommonControls.HelperClasses;
 using System;
 using System.Collections;
 using System.Collections.Generic;

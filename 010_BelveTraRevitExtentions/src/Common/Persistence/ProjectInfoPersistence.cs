@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BelveTra.ElementUtils;
-using BelveTra.Revit.NetworkLicense.Helpers;
 using BelveTra.Utilities;
 using BelveTra.Utilities.SerializationUtils;
 using System;

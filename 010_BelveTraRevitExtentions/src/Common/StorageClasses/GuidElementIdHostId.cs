@@ -1,4 +1,3 @@
-using BelveTra.Revit.Extentions.Common.Storage;
 
 namespace BelveTra.Revit.Extentions.Common.StorageClasses
 {

@@ -1,9 +1,7 @@
 using Ac.Mui;
-using BelveTra.CollectionExtensions.Extentions;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.Extentions.Common.Controls;
-using BelveTra.Revit.Extentions.Forms.MultipleImportKFRFiles;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Utilities;
 using BelveTra.Utilities.AppDomainUtils;

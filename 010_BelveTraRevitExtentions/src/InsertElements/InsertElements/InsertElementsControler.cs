@@ -10,21 +10,17 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Ac.Mui;
-using BelveTra.Utilities.FilterCriteria;
 using BelveTra.Utilities.SerializationUtils;
-using BelveTra.Utilities.Strings;
+using Serializer = BelveTra.Utilities.SerializationUtils.Serializer;
 using BelveTra.Geometry;
-using BelveTra.Revit.ElementExtentions;
-using BelveTra.Revit.Mep.Utilities;
 using BelveTra.MepUtils;
 using BelveTra.Revit.Extentions.Common.StorageClasses;
-using BelveTra.Revit.Extentions.Common.RuleParameters;
 using BelveTra.Revit.Extentions.MEP.Common;
-using BelveTra.Revit.Extentions.Common.RuleParameters.RulesLibrary;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.Extentions.ManageRulesLibrary;
 using BelveTra.Revit.Extentions.Common.Serializations;
 using BelveTra.Revit.Extentions.Common.Serializations.RuleParameters;
+using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
 
 namespace BelveTra.Revit.Extentions.InsertElements.InsertElements
 {
@@ -306,6 +302,46 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements
         }
 
         protected string Rules_HeaderText;
+
+        /// <summary>
+        /// Set by the rules while they insert: the selected components stay in the grid afterwards.
+        /// </summary>
+        public bool LeaveSelectedComponents = false;
+        /// <summary>
+        /// The category of the related elements; the smart-hanger rules take the selection in it.
+        /// </summary>
+        public Category Category;
+
+        /// <summary>
+        /// The rule chosen for a component (family type id): the row of the component's rule table
+        /// whose Id RulesSelection holds for it, else the first row; null when the component is not
+        /// in the grid or has no rules.
+        /// </summary>
+        public RulesConfigurationItem GetRulesConfigurationItem(int componentId)
+        {
+            foreach (DataGridViewRow row in _dataGridViewSelectedComponents.Rows)
+            {
+                if (!(row.Cells["ID"].Value is int id) || id != componentId)
+                    continue;
+                if (!(row.Cells["Rule"] is DataGridViewComboBoxCell cell) || !(cell.DataSource is DataTable rules) || rules.Rows.Count == 0)
+                    return null;
+                DataRow chosen = rules.Rows[0];
+                if (RulesSelection != null && RulesSelection.TryGetValue(componentId, out Guid ruleId))
+                    foreach (DataRow r in rules.Rows)
+                        if ((Guid)r["Id"] == ruleId)
+                            chosen = r;
+                return chosen["RulesConfigurationItem"] as RulesConfigurationItem;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The rule parameters a configured rule runs with.
+        /// </summary>
+        public RuleParameterSet GetParameterSetFromRulesConfiguration(RulesConfigurationItem rulesConfigurationItem)
+        {
+            return rulesConfigurationItem?.RuleParameters;
+        }
 
         protected System.Windows.Forms.DataGridView _dataGridViewRules;
         protected System.Windows.Forms.DataGridView _dataGridViewParameters;

@@ -55,7 +55,7 @@ namespace BelveTra.Revit.Extentions.MEP.Common
                     {
                         bool isInstance = false;
                         // The parameter may sit on the instance or on its type; either one counts.
-                        Parameter p = ParameterUtilsAc.GetParameter_InstanceOrType(element, HangersManager.ConnectionRotated_ParameterName, out isInstance);
+                        Parameter p = ParameterUtilsAc.GetParameter_InstanceOrType(element, HangersManager.ConnectionRotated_ParameterName, ref isInstance);
                         if (p is not null)
                         {
                             // Only an angle stored as a double qualifies, so a text or integer

@@ -1,4 +1,5 @@
 using BelveTra.ElementUtils.SelectionFilter;
+using ElementCategoryFilter = BelveTra.ElementUtils.SelectionFilter.ElementCategoryFilter;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 

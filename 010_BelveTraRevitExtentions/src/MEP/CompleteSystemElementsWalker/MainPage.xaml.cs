@@ -13,6 +13,7 @@ using BelveTra.Geometry;
 using Autodesk.Revit.DB.Electrical;
 #endregion
 
+using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {
     public partial class SystemManager

@@ -21,6 +21,7 @@ using Color = System.Drawing.Color;
 using Form = System.Windows.Forms.Form;
 using Point = System.Drawing.Point;
 
+using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {
     public partial class SystemElementsForm : Form, IF1Help

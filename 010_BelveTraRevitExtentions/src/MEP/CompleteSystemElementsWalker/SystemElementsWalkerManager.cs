@@ -16,14 +16,14 @@ using BelveTra.ElementUtils.SelectionFilter;
 using BelveTra.Utilities;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Geometry;
-using BelveTra.MepUtils.MepUtils;
-using BelveTra.MepUtils.MepSystemUtils;
+using static BelveTra.MepUtils.MepSystemUtils;
 using BelveTra.MepUtils.SelectionFilters;
-using BelveTra.MepUtils.SelectionFilters.SelectionFiletersMEP;
+using static BelveTra.MepUtils.SelectionFilters.SelectionFiletersMEP;
 using ElementCategoryFilter = BelveTra.ElementUtils.SelectionFilter.ElementCategoryFilter;
 
 
 
+using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {
     public class SystemElementsWalkerManager

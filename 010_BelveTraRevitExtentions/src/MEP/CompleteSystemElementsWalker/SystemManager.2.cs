@@ -12,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using static BelveTra.Revit.UnitUtilities.MyUnit;
 
+using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {
     public partial class SystemManager

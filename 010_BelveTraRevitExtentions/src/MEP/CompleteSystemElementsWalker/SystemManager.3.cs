@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 
+using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {
     public partial class SystemManager

@@ -15,6 +15,7 @@ using Autodesk.Revit.ApplicationServices;
 using Parameter = Autodesk.Revit.DB.Parameter;
 
 
+using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {
     public partial class SystemManager

@@ -8,8 +8,7 @@ using Ac = Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using System.Windows.Forms;
-using static BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker.IsolationWalkerTypes;
-using static BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker.TreeWalkDirection;
+using static BelveTra.Revit.Extentions.MEP.TreeWalkDirection;
 using Autodesk.Revit.DB.Electrical;
 using BelveTra.Revit.Extentions.Utilities;
 using Autodesk.Revit.Attributes;
@@ -48,7 +47,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         /// <summary>
         ///  An abstraction of Revit Application level. Applications level include New, Open, Close, document level events, and Revit options
         /// </summary>
-        private Ac.Application _applicationServices;
+        private Autodesk.Revit.ApplicationServices.Application _applicationServices;
         /// <summary>
         /// Represents user interface for a Revit document
         /// </summary>

@@ -7,6 +7,7 @@ using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Utilities;
 
+using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {
     public class SystemTreeElement

@@ -20,7 +20,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
 	using BelveTra.Revit.UnitUtilities;
 	using BelveTra.Utilities;
 	using BelveTra.Utilities.AppDomainUtils;
-	using BidBrowserModify2 = Common.Controls.BidBrowserModify2;
+	using BidBrowserModify2 = BelveTra.Revit.Extentions.Common.Controls.BidBrowserModify2;
 	using Color = System.Drawing.Color;
 	using Form = System.Windows.Forms.Form;
 	using Point = System.Drawing.Point;

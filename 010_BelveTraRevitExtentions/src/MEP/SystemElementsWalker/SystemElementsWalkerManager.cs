@@ -118,7 +118,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                     string message = Ac.Mui.Localization.GetString("messageSelectPipeDuct");
                     canceled = false;
                     r = SelectionUtils.PromptUserToSelectInModelReference(
-                        uiApp.ActiveUIDocument, ObjectType.Element, selectionFilter, message, out canceled);
+                        uiApp.ActiveUIDocument, ObjectType.Element, selectionFilter, message, ref canceled);
                     if (canceled)
                     {
                         return DialogResult.Cancel;
@@ -327,7 +327,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                                     string message = Ac.Mui.Localization.GetString("messageSelectPipeDuct");
                                     canceled = false;
                                     r = SelectionUtils.PromptUserToSelectInModelReference(
-                                        uiApp.ActiveUIDocument, ObjectType.Element, selectionFilter2, message, out canceled);
+                                        uiApp.ActiveUIDocument, ObjectType.Element, selectionFilter2, message, ref canceled);
                                     if (canceled)
                                     {
                                         return DialogResult.Cancel;

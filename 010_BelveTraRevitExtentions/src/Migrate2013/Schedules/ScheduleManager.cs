@@ -7,7 +7,6 @@ namespace BelveTra.Revit.Extentions.Migrate2013.Schedules
     using System.Collections.Generic;
     using System.Linq;
     using Autodesk.Revit.DB;
-    using common;
 
     /// <summary>
     /// Выполняеят работу с Revit-спецификациями

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.Extentions.Common;
-using BELVETRA.Utils.Helpers;
 
 namespace BelveTra.Revit.Extentions.UniformatClasificationReader.BidBrowserController
 {

@@ -121,3 +121,18 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.CCSSpaceFunctio
         }
     }
 }
+
+namespace BelveTra.Revit.Extentions.UniformatClasificationReader.CCSSpaceFunctionClassification
+{
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true)]
+    public partial class CCSSpaceFunctionClassificationClassSubclassSynonym
+    {
+    }
+
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true)]
+    public partial class CCSSpaceFunctionClassificationClassSubclassIFD
+    {
+    }
+}

@@ -157,3 +157,12 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.CunecoCCSSpaceF
         }
     }
 }
+
+namespace BelveTra.Revit.Extentions.UniformatClasificationReader.CunecoCCSSpaceFunctionClassification
+{
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true)]
+    public partial class CCSSpaceFunctionClassificationClassPrimaryObjectClass
+    {
+    }
+}

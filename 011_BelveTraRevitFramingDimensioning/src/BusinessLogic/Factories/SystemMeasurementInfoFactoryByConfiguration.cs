@@ -9,7 +9,7 @@ using BelveTra.Common.Model;
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.ElementUtils;
-using BelveTra.ElementUtils.DocumentUtils;
+using static BelveTra.ElementUtils.DocumentUtils;
 using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using BelveTra.Collections.List;
 using BelveTra.Repository.Repositories.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -10,14 +9,11 @@ using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.ElementUtils;
-using BelveTra.ElementUtils.Document;
 using BelveTra.Common.ValueProviders.Interfaces;
-using BelveTra.Revit.Extentions.View;
 using BelveTra.Revit.FramingDimensioning.Common.Selectors;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.Revit.FramingDimensioning.Common.Messaging;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers.RuleForMiddleAndVoids;
 
 namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager
 {
@@ -28,15 +24,15 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager
     public class DimensionManager
     {
         readonly IGetRepositoryWithMaybe<string> _elementRepository;
-        readonly IRepository<DimensionGroup> _dimensionsRepository;
-        readonly IRepository<DimensionGroup> _textNotesRepository;
+        readonly DataRepositories.IRepository<DimensionGroup> _dimensionsRepository;
+        readonly DataRepositories.IRepository<DimensionGroup> _textNotesRepository;
         private IMessenger _messenger;
-        readonly IRepository<DimensionGroup> _tagRepository;
+        readonly DataRepositories.IRepository<DimensionGroup> _tagRepository;
 
         public DimensionManager(IGetRepositoryWithMaybe<string> elementRepository, 
-            IRepository<DimensionGroup> dimensionsRepository, 
-            IRepository<DimensionGroup> textNotesRepository,
-            IRepository<DimensionGroup> tagRepository,
+            DataRepositories.IRepository<DimensionGroup> dimensionsRepository, 
+            DataRepositories.IRepository<DimensionGroup> textNotesRepository,
+            DataRepositories.IRepository<DimensionGroup> tagRepository,
             IMessenger messenger)
         {
             _tagRepository = tagRepository;

@@ -1,13 +1,10 @@
 using BelveTra.Common.Persistance;
 using BelveTra.Common.Persistance.ExtendedData;
 using BelveTra.Common.ValueProviders.Interfaces;
-using BelveTra.CommonControls.Utilities;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.PersistanceUtils;
-using BelveTra.ElementUtils.PersistanceUtils.Providers;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 

@@ -1,7 +1,5 @@
 using BelveTra.ElementUtils.PersistanceUtils;
-using BelveTra.ElementUtils.PersistanceUtils.Providers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
-using BelveTra.CommonControls.Utilities;
 using Autodesk.Revit.DB;
 using BelveTra.Common.Persistance.ExtendedData;
 using BelveTra.WorkshopDrawings.TextNote;
@@ -38,7 +36,7 @@ public class MeasurementSettingsFromDimensionConfig
 
     }
     public MeasurementSettingsFromDimensionConfig(VerticalDirection verticalDirection, HorizontalDirection horizontalDirection,
-        TextNoteText textNoteText, MainTextNoteSettings mainTextNoteSettings, bool isTotalDimension, bool joinMeasures, bool isDiagonalTotal, SplitDimensionOnEqualitySettings splitSettings, string tag = "")
+        TextNoteText textNoteText, MainTextNoteSettings mainTextNoteSettings, bool isTotalDimension, bool joinMeasures = false, bool isDiagonalTotal = false, SplitDimensionOnEqualitySettings splitSettings = null, string tag = "")
     {
         this.Tag = tag;
         IsDiagonalTotalDimension = isDiagonalTotal;

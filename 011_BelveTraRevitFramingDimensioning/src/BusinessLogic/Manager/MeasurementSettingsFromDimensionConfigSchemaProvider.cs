@@ -1,8 +1,6 @@
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.PersistanceUtils;
-using BelveTra.ElementUtils.PersistanceUtils.Providers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
-using BelveTra.CommonControls.Utilities;
 using BelveTra.Common.Persistance.ExtendedData;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using System;

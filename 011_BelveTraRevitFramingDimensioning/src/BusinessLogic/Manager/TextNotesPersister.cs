@@ -1,6 +1,4 @@
-using BelveTra.CommonControls.Utilities;
 using BelveTra.ElementUtils.PersistanceUtils;
-using BelveTra.ElementUtils.PersistanceUtils.Providers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.DataAccess.EntityRepository;

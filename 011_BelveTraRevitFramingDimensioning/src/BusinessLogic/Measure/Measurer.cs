@@ -142,7 +142,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure
                             // coordinates.
                             List<Tuple<Line, Transform>> lines2 = LineUtils.GetLinesAntTransformsAll(linked.Instance, out Transform transform, true, _view).Where(l => l.Item1.Reference != null).ToList();
                             List<XYZ> points2 = LineUtils.GetPointsOfCurves(lines2.Select(x => x.Item1.CreateTransformed(linked.GetLinkedTransform().Multiply(x.Item2))).ToList());
-                            GeometryUtils.MostDistantPointsInView boundary2 = ElementGeometryBoundaryUtils.GetMostDistantPoints(points2, _view.RightDirection, _view.UpDirection);
+                            MostDistantPointsInView boundary2 = ElementGeometryBoundaryUtils.GetMostDistantPoints(points2, _view.RightDirection, _view.UpDirection);
                             mainMesaurement.Gabarit = new GabaritOfMeasuredObject(boundary2);
                         }
                     }

@@ -86,7 +86,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositorie
             }
 
             // Read with system types excluded and object references not preserved.
-            var config = SerializationUtils.Serializer.DeserializeXml(typeof(T), filePath, includeSystemTypes: false, preserveObjectReferences: false) as T;
+            var config = Serializer.DeserializeXml(typeof(T), filePath) as T;
 
             // Hook that subclasses use to adjust a configuration before it is returned.
             AfterDeserialize(config);
@@ -102,7 +102,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositorie
             {
                 var path = _repositoryPathProvider.Provide();
                 var filePath = Path.Combine(path, configuration.Name) + ".xml";
-                SerializationUtils.Serializer.SerializeXml(configuration, filePath);
+                Serializer.SerializeXml(configuration, filePath);
             }
             catch
             { }

@@ -93,7 +93,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.DimensionRepositories
 
             // Deserialized before the key is removed, because the group's dimension references are
             // only in the stored XML.
-            var dimensionGroup = SerializationUtils.Serializer.DeserializeXml(mapping[key], typeof(DimensionGroup), true) as DimensionGroup;
+            var dimensionGroup = Serializer.DeserializeXml(mapping[key], typeof(DimensionGroup), true) as DimensionGroup;
 
             mapping.Remove(key);
 

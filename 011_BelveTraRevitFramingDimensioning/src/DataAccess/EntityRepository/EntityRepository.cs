@@ -56,7 +56,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.EntityRepository
 
             foreach (var item in mapping.Values)
             {
-                var deserializedObj = SerializationUtils.Serializer.DeserializeXml(item, typeof(T), includeSystemTypes: true) as T;
+                var deserializedObj = Serializer.DeserializeXml(item, typeof(T)) as T;
                 objects.Add(deserializedObj);
             }
 
@@ -72,7 +72,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.EntityRepository
                 return Maybe<T>.None();
             }
 
-            return Maybe<T>.Some(SerializationUtils.Serializer.DeserializeXml(mapping[guidSearch], typeof(T), includeSystemTypes: true) as T);
+            return Maybe<T>.Some(Serializer.DeserializeXml(mapping[guidSearch], typeof(T)) as T);
         }
 
         public virtual void Delete(object id)
@@ -98,7 +98,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.EntityRepository
 
             var mapping = this.GetMapping();
 
-            mapping[this._idProvider(obj)] = SerializationUtils.Serializer.SerializeXml(obj);
+            mapping[this._idProvider(obj)] = Serializer.SerializeXml(obj);
 
             this.SetMapping(mapping);
 
@@ -141,7 +141,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.EntityRepository
                 throw new InvalidOperationException("Cannot add object. Another object already exist with same id");
             }
 
-            mapping.Add(id, SerializationUtils.Serializer.SerializeXml(obj));
+            mapping.Add(id, Serializer.SerializeXml(obj));
 
             this.SetMapping(mapping);
         }

@@ -9,13 +9,13 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.Repositories
     /// Get() returns only the item stored under the id given at construction. The other members
     /// pass through to the main repository.
     /// </summary>
-    public class OneItemRepository<T> : IRepository<T>
+    public class OneItemRepository<T> : BusinessLogic.DataRepositories.IRepository<T>
     {
 
-        private IRepository<T> _mainRepository;
+        private BusinessLogic.DataRepositories.IRepository<T> _mainRepository;
         private string _id;
 
-        public OneItemRepository(IRepository<T> mainRepository, string id)
+        public OneItemRepository(BusinessLogic.DataRepositories.IRepository<T> mainRepository, string id)
         {
             _mainRepository = mainRepository;
             _id = id;

@@ -7,7 +7,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
     {
         None = 0,
         Start = 1,
-        End = 1 << 1
+        End = 1 << 1,
+        // Callers pass Both for "calculate both ends", which None already means.
+        Both = None
     }
 
     public static class CalculateFormulasForEndsExtensions

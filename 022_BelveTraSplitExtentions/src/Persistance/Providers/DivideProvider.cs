@@ -32,8 +32,7 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
         }
         
         /// <summary>
-        /// Only the first selected part is used; allGrids is accepted but PartDivision receives
-        /// null, so grid splitting is not reached from here.
+        /// Only the first selected part is used; allGrids is handed on to PartDivision.
         /// </summary>
         public void Divide(UIDocument uidoc, SpacingType? spaceType, bool? allGrids = null, SplitSettings splitSettings = null)
         {
@@ -72,7 +71,7 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
                 || parentElement.GetType() == typeof(Floor)
                 || parentElement.GetType() == typeof(FootPrintRoof))
             {
-                PartDivision(parentElement, selectedPart, uidoc, spaceType, null, splitSettings);
+                PartDivision(parentElement, selectedPart, uidoc, spaceType, allGrids, splitSettings);
             }
 
             transaction?.Commit();

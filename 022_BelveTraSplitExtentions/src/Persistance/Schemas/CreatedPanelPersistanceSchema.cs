@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BelveTra.SplitExtentions.Models;
-using BelveTra.Utilities.SerializationUtils;
+using SerializationUtils = BelveTra.Utilities.SerializationUtils;
 namespace BelveTra.SplitExtentions.Persistance.Schemas
 {
     /// <summary>

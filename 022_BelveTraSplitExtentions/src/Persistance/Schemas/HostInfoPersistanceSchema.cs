@@ -5,12 +5,11 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils;
-using BelveTra.ElementUtils.FilteredElements;
 using BelveTra.ElementUtils.ExtensibleStorageUtils;
 using BelveTra.ElementUtils.PersistanceUtils;
 using BelveTra.ElementUtils.SelectionFilter;
 using BelveTra.Utilities;
-using BelveTra.Utilities.SerializationUtils;
+using SerializationUtils = BelveTra.Utilities.SerializationUtils;
 
 namespace BelveTra.SplitExtentions.Persistance.Schemas
 {

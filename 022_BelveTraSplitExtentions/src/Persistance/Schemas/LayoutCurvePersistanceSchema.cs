@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.SplitExtentions.Models;
-using BelveTra.Utilities.SerializationUtils;
+using SerializationUtils = BelveTra.Utilities.SerializationUtils;
 
 namespace BelveTra.SplitExtentions.Persistance.Schemas
 {

@@ -82,7 +82,7 @@ namespace BelveTra.SplitExtentions.Selection.RoofsProviders
             {
                 Curve curve = null;
                 double curveAngleAsHorizontal = 0;
-                rb.BeamInfo.LSAO = RoofAnalyzer.CalculateEndAngle(rb.LC, curvesLeftStart, PositionSide.Left, rb.LeftFace, out curve, out curveAngleAsHorizontal, true);
+                rb.BeamInfo.LSAO = RoofAnalyzer.CalculateEndAngle(rb.LC, curvesLeftStart, PositionSide.Left, rb.LeftFace, ref curve, ref curveAngleAsHorizontal, true);
                 rb.BeamInfo.LSAHO = curveAngleAsHorizontal;
                 rb.LSAC = curve;
             }
@@ -91,7 +91,7 @@ namespace BelveTra.SplitExtentions.Selection.RoofsProviders
             {
                 Curve curve = null;
                 double curveAngleAsHorizontal = 0;
-                rb.BeamInfo.RSAO = RoofAnalyzer.CalculateEndAngle(rb.LC, curvesRightStart, PositionSide.Right, rb.RightFace, out curve, out curveAngleAsHorizontal, true);
+                rb.BeamInfo.RSAO = RoofAnalyzer.CalculateEndAngle(rb.LC, curvesRightStart, PositionSide.Right, rb.RightFace, ref curve, ref curveAngleAsHorizontal, true);
                 rb.BeamInfo.RSAHO = curveAngleAsHorizontal;
                 rb.RSAC = curve;
             }
@@ -102,7 +102,7 @@ namespace BelveTra.SplitExtentions.Selection.RoofsProviders
             {
                 Curve curve = null;
                 double curveAngleAsHorizontal = 0;
-                rb.BeamInfo.LEAO = RoofAnalyzer.CalculateEndAngle(rb.LC, curvesLeftEnd, PositionSide.Left, rb.LeftFace, out curve, out curveAngleAsHorizontal, true);
+                rb.BeamInfo.LEAO = RoofAnalyzer.CalculateEndAngle(rb.LC, curvesLeftEnd, PositionSide.Left, rb.LeftFace, ref curve, ref curveAngleAsHorizontal, true);
                 rb.BeamInfo.LEAHO = curveAngleAsHorizontal;
                 rb.LEAC = curve;
             }
@@ -111,7 +111,7 @@ namespace BelveTra.SplitExtentions.Selection.RoofsProviders
             {
                 Curve curve = null;
                 double curveAngleAsHorizontal = 0;
-                rb.BeamInfo.REAO = RoofAnalyzer.CalculateEndAngle(rb.LC, curvesRightEnd, PositionSide.Right, rb.RightFace, out curve, out curveAngleAsHorizontal, true);
+                rb.BeamInfo.REAO = RoofAnalyzer.CalculateEndAngle(rb.LC, curvesRightEnd, PositionSide.Right, rb.RightFace, ref curve, ref curveAngleAsHorizontal, true);
                 rb.BeamInfo.REAHO = curveAngleAsHorizontal;
                 rb.REAC = curve;
             }

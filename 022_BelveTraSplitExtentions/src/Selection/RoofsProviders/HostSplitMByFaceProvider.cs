@@ -1,7 +1,6 @@
 using BelveTra.Common.Filtering.Implementations;
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementExtentions;
-using BelveTra.ElementExtentions.Models;
 using BelveTra.ElementUtils;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.SplitExtentions.Models;

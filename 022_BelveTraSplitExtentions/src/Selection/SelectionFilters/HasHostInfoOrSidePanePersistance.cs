@@ -103,12 +103,12 @@ public class HasHostInfoOrSidePanePersistance : ISelectionFilter
                     // Fills rb and t with the host and transform found for the reference. f is the
                     // face on the chosen layer.
                     f = RoofUtilities.GetFaceAndRoofByReference(
-                        _docs, r, SelectionLayer, ref rb, ref t);
+                        _docs, r, SelectionLayer, out rb, out t);
                 }
                 else if((int)_category == -2000032)
                 {
                     f = FloorUtils.GetFaceAndFloorByReference(
-                        _docs, r, SelectionLayer, ref rb, ref t);
+                        _docs, r, SelectionLayer, out rb, out t);
                 }
 
                 // The host must be a known host or a side panel created on one. The shape of each

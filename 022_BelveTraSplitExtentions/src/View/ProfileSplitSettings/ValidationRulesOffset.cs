@@ -41,7 +41,7 @@ namespace BelveTra.SplitExtentions.View.ProfileSplitSettings
                 // conversion succeeds.
                 Document doc  = projectDocument as Document;
                 var valid = false;
-                var offsetdouble = MyUnit.ConvertLengthToApiFromVisibleStringValue(txt, doc, out valid);
+                var offsetdouble = MyUnit.ConvertLengthToApiFromVisibleStringValue(txt, doc, ref valid);
 
                 if (valid == false)
                 {

@@ -5,10 +5,8 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins.Configuration
     using System.Text;
     using System.Windows.Forms;
     using Autodesk.Revit.UI;
-    using BelveTra.Repository.Models.UnitModels;
     using BelveTra.Revit.Extentions.BID.WallJoins.Enums;
     using global::BelveTra.Revit.Extentions.Common.Controls;
-    using global::BelveTra.Repository.Models.UnitModels;
     using global::BelveTra.Utilities;
     using global::BelveTra.Revit.UnitUtilities;
     using Ac.Mui;
@@ -57,7 +55,7 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins.Configuration
                 formCaption = Localization.GetString("menuItemWallJoinsConfiguration");
             }
 
-            var form = new FormGetValueComboBoxEPP(formCaption, typeof(double));
+            var form = new FormGetValueComboBoxEPPx3(formCaption, typeof(double));
 
             form.comboBoxValues.DataSource = GetShorteningTypesDt().DefaultView;
             form.comboBoxValues.DisplayMember = "Name";

@@ -1,7 +1,7 @@
 namespace BelveTra.Revit.Extentions.BID.WallJoins.Configuration
 {
     using BelveTra.Utilities;
-    using BelveTra.Utilities.InputOutputHelpers.XmlSerializationHelper;
+    using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 
     public class WallTypeGapInformationUtils
     {

@@ -1,5 +1,3 @@
-using BelveTra.Revit.Extentions.BIDGUI.ClassesLoadedInCollecToConfig;
-using BelveTra.Revit.Extentions.BIDGUI.GUI;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.HellperClasses;
 using BelveTra.ElementExtentions;
 using System;

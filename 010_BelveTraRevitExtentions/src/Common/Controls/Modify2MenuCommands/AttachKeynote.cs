@@ -8,8 +8,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using Document = Autodesk.Revit.DB.Document;
-using BelveTra.ElementUtils.MECHANICAL;
-using BelveTra.GlobalConstants;
 
 namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 {

@@ -10,8 +10,6 @@ using BelveTra.Utilities;
 using Category = Autodesk.Revit.DB.Category;
 using Element = Autodesk.Revit.DB.Element;
 using Parameter = Autodesk.Revit.DB.Parameter;
-using Application = Ac.Products.Application;
-using Version = Ac.Products.ProductCommon.Version;
 using View = Autodesk.Revit.DB.View;
 using BelveTra.Utilities.AppDomainUtils;
 

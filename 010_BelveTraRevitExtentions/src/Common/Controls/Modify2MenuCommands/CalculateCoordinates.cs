@@ -1,6 +1,7 @@
 using Ac.ProgressBar;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
+using BelveTra.Geometry;
 using BelveTra.Revit.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

@@ -7,7 +7,6 @@ using BelveTra.Utilities;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.Revit.Extentions.BIDGUI.Utils;
-using BelveTra.GlobalConstants;
 
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using BelveTra.Revit.UnitUtilities;
 
 using System.Collections.Generic;
 using System.Windows.Controls;
-using BelveTra.GlobalConstants;
 using BelveTra.Revit.Extentions.BIDGUI.Utils;
 
 namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands

@@ -14,6 +14,7 @@ using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using Color = System.Drawing.Color;
 
 namespace BelveTra.Revit.Extentions.Common.Serializations.RuleParameters
 {
@@ -710,7 +711,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.RuleParameters
                     if (document.PathName == element.Document.PathName)
                     {
                         string s = element.Category.Name;
-                        ElementInfoUtils.GetFamilyAndTypeInfo(element, ref sTypeName, ref sFamilyName, ref sFamilyAndTypeName, out oFromSpace);
+                        ElementInfoUtils.GetFamilyAndTypeInfo(element, ref sTypeName, ref sFamilyName, ref sFamilyAndTypeName, ref oFromSpace);
                     }
                 }
 

@@ -6,6 +6,7 @@ using System.Resources;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Utilities.AppDomainUtils;
 using BelveTra.Utilities.SerializationUtils;
+using Serializer = BelveTra.Utilities.SerializationUtils.Serializer;
 
 using Autodesk.Revit.DB;
 

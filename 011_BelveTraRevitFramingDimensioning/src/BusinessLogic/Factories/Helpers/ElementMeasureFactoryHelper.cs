@@ -1,5 +1,4 @@
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure;
 using Autodesk.Revit.DB;
 using System;

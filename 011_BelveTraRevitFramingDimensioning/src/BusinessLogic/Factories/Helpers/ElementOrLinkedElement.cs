@@ -103,7 +103,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers
             {
                 return new ElementInDocument(Instance.Id.IntegerValue, LinkedInstance.RevitLinkInstance.GetLinkDocument().PathName);
             }
-            return new ElementInDocument(Instance.Id.IntegerValue);
+            return new ElementInDocument(Instance.Id.IntegerValue, null);
 
         }
     }

@@ -1,22 +1,17 @@
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Schema.V1;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Strategy;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Combination;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrategies;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrategies.NearElements;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.MultiElementMeasurement;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
 using BelveTra.Utilities;
 using Plane = Autodesk.Revit.DB.Plane;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Sorting;
 
 namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElement
 {

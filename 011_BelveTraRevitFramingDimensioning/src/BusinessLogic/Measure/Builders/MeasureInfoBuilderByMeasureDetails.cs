@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using BelveTra.Common.Model;
 using BelveTra.Geometry.Extensions;
 using BelveTra.Repository.Repositories.Interfaces;
-using BelveTra.Revit.Extentions;
 
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Strategy;
@@ -52,8 +51,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Builders
 
             // Horizontal and vertical use the same factory type with the view axes swapped:
             // horizontal gets (y, x, xByView), vertical gets (x, y, yByView).
-            IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> horizontalFactory = new ByDirectionMeasurementStrategyFactory(view, rightDirection, upDirection, yDirectionByView, xDirectionByView, xByView, isSectionMeasurement);
-            IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> verticalFactory = new ByDirectionMeasurementStrategyFactory(view, rightDirection, upDirection, xDirectionByView, yDirectionByView, yByView, isSectionMeasurement);
+            IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> horizontalFactory = new BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Strategy.ByDirectionMeasurementStrategyFactory(view, rightDirection, upDirection, yDirectionByView, xDirectionByView, xByView, isSectionMeasurement);
+            IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> verticalFactory = new BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Strategy.ByDirectionMeasurementStrategyFactory(view, rightDirection, upDirection, xDirectionByView, yDirectionByView, yByView, isSectionMeasurement);
             IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> lengthFactory = new SizeMeasurementStrategyFactory(rule, rightDirection, upDirection);
             IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> diagonalAcrossFactory = new DiagonalElementAcrossMeasurementStrategy(view, rightDirection, upDirection, isSectionMeasurement);
             IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> diagonaTotalFactory = new DiagonalTotalElementsMeasurementStrategyFactoryFactory(view, rightDirection, upDirection, isSectionMeasurement);

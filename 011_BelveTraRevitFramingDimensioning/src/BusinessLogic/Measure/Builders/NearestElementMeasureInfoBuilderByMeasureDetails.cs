@@ -2,22 +2,18 @@ using BelveTra.CollectionExtensions;
 using BelveTra.Common.Model;
 using Autodesk.Revit.DB;
 using BelveTra.Repository.Repositories.Interfaces;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Api.Collector;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Api.Facades;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Strategy;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Combination;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrategies;
+using BelveTra.Revit.FramingDimensioning.Common.Comparers.Equality;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations;
 using BelveTra.Revit.FramingDimensioning.Common.Comparers.Equality.ElementEquality;
-using BelveTra.Revit.FramingDimensioning.Common.Extentions;
 using BelveTra.Revit.FramingDimensioning.Common.Factories;
 using BelveTra.Revit.FramingDimensioning.Common.Model.DTOs;
-using BelveTra.Revit.FramingDimensioning.Common.Model.Elements;
-using BelveTra.Revit.FramingDimensioning.Common.Model.Messages.Element;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,8 +59,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Builders
 
             // The horizontal and vertical factories take the same view vectors with the x and y
             // roles swapped, plus the matching view line.
-            IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> horizontalFactory = new ByDirectionMeasurementStrategyFactory(view, rightDirection, upDirection, yDirectionByView, xDirectionByView, xByView, isSectionMeasurement);
-            IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> verticalFactory = new ByDirectionMeasurementStrategyFactory(view, rightDirection, upDirection, xDirectionByView, yDirectionByView, yByView, isSectionMeasurement);
+            IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> horizontalFactory = new BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Strategy.ByDirectionMeasurementStrategyFactory(view, rightDirection, upDirection, yDirectionByView, xDirectionByView, xByView, isSectionMeasurement);
+            IFactory<IMeasurementStrategy, MeasurementDetailsBase, ElementViewType, MeasureSide> verticalFactory = new BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Strategy.ByDirectionMeasurementStrategyFactory(view, rightDirection, upDirection, xDirectionByView, yDirectionByView, yByView, isSectionMeasurement);
 
             var nearestElementHorizontalFactory = new NearestElementMeasurementStrategyFactory(view, rightDirection, upDirection, yDirectionByView, xDirectionByView, xByView, isSectionMeasurement);
             var nearestElementVerticalFactory = new NearestElementMeasurementStrategyFactory(view, rightDirection, upDirection, xDirectionByView, yDirectionByView, yByView, isSectionMeasurement);

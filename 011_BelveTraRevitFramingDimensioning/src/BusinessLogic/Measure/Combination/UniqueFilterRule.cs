@@ -15,7 +15,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Combination
         private IEqualityComparer<Measurement> _measurmentEqualityComparer;
 
         public UniqueFilterRule()
-            : this(new MeasurementsEqualityComparer())
+            : this(new MeasurementEqualityComparer())
         {
         }
 

@@ -11,7 +11,6 @@ using BelveTra.ElementUtils.DimensionsUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.GeometryAnalyzer.GeometryParsers;
-using BelveTra.Revit.Extentions;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
@@ -29,7 +28,6 @@ using BelveTra.Revit.FramingDimensioning.BusinessLogic.Searchers.ElementFilters;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service;
 using BelveTra.Revit.FramingDimensioning.Common.Factories;
 using BelveTra.Revit.FramingDimensioning.Common.Searching.Filters;
-using BelveTra.Revit.FramingDimensioning.DataAccess.Dimensioning.Persisters.Implementations;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.WorkshopDrawings.Model;
 using BelveTra.WorkshopDrawings.TextNote;
@@ -439,7 +437,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
             var view = myView ?? _viewProvider.Provide();
 
             IList<FaceAndTransfom> openings = null;
-            var faces = InnerFacesParser.OutsideFaces(element, ref openings, view);
+            var faces = InnerFacesParser.OutsideFaces(element, out openings, view);
 
             if (faces.Count == 0)
             {
@@ -711,7 +709,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
 
             // Must run before the joiners are filled, because it may change the infos'
             // measurements.
-            new JoinSameRuleDifferentTabsOnRespectiveSides(this, manager).Join(systemMeasure);
+            new JoinSameRuleDifferentTabs(this, manager).Join(systemMeasure);
 
             MeasurementInfo verticalElementVerticalMeasurementInfo = null;
             MeasurementInfo horizontalElementHorizontalMeasurementInfo = null;
@@ -1074,7 +1072,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
                     }
                 }
                 
-                var uniqueMeasurements = manager.FilterUniqueMeasurements(info.Measurements);
+                IEnumerable<Measurement> uniqueMeasurements = manager.FilterUniqueMeasurements(info.Measurements);
                 uniqueMeasurements = RemoveReferencesFromMeasurementsIfNeeded(uniqueMeasurements, info);
                 manager.AddRange(uniqueMeasurements);
                 manager.MoveToSides(uniqueMeasurements, info.DimensionType, info.HorizontalSide, info.VerticalSide); 

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementExtentions;
-using BelveTra.ElementExtentions.BoundingElements;
 using BelveTra.ElementUtils.DimensionsUtils;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations;
@@ -64,7 +63,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
             _generalFacesMeasurer = new Measurer(view);
             _dimensionTypeProvider = dimensionTypeProvider;
 
-            _beamParser = new BeamParsers.BeamParserForCutsHundegerProvider(_docH).Provide();
+            _beamParser = new BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.BeamParsers.BeamParserForCutsHundegerProvider(_docH).Provide();
             _parsedBeamWithCutsAndReferencesProvider = new ParsedBeamWithCutsAndReferencesProvider(_docH);
             _measurementBoundingInfoByParsedBeamAndViewProvider = new MeasurementBoundingInfoByParsedBeamAndViewProvider(_docH);
         }
@@ -322,7 +321,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
                     {
                         foreach (ICut cut in parsedBeam.Cuts)
                         {
-                            if (cut.Position != CutPosition.UNDEFINED)
+                            if (cut.Position != CutPosition.Undefined)
                             {
                                 if (IsValidCutForSide(parsedBeam, cut, mbi, sideMbi))
                                 {
@@ -394,7 +393,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
                     {
                         // Cutting-plane cuts have no face dimensions of their own here, and cuts
                         // with an undefined position have no bounding plane to compare against.
-                        if (cut.Position != CutPosition.UNDEFINED && cut.Type != CutType.CuttingPlane)
+                        if (cut.Position != CutPosition.Undefined && cut.Type != CutType.CuttingPlane)
                         {
                             var cutBoundingPlane = parsedBeam.BP.GetBoundingPlaneByPosition(cut.Position);
                             if (cutBoundingPlane != null)

@@ -5,7 +5,6 @@ using BelveTra.CollectionExtensions;
 using BelveTra.ElementUtils.DimensionsUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Extensions;
-using BelveTra.Revit.Extentions.XYZEx;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSort;
@@ -333,7 +332,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Manager
                 // With no horizontal totals there is no Left or Right edge to measure against.
                 // Only measurements set to place themselves by their own measure are kept, and if
                 // none are left nothing moves.
-                measurements = measurements.Where(x => x.Gabarit?.MeasurementSettingsFromDimensionConfig?.VerticalDirection.IsToSideByMeasure() == true);
+                measurements = measurements.Where(x => x.MeasurementSettingsFromDimensionConfig?.VerticalDirection.IsToSideByMeasure() == true);
                 if (!measurements.Any())
                 {
                     return;
@@ -378,7 +377,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Manager
             {
                 // The mirror of MoveVerticals: with no vertical totals, only measurements placed
                 // by their own measure are moved.
-                measurements = measurements.Where(x => x.Gabarit?.MeasurementSettingsFromDimensionConfig?.HorizontalDirection.IsToSideByMeasure() == true);
+                measurements = measurements.Where(x => x.MeasurementSettingsFromDimensionConfig?.HorizontalDirection.IsToSideByMeasure() == true);
                 if (!measurements.Any())
                 {
                     return;

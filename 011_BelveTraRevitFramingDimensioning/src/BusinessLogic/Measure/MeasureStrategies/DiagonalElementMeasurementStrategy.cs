@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils; 
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.GeometryParsers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;

@@ -1,11 +1,7 @@
 using Autodesk.Revit.DB.Structure;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Control;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Base;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.ReferenceManager;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Wall;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Services;
 using System.Collections.Generic;
 
 namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrategies

@@ -195,7 +195,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         var references = new List<Reference>();
         // All references from every reference type are gathered, but the list is never read below.
         foreach (FamilyInstanceReferenceType r in Enum.GetValues(typeof(FamilyInstanceReferenceType)))
-          references.AddRange(fi.GetReferencesFromInstanceByType(r));
+          references.AddRange(ReferencePlaneUtils.GetReferencesFromInstanceByType(fi, r));
         Transform elementTransform;
         var viewDirection = measurable.ViewDirection;
         var searchModel = true;

@@ -1,8 +1,6 @@
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Base;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Wall;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Services;
 using System;
 using System.Collections.Generic;
 

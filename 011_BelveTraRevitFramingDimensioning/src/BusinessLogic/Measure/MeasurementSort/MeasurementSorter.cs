@@ -99,7 +99,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
             }
         }
 
-        public void OffsetDimension(Measurement measurement, double snapDist, double times)
+        public void OffsetDimension(Measurement measurement, double snapDist, double times = 1)
         {
             OffsetDimension(measurement, measurement.Direction, snapDist, times);
         }

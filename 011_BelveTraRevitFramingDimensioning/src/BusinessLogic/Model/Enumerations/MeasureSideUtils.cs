@@ -24,7 +24,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations
         /// <param name="measurement">Measured <see cref="ElementMeasure"/> for which we should determine <see cref="MeasureSide"/></param>
         /// <param name="side">Side given by settings</param>
         /// <param name="measurementDirection">Direction in which we are caring about measurement</param>
-        public static MeasureSide GetCalculatedMeasureSide(ElementMeasure measurement, MeasureSide side, XYZ measurementDirection)
+        public static MeasureSide GetCalculatedMeasureSide(this ElementMeasure measurement, MeasureSide side, XYZ measurementDirection)
         {
             try
             {

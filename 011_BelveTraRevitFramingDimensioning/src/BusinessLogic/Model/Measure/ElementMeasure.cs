@@ -2,9 +2,7 @@ using Autodesk.Revit.DB;
 using BelveTra.Geometry;
 using BelveTra.ElementUtils;
 using System.Collections.Generic;
-using BelveTra.Common.Extentions;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.WorkSets;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Base;
 

@@ -1,4 +1,5 @@
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry.ReferencePlanesUtilities;
 using Autodesk.Revit.DB;
 using System;
@@ -85,7 +86,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure
         /// </summary>
         public Reference GetStartReferenceOfTotalLengthDimension()
         {
-            return (_measuredElement as FamilyInstance).GetReferenceFromInstanceByType(FamilyInstanceReferenceType.Front);
+            return ReferencePlaneUtils.GetReferenceFromInstanceByType(_measuredElement as FamilyInstance, FamilyInstanceReferenceType.Front);
         }
     }
 }

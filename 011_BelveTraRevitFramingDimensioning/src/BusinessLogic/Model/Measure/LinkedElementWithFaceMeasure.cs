@@ -1,4 +1,3 @@
-using BelveTra.Common.Enums;
 using BelveTra.Geometry;
 using BelveTra.Geometry.ReferencePlanesUtilities;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;

@@ -2,7 +2,6 @@ using BelveTra.Geometry;
 using BelveTra.Geometry.ReferencePlanesUtilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using BelveTra.Revit.Extentions;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;

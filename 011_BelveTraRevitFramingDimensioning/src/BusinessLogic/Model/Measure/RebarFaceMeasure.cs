@@ -1,8 +1,6 @@
-using BelveTra.Common.MathUtilities;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Base;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.WorkSets;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System;

@@ -1,17 +1,13 @@
-using BelveTra.Common.Enums;
 using BelveTra.Geometry;
 using BelveTra.Geometry.ReferencePlanesUtilities;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.WorkSets;
-using BelveTra.ElementExtentions.Helpers;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System;
 using System.Collections.Generic;
-using BelveTra.Common.MathUtilities;
 
 namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure
 {

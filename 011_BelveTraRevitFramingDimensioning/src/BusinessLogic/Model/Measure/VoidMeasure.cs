@@ -1,10 +1,8 @@
-using BelveTra.ElementExtentions.Helpers;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Base;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.WorkSets;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using BelveTra.CollectionExtensions;
 using BelveTra.Common.Model;
+using BelveTra.WorkshopDrawings.TextNote;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;

@@ -1,4 +1,3 @@
-using BelveTra.CommonControls.Filtering.Base;
 using BelveTra.Common.Model;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
 using BelveTra.WorkshopDrawings.TextNote;

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
-using BelveTra.CollectionExtensions.Collections;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Enumerations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations;

@@ -91,7 +91,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                                     if (d != null && dim.NumberOfSegments >= settings.MinimumNumberOfEqualSegmentsToSplit)
                                     {
                                         results.Add(d);
-                                        if (d.AreDimesionSegmentsEqual())
+                                        if (DimensionUtilities.AreDimesionSegmentsEqual(d))
                                         {
                                             // Only dimensions whose segments all come out equal
                                             // get this built-in parameter set to 2.
@@ -110,7 +110,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                                     if (d != null && dim.NumberOfSegments >= settings.MinimumNumberOfEqualSegmentsToSplit)
                                     {
                                         results.Add(d);
-                                        if (d.AreDimesionSegmentsEqual())
+                                        if (DimensionUtilities.AreDimesionSegmentsEqual(d))
                                         {
                                             ParameterUtilsAc.SetParameterValue(d, (BuiltInParameter)(-1004514), 2);
                                         }
@@ -215,7 +215,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
             ReferenceArray tempRefs = new ReferenceArray();
             // The run is closed at the last non-zero segment by adding its end reference (i+1), so
             // trailing zero segments add nothing.
-            int lastNotZero = dim.GetLastIndexOfNonZeroSegment();
+            int lastNotZero = DimensionUtilities.GetLastIndexOfNonZeroSegment(dim);
             for (int i = 0; i < dim.Segments.Size; i++)
             {
                 var segment = dim.Segments[i];

@@ -6,8 +6,6 @@ using BelveTra.Geometry.Comparers;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs.MeasurementsBoundigs;
 using BelveTra.Utilities.GenericUtils;
-using BelveTra.Utilities.LogUtils;
-using BelveTra.Utilities.Other;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -50,7 +48,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Providers.Measurement
                         Plane rightP = null;
                         // Both cut-side planes are needed; if either is missing, no bounds are
                         // produced.
-                        bp.FindLeftRightSidePlanesForCutPossition(beamFacingPlane, out leftP, out rightP);
+                        bp.FindLeftRightSidePlanesForCutPossition(beamFacingPlane, ref leftP, ref rightP);
 
                         if (leftP != null && rightP != null)
                         {

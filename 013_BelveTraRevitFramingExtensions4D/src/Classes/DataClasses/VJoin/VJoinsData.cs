@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Model.FramingElementCreations;
 using BelveTra.Geometry;
 
 using Autodesk.Revit.DB;

@@ -1,5 +1,4 @@
 using BelveTra.Common.Persistance.ExtendedData;
-using BelveTra.Common.Persistance.ExtendedData.Implementations.Revit;
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementUtils.PersistanceUtils;
 using Autodesk.Revit.DB;

@@ -1,7 +1,6 @@
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementUtils.PersistanceUtils;
 using BelveTra.Common.Persistance.ExtendedData;
-using BelveTra.Common.Persistance.ExtendedData.Implementations.Revit;
 using Autodesk.Revit.DB;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Mirror.Persistance

@@ -1,6 +1,5 @@
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementExtentions;
-using BelveTra.ElementUtils.ElementUtils;
 using BelveTra.ElementUtils.GeometryUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Extensions;

@@ -9,25 +9,17 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using BelveTra.ElementExtentions;
-using BelveTra.Revit.Extentions.Common.Controls.MenuCommandHandlers;
 using BelveTra.Revit.Extentions;
 using BelveTra.Revit.Extentions.Common.Interfaces;
 
 using BelveTra.Geometry;
-using BelveTra.Revit.Extentions.Utilities.Geometry;
 using BelveTra.ElementUtils;
-using BelveTra.TreeListViewControl;
 using BelveTra.Revit.WPFStyles;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;
-using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands.SweepProfileUpdate;
-using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands.FamilyInstanceConnect;
-using BelveTra.Revit.Extentions.ElementDescriptions;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands.PickCoordinatesFromFile;
 using Autodesk.Revit.DB.Mechanical;
 using BelveTra.CollectionExtensions;
-using BelveTra.Revit.Extentions.Common.Controls.GlobalParametersEditor;
 using BelveTra.CommonControls;
 using BelveTra.Revit.Extentions.ExplodeWall;
 

@@ -1,5 +1,3 @@
-using BelveTra.Revit.Extentions.Common.Controls.Modify;
-using BelveTra.Revit.Extentions.Common.Controls.Modify3.Interfaces;
 using BelveTra.Revit.Extentions.Utilities;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations;
 using System.Collections.Generic;
 using System.Linq;
-using Measurement = BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs.Measurement;
+using Measurement = BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Measurement;
 
 namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Combination.JoinBetweenTabs
 {

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 
 using BelveTra.CollectionExtensions;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry.Comparers;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;

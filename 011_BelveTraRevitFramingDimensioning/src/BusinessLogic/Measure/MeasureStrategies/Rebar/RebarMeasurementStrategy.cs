@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrategies.Rebar.Helpper;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure;

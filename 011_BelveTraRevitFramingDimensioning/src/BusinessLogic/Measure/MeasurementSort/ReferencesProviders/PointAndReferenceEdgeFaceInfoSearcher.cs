@@ -149,7 +149,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
         /// no interference curve. Hits at the reference's own point and at curve end points are
         /// ignored, so touching a chain at a corner does not block it.
         /// </summary>
-        public List<PointAndReference> FindNonIterferingReferences(XYZ distanceDir, XYZ perpendicularDir, List<PointAndReferenceEdgeFaceInfo> searchInReferences, List<PointAndReferenceEdgeFaceInfo> interferenceCheck, bool onlyFarest) {
+        public List<PointAndReference> FindNonIterferingReferences(XYZ distanceDir, XYZ perpendicularDir, List<PointAndReferenceEdgeFaceInfo> searchInReferences, List<PointAndReferenceEdgeFaceInfo> interferenceCheck, bool onlyFarest = false) {
             List<PointAndReference> result = new List<PointAndReference>();
             try {
                 var iterfereanceCurves = interferenceCheck.Where(x => x.E != null).Select(x => x.E.AsCurve()).ToList();
@@ -166,8 +166,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
 
                     if(pointsAndCurves.IsNullOrEmptyIList()) {
                         pas.Add(reference);
-                    } else if(pointsAndCurves.Count == 1 && pointsAndCurves[0].Item2.All(c => c is Arc)) {
-                        if(pointsAndCurves[0].Item2.All(c => (c as Arc).OnlyTouchesArc(hitTestLine, new List<XYZ>() { reference.PointReference.Point }))) {
+                    } else if(pointsAndCurves.Count == 1 && pointsAndCurves[0].Item2 is Arc) {
+                        if(CurveUtils.OnlyTouchesArc(pointsAndCurves[0].Item2 as Arc, hitTestLine, new List<XYZ>() { reference.PointReference.Point })) {
                             pas.Add(reference);
                         }
 

@@ -56,7 +56,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
                 var curveLoops = view.GetCropRegionShapeManager().GetCropShape();
                 foreach (var curveLoop in curveLoops)
                 {
-                    endPoints.AddRange(curveLoop.GetEndPoints());
+                    endPoints.AddRange(new List<Curve>(curveLoop).GetEndPoints());
                 }
 
                 return endPoints.GetFromPointsByDirection(view.UpDirection, view.RightDirection);

@@ -2,7 +2,6 @@ using BelveTra.Common.Model;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Providers;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Tasks.SmartDimensions;
 using BelveTra.Revit.FramingDimensioning.Common.Model.DTOs;
 using Autodesk.Revit.DB;
 using System;

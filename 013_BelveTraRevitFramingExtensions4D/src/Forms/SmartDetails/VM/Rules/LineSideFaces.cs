@@ -42,4 +42,28 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules
             XAxis.Location = Location.Left;
         }
     }
+
+    public class LineSideFaces3 : LineSideFaces
+    {
+        public LineSideFaces3() : base()
+        {
+            SelectedTreeNodeIndex = 0;
+            SelectedTabIndex = 2;
+            RuleName = "LineSideFaces";
+            BaseImage = LocalizedFileNameProvider.GetLocalizedFileName("LineBasedSideFacesTree_Tab1_2D_X.png");
+            XAxis.Location = Location.Left;
+        }
+    }
+
+    public class LineSideFaces4 : LineSideFaces
+    {
+        public LineSideFaces4() : base()
+        {
+            SelectedTreeNodeIndex = 0;
+            SelectedTabIndex = 3;
+            RuleName = "LineSideFaces";
+            BaseImage = LocalizedFileNameProvider.GetLocalizedFileName("LineBasedSideFacesTree_Tab1_2D_X.png");
+            XAxis.Location = Location.Left;
+        }
+    }
 }

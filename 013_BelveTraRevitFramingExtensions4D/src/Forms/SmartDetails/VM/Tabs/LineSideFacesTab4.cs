@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Properties;
 using Ac.Mui;
 using System.Runtime.InteropServices;
 

@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Properties;
 using System.Runtime.InteropServices;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs

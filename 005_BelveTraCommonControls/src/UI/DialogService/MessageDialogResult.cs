@@ -1,0 +1,11 @@
+namespace BelveTra.CommonControls.UI.DialogService
+{
+    /// <summary>
+    /// Kind of a message dialog.
+    /// </summary>
+    public enum MessageDialogResult
+    {
+        Ok,
+        Error
+    }
+}

@@ -1,0 +1,12 @@
+using Autodesk.Revit.DB;
+
+namespace BelveTra.ElementExtentions
+{
+    /// <summary>
+    /// ElementInfoCS lookups called on the element itself.
+    /// </summary>
+    public static class ElementInfoCSExtentions
+    {
+        public static Level GetLevelByElementInfoCS(this Element element) => ElementInfoCS.GetLevelByElementInfoCS(element);
+    }
+}

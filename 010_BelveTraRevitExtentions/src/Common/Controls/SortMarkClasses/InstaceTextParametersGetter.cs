@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+
+namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses
+{
+    /// <summary>
+    /// Lets the user choose one parameter of a category's instances to write into: the names of
+    /// the visible parameters of the wanted kind are listed, the first that starts with the
+    /// preferred name preselected. Returns null when the category has none or the user cancels.
+    /// </summary>
+    public static class InstaceTextParametersGetter
+    {
+        public static string GetTextParameter(Document doc, Category category, string preferredName, string caption = null)
+        {
+            return GetParameter(doc, category, preferredName, SpecTypeId.String.Text, caption ?? string.Empty, 0, 0, false, false);
+        }
+
+        /// <summary>Any visible, writable parameter, or only those of the given data type.</summary>
+        public static string GetAllVisibleNotReadOnlyParameters(Document doc, Category category, string preferredName, ForgeTypeId dataType = null, string caption = "")
+        {
+            return Choose(GetParameterNames(doc, category, dataType, false, false), preferredName, caption, 0, 0);
+        }
+
+        /// <summary>
+        /// Text data types take every string parameter. The dialog opens at (x, y) on the screen
+        /// when either is set; type parameters and read-only ones are listed only when asked for.
+        /// </summary>
+        public static string GetParameter(Document doc, Category category, string preferredName, ForgeTypeId dataType, string caption, int x, int y, bool withTypeParameters, bool withReadOnly)
+        {
+            return Choose(GetParameterNames(doc, category, dataType, withTypeParameters, withReadOnly), preferredName, caption, x, y);
+        }
+
+        public static List<string> GetParameterNames(Document doc, Category category, ForgeTypeId dataType, bool withTypeParameters, bool withReadOnly)
+        {
+            SortedSet<string> names = new SortedSet<string>();
+            if (doc == null || category == null)
+            {
+                return names.ToList();
+            }
+            List<Element> elements = new FilteredElementCollector(doc).OfCategoryId(category.Id).WhereElementIsNotElementType().ToElements().ToList();
+            if (withTypeParameters)
+            {
+                elements.AddRange(elements.Select(e => doc.GetElement(e.GetTypeId())).Where(t => t != null).ToList());
+            }
+            foreach (Element element in elements)
+            {
+                foreach (Parameter parameter in element.Parameters)
+                {
+                    if (parameter.IsReadOnly && !withReadOnly)
+                    {
+                        continue;
+                    }
+                    bool isText = dataType == SpecTypeId.String.Text;
+                    if (dataType == null || (isText ? parameter.StorageType == StorageType.String : parameter.Definition.GetDataType() == dataType))
+                    {
+                        names.Add(parameter.Definition.Name);
+                    }
+                }
+            }
+            return names.ToList();
+        }
+
+        private static string Choose(List<string> names, string preferredName, string caption, int x, int y)
+        {
+            if (names.Count == 0)
+            {
+                return null;
+            }
+            using (Form form = new Form { Text = caption, Width = 300, Height = 400, StartPosition = FormStartPosition.CenterScreen })
+            {
+                if (x != 0 || y != 0)
+                {
+                    form.StartPosition = FormStartPosition.Manual;
+                    form.Location = new System.Drawing.Point(x, y);
+                }
+                ListBox list = new ListBox { Dock = DockStyle.Fill };
+                list.Items.AddRange(names.ToArray());
+                string preselected = names.FirstOrDefault(n => !string.IsNullOrEmpty(preferredName) && n.StartsWith(preferredName)) ?? names[0];
+                list.SelectedItem = preselected;
+                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                list.DoubleClick += (s, e) => { form.DialogResult = DialogResult.OK; };
+                form.Controls.Add(list);
+                form.Controls.Add(ok);
+                form.AcceptButton = ok;
+                return form.ShowDialog() == DialogResult.OK ? list.SelectedItem as string : null;
+            }
+        }
+    }
+}

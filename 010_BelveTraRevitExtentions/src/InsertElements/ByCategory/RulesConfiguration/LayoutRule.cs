@@ -1,0 +1,16 @@
+namespace BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration
+{
+    /// <summary>
+    /// How many elements a rule places along a run; rule parameter "LayoutRule" holds the integer
+    /// value and "LayoutRuleValue" the number or distance.
+    /// </summary>
+    public enum LayoutRule
+    {
+        FixedDistance = 0,
+        FixedNumber = 1,
+        MinPartLength = 2,
+        NumberOfParts = 3,
+        FixedSpacing = FixedDistance,
+        fixedSpacing = FixedDistance,
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Config
+{
+    public interface IConfiguration
+    {
+        string Name { get; set; }
+    }
+}

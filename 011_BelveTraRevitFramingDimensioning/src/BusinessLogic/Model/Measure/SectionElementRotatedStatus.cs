@@ -1,0 +1,9 @@
+namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure
+{
+    public enum SectionElementRotatedStatus
+    {
+        NonSectionElement,
+        SectionElementRotatedMeasureByElement,
+        SectionElementRotatedButMeasureByView
+    }
+}

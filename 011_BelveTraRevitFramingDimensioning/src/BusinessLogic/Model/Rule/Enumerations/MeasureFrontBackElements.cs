@@ -1,0 +1,8 @@
+namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations
+{
+    public enum MeasureFrontBackElements
+    {
+        All,
+        OnlyFront
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations
+{
+    public enum NestedElementsFiltering
+    {
+        Separately,
+        CombinedWithMain,
+        SharedNestedElementsAsMainElement
+    }
+}

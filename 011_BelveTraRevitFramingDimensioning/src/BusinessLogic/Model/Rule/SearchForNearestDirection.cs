@@ -1,0 +1,13 @@
+namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
+{
+    public enum SearchForNearestDirection
+    {
+        Nearest,
+        OnLeft,
+        OnRight,
+        OnLeftSide,
+        OnRightSide,
+        OnNearestSide,
+        OnBothSides
+    }
+}

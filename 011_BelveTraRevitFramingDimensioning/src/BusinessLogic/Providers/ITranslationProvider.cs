@@ -1,0 +1,7 @@
+namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Providers
+{
+    public interface ITranslationProvider
+    {
+        object Translate(string key);
+    }
+}

@@ -1,0 +1,59 @@
+using Autodesk.Revit.DB;
+using BelveTra.ElementUtils;
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
+using BelveTra.Revit.FramingExtensions4D.Frame;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
+{
+    /// <summary>
+    /// A stud line: a vertical segment of the frame between the bottom plate (BottomUID) and the
+    /// top plate (TopUID) it joins.
+    /// </summary>
+    public class VerticalFrameSegment : FrameSegment
+    {
+        public string TopUID { get; set; } = "";
+
+        public string BottomUID { get; set; } = "";
+
+        /// <summary>
+        /// Default constructor for Xml serializer
+        /// </summary>
+        public VerticalFrameSegment() { }
+
+        public VerticalFrameSegment(Curve curve, int number, FrameSide side) : base(curve, number, side)
+        {
+        }
+
+        public static bool HasFramingBeams(VerticalFrameSegment segment)
+        {
+            return segment?.HasFramingBeams() == true;
+        }
+
+        /// <summary>
+        /// A segment built around one picked member: the member's location line, the number, side
+        /// and plate links of the segment it was found in, and the member alone on it.
+        /// </summary>
+        public static VerticalFrameSegment Convert(Element beam, VerticalFrameSegment foundIn, string tag)
+        {
+            var curve = (beam?.Location as LocationCurve)?.Curve ?? foundIn?.ProfileCurve?.GetCurve();
+            var result = new VerticalFrameSegment(curve, foundIn?.Number ?? 0, foundIn?.Side ?? FrameSide.Left)
+            {
+                TopUID = foundIn?.TopUID ?? "",
+                BottomUID = foundIn?.BottomUID ?? "",
+                RoofSlope = foundIn?.RoofSlope ?? 0
+            };
+            result.ProfileCurve.FramingBeamsMngr = new FramingBeamsManager(new FramingBeam(beam, tag));
+            return result;
+        }
+
+        /// <summary>
+        /// Marks the member as lying on the left or the right side of the frame (the Left and
+        /// Right parameters of the framing family).
+        /// </summary>
+        public static void SetSideParameterToBeam(Element beam, FrameSide side)
+        {
+            ParameterUtilsAc.SetParameterValue(beam, GLOBAL_PARAMETERS.LEFT_SIDE, side == FrameSide.Left ? 1 : 0);
+            ParameterUtilsAc.SetParameterValue(beam, GLOBAL_PARAMETERS.RIGHT_SIDE, side == FrameSide.Right ? 1 : 0);
+        }
+    }
+}

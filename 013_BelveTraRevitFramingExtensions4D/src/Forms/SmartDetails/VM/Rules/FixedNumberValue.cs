@@ -1,0 +1,19 @@
+using System.ComponentModel;
+
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules
+{
+    /// <summary>
+    /// Meaning of the fixed-number value of an axis; the description is the label the rule shows.
+    /// </summary>
+    public enum FixedNumberValue
+    {
+        [Description("Fixed number")]
+        fixednumber,
+        [Description("Fixed number at start")]
+        startfixednumber,
+        [Description("Fixed number at end")]
+        endfixednumber,
+        [Description("Fixed number at start and end")]
+        endandatartfixednumber,
+    }
+}

@@ -1,0 +1,53 @@
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
+{
+    /// <summary>
+    /// Side or join of the host on which a smart detail rule looks for its connection.
+    /// </summary>
+    public enum ConnectionDirection
+    {
+        Left,
+        Right,
+        LeftAndRight,
+        Top,
+        Bottom,
+        TopAndBottom,
+        Start,
+        End,
+        StartAndEnd,
+        Perimeter,
+        TopOwnFaces,
+        BottomOwnFaces,
+        TopAndBottomOwnFaces,
+        TopOtherFaces,
+        BottomOtherFaces,
+        LeftByIntersectionPointBased,
+        RightByIntersectionPointBased,
+        LeftAndRightByIntersectionPointBased,
+        TopByIntersectionPointBased,
+        BottomByIntersectionPointBased,
+        TopAndBottomByIntersectionPointBased,
+        LeftByIntersectionPointBasedOwnHosted,
+        RightByIntersectionPointBasedOwnHosted,
+        LeftAndRightByIntersectionPointBasedOwnHosted,
+        TopByIntersectionPointBasedOwnHosted,
+        BottomByIntersectionPointBasedOwnHosted,
+        TopAndBottomByIntersectionPointBasedOwnHosted,
+        LConnection,
+        LConnectionStart,
+        LConnectionEnd,
+        LButtConnection,
+        LButtStartConnection,
+        LButtEndConnection,
+        TConnection,
+        TButtConnection,
+        TButtConnectionStart,
+        TButtConnectionEnd,
+        XConnection,
+        EndConnection,
+        EndConnectionStart,
+        EndConnectionEnd,
+        FreeStart,
+        FreeEnd,
+        FreeEndPoint,
+    }
+}

@@ -1,0 +1,26 @@
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
+{
+    /// <summary>
+    /// Kind of connection a smart detail rule searches for; 0 is no valid connection (ConnectionTypeExtensions.IsValidConnection).
+    /// </summary>
+    public enum ConnectionType
+    {
+        Horizontal = 1,
+        Vertical,
+        HorizontalNoIntersection,
+        VerticalNoIntersection,
+        HorizontalRealIntersection,
+        HorizontalOwnNestedConnections,
+        VerticalOwnNestedConnections,
+        HorizontalConnections,
+        VerticalConnections,
+        StartEndConnections,
+        FloorPerimeter,
+        TopAndBottomFaces,
+        VerticalParallelElementBelowAbove,
+        WallJoins,
+        PartJoins,
+        StrFramingJoins,
+        StrColumnToStrFramingJoins,
+    }
+}

@@ -1,0 +1,24 @@
+namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
+{
+    /// <summary>
+    /// Side of the host a smart detail is placed on.
+    /// </summary>
+    public enum Location
+    {
+        Left,
+        Right,
+        LeftAndRight,
+        Top,
+        Bottom,
+        TopAndBottom,
+        Start,
+        End,
+        StartAndEnd,
+        Exterior,
+        Finish,
+        Topping,
+        FacingLengthSide,
+        FacingWidthSide,
+        LengthCenterWidthFacingLeft,
+    }
+}

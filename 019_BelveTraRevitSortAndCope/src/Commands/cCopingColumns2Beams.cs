@@ -1,0 +1,25 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace BelveTra.Revit.SortAndCope.Commands
+{
+    /// <summary>
+    /// Starts the "CopingColumns2Beams" action of Core, behind its licence check.
+    /// </summary>
+    [TransactionAttribute(TransactionMode.Manual)]
+    [RegenerationAttribute(RegenerationOption.Manual)]
+    public class cCopingColumns2Beams : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            var selectedCommand = new Core.Core();
+            selectedCommand.uiApp = commandData.Application;
+            selectedCommand.elements = elements;
+            selectedCommand.action = "CopingColumns2Beams";
+            selectedCommand.Start();
+            message = selectedCommand.message;
+            return selectedCommand.Result;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using BelveTra.MepUtils;
+using BelveTra.Revit.Extentions.MEP;
+using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
+using Xunit;
+
+namespace BelveTra.Tests.RevitExtentions
+{
+    /// <summary>
+    /// A small supply run: pipe 1, an elbow, pipe 2, flowing from pipe 1 to pipe 2, and a pipe of
+    /// another system touching pipe 2's end without being connected.
+    /// </summary>
+    public class ToolsSystemWalkTests
+    {
+        private readonly Document _doc = new Document();
+        private readonly Pipe _pipe1, _pipe2, _other;
+        private readonly FamilyInstance _elbow;
+
+        public ToolsSystemWalkTests()
+        {
+            var pipeType = new PipeType(_doc);
+            var elbow = new FamilySymbol(new Family(_doc, "Elbow", BuiltInCategory.OST_PipeFitting), "Standard");
+            pipeType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Elbows, new RoutingPreferenceRule(elbow.Id, ""));
+            var none = ElementId.InvalidElementId;
+            _pipe1 = Pipe.Create(_doc, none, pipeType.Id, none, new XYZ(0, 0, 0), new XYZ(10, 0, 0));
+            _pipe2 = Pipe.Create(_doc, none, pipeType.Id, none, new XYZ(11, 1, 0), new XYZ(11, 6, 0));
+            _other = Pipe.Create(_doc, none, pipeType.Id, none, new XYZ(11, 6, 0), new XYZ(11, 9, 0));
+            _elbow = FittingUtils.NewElbowFitting(_doc, _pipe1.ConnectorManager.Lookup(1), _pipe2.ConnectorManager.Lookup(0));
+            foreach (Element e in new Element[] { _pipe1, _pipe2, _other, _elbow })
+                e.AddParameter(new Parameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, "System Classification", StorageType.String, "Supply Hydronic"));
+            foreach (MEPCurve pipe in new MEPCurve[] { _pipe1, _pipe2, _other })
+            {
+                pipe.ConnectorManager.Lookup(0).Direction = FlowDirectionType.In;
+                pipe.ConnectorManager.Lookup(1).Direction = FlowDirectionType.Out;
+            }
+            foreach (Connector c in _elbow.MEPModel.ConnectorManager.Connectors)
+            {
+                c.Domain = Domain.DomainPiping;
+                c.Direction = c.IsConnectedTo(_pipe1.ConnectorManager.Lookup(1)) ? FlowDirectionType.In : FlowDirectionType.Out;
+            }
+        }
+
+        [Fact]
+        public void TheSupplyWalkFollowsTheFlowThroughTheElbow()
+        {
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(_doc) };
+            SystemTreeElement root = new SystemManager(uiApp).BuildLineTree(_pipe1, TreeWalkDirection.Direction.Supply, false);
+
+            Assert.Equal(_pipe1.Id, root.Id);
+            SystemTreeElement fitting = Assert.Single(root.Childs);
+            Assert.Equal(_elbow.Id, fitting.Id);
+            Assert.Equal(_pipe2.Id, Assert.Single(fitting.Childs).Id);
+            Assert.Empty(fitting.Childs.Single().Childs);
+        }
+    }
+}

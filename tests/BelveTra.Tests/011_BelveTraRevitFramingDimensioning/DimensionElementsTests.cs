@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using BelveTra.Common.ValueProviders.Implementations;
+using BelveTra.ElementUtils.CreateElementUtils;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers;
+using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
+using BelveTra.WorkshopDrawings.TextNote;
+using Xunit;
+
+namespace BelveTra.Tests.FramingDimensioning
+{
+    public class DimensionElementsTests
+    {
+        internal class Model
+        {
+            public Document Doc = new Document();
+            public View View;
+            public Level Level;
+            public List<Element> Elements = new List<Element>();
+
+            public Model()
+            {
+                Level = Level.Create(Doc, 0);
+                View = ViewPlan.Create(Doc, new ViewFamilyType(Doc, ViewFamily.FloorPlan).Id, Level.Id);
+                var wallType = new WallType(Doc);
+                Elements.Add(Wall.Create(Doc, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0)), wallType.Id, Level.Id, 8, 0, false, false));
+                Elements.Add(Wall.Create(Doc, Line.CreateBound(new XYZ(0, 6, 0), new XYZ(10, 6, 0)), wallType.Id, Level.Id, 8, 0, false, false));
+                var beamType = new FamilySymbol(new Family(Doc, "Timber", BuiltInCategory.OST_StructuralFraming), "45x195");
+                var loop = CurveLoop.Create(new List<Curve> { Line.CreateBound(new XYZ(0, -0.075, -0.64), new XYZ(0, 0.075, -0.64)), Line.CreateBound(new XYZ(0, 0.075, -0.64), new XYZ(0, 0.075, 0)),
+                    Line.CreateBound(new XYZ(0, 0.075, 0), new XYZ(0, -0.075, 0)), Line.CreateBound(new XYZ(0, -0.075, 0), new XYZ(0, -0.075, -0.64)) });
+                beamType.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisX, 6));
+                Elements.Add(CreateFamilyInstanceUtils.NewFamilyInstance(Doc, Line.CreateBound(new XYZ(5, 0, 3), new XYZ(5, 6, 3)), beamType, Level, StructuralType.Beam));
+                ConfigurationAndLookupTests.LinearDimensionType(Doc);
+            }
+
+            public IList<Dimension> Dimension(out IList<TextNote> notes, out IList<DimensionAndTag> tags)
+            {
+                var configuration = new DefaultMeasureConfigurationFactory().Create("Default");
+                var viewProvider = new QuickProvider<View>(View);
+                var docProvider = new QuickProvider<Document>(Doc);
+                var parameters = SmartDimensionsAvailableParametersProvider.Create(Doc);
+                var measurer = new ElementMeasurerGeneric(new Measurer(View), new Dimensioner(Doc.Create), viewProvider, docProvider);
+                return measurer.MeasureElements(Elements.Select(e => new ElementOrLinkedElement(e, Doc)),
+                    new SystemMeasurementInfoFactoryByConfiguration(configuration, docProvider, viewProvider, parameters),
+                    new MeasurementManagerFactoryByConfig(viewProvider).Create(configuration.Settings),
+                    parameters, out notes, out tags);
+            }
+        }
+
+        [Fact]
+        public void TwoWallsAndABeamAreDimensionedInAPlanByTheConfiguration()
+        {
+            var model = new Model();
+
+            var dimensions = model.Dimension(out var notes, out var tags);
+
+            Assert.NotEmpty(dimensions);
+            Assert.All(dimensions, d => Assert.Equal(model.View.Id, d.OwnerViewId));
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BelveTra.ElementExtentions;
+using BelveTra.ElementUtils;
+using BelveTra.Geometry;
+using BelveTra.GeometryAnalyzer.Models;
+using BelveTra.SplitExtentions.Enums;
+using BelveTra.SplitExtentions.Models;
+using BelveTra.SplitExtentions.Persistance;
+using BelveTra.SplitExtentions.Persistance.Providers;
+using BelveTra.SplitExtentions.Persistance.Providers.RoofHost;
+using BelveTra.SplitExtentions.Persistance.Schemas;
+using BelveTra.SplitExtentions.Utilities;
+using Xunit;
+
+namespace BelveTra.Tests.SplitExtentions
+{
+    public class SplitTests
+    {
+        private static List<Curve> Loop(params XYZ[] p) => p.Select((a, i) => (Curve)Line.CreateBound(a, p[(i + 1) % p.Length])).ToList();
+
+        private static Solid Prism(XYZ direction, double length, params List<Curve>[] loops) =>
+            GeometryCreationUtilities.CreateExtrusionGeometry(loops.Select(CurveLoop.Create).ToList(), direction, length);
+
+        /// <summary>A roof 20 long (along X) rising 2 over 6 (along Y), 0.5 thick.</summary>
+        private static FootPrintRoof SlopedRoof(Document doc)
+        {
+            var roof = new FootPrintRoof(doc) { Category = Category.GetCategory(doc, BuiltInCategory.OST_Roofs) };
+            roof.GeometryObjects.Add(Prism(XYZ.BasisX, 20, Loop(new XYZ(0, 0, 3), new XYZ(0, 6, 5), new XYZ(0, 6, 5.5), new XYZ(0, 0, 3.5))));
+            return roof;
+        }
+
+        private static DocumentContainer Container(Document doc) => new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
+
+        /// <summary>Roof defaults: segments by 8 from the end, no ridge splits, windows and system openings split 1 away.</summary>
+        [Fact]
+        public void RoofHostDefaultSettings()
+        {
+            var settings = new RoofSplitSettingFactory(Container(new Document())).Provide();
+
+            Assert.Equal(SpacingType.End, settings.PanelSplit.StudSpacingType);
+            Assert.Equal(8, settings.PanelSplit.StudSpacing);
+            Assert.True(settings.MainSplit.UseFamilyForLayoutCurves);
+            Assert.False(settings.MainSplit.SplitByTopRidges);
+            Assert.Equal(2, settings.OffsetSplit.Offset);
+            var elements = settings.MainSplit.SplitByElementsConfig;
+            Assert.True(elements.IsOpeningPropperForCategory(GeometryAnalyzer.DataClasses.InsertCategory.Window));
+            Assert.False(elements.IsOpeningPropperForCategory(GeometryAnalyzer.DataClasses.InsertCategory.Door));
+            Assert.Equal(1, elements.GetOpeningOffsetForCategory(GeometryAnalyzer.DataClasses.InsertCategory.System));
+        }
+
+        /// <summary>A roof's top face split into segments: 20 long by 8 from the end gives 4, 8, 8.</summary>
+        [Fact]
+        public void RoofFaceSplitIntoPanelsBySpacing()
+        {
+            var doc = new Document();
+            var roof = SlopedRoof(doc);
+            var docH = Container(doc);
+            var settings = new RoofSplitSettingFactory(docH).Provide();
+
+            var model = HostSplitM.Create(docH, roof, null, HostInfoPersistanceSchema.CreateRoofSplitHostDataSchema(), null);
+            Assert.NotNull(model);
+            model.SplitSides(settings, SplitType.Panels);
+
+            var side = Assert.Single(model.HostInfoPersistance.HostSides);
+            var main = Assert.Single(side.MainPanels);
+            var widths = main.SidePanels.Select(p => p.LayoutProfileCurves.SelectMany(c => new[] { c.GetEndPoint(0).X, c.GetEndPoint(1).X }).ToList())
+                .Select(xs => System.Math.Round(xs.Max() - xs.Min(), 6)).OrderBy(w => w).ToList();
+            Assert.Equal(new List<double> { 4, 8, 8 }, widths);
+        }
+    
+        /// <summary>A floor with a shaft: the top face gets the opening, its profile the hole as an inner loop.</summary>
+        [Fact]
+        public void FloorWithOpeningHostSplitModel()
+        {
+            var doc = new Document();
+            var floor = new Floor(doc) { Category = Category.GetCategory(doc, BuiltInCategory.OST_Floors) };
+            var hole = Loop(new XYZ(4, 2, -1), new XYZ(4, 4, -1), new XYZ(6, 4, -1), new XYZ(6, 2, -1));
+            floor.GeometryObjects.Add(Prism(XYZ.BasisZ, 1, Loop(new XYZ(0, 0, -1), new XYZ(10, 0, -1), new XYZ(10, 6, -1), new XYZ(0, 6, -1)), hole));
+            var opening = new Opening(doc, floor) { Category = Category.GetCategory(doc, BuiltInCategory.OST_FloorOpening) };
+            hole.ForEach(c => opening.BoundaryCurves.Append(c.CreateTransformed(Transform.CreateTranslation(XYZ.BasisZ))));
+
+            var model = HostSplitM.Create(Container(doc), floor, null, HostInfoPersistanceSchema.CreateRoofSplitHostDataSchema(), null);
+
+            var top = Assert.Single(model.HostModel.TopFaces);
+            var found = Assert.Single(top.Openings);
+            Assert.Same(opening, found.Opening);
+            Assert.Single(top.HostFaceProfileByVectors.InnerLoops);
+        }
+
+        /// <summary>The split of a roof saved on the model (one record per host) and read back with its panels and settings.</summary>
+        [Fact]
+        public void SplitDataSavedAndReadBack()
+        {
+            var doc = new Document();
+            var roof = SlopedRoof(doc);
+            var docH = Container(doc);
+            var schema = HostInfoPersistanceSchema.CreateRoofSplitHostDataSchema();
+            var model = HostSplitM.Create(docH, roof, null, schema, null);
+            model.SplitSides(new RoofSplitSettingFactory(docH).Provide(), SplitType.Panels);
+
+            model.HostInfoPersistance.SaveInfo(doc, roof.UniqueId, LayerType.Top);
+            model.HostInfoPersistance.SaveInfo(doc, roof.UniqueId, LayerType.Top);
+
+            var read = Assert.Single(schema.GetAll(doc));
+            Assert.Equal(roof.UniqueId, read.HostGuid);
+            var main = Assert.Single(Assert.Single(read.HostSides).MainPanels);
+            Assert.Equal(3, main.SidePanels.Count);
+            Assert.Equal(SpacingType.End, main.AppliedSettings.PanelSplit.StudSpacingType);
+            Assert.Equal(model.HostInfoPersistance.HostSides[0].Guid, read.HostSides[0].Guid);
+        }
+    
+        /// <summary>The roof-to-panels tool on a picked top face: a footprint roof whose top lies on the face (slope 1/3 from the eave), recorded on the host.</summary>
+        [Fact]
+        public void RoofToPanelsToolMakesPanelRoofOnPickedFace()
+        {
+            var doc = new Document();
+            var roof = SlopedRoof(doc);
+            roof.LevelId = Level.Create(doc, 0).Id;
+            roof.TypeId = new RoofType(doc) { Name = "R" }.Id;
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            uiApp.ActiveUIDocument.Selection.Picks.Enqueue(HostObjectUtils.GetTopFaces(roof)[0]);
+
+            Assert.Equal(Result.Succeeded, RoofToPanelsSplit.Split(new DocumentContainer(uiApp), LayerType.Top));
+
+            var panel = doc.Elements.OfType<FootPrintRoof>().Single(r => r != roof);
+            Assert.Equal(1.0 / 3, panel.GetProfiles().ToList().Max(m => panel.get_SlopeAngle(m)), 9);
+            var top = HostObjectUtilities.GetPlanarFaces(panel, LayerType.Top).Single();
+            Assert.True(HostObjectUtilities.GetPlanarFaces(roof, LayerType.Top).Single().IsFacesEqual(top));
+            var side = Assert.Single(Assert.Single(HostInfoPersistanceSchema.CreateRoofSplitHostDataSchema().GetAll(doc)).HostSides);
+            Assert.Equal(panel.UniqueId, Assert.Single(Assert.Single(side.MainPanels).SidePanels).CreatedElementGUID);
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BelveTra.Revit.Extentions.Common.Serializations.RuleParameters;
+using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
+using Xunit;
+using InsertElements = BelveTra.Revit.Extentions.VB.InsertElements.InsertElements;
+
+namespace BelveTra.Tests.RevitExtentionsVB
+{
+    /// <summary>
+    /// A 20 ft wall along X on Level 1 (metric project: rule lengths in mm) and a socket family;
+    /// the socket is placed along the wall by the "along the location line" rule.
+    /// </summary>
+    public class InsertElementsByRuleTests
+    {
+        private readonly Document _doc = new Document("Flat");
+        private readonly UIApplication _uiApp;
+        private readonly Wall _wall;
+        private readonly FamilySymbol _socket;
+
+        public InsertElementsByRuleTests()
+        {
+            _uiApp = new UIApplication { ActiveUIDocument = new UIDocument(_doc) };
+            Level level = Level.Create(_doc, 0);
+            level.Name = "Level 1";
+            var wallType = new WallType(_doc) { Name = "Brick 200", Width = 0.66 };
+            _wall = Wall.Create(_doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), wallType.Id, level.Id, 10, 0, false, false);
+            _socket = new FamilySymbol(new Family(_doc, "Socket", BuiltInCategory.OST_ElectricalFixtures), "Double");
+        }
+
+        private static RulesConfigurationItem Rule(ElementInserRulesType type, params (string name, string value)[] parameters) =>
+            new RulesConfigurationItem
+            {
+                Rule = type,
+                RuleParameters = new RuleParameterSet
+                {
+                    RuleParameters = parameters.Select(p => new RuleParameter { Name = p.name, ValueString = p.value }).ToList()
+                }
+            };
+
+        private List<FamilyInstance> Insert(RulesConfigurationItem rule)
+        {
+            var insert = new InsertElements(_uiApp, "Insert components", "");
+            insert.AddComponent(_socket, new[] { new KeyValuePair<string, RulesConfigurationItem>("Along the wall", rule) });
+            insert.SetRelatedElements(new[] { _wall });
+            var data = insert.InsertComponents();
+            return data.Items.Select(i => (FamilyInstance)i.InsertedElement).ToList();
+        }
+
+        [Fact]
+        public void SocketsAreSpreadAlongTheWallOffsetAndRaised()
+        {
+            var sockets = Insert(Rule(ElementInserRulesType.FaceLocationCurve,
+                ("LayoutRule", "1"), ("LayoutRuleValue", "3"), ("SEExtensionOption", "3"),
+                ("Offset", "304.8"), ("Elevation", "609.6"), ("Justification", "0")));
+
+            Assert.Equal(new[] { 0.0, 10.0, 20.0 }, sockets.Select(s => ((LocationPoint)s.Location).Point.X).OrderBy(x => x).Select(x => System.Math.Round(x, 6)));
+            Assert.All(sockets, s => Assert.Equal(_wall.Id, s.Host.Id));
+            Assert.All(sockets, s => Assert.Equal(-1.0, ((LocationPoint)s.Location).Point.Y, 6));
+            Assert.All(sockets, s => Assert.Equal(2.0, s.get_Parameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM).AsDouble(), 6));
+            Assert.Equal(3, new FilteredElementCollector(_doc).OfClass(typeof(FamilyInstance)).GetElementCount());
+        }
+
+        [Fact]
+        public void WithoutEndExtensionOnlyTheInnerPointsGetASocket()
+        {
+            var sockets = Insert(Rule(ElementInserRulesType.FaceLocationCurve,
+                ("LayoutRule", "1"), ("LayoutRuleValue", "3"), ("SEExtensionOption", "0"), ("Justification", "0")));
+
+            Assert.Equal(new[] { 10.0 }, sockets.Select(s => System.Math.Round(((LocationPoint)s.Location).Point.X, 6)));
+        }
+    }
+}
