@@ -1363,7 +1363,7 @@ namespace BelveTra.ElementExtentions
 		/// <param name="ei"></param>
 		/// <param name="roomFirst"></param>
 		/// <returns></returns>
-		public static SpatialElement GetSpatialElement(ElementInfoCS ei, bool roomFirst)
+		public static SpatialElement GetSpatialElement(ElementInfoCS ei, bool roomFirst = true)
 		{
 			// With roomFirst, the room wins when present. Otherwise the space wins, and the room
 			// is used only when there is no space.

@@ -17,6 +17,7 @@ namespace BelveTra.ElementUtils
         Roof,
         ValleySlope,
         WallCoreCenterline,
+        Simple,
         /// <summary>
         /// Other name of Undifiend.
         /// </summary>

@@ -50,6 +50,10 @@ namespace BelveTra.Revit.UnitUtilities
             return val.CovertToAPI(doc.GetUnits().GetFormatOptions(SpecTypeId.Angle).GetUnitTypeId());
         }
 
+        public static double Length_DUT_ToApi(this Document doc, double val) => val.Document_Length_DUT_ToApi(doc);
+
+        public static double Angle_DUT_ToApi(this Document doc, double val) => val.Document_Angle_DUT_ToApi(doc);
+
         public static double Document_HVAC_Velocity_DUT_ToApi(this double val, Document doc)
         {
             return val.CovertToAPI(doc.GetUnits().GetFormatOptions(SpecTypeId.HvacVelocity).GetUnitTypeId());

@@ -65,6 +65,23 @@ namespace BelveTra.Geometry
         }
 
         /// <summary>Each curve once (see Distinct), then lines on one line that meet end to end joined into one.</summary>
+        /// <summary>The curve nearest to the point; its nearest point to it is handed back (null when there are no curves).</summary>
+        public static Curve GetNearestCurve(List<Curve> curves, XYZ point, ref XYZ nearestPoint)
+        {
+            Curve nearest = null;
+            double distance = double.MaxValue;
+            foreach (var curve in curves ?? new List<Curve>())
+            {
+                var projection = curve.Project(point);
+                if (projection == null || projection.Distance >= distance)
+                    continue;
+                distance = projection.Distance;
+                nearest = curve;
+                nearestPoint = projection.XYZPoint;
+            }
+            return nearest;
+        }
+
         public static List<Curve> ConnectAndRemoveRedundantLines(List<Curve> curves) => ConnectecConnectedParallelCurves(Distinct(curves));
 
         /// <summary>Points where lines on one line meet end to end.</summary>

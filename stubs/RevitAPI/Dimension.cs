@@ -84,7 +84,7 @@ namespace Autodesk.Revit.DB
             if (reference.GeometryObject is PlanarFace face)
                 return (SymbolHolds(element, face) ? toModel : Transform.Identity).OfPoint(face.Origin);
             if (reference.GeometryObject is Edge edge)
-                return (SymbolHolds(element, edge) ? toModel : Transform.Identity).OfPoint(edge.Evaluate(0.5));
+                return (SymbolHolds(element, edge) ? toModel : Transform.Identity).OfPoint(reference.EndIndex >= 0 ? edge.AsCurve().GetEndPoint(reference.EndIndex) : edge.Evaluate(0.5));
             var location = element?.Location;
             return location is LocationPoint p ? p.Point : location is LocationCurve c ? c.Curve.Evaluate(0.5, true) : line.Origin;
         }

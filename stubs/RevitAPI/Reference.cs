@@ -35,5 +35,10 @@ namespace Autodesk.Revit.DB
         public bool EqualTo(Reference other) => other != null && other.ElementId == ElementId && ReferenceEquals(other.GeometryObject, GeometryObject);
 
         private Reference(ElementId elementId, GeometryObject geometryObject) { ElementId = elementId; GeometryObject = geometryObject; }
+
+        /// <summary>A reference to one end of an edge.</summary>
+        internal Reference(ElementId elementId, Edge edge, int endIndex) : this(elementId, edge) { EndIndex = endIndex; }
+        /// <summary>The end of the edge this reference is to; -1 for the whole object.</summary>
+        internal int EndIndex { get; } = -1;
     }
 }

@@ -11,6 +11,7 @@ namespace Autodesk.Revit.DB
 
         public static ViewSheet Create(Document document, ElementId titleBlockTypeId) => new ViewSheet(document) { TitleBlockTypeId = titleBlockTypeId };
         internal ElementId TitleBlockTypeId { get; private set; }
+        public string SheetNumber { get; set; } = "";
         public ISet<ElementId> GetAllPlacedViews() =>
             new HashSet<ElementId>(Document.Elements.OfType<Viewport>().Where(v => v.SheetId == Id).Select(v => v.ViewId));
     }

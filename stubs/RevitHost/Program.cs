@@ -255,9 +255,10 @@ namespace RevitHost
             string message = string.Empty;
             var elements = new ElementSet();
             Console.WriteLine("Execute " + addIn.FullClassName + " with selection [" + string.Join(", ", selection) + "]:");
-            System.Windows.Forms.Application.Idle += AnswerDialog;
+            bool dialogs = Environment.OSVersion.Platform == PlatformID.Win32NT || Environment.GetEnvironmentVariable("DISPLAY") != null;
+            if (dialogs) System.Windows.Forms.Application.Idle += AnswerDialog;
             string result = Call(() => ((IExternalCommand)Activator.CreateInstance(addIn.Class, true)).Execute(data, ref message, elements));
-            System.Windows.Forms.Application.Idle -= AnswerDialog;
+            if (dialogs) System.Windows.Forms.Application.Idle -= AnswerDialog;
             Console.WriteLine("  Result: " + result + (!string.IsNullOrEmpty(message) ? ", message: " + message : ""));
             foreach (Element e in elements)
                 Console.WriteLine("  Named element: " + e.Id);

@@ -8,6 +8,7 @@ namespace BelveTra.ElementExtentions.StorageClasses
     {
         public string Key;
         public string Value;
+        public string Tag;
 
         public KeyValue() { }
 

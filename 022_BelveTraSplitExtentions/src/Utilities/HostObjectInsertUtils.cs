@@ -40,7 +40,7 @@ namespace BelveTra.SplitExtentions.Utilities
                 {
                     case (int)BuiltInCategory.OST_Doors:
                     {
-                        category = InsertCategory.InsertCategoryDoor;
+                        category = InsertCategory.Door;
                         // With no config, clearance and minimum width are both 0, so every opening
                         // counts as wide enough (any length >= 0).
                         splitDistance = config?.DoorSplitDistance ?? 0;
@@ -50,7 +50,7 @@ namespace BelveTra.SplitExtentions.Utilities
 
                     case (int)BuiltInCategory.OST_Windows:
                     {
-                        category = InsertCategory.InsertCategoryWindow;
+                        category = InsertCategory.Window;
                         splitDistance = config?.WindowSplitDistance ?? 0;
                         maxGap = config?.MinSplittingWindowWidth ?? 0;
                         break;
@@ -58,7 +58,7 @@ namespace BelveTra.SplitExtentions.Utilities
 
                     default:
                     {
-                        category = InsertCategory.InsertCategoryGeneric;
+                        category = InsertCategory.Generic;
                         splitDistance = config?.GenericSplitDistance ?? 0;
                         maxGap = config?.MinSplittingGenericWidth ?? 0;
                         break;
@@ -128,7 +128,7 @@ namespace BelveTra.SplitExtentions.Utilities
                 bool isProperWidth = DoubleUtilities.IsMoreOrEqual(locationLine.Length, config.MinSplittingGenericWidth);
                 retList.Add(new HostInsert(opening.Guid,
                                            locationLine,
-                                           InsertCategory.InsertCategoryGeneric,
+                                           InsertCategory.Generic,
                                            splitDistance,
                                            true,
                                            true,
@@ -149,7 +149,7 @@ namespace BelveTra.SplitExtentions.Utilities
                 bool isProperWidth = DoubleUtilities.IsMoreOrEqual(locationLine.Length, config.MinSplittingSystemWidth);
                 retList.Add(new HostInsert(string.Empty,
                                            locationLine,
-                                           InsertCategory.InsertCategoryProfile,
+                                           InsertCategory.System,
                                            splitDistance,
                                            true,
                                            true,
@@ -288,7 +288,7 @@ namespace BelveTra.SplitExtentions.Utilities
                         }
                         else
                         {
-                            category = InsertCategory.InsertCategoryMixed;
+                            category = InsertCategory.Mixed;
                             splitDistance = 0;
                             isProperWidth = false;
                             splittingType = InsertSplittingType.DoNotSplit;
@@ -614,7 +614,7 @@ namespace BelveTra.SplitExtentions.Utilities
                     retList.Add(point);
                     prevAddedPoint = point;
                 }
-                else if (splitAction == IntersectingSplitAction.Shift &&
+                else if (splitAction == IntersectingSplitAction.MoveAndCreate &&
                          intersectingInsert.SplittingType == InsertSplittingType.Arround &&
                          splittingCategories.Contains(intersectingInsert.Category) &&
                          intersectingInsert.IsProperWidth)
@@ -685,8 +685,8 @@ namespace BelveTra.SplitExtentions.Utilities
                     XYZ insEnd = LineUtils.GetEndPoint(projectedInsert, 1);
 
                     // диапазон сплитов должен быть больше низ кончек (втавка)
-                    if (comparer.Compare(rightPoint, insStart) >= 0 && (comparer.Compare(rightPoint, insStart) != 0 || insert.Category == InsertCategory.InsertCategoryProfile) && 
-                        comparer.Compare(insEnd, leftPoint) >= 0 && (comparer.Compare(insEnd, leftPoint) != 0 || insert.Category == InsertCategory.InsertCategoryProfile))                        
+                    if (comparer.Compare(rightPoint, insStart) >= 0 && (comparer.Compare(rightPoint, insStart) != 0 || insert.Category == InsertCategory.System) && 
+                        comparer.Compare(insEnd, leftPoint) >= 0 && (comparer.Compare(insEnd, leftPoint) != 0 || insert.Category == InsertCategory.System))                        
                     {
                         isGapIntersectsInserts = true;
                         break;
@@ -950,10 +950,10 @@ namespace BelveTra.SplitExtentions.Utilities
             {
                 foreach (HostInsert hostInsert in inserts)
                 {
-                    if (hostInsert.Category == InsertCategory.InsertCategoryDoor ||
-                        hostInsert.Category == InsertCategory.InsertCategoryWindow ||
-                        hostInsert.Category == InsertCategory.InsertCategoryGeneric ||
-                        hostInsert.Category == InsertCategory.InsertCategoryCombined)
+                    if (hostInsert.Category == InsertCategory.Door ||
+                        hostInsert.Category == InsertCategory.Window ||
+                        hostInsert.Category == InsertCategory.Generic ||
+                        hostInsert.Category == InsertCategory.Mixed)
                     {
                         XYZ insertPoint = CurveUtils.GetMiddlePointOfCurve(hostInsert.LocationLine);
                         XYZ direction = VectorUtils.GetVectorOfCurve(hostInsert.LocationLine);
@@ -981,7 +981,7 @@ namespace BelveTra.SplitExtentions.Utilities
         {
             foreach (HostInsert hostInsert in inserts)
             {
-                if (hostInsert.Category == InsertCategory.InsertCategoryProfile)
+                if (hostInsert.Category == InsertCategory.System)
                 {
                     XYZ direction = VectorUtils.GetVectorOfCurve(hostInsert.LocationLine);
                     XYZ start = CurveUtils.GetEndPoint(hostInsert.LocationLine, 0);

@@ -73,10 +73,8 @@ namespace BelveTra.SplitExtentions.Utilities
                         face = RoofUtilities.GetFaceAndRoofByReference(allDocs,r, LayerType.Top, out hostObj, out t);
                     else
                     {
-                        // Only the floor category is treated as a slab; any other non-roof
-                        // category is resolved as a floor with isFloorSlab false.
-                        bool isFloorSlab = hostCategory == BuiltInCategory.OST_Floors;
-                        face = FloorUtils.GetFaceAndFloorByReference(allDocs,r, LayerType.Top, ref hostObj, ref t, isFloorSlab);
+                        // Any other category is resolved as a floor; only floors give a face.
+                        face = FloorUtils.GetFaceAndFloorByReference(allDocs,r, LayerType.Top, out hostObj, out t);
                     } 
                     // The reference may resolve to an element of another category, so the result
                     // is added only when its category matches the requested one.

@@ -175,7 +175,7 @@ namespace Autodesk.Revit.DB
         public bool IsFlippedOnFace(Face face) => false;
         public IList<XYZ> Tessellate() => _curve.Tessellate();
         public IntersectionResult Project(XYZ point) => _curve.Project(point);
-        public Reference GetEndPointReference(int index) => Reference;
+        public Reference GetEndPointReference(int index) => Reference == null ? null : new Reference(Reference.ElementId, this, index);
     }
 
     public class EdgeArray : IEnumerable

@@ -153,7 +153,7 @@ namespace Autodesk.Revit.DB
 
         public ConnectorManager ConnectorManager { get; }
         public MEPSystem MEPSystem { get; internal set; }
-        public Level ReferenceLevel => Document.GetElement(LevelId) as Level;
+        public Level ReferenceLevel { get => Document.GetElement(LevelId) as Level; set => LevelId = value.Id; }
 
         public double Diameter
         {

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace BelveTra.Tests.RevitExtentions
 {
+    [Collection("Modal dialogs")]
     public class LicenceGateTests
     {
         [Fact]

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace BelveTra.Tests.RevitExtentions
 {
+    [Collection("Modal dialogs")]
     public class ScheduleManagerTests
     {
         [Fact]

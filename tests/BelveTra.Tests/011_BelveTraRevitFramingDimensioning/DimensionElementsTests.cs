@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
 using BelveTra.Common.ValueProviders.Implementations;
+using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
@@ -10,6 +12,8 @@ using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers.Providers;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.WorkshopDrawings.TextNote;
 using Xunit;
@@ -29,7 +33,7 @@ namespace BelveTra.Tests.FramingDimensioning
             {
                 Level = Level.Create(Doc, 0);
                 View = ViewPlan.Create(Doc, new ViewFamilyType(Doc, ViewFamily.FloorPlan).Id, Level.Id);
-                var wallType = new WallType(Doc);
+                var wallType = new WallType(Doc) { Width = 0.5 };
                 Elements.Add(Wall.Create(Doc, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(10, 0, 0)), wallType.Id, Level.Id, 8, 0, false, false));
                 Elements.Add(Wall.Create(Doc, Line.CreateBound(new XYZ(0, 6, 0), new XYZ(10, 6, 0)), wallType.Id, Level.Id, 8, 0, false, false));
                 var beamType = new FamilySymbol(new Family(Doc, "Timber", BuiltInCategory.OST_StructuralFraming), "45x195");
@@ -61,8 +65,26 @@ namespace BelveTra.Tests.FramingDimensioning
 
             var dimensions = model.Dimension(out var notes, out var tags);
 
-            Assert.NotEmpty(dimensions);
             Assert.All(dimensions, d => Assert.Equal(model.View.Id, d.OwnerViewId));
+            // The totals run over the outer faces: the walls' length and the distance from one wall's outer face to the other's.
+            Assert.Equal(10, dimensions.Single(d => ((Line)d.Curve).Direction.IsAlmostEqualTo(XYZ.BasisX)).Value.Value, 6);
+            Assert.Equal(6.5, dimensions.Single(d => ((Line)d.Curve).Direction.IsAlmostEqualTo(XYZ.BasisY)).Value.Value, 6);
+            Assert.All(dimensions, d => Assert.Equal("Linear 2.5", d.DimensionType.Name));
+        }
+
+        [Fact]
+        public void OneWallIsDimensionedByTheRuleOfItsCategory()
+        {
+            var model = new Model();
+            var wall = model.Elements[0];
+            var docH = new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(model.Doc) });
+
+            var measurer = new ElementMeasurerProviderByBuiltInCategoryAndRules(docH, new ElementMeasureRule(), model.View).Provide(wall);
+            var dimensions = measurer.Measure(wall).ToList();
+
+            Assert.IsType<SingleElementMeasurerGeneric>(measurer);
+            Assert.NotEmpty(dimensions);
+            Assert.Equal(new[] { 0.5, 10 }, dimensions.Select(d => System.Math.Round(d.Value.Value, 6)).OrderBy(v => v));
         }
     }
 }

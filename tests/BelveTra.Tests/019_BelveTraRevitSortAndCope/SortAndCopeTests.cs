@@ -66,7 +66,7 @@ namespace BelveTra.Tests.SortAndCope
             EventHandler idle = null;
             idle = (s, e) =>
             {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !f.InvokeRequired);
                 if (form == null) return;
                 Application.Idle -= idle;
                 answer(form);
@@ -240,6 +240,21 @@ namespace BelveTra.Tests.SortAndCope
             // The sloped web is also coped by the upright one it meets under the ridge.
             Assert.True(Coped(diagonal, bottom, left, right, post));
             Assert.Equal(5 * Mm, Get(diagonal, BuiltInParameter.STRUCTURAL_BEAM_COPING_DISTANCE), 6);
+        }
+
+        [Fact]
+        public void ExtensionToTheFarSideGrowsWithTheSkewAndWithTheSlopeOfTheBeam()
+        {
+            var type = Type("Steel", "400", BuiltInCategory.OST_StructuralFraming, 0.4);
+            Line main = Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0));
+            var skewed = Member(type, new XYZ(5, 0, 0), new XYZ(5 + Math.Cos(Math.PI / 3), Math.Sin(Math.PI / 3), 0));
+            var sloped = Member(type, new XYZ(5, 0, 0), new XYZ(5, Math.Cos(Math.PI / 6), Math.Sin(Math.PI / 6)));
+
+            // 0.5 / sin 60° + (0.4 / 2) / tan 60°; square in plan, the slope adds h · tan 30°.
+            Assert.Equal(0.5 / Math.Sin(Math.PI / 3) + 0.2 / Math.Tan(Math.PI / 3),
+                BelveTra.Revit.SortAndCope.Core.Core.CalculateDelta(main, (Line)((LocationCurve)skewed.Location).Curve, 0.5, skewed), 9);
+            Assert.Equal(0.5 + 0.8 * Math.Tan(Math.PI / 6),
+                BelveTra.Revit.SortAndCope.Core.Core.CalculateDelta(main, (Line)((LocationCurve)sloped.Location).Curve, 0.5, sloped), 9);
         }
 
         [Fact]

@@ -7,8 +7,8 @@ using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 namespace BelveTra.Revit.FramingDimensioning.Common.Selectors
 {
     /// <summary>
-    /// The model elements seen in the view, and on request those of the linked models shown in
-    /// it.
+    /// The model elements seen in the view (those with geometry there), and on request those of
+    /// the linked models shown in it.
     /// </summary>
     public class ElementsSelectorFromView : IValueProvider<bool, IEnumerable<ElementOrLinkedElement>>
     {
@@ -25,7 +25,7 @@ namespace BelveTra.Revit.FramingDimensioning.Common.Selectors
             Document doc = view.Document;
             var elements = new FilteredElementCollector(doc, view.Id)
                 .WhereElementIsNotElementType()
-                .Where(e => e.Category != null && !(e is RevitLinkInstance))
+                .Where(e => e.Category != null && !(e is RevitLinkInstance) && e.get_BoundingBox(view) != null)
                 .Select(e => new ElementOrLinkedElement(e, doc))
                 .ToList();
 
@@ -40,7 +40,7 @@ namespace BelveTra.Revit.FramingDimensioning.Common.Selectors
                     }
                     elements.AddRange(new FilteredElementCollector(linkDoc)
                         .WhereElementIsNotElementType()
-                        .Where(e => e.Category != null)
+                        .Where(e => e.Category != null && e.get_BoundingBox(null) != null)
                         .Select(e => new ElementOrLinkedElement(e, doc)));
                 }
             }

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using System;
@@ -8,29 +9,16 @@ using System.Linq;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {
     /// <summary>
-    /// One line of the frame (a stud, plate, nogging or additional element line) with the framing
-    /// members placed on it (ProfileCurve.FramingBeamsMngr). The UID ties other segments to it.
+    /// One line of the frame other than a plate (a stud, nogging, additional element or detail
+    /// line) with the framing members placed on it (ProfileCurve.FramingBeamsMngr). The UID ties
+    /// other segments to it.
     /// </summary>
-    public class FrameSegment
+    public class FrameSegment : ProfileSegment
     {
-        public string UID { get; set; } = Guid.NewGuid().ToString();
-
-        public ProfileCurve ProfileCurve { get; set; }
-
-        public int Number { get; set; }
-
-        public FrameSide Side { get; set; }
-
         /// <summary>
-        /// Slope of the roof or host the segment lies in, in radians (0 for a vertical wall).
+        /// Working marks set while the frame is calculated (for example "DONT_USE_LC"), beside
+        /// TMP_TAG.
         /// </summary>
-        public double RoofSlope { get; set; }
-
-        /// <summary>
-        /// Working marks set while the frame is calculated (for example "DONT_USE_LC").
-        /// </summary>
-        public string TMP_TAG { get; set; } = "";
-
         public string TMP_TAG2 { get; set; } = "";
 
         public string TMP_TAG3 { get; set; } = "";
@@ -43,6 +31,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         public FrameSegment(Curve curve)
         {
             ProfileCurve = new ProfileCurve(curve);
+            UID = Guid.NewGuid().ToString();
         }
 
         public FrameSegment(Curve curve, int number, FrameSide side) : this(curve)

@@ -114,8 +114,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         }
 
         /// <summary>
-        /// Header and brace members are kept as split pieces of their row, so nothing else is left
-        /// to remove here.
+        /// No member holds header or brace pieces of its own (no caller adds any; they are members
+        /// of their own rows), so there is nothing more to remove here.
         /// </summary>
         public void RemoveBraceHeaderBeams(Document doc)
         {

@@ -664,14 +664,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             };
         }
 
-        public class CreateBeamSettings
-        {
-            public bool RotateFacingLeftToRight { get; set; }
-
-            public ZJustification ZJusztification { get; set; }
-            public FrameConfigurationType FrameType { get; set; }
-        }
-
         private Element GetTopCornerRidgeClosestTo(XYZ point, Document doc)
         {
             try

@@ -4,6 +4,7 @@ using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Resources;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,6 +4,7 @@ using BelveTra.Revit.Extentions.Common.Serializations.RuleParameters;
 using BelveTra.Revit.FramingExtensions4D.Classes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.UnitUtilities;
+using BelveTra.CommonControls.HelperClasses;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -7,6 +7,7 @@ using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
 using BelveTra.Revit.Extentions.Common.Controls.SwingDirection.Config;
 using BelveTra.Revit.Extentions.Common.Controls.SwingDirection.Controllers;
 using BelveTra.Revit.Extentions.Common.Controls.SwingDirection.Forms;
+using BelveTra.Revit.Extentions.Common.Forms;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Utilities;
 using BelveTra.Utilities.AppDomainUtils;

@@ -430,7 +430,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
 
         /// <summary>
         /// Returns an empty list when the element has no outside faces in the view. Openings are
-        /// filled by the face parser through the ref argument.
+        /// filled by the face parser through the out argument.
         /// </summary>
         public IList<Dimension> MeasureElement(Element element, ElementMeasureRule rule, View myView = null)
         {

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using BelveTra.Revit.Extentions;
 using BelveTra.Revit.FramingExtensions4D.Forms.CncExporter.DataClasses;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using BelveTra.Revit.Extentions.Utilities;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.CncExporter.Forms

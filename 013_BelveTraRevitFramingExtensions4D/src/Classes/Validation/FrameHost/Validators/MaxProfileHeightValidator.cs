@@ -26,7 +26,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.Valida
 
         public ValidationResult Validate()
         {
-            var profileCurves = BaseProfileManager.CalculateProfile(_host.ParentHost);
+            var profileCurves = BaseProfileManager.CalculateProfile(_host.ParentHost, null, null);
             if (profileCurves != null)
             {
                 var listPoints = profileCurves.ToList().GetEndPoints().ToList();

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using BelveTra.CommonControls.HelperClasses;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules
 {
@@ -15,5 +16,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules
         endfixednumber,
         [Description("Fixed number at start and end")]
         endandatartfixednumber,
+    }
+
+    public static class FixedNumberValueExtensions
+    {
+        public static string GetDescription(this FixedNumberValue value)
+        {
+            return EnumLocalizationExt.GetDescription(value);
+        }
     }
 }

@@ -10,6 +10,7 @@ using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers;

@@ -13,6 +13,7 @@ using Localization = Ac.Mui.Localization;
 using Location = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Location;
 using LayoutRule = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.LayoutRule;
 using LayoutDirection = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.LayoutDirection;
+using ExpanderOptions = BelveTra.Common.UI.ConfigurableWindowSettings;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules
 {

@@ -38,7 +38,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs
             }
         }
 
-        public ConfigurationGroup ConfigurationGroup { get; set; } = new ConfigurationGroup();
+        public Model.Configurations.ConfigurationGroup ConfigurationGroup { get; set; } = new Model.Configurations.ConfigurationGroup();
 
         public SmartDetailsPlacementOrder PlacementOrder { get; set; } = new SmartDetailsPlacementOrder();
 
