@@ -20,7 +20,7 @@ namespace BelveTra.ElementUtils
         /// Returns the level from the element's own LevelId, or null for a null element, an invalid
         /// id, a non-Level target or any exception.
         /// </summary>
-        public static Level Level(Element element)
+        public static Level Level(this Element element)
         {
             Level level_ = null;
             try

@@ -65,6 +65,19 @@ namespace BelveTra.Geometry
         }
 
         /// <summary>Each curve once (see Distinct), then lines on one line that meet end to end joined into one.</summary>
+        /// <summary>One closed loop from each list of curves, the largest (by enclosed plan area) first.</summary>
+        public static List<CurveLoop> GetCurveLoopListMax(List<List<Curve>> curveLists) =>
+            curveLists.Select(c => CurveLoop.Create(c)).OrderByDescending(l => Math.Abs(PlanArea(l))).ToList();
+
+        private static double PlanArea(CurveLoop loop)
+        {
+            var points = loop.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+            double area = 0;
+            for (int i = 0, j = points.Count - 1; i < points.Count; j = i++)
+                area += (points[j].X + points[i].X) * (points[j].Y - points[i].Y);
+            return area / 2;
+        }
+
         /// <summary>The curve nearest to the point; its nearest point to it is handed back (null when there are no curves).</summary>
         public static Curve GetNearestCurve(List<Curve> curves, XYZ point, ref XYZ nearestPoint)
         {

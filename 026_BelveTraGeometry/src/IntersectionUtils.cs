@@ -267,6 +267,16 @@ namespace BelveTra.Geometry
         public static List<XYZ> FindIntersectionsMethod(Curve curve, Element element, ref List<Face> faces, Application app) =>
             GetIntersections(curve, element, ref faces);
 
+        /// <summary>Points where the curve crosses the solid's faces; the crossed faces are handed back, one per point.</summary>
+        public static List<XYZ> FindIntersectionsMethod(this Curve curve, Solid solid, out List<Face> faces, Application app)
+        {
+            faces = new List<Face>();
+            var points = new List<XYZ>();
+            foreach (Face face in solid?.Faces ?? new FaceArray())
+                foreach (var p in FindIntersectionMethod(curve, face)) { points.Add(p); faces.Add(face); }
+            return points;
+        }
+
         public static List<XYZ> FindIntersectionsWithFaces(Curve curve, Element element, Options options = null)
         {
             List<Face> faces = null;

@@ -822,7 +822,7 @@ namespace BelveTra.Revit.Extentions.VB
             foreach (Line line in lineList)
             {
                 lineCounter++;
-                var f = CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, line, oFamilySymbol, oRoom.Level, StructuralType.NonStructural);
+                var f = CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, line, oFamilySymbol, LevelUtils.Level(oRoom), StructuralType.NonStructural);
 
 
                 try

@@ -83,6 +83,10 @@ namespace Autodesk.Revit.DB
             var toModel = (element as Instance)?.GetTransform() ?? Transform.Identity;
             if (reference.GeometryObject is PlanarFace face)
                 return (SymbolHolds(element, face) ? toModel : Transform.Identity).OfPoint(face.Origin);
+            if (reference.GeometryObject is Curve curve)
+                return curve.Evaluate(0.5, true);
+            if (element is Level level)
+                return new XYZ(line.Origin.X, line.Origin.Y, level.Elevation);
             if (reference.GeometryObject is Edge edge)
                 return (SymbolHolds(element, edge) ? toModel : Transform.Identity).OfPoint(reference.EndIndex >= 0 ? edge.AsCurve().GetEndPoint(reference.EndIndex) : edge.Evaluate(0.5));
             var location = element?.Location;

@@ -21,7 +21,6 @@ namespace Autodesk.Revit.DB
         public Category Category { get; set; }
         public bool IsValidObject => Document != null && Document.GetElement(Id) == this;
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
-        public Level Level => Document?.GetElement(LevelId) as Level;
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
         /// <summary>True for an element drawn in one view only (dimensions, text notes, tags).</summary>
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;

@@ -30,6 +30,9 @@ namespace Autodesk.Revit.DB
 
         public Curve Curve { get; }
         public bool IsCurved => !(Curve is Line);
+        /// <summary>The grid's line; with Options.ComputeReferences it carries a reference to the grid.</summary>
+        public override GeometryElement get_Geometry(Options options) =>
+            GeometryObjects.Count > 0 ? base.get_Geometry(options) : new GeometryElement(new GeometryObject[] { Curve }).WithReferences(this, options);
     }
 
     /// <summary>Shared coordinates of the project; the stand-in's survey point is the internal origin.</summary>

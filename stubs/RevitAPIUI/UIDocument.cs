@@ -14,6 +14,7 @@ namespace Autodesk.Revit.UI
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection> Selections =
             new System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection>();
         public View ActiveView { get; set; }
+        public void RequestViewChange(View view) => ActiveView = view;
         public void RefreshActiveView() { }
         /// <summary>Zooms the view to the elements; the stand-in has no screen, so nothing changes.</summary>
         public void ShowElements(ElementSet elements) { }

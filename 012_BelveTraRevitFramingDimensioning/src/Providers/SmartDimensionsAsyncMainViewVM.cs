@@ -84,51 +84,51 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers {
             yield return new TaskAction(uiApp => showConfigStart.Start(uiApp), 
                                         Localization.GetString("openConfigurations"), "1",
                                         new CustomTooltip(Localization.GetString("openConfigurations"), Localization.GetString("openConfigurationsTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(DimensionElementsInView, Localization.GetString("dimensionElementsInView", "Dimension Elements in View"), "2",
                                         new CustomTooltip(Localization.GetString("dimensionElementsInView"), Localization.GetString("dimensionElementsInViewTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(uiApp => updateDimensionsInView.Start(uiApp), Localization.GetString("updateDimensionsInView", "Update Dimensions in View"), "2",
                                         new CustomTooltip(Localization.GetString("updateDimensionsInView"), Localization.GetString("updateDimensionsInViewTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(uiApp => deleteDimensionsInView.Start(uiApp), Localization.GetString("deleteDimensionsInView", "Delete Dimensions in View"), "2",
                                         new CustomTooltip(Localization.GetString("deleteDimensionsInView"), Localization.GetString("deleteDimensionsInViewTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(uiApp => modifyDimensions.Start(uiApp), Localization.GetString("modifyDimensions", "Modify Dimensions"), "3",
                                         new CustomTooltip(Localization.GetString("modifyDimensions"), Localization.GetString("modifyDimensionsTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(DimensionSelectedElements, Localization.GetString("dimensionSelectedElements", "Dimension Selected Elements"), "4",
                                         new CustomTooltip(Localization.GetString("dimensionSelectedElements"), Localization.GetString("dimensionSelectedElementsTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(uiApp => updateDimensions.Start(uiApp), Localization.GetString("updateDimensions", "Update Dimensions"), "4",
                                         new CustomTooltip(Localization.GetString("updateDimensions"), Localization.GetString("updateDimensionsTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(uiApp => deleteDimensionsStart.Start(uiApp), Localization.GetString("deleteDimensions", "Delete Dimensions"), "4",
                                         new CustomTooltip(Localization.GetString("deleteDimensions"), Localization.GetString("deleteDimensionsTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(uiApp => dimensionElement.Start(uiApp), Localization.GetString("dimensionElement", "Dimension Element"), "5",
                                         new CustomTooltip(Localization.GetString("dimensionElement"), Localization.GetString("dimensionElementTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             yield return new TaskAction(uiApp => openElementConfiguration.Start(uiApp), Localization.GetString("openElementConfiguration", "Dimension Configuration"), "5",
                                         new CustomTooltip(Localization.GetString("openElementConfiguration"), Localization.GetString("openElementConfigurationTooltip")),
-                                        smallButtonImage: "",
-                                        toolTipImage: "");
+                                        imagePath: "",
+                                        imageSize: "");
             // The configuration-locations entry is added only when the flag is set, which makes it
             // the last and optional item.
             if(_showConfigurationsFileLocationSettingsMenu)
                 yield return new TaskAction(uiApp => openConfigLocations.Start(uiApp), Localization.GetString("openConfigLocations", "Configuration Locations"), "6",
                                             new CustomTooltip(Localization.GetString("openConfigLocations"), Localization.GetString("openConfigLocationsTooltip")),
-                                            smallButtonImage: "",
-                                            toolTipImage: "");
+                                            imagePath: "",
+                                            imageSize: "");
         }
 
         /// <summary>

@@ -121,7 +121,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
             using (var transaction = new Transaction(uiApp.ActiveUIDocument.Document, Localization.GetString("dimensionElementsInView")))
             {
                 transaction.Start();
-                // Text notes and tags are filled by the measurer through ref parameters; tags
+                // Text notes and tags are filled by the measurer through out parameters; tags
                 // starts as null.
                 IList<Dimension> dimensions = new List<Dimension>();
                 IList<TextNote> textNotes = new List<TextNote>();
@@ -137,8 +137,8 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
                             elementMeasureBuilder.Create(configuration.Value),
                             measutementManagerFactory.Create(config.Settings),
                             itemsProvider.ParametersProvider,
-                            ref textNotes,
-                            ref tags,
+                            out textNotes,
+                            out tags,
                             true,
                             true,
                             true,

@@ -1,4 +1,4 @@
-// Stand-in for the Revit host (RevitAPI): with Options.ComputeReferences, the faces and edges of an
+// Stand-in for the Revit host (RevitAPI): with Options.ComputeReferences, the curves, faces and edges of an
 // element's geometry (its family symbol's too) carry references to that element. Symbol geometry
 // is shared by the symbol's instances, so its references point to the instance last asked.
 using System.Linq;
@@ -13,6 +13,7 @@ namespace Autodesk.Revit.DB
             foreach (GeometryObject o in geometry)
             {
                 if (o is GeometryInstance instance) instance.SymbolGeometry.WithReferences(owner, options);
+                if (o is Curve curve) curve.Reference = new Reference(owner, curve);
                 if (!(o is Solid solid)) continue;
                 foreach (Face face in solid.Faces)
                 {

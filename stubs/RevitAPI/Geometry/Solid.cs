@@ -19,6 +19,19 @@ namespace Autodesk.Revit.DB
         public abstract XYZ ComputeNormal(UV point);
         public abstract IntersectionResult Project(XYZ point);
         public abstract bool IsInside(UV point);
+        /// <summary>Triangles fanned from the first point of each edge loop (exact for the convex faces of the stand-in's solids).</summary>
+        public Mesh Triangulate()
+        {
+            var vertices = new List<XYZ>();
+            foreach (var loop in GetEdgesAsCurveLoops())
+            {
+                var points = loop.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+                for (int i = 1; i + 1 < points.Count; i++)
+                    vertices.AddRange(new[] { points[0], points[i], points[i + 1] });
+            }
+            return new Mesh(vertices);
+        }
+
         public IList<CurveLoop> GetEdgesAsCurveLoops() =>
             EdgeLoops.Cast<EdgeArray>().Select(loop => CurveLoop.Create(loop.Cast<Edge>().Select(e => e.AsCurveFollowingFace(this)).ToList())).ToList();
 

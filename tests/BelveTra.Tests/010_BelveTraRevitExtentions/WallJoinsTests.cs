@@ -27,6 +27,7 @@ namespace BelveTra.Tests.RevitExtentions
             _uiApp = new UIApplication { ActiveUIDocument = new UIDocument(_doc) };
             Level level = Level.Create(_doc, 0);
             var type = new WallType(_doc) { Name = "Wall 1ft", Width = 1 };
+            type.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_FAMILY_NAME, "Family Name", StorageType.String, "Basic Wall"));
             _a = Wall.Create(_doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type.Id, level.Id, 10, 0, false, false);
             _b = Wall.Create(_doc, Line.CreateBound(new XYZ(0, 10, 0), XYZ.Zero), type.Id, level.Id, 10, 0, false, false);
         }
@@ -34,14 +35,26 @@ namespace BelveTra.Tests.RevitExtentions
         private static XYZ Start(Wall wall) => ((LocationCurve)wall.Location).Curve.GetEndPoint(0);
         private static XYZ End(Wall wall) => ((LocationCurve)wall.Location).Curve.GetEndPoint(1);
 
-        [Fact]
-        public void TheJoinIsBrokenWithAGapAndRestoredFromWhatTheWallKeeps()
+        private static void InUserSettings(Action run)
         {
             string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "wj-" + Guid.NewGuid().ToString("N")));
             try
             {
                 ApplicationData.SerializeXml(new WallJoinsConfiguration { GapDistanceInFeet = 0.5, ShorteringType = WallShorteningType.AtStartPoint }, "WallJoinsConfiguration.xml");
+                run();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
+            }
+        }
+
+        [Fact]
+        public void TheJoinIsBrokenWithAGapAndRestoredFromWhatTheWallKeeps()
+        {
+            InUserSettings(() =>
+            {
                 var manager = new WallJoinsManager(_uiApp);
 
                 using (var t = new Transaction(_doc, "Break joins")) { t.Start(); manager.DisallowWallJoinsToSelectedFormConfig(new List<Wall> { _a }, _uiApp); t.Commit(); }
@@ -60,11 +73,31 @@ namespace BelveTra.Tests.RevitExtentions
                 Assert.True(Start(_a).IsAlmostEqualTo(XYZ.Zero, 1e-3));
                 Assert.True(End(_b).IsAlmostEqualTo(XYZ.Zero, 1e-3));
                 Assert.True(Autodesk.Revit.DB.WallUtils.IsWallJoinAllowedAtEnd(_a, 0));
-            }
-            finally
+            });
+        }
+
+        [Fact]
+        public void TheGapOfTheWallTypeReplacesTheUserGapAndALockedTypeKeepsItsJoin()
+        {
+            InUserSettings(() =>
             {
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", old);
-            }
+                var types = new WallTypesXmlInformation();
+                types.AddUpdateType(new WallTypeGapInformation { TypeName = "Wall 1ft", TypeFamilyName = "Basic Wall", AllowJoins = true, GapDistance = 2, GapDistanceNonStructural = 0.25 });
+                ApplicationData.SerializeXml(types, WallJoinsManager.wallTypesXmlFileName);
+                Assert.Equal(0.25, WallTypeGapInformationUtils.InitalizeWallTypeGaps().GetGapDistanceForType(_a), 6);
+
+                using (var t = new Transaction(_doc, "Break joins")) { t.Start(); new WallJoinsManager(_uiApp).DisallowWallJoinsToSelectedFormTypesConfig(new List<Wall> { _a }, _uiApp); t.Commit(); }
+                Assert.True(Start(_a).IsAlmostEqualTo(new XYZ(0.75, 0, 0)));
+
+                // A second corner of the same type, once the type is set to keep its joins.
+                types.AddUpdateType(new WallTypeGapInformation { TypeName = "Wall 1ft", TypeFamilyName = "Basic Wall", AllowJoins = false });
+                ApplicationData.SerializeXml(types, WallJoinsManager.wallTypesXmlFileName);
+                Wall c = Wall.Create(_doc, Line.CreateBound(new XYZ(20, 0, 0), new XYZ(30, 0, 0)), _a.GetTypeId(), _a.LevelId, 10, 0, false, false);
+                Wall.Create(_doc, Line.CreateBound(new XYZ(20, 10, 0), new XYZ(20, 0, 0)), _a.GetTypeId(), _a.LevelId, 10, 0, false, false);
+                using (var t = new Transaction(_doc, "Break joins")) { t.Start(); new WallJoinsManager(_uiApp).DisallowWallJoinsToSelectedFormTypesConfig(new List<Wall> { c }, _uiApp); t.Commit(); }
+                Assert.True(Start(c).IsAlmostEqualTo(new XYZ(20, 0, 0)));
+                Assert.True(Autodesk.Revit.DB.WallUtils.IsWallJoinAllowedAtEnd(c, 0));
+            });
         }
     }
 }

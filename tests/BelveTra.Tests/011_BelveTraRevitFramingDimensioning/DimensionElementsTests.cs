@@ -44,9 +44,11 @@ namespace BelveTra.Tests.FramingDimensioning
                 ConfigurationAndLookupTests.LinearDimensionType(Doc);
             }
 
-            public IList<Dimension> Dimension(out IList<TextNote> notes, out IList<DimensionAndTag> tags)
+            public IList<Dimension> Dimension(out IList<TextNote> notes, out IList<DimensionAndTag> tags) =>
+                Dimension(new DefaultMeasureConfigurationFactory().Create("Default"), out notes, out tags);
+
+            public IList<Dimension> Dimension(MeasureConfiguration configuration, out IList<TextNote> notes, out IList<DimensionAndTag> tags)
             {
-                var configuration = new DefaultMeasureConfigurationFactory().Create("Default");
                 var viewProvider = new QuickProvider<View>(View);
                 var docProvider = new QuickProvider<Document>(Doc);
                 var parameters = SmartDimensionsAvailableParametersProvider.Create(Doc);

@@ -57,5 +57,37 @@ namespace BelveTra.Tests.FramingDimensioning
             Assert.Empty(dimensionGroups.Get());
             Assert.Empty(new FilteredElementCollector(model.Doc).OfClass(typeof(Dimension)));
         }
+
+        private class RecordingMessenger : IMessenger
+        {
+            public string Last;
+            public void ShowMessage(string text, string caption) => Last = caption + ": " + text;
+            public void ShowError(string text, string caption) => Last = caption + ": " + text;
+            public bool AskQuestion(string text, string caption) => false;
+        }
+
+        [Fact]
+        public void GroupsWithoutAKnownConfigurationAreLeftAsTheyAre()
+        {
+            var model = new DimensionElementsTests.Model();
+            var viewProvider = new QuickProvider<View>(model.View);
+            var docProvider = new QuickProvider<Document>(model.Doc);
+            var dimensionGroups = new DimensionGroupEntityRepository(viewProvider, new DimensionSchemaProvider(new SchemaFactory("DimensionRepository")), dg => dg.ID);
+            var dimensions = model.Dimension(out _, out _);
+            new DimensionPersister(System.Guid.Empty, "Lost", dimensionGroups).SaveDimensions(dimensions);
+            var messenger = new RecordingMessenger();
+            var manager = new DimensionManager(new EntityRepository<string>(new ElementProvider<Element>(dimensions[0]), o => System.Guid.Parse(o)),
+                dimensionGroups, dimensionGroups, dimensionGroups, messenger);
+            var parameters = SmartDimensionsAvailableParametersProvider.Create(model.Doc);
+            var measurer = new ElementMeasurerGeneric(new Measurer(model.View), new Dimensioner(model.Doc.Create), viewProvider, docProvider);
+            var builders = new ElementMeasureBuilderByConfigurationFactory(new MeasureGroupRepository(parameters), new FiltersRepository(),
+                new AvailableParameterFiltersRepository(parameters, model.Doc), docProvider, viewProvider);
+            var configurations = new BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories.ConfigurationFileRepository<BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.MeasureConfiguration>(System.IO.Path.GetTempPath());
+
+            manager.Update(configurations, measurer, builders, parameters);
+
+            Assert.Equal("Not found: Dimension doesn't have any configuration.", messenger.Last);
+            Assert.All(dimensions, d => Assert.NotNull(model.Doc.GetElement(d.Id)));
+        }
     }
 }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormInfoPersistance
 {
     /// <summary>

@@ -20,7 +20,6 @@ using BelveTra.Revit.Extentions.Common.Forms;
 using BelveTra.Revit.Extentions.Common.Interfaces;
 using BelveTra.Revit.Extentions.Common.Serializations.RuleParameters;
 using BelveTra.Revit.Extentions.Common.StorageClasses;
-using BelveTra.Revit.Extentions.Common.UserValidation;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Global;
 using Color = System.Drawing.Color;

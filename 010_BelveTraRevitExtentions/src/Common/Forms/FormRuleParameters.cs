@@ -12,10 +12,14 @@ namespace BelveTra.Revit.Extentions.Common.Forms
         private readonly RuleParameterSetControl _control = new RuleParameterSetControl { Dock = DockStyle.Fill };
         private readonly Document _document;
 
+        /// <summary>The set the form edits (the one it was given).</summary>
+        public RuleParameterSet ParameterSet { get; }
+
         public FormRuleParameters(RuleParameterSet parameterSet, string caption, bool showText, Document document)
         {
             Text = caption;
             _document = document;
+            ParameterSet = parameterSet;
             _control._showText = showText;
             _control.Init(parameterSet);
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
+using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI.Selection;
 using System.Drawing;
 

@@ -13,6 +13,7 @@ using Ac.Mui;
 using BelveTra.Utilities.SerializationUtils;
 using Serializer = BelveTra.Utilities.SerializationUtils.Serializer;
 using BelveTra.Geometry;
+using BelveTra.ElementUtils;
 using BelveTra.MepUtils;
 using BelveTra.Revit.Extentions.Common.StorageClasses;
 using BelveTra.Revit.Extentions.MEP.Common;
@@ -277,26 +278,26 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements
             if (mode == HangersManager.ConnectionType_V_RuleParameterName)
             {
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_Roofs).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_Roofs)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_Roofs)});
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_Floors).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_Floors)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_Floors)});
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_StructuralFoundation).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_StructuralFoundation)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_StructuralFoundation)});
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_StructuralFraming).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_StructuralFraming)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_StructuralFraming)});
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_CLines).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_CLines)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_CLines)});
             }
             else if (mode == HangersManager.ConnectionType_H_RuleParameterName)
             {
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_Walls).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_Walls)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_Walls)});
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_StructuralColumns).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_StructuralColumns)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_StructuralColumns)});
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_StructuralFraming).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_StructuralFraming)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_StructuralFraming)});
                 table.Rows.Add(new object[] {((int)BuiltInCategory.OST_CLines).ToString(),
-                    Utilities.Utilities.GetLabelFor(doc, BuiltInCategory.OST_CLines)});
+                    CategoryUtils.GetLabelForBuiltinCategory(doc, BuiltInCategory.OST_CLines)});
             }
             return table;
         }

@@ -22,6 +22,7 @@ using Form = System.Windows.Forms.Form;
 using Point = System.Drawing.Point;
 
 using BelveTra.Revit.Extentions.MEP.SystemElementsWalker;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 {
     public partial class SystemElementsForm : Form, IF1Help

@@ -7,24 +7,16 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories
 {
     /// <summary>
     /// The measure of one element by its faces: a rebar by its lines, an element of a linked model
-    /// by its faces moved into the host model; null for an element that gives no faces.
+    /// by its faces moved into the host model. An element without faces (a grid, a level) gives a
+    /// measure without extents, measured by its location line.
     /// </summary>
     public class ElementMeasureFactory : IFactory<ElementWithFaceMeasure, ElementMeasureFactoryHelper>
     {
         public ElementWithFaceMeasure Create(ElementMeasureFactoryHelper helper)
         {
-            if (helper?.Instance == null)
-            {
-                return null;
-            }
             if (helper.Instance is Rebar || helper.Instance is RebarInSystem)
             {
                 return new RebarWithLinesMeasure(helper.ElementOrLinkedElement, helper.FacesProvider, helper.ViewX, helper.ViewY, helper.View);
-            }
-            var faces = helper.FacesProvider(helper.Instance);
-            if (faces == null || faces.Count == 0)
-            {
-                return null;
             }
             if (helper.ElementOrLinkedElement.LinkedInstance != null)
             {

@@ -55,6 +55,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Base
             var all = length.Concat(width).Concat(height).ToList();
             if (all.Count == 0)
             {
+                // Without faces (a grid, a level) only the middle of the location line, if any, is known.
+                Center = GetLocationCurve()?.Evaluate(0.5, true);
                 return;
             }
             Center = GetCenter(all);

@@ -11,7 +11,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
     /// <summary>
     /// Concrete type returned by GetConfig; adds nothing to the base.
     /// </summary>
-    public class BottomPlateFrameInfo : BottomPlateFrameInfoSingle
+    public partial class BottomPlateFrameInfo : BottomPlateFrameInfoSingle
     {
     }
 

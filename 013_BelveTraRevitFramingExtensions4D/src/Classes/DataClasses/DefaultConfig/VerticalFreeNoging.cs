@@ -335,7 +335,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
         }
     }
 
-    public class BottomPlateFrameInfo : BottomPlateFrameInfoSingle
+    public partial class BottomPlateFrameInfo : BottomPlateFrameInfoSingle
     {
         private DefaultBottomPlatePad _padInfo;
         public BottomPlateFrameInfo()

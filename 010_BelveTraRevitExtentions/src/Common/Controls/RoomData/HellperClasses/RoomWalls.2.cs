@@ -530,10 +530,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
                                         else if (eELement.Location is LocationCurve)
                                         {
                                             //LocationCurve
-                                            LocationCurve lc = eELement.Location as LocationCurve;
-                                            if (lc.Curve is Line)
+                                            LocationCurve elementLocation = eELement.Location as LocationCurve;
+                                            if (elementLocation.Curve is Line)
                                             {
-                                                Line l = lc.Curve as Line;
+                                                Line l = elementLocation.Curve as Line;
                                                 XYZ l_ = (oLine1.GetEndPoint(1) - oLine1.GetEndPoint(0)).Normalize();//Направление линии стены
                                                 XYZ l___ = (l.GetEndPoint(1) - l.GetEndPoint(0)).Normalize();//Направление линии элемента
                                                 // Only a wall line that is parallel or anti-parallel

@@ -9,8 +9,6 @@ using BelveTra.Geometry;
 using System.Linq;
 using System;
 using BelveTra.Revit.UnitUtilities;
-using BelveTra.Revit.Extentions.Common.Services;
-using BelveTra.Revit.Extentions.RevitVersionResolver;
 using System.Data;
 using BelveTra.Revit.Extentions.Utilities;
 

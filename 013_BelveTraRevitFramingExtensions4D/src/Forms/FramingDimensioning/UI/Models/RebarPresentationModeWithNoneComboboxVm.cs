@@ -3,6 +3,7 @@ using BelveTra.Common.Model;
 using System.Collections.ObjectModel;
 using Autodesk.Revit.DB.Structure;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using System.Windows;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 
