@@ -38,7 +38,7 @@ namespace BelveTra.CollectionExtensions
 			return result;
 		}
 
-		public static IEnumerable<T> OfOneExt<T>(T item)
+		public static IEnumerable<T> OfOneExt<T>(this T item)
 		{
 			return new List<T> { item };
 		}

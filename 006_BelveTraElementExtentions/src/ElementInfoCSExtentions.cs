@@ -8,5 +8,7 @@ namespace BelveTra.ElementExtentions
     public static class ElementInfoCSExtentions
     {
         public static Level GetLevelByElementInfoCS(this Element element) => ElementInfoCS.GetLevelByElementInfoCS(element);
+
+        public static Element GetHostElement(this Element element) => ElementInfoCS.GetHostElement(element);
     }
 }

@@ -34,6 +34,14 @@ namespace BelveTra.ElementUtils
         public static Element GetElement(this List<Document> docs, ElementId id) =>
             docs?.Select(d => GetElement(d, id)).FirstOrDefault(e => e != null);
 
+        /// <summary>The element with the unique id in the document, else in the first of its linked documents that holds it.</summary>
+        public static Element GetElementFromDocumentOrLinkedDocuments(this Document doc, string uniqueId) =>
+            doc?.GetAllDocuments(true).Select(d => GetElement(d, uniqueId)).FirstOrDefault(e => e != null);
+
+        /// <summary>The element with the id in the document, else in the first of its linked documents that holds one.</summary>
+        public static Element GetElementFromDocumentOrLinkedDocuments(this Document doc, ElementId id) =>
+            doc?.GetAllDocuments(true).GetElement(id);
+
         /// <summary>The type of the element, or null.</summary>
         public static ElementType GetObjectType(Element element) =>
             element == null ? null : GetElement(element.Document, element.GetTypeId()) as ElementType;
@@ -57,6 +65,10 @@ namespace BelveTra.ElementUtils
             new FilteredElementCollector(doc).OfClass(type).WhereElementIsNotElementType().ToElements().ToList();
 
         public static List<T> GetElementsOfClass<T>(Document doc) where T : Element => GetElements<T>(doc);
+
+        /// <summary>Elements or element types of the class in each of the documents.</summary>
+        public static List<T> GetElementsOfClass<T>(List<Document> docs) where T : Element =>
+            docs.SelectMany(d => new FilteredElementCollector(d).OfClass(typeof(T)).Cast<T>()).ToList();
 
         /// <summary>Elements of the class whose category is set (views, sheets, model elements...).</summary>
         public static List<Element> GetElementsOfCategoryClass(Document doc, Type type) =>

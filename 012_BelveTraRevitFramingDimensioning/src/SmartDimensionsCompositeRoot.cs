@@ -1,4 +1,6 @@
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
+using BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories;
+using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrategies;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using Autodesk.Revit.DB;

@@ -679,7 +679,7 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Return an <see cref="Outline"/> from an <see cref="EdgeArray"/>
         /// </summary>
-        public static Outline GetOutline( EdgeArray ea ) {
+        public static Outline GetOutline( this EdgeArray ea ) {
             // An empty or unconvertible edge array returns a zero-size outline at the origin, not
             // null.
             var vertices = new Outline( XYZ.Zero, XYZ.Zero );

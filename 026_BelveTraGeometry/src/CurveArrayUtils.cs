@@ -177,7 +177,15 @@ namespace BelveTra.Geometry
             return array;
         }
 
-        public static CurveArray GetCurveArray(List<Curve> curves) => ConvertToArray(curves);
+        public static CurveArray GetCurveArray(this List<Curve> curves) => ConvertToArray(curves);
+
+        /// <summary>The loops of a face other than its outer one, the loop with the largest outline.</summary>
+        public static List<EdgeArray> GetInnerEdgeLoops(this EdgeArrayArray loops)
+        {
+            var all = loops.Cast<EdgeArray>().ToList();
+            var outer = all.OrderByDescending(l => { var o = BoundingBoxUtils.GetOutline(l); return o.MinimumPoint.DistanceTo(o.MaximumPoint); }).FirstOrDefault();
+            return all.Where(l => l != outer).ToList();
+        }
 
         /// <summary>End points of the curves (and middles of arcs), each once when distinct.</summary>
         public static List<XYZ> GetAllPoints(this List<Curve> curves, bool includeMidPointOfArc = false, bool distinct = false)

@@ -2149,7 +2149,7 @@ namespace BelveTra.Geometry
         /// The threshold parameter is not used in the comparisons below; end matching uses
         /// PointUtils' default tolerance and the on-curve test uses 0.001.
         /// </summary>
-        public static bool IsOnCurveAndNotEndPoint(Curve curve, XYZ point, double treshold = 0.0001)
+        public static bool IsOnCurveAndNotEndPoint(this Curve curve, XYZ point, double treshold = 0.0001)
         {
             try
             {

@@ -39,6 +39,10 @@ namespace BelveTra.Geometry
         public static ModelLine DrawLine(Document doc, Curve curve) =>
             curve is Line line && line.IsBound ? DrawLine(doc, line.GetEndPoint(0), line.GetEndPoint(1)) : null;
 
+        /// <summary>The line from the point along the direction, plus long.</summary>
+        public static ModelLine DrawLine(Document doc, XYZ point, XYZ direction, double plus) =>
+            DrawLine(doc, point, point + direction.Normalize() * plus);
+
         /// <summary>The vector drawn from the point, moved along itself by the offset.</summary>
         public static ModelLine DrawVector(Document doc, XYZ origin, XYZ vector, double offset = 0)
         {

@@ -25,6 +25,14 @@ namespace Autodesk.Revit.ApplicationServices
             return document;
         }
 
+        /// <summary>A new project from the template: an empty document named after it.</summary>
+        public Autodesk.Revit.DB.Document NewProjectDocument(string templateFileName)
+        {
+            var document = new Autodesk.Revit.DB.Document(System.IO.Path.GetFileNameWithoutExtension(templateFileName));
+            Documents.Insert(document);
+            return document;
+        }
+
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosingEventArgs> DocumentClosing;
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosedEventArgs> DocumentClosed;
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentSavedAsEventArgs> DocumentSavedAs;
@@ -38,5 +46,7 @@ namespace Autodesk.Revit.Creation
         internal Application() { }
         public Autodesk.Revit.DB.Options NewGeometryOptions() => new Autodesk.Revit.DB.Options();
         public Autodesk.Revit.DB.CategorySet NewCategorySet() => new Autodesk.Revit.DB.CategorySet();
+        public Autodesk.Revit.DB.InstanceBinding NewInstanceBinding(Autodesk.Revit.DB.CategorySet categories) => new Autodesk.Revit.DB.InstanceBinding(categories);
+        public Autodesk.Revit.DB.TypeBinding NewTypeBinding(Autodesk.Revit.DB.CategorySet categories) => new Autodesk.Revit.DB.TypeBinding(categories);
     }
 }

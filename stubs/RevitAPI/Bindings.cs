@@ -34,6 +34,8 @@ namespace Autodesk.Revit.DB
         public bool Contains(Definition key) => _items.Any(i => i.Key == key);
         public Binding get_Item(Definition key) => _items.FirstOrDefault(i => i.Key == key).Value;
         public bool Insert(Definition key, Binding item) { if (Contains(key)) return false; _items.Add(new KeyValuePair<Definition, Binding>(key, item)); return true; }
+        /// <summary>Binds the definition, which then shows under the parameter group.</summary>
+        public bool Insert(Definition key, Binding item, ForgeTypeId parameterGroup) { var inserted = Insert(key, item); if (inserted && parameterGroup != null) key.GroupTypeId = parameterGroup; return inserted; }
         public bool ReInsert(Definition key, Binding item) { Remove(key); _items.Add(new KeyValuePair<Definition, Binding>(key, item)); return true; }
         public bool Remove(Definition key) => _items.RemoveAll(i => i.Key == key) > 0;
         public DefinitionBindingMapIterator ForwardIterator() => new DefinitionBindingMapIterator(_items);

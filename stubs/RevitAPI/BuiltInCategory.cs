@@ -65,6 +65,10 @@ namespace Autodesk.Revit.DB
         OST_ConduitFitting = -2008128,
         OST_FabricationHangers = -2008193,
         OST_FabricationHangerStraps = -2008194,
+        OST_FabricationDuctwork = -2008293,
+        OST_FabricationPipework = -2008294,
+        OST_FabricationContainment = -2008295,
+        OST_CurtainWallPanels = -2000170,
         OST_RebarTags = -2009010,
         OST_Materials = -2000700,
         OST_Sheets = -2003100,
@@ -137,5 +141,11 @@ namespace Autodesk.Revit.DB
         OST_StructuralTruss = -2990029,
         OST_TelephoneDeviceTags = -2990030,
         OST_WindowTags = -2990031,
+        OST_WindowsCurtSysMullionCut = -2990032,
+        OST_GenericModelCurtSysMullionCut = -2990033,
+        OST_StairsLandingSketchLine = -2990034,
+        OST_StairsSketchLine = -2990035,
+        OST_DoorsCurtSysMullionCut = -2990036,
+        OST_Opening = -2990037,
     }
 }

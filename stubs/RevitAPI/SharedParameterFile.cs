@@ -36,7 +36,9 @@ namespace Autodesk.Revit.DB
     public class DefinitionGroups : IEnumerable<DefinitionGroup>
     {
         private readonly List<DefinitionGroup> _groups = new List<DefinitionGroup>();
+        [System.Runtime.CompilerServices.IndexerName("ItemByName")]
         public DefinitionGroup this[string name] => _groups.FirstOrDefault(g => g.Name == name);
+        public DefinitionGroup get_Item(string name) => this[name];
         public DefinitionGroup Create(string name)
         {
             if (this[name] != null) throw new ArgumentException("A group of this name exists.");
@@ -60,7 +62,27 @@ namespace Autodesk.Revit.DB
         private readonly List<Definition> _items = new List<Definition>();
         internal void Add(Definition definition) => _items.Add(definition);
         public int Size => _items.Count;
+        public Definition get_Item(string name) => _items.FirstOrDefault(d => d.Name == name);
+        /// <summary>A new shared parameter of the group (kept in memory with the file read).</summary>
+        public Definition Create(ExternalDefinitionCreationOptions options)
+        {
+            if (get_Item(options.Name) != null) throw new ArgumentException("A parameter of this name exists.");
+            var definition = new ExternalDefinition { GUID = options.GUID == Guid.Empty ? Guid.NewGuid() : options.GUID, Name = options.Name, DataType = options.Type, Visible = options.Visible, Description = options.Description };
+            _items.Add(definition);
+            return definition;
+        }
         public IEnumerator<Definition> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class ExternalDefinitionCreationOptions
+    {
+        public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType) { Name = name; Type = dataType; }
+        public string Name { get; set; }
+        public ForgeTypeId Type { get; set; }
+        public Guid GUID { get; set; }
+        public bool UserModifiable { get; set; } = true;
+        public bool Visible { get; set; } = true;
+        public string Description { get; set; } = string.Empty;
     }
 }

@@ -16,8 +16,9 @@ namespace Autodesk.Revit.DB
     public class BoundarySegment
     {
         private readonly Curve _curve;
-        internal BoundarySegment(Curve curve) { _curve = curve; }
-        public ElementId ElementId => ElementId.InvalidElementId;
+        internal BoundarySegment(Curve curve, ElementId elementId = null) { _curve = curve; ElementId = elementId ?? ElementId.InvalidElementId; }
+        /// <summary>The wall the segment runs along (its face or axis within half its width), else invalid.</summary>
+        public ElementId ElementId { get; }
         public ElementId LinkElementId => ElementId.InvalidElementId;
         public Curve GetCurve() => _curve.Clone();
     }
@@ -26,7 +27,23 @@ namespace Autodesk.Revit.DB
     {
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options) =>
             Boundary.Count == 0 ? new List<IList<BoundarySegment>>()
-                : new List<IList<BoundarySegment>> { Boundary.Select(c => new BoundarySegment(c)).ToList() };
+                : new List<IList<BoundarySegment>> { Boundary.Select(c => new BoundarySegment(c, BoundingWall(c))).ToList() };
+
+        private ElementId BoundingWall(Curve curve)
+        {
+            if (!(curve is Line line)) return null;
+            var middle = line.Evaluate(0.5, true);
+            foreach (var wall in Document.Elements.OfType<Wall>())
+            {
+                if (!((wall.Location as LocationCurve)?.Curve is Line axis)) continue;
+                if (!axis.Direction.CrossProduct(line.Direction).IsZeroLength()) continue;
+                var flat = new XYZ(middle.X, middle.Y, axis.GetEndPoint(0).Z);
+                var projection = axis.Project(flat);
+                if (projection != null && projection.Distance <= wall.Width / 2 + 1e-6 && axis.Distance(flat) <= wall.Width / 2 + 1e-6)
+                    return wall.Id;
+            }
+            return null;
+        }
     }
 }
 

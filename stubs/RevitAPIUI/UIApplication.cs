@@ -1,7 +1,7 @@
 // Stand-in for the Revit host (RevitAPIUI): the running session and its active document.
 namespace Autodesk.Revit.UI
 {
-    public class UIApplication
+    public partial class UIApplication
     {
         private UIDocument _activeUIDocument;
 

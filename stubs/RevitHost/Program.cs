@@ -5,7 +5,7 @@
 // ribbon that was built (tabs, panels, buttons and the class each names), opens a model from a plain
 // XML file through the stand-in's own creation calls (Level.Create, ViewPlan.Create, Wall.Create,
 // Document.Create.NewFamilyInstance, ...), prints it, runs a named command's Execute with that model
-// and a selection, and prints the result and what changed in the model, and the dialogs the command opened, each
+// and a selection (also queued as the user's picks), and prints the result and what changed in the model, and the dialogs the command opened, each
 // answered with its default button (run it under xvfb-run for those). Lengths are in feet.
 //
 //   mono RevitHost.exe [--model Model.xml] [--command ClassName] [--select id,id,...] Manifest.addin ...
@@ -50,6 +50,7 @@ namespace RevitHost
             foreach (AddIn addIn in addIns.Where(a => a.Type == "Application" && a.Class != null))
                 Console.WriteLine("OnStartup " + addIn.FullClassName + ": " + Call(() => ((IExternalApplication)Activator.CreateInstance(addIn.Class, true)).OnStartup(application)));
             PrintRibbon(application);
+            PrintDockablePanes();
 
             Document document = model != null ? OpenModel(model) : new Document();
             Console.WriteLine("Model \"" + document.Title + "\":");
@@ -108,6 +109,26 @@ namespace RevitHost
             }
         }
 
+        /// <summary>Each registered dockable pane, and what its provider puts in it when Revit builds its window.</summary>
+        private static void PrintDockablePanes()
+        {
+            Console.WriteLine("Dockable panes:");
+            foreach (DockablePane pane in DockablePane.Registered)
+            {
+                string setup;
+                try { setup = SetUp(pane); }
+                catch (Exception e) { setup = "content cannot be made here (a WPF view does not run under Mono): " + Reason(e); }
+                Console.WriteLine("  " + pane.Id.Guid.ToString().ToUpperInvariant() + " \"" + pane.GetTitle() + "\" (" + pane.Provider.GetType().FullName + "): " + setup);
+            }
+        }
+
+        private static string SetUp(DockablePane pane)
+        {
+            var data = new DockablePaneProviderData();
+            pane.Provider.SetupDockablePane(data);
+            return data.InitialState.DockPosition + ", content " + data.FrameworkElement?.GetType().FullName;
+        }
+
         private static string Button(RibbonItem item) =>
             item.GetType().Name + " \"" + item.ItemText + "\"" + (item is PushButton push ? " -> " + push.ClassName + " (" + Path.GetFileName(push.AssemblyName) + ")" : "");
 
@@ -153,7 +174,9 @@ namespace RevitHost
                     {
                         var type = (StorageType)Enum.Parse(typeof(StorageType), (string)p.Attribute("Type") ?? "String");
                         string value = (string)p.Attribute("Value");
-                        element.AddParameter(new Parameter((string)p.Attribute("Name"), type,
+                        string builtIn = (string)p.Attribute("BuiltIn");
+                        element.AddParameter(builtIn != null ? new Parameter((BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), builtIn), (string)p.Attribute("Name"), type, type == StorageType.Integer ? int.Parse(value) : (object)value)
+                            : new Parameter((string)p.Attribute("Name"), type,
                             type == StorageType.Double ? double.Parse(value, CultureInfo.InvariantCulture) : type == StorageType.Integer ? int.Parse(value) : type == StorageType.ElementId ? new ElementId(int.Parse(value)) : (object)value));
                     }
                 }
@@ -176,6 +199,8 @@ namespace RevitHost
                     return ViewPlan.Create(document, ViewType(document, ViewFamily.FloorPlan).Id, find("Level", "Level").Id);
                 case "View3D":
                     return View3D.CreateIsometric(document, ViewType(document, ViewFamily.ThreeDimensional).Id);
+                case "DimensionType":
+                    return new DimensionType(document);
                 case "WallType":
                     return new WallType(document) { Width = number("Width") };
                 case "Wall":
@@ -250,6 +275,8 @@ namespace RevitHost
             }
             var uiDocument = new UIDocument(document) { ActiveView = document.Elements.OfType<View>().FirstOrDefault() };
             uiDocument.Selection.SetElementIds(selection);
+            // The selected elements are also what the user picks when the command asks for a pick.
+            foreach (ElementId id in selection.Where(i => document.GetElement(i) != null)) uiDocument.Selection.Picks.Enqueue(new Reference(document.GetElement(id)));
             var data = new ExternalCommandData(new UIApplication { ActiveUIDocument = uiDocument });
             Dictionary<ElementId, string> before = document.Elements.ToDictionary(e => e.Id, Describe);
             string message = string.Empty;

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Utilities.AppDomainUtils;
 using BelveTra.Revit.Extentions.Common;
+using BelveTra.Revit.Extentions.Common.Forms;
 using Microsoft.VisualBasic;
 
 #endregion

@@ -1,4 +1,5 @@
 using BelveTra.ElementUtils;
+using BelveTra.ElementUtils.WallUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Geometry.DataClasses;
@@ -398,7 +399,7 @@ namespace BelveTra.Revit.Extentions.Utilities
         /// Unlike the other method, this deletes every insert given, whatever its category, and
         /// always regenerates.
         /// </summary>
-        public static List<Tuple<Outline, CurveArray>> GetWallOpeningsOutlinesAndEdges(HostObject wall, IList<ElementId> insersts)
+        public static List<Tuple<Outline, CurveArray>> GetWallOpeningsOutlinesAndEdges(this HostObject wall, IList<ElementId> insersts)
         {
             var edgeArrays = new List<EdgeArray>();
             var result = new List<Tuple<Outline, CurveArray>>();

@@ -8,10 +8,8 @@ using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Utilities.AppDomainUtils;
 using BelveTra.Revit.FramingDimensioning.Common.Messaging;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.ConfigurationPaths;
 using BelveTra.Common.ValueProviders.Implementations;
 using BelveTra.Revit.FramingDimensioning.Common.Selectors;
-using BelveTra.Revit.FramingDimensioning.Common.Reloaders;
 
 namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers {
     /// <summary>

@@ -1,5 +1,4 @@
 using BelveTra.Common.ValueProviders.Interfaces;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.ConfigurationPaths;
 using BelveTra.Utilities.AppDomainUtils;
 using S = BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 

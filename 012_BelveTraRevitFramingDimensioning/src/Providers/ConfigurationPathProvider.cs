@@ -4,35 +4,17 @@ using BelveTra.Utilities.Extensions;
 using Autodesk.Revit.DB;
 using System;
 using System.IO;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.ConfigurationPaths;
 using Sf = BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using FD = BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning;
 using System.Windows;
 
 
 
-using S = BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.ConfigurationPaths.ConfigurationPathConfig;
 using System.Windows.Forms;
-using BelveTra.Common.ValueControllers;
-using BelveTra.Common.ValueProviders.Extensions;
-using Autodesk.Revit.Utility;
-using BelveTra.Revit.FramingDimensioning.Common.Utils.FileUtils;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Common;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories.PathProviders;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataResolvers;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.SettingsRepositories;
-using ConfigurationPathProvider = BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories.PathProviders.ConfigurationPathProvider;
-using BelveTra.Repository.RepositoryProviders;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories.Converters.ToEntity;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Repository.Repositories.Interfaces;
-using BelveTra.Repository.Identification.Implementations;
-using BelveTra.Common.ValueServiceProvider;
-using BelveTra.Utilities.ElementInfoUtils;
-using BelveTra.Utilities.FilterUtils;
 
 using BelveTra.Repository.Repositories;
-using BelveTra.Repository.RepositoryProviders.Extensions;
 
 namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers {
     /// <summary>

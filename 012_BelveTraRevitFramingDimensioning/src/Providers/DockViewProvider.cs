@@ -1,4 +1,3 @@
-using BelveTra.Revit.FramingDimensioning.Util;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Views;
 using Autodesk.Revit.UI;

@@ -2,10 +2,10 @@ using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Repository.Repositories.Interfaces;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.Common.Providers;
-using BelveTra.Revit.FramingDimensioning.Common.Providers.PathProviders.Logic;
 using BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Utilities;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.UI;
 using System.IO;
 

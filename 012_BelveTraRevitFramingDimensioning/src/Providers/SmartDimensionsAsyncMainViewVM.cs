@@ -1,10 +1,8 @@
 using Ac.Mui;
-using BelveTra.CommonControls.BitmapImages;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
 using System.Resources;
 using System.Windows.Media.Imaging;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Entities.Matcher;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
 using BelveTra.Revit.FramingDimensioning.Common.Executors;
 using BelveTra.Revit.FramingDimensioning.Common.Messaging;
@@ -18,9 +16,7 @@ using System;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.ParamCache;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
-using BelveTra.Revit.FramingDimensioning.Plugin.Starts.Smart.SmartDimensions;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service.Interfaces;
 
 namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers {

@@ -18,6 +18,7 @@ using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewInitiliazers;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels;
 using BelveTra.WorkshopDrawings.Model;
+using BelveTra.WorkshopDrawings.TextNote;
 using BelveTra.WorkshopDrawings.TextNote.TextNotePossition;
 
 namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts

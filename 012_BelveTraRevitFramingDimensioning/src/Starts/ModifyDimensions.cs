@@ -1,8 +1,8 @@
 using Ac.Mui;
+using Mui = Ac.Mui;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Common.ValueProviders.Implementations.Elements;
-using BelveTra.Common.ValueProviders.Implementations.String;
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Repository.Repositories.Interfaces;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
@@ -13,7 +13,6 @@ using BelveTra.Revit.FramingDimensioning.DataAccess.EntityRepository;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels.TreeViewModels;
-using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Views.TreeViewModels;
 using System;
 using System.Linq;
 using Dimension = Autodesk.Revit.DB.Dimension;

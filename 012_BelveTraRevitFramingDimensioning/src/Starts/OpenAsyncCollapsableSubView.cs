@@ -1,14 +1,11 @@
 using BelveTra.Common.UI;
-using BelveTra.Common.ValueProviders.Implementations.Wpf;
 using BelveTra.Revit.FramingDimensioning.Common.Executors;
 using BelveTra.Revit.FramingDimensioning.Common.Messaging;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
-using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Descriptors;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewInitiliazers;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels.TreeViewModels;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Views;
-using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Views.TreeViewModels;
 using Autodesk.Revit.UI;
 using System.Windows;
 

@@ -1,4 +1,5 @@
 using Ac.Mui;
+using Mui = Ac.Mui;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;

@@ -1,6 +1,6 @@
 using Ac.Mui;
+using Mui = Ac.Mui;
 using BelveTra.Common.ValueProviders.Interfaces;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service.MeasureConfigurations;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Views;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels.TreeViewModels;

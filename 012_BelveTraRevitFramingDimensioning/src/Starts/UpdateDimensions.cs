@@ -1,8 +1,8 @@
 using Ac.Mui;
+using Mui = Ac.Mui;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Common.ValueProviders.Implementations.Elements;
-using BelveTra.Common.ValueProviders.Implementations.String;
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;

@@ -7,23 +7,16 @@ using Autodesk.Revit.UI.Events;
 using BelveTra.Repository.Repositories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service;
 using BelveTra.Revit.FramingDimensioning.Common.Messaging;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Dimension;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
-using BelveTra.Revit.FramingDimensioning.Util;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using System.Text;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Entities;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
 using BelveTra.Revit.FramingDimensioning.Common.Selectors;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Helpers;
 using BelveTra.Common.ValueProviders.Implementations;
 using BelveTra.Utilities.Extensions;
 using BelveTra.Common;
-using BelveTra.Repository.RepositoryProviders;
-using BelveTra.Repository.RepositoryProviders.Implementations;
-using BelveTra.Repository.Identification.Implementations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service.Interfaces;
 
 namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts {

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using BelveTra.Revit.Extentions.ExplodeWall;
 using BelveTra.ElementExtentions;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.ElementUtils;
 using BelveTra.SplitExtentions.SplitBusinessLogic;
@@ -97,7 +98,7 @@ namespace BelveTra.SplitExtentions.Models
                             {
                                 double depth = double.MinValue;
                                 double height = double.MinValue;
-                                (insert as FamilyInstance).GetWidthAndHeight(out depth, out height);
+                                SystemOpeningUtilities.GetWidthAndHeight(insert as FamilyInstance, ref depth, ref height);
                                 XYZ location = (insert.GetLocationPoint() as LocationPoint).Point;
                                 XYZ normal = hostObjectDirection;
                                 // On an arc wall the tangent changes along the curve, so the

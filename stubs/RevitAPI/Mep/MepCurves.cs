@@ -265,4 +265,14 @@ namespace Autodesk.Revit.DB.Electrical
         private CableTray(Document document, ElementId typeId, ElementId levelId, XYZ start, XYZ end)
             : base(document, typeId, levelId, start, end) { }
     }
+
+    public class CableTrayType : MEPCurveType
+    {
+        public CableTrayType(Document document) : base(document) { }
+    }
+
+    public class ConduitType : MEPCurveType
+    {
+        public ConduitType(Document document) : base(document) { }
+    }
 }

@@ -112,6 +112,29 @@ namespace BelveTra.Tests.SplitExtentions
             Assert.Equal(model.HostInfoPersistance.HostSides[0].Guid, read.HostSides[0].Guid);
         }
     
+        /// <summary>A wall's part divided by all grids: one split line where each grid crosses the wall, none for a grid beside it.</summary>
+        [Fact]
+        public void PartSplitPointsByGrids()
+        {
+            var doc = new Document();
+            var type = new WallType(doc) { Name = "W", Width = 0.5 };
+            var wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), type.Id, Level.Create(doc, 0).Id, 10, 0, false, false);
+            wall.GeometryObjects.Add(Prism(XYZ.BasisZ, 10, Loop(new XYZ(0, -0.25, 0), new XYZ(20, -0.25, 0), new XYZ(20, 0.25, 0), new XYZ(0, 0.25, 0))));
+            PartUtils.CreateParts(doc, new List<ElementId> { wall.Id });
+            var part = doc.Elements.OfType<Part>().Single();
+            foreach (var x in new[] { 12.0, 5.0, 30.0 })
+                new Grid(doc, Line.CreateBound(new XYZ(x, -5, 0), new XYZ(x, 5, 0)));
+            var uidoc = new UIDocument(doc);
+            uidoc.Selection.SetElementIds(new List<ElementId> { part.Id });
+            var before = doc.Elements.OfType<ModelCurve>().Count();
+
+            new DivideProvider(uidoc).Divide(uidoc, null, true);
+
+            var vertical = doc.Elements.OfType<ModelCurve>().Skip(before).Select(m => m.GeometryCurve)
+                .Where(c => System.Math.Abs(c.GetEndPoint(0).X - c.GetEndPoint(1).X) < 1e-9).Select(c => c.GetEndPoint(0).X).ToList();
+            Assert.Equal(new List<double> { 5, 12 }, vertical.Select(x => System.Math.Round(x, 6)).ToList());
+        }
+    
         /// <summary>The roof-to-panels tool on a picked top face: a footprint roof whose top lies on the face (slope 1/3 from the eave), recorded on the host.</summary>
         [Fact]
         public void RoofToPanelsToolMakesPanelRoofOnPickedFace()

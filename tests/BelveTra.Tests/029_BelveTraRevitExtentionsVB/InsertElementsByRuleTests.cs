@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.Extentions.Common.Serializations.RuleParameters;
 using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
@@ -40,11 +42,11 @@ namespace BelveTra.Tests.RevitExtentionsVB
                 }
             };
 
-        private List<FamilyInstance> Insert(RulesConfigurationItem rule)
+        private List<FamilyInstance> Insert(RulesConfigurationItem rule, Element related = null)
         {
             var insert = new InsertElements(_uiApp, "Insert components", "");
             insert.AddComponent(_socket, new[] { new KeyValuePair<string, RulesConfigurationItem>("Along the wall", rule) });
-            insert.SetRelatedElements(new[] { _wall });
+            insert.SetRelatedElements(new[] { related ?? _wall });
             var data = insert.InsertComponents();
             return data.Items.Select(i => (FamilyInstance)i.InsertedElement).ToList();
         }
@@ -70,6 +72,22 @@ namespace BelveTra.Tests.RevitExtentionsVB
                 ("LayoutRule", "1"), ("LayoutRuleValue", "3"), ("SEExtensionOption", "0"), ("Justification", "0")));
 
             Assert.Equal(new[] { 10.0 }, sockets.Select(s => System.Math.Round(((LocationPoint)s.Location).Point.X, 6)));
+        }
+
+        [Fact]
+        public void ALightSwitchGoesBesideTheDoorOnTheRoomSideOfItsWall()
+        {
+            var p = new[] { new XYZ(0, 0.33, 0), new XYZ(20, 0.33, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0) };
+            var room = new Room(_doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 10);
+            var doorType = new FamilySymbol(new Family(_doc, "Single Door", BuiltInCategory.OST_Doors), "900");
+            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
+            var door = _doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), doorType, _wall, null, StructuralType.NonStructural);
+
+            var switches = Insert(Rule(ElementInserRulesType.LightSwitch, ("Offset", "304.8"), ("Elevation", "1100")), door);
+
+            var point = ((LocationPoint)switches.Single().Location).Point;
+            Assert.Equal(2.5, point.X, 6);
+            Assert.Equal(_wall.Id, switches.Single().Host.Id);
         }
     }
 }

@@ -13,6 +13,8 @@ namespace BelveTra.Revit.Extentions.Common.Forms
     {
         public DataGridView dataGrid;
         public ContextMenuStrip GridContextMenuStrip;
+        public TableLayoutPanel tableLayoutPanelContainer;
+        public Label _msg;
         protected Label labelStatistics;
         protected Button buttonOK;
         protected Button buttonCancel;
@@ -22,6 +24,10 @@ namespace BelveTra.Revit.Extentions.Common.Forms
         public event DataGridViewCellEventHandler ShowDataCellDoubleClick;
         /// <summary>Raised when the row count under the grid is updated; handlers may change the text.</summary>
         public event EventHandler SetStatisticsEvent;
+        /// <summary>Raised on OK; a handler that sets OkValidated false keeps the dialog open and shows OkValidationMessage.</summary>
+        public event EventHandler ShowDataOkValidator;
+        public bool OkValidated = true;
+        public string OkValidationMessage;
 
         public bool SetFormLocationByMouse = true;
         /// <summary>No row-count text is shown under the grid.</summary>
@@ -32,15 +38,18 @@ namespace BelveTra.Revit.Extentions.Common.Forms
         protected FormShowData()
         {
             dataGrid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, ReadOnly = true };
-            buttonOK = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Right };
+            buttonOK = new Button { Text = "OK", Dock = DockStyle.Right };
             buttonCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Right };
             labelStatistics = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleLeft };
-            var panel = new Panel { Dock = DockStyle.Bottom, Height = 30 };
-            panel.Controls.Add(labelStatistics);
+            _msg = labelStatistics;
+            tableLayoutPanelContainer = new TableLayoutPanel { Dock = DockStyle.Bottom, Height = 30, ColumnCount = 2 };
+            tableLayoutPanelContainer.Controls.Add(labelStatistics, 0, 0);
+            var panel = new Panel { Dock = DockStyle.Right, Width = 160 };
             panel.Controls.Add(buttonOK);
             panel.Controls.Add(buttonCancel);
             Controls.Add(dataGrid);
             Controls.Add(panel);
+            Controls.Add(tableLayoutPanelContainer);
             AcceptButton = buttonOK;
             CancelButton = buttonCancel;
             Size = new Size(400, 300);
@@ -91,6 +100,14 @@ namespace BelveTra.Revit.Extentions.Common.Forms
 
         protected virtual void btOK_Click(object sender, EventArgs e)
         {
+            OkValidated = true;
+            ShowDataOkValidator?.Invoke(this, EventArgs.Empty);
+            if (!OkValidated)
+            {
+                DialogResult = DialogResult.None;
+                _msg.Text = OkValidationMessage;
+                return;
+            }
             DialogResult = DialogResult.OK;
             Close();
         }

@@ -29,6 +29,17 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositorie
         }
 
         /// <summary>
+        /// The configurations folder in the tool's application data folder, made when asked.
+        /// </summary>
+        public static string GetPathToFrameDimensioningNewConfigurationsMainFolder(bool createIfNotExists)
+        {
+            string path = Path.Combine(BelveTra.Utilities.AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "Configurations");
+            if (createIfNotExists)
+                Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>
         /// The repository of the folder; an empty folder is first given the default configuration.
         /// </summary>
         public static SmartDimensionConfigurationRepository GetRepository(Document doc, string path)

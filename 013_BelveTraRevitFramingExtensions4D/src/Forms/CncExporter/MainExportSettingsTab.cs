@@ -1,5 +1,4 @@
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes.Interfaces;
-using BelveTra.CommonControls.UI.TreeConfiguration.Controls;
 using System.Dynamic;
 using System.Text;
 using Ac.Mui;

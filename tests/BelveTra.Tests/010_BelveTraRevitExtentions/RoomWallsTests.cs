@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.UI;
+using BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses;
+using Xunit;
+
+namespace BelveTra.Tests.RevitExtentions
+{
+    public class RoomWallsTests
+    {
+        [Fact]
+        public void EachWallAroundTheRoomGivesARowWithTheLengthOfItsFinishFace()
+        {
+            var doc = new Document();
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            Level level = Level.Create(doc, 0);
+            var type = new WallType(doc) { Name = "Wall 1ft", Width = 1 };
+            // Wall axes half a foot outside a 10 × 8 ft room, so the finish faces bound it.
+            var corners = new[] { new XYZ(-0.5, -0.5, 0), new XYZ(10.5, -0.5, 0), new XYZ(10.5, 8.5, 0), new XYZ(-0.5, 8.5, 0) };
+            var walls = Enumerable.Range(0, 4).Select(i => Wall.Create(doc, Line.CreateBound(corners[i], corners[(i + 1) % 4]), type.Id, level.Id, 10, 0, false, false)).ToList();
+            var faces = new[] { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(10, 8, 0), new XYZ(0, 8, 0) };
+            var room = new Room(doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(faces[i], faces[(i + 1) % 4])), 0, 9);
+            var rooms = new List<Room> { room };
+
+            DataSet data = RoomWalls.GetRoomsWalls(uiApp, ref rooms);
+
+            DataTable rows = data.Tables["Walls"] ?? data.Tables[1];
+            Assert.Equal(walls.Select(w => w.Id.IntegerValue), rows.Rows.Cast<DataRow>().Select(r => (int)r["WallId"]));
+            Assert.Equal(new[] { 10.0, 8, 10, 8 }, rows.Rows.Cast<DataRow>().Select(r => System.Math.Round((double)r["Length"], 6)));
+            Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal(room.Id.IntegerValue, (int)r["RoomId"]));
+        }
+    }
+}
