@@ -63,7 +63,7 @@ namespace BelveTra.ElementUtils
         #endregion
 
         #region Regenerate and Refresh
-        public static void RegenerateWithRefreshActiveView(UIDocument document)
+        public static void RegenerateWithRefreshActiveView(this UIDocument document)
         {
             try
             {

@@ -313,7 +313,7 @@ namespace BelveTra.ElementUtils
         /// Links are matched by title, not by path. Any open document whose title matches a link
         /// type name is returned, with or without ".rvt", even if it was opened on its own.
         /// </summary>
-        public static List<Document> GetLinkedDocuments(Document document)
+        public static List<Document> GetLinkedDocuments(this Document document)
         {
             //имена всех вставок
             List<string> docInstanceNames = new List<string>();

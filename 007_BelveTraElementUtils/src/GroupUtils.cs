@@ -8,7 +8,7 @@ namespace BelveTra.ElementUtils
     public static class GroupUtils
     {
         /// <summary>The id of the group the element is in; the invalid id when it is in none.</summary>
-        public static ElementId GetGroupID(Element element) => element?.GroupId ?? ElementId.InvalidElementId;
+        public static ElementId GetGroupID(this Element element) => element?.GroupId ?? ElementId.InvalidElementId;
 
         public static Group GetGroup(Element element) => element?.Document.GetElement(GetGroupID(element)) as Group;
 

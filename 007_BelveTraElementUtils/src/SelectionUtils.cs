@@ -12,7 +12,7 @@ using Autodesk.Revit.UI.Selection;
 
 namespace BelveTra.ElementUtils
 {
-    public class SelectionUtils
+    public static class SelectionUtils
     {
         /// <summary>
         /// Reads the current selection and keeps only elements that resolve, have a valid id and
@@ -348,7 +348,7 @@ el.Category.Id != ElementId.InvalidElementId
 
         }
 
-        public static void SelectElements(UIDocument uiDocument, List<ElementId> elementIds, bool clearSelection = true)
+        public static void SelectElements(this UIDocument uiDocument, List<ElementId> elementIds, bool clearSelection = true)
         {
             try
             {
@@ -795,7 +795,7 @@ el.Category.Id != ElementId.InvalidElementId
         /// <summary>
         /// Setting an empty id list is how the selection is cleared.
         /// </summary>
-        public static void ClearSelection(UIDocument uiDocument)
+        public static void ClearSelection(this UIDocument uiDocument)
         {
             try
             {
@@ -962,7 +962,7 @@ el.Category.Id != ElementId.InvalidElementId
 
             return null;
         }
-        public static Element PromptUserToSelectInModel(UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool clearBeforeSelection = true)
+        public static Element PromptUserToSelectInModel(this UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool clearBeforeSelection = true)
         {
             try
             {
@@ -1053,7 +1053,7 @@ el.Category.Id != ElementId.InvalidElementId
         /// elementsCount 3 the third new element returns at once. Zero or a negative count means no
         /// limit.
         /// </summary>
-        public static List<Element> PromptUserToSelectInModelMultiEscape(UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool highlightLastElement = false, int elementsCount = 0, bool addDistinctElementsFilter = false)
+        public static List<Element> PromptUserToSelectInModelMultiEscape(this UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool highlightLastElement = false, int elementsCount = 0, bool addDistinctElementsFilter = false)
         {
             var elements = new List<Element>();
             try

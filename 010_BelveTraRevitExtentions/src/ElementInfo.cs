@@ -16,6 +16,21 @@ namespace BelveTra.Revit.Extentions
         {
         }
 
+        /// <summary>The element's parameters by name (the first of each name).</summary>
+        public Dictionary<string, Parameter> Parameters => ByName(Element);
+
+        /// <summary>The parameters of the element's type by name.</summary>
+        public Dictionary<string, Parameter> TypeParameters => ByName(Element?.Document.GetElement(Element.GetTypeId()));
+
+        private static Dictionary<string, Parameter> ByName(Element element)
+        {
+            var result = new Dictionary<string, Parameter>();
+            foreach (var parameter in element?.GetOrderedParameters() ?? new List<Parameter>())
+                if (!result.ContainsKey(parameter.Definition.Name))
+                    result.Add(parameter.Definition.Name, parameter);
+            return result;
+        }
+
         /// <summary>
         /// Takes the level object from the level name read for the element: the level of that
         /// name in the element's document.

@@ -20,6 +20,7 @@ using Autodesk.Revit.UI;
 using BelveTra.ElementUtils.CreateElementUtils;
 using Autodesk.Revit.DB.Structure;
 using Microsoft.VisualBasic.CompilerServices;
+using Parameter = Autodesk.Revit.DB.Parameter;
 
 namespace BelveTra.Revit.Extentions.VB
 {

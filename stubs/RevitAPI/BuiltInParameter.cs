@@ -225,5 +225,7 @@ namespace Autodesk.Revit.DB
         CURVE_ELEM_LENGTH = -1190037,
         WINDOW_HEIGHT = -1190038,
         WINDOW_WIDTH = -1190039,
+        HOST_MARK = -1190040,
+        STRUCTURAL_MATERIAL_TYPE = -1190041,
     }
 }

@@ -39,6 +39,10 @@ namespace Autodesk.Revit.DB.Architecture
         public Room(Document document, IEnumerable<Curve> boundary, double baseElevation, double height) : this(document)
         {
             Boundary = boundary.ToList(); BaseElevation = baseElevation; UnboundedHeight = height;
+            // A placed room has its point inside the loop, at its base.
+            var starts = Boundary.Select(c => c.GetEndPoint(0)).ToList();
+            if (starts.Count > 0)
+                Location = new LocationPoint(new XYZ(starts.Average(p => p.X), starts.Average(p => p.Y), baseElevation));
         }
 
         public bool IsPointInRoom(XYZ point) => Holds(point);

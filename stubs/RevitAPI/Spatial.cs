@@ -60,9 +60,12 @@ namespace Autodesk.Revit.DB
         public Room get_Room(Phase phase) => Room;
         public Space Space => Document.GetSpaceAtPoint(SpatialPoint);
         public Space get_Space(Phase phase) => Space;
-        public Room ToRoom => Document.GetRoomAtPoint(SidePoint(1));
+        public Room ToRoom => Document.GetRoomAtPoint(SidePoint(_fromToFlipped ? -1 : 1));
         public Room get_ToRoom(Phase phase) => ToRoom;
-        public Room FromRoom => Document.GetRoomAtPoint(SidePoint(-1));
+        public Room FromRoom => Document.GetRoomAtPoint(SidePoint(_fromToFlipped ? 1 : -1));
+        private bool _fromToFlipped;
+        /// <summary>Swaps the rooms the instance leads from and to (its geometry stays).</summary>
+        public void FlipFromToRoom() => _fromToFlipped = !_fromToFlipped;
         public Room get_FromRoom(Phase phase) => FromRoom;
         /// <summary>The family instance this one is nested in (none unless set).</summary>
         public Element SuperComponent { get; set; }

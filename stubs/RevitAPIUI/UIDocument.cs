@@ -13,7 +13,8 @@ namespace Autodesk.Revit.UI
         public Selection.Selection Selection => Selections.GetValue(Document, _ => new Selection.Selection());
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection> Selections =
             new System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection>();
-        public View ActiveView { get; set; }
+        /// <summary>The view the document shows: the same as Document.ActiveView.</summary>
+        public View ActiveView { get => Document.ActiveView; set => Document.ActiveView = value; }
         public void RequestViewChange(View view) => ActiveView = view;
         public void RefreshActiveView() { }
         /// <summary>Zooms the view to the elements; the stand-in has no screen, so nothing changes.</summary>

@@ -9,6 +9,17 @@ namespace BelveTra.Revit.Extentions.Forms
         public string Name = TypeNamingXML.DefaultString;
         public string Separator = "_";
         public string Suffix = string.Empty;
+
+        public NewTypeNaming()
+        {
+        }
+
+        public NewTypeNaming(string name, string separator, string suffix)
+        {
+            Name = name;
+            Separator = separator;
+            Suffix = suffix;
+        }
     }
 
     /// <summary>The files the window and door naming is stored in, and the name of the default naming.</summary>

@@ -118,5 +118,13 @@ namespace BelveTra.Geometry.Extensions
             return modelCurves;
         }
         #endregion
+
+        /// <summary>
+        /// The geometry curves of the model curves, in the same order.
+        /// </summary>
+        public static List<Curve> Convert(this List<ModelCurve> modelCurves)
+        {
+            return modelCurves.Select(x => x.GeometryCurve).ToList();
+        }
     }
 }

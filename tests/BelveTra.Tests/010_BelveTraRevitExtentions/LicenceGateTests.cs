@@ -20,7 +20,7 @@ namespace BelveTra.Tests.RevitExtentions
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
-                var box = Application.OpenForms.Cast<Form>().FirstOrDefault();
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
                 if (box == null) return;
                 shown = box.Text;
                 box.Close();

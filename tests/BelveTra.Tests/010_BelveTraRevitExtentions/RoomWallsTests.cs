@@ -27,7 +27,7 @@ namespace BelveTra.Tests.RevitExtentions
 
             DataSet data = RoomWalls.GetRoomsWalls(uiApp, ref rooms);
 
-            DataTable rows = data.Tables["Walls"] ?? data.Tables[1];
+            DataTable rows = data.Tables["Walls"];
             Assert.Equal(walls.Select(w => w.Id.IntegerValue), rows.Rows.Cast<DataRow>().Select(r => (int)r["WallId"]));
             Assert.Equal(new[] { 10.0, 8, 10, 8 }, rows.Rows.Cast<DataRow>().Select(r => System.Math.Round((double)r["Length"], 6)));
             Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal(room.Id.IntegerValue, (int)r["RoomId"]));

@@ -32,7 +32,7 @@ namespace BelveTra.Tests.RevitExtentions
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                     if (form is FormGetValue prompt) ((Button)prompt.AcceptButton).PerformClick();
-                    else form.Close();
+                    else if (form.GetType().Name.Contains("MessageBox")) form.Close();
             };
             timer.Start();
             ViewSchedule schedule;

@@ -1144,7 +1144,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         {
             try
             {
-                FormGetValueComboBox fgvcb = new FormGetValueComboBox(Ac.Mui.Localization.GetString("menuItemSearch"), typeof(string));
+                FormGetValueComboBoxEPPx3 fgvcb = new FormGetValueComboBoxEPPx3(Ac.Mui.Localization.GetString("menuItemSearch"), typeof(string));
 
                 DataTable dtSource = new DataTable();
                 dtSource.Columns.Add("Key");
@@ -1479,7 +1479,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
         internal void InvokeChangeValueForDiscipline(ViewDiscipline initialDiscipline)
         {
-            FormGetValueComboBox fgv = new FormGetValueComboBox(Ac.Mui.Localization.GetString("menuItemChangeValue"), typeof(string));
+            FormGetValueComboBoxEPPx3 fgv = new FormGetValueComboBoxEPPx3(Ac.Mui.Localization.GetString("menuItemChangeValue"), typeof(string));
 
             DataTable dtSource = new DataTable();
             dtSource.Columns.Add("Key");

@@ -1,15 +1,9 @@
-using BelveTra.Revit.FramingExtensions4D.Frame;
-using System.Collections.Generic;
-
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {
     /// <summary>
     /// The plate segments of the left side of the frame profile, in order.
     /// </summary>
-    public class LeftProfileSegmentGroup<T>
+    public class LeftProfileSegmentGroup<T> : ProfileSegmentGroup<T>
     {
-        public List<T> Segments { get; set; }
-
-        public FrameSide Side { get; set; }
     }
 }

@@ -1,5 +1,7 @@
 using Autodesk.Revit.DB;
 using BelveTra.ElementUtils;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 
@@ -33,15 +35,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         /// A segment built around one picked member: the member's location line, the number, side
         /// and plate links of the segment it was found in, and the member alone on it.
         /// </summary>
-        public static VerticalFrameSegment Convert(Element beam, VerticalFrameSegment foundIn, string tag)
+        public static VerticalFrameSegment Convert(Element beam, IProfileCurve foundIn, string tag)
         {
             var curve = (beam?.Location as LocationCurve)?.Curve ?? foundIn?.ProfileCurve?.GetCurve();
-            var result = new VerticalFrameSegment(curve, foundIn?.Number ?? 0, foundIn?.Side ?? FrameSide.Left)
+            var segment = foundIn as ProfileSegment;
+            var result = new VerticalFrameSegment(curve, segment?.Number ?? 0, segment?.Side ?? FrameSide.Left)
             {
-                TopUID = foundIn?.TopUID ?? "",
-                BottomUID = foundIn?.BottomUID ?? "",
-                RoofSlope = foundIn?.RoofSlope ?? 0
+                RoofSlope = segment?.RoofSlope ?? 0
             };
+            if (foundIn is VerticalFrameSegment vertical)
+            {
+                result.TopUID = vertical.TopUID;
+                result.BottomUID = vertical.BottomUID;
+            }
             result.ProfileCurve.FramingBeamsMngr = new FramingBeamsManager(new FramingBeam(beam, tag));
             return result;
         }

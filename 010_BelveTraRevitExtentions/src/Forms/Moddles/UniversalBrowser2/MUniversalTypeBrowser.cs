@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using static BelveTra.ElementUtils.ParameterUtilsAc;
 using System.Text.RegularExpressions;
 using System.Drawing;
+using Color = System.Drawing.Color;
 
 namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
 {

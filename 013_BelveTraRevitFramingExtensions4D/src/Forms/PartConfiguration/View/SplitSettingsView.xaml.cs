@@ -1,5 +1,4 @@
 using BelveTra.Common.UI;
-using BelveTra.Revit.FramingExtensions4D.Base;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View.Models;
 
 using System.Windows;

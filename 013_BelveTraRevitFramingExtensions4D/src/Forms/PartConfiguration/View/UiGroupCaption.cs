@@ -1,4 +1,3 @@
-using BelveTra.Revit.FramingExtensions4D.Base;
 
 using System.ComponentModel;
 using System.Xml.Serialization;

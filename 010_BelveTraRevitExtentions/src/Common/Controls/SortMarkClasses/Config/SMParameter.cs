@@ -1,6 +1,5 @@
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementUtils;
-using BelveTra.Repository.ValueProviders;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.HellperClasses;
 using Autodesk.Revit.DB;

@@ -156,7 +156,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                     // the method returns before any row is built or any mark is written.
                     if (config.ParamsSortBy.Any(sortParam => sortParam == config.PredefinedParameters.ParameterByModelLines))
                     {
-                        var lineDataCollector = new SortCurvesDataCollector(docH, config.Toleration);
+                        var lineDataCollector = new SortCurvesDataCollector1(docH, config.Toleration);
                         config.SortCurves = lineDataCollector.Provide(elements);
 
                         if (config.SortCurves.IsNullOrEmptyIList())

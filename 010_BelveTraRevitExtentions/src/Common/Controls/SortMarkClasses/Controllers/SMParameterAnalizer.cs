@@ -291,7 +291,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                         // shared. A built-in one is keyed by its enum name, so it matches across
                         // languages.
                         mgconfigParameter.InternalName = bip == BuiltInParameter.INVALID ? parameter.Definition.Name : bip.ToString();
-                        mgconfigParameter.Type = bip == BuiltInParameter.INVALID ? ParameterType.SharedParameter : ParameterType.BuildInParameter;
+                        mgconfigParameter.Type = bip == BuiltInParameter.INVALID ? ParameterType.Parameter : ParameterType.BuildInParameter;
                         // GetDataType can throw for some definitions. The unit type is then left
                         // unset rather than dropping the parameter.
                         try
@@ -339,7 +339,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                                 mgconfigParameter.DisplayName = prefixInstance + ": " + prefixSpace + " - " + parameter.Definition.Name;
                                 break;
                         }
-                        mgconfigParameter.StorageType = parameter.StorageType;
+                        mgconfigParameter.StorageType = (ParameterStorageType)parameter.StorageType;
                         try
                         {
                             mgconfigParameter.DefinitionParameterType = parameter.Definition.GetDataType();
@@ -394,12 +394,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                         break;
 
                     case ParameterSource.Host:
-                        var hostData = element.GetHostData();
+                        var hostData = ElementInfoCS.GetHostData(element);
                         elementForCheck = hostData.HostElement;
                         break;
 
                     case ParameterSource.HostType:
-                        var hostData1 = element.GetHostData();
+                        var hostData1 = ElementInfoCS.GetHostData(element);
                         // HostType needs a host element. Without one, nothing is checked.
                         if (hostData1.HostElement != null)
                             elementForCheck = hostData1.HostElement.GetObjectTypeAsElement();
@@ -412,12 +412,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
 
                 if (elementForCheck != null)
                 {
-                    var foundParameter = parameter[elementForCheck];
+                    var foundParameter = parameter[elementForCheck, false, false, false];
                     if (foundParameter != null)
                     {
                         // A parameter found with a different storage type is treated as missing,
                         // so a same-named parameter of another kind is not offered.
-                        if (foundParameter.StorageType == parameter.StorageType)
+                        if ((ParameterStorageType)foundParameter.StorageType == parameter.StorageType)
                         {
                             switch (parameter.Source)
                             {

@@ -53,7 +53,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                     SortCurvesData scd = scds[i];
                     // Elements are rebuilt per curve, so one element near two curves appears under
                     // both.
-                    scd.Elements = new List<ElementData>();
+                    scd.Elements = new List<Config.ElementData>();
 
                     XYZ startPoint = CurveUtils.GetEndPoint(scd.Curve, 0);
 
@@ -83,13 +83,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                             {
                                 a,
                                 distFromStart
-                                    = startPoint != null && a.a.a.pp != null
-                                        ? startPoint.DistanceTo(a.a.a.pp)
+                                    = startPoint != null && a.a.pp != null
+                                        ? startPoint.DistanceTo(a.a.pp)
                                         : _tolerance * 2f
                             })
                             .OrderBy(a => a.distFromStart)
                             .Where(a => a.a.dist <= _tolerance)
-                            .Select(a => a.a.a.item);
+                            .Select(a => a.a.a.a.item);
 
                     // Starts at -1 so the first kept element gets index 0.
                     int itemIndex = -1;
@@ -105,7 +105,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
 
                         itemIndex++;
 
-                        ElementData ed = new ElementData();
+                        Config.ElementData ed = new Config.ElementData();
                         ed.Element = element;
                         ed.ElementUID = element.UniqueId;
                         // For curve 1, third element: SMmark "1-2", OrderingMark "12". Without the

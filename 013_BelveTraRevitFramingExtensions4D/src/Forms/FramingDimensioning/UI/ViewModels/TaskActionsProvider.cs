@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using BelveTra.Common.ValueProviders.Interfaces;
+using BelveTra.Common.ValueProviders.Implementations;
 using BelveTra.Revit.FramingDimensioning.Common.Executors;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels
@@ -7,18 +7,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewMo
     /// <summary>
     /// Hands the task actions of a floating panel to its AsyncMainViewModel.
     /// </summary>
-    public class TaskActionsProvider : IProvider<IEnumerable<TaskAction>>
+    public class TaskActionsProvider : QuickProvider<IEnumerable<TaskAction>>
     {
-        private readonly IEnumerable<TaskAction> _taskActions;
-
-        public TaskActionsProvider(IEnumerable<TaskAction> taskActions)
+        public TaskActionsProvider(IEnumerable<TaskAction> taskActions) : base(taskActions)
         {
-            _taskActions = taskActions;
-        }
-
-        public IEnumerable<TaskAction> Provide()
-        {
-            return _taskActions;
         }
     }
 }

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
+using BelveTra.Revit.FramingDimensioning.Common.Executors;
+using BelveTra.Revit.FramingDimensioning.Common.Messaging;
+using BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories;
+using BelveTra.Revit.FramingDimensioning.Plugin;
+using BelveTra.Revit.FramingDimensioning.Plugin.Applications;
+using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
+using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
+using BelveTra.Tests.FramingDimensioning;
+using BelveTra.WorkshopDrawings.TextNote;
+using Xunit;
+
+namespace BelveTra.Tests.FramingDimensioningPlugin
+{
+    /// <summary>
+    /// The starts of the Smart Dimensions plug-in, as the ribbon and the floating panel reach them. One class: the
+    /// starts take their services from the static ItemsProviderFactory.
+    /// </summary>
+    public class SmartDimensionsStartsTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sdim" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly DimensionElementsTests.Model _model = new DimensionElementsTests.Model();
+        private readonly RecordingMessenger _messenger = new RecordingMessenger();
+
+        public SmartDimensionsStartsTests()
+        {
+            // The configurations and settings of the starts live in a folder of their own; messages are recorded.
+            ItemsProviderFactory.ExternalItemsProviderFactory = a => new ItemsProvider(a, _folder, _folder) { Messenger = _messenger };
+        }
+
+        public void Dispose()
+        {
+            ItemsProviderFactory.ExternalItemsProviderFactory = null;
+            Directory.Delete(_folder, true);
+        }
+
+        private class RecordingMessenger : IMessenger
+        {
+            public List<string> Messages = new List<string>();
+            public void ShowMessage(string text, string caption) => Messages.Add(caption + ": " + text);
+            public void ShowError(string text, string caption) => Messages.Add(caption + ": " + text);
+            public bool AskQuestion(string text, string caption) => false;
+        }
+
+        /// <summary>The session with the model's plan active; the elements are what the user picks next.</summary>
+        private UIApplication Session(params Element[] picks) => Session(_model.View, picks);
+
+        private UIApplication Session(View view, params Element[] picks)
+        {
+            var uiDoc = new UIDocument(_model.Doc) { ActiveView = view };
+            foreach (Element e in picks) uiDoc.Selection.Picks.Enqueue(new Reference(e));
+            return new UIApplication { ActiveUIDocument = uiDoc };
+        }
+
+        private List<Dimension> Dimensions() => new FilteredElementCollector(_model.Doc).OfClass(typeof(Dimension)).Cast<Dimension>().ToList();
+
+        /// <summary>As DimensionElements does once a configuration is chosen in its dialog: the folder's default configuration.</summary>
+        private IList<Dimension> DimensionByTheDefaultConfiguration(UIApplication uiApp)
+        {
+            var items = ItemsProviderFactory.Create(uiApp);
+            SmartDimensionConfigurationRepository.GetRepository(_model.Doc, items.ConfigurationsLocationProvider.Provide());
+            var config = items.MeasureConfigRepository.Get("Default Configuration").Value;
+            using (var transaction = new Transaction(_model.Doc, "dimension"))
+            {
+                transaction.Start();
+                var dimensions = items.ElementMeasurerGeneric.MeasureElements(_model.Elements.Select(e => new BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers.ElementOrLinkedElement(e, _model.Doc)),
+                    items.ElementMeasureBuilderByConfigFactory.Create(config), new MeasurementManagerFactoryByConfig(items.ViewProvider).Create(config.Settings),
+                    items.ParametersProvider, out IList<TextNote> notes, out IList<DimensionAndTag> tags);
+                new DimensionPersister(config, items.DimensionGroupRepository).SaveDimensions(dimensions);
+                transaction.Commit();
+                return dimensions;
+            }
+        }
+
+        [Fact]
+        public void StartUpBuildsTheRibbonAndThePaneThatItsCommandToggles()
+        {
+            var application = new UIControlledApplication();
+
+            Assert.Equal(Result.Succeeded, new StartUp().OnStartup(application));
+
+            var buttons = application.GetRibbonPanels("BelveTra").Single(p => p.Name == "SmartDimensions").GetItems().OfType<PulldownButton>().Single().GetItems();
+            Assert.Equal(13, buttons.Count);
+            Assert.All(buttons, b => Assert.True(typeof(IExternalCommand).IsAssignableFrom(Assembly.LoadFrom(b.AssemblyName).GetType(b.ClassName, true))));
+            var pane = DockablePane.Registered.Single(p => p.Id.Guid == StartUp.dockGuid);
+            Assert.IsType<DockViewProvider>(pane.Provider);
+            Assert.Equal(Result.Succeeded, new ShowCloseDockView().Start(Session()));
+            Assert.True(pane.IsShown());
+            new ShowCloseDockView().Start(Session());
+            Assert.False(pane.IsShown());
+        }
+
+        [Fact]
+        public void RibbonCommandsAreRefusedWithoutALicence()
+        {
+            string message = null;
+            var result = new BelveTra.Revit.FramingDimensioning.Plugin.Commands.cDimensionElement().Execute(new ExternalCommandData(Session(_model.Elements[0])), ref message, new ElementSet());
+
+            Assert.Equal(Result.Failed, result);
+            Assert.Equal("No licence for Smart Dimensions", message);
+            Assert.Empty(Dimensions());
+        }
+
+        [Fact]
+        public void OnePickedElementIsDimensionedByItsRuleAndKeptInAGroupWithoutConfiguration()
+        {
+            var wall = _model.Elements[0];
+
+            Assert.Equal(Result.Succeeded, new DimensionElement(_folder).Start(Session(wall)));
+
+            Assert.Equal(new[] { 0.5, 10 }, Dimensions().Select(d => Math.Round(d.Value.Value, 6)).OrderBy(v => v));
+            var group = ItemsProviderFactory.Create(Session()).DimensionGroupRepository.Get().Single();
+            Assert.Equal("none", group.ConfigName);
+            Assert.Equal(Guid.Empty, group.ConfigID);
+            Assert.Equal(Result.Cancelled, new DimensionElement(_folder).Start(Session()));
+        }
+
+        [Fact]
+        public void DimensionsOfAPickedGroupAndOfTheViewAreRebuiltByTheirConfiguration()
+        {
+            var first = DimensionByTheDefaultConfiguration(Session());
+
+            Assert.Equal(Result.Succeeded, new UpdateDimensions(_folder).Start(Session(first[0])));
+
+            Assert.All(first, d => Assert.Null(_model.Doc.GetElement(d.Id)));
+            var rebuilt = Dimensions();
+            Assert.Equal(first.Select(d => d.Value).OrderBy(v => v), rebuilt.Select(d => d.Value).OrderBy(v => v));
+
+            Assert.Equal(Result.Succeeded, new UpdateDimensionsInView(_folder).Start(Session()));
+
+            Assert.All(rebuilt, d => Assert.Null(_model.Doc.GetElement(d.Id)));
+            Assert.Equal(first.Count, Dimensions().Count);
+            Assert.Equal("Default Configuration", ItemsProviderFactory.Create(Session()).DimensionGroupRepository.Get().Single().ConfigName);
+        }
+
+        [Fact]
+        public void PickedGroupAndThenAllGroupsOfTheViewAreDeletedFromTheFloatingPanel()
+        {
+            var first = DimensionByTheDefaultConfiguration(Session());
+            var second = DimensionByTheDefaultConfiguration(Session());
+
+            Assert.Equal(Result.Succeeded, new DeleteDimensions().Start(Session(first[0])));
+
+            Assert.All(first, d => Assert.Null(_model.Doc.GetElement(d.Id)));
+            Assert.Equal(second.Count, Dimensions().Count);
+
+            var actions = ((IMovableMenuViewMainVM)new SmartDimensionsAsyncMainViewVM(null, true)).CreateTaskActions().ToList();
+            actions.Single(a => a.Name == "Delete Dimensions in View").Execute(Session());
+
+            Assert.Empty(Dimensions());
+            Assert.Empty(ItemsProviderFactory.Create(Session()).DimensionGroupRepository.Get());
+        }
+
+        [Fact]
+        public void FloatingPanelListsItsTaskActionsInGroups()
+        {
+            var actions = ((IMovableMenuViewMainVM)new SmartDimensionsAsyncMainViewVM(null, true)).CreateTaskActions().ToList();
+            var withoutLocations = ((IMovableMenuViewMainVM)new SmartDimensionsAsyncMainViewVM(null, false)).CreateTaskActions().ToList();
+
+            Assert.Equal(new[] { "Configurations", "Dimension Elements in View", "Update Dimensions in View", "Delete Dimensions in View", "Modify Dimensions",
+                "Dimension Selected Elements", "Update Dimensions", "Delete Dimensions", "Dimension Element", "Dimension Configuration", "Configuration Locations" },
+                actions.Select(a => a.Name));
+            Assert.Equal(new[] { "1", "2", "2", "2", "3", "4", "4", "4", "5", "5", "6" }, actions.Select(a => a.Group));
+            Assert.Equal(actions.Count - 1, withoutLocations.Count);
+            Assert.Equal("Dimensions the elements of the active view by a configuration.", actions[1].CustomTooltip.LongTooltip);
+        }
+    }
+}
