@@ -26,6 +26,8 @@ namespace BelveTra.ElementExtentions
         public bool IsReadOnly { get; set; }
         public string Value { get; set; }
         public double ApiValueDouble { get; set; }
+        /// <summary>The unit a number parameter is shown in.</summary>
+        public ForgeTypeId DisplayUnitType { get; set; }
         /// <summary>Extra settings kept with the parameter, such as whether its column shows a total.</summary>
         public List<StorageClasses.KeyValue> KeyValueList { get; set; }
 
@@ -45,6 +47,8 @@ namespace BelveTra.ElementExtentions
             ParameterId = parameter.Id.IntegerValue;
             IsReadOnly = parameter.IsReadOnly;
             Instance = instance;
+            if (StorageType == StorageType.Double && parameter.Element != null && UnitUtils.IsMeasurableSpec(parameter.Definition.GetDataType()))
+                DisplayUnitType = parameter.GetUnitTypeId();
         }
 
         public ParameterInfo(string name, StorageType storageType, string mlCode = null)

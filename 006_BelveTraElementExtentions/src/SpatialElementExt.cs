@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace BelveTra.ElementExtentions
 {
-    public class SpatialElementExt
+    public static class SpatialElementExt
     {
 
 
@@ -152,7 +152,7 @@ namespace BelveTra.ElementExtentions
         /// With searchOnlyForInstance false, every non-type element in the bounding box that has a
         /// category is returned, without checking which room or space it lies in.
         /// </summary>
-        public static List<Element> GetAllElementsInSpatialElements(SpatialElement spatialElement, ICollection<int> categoryIds, bool searchOnlyForInstance = false)
+        public static List<Element> GetAllElementsInSpatialElements(this SpatialElement spatialElement, ICollection<int> categoryIds, bool searchOnlyForInstance = false)
         {
             ElementFilter filter = ElementFilterUtils.GetCategoriesFilter(categoryIds);
 

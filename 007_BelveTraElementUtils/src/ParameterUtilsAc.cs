@@ -1381,7 +1381,7 @@ namespace BelveTra.ElementUtils
                 return false;
         }
 
-        public static bool SetParameterValue(Element element, BuiltInParameter builtInParameter, bool value)
+        public static bool SetParameterValue(this Element element, BuiltInParameter builtInParameter, bool value)
         {
             Parameter p = element.get_Parameter(builtInParameter);
             if (p != null)

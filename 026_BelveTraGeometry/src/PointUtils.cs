@@ -59,7 +59,7 @@ namespace BelveTra.Geometry
 		/// <param name="p1"></param>
 		/// <param name="p2"></param>
 		/// <returns></returns>
-		public static XYZ GetXYZMax(XYZ p1, XYZ p2)
+		public static XYZ GetXYZMax(this XYZ p1, XYZ p2)
 		{
 			try
 			{

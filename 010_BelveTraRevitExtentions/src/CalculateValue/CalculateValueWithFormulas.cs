@@ -18,6 +18,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Color = System.Drawing.Color;
 
 namespace BelveTra.Revit.Extentions.CalculateValue
 {
@@ -129,7 +130,7 @@ namespace BelveTra.Revit.Extentions.CalculateValue
         {
             if (showProgress)
             {
-                ProgressUtilities.ShowProgress(ConfigAppDomain.GetComponentDisplayName());
+                ProgressUtilities.ShowProgress(ConfigAppDomain.GetComponentDisplayName(), true);
                 Progress.SetStatus(Localization.GetString("globalCaptionProceedingData"));
             }
 

@@ -14,6 +14,7 @@ using BelveTra.Revit.UnitUtilities;
 using BelveTra.Utilities;
 using BelveTra.Utilities.AppDomainUtils;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 
 namespace BelveTra.Revit.Extentions.CalculateValue {
 
@@ -195,7 +196,7 @@ namespace BelveTra.Revit.Extentions.CalculateValue {
 					// The escaped version is used only when it splits into the same number of
 					// parts as FormulaParts; otherwise the unescaped parts are used at the same
 					// index.
-					CommonForCalculateValue.AddDoubleSlashesForMathSignsNew(formulaTXTToProcess, out convertedFormulaSigns);
+					CommonForCalculateValue.AddDoubleSlashesForMathSignsNew(formulaTXTToProcess, ref convertedFormulaSigns);
 					convertedFormulaParts = convertedFormulaSigns.Split('\\');
 					// This rewrites only the local copy; the result is not used afterwards, and
 					// formulaTXT stays unchanged.
@@ -395,8 +396,8 @@ namespace BelveTra.Revit.Extentions.CalculateValue {
 						// The display unit of the target is applied to the family so the formula
 						// is checked against the same units as the target parameter; failures are
 						// ignored.
-						if (MyUnit.IsValidUnitType(mainParameterForCheck.UnitType)) {
-							FormatOptions fop = docToOpen.GetUnits().GetFormatOptions(mainParameterForCheck.UnitType);
+						if (MyUnit.IsValidUnitType(mainParameterForCheck.ParameterType)) {
+							FormatOptions fop = docToOpen.GetUnits().GetFormatOptions(mainParameterForCheck.ParameterType);
 							fop.SetUnitTypeId(mainParameterForCheck.DisplayUnitType);
 						}
 					} catch {
@@ -502,8 +503,8 @@ namespace BelveTra.Revit.Extentions.CalculateValue {
 					subTransaction = new SubTransaction(docToOpen);
 					subTransaction.Start();
 					try {
-						if (MyUnit.IsValidUnitType(mainParameterForCheck.UnitType)) {
-							FormatOptions fop = docToOpen.GetUnits().GetFormatOptions(mainParameterForCheck.UnitType);
+						if (MyUnit.IsValidUnitType(mainParameterForCheck.ParameterType)) {
+							FormatOptions fop = docToOpen.GetUnits().GetFormatOptions(mainParameterForCheck.ParameterType);
 							fop.SetUnitTypeId(mainParameterForCheck.DisplayUnitType);
 						}
 					} catch {
@@ -838,7 +839,7 @@ namespace BelveTra.Revit.Extentions.CalculateValue {
 								JITCalculator jc = new JITCalculator();
 								jc.ShowMessages = false;
 								object result = null;
-								if (jc.CompileFormula(formula, out result)) {
+								if (jc.CompileFormula(formula, ref result)) {
 									try {
 										ParameterUtilsAc.SetParameterValue(elParameter, result as string);
 									} catch { }

@@ -14,6 +14,8 @@ namespace BelveTra.Revit.Extentions.Forms
         public Element Host;
         public XYZ InsertionPoint;
         public XYZ TempLinePoint;
+        public XYZ TempLinePoint1;
+        public XYZ TempLinePoint2;
         public XYZ Direction;
         public XYZ HandOrientation;
         public double Rotation;

@@ -624,7 +624,12 @@ namespace BelveTra.Utilities.AppDomainUtils
             /// <summary>
             /// Add a seccuential number to the file name to be unique
             /// </summary>
-            AddIndex = 3
+            AddIndex = 3,
+
+            /// <summary>
+            /// The same as AddIndex
+            /// </summary>
+            AddNumberToEnd = AddIndex
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace BelveTra.Utilities.SerializationUtils
     /// Reads and writes objects as XML files; every deserialize path returns null instead of
     /// throwing when the file is missing or the content does not match.
     /// </summary>
-    public class Serializer
+    public static class Serializer
     {
         /// <summary>
         /// Writes the object to ApplicationData\productFolder\subProductFolder\sFileName, creating
@@ -146,7 +146,7 @@ namespace BelveTra.Utilities.SerializationUtils
         /// Unlike the class-constrained version, this casts directly, so a null result throws for a
         /// value type T.
         /// </summary>
-        public static T CloneObjectByXml<T>(T oSerializationObject)
+        public static T CloneObjectByXml<T>(this T oSerializationObject)
         {
             string serialized = SerializeXml(oSerializationObject);
             object deserialize = DeserializeXml(serialized, typeof(T), true);

@@ -46,9 +46,9 @@ namespace BelveTra.Tests.SplitExtentions
             Assert.False(settings.MainSplit.SplitByTopRidges);
             Assert.Equal(2, settings.OffsetSplit.Offset);
             var elements = settings.MainSplit.SplitByElementsConfig;
-            Assert.True(elements.IsOpeningPropperForCategory(GeometryAnalyzer.DataClasses.InsertCategory.Window));
-            Assert.False(elements.IsOpeningPropperForCategory(GeometryAnalyzer.DataClasses.InsertCategory.Door));
-            Assert.Equal(1, elements.GetOpeningOffsetForCategory(GeometryAnalyzer.DataClasses.InsertCategory.System));
+            Assert.True(elements.IsOpeningPropperForCategory(global::BelveTra.GeometryAnalyzer.DataClasses.InsertCategory.Window));
+            Assert.False(elements.IsOpeningPropperForCategory(global::BelveTra.GeometryAnalyzer.DataClasses.InsertCategory.Door));
+            Assert.Equal(1, elements.GetOpeningOffsetForCategory(global::BelveTra.GeometryAnalyzer.DataClasses.InsertCategory.System));
         }
 
         /// <summary>A roof's top face split into segments: 20 long by 8 from the end gives 4, 8, 8.</summary>

@@ -38,5 +38,10 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
 		/// The trailing comma is allowed; values are implicit, so new formats belong at the end.
 		/// </summary>
 		PrtFile,
+
+		/// <summary>
+		/// One line per part.
+		/// </summary>
+		OnePartPerLine,
 	}
 }

@@ -22,7 +22,7 @@ namespace BelveTra.Revit.Extentions.BID.WallSplits
         /// </summary>
         public SerializableDictionary<WallEndType, WallSplitPersitInfo> WallEndsSplits;
 
-        private Common.ValueProviders.Interfaces.IValueProvider<RecalculateDistanceInfo, RecalculatedDistanceResult> _recalculatedDistanceProvider;
+        private BelveTra.Common.ValueProviders.Interfaces.IValueProvider<RecalculateDistanceInfo, RecalculatedDistanceResult> _recalculatedDistanceProvider;
 
         /// <summary>
         /// Schema version by wich was writen this entity , if variable not exist it is version 1

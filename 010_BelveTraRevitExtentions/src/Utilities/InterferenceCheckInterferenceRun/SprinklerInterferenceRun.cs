@@ -2,13 +2,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 
 using BelveTra.Revit.Extentions;
-using BelveTra.Revit.Extentions.Settings;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementExtentions;
 
-using BelveTra.Geometry.Intersections;
-using BelveTra.Common.FilteredElementCollectorExtensionMethodses;
 
 using System;
 using System.Collections.Generic;
@@ -16,7 +13,6 @@ using System.Linq;
 
 using BelveTra.Revit.UnitUtilities;
 
-using BelveTra.Revit.Extentions.SpaceElements;
 
 using BelveTra.Geometry;
 

@@ -15,6 +15,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses
 		VCut,
 		AngleCut,
 		Punch,
-		NONE
+		NONE,
+		SCREW
 	}
 }

@@ -106,6 +106,8 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses
 		/// </summary>
 		SpidaCncMachine,
 
-		CMS_NIKKEN
+		CMS_NIKKEN,
+
+		Unknown
 	}
 }

@@ -12,6 +12,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses
     /// </summary>
     public static class InstaceTextParametersGetter
     {
+        /// <summary>The tools' shared-parameter file (<see cref="Utilities.SharedParameters.tools4RevitSharedFile"/>).</summary>
+        public static string tools4RevitSharedFile => Utilities.SharedParameters.tools4RevitSharedFile;
+
         public static string GetTextParameter(Document doc, Category category, string preferredName, string caption = null)
         {
             return GetParameter(doc, category, preferredName, SpecTypeId.String.Text, caption ?? string.Empty, 0, 0, false, false);

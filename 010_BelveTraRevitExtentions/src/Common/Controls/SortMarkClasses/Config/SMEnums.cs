@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 using BelveTra.Utilities.SerializationUtils;
 
 namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config
@@ -25,6 +26,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config
     /// The values of one configurable parameter: the name of each value and the mark written for it.
     /// </summary>
     [Serializable]
+    [XmlInclude(typeof(SMEnumWallFunction))]
     public class SMEnum
     {
         public SerializableDictionary<int, string> Names = new SerializableDictionary<int, string>();
