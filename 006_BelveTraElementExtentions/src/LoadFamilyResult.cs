@@ -38,6 +38,11 @@ namespace BelveTra.ElementExtentions
 		/// <summary>
 		/// Family already exists.
 		/// </summary>
-		AlreadyExists
+		AlreadyExists,
+
+		/// <summary>
+		/// Not loaded because a parameter was not found.
+		/// </summary>
+		ParameterNotFoundNotLoaded
 	}
 }

@@ -202,6 +202,9 @@ namespace BelveTra.Geometry
 
         public static List<XYZ> GetPointsAll(CurveArray curves) => GetAllPoints(curves.Cast<Curve>().ToList());
 
+        /// <summary>Lowest Z of the curves' end points.</summary>
+        public static double FindSmallestZ(CurveArray curves) => GetPointsAll(curves).Min(p => p.Z);
+
         #endregion
 
         #region loops

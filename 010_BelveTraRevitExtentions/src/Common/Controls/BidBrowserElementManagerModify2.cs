@@ -2,6 +2,7 @@ using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Panel = System.Windows.Forms.Panel;
 using System.Text;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;

@@ -7,7 +7,7 @@ using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.ElementExtentions;
 using Ac.Mui;
 using Ac.ProgressBar;
-using BelveTra.CollectionExtensions.ListExtensions;
+using static BelveTra.CollectionExtensions.ListExtensions;
 using BelveTra.Revit.Extentions.BID;
 using BelveTra.Common.Excecutors.AppDomainBasedStatic;
 using BelveTra.ElementUtils;

@@ -21,6 +21,7 @@ using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB.Mechanical;
+using Zone = Autodesk.Revit.DB.Mechanical.Zone;
 
 namespace BelveTra.Revit.Extentions.Common.Controls
 {

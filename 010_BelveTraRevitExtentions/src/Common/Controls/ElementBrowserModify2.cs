@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Panel = System.Windows.Forms.Panel;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;

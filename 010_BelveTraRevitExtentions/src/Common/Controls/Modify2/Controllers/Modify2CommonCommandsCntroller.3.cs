@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
 {
-    public class Modify2CommonCommandsCntroller : ElementInfoControlerModify2, Interfaces.IModifyElementsController2
+    public partial class Modify2CommonCommandsCntroller : ElementInfoControlerModify2, Interfaces.IModifyElementsController2
     {
         public virtual void cmGrid_Opening(object sender, EventArgs e)
         {

@@ -342,17 +342,6 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
 
         #region fields
 
-        public bool initSortMark = false;
-
-        private bool IncludeInserGravityPointMenu = false;
-
-        public bool createClassificationMenu = false;
-
-        public bool createClassificationMenuCuneco = false;
-
-        protected bool isModlessForm = false;
-
-        protected Transaction _transaction = null;
 
         #endregion
 
