@@ -77,7 +77,7 @@ namespace BelveTra.ElementUtils
             return result;
         }
 
-        public static Category GetCategory(Document document, BuiltInCategory category)
+        public static Category GetCategory(this Document document, BuiltInCategory category)
         {
             try
             {
@@ -88,6 +88,9 @@ namespace BelveTra.ElementUtils
             }
             return null;
         }
+
+        /// <summary>Name of the category in the document; null when it cannot be resolved.</summary>
+        public static string GetLabelFor(this Document document, BuiltInCategory category) => GetCategory(document, category)?.Name;
 
         public static CategorySet CombineCategorySet(Document doc, params BuiltInCategory[] biCategories)
         {

@@ -61,7 +61,7 @@ namespace BelveTra.ElementUtils
         public static List<T> GetElements<T>(Document doc) where T : Element =>
             new FilteredElementCollector(doc).OfClass(typeof(T)).WhereElementIsNotElementType().Cast<T>().ToList();
 
-        public static List<Element> GetElementsOfClass(Document doc, Type type) =>
+        public static List<Element> GetElementsOfClass(this Document doc, Type type) =>
             new FilteredElementCollector(doc).OfClass(type).WhereElementIsNotElementType().ToElements().ToList();
 
         public static List<T> GetElementsOfClass<T>(Document doc) where T : Element => GetElements<T>(doc);

@@ -39,7 +39,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="elementType"></param>
         /// <returns>Null if CompoundStructure not present</returns>
-        public static List<CompoundStructureLayer> GetCompoundStructureLayers(HostObjAttributes elementType)
+        public static List<CompoundStructureLayer> GetCompoundStructureLayers(this HostObjAttributes elementType)
         {
             try
             {

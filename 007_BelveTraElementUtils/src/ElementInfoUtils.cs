@@ -800,6 +800,8 @@ namespace BelveTra.ElementUtils
             return mtl;
         }
 
+        public static string GetFaceMaterialName(this Face face, Document document) => GetFaceMaterialName(document, face);
+
         public static string GetFaceMaterialName(Document document, Face face)
         {
             try

@@ -302,7 +302,7 @@ namespace BelveTra.ElementUtils
 		}
 
 		public static FilteredElementCollector GetFilteredElementCollectorByBoundingBoxXYZ(
-			Document document, XYZ p0, XYZ p1, bool justNotElementTypes = false)
+			this Document document, XYZ p0, XYZ p1, bool justNotElementTypes = false)
 		{
 			// Unlike the element overload, this has no try, so filter exceptions reach the caller.
 			Outline outln = BoundingBoxUtils.GetOutline(document, p0, p1);

@@ -1591,7 +1591,7 @@ el.Category.Id != ElementId.InvalidElementId
         /// <summary>
         /// Matches the exact runtime type, so subclasses of type are not accepted.
         /// </summary>
-        public static List<Element> GetElementsSelected(UIApplication uiApp, BuiltInCategory category, Type type)
+        public static List<Element> GetElementsSelected(this UIApplication uiApp, BuiltInCategory category, Type type)
         {
             try
             {

@@ -986,7 +986,7 @@ namespace BelveTra.ElementUtils
         /// calculation point order, where index 0 is From. Either entry can still be null when
         /// every lookup fails.
         /// </summary>
-        public static List<Room> GetRoomToFrom(FamilyInstance fI)
+        public static List<Room> GetRoomToFrom(this FamilyInstance fI)
         {
             // default From/To setting
             List<Room> rooms = new List<Room>() { fI.ToRoom, fI.FromRoom };
@@ -1030,7 +1030,7 @@ namespace BelveTra.ElementUtils
         /// the Z of the bounding-box midpoint, because a calculation point at floor level can fall
         /// outside the room's volume.
         /// </summary>
-        public static bool IsRoomToBySpatialPoint(FamilyInstance fI, Room room)
+        public static bool IsRoomToBySpatialPoint(this FamilyInstance fI, Room room)
         {
             bool result = false;
             try
@@ -1062,7 +1062,7 @@ namespace BelveTra.ElementUtils
         /// Checks the From calculation point (index 0), with the same Z retry at the bounding-box
         /// midpoint as the To check.
         /// </summary>
-        public static bool IsRoomFromBySpatialPoint(FamilyInstance fI, Room room)
+        public static bool IsRoomFromBySpatialPoint(this FamilyInstance fI, Room room)
         {
             bool result = false;
             try

@@ -41,7 +41,7 @@ namespace BelveTra.Geometry
                 .ToList();
         }
 
-        public static List<Face> GetFacesAll(Solid solid) => solid?.Faces.Cast<Face>().ToList() ?? new List<Face>();
+        public static List<Face> GetFacesAll(this Solid solid) => solid?.Faces.Cast<Face>().ToList() ?? new List<Face>();
 
         /// <summary>
         /// The faces of the element's own solids, or else of its instance's symbol solids; then the instance

@@ -57,7 +57,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             }
         }
 
-        public static void GetSolids(Element element, ref List<Solid> solids, bool recursive)
+        public static void GetSolids(this Element element, ref List<Solid> solids, bool recursive)
         {
             if (solids == null)
             {

@@ -6,7 +6,7 @@ namespace BelveTra.Tests.AcFramework
 {
     public class LocalizationTests
     {
-        private static readonly Assembly AcAssembly = typeof(global::Ac.ProgressBar.Progress).Assembly;
+        private static readonly Assembly AcAssembly = typeof(Localization).Assembly;
 
         [Fact]
         public void KeyOfTheAssemblyIsFoundAndMissingKeyGivesItsDefault()

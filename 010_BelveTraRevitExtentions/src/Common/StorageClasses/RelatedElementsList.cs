@@ -18,7 +18,7 @@ namespace BelveTra.Revit.Extentions.Common.StorageClasses
             MainElement = mainElement;
         }
 
-        public void Add(Element element)
+        public void AddRelatedElement(Element element)
         {
             RelatedElements.Add(element);
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using BelveTra.ElementExtentions;
 
 namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses
 {
@@ -33,6 +34,27 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses
         public static string GetParameter(Document doc, Category category, string preferredName, ForgeTypeId dataType, string caption, int x, int y, bool withTypeParameters, bool withReadOnly)
         {
             return Choose(GetParameterNames(doc, category, dataType, withTypeParameters, withReadOnly), preferredName, caption, x, y);
+        }
+
+        /// <summary>Visible instance parameters of the category's elements of the given data type, by name.</summary>
+        public static Dictionary<string, ParameterInfo> GetAllVisibleInstanceParameters(Document doc, Category category, ForgeTypeId dataType)
+        {
+            Dictionary<string, ParameterInfo> parameters = new Dictionary<string, ParameterInfo>();
+            if (doc == null || category == null)
+            {
+                return parameters;
+            }
+            foreach (Element element in new FilteredElementCollector(doc).OfCategoryId(category.Id).WhereElementIsNotElementType().ToElements())
+            {
+                foreach (Parameter parameter in element.Parameters)
+                {
+                    if ((parameter.Definition as InternalDefinition)?.Visible != false && parameter.Definition.GetDataType() == dataType && !parameters.ContainsKey(parameter.Definition.Name))
+                    {
+                        parameters.Add(parameter.Definition.Name, new ParameterInfo(parameter, true));
+                    }
+                }
+            }
+            return parameters;
         }
 
         public static List<string> GetParameterNames(Document doc, Category category, ForgeTypeId dataType, bool withTypeParameters, bool withReadOnly)

@@ -2,7 +2,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace BelveTra.Revit.Extentions.Common.Forms
+namespace BelveTra.Revit.Extentions.Common.Controls
 {
     /// <summary>
     /// Picks rows of a table of a data set; on OK the picked rows are copied into the data set's
