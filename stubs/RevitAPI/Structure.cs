@@ -132,8 +132,9 @@ namespace Autodesk.Revit.DB.Structure
         private readonly Rebar _rebar;
         internal RebarShapeDrivenAccessor(Rebar rebar) { _rebar = rebar; }
         /// <summary>The normal of the bar's plane.</summary>
-        public XYZ Normal => CurveLoop.Create(_rebar.GetCenterlineCurves(false, false, false, MultiplanarOption.IncludeOnlyPlanarCurves, 0)).HasPlane()
-            ? CurveLoop.Create(_rebar.GetCenterlineCurves(false, false, false, MultiplanarOption.IncludeOnlyPlanarCurves, 0)).GetPlane().Normal : XYZ.BasisZ;
+        public XYZ Normal => PlaneNormal(CurveLoop.Create(_rebar.GetCenterlineCurves(false, false, false, MultiplanarOption.IncludeOnlyPlanarCurves, 0)));
+
+        internal static XYZ PlaneNormal(CurveLoop loop) => loop.HasPlane() ? loop.GetPlane().Normal : XYZ.BasisZ;
         public Line GetDistributionPath() => _rebar.Path is Curve c ? Line.CreateBound(c.GetEndPoint(0), c.GetEndPoint(1)) : null;
     }
 
@@ -181,7 +182,7 @@ namespace Autodesk.Revit.DB.Structure
         public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius) =>
             GetCenterlineCurves(adjustForSelfIntersection, suppressHooks, suppressBendRadius, MultiplanarOption.IncludeOnlyPlanarCurves, 0);
         /// <summary>The normal of the plane of the bars.</summary>
-        public XYZ Normal => _centerline.Count > 1 && CurveLoop.Create(_centerline).HasPlane() ? CurveLoop.Create(_centerline).GetPlane().Normal : XYZ.BasisZ;
+        public XYZ Normal => _centerline.Count > 1 ? RebarShapeDrivenAccessor.PlaneNormal(CurveLoop.Create(_centerline)) : XYZ.BasisZ;
         /// <summary>The area or path reinforcement that laid the bars.</summary>
         public ElementId SystemId { get; set; } = ElementId.InvalidElementId;
 
