@@ -1582,7 +1582,7 @@ namespace BelveTra.ElementUtils
             return 0;
         }
 
-        public static double GetH(Element beam)
+        public static double GetH(this Element beam)
         {
             if (beam != null)
             {

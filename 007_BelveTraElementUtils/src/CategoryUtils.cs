@@ -41,7 +41,7 @@ namespace BelveTra.ElementUtils
             return biCategory;
         }
 
-        public static BuiltInCategory GetBuiltInCategory(ElementId categoryId)
+        public static BuiltInCategory GetBuiltInCategory(this ElementId categoryId)
         {
             BuiltInCategory biCategory = (BuiltInCategory)(-1);
             try
@@ -315,7 +315,7 @@ namespace BelveTra.ElementUtils
             return (BuiltInCategory)(-1);
         }
 
-        public static bool IsCategoryOneOf(int categoryId, params BuiltInCategory[] categories)
+        public static bool IsCategoryOneOf(this int categoryId, params BuiltInCategory[] categories)
         {
             try
             {
@@ -328,7 +328,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool IsCategoryOneOf(int categoryId, IEnumerable<BuiltInCategory> categories)
+        public static bool IsCategoryOneOf(this int categoryId, IEnumerable<BuiltInCategory> categories)
         {
             try
             {

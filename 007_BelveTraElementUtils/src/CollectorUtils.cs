@@ -19,7 +19,11 @@ namespace BelveTra.ElementUtils
         public static Element GetElement(Document doc, ElementId id) =>
             doc == null || id == null || id == ElementId.InvalidElementId ? null : doc.GetElement(id);
 
-        public static Element GetElement(Document doc, int id) => GetElement(doc, new ElementId(id));
+        public static Element GetElement(this Document doc, int id) => GetElement(doc, new ElementId(id));
+
+        /// <summary>The element an energy analysis opening comes from (a door or window), or null.</summary>
+        public static Element GetOriginatingElement(Document doc, Autodesk.Revit.DB.Analysis.EnergyAnalysisOpening opening) =>
+            string.IsNullOrEmpty(opening.CADObjectUniqueId) ? null : doc.GetElement(opening.CADObjectUniqueId);
 
         public static Element GetElement(Document doc, string uniqueId) =>
             doc == null || string.IsNullOrEmpty(uniqueId) ? null : doc.GetElement(uniqueId);
@@ -116,7 +120,7 @@ namespace BelveTra.ElementUtils
         public static List<Element> GetElementTypesOfClass(Document doc, Type type) =>
             new FilteredElementCollector(doc).OfClass(type).WhereElementIsElementType().ToElements().ToList();
 
-        public static List<Element> GetElementTypesOfCategory(Document doc, BuiltInCategory category) =>
+        public static List<Element> GetElementTypesOfCategory(this Document doc, BuiltInCategory category) =>
             new FilteredElementCollector(doc).OfCategory(category).WhereElementIsElementType().ToElements().ToList();
 
         public static List<T> GetElementTypes<T>(Document doc) where T : ElementType =>

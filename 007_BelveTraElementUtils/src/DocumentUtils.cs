@@ -8,6 +8,10 @@ namespace BelveTra.ElementUtils
 {
     public static class DocumentUtils
     {
+        /// <summary>The truss types of the document.</summary>
+        public static List<Autodesk.Revit.DB.Structure.TrussType> GetTrussTypes(this Document document) =>
+            new FilteredElementCollector(document).OfClass(typeof(Autodesk.Revit.DB.Structure.TrussType)).Cast<Autodesk.Revit.DB.Structure.TrussType>().ToList();
+
         /// <summary>
         /// Returns the file name with extension of the central model for a workshared document,
         /// else of the document's own path; returns an empty string when neither can be read, since

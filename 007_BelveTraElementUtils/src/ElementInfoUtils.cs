@@ -534,7 +534,7 @@ namespace BelveTra.ElementUtils
             return null;
         }
 
-        public static string GetFamilyNameFromElementType(Element element)
+        public static string GetFamilyNameFromElementType(this Element element)
         {
 
             ElementType elType = GetElementType(element);
@@ -543,7 +543,7 @@ namespace BelveTra.ElementUtils
             return string.Empty;
         }
 
-        public static ElementId GetElementTypeId(Element element)
+        public static ElementId GetElementTypeId(this Element element)
         {
             try
             {

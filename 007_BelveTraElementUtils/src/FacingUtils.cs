@@ -7,7 +7,7 @@ namespace BelveTra.ElementUtils
 		/// <summary>
 		/// Panel is tested before FamilyInstance. Null and any other element type give false.
 		/// </summary>
-		public static bool IsFacingFliped(Element element)
+		public static bool IsFacingFliped(this Element element)
 		{
 			if (element != null)
 			{
@@ -33,7 +33,7 @@ namespace BelveTra.ElementUtils
 		/// <summary>
 		/// Walls have no hand flip here, so a Wall gives false, as do null and other types.
 		/// </summary>
-		public static bool IsHandFliped(Element element)
+		public static bool IsHandFliped(this Element element)
 		{
 			if (element != null)
 			{

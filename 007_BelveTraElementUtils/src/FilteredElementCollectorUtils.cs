@@ -253,7 +253,7 @@ namespace BelveTra.ElementUtils
 				return null;
 		}
 
-		public static FilteredElementCollector GetFilteredElementCollectorByElementFilter(Document document, ElementFilter filter)
+		public static FilteredElementCollector GetFilteredElementCollectorByElementFilter(this Document document, ElementFilter filter)
 		{
 			try
 			{
@@ -323,7 +323,7 @@ namespace BelveTra.ElementUtils
 		}
 
 		public static FilteredElementCollector GetFilteredElementCollectorByClass(
-			Document document, Type type)
+			this Document document, Type type)
 		{
 			try
 			{

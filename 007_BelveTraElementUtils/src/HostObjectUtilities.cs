@@ -320,7 +320,7 @@ namespace BelveTra.ElementUtils
         }
 
 
-        public static XYZ GetHostObjectStartToEndDirection(HostObject frameHost)
+        public static XYZ GetHostObjectStartToEndDirection(this HostObject frameHost)
         {
             try
             {

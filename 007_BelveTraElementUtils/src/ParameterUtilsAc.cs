@@ -922,7 +922,7 @@ namespace BelveTra.ElementUtils
         /// <param name="element"></param>
         /// <param name="parameterName"></param>
         /// <returns></returns>
-        public static object GetParameterValue(Element element, string parameterName)
+        public static object GetParameterValue(this Element element, string parameterName)
         {
             try
             {
@@ -1440,7 +1440,7 @@ namespace BelveTra.ElementUtils
                 return false;
         }
 
-        public static bool SetParameterValue(Element element, string parameterName, object value)
+        public static bool SetParameterValue(this Element element, string parameterName, object value)
         {
             Parameter p = GetParameter(element, parameterName);
             if (p != null)
@@ -1481,7 +1481,7 @@ namespace BelveTra.ElementUtils
                 return false;
         }
 
-        public static bool SetParameterValue(Element element, BuiltInParameter bic, object value)
+        public static bool SetParameterValue(this Element element, BuiltInParameter bic, object value)
         {
             Parameter p = element.get_Parameter(bic);
             if (p != null)

@@ -20,7 +20,7 @@ namespace BelveTra.ElementUtils
         /// Ids that fail to resolve are skipped one by one; a failure outside the per-id block
         /// returns an empty list, never null.
         /// </summary>
-        public static List<Element> GetSelectionElements(UIDocument uiDocument)
+        public static List<Element> GetSelectionElements(this UIDocument uiDocument)
         {
             var selectionElementsSet = new List<Element>();
             try

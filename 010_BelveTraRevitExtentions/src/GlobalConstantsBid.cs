@@ -19,5 +19,15 @@ namespace BelveTra.Revit.Extentions
             "Assembly Category", "Assembly ID", "Assembly Mark", "Assembly Family", "Assembly Type", "Group ID",
             "Group Name", "NestLevel"
         };
+
+        /// <summary>
+        /// Ids of the parameters a schedule shows but cannot filter by: family, type, and family
+        /// and type.
+        /// </summary>
+        public static readonly HashSet<int> ScheduleNoFiltersparameters = new HashSet<int>
+        {
+            (int)Autodesk.Revit.DB.BuiltInParameter.ELEM_FAMILY_PARAM, (int)Autodesk.Revit.DB.BuiltInParameter.ELEM_TYPE_PARAM,
+            (int)Autodesk.Revit.DB.BuiltInParameter.ELEM_FAMILY_AND_TYPE_PARAM
+        };
     }
 }

@@ -9,27 +9,17 @@ using BelveTra.Revit.Extentions.InsertElements;
 using Ac.Mui;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager;
-using BelveTra.Revit.FramingExtensions4D.Classes.ChangeHost.Manager.Prompt;
 using BelveTra.Revit.FramingExtensions4D.Classes.Configuration.ConfigurationFilters;
-using BelveTra.Revit.FramingExtensions4D.Classes.CreateFiltredLists;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfigDialog;
 using BelveTra.Revit.FramingExtensions4D.Classes.Library;
-using BelveTra.Revit.FramingExtensions4D.Classes.LinkToConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Selection.Stoper;
-using BelveTra.Revit.FramingExtensions4D.Classes.Selection.ViewModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.SmartAssemblies.Insert;
-using BelveTra.Revit.FramingExtensions4D.Classes.Upate.Placement;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.FastFraming;
 using BelveTra.Revit.FramingExtensions4D.Forms;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using BelveTra.Revit.FramingExtensions4D.Frame;
-using BelveTra.Revit.FramingExtensions4D.Frame.CenterlineFraming;
-using BelveTra.Revit.FramingExtensions4D.GenericParamerters;
 using Ac.ProgressBar;
 using System.Windows.Forms;
 
@@ -40,7 +30,7 @@ namespace BelveTra.Revit.FramingExtensions4D
     /// All members are static and shared by every command in the session. A value changed by one
     /// command stays in effect for the next until it is set back.
     /// </summary>
-    public static class GLOBAL_SETTINGS
+    public static partial class GLOBAL_SETTINGS
     {
 
         public static bool AllowSeparateCutsOnEnd = false;
@@ -222,8 +212,6 @@ namespace BelveTra.Revit.FramingExtensions4D
             DocumentStatic = doc;
             DetailSettings.doc = doc;
         }
-
-        public static Document DocumentStatic;
 
         public static bool IsConnectHeadersToInternalKing(ToolSettings toolSettings, Classes.Mark.StudType headerStudType)
         {

@@ -9,6 +9,7 @@ using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.ElementUtils;
 using BelveTra.ElementExtentions;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Utilities;
 using BelveTra.Revit.Extentions.InsertElements.InsertElements;
 using BelveTra.Revit.Extentions.MEP.Common;

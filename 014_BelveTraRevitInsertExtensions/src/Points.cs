@@ -3,6 +3,7 @@ using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.MepUtils;
 using BelveTra.Revit.Extentions.InsertElements;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
@@ -18,7 +19,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using static System.Math;
-using static BelveTra.Revit.Extentions.InsertElements.InsertElements;
+using BelveTra.Revit.Extentions.InsertElements.InsertElements;
 using Line = Autodesk.Revit.DB.Line;
 
 namespace BelveTra.Revit.InsertExtensions
@@ -98,7 +99,7 @@ namespace BelveTra.Revit.InsertExtensions
                     // For one point under any rule but MinimalDistance, the offset on the unused
                     // side is dropped: Start keeps the start offset, End keeps the end offset, and
                     // Start_End drops both.
-                    if (total == 1 && config.XAxis.LayoutRule != RuleLayout.MinimalDistance)
+                    if (total == 1 && config.XAxis.LayoutRule != LayoutRule.MinimalDistance)
                     {
                         if (justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start)
                         {

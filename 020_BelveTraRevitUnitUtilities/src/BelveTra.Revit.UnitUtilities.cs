@@ -685,7 +685,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// </summary>
         /// <param name="degrees"></param>
         /// <returns></returns>
-        public static double DegreesToRadians(double degrees)
+        public static double DegreesToRadians(this double degrees)
         {
             // 180 degrees gives π.
             return degrees / 180 * System.Math.PI;

@@ -6,10 +6,34 @@ using System.Windows.Forms;
 namespace BelveTra.Utilities
 {
     /// <summary>
-    /// Helpers for DataGridView selections, row lists and column widths.
+    /// Helpers for DataGridView selections, row lists and column widths. An instance is a
+    /// type-ahead search of a grid over the column KeyFieldName.
     /// </summary>
-    public static class DgvUtils
+    public class DgvUtils
     {
+        public string KeyFieldName;
+
+        /// <summary>
+        /// A typed character moves the current cell to the next row (after the current one, then
+        /// from the top) whose KeyFieldName cell starts with it.
+        /// </summary>
+        public void DataGridView_SetCurrentCell(object sender, KeyPressEventArgs e)
+        {
+            if (!(sender is DataGridView dataGridView) || !dataGridView.Columns.Contains(KeyFieldName) || dataGridView.RowCount == 0)
+                return;
+            int start = dataGridView.CurrentCell == null ? 0 : dataGridView.CurrentCell.RowIndex + 1;
+            for (int i = 0; i < dataGridView.RowCount; i++)
+            {
+                DataGridViewRow row = dataGridView.Rows[(start + i) % dataGridView.RowCount];
+                if (Convert.ToString(row.Cells[KeyFieldName].Value).StartsWith(e.KeyChar.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                {
+                    dataGridView.CurrentCell = row.Cells[KeyFieldName];
+                    e.Handled = true;
+                    return;
+                }
+            }
+        }
+
         /// <summary>
         /// The rows holding a selected cell, each once, top to bottom.
         /// </summary>

@@ -77,7 +77,7 @@ namespace BelveTra.Utilities
 
         public static double RoundOff(double d, int digits) => Math.Round(d, digits);
 
-        public static bool Is0Or360Angle(double angle)
+        public static bool Is0Or360Angle(this double angle)
             => IsZero(angle) || IsDoublesEqual(angle, 2 * Math.PI);
 
         public static bool Is0Or180Or360Angle(double angle)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -8,6 +9,9 @@ namespace BelveTra.Utilities
     /// </summary>
     public static class GuiControlUtils
     {
+        public static List<DataGridViewColumn> GetVisibleColumns(this DataGridView dataGridView) =>
+            dataGridView.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).ToList();
+
         /// <summary>
         /// A menu item that was never created (null) is left alone.
         /// </summary>

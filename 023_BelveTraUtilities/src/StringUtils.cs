@@ -9,6 +9,9 @@ namespace BelveTra.Utilities
     /// </summary>
     public static class StringUtils
     {
+        /// <summary>True when the text reads as a number (current culture).</summary>
+        public static bool IsNumeric(this string text) => double.TryParse(text, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture, out _);
+
         // Characters Windows does not allow anywhere in a path.
         private static readonly char[] InvalidPathChars = "<>\"|?*".Concat(Enumerable.Range(0, 32).Select(i => (char)i)).ToArray();
 

@@ -76,6 +76,13 @@ namespace BelveTra.Geometry {
         }
 
         /// <summary>
+        /// The outline holding the outlines of all the elements.
+        /// </summary>
+        public static Outline GetOutline( this IEnumerable<Element> elements ) {
+            return GetOutlineFromPoints( elements.Select( GetOutline ).Where( o => o != null ).SelectMany( o => new[] { o.MinimumPoint, o.MaximumPoint } ) );
+        }
+
+        /// <summary>
         /// Return Revit outline from given <paramref name="element"/>.
         /// <para>Based on <see cref="Element.get_BoundingBox(View)"/>. Used if bbox need to get from some specific view.</para>
         /// </summary>
@@ -242,6 +249,10 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Return grouped outline from given <paramref name="points"/>.
         /// </summary>
+        public static Outline GetOutlineFromPoints( this IEnumerable<XYZ> points ) {
+            return GetOutlineFromPoints( points.ToArray() );
+        }
+
         public static Outline GetOutlineFromPoints( params XYZ[] points ) {
             try {
                 // Fewer than two points returns null. The first two points are sorted per axis so

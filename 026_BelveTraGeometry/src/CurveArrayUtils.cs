@@ -262,5 +262,14 @@ namespace BelveTra.Geometry
             innerLoop.All(c => IsCurveInsideLoopCompletelyOrEndPoint(c, loop));
 
         #endregion
+
+        /// <summary>A closed circle (two half arcs) around the center in the plane of the two axes, as one profile loop.</summary>
+        public static List<CurveLoop> GetCircle(Autodesk.Revit.ApplicationServices.Application application, XYZ center, double radius, XYZ xAxis, XYZ yAxis)
+        {
+            var loop = new CurveLoop();
+            loop.Append(Arc.Create(center, radius, 0, Math.PI, xAxis, yAxis));
+            loop.Append(Arc.Create(center, radius, Math.PI, 2 * Math.PI, xAxis, yAxis));
+            return new List<CurveLoop> { loop };
+        }
     }
 }

@@ -26,6 +26,15 @@ namespace BelveTra.Geometry
             return SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(normal, p0));
         }
 
+        /// <summary>
+        /// An area boundary line of the plan's area scheme along the curve, on the plan's level.
+        /// </summary>
+        public static ModelCurve DrawAreaBoundaryCurve(Document doc, Curve curve, ViewPlan viewPlan)
+        {
+            SketchPlane sketchPlane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, viewPlan.GenLevel?.Elevation ?? 0)));
+            return doc.Create.NewAreaBoundaryLine(sketchPlane, curve, viewPlan);
+        }
+
         public static ModelCurve DrawCurve(this Document doc, Curve curve)
         {
             if (doc == null || curve == null || !curve.IsBound) return null;

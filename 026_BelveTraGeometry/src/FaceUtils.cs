@@ -41,6 +41,16 @@ namespace BelveTra.Geometry
                 .ToList();
         }
 
+        public static List<FaceAndTransfom> GetFacesAndTransformAll(Element element, bool useSymbolGeometry) =>
+            GetFacesAll(element, new Options(), useSymbolGeometry);
+
+        public static List<FaceAndTransfom> GetFacesAndTransformAll(IEnumerable<Element> elements) =>
+            elements.SelectMany(e => GetFacesAndTransformAll(e, true)).ToList();
+
+        /// <summary>The faces the point lies on (within 1e-6), each face taken with its transform.</summary>
+        public static List<FaceAndTransfom> GetFacesOnPoint(List<FaceAndTransfom> faces, XYZ point) =>
+            faces.Where(f => f.Face.Project(f.T == null ? point : f.T.Inverse.OfPoint(point))?.Distance < 1e-6).ToList();
+
         public static List<Face> GetFacesAll(this Solid solid) => solid?.Faces.Cast<Face>().ToList() ?? new List<Face>();
 
         /// <summary>

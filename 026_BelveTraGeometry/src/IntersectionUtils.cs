@@ -267,6 +267,9 @@ namespace BelveTra.Geometry
         public static List<XYZ> FindIntersectionsMethod(Curve curve, Element element, ref List<Face> faces, Application app) =>
             GetIntersections(curve, element, ref faces);
 
+        public static List<XYZ> FindIntersectionsMethod(Curve curve, Element element, ref List<Face> faces, Autodesk.Revit.UI.UIApplication uiApp) =>
+            GetIntersections(curve, element, ref faces);
+
         /// <summary>Points where the curve crosses the solid's faces; the crossed faces are handed back, one per point.</summary>
         public static List<XYZ> FindIntersectionsMethod(this Curve curve, Solid solid, out List<Face> faces, Application app)
         {
@@ -281,6 +284,14 @@ namespace BelveTra.Geometry
         {
             List<Face> faces = null;
             return GetIntersections(curve, element, ref faces);
+        }
+
+        /// <summary>Points where the line crosses the element's faces, each with its face (and the given transform).</summary>
+        public static List<Tuple<XYZ, FaceAndTransfom>> FindIntersectionsWithFaces(Line line, Element element, Transform transform)
+        {
+            List<Face> faces = null;
+            var points = GetIntersections(line, element, ref faces);
+            return points.Select((p, i) => Tuple.Create(p, new FaceAndTransfom(faces[i], transform))).ToList();
         }
 
         /// <summary>

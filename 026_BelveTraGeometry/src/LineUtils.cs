@@ -359,7 +359,7 @@ namespace BelveTra.Geometry
         /// Parallel here includes opposite directions, because only the cross product length is
         /// tested.
         /// </summary>
-        public static bool IsLinesParallel(Line line1, Line line2)
+        public static bool IsLinesParallel(this Line line1, Line line2)
         {
             try
             {
@@ -749,7 +749,7 @@ namespace BelveTra.Geometry
         /// |n·(q1−q0)|/|n| with n = v0×v1. Example: the X axis and a line along Y at height 5 give
         /// 5.
         /// </summary>
-        public static double Distance3D(Line line1, Line line2)
+        public static double Distance3D(this Line line1, Line line2)
         {
             XYZ q0 = line1.GetEndPoint(0);
             XYZ q1 = line2.GetEndPoint(0);
@@ -779,7 +779,7 @@ namespace BelveTra.Geometry
         /// point is left of A→B, negative when right, and zero when on the line. Example: A(0,0),
         /// B(1,0), P(0,1) gives 1.
         /// </summary>
-        public static double PointSide(Line line, XYZ point2D)
+        public static double PointSide(this Line line, XYZ point2D)
         {
             var Ax = line.GetEndPoint(0);
             var Bx = line.GetEndPoint(1);
@@ -1128,7 +1128,7 @@ namespace BelveTra.Geometry
         /// The line is reversed when its direction differs from the positive direction given by
         /// VectorUtils. The result is null on null input or failure.
         /// </summary>
-        public static Line MakeLineToPositiveDirection(Line curve)
+        public static Line MakeLineToPositiveDirection(this Line curve)
         {
             try
             {
@@ -1278,7 +1278,7 @@ namespace BelveTra.Geometry
             return line;
         }
 
-        public static XYZ GetCenter(Line line)
+        public static XYZ GetCenter(this Curve line)
         {
             XYZ p1 = line.GetEndPoint(0);
             XYZ p2 = line.GetEndPoint(1);
@@ -1310,7 +1310,7 @@ namespace BelveTra.Geometry
         /// Picks the line with the largest infinite-line distance from mainLine. The first of equal
         /// maxima wins, and mainLine itself is returned when the list is empty.
         /// </summary>
-        public static Line GetFarestLine(Line mainLine, IEnumerable<Line> otherLines)
+        public static Line GetFarestLine(this Line mainLine, IEnumerable<Line> otherLines)
         {
             double maxDistance = -1;
             double distance;

@@ -266,7 +266,7 @@ namespace BelveTra.Geometry
 		/// <param name="point"></param>
 		/// <param name="points"></param>
 		/// <returns></returns>
-		public static XYZ GetNearestPoint(XYZ point, IEnumerable<XYZ> points)
+		public static XYZ GetNearestPoint(this XYZ point, IEnumerable<XYZ> points)
 		{
 			try
 			{
@@ -536,7 +536,7 @@ namespace BelveTra.Geometry
 		/// <param name="plane"></param>
 		/// <param name="point"></param>
 		/// <returns></returns>
-		public static double GetDistanceToPlaneWithSign(Plane plane, XYZ point)
+		public static double GetDistanceToPlaneWithSign(this Plane plane, XYZ point)
 		{
 			try
 			{
@@ -951,7 +951,7 @@ namespace BelveTra.Geometry
 		/// <param name="curve"></param>
 		/// <param name="point"></param>
 		/// <returns></returns>
-		public static int GetCurveEndIndexCloserToPoint(Curve curve, XYZ point)
+		public static int GetCurveEndIndexCloserToPoint(this Curve curve, XYZ point)
 		{
 			try
 			{

@@ -149,7 +149,7 @@ public static class ProjectionUtils
         return line;
     }
 
-    public static Line? LineProjectationOnPlane(Plane plane, Line line)
+    public static Line? LineProjectationOnPlane(this Plane plane, Line line)
     {
         try
         {
@@ -325,7 +325,7 @@ public static class ProjectionUtils
         return projected;
     }
 
-    public static Line? LineProjectationOnPlane(Plane plane, Line line, XYZ projectionDirection)
+    public static Line? LineProjectationOnPlane(this Plane plane, Line line, XYZ projectionDirection)
     {
         // A direction parallel to the plane normal is an ordinary orthogonal projection, so the
         // simpler overload handles it.

@@ -238,6 +238,8 @@ namespace BelveTra.Geometry
         /// The angle to +Z must be within 0.001 rad of 0 or π, so both up and down count as
         /// vertical.
         /// </summary>
+        public static bool IsVertical(this Line line) => IsVertical(line.Direction);
+
         public static bool IsVertical(this XYZ vector)
         {
             try
@@ -362,7 +364,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// Same and opposite directions both count as collinear. Null input gives false.
         /// </summary>
-        public static bool IsCollinearVectors(XYZ vector1, XYZ vector2, double tolerance = 0.001)
+        public static bool IsCollinearVectors(this XYZ vector1, XYZ vector2, double tolerance = 0.001)
         {
             try
             {
@@ -940,7 +942,7 @@ namespace BelveTra.Geometry
         /// Returns baseVector oriented so that its dot product with pickBaseByVector is positive. A
         /// perpendicular pick vector gives the negated base.
         /// </summary>
-        public static XYZ PickVector(XYZ baseVector, XYZ pickBaseByVector)
+        public static XYZ PickVector(this XYZ baseVector, XYZ pickBaseByVector)
         {
             try
             {
@@ -958,7 +960,7 @@ namespace BelveTra.Geometry
         /// Any endPoint other than 0 reverses the direction, so the direction points away from the
         /// chosen end.
         /// </summary>
-        public static XYZ GetVectorOfCurveFromEndPoint(Curve curve, int endPoint)
+        public static XYZ GetVectorOfCurveFromEndPoint(this Curve curve, int endPoint)
         {
             var result = GetVectorOfCurve(curve);
             if (endPoint != 0 && result != null)
@@ -1020,7 +1022,7 @@ namespace BelveTra.Geometry
             return pp.GetLength() < precision;
         }
 
-        public static bool IsSlopedButNotVertical(XYZ hostLengthVector)
+        public static bool IsSlopedButNotVertical(this XYZ hostLengthVector)
         {
             return !IsVertical(hostLengthVector) && !IsHorizontal(hostLengthVector);
         }

@@ -520,7 +520,7 @@ namespace BelveTra.MepUtils
             return null;
         }
 
-        public static List<Connector> GetConnectorsAtPoint(Document _document, XYZ point)
+        public static List<Connector> GetConnectorsAtPoint(this Document _document, XYZ point)
         {
             try
             {
@@ -771,7 +771,7 @@ namespace BelveTra.MepUtils
             return connectedElements;
         }
 
-        public static void ConnectAtPoint(Document _document, XYZ point)
+        public static void ConnectAtPoint(this Document _document, XYZ point)
         {
             try
             {
@@ -903,7 +903,7 @@ namespace BelveTra.MepUtils
             return ConnectorProfileType.Invalid;
         }
 
-        public static ConnectorProfileType GetShape(MEPCurve mepCurve)
+        public static ConnectorProfileType GetShape(this MEPCurve mepCurve)
         {
             try
             {

@@ -16,7 +16,7 @@ using System.Data;
 
 namespace BelveTra.MepUtils
 {
-    public class MepCurveUtils
+    public static class MepCurveUtils
     {
         /// <summary>
         /// Builds a two-column table for a size picker: "Value" holds the raw nominal diameter in
@@ -1181,7 +1181,7 @@ namespace BelveTra.MepUtils
         /// connector on the other side and the connector's origin projected onto the curve.
         /// </summary>
         public static List<ConnectorConnectedToElementConnector> GetMepCurvesSideElementsWithInCurveConnectorType(
-            MEPCurve mepCurve)
+            this MEPCurve mepCurve)
         {
             List<ConnectorConnectedToElementConnector> cToC1 = new List<ConnectorConnectedToElementConnector>();
             try

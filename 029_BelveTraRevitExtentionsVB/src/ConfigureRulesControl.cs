@@ -5,6 +5,7 @@ using System.Data;
 using System.Windows.Forms;
 using Microsoft.VisualBasic.CompilerServices;
 using BelveTra.Revit.Extentions.Common.Controls.DataSerializations;
+using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
 using BelveTra.Revit.Extentions.Forms;
 using BelveTra.Revit.Extentions.VB;
 using Autodesk.Revit.UI;
@@ -19,7 +20,7 @@ internal partial class ConfigureRulesControl : System.Windows.Forms.UserControl
 
     private GroupingConfiguration _controlerGroupingConfiguration;
 
-    private ElementFilter filter;
+    private Common.Controls.DataSerializations.ElementFilter filter;
     private ElementFilterSelected filterSelected;
 
     private System.Windows.Forms.TreeNode _mainNode;
@@ -201,7 +202,7 @@ internal partial class ConfigureRulesControl : System.Windows.Forms.UserControl
         _controlerGroupingConfiguration = new GroupingConfiguration();
         _controlerGroupingConfiguration.GetFilter(ref filter, ref filterSelected);
         UtilitiesVB.SetCaptions(ref filter);
-        var frm = new FormConfgirueFilter(filter, filterSelected, buttonConfigureGrouping.Text);
+        var frm = new FormConfgirueFilterModify2(filter, filterSelected, buttonConfigureGrouping.Text);
         frm.ShowDialog();
         if (frm.DialogResult == DialogResult.OK)
             InitFilterGroups(false);

@@ -13,5 +13,12 @@ namespace BelveTra.Revit.Extentions.VB
         {
             MessageBoxUtilities.ShowMessage(Localization.GetString(mlCode), MessageBoxIcon.Information);
         }
+
+        /// <summary>Each field's caption is the text of its localisation code, or its name where the code has none.</summary>
+        internal static void SetCaptions(ref Common.Controls.DataSerializations.ElementFilter filter)
+        {
+            foreach (var field in filter.Fields)
+                field.Caption = Localization.GetString(field.mlCode ?? field.Name, field.Name);
+        }
     }
 }

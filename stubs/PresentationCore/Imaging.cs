@@ -18,6 +18,7 @@ namespace System.Windows.Media.Imaging
     public class BitmapSizeOptions
     {
         public static BitmapSizeOptions FromEmptyOptions() => new BitmapSizeOptions();
+        public static BitmapSizeOptions FromWidthAndHeight(int pixelWidth, int pixelHeight) => new BitmapSizeOptions();
     }
 
     public class BitmapSource : ImageSource

@@ -7,11 +7,26 @@ namespace Autodesk.Revit.DB
     public class AssemblyInstance : Element
     {
         public AssemblyInstance(Document document) : base(document) { }
+
+        /// <summary>An assembly of the elements with a new assembly type, named after the naming category's members.</summary>
+        public static AssemblyInstance Create(Document document, ICollection<ElementId> assemblyMemberIds, ElementId namingCategoryId)
+        {
+            var type = new AssemblyType(document) { Name = "Assembly " + (document.Elements.OfType<AssemblyType>().Count() + 1) };
+            var assembly = new AssemblyInstance(document) { NamingCategoryId = namingCategoryId, TypeId = type.Id };
+            assembly.AddMemberIds(assemblyMemberIds);
+            foreach (ElementId id in assemblyMemberIds)
+                if (document.GetElement(id) is Element member) member.AssemblyInstanceId = assembly.Id;
+            return assembly;
+        }
         public Transform Transform { get; set; } = Transform.Identity;
         private readonly List<ElementId> _members = new List<ElementId>();
         public ElementId NamingCategoryId { get; set; } = ElementId.InvalidElementId;
         /// <summary>The name of the assembly's type.</summary>
-        public string AssemblyTypeName => Document.GetElement(GetTypeId())?.Name;
+        public string AssemblyTypeName
+        {
+            get => Document.GetElement(GetTypeId())?.Name;
+            set { if (Document.GetElement(GetTypeId()) is Element type) type.Name = value; }
+        }
         public ICollection<ElementId> GetMemberIds() => _members.ToList();
         public void AddMemberIds(ICollection<ElementId> memberIds) => _members.AddRange(memberIds.Where(id => !_members.Contains(id)));
         public Transform GetTransform() => new Transform(Transform);

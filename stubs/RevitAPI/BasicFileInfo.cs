@@ -7,6 +7,10 @@ namespace Autodesk.Revit.DB
         private readonly DocumentVersion _documentVersion = new DocumentVersion();
 
         public DocumentVersion GetDocumentVersion() => _documentVersion;
+
+        /// <summary>Model files here are the stand-in's plain XML form, always of the running version.</summary>
+        public static BasicFileInfo Extract(string file) => System.IO.File.Exists(file) ? new BasicFileInfo() : null;
+        public bool IsSavedInCurrentVersion => true;
     }
 
     public class DocumentVersion

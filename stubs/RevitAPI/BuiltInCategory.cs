@@ -71,10 +71,12 @@ namespace Autodesk.Revit.DB
         OST_CurtainWallPanels = -2000170,
         OST_RebarTags = -2009010,
         OST_Materials = -2000700,
+        OST_Material = -2000700,
         OST_Sheets = -2003100,
         OST_Site = -2001260,
         OST_Topography = -2001340,
         OST_Areas = -2003200,
+        OST_AreaSchemeLines = -2000079,
         OST_Mass = -2003400,
         OST_Planting = -2001360,
         OST_ProjectInformation = -2003101,
@@ -147,5 +149,8 @@ namespace Autodesk.Revit.DB
         OST_StairsSketchLine = -2990035,
         OST_DoorsCurtSysMullionCut = -2990036,
         OST_Opening = -2990037,
+        OST_StructuralFramingTags = -2990038,
+        OST_MultiCategoryTags = -2990039,
+        OST_StructuralConnectionHandlerTags = -2990040,
     }
 }

@@ -25,10 +25,35 @@ namespace Autodesk.Revit.DB
     {
         public CurtainCell(IEnumerable<CurveLoop> loops) { Loops = loops.ToList(); }
         internal List<CurveLoop> Loops { get; }
+
+        public CurveArrArray CurveLoops
+        {
+            get
+            {
+                var result = new CurveArrArray();
+                foreach (var loop in Loops)
+                {
+                    var array = new CurveArray();
+                    foreach (var curve in loop) array.Append(curve);
+                    result.Append(array);
+                }
+                return result;
+            }
+        }
     }
 
     public class Mullion : FamilyInstance
     {
         public Mullion(Document document, FamilySymbol symbol, Curve curve) : base(document, symbol, new LocationCurve(curve), null, null, Structure.StructuralType.NonStructural) { }
+
+        public Curve LocationCurve => (Location as LocationCurve)?.Curve;
+    }
+
+    /// <summary>A grid line of a curtain grid; FullCurve runs over the whole grid.</summary>
+    public class CurtainGridLine : Element
+    {
+        public CurtainGridLine(Document document, Curve fullCurve) : base(document) { FullCurve = fullCurve; }
+
+        public Curve FullCurve { get; }
     }
 }

@@ -30,6 +30,9 @@ namespace Autodesk.Revit.DB
         public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
         public ElementId DemolishedPhaseId { get; set; } = ElementId.InvalidElementId;
         public ElementId ChangeTypeId(ElementId typeId) { TypeId = typeId; return typeId; }
+        /// <summary>An element with a type can change it to another type of its category.</summary>
+        public bool CanHaveTypeAssigned() => TypeId != ElementId.InvalidElementId;
+        public bool IsValidType(ElementId typeId) => Document.GetElement(typeId) is ElementType type && type.Category?.Id == Category?.Id;
         public bool Pinned { get; set; }
         public bool IsTransient => false;
         /// <summary>The materials of the element: its structural material when it has one.</summary>
@@ -45,7 +48,7 @@ namespace Autodesk.Revit.DB
         public List<GeometryObject> GeometryObjects { get; private set; } = new List<GeometryObject>();
 
         /// <summary>A copy of the element (own unique id, parameters, location and geometry list) added to its document, or to another one.</summary>
-        internal Element CopyInDocument(Document destination = null)
+        internal virtual Element CopyInDocument(Document destination = null)
         {
             var copy = (Element)MemberwiseClone();
             copy.Document = destination ?? Document;

@@ -19,11 +19,34 @@ namespace Autodesk.Revit.DB
 
     public enum FailureSeverity { None = 0, Warning = 1, Error = 2, DocumentCorruption = 3 }
 
+    public enum FailureResolutionType { Invalid = -1, Default = 0, CreateElements = 1, DeleteElements = 2, SkipElements = 3, MoveElements = 4, FixElements = 5, DetachElements = 6, QuitEditMode = 7, UnlockConstraints = 8, SetValue = 9, SaveDocument = 10, ShowElements = 11, Others = 12 }
+
+    /// <summary>The kind of a failure, compared by its guid.</summary>
+    public class FailureDefinitionId
+    {
+        public FailureDefinitionId(System.Guid guid) { Guid = guid; }
+        public System.Guid Guid { get; }
+        public override bool Equals(object obj) => obj is FailureDefinitionId other && other.Guid == Guid;
+        public override int GetHashCode() => Guid.GetHashCode();
+        public static bool operator ==(FailureDefinitionId a, FailureDefinitionId b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(FailureDefinitionId a, FailureDefinitionId b) => !(a == b);
+    }
+
+    public static class BuiltInFailures
+    {
+        public static class FamilyFailures
+        {
+            public static FailureDefinitionId CannotMakeTypeCB { get; } = new FailureDefinitionId(new System.Guid("3C5E2B1A-6F0D-4A7B-9B1E-0D5A7C9E2F41"));
+        }
+    }
+
     public class FailureMessageAccessor
     {
         private readonly FailureSeverity _severity;
-        public FailureMessageAccessor(FailureSeverity severity) { _severity = severity; }
+        private readonly FailureDefinitionId _id;
+        public FailureMessageAccessor(FailureSeverity severity, FailureDefinitionId id = null) { _severity = severity; _id = id; }
         public FailureSeverity GetSeverity() => _severity;
+        public FailureDefinitionId GetFailureDefinitionId() => _id;
     }
 
     /// <summary>The failures of a transaction as its preprocessor sees them; deleted warnings leave the list.</summary>
@@ -33,5 +56,9 @@ namespace Autodesk.Revit.DB
         public FailuresAccessor(System.Collections.Generic.IEnumerable<FailureMessageAccessor> messages) { _messages = new System.Collections.Generic.List<FailureMessageAccessor>(messages); }
         public System.Collections.Generic.IList<FailureMessageAccessor> GetFailureMessages() => new System.Collections.Generic.List<FailureMessageAccessor>(_messages);
         public void DeleteWarning(FailureMessageAccessor failure) => _messages.Remove(failure);
+        /// <summary>The stand-in resolves no failure itself, so none was attempted.</summary>
+        public System.Collections.Generic.IList<FailureResolutionType> GetAttemptedResolutionTypes(FailureMessageAccessor failure) => new System.Collections.Generic.List<FailureResolutionType>();
+        public string TransactionName { get; set; } = string.Empty;
+        public string GetTransactionName() => TransactionName;
     }
 }

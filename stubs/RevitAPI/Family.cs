@@ -13,6 +13,10 @@ namespace Autodesk.Revit.DB
 
     public class Family : Element
     {
+        /// <summary>The stand-in's families are loadable families: editable, never in-place.</summary>
+        public bool IsEditable => true;
+        public bool IsInPlace => false;
+
         public Family(Document document, string name, BuiltInCategory category) : base(document)
         {
             Name = name;

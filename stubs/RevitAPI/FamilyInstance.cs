@@ -73,7 +73,6 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Nested instances: the stand-in's families nest none.</summary>
         public ICollection<ElementId> GetSubComponentIds() => new List<ElementId>();
-        public bool CanHaveTypeAssigned() => true;
         public ElementId StructuralMaterialId { get; set; } = ElementId.InvalidElementId;
         public bool FacingFlipped { get; private set; }
         public bool HandFlipped { get; private set; }

@@ -62,12 +62,21 @@ namespace Autodesk.Revit.DB
         public override bool PassesFilter(Element element) => (element is ElementType) != _inverted;
     }
 
+    /// <summary>Passes the instances of one family type.</summary>
+    public class FamilyInstanceFilter : ElementFilter
+    {
+        private readonly ElementId _symbolId;
+        public FamilyInstanceFilter(Document document, ElementId familySymbolId) { _symbolId = familySymbolId; }
+        public override bool PassesFilter(Element element) => element is FamilyInstance fi && fi.Symbol?.Id == _symbolId;
+    }
+
     public class ElementMulticategoryFilter : ElementFilter
     {
         private readonly HashSet<int> _categories; private readonly bool _inverted;
         public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) : this(categories, false) { }
         public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) { _categories = new HashSet<int>(categories.Select(c => (int)c)); _inverted = inverted; }
-        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) { _categories = new HashSet<int>(categoryIds.Select(c => c.IntegerValue)); }
+        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) : this(categoryIds, false) { }
+        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds, bool inverted) { _categories = new HashSet<int>(categoryIds.Select(c => c.IntegerValue)); _inverted = inverted; }
         public override bool PassesFilter(Element element) => (element.Category != null && _categories.Contains(element.Category.Id.IntegerValue)) != _inverted;
     }
 
@@ -140,6 +149,23 @@ namespace Autodesk.Revit.DB
         private readonly ElementId _viewId;
         public ElementOwnerViewFilter(ElementId viewId) { _viewId = viewId; }
         public override bool PassesFilter(Element element) => element.OwnerViewId == _viewId;
+    }
+
+    /// <summary>Passes elements whose LevelId is the given level, or (inverted) every other element.</summary>
+    public class ElementLevelFilter : ElementFilter
+    {
+        private readonly ElementId _levelId; private readonly bool _inverted;
+        public ElementLevelFilter(ElementId levelId) : this(levelId, false) { }
+        public ElementLevelFilter(ElementId levelId, bool inverted) { _levelId = levelId; _inverted = inverted; }
+        public override bool PassesFilter(Element element) => (element.LevelId == _levelId) != _inverted;
+    }
+
+    /// <summary>Passes every element whose id is not in the given set.</summary>
+    public class ExclusionFilter : ElementFilter
+    {
+        private readonly HashSet<int> _excluded;
+        public ExclusionFilter(ICollection<ElementId> idsToExclude) { _excluded = new HashSet<int>(idsToExclude.Select(id => id.IntegerValue)); }
+        public override bool PassesFilter(Element element) => !_excluded.Contains(element.Id.IntegerValue);
     }
 
     public class ElementClassFilter : ElementFilter

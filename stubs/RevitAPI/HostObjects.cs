@@ -17,6 +17,12 @@ namespace Autodesk.Revit.DB
         public Ceiling(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Ceilings); }
     }
 
+    /// <summary>A foundation under a wall, of the structural foundation category.</summary>
+    public class WallFoundation : HostObject
+    {
+        public WallFoundation(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_StructuralFoundation); }
+    }
+
     public class Floor : CeilingAndFloor
     {
         public Floor(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Floors); }

@@ -128,6 +128,35 @@ namespace Autodesk.Revit.DB
         public GroupType(Document document) : base(document) { }
         internal List<ElementId> MemberIds { get; set; } = new List<ElementId>();
         internal XYZ Origin { get; set; } = XYZ.Zero;
+
+        /// <summary>Every placed group of this type in the document.</summary>
+        public GroupSet Groups
+        {
+            get
+            {
+                var set = new GroupSet();
+                foreach (var group in Document.Elements.OfType<Group>().Where(g => g.GetTypeId() == Id))
+                    set.Insert(group);
+                return set;
+            }
+        }
+    }
+
+    /// <summary>A set of groups, each held once.</summary>
+    public class GroupSet : System.Collections.IEnumerable
+    {
+        private readonly List<Group> _items = new List<Group>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public bool Insert(Group group)
+        {
+            if (_items.Contains(group)) return false;
+            _items.Add(group);
+            return true;
+        }
+        public bool Contains(Group group) => _items.Contains(group);
+        public void Clear() => _items.Clear();
+        public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
     public class Group : Element
@@ -143,7 +172,7 @@ namespace Autodesk.Revit.DB
         public ElementId HostId { get; }
     }
 
-    public class FabricationPart : Element
+    public partial class FabricationPart : Element
     {
         private readonly ElementId _hostId;
         public FabricationPart(Document document, Element host) : base(document) { _hostId = host?.Id; }

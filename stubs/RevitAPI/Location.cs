@@ -15,6 +15,8 @@ namespace Autodesk.Revit.DB
     public class LocationPoint : Location
     {
         public LocationPoint(XYZ point) { Point = point; }
+        /// <summary>The stand-in's locations can always be moved.</summary>
+        public bool IsReadOnly => false;
         public XYZ Point { get; set; }
         public double Rotation { get; set; }
         public override bool Move(XYZ translation) { Point = Point + translation; return true; }
@@ -44,5 +46,20 @@ namespace Autodesk.Revit.DB
                     result.Append(e);
             return result;
         }
+
+        private readonly JoinType[] _joinTypes = { JoinType.Abut, JoinType.Abut };
+
+        /// <summary>How this curve's end (0 or 1) is joined to the other walls there; Abut until set.</summary>
+        public JoinType get_JoinType(int end) => _joinTypes[end];
+
+        public void set_JoinType(int end, JoinType joinType) { _joinTypes[end] = joinType; }
+    }
+
+    /// <summary>How walls meeting at a curve end are joined.</summary>
+    public enum JoinType
+    {
+        Abut = 0,
+        Miter = 1,
+        SquareOff = 2
     }
 }

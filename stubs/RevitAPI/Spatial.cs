@@ -93,5 +93,28 @@ namespace Autodesk.Revit.DB.Mechanical
     public class Zone : Element
     {
         public Zone(Document document) : base(document) { }
+        /// <summary>The zone a new space is in until it is put into another.</summary>
+        public bool IsDefaultZone { get; set; }
+        public SpaceSet Spaces
+        {
+            get
+            {
+                var set = new SpaceSet();
+                foreach (Space space in Document.Elements.OfType<Space>().Where(s => s.Zone == this)) set.Insert(space);
+                return set;
+            }
+        }
+        public bool AddSpaces(SpaceSet spaces) { foreach (Space space in spaces) space.Zone = this; return true; }
+        public bool RemoveSpaces(SpaceSet spaces) { foreach (Space space in spaces) if (space.Zone == this) space.Zone = null; return true; }
+    }
+
+    /// <summary>A set of spaces (zone membership).</summary>
+    public class SpaceSet : System.Collections.IEnumerable
+    {
+        private readonly System.Collections.Generic.List<Space> _items = new System.Collections.Generic.List<Space>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public bool Insert(Space space) { if (_items.Contains(space)) return false; _items.Add(space); return true; }
+        public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 }

@@ -56,6 +56,7 @@ namespace Autodesk.Revit.DB.Structure
         private readonly ElementId _elementId;
         public AnalyticalModel(Document document, Element element) : base(document) { _elementId = element.Id; }
         public ElementId GetElementId() => _elementId;
+        public Curve GetCurve() => GetCurves(AnalyticalCurveType.ActiveCurves).FirstOrDefault();
         /// <summary>The analytical curves: the element's location curve.</summary>
         public IList<Curve> GetCurves(AnalyticalCurveType curveType) =>
             Document.GetElement(_elementId)?.Location is LocationCurve lc ? new List<Curve> { lc.Curve } : new List<Curve>();

@@ -15,6 +15,7 @@ namespace Autodesk.Revit.DB
         public Transaction(Document document, string name) { _document = document; Name = name; }
 
         public string Name { get; set; }
+        public void SetName(string name) => Name = name;
         public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
 
         internal static bool IsOpen(Document document) => _open.TryGetValue(document, out var n) && n > 0;

@@ -2,7 +2,7 @@
 // View3D.CreateIsometric add a view of the given ViewFamilyType to the document.
 namespace Autodesk.Revit.DB
 {
-    public enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, DraftingView = 10, Legend = 11, EngineeringPlan = 115, Section = 117, Detail = 118 }
+    public enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, DraftingView = 10, Legend = 11, AreaPlan = 116, EngineeringPlan = 115, Section = 117, Detail = 118 }
 
     public enum ViewFamily { Invalid = 0, ThreeDimensional = 102, Schedule = 105, Legend = 109, StructuralPlan = 112, Elevation = 113, Section = 114, Detail = 115, FloorPlan = 116, CeilingPlan = 117, Drafting = 119, Sheet = 120 }
 
@@ -51,6 +51,15 @@ namespace Autodesk.Revit.DB
 
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId) =>
             new ViewPlan(document, viewFamilyTypeId, (Level)document.GetElement(levelId));
+
+        /// <summary>The area scheme an area plan shows (null for other plans).</summary>
+        public AreaScheme AreaScheme { get; set; }
+    }
+
+    /// <summary>A scheme of areas (gross, rentable...), shown by area plans.</summary>
+    public class AreaScheme : Element
+    {
+        public AreaScheme(Document document) : base(document) { }
     }
 
     public partial class View3D : View

@@ -23,6 +23,12 @@ namespace Autodesk.Revit.DB
 
     public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }
 
+    /// <summary>A wall made on a face of a mass.</summary>
+    public class FaceWall : HostObject
+    {
+        public FaceWall(Document document) : base(document) { }
+    }
+
     public class Wall : HostObject
     {
         private Wall(Document document, Curve curve, WallType type, Level level, bool structural) : base(document)
@@ -39,6 +45,7 @@ namespace Autodesk.Revit.DB
         public double Width => WallType?.Width ?? 0.0;
         public bool Flipped { get; private set; }
         public bool Structural { get; }
+        public CurtainGrid CurtainGrid { get; set; }
 
         public void Flip() => Flipped = !Flipped;
 

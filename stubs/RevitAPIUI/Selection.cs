@@ -24,15 +24,23 @@ namespace Autodesk.Revit.UI.Selection
         public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
         {
             var reference = Next<Reference>();
-            return selectionFilter == null || selectionFilter.AllowReference(reference, null) ? reference : throw new Autodesk.Revit.Exceptions.OperationCanceledException();
+            return Allows(selectionFilter, objectType, reference) ? reference : throw new Autodesk.Revit.Exceptions.OperationCanceledException();
         }
+
+        /// <summary>The document whose elements are picked (set by its UIDocument).</summary>
+        internal Document Document;
+
+        /// <summary>A whole element is offered to the filter's AllowElement, a part of one to its AllowReference.</summary>
+        private bool Allows(ISelectionFilter selectionFilter, ObjectType objectType, Reference reference) =>
+            selectionFilter == null || (objectType == ObjectType.Element && Document?.GetElement(reference.ElementId) is Element element
+                ? selectionFilter.AllowElement(element) : selectionFilter.AllowReference(reference, null));
         public IList<Reference> PickObjects(ObjectType objectType) => PickObjects(objectType, null, null);
         public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType, null, statusPrompt);
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) => PickObjects(objectType, selectionFilter, null);
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
         {
             var picked = new List<Reference>();
-            while (Picks.Count > 0 && Picks.Peek() is Reference r) { Picks.Dequeue(); if (selectionFilter == null || selectionFilter.AllowReference(r, null)) picked.Add(r); }
+            while (Picks.Count > 0 && Picks.Peek() is Reference r) { Picks.Dequeue(); if (Allows(selectionFilter, objectType, r)) picked.Add(r); }
             return picked;
         }
         /// <summary>The queued elements (the user's rectangle); empty when none are queued.</summary>

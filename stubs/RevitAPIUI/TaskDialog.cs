@@ -16,5 +16,12 @@ namespace Autodesk.Revit.UI
         public IDictionary<TaskDialogCommandLinkId, string> CommandLinks { get; } = new Dictionary<TaskDialogCommandLinkId, string>();
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => CommandLinks[id] = mainContent;
+
+        /// <summary>A message with an OK button (a WinForms message box here).</summary>
+        public static TaskDialogResult Show(string title, string mainInstruction)
+        {
+            System.Windows.Forms.MessageBox.Show(mainInstruction, title);
+            return TaskDialogResult.Ok;
+        }
     }
 }

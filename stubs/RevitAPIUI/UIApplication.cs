@@ -8,7 +8,13 @@ namespace Autodesk.Revit.UI
         /// <summary>Setting another document's UIDocument raises ViewActivated.</summary>
         public UIDocument ActiveUIDocument
         {
-            get => _activeUIDocument;
+            get
+            {
+                // A session made from the application shows the application's open document.
+                if (_activeUIDocument == null && _application != null)
+                    foreach (Autodesk.Revit.DB.Document document in _application.Documents) { _activeUIDocument = new UIDocument(document); break; }
+                return _activeUIDocument;
+            }
             set
             {
                 var previous = _activeUIDocument;
@@ -23,7 +29,11 @@ namespace Autodesk.Revit.UI
         private readonly Autodesk.Revit.ApplicationServices.Application _application;
 
         public UIApplication() { }
-        /// <summary>A session of the application, with no active document.</summary>
+
+        /// <summary>Opens the file (or finds it open) and makes it the active document.</summary>
+        public UIDocument OpenAndActivateDocument(string fileName) =>
+            ActiveUIDocument = new UIDocument((Application ?? ActiveUIDocument.Document.Application).OpenDocumentFile(fileName));
+        /// <summary>A session of the application, its open document active.</summary>
         public UIApplication(Autodesk.Revit.ApplicationServices.Application application) { _application = application; }
 
         public event System.EventHandler<Events.IdlingEventArgs> Idling;

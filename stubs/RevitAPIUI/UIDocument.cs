@@ -8,9 +8,13 @@ namespace Autodesk.Revit.UI
     {
         public UIDocument(Document document) { Document = document; }
 
+        /// <summary>The type whose placement was last asked for; the user places it after the command.</summary>
+        public ElementType PostedElementTypePlacement { get; private set; }
+        public void PostRequestForElementTypePlacement(ElementType elementType) => PostedElementTypePlacement = elementType;
+
         public Document Document { get; }
         /// <summary>The user's selection in the document: every UIDocument of one document shares it.</summary>
-        public Selection.Selection Selection => Selections.GetValue(Document, _ => new Selection.Selection());
+        public Selection.Selection Selection => Selections.GetValue(Document, d => new Selection.Selection { Document = d });
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection> Selections =
             new System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection>();
         /// <summary>The view the document shows: the same as Document.ActiveView.</summary>

@@ -186,7 +186,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
         /// </summary>
         /// <param name="element"></param>
         /// <param name="point"></param>
-        public static Element SplitElement(Element element, XYZ point)
+        public static Element SplitElement(this Element element, XYZ point)
         {
             try
             {

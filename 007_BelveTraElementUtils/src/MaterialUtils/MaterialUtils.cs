@@ -105,7 +105,7 @@ namespace BelveTra.ElementUtils.MaterialUtils
 
         #endregion 
 
-        public static bool IsMaterialsEqual(Material material1, Material material2)
+        public static bool IsMaterialsEqual(this Material material1, Material material2)
         {
             if (material1 == null && material2 == null) return true;
             else if (material1 == null || material2 == null) return false;

@@ -276,7 +276,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         /// </summary>
         /// <param name="part"></param>
         /// <returns></returns>
-        public static Element GetPartsHost(Part part)
+        public static Element GetPartsHost(this Part part)
         {
             Element result = null;
 
@@ -300,7 +300,7 @@ namespace BelveTra.ElementUtils.PartUtilities
 
         #endregion
 
-        public static bool IsPartSplitted(Part part)
+        public static bool IsPartSplitted(this Part part)
         {
             try
             {
@@ -399,7 +399,7 @@ namespace BelveTra.ElementUtils.PartUtilities
             return ParameterUtilsAc.SetParameterValue(x, BuiltInParameter.DPART_EXCLUDED, hide);
         }
 
-        public static bool IsPartExcluded(Part part)
+        public static bool IsPartExcluded(this Part part)
         {
             return ParameterUtilsAc.GetParameterValueAsBooleanNotNullable(part, BuiltInParameter.DPART_EXCLUDED);
         }
@@ -474,7 +474,7 @@ namespace BelveTra.ElementUtils.PartUtilities
             return ParameterUtilsAc.GetParameterValueAsElementId(part, BuiltInParameter.DPART_MATERIAL_ID_PARAM);
         }
 
-        public static Material GetPartMaterial(Part part)
+        public static Material GetPartMaterial(this Part part)
         {
             Material result = null;
 

@@ -19,9 +19,9 @@ namespace BelveTra.Revit.Extentions.CalculateValue
         private readonly List<List<object>> _values;
         private readonly StorageType _storageType;
 
-        public CalculateValue(Dictionary<string, object> parameters, List<List<object>> values, StorageType storageType)
+        public CalculateValue(IEnumerable<KeyValuePair<string, object>> parameters, List<List<object>> values, StorageType storageType)
         {
-            _names = parameters.Keys.ToList();
+            _names = parameters.Select(p => p.Key).ToList();
             _values = values;
             _storageType = storageType;
             Controls.Add(TextBoxParametersCalculateFormula);

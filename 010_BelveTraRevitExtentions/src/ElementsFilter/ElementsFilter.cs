@@ -9,6 +9,7 @@ using Autodesk.Revit.DB;
 using BelveTra.ElementExtentions;
 using System.Windows.Forms;
 using Ac.Mui;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.Extentions.ElementsFilter
 {

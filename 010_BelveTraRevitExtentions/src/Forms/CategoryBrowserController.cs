@@ -11,6 +11,8 @@ namespace BelveTra.Revit.Extentions.Forms
 	using System.Windows.Forms;
 	using Ac.Mui;
 	using BelveTra.ElementUtils;
+	using CreateElementUtils = BelveTra.ElementUtils.CreateElementUtils;
+	using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 	using BelveTra.Geometry;
 	using BelveTra.Revit.UnitUtilities;
 	using BelveTra.Utilities;

@@ -73,5 +73,11 @@ namespace BelveTra.Revit.Extentions.Utilities
 
             return BelveTra.Utilities.SerializationUtils.Serializer.SerializeXmlToString(oSerializationObject, xmlSerializer);
         }
+
+        /// <summary>Reads an object of the type back from the XML text that SerializeXml made.</summary>
+        public static object DeserializeXml(string s, System.Type oSerializationClass, bool checkForCanDeserialize = true)
+        {
+            return BelveTra.Utilities.SerializationUtils.Serializer.DeserializeXml(s, oSerializationClass, checkForCanDeserialize);
+        }
     }
 }

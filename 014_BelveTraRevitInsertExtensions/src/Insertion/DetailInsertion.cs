@@ -65,8 +65,8 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                                               T insertionLocation,
                                               Face face,
                                               Line faceSearchingLine,
-                                              Element connectedElement,
-                                              Location? locationDeterminedFromSearchDirection,
+                                              Element connectedElement = null,
+                                              Location? locationDeterminedFromSearchDirection = null,
                                               DetailsHostEndPointConnectionData hostConnectionData = null)
         {
             try
@@ -582,7 +582,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
         /// <param name="insertionLine"></param>
         /// <param name="face"></param>
         /// <param name="faceSearchingLine"></param>
-        public override void SetInsertedDetail(Element detail, ElementHost host, SDRule rule, Line insertionLine, Face face, Line faceSearchingLine, Element connectedElement, Location? locationDeterminedFromSearchDirection, DetailsHostEndPointConnectionData hostConnectionData = null)
+        public override void SetInsertedDetail(Element detail, ElementHost host, SDRule rule, Line insertionLine, Face face, Line faceSearchingLine, Element connectedElement = null, Location? locationDeterminedFromSearchDirection = null, DetailsHostEndPointConnectionData hostConnectionData = null)
         {
             base.SetInsertedDetail(detail, host, rule, insertionLine, face, faceSearchingLine, connectedElement, locationDeterminedFromSearchDirection, hostConnectionData);
             // The cut runs after the base call, so join and parameter writes are done before the

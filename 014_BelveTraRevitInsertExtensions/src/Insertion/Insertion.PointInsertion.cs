@@ -18,6 +18,7 @@ using BelveTra.Revit.InsertExtensions.Model.Base;
 using BelveTra.Revit.InsertExtensions.Model.Connection;
 using BelveTra.Revit.InsertExtensions.Model.DTOs;
 using BelveTra.Revit.InsertExtensions.Intersections.Validators;
+using Location = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Location;
 
 namespace BelveTra.Revit.InsertExtensions.Insertion
 {
@@ -65,8 +66,8 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
         /// ConnectToElement?.ConnectTo and HostConnectionEndData from this instance are passed to
         /// the base instead.
         /// </summary>
-        public override void SetInsertedDetail(Element detail, ElementHost host, SDRule rule, XYZ insertionPoint, Face face, Line faceSearchingLine, Element connectedElement, 
-            Location? locationDeterminedFromSearchDirection, DetailsHostEndPointConnectionData hostConnectionData = null)
+        public override void SetInsertedDetail(Element detail, ElementHost host, SDRule rule, XYZ insertionPoint, Face face, Line faceSearchingLine, Element connectedElement = null, 
+            Location? locationDeterminedFromSearchDirection = null, DetailsHostEndPointConnectionData hostConnectionData = null)
         {
             base.SetInsertedDetail(detail, host, rule, insertionPoint, face, faceSearchingLine, ConnectToElement?.ConnectTo, 
                 locationDeterminedFromSearchDirection, HostConnectionEndData);

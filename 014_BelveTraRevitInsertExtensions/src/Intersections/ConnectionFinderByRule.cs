@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
-using BelveTra.Geometry.Models;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using BelveTra.Revit.InsertExtensions.Common;
@@ -15,7 +14,6 @@ using BelveTra.Revit.InsertExtensions.Model.DataObjects;
 using BelveTra.Revit.InsertExtensions.Model.Hosts;
 using BelveTra.CollectionExtensions;
 using BelveTra.Utilities;
-using BelveTra.Geometry.ExtendableCurves.Line;
 using BelveTra.ElementUtils.MaterialUtils;
 using BelveTra.ElementUtils.PartUtilities;
 using System.Linq;
@@ -383,7 +381,7 @@ namespace BelveTra.Revit.InsertExtensions.Intersections {
 		}
 
 		private IEnumerable<Element> GetAroundElements(ConnTypeSettings settings) {
-			var result = _elementHost.GetAroundElements(settings.Category, settings.MaximalSearchingDistance).GetAroundElements(_elementHost.Element.Document, settings);
+			var result = IntersectionsFinder.GetAroundElements(_elementHost.GetAroundElements(settings.Category, settings.MaximalSearchingDistance), _elementHost.Element.Document, settings);
 			// For parts, the main element and every neighbour are cast to Part. Split or excluded
 			// parts, and parts of another material, are dropped.
 			if(settings.Category == BuiltInCategory.OST_Parts) {

@@ -19,6 +19,7 @@ using BelveTra.Revit.InsertExtensions.Model.Connection;
 using BelveTra.Revit.InsertExtensions.Model.DataObjects;
 using BelveTra.Revit.InsertExtensions.Model.DTOs;
 using BelveTra.Revit.InsertExtensions.Model.Interfaces;
+using Location = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Location;
 
 namespace BelveTra.Revit.InsertExtensions.Model
 {

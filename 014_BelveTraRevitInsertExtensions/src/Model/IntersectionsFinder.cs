@@ -13,7 +13,6 @@ using BelveTra.Revit.InsertExtensions.Model.DTOs;
 using BelveTra.Revit.InsertExtensions.Model.Hosts;
 using BelveTra.Revit.InsertExtensions.Model.Interfaces;
 using BelveTra.Revit.InsertExtensions.Searching.ElementSearchers;
-using BelveTra.Revit.InsertExtensions.Searching.Filter;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
@@ -346,8 +345,9 @@ namespace BelveTra.Revit.InsertExtensions.Model
                 // The found line must lie between the host's left and right planes, so
                 // side-by-side elements outside the host width are rejected.
                 SixBoundingPlanes hostBoundingPlanes = _elementHost.GetBoundingPlanes();
+                bool plus = false;
                 bool isPointBetweenOpFoundLineBounds = new TwoBoundingPlanes(hostBoundingPlanes.Left, hostBoundingPlanes.Right)
-                    .IsLineBetweenBounds(transformedTuple.Item2, out bool plus, false);
+                    .IsLineBetweenBounds(transformedTuple.Item2, ref plus, false);
                 if (!isPointBetweenOpFoundLineBounds)
                 {
                     continue;

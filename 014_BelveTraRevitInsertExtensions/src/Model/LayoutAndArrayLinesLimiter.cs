@@ -79,7 +79,7 @@ namespace BelveTra.Revit.InsertExtensions.Model
                         // A beam-to-column lined connection whose rule sets an X-axis layout
                         // direction keeps the layout orientation even at end 0.
                         var beamAndRule = connection.ConnectionType == ConnectionDirection.StructuralFramingToStructuralColumnLined
-                            && _rule.XAxis.LayoutDirection != ArrayLengthDirection.None;
+                            && _rule.XAxis.LayoutDirection != LayoutDirection.None;
 
                         if (connection.ConnectedEndIndex == 0 && !beamAndRule)
                             resultLayout = LineUtils.ReverseLine(resultLayout);

@@ -3,7 +3,7 @@ using BelveTra.ElementUtils.GeometryUtils;
 using BelveTra.Geometry;
 using BelveTra.MepUtils;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs.DetailSettings;
+using static BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs.DetailSettings;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingDimensioning.Common.Executors;
+using BelveTra.Revit.FramingDimensioning.Plugin;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
 using Ac.Mui;

@@ -48,6 +48,14 @@ namespace BelveTra.Revit.WPFStyles.ObservableCollections
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
+        /// <summary>
+        /// Tells the bound views to read the whole collection again.
+        /// </summary>
+        public void TriggerCollectionChangedEvent()
+        {
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);

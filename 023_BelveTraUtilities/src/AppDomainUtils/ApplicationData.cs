@@ -19,6 +19,11 @@ namespace BelveTra.Utilities.AppDomainUtils
         /// <param name="FileName"></param>
         /// <param name="DeleteIfExist"></param>
         /// <returns></returns>
+        public static string GetFileName(string FileName)
+        {
+            return GetFileName(FileName, FileExistsAction.None);
+        }
+
         public static string GetFileName(string FileName, bool DeleteIfExist)
         {
             // Maps the flag onto the enum overload, so false means an existing file is left in
@@ -219,6 +224,16 @@ namespace BelveTra.Utilities.AppDomainUtils
                             path = Path.Combine(finalPath, n);
                             index3++;
                         } while (File.Exists(path));
+                        break;
+                    case FileExistsAction.RenameWithSuffix:
+                        int index4 = 1;
+                        string renamed;
+                        do
+                        {
+                            renamed = Path.Combine(finalPath, Path.GetFileNameWithoutExtension(FileName) + index4 + Path.GetExtension(FileName));
+                            index4++;
+                        } while (File.Exists(renamed));
+                        File.Move(path, renamed);
                         break;
                 }
             }
@@ -629,7 +644,23 @@ namespace BelveTra.Utilities.AppDomainUtils
             /// <summary>
             /// The same as AddIndex
             /// </summary>
-            AddNumberToEnd = AddIndex
+            AddNumberToEnd = AddIndex,
+
+            /// <summary>
+            /// The existing file is renamed with the first free sequential number, so the name is free
+            /// </summary>
+            RenameWithSuffix = 4,
+
+            /// <summary>
+            /// The same as None: an existing file is kept
+            /// </summary>
+            Skip = None,
+            DoNothing = None,
+
+            /// <summary>
+            /// The same as Delete: the existing file is replaced
+            /// </summary>
+            Overwrite = Delete
         }
 
         /// <summary>

@@ -70,6 +70,16 @@ namespace Autodesk.Revit.Creation
 
         public Autodesk.Revit.DB.Mechanical.Space NewSpace(Level level, Phase phase, UV point) => NewSpace(level, point);
 
+        /// <summary>An area boundary line of the plan's area scheme, drawn on the sketch plane.</summary>
+        public ModelCurve NewAreaBoundaryLine(SketchPlane sketchPlane, Curve geometryCurve, ViewPlan areaView)
+        {
+            ModelCurve line = NewModelCurve(geometryCurve, sketchPlane);
+            line.Category = Category.GetCategory(_document, BuiltInCategory.OST_AreaSchemeLines);
+            return line;
+        }
+
+        public Autodesk.Revit.DB.Mechanical.Zone NewZone(Level level, Phase phase) => new Autodesk.Revit.DB.Mechanical.Zone(_document) { LevelId = level?.Id ?? ElementId.InvalidElementId };
+
         /// <summary>A view-specific instance (annotation, detail item) owned by the view.</summary>
         public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView) => symbol is AnnotationSymbolType ast ? new AnnotationSymbol(_document, ast, origin, specView) :
             new FamilyInstance(_document, symbol, new LocationPoint(origin), null, null, StructuralType.NonStructural) { OwnerViewId = specView.Id };
@@ -80,6 +90,21 @@ namespace Autodesk.Revit.Creation
         /// <summary>Face-based instances: hosted by the element of the referenced face, at the point or along the line.</summary>
         public FamilyInstance NewFamilyInstance(Reference reference, XYZ location, XYZ referenceDirection, FamilySymbol symbol) =>
             new FamilyInstance(_document, symbol, new LocationPoint(location), null, _document.GetElement(reference.ElementId), StructuralType.NonStructural);
+
+        /// <summary>Face-based instances on a face: hosted by the face's element, X along the reference direction
+        /// (or the line), Z along the face normal.</summary>
+        public FamilyInstance NewFamilyInstance(Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
+        {
+            var host = face.Reference == null ? null : _document.GetElement(face.Reference.ElementId);
+            var instance = new FamilyInstance(_document, symbol, new LocationPoint(location), null, host, StructuralType.NonStructural);
+            var z = face.ComputeNormal(face.Project(location)?.UVPoint ?? new UV(0, 0)).Normalize();
+            var x = referenceDirection.Normalize();
+            instance.Transform = new Transform(Transform.Identity) { BasisX = x, BasisY = z.CrossProduct(x).Normalize(), BasisZ = z };
+            return instance;
+        }
+
+        public FamilyInstance NewFamilyInstance(Face face, Line position, FamilySymbol symbol) =>
+            new FamilyInstance(_document, symbol, new LocationCurve(position), null, face.Reference == null ? null : _document.GetElement(face.Reference.ElementId), StructuralType.NonStructural);
 
         public FamilyInstance NewFamilyInstance(Reference reference, Line position, FamilySymbol symbol) =>
             new FamilyInstance(_document, symbol, new LocationCurve(position), null, _document.GetElement(reference.ElementId), StructuralType.NonStructural);
@@ -104,6 +129,8 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve) =>
             NewFitting(RoutingPreferenceRuleGroupType.Junctions, PartType.Tee, connector);
 
+        private const double UnionLength = 0.001;
+
         private FamilyInstance NewFitting(RoutingPreferenceRuleGroupType group, PartType partType, params Connector[] connectors)
         {
             var type = _document.GetElement(connectors[0].Owner.GetTypeId()) as MEPCurveType;
@@ -114,6 +141,8 @@ namespace Autodesk.Revit.Creation
             foreach (var c in connectors)
             {
                 var frame = new Transform(c.CoordinateSystem) { BasisY = c.CoordinateSystem.BasisY.Negate(), BasisZ = c.CoordinateSystem.BasisZ.Negate() };
+                // A union has a length of its own: its two ends lie half of it back on either side of the cut.
+                if (partType == PartType.Union) frame.Origin = c.Origin - c.CoordinateSystem.BasisZ * (UnionLength / 2);
                 var own = fitting.MEPModel.ConnectorManager.Add(ConnectorType.End, () => frame);
                 own.Shape = c.Shape;
                 own.Radius = c.Radius;

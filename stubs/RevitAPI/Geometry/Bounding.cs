@@ -39,6 +39,14 @@ namespace Autodesk.Revit.DB
             MaximumPoint = new XYZ(Math.Max(MaximumPoint.X, point.X), Math.Max(MaximumPoint.Y, point.Y), Math.Max(MaximumPoint.Z, point.Z));
         }
 
+        /// <summary>Scales the box about its center.</summary>
+        public void Scale(double scale)
+        {
+            var center = (MinimumPoint + MaximumPoint) / 2;
+            MinimumPoint = center + (MinimumPoint - center) * scale;
+            MaximumPoint = center + (MaximumPoint - center) * scale;
+        }
+
         public bool Contains(XYZ point, double tolerance) =>
             point.X >= MinimumPoint.X - tolerance && point.X <= MaximumPoint.X + tolerance &&
             point.Y >= MinimumPoint.Y - tolerance && point.Y <= MaximumPoint.Y + tolerance &&

@@ -110,4 +110,14 @@ namespace Autodesk.Revit.DB
         public void Clear() => _items.Clear();
         public IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
+
+    public class CurveArrArray : IEnumerable
+    {
+        private readonly List<CurveArray> _items = new List<CurveArray>();
+        public int Size => _items.Count;
+        public bool IsEmpty => _items.Count == 0;
+        public CurveArray get_Item(int index) => _items[index];
+        public void Append(CurveArray item) => _items.Add(item);
+        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+    }
 }

@@ -28,7 +28,7 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => _items.ToList().GetEnumerator();
     }
 
-    public class Connector
+    public partial class Connector
     {
         private readonly Func<Transform> _coordinateSystem;
         private readonly List<Connector> _refs = new List<Connector>();

@@ -151,7 +151,39 @@ namespace Autodesk.Revit.DB
             return new Transform(Transform.Identity) { Origin = curve.GetEndPoint(end), BasisX = x, BasisY = outward.CrossProduct(x), BasisZ = outward };
         }
 
-        public ConnectorManager ConnectorManager { get; }
+        /// <summary>
+        /// A straight run's solid: a box along its location line, as wide and high as its diameter
+        /// (or its width and height); the given geometry when it has some, none while it is unsized.
+        /// </summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var end = ConnectorManager.Lookup(0);
+            double width = end.Radius > 0 ? end.Radius * 2 : end.Width, height = end.Radius > 0 ? end.Radius * 2 : end.Height;
+            if (GeometryObjects.Count > 0 || !(((LocationCurve)Location).Curve is Line line) || width <= 0 || height <= 0) return base.get_Geometry(options);
+            var x = (Math.Abs(line.Direction.Z) < 0.9 ? XYZ.BasisZ : XYZ.BasisX).CrossProduct(line.Direction).Normalize() * (width / 2);
+            var y = line.Direction.CrossProduct(x).Normalize() * (height / 2);
+            var s = line.GetEndPoint(0);
+            var profile = CurveLoop.Create(new List<Curve> { Line.CreateBound(s - x - y, s + x - y), Line.CreateBound(s + x - y, s + x + y), Line.CreateBound(s + x + y, s - x + y), Line.CreateBound(s - x + y, s - x - y) });
+            var solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { profile }, line.Direction, line.Length);
+            return new GeometryElement(new GeometryObject[] { solid }).WithReferences(this, options);
+        }
+
+        /// <summary>A copy has connectors of its own, sized as these, on its own ends.</summary>
+        internal override Element CopyInDocument(Document destination = null)
+        {
+            var copy = (MEPCurve)base.CopyInDocument(destination);
+            copy.ConnectorManager = new ConnectorManager(copy);
+            for (int end = 0; end < 2; end++)
+            {
+                int e = end;
+                var from = ConnectorManager.Lookup(end);
+                var to = copy.ConnectorManager.Add(ConnectorType.End, () => copy.EndFrame(e));
+                to.Shape = from.Shape; to.Radius = from.Radius; to.Width = from.Width; to.Height = from.Height;
+            }
+            return copy;
+        }
+
+        public ConnectorManager ConnectorManager { get; private set; }
         public MEPSystem MEPSystem { get; internal set; }
         public Level ReferenceLevel { get => Document.GetElement(LevelId) as Level; set => LevelId = value.Id; }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Application;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
 using BelveTra.Revit.FramingDimensioning.Common.Executors;
@@ -14,6 +15,8 @@ using BelveTra.Revit.FramingDimensioning.Plugin;
 using BelveTra.Revit.FramingDimensioning.Plugin.Applications;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
+using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Tests.FramingDimensioning;
 using BelveTra.WorkshopDrawings.TextNote;
 using Xunit;
@@ -32,7 +35,9 @@ namespace BelveTra.Tests.FramingDimensioningPlugin
 
         public SmartDimensionsStartsTests()
         {
-            // The configurations and settings of the starts live in a folder of their own; messages are recorded.
+            // The configurations and settings of the starts live in a folder of their own, as the user chose it in
+            // ConfigurePaths; messages are recorded.
+            new ConfigurationPathConfig { Personal = true, PersonalPath = _folder }.Persist(_folder);
             ItemsProviderFactory.ExternalItemsProviderFactory = a => new ItemsProvider(a, _folder, _folder) { Messenger = _messenger };
         }
 
@@ -171,6 +176,50 @@ namespace BelveTra.Tests.FramingDimensioningPlugin
             Assert.Equal(new[] { "1", "2", "2", "2", "3", "4", "4", "4", "5", "5", "6" }, actions.Select(a => a.Group));
             Assert.Equal(actions.Count - 1, withoutLocations.Count);
             Assert.Equal("Dimensions the elements of the active view by a configuration.", actions[1].CustomTooltip.LongTooltip);
+        }
+
+        [Fact]
+        public void TheDialogOfDimensionElementsOffersTheStoredConfigurationsTheLastUsedFirst()
+        {
+            var items = ItemsProviderFactory.Create(Session());
+            SmartDimensionConfigurationRepository.GetRepository(_model.Doc, items.ConfigurationsLocationProvider.Provide())
+                .Save(new DefaultMeasureConfigurationFactory().Create("Walls"));
+            items.AppSettingsRepository.Save(new AppSettings { LastUsedConfigurationName = "Walls" });
+
+            var viewModel = new ConfigurationSelectionMainViewModel(items.AvailableConfigurationRepository, null, items.LastConfigProvider);
+            bool? closedWith = null;
+            viewModel.Close += result => closedWith = result;
+
+            Assert.Equal(new[] { "Default Configuration", "Walls" }, viewModel.Configurations.OrderBy(n => n));
+            Assert.Equal("Walls", viewModel.SelectedConfiguration);
+            viewModel.OkCommand.Execute(null);
+            Assert.True(closedWith);
+        }
+
+        [Fact]
+        public void LocationsSavedInTheLocationsDialogAreWhereTheConfigurationsAreRead()
+        {
+            var paths = ItemsProviderFactory.Create(Session()).ConfigurationPathsProvider.Provide();
+            string shared = Directory.CreateDirectory(Path.Combine(_folder, "shared")).FullName;
+
+            paths.SetAllPathToFalse();
+            paths.Shared = true;
+            paths.SharedPath = shared;
+            paths.Save.Execute(null);
+
+            Assert.StartsWith(shared, ItemsProviderFactory.Create(Session()).ConfigurationsLocationProvider.Provide());
+        }
+
+        [Fact]
+        public void TheElementRuleSavedInItsWindowIsTheRuleOfDimensionElement()
+        {
+            var viewModel = new DimensionConfigurationMainViewModelProvider(ItemsProviderFactory.Create(Session())).Provide();
+            viewModel.Load();
+
+            viewModel.DimensionConfigurationViewModel.Rule.BaseOffset = 3;
+            viewModel.SaveCommand.Execute(null);
+
+            Assert.Equal(3, ItemsProviderFactory.Create(Session()).ElementMeasureConfigProvider.Provide().BaseOffset);
         }
     }
 }

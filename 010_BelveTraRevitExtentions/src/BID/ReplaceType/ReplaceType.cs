@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Ac.Mui;
 using System;
 using BelveTra.ElementUtils.SelectionFilter;
+using FamilyInstanceFilter = BelveTra.ElementUtils.SelectionFilter.FamilyInstanceFilter;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Utilities.AppDomainUtils;

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 
 using BelveTra.Utilities;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormInfoPersistance
 {

@@ -237,7 +237,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.Forms
                 {
                     if (CanShowForm)
                     {
-                        formBidData.Show(new Common.Controls.Modify2.Controllers.ModifyModlessFormControls.FormWrapper());
+                        formBidData.Show(new BelveTra.Revit.Extentions.Utilities.FormWrapper());
                         RegisterUpdaterForManageBidDataModlessForm();
                     }
                 }

@@ -443,7 +443,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             // Reloaded before the dialog, which edits these same objects.
             _controler.GetFilter(out _filter, out _filterSelected);
 
-            FormConfgirueFilter f = new FormConfgirueFilter(_filter, _filterSelected, ((Button)sender).Text);
+            FormConfgirueFilterModify2 f = new FormConfgirueFilterModify2(_filter, _filterSelected, ((Button)sender).Text);
             f.ShowDialog();
 
             if (f.DialogResult == DialogResult.OK)
@@ -1750,7 +1750,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             }
 
 
-            FormConfgirueFilter f = new FormConfgirueFilter(filter, filterSelected, Ac.Mui.Localization.GetString("message052"));
+            FormConfgirueFilterModify2 f = new FormConfgirueFilterModify2(filter, filterSelected, Ac.Mui.Localization.GetString("message052"));
             f.ShowDialog();
 
             if (f.DialogResult == DialogResult.OK)

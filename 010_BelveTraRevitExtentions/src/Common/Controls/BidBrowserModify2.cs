@@ -18,6 +18,7 @@ using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers;
 using BelveTra.Revit.Extentions.Common.Controls;
 
 using BelveTra.ElementExtentions;
+using BelveTra.Revit.WPFStyles;
 using BelveTra.ElementExtentions.StorageClasses;
 using BelveTra.ElementUtils;
 
@@ -2847,7 +2848,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 RowIndex = -1;
             }
 
-            BelveTra.Revit.Extentions.Forms.FormConfgirueFilter sortForm = new BelveTra.Revit.Extentions.Forms.FormConfgirueFilter(filter, filterSelected, Localization.GetString("message052"));
+            BelveTra.Revit.Extentions.Forms.FormConfgirueFilterModify2 sortForm = new BelveTra.Revit.Extentions.Forms.FormConfgirueFilterModify2(filter, filterSelected, Localization.GetString("message052"));
             sortForm.ShowDialog();
 
             if (sortForm.DialogResult == DialogResult.OK)
@@ -3699,7 +3700,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// DataRowComparer, which compares column values, so every row equal in all values to a
         /// selected one is reselected.
         /// </summary>
-        public static void IfColumnSortedBeforeChange(DataGridView dataGridView, out string sort, out List<Tuple<DataRow, string>> selectedPrior)
+        public static bool IfColumnSortedBeforeChange(DataGridView dataGridView, out string sort, out List<Tuple<DataRow, string>> selectedPrior)
         {
             sort = "";
             selectedPrior = new List<Tuple<DataRow, string>>();
@@ -3732,6 +3733,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             }
             catch
             { }
+            return sort != "";
         }
 
         /// <summary>

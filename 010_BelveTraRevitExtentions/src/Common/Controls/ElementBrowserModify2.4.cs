@@ -13,6 +13,7 @@ using BelveTra.Common.Excecutors.AppDomainBasedStatic;
 using BelveTra.ElementUtils;
 using BelveTra.Utilities.DataGridViewUtils;
 using BelveTra.Utilities;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Data;

@@ -22,6 +22,7 @@ using Application = System.Windows.Forms.Application;
 namespace BelveTra.Revit.Extentions.Common.Controls
 {
     using BelveTra.Common.Excecutors;
+    using AppDomainBasedStatic = BelveTra.Common.Excecutors.AppDomainBasedStatic;
     using BelveTra.ElementExtentions;
     using BelveTra.Revit.Extentions.BID;
     using BelveTra.Revit.Extentions.Common.Controls.DataReader;

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Ac.Mui;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementExtentions;
+using BelveTra.Revit.WPFStyles;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.Extentions.CalculateValue;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;

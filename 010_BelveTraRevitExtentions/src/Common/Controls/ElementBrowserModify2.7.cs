@@ -511,7 +511,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             }
         }
 
-        public void RefreshDataLIGHT(string parameterName, List<string> parameterNames = null, bool regenerate = true, bool resetFilter = true, bool getParameterFromType = false)
+        public void RefreshDataLIGHT(string parameterName, List<string> parameterNames = null, bool regenerate = true, bool resetFilter = true, bool getParameterFromType = false, bool letUpdateCategoryComboBoxWithList = false, bool restoreCategory = true)
         {
             try
             {

@@ -6,7 +6,8 @@ using System.Data;
 using Autodesk.Revit.DB;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
-using Tallenex.ProgressBar;
+using Ac.ProgressBar;
+using Ac.Mui;
 using BelveTra.Revit.UnitUtilities;
 
 namespace BelveTra.Revit.Extentions.Common.Controls

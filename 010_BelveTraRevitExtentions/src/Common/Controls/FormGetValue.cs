@@ -6,13 +6,15 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 {
     /// <summary>
     /// Asks for one value as text; numbers must parse as the value type before OK closes the
-    /// dialog. The entered text is handed back in ReturnValue.
+    /// dialog. The entered text is handed back in ReturnValue, the value of the value type in
+    /// ReturnValueObject.
     /// </summary>
     public class FormGetValue : Form
     {
         public TextBox TexBoxValue = new TextBox { Dock = DockStyle.Top };
         public Label labelValue = new Label { Dock = DockStyle.Top, AutoSize = false, Height = 20 };
         public string ReturnValue = "";
+        public object ReturnValueObject;
         private readonly Type _valueType;
 
         public FormGetValue(string formCaption, Type valueType, string labelCaption = "")
@@ -46,13 +48,26 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         {
             string text = TexBoxValue.Text;
             bool valid = true;
+            object value = text;
             if (_valueType == typeof(double))
-                valid = double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out _);
+            {
+                valid = double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out double d);
+                value = d;
+            }
             else if (_valueType == typeof(int) || _valueType == typeof(short))
-                valid = int.TryParse(text, out _);
+            {
+                valid = int.TryParse(text, out int i);
+                value = i;
+            }
+            else if (_valueType == typeof(bool))
+            {
+                valid = bool.TryParse(text, out bool b) || text == "1" || text == "0";
+                value = b || text == "1";
+            }
             if (!valid)
                 return;
             ReturnValue = text;
+            ReturnValueObject = value;
             DialogResult = DialogResult.OK;
             Close();
         }

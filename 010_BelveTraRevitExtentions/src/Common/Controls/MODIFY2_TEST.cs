@@ -22,6 +22,7 @@ using Autodesk.Revit.UI;
 using Ac.Mui;
 using Ac.ProgressBar;
 using ElementFilter = BelveTra.Revit.Extentions.Common.Controls.DataSerializations.ElementFilter;
+using GroupUtils = BelveTra.Revit.Extentions.Common.Controls.DataSerializations.GroupUtils;
 
 namespace BelveTra.Revit.Extentions.Common.Controls
 {

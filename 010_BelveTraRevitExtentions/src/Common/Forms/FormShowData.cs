@@ -35,6 +35,11 @@ namespace BelveTra.Revit.Extentions.Common.Forms
 
         private readonly double _selectedRowIndex = -1;
 
+        /// <summary>True once the form is shown; selection events raised while it fills are ignored by callers.</summary>
+        public bool _isLoded;
+        /// <summary>The tables shown together, by group; the grid shows their rows one after another.</summary>
+        public System.Collections.Generic.Dictionary<string, DataTable> _groupedTabels;
+
         protected FormShowData()
         {
             dataGrid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, ReadOnly = true };
@@ -118,8 +123,42 @@ namespace BelveTra.Revit.Extentions.Common.Forms
             SetStatisticsEvent?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Shows the rows of all grouped tables (of one layout) in one grid.
+        /// </summary>
+        public FormShowData(System.Collections.Generic.Dictionary<string, DataTable> groupedTables, string caption, DataGridViewSelectionMode selectionMode,
+            bool[] columnsVisible, int[] columnsWidth, string[] columnsHeader, bool fillLastColumn) : this()
+        {
+            _groupedTabels = groupedTables;
+            Text = caption;
+            dataGrid.SelectionMode = selectionMode;
+            DataTable all = null;
+            foreach (DataTable table in groupedTables.Values)
+            {
+                if (table == null) continue;
+                if (all == null) all = table.Clone();
+                foreach (DataRow row in table.Rows) all.ImportRow(row);
+            }
+            dataGrid.DataSource = all;
+            dataGrid.DataBindingComplete += (s, e) => InitalizeDataGrid(columnsVisible, columnsWidth, columnsHeader, fillLastColumn);
+        }
+
+        /// <summary>
+        /// A typed character moves to the next row whose first shown text cell starts with it.
+        /// </summary>
+        public void dataGrid_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            foreach (DataGridViewColumn column in dataGrid.Columns)
+                if (column.Visible && column.ValueType == typeof(string))
+                {
+                    new BelveTra.Utilities.DgvUtils { KeyFieldName = column.Name }.DataGridView_SetCurrentCell(dataGrid, e);
+                    return;
+                }
+        }
+
         private void FormShowData_Shown(object sender, EventArgs e)
         {
+            _isLoded = true;
             if (SetFormLocationByMouse)
                 Location = Cursor.Position;
             int row = (int)_selectedRowIndex;

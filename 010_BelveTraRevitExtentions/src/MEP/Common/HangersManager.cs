@@ -69,7 +69,7 @@ namespace BelveTra.Revit.Extentions.MEP.Common
         }
 
         /// <summary>Keeps on the hanger the element it is attached to and how: "uniqueId;connectionType".</summary>
-        public static void AddNewAttachment(FamilyInstance hanger, Element attachedTo, string connectionType)
+        public static void AddNewAttachment(Element hanger, Element attachedTo, string connectionType)
         {
             if (hanger == null || attachedTo == null)
                 return;

@@ -6,6 +6,7 @@ using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.MepUtils;
+using BelveTra.MepUtils.MepExtensionMethods;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.Revit.Extentions.Utilities.InterferenceCheck.Controllers;
 using BelveTra.Revit.Extentions.Utilities.InterferenceCheck.Enums;

@@ -1,3 +1,4 @@
+using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Base;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.BaseUI;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses

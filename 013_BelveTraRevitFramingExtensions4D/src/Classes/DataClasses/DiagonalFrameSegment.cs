@@ -2,11 +2,9 @@ using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace;
 using Autodesk.Revit.DB;
-using BelveTra.Revit.Extentions.Extensions;
 using BelveTra.Geometry.Extensions;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.EC;
 using BelveTra.Revit.Extentions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses

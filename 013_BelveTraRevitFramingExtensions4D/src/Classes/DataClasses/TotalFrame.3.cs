@@ -9,7 +9,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical;
 using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using eG = BelveTra.Revit.FramingExtensions4D.Classes.Utils.ProfileExtentions.EdgeGetters;
 
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses

@@ -1,37 +1,16 @@
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
-using BelveTra.Revit.FramingIntegration;
-using BelveTra.Revit.FramingExtensions4D.Classes.Plate.Utilities;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
-using BelveTra.Revit.FramingExtensions4D.Data.FramingExtensions4D.Model.Entities;
-using BelveTra.Revit.FramingExtensions4D.Repository.DAO;
-using BelveTra.Revit.FramingExtensions.Interfaces.ETransmit;
-using BelveTra.Revit.FramingExtensions4D.Database.Databit;
-using BelveTra.Revit.FramingExtensions4D.Classes.CCC.Model;
 using BelveTra.Revit.WPFStyles;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.StudSpacing;
-using BelveTra.Revit.FramingExtensions4D.Db.FramingExtensions4D.Model.Entities;
-using BelveTra.Revit.FramingExtensions4D.Classes.Plate.Utilities.Old;
-using BelveTra.BimCore.Commands.ViewModel.DataClasses;
-using BelveTra.BimCore.Commands.Utilities;
-using BelveTra.Revit.SortAndCope.DataClasses.Entity;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FramingInfo;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utilities;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningConfig;
-using BelveTra.Revit.FramingExtensions.Interfaces.OpeningFrameAutomaticLayout;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utilities.FramingDimensioning;
-using BelveTra.Revit.FramingExtensions.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utilities.FramingInfo;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {

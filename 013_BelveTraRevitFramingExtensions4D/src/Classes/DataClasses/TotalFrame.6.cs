@@ -8,23 +8,14 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Comparers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Castle.Core.Internal;
 using System;
 
 using System.Collections.Generic;
 using System.Linq;
 
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.Side;
-using BelveTra.Revit.FramingExtensions4D.Classes.Extensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.RegularHorizontal;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.HeaderHorizontal;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Collection;
-using CommonCommonPromptForm.Classes.Interfaces_and_templates;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Comparers.Individual;
-using BelveTra.Revit.FramingExtensions4D.UI.Views;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Method1;
 using Autodesk.Revit.Attributes;
+using Castle.Core.Internal;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {

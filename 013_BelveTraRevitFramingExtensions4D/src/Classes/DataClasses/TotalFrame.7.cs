@@ -9,13 +9,11 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.CommonOpeningConfiguration;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.PlateModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroups;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Loggers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Utilities;
@@ -652,6 +650,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 #else
             return false;
 #endif
+        }
+
+        /// <summary>
+        /// The join block the frame's studs are placed by.
+        /// </summary>
+        public Joins.CustomFramingJoins.Model.CustomConnectionBase GetStudBlock()
+        {
+            return GetDefaultFrameInfo()?.DefaultVerticalStudsInfo?.Block;
         }
 
         public CreateBeamSettings GetCreateBeamData()

@@ -10,10 +10,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.H
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.NoggingGroups;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Services.GetFrameEdge;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.FrameCutters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate.Common;
@@ -23,7 +21,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
-using BelveTra.Revit.FramingExtensions4D.Utilities;
 using BelveTra.Utilities;
 using BelveTra.Revit.SortAndCope.Core;
 using BelveTra.Revit.SortAndCope.ExternalCommands;

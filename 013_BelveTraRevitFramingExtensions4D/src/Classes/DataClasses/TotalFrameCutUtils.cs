@@ -4,8 +4,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.FrameCutters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Model.Level2;
-using BelveTra.Revit.FramingExtensions4D.Model.Services.BracingServices;
 using BelveTra.Revit.SortAndCope.ExternalCommands;
 using BelveTra.Revit.SortAndCope.Utilities;
 using Autodesk.Revit.DB;

@@ -20,7 +20,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Peristance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities.SerializationUtils;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.ElementClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
@@ -35,8 +34,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins.Migrate.Opening;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins.Migrate.FrameJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
@@ -52,15 +49,11 @@ using BelveTra.Revit.Extentions.Calculate.Intersections;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.AdditionalVerticalBlock;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.External;
-using BelveTra.ElementExtentions.Elements.WallExtensions;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins.Controlers;
 using BelveTra.CollectionExtensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Controlers;
 using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
-using BelveTra.ElementUtils.FromUnitUtilities;
-using BelveTra.GeometryAnalyzerDependencies.WallFrameCoordinateAndVector;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {

@@ -1,3 +1,4 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.ElementUtils;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;

@@ -13,7 +13,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.CollectionExtensions;
-using static BelveTra.Revit.Extentions.RevitBuiltInParametersExtensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
 {

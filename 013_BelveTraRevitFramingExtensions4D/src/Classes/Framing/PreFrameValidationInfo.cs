@@ -3,10 +3,8 @@ using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
-using BelveTra.Revit.FramingExtensions4D.ManageLayerConfigurationsWindow;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Pribedex.Controls;
 using Parameter = BelveTra.ElementUtils.Parameter;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing

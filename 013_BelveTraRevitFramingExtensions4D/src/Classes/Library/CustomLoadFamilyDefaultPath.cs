@@ -2,7 +2,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Library
 {
     using Autodesk.Revit.ApplicationServices;
     using Autodesk.Revit.DB;
-    using BelveTra.Revit.Commands.LibraryCommands;
     using System.Collections.Generic;
     using BelveTra.Utilities.AppDomainUtils;
     using static BelveTra.Revit.FramingExtensions4D.GLOBAL_PARAMETERS;

@@ -231,9 +231,9 @@ using BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes;
                                 string.Empty);
                         }
 
-                        // Returns true only when the loader reports AlreadyLoaded; other results
+                        // Returns true only when the loader reports AlreadyExists; other results
                         // return false.
-                        return result == LoadFamilyResult.AlreadyLoaded;
+                        return result == LoadFamilyResult.AlreadyExists;
                     }
                     catch
                     {

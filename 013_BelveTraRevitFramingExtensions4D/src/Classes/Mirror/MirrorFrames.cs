@@ -10,8 +10,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mirror
         /// </summary>
         public static Result PromptToMirrorFrame(UIDocument uiDoc)
         {
+            // MyStrings (the old prompt text) is gone; an empty message makes the selection
+            // manager use its own "select wall, stud or opening" prompt. The old
+            // refreshRequired: false argument is dropped because the selection manager no longer
+            // has that parameter.
             var hosts = FramedHostObjectSelectionManager
-                .GetHostsAndFramesFromStudOrHost(uiDoc.Document, uiDoc, MyStrings.StudSelectionMessage, refreshRequired: false);
+                .GetHostsAndFramesFromStudOrHost(uiDoc.Document, uiDoc, "");
 
             MirrorFramesManager mirrorFramesManager = new MirrorFramesManager(uiDoc.Document);
             mirrorFramesManager.MirrorFrames(hosts);

@@ -1,4 +1,3 @@
-using BelveTra.Revit.Extentions.Extentions;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.Analyzers;

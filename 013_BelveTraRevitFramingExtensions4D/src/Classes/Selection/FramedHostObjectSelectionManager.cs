@@ -12,7 +12,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.GenericMo
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.MultiHostAssembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.JoinedOpenings;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection.FrameHost;

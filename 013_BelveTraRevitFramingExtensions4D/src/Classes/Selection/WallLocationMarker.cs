@@ -10,8 +10,6 @@ using BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands;
 using BelveTra.Revit.Extentions.Common;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.Services.CNC;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.SortUtilities;
 using BelveTra.Utilities;
 using BelveTra.Utilities.Comparers;
 using Autodesk.Revit.DB;

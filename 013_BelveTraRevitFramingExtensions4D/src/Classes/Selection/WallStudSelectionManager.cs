@@ -12,19 +12,11 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
-using BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.Service.TransactionTasks;
 using ElementId = Autodesk.Revit.DB.ElementId;
 using Mark = BelveTra.Revit.FramingExtensions4D.Classes.Mark.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.IgnoreSearch.HoverDatas;
 using IgnoreHoverManager =
     BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.IgnoreSearch.IgnoreHoverManager;
-using BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.Models.RawModels;
-using BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.Services;
-using BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.Service.WallRangeFromStudFramingTiltSearch;
-using BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.Models.RawModels.Enums;
-using BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.Models.WallSegments;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.WallFrameControlsInterface;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 {

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 
 using BelveTra.CollectionExtensions;
-using BelveTra.ElementExtentions.Geometry;
 using BelveTra.Geometry;
 using BelveTra.Revit.Extentions.Calculate;
 using BelveTra.Revit.Extentions.Calculate.Intersections;

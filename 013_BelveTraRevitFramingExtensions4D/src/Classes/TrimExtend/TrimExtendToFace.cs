@@ -8,14 +8,12 @@ using static BelveTra.ElementUtils.DocumentRefreshUtils;
 using static BelveTra.ElementUtils.ParameterUtilsAc;
 using static Ac.Mui.Localization;
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.Classes.Selection.SelectedElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.MultiHostCutBeamsService;
 using static BelveTra.Revit.FramingExtensions4D.Classes.Utils.FramingLocalizationUtils;
 using static BelveTra.Revit.FramingExtensions4D.Classes.Utils.FramingParameterUtils;
-using static BelveTra.Revit.FramingExtensions4D.Classes.Selection.Filters.NonFrameElements.StrFramingFilters;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
 {

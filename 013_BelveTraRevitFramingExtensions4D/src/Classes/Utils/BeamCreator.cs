@@ -25,7 +25,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
-using BelveTra.GlobalConstants;
 using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.TotalFrame;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils

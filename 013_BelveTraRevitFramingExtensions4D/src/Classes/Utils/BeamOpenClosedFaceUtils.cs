@@ -1,7 +1,7 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
-using BelveTra.CommonRepository.Dependencies;
 using BelveTra.Geometry;
 using BelveTra.Utilities;
 

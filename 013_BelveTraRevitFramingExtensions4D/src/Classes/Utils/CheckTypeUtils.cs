@@ -2,8 +2,6 @@ using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.CommonRepository.Dependencies;
-using BelveTra.CommonRepository.Dependencies.GlobalConstants;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 {

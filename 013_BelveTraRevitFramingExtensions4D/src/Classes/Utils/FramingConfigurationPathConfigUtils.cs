@@ -1,5 +1,4 @@
 using BelveTra.CommonControls.DTO;
-using BelveTra.CommonRepository.Dependencies.GlobalConstants;
 using BelveTra.Utilities;
 using BelveTra.Utilities.AppDomainUtils;
 using System;

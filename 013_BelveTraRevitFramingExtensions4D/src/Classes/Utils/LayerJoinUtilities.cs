@@ -6,7 +6,7 @@ using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
-using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 {
@@ -22,7 +22,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// </summary>
         public static bool IsTJoinAllowedWithoutSplits(ConfigurationType ct)
         {
-            return (ct == ConfigurationType.Frame || ct == ConfigurationType.WoodLog);
+            // ConfigurationType has no Frame member; the main frame configuration is Wood
+            // (see ConfigurationTypeUtils.IsMainFrame).
+            return (ct == ConfigurationType.Wood || ct == ConfigurationType.WoodLog);
         }
 
         public static bool IsTJoinAllowedWithoutSplits(Frame.Layers.FrameLayerType layerType)
@@ -96,7 +98,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     isReversed = true;
                 }
 
-                var layers = tConnectingWall.GetAllLayers();
+                var layers = HostObjectProfileUtilities.GetAllLayers(tConnectingWall);
                 if (!isReversed)
                 {
                     layers.Reverse();
@@ -170,7 +172,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     isReversed = true;
                 }
 
-                var layers = currentWall.GetAllLayers();
+                var layers = HostObjectProfileUtilities.GetAllLayers(currentWall);
                 if (!isReversed)
                 {
                     layers.Reverse();
@@ -194,7 +196,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
                     if (isEqual)
                     {
-                        var tConnectingWallLayers = tConnectingWall.GetAllLayers();
+                        var tConnectingWallLayers = HostObjectProfileUtilities.GetAllLayers(tConnectingWall);
                         for (int k = 0; k < tConnectingWallLayers.Count; k++)
                         {
                             var currentTConnectingWallLayer = tConnectingWallLayers[k];
@@ -329,7 +331,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     isReversed = true;
                 }
 
-                var layers = currentWall.GetAllLayers();
+                var layers = HostObjectProfileUtilities.GetAllLayers(currentWall);
                 if (!isReversed)
                 {
                     layers.Reverse();

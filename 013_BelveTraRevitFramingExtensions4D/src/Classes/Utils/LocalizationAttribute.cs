@@ -19,6 +19,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             _defaultValue = defaultValue;
         }
 
+        /// <summary>
+        /// The resource key of the text.
+        /// </summary>
+        public string Key => DescriptionValue;
+
         public override string Description
         {
             get

@@ -1,3 +1,4 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using System.Collections.Generic;
 

@@ -8,7 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningMode
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.CommonRepository.Dependencies.GlobalConstants;
 using System.Collections.Generic;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils

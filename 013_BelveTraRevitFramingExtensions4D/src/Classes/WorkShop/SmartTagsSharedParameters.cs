@@ -1,4 +1,5 @@
-using BelveTra.Revit.Extentions.Utilities.SharedParameters;
+using BelveTra.Revit.Extentions.Utilities;
+using Definition = BelveTra.Revit.Extentions.Utilities.SharedParameters.Definition;
 using BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.DB;
 using System;

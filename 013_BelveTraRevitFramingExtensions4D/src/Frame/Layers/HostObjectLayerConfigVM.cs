@@ -8,9 +8,6 @@ using BelveTra.CompoundStructureExtensions.Utilities;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
-using BelveTra.Revit.FramingExtensions4D.Frame.DataForWpf._3DPreview;
-using BelveTra.Revit.FramingExtensions4D.Frame.PartCsvExport;
-using BelveTra.Revit.FramingExtensions4D.Universal;
 using BelveTra.Revit.FramingExtensions4D.NewFolder;
 
 using Autodesk.Revit.DB;

@@ -1,8 +1,9 @@
 using BelveTra.CollectionExtensions;
-using BelveTra.Common.MyChecker;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.Geometry;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
@@ -21,6 +22,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Location = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Location;
 
 namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
 {

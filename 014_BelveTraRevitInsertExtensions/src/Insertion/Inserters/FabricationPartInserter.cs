@@ -7,11 +7,11 @@ using BelveTra.Revit.InsertExtensions.Insertion.Fabrication;
 using BelveTra.Revit.InsertExtensions.Model.Base;
 using BelveTra.Revit.InsertExtensions.Model.DTOs;
 using BelveTra.Revit.InsertExtensions.Model.Hosts;
-using BelveTra.Standard.Exceptions;
 using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using BelveTra.Revit.InsertExtensions.Model.Interfaces;
+using Location = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Location;
 
 namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
 {

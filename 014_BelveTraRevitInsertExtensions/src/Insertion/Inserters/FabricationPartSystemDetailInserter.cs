@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
 using BelveTra.Revit.InsertExtensions.Model.Base;
-using BelveTra.Standard.Exceptions;
 using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.InsertExtensions.Model.Base;
@@ -17,6 +18,16 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
             : base(elementHostSystem, elementHostSystem.ElementHosts.First().Element.Document, detailsLayouter)
         {
             _elementHostSystem = elementHostSystem;
+        }
+
+        /// <summary>
+        /// A line detail goes on the host that holds the line's middle.
+        /// </summary>
+        public override IEnumerable<LineDetailInsertion> InsertDetail(Line line, FamilySymbol familySymbol, IEnumerable<XYZ> faceSearchingDirections)
+        {
+            var inserter = new DetailInserter(GetElementHost(line.Evaluate(0.5, true)) ?? _elementHostSystem.ElementHosts.First(), _layouter);
+            inserter.SetRule(fx);
+            return inserter.InsertDetail(line, familySymbol, faceSearchingDirections);
         }
 
         protected override ElementHost GetElementHost(XYZ insertionPoint)

@@ -2,16 +2,15 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
-using BelveTra.Revit.InsertExtensions.Insertion.Finders;
 using BelveTra.Revit.InsertExtensions.Model.Base;
 using BelveTra.Revit.InsertExtensions.Model.Hosts;
 using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Settings.ConnectionEndsSettings;
 using BelveTra.Revit.InsertExtensions.Model;
 using BelveTra.Revit.InsertExtensions.Model.DTOs;
 using BelveTra.Revit.InsertExtensions.Model.Interfaces;
+using Location = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Location;
 
 namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
 {

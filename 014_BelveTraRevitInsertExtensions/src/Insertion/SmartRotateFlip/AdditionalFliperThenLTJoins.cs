@@ -4,7 +4,6 @@ using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using BelveTra.Revit.InsertExtensions.Common.ExtensionMethods;
-using BelveTra.Revit.InsertExtensions.Common.VectorBuilders;
 using BelveTra.Revit.InsertExtensions.Model.Base;
 using BelveTra.Revit.InsertExtensions.Model.DTOs;
 using BelveTra.Revit.InsertExtensions.Intersections;

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using BelveTra.Revit.InsertExtensions.Model.DataObjects;
 using BelveTra.Revit.InsertExtensions.Model.Base;

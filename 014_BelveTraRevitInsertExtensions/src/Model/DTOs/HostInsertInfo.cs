@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BelveTra.CollectionExtensions.ExtentionMethods;
 using BelveTra.Revit.InsertExtensions.Model.Base;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM;

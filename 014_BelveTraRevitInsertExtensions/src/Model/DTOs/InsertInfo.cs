@@ -15,8 +15,8 @@ namespace BelveTra.Revit.InsertExtensions.Model.DTOs
             PointDetailInsertion insertion,
             FaceAndTransfom insertFace, 
             XYZ insertLocation, 
-            Line faceSearchingLine,
-            Location? locationDeterminedFromSearchDirection,
+            Line faceSearchingLine = null,
+            Location? locationDeterminedFromSearchDirection = null,
             Func<FaceAndTransfom> refreshFaceCallback = null) : this()
         {
             _refreshFaceCallback = refreshFaceCallback;

@@ -1,9 +1,7 @@
 using BelveTra.CollectionExtensions;
-using BelveTra.CollectionExtensions.ExtentionMethods;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.GeometryUtils;
 using BelveTra.Geometry;
-using BelveTra.Revit.Extentions.Common.Structural;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;

@@ -1,5 +1,4 @@
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.Dimensions.Intersections;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using BelveTra.Revit.InsertExtensions.Intersections;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 using BelveTra.Utilities;
+using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
 using System.ComponentModel;
 
 namespace BelveTra.Revit.Extentions.BIDGUI.Forms.NamingConfiguration

@@ -9,7 +9,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.DataSerializations
     /// </summary>
     public static class GroupUtils
     {
-        public static BelveTra.Global.ElementFieldGroups GetAgregattedGroupsFromFields(ElementFilterSelected elementFilterSelected, BelveTra.Revit.ExcelReader.Models.ElementFilter elementFilter)
+        public static BelveTra.Global.ElementFieldGroups GetAgregattedGroupsFromFields(ElementFilterSelected elementFilterSelected, ElementFilter elementFilter)
         {
 
             // Starts with Common set, so the result always includes Common even when no field
@@ -22,10 +22,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.DataSerializations
             {
                 foreach (string selectedField in elementFilterSelected.Fields)
                 {
-                    List<BelveTra.Revit.ExcelReader.Models.Field> fields = new List<BelveTra.Revit.ExcelReader.Models.Field>();
+                    List<Field> fields = new List<Field>();
 
                     if (elementFilter.Fields != null)
-                        foreach (BelveTra.Revit.ExcelReader.Models.Field field in elementFilter.Fields)
+                        foreach (Field field in elementFilter.Fields)
                         {
                             if (field != null)
                                 if (field.mlCode != null)
@@ -47,8 +47,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.DataSerializations
                         if (fields[0].GroupCollection != null)
                             if (fields[0].GroupCollection.Count != 0)
                             {
-                                List<BelveTra.Revit.ExcelReader.Models.Group> reqGroups = new List<Revit.ExcelReader.Models.Group>();
-                                foreach (BelveTra.Revit.ExcelReader.Models.Group group in elementFilter.Groups)
+                                List<Group> reqGroups = new List<Group>();
+                                foreach (Group group in elementFilter.Groups)
                                 {
                                     if (group != null)
                                         if (group.Name != null && fields[0].GroupCollection[0] != null && group.mlCode != null)

@@ -573,7 +573,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
             ref List<Autodesk.Revit.DB.Element> elements, 
             ref System.Windows.Forms.DataGridView dg, 
             Document doc,
-            bool checkForSingleCategory = true)
+            bool checkForSingleCategory = true,
+            bool showMessageIfParameterIsNull = false)
         {
             try
             {
@@ -592,6 +593,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                     {
                         oParameter = oElement.GetParameter(parameterName);
                         elements.Add(oElement);
+                        if (oParameter == null && showMessageIfParameterIsNull)
+                            Utilities.MessageBoxUtilities.ShowMessage("messageParameterDoesNotExist", System.Windows.Forms.MessageBoxIcon.Information);
 
                         // oParameter may be null here; whether the extension handles null decides
                         // whether this throws into the catch.

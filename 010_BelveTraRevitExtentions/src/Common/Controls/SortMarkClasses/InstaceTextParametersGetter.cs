@@ -87,6 +87,58 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses
             return names.ToList();
         }
 
+        /// <summary>
+        /// The visible parameters of the category's instances (with isExtended also of their
+        /// types) whose values fit a parameter of the given storage type: the same storage, or
+        /// Integer and Double mixed (not Yes/No), by name with the parameter as value.
+        /// </summary>
+        public static List<KeyValuePair<string, object>> GetAllVisibleInstanceParametersCalculateValue(Document doc, Category category, StorageType storageType, bool isExtended)
+        {
+            var parameters = new Dictionary<string, object>();
+            if (doc == null || category == null)
+            {
+                return parameters.ToList();
+            }
+            List<Element> elements = new FilteredElementCollector(doc).OfCategoryId(category.Id).WhereElementIsNotElementType().ToElements().ToList();
+            if (isExtended)
+            {
+                elements.AddRange(elements.Select(e => doc.GetElement(e.GetTypeId())).Where(t => t != null).ToList());
+            }
+            foreach (Element element in elements)
+            {
+                foreach (Parameter parameter in element.Parameters)
+                {
+                    bool numeric = (storageType == StorageType.Integer || storageType == StorageType.Double)
+                        && (parameter.StorageType == StorageType.Integer || parameter.StorageType == StorageType.Double)
+                        && parameter.Definition.GetDataType() != SpecTypeId.Boolean.YesNo;
+                    if ((parameter.Definition as InternalDefinition)?.Visible != false && (parameter.StorageType == storageType || numeric)
+                        && !parameters.ContainsKey(parameter.Definition.Name))
+                    {
+                        parameters.Add(parameter.Definition.Name, parameter);
+                    }
+                }
+            }
+            return parameters.ToList();
+        }
+
+        public static Dictionary<string, ParameterInfo> GetAllVisibleParametersInfoForCalculateValue(Document doc, Category category, StorageType storageType, bool isExtended)
+        {
+            return GetAllVisibleInstanceParametersCalculateValue(doc, category, storageType, isExtended)
+                .ToDictionary(p => p.Key, p => new ParameterInfo((Parameter)p.Value, !(((Parameter)p.Value).Element is ElementType)));
+        }
+
+        /// <summary>
+        /// A double click in a pick list takes the clicked row.
+        /// </summary>
+        public static void FormShowData_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex >= 0 && sender is Form form)
+            {
+                form.DialogResult = DialogResult.OK;
+                form.Close();
+            }
+        }
+
         private static string Choose(List<string> names, string preferredName, string caption, int x, int y)
         {
             if (names.Count == 0)

@@ -114,7 +114,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.RuleParameters
         /// Returns the stored ValueDouble of the first matching name without reparsing ValueString;
         /// defauldValue is returned only when no name matches.
         /// </summary>
-        public double GetValueDouble1(string name, double defauldValue)
+        public double GetValueDouble1(string name, double defauldValue = 0)
         {
             double ret = defauldValue;
 

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
-using BelveTra.Geometry.CurveExtentions;
 using BelveTra.Geometry;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.AnalyticalModel;

@@ -1,4 +1,3 @@
-using BelveTra.CommonControls.Filtering.Base;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.Utilities;
 

@@ -8,7 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
-using BelveTra.Revit.FramingExtensions4D.Classes.Profile.OuterClosedLoop;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Autodesk.Revit.DB;

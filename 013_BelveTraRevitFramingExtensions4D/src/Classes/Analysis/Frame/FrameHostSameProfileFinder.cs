@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Finders;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.ProfileComparison;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;

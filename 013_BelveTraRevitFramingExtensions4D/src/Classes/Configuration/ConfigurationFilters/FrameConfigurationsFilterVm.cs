@@ -1,3 +1,4 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FramingCommonQualifiction;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Library;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;

@@ -1,8 +1,6 @@
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings.Modifications;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Modifications;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;

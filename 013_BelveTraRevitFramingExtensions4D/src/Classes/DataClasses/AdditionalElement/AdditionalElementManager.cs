@@ -5,8 +5,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.V
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical.AdditionalStud;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical.VerticalSupport;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings.Array.AdditionalElements;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.GroupOperations;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;

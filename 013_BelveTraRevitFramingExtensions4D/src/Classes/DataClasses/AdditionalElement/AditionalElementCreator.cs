@@ -16,7 +16,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.V
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Frame;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging;
@@ -1024,7 +1023,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
 					string locMessage = FramingLocalizationUtils.GetString("messageSelectVerticalStud");
 
 					// Hosts other than walls also allow joists to be picked.
-					if(GLOBAL_STATE.FRAME_HOST_TYPE != FramingHostType.WALL)
+					if(GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
 					{
 						filterN = new VerticalJoistOrStudLineSelectionFilter(_doc);
 					}

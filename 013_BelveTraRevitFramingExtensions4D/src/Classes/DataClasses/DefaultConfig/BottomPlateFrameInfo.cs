@@ -1,5 +1,3 @@
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Core;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Plates;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.WPFStyles.EventsHandlers.WeakAction;
 using BelveTra.Revit.WPFStyles.ObservableCollections;

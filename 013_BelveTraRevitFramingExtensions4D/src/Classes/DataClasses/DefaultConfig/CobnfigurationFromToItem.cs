@@ -1,6 +1,4 @@
 using Ac.Mui;
-using BelveTra.Repository.ConfigurationTemplate;
-using BelveTra.Revit.FramingDimensioning.XMLMethods.ConfigurationModel.Model.FrameLayers;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;

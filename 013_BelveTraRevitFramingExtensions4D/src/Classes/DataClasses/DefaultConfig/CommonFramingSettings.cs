@@ -1,14 +1,5 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Core;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Adapter;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Others;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Plates;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Research;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.System;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.StairDrawings.Helpers;
-using BelveTra.Revit.FramingExtensions4D.Framing;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig

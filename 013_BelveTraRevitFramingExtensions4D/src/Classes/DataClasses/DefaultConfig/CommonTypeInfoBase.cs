@@ -7,31 +7,28 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Breaking;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Services;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.UserScripting;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Forms.About;
-using BelveTra.Revit.FramingExtensions4D.Forms.CreateFraming;
-using BelveTra.Revit.FramingExtensions4D.Forms.Header;
-using BelveTra.Revit.FramingExtensions4D.Forms.Opening;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.FramingExtensions4D.Forms.Toolbars;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 
 using BelveTra.Geometry;
 using BelveTra.Utilities;
-using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.Joins.JoinHostFindAlgorithm;
 using static BelveTra.ElementUtils.DocumentRefreshUtils;
 using BelveTra.SplitExtentions;
 using static BelveTra.ElementUtils.BeamUtils;
 using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Joins.BeamEndExtendService;
 using BelveTra.ElementUtils;
+using BelveTra.Revit.FramingExtensions4D.Forms.About;
+using BelveTra.Revit.FramingExtensions4D.Forms.CreateFraming;
+using BelveTra.Revit.FramingExtensions4D.Forms.Header;
+using BelveTra.Revit.FramingExtensions4D.Forms.Opening;
+using BelveTra.Revit.FramingExtensions4D.Forms.Toolbars;
 using static BelveTra.Geometry.VectorUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig

@@ -8,8 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.RevitCore.Extentions;
-using BelveTra.Revit.TransactionHost;
 using BelveTra.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;

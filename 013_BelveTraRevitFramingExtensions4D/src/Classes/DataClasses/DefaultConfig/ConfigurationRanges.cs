@@ -14,7 +14,6 @@ using Ac.Mui;
 
 using BelveTra.CollectionExtensions;
 using BelveTra.Common.UI;
-using BelveTra.ElementUtils.Walls;
 using BelveTra.Utilities;
 using BelveTra.Revit.Extentions;
 
@@ -33,7 +32,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Valid
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.FrameModel;
 
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel.LinkWithCusomJoinConfiguration;

@@ -1,17 +1,14 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using BelveTra.Revit.UnitUtilities.UnitValue;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Variables;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Copes.SortAndCope;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Revit.FramingExtensions4D.Frame.FrameElements.Opening;

@@ -6,7 +6,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Openi
 
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins.Migrate.Opening;
 
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Controlers;
 

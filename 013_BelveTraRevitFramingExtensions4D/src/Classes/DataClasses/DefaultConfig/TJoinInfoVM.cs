@@ -4,7 +4,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Confi
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins.Migrate.FrameJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;

@@ -7,17 +7,14 @@ using BelveTra.CompoundStructureExtensions;
 using BelveTra.ElementExtentions;
 using BelveTra.SplitExtentions;
 using Ac.Mui;
-using Ac.Revit.FramingIntegration;
 using Ac.ProgressBar;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.OpeningsManagement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.AdditionalDetails;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.YAlign.Common;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
 {

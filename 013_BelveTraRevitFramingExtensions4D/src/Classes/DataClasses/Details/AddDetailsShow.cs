@@ -9,12 +9,11 @@ using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingDimensioning.Common.Providers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Holes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.AdditionalDetails;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
 {

@@ -3,7 +3,7 @@ using Ac.Revit.Framing4D.UI.ViewModels;
 
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
-using BelveTra.Revit.FramingExtensions4D.XamlWPF.Domain.FrameConfigurationSelect;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FramingCommonQualifiction
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingBuilder;
 
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
@@ -14,35 +13,26 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.ElementExtentions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile;
 using BelveTra.Geometry.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Stud;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.GeometryUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile.MassingIntersection;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Panel.BoundaryIntersections;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
 using BelveTra.Utilities;
 using BelveTra.Utilities.SerializationUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.ProfileMassing;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.WorkshopDrawings.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Utilities.Date;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.SideCutOutOpening;
-using BelveTra.Revit.Extentions.Utilities.Confines;
 using BelveTra.CollectionExtensions;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.ElementUtils.WallUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.HeaderFrame;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Guides;
-using BelveTra.Revit.FramingExtensions4D.Classes.Profile.Planes;
-using BelveTra.Revit.FramingExtensions4D.Classes.Profile.ProfilePlaneProviders;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 {

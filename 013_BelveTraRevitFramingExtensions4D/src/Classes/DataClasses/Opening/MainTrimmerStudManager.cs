@@ -1,11 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
-using BelveTra.Revit.FramingExtensions4D.Classes.Reinforcement;
-using BelveTra.Revit.FramingExtensions4D.Classes.WpfClasses;
-using BelveTra.Revit.FramingExtensions4D.Dialogs;
 using BelveTra.Revit.FramingExtensions4D.Frame;
-using BelveTra.Revit.FramingExtensions4D.Common.Classes.NestedStructures;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using BelveTra.CommonControls.HeaderControls;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening

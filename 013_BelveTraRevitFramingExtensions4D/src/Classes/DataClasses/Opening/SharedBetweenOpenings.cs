@@ -4,7 +4,7 @@ using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
-using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.SharedSegmentDatabase;
+using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.SharedSegmentDatabase;
 using GeometryVectorUtils = BelveTra.Geometry.VectorUtils;
 using GeometryLineUtils = BelveTra.Geometry.LineUtils;
 using GeometryPointUtils = BelveTra.Geometry.PointUtils;

@@ -1,12 +1,9 @@
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.DefaultConfig.SerializeConfiguration;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Services.Miter;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopPlates;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.NoggingInfo;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;

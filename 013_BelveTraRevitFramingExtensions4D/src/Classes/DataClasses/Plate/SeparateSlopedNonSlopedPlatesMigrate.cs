@@ -1,10 +1,7 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile.Segments;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.DefaultConfig.SerializeConfiguration;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Services.Miter;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.NoggingInfo;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate

@@ -1,7 +1,6 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.NoggingInfo;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using Autodesk.Revit.DB;

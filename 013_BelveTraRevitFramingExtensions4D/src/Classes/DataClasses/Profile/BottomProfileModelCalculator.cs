@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
-using BelveTra.GeometryAnalyzer.Analyzers.ReintersectOnLayerByPlane;
+using static BelveTra.GeometryAnalyzer.Analyzers.ReintersectOnLayerByPlane;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;

@@ -16,7 +16,7 @@ using System.Linq;
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.GeometryAnalyzer;
 using BelveTra.GeometryAnalyzer.Analyzers;
-using BelveTra.GeometryAnalyzer.Analyzers.ReintersectOnLayerByPlane;
+using static BelveTra.GeometryAnalyzer.Analyzers.ReintersectOnLayerByPlane;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile

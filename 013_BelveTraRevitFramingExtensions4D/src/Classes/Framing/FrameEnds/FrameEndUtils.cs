@@ -3,11 +3,11 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ProfileSettingsUtils;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
 {

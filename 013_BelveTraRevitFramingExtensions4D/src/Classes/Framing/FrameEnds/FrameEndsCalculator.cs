@@ -13,6 +13,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
 {

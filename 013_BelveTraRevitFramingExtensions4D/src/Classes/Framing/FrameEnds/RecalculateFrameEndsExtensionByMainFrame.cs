@@ -1,5 +1,4 @@
 using BelveTra.Geometry;
-using BelveTra.Revit.Extentions.Calculate.Beams;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
@@ -7,7 +6,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameElement;
-using BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameSettings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Comparers;
 using BelveTra.Revit.FramingExtensions4D.Frame;

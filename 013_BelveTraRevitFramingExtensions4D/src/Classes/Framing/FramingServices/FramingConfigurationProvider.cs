@@ -5,17 +5,16 @@ using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Configuration.ConfigurationFilters;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Enums;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Host;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BelveTra.Revit.FramingExtensions4D.Forms.Common;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 {

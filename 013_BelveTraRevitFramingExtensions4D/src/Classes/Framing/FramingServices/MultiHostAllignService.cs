@@ -6,8 +6,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Align;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Other;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;

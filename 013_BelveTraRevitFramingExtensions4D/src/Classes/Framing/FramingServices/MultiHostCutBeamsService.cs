@@ -4,20 +4,15 @@ using System.Linq;
 using System.Text;
 using BelveTra.ElementUtils.CutUtils;
 using Ac.ProgressBar;
-using BelveTra.ElementUtils.Selection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using BelveTra.Revit.Extentions.Structs;
-using BelveTra.Revit.Extentions.Classes;
 using BelveTra.ElementUtils;
 using BelveTra.CollectionExtensions;
 using BelveTra.Utilities;
-using BelveTra.ElementUtils.Parameters;
 using BelveTra.Revit.Extentions.InsertElements;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using MessageBoxLib;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 {

@@ -4,31 +4,14 @@ using System.Linq;
 using System.Text;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.Extentions.EventClasses.Deleted.Commands;
-using BelveTra.Revit.Extentions.EventClasses.DocumentChange;
 using BelveTra.Revit.Extentions.InsertElements;
-using BelveTra.Revit.Extentions.Dialogs;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Data;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Intersections.Data;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Layers;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
-using BelveTra.Revit.FramingExtensions4D.Classes.ElementFitting;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Frame;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.InstallBlocks.Intersections;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Intersections;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Intersections.Classes.Connections;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Intersections.Classes.Connections.Trimmers;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Intersections.Data.Connections;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Intersections.Elements;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Support;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Trimming.Beam;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Trimming.Overlap;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
@@ -41,18 +24,13 @@ using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.CompoundStructureExtensions.Utilities;
 using BelveTra.ElementUtils;
-using BelveTra.ElementUtils.Pickers;
-using BelveTra.ElementUtils.Settings;
 using BelveTra.CollectionExtensions;
-using BelveTra.ElementExtentions.Classes;
 using BelveTra.Utilities;
 using Autodesk.Revit.UI.Selection;
 using Ac.ProgressBar;
 using Ac.Mui;
-using BelveTra.GlobalConstants;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.GroupUpdater;
 using BelveTra.Revit.FramingExtensions4D.Classes.Actions;
-using Ac.Mui.Util;
 using Autodesk.Revit.ApplicationServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups;
 
@@ -173,7 +151,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                 }
                 catch { }
             }
-            GroupUpdater.FrameInGroupDeleter groupUpdater = new GroupUpdater.FrameInGroupDeleter(selectedWall.FrameHost, Localization.GetString("messageUpdatingFrame"));
+            FrameInGroupDeleter groupUpdater = new FrameInGroupDeleter(selectedWall.FrameHost, Localization.GetString("messageUpdatingFrame"));
             bool canceled = groupUpdater.BeforeUpdate();
             if (!canceled)
              {

@@ -1,8 +1,5 @@
 using Autodesk.Revit.DB;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
-using BelveTra.Revit.Extentions.Calculate.Intersections.SurfaceTypeClassifiers;
-using BelveTra.Revit.FramingIntegration;
-using BelveTra.Revit.FramingIntegration.FramingObjects;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
@@ -15,10 +12,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewM
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Features;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.OpeningNoggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.SillHeaderSplitsNoggingsOnEndPoints.VerticalFreeNoggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Extend;
@@ -28,13 +22,10 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewMo
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
-using BelveTra.Revit.FramingExtensions4D.Classes.SillHeaderBeams;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.Schema;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
-using BelveTra.Revit.FramingJoinTypes;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.Utilities;
 using BelveTra.WorkshopDrawings;
@@ -42,12 +33,8 @@ using BelveTra.WorkshopDrawings.Model;
 using BelveTra.CollectionExtensions;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
-using BelveTra.Revit.FramingExtensions4D.IDPoints;
 using BelveTra.Revit.Extentions.Serialization;
 using BelveTra.Revit.FramingExtensions4D.Frame;
-using BelveTra.Revit.FramingExtensions4D.Studs;
-using BelveTra.Revit.FramingExtensions4D.Visibliity;
-using BelveTra.Revit.SortAndCope.Splitting;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using System;
 using System.Collections.Generic;
@@ -313,7 +300,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
         /// </summary>
         private void EvaluateFilters()
         {
-            if (_noggingInfo.StructuralFilter != FrameHostStructuralFilter.All)
+            if (_noggingInfo.StructuralFilter != FrameHostStructuralFilter.Always)
             {
                 bool structural = _frameHost.ParentHost.IsStructural();
 

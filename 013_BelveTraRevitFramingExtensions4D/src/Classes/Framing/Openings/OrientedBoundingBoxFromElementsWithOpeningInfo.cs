@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using BelveTra.Geometry;
-using BelveTra.Revit.Extentions.Compare;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;

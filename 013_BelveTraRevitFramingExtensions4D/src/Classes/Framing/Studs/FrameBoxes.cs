@@ -6,7 +6,6 @@ using BelveTra.Revit.Extentions.Calculate.Intersections;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using BelveTra.Revit.Extentions.Calculate.Intersections.Services;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs

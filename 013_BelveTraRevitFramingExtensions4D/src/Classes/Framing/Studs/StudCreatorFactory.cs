@@ -1,5 +1,3 @@
-using Ac.Primitive;
-using BelveTra.Revit.FramingDimensioning.Classes.Collections;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs
 {

@@ -8,9 +8,7 @@ using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Library;
-using BelveTra.Revit.FramingExtensions4D.Classes.StartUp;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.MessageBoxWpfTemplates;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols.NameGeneration;
 using BelveTra.Revit.UnitUtilities;
@@ -24,6 +22,7 @@ using BelveTra.Common.UI;
 using BelveTra.Utilities;
 using System.Windows.Media;
 using Ac.Gui;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.MessageBoxWpfTemplates;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols
 {

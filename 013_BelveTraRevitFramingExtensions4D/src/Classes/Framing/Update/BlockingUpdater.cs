@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.Structure;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Repository;
-using BelveTra.Revit.Extentions.Calculate.GeometryAnalyzer;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
 using BelveTra.Revit.FramingDimensioning;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;

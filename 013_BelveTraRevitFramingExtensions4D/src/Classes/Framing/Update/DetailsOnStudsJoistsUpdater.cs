@@ -8,7 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.HorTablePer;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile;

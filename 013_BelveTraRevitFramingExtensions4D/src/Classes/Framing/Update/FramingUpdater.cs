@@ -26,7 +26,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.AdditionalOpeningUpdaters;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.Features.Numbering;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroups;
@@ -68,7 +67,6 @@ using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Config = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using Document = Autodesk.Revit.DB.Document;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update

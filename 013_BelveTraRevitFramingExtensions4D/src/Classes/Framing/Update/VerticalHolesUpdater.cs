@@ -1,9 +1,7 @@
-using BelveTra.GlobalConstants.Base;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Details;
@@ -16,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using BelveTra.Geometry;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 {

@@ -488,7 +488,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel
                     if (gridLinesObject != null && gridLinesObject.ElementId != null && gridLinesObject.CurtainGridLine != null
                         && gridLinesObject.Curve != null)
                     {
-                        if (CurveUtils.IsOnCurve(curve, gridLinesObject.Curve, precisionValue: 0.001))
+                        if (CurveUtils.IsOnCurve(curve, gridLinesObject.Curve, tolerance: 0.001))
                         {
                             isOnGridLine = gridLinesObject;
 

@@ -12,6 +12,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Merge;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.NRound;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.SheetingDimensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.Merge

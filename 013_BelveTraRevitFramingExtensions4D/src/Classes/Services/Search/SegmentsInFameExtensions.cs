@@ -1,4 +1,3 @@
-using BelveTra.GlobalConstants;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.AdditionalVerticalBlock;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.External;
@@ -8,9 +7,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Wall;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.FilterStuds;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using Autodesk.Revit.DB;
@@ -18,12 +15,8 @@ using System;
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroups;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.C;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.SideSegments;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.Revit.FramingIntegratio.Classes.Wall;
-using BelveTra.Revit.Gui.SearchStud;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
 {

@@ -4,6 +4,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
     using System.Linq;
 
     using Autodesk.Revit.DB;
+    using Model.Configurations;
 
     /// <summary>
     /// Maps detail-category enum values back to Revit built-in categories.

@@ -4,6 +4,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
+using BelveTra.Revit.InsertExtensions.Insertion.Fabrication;
 using BelveTra.Utilities.Comparers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;

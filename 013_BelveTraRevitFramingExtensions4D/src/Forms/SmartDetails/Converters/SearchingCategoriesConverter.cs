@@ -139,7 +139,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
         /// Returns the allowed categories directly and uses the caller's direction. The rules are
         /// otherwise the same as in Convert.
         /// </summary>
-        public static List<BuiltInCategory> HackRefactor(ConnectionType connectionType, ConnectionDirection connectionDirection, BuiltInCategory bic)
+        public static List<BuiltInCategory> HackRefactor(ConnectionType connectionType, ConnectionDirection connectionDirection, BuiltInCategory bic = BuiltInCategory.INVALID)
         {
             var allCategories = SmartDetailsGlobalSettings.GetSmartDetailsConnectionCategories();
 

@@ -22,5 +22,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
         PartJoins,
         StrFramingJoins,
         StrColumnToStrFramingJoins,
+        HamerBolts,
+        IndependentFree,
+        IntersectionsAround,
+        IntersectionsOnPlane,
+        M,
+        Middle,
+        OnFace,
+        Parallel,
+        XTypeConnection,
     }
 }

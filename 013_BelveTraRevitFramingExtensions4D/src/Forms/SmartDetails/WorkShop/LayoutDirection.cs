@@ -15,5 +15,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
         Real,
         ConnectionCenter,
         ConnectedEnd,
+        Attached,
+        ConnectionEnds,
+        Edge,
+        Left,
+        Middle,
+        Parallel,
+        Right,
+        None,
     }
 }

@@ -10,5 +10,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
         fixedmaxdistance,
         fixednumberAndfixeddistance,
         FixedNumberAndRelativeToLength,
+        Relative,
+        Fixed,
+        Equivalent,
+        MaximalDistance,
+        MinimalDistance,
     }
 }

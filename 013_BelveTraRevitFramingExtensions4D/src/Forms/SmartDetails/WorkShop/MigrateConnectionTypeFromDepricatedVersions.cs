@@ -176,5 +176,22 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
                 IfOwnNestedLocToTopBottomLeftRight(connectionSettings);
             }
         }
+
+        /// <summary>
+        /// An own-nested connection keeps only plain sides: a vertical one top and bottom, a
+        /// horizontal one left and right.
+        /// </summary>
+        public static void IfOwnNestedLocToTopBottomLeftRight(ConnTypeSettings connectionSettings)
+        {
+            if (connectionSettings.ConnectionType == ConnectionType.VerticalOwnNestedConnections && !connectionSettings.ConnectionDirection.IsTopBottomFull())
+            {
+                connectionSettings.ConnectionDirection = ConnectionDirection.TopAndBottom;
+            }
+
+            if (connectionSettings.ConnectionType == ConnectionType.HorizontalOwnNestedConnections && !connectionSettings.ConnectionDirection.IsLeftRightFull())
+            {
+                connectionSettings.ConnectionDirection = ConnectionDirection.LeftAndRight;
+            }
+        }
     }
 }

@@ -663,7 +663,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                 if (elementsLocations != null && elementsLocations.Count > 0)
                 {
                     FamilySymbol fs = null;
-                    Forms.CategoryBrowserForm browserForm = new Forms.CategoryBrowserForm(null);
+                    Revit.Extentions.Forms.CategoryBrowserForm browserForm = new Revit.Extentions.Forms.CategoryBrowserForm(null);
                     browserForm.ShowKeepOldDimensionsCheckBox(false);
                     browserForm.buttonEditFamilySetVisible(false);
                     browserForm.buttonCloseVisible(true);

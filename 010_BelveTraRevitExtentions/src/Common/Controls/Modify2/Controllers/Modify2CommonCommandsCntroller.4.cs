@@ -720,10 +720,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
         /// </summary>
         private void SetSetFramingLocationMarkMenu(bool visible)
         {
-            Utilities.GuiControlUtils.SetMenuItemVisible(ref menuItemSetFramingLocationMark, visible);
-            Utilities.GuiControlUtils.SetMenuItemVisible(ref menuItemSetFramingLocationMarkStart, visible);
-            Utilities.GuiControlUtils.SetMenuItemVisible(ref menuItemSetFramingLocationMarkLocation, visible);
-            Utilities.GuiControlUtils.SetMenuItemVisible(ref menuItemSetFramingLocationMarkEnd, visible);
+            BelveTra.Utilities.GuiControlUtils.SetMenuItemVisible(ref menuItemSetFramingLocationMark, visible);
+            BelveTra.Utilities.GuiControlUtils.SetMenuItemVisible(ref menuItemSetFramingLocationMarkStart, visible);
+            BelveTra.Utilities.GuiControlUtils.SetMenuItemVisible(ref menuItemSetFramingLocationMarkLocation, visible);
+            BelveTra.Utilities.GuiControlUtils.SetMenuItemVisible(ref menuItemSetFramingLocationMarkEnd, visible);
         }
 
         /// <summary>

@@ -150,7 +150,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
         }
 
         // В случае, если форма не модальная, завершаем или откатываем транзакицю
-        public void CommitModelessTransaction(bool rollBack = false)
+        public void CommitModelessTransaction(bool rollBack = false, bool isNoRedoRequired = false)
         {
             // Pairs with StartTransactionForModeless and does nothing for modal forms. Errors are
             // swallowed, so a call with no started transaction, or a second call after the

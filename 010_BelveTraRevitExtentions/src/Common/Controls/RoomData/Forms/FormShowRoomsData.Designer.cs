@@ -10,7 +10,6 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
     using Microsoft.VisualBasic;
     using BelveTra.ElementExtentions;
     using BelveTra.Revit.Extentions.Utilities;
-    using BelveTra.Revit.NetworkLicense.LicenseValidator;
     using BelveTra.Utilities;
     using Ac.Mui;
 

@@ -13,6 +13,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
     {
         public List<RoomsDataProperty> Properties = new List<RoomsDataProperty>();
 
+        /// <summary>The room data command is offered for a selection of rooms only.</summary>
+        public static bool SetShowRoomDataMenu(List<Autodesk.Revit.DB.Element> selectedElements, Autodesk.Revit.UI.UIApplication uiApp)
+        {
+            return selectedElements != null && selectedElements.Count > 0 && selectedElements.TrueForAll(e => e is Autodesk.Revit.DB.Architecture.Room);
+        }
+
         /// <summary>
         /// The settings read from the file; when it cannot be read, new empty settings if
         /// createNew is set, else null.

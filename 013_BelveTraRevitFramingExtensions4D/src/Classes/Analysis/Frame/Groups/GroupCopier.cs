@@ -16,7 +16,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
     using BelveTra.Revit.FramingExtensions4D.Classes.Selection.FrameHost;
     using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
     using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
-    using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.MessageBoxWpfTemplates;
 
     using Autodesk.Revit.DB;
     using Autodesk.Revit.UI;

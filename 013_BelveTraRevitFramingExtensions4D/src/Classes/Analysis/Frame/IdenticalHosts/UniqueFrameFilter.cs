@@ -3,7 +3,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ModelIds;
 using Ac.Mui;
 using Autodesk.Revit.DB;
 using static System.Windows.Forms.MessageBoxIcon;

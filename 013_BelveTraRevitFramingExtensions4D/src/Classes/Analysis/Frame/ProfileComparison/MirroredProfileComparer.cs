@@ -9,7 +9,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
-using BelveTra.Geometry.ExtendedEntities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;

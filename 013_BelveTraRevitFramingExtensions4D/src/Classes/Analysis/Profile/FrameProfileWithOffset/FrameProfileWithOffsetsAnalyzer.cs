@@ -1,7 +1,6 @@
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.GeometryAnalyzer.Analyzers;
-using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile.ProfileAnalysers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
@@ -9,7 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
-using BelveTra.Revit.FramingExtensions4D.Support.Frame.Profile;
 using BelveTra.BimCore;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;

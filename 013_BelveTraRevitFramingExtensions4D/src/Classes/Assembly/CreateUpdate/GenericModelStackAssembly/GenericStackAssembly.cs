@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using System.Collections.Generic;
 using System.Linq;
-using MsgBox;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.FrameHost;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.MultiHostAssembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;

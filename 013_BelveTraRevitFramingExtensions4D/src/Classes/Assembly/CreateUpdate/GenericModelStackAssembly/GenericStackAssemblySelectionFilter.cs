@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using System;
 using System.Linq;
-using MsgBox;
 using BelveTra.ElementUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.GenericModelStackAssembly

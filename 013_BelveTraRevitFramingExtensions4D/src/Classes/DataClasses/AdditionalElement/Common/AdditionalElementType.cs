@@ -1,4 +1,4 @@
-namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Common
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement
 {
     /// <summary>
     /// Kind of additional element added to a frame.

@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Extentions;
 using Autodesk.Revit.DB;
 using System;
 using System.Linq;

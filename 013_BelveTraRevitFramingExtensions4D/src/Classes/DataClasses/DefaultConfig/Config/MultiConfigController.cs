@@ -1,6 +1,5 @@
 using BelveTra.Revit.WPFStyles.EventsHandlers.WeakAction;
 using BelveTra.Repository.Common;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.AppSettings;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
@@ -9,8 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.CommonOpeni
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
-using BelveTra.Revit.FramingExtensions4D.Classes.Extentions;
-using BelveTra.Revit.FramingExtensions4D.Classes.Notifications;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using Autodesk.Revit.DB;
 using System;
@@ -21,7 +18,6 @@ using BelveTra.Repository;
 using BelveTra.Revit.FramingExtensions4D.Classes.Configuration.ConfigurationFilters;
 using BelveTra.Revit.WPFStyles.EventsHandlers.BaseClasses;
 using BelveTra.Utilities.AppDomainUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.SolidCreation;
 using Autodesk.Revit.DB.Structure;
 using System.Windows.Controls;
 using System.Windows;

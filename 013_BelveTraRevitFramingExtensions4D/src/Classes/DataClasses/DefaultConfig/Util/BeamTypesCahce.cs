@@ -3,14 +3,13 @@ using BelveTra.ElementExtentions.StorageClasses;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.FilterTypes;
-using BelveTra.Revit.FramingExtensions4D.Classes.Filters;
-using BelveTra.Revit.FramingExtensions4D.Classes.Filters.LayeredTypeConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System.Collections.Generic;
 using System.Linq;
+using TypesFilterInstance = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.FilterTypes.TypesFilterInstance;
 using SerializedType = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes.SerializedType;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util

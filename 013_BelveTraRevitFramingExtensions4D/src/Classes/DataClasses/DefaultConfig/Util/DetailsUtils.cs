@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.ElementExtentions.Extentions;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.Cache.GlobalCache;
 using BelveTra.Revit.FramingExtensions4D.Classes.Cache;

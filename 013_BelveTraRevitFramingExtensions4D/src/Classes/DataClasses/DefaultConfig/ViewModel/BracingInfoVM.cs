@@ -8,7 +8,6 @@ using Autodesk.Revit.DB.Structure;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
-using BelveTra.Revit.FramingExtensions4D.Config;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
@@ -18,8 +17,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.WPFStyles.EventsHandlers;
 using BelveTra.Utilities;
 using Ac.Mui;
-using Ac.Revit.FramingIntegration;
-using Ac.Revit.FramingIntegration.Framing.Event;
 using EventsHandlers = BelveTra.Revit.WPFStyles.EventsHandlers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel

@@ -6,11 +6,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.FramingExtensions4D.Forms.RuleParameters;
-using BelveTra.Revit.FramingExtensions4D.Module.GlobalState;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.Revit.WPFStyles.EventsHandlers;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
@@ -20,6 +17,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
+using BelveTra.Revit.FramingExtensions4D.Forms.RuleParameters;
 using Mui = Ac.Mui;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel

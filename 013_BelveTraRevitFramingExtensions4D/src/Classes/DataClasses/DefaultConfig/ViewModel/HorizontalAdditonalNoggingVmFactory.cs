@@ -1,16 +1,12 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.CommonControls.Filtering.Implementations.Wrapper;
-using BelveTra.CommonControls.Helpers;
 using BelveTra.ElementExtentions;
 using BelveTra.Revit.Extentions;
 using BelveTra.Revit.FramingDimensioning;
-using BelveTra.Revit.FramingDimensioning.Validation;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.LBs;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using Prism.Events;
 

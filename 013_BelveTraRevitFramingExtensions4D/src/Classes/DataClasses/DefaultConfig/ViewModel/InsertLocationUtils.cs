@@ -1,3 +1,5 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
+
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel
 {
     public static class InsertLocationUtils

@@ -1,5 +1,5 @@
-using BelveTra.CommonControls.Filtering.Extentions;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.AdditionalVerticalBlock;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal;

@@ -1,13 +1,9 @@
 using Ac.Mui;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.CommonControls.Filtering.UI.Persistance;
 using BelveTra.CommonControls.UI.ItemsSelection;
-using BelveTra.CommonControls.UI.Persistance;
-using BelveTra.Revit.FramingExtensions4D.Classes.Container;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
-using BelveTra.Revit.FramingExtensions4D.Classes.Dialogues.Panel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;

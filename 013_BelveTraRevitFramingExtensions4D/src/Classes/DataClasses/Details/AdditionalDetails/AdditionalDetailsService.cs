@@ -4,7 +4,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
     using System.Linq;
     using System.Windows.Media.Imaging;
     using BelveTra.Common.UI;
-    using BelveTra.CompoundStructureExtensions.ViewModel.FrameVM.Framing;
     using BelveTra.ElementExtentions;
     using BelveTra.ElementUtils;
     using BelveTra.ElementUtils.SelectionFilter;

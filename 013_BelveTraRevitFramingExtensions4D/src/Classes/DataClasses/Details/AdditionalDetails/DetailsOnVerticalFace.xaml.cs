@@ -6,10 +6,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
     using System.Windows;
     using System.Windows.Controls;
     using System.Xml.Serialization;
-    using BelveTra.CompoundStructureExtensions.Model.DimensioningDetails.Offset;
+    using BelveTra.ElementExtentions;
     using BelveTra.ElementUtils.SelectionFilter;
-    using BelveTra.Geometry.VectorTo;
-    using BelveTra.Revit.FramingExtensions4D.Classes.FrameMaker;
     using BelveTra.Revit.FramingExtensions4D.Classes.Library;
     using BelveTra.Revit.FramingExtensions4D.Forms;
     using BelveTra.Utilities.AppDomainUtils;

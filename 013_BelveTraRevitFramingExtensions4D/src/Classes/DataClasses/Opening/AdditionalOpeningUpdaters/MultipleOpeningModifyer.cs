@@ -20,9 +20,9 @@ using Ac.ProgressBar;
 using BelveTra.Revit.FramingExtensions4D.Forms;
 using BelveTra.ElementUtils.ReflectionUtils;
 using BelveTra.Common.Model;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common;
 using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions;
 using BelveTra.Common;
+using BelveTra.Revit.FramingExtensions4D.Forms.Common;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.AdditionalOpeningUpdaters
 {

@@ -2,7 +2,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
 {
     using Ac.Mui;
     using BelveTra.CollectionExtensions;
-    using BelveTra.CommonControls.Filtering.Implementations.Members.Connections;
     using BelveTra.Repository.Common;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.LayeredConfigs;

@@ -1,10 +1,7 @@
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Data;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Nodes.Data;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
-using BelveTra.Revit.FramingExtensions4D.Services.Openings.Delete;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;

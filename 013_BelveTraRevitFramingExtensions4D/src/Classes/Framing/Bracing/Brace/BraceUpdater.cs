@@ -8,9 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace.Extensions;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.FrameSupportBraceCreator;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.FrameSupport.Controller;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
@@ -18,7 +15,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Parameters;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 

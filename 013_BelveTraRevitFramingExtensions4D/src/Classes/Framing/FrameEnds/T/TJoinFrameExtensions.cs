@@ -31,7 +31,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
             {
                 // Only a T2YP0X1ZB join triggers UpdateTJoins. A null manager skips the step.
                 if (_frameManager.Frame.TJoinsManger is not null &&
-                 _frameManager.Frame.TJoinsManger.TJoins.Any(x => x.JoinType == JoinTypes.TJoinType.T2YP0X1ZB))
+                 _frameManager.Frame.TJoinsManger.TJoins.Any(x => x.JoinType == FramingJoins.JoinTypes.TJoinType.T2YP0X1ZB))
                 {
                     reUpdater.UpdateTJoins(_frameManager.Frame,
                         _frameManager.FramingSymbols.VerticalStudSymbol.B, openingAndWallEndBoxes);

@@ -1,4 +1,3 @@
-using BelveTra.BimCore.Classes.Graphics.Elements;
 using System.Collections.Generic;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.Update

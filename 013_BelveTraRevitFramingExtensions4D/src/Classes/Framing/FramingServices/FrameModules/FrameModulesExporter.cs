@@ -15,6 +15,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Extend;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using Autodesk.Revit.DB;
+using Configurations = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel.Configurations;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.FrameModules
 {

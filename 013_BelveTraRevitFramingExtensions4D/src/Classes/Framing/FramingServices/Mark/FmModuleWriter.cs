@@ -4,7 +4,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.AdditionalVerticalBlock;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalSupportStuds;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;

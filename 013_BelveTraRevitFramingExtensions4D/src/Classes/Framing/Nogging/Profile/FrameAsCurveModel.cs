@@ -1,23 +1,15 @@
 #region Namespaces
 using Autodesk.Revit.DB;
 using BelveTra.ElementExtentions;
-using BelveTra.ElementExtentions.CollectorGetYourElement;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
-using BelveTra.Revit.Extentions.Calculate.Intersections.Extensions;
-using BelveTra.Revit.FramingDimensioning.ElementDisplayUpdate.Manager;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile.Services;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile.Traverser;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.TJoinSettings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.TopAndBottomDiagonalBraySettings;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile.Intersection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
@@ -27,11 +19,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.RemoveFragments;
 using BelveTra.Revit.FramingExtensions4D.Frame;
-using BelveTra.Revit.FramingExtensions4D.Help;
-using BelveTra.Revit.FramingExtensions4D.NoggingUi.Helpers.InsertionPoint;
-using BelveTra.Revit.FramingExtensions4D.ViewModels.Nogging.Placement;
 using BelveTra.Revit.UnitUtilities;
 using System;
 using System.Collections.Generic;
@@ -39,20 +27,14 @@ using System.Linq;
 
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.AdditionalVerticalBlock;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.External;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.ResourceVms.ViewModel.NoggingUi;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Framestyles;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile.Traverser.Segments;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.TopAndBottomPlateMiterEndSettings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
-using BelveTra.Revit.FramingExtensions4D.NoggingUi.NoggingArchive.Helpers.Diagonal;
 
-using Ac.Revit.FramingIntegration.BimComponent.Services.FramingPreview.BimComponent.SSC.GlobalParameters;
 
 #endregion
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Features;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.FrameElements.Limits;

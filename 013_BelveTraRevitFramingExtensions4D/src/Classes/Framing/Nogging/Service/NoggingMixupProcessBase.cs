@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Settings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Service

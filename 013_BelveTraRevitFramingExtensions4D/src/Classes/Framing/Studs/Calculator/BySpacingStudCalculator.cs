@@ -7,7 +7,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
-using BelveTra.Revit.FramingExtensions4D.Extentions;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Utilities;

@@ -6,8 +6,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.SettingsData;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.SettingsData.TypesOfSettings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;

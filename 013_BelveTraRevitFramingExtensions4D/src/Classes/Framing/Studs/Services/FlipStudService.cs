@@ -1,6 +1,5 @@
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.SettingsData.TypesOfSettings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection.Filters;

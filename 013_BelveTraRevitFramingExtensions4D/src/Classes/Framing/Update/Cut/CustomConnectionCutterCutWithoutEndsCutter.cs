@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Cut;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.Cutters;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 {

@@ -4,11 +4,11 @@ using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Frame.FrameElements.Opening;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.SortAndCope.Utilities;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 {

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using BelveTra.ElementUtils.CutUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.External;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;

@@ -4,19 +4,14 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Openi
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Validation;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Components.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame;
-using BelveTra.Revit.FramingExtensions4D.Geometry;
-using BelveTra.Revit.FramingExtensions4D.WpfUI.Frame.CustomJoins.DefinitionGroupsDesigner;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -25,7 +20,6 @@ using System.Windows;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingIntegration.Lib;
 using Ac.ProgressBar;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings

@@ -7,7 +7,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Cripple;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cripple;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpening;
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;

@@ -24,7 +24,6 @@ using BelveTra.Revit.FramingExtensions4D.Studs;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpening;
 using Ac.ProgressBar;
 using BelveTra.Revit.UnitUtilities;
-using TestStack.White.Recording.ActionListeners;
 using Autodesk.Revit.DB.Structure;
 using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpeningUpdater.JoinedOpeningCalculationModel;
 using BelveTra.GlobalConstants;

@@ -3,13 +3,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings {
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ProcessManagement;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Ridges.ConnectionSides;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.CornerJoins;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Framing;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Framing.JoinNodeProcessors;
 
     using System;
     using System.Collections.Generic;
@@ -17,11 +12,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings {
     using System.Windows;
     using Autodesk.Revit.DB;
     using GeometryAnalyzer.ValueObjects;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Ridges;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Validate;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Framing.JoinNodes;
-    using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.JoinNode;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Framing.JoinNodeProcessors.Finalizers;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
     using Element = Autodesk.Revit.DB.Element;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges;

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Framing.Multi;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.DeleteRidge;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
 {

@@ -153,7 +153,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
         {
             // The user setting to keep top plates connected takes priority; only when it is off is
             // the block checked for studs on both sides.
-            bool isAllowed = !_frameManager.Frame.DefaultFrameInfo.RidgeSettings.OtherSettings.TopPlatesConnected // prefer user settings
+            bool isAllowed = !_frameManager.Frame.DefaultFrameInfo.RidgeSettings.RidgeSettings.TopPlatesConnected // prefer user settings
                    && HasLeftBeams(ridgeGap.RidgeBlock) // otherwise, validate
                    && HasRightBeams(ridgeGap.RidgeBlock);
 

@@ -10,8 +10,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.RevitWorkers;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.RevitWorkers.FramingHost;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.DeleteRidge;
@@ -28,11 +26,9 @@ using BelveTra.Utilities.Comparers;
 using BelveTra.Utilities.GenericUtils;
 using BelveTra.Utilities.NumericalUtils;
 using BelveTra.Revit.Extentions;
-using BelveTra.Revit.Extentions.WindowsRelated;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementUtils.StorageClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.ProfileValidate.WarningDisplayProcessor;
 using Ac.ProgressBar;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel.Controller;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Utilities;
 

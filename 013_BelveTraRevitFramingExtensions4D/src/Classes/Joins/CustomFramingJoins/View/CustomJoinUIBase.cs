@@ -3,7 +3,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel;
 using System.Windows.Media;
 using System.Windows;
-using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel.Controller;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;

@@ -6,6 +6,7 @@ using BelveTra.Geometry;
 using BelveTra.Revit.Extentions;
 using BelveTra.Revit.Extentions.Common;
 using BelveTra.Revit.Extentions.Serialization;
+using XYZ = Autodesk.Revit.DB.XYZ;
 using BelveTra.ElementUtils;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,7 @@
 using BelveTra.ElementUtils;
-using BelveTra.ElementUtils.CategoriesAndElements;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection.FrameHost;
-using BelveTra.Revit.FramingExtensions4D.Framing.FramingServices.State;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 

@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.AdditionalFramingProcone;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.GetElements.ExtendedElements;
-using BelveTra.Revit.FramingExtensions4D.Classes.Mark.StudAdditionalSetting;
 using BelveTra.ElementUtils;
 using Autodesk.Revit.DB;
 

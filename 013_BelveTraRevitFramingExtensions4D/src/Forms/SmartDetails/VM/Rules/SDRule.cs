@@ -493,6 +493,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules {
             }
         }
 
+        /// <summary>
+        /// An L or T join rule that places its details on the top: they take no cladding width or
+        /// height from the host.
+        /// </summary>
+        public bool IsLKwithoutWidthOnTopRule() {
+            return ConnTypeSettings.ConnectionType.IsLtJoins() && XAxis.Location == WorkShop.Location.Top;
+        }
+
         public bool IsEndRule() {
             return IsEndPointRule() || IsEndLineRule();
         }

@@ -249,6 +249,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules
                 OnPropertyChanged("LayoutDirection");
             }
         }
+        /// <summary>
+        /// A fixed layout: the details keep the spacing the rule gives instead of their own length.
+        /// </summary>
+        [XmlIgnore]
+        public bool IsFixed => LayoutRule == LayoutRule.Fixed;
+
         public LayoutRule LayoutRule
         {
             get

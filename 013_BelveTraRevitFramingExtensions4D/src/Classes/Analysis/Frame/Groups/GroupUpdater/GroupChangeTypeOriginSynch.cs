@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.ValueObjects;
-using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Healing;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using System.Collections.Generic;
-using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Healing;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.GroupUpdater
 {

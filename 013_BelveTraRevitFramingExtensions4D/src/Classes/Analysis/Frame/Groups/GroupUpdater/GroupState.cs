@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create.Persistance;
-using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Healing;
 using System.Collections.Generic;
 using System.Linq;
 

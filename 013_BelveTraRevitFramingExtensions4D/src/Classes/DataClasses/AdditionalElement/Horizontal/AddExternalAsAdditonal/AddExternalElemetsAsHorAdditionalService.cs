@@ -3,14 +3,12 @@ using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection.Filters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Modes;
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.ElementUtils;
 using Autodesk.Revit.UI.Selection;
-using BelveTra.Revit.FramingExtensions4D.Classes.Services.Select;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal.AddExternalAsAdditonal
 {

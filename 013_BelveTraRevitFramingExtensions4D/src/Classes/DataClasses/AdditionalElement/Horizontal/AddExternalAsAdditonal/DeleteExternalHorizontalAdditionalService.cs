@@ -1,8 +1,6 @@
-using BelveTra.Revit.FramingExtensions4D.Classes.Services.DeleteAdditional;
 using Autodesk.Revit.UI;
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection.Filters.FrameElements;
-using BelveTra.Revit.FramingExtensions4D.Modes;
 using BelveTra.ElementUtils;
 using Ac.Mui;
 using Autodesk.Revit.UI.Selection;

@@ -6,8 +6,6 @@ using Ac.ProgressBar;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Common;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Block.AdditionalBeam;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal.AdditionalRamp;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters;

@@ -1,19 +1,7 @@
-using Ac.Revit.FramingIntegration.Classes;
 using BelveTra.Geometry;
-using BelveTra.Revit.Extentions.Modifications.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal.HorizontalSupport;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal.HorizontalSupport.HorizontalSupportStud;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical.VerticalSupport.VerticalSupportStudFinding;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Modifiers.Support;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Modifiers;
-using BelveTra.Revit.FramingExtensions4D.Classes.PlaneAndFace;
-using BelveTra.Revit.FramingExtensions4D.Classes.Referencing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.FamilyInstanceUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Tagging;
-using BelveTra.Revit.FramingExtensions4D.Classes.WindowDoor;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical.VerticalSupport

@@ -1,17 +1,11 @@
 using Ac.Mui;
 using Ac.ProgressBar;
-using BelveTra.CommonControls.Extentions;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.CompoundStructureExtensions.Extensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ConfigFrame;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.LayeredConfigs;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.OpeningModel.Implementation.CachedControlData.Headers;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
-using BelveTra.Revit.FramingExtensions4D.Classes.ElementPropertyExtensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins.Migrate.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;

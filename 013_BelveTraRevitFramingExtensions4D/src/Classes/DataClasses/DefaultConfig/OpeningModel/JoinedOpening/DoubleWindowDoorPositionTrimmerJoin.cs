@@ -1,4 +1,3 @@
-using BelveTra.BimCore.Common.ExtensionMethods;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using Autodesk.Revit.DB;
 using System.Linq;

@@ -1,15 +1,13 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
-using BelveTra.Revit.FramingExtensions4D.Forms.MaterialList.Utils;
-using BelveTra.Revit.FramingExtensions4D.Forms.VisibilityManager.ViewModel;
 using System.Collections.Generic;
 using System.Text;
 using Autodesk.Revit.DB;
-using BelveTra.Common.WpfUI.Localization;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Views;
 using Ac.Mui;
+using BelveTra.Revit.FramingExtensions4D.Forms.MaterialList.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.DetailVm
 {

@@ -5,18 +5,16 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins.Migrate.FrameJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.Configuration;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
-using BelveTra.Revit.FramingExtensions4D.GlobalConstants;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Prism.Events;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Joins
 {

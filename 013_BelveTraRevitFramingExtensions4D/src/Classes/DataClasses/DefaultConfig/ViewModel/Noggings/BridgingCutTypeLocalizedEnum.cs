@@ -1,6 +1,6 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions.MultilangEnumerationExtension;
+using static BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions.MultilangEnumerationExtension;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -95,8 +95,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
 
             if (cutType == BridgingCutType.BridgingElementCutsOtherElements)
             {
-              // Any host type other than the default adds blocking to the caption.
-              if (GLOBAL_STATE.FRAME_HOST_TYPE != default(FramingHostType))
+              // Any host type other than a wall (the default host type) adds blocking to the caption.
+              if (GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
               {
                 return FramingLocalizationUtils
                   .GetString("globalCaptionBracingCutBridgingNoggingBlocking", "");
@@ -129,7 +129,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             // value returned earlier.
             if (cutType == BridgingCutType.OtherElementsCutsBridgingElement)
             {
-              if (GLOBAL_STATE.FRAME_HOST_TYPE != default(FramingHostType))
+              if (GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
               {
                 return FramingLocalizationUtils
                   .GetString("globalCaptionBracingCutBridgingNoggingBlocking", "");

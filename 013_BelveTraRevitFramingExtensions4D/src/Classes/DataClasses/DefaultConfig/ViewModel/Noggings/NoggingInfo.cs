@@ -7,7 +7,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Confi
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Profiles;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 
@@ -335,7 +334,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
 
 
         public BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config.ConfigurationType GetConfigurationType(
-           Classes.Framing.TotalFrame frame)
+           TotalFrame frame)
         {
             // Siding overrides whatever configuration the frame reports.
             if (ActAsSiding)

@@ -1,4 +1,3 @@
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Placement.FractionPattern;
 using BelveTra.Utilities;
 using Ac.Mui;
 

@@ -1,40 +1,23 @@
 using System.CodeDom;
-using BelveTra.CompoundStructureExtensions.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Studs.Sill;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Layer;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Forms;
 using BelveTra.Repository;
-using BelveTra.Revit.FramingExtensions4D.Action.Creation.StudSplit;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.FramingExtensions4D.GuiHandlers.RuleChangeHandlers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using Point = System.Windows.Point;
 using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions;
-using BelveTra.Revit.FramingExtensions4D.Action.BeamCreation;
-using BelveTra.Revit.FramingExtensions4D.Classes.Concrete;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.TotalFrameData;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Wall;
-using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Util;
-using BelveTra.Revit.FramingExtensions4D.Classes.Openings;
-using BelveTra.Revit.FramingExtensions4D.Classes.Overrides.Nets;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
-using BelveTra.Revit.FramingExtensions4D.Forms.Concrete;
-using BelveTra.Revit.FramingExtensions4D.GuiHandlers.ConfigurationValidation;
-using BelveTra.Revit.FramingExtensions4D.GuiHandlers.RuleChangeHandlers.FramingJoinMethod;
-using BelveTra.Revit.FramingExtensions4D.GuiHandlers.RuleChangeHandlers.RehostHandlers;
-using BelveTra.Revit.FramingExtensions4D.GuiHandlers.RuleFilterHandlers;
 using BelveTra.Revit.MenuBuilder;
 using BelveTra.Revit.WPFStyles.EventsHandlers;
 using Autodesk.Revit.DB.Electrical;
@@ -42,6 +25,7 @@ using Autodesk.Revit.UI;
 using DescriptionAttribute = System.ComponentModel.DescriptionAttribute;
 using Prism.Events;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
+using BelveTra.Revit.FramingExtensions4D.Forms.Concrete;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings
 {

@@ -84,11 +84,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         /// </summary>
         private static JoinItemRotatedPositionType GetRotatedPosition(NoggingInfo oldSettings)
         {
-            if(oldSettings.Array1.ArrayDirection != ItemArrayDirection.None)
+            if(oldSettings.Array1.ArrayDirection != ArrayFromTopBottom.None)
             {
                 return GetRotatedPosition(oldSettings.Array1.AddToSide);
             }
-            else if (oldSettings.Array2.ArrayDirection != ItemArrayDirection.None)
+            else if (oldSettings.Array2.ArrayDirection != ArrayFromTopBottom.None)
             {
                 return GetRotatedPosition(oldSettings.Array2.AddToSide);
             }

@@ -1,11 +1,7 @@
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.Repository.DatabaseHandling.Models.Managers.FilteringHandling;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.WithType;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.ViewModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.ProductClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;

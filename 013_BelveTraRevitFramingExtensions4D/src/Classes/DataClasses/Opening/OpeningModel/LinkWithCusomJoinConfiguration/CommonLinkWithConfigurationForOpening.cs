@@ -2,7 +2,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
 {
     using BelveTra.CollectionExtensions;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
-    using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.CommonJoin;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
     using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;

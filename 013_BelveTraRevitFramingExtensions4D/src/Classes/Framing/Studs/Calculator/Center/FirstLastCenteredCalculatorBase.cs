@@ -7,7 +7,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.SideCutOutOpening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Extentions;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Geometry;
 using BelveTra.Utilities;

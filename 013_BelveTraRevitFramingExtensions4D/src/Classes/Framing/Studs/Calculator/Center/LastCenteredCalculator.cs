@@ -7,7 +7,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.SideCut
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Comparers;
-using BelveTra.Revit.FramingExtensions4D.Extentions;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Geometry;
 using BelveTra.Utilities;

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.Cutters;
 using System.Linq;
 using BelveTra.Revit.SortAndCope.Utilities;
-using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Extensions;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils;
 using BelveTra.CollectionExtensions;

@@ -1,10 +1,8 @@
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.Classes.BayCount;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
-using BelveTra.Revit.FramingExtensions4D.Interfaces;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays
 {

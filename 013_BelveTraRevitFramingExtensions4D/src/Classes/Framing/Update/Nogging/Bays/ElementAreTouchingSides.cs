@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Features;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.ValueObjects;

@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.Interfaces;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays
 {

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.Interfaces;
 using BelveTra.Utilities;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays

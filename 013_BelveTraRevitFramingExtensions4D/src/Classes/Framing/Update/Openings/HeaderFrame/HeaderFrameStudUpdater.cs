@@ -2,7 +2,6 @@ using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace;
@@ -13,7 +12,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Autodesk.Revit.DB;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.StorageClasses;
-using Ac.Revit.FramingIntegration.FramingSymbols;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -14,7 +14,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Length;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;

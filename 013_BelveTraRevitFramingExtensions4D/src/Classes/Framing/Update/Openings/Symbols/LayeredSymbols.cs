@@ -3,7 +3,6 @@ using BelveTra.CollectionExtensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
-using BelveTra.Revit.FramingExtensions4D.Common;
 
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;

@@ -7,7 +7,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Geometry;
 using Autodesk.Revit.DB;
-using BelveTra.Strings;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.TopSupportHeader
 {

@@ -1,10 +1,6 @@
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FramingBeams.Section.UncutSection;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile.ProfileModelCalculators;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Frame.Utils;
-using BelveTra.Revit.Utils;
 using Autodesk.Revit.DB;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate

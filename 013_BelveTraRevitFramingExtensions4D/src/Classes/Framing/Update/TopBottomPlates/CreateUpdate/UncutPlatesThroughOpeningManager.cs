@@ -1,17 +1,8 @@
-using BelveTra.Common.Extentions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Anchor;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FramingBeams.Section.UncutSection;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile.Settings.Factories.Settings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Surface.Updating;
-using BelveTra.Revit.FramingExtensions4D.Classes.Enums;
-using BelveTra.Revit.FramingExtensions4D.Classes.Enums.Families;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Finishing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.PlateFlanges;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame;
@@ -19,6 +10,7 @@ using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using System;
 using System.Linq;
+using BelveTra.Common.Extentions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate
 {

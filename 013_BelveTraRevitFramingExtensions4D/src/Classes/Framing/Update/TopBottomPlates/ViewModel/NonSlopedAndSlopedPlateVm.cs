@@ -14,8 +14,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Forms.HelpForms;
 using BelveTra.Revit.WPFStyles.EventsHandlers;
 using Prism.Events;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Validations.EventsAggregator;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Validations;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.ViewModel
 {

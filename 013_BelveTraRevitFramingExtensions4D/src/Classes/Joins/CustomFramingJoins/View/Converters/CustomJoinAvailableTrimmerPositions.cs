@@ -4,8 +4,8 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Markup;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions.EnumerationExtension;
 using BelveTra.Utilities.Extensions;
+using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.View.Converters
 {

@@ -6,7 +6,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using System.Windows.Data;
-using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions.MultilangEnumerationExtension;
+using static BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions.MultilangEnumerationExtension;
 using System.Windows.Markup;
 using System.Windows.Controls;
 

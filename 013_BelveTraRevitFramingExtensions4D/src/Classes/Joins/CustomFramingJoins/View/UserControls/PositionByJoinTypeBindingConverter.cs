@@ -1,5 +1,5 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions.MultilangEnumerationExtension;
+using static BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions.MultilangEnumerationExtension;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@
   using BelveTra.CommonControls.UI.MessageBoxEx;
   using BelveTra.CommonControls.UI.TreeConfiguration;
   using BelveTra.Common.ValueProviders.Interfaces;
-  using BelveTra.Repository.Repositories.Interfaces;
   using BelveTra.Revit.FramingDimensioning.BusinessLogic.DataRepositories;
   using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
   using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Base;

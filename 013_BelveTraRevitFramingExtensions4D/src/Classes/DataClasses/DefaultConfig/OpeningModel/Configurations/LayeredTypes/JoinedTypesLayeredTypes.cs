@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.FramingExtensions4D.WPF.Windows.ConfigurationFraming.Opening;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using Autodesk.Revit.DB;
 using System.Linq;

@@ -11,7 +11,6 @@ using Ac.Mui;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Splits;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;
 using BelveTra.Revit.WPFStyles.Base;
 

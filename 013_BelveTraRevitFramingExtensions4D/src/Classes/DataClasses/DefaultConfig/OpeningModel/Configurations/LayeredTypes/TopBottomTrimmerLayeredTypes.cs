@@ -1,18 +1,13 @@
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.ElementUtils;
 using BelveTra.Repository;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Types;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Interfaces;
-using BelveTra.Revit.FramingExtensions4D.Classes.OpeningModel.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Events;
 using BelveTra.Revit.FramingExtensions4D.Frame.FrameElements;
 using BelveTra.Revit.FramingExtensions4D.Frame.FrameElements.Opening;
 using BelveTra.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.FramingExtensions4D.StructuralMaterials;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using Ac.Mui;
 

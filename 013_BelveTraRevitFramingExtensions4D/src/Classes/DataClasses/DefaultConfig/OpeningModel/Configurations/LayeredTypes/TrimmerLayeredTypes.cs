@@ -1,12 +1,7 @@
 using System.Xml.Serialization;
-using BelveTra.CommonControls.Filtering.ViewModel;
 using BelveTra.Repository;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Enums;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
-using BelveTra.Revit.FramingExtensions4D.Classes.GenericJoint;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Events;
 using BelveTra.Revit.FramingExtensions4D.Frame.FrameElements.Opening;
 using BelveTra.Revit.UnitUtilities;
 using Ac.Mui;

@@ -2,7 +2,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Confi
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
 using BelveTra.Revit.FramingExtensions4D.Forms.MaterialList.Utils;
-using BelveTra.Revit.FramingExtensions4D.Forms.VisibilityManager.ViewModel;
 using System.Collections.Generic;
 using System.Text;
 using Autodesk.Revit.DB;

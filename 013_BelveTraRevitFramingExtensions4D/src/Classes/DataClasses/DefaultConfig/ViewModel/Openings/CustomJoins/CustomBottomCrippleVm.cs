@@ -18,18 +18,13 @@ using System.Linq;
 using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultLibraryPathProvider;
 using Ac.Mui;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Openings;
 using System.Windows;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 using BelveTra.Revit.Extentions;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using Autodesk.Revit.DB.Structure.StructuralSections;
 using BelveTra.Repository;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Revit.Catalogs;
-using BelveTra.Revit.FramingExtensions4D.Classes.Revit.Elements.Hosts;
-using BelveTra.Revit.FramingExtensions4D.Classes.Revit.Families.Beams;
-using BelveTra.Revit.FramingExtensions4D.Classes.Joins.SplittedFramingJoins;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Joins.CustomFramingJoins;
+using BelveTra.Revit.FramingExtensions4D.Forms.RP.Openings;
+using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings.CustomJoins
 {

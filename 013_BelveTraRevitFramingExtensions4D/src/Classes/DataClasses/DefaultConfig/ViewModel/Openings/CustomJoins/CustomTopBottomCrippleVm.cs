@@ -7,14 +7,9 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.Revit.FramingExtensions4D.Classes.Joins.SplittedFramingJoins.Compositions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Revit.Elements.Hosts;
-using BelveTra.Revit.FramingExtensions4D.Classes.Revit.Families.Beams;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Openings;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 using BelveTra.Revit.WPFStyles.EventsHandlers;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 
@@ -27,10 +22,11 @@ using MarkSettings = BelveTra.Revit.FramingExtensions4D.Classes.Joins.SplittedFr
 using System.Windows;
 using System.ComponentModel;
 
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Joins.CustomFramingJoins;
 
 using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultLibraryPathProvider;
 using Prism.Events;
+using BelveTra.Revit.FramingExtensions4D.Forms.RP.Openings;
+using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings.CustomJoins
 {

@@ -3,13 +3,9 @@ using BelveTra.Repository;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel.Configurations;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Joins.CustomFramingJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Revit.Elements.Hosts;
-using BelveTra.Revit.FramingExtensions4D.Classes.Revit.Families.Beams;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 using BelveTra.Revit.WPFStyles.EventsHandlers;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 
@@ -20,6 +16,7 @@ using Autodesk.Revit.DB.Structure.StructuralSections;
 using Prism.Events;
 
 using System.ComponentModel;
+using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings.CustomJoins
 {

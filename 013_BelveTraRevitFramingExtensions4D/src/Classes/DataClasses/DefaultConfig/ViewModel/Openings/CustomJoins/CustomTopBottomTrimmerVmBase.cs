@@ -12,13 +12,13 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
 
 using Prism.Events;
+using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 
 using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultLibraryPathProvider;
 

@@ -18,6 +18,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.WPFStyles.Base;
 using HelixToolkit.Wpf;
+using Material = System.Windows.Media.Media3D.Material;
 using BelveTra.Revit.WPFStyles.EventsHandlers;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using Autodesk.Revit.DB;

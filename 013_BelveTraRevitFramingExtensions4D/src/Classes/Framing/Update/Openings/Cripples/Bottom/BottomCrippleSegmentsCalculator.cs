@@ -1,22 +1,18 @@
 #region Namespaces
 
 using BelveTra.ElementUtils;
-using BelveTra.GlobalConstants.Constants;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Cripple;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.ColumnsAndRailings.Extentions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cripples.Top;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningProtectionBoxes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Overlay;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.WorkshopDrawings.Model;

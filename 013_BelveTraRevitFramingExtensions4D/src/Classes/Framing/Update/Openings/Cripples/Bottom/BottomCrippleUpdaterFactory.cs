@@ -1,5 +1,6 @@
 #region Namespaces
 
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Cripple;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;

@@ -1,12 +1,9 @@
 using BelveTra.ElementUtils.Extensions;
 using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.Geometry;
-using BelveTra.GeometryAnalyzer.Base.Vectors;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Openings.Protection;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.HangersCreation;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cripples.Bottom;
@@ -16,7 +13,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingIntegration.Classes.Codes;
 using Autodesk.Revit.DB;
 
 using Document = Autodesk.Revit.DB.Document;

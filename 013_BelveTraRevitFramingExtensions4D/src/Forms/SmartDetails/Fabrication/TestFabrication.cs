@@ -5,7 +5,7 @@ using BelveTra.ElementUtils;
 using Autodesk.Revit.DB.Fabrication;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs.DetailSettings;
+using static BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs.DetailSettings;
 using BelveTra.MepUtils;
 
 namespace BelveTra.Revit.InsertExtensions.Insertion.Fabrication
@@ -38,6 +38,14 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Fabrication
                 SmartDetailsTransaction.Commit();
             }
             catch { }
+        }
+
+        /// <summary>
+        /// The fabrication hanger types of every given document.
+        /// </summary>
+        public static List<ElementType> GetFabricationHangerTypes(List<Document> docs)
+        {
+            return docs.SelectMany(doc => CollectorUtils.GetElementTypesOfCategory(doc, BuiltInCategory.OST_FabricationHangers)).OfType<ElementType>().ToList();
         }
 
         /// <summary>

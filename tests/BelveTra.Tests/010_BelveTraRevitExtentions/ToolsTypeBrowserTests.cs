@@ -1,0 +1,37 @@
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BelveTra.Revit.Extentions.Common.Controls;
+using Xunit;
+
+namespace BelveTra.Tests.RevitExtentions
+{
+    /// <summary>
+    /// The type browser of a category: two door families with their types and a window family in
+    /// the model; the browser opened on doors lists the door families with their types only.
+    /// </summary>
+    public class ToolsTypeBrowserTests
+    {
+        [Fact]
+        public void TheBrowserListsTheFamilyTypesOfItsCategory()
+        {
+            var doc = new Document();
+            var single = new Family(doc, "Single Door", BuiltInCategory.OST_Doors);
+            new FamilySymbol(single, "800x2100");
+            new FamilySymbol(single, "900x2100");
+            new FamilySymbol(new Family(doc, "Double Door", BuiltInCategory.OST_Doors), "1600x2100");
+            new FamilySymbol(new Family(doc, "Window", BuiltInCategory.OST_Windows), "1200x1500");
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+
+            using (var browser = new MCategoryBrowserControl1())
+            {
+                browser.Init(uiApp, new ElementId(BuiltInCategory.OST_Doors));
+
+                var families = browser.familyTree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).ToList();
+                Assert.Equal(new[] { "Double Door", "Single Door" }, families.Select(f => f.Text).OrderBy(t => t));
+                Assert.Equal(new[] { "800x2100", "900x2100" }, families.Single(f => f.Text == "Single Door").Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(t => t));
+            }
+        }
+    }
+}

@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
+using BelveTra.Revit.InsertExtensions;
+using BelveTra.Revit.InsertExtensions.Insertion;
+using BelveTra.Revit.InsertExtensions.Searching.ElementSearchers;
+using Xunit;
+using Location = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Location;
+
+namespace BelveTra.Tests.InsertExtensions
+{
+    public class InsertionTests
+    {
+        private static FamilySymbol Detail(Document doc) =>
+            new FamilySymbol(new Family(doc, "Bracket", BuiltInCategory.OST_StructConnections) { FamilyPlacementType = FamilyPlacementType.WorkPlaneBased }, "B1");
+
+        private static Wall Wall(Document doc, XYZ start, XYZ end) =>
+            Autodesk.Revit.DB.Wall.Create(doc, Line.CreateBound(start, end), new WallType(doc) { Width = 0.5 }.Id, Level.Create(doc, 0).Id, 8, 0, false, false);
+
+        /// <summary>Side details on a 10 long wall, every 2 from 1 from the start: 5, on the wall's left face.</summary>
+        [Fact]
+        public void PointDetailsOnWallSideByLayoutRule()
+        {
+            var doc = new Document();
+            var wall = Wall(doc, XYZ.Zero, new XYZ(10, 0, 0));
+            var rule = new PointSideFaces();
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymbolId = Detail(doc).Id;
+            rule.XAxis.LayoutDirection = LayoutDirection.Start;
+            rule.XAxis.LayoutRule = LayoutRule.FixedSpacing;
+            rule.XAxis.FixedMaximalDistance = 2;
+            rule.XAxis.StartOffset = 1;
+
+            var inserted = SmartDetailsInsertion.InsertDetails(new[] { wall }, rule);
+
+            var points = inserted.Select(i => ((LocationPoint)i.Detail.Location).Point).OrderBy(p => p.X).ToList();
+            Assert.Equal(new[] { 1.0, 3, 5, 7, 9 }, points.Select(p => System.Math.Round(p.X, 6)));
+            Assert.All(points, p => Assert.Equal(-0.25, p.Y, 6));
+        }
+
+        /// <summary>A beam 10 long along X, 0.2 wide, 0.4 high, its location line through its middle at height 3.</summary>
+        private static FamilyInstance Beam(Document doc)
+        {
+            var type = new FamilySymbol(new Family(doc, "Timber", BuiltInCategory.OST_StructuralFraming), "200x400");
+            var beam = doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 0, 3), new XYZ(10, 0, 3)), type, Level.Create(doc, 0), Autodesk.Revit.DB.Structure.StructuralType.Beam);
+            var profile = new[] { new XYZ(0, -0.1, 2.8), new XYZ(0, 0.1, 2.8), new XYZ(0, 0.1, 3.2), new XYZ(0, -0.1, 3.2) };
+            var loop = CurveLoop.Create(profile.Select((p, k) => (Curve)Line.CreateBound(p, profile[(k + 1) % 4])).ToList());
+            beam.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new[] { loop }.ToList(), XYZ.BasisX, 10));
+            return beam;
+        }
+
+        /// <summary>Details on a beam's top, from 0.5 to 9.5 at most 3 apart: 4 of them, 3 apart, on the top face.</summary>
+        [Fact]
+        public void DetailsLaidOutAlongBeamTop()
+        {
+            var doc = new Document();
+            var beam = Beam(doc);
+            var rule = new PointBased();
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymbolId = Detail(doc).Id;
+            rule.XAxis.Location = Location.Top;
+            rule.XAxis.LayoutDirection = LayoutDirection.StartEnd;
+            rule.XAxis.LayoutRule = LayoutRule.MaximalDistance;
+            rule.XAxis.FixedMaximalDistance = 3;
+            rule.XAxis.StartOffset = 0.5;
+            rule.XAxis.EndOffset = 0.5;
+
+            var inserted = SmartDetailsInsertion.InsertDetails(new[] { beam }, rule);
+
+            var points = inserted.Select(i => ((LocationPoint)i.Detail.Location).Point).OrderBy(p => p.X).ToList();
+            Assert.Equal(new[] { 0.5, 3.5, 6.5, 9.5 }, points.Select(p => System.Math.Round(p.X, 6)));
+            Assert.All(points, p => Assert.Equal(3.2, p.Z, 6));
+        }
+
+        /// <summary>A wall joined to another at its end (L) or in its middle (T): one connector in the middle
+        /// height of the joint, where the other wall meets it.</summary>
+        [Theory]
+        [InlineData(10, ConnectionDirection.LConnection, 9.875, 0.25)]
+        [InlineData(5, ConnectionDirection.TConnection, 5, -0.25)]
+        public void ConnectorPlacedAtWallConnection(double otherWallX, ConnectionDirection connection, double x, double y)
+        {
+            var doc = new Document();
+            var wall = Wall(doc, XYZ.Zero, new XYZ(10, 0, 0));
+            Wall(doc, new XYZ(otherWallX, 0, 0), new XYZ(otherWallX, 8, 0));
+            var rule = new PointSideFaces();
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymbolId = Detail(doc).Id;
+            rule.ConnTypeSettings.ConnectionType = ConnectionType.WallJoins;
+            rule.ConnTypeSettings.ConnectionDirection = connection;
+            rule.ConnTypeSettings.CategoryId = new ElementId(BuiltInCategory.OST_Walls);
+            rule.ConnTypeSettings.MaximalSearchingDistance = 1;
+            rule.XAxis.LayoutDirection = LayoutDirection.Middle;
+            rule.XAxis.FixedNumberInteger = 1;
+            rule.YAxis.YLayoutDirection = LayoutDirection.Middle;
+
+            var inserted = SmartDetailsInsertion.InsertDetails(new[] { wall }, rule);
+
+            var point = ((LocationPoint)Assert.Single(inserted).Detail.Location).Point;
+            Assert.True(point.IsAlmostEqualTo(new XYZ(x, y, 4)), point.ToString());
+        }
+
+        /// <summary>A detail whose rule asks to flip its facing is placed flipped.</summary>
+        [Fact]
+        public void InsertedDetailFlippedByRule()
+        {
+            var doc = new Document();
+            var wall = Wall(doc, XYZ.Zero, new XYZ(10, 0, 0));
+            var rule = new PointSideFaces();
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymbolId = Detail(doc).Id;
+            rule.DetailSettings.FlipFacing = true;
+            rule.XAxis.LayoutDirection = LayoutDirection.Middle;
+            rule.XAxis.FixedNumberInteger = 1;
+
+            var detail = (FamilyInstance)Assert.Single(SmartDetailsInsertion.InsertDetails(new[] { wall }, rule)).Detail;
+
+            Assert.True(detail.FacingFlipped);
+        }
+
+        /// <summary>A split rule on a pipe 10 long, every 3 from 2: cut at 2, 5 and 8, a union of the rule's type in each cut.</summary>
+        [Fact]
+        public void PipeSplitWithUnionFittingsBetweenPoints()
+        {
+            var doc = new Document();
+            var union = new FamilySymbol(new Family(doc, "Union", BuiltInCategory.OST_PipeFitting), "Standard");
+            var pipeType = new PipeType(doc);
+            pipeType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Unions, new RoutingPreferenceRule(union.Id, ""));
+            var pipe = Pipe.Create(doc, ElementId.InvalidElementId, pipeType.Id, ElementId.InvalidElementId, XYZ.Zero, new XYZ(10, 0, 0));
+            pipe.Diameter = 0.2;
+            var rule = new PointSideFaces { IsSplitRule = true };
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymbolId = union.Id;
+            rule.XAxis.LayoutDirection = LayoutDirection.Start;
+            rule.XAxis.LayoutRule = LayoutRule.FixedSpacing;
+            rule.XAxis.FixedMaximalDistance = 3;
+            rule.XAxis.StartOffset = 2;
+            rule.YAxis.YLayoutDirection = LayoutDirection.Middle;
+
+            var inserted = SmartDetailsInsertion.InsertDetails(new[] { pipe }, rule);
+
+            Assert.Equal(new[] { 2.0, 5, 8 }, inserted.Select(i => System.Math.Round(((LocationPoint)i.Detail.Location).Point.X, 6)).OrderBy(x => x));
+            Assert.All(inserted, i => Assert.Equal(union.Id, i.Detail.GetTypeId()));
+            Assert.Equal(4, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Count());
+        }
+
+        /// <summary>Elements of the searched category whose boxes come within the search distance of the host:
+        /// the crossing wall, not the far wall nor the beam over the host.</summary>
+        [Fact]
+        public void SearchFindsElementsMeetingTheHost()
+        {
+            var doc = new Document();
+            var wall = Wall(doc, XYZ.Zero, new XYZ(10, 0, 0));
+            var crossing = Wall(doc, new XYZ(5, -3, 0), new XYZ(5, 3, 0));
+            Wall(doc, new XYZ(0, 20, 0), new XYZ(10, 20, 0));
+            Beam(doc);
+            var host = ElementHost.GetObjectHost(wall);
+            var settings = new PointSideFaces().ConnTypeSettings;
+            settings.CategoryId = new ElementId(BuiltInCategory.OST_Walls);
+            settings.MaximalSearchingDistance = 0.5;
+
+            var found = new ElementSearcherWithLinkedDocs(host, doc, settings).GetIntersectingElements((e, t) => e).ToList();
+
+            Assert.Equal(new[] { crossing.Id }, found.Select(e => e.Id));
+        }
+    }
+}
