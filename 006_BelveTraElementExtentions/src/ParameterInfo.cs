@@ -21,7 +21,9 @@ namespace BelveTra.ElementExtentions
         /// <summary>Integer value of the parameter's ElementId; -1 when there is none.</summary>
         public int ParameterId { get; set; } = -1;
         public string mlCode { get; set; }
+        [System.Xml.Serialization.XmlIgnore]
         public Definition Definition { get; set; }
+        [System.Xml.Serialization.XmlIgnore]
         public Parameter P { get; set; }
         public bool IsReadOnly { get; set; }
         public string Value { get; set; }

@@ -11,7 +11,7 @@ namespace BelveTra.ElementUtils
     /// default (empty list, null, false or 0), so a failure looks the same as "nothing found" to
     /// the caller.
     /// </summary>
-    public class AssemblyUtils
+    public static class AssemblyUtils
     {
         /// <summary>
         /// Get assembly name from super component
@@ -443,7 +443,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="assemblyInstance"></param>
         /// <returns>members, where member - Element</returns>
-        public static List<Element> GetMembers(AssemblyInstance assemblyInstance)
+        public static List<Element> GetMembers(this AssemblyInstance assemblyInstance)
         {
             List<Element> membersAsElements = new List<Element>();
             try

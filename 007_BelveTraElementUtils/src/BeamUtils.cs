@@ -1560,7 +1560,7 @@ namespace BelveTra.ElementUtils
             return 0;
         }
 
-        public static double GetB(Element beam)
+        public static double GetB(this Element beam)
         {
             if (beam != null)
             {
@@ -1571,7 +1571,7 @@ namespace BelveTra.ElementUtils
             return 0;
         }
 
-        public static double GetB(Element beam, out bool isFromTypeParameter)
+        public static double GetB(this Element beam, out bool isFromTypeParameter)
         {
             isFromTypeParameter = true;
             if (beam != null)
@@ -1630,7 +1630,7 @@ namespace BelveTra.ElementUtils
         /// Returns true when the beam ends up flipped, including when it was already flipped.
         /// rightDir is not used.
         /// </summary>
-        public static bool FlipFacingIfNeeded(FamilyInstance beam, XYZ rightDir = null)
+        public static bool FlipFacingIfNeeded(this FamilyInstance beam, XYZ rightDir = null)
         {
             bool result = false;
             try
@@ -1669,7 +1669,7 @@ namespace BelveTra.ElementUtils
             return result;
         }
 
-        public static bool FlipFacing(FamilyInstance beam)
+        public static bool FlipFacing(this FamilyInstance beam)
         {
             bool result = false;
             try

@@ -719,7 +719,7 @@ namespace BelveTra.ElementUtils
         /// An element counts as valid when reading Category and CreatedPhaseId does not throw. The
         /// values read are not used.
         /// </summary>
-        public static bool IsValidElement(Element element)
+        public static bool IsValidElement(this Element element)
         {
             try
             {

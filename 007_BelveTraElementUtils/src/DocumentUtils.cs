@@ -371,7 +371,7 @@ namespace BelveTra.ElementUtils
         /// DELETE ELEMENTS
         /// </summary>
         /// <returns>List of Deleting Elements Ids</returns>
-        public static ICollection<ElementId> DeleteElement(Document document, Element element)
+        public static ICollection<ElementId> DeleteElement(this Document document, Element element)
         {
             try
             {

@@ -218,7 +218,7 @@ namespace BelveTra.ElementUtils
 
 
 
-        public static Plane GetHostObjectPlane(HostObject frameHost)
+        public static Plane GetHostObjectPlane(this HostObject frameHost)
         {
             try
             {
@@ -693,7 +693,7 @@ namespace BelveTra.ElementUtils
         }
 
 
-        public static XYZ GetHostObjectNormalAtPoint(HostObject hostObject, XYZ pointOnLocationCurve)
+        public static XYZ GetHostObjectNormalAtPoint(this HostObject hostObject, XYZ pointOnLocationCurve)
         {
             try
             {
@@ -791,7 +791,7 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// Lista kategorii powstającej z wchodzących typów HostObjects.
         /// </summary>
-        public static ICollection<BuiltInCategory> GetBuiltInCategoriesFromHostObjectType(List<Type> frameHostTypes)
+        public static ICollection<BuiltInCategory> GetBuiltInCategoriesFromHostObjectType(this List<Type> frameHostTypes)
         {
             var categoriesOut = new List<BuiltInCategory>();
 
@@ -840,7 +840,7 @@ namespace BelveTra.ElementUtils
             return categoriesOut;
         }
 
-        public static bool IsStructural(HostObject frameHost)
+        public static bool IsStructural(this HostObject frameHost)
         {
             try
             {

@@ -129,7 +129,7 @@ namespace BelveTra.ElementUtils
 			return retInserts;
 		}
 
-		public static List<Element> GetShadowInserts(Element hostElement)
+		public static List<Element> GetShadowInserts(this Element hostElement)
 		{
 			List<Element> retInserts = new List<Element>();
 

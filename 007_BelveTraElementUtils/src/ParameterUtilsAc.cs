@@ -1533,7 +1533,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool SetParameterValueInstanceOrType(Element element, string parameterName, object value)
+        public static bool SetParameterValueInstanceOrType(this Element element, string parameterName, object value)
         {
             Parameter p = GetParameter(element, parameterName);
             if (p != null)
@@ -1780,7 +1780,7 @@ namespace BelveTra.ElementUtils
         /// <param name="_element"></param>
         /// <param name="ParameterName"></param>
         /// <returns></returns>
-        public static string GetParameterValueInstaceOrTypeAsStringNotNullable(Element _element, string ParameterName)
+        public static string GetParameterValueInstaceOrTypeAsStringNotNullable(this Element _element, string ParameterName)
         {
             try
             {
@@ -1804,7 +1804,7 @@ namespace BelveTra.ElementUtils
         /// <param name="_element"></param>
         /// <param name="ParameterName"></param>
         /// <returns></returns>
-        public static double GetParameterValueInstaceOrTypeDoubleNotNulable(Element _element, string ParameterName)
+        public static double GetParameterValueInstaceOrTypeDoubleNotNulable(this Element _element, string ParameterName)
         {
             double output = 0;
             try
@@ -1830,7 +1830,7 @@ namespace BelveTra.ElementUtils
         /// <param name="_element"></param>
         /// <param name="ParameterName"></param>
         /// <returns></returns>
-        public static double GetParameterValueInstaceOrTypeDoubleNotNulable(Element _element, string ParameterName, out Parameter p)
+        public static double GetParameterValueInstaceOrTypeDoubleNotNulable(this Element _element, string ParameterName, out Parameter p)
         {
             p = null;
             double output = 0;
@@ -1847,7 +1847,7 @@ namespace BelveTra.ElementUtils
             return output;
         }
 
-        public static double GetParameterValueInstaceOrTypeDoubleNotNulable(Element _element, BuiltInParameter bic, out Parameter p)
+        public static double GetParameterValueInstaceOrTypeDoubleNotNulable(this Element _element, BuiltInParameter bic, out Parameter p)
         {
             p = null;
             double output = 0;
@@ -1895,7 +1895,7 @@ namespace BelveTra.ElementUtils
         /// <param name="_element"></param>
         /// <param name="ParameterName"></param>
         /// <returns></returns>
-        public static bool GetParameterValueInstaceOrTypeBooleanNotNulable(Element _element, string ParameterName)
+        public static bool GetParameterValueInstaceOrTypeBooleanNotNulable(this Element _element, string ParameterName)
         {
             try
             {
@@ -2805,7 +2805,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool HasParameterInstanceOrType(Element elem, string parameterName)
+        public static bool HasParameterInstanceOrType(this Element elem, string parameterName)
         {
             try
             {
@@ -3088,7 +3088,7 @@ namespace BelveTra.ElementUtils
             { }
         }
 
-        public static string GetMark(Element element)
+        public static string GetMark(this Element element)
         {
             return GetParameterValueString(element, BuiltInParameter.ALL_MODEL_MARK);
         }

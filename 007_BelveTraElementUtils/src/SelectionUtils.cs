@@ -84,7 +84,7 @@ el.Category.Id != ElementId.InvalidElementId
             return null;
         }
 
-        public static List<Element> GetElementsFromSelection(UIDocument activeUiDocument)
+        public static List<Element> GetElementsFromSelection(this UIDocument activeUiDocument)
         {
             var selectionSetElements = new List<Element>();
             try
@@ -104,7 +104,7 @@ el.Category.Id != ElementId.InvalidElementId
         /// Keeps only selected elements whose category id is in catIds. A failing match leaves the
         /// list as it stood when the exception was thrown. Never returns null.
         /// </summary>
-        public static List<Element> GetElementsFromSelection(UIDocument activeUiDocument, ICollection<int> catIds)
+        public static List<Element> GetElementsFromSelection(this UIDocument activeUiDocument, ICollection<int> catIds)
         {
             var selectionSetElements = GetSelectionElements(activeUiDocument);
 
@@ -127,14 +127,14 @@ el.Category.Id != ElementId.InvalidElementId
         /// Selected elements of the allowed categories. The selection holds elements of the
         /// document itself only, so with useLinked no linked element can come from it either.
         /// </summary>
-        public static List<Element> GetElementsFromSelection(UIDocument activeUiDocument, bool useLinked, ICollection<int> allowedBuiltInCategories) =>
+        public static List<Element> GetElementsFromSelection(this UIDocument activeUiDocument, bool useLinked, ICollection<int> allowedBuiltInCategories) =>
             GetElementsFromSelection(activeUiDocument, allowedBuiltInCategories);
 
         /// <summary>
         /// Keeps only elements the filter allows. A filter that throws leaves the list as it stood
         /// at that point.
         /// </summary>
-        public static List<Element> GetElementsFromSelection(UIDocument activeUiDocument, ISelectionFilter filter)
+        public static List<Element> GetElementsFromSelection(this UIDocument activeUiDocument, ISelectionFilter filter)
         {
             var selectionSetElements = GetSelectionElements(activeUiDocument);
             try
@@ -1423,7 +1423,7 @@ el.Category.Id != ElementId.InvalidElementId
         /// Uses the current selection of family instances in the category; only when there are none
         /// does it prompt for a single one.
         /// </summary>
-        public static List<FamilyInstance> GetSelectedFamilyInsatncesOrPrompt(UIDocument uiDoc, BuiltInCategory builtinCategory, string message)
+        public static List<FamilyInstance> GetSelectedFamilyInsatncesOrPrompt(this UIDocument uiDoc, BuiltInCategory builtinCategory, string message)
         {
             var elementsSelected = GetFamilyInstancesFromSelection(uiDoc, new List<int> { (int)builtinCategory });
 
@@ -1441,7 +1441,7 @@ el.Category.Id != ElementId.InvalidElementId
             return elementsSelected;
         }
 
-        public static List<FamilyInstance> GetSelectedFamilyInsatncesOrPrompt(UIDocument uiDoc, ISelectionFilter filter, string message)
+        public static List<FamilyInstance> GetSelectedFamilyInsatncesOrPrompt(this UIDocument uiDoc, ISelectionFilter filter, string message)
         {
             var elementsSelected = GetFamilyInstancesFromSelection(uiDoc, filter);
 
@@ -1457,7 +1457,7 @@ el.Category.Id != ElementId.InvalidElementId
             return elementsSelected;
         }
 
-        public static List<Element> GetSelectedElementsOrPrompt(UIDocument uiDoc, ISelectionFilter filter, string message)
+        public static List<Element> GetSelectedElementsOrPrompt(this UIDocument uiDoc, ISelectionFilter filter, string message)
         {
             var elementsSelected = GetElementsFromSelection(uiDoc, filter);
 

@@ -522,7 +522,7 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// Null sub-components reach ConvertToElementSet here when fi has no children.
         /// </summary>
-        public static ElementSet GetSubComponentsAsElementSet(FamilyInstance fi)
+        public static ElementSet GetSubComponentsAsElementSet(this FamilyInstance fi)
         {
             List<Element> foundElements = GetSubComponents(fi);
 

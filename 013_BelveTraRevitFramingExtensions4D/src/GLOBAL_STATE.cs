@@ -8,7 +8,7 @@ namespace BelveTra.Revit.FramingExtensions4D
     /// <summary>
     /// Global parameters with tool state
     /// </summary>
-    public static class GLOBAL_STATE
+    public static partial class GLOBAL_STATE
     {
         /// <summary>
         /// True for LT version
@@ -102,13 +102,19 @@ namespace BelveTra.Revit.FramingExtensions4D
 
         public static bool IS_LOCKED_CONFIG = false;
 
+        /// <summary>
+        /// The add-in is built against the 2023 API (ForgeTypeId units), so this holds for every
+        /// host it loads in.
+        /// </summary>
+        public static readonly bool IS_VERSION_2023_OR_GREATHER = true;
+
         public static Classes.Parameters.ElementGroupParameterPersistor PARAMETER_PERSISTOR =
             new Classes.Parameters.ElementGroupParameterPersistor();
 
         /// <summary>
         /// Returns host (Wall or Floor)
         /// </summary>
-        public static List<Autodesk.Revit.DB.Element> GetFrameHostFromElements(List<Element> hostObjects)
+        public static List<Autodesk.Revit.DB.Element> GetFrameHostFromElements(this List<Element> hostObjects)
         {
             var sel = new List<Autodesk.Revit.DB.Element>();
             // The predicate is built from FRAME_HOST_TYPE at call time, so change the host type
@@ -129,12 +135,6 @@ namespace BelveTra.Revit.FramingExtensions4D
             // matches.
             return sel.FirstOrDefault();
         }
-
-        public static Classes.WorkShop.Managers.xx.SmartAssembliesAddinInfo
-            SMART_ASSEMBLIES_DYNAMIC_SETTINGS = null;
-
-        public static Classes.WorkShop.Managers.xx.FramingAddinInfo 
-            FRAMING_ASSEMBLIES_DYNAMIC_SETTINGS = null;
 
         public static bool SMART_WALLS = false;
 
@@ -243,31 +243,6 @@ namespace BelveTra.Revit.FramingExtensions4D
             return x => x is Autodesk.Revit.DB.Wall;
         }
 
-        /// <summary>
-        /// Each NURBS surface variant maps to its plain wall, floor or roof type. A host type
-        /// matched by none of these leaves FRAME_HOST_TYPE unchanged.
-        /// </summary>
-        public static void InitFrameHostType(BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType hostType)
-        {
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.WALL)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.WallFrame;
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.ROOF)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.RoofFrame;
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.FLOOR)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.FloorFrame;
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.TRUSS)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.TrussFrame;
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.RAFTER)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.RafterFrame;
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.CLT_WALL)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.CltFrame;
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.NURBS_SURFACE_WALL)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.WallFrame;
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.NURBS_SURFACE_CEILING)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.FloorFrame;
-            if (hostType == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.HostType.NURBS_SURFACE_ROOF)
-                FRAME_HOST_TYPE = Classes.DataClasses.FrameHostType.RoofFrame;
-        }
 
 
         /// <summary>
@@ -445,12 +420,6 @@ namespace BelveTra.Revit.FramingExtensions4D
 
 
 
-        /// <summary>
-        /// By default this reports success without creating anything. Assign a real callback to
-        /// build assemblies.
-        /// </summary>
-        public static Func<List<Classes.Selection.WallAndFrames>, Autodesk.Revit.UI.Result>
-            CreateAssemblyCalback = x => Autodesk.Revit.UI.Result.Succeeded;
 
         /// <summary>
         /// Wall or Floor

@@ -832,7 +832,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// </summary>
         /// <param name="value">Input value in Revit API internal units</param>
         /// <returns>Value in millimeters</returns>
-        public static double ConvertFromInternalUnitsToMillimeters(double value)
+        public static double ConvertFromInternalUnitsToMillimeters(this double value)
         {
             // 1 ft gives 304.8 mm.
             return UnitUtils.ConvertFromInternalUnits(value, UnitTypeId.Millimeters);
@@ -866,7 +866,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// </summary>
         /// <param name="value">Revit API internal length input.</param>
         /// <returns>Value in U.S. imperial inches (decimal).</returns>
-        public static double ConvertFromInternalUnitsToDecimalInches(double value)
+        public static double ConvertFromInternalUnitsToDecimalInches(this double value)
         {
             // 1 ft gives 12 inches.
             return UnitUtils.ConvertFromInternalUnits(value, UnitTypeId.Inches); ;
@@ -1285,7 +1285,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// <param name="doc">Revit API Document </param>
         /// <param name="appendUnitSymbol">true to append it units from the document used otherwise false </param>
         /// <returns> A output string that is immeidately derivable from the tags same length tag text.</returns>
-        public static string ConvertLengthFromApiToVisibleStringValue(double value, Document doc, bool appendUnitSymbol = false, FormatOptions fo = null, double accuracy = -1)
+        public static string ConvertLengthFromApiToVisibleStringValue(this double value, Document doc, bool appendUnitSymbol = false, FormatOptions fo = null, double accuracy = -1)
         {
             // Length spec, using the document's units.
             return ConvertFromApiToVisibleStringValue(value, doc, SpecTypeId.Length, appendUnitSymbol, fo, accuracy);
@@ -1313,7 +1313,7 @@ namespace BelveTra.Revit.UnitUtilities
             // The unit symbol is not appended by default.
             return ConvertFromApiToVisibleStringValue(value, doc, unitType, null, false, null, -1);
         }
-        public static string ConvertAreaFromApiToVisibleStringValue(double value, Document doc)
+        public static string ConvertAreaFromApiToVisibleStringValue(this double value, Document doc)
         {
             // The area unit comes from the document.
             return ConvertFromApiToVisibleStringValue(value, doc, SpecTypeId.Area, null, false, null, -1);
@@ -1335,7 +1335,7 @@ namespace BelveTra.Revit.UnitUtilities
             // The document's units are read here.
             return ConvertFromApiToVisibleStringValue(value, doc, unitType, doc.GetUnits(), appendUnitSymbol, fo, accuracy);
         }
-        public static string ConvertLengthFromApiToVisibleStringValue(double value, Document doc, Units units, bool appendUnitSymbol, FormatOptions fo = null, double accuracy = -1)
+        public static string ConvertLengthFromApiToVisibleStringValue(this double value, Document doc, Units units, bool appendUnitSymbol, FormatOptions fo = null, double accuracy = -1)
         {
             // The caller-supplied units are used, not doc's.
             return ConvertFromApiToVisibleStringValue(value, doc, SpecTypeId.Length, units, appendUnitSymbol, fo, accuracy);

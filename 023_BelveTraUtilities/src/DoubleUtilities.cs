@@ -83,14 +83,20 @@ namespace BelveTra.Utilities
         public static bool Is0Or180Or360Angle(double angle)
             => Is0Or360Angle(angle) || IsDoublesEqual(angle, Math.PI);
 
-        public static bool Is90Or270Angle(double angle)
+        public static bool Is90Or270Angle(this double angle)
             => IsDoublesEqual(angle, Math.PI / 2) || IsDoublesEqual(angle, 1.5 * Math.PI);
 
-        public static bool Is90OrMinus90Angle(double angle)
+        public static bool Is90OrMinus90Angle(this double angle)
             => IsDoublesEqual(Math.Abs(angle), Math.PI / 2);
 
         public static bool Is90Or270AnglePlusOrMinus(this double angle)
             => Is90Or270Angle(Math.Abs(angle));
+
+        /// <summary>
+        /// Either sign counts: 0, ±90 or ±180 degrees.
+        /// </summary>
+        public static bool IsZeroOr90or180Angle(this double angle)
+            => IsZero(angle) || IsDoublesEqual(Math.Abs(angle), Math.PI / 2) || IsDoublesEqual(Math.Abs(angle), Math.PI);
 
         /// <summary>
         /// Accepts both '.' and ',' as the decimal separator.

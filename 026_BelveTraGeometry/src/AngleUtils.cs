@@ -345,7 +345,7 @@ namespace BelveTra.Geometry
         /// Inclination of a direction against the XY plane in [0, π/2]; a plan length under 0.01 of
         /// the unit vector counts as vertical.
         /// </summary>
-        public static double SlopeAngle(XYZ direction)
+        public static double SlopeAngle(this XYZ direction)
         {
             XYZ normDirection = direction.Normalize();
             XYZ flat = new XYZ(normDirection.X, normDirection.Y, 0);
@@ -496,7 +496,7 @@ namespace BelveTra.Geometry
         /// Smallest angle between the two lines regardless of direction, in [0, π/2]; e.g. 150°
         /// gives 30°.
         /// </summary>
-        public static double GetMinAngle(XYZ v1, XYZ v2)
+        public static double GetMinAngle(this XYZ v1, XYZ v2)
         {
             var r1 = v1.AngleTo(v2);
             var r2 = v2.AngleTo(v1);
@@ -530,7 +530,7 @@ namespace BelveTra.Geometry
             return list.Min();
         }
 
-        public static double GetMinAngle(XYZ v1, XYZ v2, XYZ plane)
+        public static double GetMinAngle(this XYZ v1, XYZ v2, XYZ plane)
         {
             var r1 = v1.AngleOnPlaneTo(v2,plane);
             var r2 = v2.AngleOnPlaneTo(v1, plane);

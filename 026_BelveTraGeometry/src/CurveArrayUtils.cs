@@ -170,7 +170,7 @@ namespace BelveTra.Geometry
             curves != null && other != null && curves.Count == other.Count &&
             curves.All(c => other.Any(o => IsEqualAnyDirection(c, o))) && other.All(o => curves.Any(c => IsEqualAnyDirection(c, o)));
 
-        public static CurveArray ConvertToArray(List<Curve> curves)
+        public static CurveArray ConvertToArray(this List<Curve> curves)
         {
             var array = new CurveArray();
             curves.ForEach(array.Append);

@@ -12,7 +12,7 @@ namespace BelveTra.Geometry
 		/// <param name="firstCurve"></param>
 		/// <param name="secondCurve"></param>
 		/// <returns>Данные о соединении кривых</returns>
-		public static CurveConnectionData GetCurvesConnectionData(Curve firstCurve, Curve secondCurve)
+		public static CurveConnectionData GetCurvesConnectionData(this Curve firstCurve, Curve secondCurve)
 		{
 			// This object is always returned, and it stays unconnected on null input or an
 			// exception.
@@ -71,7 +71,7 @@ namespace BelveTra.Geometry
         /// Тolerance сравнения точек (для случаев когда точки отличаются на небольшую дробь типа 1E-10 или 1E-11)
         /// </param>
         /// <returns>Данные о соединении кривых</returns>
-        public static CurveConnectionData GetCurvesConnectionData(Curve firstCurve, Curve secondCurve, double tolerance)
+        public static CurveConnectionData GetCurvesConnectionData(this Curve firstCurve, Curve secondCurve, double tolerance)
         {
 	        // This overload is the same check, but points are compared per coordinate with the
 	        // given tolerance instead of IsAlmostEqualTo.

@@ -15,7 +15,7 @@ namespace BelveTra.Geometry
         /// Offsets the arc so it moves toward its centre, or away from it when reversed is true. If
         /// creating the offset fails, the input arc is returned unchanged.
         /// </summary>
-        public static Arc GetArcOffsetedToPlusRadiusSide(Arc arc, double offset, bool reversed = false)
+        public static Arc GetArcOffsetedToPlusRadiusSide(this Arc arc, double offset, bool reversed = false)
         {
             try
             {
@@ -148,7 +148,7 @@ namespace BelveTra.Geometry
         /// Returns the start angle and may swap or mirror endDegree by reference. The mirroring
         /// branches apply only when IsUpside is true.
         /// </summary>
-        public static double GetArcStartEndDegree(Arc arc, double startDegree, ref double endDegree)
+        public static double GetArcStartEndDegree(this Arc arc, double startDegree, ref double endDegree)
         {
             var pi = 3.14159265358979;
 
@@ -242,7 +242,7 @@ namespace BelveTra.Geometry
         /// nearest end and adds the angle of the chord from that end to the point, subtracting it
         /// when the nearest end is end 1. Returns 0 on any failure.
         /// </summary>
-        public static double GetRawParameterByPoint(Arc arc, XYZ pointOnArc)
+        public static double GetRawParameterByPoint(this Arc arc, XYZ pointOnArc)
         {
             try
             {
@@ -306,7 +306,7 @@ namespace BelveTra.Geometry
         /// Example: radius 5 and offset 2.5 give a rotation of 0.5 rad about the arc centre and
         /// normal.
         /// </summary>
-        public static Transform GetArcRotateTransform(Curve curve, XYZ linerVector, double offset)
+        public static Transform GetArcRotateTransform(this Curve curve, XYZ linerVector, double offset)
         {
             var arc = curve as Arc;
             var arcAngle = offset / arc.Radius;
@@ -567,7 +567,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool AreConnectedInEndPoint(Curve c1, Curve c2, XYZ point)
+        public static bool AreConnectedInEndPoint(this Curve c1, Curve c2, XYZ point)
         {
             try
             {
@@ -975,7 +975,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsCollinearCurves(Curve curve1, Curve curve2)
+        public static bool IsCollinearCurves(this Curve curve1, Curve curve2)
         {
             if (curve1 != null && curve2 != null)
             {
@@ -990,7 +990,7 @@ namespace BelveTra.Geometry
         /// Only directions are compared, so two parallel lines that are apart also count as
         /// collinear. commonPoint is filled only for two lines and does not affect the result.
         /// </summary>
-        public static bool IsCollinearCurves(Curve curve1, Curve curve2, ref XYZ commonPoint)
+        public static bool IsCollinearCurves(this Curve curve1, Curve curve2, ref XYZ commonPoint)
         {
             try
             {
@@ -1342,7 +1342,7 @@ namespace BelveTra.Geometry
             return 0;
         }
 
-        public static List<Curve> ConvertCurveArrayToList(CurveArray curveArray)
+        public static List<Curve> ConvertCurveArrayToList(this CurveArray curveArray)
         {
             var result = new List<Curve>();
             try

@@ -92,15 +92,15 @@ namespace BelveTra.Geometry
             return point0 + dir * (normal.DotProduct(origin - point0) / den);
         }
 
-        public static XYZ LinePlaneIntersection(Plane plane, XYZ point0, XYZ point1) =>
+        public static XYZ LinePlaneIntersection(this Plane plane, XYZ point0, XYZ point1) =>
             plane == null ? null : LinePlaneIntersection(plane.Normal, plane.Origin, point0, point1);
 
         /// <summary>Intersection of the line, extended past its ends, with the plane.</summary>
-        public static XYZ LinePlaneIntersection(Plane plane, Line line) =>
+        public static XYZ LinePlaneIntersection(this Plane plane, Line line) =>
             plane == null || line == null ? null : LinePlaneIntersection(plane.Normal, plane.Origin, line.Origin, line.Origin + line.Direction);
 
         /// <summary>Intersection with the plane only where the bound line really crosses it.</summary>
-        public static XYZ LinePlaneIntersectionRealNotProjection(Plane plane, Line line)
+        public static XYZ LinePlaneIntersectionRealNotProjection(this Plane plane, Line line)
         {
             var p = LinePlaneIntersection(plane, line);
             return p != null && (!line.IsBound || line.Distance(p) < 1e-6) ? p : null;
@@ -132,7 +132,7 @@ namespace BelveTra.Geometry
             return result;
         }
 
-        public static XYZ GetIntersectPointFirst(Curve curve1, Curve curve2) => GetIntersectPointsReal(curve1, curve2).FirstOrDefault();
+        public static XYZ GetIntersectPointFirst(this Curve curve1, Curve curve2) => GetIntersectPointsReal(curve1, curve2).FirstOrDefault();
 
         /// <summary>The crossing point of the curves; of several, the one nearest to the given point.</summary>
         public static XYZ GetCurvesIntersectionPoint(this Curve curve1, Curve curve2, XYZ nearPoint = null)
@@ -171,16 +171,16 @@ namespace BelveTra.Geometry
             return (nearest.a + nearest.b) / 2;
         }
 
-        public static bool IsCurvesSubsetOrEqual(Curve curve1, Curve curve2)
+        public static bool IsCurvesSubsetOrEqual(this Curve curve1, Curve curve2)
         {
             var r = curve1.Intersect(curve2);
             return r == SetComparisonResult.Subset || r == SetComparisonResult.Equal;
         }
 
-        public static bool IsCurvesIntersectingInAnyWay(Curve curve1, Curve curve2) =>
+        public static bool IsCurvesIntersectingInAnyWay(this Curve curve1, Curve curve2) =>
             curve1 != null && curve2 != null && curve1.Intersect(curve2) != SetComparisonResult.Disjoint;
 
-        public static bool IsCurvesIntersectingInAnyWayOnPlane(Curve curve1, Curve curve2, Plane plane) =>
+        public static bool IsCurvesIntersectingInAnyWayOnPlane(this Curve curve1, Curve curve2, Plane plane) =>
             IsCurvesIntersectingInAnyWay(ProjectOnPlane(plane, curve1), ProjectOnPlane(plane, curve2));
 
         /// <summary>Crossings of the curve with the curves of the list, leaving out the given points.</summary>

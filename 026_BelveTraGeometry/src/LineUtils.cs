@@ -553,7 +553,7 @@ namespace BelveTra.Geometry
             return pOnLine;
         }
 
-        public static List<Line> GetLinesAll(Element oElement, bool includeNotVisible = false)
+        public static List<Line> GetLinesAll(this Element oElement, bool includeNotVisible = false)
         {
             Transform t;
             return GetLinesAll(oElement, out t, includeNotVisible);
@@ -563,7 +563,7 @@ namespace BelveTra.Geometry
         /// The out transform is overwritten for each geometry instance, so after the loop it
         /// belongs to the last instance found, or stays null if there is none.
         /// </summary>
-        public static List<Line> GetLinesAll(Element oElement, out Transform t, bool includeNotVisible = false)
+        public static List<Line> GetLinesAll(this Element oElement, out Transform t, bool includeNotVisible = false)
         {
             t = null;
             List<Line> oLinesAll = new List<Line>();
@@ -793,7 +793,7 @@ namespace BelveTra.Geometry
         /// does. A start touch wins when both match, and Undefined is returned when neither matches
         /// or the input is null.
         /// </summary>
-        public static LineConection IsConectedOnEnd(Curve mainLine, Curve oLine2)
+        public static LineConection IsConectedOnEnd(this Curve mainLine, Curve oLine2)
         {
             LineConection oLineConection = LineConection.Undefined;
             if (mainLine != null && oLine2 != null)
@@ -874,7 +874,7 @@ namespace BelveTra.Geometry
         /// The line is reversed only when it points against the given direction. A perpendicular
         /// line (dot product 0) keeps its orientation.
         /// </summary>
-        public static Line MakeLineGoDirection(Line line, XYZ directionForCurve)
+        public static Line MakeLineGoDirection(this Line line, XYZ directionForCurve)
         {
             if (line != null)
             {
@@ -940,7 +940,7 @@ namespace BelveTra.Geometry
         /// are then ordered along line1, and the outermost two form the result. Overlap is not
         /// required, so distant lines still join into one long line.
         /// </summary>
-        public static Line JoinLines(Line line1, Line line2, XYZ planeNormalLinesLiesOn)
+        public static Line JoinLines(this Line line1, Line line2, XYZ planeNormalLinesLiesOn)
         {
             try
             {
@@ -1193,7 +1193,7 @@ namespace BelveTra.Geometry
             return points;
         }
 
-        public static List<XYZ> GetPointsOfLine(Line line)
+        public static List<XYZ> GetPointsOfLine(this Line line)
         {
             List<XYZ> points = new List<XYZ>();
             if (line != null)
@@ -1335,7 +1335,7 @@ namespace BelveTra.Geometry
         /// <summary>
         /// True for an empty list. Any failure returns false.
         /// </summary>
-        public static bool IsAllPointsInLine(Line line, List<XYZ> points)
+        public static bool IsAllPointsInLine(this Line line, List<XYZ> points)
         {
             try
             {
@@ -1478,7 +1478,7 @@ namespace BelveTra.Geometry
             return ret;
         }
 
-        public static Line TrimLineToPlane(Line line, Plane plane, bool useRealIntersectionNotProjection)
+        public static Line TrimLineToPlane(this Line line, Plane plane, bool useRealIntersectionNotProjection)
         {
             try
             {
@@ -1540,7 +1540,7 @@ namespace BelveTra.Geometry
             return line;
         }
 
-        public static Line TrimExtendLineEndPointToPlane(Line line, Plane plane, int endPointToTrimmExtend, bool useRealIntersectionNotProjection)
+        public static Line TrimExtendLineEndPointToPlane(this Line line, Plane plane, int endPointToTrimmExtend, bool useRealIntersectionNotProjection = false)
         {
             try
             {
@@ -1676,7 +1676,7 @@ namespace BelveTra.Geometry
             return 0;
         }
 
-        public static Line MakeBoundLineFromUnbound(Line line, double length)
+        public static Line MakeBoundLineFromUnbound(this Line line, double length)
         {
             if (line != null && !line.IsBound)
             {

@@ -62,7 +62,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static bool IsElementCurveBased(Element element)
+        public static bool IsElementCurveBased(this Element element)
         {
             return element?.Location is LocationCurve;
         }
@@ -81,7 +81,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static XYZ GetLocationCurvesStartPoint(Element element)
+        public static XYZ GetLocationCurvesStartPoint(this Element element)
         {
             Curve c = GetLocationCurveCurve(element);
             return c?.GetEndPoint(0);
@@ -266,7 +266,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static Line GetLocationCurveLineAsCopy(Element element)
+        public static Line GetLocationCurveLineAsCopy(this Element element)
         {
             try
             {
@@ -300,7 +300,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static bool SetLocationCurveCurve(Element element, Curve curve)
+        public static bool SetLocationCurveCurve(this Element element, Curve curve)
         {
             try
             {
@@ -327,7 +327,7 @@ namespace BelveTra.Geometry
         /// Writes only when the curves differ by more than 0.0001, in internal units. This avoids
         /// changing the model needlessly, and true means a write really happened.
         /// </summary>
-        public static bool SetLocationCurveCurveIfCurvesDiffers(Element element, Curve curve)
+        public static bool SetLocationCurveCurveIfCurvesDiffers(this Element element, Curve curve)
         {
             try
             {

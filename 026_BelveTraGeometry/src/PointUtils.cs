@@ -470,7 +470,7 @@ namespace BelveTra.Geometry
 		/// <param name="p2"></param>
 		/// <param name="positiveVec"></param>
 		/// <returns></returns>
-		public static double GetDistanceWithSign(XYZ p1, XYZ p2, XYZ positiveVec)
+		public static double GetDistanceWithSign(this XYZ p1, XYZ p2, XYZ positiveVec)
 		{
 			try
 			{
@@ -523,7 +523,7 @@ namespace BelveTra.Geometry
 		/// Check if point is equal (True) or not (False)
 		/// </summary>
 		/// <returns></returns>
-		public static bool IsPointsEqualInVector(XYZ point, XYZ point2, XYZ vector)
+		public static bool IsPointsEqualInVector(this XYZ point, XYZ point2, XYZ vector)
 		{
 			// This calls the overload that takes a vector, so only the separation along vector is
 			// tested and points that differ across it still count as equal.
@@ -593,7 +593,7 @@ namespace BelveTra.Geometry
 		/// <param name="srcVector"></param>
 		/// <param name="destVector"></param>
 		/// <returns></returns>
-		public static double ConvertDistanceInSrcVectorToDistanceInDestVector(double distance, XYZ srcVector,
+		public static double ConvertDistanceInSrcVectorToDistanceInDestVector(this double distance, XYZ srcVector,
 			XYZ destVector)
 		{
 			var angle = AngleUtils.GetMinAngle(srcVector, destVector);
@@ -610,7 +610,7 @@ namespace BelveTra.Geometry
 		/// <param name="srcVector"></param>
 		/// <param name="destVector"></param>
 		/// <returns></returns>
-		public static double ConvertDistanceInSrcVectorToDistanceInDestVectorDestIsSmaller(double distance,
+		public static double ConvertDistanceInSrcVectorToDistanceInDestVectorDestIsSmaller(this double distance,
 			XYZ srcVector, XYZ destVector)
 		{
 			var angle = AngleUtils.GetMinAngle(srcVector, destVector);
@@ -627,7 +627,7 @@ namespace BelveTra.Geometry
 		/// <param name="slopeBetween"></param>
 		/// <returns></returns>
 		public static double ConvertDistanceInSrcVectorToDistanceInDestVectorWhenBothArePerpendicular(
-			double distance,
+			this double distance,
 			XYZ srcVector, XYZ slopeBetween)
 		{
 			var angle = AngleUtils.GetMinAngle(srcVector, slopeBetween);
@@ -641,7 +641,7 @@ namespace BelveTra.Geometry
 		/// <param name="p0"></param>
 		/// <param name="p1"></param>
 		/// <returns></returns>
-		public static double Get2DDistance(XYZ p0, XYZ p1)
+		public static double Get2DDistance(this XYZ p0, XYZ p1)
 		{
 			try
 			{
@@ -1364,7 +1364,7 @@ namespace BelveTra.Geometry
 		/// <param name="allGeometryPoints"></param>
 		/// <param name="measureVector"></param>
 		/// <returns></returns>
-		public static double GetDimensionInVector(List<XYZ> allGeometryPoints, XYZ measureVector)
+		public static double GetDimensionInVector(this List<XYZ> allGeometryPoints, XYZ measureVector)
 		{
 			try
 			{

@@ -60,7 +60,7 @@ public static class ProjectionUtils
         return null;
     }
 
-    public static Line? LineProjectationOnLine(Curve line, Curve? projectToLine)
+    public static Line? LineProjectationOnLine(this Curve line, Curve? projectToLine)
     {
         try
         {

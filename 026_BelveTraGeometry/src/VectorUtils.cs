@@ -1031,7 +1031,7 @@ namespace BelveTra.Geometry
         /// For a unit vector lying in the plane, the result is in the plane at 90°. Its length is
         /// |vector|·|normal|·sin(angle).
         /// </summary>
-        public static XYZ GetPerpendicularVectorToVectorInPlane(XYZ vector, XYZ planeNormal)
+        public static XYZ GetPerpendicularVectorToVectorInPlane(this XYZ vector, XYZ planeNormal)
         {
             var perpendicularVector = vector.CrossProduct(planeNormal);
             return perpendicularVector;

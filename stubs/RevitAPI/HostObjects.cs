@@ -144,6 +144,17 @@ namespace Autodesk.Revit.DB
         internal PartMaker(Document document, ICollection<ElementId> sources) : base(document) { Sources = sources.ToList(); }
         internal List<ElementId> Sources { get; }
         public ICollection<LinkElementId> GetSourceElementIds() => Sources.Select(id => new LinkElementId(id)).ToList();
+        /// <summary>Set when the part maker divides volumes; parts made by CreateParts have none.</summary>
+        internal PartMakerMethodToDivideVolumes DivideMethod { get; set; }
+    }
+
+    /// <summary>How a part maker divides volumes: the division sketch, its profile type and the gap.</summary>
+    public class PartMakerMethodToDivideVolumes
+    {
+        internal List<Curve> SketchCurves { get; } = new List<Curve>();
+        public ElementId ProfileType { get; set; } = ElementId.InvalidElementId;
+        public double DivisionGap { get; set; }
+        public void GetSketchCurves(out IList<Curve> curves) { curves = SketchCurves.ToList(); }
     }
 
     /// <summary>Parts: CreateParts makes one part per source element, with a part maker; parts can be divided further.</summary>
@@ -162,6 +173,17 @@ namespace Autodesk.Revit.DB
                 part.GeometryObjects.AddRange(source.GeometryObjects);
             }
         }
+
+        /// <summary>A merged part is made from several parts.</summary>
+        public static bool IsMergedPart(Part part) =>
+            part.GetSourceElementIds().Count(s => part.Document.GetElement(s.HostElementId) is Part) > 1;
+
+        /// <summary>The parts merged into the part; none when it is not merged.</summary>
+        public static ICollection<ElementId> GetMergedParts(Part part) =>
+            IsMergedPart(part) ? part.GetSourceElementIds().Select(s => s.HostElementId).ToList() : new List<ElementId>();
+
+        /// <summary>The divide method of the part maker, or null when it does not divide volumes.</summary>
+        public static PartMakerMethodToDivideVolumes GetPartMakerMethodToDivideVolumeFW(PartMaker partMaker) => partMaker?.DivideMethod;
 
         public static PartMaker GetAssociatedPartMaker(Document document, ElementId elementId) =>
             document.Elements.OfType<PartMaker>().FirstOrDefault(m => m.Sources.Contains(elementId));
@@ -190,6 +212,8 @@ namespace Autodesk.Revit.DB
         }
 
         public ICollection<LinkElementId> GetSourceElementIds() => _sources.ToList();
+        /// <summary>The part maker that made this part from its sources.</summary>
+        public PartMaker PartMaker => Document.Elements.OfType<PartMaker>().FirstOrDefault(m => _sources.Any(s => m.Sources.Contains(s.HostElementId)));
         /// <summary>Gives the part back the shape of its source (drops its own shape edits).</summary>
         public void ResetPartShape() { }
     }

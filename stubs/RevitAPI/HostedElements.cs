@@ -183,14 +183,14 @@ namespace Autodesk.Revit.DB
     public class BoundingBoxIntersectsFilter : ElementFilter
     {
         private readonly Outline _outline;
-        private readonly double _tolerance;
+        public double Tolerance { get; set; }
         public BoundingBoxIntersectsFilter(Outline outline) { _outline = outline; }
-        public BoundingBoxIntersectsFilter(Outline outline, double tolerance) { _outline = outline; _tolerance = tolerance; }
+        public BoundingBoxIntersectsFilter(Outline outline, double tolerance) { _outline = outline; Tolerance = tolerance; }
 
         public override bool PassesFilter(Element element)
         {
             BoundingBoxXYZ box = element.get_BoundingBox(null);
-            return box != null && new Outline(box.Min, box.Max).Intersects(_outline, _tolerance);
+            return box != null && new Outline(box.Min, box.Max).Intersects(_outline, Tolerance);
         }
     }
 }

@@ -101,6 +101,8 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>The spec behind an id, or null when the id is no spec.</summary>
+        internal static IList<ForgeTypeId> All() => Specs.Keys.ToList();
+
         internal static SpecInfo Info(ForgeTypeId specTypeId) =>
             specTypeId != null && Specs.TryGetValue(specTypeId, out var s) ? s : null;
     }

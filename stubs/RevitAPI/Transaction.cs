@@ -1,4 +1,4 @@
-// Stand-in for the Revit host (RevitAPI): Transaction tracks its status; a model changes only inside one.
+// Stand-in for the Revit host (RevitAPI): Transaction tracks its status; a model changes only inside one. TransactionGroup groups them.
 using System;
 using System.Collections.Generic;
 
@@ -41,6 +41,26 @@ namespace Autodesk.Revit.DB
         {
             if (Status == TransactionStatus.Started) _open[_document]--;
         }
+
+        public void Dispose() { if (Status == TransactionStatus.Started) RollBack(); }
+    }
+
+    /// <summary>Groups transactions; like Transaction here it tracks its status only.</summary>
+    public class TransactionGroup : IDisposable
+    {
+        public TransactionGroup(Document document) : this(document, string.Empty) { }
+        public TransactionGroup(Document document, string name) { Name = name; }
+
+        public string Name { get; set; }
+        public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
+
+        public TransactionStatus Start() => Start(Name);
+        public TransactionStatus Start(string name) { Name = name; return Status = TransactionStatus.Started; }
+        public TransactionStatus Commit() => Status = TransactionStatus.Committed;
+        public TransactionStatus Assimilate() => Status = TransactionStatus.Committed;
+        public TransactionStatus RollBack() => Status = TransactionStatus.RolledBack;
+        public bool HasStarted() => Status == TransactionStatus.Started;
+        public bool HasEnded() => Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack;
 
         public void Dispose() { if (Status == TransactionStatus.Started) RollBack(); }
     }

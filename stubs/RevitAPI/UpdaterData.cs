@@ -20,5 +20,12 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> GetAddedElementIds() => _added.ToList();
         public ICollection<ElementId> GetModifiedElementIds() => _modified.ToList();
         public ICollection<ElementId> GetDeletedElementIds() => _deleted.ToList();
+
+        /// <summary>
+        /// Whether the element changed in that way: added, deleted, or (any other kind; the
+        /// stand-in does not tell geometry from parameter changes) modified.
+        /// </summary>
+        public bool IsChangeTriggered(ElementId id, ChangeType changeType) =>
+            changeType.Kinds.Any(k => k == "Addition" ? _added.Contains(id) : k == "Deletion" ? _deleted.Contains(id) : _modified.Contains(id) || (k == "Any" && _added.Contains(id)));
     }
 }

@@ -39,7 +39,7 @@ namespace BelveTra.ElementUtils.CutUtils
             beams.Aggregate(false, (any, b) => UnCutBeamsWithEachOther(b, others) | any);
 
         /// <summary>Cuts the element with the void of the instance, unless it is cut by it already.</summary>
-        public static bool CutWithVoid(Element element, Element voidInstance)
+        public static bool CutWithVoid(this Element element, Element voidInstance)
         {
             if (!InstanceVoidCutUtils.CanBeCutWithVoid(element) || InstanceVoidCutUtils.InstanceVoidCutExists(element, voidInstance)) return false;
             InstanceVoidCutUtils.AddInstanceVoidCut(element.Document, element, voidInstance);

@@ -95,7 +95,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             catch { }
         }
 
-        public static void GetMostDistantPointsInDirection(List<XYZ> points, XYZ direction, ref XYZ firstPoint, ref XYZ lastPoint)
+        public static void GetMostDistantPointsInDirection(this List<XYZ> points, XYZ direction, ref XYZ firstPoint, ref XYZ lastPoint)
         {
             // Duplicates are removed into a new list, so the caller's list is not reordered here.
             // An empty list makes First throw.
@@ -445,7 +445,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             return CurveUtils.GetPointsOfCurves(EdgeExtensionUtils.GetCurvesFromSolid(solids));
         }
 
-        public static List<XYZ> GetAllPointsInGeometry(Face face)
+        public static List<XYZ> GetAllPointsInGeometry(this Face face)
         {
             var points = new List<XYZ>();
 
@@ -458,7 +458,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             return points;
         }
 
-        public static double GetElementDimensionFromGeometry(Element element, XYZ direction)
+        public static double GetElementDimensionFromGeometry(this Element element, XYZ direction)
         {
             // If either end cannot be found, the dimension is reported as 0.0.
             GetMostDistantPointsOfElement(element, direction, out XYZ p1, out XYZ p2);
@@ -471,7 +471,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
         /// <summary>
         /// LocaitonCurve is based on wall Centerline. This rebuilds it for wall (or any object that is contructed on centerline bigest solid.
         /// </summary>
-        public static Line GetLocationLineBySolid(Element element)
+        public static Line GetLocationLineBySolid(this Element element)
         {
             try
             {

@@ -19,7 +19,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         /// </summary>
         /// <param name="frameHost"></param>
         /// <returns></returns>
-        public static List<Part> GetAllParts(Element frameHost)
+        public static List<Part> GetAllParts(this Element frameHost)
         {
             // Both flags true ask Revit for every associated part, including parts produced by
             // splitting other parts, so the list below can hold parents and children together.
@@ -139,7 +139,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         /// removes the associated PartMaker to restore the original geometry.
         /// </summary>
         /// <param name="element"></param>
-        public static void ResetPartsToOriginal(Element element)
+        public static void ResetPartsToOriginal(this Element element)
         {
             try
             {
@@ -162,7 +162,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         /// </summary>
         /// <param name="part"></param>
         /// <returns></returns>
-        public static Element GetPartParent(Part part)
+        public static Element GetPartParent(this Part part)
         {
             Element result = null;
 
@@ -368,7 +368,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        public static List<Part> CreateParts(Element element)
+        public static List<Part> CreateParts(this Element element)
         {
             var parts = new List<Part>();
 

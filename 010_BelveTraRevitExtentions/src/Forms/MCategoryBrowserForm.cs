@@ -306,6 +306,7 @@ namespace BelveTra.Revit.Extentions.Forms
     {
       SetPosition();
       _uiApp = uiApp;
+      _document = _uiApp.ActiveUIDocument.Document;
 
       //Get the preselected elements
       try

@@ -237,7 +237,7 @@ namespace BelveTra.Revit.Extentions.Forms
                                     }
                                     else
                                     {
-                                        CategoryBrowserController.CreateFromExistingAssembly(el, finalType, doc);
+                                        CategoryBrowserController.CreateFromExistingAssembly(el as FamilyInstance, finalType, doc);
                                     }
                                     #endregion
                                 }

@@ -484,7 +484,7 @@ namespace BelveTra.Revit.Extentions.IFC
                     {
                         return Result.Cancelled;
                     }
-                    string tmp = Utilities.Utilities.GetLabelFor(this._document, category);
+                    string tmp = Extentions.Utilities.Utilities.GetLabelFor(this._document, category);
                     string output = Localization.GetString("messageElementsOfCategoryProceeded", cbProceeded.ToString(), tmp);
                     if (totalBad > 0)
                     {

@@ -320,7 +320,7 @@ namespace BelveTra.Revit.Extentions.Utilities
         /// <param name="geometryObject">The geometry object.</param>
         /// <param name="generatingElement">Element which generates geometry</param>
         /// <returns></returns>
-        public static List<ExtendedOutline> GetWallOpeningsOutlines(Face geometryObject, Element generatingElement)
+        public static List<ExtendedOutline> GetWallOpeningsOutlines(this Face geometryObject, Element generatingElement)
         {
             var listOfResultOutlines = new List<ExtendedOutline>();
             try

@@ -25,7 +25,6 @@ using BelveTra.Revit.UnitUtilities;
 using BelveTra.Revit.WPFStyles.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using AssemblyViewRrunningRepository = Ac.Revit.Framing4D.Running.WorkshopDrawings.RepositoryServices.AssemblyViewRrunningRepository;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes
 {

@@ -28,7 +28,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins
         /// True only for the listed members; any new side-to-side layout must be added here by
         /// hand, since nothing is derived from the name.
         /// </summary>
-        public static bool IsSideToSideStudOffset(FrameEndType enu)
+        public static bool IsSideToSideStudOffset(this FrameEndType enu)
         {
             return enu == FrameEndType._2YSD0X ||
                 enu == FrameEndType._3YSD0X ||

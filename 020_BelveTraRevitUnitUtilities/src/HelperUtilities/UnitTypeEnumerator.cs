@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
@@ -19,6 +20,33 @@ namespace BelveTra.Revit.UnitUtilities.HelperUtilities
                 names[names.ContainsKey(label) ? label + " (" + group.TypeId + ")" : label] = label;
             }
             return names;
+        }
+
+        /// <summary>
+        /// The parameter types a new parameter can take, grouped as measurable (with units) or
+        /// not, each by its label.
+        /// </summary>
+        public static Dictionary<ForgeTypeId, Dictionary<string, ForgeTypeId>> GetGroupedParameterTypesByUnitGroup(Document document)
+        {
+            var groups = new Dictionary<ForgeTypeId, Dictionary<string, ForgeTypeId>>();
+            foreach (ForgeTypeId spec in SpecUtils.GetAllSpecs())
+            {
+                ForgeTypeId group = UnitUtils.IsMeasurableSpec(spec) ? SpecTypeId.Number : SpecTypeId.String.Text;
+                if (!groups.ContainsKey(group))
+                    groups[group] = new Dictionary<string, ForgeTypeId>();
+                groups[group][LabelUtils.GetLabelForSpec(spec)] = spec;
+            }
+            return groups;
+        }
+
+        /// <summary>The built-in group a data file names as "pg_name" (pg_data, pg_mechanical, ...), or null.</summary>
+        public static ForgeTypeId GetParameterGroup(string name)
+        {
+            string key = name.Substring(name.IndexOf('_') + 1).Replace("_", "");
+            foreach (ForgeTypeId group in ParameterUtils.GetAllBuiltInGroups())
+                if (group.TypeId.Split(':').Last().Split('-')[0].Replace("_", "") == key)
+                    return group;
+            return null;
         }
     }
 }

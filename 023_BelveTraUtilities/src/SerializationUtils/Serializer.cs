@@ -119,7 +119,7 @@ namespace BelveTra.Utilities.SerializationUtils
             }
         }
 
-        public static string SerializeXml(object oSerializationObject)
+        public static string SerializeXml(this object oSerializationObject)
         {
             XmlSerializer serializer = new XmlSerializer(oSerializationObject.GetType());
             using (StringWriter sw = new StringWriter())

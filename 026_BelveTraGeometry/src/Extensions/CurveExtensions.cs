@@ -176,7 +176,7 @@ namespace BelveTra.Geometry.Extensions
             return curves;
         }
 
-        public static Curve LenthenCurve(this Curve c, double start, double end)
+        public static Curve LenthenCurve(this Curve c, double start, double end = 0)
             => CurveUtils.LenthenCurve(c, start, end);
 
         public static List<Curve> SplitCurve(this Curve c, XYZ p, double shortCurveTolerance = 0.0025602645572916664, bool preserveDirection = true, bool returnSameCurveIfPointIsOnAnyEnd = false)

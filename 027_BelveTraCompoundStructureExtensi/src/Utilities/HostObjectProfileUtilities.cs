@@ -23,7 +23,7 @@ namespace BelveTra.CompoundStructureExtensions.Utilities
         /// <param name="takeFirstIfMany">Take first structure Layer if more than 1 found.</param>
         /// <param name="takeAnyIfNoneFound">Take any Layer if no structure Layer found.</param>
         /// <returns></returns>
-        public static CompoundStructureLayerInfo GetCoreLayer(HostObject host,
+        public static CompoundStructureLayerInfo GetCoreLayer(this HostObject host,
             bool takeFirstIfMany = false, bool takeAnyIfNoneFound = false)
         {
             try
@@ -159,7 +159,7 @@ namespace BelveTra.CompoundStructureExtensions.Utilities
         /// </summary>
         /// <param name="host">HostObject</param>
         /// <returns>List of all Layers</returns>
-        public static List<CompoundStructureLayerInfo> GetAllLayers(HostObject host)
+        public static List<CompoundStructureLayerInfo> GetAllLayers(this HostObject host)
         {
             var layers = new List<CompoundStructureLayerInfo>();
             try
@@ -919,7 +919,7 @@ namespace BelveTra.CompoundStructureExtensions.Utilities
         /// </summary>
         /// <param name="host">HostObject Element</param>
         /// <returns>Curve</returns>
-        public static Curve GetCoreLayerCurve(HostObject host)
+        public static Curve GetCoreLayerCurve(this HostObject host)
         {
             double width = 0.0;
             return GetCoreLayerCurve(host, out width);
@@ -931,7 +931,7 @@ namespace BelveTra.CompoundStructureExtensions.Utilities
         /// <param name="host">HostObject Element</param>
         /// <param name="width">Core Layer Width</param>
         /// <returns>Curve</returns>
-        public static Curve GetCoreLayerCurve(HostObject host, out double width)
+        public static Curve GetCoreLayerCurve(this HostObject host, out double width)
         {
             width = 0.0;
             var isCoreStructure = false;
@@ -945,7 +945,7 @@ namespace BelveTra.CompoundStructureExtensions.Utilities
         /// <param name="width">Core Layer Width</param>
         /// <param name="isCoreStructure">Is easured Core Structure?</param>
         /// <returns>Curve</returns>
-        public static Curve GetCoreLayerCurve(HostObject host, out double width, out bool isCoreStructure)
+        public static Curve GetCoreLayerCurve(this HostObject host, out double width, out bool isCoreStructure)
         {
             isCoreStructure = false;
             width = 0.0;

@@ -108,6 +108,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public void Set<T>(string fieldName, T value) => Set(FieldOf(fieldName), value);
         public void Set<T>(Field field, T value) { FieldOf(field.FieldName); Values[field.FieldName] = value; }
+        /// <summary>A double is given in the unit and kept in internal units.</summary>
+        public void Set<T>(string fieldName, T value, ForgeTypeId unitTypeId) => Set(fieldName, value is double d ? (T)(object)UnitUtils.ConvertToInternalUnits(d, unitTypeId) : value);
     }
 }
 

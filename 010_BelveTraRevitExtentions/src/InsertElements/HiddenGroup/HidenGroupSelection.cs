@@ -7,7 +7,6 @@ using BelveTra.Revit.Extentions.InsertElements.VirtualGrid;
 using BelveTra.Revit.Extentions.Utilities;
 using System.Linq;
 using System.Windows.Forms;
-using BelveTra.Revit.Extentions.Family;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Electrical;

@@ -5,9 +5,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.Extentions.ExtendedElements;
+using CreateElementUtils = BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Revit.Extentions.ExtendedElements.Extend;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using BelveTra.Revit.Extentions.InsertElements.VirtualGrid.Schemas;
 
 namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
 {
@@ -16,5 +17,6 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
         IVirtualGrid VGrid { get; }
         SpatialElement Space { get; }
         bool IsLocked { get; set; }
+        LockedGroupExtendInfo ExtendedInfo { get; }
     }
 }

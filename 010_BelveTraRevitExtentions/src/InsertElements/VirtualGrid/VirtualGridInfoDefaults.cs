@@ -146,7 +146,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid {
             try {
                 // A missing, unreadable or mismatched file is swallowed here and leaves defaults
                 // null. That falls through to the built-in values.
-                defaults = Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(VirtualGridInfoDefaults), spaceXmlFileName) as VirtualGridInfoDefaults;
+                defaults = BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(VirtualGridInfoDefaults), spaceXmlFileName) as VirtualGridInfoDefaults;
             } catch {
             }
 
@@ -163,7 +163,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid {
             VirtualGridInfoDefaults defaults = null;
 
             try {
-                defaults = Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(VirtualGridInfoDefaults), wallXmlFileName) as VirtualGridInfoDefaults;
+                defaults = BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(VirtualGridInfoDefaults), wallXmlFileName) as VirtualGridInfoDefaults;
             } catch {
             }
 
@@ -180,7 +180,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid {
                 try {
                     // Write failures are silently ignored. The caller gets no indication that the
                     // defaults were not saved.
-                    Utilities.AppDomainUtils.ApplicationData.SerializeXml(defaultSetings, spaceXmlFileName);
+                    BelveTra.Utilities.AppDomainUtils.ApplicationData.SerializeXml(defaultSetings, spaceXmlFileName);
                 } catch {
                 }
             }
@@ -188,7 +188,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid {
         public static void SetVirtualGridDefaultsWall(VirtualGridInfoDefaults defaultSetings) {
             if (defaultSetings != null) {
                 try {
-                    Utilities.AppDomainUtils.ApplicationData.SerializeXml(defaultSetings, wallXmlFileName);
+                    BelveTra.Utilities.AppDomainUtils.ApplicationData.SerializeXml(defaultSetings, wallXmlFileName);
                 } catch {
                 }
             }

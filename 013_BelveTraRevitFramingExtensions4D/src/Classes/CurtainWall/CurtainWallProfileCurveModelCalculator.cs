@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;

@@ -63,5 +63,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             return ProfileCurve?.FramingBeamsMngr?.FramingBeams?.FirstOrDefault();
         }
+
+        /// <summary>
+        /// The element of the first framing member, or null when there is none in the document.
+        /// </summary>
+        public FamilyInstance GetFirstFramingBeam(Document doc)
+        {
+            var uid = GetFirstFramingBeam()?.UID;
+            return string.IsNullOrEmpty(uid) ? null : doc.GetElement(uid) as FamilyInstance;
+        }
     }
 }

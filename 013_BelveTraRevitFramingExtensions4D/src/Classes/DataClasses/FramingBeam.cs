@@ -12,7 +12,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
     /// structural framing instance, the pieces it was split into, and its per-member settings
     /// (deleted, flipped, moved, ...) kept by AdditionalSettingsBase.
     /// </summary>
-    public class FramingBeam : AdditionalSettingsBase
+    public partial class FramingBeam : AdditionalSettingsBase
     {
         /// <summary>
         /// UniqueId of the family instance; empty for a member not placed yet.
@@ -73,7 +73,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return SplittedBeams != null && SplittedBeams.Count > 0;
         }
 
-        public List<FamilyInstance> GetBeamAndSplittedBeams(Document doc, bool getHeaderBraceBeams = true)
+        public List<FamilyInstance> GetBeamAndSplittedBeams(Document doc, bool includeFoamBeam = true)
         {
             var result = new List<FamilyInstance>();
             if (GetBeam(doc) is FamilyInstance fi)

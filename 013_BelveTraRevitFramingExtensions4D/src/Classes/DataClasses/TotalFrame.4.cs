@@ -17,7 +17,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;

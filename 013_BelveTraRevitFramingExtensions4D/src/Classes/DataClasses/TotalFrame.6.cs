@@ -3,8 +3,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Comparers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal;
 using Autodesk.Revit.Attributes;
 using Castle.Core.Internal;
 

@@ -9,7 +9,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.CommonOpeningConfiguration;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroups;

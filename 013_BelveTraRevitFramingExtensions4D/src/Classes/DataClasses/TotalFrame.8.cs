@@ -343,20 +343,5 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return genereatingElement;
         }
         #endregion
-
-
-        public class CreateBeamSettings
-        {
-            /// <summary>
-            /// Settings bundle used when creating a beam.
-            /// </summary>
-            public bool RotateFacingLeftToRight;
-            /// <summary>
-            /// what possition of the beam is to this line
-            /// </summary>
-            public ZJustification ZJusztification;
-
-            public ConfigurationType FrameType;
-        }
     }
 }

@@ -6,13 +6,11 @@ using BelveTra.CompoundStructureExtensions.Utilities;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.FrameCutters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
@@ -25,6 +23,7 @@ using BelveTra.Utilities;
 using BelveTra.Revit.SortAndCope.Core;
 using BelveTra.Revit.SortAndCope.ExternalCommands;
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.OpeningsUpdate.AdditionalElementsUpdate.AdditionalElementsUpdate.Horizontal;
 using HostObjectProfileUtilities = BelveTra.CompoundStructureExtensions.Utilities.HostObjectProfileUtilities;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses

@@ -10,6 +10,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BelveTra.ElementUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {
@@ -507,7 +508,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         /// solid-solid and void cuts; each removal is tried on its own so one failure does not stop
         /// the rest.
         /// </summary>
-        public static void UnCutBrace(FamilyInstance bracing)
+        public static void UnCutBrace(this FamilyInstance bracing)
         {
             try
             {

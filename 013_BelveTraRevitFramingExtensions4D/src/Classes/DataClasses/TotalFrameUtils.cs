@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.BimCore;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BelveTra.CompoundStructureExtensions.Classes;
@@ -30,13 +31,11 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameElement.FetchSettings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.AdditionalDetails;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
@@ -329,7 +328,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         /// Each beam of the segment becomes its own one-beam segment tagged with the caller's tag,
         /// a running index and the source segment UID.
         /// </summary>
-        public static void AddSeparateSegments(VerticalFrameSegment vfs, ref List<VerticalFrameSegment> verticalSegments, Document doc,
+        public static void AddSeparateSegments(this VerticalFrameSegment vfs, ref List<VerticalFrameSegment> verticalSegments, Document doc,
             XYZ startToEndDir, string tag, bool allowDiagonal = false, bool initalizeNewFramingManager = false, 
             bool includeSegmentsWithNoBeams = false)
         {
@@ -371,7 +370,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             }
         }
 
-        public static void AddSeparateSegments(VerticalFrameSegment vfs, List<Tuple<VerticalFrameSegment, string, string>> verticalSegments,
+        public static void AddSeparateSegments(this VerticalFrameSegment vfs, List<Tuple<VerticalFrameSegment, string, string>> verticalSegments,
             Document doc, XYZ startToEndDir, string tag, string openingUid, string joinedOpeningUid, bool allowDiagonal = false)
         {
             var studList = new List<VerticalFrameSegment>();
@@ -380,7 +379,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             studList.ForEach(x => verticalSegments.Add(new Tuple<VerticalFrameSegment, string, string>(x, openingUid, joinedOpeningUid)));
         }
 
-        public static List<LineBeamAndSegmentUID> GetOpeningBeamsVerticalLinesAndBeams(TotalFrame totalWallFrame, Document doc,
+        public static List<LineBeamAndSegmentUID> GetOpeningBeamsVerticalLinesAndBeams(this TotalFrame totalWallFrame, Document doc,
             FetchOpeningVerticalLinesAndBeamsSettings fetchSettings,
             SheathigNearOpeningsSettings openingSheathingSettings)
         {
@@ -1177,7 +1176,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return zeroPoint;
         }
 
-        public static XYZ GetLeftRightOrigin(BelveTra.Revit.FramingExtensions4D.Classes.Framing.WallFramingManager frameManager, FrameSide frameSide)
+        public static XYZ GetLeftRightOrigin(this BelveTra.Revit.FramingExtensions4D.Classes.Framing.WallFramingManager frameManager, FrameSide frameSide)
         {
             try
             {
@@ -1204,7 +1203,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return null;
         }
 
-        public static XYZ GetFrameCenter(BelveTra.Revit.FramingExtensions4D.Classes.Framing.WallFramingManager frameManager)
+        public static XYZ GetFrameCenter(this BelveTra.Revit.FramingExtensions4D.Classes.Framing.WallFramingManager frameManager)
         {
             XYZ left = GetLeftRightOrigin(frameManager, FrameSide.Left);
             XYZ right = GetLeftRightOrigin(frameManager, FrameSide.Right);
@@ -1216,7 +1215,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return left + frameManager.FrameHost.Fv.LeftToRight * dist / 2.0;
         }
 
-        public static bool HasFrameInfo(Element element)
+        public static bool HasFrameInfo(this Element element)
         {
             return HasFrameInfo(new FramingHost(element));
         }
@@ -1231,7 +1230,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return false;
         }
 
-        public static bool HasFrameInfo(FramingHost element)
+        public static bool HasFrameInfo(this FramingHost element)
         {
             try
             {
@@ -1244,14 +1243,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return false;
         }
 
-        public static bool HasFrameInfo(Element element, out string wallUid)
+        public static bool HasFrameInfo(this Element element, out string wallUid)
         {
             return HasFrameInfo(new FramingHost( element), out wallUid);
         }
 
         
 
-        public static bool HasFrameInfo(FramingHost element, out string wallUid)
+        public static bool HasFrameInfo(this FramingHost element, out string wallUid)
         {
             wallUid = "";
             bool result = false;
@@ -1313,7 +1312,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
             return result;
         }
-        public static void DeleteEntity(FramingHost element)
+        public static void DeleteEntity(this FramingHost element)
         {
             try
             {
@@ -1360,7 +1359,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return null;
         }
 
-        public static List<TotalFrame> GetTotalFramesFromElement(FramingHost element, CompoundStructureLayerInfo layer)
+        public static List<TotalFrame> GetTotalFramesFromElement(this FramingHost element, CompoundStructureLayerInfo layer)
         {
             try
             {
@@ -1376,7 +1375,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return null;
         }
 
-        public static TotalFrame GetMainFrame(FramingHost frameHost)
+        public static TotalFrame GetMainFrame(this FramingHost frameHost)
         {
             TotalFrame resultFrame = null;
             try
@@ -1401,7 +1400,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return resultFrame;
         }
 
-        public static TotalFrame GetFrame(FramingHost frameHost, DefaultConfig.Config.ConfigurationType configurationType)
+        public static TotalFrame GetFrame(this FramingHost frameHost, DefaultConfig.Config.ConfigurationType configurationType)
         {
             TotalFrame resultFrame = null;
             try
@@ -1423,7 +1422,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
             return resultFrame;
         }
-        public static TotalFrame GetWoodLogFrame(FramingHost frameHost)
+        public static TotalFrame GetWoodLogFrame(this FramingHost frameHost)
         {
             TotalFrame frame = null;
             try
@@ -1448,7 +1447,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return frames;
         }
 
-        public static List<TotalFrame> GetTotalFramesFromElement(HostObject frameHost)
+        public static List<TotalFrame> GetTotalFramesFromElement(this HostObject frameHost)
         {
             try
             {
@@ -1459,7 +1458,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return new List<TotalFrame>();
         }
 
-        public static List<TotalFrame> GetAllTotalFramesFromElement(HostObject frameHost)
+        public static List<TotalFrame> GetAllTotalFramesFromElement(this HostObject frameHost)
         {
             try
             {
@@ -1501,7 +1500,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return frames;
         }
 
-        public static List<WallAndFrames> GetHostAndFramesFromParts(HostObject frameHost)
+        public static List<WallAndFrames> GetHostAndFramesFromParts(this HostObject frameHost)
         {
             List<WallAndFrames> frames = new List<WallAndFrames>();
             try
@@ -1521,7 +1520,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         }
 
 
-        public static List<TotalFrame> GetTotalFramesFromElement(FramingHost element)
+        public static List<TotalFrame> GetTotalFramesFromElement(this FramingHost element)
         {
             List<TotalFrame> results = new List<TotalFrame>();
             
@@ -2531,7 +2530,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
         }
 
-        public static List<LineBeamAndSegmentUID> GetVerticalLinesAndBeams(TotalFrame frame, Document doc, SheathigNearOpeningsSettings openingSheathingSettings = null,
+        public static List<LineBeamAndSegmentUID> GetVerticalLinesAndBeams(this TotalFrame frame, Document doc, SheathigNearOpeningsSettings openingSheathingSettings = null,
             FetchVerticalLinesAndBeamsSettings fetchSettings = null, bool includeMiddleStuds = true)
         {
             List<LineBeamAndSegmentUID> vertical = new List<LineBeamAndSegmentUID>();
@@ -2988,7 +2987,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             catch { }
         }
 
-        public static List<LineBeamAndSegmentUID> GetFrameVerticalsForSplitPurposes(TotalFrame totalWallFrame, Document doc)
+        public static List<LineBeamAndSegmentUID> GetFrameVerticalsForSplitPurposes(this TotalFrame totalWallFrame, Document doc)
         {
             var fso = FetchVerticalLinesAndBeamsSettings.GetSettingsForSplitPlates();
             // Split purposes include build-in-place beams, unlike the opening default.

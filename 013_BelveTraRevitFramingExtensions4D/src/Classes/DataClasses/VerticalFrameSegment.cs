@@ -26,6 +26,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
         }
 
+        /// <summary>
+        /// Copy of this segment that keeps the UID of the given one, so the elements already placed
+        /// for that segment are updated rather than recreated.
+        /// </summary>
+        public T CloneWithUID<T>(T withUid) where T : VerticalFrameSegment
+        {
+            var result = (T)MemberwiseClone();
+            result.UID = withUid.UID;
+            return result;
+        }
+
         public static bool HasFramingBeams(VerticalFrameSegment segment)
         {
             return segment?.HasFramingBeams() == true;

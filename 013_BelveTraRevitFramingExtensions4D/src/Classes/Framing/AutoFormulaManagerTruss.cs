@@ -1,6 +1,7 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
+using BelveTra.ElementUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
 {

@@ -5,7 +5,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Parameter = BelveTra.ElementUtils.Parameter;
+using Brite.Controls;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
 {

@@ -9,6 +9,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.FrameElements.Limits;
 using Autodesk.Revit.DB;
+using BelveTra.ElementUtils;
 using Line = Autodesk.Revit.DB.Line;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing;

@@ -5,6 +5,7 @@ using Ac.ProgressBar;
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.GeometryAnalyzer.Analyzers;
@@ -49,7 +50,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split;
-using BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplit;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
@@ -57,6 +57,7 @@ using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using Autodesk.Revit.DB;

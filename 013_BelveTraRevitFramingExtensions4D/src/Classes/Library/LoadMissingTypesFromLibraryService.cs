@@ -2,10 +2,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Library
 {
     using System;
     using Autodesk.Revit.DB;
-    using Framing.Rebar;
-    using Forms.FramingSettings;
     using System.Collections.Generic;
-    using Forms.Framing;
     using System.Linq;
     using Framing.Symbols;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;

@@ -2,12 +2,10 @@ using System;
 
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
-using BelveTra.Revit.FramingExtensions4D.GeometryAndFraming;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
@@ -340,7 +338,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark
         /// tested through WallJoinTypeUtils, and the check order decides the result for any join
         /// type that more than one test accepts. T is matched by equality alone.
         /// </summary>
-        public static StudType GetStudType(WallJoinType joinType)
+        public static StudType GetStudType(this WallJoinType joinType)
         {
             try
             {
@@ -424,7 +422,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark
         /// Opening members include the frame bottom variants of header and sill. HeaderFrameStud
         /// and SillFrameStud are not in this set.
         /// </summary>
-        public static bool IsOpeningElement(StudType studType) => studType == StudType.BottomCripleStud ||
+        public static bool IsOpeningElement(this StudType studType) => studType == StudType.BottomCripleStud ||
             studType == StudType.HeaderStud || studType == StudType.KingStud ||
             studType == StudType.BottomTrimmerStud || studType == StudType.SillStud ||
             studType == StudType.TopCrippleStud || studType == StudType.TopTrimmerStud ||
@@ -434,16 +432,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark
         public static bool IsTopBottomCripplesAntTrimmers(this StudType studType) => 
             IsTopBottomCripples(studType) || IsTopBottomTrimmers(studType);
 
-        public static bool IsTopBottomCripples(StudType studType) => studType == StudType.BottomCripleStud ||
+        public static bool IsTopBottomCripples(this StudType studType) => studType == StudType.BottomCripleStud ||
             studType == StudType.TopCrippleStud;
 
-        public static bool IsTopBottomTrimmers(StudType studType) => studType == StudType.BottomTrimmerStud ||
+        public static bool IsTopBottomTrimmers(this StudType studType) => studType == StudType.BottomTrimmerStud ||
             studType == StudType.TopTrimmerStud;
 
-        public static bool IsKingTrimmer(StudType studType) => studType == StudType.KingStud ||
+        public static bool IsKingTrimmer(this StudType studType) => studType == StudType.KingStud ||
             studType == StudType.TrimmerStud;
 
-        public static bool IsTopSupportHeader(StudType studType) => studType == StudType.TopSupportHeaderStud;
+        public static bool IsTopSupportHeader(this StudType studType) => studType == StudType.TopSupportHeaderStud;
 
         /// <summary>
         /// The header-like and sill-like sets include the frame stud and frame bottom variants as

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.ElementUtils;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
     public class FloorProfileManager : BaseProfileManager {

@@ -6,6 +6,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Geometry;
 using BelveTra.Utilities;
 using BelveTra.ElementUtils;
+using BelveTra.Geometry.Extensions;
 
 #pragma warning disable ParameterHidesMember, OptionalParameterHierarchyMismatch
 

@@ -11,12 +11,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
 {
     public static class HostObjectProfileInLayerUtils
     {
-        public static HostObjectProfileInLayer GetFrameHostsProfileInLayer(HostObject frameHost, CompoundStructureLayerInfo csl, OffsetInfo offsetInfo = null)
+        public static HostObjectProfileInLayer GetFrameHostsProfileInLayer(this HostObject frameHost, CompoundStructureLayerInfo csl, OffsetInfo offsetInfo = null)
         {
             return GetFrameHostsProfileInLayer(new FramingHost(frameHost), csl, false, offsetInfo);
         }
 
-        public static HostObjectProfileInLayer GetFrameHostsProfileInLayer(FramingHost frameHost, CompoundStructureLayerInfo csl, bool useCurrentLayerAsProfileface = false, OffsetInfo offsetInfo = null)
+        public static HostObjectProfileInLayer GetFrameHostsProfileInLayer(this FramingHost frameHost, CompoundStructureLayerInfo csl, bool useCurrentLayerAsProfileface = false, OffsetInfo offsetInfo = null)
         {
             return new HostObjectProfileInLayer(frameHost, csl, useCurrentLayerAsProfileface, offsetInfo);
         }

@@ -44,7 +44,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
         /// Any failure is swallowed and the partly filled model is returned, so callers may get
         /// empty or incomplete lists.
         /// </summary>
-        public static ProfileCurveModel GetProfileCurveModel(CurveArray profile, CurveArray profileWithOpenings,
+        public static ProfileCurveModel GetProfileCurveModel(this CurveArray profile, CurveArray profileWithOpenings,
             XYZ leftDir, XYZ bottomToTopDir, bool fixTopBottomDirections = true)
         {
 
@@ -365,7 +365,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
         /// <summary>
         /// Swaps the list references only; the curves and their directions are not changed.
         /// </summary>
-        public static void FlipBottomWithTopIfNeeded(ProfileCurveModel curveModel,
+        public static void FlipBottomWithTopIfNeeded(this ProfileCurveModel curveModel,
             XYZ_ByDirectionComparer bottomTopComparer)
         {
             var topCurvesMiddlePoint = PointUtils.GetMiddlePoint(curveModel.TopCurves.GetEndPoints(true));
@@ -467,7 +467,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
         /// ignores direction; a single curve is tested against direction; null, empty or a failure
         /// gives false.
         /// </summary>
-        public static bool IsGoingByDirection(List<Curve> curves, XYZ direction)
+        public static bool IsGoingByDirection(this List<Curve> curves, XYZ direction)
         {
             try
             {

@@ -1,4 +1,5 @@
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Geometry.DataClasses;
 using Autodesk.Revit.DB;
@@ -26,9 +27,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                     Curve bottomCurve = profileModel.BottomCurves[0];
                     // Unbound copies are intersected so that corners are found again after the
                     // offset has pulled the edges apart or pushed them to overlap.
-                    Curve leftCurveUnbounded = profileModel.LeftSideCurves[i].MakeUnbound();
-                    Curve topCurveUnbounded = topCurve.MakeUnbound();
-                    Curve bottomCurveUnbounded = bottomCurve.MakeUnbound();
+                    Curve leftCurveUnbounded = CurveUtils.MakeUnbound(profileModel.LeftSideCurves[i]);
+                    Curve topCurveUnbounded = CurveUtils.MakeUnbound(topCurve);
+                    Curve bottomCurveUnbounded = CurveUtils.MakeUnbound(bottomCurve);
                     XYZ intersection = leftCurveUnbounded.GetCurvesIntersectionPoint(topCurveUnbounded);
                     if (intersection != null) {
                         // The left curve keeps its lower end and ends at the corner, and the first
@@ -47,7 +48,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                 // Without a left side, as with a triangular outline, the first top and bottom
                 // curves meet each other directly at the shared corner.
                 if (profileModel.LeftSideCurves.Count == 0) {
-                    XYZ intersection = profileModel.TopCurves[0].MakeUnbound().GetCurvesIntersectionPoint(profileModel.BottomCurves[0].MakeUnbound());
+                    XYZ intersection = CurveUtils.MakeUnbound(profileModel.TopCurves[0]).GetCurvesIntersectionPoint(CurveUtils.MakeUnbound(profileModel.BottomCurves[0]));
                     if (intersection != null) {
                         profileModel.BottomCurves[0] = ChangeCurve(intersection, profileModel.BottomCurves[0].GetEndPoint(1), profileModel.BottomCurves[0]);
                         profileModel.TopCurves[0] = ChangeCurve(intersection, profileModel.TopCurves[0].GetEndPoint(1), profileModel.TopCurves[0]);
@@ -61,9 +62,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                 for (int i = 0; i < profileModel.RightSideCurves.Count; i++) {
                     Curve topCurve = profileModel.TopCurves[profileModel.TopCurves.Count - 1];
                     Curve bottomCurve = profileModel.BottomCurves[profileModel.BottomCurves.Count - 1];
-                    Curve rightCurveUnbounded = profileModel.RightSideCurves[i].MakeUnbound();
-                    Curve topCurveUnbounded = topCurve.MakeUnbound();
-                    Curve bottomCurveUnbounded = bottomCurve.MakeUnbound();
+                    Curve rightCurveUnbounded = CurveUtils.MakeUnbound(profileModel.RightSideCurves[i]);
+                    Curve topCurveUnbounded = CurveUtils.MakeUnbound(topCurve);
+                    Curve bottomCurveUnbounded = CurveUtils.MakeUnbound(bottomCurve);
                     XYZ intersection = rightCurveUnbounded.GetCurvesIntersectionPoint(topCurveUnbounded);
                     if (intersection != null) {
                         profileModel.RightSideCurves[i] = ChangeCurve(profileModel.RightSideCurves[i].GetEndPoint(0), intersection, profileModel.RightSideCurves[i]);
@@ -80,8 +81,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                     }
                 }
                 if (profileModel.RightSideCurves.Count == 0) {
-                    XYZ intersection = profileModel.TopCurves[profileModel.TopCurves.Count - 1].MakeUnbound()
-                            .GetCurvesIntersectionPoint(profileModel.BottomCurves[profileModel.BottomCurves.Count - 1].MakeUnbound());
+                    XYZ intersection = CurveUtils.MakeUnbound(profileModel.TopCurves[profileModel.TopCurves.Count - 1])
+                            .GetCurvesIntersectionPoint(CurveUtils.MakeUnbound(profileModel.BottomCurves[profileModel.BottomCurves.Count - 1]));
                     if (intersection != null) {
                         profileModel.TopCurves[profileModel.TopCurves.Count - 1] =
                             ChangeCurve(profileModel.TopCurves[profileModel.TopCurves.Count - 1].GetEndPoint(0),

@@ -52,7 +52,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
         /// only the assembly's main part is wrapped. Returns an empty list, never null, on a null
         /// assembly or an exception.
         /// </summary>
-        public static List<FramingHost> GetFrameHostFromAssemblie(AssemblyInstance ass, FrameAssemblyType frameAssemblyType)
+        public static List<FramingHost> GetFrameHostFromAssemblie(this AssemblyInstance ass, FrameAssemblyType frameAssemblyType)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
         /// With one frame on the host, that frame is returned without running the predicate. With
         /// several, the first frame the predicate accepts is returned, or null if none does.
         /// </summary>
-        public static TotalFrame GetFrameFromStud(Element stud, Func<TotalFrame, Element, bool> belongsToFramePredicate = null)
+        public static TotalFrame GetFrameFromStud(this Element stud, Func<TotalFrame, Element, bool> belongsToFramePredicate = null)
         {
             try
             {

@@ -15,7 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
     /// </summary>
     public static class SortUtilities
     {
-        public static List<WallAndFrames> SortByLevelAndId(List<WallAndFrames> selectedFrameHosts)
+        public static List<WallAndFrames> SortByLevelAndId(this List<WallAndFrames> selectedFrameHosts)
         {
             try
             {

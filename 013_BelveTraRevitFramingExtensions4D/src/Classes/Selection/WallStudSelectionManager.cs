@@ -14,8 +14,6 @@ using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using ElementId = Autodesk.Revit.DB.ElementId;
 using Mark = BelveTra.Revit.FramingExtensions4D.Classes.Mark.Mark;
-using IgnoreHoverManager =
-    BelveTra.Revit.FramingExtensions4D.Classes.WallSplit.IgnoreSearch.IgnoreHoverManager;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection

@@ -7,6 +7,7 @@ using Autodesk.Revit.DB.Structure;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.ElementUtils;
+using BelveTra.ElementUtils.SystemOpeningUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Settings
 {
@@ -88,7 +89,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Settings
                     double height = 0;
                     // Width and height start at 0, so if the helper leaves them unset the element
                     // is rejected.
-                    OpeningUtilities.GetWidthAndHeight(el as FamilyInstance, ref width, ref height);
+                    SystemOpeningUtilities.GetWidthAndHeight(el as FamilyInstance, ref width, ref height);
                     return
                         !DoubleUtilities.IsDoublesEqual(width, 0) &&
                         !DoubleUtilities.IsDoublesEqual(height, 0);

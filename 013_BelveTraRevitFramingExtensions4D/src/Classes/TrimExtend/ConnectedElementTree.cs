@@ -8,6 +8,7 @@ using static BelveTra.ElementUtils.CategoryUtils;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using BelveTra.Geometry;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
 {
     /// <summary>

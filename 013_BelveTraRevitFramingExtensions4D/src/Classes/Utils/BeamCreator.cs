@@ -314,7 +314,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             }
         }
 
-        public static void SetCenterAndOtherCommonParameters(Element element, CreateBeamSettings settings, bool? setExtended = null, bool? enableAnalytical = null)
+        public static void SetCenterAndOtherCommonParameters(this Element element, CreateBeamSettings settings, bool? setExtended = null, bool? enableAnalytical = null)
         {
             SetCenterParameters(element, settings.ZJusztification);
             if (setExtended != null)
@@ -838,7 +838,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             }
         }
 
-        public static void SetTopSlope(Element beam, XYZ vecOfElement, FrameVectorBase fv,
+        public static void SetTopSlope(this Element beam, XYZ vecOfElement, FrameVectorBase fv,
           bool rotateBySlope = true, bool setTopBottomSlopeWithMinusSign = false,
             bool miterEnds = false, bool useNewDetection = true)
         {
@@ -914,7 +914,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             }
         }
 
-        public static void SetTopSlope(Element beam, double angle, double? angleOnZPlane = null)
+        public static void SetTopSlope(this Element beam, double angle, double? angleOnZPlane = null)
         {
             // Families without a top-slope parameter get the end-2 slope instead. There, -pi/2 is
             // stored as +pi/2.
@@ -1193,7 +1193,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return 0;
         }
 
-        public static double GetFaceOffset(Element joinsTo)
+        public static double GetFaceOffset(this Element joinsTo)
         {
             var v = FramingParameterUtils.GetParameterValueInstaceOrTypeDoubleNotNulable(joinsTo, GLOBAL_PARAMETERS.FACE_OFFSET);
             // A zero face offset parameter falls back to half of B. For example, B = 0.2 gives
@@ -1425,12 +1425,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             FramingParameterUtils.SetParameterValue(beam, "#Slope_Angle_T", angleTmp);
         }
 
-        public static void SetStartSlopeCuttingElementInBPlane(Element beam, double angle)
+        public static void SetStartSlopeCuttingElementInBPlane(this Element beam, double angle)
         {
             SetSlopeAngleStart(beam, angle);
         }
 
-        public static void SetEndSlopeCuttingElementInBPlane(Element beam, double angle)
+        public static void SetEndSlopeCuttingElementInBPlane(this Element beam, double angle)
         {
             SetSlopeAngleEnd(beam, angle);
         }
@@ -1571,7 +1571,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return r;
         }
 
-        public static void SetBottomSlope(Element beam, XYZ vecOfElement, FrameVectorBase fv,
+        public static void SetBottomSlope(this Element beam, XYZ vecOfElement, FrameVectorBase fv,
           bool rotateBySlope = true, bool setTopBottomSlopeWithMinusSign = false,
             bool miterEnds = false, bool useNewDetection = true)
         {
@@ -1665,7 +1665,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             }
         }
 
-        public static void SetBottomSlope(Element beam, double angle, double? angleOnZPlane = null)
+        public static void SetBottomSlope(this Element beam, double angle, double? angleOnZPlane = null)
         {
             // This uses the same fallback as the top slope: start-2 slope, with -pi/2 stored as
             // +pi/2.
@@ -1722,7 +1722,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.START_FLANGE, connectedElementsB);
         }
 
-        public static void SetStartData(Element beam, FamilyInstance connectsTo,
+        public static void SetStartData(this Element beam, FamilyInstance connectsTo,
             bool checkConnectionOrientation,
             bool setFlangeToZeroIfNotConnectingElement = false,
             bool setZerosIfNoConnectingElement = false, bool setMinusFlange = false,
@@ -1806,7 +1806,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             SetEndExtension(beam, connectsTo);
         }
 
-        public static void SetEndData(Element beam, FamilyInstance connectsTo,
+        public static void SetEndData(this Element beam, FamilyInstance connectsTo,
             bool checkConnectionOrientation,
             bool setFlangeToZeroIfNotConnectingElement = false,
             bool setZerosIfNoConnectingElement = false, bool setMinusFlange = false,
@@ -1890,7 +1890,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return flange;
         }
 
-        public static bool IsConnectingToHSide(FamilyInstance beam, FamilyInstance connectsTo)
+        public static bool IsConnectingToHSide(this FamilyInstance beam, FamilyInstance connectsTo)
         {
             if (beam != null && connectsTo != null)
             {
@@ -2092,7 +2092,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return usage == "Stud" || usage == "Joist" || usage == "Stud-Joist" || usage == "Post";
         }
 
-        public static bool IsPlateForFormulas(Element beam)
+        public static bool IsPlateForFormulas(this Element beam)
         {
             string usage = BeamCreator.GetBeamUsage(beam);
             return usage == "Plate" || usage == "Plate-Rim Joist" || usage == "Rim-Bridging Joist"
@@ -2665,7 +2665,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return GetAnglePerpendicularyWithGroundForRotateBySlope(fv, vecOfCurve);
         }
 
-        public static double GetSlope(Element element, FrameVectorBase fv, bool rotateBySlope = true)
+        public static double GetSlope(this Element element, FrameVectorBase fv, bool rotateBySlope = true)
         {
             if (element == null)
             {
@@ -2681,7 +2681,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return GetSlope(VectorUtils.GetVectorOfCurve(curve), fv, rotateBySlope);
         }
 
-        public static double GetSlope(XYZ vecOfElement, FrameVectorBase fv, bool rotateBySlope = true)
+        public static double GetSlope(this XYZ vecOfElement, FrameVectorBase fv, bool rotateBySlope = true)
         {
             double angle;
             try
@@ -2711,14 +2711,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return angle;
         }
 
-        public static double GetSlope(XYZ vecOfElement, XYZ leftToRightDirection, XYZ bottomToTopDirection,
+        public static double GetSlope(this XYZ vecOfElement, XYZ leftToRightDirection, XYZ bottomToTopDirection,
             bool rotateBySlope = true)
         {
             double _;
             return GetSlope(vecOfElement, leftToRightDirection, bottomToTopDirection, rotateBySlope, out _);
         }
 
-        public static double GetSlope(XYZ vecOfElement, XYZ leftToRightDirection, XYZ bottomToTopDirection, bool rotateBySlope, out double angleOnZPlane)
+        public static double GetSlope(this XYZ vecOfElement, XYZ leftToRightDirection, XYZ bottomToTopDirection, bool rotateBySlope, out double angleOnZPlane)
         {
             angleOnZPlane = 0;
 
@@ -2820,7 +2820,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             NoggingUpdaterUtils.SetIsInternal(beam, insertLeft);
         }
 
-        public static void NullifyInsertLeftRightParameters(Element beam)
+        public static void NullifyInsertLeftRightParameters(this Element beam)
         {
             FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.BRACE_INSERT_RIGHT, false);
             FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.BRACE_INSERT_LEFT, false);
@@ -2994,7 +2994,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.ROTATED, rotate90);
         }
 
-        public static void SetIsRotatedWhenByDefaultElementIsRotated90(Element beam, bool rotate90)
+        public static void SetIsRotatedWhenByDefaultElementIsRotated90(this Element beam, bool rotate90)
         {
             // In walls the element is rotated 90 degrees by default, so the flag is stored
             // inverted.
@@ -3008,7 +3008,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             }
         }
 
-        public static void SetIsRotated180(Element beam, bool isRotated180)
+        public static void SetIsRotated180(this Element beam, bool isRotated180)
         {
             FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.ROTATED180, isRotated180);
         }

@@ -29,7 +29,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             else return GetBeamClosedFaceNormal(beam).Negate();
         }
 
-        public static void GetFaseSideOffset(FamilyInstance beam, out double faceOffset, out double cutOffset)
+        public static void GetFaseSideOffset(this FamilyInstance beam, out double faceOffset, out double cutOffset)
         {
             var b = FramingBeamUtils.GetB(beam);
             GetFaceSideOffset(beam.Symbol, b, out faceOffset, out cutOffset);
@@ -69,7 +69,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// opposite side, each moved from the location line lc. facingOrientation is not normalized
         /// here, so its length scales both moves.
         /// </summary>
-        public static void GetFacingAndCutOffsetLines(FamilySymbol fs, XYZ facingOrientation, Line lc, out Line facingLine, out Line cutOffsetLine)
+        public static void GetFacingAndCutOffsetLines(this FamilySymbol fs, XYZ facingOrientation, Line lc, out Line facingLine, out Line cutOffsetLine)
         {
             double faceOffset, cutOffset;
             GetFaseSideOffset(fs, out faceOffset, out cutOffset);

@@ -10,6 +10,7 @@ using BelveTra.Utilities.AppDomainUtils;
 using BelveTra.Utilities;
 using BelveTra.Wpf.UI;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 {

@@ -280,8 +280,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
             // Core points are computed only after the 90-degree flags and widths are final.
             // otherHalfH from this call is needed later for non-mitred V joins.
-            _coreStart = _coreStartInfo.GetWallJoinCoreToCorePoint(walls0Profile, IsCoreStart90DegreeConnection, out _realCoreStart, out var otherHalfHStart, offset0, bStart, validForLenghtenAnalyticalLines);
-            _coreEnd = _coreEndInfo.GetWallJoinCoreToCorePoint(walls0Profile, IsCoreEnd90DegreeConnection, out _realCoreEnd, out var otherHalfHEnd, offset1, bEnd, validForLenghtenAnalyticalLines);
+            _coreStart = _coreStartInfo.CalculateCoreToCorePoint(walls0Profile, IsCoreStart90DegreeConnection, out _realCoreStart, out var otherHalfHStart, offset0, bStart, validForLenghtenAnalyticalLines);
+            _coreEnd = _coreEndInfo.CalculateCoreToCorePoint(walls0Profile, IsCoreEnd90DegreeConnection, out _realCoreEnd, out var otherHalfHEnd, offset1, bEnd, validForLenghtenAnalyticalLines);
 
             if (!IsCoreStart90DegreeConnection && _coreStartInfo._wall0JoinType.IsVJoin())
             {

@@ -11,7 +11,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// <summary>
         /// gets the assembly instance from the frame
         /// </summary>
-        public static AssemblyInstance GetAssemblyInstanceFromFrame(List<TotalFrame> layerFrames, Document doc)
+        public static AssemblyInstance GetAssemblyInstanceFromFrame(this List<TotalFrame> layerFrames, Document doc)
         {
             AssemblyInstance layerAssembly = null;
             try

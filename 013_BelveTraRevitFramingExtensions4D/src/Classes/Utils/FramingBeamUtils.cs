@@ -145,7 +145,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// <summary>
         /// Falls back to Length when fs is null or the lookup throws.
         /// </summary>
-        public static ForgeTypeId GetBParameterUnitType(FamilySymbol fs)
+        public static ForgeTypeId GetBParameterUnitType(this FamilySymbol fs)
         {
             if (fs != null)
             {
@@ -168,7 +168,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             }
             return SpecTypeId.Length;
         }
-        public static ForgeTypeId GetHParameterUnitType(FamilySymbol fs)
+        public static ForgeTypeId GetHParameterUnitType(this FamilySymbol fs)
         {
             if (fs != null)
             {

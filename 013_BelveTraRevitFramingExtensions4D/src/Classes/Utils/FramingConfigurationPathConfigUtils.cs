@@ -132,7 +132,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// Failures while setting or saving the path are swallowed, so the caller gets no signal
         /// that persisting failed.
         /// </summary>
-        public static void SetPath(ConfigurationPathConfig pathSettings, string path)
+        public static void SetPath(this ConfigurationPathConfig pathSettings, string path)
         {
             try
             {

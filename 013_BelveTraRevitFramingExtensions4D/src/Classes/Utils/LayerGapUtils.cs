@@ -15,7 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// separated gaps it differs from the distance between those edges. gapWidthDirection is
         /// expected to be a unit vector, since edges are offset by half the width along it.
         /// </summary>
-        public static LayerGap CombineGaps(List<LayerGap> gaps, XYZ gapWidthDirection)
+        public static LayerGap CombineGaps(this List<LayerGap> gaps, XYZ gapWidthDirection)
         {
             LayerGap retVal = null;
 

@@ -11,7 +11,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
     /// </summary>
     public static class ProfileNodeUtils
     {
-        public static List<BottomProfileNode> SortFromLeftToRight(List<BottomProfileNode> topProfileNodes)
+        public static List<BottomProfileNode> SortFromLeftToRight(this List<BottomProfileNode> topProfileNodes)
         {
             List<BottomProfileNode> sorted = new List<BottomProfileNode>();
 
@@ -26,7 +26,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return sorted;
         }
 
-        public static List<TopProfileNode> SortFromLeftToRight(List<TopProfileNode> topProfileNodes)
+        public static List<TopProfileNode> SortFromLeftToRight(this List<TopProfileNode> topProfileNodes)
         {
             List<TopProfileNode> sorted = new List<TopProfileNode>();
 

@@ -10,6 +10,7 @@ using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 {
@@ -195,7 +196,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 		}
 
 		
-		public static List<WallAndInteger> GetTTypeConnectionsFromWall(Document doc, Wall wall, double verticalStudB)
+		public static List<WallAndInteger> GetTTypeConnectionsFromWall(this Document doc, Wall wall, double verticalStudB)
 		{
 			List<WallAndInteger> list = new List<WallAndInteger>();
 			try

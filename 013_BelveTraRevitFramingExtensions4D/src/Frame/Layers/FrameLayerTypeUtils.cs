@@ -5,13 +5,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Frame.Layers
   /// </summary>
   public static class FrameLayerTypeUtils
   {
-    public static bool IsSheathing(FrameLayerType flt)
+    public static bool IsSheathing(this FrameLayerType flt)
     {
       return flt == FrameLayerType.Sheeting || flt == FrameLayerType.Sheeting2;
     }
 
 
-    public static bool IsSiding(FrameLayerType flt)
+    public static bool IsSiding(this FrameLayerType flt)
     {
       return flt == FrameLayerType.VerticalSiding || flt == FrameLayerType.Siding;
     }
@@ -26,7 +26,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Frame.Layers
     /// <summary>
     /// Paneling counts as secondary frame here but not in IsSecomdaryFrameSingle.
     /// </summary>
-    public static bool IsSecomdaryFrame(FrameLayerType flt)
+    public static bool IsSecomdaryFrame(this FrameLayerType flt)
     {
       return flt == FrameLayerType.SecondaryFrame || flt == FrameLayerType.Paneling;
     }
@@ -38,7 +38,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Frame.Layers
     }
 
 
-    public static bool IsSheathingOrPaneling(FrameLayerType flt)
+    public static bool IsSheathingOrPaneling(this FrameLayerType flt)
     {
       return IsSheathing(flt) || IsPaneling(flt);
     }

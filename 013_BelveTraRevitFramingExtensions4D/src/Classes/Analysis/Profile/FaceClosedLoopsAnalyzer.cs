@@ -7,6 +7,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile
 {
@@ -257,7 +258,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile
             bool curveAlreadyTrimmed = false;
             // Unbounding makes the check pass for any stored curve lying on the same line, not
             // only for one overlapping the bounded segment.
-            Curve cuttingCurveUnbound = cuttingCurve.MakeUnbound();
+            Curve cuttingCurveUnbound = CurveUtils.MakeUnbound(cuttingCurve);
             curveAlreadyTrimmed = leftRightSideCutOuts.Any(loop => loop.Any(curve => curve.IsCurvesSubsetOrEqual(cuttingCurveUnbound)))
                 || topBottomCutOuts.Any(loop => loop.Any(curve => curve.IsCurvesSubsetOrEqual(cuttingCurveUnbound)));
             return !curveAlreadyTrimmed;

@@ -37,7 +37,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
         /// Start od pryncipali (podstawowych elementów) rozszerzając je
         /// o elementy niższego rzędu.
         /// </summary>
-        public static List<Element> GetAllFrameElementsAsInFramingAssembly(FramingHost frameHost, bool removeElementsAlreadyInAssembly = true, bool filterOutBuildInPlaceAndLinkToConnected = true)
+        public static List<Element> GetAllFrameElementsAsInFramingAssembly(this FramingHost frameHost, bool removeElementsAlreadyInAssembly = true, bool filterOutBuildInPlaceAndLinkToConnected = true)
         {
             WallAndFrames hostAndFrames = WallAndFrames.Get(frameHost);
             return GetAllFrameElementsAsInFramingAssembly(hostAndFrames, removeElementsAlreadyInAssembly);

@@ -12,6 +12,7 @@ using BelveTra.CollectionExtensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
+using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Configuration.ConfigurationFilters
 {

@@ -8,7 +8,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
     /// </summary>
     public static class BearingTypeUtilities
     {
-        public static BearingType GetBearingType(HostObject frameHost)
+        public static BearingType GetBearingType(this HostObject frameHost)
         {
             if (HostObjectUtilities.IsBearing(frameHost))
             {

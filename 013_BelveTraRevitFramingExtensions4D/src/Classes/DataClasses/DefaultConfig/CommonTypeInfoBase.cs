@@ -24,11 +24,6 @@ using BelveTra.SplitExtentions;
 using static BelveTra.ElementUtils.BeamUtils;
 using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Joins.BeamEndExtendService;
 using BelveTra.ElementUtils;
-using BelveTra.Revit.FramingExtensions4D.Forms.About;
-using BelveTra.Revit.FramingExtensions4D.Forms.CreateFraming;
-using BelveTra.Revit.FramingExtensions4D.Forms.Header;
-using BelveTra.Revit.FramingExtensions4D.Forms.Opening;
-using BelveTra.Revit.FramingExtensions4D.Forms.Toolbars;
 using static BelveTra.Geometry.VectorUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
@@ -901,7 +896,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 					{
 						if(RegenerateDocumentBeforeAfterRotate)
                         {
-							RegenerateDocument(fi.Document);
+							fi.Document.RegenerateDocument();
 						}
 
 						// AngleOnPlaneTo returns a value in [0, 2π) around Z. Anything below 0.001
@@ -956,7 +951,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 			ElementTransformUtils.RotateElement(fi.Document, fi.Id, axis, angle);
 			if (RegenerateDocumentBeforeAfterRotate)
 			{
-				RegenerateDocument(fi.Document);
+				fi.Document.RegenerateDocument();
 			}
 		}
 
@@ -993,7 +988,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 				ElementTransformUtils.RotateElement(fi.Document, fi.Id, axis, angle);
 				if (RegenerateDocumentBeforeAfterRotate)
 				{
-					RegenerateDocument(fi.Document);
+					fi.Document.RegenerateDocument();
 				}
 			}
 			catch { }
@@ -1005,7 +1000,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 			{
 				if(RegenerateDocumentBeforeAfterRotate)
                 {
-					RegenerateDocument(fi.Document);
+					fi.Document.RegenerateDocument();
 				}
 
 				double angle;
@@ -1054,7 +1049,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
 				if (RegenerateDocumentBeforeAfterRotate)
 				{
-					RegenerateDocument(fi.Document);
+					fi.Document.RegenerateDocument();
 				}
 			}
 			catch
@@ -1069,7 +1064,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 			{
 				if(RegenerateDocumentBeforeAfterRotate)
                 {
-					RegenerateDocument(fi.Document);
+					fi.Document.RegenerateDocument();
 				}
 
 				double angle;
@@ -1101,7 +1096,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
 					if (RegenerateDocumentBeforeAfterRotate)
 					{
-						RegenerateDocument(fi.Document);
+						fi.Document.RegenerateDocument();
 					}
 				}
 			}

@@ -20,11 +20,8 @@ using System;
 using System.Linq;
 using System.Xml.Serialization;
 using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultSettingsUtilities;
-using static BelveTra.Revit.FramingExtensions4D.Classes.Log.LogUtils;
 using static BelveTra.Revit.FramingExtensions4D.Classes.Utils.FramingBeamUtils;
-using static BelveTra.Revit.FramingExtensions4D.Core.CoreDataMethods;
 using static BelveTra.Revit.FramingExtensions4D.Forms.RP.ObservableRuleParametersExtensions;
-using static BelveTra.Revit.FramingExtensions4D.Properties.Resources;
 #endregion
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 {

@@ -93,7 +93,7 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
       this._ruleParameters.Add(ruleParameterExtended2);
       RuleParameterExtended ruleParameterExtended3 = new RuleParameterExtended()
       {
-        IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != GLOBAL_STATE.FRAME_HOST_TYPES.NONE,
+        IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None,
         Group = this.GroupName,
         Name = "ruleDoBottomOffsetIsHorizontal",
         Caption = groupIdent + Localization.GetString("globalCaptionApplyHorizontaly"),
@@ -105,7 +105,7 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
       this._ruleParameters.Add(ruleParameterExtended4);
       RuleParameterExtended ruleParameterExtended5 = new RuleParameterExtended()
       {
-        IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != GLOBAL_STATE.FRAME_HOST_TYPES.NONE,
+        IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None,
         Group = this.GroupName,
         Name = "ruleTopSlopedOffsetIsHorizontal",
         Caption = groupIdent + Localization.GetString("globalCaptionApplyHorizontaly"),
@@ -115,7 +115,7 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
       RuleParameterExtended ruleParameterExtended6 = RuleParameterExtended.CreateLength(doc, "TopSlopedOffset", groupIdent + Localization.GetString("globalCaptionTopSlopedOffset"), -this.Offsets.TopSlopedOffset, lengthFormat, true, false, "");
       RuleParameterExtended ruleParameterExtended7 = new RuleParameterExtended()
       {
-        IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != GLOBAL_STATE.FRAME_HOST_TYPES.NONE,
+        IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None,
         Group = this.GroupName,
         Name = "ruleBottomSlopedOffsetIsHorizontal",
         Caption = groupIdent + Localization.GetString("globalCaptionApplyHorizontaly"),
@@ -130,12 +130,12 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
       ruleParameterExtended8.IsVisible = toolSettings.EnableTopSlopedOffset;
       // This overrides the initializer. Each sloped toggle shows only when its length row shows
       // and the host type is not NONE.
-      ruleParameterExtended5.IsVisible = ruleParameterExtended6.IsVisible && GLOBAL_STATE.FRAME_HOST_TYPE != GLOBAL_STATE.FRAME_HOST_TYPES.NONE;
-      ruleParameterExtended7.IsVisible = ruleParameterExtended8.IsVisible && GLOBAL_STATE.FRAME_HOST_TYPE != GLOBAL_STATE.FRAME_HOST_TYPES.NONE;
+      ruleParameterExtended5.IsVisible = ruleParameterExtended6.IsVisible && GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None;
+      ruleParameterExtended7.IsVisible = ruleParameterExtended8.IsVisible && GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None;
       this._ruleParameters.Add(ruleParameterExtended8);
       RuleParameterExtended ruleParameterExtended9 = new RuleParameterExtended()
       {
-        IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != GLOBAL_STATE.FRAME_HOST_TYPES.NONE,
+        IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None,
         Group = this.GroupName,
         Name = "ruleTopOffsetIsHorizontal",
         Caption = groupIdent + Localization.GetString("globalCaptionApplyHorizontaly"),

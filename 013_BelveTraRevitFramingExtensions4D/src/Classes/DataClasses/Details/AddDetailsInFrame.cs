@@ -14,7 +14,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
 {

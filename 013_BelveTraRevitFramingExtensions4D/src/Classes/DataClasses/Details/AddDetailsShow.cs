@@ -13,7 +13,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.AdditionalD
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VerticalHoles;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
 {
@@ -37,10 +36,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
             SelectionUtils.ClearSelection(uidoc);
 
             hostsAndFrames = FrameGroupUtils.FilterOutFramesInFramingGroup(hostsAndFrames);
-            // When a whole host was picked, only frames with the Normal configuration type keep
-            // details; frames picked one by one are left as chosen.
+            // When a whole host was picked, only main frames (the old "Normal" configuration
+            // type, now ConfigurationTypeUtils.IsMainFrame) keep details; frames picked one by
+            // one are left as chosen.
             hostsAndFrames.Where(x => x.IsAllFramesFromHost)
-                .ForEachExt(x => x.Frames.RemoveAll(frame => frame.GetConfigurationType() != FramingConfigurationType.Normal));
+                .ForEachExt(x => x.Frames.RemoveAll(frame => !DefaultConfig.Config.ConfigurationTypeUtils.IsMainFrame(frame.GetConfigurationType())));
             // Hosts left with no frames are dropped so the emptiness check below means there is no
             // work.
             hostsAndFrames.RemoveAll(x => x.Frames.Count == 0);

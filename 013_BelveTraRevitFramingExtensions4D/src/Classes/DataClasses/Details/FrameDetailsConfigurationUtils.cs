@@ -18,7 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
         /// hole groups all have their types in the project. Earlier log entries for this GUID are
         /// removed first, so each check logs only its own missing types.
         /// </summary>
-        public static bool IsAllTypesValid(FrameDetailsConfiguration configuration, BeamTypesCahce beamCache)
+        public static bool IsAllTypesValid(this FrameDetailsConfiguration configuration, BeamTypesCahce beamCache)
         {
             try
             {

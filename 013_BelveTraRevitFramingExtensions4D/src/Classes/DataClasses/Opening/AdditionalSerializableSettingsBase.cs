@@ -36,6 +36,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             return false;
         }
 
+        /// <summary>
+        /// The stored value, or the type's default when the key is missing or holds another type.
+        /// </summary>
+        public T GetSerializedSetting<T>(string key)
+        {
+            GetSerializedSetting(key, out T value);
+            return value;
+        }
+
         public void SetSerializedSetting<T>(string key, T value)
         {
             // This check must stay first: it creates Settings when it is null, which the Add below

@@ -27,6 +27,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel.Configurations;
 using XYZ = Autodesk.Revit.DB.XYZ;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening

@@ -6,6 +6,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.Extentions.Utilities;
@@ -16,19 +17,20 @@ using BelveTra.Geometry.DataClasses;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.GeometryUtils;
+using BelveTra.ElementUtils.SystemOpeningUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
 using BelveTra.Utilities;
 using BelveTra.Utilities.SerializationUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.WorkshopDrawings.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.SideCutOutOpening;
 using BelveTra.CollectionExtensions;
 using BelveTra.GeometryAnalyzer.Analyzers;
+using FaceClosedLoopsAnalyzer = BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile.FaceClosedLoopsAnalyzer;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.ElementUtils.WallUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.HeaderFrame;
@@ -212,7 +214,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 
                 // HasSweepsOrReveals is read from the parent host after the removal, inside the
                 // same transaction.
-                openingAnalyzer = new FaceClosedLoopsAnalyzer(faceF as PlanarFace, frameVectors: fv, makeVerticalSlopesYZeoroIfURalso4VerticalSideCuts: WallSweepUtils.HasSweepsOrReveals(frameHost.ParentHost as Wall));
+                openingAnalyzer = new FaceClosedLoopsAnalyzer(faceF as PlanarFace, frameVectors: fv, hasSweepsOrReveals: WallSweepUtils.HasSweepsOrReveals(frameHost.ParentHost as Wall));
                 openingAnalyzer.Analyze(frameHostProfileFinalCurveModel, checkAdditionalPointFromOpeningLocationPoints, frameHostWithOpeningsProfileFinalCurveModel, sideCutOutOpeningsRelculateCurveModel);
 
                 openingProfileTrans.RollBack();
@@ -450,7 +452,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// </summary>
         /// <param name="frameHost"></param>
         /// <returns></returns>
-        public static List<Element> GetFrameHostOpenings(FramingHost frameHost, bool useParentHost = false)
+        public static List<Element> GetFrameHostOpenings(this FramingHost frameHost, bool useParentHost = false)
         {
             List<Element> allOpenings = new List<Element>();
 
@@ -1281,7 +1283,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// <param name="op"></param>
         /// <param name="host"></param>
         /// <returns></returns>
-        public static double GetWidth(Element op, FramingHost frameHost = null)
+        public static double GetWidth(this Element op, FramingHost frameHost = null)
         {
             GetWidthAndHeight(op, frameHost, out var width, out var height);
             return width;
@@ -1301,7 +1303,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             {
                 if (op is FamilyInstance)
                 {
-                    OpeningUtilities.GetWidthAndHeight(op as FamilyInstance, out width, out height);
+                    SystemOpeningUtilities.GetWidthAndHeight(op as FamilyInstance, ref width, ref height);
                 }
                 else if (op is Opening)
                 {
@@ -1598,7 +1600,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// A header frame exists only when the top of the profile is complex and the header is not
         /// a single sloped line. Any exception gives false.
         /// </summary>
-        public static bool DoesHeaderFrameExists(FrameOpening fOpening, GeometryAnalyzer.ValueObjects.FrameVectorBase fv)
+        public static bool DoesHeaderFrameExists(this FrameOpening fOpening, GeometryAnalyzer.ValueObjects.FrameVectorBase fv)
         {
             bool exists;
             try
@@ -1637,7 +1639,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             return exists;
         }
 
-        public static bool DoesSillFrameExists(FrameOpening fOpening, GeometryAnalyzer.ValueObjects.FrameVectorBase fv)
+        public static bool DoesSillFrameExists(this FrameOpening fOpening, GeometryAnalyzer.ValueObjects.FrameVectorBase fv)
         {
             bool exists;
             try

@@ -17,7 +17,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// Custom headers are always allowed; every other type passes only if it is listed for the
         /// current tool (steel or not) and host (wall or floor/roof).
         /// </summary>
-        public static bool IsConfigurationAllowed(OpeningHeaderType headerType, StudType headerStudType)
+        public static bool IsConfigurationAllowed(this OpeningHeaderType headerType, StudType headerStudType)
         {
             if (IsCustomHeader(headerType))
                 return true;

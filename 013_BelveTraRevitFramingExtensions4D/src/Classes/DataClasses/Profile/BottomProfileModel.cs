@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 
 using System.Collections.Generic;
 

@@ -16,6 +16,7 @@ using BelveTra.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
 {

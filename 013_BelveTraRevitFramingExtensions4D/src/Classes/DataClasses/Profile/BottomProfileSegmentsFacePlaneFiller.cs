@@ -1,5 +1,4 @@
 using BelveTra.Geometry;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Utilities;
 
 using Autodesk.Revit.DB;

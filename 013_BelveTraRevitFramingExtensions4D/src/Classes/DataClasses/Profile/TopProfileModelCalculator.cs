@@ -10,6 +10,7 @@ using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using static BelveTra.GeometryAnalyzer.Analyzers.ReintersectOnLayerByPlane;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry.DataClasses;

@@ -26,6 +26,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using BelveTra.Geometry.Extensions;
 using Utils = BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using DefaultConfig = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 

@@ -52,7 +52,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
             return fallbackValue;
         }
 
-        public static void FindSideSegmentsJoinsTo(TotalFrame frame, Document doc)
+        public static void FindSideSegmentsJoinsTo(this TotalFrame frame, Document doc)
         {
             FindSideSegmentsJoinsTo(frame.SideSegments,
                 ConnectsToTopBottomProfileHelper.GetFromFrame(frame),

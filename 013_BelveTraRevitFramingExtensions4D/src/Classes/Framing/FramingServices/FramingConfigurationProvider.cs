@@ -14,7 +14,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FramingCommonQualifiction;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 {

@@ -15,7 +15,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.View;
 using BelveTra.Revit.FramingExtensions4D.Classes.Validation.PreFrameValidate;

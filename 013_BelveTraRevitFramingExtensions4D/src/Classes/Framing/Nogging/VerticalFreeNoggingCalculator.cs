@@ -12,6 +12,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameElement.FetchS
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
 {

@@ -6,6 +6,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cripples.Top;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters;
 using Autodesk.Revit.DB;
+using Ac.ProgressBar;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs {
 	/// <summary>

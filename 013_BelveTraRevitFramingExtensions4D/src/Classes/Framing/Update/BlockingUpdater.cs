@@ -24,6 +24,7 @@ using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging;
 using BelveTra.Utilities;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 {

@@ -22,6 +22,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BelveTra.Geometry.Extensions;
 
 using Document = Autodesk.Revit.DB.Document;
 using PlanarFace = Autodesk.Revit.DB.PlanarFace;

@@ -6,7 +6,6 @@ using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins;

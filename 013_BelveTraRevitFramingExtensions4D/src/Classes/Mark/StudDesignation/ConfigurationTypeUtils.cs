@@ -1,9 +1,10 @@
 using System.Windows.Controls;
 
 using BelveTra.Utilities.AppDomainUtils;
+using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using ComboBox = System.Windows.Controls.ComboBox;
 
-namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.StudDesignation
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config
 {
 	public static class ConfigurationTypeUtils
 	{
@@ -15,7 +16,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.StudDesignation
 
 
 
-		public static bool IsHorizontalSidingConfiguration(ConfigurationType ct)
+		public static bool IsHorizontalSidingConfiguration(this ConfigurationType ct)
 		{
 			return ct == ConfigurationType.Siding;
 
@@ -47,7 +48,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.StudDesignation
 
 
 
-		public static bool IsSidingNoggings(ConfigurationType ct, Classes.Mark.StudType studsType)
+		public static bool IsSidingNoggings(this ConfigurationType ct, Classes.Mark.StudType studsType)
 		{
 			// Applies only to siding layers, and only to horizontal noggings or single vertical
 			// noggings.

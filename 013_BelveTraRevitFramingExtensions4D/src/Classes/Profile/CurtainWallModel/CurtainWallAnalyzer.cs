@@ -10,7 +10,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel.Classe
 using BelveTra.CollectionExtensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.CompoundStructureExtensions;
-using BelveTra.Revit.FramingExtensions4D.Definitions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel
 {

@@ -8,7 +8,6 @@ using BelveTra.Geometry.Comparers;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Merge;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.NRound;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;

@@ -3,7 +3,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using System.Collections.Generic;
 using System.Linq;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
 {

@@ -71,7 +71,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
         /// Returns the index of the beam among the segment's beams facing along the frame's
         /// left-to-right axis, as a string matching TMP_TAG2; e.g. third such beam gives "2".
         /// </summary>
-        public static string GetBeamNumberInSegment(TotalFrame frame, string segmentBeamUid, Document doc)
+        public static string GetBeamNumberInSegment(this TotalFrame frame, string segmentBeamUid, Document doc)
         {
             try
             {

@@ -9,6 +9,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit;
 using BelveTra.Geometry;
 using BelveTra.Utilities;
+using BelveTra.Geometry.Extensions;
 using Enumerable = System.Linq.Enumerable;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplit

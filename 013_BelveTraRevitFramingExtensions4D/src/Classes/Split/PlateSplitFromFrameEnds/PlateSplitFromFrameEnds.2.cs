@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Frame;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEnds
 {

@@ -14,7 +14,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
-using BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplit;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms;

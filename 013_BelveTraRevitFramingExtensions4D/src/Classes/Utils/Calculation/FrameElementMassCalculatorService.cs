@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.ElementUtils;

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using BelveTra.Revit.FramingExtensions4D.ShortSchedule;
 using BelveTra.Revit.FramingExtensions4D.Properties;
 using System.Xml.Serialization;
 
@@ -9,15 +8,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM
     /// <summary>
     /// Элемент списка параметров - название и гуид
     /// </summary>
-    public class GuidAndName : INotifyPropertyChanged
+    public partial class GuidAndName : INotifyPropertyChanged
     {
         private string _GUID;
         private string _name;
-
-
-        [XmlIgnore()]
-        public AssemblyViewConfigItem MyHost { get; set; }
-
         /// <summary>
         /// Static, so it is shared by all instances. A GUID change on any item runs the same
         /// callback.
@@ -43,10 +37,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM
                 {
                     DoOnChangedGUID();
                 }
-                if (MyHost != null)
-                {
-                    MyHost.NotifyTaggingPropertyChanged();
-                }
+                NotifyHost();
             }
         }
         public GuidAndName()
@@ -59,5 +50,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM
             this._name = name;
         }
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>Tells the hosting view configuration item (GuidAndName.Host.cs) that the GUID changed.</summary>
+        partial void NotifyHost();
     }
 }

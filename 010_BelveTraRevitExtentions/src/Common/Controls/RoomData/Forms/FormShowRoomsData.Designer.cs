@@ -16,6 +16,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
     using BidInterface = BelveTra.Revit.Extentions.BidInterface.BidInterface;
     
     using BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses;
+    using BelveTra.Revit.Extentions.Common.Forms;
     using BelveTra.ElementUtils;
     using System.Collections.Generic;
 

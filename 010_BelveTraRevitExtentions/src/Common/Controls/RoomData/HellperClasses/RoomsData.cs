@@ -37,6 +37,52 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
             return createNew ? new RoomsData() : null;
         }
 
+        /// <summary>The room fields rooms can be grouped by.</summary>
+        public static readonly string[] GroupingFields = { "RoomNumber", "RoomName", "RoomDepartment", "RoomLevel" };
+
+        /// <summary>The settings of the compact room data table.</summary>
+        public static RoomsData GetRoomDataConfigurationCompact()
+        {
+            return init(true, "RoomDataConfigurationCompact.xml");
+        }
+
+        public bool IsGroupingFieldChecked(string name)
+        {
+            return GetPropertyValue(name);
+        }
+
+        /// <summary>The checked grouping fields (the room when none is), also added to the material grouping fields.</summary>
+        public string[] GetGroupingFieldsNames(List<string> materialGroupingFields)
+        {
+            var fields = GroupingFields.Where(GetPropertyValue).ToList();
+            if (fields.Count == 0)
+                fields.Add("RoomId");
+            materialGroupingFields.AddRange(fields);
+            return fields.ToArray();
+        }
+
+        public string GetGroupingFieldsSortString()
+        {
+            return string.Join(", ", GetGroupingFieldsNames(new List<string>()).Select(f => "[" + f + "]"));
+        }
+
+        /// <summary>The filter of the rows with the grouping values of the row.</summary>
+        public string GetRowFilter(System.Data.DataRow row)
+        {
+            return string.Join(" AND ", GetGroupingFieldsNames(new List<string>()).Select(f => "[" + f + "] = '" + row[f].ToString().Replace("'", "''") + "'"));
+        }
+
+        /// <summary>Columns switched off in the settings are hidden.</summary>
+        public void SetDatagrid(ref System.Windows.Forms.DataGridView dataGridView)
+        {
+            foreach (System.Windows.Forms.DataGridViewColumn column in dataGridView.Columns)
+            {
+                RoomsDataProperty property = Properties.FirstOrDefault(p => p.Name == column.Name);
+                if (property != null)
+                    column.Visible = property.Value;
+            }
+        }
+
         /// <summary>The option's value; false when it is not set.</summary>
         public bool GetPropertyValue(string name)
         {

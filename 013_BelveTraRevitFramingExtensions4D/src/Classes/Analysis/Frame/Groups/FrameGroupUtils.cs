@@ -39,7 +39,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
             return result;
         }
 
-        public static Group PromtToSelctGroup(UIDocument uiDoc)
+        public static Group PromtToSelctGroup(this UIDocument uiDoc)
         {
             // Only groups that FrameGroupInfoProvider recognises as framing groups can be picked;
             // any other element is refused by the filter.
@@ -52,7 +52,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
         /// Returns null when the group carries no framing group info or when reading it throws;
         /// callers must handle null.
         /// </summary>
-        public static Group GetOriginalGroup(Group currentGroup)
+        public static Group GetOriginalGroup(this Group currentGroup)
         {
             try
             {

@@ -21,6 +21,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
     using Autodesk.Revit.UI;
     using Autodesk.Revit.DB.Structure;
     using Ac.Mui;
+    using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.MessageBoxWpfTemplates;
 
     /// <summary>
     /// Copies framing from one instance of a model group type to every other instance, pairing

@@ -8,8 +8,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
     using BelveTra.Common.UI;
     using BelveTra.ElementUtils;
     using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create.Persistance;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHosts;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.ProfileComparison;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
     using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
     using BelveTra.Revit.FramingExtensions4D.Classes.Selection.FrameHost;
@@ -19,6 +17,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
     using Autodesk.Revit.UI;
     using Ac.Mui;
     using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
+    using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.MessageBoxWpfTemplates;
 
     /// <summary>
     /// Deletes framing from the hosts of a model group, using the caller's delete callback for the

@@ -10,6 +10,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Actions;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHosts
 {

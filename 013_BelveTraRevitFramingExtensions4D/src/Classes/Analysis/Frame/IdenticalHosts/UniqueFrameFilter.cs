@@ -5,6 +5,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Ac.Mui;
 using Autodesk.Revit.DB;
+using BelveTra.ElementUtils;
 using static System.Windows.Forms.MessageBoxIcon;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHosts

@@ -1,7 +1,6 @@
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.GeometryAnalyzer.Analyzers;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;

@@ -316,7 +316,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
         /// <summary>
         /// Returns the parts of the host that are not themselves divided further.
         /// </summary>
-        public static List<Part> GetAllParts(HostObject frameHost)
+        public static List<Part> GetAllParts(this HostObject frameHost)
         {
             var associatedPartsIds = PartUtils.GetAssociatedParts(frameHost.Document, frameHost.Id, true, true);
 

@@ -9,7 +9,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Features;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.OpeningsUpdate.AdditionalElementsUpdate.AdditionalElementsUpdate.Horizontal;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal.AddExternalAsAdditonal;

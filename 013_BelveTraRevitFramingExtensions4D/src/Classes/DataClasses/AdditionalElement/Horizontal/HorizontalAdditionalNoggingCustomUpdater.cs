@@ -21,6 +21,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Opening
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.OpeningsUpdate.AdditionalElementsUpdate.AdditionalElementsUpdate.Horizontal;
 
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal {

@@ -22,6 +22,7 @@ using Autodesk.Revit.DB.Structure;
 using System.Windows.Controls;
 using System.Windows;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config
 {

@@ -1,6 +1,5 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Controlers;
 using BelveTra.Revit.FramingExtensions4D.Forms;
 using Autodesk.Revit.DB.Structure;
 using System.Windows;

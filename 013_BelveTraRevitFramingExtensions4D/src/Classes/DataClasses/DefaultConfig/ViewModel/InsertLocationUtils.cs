@@ -9,7 +9,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         /// also on the global tool (wood or steel) and host type (wall or floor), so the same enum
         /// value can read differently from one mode to another.
         /// </summary>
-        public static string GetCaption(InsertLocation enu, Mark.StudType st)
+        public static string GetCaption(this InsertLocation enu, Mark.StudType st)
         {
             switch (enu)
             {
@@ -201,7 +201,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 || enu == InsertLocation.TopAndRearEdge;
         }
 
-        public static bool IsValid(InsertLocation enu, bool allowLocationOnEdge, Mark.StudType studType)
+        public static bool IsValid(this InsertLocation enu, bool allowLocationOnEdge, Mark.StudType studType)
         {
             // Steel allows only OpenFace, ClosedFace, the two flange faces, Bottom and None. Every
             // Top variant and every edge variant is rejected, and allowLocationOnEdge and studType

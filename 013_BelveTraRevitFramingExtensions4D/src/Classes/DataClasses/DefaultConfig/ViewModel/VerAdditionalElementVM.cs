@@ -2,7 +2,6 @@ using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.AdditionalVerticalBlock;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Common;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;

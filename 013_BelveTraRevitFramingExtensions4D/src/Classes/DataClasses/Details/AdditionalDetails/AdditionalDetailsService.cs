@@ -14,6 +14,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
     using Autodesk.Revit.DB;
     using Autodesk.Revit.UI;
     using Autodesk.Revit.UI.Selection;
+    using BelveTra.Geometry.Extensions;
 
     /// <summary>
     /// Entry point for the face-hosted detail commands: opens the placement window, or removes

@@ -22,7 +22,6 @@ using BelveTra.ElementUtils.ReflectionUtils;
 using BelveTra.Common.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions;
 using BelveTra.Common;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.AdditionalOpeningUpdaters
 {

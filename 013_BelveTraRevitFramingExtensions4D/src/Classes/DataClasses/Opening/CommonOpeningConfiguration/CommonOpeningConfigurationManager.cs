@@ -11,53 +11,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.CommonO
     /// Lets a framing setup take its opening and join ranges from another setup by name, and keeps
     /// them in step.
     /// </summary>
-    public class CommonOpeningConfigurationManager {
+    public partial class CommonOpeningConfigurationManager {
         /// <summary>
         /// While this is false, both lookups below use the setup's own GUID and name, even when a
         /// common configuration is set.
         /// </summary>
         public static bool EnableCommonOpeningConfigurations=false;
-
-        FrameConfigurationInfo _currentFrameConfig;
-        MultiConfigController _configController;
-
-        public CommonOpeningConfigurationManager(FrameConfigurationInfo currentFrameConfig, MultiConfigController configController) {
-            _currentFrameConfig = currentFrameConfig;
-            SetConfigController(configController);
-        }
-
-        public void SetConfigController(MultiConfigController configController) {
-            _configController = configController;
-        }
-
-        /// <summary>
-        /// The order matters: store the reference, copy the ranges, then refresh so the opening
-        /// lists are rebuilt from the copied ranges.
-        /// </summary>
-        public void SetCommonOpeningConfiguration(FrameConfigurationInfo otherConfiguration) {
-            _currentFrameConfig.CommonOpeningConfiguration = new ConfigurationNameAndGuid(otherConfiguration);
-            EqualizeRanges(otherConfiguration);
-            Refresh();
-        }
-
-        public void Refresh() {
-            // Both the bearing and non-bearing lists depend on the ranges, so both are refilled.
-            _configController.FillRefreshOpeningRangeConfigurations(_currentFrameConfig.DefaultCommonFramingSettings.ConfigType, BearingType.Bearing, _currentFrameConfig);
-            _configController.FillRefreshOpeningRangeConfigurations(_currentFrameConfig.DefaultCommonFramingSettings.ConfigType, BearingType.NonBearing, _currentFrameConfig);
-        }
-
-        /// <summary>
-        /// Only these five range sets are taken over. All other settings of the current setup are
-        /// left as they are.
-        /// </summary>
-        void EqualizeRanges(FrameConfigurationInfo otherConfiguration) {
-            _currentFrameConfig.WindowOpeningsRanges = ObjectCopier.CloneXML(otherConfiguration.WindowOpeningsRanges);
-            _currentFrameConfig.DoorOpeningsRanges = ObjectCopier.CloneXML(otherConfiguration.DoorOpeningsRanges);
-            _currentFrameConfig.SystemOpeningsRanges = ObjectCopier.CloneXML(otherConfiguration.SystemOpeningsRanges);
-
-            _currentFrameConfig.WindowWindowJoinRanges = ObjectCopier.CloneXML(otherConfiguration.WindowWindowJoinRanges);
-            _currentFrameConfig.DoorWindowJoinRanges = ObjectCopier.CloneXML(otherConfiguration.DoorWindowJoinRanges);
-        }
 
         /// <summary>
         /// The opening type is always Window here. Only the configuration identity and join type
@@ -79,34 +38,5 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.CommonO
             return rv;
         }
 
-        /// <summary>
-        /// Looks up the other setup by name in the cached repository. It copies ranges without
-        /// refreshing the lists.
-        /// </summary>
-        public void SynchOpeningConfigsBeforeFraming() {
-            try {
-                if(_currentFrameConfig.CommonOpeningConfiguration != null) {
-                    FrameConfigurationInfo framingConfig = WallPlusConfigRepository.GetCachedConfigurationsRepository(true).GetConfiguration(_currentFrameConfig.CommonOpeningConfiguration.ConfigurationName);
-                    if(framingConfig != null) {
-                        EqualizeRanges(framingConfig);
-                    }
-                }
-            } catch {
-            }
-        }
-
-        public void SynchConfigOnFraminConfigurationChange() {
-            try {
-                if(_currentFrameConfig.CommonOpeningConfiguration != null) {
-                    // If no setup has the referenced name, the ranges stay unchanged.
-                    FrameConfigurationInfo otherConfiguration = _configController.GetConfigs().FirstOrDefault(x => x.ConfigurationName == _currentFrameConfig.CommonOpeningConfiguration.ConfigurationName);
-                    if(otherConfiguration != null) {
-                        EqualizeRanges(otherConfiguration);
-                        Refresh();
-                    }
-                }
-            } catch {
-            }
-        }
     }
 }

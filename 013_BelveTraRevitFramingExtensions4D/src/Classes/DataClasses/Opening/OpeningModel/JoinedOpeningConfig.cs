@@ -23,7 +23,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
     using System.IO;
     using System.Linq;
     using System.Xml.Serialization;
-    using static BelveTra.CommonControls.Filtering.Implementations.Members.Connections.GlobalOpeningTrimmingConnectionMemberFilter;
 
     /// <summary>
     /// Framing settings for the spot where two openings in a wall meet. Each instance is stored as

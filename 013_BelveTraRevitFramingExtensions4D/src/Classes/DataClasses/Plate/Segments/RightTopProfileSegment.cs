@@ -1,4 +1,3 @@
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using Autodesk.Revit.DB;

@@ -17,6 +17,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
+using BelveTra.Geometry.Extensions;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace {
     /// <summary>
@@ -114,9 +116,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace {
                     // Both ends start at the point where left meets top on the support plane.
                     // ApplyBraceOffsetsForSupports receives both by ref and sets the final ends.
                     pointTopRight = pointBottomRight = IntersectionUtils.GetCurvesIntersectionPoint(
-                        left.GetLocationCurveLineAsCopy().MakeUnbound().CurveProjectionOnPlane(plane),
-                        top.GetLocationCurveLineAsCopy()
-                            .MakeUnbound().CurveProjectionOnPlane(plane)
+                        CurveUtils.MakeUnbound(left.GetLocationCurveLineAsCopy()).CurveProjectionOnPlane(plane),
+                        CurveUtils.MakeUnbound(top.GetLocationCurveLineAsCopy())
+                            .CurveProjectionOnPlane(plane)
                     );
                 } else {
                     // Each line is lengthened at both ends so members that only touch at their

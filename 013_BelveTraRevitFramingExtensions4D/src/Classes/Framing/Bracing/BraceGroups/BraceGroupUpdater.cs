@@ -23,6 +23,7 @@ using BelveTra.Revit.SortAndCope.ExternalCommands;
 using BelveTra.Revit.SortAndCope.Utilities;
 using BelveTra.Utilities;
 using BelveTra.GeometryAnalyzer.ValueObjects;
+using BelveTra.Geometry.Extensions;
 
 namespace  BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroups
 {
@@ -185,7 +186,7 @@ namespace  BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroup
 
                                 // For non-wall hosts, the rotation from the host slope is applied
                                 // after the parameter-based rotation.
-                                if (item.IsHorizontal && GLOBAL_STATE.FRAME_HOST_TYPE != TELRIZA_FRAME_HOSTS.WALL)
+                                if (item.IsHorizontal && GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
                                 {
                                     CommonTypeInfoBase.RotateBeamByCustomSectionRotationAngleHorizontalElementFloor(bracing,
                                         _frame.CommonWallFrameInfo.FrameHostSlope,
@@ -193,7 +194,7 @@ namespace  BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroup
 
                                 }
 
-                                if (!item.IsHorizontal && GLOBAL_STATE.FRAME_HOST_TYPE != TELRIZA_FRAME_HOSTS.WALL)
+                                if (!item.IsHorizontal && GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
                                 {
                                     // Without Rotate90, the section is turned to stand
                                     // perpendicular to the ground. The angle's sign is flipped
@@ -475,9 +476,9 @@ namespace  BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroup
 
                     // Unbound lines are used so that an intersection is found even when it lies
                     // beyond either segment.
-                    var unboundedLine = line1.MakeUnbound();
-                    var unboundedMiddleLine1 = middleLineOfBottomPlate1.MakeUnbound();
-                    var unboundedMiddleLine2 = middleLineOfBottomPlate2.MakeUnbound();
+                    var unboundedLine = CurveUtils.MakeUnbound(line1);
+                    var unboundedMiddleLine1 = CurveUtils.MakeUnbound(middleLineOfBottomPlate1);
+                    var unboundedMiddleLine2 = CurveUtils.MakeUnbound(middleLineOfBottomPlate2);
                     var intersectionPoint1 =
                         unboundedLine.GetCurvesIntersectionPoint(unboundedMiddleLine1);
                     var intersectionPoint2 =

@@ -3,6 +3,7 @@ using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.CompoundStructureExtensions.Utilities;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;

@@ -1,12 +1,12 @@
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using Autodesk.Revit.DB;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.Update
 {
@@ -22,7 +22,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.Update
         /// failure in the plate updates leaves them in place. The document is regenerated either
         /// way.
         /// </summary>
-        public static void SetVConnectionParameters(EndFrameSegment sideSegment, TotalFrame frame, FamilyInstance sideBeam,
+        public static void SetVConnectionParameters(this EndFrameSegment sideSegment, TotalFrame frame, FamilyInstance sideBeam,
             double angleForTopBottomBeams, double angleForSideBeams, Document doc)
         {
             if (sideSegment.Side == Frame.FrameSide.Left)
@@ -280,7 +280,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.Update
         /// when plates are not cut by the connection angle. For a non-mitred V-join, the half angle
         /// is passed through RecalculateJoinAngleT instead.
         /// </summary>
-        public static double GetAngleForTopBottomBeams(EndFrameSegment sideSegment)
+        public static double GetAngleForTopBottomBeams(this EndFrameSegment sideSegment)
         {
             var angle = sideSegment.AngleBetweenConnectingWalls / 2;
 

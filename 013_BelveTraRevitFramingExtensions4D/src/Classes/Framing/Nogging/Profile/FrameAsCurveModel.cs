@@ -26,11 +26,9 @@ using System.Collections.Generic;
 using System.Linq;
 
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.AdditionalVerticalBlock;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.External;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;

@@ -15,7 +15,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 
 using Ac.Mui;
-using StringResources = BelveTra.Revit.FramingExtensions4D.Properties.Resources;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Service
 {

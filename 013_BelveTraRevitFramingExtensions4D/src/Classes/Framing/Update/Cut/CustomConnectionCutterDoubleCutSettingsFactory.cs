@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.Cutters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using System.Collections.Generic;
 

@@ -8,7 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Frame.FrameElements.Opening;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.SortAndCope.Utilities;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 {

@@ -15,8 +15,6 @@ using System.Linq;
 using AcProgress = Ac.ProgressBar.Progress;
 using AcLocalization = Ac.Mui.Localization;
 using DocUtils = BelveTra.ElementUtils.DocumentRefreshUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal.AddExternalAsAdditonal;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 {

@@ -2,11 +2,11 @@ using Autodesk.Revit.DB;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.Cutters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using System;
 using System.Linq;
+using BelveTra.ElementUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 {

@@ -12,6 +12,7 @@ using BelveTra.CollectionExtensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.ElementUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Details
 {

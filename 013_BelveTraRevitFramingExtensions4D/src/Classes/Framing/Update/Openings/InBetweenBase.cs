@@ -9,6 +9,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedO
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using Autodesk.Revit.DB;
+using BelveTra.Geometry;
+using BelveTra.Utilities;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 {

@@ -3,6 +3,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.DeleteRidge;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
 {

@@ -30,6 +30,8 @@ using Autodesk.Revit.DB.Structure;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementUtils.StorageClasses;
 using Ac.ProgressBar;
+using BelveTra.ElementUtils;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
 {

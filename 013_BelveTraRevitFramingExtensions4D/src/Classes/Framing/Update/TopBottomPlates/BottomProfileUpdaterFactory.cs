@@ -6,7 +6,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split;
 using Autodesk.Revit.DB;
 using BelveTra.CollectionExtensions;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Details;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;

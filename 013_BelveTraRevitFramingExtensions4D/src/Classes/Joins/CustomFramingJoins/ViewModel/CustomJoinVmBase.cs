@@ -13,7 +13,6 @@ using Autodesk.Revit.DB;
 using BelveTra.Repository.Repositories.Implementations;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using Orientation = System.Windows.Controls.Orientation;
-using static BelveTra.Revit.FramingExtensions4D.Classes.Geometry.AbouveUtils.EdgeFramingUtils;
 using System.Windows.Media.TextFormatting;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;

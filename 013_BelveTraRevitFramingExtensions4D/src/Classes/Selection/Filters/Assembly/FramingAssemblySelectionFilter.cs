@@ -1,5 +1,4 @@
 using BelveTra.ElementUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Persistance;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;

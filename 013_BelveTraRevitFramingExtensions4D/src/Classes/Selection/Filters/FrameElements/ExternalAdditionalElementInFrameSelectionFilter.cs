@@ -1,6 +1,5 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
-using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using Autodesk.Revit.DB;
 using System;
 using System.Linq;

@@ -9,7 +9,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.ViewModel;
 using GongSolutions.Wpf.DragDrop;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEnds.Vm

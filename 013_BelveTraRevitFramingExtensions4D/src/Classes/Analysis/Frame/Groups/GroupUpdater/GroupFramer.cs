@@ -1,6 +1,5 @@
 using BelveTra.ElementUtils;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using Autodesk.Revit.DB;

@@ -3,7 +3,6 @@ using BelveTra.Geometry;
 using BelveTra.Revit.Extentions.Calculate.Intersections;
 using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Common;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Horizontal;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.Vertical.VerticalSupport;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;

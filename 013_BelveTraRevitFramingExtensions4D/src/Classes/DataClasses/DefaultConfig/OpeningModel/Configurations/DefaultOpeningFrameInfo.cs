@@ -1,5 +1,4 @@
 using Ac.Mui;
-using BelveTra.Revit.FramingExtensions4D.Classes.Revit;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using Autodesk.Revit.DB.Structure;

@@ -4,7 +4,6 @@ using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel.Configurations;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 using Autodesk.Revit.DB;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.Revit.FramingExtensions4D.Classes.Views;
 using Ac.Mui;
-using BelveTra.Revit.FramingExtensions4D.Forms.MaterialList.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.DetailVm
 {

@@ -2,11 +2,9 @@ using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
-using BelveTra.Revit.FramingExtensions4D.Classes.Views;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using Ac.Mui;
-using BelveTra.Revit.FramingExtensions4D.Forms.MaterialList.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.DetailVm
 {

@@ -131,7 +131,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             // The link-to-wall controls are hidden when the host is not a wall, when the
             // configuration type is None or WoodLog, or when a custom join is selected. Opening
             // the whole tree shows them regardless.
-            return !((GLOBAL_STATE.FRAME_HOST_TYPE != HostObjType.WALL || ct == ConfigurationType.None ||
+            return !((GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame || ct == ConfigurationType.NONE ||
                     ct == ConfigurationType.WoodLog) || IsCustomJoin(_ruleParameters))
                 || GLOBAL_SETTINGS.OPEN_ALL_TREE;
         }
@@ -861,7 +861,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 RuleParameterExtended mainFrameStud = new RuleParameterExtended
                 {
                     
-                    IsVisible = (GLOBAL_SETTINGS.IsFrameEndSplitsEnabled(ct, dma) && ct != ConfigurationType.None && GLOBAL_STATE.IsWall()) || GLOBAL_SETTINGS.OPEN_ALL_TREE,
+                    IsVisible = (GLOBAL_SETTINGS.IsFrameEndSplitsEnabled(ct, dma) && ct != ConfigurationType.NONE && GLOBAL_STATE.IsWall()) || GLOBAL_SETTINGS.OPEN_ALL_TREE,
                     Group = GroupName,
                     Name = GroupName + "ruleRecalculateFrameHostEndOffsetByMainFrameStud",
                     Caption = Localization.GetString("globalCaptionRecalculateFrameHostEndOffsetByMainFrameStud"),

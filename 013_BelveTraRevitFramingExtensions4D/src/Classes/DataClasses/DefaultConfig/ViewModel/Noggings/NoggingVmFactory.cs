@@ -25,7 +25,6 @@ using Autodesk.Revit.UI;
 using DescriptionAttribute = System.ComponentModel.DescriptionAttribute;
 using Prism.Events;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.Revit.FramingExtensions4D.Forms.Concrete;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings
 {

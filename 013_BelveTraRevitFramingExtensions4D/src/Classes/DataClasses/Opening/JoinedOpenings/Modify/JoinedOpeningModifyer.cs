@@ -17,7 +17,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.JoinedO
     using Autodesk.Revit.UI;
 
     using Ac.ProgressBar;
-    using DataClasses.Opening.AdditionalOpeningUpdaters;
     using Autodesk.Revit.DB;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 

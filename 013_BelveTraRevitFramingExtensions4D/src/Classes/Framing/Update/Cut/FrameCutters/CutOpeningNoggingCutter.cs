@@ -5,7 +5,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using System;
 using System.Collections.Generic;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.Cutters;
 using System.Linq;
 using BelveTra.Revit.SortAndCope.Utilities;
 using Autodesk.Revit.DB.Structure;

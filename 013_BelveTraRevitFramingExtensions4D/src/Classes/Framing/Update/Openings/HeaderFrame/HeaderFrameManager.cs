@@ -12,8 +12,8 @@ using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.HeaderFrame
 {

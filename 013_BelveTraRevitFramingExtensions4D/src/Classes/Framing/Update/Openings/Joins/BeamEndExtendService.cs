@@ -3,6 +3,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewMo
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Geometry;
+using BelveTra.ElementUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Joins
 {

@@ -533,14 +533,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Sid
                 var lastTopCrippleBeam = fOpening.GetTopCrippleBeams(_doc).LastOrDefault();
                 if (lastTopCrippleBeam != null)
                 {
-                    var crippleCurve = lastTopCrippleBeam.GetLocationCurveCurve().MakeUnbound();
+                    var crippleCurve = CurveUtils.MakeUnbound(lastTopCrippleBeam.GetLocationCurveCurve());
                     beamIsJoined = FixEndPointsToIntersection(crippleCurve, headerSillBeams, out fixedEndPoint);
                 }
 
                 var lastBottomCrippleBeam = fOpening.GetBottomCrippleBeams(_doc).LastOrDefault();
                 if (lastBottomCrippleBeam != null)
                 {
-                    var crippleCurve = lastBottomCrippleBeam.GetLocationCurveCurve().MakeUnbound();
+                    var crippleCurve = CurveUtils.MakeUnbound(lastBottomCrippleBeam.GetLocationCurveCurve());
                     beamIsJoined = FixEndPointsToIntersection(crippleCurve, headerSillBeams, out fixedEndPoint);
                 }
 

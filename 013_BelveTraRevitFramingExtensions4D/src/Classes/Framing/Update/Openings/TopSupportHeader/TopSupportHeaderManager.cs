@@ -7,6 +7,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Geometry;
 using Autodesk.Revit.DB;
+using BelveTra.ElementUtils;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.TopSupportHeader
 {
@@ -116,8 +118,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Top
 
                             // Unbounding lets the header line be projected onto the plate line
                             // even when it extends past the plate.
-                            lastBeamCurve = (_framingManager.DatumPlane.PushCurveOnPlane(lastBeamCurve) as Line)
-                                .MakeUnbound() as Line;
+                            lastBeamCurve = CurveUtils.MakeUnbound(_framingManager.DatumPlane.PushCurveOnPlane(lastBeamCurve) as Line) as Line;
 
                             resRetLine = _standartHeaderLine.LineProjectationOnLine(lastBeamCurve);
 

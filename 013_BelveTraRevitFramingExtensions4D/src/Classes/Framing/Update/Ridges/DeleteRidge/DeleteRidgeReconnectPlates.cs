@@ -11,17 +11,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.Delet
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
     using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ProcessManagement;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Ridges.ConnectionSides;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.CornerJoins;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Framing;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Framing.JoinNodeProcessors;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Revit.BAPs;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Validate;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Ridges;
+    using BelveTra.Geometry;
 
     /// <summary>
     /// Collects corners whose ridge member is skipped because it would hit an opening, and rejoins

@@ -22,6 +22,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate
 {
@@ -438,7 +439,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                 var splitLine = splitFramingBeam.LocationCurve.GetLine();
                 bool startProjection = splitFramingBeam.HasStartSplitInfo() || splitFramingBeam.HasTJoinSimpleStartSplitInfo();
                 bool endProjection = splitFramingBeam.HasEndSplitInfo() || splitFramingBeam.HasTJoinSimpleEndSplitInfo();
-                var unboundInsertCurve = insertCurve.MakeUnbound();
+                var unboundInsertCurve = CurveUtils.MakeUnbound(insertCurve);
                 if (startProjection && endProjection || !startProjection && !endProjection)
                 {
                     splitLine = LineUtils.NewLineBound(

@@ -50,7 +50,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                 {
                     // Intersections use the unbound line, so an end plane beyond either end point
                     // is still reached.
-                    var unboundInsertCurve = insertCurve.MakeUnbound();
+                    var unboundInsertCurve = CurveUtils.MakeUnbound(insertCurve);
                     if (rightLengthen?.Plane != null)
                     {
                         var rightPoint = unboundInsertCurve.CurvePlaneIntersection(rightLengthen.Plane);
@@ -89,7 +89,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
             {
                 if (!(insertCurve is Arc) && (leftLengthen != null || rightLengthen != null))
                 {
-                    var unboundInsertCurve = insertCurve.MakeUnbound();
+                    var unboundInsertCurve = CurveUtils.MakeUnbound(insertCurve);
                     if (rightLengthen?.Plane != null)
                     {
                         // The right plane takes endOrigin and the left plane takes startOrigin, so
@@ -135,7 +135,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         /// Returns only the flange of the element that stops the pass-through. It is 0 when the
         /// analysis fails.
         /// </summary>
-        public static double GetLastConnectableElementFlange(TotalFrame frame, Document doc, CustomConnectionBase block)
+        public static double GetLastConnectableElementFlange(this TotalFrame frame, Document doc, CustomConnectionBase block)
         {
             var flange = 0d;
             GetToLastConnectableMidPoint(frame, doc, block, out flange);

@@ -1,7 +1,6 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObjects;
-using BelveTra.Revit.FramingExtensions4D.Forms.MaterialList.Utils;
 using System.Collections.Generic;
 using System.Text;
 using Autodesk.Revit.DB;

@@ -17,14 +17,12 @@ using System.ComponentModel;
 using System.Linq;
 using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultLibraryPathProvider;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using Autodesk.Revit.UI;
 using System.Windows;
 using BelveTra.Revit.Extentions;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
-using Autodesk.Revit.DB.Structure.StructuralSections;
 using BelveTra.Repository;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Openings;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings.CustomJoins
 {

@@ -15,18 +15,14 @@ using BelveTra.Revit.WPFStyles.ObservableCollections;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Structure.StructuralSections;
 using Autodesk.Revit.UI;
 
-using MarkSettings = BelveTra.Revit.FramingExtensions4D.Classes.Joins.SplittedFramingJoins.Compositions.MarkSettings;
 using System.Windows;
 using System.ComponentModel;
 
 
 using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultLibraryPathProvider;
 using Prism.Events;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Openings;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings.CustomJoins
 {

@@ -18,7 +18,6 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
 
 using Prism.Events;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP.Validators.Framing;
 
 using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultLibraryPathProvider;
 

@@ -1,6 +1,5 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
 

@@ -11,7 +11,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cripple
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Autodesk.Revit.DB;
 

@@ -11,6 +11,7 @@ using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Geometry;
 using System.Collections.Generic;
 using System.Linq;
+using BelveTra.Utilities;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Services.Miter
 {
