@@ -216,7 +216,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 
                         if (rebar != null)
                         {
-                            var bestRebarNormal = rebar.GetRebarNormal();
+                            var bestRebarNormal = RebarUtils.GetRebarNormal(rebar);
 
                             // A vertical rebar normal crossed with BasisZ would give a zero X
                             // direction, so BasisY is used instead.

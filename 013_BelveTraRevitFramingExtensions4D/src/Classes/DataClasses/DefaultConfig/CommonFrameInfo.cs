@@ -1,0 +1,146 @@
+using System;
+using System.Xml.Serialization;
+using Autodesk.Revit.DB;
+using BelveTra.CommonControls.Filtering.Implementations.Persistance;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
+using BelveTra.Revit.FramingExtensions4D.Frame;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
+{
+    /// <summary>
+    /// What a frame keeps about its host and its own layout: the host it frames, its directions
+    /// and slope, the stud spacing and first-stud distances, the plate offsets, and the tool
+    /// settings and type filter it was framed with.
+    /// </summary>
+    public class CommonFrameInfo
+    {
+        /// <summary>
+        /// How much the first or last spacing may exceed the stud spacing (a factor of it).
+        /// </summary>
+        public static double AllowedSpacingCoef = 1.0;
+
+        public string WallUID { get; set; } = "";
+        public string InitialConfigurationName { get; set; } = "";
+        public FrameHostType FrameHostType { get; set; } = FrameHostType.WallFrame;
+        public WallFunction WallTypeFunction { get; set; } = WallFunction.Exterior;
+        public double FrameHostSlope { get; set; }
+
+        public FrameVectors FrameV { get; set; }
+        public BelveTra.Revit.Extentions.Serialization.XYZ StartToEndDirection { get; set; }
+        public BelveTra.Revit.Extentions.Serialization.XYZ EndToStartDirection { get; set; }
+        public BelveTra.Revit.Extentions.Serialization.XYZ TopProfileCenterPoint { get; set; }
+        public double TopProfileCenterPointDistanceFromStart { get; set; }
+
+        public SpacingType StudSpacingType { get; set; } = SpacingType.Start;
+        public double Spacing { get; set; } = -1;
+        public double SPLM { get; set; } = 2.0;
+        public double DGL1 { get; set; } = 2.0;
+        public double DGR1 { get; set; } = 2.0;
+        public bool SameStartEndOffset { get; set; }
+        public bool StudOnCenterIsRequiredByAllign { get; set; }
+
+        public double DOffsetLeft { get; set; }
+        public double DOffsetRight { get; set; }
+        public double TopOffset { get; set; }
+        public double BottomOffset { get; set; }
+        public double TopSlopedOffset { get; set; }
+        public double BottomSlopedOffset { get; set; }
+        public bool TopOffsetIsNotOnFramePlane { get; set; }
+        public bool BottomOffsetIsNotOnFramePlane { get; set; }
+        public bool TopSlopedOffsetIsNotOnFramePlane { get; set; }
+        public bool BottomSlopedOffsetIsNotOnFramePlane { get; set; }
+
+        public ToolSettings ToolsSettings { get; set; } = new ToolSettings();
+        public TypesFilter Filter { get; set; } = new TypesFilter();
+
+        public CommonFrameInfo()
+        {
+        }
+
+        /// <summary>
+        /// The host this frame was made on, found again by its unique id; null when it is gone.
+        /// </summary>
+        public FramingHost GetFrameHost(Document doc)
+        {
+            var host = string.IsNullOrEmpty(WallUID) ? null : doc?.GetElement(WallUID);
+            return host == null ? null : new FramingHost(host);
+        }
+
+        public void SetDGLR(FrameSide side, double value)
+        {
+            if (side == FrameSide.Left)
+            {
+                DGL1 = value;
+            }
+            else
+            {
+                DGR1 = value;
+            }
+        }
+
+        /// <summary>
+        /// The last stud distance at the end: what is left of the frame width after the start
+        /// distance and the whole stud spacings.
+        /// </summary>
+        public void RecalculateDGR1(double frameWidth, double leftOffset, double rightOffset, HostObjectProfileInLayer hostProfile, bool allowBiggerThanStudSpacing)
+        {
+            DGR1 = RecalculateDglrFromSpacing(frameWidth - leftOffset - rightOffset - DGL1, SPLM, true, allowBiggerThanStudSpacing);
+        }
+
+        /// <summary>
+        /// The distance left over at the end of a run of studs: the length less the whole stud
+        /// spacings it holds (0 when the spacings fill it exactly). Without the remainder the
+        /// length itself is taken, limited to the spacing unless a bigger first or last spacing is
+        /// allowed.
+        /// </summary>
+        public static double RecalculateDglrFromSpacing(double length, double spacing, bool remainder, bool allowBiggerThanStudSpacing)
+        {
+            if (spacing <= 0 || length <= 0)
+            {
+                return Math.Max(0, length);
+            }
+            if (!remainder)
+            {
+                return allowBiggerThanStudSpacing ? length : Math.Min(length, spacing * AllowedSpacingCoef);
+            }
+            double whole = Math.Floor(length / spacing + 1e-9);
+            double rest = length - whole * spacing;
+            return rest < 1e-9 ? 0 : rest;
+        }
+
+        /// <summary>
+        /// The frame info after taking a configuration: the stud layout and plate offsets come from
+        /// the defaults; with keepFrameData the host, directions and slope of the current info stay.
+        /// </summary>
+        public static CommonFrameInfo ApplyDefaults(CommonFrameInfo current, DefaultFrameInfo defaults, bool keepFrameData)
+        {
+            var result = keepFrameData && current != null ? current : new CommonFrameInfo();
+            var studs = defaults.DefaultVerticalStudsInfo;
+            if (studs != null)
+            {
+                result.DGL1 = studs.DGL1;
+                result.DGR1 = studs.DGR1;
+                result.SPLM = studs.SPLM;
+                result.Spacing = studs.Spacing;
+                result.StudSpacingType = studs.StudSpacingType;
+                result.SameStartEndOffset = studs.SameStartEndOffset;
+            }
+            var offsets = defaults.DefaultWallOffsetsInfo?.Offsets;
+            if (offsets != null)
+            {
+                result.TopOffset = offsets.TopOffset;
+                result.BottomOffset = offsets.BottomOffset;
+                result.TopSlopedOffset = offsets.TopSlopedOffset;
+                result.BottomSlopedOffset = offsets.BottomSlopedOffset;
+                result.TopOffsetIsNotOnFramePlane = offsets.TopOffsetIsNotOnFramePlane;
+                result.BottomOffsetIsNotOnFramePlane = offsets.BottomOffsetIsNotOnFramePlane;
+                result.TopSlopedOffsetIsNotOnFramePlane = offsets.TopSlopedOffsetIsNotOnFramePlane;
+                result.BottomSlopedOffsetIsNotOnFramePlane = offsets.BottomSlopedOffsetIsNotOnFramePlane;
+            }
+            return result;
+        }
+    }
+}

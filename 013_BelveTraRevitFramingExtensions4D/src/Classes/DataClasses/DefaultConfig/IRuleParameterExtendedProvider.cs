@@ -1,0 +1,16 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
+{
+    /// <summary>
+    /// A settings tab of the framing configuration window that gives rule parameters; TAG names the kind of tab.
+    /// </summary>
+    public interface IRuleParameterExtendedProvider
+    {
+        string TAG { get; set; }
+
+        string DisplayName { get; set; }
+
+        StudType StudsType { get; set; }
+    }
+}

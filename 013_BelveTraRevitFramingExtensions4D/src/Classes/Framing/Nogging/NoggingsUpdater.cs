@@ -1,0 +1,126 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using BelveTra.Revit.Extentions.Calculate.Intersections;
+using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
+using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
+using BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
+{
+    /// <summary>
+    /// Creates and updates the noggings of one blocking row: the rows of both arrays are laid out
+    /// by TwoArrayNoggingsManager, the row's segments keep the members they had, and the members
+    /// of the row's block are placed on every segment.
+    /// </summary>
+    public static class NoggingsUpdater
+    {
+        /// <summary>
+        /// Vertical noggings that split other noggings go in before the horizontal ones.
+        /// </summary>
+        public static bool ShouldVerticalNoggingsBePlacedPriorToHorizontal(NoggingManagers verticalManagers)
+        {
+            return verticalManagers?.Managers?.Any(x => IsSplittingOthers(x?.Settings?.Settings)) == true;
+        }
+
+        public static bool ShouldVerticalNoggingsBePlacedPriorToHorizontal(NoggingsConfiguration verticalConfiguration)
+        {
+            return verticalConfiguration?.Noggings?.Any(x => IsSplittingOthers(x?.Settings)) == true;
+        }
+
+        private static bool IsSplittingOthers(NoggingInfo info) => info != null && info.InsertNoggings && info.ThisElementsSplitsOtherNoggings;
+
+        public static void CreateUpdateNoggings(NoggingsManager nm, FramePolygon framePolygon, Document doc, TotalFrame frame, FramingHost frameHost,
+            HostObjectProfileInLayer frameHostProfile, FramingUpdater framingUpdater, List<OrientedXYZBox> openingBoxes, List<OrientedXYZBox> openingBoxesRealHeight,
+            bool isCutOpenings, FamilySymbol verticalSymbol, List<OrientedBoundingBoxFromElements> openingBoxesFromElements, AutoNoggingSplitter autoNoggingSplitter,
+            bool isLastRound = false)
+        {
+            var info = nm?.Settings?.Settings;
+            var block = nm?.Settings?.Block?.Block;
+            if (info == null || block == null) return;
+
+            var arrays = new TwoArrayNoggingsManager(nm, frameHost, framePolygon, frame, frame.GetConfigurationType());
+            arrays.InitData(frameHostProfile, openingBoxes, openingBoxesRealHeight, framingUpdater._frameManager, framingUpdater);
+
+            nm.Noggings = Sync(nm.Noggings, Calculate(arrays, info.Array1, 0), doc);
+            nm.Noggings2 = Sync(nm.Noggings2, Calculate(arrays, info.Array2, 1), doc);
+
+            foreach (var segment in nm.GetAllSegments())
+            {
+                PlaceBlock(block, segment, doc, framingUpdater._frameManager, openingBoxesFromElements);
+            }
+        }
+
+        private static List<HorizontalFrameSegment> Calculate(TwoArrayNoggingsManager arrays, ArrayNoggings array, int arrayNumber)
+        {
+            if (array == null || array.ArrayDirection == ArrayFromTopBottom.None) return new List<HorizontalFrameSegment>();
+            return arrays.CalculateNeededNoggings(array, arrayNumber) ?? new List<HorizontalFrameSegment>();
+        }
+
+        /// <summary>
+        /// The needed segments take over the members of the existing ones in order; members of
+        /// surplus segments are deleted.
+        /// </summary>
+        private static List<HorizontalFrameSegment> Sync(List<HorizontalFrameSegment> existing, List<HorizontalFrameSegment> needed, Document doc)
+        {
+            existing = existing ?? new List<HorizontalFrameSegment>();
+            needed = needed.Where(x => x?.ProfileCurve?.GetCurve() != null).ToList();
+            for (int i = 0; i < existing.Count; i++)
+            {
+                if (existing[i]?.ProfileCurve == null) continue;
+                if (i < needed.Count)
+                    needed[i].ProfileCurve.FramingBeamsMngr = existing[i].ProfileCurve.FramingBeamsMngr;
+                else
+                    existing[i].ProfileCurve.RemoveAllBeams(doc);
+            }
+            return needed;
+        }
+
+        /// <summary>
+        /// One member per block item along the segment's line, shifted by the item's offsets;
+        /// a member that can't pass the openings' members is removed.
+        /// </summary>
+        private static void PlaceBlock(CustomConnectionBase block, HorizontalFrameSegment segment, Document doc, WallFramingManager frameManager,
+            List<OrientedBoundingBoxFromElements> openingBoxesFromElements)
+        {
+            var frame = frameManager.Frame;
+            var fv = frame.CommonWallFrameInfo.FrameV;
+            var items = new CustomJoinAnalyzer(block, frame.GetCurrentLayerWidth(), doc).AnalyzeT(XYZ.Zero, fv.BottomToTop, fv.Normal, fv.Normal, 0);
+            UtilsWallPlus.RemoveAddSegmentFramingBeams(segment.ProfileCurve, items.Count, doc);
+            bool disallowJoins = frame.CommonWallFrameInfo.ToolsSettings.DissallowJoins.HasValue && frame.CommonWallFrameInfo.ToolsSettings.DissallowJoins.Value;
+            var centerLine = segment.ProfileCurve.GetLine();
+            for (int i = 0; i < items.Count; i++)
+            {
+                var item = items[i];
+                var framingBeam = segment.ProfileCurve.FramingBeamsMngr.FramingBeams[i];
+                var beam = framingBeam.GetBeam(doc) as FamilyInstance;
+                if (BeamCreator.IsBeamLocked(beam)) continue;
+
+                var line = centerLine.CreateTransformed(Transform.CreateTranslation(item.TranslationFromZeroXAxis + item.TranslationFromXAxisToYAxis)) as Line;
+                if (OrientedBoundingBoxFromElements.IsIntersectingAndCantFix(frame.Get180(), ref line, openingBoxesFromElements, item.Symbol.Symbol, ElementIntersectsBoundingBoxResolveType.Delete))
+                {
+                    framingBeam.RemoveAll(doc);
+                    continue;
+                }
+                if (beam != null)
+                {
+                    UtilsWallPlus.AssignLocationCurve(beam, line, item.Symbol.Symbol, segment.ProfileCurve.FramingBeamsMngr, disallowJoins);
+                }
+                else
+                {
+                    beam = BeamCreator.CreateBeam(frame.GetCreateBeamData(), frameManager.FrameHost.UniqueId, doc, item.Symbol.Symbol, frameManager.FrameHostLevel, line, disallowJoins);
+                    if (beam == null) continue;
+                    segment.ProfileCurve.FramingBeamsMngr.FramingBeams[i] = new FramingBeam(beam, framingBeam, "");
+                }
+                BeamCreator.SetCenterAndOtherCommonParameters(beam, frame.GetCreateBeamData(), false);
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs
+{
+    /// <summary>
+    /// Updates the studs of a framed frame.
+    /// </summary>
+    public interface IStudsUpdater
+    {
+        void UpdateStuds();
+    }
+}

@@ -1,0 +1,128 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using BelveTra.Geometry;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters.PostUpdate;
+using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
+using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.Revit.FramingExtensions4D.Frame;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
+{
+    /// <summary>
+    /// Creates or updates the king studs beside an opening. The members of a side's king block
+    /// stand outward of the opening's side line, past the trimmers, and run over the whole height
+    /// of the frame's profile at their position. Locked members are left alone; a slot whose
+    /// position misses the profile loses its member.
+    /// </summary>
+    public class KingUpdater
+    {
+        private readonly FramingHost _frameHost;
+        private readonly TotalFrame _frame;
+        private readonly Document _doc;
+        private readonly string _openingUid;
+        private readonly Level _level;
+        private readonly IProfileIntersectionProvider _intersectManager;
+
+        public KingUpdater(FramingHost frameHost, TotalFrame frame, string openingUid, Level level, IProfileIntersectionProvider intersectManager,
+            WallFramingManager frameManager, IDeletedVerticalOpeningElementsManager deletedElementManager)
+        {
+            _frameHost = frameHost;
+            _frame = frame;
+            _doc = frameHost.Document;
+            _openingUid = openingUid;
+            _level = level;
+            _intersectManager = intersectManager;
+        }
+
+        public KingUpdater(FramingHost frameHost, TotalFrame frame, FrameOpening fOpening, Level level, IProfileIntersectionProvider intersectManager,
+            WallFramingManager frameManager, IDeletedVerticalOpeningElementsManager deletedElementManager)
+            : this(frameHost, frame, fOpening.OpeningInfo.OpeningUID, level, intersectManager, frameManager, deletedElementManager)
+        {
+        }
+
+        /// <summary>
+        /// Both sides of a single opening, each pushed outward by the opening offset, the trimmer
+        /// width and the king's additional offset.
+        /// </summary>
+        public void CreateUpdateKingStuds(FrameOpening fOpening)
+        {
+            var kingType = fOpening.OpeningSettings.CustomKingType;
+            var leftToRight = _frame.CommonWallFrameInfo.FrameV.LeftToRight;
+
+            CreateUpdateKingStudsBySide(kingType.CustomKingTypeLeft, fOpening.KingStudsManager.GetLeftSegment(),
+                leftToRight.Negate(), fOpening.GetSideOffsetForKingLeft(), FrameSide.Left);
+            CreateUpdateKingStudsBySide(kingType.IsSymetrical ? kingType.CustomKingTypeLeft : kingType.CustomKingTypeRight, fOpening.KingStudsManager.GetRightSegment(),
+                leftToRight, fOpening.GetSideOffsetForKingRight(), FrameSide.Right);
+        }
+
+        /// <summary>
+        /// Places the king block's members on one side: the block is laid out from the side line,
+        /// moved by offset in the push direction, one member per slot of the segment.
+        /// </summary>
+        public void CreateUpdateKingStudsBySide(CustomConnectionBase kingBlock, VerticalFrameSegment segment, XYZ pushDirection, double offset, FrameSide side)
+        {
+            try
+            {
+                if (kingBlock == null || segment?.ProfileCurve == null || segment.ProfileCurve.IsAnyBeamLocked(_doc))
+                    return;
+
+                var fv = _frame.CommonWallFrameInfo.FrameV;
+                var start = segment.ProfileCurve.GetLine().GetEndPoint(0) + pushDirection * offset;
+                var items = new CustomJoinAnalyzer(kingBlock, _frame.GetCurrentLayerWidth(), _doc, null, null, _frame.GetIFamilySymbolAndDimensionDataProvider())
+                    .AnalyzeT(XYZ.Zero, pushDirection, fv.Normal, fv.Normal, 0);
+
+                var beamsManager = segment.ProfileCurve.FramingBeamsMngr;
+                while (beamsManager.FramingBeams.Count < items.Count)
+                {
+                    beamsManager.AddEmptyFramingBeam(_doc);
+                }
+                while (beamsManager.FramingBeams.Count > items.Count)
+                {
+                    beamsManager.FramingBeams.Last().RemoveAll(_doc);
+                    beamsManager.FramingBeams.RemoveAt(beamsManager.FramingBeams.Count - 1);
+                }
+
+                for (int i = 0; i < items.Count; i++)
+                {
+                    var item = items[i];
+                    var framingBeam = beamsManager.FramingBeams[i];
+                    var beam = framingBeam.GetBeam(_doc) as FamilyInstance;
+                    if (beam != null && BeamCreator.IsBeamLocked(beam))
+                        continue;
+
+                    var point = start + item.TranslationFromZeroXAxis + item.TranslationFromXAxisToYAxis;
+                    _intersectManager.ProvideIntersection(_doc, point, fv.BottomToTop, out XYZ bottom, out XYZ top);
+                    if (bottom == null || top == null || bottom.IsAlmostEqualTo(top))
+                    {
+                        framingBeam.RemoveAll(_doc);
+                        continue;
+                    }
+
+                    var insertLine = LineUtils.NewLineBound(bottom, top);
+                    if (beam != null)
+                    {
+                        (beam.Location as LocationCurve).Curve = insertLine;
+                        if (beam.GetTypeId() != item.Symbol.Symbol.Id)
+                        {
+                            beam.ChangeTypeId(item.Symbol.Symbol.Id);
+                        }
+                    }
+                    else
+                    {
+                        beam = BeamCreator.CreateBeam(_frame.GetCreateBeamData(), _frameHost.UniqueId, _doc, item.Symbol.Symbol, _level, insertLine,
+                            _frame.CommonWallFrameInfo.ToolsSettings.DissallowJoins.Value, false, _openingUid, false);
+                        beamsManager.FramingBeams[i] = new FramingBeam(beam, framingBeam, "");
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}

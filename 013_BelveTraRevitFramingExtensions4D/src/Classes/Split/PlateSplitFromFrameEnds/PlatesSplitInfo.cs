@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.Linq;
+using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEnds
+{
+    /// <summary>
+    /// Split and shorten settings of the plates at one frame end connection.
+    /// </summary>
+    public class PlatesSplitInfo
+    {
+        public bool IsExpanded { get; set; }
+
+        public bool CutEndByConnectionAngle { get; set; } = true;
+
+        public PlateSplitShortenSettings TopPlate { get; set; } = new PlateSplitShortenSettings();
+        public PlateSplitShortenSettings BottomPlate { get; set; } = new PlateSplitShortenSettings();
+        public PlateSplitShortenSettings TopCover { get; set; } = new PlateSplitShortenSettings();
+        public PlateSplitShortenSettings BottomPad { get; set; } = new PlateSplitShortenSettings();
+    }
+
+    /// <summary>
+    /// One row of split data per plate member of the plate block, in the block's order.
+    /// </summary>
+    public class PlateSplitShortenSettings
+    {
+        public List<FrameJoinSplitData> PlateSplitData { get; set; } = new List<FrameJoinSplitData>() { new FrameJoinSplitData() };
+
+        /// <summary>
+        /// Keeps the rows of the plates still in the block and adds or drops rows so there is one
+        /// per plate member.
+        /// </summary>
+        public void Synch(CustomConnectionBase plateBlock)
+        {
+            int count = plateBlock?.Definition?.Items?.Sum(x => x.JoinItemDefinition.Count) ?? 0;
+            while (PlateSplitData.Count < count) PlateSplitData.Add(new FrameJoinSplitData());
+            if (PlateSplitData.Count > count) PlateSplitData.RemoveRange(count, PlateSplitData.Count - count);
+        }
+    }
+}
