@@ -247,7 +247,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                     {
                         deleteRows.Add(((DataRowView)row.DataBoundItem).Row);
                         //Second collect the elements
-                        if (row.DataGridView.Columns.Contains("ZALTEZAElementHid"))
+                        if (row.DataGridView.Columns.Contains("AGAElementHid"))
                         {
                             // Only rows whose grid has the hidden element column give model
                             // elements. Other rows are removed from the table alone.
@@ -336,18 +336,18 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
         protected void ExtractElementForDelete(ElementSet elementSetForDelete, DataGridViewRow row)
         {
             
-                if (row.Cells["ZALTEZAElementHid"].Value is Element)
+                if (row.Cells["AGAElementHid"].Value is Element)
                 {
-                    Element e = row.Cells["ZALTEZAElementHid"].Value as Element;
+                    Element e = row.Cells["AGAElementHid"].Value as Element;
                     try
                     {
                         elementSetForDelete.Insert(e);
                     }
                     catch { }
                 }
-                if (row.Cells["ZALTEZAElementHid"].Value is ElementInfoCS)
+                if (row.Cells["AGAElementHid"].Value is ElementInfoCS)
                 {
-                    ElementInfoCS ei = row.Cells["ZALTEZAElementHid"].Value as ElementInfoCS;
+                    ElementInfoCS ei = row.Cells["AGAElementHid"].Value as ElementInfoCS;
                     if (ei != null && ei.Element != null)
                     {
                         try

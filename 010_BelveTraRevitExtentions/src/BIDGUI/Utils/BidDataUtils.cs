@@ -10,12 +10,12 @@ namespace BelveTra.Revit.Extentions.BIDGUI.Utils
 {
     /// <summary>
     /// Reads the elements behind the rows of a bid data or element grid. A row keeps its element in
-    /// the hidden "ZALTEZAElementHid" column (ElementInfoCS); rows without it are looked up in the
+    /// the hidden "AGAElementHid" column (ElementInfoCS); rows without it are looked up in the
     /// document by their "Id" column.
     /// </summary>
     public static class BidDataUtils
     {
-        public const string ElementColumnName = "ZALTEZAElementHid";
+        public const string ElementColumnName = "AGAElementHid";
         public const string IdColumnName = "Id";
 
         /// <summary>

@@ -38,11 +38,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 // Each row carries three hidden cells: the element info, the names editable in
                 // that row, and the names already read. hiddenColumns is changed in place so that
                 // the grid hides them.
-                dt.Columns.Add("ZALTEZAElementHid", typeof(ElementInfoCS));
-                hiddenColumns.Add("ZALTEZAElementHid");
+                dt.Columns.Add("AGAElementHid", typeof(ElementInfoCS));
+                hiddenColumns.Add("AGAElementHid");
 
-                dt.Columns.Add("ZALTEZAElementHIDParameters", typeof(HashSet<string>));
-                hiddenColumns.Add("ZALTEZAElementHIDParameters");
+                dt.Columns.Add("AGAElementHIDParameters", typeof(HashSet<string>));
+                hiddenColumns.Add("AGAElementHIDParameters");
 
                 dt.Columns.Add("ZALTEZAElementHIDReadParameters", typeof(HashSet<string>));
                 hiddenColumns.Add("ZALTEZAElementHIDReadParameters");
@@ -417,7 +417,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         public static void UpdateDataBySelectedParametersList(Element el, List<ParameterInfo> selectedParameters, ref DataTable dt,
             Action<ElementInfoCS> AdditionalInfoCollector)
         {
-            if (dt.Columns.Contains("ZALTEZAElementHid") && dt.Columns.Contains("ZALTEZAElementHIDParameters"))
+            if (dt.Columns.Contains("AGAElementHid") && dt.Columns.Contains("AGAElementHIDParameters"))
             {
                 ElementInfoCS refElementInfo = new ElementInfoCS(el);
 
@@ -430,7 +430,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                 foreach (DataRow row in dt.Rows)
                 {
-                    ElementInfoCS rowElementInfo = row["ZALTEZAElementHid"] as ElementInfoCS;
+                    ElementInfoCS rowElementInfo = row["AGAElementHid"] as ElementInfoCS;
 
                     if (AdditionalInfoCollector != null)
                     {
@@ -509,12 +509,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 row = dt.NewRow();
             }
 
-            AddValue(ref row, "ZALTEZAElementHid", e);
+            AddValue(ref row, "AGAElementHid", e);
 
             // The localized Type caption is always added to both sets. Every row therefore treats
             // the Type column as editable and read.
             parameterNames.Add(Ac.Mui.Localization.GetString("globalCaptionType"));
-            AddValue(ref row, "ZALTEZAElementHIDParameters", parameterNames);
+            AddValue(ref row, "AGAElementHIDParameters", parameterNames);
 
             readParameterNames.Add(Ac.Mui.Localization.GetString("globalCaptionType"));
             AddValue(ref row, "ZALTEZAElementHIDReadParameters", readParameterNames);
@@ -692,16 +692,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             {
                 if (selectedParametersInfoList != null && selectedParametersInfoList.Count > 0 &&
                 dataTable != null && dataTable.Rows.Count > 0 &&
-                dataTable.Columns.Contains("ZALTEZAElementHid") && dataTable.Columns.Contains("ZALTEZAElementHIDParameters"))
+                dataTable.Columns.Contains("AGAElementHid") && dataTable.Columns.Contains("AGAElementHIDParameters"))
                 {
                     foreach (DataRow row in dataTable.Rows)
                     {
                         try
                         {
-                            HashSet<string> parameterNames = row["ZALTEZAElementHIDParameters"] as HashSet<string>;
+                            HashSet<string> parameterNames = row["AGAElementHIDParameters"] as HashSet<string>;
                             HashSet<string> readParameterNames = row["ZALTEZAElementHIDReadParameters"] as HashSet<string>;
 
-                            ElementInfoCS e = row["ZALTEZAElementHid"] as ElementInfoCS;
+                            ElementInfoCS e = row["AGAElementHid"] as ElementInfoCS;
 
                             if (e != null && e.Element != null)
                             {
@@ -812,7 +812,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                                 // The sets are written back because they may have been created
                                 // here when the row held null.
-                                row["ZALTEZAElementHIDParameters"] = parameterNames;
+                                row["AGAElementHIDParameters"] = parameterNames;
                                 row["ZALTEZAElementHIDReadParameters"] = readParameterNames;
                             }
                         }
@@ -856,7 +856,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
             foreach (DataRow row in dataTableToRefill.Rows)
             {
-                ElementInfoCS e = (ElementInfoCS)row["ZALTEZAElementHid"];
+                ElementInfoCS e = (ElementInfoCS)row["AGAElementHid"];
 
                 // Fields are re-initialised before the row cells are overwritten. Otherwise the
                 // cells would show the values from before the edit.
@@ -878,9 +878,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             {
                 if (row != null && e != null)
                 {
-                    if (row.Table.Columns.Contains("ZALTEZAElementHid"))
+                    if (row.Table.Columns.Contains("AGAElementHid"))
                     {
-                        row["ZALTEZAElementHid"] = e;
+                        row["AGAElementHid"] = e;
                     }
 
                     if (row.Table.Columns.Contains("Id"))
@@ -992,10 +992,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             allParameters = new Dictionary<string, ParameterInfo>();
             commonParameters = new Dictionary<string, ParameterInfo>();
             DataTable dt = new DataTable();
-            dt.Columns.Add("ZALTEZAElementHid", typeof(ElementInfoCS));
-            hiddenColumns.Add("ZALTEZAElementHid");
-            dt.Columns.Add("ZALTEZAElementHIDParameters", typeof(HashSet<string>));
-            hiddenColumns.Add("ZALTEZAElementHIDParameters");
+            dt.Columns.Add("AGAElementHid", typeof(ElementInfoCS));
+            hiddenColumns.Add("AGAElementHid");
+            dt.Columns.Add("AGAElementHIDParameters", typeof(HashSet<string>));
+            hiddenColumns.Add("AGAElementHIDParameters");
 
             AddBIDGroupingParameters(allParameters, addBidGouping);
 
@@ -1182,8 +1182,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                     rowCounter++;
                     DataRow row = dt.NewRow();
-                    row["ZALTEZAElementHid"] = elementInfo;
-                    row["ZALTEZAElementHIDParameters"] = parameterNames;
+                    row["AGAElementHid"] = elementInfo;
+                    row["AGAElementHIDParameters"] = parameterNames;
 
                     // The hidden element cell is already set, so the property fill only adds the
                     // grouping cells.
@@ -1323,11 +1323,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
             try
             {
-                dt.Columns.Add("ZALTEZAElementHid", typeof(ElementInfoCS));
-                hiddenColumns.Add("ZALTEZAElementHid");
+                dt.Columns.Add("AGAElementHid", typeof(ElementInfoCS));
+                hiddenColumns.Add("AGAElementHid");
 
-                dt.Columns.Add("ZALTEZAElementHIDParameters", typeof(HashSet<string>));
-                hiddenColumns.Add("ZALTEZAElementHIDParameters");
+                dt.Columns.Add("AGAElementHIDParameters", typeof(HashSet<string>));
+                hiddenColumns.Add("AGAElementHIDParameters");
 
                 AddBIDGroupingParameters(allParameters, addBidGouping);
 
@@ -1635,10 +1635,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 row = dt.NewRow();
             }
 
-            AddValue(ref row, "ZALTEZAElementHid", e);
+            AddValue(ref row, "AGAElementHid", e);
 
             parameterNames.Add(Ac.Mui.Localization.GetString("globalCaptionType"));
-            AddValue(ref row, "ZALTEZAElementHIDParameters", parameterNames);
+            AddValue(ref row, "AGAElementHIDParameters", parameterNames);
 
             if (BidGroupingInTable)
             {
@@ -1957,9 +1957,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         public static void NewMethodOpeningsRow(bool BidGroupingInTable, Dictionary<string, Parameter> parameterValues, ElementInfoCS e, HashSet<string> parameterNames, DataRow row)
         {
-            row["ZALTEZAElementHid"] = e;
+            row["AGAElementHid"] = e;
             parameterNames.Add(Ac.Mui.Localization.GetString("globalCaptionType"));
-            row["ZALTEZAElementHIDParameters"] = parameterNames;
+            row["AGAElementHIDParameters"] = parameterNames;
 
             if (BidGroupingInTable && e != null)
             {
@@ -2473,10 +2473,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             allParameters = new Dictionary<string, ParameterInfo>();
             commonParameters = new Dictionary<string, ParameterInfo>();
             DataTable dt = new DataTable();
-            dt.Columns.Add("ZALTEZAElementHid", typeof(ElementInfoCS));
-            hiddenColumns.Add("ZALTEZAElementHid");
-            dt.Columns.Add("ZALTEZAElementHIDParameters", typeof(HashSet<string>));
-            hiddenColumns.Add("ZALTEZAElementHIDParameters");
+            dt.Columns.Add("AGAElementHid", typeof(ElementInfoCS));
+            hiddenColumns.Add("AGAElementHid");
+            dt.Columns.Add("AGAElementHIDParameters", typeof(HashSet<string>));
+            hiddenColumns.Add("AGAElementHIDParameters");
 
             AddBIDGroupingParameters(allParameters, true);
 
@@ -2627,7 +2627,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     // The hidden element cell is filled only by FillRowByElementInfoProperties
                     // below.
                     DataRow row = dt.NewRow();
-                    row["ZALTEZAElementHIDParameters"] = parameterNames;
+                    row["AGAElementHIDParameters"] = parameterNames;
 
                     FillRowByElementInfoProperties(row, elementInfo);
 
@@ -2767,7 +2767,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
             foreach (DataRow row in dataTableToRefill.Rows)
             {
-                ElementInfoCS e = (ElementInfoCS)row["ZALTEZAElementHid"];
+                ElementInfoCS e = (ElementInfoCS)row["AGAElementHid"];
 
                 Parameter p = null;
 
@@ -2811,9 +2811,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             {
                 if (!isReadOnly)
                 {
-                    HashSet<string> parameterNames = row["ZALTEZAElementHIDParameters"] as HashSet<string>;
+                    HashSet<string> parameterNames = row["AGAElementHIDParameters"] as HashSet<string>;
                     parameterNames.Add(parameterName);
-                    row["ZALTEZAElementHIDParameters"] = parameterNames;
+                    row["AGAElementHIDParameters"] = parameterNames;
                 }
 
                 try
@@ -2842,7 +2842,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             {
                 foreach (DataRow row in dataTableToRefill.Rows)
                 {
-                    ElementInfoCS e = (ElementInfoCS)row["ZALTEZAElementHid"];
+                    ElementInfoCS e = (ElementInfoCS)row["AGAElementHid"];
 
                     Parameter p = null;
 
@@ -2997,7 +2997,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         public static void UpdateData(Element el, ref DataTable dt, Action<ElementInfoCS> AdditionalInfoCollector)
         {
-            if (dt.Columns.Contains("ZALTEZAElementHid") && dt.Columns.Contains("ZALTEZAElementHIDParameters"))
+            if (dt.Columns.Contains("AGAElementHid") && dt.Columns.Contains("AGAElementHIDParameters"))
             {
                 ElementInfoCS refElementInfo = new ElementInfoCS(el);
 
@@ -3010,7 +3010,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                 foreach (DataRow row in dt.Rows)
                 {
-                    ElementInfoCS rowElementInfo = row["ZALTEZAElementHid"] as ElementInfoCS;
+                    ElementInfoCS rowElementInfo = row["AGAElementHid"] as ElementInfoCS;
 
                     if (AdditionalInfoCollector != null)
                     {

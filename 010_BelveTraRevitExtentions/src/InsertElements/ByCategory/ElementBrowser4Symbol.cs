@@ -96,7 +96,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
                 {
                     // The hidden column holds the ElementInfoCS itself, so Contains compares those
                     // objects, not ids or names.
-                    bidBrowser.FilterRows((a) => selectedElementsFromCurrentGridView.Contains((ElementInfoCS)((DataRow)a)["ZALTEZAElementHid"]));
+                    bidBrowser.FilterRows((a) => selectedElementsFromCurrentGridView.Contains((ElementInfoCS)((DataRow)a)["AGAElementHid"]));
                 }
                 catch { }
             }
@@ -160,7 +160,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
                     // the previous preview in place.
                     DataGridViewRow row = view.CurrentCell.OwningRow;
 
-                    ElementInfoCS ei = row.Cells["ZALTEZAElementHid"].Value as ElementInfoCS;
+                    ElementInfoCS ei = row.Cells["AGAElementHid"].Value as ElementInfoCS;
                     ElementType et = ei.Element as ElementType;
                     if (et != null)
                     {
@@ -257,7 +257,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
                 {
                     // In the modeless case no manager is created, so _bem stays null when
                     // GenerateElementSelectionFunction is called.
-                    _bem = new BidBrowserElementManagerModify2(this.bidBrowser, "ZALTEZAElementHid", uiApp, pnDynamicSection);
+                    _bem = new BidBrowserElementManagerModify2(this.bidBrowser, "AGAElementHid", uiApp, pnDynamicSection);
                 }
                 else
                 {
@@ -352,7 +352,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
             {
                 var dr = _dataTable.NewRow();
 
-                ElementInfoCS ei = row["ZALTEZAElementHid"] as ElementInfoCS;
+                ElementInfoCS ei = row["AGAElementHid"] as ElementInfoCS;
                 if(ei != null)
                 {
                     FamilySymbol fs = ei.Element as FamilySymbol;

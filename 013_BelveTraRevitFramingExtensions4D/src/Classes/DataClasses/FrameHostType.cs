@@ -14,6 +14,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         RafterFrame,
         FlatFrame,
         OpeningWall,
+        ToolWood,
         Invalid
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities.SerializationUtils;
 
@@ -11,7 +10,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
     /// What a frame member carries: the host it frames (FrameUID), the opening it belongs to, its
     /// own stud UID and a snapshot of its parameters. Kept on the element in extensible storage.
     /// </summary>
-    public class StudInfo
+    public partial class StudInfo
     {
         private static readonly Guid _schemaGuid = new Guid("72b8c0cb-cd06-4ba5-8792-4ca021ccbd8f");
         private const string _schemaName = "BelveTra_FramingStudInfo";
@@ -111,18 +110,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             studInfo.PersistOn(element);
         }
 
+        /// <summary>
+        /// True when the element is a frame member that belongs to an opening.
+        /// </summary>
+        public static bool StudInfoHasOpeningData(Element element)
+        {
+            var studInfo = GetStudInfoFromElement(element);
+            return studInfo != null && !string.IsNullOrEmpty(studInfo.OpeningUID);
+        }
+
         public static void Remove(Element element)
         {
             element?.DeleteEntity(GetOrCreateSchema());
-        }
-
-        /// <summary>
-        /// The host this member frames, or null when it is not in the document.
-        /// </summary>
-        public FramingHost GetFrameHost(Document doc)
-        {
-            var host = string.IsNullOrEmpty(FrameUID) ? null : doc.GetElement(FrameUID);
-            return host == null ? null : new FramingHost(host);
         }
     }
 }

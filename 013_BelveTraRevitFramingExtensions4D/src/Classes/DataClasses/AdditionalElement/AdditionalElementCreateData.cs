@@ -209,7 +209,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
         }
         public static bool IsAdditionalElementRotationDisabled()
         {
-            return GLOBAL_STATE.FRAME_HOST_TYPE == Classes.Framing.FramingServices.FramingHostType.ToolWood && GLOBAL_STATE.IsWoodTool();
+            return GLOBAL_STATE.FRAME_HOST_TYPE == Classes.DataClasses.FrameHostType.ToolWood && GLOBAL_STATE.IsWoodTool();
         }
 
         /// <summary>

@@ -77,6 +77,34 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
             return CustomTypeLeft;
         }
 
+        /// <summary>
+        /// True when either side places at least one beam.
+        /// </summary>
+        public bool HasTrimmers()
+        {
+            return (GetCustomConnection(true)?.HasDefinedBeams() ?? false) ||
+                   (GetCustomConnection(false)?.HasDefinedBeams() ?? false);
+        }
+
+        /// <summary>
+        /// Sets the count of every item on both sides to zero.
+        /// </summary>
+        public void NulifyBeamCount()
+        {
+            foreach (var connection in new[] { CustomTypeLeft, CustomTypeRight })
+            {
+                if (connection?.Definition?.Items == null)
+                {
+                    continue;
+                }
+
+                foreach (var item in connection.Definition.Items)
+                {
+                    item.JoinItemDefinition.Count = 0;
+                }
+            }
+        }
+
         public bool IsExtendSillAndHeaderRequired(FrameSide side, StudType studType)
         {
             return GetCustomConnection(side == FrameSide.Left)?.GetExtend(studType) ?? false;
