@@ -108,10 +108,11 @@ namespace BelveTra.Tests.WPFStyles
             });
             thread.Start();
             thread.Join();
-            for (var i = 0; i < 3 && target.IsAlive; i++)
+            for (var i = 0; i < 20 && target.IsAlive; i++)
             {
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
+                Thread.Sleep(10);
             }
 
             Assert.False(target.IsAlive);
