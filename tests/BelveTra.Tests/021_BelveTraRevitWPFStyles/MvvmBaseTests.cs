@@ -90,14 +90,8 @@ namespace BelveTra.Tests.WPFStyles
             WeakAction kept = null, dropped = null;
             WeakFunc<string, int, string> func = null;
             WeakReference target = null, held = null;
-            Item source = null;
+            var source = new Item();
             var unregistered = 0;
-            // Mono's conservative GC may keep a dead target alive now and then: the scene is built
-            // again (at most three times) until its target is collected; a strong reference never is.
-            for (var attempt = 0; attempt < 3 && (target == null || target.IsAlive); attempt++)
-            {
-            source = new Item();
-            unregistered = 0;
             // Built on another thread, so no stack slot of this one still points at the targets.
             var thread = new Thread(() =>
             {
@@ -119,7 +113,6 @@ namespace BelveTra.Tests.WPFStyles
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
                 Thread.Sleep(10);
-            }
             }
 
             Assert.False(target.IsAlive);
