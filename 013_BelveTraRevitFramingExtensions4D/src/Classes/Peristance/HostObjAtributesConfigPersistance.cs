@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using BelveTra.ElementUtils.PersistanceUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Peristance
 {
@@ -9,31 +10,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Peristance
     /// </summary>
     public static class HostObjAtributesConfigPersistance
     {
-        private static readonly Guid _schemaGuid = new Guid("9b7c3e21-5d4a-4f08-a6e2-1c8d0f3b5a47");
-        private const string _schemaName = "BelveTra_HostTypeLayerLinks";
-
         public const string FieldName = "HostTypeConfiguration";
 
+        private static readonly AgaSchemaBase _schema = new AgaSchemaBase(new Guid("9b7c3e21-5d4a-4f08-a6e2-1c8d0f3b5a47"), "BelveTra_HostTypeLayerLinks", null, FieldName);
+
         /// <summary>
-        /// Null when no type has stored links in this session yet.
+        /// Null until the schema has been created in this session or came with a loaded document.
         /// </summary>
         public static Schema GetSchema()
         {
-            return Schema.Lookup(_schemaGuid);
+            return _schema.GetSchema();
         }
 
         public static Schema GetOrCreateSchema()
         {
-            var schema = Schema.Lookup(_schemaGuid);
-            if (schema != null)
-                return schema;
-
-            var schemaBuilder = new SchemaBuilder(_schemaGuid);
-            schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetWriteAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetSchemaName(_schemaName);
-            schemaBuilder.AddMapField(FieldName, typeof(string), typeof(string));
-            return schemaBuilder.Finish();
+            return _schema.GetOrCreateSchema();
         }
     }
 }

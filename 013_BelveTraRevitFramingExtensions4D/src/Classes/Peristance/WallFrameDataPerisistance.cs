@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using BelveTra.ElementUtils.PersistanceUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Peristance
 {
@@ -9,31 +10,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Peristance
     /// </summary>
     public static class WallFrameDataPerisistance
     {
-        private static readonly Guid _schemaGuid = new Guid("d2f6a8c4-7e31-4b59-8c0d-5a9e3f1b2c64");
-        private const string _schemaName = "BelveTra_WallFrameData";
-
         public const string FieldName = "WallFrameData";
 
+        private static readonly AgaSchemaBase _schema = new AgaSchemaBase(new Guid("d2f6a8c4-7e31-4b59-8c0d-5a9e3f1b2c64"), "BelveTra_WallFrameData", null, FieldName);
+
         /// <summary>
-        /// Null when no host has stored frame data in this session yet.
+        /// Null until the schema has been created in this session or came with a loaded document.
         /// </summary>
         public static Schema GetSchema()
         {
-            return Schema.Lookup(_schemaGuid);
+            return _schema.GetSchema();
         }
 
         public static Schema GetOrCreateSchema()
         {
-            var schema = Schema.Lookup(_schemaGuid);
-            if (schema != null)
-                return schema;
-
-            var schemaBuilder = new SchemaBuilder(_schemaGuid);
-            schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetWriteAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetSchemaName(_schemaName);
-            schemaBuilder.AddMapField(FieldName, typeof(string), typeof(string));
-            return schemaBuilder.Finish();
+            return _schema.GetOrCreateSchema();
         }
     }
 }

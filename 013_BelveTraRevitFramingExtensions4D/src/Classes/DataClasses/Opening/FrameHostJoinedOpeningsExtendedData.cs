@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using BelveTra.ElementUtils.PersistanceUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 {
@@ -9,31 +10,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
     /// </summary>
     public static class FrameHostJoinedOpeningsExtendedData
     {
-        private static readonly Guid _schemaGuid = new Guid("4e1d9a6b-0c2f-4b7e-9d53-8a6f2c1e7b90");
-        private const string _schemaName = "BelveTra_FrameHostJoinedOpenings";
-
         public const string FieldName = "JoinedOpenings";
 
+        private static readonly AgaSchemaBase _schema = new AgaSchemaBase(new Guid("4e1d9a6b-0c2f-4b7e-9d53-8a6f2c1e7b90"), "BelveTra_FrameHostJoinedOpenings", null, FieldName);
+
         /// <summary>
-        /// Null when no element has stored joined openings in this session yet.
+        /// Null until the schema has been created in this session or came with a loaded document.
         /// </summary>
         public static Schema GetSchema()
         {
-            return Schema.Lookup(_schemaGuid);
+            return _schema.GetSchema();
         }
 
         public static Schema GetOrCreateSchema()
         {
-            var schema = Schema.Lookup(_schemaGuid);
-            if (schema != null)
-                return schema;
-
-            var schemaBuilder = new SchemaBuilder(_schemaGuid);
-            schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetWriteAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetSchemaName(_schemaName);
-            schemaBuilder.AddMapField(FieldName, typeof(string), typeof(string));
-            return schemaBuilder.Finish();
+            return _schema.GetOrCreateSchema();
         }
     }
 }
