@@ -84,46 +84,69 @@ namespace BelveTra.Tests.WPFStyles
             Assert.Equal(1, raised);
         }
 
+        private class WeakScene
+        {
+            public WeakAction Kept, Dropped;
+            public WeakFunc<string, int, string> Func;
+            public WeakReference Target, Held;
+            public Item Source = new Item();
+            public int Unregistered;
+
+            public WeakScene()
+            {
+                var alive = new Item();
+                Held = new WeakReference(alive);
+                Kept = new WeakAction(alive.Touch, true);
+                Watch(new Item());
+            }
+
+            private void Watch(Item gone)
+            {
+                Target = new WeakReference(gone);
+                Dropped = new WeakAction(gone.Touch);
+                Func = new WeakFunc<string, int, string>(gone.Check);
+                Assert.Equal("a1", Func.Execute("a", 1));
+                Source.PropertyChanged += EventHandlerUtils.MakeWeakSpecial<PropertyChangedEventHandler>(
+                    TouchOn(gone), h => { Source.PropertyChanged -= h; Unregistered++; });
+            }
+
+            // Apart from Watch, so the unregister lambda's closure does not also hold the target.
+            private static PropertyChangedEventHandler TouchOn(Item gone) => (s, e) => gone.Touch();
+        }
+
         [Fact]
         public void WeakActionsDoNotKeepTheirTargetAlive()
         {
-            WeakAction kept = null, dropped = null;
-            WeakFunc<string, int, string> func = null;
-            WeakReference target = null, held = null;
-            var source = new Item();
-            var unregistered = 0;
+            // Mono's conservative GC may keep a dead object alive through a stale stack word, so
+            // several scenes are built and the test reads one whose target was collected; a
+            // weak action that held its target strongly would keep every scene's target alive.
+            var scenes = new WeakScene[16];
             // Built on another thread, so no stack slot of this one still points at the targets.
             var thread = new Thread(() =>
             {
-                var alive = new Item();
-                var gone = new Item();
-                target = new WeakReference(gone);
-                held = new WeakReference(alive);
-                kept = new WeakAction(alive.Touch, true);
-                dropped = new WeakAction(gone.Touch);
-                func = new WeakFunc<string, int, string>(gone.Check);
-                Assert.Equal("a1", func.Execute("a", 1));
-                source.PropertyChanged += EventHandlerUtils.MakeWeakSpecial<PropertyChangedEventHandler>(
-                    (s, e) => gone.Touch(), h => { source.PropertyChanged -= h; unregistered++; });
+                for (var i = 0; i < scenes.Length; i++)
+                    scenes[i] = new WeakScene();
             });
             thread.Start();
             thread.Join();
-            for (var i = 0; i < 20 && target.IsAlive; i++)
+            WeakScene scene = null;
+            for (var round = 0; round < 20 && scene == null; round++)
             {
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
                 Thread.Sleep(10);
+                scene = Array.Find(scenes, s => !s.Target.IsAlive);
             }
 
-            Assert.False(target.IsAlive);
-            Assert.True(held.IsAlive);
-            kept.Execute();
-            Assert.Equal(1, ((Item)held.Target).Calls);
-            dropped.Execute();
-            Assert.Null(func.Execute("a", 1));
-            source.Name = "first";
-            source.Name = "second";
-            Assert.Equal(1, unregistered);
+            Assert.NotNull(scene);
+            Assert.True(scene.Held.IsAlive);
+            scene.Kept.Execute();
+            Assert.Equal(1, ((Item)scene.Held.Target).Calls);
+            scene.Dropped.Execute();
+            Assert.Null(scene.Func.Execute("a", 1));
+            scene.Source.Name = "first";
+            scene.Source.Name = "second";
+            Assert.Equal(1, scene.Unregistered);
         }
 
         [Fact]
