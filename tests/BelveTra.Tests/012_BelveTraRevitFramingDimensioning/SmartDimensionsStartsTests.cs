@@ -5,16 +5,23 @@ using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelveTra.Common.ValueProviders.Implementations.Elements;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Application;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service;
 using BelveTra.Revit.FramingDimensioning.Common.Executors;
 using BelveTra.Revit.FramingDimensioning.Common.Messaging;
+using BelveTra.Revit.FramingDimensioning.Common.Pickers.Filters;
 using BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories;
+using BelveTra.Revit.FramingDimensioning.DataAccess.EntityRepository;
+using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.Revit.FramingDimensioning.Plugin;
 using BelveTra.Revit.FramingDimensioning.Plugin.Applications;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
+using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ModelWrappers;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Tests.FramingDimensioning;
@@ -220,6 +227,49 @@ namespace BelveTra.Tests.FramingDimensioningPlugin
             viewModel.SaveCommand.Execute(null);
 
             Assert.Equal(3, ItemsProviderFactory.Create(Session()).ElementMeasureConfigProvider.Provide().BaseOffset);
+        }
+
+        // ModifyDimensions and OpenConfigurations open the configuration tree, whose view models derive from its WPF window;
+        // Mono cannot load that type, and so neither start. Their steps are followed through the classes they hand on to.
+        [Fact]
+        public void ModifyDimensionsOffersOnlyThePickedGroupsConfigurationAndRebuildsTheGroupByItsEdit()
+        {
+            var first = DimensionByTheDefaultConfiguration(Session());
+            var items = ItemsProviderFactory.Create(Session());
+            items.MeasureConfigRepository.Save(new DefaultMeasureConfigurationFactory().Create("Walls"));
+
+            var picked = new ElementPicker(Session(first[0]).ActiveUIDocument, new TypeSelectionFilter<Dimension>()).PickElement();
+            var group = items.DimensionGroupRepository.Get(new EntityRepository<string>(new ElementProvider<Element>(picked), o => Guid.Parse(o)).Get().First()).Value;
+            var offered = new OneItemRepository<MeasureConfiguration>(items.MeasureConfigRepository, group.ConfigName);
+            var selected = new MeasureConfigurationWrapper(offered.Get().Single(), true);
+            selected.Model.Settings.TotalMeasureDetails.MeasureVerticalTotal = false;
+            offered.Save(selected.Model);
+            using (var transaction = new Transaction(_model.Doc, "modify"))
+            {
+                transaction.Start();
+                new DimensionManager(new EntityRepository<string>(new ElementProvider<Element>(picked), o => Guid.Parse(o)), items.DimensionGroupRepository, items.TextNoteGroupEntityRepository,
+                    items.TagEntityRepository, _messenger).Update(selected.Model, items.ElementMeasurerGeneric, items.ElementMeasureBuilderByConfigFactory, items.ParametersProvider);
+                transaction.Commit();
+            }
+
+            Assert.Equal("Default Configuration", selected.Name);
+            Assert.Equal(new[] { 10.0 }, Dimensions().Select(d => Math.Round(d.Value.Value, 6)));
+            Assert.False(ItemsProviderFactory.Create(Session()).MeasureConfigRepository.Get("Default Configuration").Value.Settings.TotalMeasureDetails.MeasureVerticalTotal);
+        }
+
+        [Fact]
+        public void TheConfigurationChosenInOpenConfigurationsIsTheTreesFirstChoiceNextTime()
+        {
+            var items = ItemsProviderFactory.Create(Session());
+            SmartDimensionConfigurationRepository.GetRepository(_model.Doc, items.ConfigurationsLocationProvider.Provide())
+                .Save(new DefaultMeasureConfigurationFactory().Create("Walls"));
+            var listed = items.MeasureConfigRepository.Get().Select(c => new MeasureConfigurationWrapper(c, true)).ToList();
+            Assert.Null(items.MeasureConfigCollectionProvider.Provide(listed));
+
+            var walls = listed.Single(w => w.Name == "Walls").Model;
+            items.AppSettingsRepository.Save(new AppSettings { Name = "AppSettings", LastUsedConfiguration = walls.ID, LastUsedConfigurationName = walls.Name });
+
+            Assert.Equal("Walls", ItemsProviderFactory.Create(Session()).MeasureConfigCollectionProvider.Provide(listed).Name);
         }
     }
 }
