@@ -543,7 +543,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="assemblyInstance"></param>
         /// <returns></returns>
-        public static List<Element> GetAllAssemblyElements(AssemblyInstance assemblyInstance)
+        public static List<Element> GetAllAssemblyElements(this AssemblyInstance assemblyInstance)
         {
             // Duplicates are removed by UniqueId through the comparer, so the same element reached
             // as a member and again as a subcomponent appears once.

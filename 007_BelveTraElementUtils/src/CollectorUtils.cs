@@ -16,6 +16,12 @@ namespace BelveTra.ElementUtils
     {
         #region single elements
 
+        /// <summary>
+        /// The first element of the class T with the given name, or null.
+        /// </summary>
+        public static T GetElementByName<T>(Document doc, string name) where T : Element =>
+            doc == null ? null : new FilteredElementCollector(doc).OfClass(typeof(T)).Cast<T>().FirstOrDefault(x => x.Name == name);
+
         public static Element GetElement(Document doc, ElementId id) =>
             doc == null || id == null || id == ElementId.InvalidElementId ? null : doc.GetElement(id);
 
@@ -89,6 +95,9 @@ namespace BelveTra.ElementUtils
             return collector.ToElements().ToList();
         }
 
+        public static HashSet<Element> GetElementsByType(UIApplication uiApp, Type type) =>
+            new HashSet<Element>(new FilteredElementCollector(uiApp.ActiveUIDocument.Document).OfClass(type).ToElements());
+
         public static HashSet<Element> GetElementsByTypeAndCategory(Document doc, Type type, BuiltInCategory category) =>
             new HashSet<Element>(new FilteredElementCollector(doc).OfClass(type).OfCategory(category).ToElements());
 
@@ -107,6 +116,22 @@ namespace BelveTra.ElementUtils
             return GetElements<SpatialElement>(doc).Where(s =>
                 (s is Room r && (r.IsPointInRoom(point) || r.IsPointInRoom(raised))) ||
                 (s is Space sp && (sp.IsPointInSpace(point) || sp.IsPointInSpace(raised)))).ToList();
+        }
+
+        /// <summary>Family instances whose model bounding box meets the element's, without the element
+        /// itself when excludeElement is set and without the excluded ids.</summary>
+        public static List<FamilyInstance> GetFamilyInstancesByBoundingBoxXYZ(this Element element, bool justNotElementTypes = true,
+            ICollection<ElementId> excludedIds = null, bool excludeElement = true) =>
+            (element.GetFilteredElementCollectorByBoundingBoxXYZ(justNotElementTypes)?.OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                ?? Enumerable.Empty<FamilyInstance>())
+            .Where(x => !(excludeElement && x.Id == element.Id) && (excludedIds == null || !excludedIds.Contains(x.Id))).ToList();
+
+        /// <summary>Elements whose model bounding box meets the element's and that pass the filter, without the element itself.</summary>
+        public static List<Element> GetByBoundingBoxXYZ(this Element element, bool justNotElementTypes = true, ElementFilter filter = null)
+        {
+            var collector = element.GetFilteredElementCollectorByBoundingBoxXYZ(justNotElementTypes);
+            if (collector == null) return new List<Element>();
+            return (filter != null ? collector.WherePasses(filter) : collector).ToElements().Where(x => x.Id != element.Id).ToList();
         }
 
         /// <summary>Leaves out of the list the elements no longer valid (deleted).</summary>
@@ -150,6 +175,11 @@ namespace BelveTra.ElementUtils
         public static List<GraphicsStyle> GetLineStyles(Document doc) =>
             new FilteredElementCollector(doc).OfClass(typeof(GraphicsStyle)).Cast<GraphicsStyle>()
                 .Where(g => g.GraphicsStyleCategory?.Parent?.Id.IntegerValue == (int)BuiltInCategory.OST_Lines).ToList();
+
+        /// <summary>The views (sheets and schedules too) made for the assembly.</summary>
+        public static List<View> GetAllAssemblyViews(this AssemblyInstance assembly) =>
+            new FilteredElementCollector(assembly.Document).OfClass(typeof(View)).Cast<View>()
+                .Where(v => v.AssociatedAssemblyInstanceId == assembly.Id).ToList();
 
         #endregion
     }

@@ -134,7 +134,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="HostObjAttributes hostType"></param>
         /// <returns>0 if not available</returns>
-        public static double GetThickness(HostObjAttributes hostType)
+        public static double GetThickness(this HostObjAttributes hostType)
         {
             try
             {

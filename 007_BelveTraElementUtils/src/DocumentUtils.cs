@@ -666,7 +666,7 @@ namespace BelveTra.ElementUtils
         /// DELETE ELEMENTS
         /// </summary>
         /// <param name="elements">Family instances for deleting</param>
-        public static void DeleteElements(List<FamilyInstance> elements, Document doc)
+        public static void DeleteElements(this List<FamilyInstance> elements, Document doc)
         {
             List<ElementId> ids = new List<ElementId>();
             foreach (var element in elements)

@@ -13,7 +13,25 @@ namespace BelveTra.ElementUtils
         public static Group GetGroup(this Element element) => element?.Document.GetElement(GetGroupID(element)) as Group;
 
         /// <summary>The elements in the group.</summary>
-        public static ICollection<Element> GetGroupElements(this Group group) =>
+        public static List<Element> GetGroupElements(this Group group) =>
             group == null ? new List<Element>() : group.GetMemberIds().Select(group.Document.GetElement).Where(e => e != null).ToList();
+
+        /// <summary>The elements in the group and, for each group nested in it, that group's elements in turn.</summary>
+        public static List<Element> GetAllGroupElements(this Group group)
+        {
+            var result = new List<Element>();
+            foreach (var element in GetGroupElements(group))
+            {
+                result.Add(element);
+                if (element is Group nested) result.AddRange(GetAllGroupElements(nested));
+            }
+            return result;
+        }
+
+        /// <summary>The placed groups of the group's type; the group itself only with includeGroup.</summary>
+        public static List<Group> GetGroupTypeGroups(this Group group, bool includeGroup) =>
+            group?.GroupType == null ? new List<Group>() : group.GroupType.Groups.Cast<Group>().Where(g => includeGroup || g.Id != group.Id).ToList();
+
+        public static Group NewGroup(Document doc, ICollection<ElementId> elementIds) => doc.Create.NewGroup(elementIds);
     }
 }

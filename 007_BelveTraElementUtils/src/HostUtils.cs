@@ -215,7 +215,7 @@ namespace BelveTra.ElementUtils
 			return retList;
 		}
 		
-		public static List<Element> GetHostedElements<T>(List<T> hostElements, 
+		public static List<Element> GetHostedElements<T>(this List<T> hostElements, 
 			Func<Element, Element> getHostElementCS, bool skipParts, bool skipWindowsDoors, IList<Element> allElements) 
 			where T : Element
 		{

@@ -759,7 +759,7 @@ namespace BelveTra.ElementUtils
             return 0;
         }
 
-        public static int GetParameterValueAsInteger(this Element element, BuiltInParameter builtInParameter, int defaultValue)
+        public static int GetParameterValueAsInteger(this Element element, BuiltInParameter builtInParameter, int defaultValue = 0)
         {
             try
             {

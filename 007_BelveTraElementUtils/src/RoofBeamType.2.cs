@@ -22,11 +22,18 @@ namespace BelveTra.ElementUtils
         Rake = 256,
         Sash = 512,
         Angle = 1024,
+        /// <summary>Members of roof trusses.</summary>
+        BottomChord = 2048,
+        TopChord = 4096,
+        VerticalWeb = 8192,
+        /// <summary>Rafter along the edge of a roof face.</summary>
+        EdgeRafter = 16384,
         /// <summary>Other names of Hip, Valley, Ridge, Trimer and Rafter.</summary>
         HipRafter = Hip,
         ValleyRafter = Valley,
         RidgeBeam = Ridge,
         TrimmerRafter = Trimer,
+        Trimmer = Trimer,
         RoofBeam = Rafter,
     }
 

@@ -259,7 +259,7 @@ namespace BelveTra.ElementUtils
         /// Maps each element to its topmost owner. Non-instances pass through unchanged, so the
         /// output has the same length and order as the input.
         /// </summary>
-        public static List<Element> GetSuperComponents<T>(List<T> elements) where T : Element
+        public static List<Element> GetSuperComponents<T>(this List<T> elements) where T : Element
         {
             List<Element> superElements = new List<Element>();
 
@@ -447,7 +447,7 @@ namespace BelveTra.ElementUtils
             return foundElements;
         }
 
-        public static List<Element> GetAllLowestLevelSubcomonents(List<Element> superComponents)
+        public static List<Element> GetAllLowestLevelSubcomonents(this List<Element> superComponents)
         {
             List<Element> foundElements = new List<Element>();
 

@@ -9,7 +9,7 @@ using BelveTra.Utilities;
 using BelveTra.Geometry;
 namespace BelveTra.ElementUtils
 {
-	public class ViewUtils
+	public static class ViewUtils
 	{
 		public static void ShowElements(UIDocument document, ElementSet elementSet)
 		{
@@ -188,7 +188,7 @@ namespace BelveTra.ElementUtils
 			ViewUtils.UnHideElement(view, element);
 		}
 
-		public static void HideElement(View view, Element elementForHide)
+		public static void HideElement(this View view, Element elementForHide)
 		{
 			if (elementForHide != null && view != null)
 			{
@@ -213,6 +213,12 @@ namespace BelveTra.ElementUtils
 		/// Views placed on a view are filtered by CanBeHidden only, so views that are already
 		/// hidden are still passed on.
 		/// </summary>
+		public static void HideElements(this View view, List<Element> elementsForHide)
+		{
+			if (elementsForHide != null)
+				HideElements(view, elementsForHide.Where(e => e != null).Select(e => e.Id).ToList());
+		}
+
 		public static void HideElements(View view, List<View> viewsOnView)
 		{
 			try
@@ -238,7 +244,7 @@ namespace BelveTra.ElementUtils
 			}
 		}
 
-		public static void UnHideElement(View view, Element elementForUnHide)
+		public static void UnHideElement(this View view, Element elementForUnHide)
 		{
 			if (elementForUnHide != null && view != null)
 			{
@@ -249,7 +255,7 @@ namespace BelveTra.ElementUtils
 			}
 		}
 
-		public static void UnHideElements(View view, List<Element> elementsForUnHide)
+		public static void UnHideElements(this View view, List<Element> elementsForUnHide)
 		{
 			if (elementsForUnHide != null && view != null)
 			{
@@ -612,7 +618,7 @@ namespace BelveTra.ElementUtils
 		/// ViewType.Undefined means any type. Types listed in typeFilter are always excluded. A
 		/// null typeFilter throws inside the try, so the result is then empty.
 		/// </summary>
-		public static List<View> GetViewsOnSheet(ViewSheet sheet, ViewType type, List<ViewType> typeFilter)
+		public static List<View> GetViewsOnSheet(this ViewSheet sheet, ViewType type, List<ViewType> typeFilter)
 		{
 			List<View> list = new List<View>();
 			try

@@ -53,7 +53,7 @@ namespace BelveTra.ElementUtils
             return volume;
         }
 
-        public static double GetVolume(Element el)
+        public static double GetVolume(this Element el)
         {
             // Parts read GEOM_ORG_VOLUME instead of HOST_VOLUME_COMPUTED, so both parameters are
             // read for a part and the first value is overwritten.

@@ -9,7 +9,7 @@ namespace BelveTra.Utilities
     /// </summary>
     public static class InputOutputUtilities
     {
-        public static bool FileExists(string path) => !string.IsNullOrWhiteSpace(path) && File.Exists(path);
+        public static bool FileExists(this string path) => !string.IsNullOrWhiteSpace(path) && File.Exists(path);
 
         public static bool DirectoryExists(string path) => !string.IsNullOrWhiteSpace(path) && Directory.Exists(path);
 

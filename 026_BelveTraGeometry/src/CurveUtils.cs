@@ -2541,7 +2541,7 @@ namespace BelveTra.Geometry
         /// Sorts all end points along vector and returns the first and last. Both stay null when
         /// there are no points.
         /// </summary>
-        public static void GetMostDistantPointsOfCurves(IEnumerable<Curve> curves, XYZ vector, out XYZ firstPoint, out XYZ lastPoint)
+        public static void GetMostDistantPointsOfCurves(this IEnumerable<Curve> curves, XYZ vector, out XYZ firstPoint, out XYZ lastPoint)
         {
             firstPoint = null;
             lastPoint = null;

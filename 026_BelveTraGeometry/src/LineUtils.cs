@@ -1478,7 +1478,7 @@ namespace BelveTra.Geometry
             return ret;
         }
 
-        public static Line TrimLineToPlane(this Line line, Plane plane, bool useRealIntersectionNotProjection)
+        public static Line TrimLineToPlane(this Line line, Plane plane, bool useRealIntersectionNotProjection = false)
         {
             try
             {

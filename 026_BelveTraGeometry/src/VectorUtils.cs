@@ -313,7 +313,7 @@ namespace BelveTra.Geometry
         /// of vector, and negative for any other angle, including sideways. If the points coincide,
         /// normalizing fails and defaultValue is returned.
         /// </summary>
-        public static double GetDistanceByVector(XYZ point1, XYZ point2, XYZ vector, double defaultValue)
+        public static double GetDistanceByVector(XYZ point1, XYZ point2, XYZ vector, double defaultValue = 0)
         {
             try
             {

@@ -21,6 +21,7 @@ using Autodesk.Revit.DB.Events;
 using BelveTra.Revit.Extentions.VB.InsertElements;
 
 using MuiLocalization = Ac.Mui.Localization;
+using Parameter = Autodesk.Revit.DB.Parameter;
 
 namespace BelveTra.Revit.Extentions.VB
 {
@@ -659,7 +660,7 @@ namespace BelveTra.Revit.Extentions.VB
                     if (Operators.CompareString(formArrayForm.ExitCode, "Horizontal", false) == 0)
                     {
                         SelectionUtils.ClearSelection(_uiApp.ActiveUIDocument);
-                        if (SelectionUtils.WindowSelect(_uiApp.ActiveUIDocument))
+                        if (SelectionUtils.WindowSelect(_uiApp.ActiveUIDocument, ""))
                         {
                             if (!CheckLegendTextList())
                             {
@@ -706,7 +707,7 @@ namespace BelveTra.Revit.Extentions.VB
                     else if (Operators.CompareString(formArrayForm.ExitCode, "HorizontalGrouping", false) == 0)
                     {
                         SelectionUtils.ClearSelection(_uiApp.ActiveUIDocument);
-                        if (SelectionUtils.WindowSelect(_uiApp.ActiveUIDocument))
+                        if (SelectionUtils.WindowSelect(_uiApp.ActiveUIDocument, ""))
                         {
                             if (!CheckLegendTextList())
                             {
@@ -739,7 +740,7 @@ namespace BelveTra.Revit.Extentions.VB
                     else if (Operators.CompareString(formArrayForm.ExitCode, "Vertical", false) == 0)
                     {
                         SelectionUtils.ClearSelection(_uiApp.ActiveUIDocument);
-                        if (SelectionUtils.WindowSelect(_uiApp.ActiveUIDocument))
+                        if (SelectionUtils.WindowSelect(_uiApp.ActiveUIDocument, ""))
                         {
                             oLegendBlock.Quantity.AddSelected(SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument));
                             double dDistance = GetDirectiondistance("V");
@@ -1566,7 +1567,7 @@ namespace BelveTra.Revit.Extentions.VB
                     if (legendFamilies == null || legendFamilies.Count == 0)
                     {
                         string familyName = Path.Combine(libraryLocation, LegendFamilyNameShort + ".rfa");
-                        LoadFamilyResult loadResult = LoadFamilyResult.Success;
+                        LoadFamilyResult loadResult = LoadFamilyResult.Loaded;
                         FamilyLoaderUtilities.LoadFamily(_uiApp, familyName, true,
                                                             ref loadResult,
                                                             BelveTra.Utilities.AppDomainUtils.ConfigAppDomain.GetComponentDisplayName(), false);
@@ -1574,7 +1575,7 @@ namespace BelveTra.Revit.Extentions.VB
                     if (componentFamilies == null || componentFamilies.Count == 0)
                     {
                         string familyName = Path.Combine(libraryLocation, LegendDetailItemName + ".rfa");
-                        LoadFamilyResult loadResult = LoadFamilyResult.Success;
+                        LoadFamilyResult loadResult = LoadFamilyResult.Loaded;
                         FamilyLoaderUtilities.LoadFamily(_uiApp, familyName, true,
                                                             ref loadResult,
                                                             BelveTra.Utilities.AppDomainUtils.ConfigAppDomain.GetComponentDisplayName(), false);

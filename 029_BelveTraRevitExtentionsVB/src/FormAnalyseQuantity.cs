@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Microsoft.VisualBasic.CompilerServices;
+using BelveTra.Revit.Extentions.Common.FormSettings;
 
 namespace BelveTra.Revit.Extentions.VB
 {

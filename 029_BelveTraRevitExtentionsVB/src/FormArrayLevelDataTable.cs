@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 
 using Microsoft.VisualBasic.CompilerServices;
+using BelveTra.Revit.Extentions.Common.FormSettings;
 
 using Ac.Mui;
 using BelveTra.Utilities;

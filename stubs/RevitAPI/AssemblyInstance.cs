@@ -32,6 +32,15 @@ namespace Autodesk.Revit.DB
         public Transform GetTransform() => new Transform(Transform);
         public void SetTransform(Transform transform) => Transform = new Transform(transform);
         public void RemoveMemberIds(ICollection<ElementId> memberIds) => _members.RemoveAll(memberIds.Contains);
+        /// <summary>Releases the members from the assembly and deletes it; the members' ids are returned.</summary>
+        public ICollection<ElementId> Disassemble()
+        {
+            var members = GetMemberIds();
+            foreach (ElementId id in members)
+                if (Document.GetElement(id) is Element member) member.AssemblyInstanceId = ElementId.InvalidElementId;
+            Document.Delete(Id);
+            return members;
+        }
         /// <summary>Assembly views can be made once the assembly has members.</summary>
         public bool AllowsAssemblyViewCreation() => _members.Count > 0;
         /// <summary>Valid when every element is in the document, is no type, and belongs to no other assembly.</summary>

@@ -41,6 +41,22 @@ namespace Autodesk.Revit.DB
             return result;
         }
 
+        /// <summary>Mirrors the elements about the plane, or mirrored copies of them; the ids of the mirrored elements.</summary>
+        public static IList<ElementId> MirrorElements(Document document, ICollection<ElementId> elementsToMirror, Plane plane, bool mirrorCopies)
+        {
+            var reflection = Transform.CreateReflection(plane);
+            var result = new List<ElementId>();
+            foreach (var id in elementsToMirror)
+            {
+                var e = mirrorCopies ? document.GetElement(id).CopyInDocument() : document.GetElement(id);
+                if (e.Location is LocationCurve lc) lc.Curve = lc.Curve.CreateTransformed(reflection);
+                else if (e.Location is LocationPoint lp) lp.Point = reflection.OfPoint(lp.Point);
+                if (e is Instance i && !(e.Location is LocationPoint)) i.Transform = reflection.Multiply(i.Transform);
+                result.Add(e.Id);
+            }
+            return result;
+        }
+
         public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle)
         {
             var e = document.GetElement(elementToRotate);

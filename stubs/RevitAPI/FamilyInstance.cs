@@ -124,7 +124,7 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Structure
 {
-    public enum StructuralInstanceUsage { Undefined = -1, Wall = 0, Column = 1, Girder = 2, Joist = 3, Purlin = 4, Brace = 5, HorizontalBracing = 6, KickerBracing = 7, Other = 8, TrussChord = 9, TrussWeb = 10, Automatic = 11 }
+    public enum StructuralInstanceUsage { Undefined = -1, Wall = 0, Column = 1, Girder = 2, Joist = 3, Purlin = 4, Brace = 5, HorizontalBracing = 6, KickerBracing = 7, Other = 8, TrussChord = 9, TrussWeb = 10, Automatic = 11, GirderRafter = 12 }
 
     /// <summary>Whether framing ends join others; kept per instance end in memory.</summary>
     public static class StructuralFramingUtils

@@ -84,6 +84,12 @@ namespace Autodesk.Revit.DB
     {
     }
 
+    /// <summary>A roof extruded from a profile; no members of its own are called.</summary>
+    public class ExtrusionRoof : RoofBase
+    {
+        public ExtrusionRoof(Document document) : base(document) { }
+    }
+
     public class FootPrintRoof : RoofBase
     {
         public FootPrintRoof(Document document) : base(document) { }
@@ -212,6 +218,8 @@ namespace Autodesk.Revit.DB
         }
 
         public ICollection<LinkElementId> GetSourceElementIds() => _sources.ToList();
+        /// <summary>The category of the element the part was made from.</summary>
+        public ElementId OriginalCategoryId => _sources.Select(s => Document.GetElement(s.HostElementId)?.Category?.Id).FirstOrDefault(id => id != null) ?? ElementId.InvalidElementId;
         /// <summary>The part maker that made this part from its sources.</summary>
         public PartMaker PartMaker => Document.Elements.OfType<PartMaker>().FirstOrDefault(m => _sources.Any(s => m.Sources.Contains(s.HostElementId)));
         /// <summary>Gives the part back the shape of its source (drops its own shape edits).</summary>

@@ -31,6 +31,11 @@ namespace Autodesk.Revit.DB
         public DetailCurve(Document document, Curve curve, View view) : base(document, curve, null) { OwnerViewId = view.Id; }
     }
 
+    public class DetailLine : DetailCurve
+    {
+        public DetailLine(Document document, Line line, View view) : base(document, line, view) { }
+    }
+
     /// <summary>Passes elements whose bounding box holds the point.</summary>
     public class BoundingBoxContainsPointFilter : ElementFilter
     {
@@ -57,6 +62,8 @@ namespace Autodesk.Revit.DB
         private readonly Element _element; private readonly bool _inverted;
         public ElementIntersectsElementFilter(Element element) : this(element, false) { }
         public ElementIntersectsElementFilter(Element element, bool inverted) { _element = element; _inverted = inverted; }
+        /// <summary>The id of the element the filter tests against (Revit API).</summary>
+        public ElementId GetElement() => _element?.Id;
         public override bool PassesFilter(Element element)
         {
             BoundingBoxXYZ a = _element.get_BoundingBox(null), b = element.get_BoundingBox(null);
@@ -164,6 +171,15 @@ namespace Autodesk.Revit.DB
         public Group(Document document) : base(document) { }
         public GroupType GroupType => Document.GetElement(GetTypeId()) as GroupType;
         public IList<ElementId> GetMemberIds() => Document.Elements.Where(e => e.GroupId == Id).Select(e => e.Id).ToList();
+
+        /// <summary>Frees the members (they stay in the model) and deletes the group; the members' ids.</summary>
+        public ICollection<ElementId> UngroupMembers()
+        {
+            var ids = GetMemberIds();
+            foreach (var id in ids) Document.GetElement(id).GroupId = ElementId.InvalidElementId;
+            Document.Delete(Id);
+            return ids;
+        }
     }
 
     public class FabricationHostedInfo

@@ -35,6 +35,16 @@ namespace Autodesk.Revit.DB
             new Viewport(document, viewSheetId, viewId, point, XYZ.Zero) { OwnerViewId = viewSheetId, Category = Category.GetCategory(document, BuiltInCategory.OST_Viewports) };
     }
 
+    /// <summary>A schedule placed on a sheet, at Point (its top-left corner).</summary>
+    public class ScheduleSheetInstance : Element
+    {
+        private ScheduleSheetInstance(Document document) : base(document) { }
+        public ElementId ScheduleId { get; private set; }
+        public XYZ Point { get; set; }
+        public static ScheduleSheetInstance Create(Document document, ElementId viewSheetId, ElementId scheduleId, XYZ origin) =>
+            new ScheduleSheetInstance(document) { OwnerViewId = viewSheetId, ScheduleId = scheduleId, Point = origin };
+    }
+
     public enum FamilyInstanceReferenceType { CenterLeftRight = 0, CenterFrontBack = 1, CenterElevation = 2, Left = 3, Right = 4, Front = 5, Back = 6, Bottom = 7, Top = 8, StrongReference = 9, WeakReference = 10, NotAReference = 11 }
 }
 

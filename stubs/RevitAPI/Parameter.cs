@@ -36,6 +36,8 @@ namespace Autodesk.Revit.DB
         public Guid GUID { get; set; }
         public bool Visible { get; set; } = true;
         public string Description { get; set; } = string.Empty;
+        /// <summary>The group of the shared parameter file the definition is in.</summary>
+        public DefinitionGroup OwnerGroup { get; internal set; }
     }
 
     public class Parameter

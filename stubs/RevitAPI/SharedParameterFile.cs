@@ -52,15 +52,17 @@ namespace Autodesk.Revit.DB
 
     public class DefinitionGroup
     {
-        internal DefinitionGroup(string name) { Name = name; }
+        internal DefinitionGroup(string name) { Name = name; Definitions = new Definitions(this); }
         public string Name { get; }
-        public Definitions Definitions { get; } = new Definitions();
+        public Definitions Definitions { get; }
     }
 
     public class Definitions : IEnumerable<Definition>
     {
         private readonly List<Definition> _items = new List<Definition>();
-        internal void Add(Definition definition) => _items.Add(definition);
+        private readonly DefinitionGroup _owner;
+        internal Definitions(DefinitionGroup owner) { _owner = owner; }
+        internal void Add(ExternalDefinition definition) { definition.OwnerGroup = _owner; _items.Add(definition); }
         public int Size => _items.Count;
         public Definition get_Item(string name) => _items.FirstOrDefault(d => d.Name == name);
         /// <summary>A new shared parameter of the group (kept in memory with the file read).</summary>
@@ -68,7 +70,7 @@ namespace Autodesk.Revit.DB
         {
             if (get_Item(options.Name) != null) throw new ArgumentException("A parameter of this name exists.");
             var definition = new ExternalDefinition { GUID = options.GUID == Guid.Empty ? Guid.NewGuid() : options.GUID, Name = options.Name, DataType = options.Type, Visible = options.Visible, Description = options.Description };
-            _items.Add(definition);
+            Add(definition);
             return definition;
         }
         public IEnumerator<Definition> GetEnumerator() => _items.GetEnumerator();

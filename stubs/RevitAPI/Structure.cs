@@ -199,12 +199,16 @@ namespace Autodesk.Revit.DB.Structure
     public class AreaReinforcement : Element
     {
         public AreaReinforcement(Document document) : base(document) { }
+        /// <summary>The bars laid by it: the RebarInSystem elements that name it as their system.</summary>
+        public IList<ElementId> GetRebarInSystemIds() => Document.Elements.OfType<RebarInSystem>().Where(r => r.SystemId == Id).Select(r => r.Id).ToList();
     }
 
     /// <summary>Reinforcement laid along a path; its bars are RebarInSystem elements.</summary>
     public class PathReinforcement : Element
     {
         public PathReinforcement(Document document) : base(document) { }
+        /// <summary>The bars laid by it: the RebarInSystem elements that name it as their system.</summary>
+        public IList<ElementId> GetRebarInSystemIds() => Document.Elements.OfType<RebarInSystem>().Where(r => r.SystemId == Id).Select(r => r.Id).ToList();
     }
 
     /// <summary>A bar set inside a rebar container.</summary>

@@ -34,6 +34,7 @@ namespace Autodesk.Revit.DB
         private TextNote(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options) : base(document)
         {
             OwnerViewId = viewId;
+            Category = Category.GetCategory(document, BuiltInCategory.OST_TextNotes);
             Coord = position;
             Text = text;
             TypeId = options.TypeId;

@@ -34,6 +34,9 @@ namespace Autodesk.Revit.DB
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
+        /// <summary>A template of the same kind of view (not a sheet or schedule) may be applied.</summary>
+        public bool IsValidViewTemplate(ElementId templateId) =>
+            Document.GetElement(templateId) is View t && t.IsTemplate && t.ViewType == ViewType;
     }
 
     public class ViewPlan : View
@@ -72,5 +75,10 @@ namespace Autodesk.Revit.DB
         public bool IsSectionBoxActive { get; set; }
         public BoundingBoxXYZ GetSectionBox() => _sectionBox;
         public void SetSectionBox(BoundingBoxXYZ boundingBox) { _sectionBox = boundingBox; IsSectionBoxActive = boundingBox != null; }
+
+        public bool IsLocked { get; private set; }
+        public bool CanBeLocked() => !IsTemplate;
+        public void SaveOrientationAndLock() { IsLocked = true; }
+        public void Unlock() { IsLocked = false; }
     }
 }

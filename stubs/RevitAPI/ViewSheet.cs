@@ -14,5 +14,7 @@ namespace Autodesk.Revit.DB
         public string SheetNumber { get; set; } = "";
         public ISet<ElementId> GetAllPlacedViews() =>
             new HashSet<ElementId>(Document.Elements.OfType<Viewport>().Where(v => v.SheetId == Id).Select(v => v.ViewId));
+        public ISet<ElementId> GetAllViewports() =>
+            new HashSet<ElementId>(Document.Elements.OfType<Viewport>().Where(v => v.SheetId == Id).Select(v => v.Id));
     }
 }

@@ -23,6 +23,7 @@ namespace Autodesk.Revit.UI
         public void RefreshActiveView() { }
         /// <summary>Zooms the view to the elements; the stand-in has no screen, so nothing changes.</summary>
         public void ShowElements(ElementSet elements) { }
+        public void ShowElements(ElementId elementId) { }
         private UIApplication _application;
         public UIApplication Application => _application ?? (_application = new UIApplication { ActiveUIDocument = this });
     }

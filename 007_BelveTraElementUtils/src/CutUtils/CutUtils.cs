@@ -38,6 +38,23 @@ namespace BelveTra.ElementUtils.CutUtils
         public static bool UnCutBeamsWithEachOtherList<T>(List<T> beams, List<T> others) where T : Element =>
             beams.Aggregate(false, (any, b) => UnCutBeamsWithEachOther(b, others) | any);
 
+        /// <summary>
+        /// Cuts the element with the solid of the cutting element, unless the predicate refuses the element, the two
+        /// cannot cut each other or a cut between them exists already. True when a cut was added.
+        /// </summary>
+        public static bool CutWithSolid(this Element element, Element cuttingElement, Predicate<Element> allowElementToCut = null)
+        {
+            if (element == null || cuttingElement == null || element.Id == cuttingElement.Id) return false;
+            if (allowElementToCut != null && !allowElementToCut(element)) return false;
+            if (SolidSolidCutUtils.CutExistsBetweenElements(element, cuttingElement, out _) || !SolidSolidCutUtils.CanElementCutElement(cuttingElement, element, out _)) return false;
+            SolidSolidCutUtils.AddCutBetweenSolids(element.Document, element, cuttingElement, CUT_SPLIT_FACES);
+            return true;
+        }
+
+        /// <summary>As CutWithVoid, for an element the predicate allows.</summary>
+        public static bool CutWithVoid(this Element element, Element voidInstance, Predicate<Element> allowElementToCut) =>
+            (allowElementToCut == null || allowElementToCut(element)) && CutWithVoid(element, voidInstance);
+
         /// <summary>Cuts the element with the void of the instance, unless it is cut by it already.</summary>
         public static bool CutWithVoid(this Element element, Element voidInstance)
         {

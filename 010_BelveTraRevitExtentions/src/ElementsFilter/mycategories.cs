@@ -595,6 +595,7 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
             AllCategories = 0,
             Categories4AnalyseData = 1,
             Categories4Legends = 2,
+            Categories4TransmitData = 3,
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using ClosedXML.Excel;
@@ -16,6 +17,19 @@ namespace BelveTra.Revit.Extentions.Export
             {
                 if (dialog.ShowDialog() == DialogResult.OK)
                     ExportToExcel(grid, dialog.FileName);
+            }
+        }
+
+        public static void ExportToExcel(DataTable table)
+        {
+            using (SaveFileDialog dialog = new SaveFileDialog { Filter = "Excel (*.xlsx)|*.xlsx", DefaultExt = "xlsx" })
+            {
+                if (dialog.ShowDialog() != DialogResult.OK) return;
+                using (XLWorkbook workbook = new XLWorkbook())
+                {
+                    workbook.Worksheets.Add(table, "Data");
+                    workbook.SaveAs(dialog.FileName);
+                }
             }
         }
 

@@ -17,7 +17,7 @@ namespace BelveTra.Revit.Extentions.Utilities
         /// <param name="showExceptionMessage">if set to <c>true</c> [show exception message].</param>
         /// <param name="title"> Title of the current file dialog</param>
         /// <returns> Path to the file</returns>
-        public static string BrowseForFilePath(string initialPath, string filter, bool returnEmpty, bool showExceptionMessage = false, string title = "")
+        public static string BrowseForFilePath(string initialPath, string filter, bool returnEmpty = false, bool showExceptionMessage = false, string title = "")
         {
             // Any exception from creating or showing the dialog is swallowed here; the caller then
             // gets an empty string, and the message appears only when showExceptionMessage is set.

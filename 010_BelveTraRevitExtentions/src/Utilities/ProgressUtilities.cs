@@ -155,7 +155,7 @@ namespace BelveTra.Revit.Extentions.Utilities
 			{ }
 		}
 
-		public static void ShowProgressByMlCode(string mlCode, bool reset, bool showCancel = false)
+		public static void ShowProgressByMlCode(string mlCode, bool reset = true, bool showCancel = false)
 		{
 			try
 			{

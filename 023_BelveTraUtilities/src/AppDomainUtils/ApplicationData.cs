@@ -86,7 +86,7 @@ namespace BelveTra.Utilities.AppDomainUtils
         /// Uses toolName in place of the configured sub product folder, so the _HACK override does
         /// not apply here. By default the folder is not created.
         /// </summary>
-        public static string GetApplicationDataAndToolFolder(string toolName, bool createIfNotExist = false)
+        public static string GetApplicationDataAndToolFolder(string toolName, bool createIfNotExists = false)
         {
             string AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             var key1 = Properties.Resources.ApplicationData_ProductD47;
@@ -95,7 +95,7 @@ namespace BelveTra.Utilities.AppDomainUtils
             string SubProductFOlder = toolName;
             string FolderToCreateD47 = Path.Combine(ProductFolder, SubProductFOlder);
             string finalPath = Path.Combine(AppData, FolderToCreateD47);
-            if (createIfNotExist && !InputOutputUtilities.DirectoryExists(finalPath))
+            if (createIfNotExists && !InputOutputUtilities.DirectoryExists(finalPath))
             {
                 InputOutputUtilities.CreateDirectory(finalPath);
             }
@@ -359,7 +359,7 @@ namespace BelveTra.Utilities.AppDomainUtils
         /// Returns Folder\FolderName after creating each missing segment. fileExistsAction has no
         /// effect here.
         /// </summary>
-        public static string GetFolderNameInFolder(string FolderName, string Folder, FileExistsAction fileExistsAction)
+        public static string GetFolderNameInFolder(string FolderName, string Folder, FileExistsAction fileExistsAction = FileExistsAction.None)
         {
             string finalPath = Path.Combine(Folder, FolderName);
 
@@ -652,6 +652,11 @@ namespace BelveTra.Utilities.AppDomainUtils
             RenameWithSuffix = 4,
 
             /// <summary>
+            /// The same as AddIndex
+            /// </summary>
+            AddSuffix = AddIndex,
+
+            /// <summary>
             /// The same as None: an existing file is kept
             /// </summary>
             Skip = None,
@@ -660,7 +665,12 @@ namespace BelveTra.Utilities.AppDomainUtils
             /// <summary>
             /// The same as Delete: the existing file is replaced
             /// </summary>
-            Overwrite = Delete
+            Overwrite = Delete,
+
+            /// <summary>
+            /// The name is joined to the folder; the same as None, an existing one is kept
+            /// </summary>
+            ConcatenateFileName = None
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the Revit host (RevitAPI): pipes, ducts, their types, segments, systems and routing
 // preferences. Pipe.Create and Duct.Create add a curve element with one end connector at each end of its
-// location line; a type's routing preferences name the segment and fitting types the suite looks up.
+// location line (a pipe also carries its diameter parameter, a stored value); a type's routing preferences name the
+// segment and fitting types the suite looks up.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -233,6 +234,7 @@ namespace Autodesk.Revit.DB.Plumbing
             Category = Category.GetCategory(document, placeholder ? BuiltInCategory.OST_PlaceHolderPipes : BuiltInCategory.OST_PipeCurves);
             IsPlaceholder = placeholder;
             AddParameter(new Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM, "System Type", StorageType.ElementId, systemTypeId));
+            AddParameter(new Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, "Diameter", StorageType.Double, 0.0));
         }
 
         public static Pipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, XYZ startPoint, XYZ endPoint) =>

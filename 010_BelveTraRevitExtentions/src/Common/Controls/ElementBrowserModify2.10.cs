@@ -67,6 +67,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             return new HashSet<ElementInfoCS>(GetGridViewElementInfos());
         }
 
+        public List<Element> GetGridViewElements()
+        {
+            return GetGridViewElementInfos().Select(ei => ei.Element).ToList();
+        }
+
+        public List<ElementInfoCS> GetAllElements()
+        {
+            return _allElements;
+        }
+
         public void SelectAllElementsInRevit()
         {
             SelectionUtils.SelectElements(uiApp.ActiveUIDocument, GetAllElementsAsElements().Select(e => e.Id).ToList());

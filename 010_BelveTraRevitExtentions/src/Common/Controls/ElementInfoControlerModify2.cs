@@ -150,5 +150,24 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             selectedCategoriesName = "";
             return "sp_Default.xml";
         }
+
+        /// <summary>
+        /// The field groups the saved grouping of the file asks for, with Common always; all groups
+        /// with getAllGroups. The controller is set to the file (grouping under the prefix) first.
+        /// </summary>
+        public BelveTra.Global.ElementFieldGroups GetAgregattedGroups(string selectedParametersXmlFile, bool getAllGroups, ElementInfoControlerModify2 controller, string groupingPrefix)
+        {
+            controller.Init(groupingPrefix + selectedParametersXmlFile, selectedParametersXmlFile);
+            controller.GetFilter(out ElementFilter filter, out ElementFilterSelected filterSelected);
+            var groups = BelveTra.Global.ElementFieldGroups.Common;
+            if (filterSelected == null) return groups;
+            foreach (string group in filterSelected.Groups)
+                if (System.Enum.TryParse(group, out BelveTra.Global.ElementFieldGroups fieldGroup)) groups |= fieldGroup;
+            if (getAllGroups)
+                groups |= BelveTra.Global.ElementFieldGroups.Architectural | BelveTra.Global.ElementFieldGroups.Host | BelveTra.Global.ElementFieldGroups.Mechanical | BelveTra.Global.ElementFieldGroups.Costs | BelveTra.Global.ElementFieldGroups.Assembly;
+            if (filterSelected.Groups.Count == 0 && filterSelected.Fields.Count != 0)
+                groups = GroupUtils.GetAgregattedGroupsFromFields(filterSelected, filter);
+            return groups;
+        }
     }
 }

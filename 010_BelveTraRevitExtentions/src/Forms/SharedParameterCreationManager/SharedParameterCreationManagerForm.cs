@@ -17,6 +17,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using static BelveTra.Revit.Extentions.Common.Controls.BidBrowser;
+using Color = System.Drawing.Color;
 
 namespace BelveTra.Revit.Extentions.Forms.SharedParameterCreationManager
 {

@@ -21,9 +21,8 @@ using Ac.Mui;
 using BelveTra.Revit.Extentions.InsertElements.ByCategory.Rules;
 using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
 using Autodesk.Revit.UI.Events;
-using BelveTra.ElementUtils.Units;
-using BelveTra.ElementUtils.Types;
-using BelveTra.ElementExtentions.ParameterInfoExtentions;
+using DataSerializations = BelveTra.Revit.Extentions.Common.Controls.DataSerializations;
+using Localization = Ac.Mui.Localization;
 #endregion
 
 namespace BelveTra.Revit.Extentions.InsertElements.ByCategory

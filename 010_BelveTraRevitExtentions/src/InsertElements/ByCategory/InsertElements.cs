@@ -18,6 +18,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using ElementFilter = BelveTra.Revit.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using Form = System.Windows.Forms.Form;
+using GroupUtils = BelveTra.Revit.Extentions.Common.Controls.DataSerializations.GroupUtils;
 using Point = System.Drawing.Point;
 
 namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
@@ -405,6 +406,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
             {
                 FormMultiConfigurationController.InitController(ref elementBrowser, true);
             }
+            elementBrowserSymbols.InitData(uiApp);
             return this.ShowDialog();
         }
 
@@ -796,7 +798,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
         }
         public void OpenHelp(object sender, HelpEventArgs hlpevent)
         {
-            AppDomainUtils.ConfigAppDomain.ShowHelp();
+            BelveTra.Utilities.AppDomainUtils.ConfigAppDomain.ShowHelp();
         }
 
         /// <summary>

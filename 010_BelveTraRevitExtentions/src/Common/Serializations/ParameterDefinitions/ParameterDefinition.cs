@@ -41,7 +41,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 				collector.OfCategory(category.Id).WhereElementIsNotElementType();
 				foreach (Element curElement in collector)
 				{
-					Parameter curParameter = GetParameter(curElement, Name);
+					Parameter curParameter = curElement.GetParameter(Name);
 					if (curParameter != null)
 					{
 						if (curParameter.IsShared) return TriState.False;

@@ -5,8 +5,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
+using BelveTra.Revit.Extentions.Common.Controls;
 using BelveTra.Revit.Extentions.Common.Controls.DataReader;
-using BelveTra.Revit.Extentions.Common.Controls.DataReaderData;
+using static BelveTra.Revit.Extentions.Common.Controls.DataReader.DataReaderData;
 using BelveTra.Revit.Extentions.Common.Normatives;
 using BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions;
 using BelveTra.Revit.Extentions.Utilities;
@@ -153,7 +154,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 		public void CreateParametersSpecial(BuiltInCategory category, string parameterName,
 			ForgeTypeId pt, ForgeTypeId pg, object value, bool regenerate = false)
 		{
-			List<Element> oElement = GetElementsOfCategory(_document, category);
+			List<Element> oElement = _document.GetElementsOfCategory(category);
 			if (oElement == null)
 			{
 				return;
@@ -179,7 +180,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 					CreateParameter(parameterName, category, pt, pg);
 					// Regenerating makes the new binding visible, so the next lookup on the same
 					// element can find it.
-					RegenerateDocument(_document);
+					_document.RegenerateDocument();
 					IsCreatedFirstall = true;
 				}
 
@@ -188,10 +189,10 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 				if (oPar == null)
 					break;
 				if (!oPar.HasValue)
-					SetParameterValue(oPar, value);
+					oPar.SetParameterValue(value);
 			}
 
-			if (regenerate) RegenerateDocument(_document);
+			if (regenerate) _document.RegenerateDocument();
 		}
 
 		/// <summary>
@@ -213,7 +214,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 
 			//  внесение созданного параметра в задание и регенерация документа
 			SharedParameters.CreateSharedParametersNew(_document, _fileName, _parametersGroup, defs, false, true, false, false, false, false);
-			RegenerateDocument(_document);
+			_document.RegenerateDocument();
 		}
 
 		private void ProceedDebugInfo()
@@ -315,7 +316,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 						oForm.Dispose();
 						oForm = null;
 
-						RegenerateDocument(_document);
+						_document.RegenerateDocument();
 						GC.Collect();
 					}
 					catch
@@ -369,7 +370,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 
 			// внесение созданного параметра в задание и регенерация документа 
 			SharedParameters.CreateSharedParametersNew(document.Document, _fileName, _parametersGroup, defs, false, true, false, false, false, false);
-			RegenerateDocument(document.Document);
+			document.Document.RegenerateDocument();
 		}
 
 		private void Export2Excel(ParameterDefinitions oParameterDefinitions)
@@ -398,7 +399,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 			try
 			{
 				ParameterDefinitions o = new ParameterDefinitions();
-				o = Serializer.DeserializeXml(o.GetType(), _normativePath, false, false) as ParameterDefinitions;
+				o = BelveTra.Utilities.SerializationUtils.Serializer.DeserializeXml(o.GetType(), _normativePath, false, false) as ParameterDefinitions;
 
 				return o;
 			}
@@ -478,7 +479,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.ParameterDefinitions
 					foreach (ParameterDefinition curParameter in Parameters)
 					{
 						CategorySet cs = null;
-						Definition def = GetParametersDefinition(pb, curParameter.Name, ref cs);
+						Definition def = GetParametersDefinition(pb, curParameter.Name, out cs);
 
 						if (def == null)
 						{

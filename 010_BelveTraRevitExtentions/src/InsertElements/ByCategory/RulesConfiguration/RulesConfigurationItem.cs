@@ -11,5 +11,6 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration
         public ElementInserRulesType Rule;
         public HostType InsertFamilyType;
         public RuleParameterSet RuleParameters;
+        public string RuleName => RuleParameters?.Name;
     }
 }
