@@ -65,6 +65,10 @@ namespace BelveTra.ElementUtils
 
         #region instances
 
+        /// <summary>The elements of the unique ids that are in the document.</summary>
+        public static List<Element> GetElements(Document doc, IEnumerable<string> uniqueIds) =>
+            (uniqueIds ?? Enumerable.Empty<string>()).Select(x => GetElement(doc, x)).Where(x => x != null).ToList();
+
         public static List<Element> GetElements(Document doc, ICollection<ElementId> ids) =>
             ids == null || ids.Count == 0 ? new List<Element>() : new FilteredElementCollector(doc, ids).ToElements().ToList();
 

@@ -33,5 +33,8 @@ namespace BelveTra.ElementUtils
             group?.GroupType == null ? new List<Group>() : group.GroupType.Groups.Cast<Group>().Where(g => includeGroup || g.Id != group.Id).ToList();
 
         public static Group NewGroup(Document doc, ICollection<ElementId> elementIds) => doc.Create.NewGroup(elementIds);
+
+        /// <summary>The elements of every group in the set.</summary>
+        public static List<Element> GetGroupsElements(this GroupSet groups) => groups.Cast<Group>().SelectMany(GetGroupElements).ToList();
     }
 }

@@ -25,7 +25,7 @@ namespace BelveTra.Revit.FramingExtensions4D
             try
             {
                 ConfigurationPathConfig configPath =
-                    ConfigurationPathConfig.GetSettingsFramingTools();
+                    ConfigurationPathConfig.GetSettings(false, "");
 
                 string settings_path = configPath?.GetPath();
 
@@ -99,7 +99,7 @@ namespace BelveTra.Revit.FramingExtensions4D
                 // This is fetched before the product check, so if it throws, even the CLT and
                 // documentation products get the fallback folder below.
                 ConfigurationPathConfig configPath =
-                    ConfigurationPathConfig.GetSettingsFramingTools();
+                    ConfigurationPathConfig.GetSettings(false, "");
 
                 // For these products the settings path is returned as it is. The fallback below is
                 // used only if one of the calls above throws.

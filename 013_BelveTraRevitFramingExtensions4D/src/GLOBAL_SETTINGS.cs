@@ -34,6 +34,7 @@ namespace BelveTra.Revit.FramingExtensions4D
     {
 
         public static bool AllowSeparateCutsOnEnd = false;
+        public static bool PUSH_V_0 = false;
 
         public static bool AllowHeaderToTopPlateTrimmerTypeInSimpleOpenings = false;
         public static bool AutomaticallyLoadTypesByNameFromLibrary = false;

@@ -215,7 +215,7 @@ namespace BelveTra.Revit.FramingExtensions4D
         }
 
 
-        public static List<int> GetBuiltinCategoriesOfToolInt(bool includeParts)
+        public static List<int> GetBuiltinCategoriesOfToolInt(bool includeParts = false)
         {
             return (GetBuiltinCategoriesOfTool(includeParts).Select(x => (int)x)).ToList();
         }
@@ -375,6 +375,7 @@ namespace BelveTra.Revit.FramingExtensions4D
         
 
         public static bool IsRockwoolTool = false;
+        public static bool IsRalvolixTool = false;
 
         internal static Autodesk.Revit.DB.Structure.StructuralMaterialType GetCurrentStructuralMaterialType()
         {

@@ -981,7 +981,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// <param name="document">The target Document</param>
         /// <param name="useDisplayUnitsForConversion">Optionally use revits current functions for getting the unit display types if not already specified in wrapper functions.</param>
         /// <returns>Numerical conversion to specified with rounding adjusted for any extended decimal locations</returns>
-        public static double ConvertToLengthToMillimetersOrDecimalInchesFromApiWithRounding(double number, Document document, bool useDisplayUnitsForConversion = false, bool roundOf = true)
+        public static double ConvertToLengthToMillimetersOrDecimalInchesFromApiWithRounding(this double number, Document document, bool useDisplayUnitsForConversion = false, bool roundOf = true)
         {
             return ConvertFromApiWithRounding(number, GetLengthDisplayUnitTypeMillimetersOrDecmalInches(document), SpecTypeId.Length, document, useDisplayUnitsForConversion, roundOf);
         }
@@ -1594,7 +1594,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// </summary>
         /// <param name="value">A input value to convert</param>
         /// <returns></returns>
-        public static double ConvertToInternalUnitsMillimeters(double value)
+        public static double ConvertToInternalUnitsMillimeters(this double value)
         {
             // 304.8 mm gives 1 ft.
             return Autodesk.Revit.DB.UnitUtils.ConvertToInternalUnits(value, UnitTypeId.Millimeters);

@@ -32,6 +32,16 @@ namespace BelveTra.Geometry {
         /// The other elements of the element's document whose bounding boxes meet its bounding
         /// box; with onlyNotElementTypes, element types are left out.
         /// </summary>
+        /// <summary>
+        /// The elements of the document (no element types) whose bounding boxes meet the box.
+        /// </summary>
+        public static List<Element> GetElementsByBoundingBoxXYZ( this Document doc, BoundingBoxXYZ boundingBox ) {
+            var outline = new Outline( boundingBox.Min, boundingBox.Max );
+            return new FilteredElementCollector( doc ).WhereElementIsNotElementType()
+                .Where( e => e.get_BoundingBox( null ) is BoundingBoxXYZ box && outline.Intersects( new Outline( box.Min, box.Max ), 0 ) )
+                .ToList();
+        }
+
         public static List<Element> GetElementsByBoundingBoxXYZ( this Element element, bool onlyNotElementTypes ) {
             var outline = element.GetOutline();
             if ( outline == null ) {

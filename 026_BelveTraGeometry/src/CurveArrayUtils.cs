@@ -66,6 +66,29 @@ namespace BelveTra.Geometry
 
         /// <summary>Each curve once (see Distinct), then lines on one line that meet end to end joined into one.</summary>
         /// <summary>One closed loop from each list of curves, the largest (by enclosed plan area) first.</summary>
+        /// <summary>
+        /// The loop with the greatest total curve length (a sketch's outer loop) as a curve loop;
+        /// null when there is none or its curves do not form a loop.
+        /// </summary>
+        public static CurveLoop GetLongestCurveLoop(this CurveArrArray loops)
+        {
+            CurveArray longest = loops?.Cast<CurveArray>()
+                .OrderByDescending(l => l.Cast<Curve>().Sum(c => c.Length))
+                .FirstOrDefault();
+            if (longest == null || longest.Size == 0)
+            {
+                return null;
+            }
+            try
+            {
+                return CurveLoop.Create(longest.Cast<Curve>().ToList());
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
         public static List<CurveLoop> GetCurveLoopListMax(List<List<Curve>> curveLists) =>
             curveLists.Select(c => CurveLoop.Create(c)).OrderByDescending(l => Math.Abs(PlanArea(l))).ToList();
 

@@ -786,7 +786,7 @@ namespace BelveTra.Geometry
         /// Keeps the first copy of each curve and drops later ones equal in either direction; the
         /// input order is preserved. The work grows with the square of the list size.
         /// </summary>
-        public static List<Curve> RemoveEqualCurvesAnyDirection(List<Curve> curves)
+        public static List<Curve> RemoveEqualCurvesAnyDirection(this List<Curve> curves)
         {
             var currentCurves = new List<Curve>();
 

@@ -88,7 +88,7 @@ namespace BelveTra.Geometry
             return lines;
         }
 
-        public static List<Curve> GetEdgesAsCurves(EdgeArray edges)
+        public static List<Curve> GetEdgesAsCurves(this EdgeArray edges)
         {
             var curves = new List<Curve>();
             try

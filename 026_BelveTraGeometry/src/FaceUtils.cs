@@ -11,6 +11,9 @@ namespace BelveTra.Geometry
     /// </summary>
     public static class FaceUtils
     {
+        /// <summary>The facing orientation of the element (as VectorUtils.GetFacingOrientation).</summary>
+        public static XYZ GetFacingOrientation(Element element) => VectorUtils.GetFacingOrientation(element);
+
         private const double Tolerance = 1e-6;
 
         #region collecting
@@ -30,7 +33,7 @@ namespace BelveTra.Geometry
         /// The faces of the element's geometry read with the options. With useSymbolGeometry, instance geometry gives
         /// its symbol's faces with the instance transform; otherwise faces in model coordinates with no transform.
         /// </summary>
-        public static List<FaceAndTransfom> GetFacesAll(this Element element, Options options, bool useSymbolGeometry)
+        public static List<FaceAndTransfom> GetFacesAll(this Element element, Options options, bool useSymbolGeometry = false)
         {
             var geometry = element?.get_Geometry(options);
             if (geometry == null) return new List<FaceAndTransfom>();

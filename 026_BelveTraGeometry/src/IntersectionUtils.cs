@@ -24,6 +24,10 @@ namespace BelveTra.Geometry
             return points.OrderBy(p => p.DistanceTo(curve.GetEndPoint(0))).First();
         }
 
+        /// <summary>The intersection of the curve with the plane nearest to the point, or null.</summary>
+        public static XYZ CurvePlaneIntersection(this Curve curve, Plane plane, XYZ nearestTo, bool includeFacesOutSide) =>
+            CurvePlaneIntersections(curve, plane, includeFacesOutSide).OrderBy(p => nearestTo == null ? 0 : p.DistanceTo(nearestTo)).FirstOrDefault();
+
         /// <summary>The intersection of each curve with the plane, where there is one.</summary>
         public static List<XYZ> CurvePlaneIntersection(this IEnumerable<Curve> curves, Plane plane, bool includeFacesOutSide = true) =>
             curves.Select(c => c.CurvePlaneIntersection(plane, includeFacesOutSide)).Where(p => p != null).ToList();

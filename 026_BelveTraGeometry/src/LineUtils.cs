@@ -1676,7 +1676,7 @@ namespace BelveTra.Geometry
             return 0;
         }
 
-        public static Line MakeBoundLineFromUnbound(this Line line, double length)
+        public static Line MakeBoundLineFromUnbound(this Line line, double length = 1.0)
         {
             if (line != null && !line.IsBound)
             {

@@ -43,6 +43,10 @@ namespace Brite.Controls
 
     public static class MessageBoxEx
     {
+        /// <summary>The box with the text, caption, buttons and icon given directly.</summary>
+        public static string Show(string text, string caption, List<MessageBoxExButton> buttons, MessageBoxExIcons icon) =>
+            Show(new MessageBoxExInfo { Text = text, Title = caption, Buttons = buttons ?? new List<MessageBoxExButton>(), Icon = icon });
+
         public static string Show(MessageBoxExInfo info)
         {
             string result = "";

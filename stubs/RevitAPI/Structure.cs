@@ -60,6 +60,13 @@ namespace Autodesk.Revit.DB.Structure
         /// <summary>The analytical curves: the element's location curve.</summary>
         public IList<Curve> GetCurves(AnalyticalCurveType curveType) =>
             Document.GetElement(_elementId)?.Location is LocationCurve lc ? new List<Curve> { lc.Curve } : new List<Curve>();
+        /// <summary>True when the analytical model is one curve (a beam or brace on a location curve).</summary>
+        public bool IsSingleCurve() => GetCurves(AnalyticalCurveType.ActiveCurves).Count == 1;
+        private readonly Dictionary<AnalyticalElementSelector, XYZ> _offsets = new Dictionary<AnalyticalElementSelector, XYZ>();
+        /// <summary>Stores the offset of the analytical curve (end or whole); the stand-in keeps the curve
+        /// itself on the location curve, so only GetOffset reports it.</summary>
+        public void SetOffset(AnalyticalElementSelector selector, XYZ offset) => _offsets[selector] = offset;
+        public XYZ GetOffset(AnalyticalElementSelector selector) => _offsets.TryGetValue(selector, out var o) ? o : XYZ.Zero;
     }
 
     /// <summary>A beam system: beams laid in a sketched profile; it keeps the ids of its beams.</summary>
@@ -240,4 +247,10 @@ namespace Autodesk.Revit.DB
         public Structure.AnalyticalModel GetAnalyticalModel() =>
             Document.Elements.OfType<Structure.AnalyticalModel>().FirstOrDefault(a => a.GetElementId() == Id);
     }
+}
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Which part of an analytical element an operation applies to.</summary>
+    public enum AnalyticalElementSelector { StartOrBase = 0, EndOrTop = 1, Whole = 2 }
 }

@@ -52,6 +52,11 @@ namespace BelveTra.Repository.Configuration
             set { _ConfigurationName = value;}
         }
 
+        /// <summary>
+        /// Name of the configuration group chosen with the default configuration (smart details).
+        /// </summary>
+        public string GroupName { get; set; } = "";
+
 
         #endregion
 

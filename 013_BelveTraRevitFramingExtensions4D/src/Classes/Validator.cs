@@ -93,7 +93,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes
         /// <param name="rp">The Revit rule parameter info.</param>
         /// <param name="error">Out parameter. Error, if values validation wasn't success fully. Otherwise, returns empty string.</param>
         /// <returns>The entered value.</returns>
-        private static double ValidateDouble(Document doc, RuleParameterExtended rp, out string error)
+        public static double ValidateDouble(Document doc, RuleParameterExtended rp, out string error)
         {
             error = null;
             Double value = -9.912399e6;

@@ -7,10 +7,7 @@ using System.IO;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
-using MessageBoxExV01;
 
-using BelveTra.Revit.Extensions;
-using BelveTra.Revit.FramingExtensions4D.Classes.BeamOffsetSettings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Configuration;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
@@ -21,17 +18,17 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewM
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.CommonOpeningConfiguration;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroups.VM;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.ViewModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.ViewModel.Top;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.FilterTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Configuration.ConfigurationFilters;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Ridge;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using BelveTra.Revit.Extentions;
 using BelveTra.CollectionExtensions;
 using BelveTra.Revit.WPFStyles.EventsHandlers;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins;
+using JoinTypes = BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Ridge;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms
 {

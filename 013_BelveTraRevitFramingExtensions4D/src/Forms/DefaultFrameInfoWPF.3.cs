@@ -22,7 +22,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
-using BelveTra.Revit.FramingExtensions4D.Forms.Utils;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using System.Windows;
 using System.Windows.Media.Media3D;

@@ -1,7 +1,5 @@
 using BelveTra.CommonControls.Filtering;
-using BelveTra.CommonControls.Filtering.Implementations.Filtering;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.Revit.FramingExtensions4D.Classes.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalElement.AdditionalVerticalBlock;
@@ -24,9 +22,7 @@ using System.Windows;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit;
-using BelveTra.Revit.FramingExtensions4D.Classes.Split.SplitBase;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit.ViewModel;
-using BelveTra.Revit.FramingExtensions4D.Forms.Resources.Lang;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms

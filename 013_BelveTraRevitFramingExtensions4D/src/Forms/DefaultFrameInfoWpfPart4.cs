@@ -3,12 +3,10 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using BelveTra.CommonControls;
-using BelveTra.Revit.FramingDimensioning.ViewModels;
 using BelveTra.Revit.FramingExtensions4D;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.ORM;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.WPFStyles;
@@ -20,7 +18,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using BelveTra.Utilities;
 using Application = Autodesk.Revit.ApplicationServices.Application;
-using BelveTra.Revit.FramingExtensions4D.Forms.MaterialClass;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms
 {

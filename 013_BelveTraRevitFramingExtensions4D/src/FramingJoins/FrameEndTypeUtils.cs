@@ -587,7 +587,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins
             frameEndType == FrameEndType._2YSDDD0XSpecial;
         }
 
-        internal static bool IsFirstVirtualBeam(FrameEndType endType)
+        internal static bool IsFirstVirtualBeam(this FrameEndType endType)
         {
             return endType == FrameEndType._1YSD0X ||
                 endType == FrameEndType._2YSD0XSpecial ||

@@ -26,6 +26,11 @@ namespace BelveTra.Revit.WPFStyles.ObservableCollections
         public new event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
+        /// Whether the symbolic preview of the settings listed here is shown (the framing window's tabs).
+        /// </summary>
+        public bool IsSymbolicPreviewVisible { get; set; }
+
+        /// <summary>
         /// Subscribes the handler to the items' changes, once.
         /// </summary>
         public void SetPropertyChanged(PropertyChangedEventHandler handler)

@@ -77,6 +77,26 @@ namespace BelveTra.WorkshopDrawings.Model
 			return direction.Normalize().CrossProduct(Plane1.Normal.Normalize()).IsZeroLength();
 		}
 
+		/// <summary>
+		/// Where the line crosses the two planes, within its ends.
+		/// </summary>
+		public System.Collections.Generic.List<XYZ> GetIntersections(Line line)
+		{
+			var points = new System.Collections.Generic.List<XYZ>();
+			XYZ p0 = line.GetEndPoint(0);
+			XYZ direction = line.GetEndPoint(1) - p0;
+			foreach (Plane plane in new[] { Plane1, Plane2 })
+			{
+				double along = direction.DotProduct(plane.Normal);
+				if (Math.Abs(along) < Tolerance)
+					continue;
+				double t = (plane.Origin - p0).DotProduct(plane.Normal) / along;
+				if (t > -Tolerance && t < 1 + Tolerance)
+					points.Add(p0 + direction * t);
+			}
+			return points;
+		}
+
 		public XYZ ProjectOnCloserPlane(XYZ point)
 		{
 			Plane plane = Math.Abs(Position(point)) <= Math.Abs((point - Plane2.Origin).DotProduct(Plane1.Normal.Normalize())) ? Plane1 : Plane2;

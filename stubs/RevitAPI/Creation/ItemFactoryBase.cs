@@ -20,6 +20,10 @@ namespace Autodesk.Revit.Creation
 
         public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType) =>
             new Dimension(Doc, view, line, references, dimensionType);
+
+        /// <summary>A level-less instance at the point (Revit: ItemFactoryBase.NewFamilyInstance(XYZ, FamilySymbol, StructuralType)).</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Autodesk.Revit.DB.Structure.StructuralType structuralType) =>
+            new FamilyInstance(Doc, symbol, new LocationPoint(location), null, null, structuralType);
     }
 
     public class FamilyItemFactory : ItemFactoryBase

@@ -68,6 +68,26 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Bounding
             return result;
         }
 
+        /// <summary>
+        /// As IsLineIntersectingBoxes; intersectingOpeningUid is the OpeningUID of the first box
+        /// hit ("" when none is).
+        /// </summary>
+        public static bool IsLineIntersectingBoxes(Curve curve, List<OrientedXYZBox> boxes, out string intersectingOpeningUid, bool includeIntersectionsOnEdge)
+        {
+            intersectingOpeningUid = "";
+            if (curve == null || boxes == null)
+            {
+                return false;
+            }
+            var hit = boxes.FirstOrDefault(x => x != null && x.IsIntersecting(curve, includeIntersectionsOnEdge));
+            if (hit == null)
+            {
+                return false;
+            }
+            intersectingOpeningUid = hit.OpeningUID ?? "";
+            return true;
+        }
+
         public static bool IsLineIntersectingBoxes(Curve curve, List<OrientedXYZBox> boxes, bool includeIntersectionsOnEdge)
         {
             return curve != null && boxes != null && boxes.Any(x => x != null && x.IsIntersecting(curve, includeIntersectionsOnEdge));

@@ -513,7 +513,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CurtainWall
                         {
                             bool dirSameAsRoof = false;
                             HorizontalFrameSegment horSegment = new HorizontalFrameSegment(_datumPlane.PushCurveOnPlane(
-                                     CurveUtils.MakeCurveGoDirection(vertMullion.LocationCurveCurve, dir, out dirSameAsRoof), isHorizontalCurve: true) as Line,
+                                     CurveUtils.MakeCurveGoDirection(vertMullion.LocationCurveCurve, dir, out dirSameAsRoof), true) as Line,
                                      index++, FrameSide.Left);
                             horSegment.JoinsToOnStart = null;
                             horSegment.JoinsToOnEnd = null;

@@ -31,6 +31,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         public string JoinedOpeningUid { get { return _joinedOpeningUid; } set { _joinedOpeningUid = value; } }
 
         /// <summary>
+        /// A bare line with no segment or element behind it (a split line, for example).
+        /// </summary>
+        public CurveAndVerticalSegment(Curve c) : this(c, null, null)
+        {
+        }
+
+        /// <summary>
         /// CurvePlane comes from the segment's face plane and stays null when seg is null.
         /// </summary>
         public CurveAndVerticalSegment(Curve c, VerticalFrameSegment seg, Element elementUsedToGenerateCurve, string openingUid = null, string joinedOpeningUid = null)

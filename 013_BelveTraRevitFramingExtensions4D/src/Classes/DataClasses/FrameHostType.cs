@@ -15,6 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         FlatFrame,
         OpeningWall,
         ToolWood,
-        Invalid
+        Invalid,
+        TopPlate
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split;
 
@@ -35,6 +36,39 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         public bool HasTJoinSimpleStartSplitInfo() => HasSetting(TJoinSimpleStartSplitInfoKey);
 
         public bool HasTJoinSimpleEndSplitInfo() => HasSetting(TJoinSimpleEndSplitInfoKey);
+
+        /// <summary>
+        /// The split info stored for one end: the plate split info, or with gapInLayer the info of
+        /// a gap in the layer at a T join; null when that end has none.
+        /// </summary>
+        public StudsSplitsPlateInfo GetSplitInfo(bool atStart, bool gapInLayer)
+        {
+            var key = gapInLayer ? (atStart ? StartGapInLayerSplitInfoKey : EndGapInLayerSplitInfoKey) : (atStart ? StartSplitInfoKey : EndSplitInfoKey);
+            GetSetting(key, out StudsSplitsPlateInfo info);
+            return info;
+        }
+
+        /// <summary>
+        /// A split piece worked out again in place: it keeps its instance, tag and saved settings,
+        /// and takes the new piece's curve, end joins and split info.
+        /// </summary>
+        public void UpdateFrom(FramingBeam other)
+        {
+            if (other == null) return;
+
+            LocationCurve = other.LocationCurve;
+            JoinstoOnStart = other.JoinstoOnStart;
+            JoinstoOnEnd = other.JoinstoOnEnd;
+            AdditionalSettings = other.AdditionalSettings;
+        }
+
+        /// <summary>
+        /// True when uid is this member's instance or one of its split pieces'.
+        /// </summary>
+        public bool IsBeamPresent(string uid)
+        {
+            return !string.IsNullOrEmpty(uid) && (UID == uid || SplittedBeams?.Any(x => x?.UID == uid) == true);
+        }
 
         /// <summary>
         /// Attaches the placed instance to this member.

@@ -13,5 +13,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             var host = string.IsNullOrEmpty(FrameUID) ? null : doc.GetElement(FrameUID);
             return host == null ? null : new FramingHost(host);
         }
+
+        /// <summary>
+        /// The opening this member belongs to, or null when it belongs to none in the document.
+        /// </summary>
+        public Element GetOpening(Document doc)
+        {
+            return string.IsNullOrEmpty(OpeningUID) ? null : doc.GetElement(OpeningUID);
+        }
     }
 }

@@ -372,7 +372,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             if (_defaultFrameInfo == null)
             {
-                _defaultFrameInfo = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config.DefaultConfigurationName.GetCurrentConfig();
+                _defaultFrameInfo = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.DefaultConfigurationName.GetCurrentConfig();
             }
             return DefaultFrameInfo;
         }

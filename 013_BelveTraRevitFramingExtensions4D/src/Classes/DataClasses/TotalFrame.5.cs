@@ -384,8 +384,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                             kingAndTrimmerSegments.AddRange(kings);
                         }
 
-                        // Trimmer segments are requested with foam beams included.
-                        var trimmers = frameOpening.GetAllTrimmerStudSegments(includeFoamBeam: true);
+                        var trimmers = frameOpening.GetAllTrimmerStudSegments(true);
 
                         if (trimmers != null && trimmers.Count > 0)
                         {

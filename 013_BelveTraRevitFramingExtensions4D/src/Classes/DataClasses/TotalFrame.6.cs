@@ -21,6 +21,42 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
     public partial class TotalFrame
     {
         /// <summary>
+        /// The studs and additional studs from the wall start to its end, each with its distance
+        /// from the first one along the wall; filter, when given, keeps only the segments it
+        /// accepts.
+        /// </summary>
+        public List<Tuple<VerticalFrameSegment, double>> GetStudAndAdditionalStudSegmentsSortedFromStart(Document doc,
+            Predicate<VerticalFrameSegment> filter = null, bool addTJoins = true, bool addOpeningStuds = false, bool includeSegmentsWithNoBeams = false)
+        {
+            XYZ startToEndDir = CommonWallFrameInfo.StartToEndDirection.GetXYZ();
+            var segments = GetVerticalSegmentsSortedFromStart(doc, addTJoins, addOpeningStuds, includeSegmentsWithNoBeams, true, false, true)
+                .Where(x => x?.ProfileCurve != null && (filter == null || filter(x))).ToList();
+            if (!segments.Any())
+                return new List<Tuple<VerticalFrameSegment, double>>();
+
+            XYZ first = segments[0].ProfileCurve.GetStartPoint();
+            return segments.Select(x => new Tuple<VerticalFrameSegment, double>(x, (x.ProfileCurve.GetStartPoint() - first).DotProduct(startToEndDir))).ToList();
+        }
+
+        /// <summary>
+        /// The values of every property of this frame, at any depth, that are of the given type.
+        /// </summary>
+        public List<T> FindPropertiesOfType<T>() where T : class
+        {
+            return BelveTra.ElementUtils.ReflectionUtils.ReflectionUtils.FindPropertiesOfType<T>(this);
+        }
+
+        public bool AllowTJoin(List<Split.SegmentSplitInfo> gapByTJoiner, Utils.WallAndInteger wai, WallFramingManager framingManager)
+        {
+            return Framing.Update.FramingUpdater.AllowTJoin(this, gapByTJoiner, wai, framingManager);
+        }
+
+        public void FlipFsplitedJoinsIfNeeded(Document doc)
+        {
+            Framing.FrameEnds.FrameEndsCalculator.FlipFsplitedJoinsIfNeeded(this, doc);
+        }
+
+        /// <summary>
         /// Gathers every vertical member of this frame into one list ordered along the wall from
         /// start to end. Each group sits in its own try block, so a failure in one group drops only
         /// that group and the rest still return. If anything outside those blocks throws, the

@@ -456,14 +456,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                 {
                     AdditionalElementsManager = new AdditionalElementManager
                     {
-                        AdditionalHorizontalElementSettings = new NoggingSettings(noggingInfo, null),
+                        AdditionalHorizontalElementSettings = new NoggingSettings(noggingInfo, (TotalFrame)null),
                         AdditionalVerElementSettings = verticalInfo
                     };
                 }
 
                 if (AdditionalElementsManager.AdditionalHorizontalElementSettings == null)
                 {
-                    AdditionalElementsManager.AdditionalHorizontalElementSettings = new NoggingSettings(noggingInfo, null);
+                    AdditionalElementsManager.AdditionalHorizontalElementSettings = new NoggingSettings(noggingInfo, (TotalFrame)null);
                 }
 
                 if (AdditionalElementsManager.AdditionalVerElementSettings == null)

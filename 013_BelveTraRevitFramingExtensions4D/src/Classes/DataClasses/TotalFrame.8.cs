@@ -314,6 +314,58 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return result;
         }
 
+        /// <summary>
+        /// The lines noggings stop at on a frame end: the line of the innermost end stud, or with
+        /// toExternalWallEndStud the lines of all end studs (the outermost last); the end
+        /// segment's own line when it has no studs.
+        /// </summary>
+        public static List<Tuple<Curve, FamilyInstance>> GetSideSegmentLineForNogingsNoBeams(FrameDatumPlane profilePlane, EndFrameSegment segment, Document doc,
+            XYZ frameStartToEndDir, TotalFrame frame, bool toExternalWallEndStud)
+        {
+            var result = new List<Tuple<Curve, FamilyInstance>>();
+            try
+            {
+                // Ordered from the frame's inside outwards: a left end lies against the start.
+                XYZ outwards = segment.Side == FrameSide.Left ? frameStartToEndDir.Negate() : frameStartToEndDir;
+                var beams = segment.GetAllBeams(doc).Where(x => x.GetLocationCurveCurve() != null)
+                    .OrderBy(x => x.GetLocationCurveCurve().Evaluate(0.5, true).DotProduct(outwards)).ToList();
+
+                foreach (var beam in toExternalWallEndStud ? beams : beams.Take(1))
+                {
+                    result.Add(new Tuple<Curve, FamilyInstance>(beam.GetLocationCurveCurve(), beam));
+                }
+                if (!result.Any() && segment.ProfileCurve != null)
+                {
+                    result.Add(new Tuple<Curve, FamilyInstance>(segment.ProfileCurve.GetCurve(), null));
+                }
+            }
+            catch
+            {
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The line noggings stop at on a stud, opening member or horizontal member: the line of
+        /// its member lying on the frame plane (its last member otherwise), handed back as the
+        /// element; the segment's own line when it has no members.
+        /// </summary>
+        public static Curve GetVerticalAndOpeningSegmentLineForNogingsNoBeams(out Element elementUsedToGenerateCurve, VerticalFrameSegment segment, Document doc,
+            TotalFrame frame, FrameDatumPlane profilePlane, bool isHorizontal = false, bool isSecondaryStudSystem = false)
+        {
+            elementUsedToGenerateCurve = null;
+            try
+            {
+                var beams = segment.GetAllBeams(doc);
+                elementUsedToGenerateCurve = GetElementToConnectNoggingTo(beams, profilePlane) ?? beams.LastOrDefault();
+                return elementUsedToGenerateCurve?.GetLocationCurveCurve() ?? segment.ProfileCurve?.GetCurve();
+            }
+            catch
+            {
+            }
+            return null;
+        }
+
         //0.4.12 addition
         private static Element GetElementToConnectNoggingTo(List<FamilyInstance> beams, FrameDatumPlane profilePlane)
         {

@@ -542,8 +542,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                                 
                                  bool boundingBoxOnlyFromPassedAllBeams = false,
                                
-                                 bool inverseEndCutting = false,
-                                 bool isSteel = false,
+                                 bool inverseEndCut = false,
+                                 bool isSteelFrame = false,
                                 
                                  bool removeFromBoundingBoxBeamsIntersectingAtEnds = false,
                                  bool excludeVerticalSupportStuds = true, 
@@ -560,7 +560,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                     // throws stops the remaining beams, because the try wraps the whole loop.
                     TotalFrameCutUtils.CopeNew(this, CommonWallFrameInfo.ToolsSettings.CutOnlyWithSameFrameBeams, doc, coped, copingDistance,
                                                PlateFrameExtensionUtils.GetCutOnEndsSearchDistance(this, false), useCut, allFrameBeams, onlyEnds, onlyBeamsInBBox, openingElements,
-                                               beamsForCope, filterOutColinear, cutPassedElementWithBbox, allBeamsToExclude, boundingBoxOnlyFromPassedAllBeams, inverseEndCutting, isSteel, removeFromBoundingBoxBeamsIntersectingAtEnds);
+                                               beamsForCope, filterOutColinear, cutPassedElementWithBbox, allBeamsToExclude, boundingBoxOnlyFromPassedAllBeams, inverseEndCut, isSteelFrame, removeFromBoundingBoxBeamsIntersectingAtEnds);
                 }
             }
             catch { }

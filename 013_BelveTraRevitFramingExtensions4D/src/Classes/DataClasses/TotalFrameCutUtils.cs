@@ -315,7 +315,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         /// Exclusion is by element Id; a null or empty exclusion list, or an error, returns the
         /// original list.
         /// </summary>
-        public static List<FamilyInstance> FilterOutBeamsToExclude(List<FamilyInstance> beams, List<FamilyInstance> beamsToExclude)
+        public static List<FamilyInstance> FilterOutBeamsToExclude(this List<FamilyInstance> beams, List<FamilyInstance> beamsToExclude)
         {
             try
             {

@@ -57,6 +57,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         }
 
         /// <summary>
+        /// Beams of the middle (ridge) stud, or an empty list.
+        /// </summary>
+        public static List<FamilyInstance> GetMiddleStudBeams(this TotalFrame frame, Document doc)
+        {
+            return frame?.MiddleStudManager?.Segment?.GetAllBeams(doc)?.Where(x => x != null).ToList() ?? new List<FamilyInstance>();
+        }
+
+        /// <summary>
         /// Joint block of the frame's studs (the default vertical stud settings), or null.
         /// </summary>
         public static CustomConnectionBase GetStudBlock(TotalFrame frame)

@@ -58,6 +58,23 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {
     public static class TotalFrameUtils
     {
+        /// <summary>
+        /// After a frame is taken over by another host (a copy or a new wall), the frame and its
+        /// additional details are marked as belonging to that host.
+        /// </summary>
+        public static void AttachAdditionalDetailsAndFirstElementGroupToNewWallAndHostElement(TotalFrame frame, FramingHost host)
+        {
+            if (frame?.CommonWallFrameInfo == null || host == null)
+            {
+                return;
+            }
+            frame.CommonWallFrameInfo.WallUID = host.UniqueId;
+            var details = new List<FamilyInstance>();
+            details.AddRange(frame.AdditionalDetailsManager?.GetAllBeams(host.Document) ?? new List<FamilyInstance>());
+            details.AddRange(frame.AdditionalElementsManager?.GetAdditionalDetailsOnVerticalFace(host.Document) ?? new List<FamilyInstance>());
+            details.Where(x => x != null).ToList().ForEach(x => StudInfo.PersistOn(x, host.UniqueId));
+        }
+
         public static XYZ GetPushToRightDirection(FrameSide segmentSide, Wall wall)
         {
             // The result works out to the horizontal wall normal. For n = (1,0,0): n×Z = (0,-1,0),
@@ -371,7 +388,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         }
 
         public static void AddSeparateSegments(this VerticalFrameSegment vfs, List<Tuple<VerticalFrameSegment, string, string>> verticalSegments,
-            Document doc, XYZ startToEndDir, string tag, string openingUid, string joinedOpeningUid, bool allowDiagonal = false)
+            Document doc, XYZ startToEndDir, string tag, string openingUid, string joinedOpeningUid = null, bool allowDiagonal = false)
         {
             var studList = new List<VerticalFrameSegment>();
             // Opening splits always get their own per-beam manager.
@@ -381,7 +398,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
         public static List<LineBeamAndSegmentUID> GetOpeningBeamsVerticalLinesAndBeams(this TotalFrame totalWallFrame, Document doc,
             FetchOpeningVerticalLinesAndBeamsSettings fetchSettings,
-            SheathigNearOpeningsSettings openingSheathingSettings)
+            SheathigNearOpeningsSettings openingSheathingSettings = null)
         {
             List<LineBeamAndSegmentUID> lvc = new List<LineBeamAndSegmentUID>();
             try

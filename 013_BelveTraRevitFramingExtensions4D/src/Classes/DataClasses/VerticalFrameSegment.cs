@@ -27,6 +27,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         }
 
         /// <summary>
+        /// Another kind of segment seen as a stud line: it shares that segment's profile curve,
+        /// and so its members.
+        /// </summary>
+        public VerticalFrameSegment(ProfileSegment segment)
+        {
+            ProfileCurve = segment.ProfileCurve;
+            Number = segment.Number;
+            Side = segment.Side;
+        }
+
+        /// <summary>
         /// Copy of this segment that keeps the UID of the given one, so the elements already placed
         /// for that segment are updated rather than recreated.
         /// </summary>

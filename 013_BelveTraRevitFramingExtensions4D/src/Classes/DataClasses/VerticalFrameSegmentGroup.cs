@@ -17,9 +17,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         /// </summary>
         public VerticalFrameSegmentGroup() { }
 
+        /// <summary>
+        /// Number of the group where a frame holds several (the parts of a header frame).
+        /// </summary>
+        public int Number { get; set; }
+
         public VerticalFrameSegmentGroup(FrameSide side)
         {
             Side = side;
+        }
+
+        public VerticalFrameSegmentGroup(FrameSide side, int number) : this(side)
+        {
+            Number = number;
         }
     }
 }

@@ -541,7 +541,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
 
                 }
                 Side_Offset = GetParameterValueInstaceOrTypeDoubleNotNulable(beam, "Side Offset");
-                tf = beam.GetTF();
+                tf = BelveTra.ElementUtils.BeamUtils.GetTF(beam);
                 H_D = GetParameterValueInstaceOrTypeDoubleNotNulable(beam, "H_D");
                 Start_Slope = GetParameterValueInstaceOrTypeDoubleNotNulable(beam, "Start Slope");
                 End_Slope = GetParameterValueInstaceOrTypeDoubleNotNulable(beam, "End Slope");

@@ -1,3 +1,4 @@
+using BelveTra.Geometry;
 using BelveTra.Utilities;
 using System;
 

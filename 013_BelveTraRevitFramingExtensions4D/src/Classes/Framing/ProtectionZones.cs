@@ -90,7 +90,7 @@ public class ProtectionZones
             FamilySymbol fs,
             FrameVectorBase fv,
             bool isRotatedElement,
-            bool addZ)
+            bool addZ = true)
     {
         var intersectionBoxes = new List<OrientedBoundingBoxFromElements>();
         if (_kingsAndTrimmersSeparatelyForRidge.Any())

@@ -43,7 +43,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Services.Miter;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
-using BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
@@ -61,7 +60,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
 {
-    public class WallFramingManager : FramingManagerBase
+    public partial class WallFramingManager : FramingManagerBase
     {
         private Autodesk.Revit.DB.XYZ _profileTopCenterPoint;
 
@@ -470,12 +469,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                         if (GLOBAL_SETTINGS.ExcludePartWithFrameWallCommand)
                         {
                             DocumentRefreshUtils.RegenerateDocument(FrameHost.Document);
-                            PartResetManager.HideParts(FrameHost);
+                            HidePartsOfFrameHost();
                         }
                     }
                     else if (GLOBAL_SETTINGS.ExcludePartWithFrameWallCommand)
                     {
-                        PartResetManager.HideParts(FrameHost);
+                        HidePartsOfFrameHost();
                     }
                 }
             }
@@ -503,11 +502,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
         /// defaults.
         /// </summary>
         public WallFramingManager(FramingHost frameHost, CompoundStructureLayerInfo layer, DataClasses.DefaultConfig.DefaultFrameInfo defaultSettings = null,
-            TotalFrame totalWallFrameExternal = null) : base(frameHost, layer)
+            TotalFrame frame = null) : base(frameHost, layer)
         {
-            if (totalWallFrameExternal != null)
+            if (frame != null)
             {
-                Frame = totalWallFrameExternal;
+                Frame = frame;
             }
             else
             {
@@ -526,7 +525,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                     // The current configuration is used only when the caller passed no defaults.
                     if (defaultSettings == null)
                     {
-                        defaultSettings = DataClasses.DefaultConfig.Config.DefaultConfigurationName.GetCurrentConfig();
+                        defaultSettings = DataClasses.DefaultConfig.DefaultConfigurationName.GetCurrentConfig();
                     }
 
                     Frame.LayerInfo = new HostObjectLayerForConfig(frameHost.Document, layer);
@@ -1082,8 +1081,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             //we only split starter framing
             //as result updated frame always at once creates only with no need to update splits 
             SplitPartsAndCutIfNeeded(FrameHost, Frame);
-            SortMarkSingleFrameByNumberingSetup.ProcessSingleFrameByNumberingSetup(this);
-            SingleHostPartSorter.ProcessSingleHostPartsByNumberingSetup(this);
+            NumberFrameAndPartsByNumberingSetup();
 
             new ParameterCopierFromAnyStudInstanceToHorizonatalNoggings(Frame, FrameHost.Document).Copy();
             new FrameElementsAnalyticalLinesOnFramePlane(Frame, DatumPlane, FrameHost.Document).SetAnalyticalCurvesOnFramePlane();
@@ -1100,7 +1098,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             if (GLOBAL_SETTINGS.SplitPartsWithFrameCommand &&
                 !(frameHost.DirectFrameHost is Part))
             {
-                new PartSplitter(frameHost.Document).SplitParts(Classes.Utils.FramingLocalizationUtils.GetString("cSplitParts", ""), new List<WallAndFrames>() { WallAndFrames.Get(frameHost, frame) });
+                SplitPartsOfFrameHost(frameHost, frame);
             }
 
             if (frame.CommonWallFrameInfo.ToolsSettings.CutPartHostWithFrameElements &&
@@ -1108,10 +1106,26 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             {
                 //Contains No split building side task:
                 //But After Frame Update need to be edit manually(delete and reCut part which would be auto splitted!).
-                PartSplitter.CutPartWithBeams(frameHost.DirectFrameHost as Part,
+                CutPartHostWithFrameBeams(frameHost.DirectFrameHost as Part,
                    frame.GetAllFrameBeams(frameHost.Document, false, false));
             }
         }
+
+        // The parts steps (hide the host's parts, split parts by the frame, cut a part host with
+        // the frame beams) are implemented in WallFramingManager.Parts.cs, which needs the Parts
+        // subsystem (PartResetManager, PartSplitter). Built without that piece, these calls are
+        // removed by the compiler and the frame is made without touching parts.
+        partial void HidePartsOfFrameHost();
+
+        static partial void SplitPartsOfFrameHost(FramingHost frameHost, TotalFrame frame);
+
+        static partial void CutPartHostWithFrameBeams(Part part, List<FamilyInstance> frameBeams);
+
+        // Frame and part numbering after framing (SortMarkSingleFrameByNumberingSetup,
+        // SingleHostPartSorter) is implemented in WallFramingManager.Numbering.cs, which needs the
+        // Mark/Sort numbering subsystem. Built without that piece, the call is removed by the
+        // compiler and the frame is left unnumbered.
+        partial void NumberFrameAndPartsByNumberingSetup();
 
         /// <summary>
         /// Real box width is on by default. The flags differ from the ones GetFramingUpdater

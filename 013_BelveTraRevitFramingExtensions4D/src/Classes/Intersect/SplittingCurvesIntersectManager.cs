@@ -235,7 +235,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Intersect
             var intersectPoints = new List<XYZ>();
             
             foreach (var profileCurve in profileCurves)
-                intersectPoints.AddRange(profileCurve.GetIntersectPoints(divisionCurve));
+                intersectPoints.AddRange(profileCurve.GetIntersectPointsReal(divisionCurve));
 
             if (intersectPoints.Count < 2)
                 return null;

@@ -45,5 +45,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark
                 FramingParameterUtils.SetParameterValue(element, "FM Wood Grade", FmWoodGrade);
             }
         }
+
+        /// <summary>
+        /// Gives another member kind the same mark values (its kind stays its own).
+        /// </summary>
+        public void CopyValuesTo(MarkParameters target)
+        {
+            target.FramingMember = FramingMember;
+            target.FramingMemberDescription = FramingMemberDescription;
+            target.FramingMemberType = FramingMemberType;
+            target.FramingMemberMark = FramingMemberMark;
+            target.CncConfiguration = CncConfiguration;
+            target.FmWoodGrade = FmWoodGrade;
+        }
     }
 }

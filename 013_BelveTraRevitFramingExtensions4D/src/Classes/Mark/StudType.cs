@@ -57,6 +57,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark
         TypeNotDefined,
         PreassembledOpening,
         BottomPlate,
-        AdditionalSupportStudFromCurtainWall
+        AdditionalSupportStudFromCurtainWall,
+        UseNoggingWidth
     }
 }

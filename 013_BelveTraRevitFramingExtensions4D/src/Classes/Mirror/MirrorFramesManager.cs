@@ -97,9 +97,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mirror
                             new MirroredFrameHostInfoProvider().SetValue(frameHost, new MirroredFrameHostInfo(original.FrameHost.UniqueId));
                             frames.ForEachExt(frame =>
                             {
-                                // Beams are marked as placed so that marking treats them as
-                                // existing frames.
-                                FrameMarker.GetFrameMarker(frame, new FramingHost(frameHost))?.SetFramingMark(frame, asPlaced: true);
+                                FrameMarker.GetFrameMarker(frame, new FramingHost(frameHost))?.SetFramingMark(frame);
                             });
                         }
                     }
@@ -152,7 +150,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mirror
                             new MirroredFrameHostInfoProvider().SetValue(frameHost, new MirroredFrameHostInfo(original.FrameHost.UniqueId));
                             frames.ForEachExt(frame =>
                             {
-                                FrameMarker.GetFrameMarker(frame, new FramingHost(frameHost))?.SetFramingMark(frame, asPlaced: true);
+                                FrameMarker.GetFrameMarker(frame, new FramingHost(frameHost))?.SetFramingMark(frame);
                             });
                         }
                     }

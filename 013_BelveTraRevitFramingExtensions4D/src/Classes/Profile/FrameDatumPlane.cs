@@ -303,7 +303,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
 					curveToIntersect = CurveUtils.MakeUnbound(curveToIntersect);
 
 				if (this.FramePlane != null)
-					return IntersectionUtils.CurvePlaneIntersection(curveToIntersect, this.FramePlane, curve);
+					return IntersectionUtils.CurvePlaneIntersections(curveToIntersect, this.FramePlane).OrderBy(p => curve.Distance(p)).FirstOrDefault();
 				else if (FrameFace != null)
 				{
 					var intersections = new List<XYZ>();

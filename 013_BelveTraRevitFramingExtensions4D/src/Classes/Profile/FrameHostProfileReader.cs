@@ -1,6 +1,6 @@
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.WallUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Cache;
+using GlobalCache = BelveTra.Revit.FramingExtensions4D.Classes.Cache.GlobalCache;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.Revit.FramingExtensions4D.Classes.CurtainWall;
@@ -73,8 +73,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
             }
             else if (hostObject.DirectFrameHost is HostObject)
             {
-                return BaseProfileManager.CalculateProfileWithOpenings(hostObject.ParentHost,
-                    currentLayerPlane: currentLayerPlane);
+                // The analysis face keeps its inserts, so openings cut into its edge stay in the
+                // outer loop.
+                return BaseProfileManager.CalculateProfile(hostObject.GetFaceForOpeningAnalysis(currentLayerPlane != null, currentLayerPlane));
             }
             else return BaseProfileManager.CalculateProfile(hostObject.GetFaceForOpeningAnalysis());
         }

@@ -351,6 +351,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
             // A null manager, null list or null member counts as having no splits.
             return FramingBeamsMngr?.FramingBeams?.Any(fb => fb?.HasSplits() ?? false) == true;
         }
+
+        /// <summary>
+        /// Whether a member of this curve (or a split piece of one) has the UID.
+        /// </summary>
+        public bool IsBeamPresent(string uid) => FramingBeamsMngr?.IsBeamPresent(uid) == true;
     }
 
     /// <summary>

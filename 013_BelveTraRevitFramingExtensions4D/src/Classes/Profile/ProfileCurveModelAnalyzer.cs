@@ -45,7 +45,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
         /// empty or incomplete lists.
         /// </summary>
         public static ProfileCurveModel GetProfileCurveModel(this CurveArray profile, CurveArray profileWithOpenings,
-            XYZ leftDir, XYZ bottomToTopDir, bool fixTopBottomDirections = true)
+            XYZ leftDir, XYZ bottomToTopDir, bool fixTopBottomDirections = true, bool throwException = false)
         {
 
             var curveModel = new ProfileCurveModel();
@@ -226,6 +226,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
             }
             catch
             {
+                // A caller that cannot go on with a partial model asks for the failure itself.
+                if (throwException) throw;
             }
             return curveModel;
         }

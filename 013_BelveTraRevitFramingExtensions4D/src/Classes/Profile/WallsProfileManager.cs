@@ -6,6 +6,7 @@ using System.Linq;
 using BelveTra.Utilities;
 using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
 {

@@ -25,7 +25,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                         {
                             // Any exception reading the family's hosting behaviour falls through
                             // to rejection.
-                            return fam.Symbol.Family.GetFamilyHostingBehavior() == FamilyHostingBehavior.Face;
+                            return fam.Symbol.GetFamilyHostingBehavior() == FamilyHostingBehavior.Face;
                         }
                         catch
                         {

@@ -579,7 +579,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                 }
 
                 var prompted = SelectionUtils.PromptUserToSelectInModel(uiDoc, ObjectType.Element, selectionFilter,
-                     message: FramingLocalizationUtils.GetString("globalMessageSelectFrameHost")) as HostObject;
+                     FramingLocalizationUtils.GetString("globalMessageSelectFrameHost")) as HostObject;
                 if (prompted != null)
                 {
                     return prompted;
@@ -624,7 +624,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 
                 var prompted = SelectionUtils.PromptUserToSelectInModel(uiDoc, ObjectType.Element, selectionFilter
                      ,
-                     message: message) as HostObject;
+                     message) as HostObject;
                 if (prompted != null)
                 {
                     resList.Add(prompted);
@@ -666,7 +666,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 
                 var prompted = SelectionUtils.PromptUserToSelectInModel(uiDoc, ObjectType.Element, selectionFilter
                      ,
-                     message: message) as HostObject;
+                     message) as HostObject;
                 if (prompted != null)
                 {
                     resList.Add(prompted);
@@ -797,8 +797,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                 }
 
                 ISelectionFilter hostObjectSelectionFilter = new FramedHostObjectSelectionFilter(false, excludeIds, true);
-                ISelectionFilter hostStudSelectionFilter = new FrameHostStudSelectionFilter(excludeSplittedJoinedOpeningIDsFromWallsWithNonFramedStudsOnly: excludeIds);
-                ISelectionFilter partFilter = new FramedPartSelectionFilter(excludeSplittedJoinedOpeningIDsFromWallsWithNonFramedStudsOnly: excludeIds);
+                ISelectionFilter hostStudSelectionFilter = new FrameHostStudSelectionFilter(excludeIDs: excludeIds);
+                ISelectionFilter partFilter = new FramedPartSelectionFilter(excludeIDs: excludeIds);
                 var combinedFilter = new LogicalOrSelectionFilter(new List<ISelectionFilter> { hostStudSelectionFilter, hostObjectSelectionFilter, partFilter });
 
                 var selectedElement = SelectionUtils.PromptUserToSelectInModel(uiDoc, ObjectType.Element, combinedFilter, selectionMessage);
@@ -857,7 +857,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 
             try
             {
-                ISelectionFilter selectionFilter = new FramingAssemblySelectionFilter();
+                ISelectionFilter selectionFilter = new FramingAssemblySelectionFilter(false);
                 ISelectionFilter finalSelectionFilter = selectionFilter;
 
                 if (additionalOrFilter != null)

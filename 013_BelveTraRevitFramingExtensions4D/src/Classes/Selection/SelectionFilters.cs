@@ -417,7 +417,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
             try
             {
                 // Create a selection filters object to populate the complete list of stud components.
-                var studFilter = new StudInAdditionalSelectionFilter(new StudSelectionFilter(), false, AdditionalElement.AdditionalElementType.Horizontal, true);
+                var studFilter = new StudInAdditionalSelectionFilter(new StudSelectionFilter(), false, DataClasses.AdditionalElement.AdditionalElementType.Horizontal, true);
 
                 // Gets selected stud at the end
                 List<FamilyInstance> selectedStuds = SelectionUtils.GetSelectedFamilyInsatncesOrPrompt(uiDoc, studFilter, Localization.GetString("messageSelectStudInAdditional"));

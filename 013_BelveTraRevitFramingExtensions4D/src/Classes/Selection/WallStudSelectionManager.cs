@@ -13,7 +13,6 @@ using Autodesk.Revit.UI.Selection;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using ElementId = Autodesk.Revit.DB.ElementId;
-using Mark = BelveTra.Revit.FramingExtensions4D.Classes.Mark.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
@@ -116,7 +115,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                     // framed-part filter and is wrapped directly as a framing host.
                     if (studFilter.AllowElement(element))
                     {
-                        return BelveTra.Revit.FramingExtensions4D.Classes.Revit.ExtractFrameRelatedDataFromElement
+                        return BelveTra.Revit.FramingExtensions4D.Classes.Selection.ExtractFrameRelatedDataFromElement
                             .GetFrameAndHostFromStud(element, null, false);
                     }
                     else
@@ -201,7 +200,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                 if (studInstances.Count == 1)
                 {
                     stud = studInstances[0];
-                    wallAndFrames = BelveTra.Revit.FramingExtensions4D.Classes.Revit.ExtractFrameRelatedDataFromElement.GetFrameAndHostFromStud(stud, null, getAllFramesOfStudHost);
+                    wallAndFrames = BelveTra.Revit.FramingExtensions4D.Classes.Selection.ExtractFrameRelatedDataFromElement.GetFrameAndHostFromStud(stud, null, getAllFramesOfStudHost);
 
                     // A non-short-circuit AND: both operands are evaluated, but only null-checked
                     // wallAndFrames is dereferenced when both are true.
@@ -230,7 +229,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                     // the catch then returns whatever was set so far.
                     if (studFilter.AllowElement(element))
                     {
-                        FramingHost framingHost = BelveTra.Revit.FramingExtensions4D.Classes.Revit
+                        FramingHost framingHost = BelveTra.Revit.FramingExtensions4D.Classes.Selection
                             .ExtractFrameRelatedDataFromElement.GetFramedHostObjectFromStud(element);
 
                         if (framingHost != null && allowOnlyToolsCategories)
@@ -264,10 +263,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                             {
                                 stud = element as FamilyInstance;
 
-                                return Revit.ExtractFrameRelatedDataFromElement.GetFrameAndHostFromStud(element, null, getAllFramesOfStudHost);
+                                return ExtractFrameRelatedDataFromElement.GetFrameAndHostFromStud(element, null, getAllFramesOfStudHost);
                             }
 
-                            totalFrame = BelveTra.Revit.FramingExtensions4D.Classes.Revit.ExtractFrameRelatedDataFromElement.GetFrameFromStud(element);
+                            totalFrame = BelveTra.Revit.FramingExtensions4D.Classes.Selection.ExtractFrameRelatedDataFromElement.GetFrameFromStud(element);
                         }
 
                         // The result is built only when both the host and the frame were found.
@@ -365,7 +364,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                         }
                         else
                         {
-                            var frameAndHost = BelveTra.Revit.FramingExtensions4D.Classes.Revit
+                            var frameAndHost = BelveTra.Revit.FramingExtensions4D.Classes.Selection
                                 .ExtractFrameRelatedDataFromElement
                                 .GetFrameAndHostFromStud(stud, belongsToFramePredicate);
                             
@@ -492,7 +491,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                             tmpWall = GetFramedWallFromStud(doc, stud);
 
                             TotalFrame frame =
-                                BelveTra.Revit.FramingExtensions4D.Classes.Revit.ExtractFrameRelatedDataFromElement
+                                BelveTra.Revit.FramingExtensions4D.Classes.Selection.ExtractFrameRelatedDataFromElement
                                     .GetFrameFromStud(stud);
 
                             if (tmpWall != null && frame != null)
@@ -590,7 +589,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                         if (studFilter.AllowElement(element))
                         {
                             tmpWall = GetFramedWallFromStud(doc, element);
-                            TotalFrame frame = BelveTra.Revit.FramingExtensions4D.Classes.Revit.ExtractFrameRelatedDataFromElement.GetFrameFromStud(element);
+                            TotalFrame frame = BelveTra.Revit.FramingExtensions4D.Classes.Selection.ExtractFrameRelatedDataFromElement.GetFrameFromStud(element);
                             
                             if (tmpWall != null && frame != null)
                             {

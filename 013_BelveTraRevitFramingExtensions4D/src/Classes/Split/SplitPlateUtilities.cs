@@ -706,17 +706,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split
                             }
                             else if (segmentSplits.Last().Item2.SplitReason == SplitReasons.GapInLayer)
                             {
-                                TJoinGapSplitInfo splitData = new TJoinGapSplitInfo()
+                                TJoinGapSplitInfo gapSplitData = new TJoinGapSplitInfo()
                                 {
                                     SplitReason = SplitReasons.GapInLayer,
                                     SplitsAtStart = true
                                 };
                                 if (segmentSplits.Last().Item2.HasSetting(SettingsConstants.SettingsFromTJoinInstance))
                                 {
-                                    splitData.FrameEndSplitData = segmentSplits.Last().Item2.GetSerializedSetting<FrameJoinSplitData>
+                                    gapSplitData.FrameEndSplitData = segmentSplits.Last().Item2.GetSerializedSetting<FrameJoinSplitData>
                                                                                         (SettingsConstants.SettingsFromTJoinInstance);
                                 }
-                                lastFramingBeam.SetStarGapInLayertSplitInfo(splitData);
+                                lastFramingBeam.SetStarGapInLayertSplitInfo(gapSplitData);
                             }
                             else
                             {

@@ -31,7 +31,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
                         // kept.
                         if (clickePointOnElementToExtendToRemainInTrimmedLine != null)
                         {
-                            trimExtenedLine = BelveTra.Geometry.LineUtils.ExtendLineToPoint(lineToExtend, intPoint, clickePointOnElementToExtendToRemainInTrimmedLine, ref modified);
+                            trimExtenedLine = BelveTra.Geometry.LineUtils.ExtendLineToPoint(lineToExtend, intPoint, clickePointOnElementToExtendToRemainInTrimmedLine, out modified);
                         }
                         else
                         {

@@ -123,7 +123,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
             // extendedEnd reports which end was moved to the intersection, 0 meaning the start;
             // the clicked point picks the end. A null line means no change, and the method returns
             // before touching the element.
-            Line newLine = LineUtils.ExtendLineToPoint(extendLine, intersection, clickedPoint, ref extendedEnd);
+            Line newLine = LineUtils.ExtendLineToPoint(extendLine, intersection, clickedPoint, out extendedEnd);
             if (newLine == null)
             {
                 return;
@@ -180,7 +180,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
             bool isTopBottomPlate = (ParameterUtilsAc.HasParameter(extendElement, GLOBAL_PARAMETERS.TOP_BOTTOM_PLATE)
                                      && ParameterUtilsAc.GetParameterValueAsBooleanNotNullable(extendElement, GLOBAL_PARAMETERS.TOP_BOTTOM_PLATE))
                                     || BeamCreator.GetBeamUsage(extendElement) == "Board";
-            XYZ facing = FaceUtils.GetFacingOrientation(extendElement);
+            XYZ facing = VectorUtils.GetFacingOrientation(extendElement);
 
             // Start and end branches mirror each other: start data, bottom slope and SLOPE_START*
             // parameters on one side, and end data, top slope and SLOPE_END* parameters on the
@@ -333,7 +333,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
 
         private static XYZ GetHCutPlaneNormal(Line exendToLine, XYZ linesLiesOnPlaneNormal, FamilyInstance extendTo)
         {
-            return FaceUtils.GetFacingOrientation(extendTo);
+            return VectorUtils.GetFacingOrientation(extendTo);
         }
 
         public FamilyInstance GetExtendBoundary()

@@ -278,7 +278,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
             if (intersectionWithFace != null)
             {
                 Line lineTmp = LineUtils.ExtendLineToPoint(extendLine, intersectionWithFace, clickedPoint,
-                    ref endPointExtended);
+                    out endPointExtended);
                 if (lineTmp != null)
                 {
                     if (extendElement.Pinned)

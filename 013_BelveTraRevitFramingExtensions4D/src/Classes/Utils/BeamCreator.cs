@@ -13,6 +13,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate.Common;
 using BelveTra.ElementUtils;
+using CreateElementUtils = BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
@@ -377,7 +378,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             }
         }
 
-        internal static bool IsBeamLocked(Element beam)
+        internal static bool IsBeamLocked(this Element beam)
         {
             // A beam counts as locked either through its lock parameter or because it is pinned.
             return FramingParameterUtils.GetParameterValueAsBooleanNotNullable(beam, GLOBAL_PARAMETERS.LOCK_POSITION) || beam?.Pinned == true;
@@ -557,7 +558,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             GetSlope(element, fv));
         }
 
-        internal static void SetRoofSlope(Element beam, VerticalFrameSegment segment, TotalFrame frame, ExtendEndsData extendEndsSettings,
+        internal static void SetRoofSlope(this Element beam, VerticalFrameSegment segment, TotalFrame frame, ExtendEndsData extendEndsSettings,
           bool attacesToBottom, bool attachesToTop = true, ProfileSegment externalElementConnectingOnTop = null,
             ProfileSegment externalElementConnectingOnBottom = null,
             bool setTopBottomSlopeWithMinusSign = false,
@@ -1308,7 +1309,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     // beam's start.
                     var connectsToBeamOnBottom = GetConnectsToBeamOnBottom(beam, frame, ref joinsToBottomTmp);
                     BeamEndExtendService.SetStartExtended(beam, connectsToBeamOnBottom, extendEndType, frame.CommonWallFrameInfo.FrameV.Normal);
-                    SetBottomFlange(beam, frame.GetLastConnectableElementFlange(beam.Document, joinsToBottomTmp, true));
+                    SetBottomFlange(beam, BottomProfileInsertLineCalculator.GetLastConnectableElementFlange(frame, beam.Document, joinsToBottomTmp, true));
 
                     SetStartTF(beam, connectsToBeamOnBottom);
                     SetStartOffset(beam, connectsToBeamOnBottom);
@@ -2100,7 +2101,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                 || usage == "Bridging Joist" || usage == "Purlin" || usage == "Secondary Joist";
         }
 
-        public static string GetBeamUsage(Element beam)
+        public static string GetBeamUsage(this Element beam)
         {
             return beam.GetParameterValueInstaceOrTypeAsStringNotNullable("Usage");
         }

@@ -325,7 +325,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
                 }
 
-                beam.RotateBeam(rot, frame.Get180());
+                // The frame's create settings carry Get180() as RotateFacingLeftToRight.
+                BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.CommonTypeInfoBase.RotateBeam(beam, rot, frame.GetCreateBeamData());
 
                 // Without Rotate90 the slope sign flips exactly when Rotate180 is set.
                 needToFlip = item?.Item?.JoinItemDefinition?.Rotate180 == true ? true : false;

@@ -12,6 +12,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
     public static class EnumHellper
     {
+        /// <summary>
+        /// The same text in extension form (value.GetDescription()).
+        /// </summary>
+        public static string GetDescription<T>(this T enumValue) where T : struct, Enum
+        {
+            return GetDescription((Enum)enumValue);
+        }
+
         //for instance, an Enum does not have any Subclasses, 
         //so caching its info during application run serves no purpose :
         [MethodImpl(MethodImplOptions.NoInlining)]

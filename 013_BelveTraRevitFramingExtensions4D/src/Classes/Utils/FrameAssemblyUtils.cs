@@ -50,7 +50,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// <summary>
         /// Returns null when the assembly is null or reading its members fails.
         /// </summary>
-        internal static List<HostObject> GetFrameHostFromAssemblyMembers(Autodesk.Revit.DB.AssemblyInstance frameAssembly)
+        internal static List<HostObject> GetFrameHostFromAssemblyMembers(this Autodesk.Revit.DB.AssemblyInstance frameAssembly)
         {
             try
             {

@@ -105,7 +105,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         private static ConfigurationPathConfig TryToMigrateWoodWallSettingsFromOldFolder(string oldFolder)
         {
             var appDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ApplicationData.GetToolNameFolderName(), oldFolder);
-            var p = ConfigurationPathConfig.GetSettingsFramingTools(false, "", appDataFolder);
+            var p = ConfigurationPathConfig.GetSettings(false, "", appDataFolder);
             var newPath = GetPath();
 
             if (p != null)
@@ -115,7 +115,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                 return p;
             }
 
-            return ConfigurationPathConfig.GetSettingsFramingTools(true, ConfigurationRepositoryPathUtils.GetPathToCommonToolFolderNotChanging(), newPath);
+            return ConfigurationPathConfig.GetSettings(true, ConfigurationRepositoryPathUtils.GetPathToCommonToolFolderNotChanging(), newPath);
         }
 
         private static string GetPath()

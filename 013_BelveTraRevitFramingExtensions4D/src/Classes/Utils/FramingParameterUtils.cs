@@ -298,11 +298,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                 object paramerValue = null;
                 if (bic == BuiltInParameter.INVALID)
                 {
-                    paramerValue = ParameterUtilsAc.GetParameterValue(element, parameterName, ref parameterExists);
+                    paramerValue = ParameterUtilsAc.GetParameterValue(element, parameterName, out parameterExists);
                 }
                 else
                 {
-                    paramerValue = ParameterUtilsAc.GetParameterValue(element, bic, ref parameterExists);
+                    paramerValue = ParameterUtilsAc.GetParameterValue(element, bic, out parameterExists);
 
                 }
                 if (!parameterExists)

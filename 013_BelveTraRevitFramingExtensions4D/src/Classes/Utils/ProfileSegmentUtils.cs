@@ -68,12 +68,26 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         }
 
         /// <summary>
+        /// The segment of the list, other than exceptSegment, with an end nearest to the plane,
+        /// when that end lies on the plane; otherwise null.
+        /// </summary>
+        public static T GetUnsiplitedSegmentClosestToPlaneCheckIfItTouchesThatPlane<T>(Plane plane, IEnumerable<T> segments, ProfileSegment exceptSegment) where T : ProfileSegment
+        {
+            var closest = (segments ?? new List<T>()).Where(x => x?.ProfileCurve != null && x != exceptSegment).ToList();
+            var segment = GetSegmentClosestToPlane(plane, closest, null);
+            if (segment == null) return null;
+            double distance = Math.Min(DistanceToPlane(plane, segment.ProfileCurve.GetStartPoint()), DistanceToPlane(plane, segment.ProfileCurve.GetEndPoint()));
+            return distance < 0.01 ? segment : null;
+        }
+
+        /// <summary>
         /// Moves the segment end nearer to the plane onto the plane, along the segment's line.
         /// onlyShorten (onlyLengthen) leaves the segment as it is when that would lengthen
-        /// (shorten) it.
+        /// (shorten) it. A lengthened segment is handed to onLengthened with true when its start
+        /// was moved.
         /// </summary>
-        public static void ShothenLenghenSegmentToPlane(Plane plane, ProfileSegment segment, bool onlyShorten, bool onlyLengthen,
-            ProfileSegment connectedSegment, bool rotateBySlope)
+        public static void ShothenLenghenSegmentToPlane<T>(Plane plane, T segment, bool onlyShorten, bool onlyLengthen,
+            Action<T, bool> onLengthened, bool rotateBySlope) where T : ProfileSegment
         {
             var line = segment?.ProfileCurve?.GetLine();
             if (line == null) return;
@@ -87,6 +101,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             bool lengthens = moveStart ? (onPlane - p0).DotProduct(direction) < 0 : (onPlane - p1).DotProduct(direction) > 0;
             if (onlyShorten && lengthens || onlyLengthen && !lengthens) return;
             segment.ProfileCurve.SetCurve(moveStart ? Line.CreateBound(onPlane, p1) : Line.CreateBound(p0, onPlane));
+            if (lengthens) onLengthened?.Invoke(segment, moveStart);
         }
 
         /// <summary>
@@ -118,10 +133,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return Split(plane, segment?.ProfileCurve?.GetAllBeams(doc) ?? new List<FamilyInstance>(), out remaining);
         }
 
-        public static List<FamilyInstance> GetBeamsClosestToPlaneAndRemaining(Plane plane, List<FramingBeam> framingBeams, Document doc)
+        public static List<Element> GetBeamsClosestToPlaneAndRemaining(Plane plane, List<FramingBeam> framingBeams, Document doc)
         {
             var beams = (framingBeams ?? new List<FramingBeam>()).Select(x => x?.GetBeam(doc) as FamilyInstance).Where(x => x != null).ToList();
-            return Split(plane, beams, out _);
+            return Split(plane, beams, out _).Cast<Element>().ToList();
         }
 
         private static List<FamilyInstance> Split(Plane plane, List<FamilyInstance> beams, out List<FamilyInstance> remaining)

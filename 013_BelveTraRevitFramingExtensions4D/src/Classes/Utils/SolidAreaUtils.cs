@@ -72,8 +72,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             // isFrontFaceNegate picks the face on the opposite side by searching along the negated
             // normal.
             var frontFace = isFrontFaceNegate ?
-              faces.GetPartFrontFace(frameVectors.Normal.Negate()) :
-              faces.GetPartFrontFace(frameVectors.Normal);
+              BelveTra.ElementUtils.PartUtilities.PartUtilities.GetPartFrontFace(faces, frameVectors.Normal.Negate()) :
+              BelveTra.ElementUtils.PartUtilities.PartUtilities.GetPartFrontFace(faces, frameVectors.Normal);
             return frontFace;
         }
     }

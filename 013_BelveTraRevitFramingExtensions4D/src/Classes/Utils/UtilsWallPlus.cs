@@ -18,7 +18,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// Puts an existing member on a new location curve with the given type; its record in the
         /// segment's framing beams gets the new curve too. Joins at both ends can be disallowed.
         /// </summary>
-        public static void AssignLocationCurve(this FamilyInstance beam, Curve curve, FamilySymbol fs, FramingBeamsManager framingBeamsManager, bool disallowJoins)
+        /// <summary>
+        /// For a framing element held as Element (the cripple updaters): only a family instance
+        /// has a location curve to assign; anything else is left as it is.
+        /// </summary>
+        public static void AssignLocationCurve(this Element beam, Curve curve, FamilySymbol fs = null, FramingBeamsManager framingBeamsManager = null, bool disallowJoins = false)
+        {
+            if (beam is FamilyInstance familyInstance)
+            {
+                familyInstance.AssignLocationCurve(curve, fs, framingBeamsManager, disallowJoins);
+            }
+        }
+
+        public static void AssignLocationCurve(this FamilyInstance beam, Curve curve, FamilySymbol fs = null, FramingBeamsManager framingBeamsManager = null, bool disallowJoins = false)
         {
             if (beam == null || curve == null || !(beam.Location is LocationCurve location)) return;
             if (fs != null && beam.GetTypeId() != fs.Id)
@@ -81,7 +93,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// <summary>
         /// A steel member's geometry follows its turned position only after regeneration.
         /// </summary>
-        public static void RefreshSteelElementRotate(FamilyInstance beam)
+        public static void RefreshSteelElementRotate(this FamilyInstance beam)
         {
             if (beam != null) DocumentRefreshUtils.RegenerateDocument(beam.Document);
         }

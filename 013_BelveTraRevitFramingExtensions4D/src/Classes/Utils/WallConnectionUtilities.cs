@@ -196,7 +196,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 		}
 
 		
-		public static List<WallAndInteger> GetTTypeConnectionsFromWall(this Document doc, Wall wall, double verticalStudB)
+		public static double GetWallBaseOffset(this Wall wall)
+		{
+			return wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0;
+		}
+
+		public static double GetWallHeight(this Wall wall)
+		{
+			return wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
+		}
+
+		public static List<WallAndInteger> GetTTypeConnectionsFromWall(this Document doc, Wall wall, double verticalStudB = 0)
 		{
 			List<WallAndInteger> list = new List<WallAndInteger>();
 			try
@@ -372,7 +382,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     {
                         // endOffset is passed by ref and refilled for each wall before it is
                         // stored in the member.
-                        Curve lc = HostObjectProfileUtilities.GetCoreLayerCurve(item._wall0, ref endOffset);
+                        Curve lc = HostObjectProfileUtilities.GetCoreLayerCurve(item._wall0, out endOffset);
                         TJoinCrossMember tJoinCrossMember = new TJoinCrossMember(endOffset, lc, item);
                         tJoinCrossMembers.Add(tJoinCrossMember);
                     }

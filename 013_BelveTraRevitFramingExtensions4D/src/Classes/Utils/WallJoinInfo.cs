@@ -11,6 +11,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils.WallJoinAnalysis;
 using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VJoin;
 using BelveTra.CompoundStructureExtensions.Classes;
+using BelveTra.CompoundStructureExtensions.Utilities;
 using System;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
@@ -365,7 +366,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     double wall1Width = wall1Profile.Width;
                     if (WallJoinTypeUtils.IsLJoin(_wall0JoinType))
                     {
-                        if (!_wall0.IsCurtainWall())
+                        if (!HostObjectUtilities.IsCurtainWall(_wall0))
                         {
                             try
                             {
@@ -400,7 +401,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     }
                     else if (WallJoinTypeUtils.IsFJoin(_wall0JoinType))
                     {
-                        if (!_wall0.IsCurtainWall())
+                        if (!HostObjectUtilities.IsCurtainWall(_wall0))
                         {
                             bool mustbeToTheWallCenter = true;
                             // czy CW ma lenghtenAnalytical Lines i czy to wall0 wybieramy
@@ -485,13 +486,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                 if (is90DegreeConnection)
                 {
 
-                    var corePlane = this._wall1.GetCoreLayerCurve();
+                    var corePlane = this._wall1.GetCoreLayerCurve(out double corePlaneLayerWidth);
                     if (WallJoinTypeUtils.IsLJoin(_wall0JoinType))
                     {
-                        if (!_wall0.IsCurtainWall())
+                        if (!HostObjectUtilities.IsCurtainWall(_wall0))
                         {
                             XYZ p2 = lc0Core.GetEndPoint(_wall0End);
-                            double corePlaneWidth = corePlane.Width;
+                            double corePlaneWidth = corePlaneLayerWidth;
                             XYZ p = CoreToCore + lc0CoreVecBack * corePlaneWidth / 2d;
                             XYZ loa = VectorUtils.Get2DVector(p, p2);
                             // The projection is used when wall0's real end is behind the face of

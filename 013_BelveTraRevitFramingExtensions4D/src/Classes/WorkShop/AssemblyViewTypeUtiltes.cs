@@ -4,7 +4,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
     /// Groups of workshop view kinds: schedules, and the detail sections Revit creates for an
     /// assembly (section A, section B, horizontal plan detail), each with its reversed variant.
     /// </summary>
-    public static class AssemblyViewTypeUtiltes
+    public static partial class AssemblyViewTypeUtiltes
     {
         public static bool IsSchedule(RevitAssemblyViewType viewType)
         {
@@ -13,17 +13,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                 || viewType == RevitAssemblyViewType.SchedulePartList;
         }
 
-        public static bool IsDetailSectionA(RevitAssemblyViewType viewType)
+        public static bool IsDetailSectionA(this RevitAssemblyViewType viewType)
         {
             return viewType == RevitAssemblyViewType.DetailSectionA || viewType == RevitAssemblyViewType.DetailSectionABack;
         }
 
-        public static bool IsDetailSectionB(RevitAssemblyViewType viewType)
+        public static bool IsDetailSectionB(this RevitAssemblyViewType viewType)
         {
             return viewType == RevitAssemblyViewType.DetailSectionB || viewType == RevitAssemblyViewType.DetailSectionBRight;
         }
 
-        public static bool IsPlanDetail(RevitAssemblyViewType viewType)
+        public static bool IsPlanDetail(this RevitAssemblyViewType viewType)
         {
             return viewType == RevitAssemblyViewType.PlanDetail || viewType == RevitAssemblyViewType.PlanDetailUp;
         }
@@ -33,5 +33,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         {
             return IsDetailSectionA(viewType) || IsDetailSectionB(viewType) || IsPlanDetail(viewType);
         }
+
     }
 }

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.CustomViews;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
@@ -15,6 +16,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         AssemblyViewViewNumberId ViewNumber { get; }
         ViewTemplateConfigItem ViewTemplate { get; }
         TaggingConfigItem TaggingTemplate { get; }
+        bool IsCreateViewOrCreateFreeView(WorkshopViewType workshopViewType);
         bool SetViewName(View view, string name, string viewNamePrefix = "", bool tryToSetOtherNameIfFailedToSetPassedOne = false, bool addErrorsToLog = true);
     }
 }

@@ -1,7 +1,6 @@
 using Ac.Mui;
 using BelveTra.CommonControls.UI.ItemsSelection;
 using BelveTra.ElementUtils;
-using BelveTra.Revit.FramingExtensions4D.BIM.Tagging.TagTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.CustomViews;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
@@ -444,7 +443,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         }
 
 
-        public bool IsCreateViewOrCreateFreeView()
+        public virtual bool IsCreateViewOrCreateFreeView()
         {
 
             return CreateFreeView;
@@ -455,7 +454,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         /// Only free section views depend on the CreateFreeView flag; every other workshop view
         /// type is always created.
         /// </summary>
-        public bool IsCreateViewOrCreateFreeView(WorkshopViewType workshopViewType)
+        public virtual bool IsCreateViewOrCreateFreeView(WorkshopViewType workshopViewType)
         {
             if(workshopViewType== 
                 WorkshopViewType.FreeSectionView)
@@ -464,7 +463,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
             }
            return true;
          }
-        public void SetViewByConfig(Autodesk.Revit.DB.View view, SmartViewConfig config, AssemblyData assemblyData, SmartViewConfigItem viewConfigItem, bool isUpdate = false, bool allowRotateOfNotrevitViews = true, string viewNamePrefix = "", bool setViewName = true)
+        public void SetViewByConfig(Autodesk.Revit.DB.View view, SmartViewConfig config, AssemblyData assemblyData, SmartViewConfigItem viewConfigItem, bool isUpdate = false, bool allowRotateOfNotrevitViews = true, string viewNamePrefix = "", bool setViewName = true, bool isMakeshiftAssembly = true)
         {
             // Any exception ends the method silently. Steps already done stay applied and later
             // steps are skipped.
@@ -486,7 +485,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
 
                 SetViewDetail(view,ViewDetailLevel.Fine);
 
-                FillSmartViewTypeParameter(view,true);
+                FillSmartViewTypeParameter(view, isMakeshiftAssembly);
 
                 // The template list is taken from _doc, so SetDoc must have been called first.
                 List<ElementAndIdAndName> viewTemplates = SmartViewConfig.InitAllViewTemplatesInner(_doc);

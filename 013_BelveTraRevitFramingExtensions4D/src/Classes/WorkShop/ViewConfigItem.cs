@@ -47,10 +47,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
           if (string.Equals (view.GetViewName (), viewNamePrefix + name) == false)
           {
             if (addErrorsToLog)
-              AssemblyErrorLoger.Log (_ReportItemType: ReportItemType.SettingAssemblyViewNameFailed
-                                    ,_Element: view
-                                    ,_Description:
-                                      string.Format (Resources.ML.SmartAssembliesML.GetString (SmartAssemblies.warnSettingAssemblyViewNameFailed)
+              AssemblyErrorLoger.Log (ReportItemType.SettingAssemblyViewNameFailed
+                                    ,view
+                                    ,
+                                      string.Format (Resources.ML.SmartAssembliesML.GetString (Resources.ML.SmartAssemblies.warnSettingAssemblyViewNameFailed)
                                                     ,viewNamePrefix + name
                                                     )
                                     );

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
-using BelveTra.Revit.FramingExtensions4D.Classes.Support;
 using BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport;
 using BelveTra.Revit.FramingExtensions4D.Resources.ML;
 
@@ -163,7 +162,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         /// the view type; the UID match does not. Returns null when nothing fits or on any
         /// exception. It logs only if a name was saved.
         /// </summary>
-        public View GetViewTemplate(Document doc, View v, IViewConfigItem itemConfig = null, List<ElementAndIdAndName> allViewTemplates = null)
+        public View GetViewTemplate(Document doc, View v = null, IViewConfigItem itemConfig = null, List<ElementAndIdAndName> allViewTemplates = null)
         {
             try
             {
@@ -243,11 +242,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                     {
                         // Sheets and schedules are never logged as missing a template.
                         if (!(v is ViewSheet) && !(v is ViewSchedule))
-                            AssemblyErrorLoger.Log(ReportItemType.ViewTemplateNotFoundInCurrentProject, v, String.Format(SmartAssembliesML.GetString(SmartAssemblies.warnViewTemplateNotFoundInCurrentProject), this.ViewTemplateName));
+                            AssemblyErrorLoger.Log(ReportItemType.ViewTemplateNotFoundInCurrentProject, v, String.Format(SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnViewTemplateNotFoundInCurrentProject), this.ViewTemplateName));
                     }
                     else if(itemConfig != null)
                     {
-                        AssemblyErrorLoger.Log(ReportItemType.ViewTemplateNotFoundInCurrentProject, itemConfig, String.Format(SmartAssembliesML.GetString(SmartAssemblies.warnViewTemplateNotFoundInCurrentProject), this.ViewTemplateName));
+                        AssemblyErrorLoger.Log(ReportItemType.ViewTemplateNotFoundInCurrentProject, itemConfig, String.Format(SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnViewTemplateNotFoundInCurrentProject), this.ViewTemplateName));
                     }
                 }
             }
@@ -310,7 +309,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                         else
                         {
                             if (!(view is ViewSheet) && !(view is ViewSchedule))
-                                AssemblyErrorLoger.Log(ReportItemType.ViewTemplateIsInvalidForView, view, String.Format(SmartAssembliesML.GetString(SmartAssemblies.warnViewTemplateIsInvalidForView), this.ViewTemplateName));
+                                AssemblyErrorLoger.Log(ReportItemType.ViewTemplateIsInvalidForView, view, String.Format(SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnViewTemplateIsInvalidForView), this.ViewTemplateName));
                         }
                     }
                 }

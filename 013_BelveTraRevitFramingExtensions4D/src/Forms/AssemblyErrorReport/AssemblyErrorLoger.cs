@@ -1,8 +1,5 @@
 using BelveTra.ElementUtils;
-using BelveTra.Repository.Utilities;
-using BelveTra.Revit.Extentions.GravityPoint;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
-using BelveTra.Revit.FramingExtensions4D.Forms.FrmOutputLog.Views;
 using BelveTra.Revit.FramingExtensions4D.Resources.ML;
 using BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.DB;
@@ -18,7 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport
   /// Assembly and MainElement as they are at that moment, so call InitCurrent before logging for a
   /// new assembly.
   /// </summary>
-  public static class AssemblyErrorLoger
+  public static partial class AssemblyErrorLoger
   {
     /// <summary>
     /// Init and PrepareForReport replace this list instead of clearing it, so a reference held from
@@ -62,58 +59,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport
     {
       SDCName = sdcName;
       SDCNames.Add(sdcName);
-    }
-
-    public static void ShowReportIfHasAnyItems()
-    {
-      // A batch holding only AssemblyCreated entries counts as nothing to report, so no window
-      // opens.
-      if (LogItems.Count > 0 && !LogItems.All(x => x.TypeOfLogItem == ReportItemType.AssemblyCreated))
-      {
-        PrepareForReport();
-
-
-        AssemblyReport report = new AssemblyReport("");
-        report.Title = Ac.Mui.Localization.GetString("captionAssemblyCreateUpdateReport", "Assembly Create/Update Report");
-        report.groupboxInfo.Visibility = System.Windows.Visibility.Collapsed;
-        if (Icon != null)
-          report.Icon = Icon;
-
-        BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(report, "ReportWindowSettings.xml");
-        BelveTra.Common.UI.RevitOwnerWindowHandler.SetOwner(report);
-        report.ShowDialog();
-      }
-    }
-
-    public static void ShowReport()
-    {
-      PrepareForReport();
-
-      AssemblyReport report = new AssemblyReport("");
-      report.Title = Ac.Mui.Localization.GetString("captionAssemblyCreateUpdateReport", "Assembly Create/Update Report");
-      if (Icon != null)
-        report.Icon = Icon;
-
-      BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(report, "ReportWindowSettings.xml");
-      BelveTra.Common.UI.RevitOwnerWindowHandler.SetOwner(report);
-      // In these configurations the window is also bound to a second settings file, after the
-      // shared one.
-      if (ConfigAppDomain.IsWoodFramingCltOrSmartDocumentation())
-        BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(report, "AssemblyErrorLoger.xml");
-      report.ShowDialog();
-    }
-    public static void ShowReportFraming()
-    {
-      PrepareForReport();
-
-      AssemblyReport report = new AssemblyReport("");
-      report.Title = Ac.Mui.Localization.GetString("captionAssemblyCreateUpdateReport", "Assembly Create/Update Report");
-      BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(report, "ReportWindowSettings.xml");
-      // Replaces the ViewName order set by PrepareForReport with ordering by Message.
-      LogItems = LogItems.OrderBy(x => x.Message).ToList();
-      BelveTra.Common.UI.RevitOwnerWindowHandler.SetOwner(report);
-      // Show rather than ShowDialog, so this call returns while the window stays open.
-      report.Show();
     }
 
     /// <summary>
@@ -208,13 +153,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport
         switch (typeOfLogItem)
         {
           case ReportItemType.NoAssemblyRotationTransformSet:
-            return SmartAssembliesML.GetString(SmartAssemblies.warnNoAssemblyRotationTransformSet);
+            return SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnNoAssemblyRotationTransformSet);
           case ReportItemType.AssemblyTypeNameWasNotUnque:
             break;
           case ReportItemType.AssemblyNameAlreadyExisted:
             break;
           case ReportItemType.AssemblyViewCreationNotAllowed:
-            return SmartAssembliesML.GetString(SmartAssemblies.warnAssemblyViewCreationNotAllowed);
+            return SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnAssemblyViewCreationNotAllowed);
           case ReportItemType.SettingAssemblyViewNameFailed:
             break;
           case ReportItemType.ViewTemplateIsInvalidForView:
@@ -233,9 +178,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport
             // This text is fixed English, not looked up through SmartAssembliesML.
             return "Calculate assembly weight warnings.";
           case ReportItemType.MainElementHasNoMaterial:
-            return SmartAssembliesML.GetString(SmartAssemblies.warnMainElementHasNoMaterial);
+            return SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnMainElementHasNoMaterial);
           case ReportItemType.MainElementMaterialDoesNotMatchAnyFaceMaterial:
-            return SmartAssembliesML.GetString(SmartAssemblies.warnMainElementMaterialDoesNotMatchAnyFaceMaterial);
+            return SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnMainElementMaterialDoesNotMatchAnyFaceMaterial);
           case ReportItemType.DimensonTypeNotFoundnCurrentProject:
             break;
           case ReportItemType.TextNoteTypeNotFoundInCurrentProject:
@@ -252,25 +197,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport
 
 
 
-    /// <summary>
-    /// Builds a one-assembly table and logs the localized prefix, then cells 0 and 3 of its first
-    /// row joined by a space. An empty table throws, and nothing is logged.
-    /// </summary>
-    public static void Log(ReportItemType reportItemType, Tuple<Autodesk.Revit.DB.AssemblyInstance, List<Tuple<Autodesk.Revit.DB.ElementId, Autodesk.Revit.DB.Element, GravityPointManager.GravityPointMissinCommponent, GravityPointManager.GravityPointErroLogItemTextData>>> materialsWarningsForWeight)
-    {
-      try
-      {
-        var dt = GravityPointManager.CreateDataTableAssmblies(new List<Tuple<Autodesk.Revit.DB.AssemblyInstance, List<Tuple<Autodesk.Revit.DB.ElementId, Autodesk.Revit.DB.Element, GravityPointManager.GravityPointMissinCommponent, GravityPointManager.GravityPointErroLogItemTextData>>>>() { materialsWarningsForWeight }, "Warning Message");
-        var str = SmartAssembliesML.GetString(SmartAssemblies.warnCalculateAssemblyWeightFailed);
-        var txt = str + dt.Rows[0][0].ToString() + " " + dt.Rows[0][3].ToString();
-
-
-        LogItems.Add(new AssemblyErrorLogItem(Assembly, MainElement, txt, reportItemType));
-      }
-      catch
-      {
-      }
-    }
   }
 
   /// <summary>

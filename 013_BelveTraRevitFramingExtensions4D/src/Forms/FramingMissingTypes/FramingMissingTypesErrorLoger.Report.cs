@@ -5,6 +5,7 @@ using BelveTra.Common.UI;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes.FixTypes;
 using System.ComponentModel;

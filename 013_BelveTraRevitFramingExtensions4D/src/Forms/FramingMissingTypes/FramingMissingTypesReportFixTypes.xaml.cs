@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Autodesk.Revit.DB;
 using Ac.Mui;
-using CommonControls.MessageBoxX;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes

@@ -323,7 +323,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.RP
         /// is null or the name is absent. Once a parameter is found, its own conversion decides the
         /// result.
         /// </summary>
-        public static bool UpdateBoolean(this ObservableCollectionEx<RuleParameterExtended> parameters, string name, bool defaulValue)
+        public static bool UpdateBoolean(this ObservableCollectionEx<RuleParameterExtended> parameters, string name, bool defaulValue = false)
         {
             var param = parameters?.FindParameter(name);
             if (param != null)

@@ -64,6 +64,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies
             ApplicationData.SerializeXmlWithPath(this, Path.Combine(folder, ConfigFileName));
         }
 
+        /// <summary>
+        /// Moves the settings to the folder pathsConfigLocation: Save writes them there from now on.
+        /// </summary>
+        public void SetExternalConfigurationPath(string pathsConfigLocation)
+        {
+            _pathsConfigLocation = pathsConfigLocation;
+        }
+
         public void SetAllPathToFalse()
         {
             Personal = Shared = Shared1 = Shared2 = Shared3 = Shared4 = Shared5 = Shared6 = false;

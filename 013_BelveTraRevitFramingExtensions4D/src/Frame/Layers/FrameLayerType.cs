@@ -17,6 +17,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Frame.Layers
         WoodLog,
         Batting,
         OtherMaterial,
-        NotSet
+        NotSet,
+        Standart
     }
 }

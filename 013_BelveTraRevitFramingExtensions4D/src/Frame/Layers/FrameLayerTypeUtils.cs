@@ -47,7 +47,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Frame.Layers
     /// Secondary frame and paneling also count as framing via the default branch; sheathing does
     /// not.
     /// </summary>
-    internal static bool IsFraming(FrameLayerType flt)
+    internal static bool IsFraming(this FrameLayerType flt)
     {
 
       switch (flt)

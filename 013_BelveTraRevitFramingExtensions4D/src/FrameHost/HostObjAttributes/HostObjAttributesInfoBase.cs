@@ -18,7 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FrameHost.HostObjAttributes
             // Thickness is formatted in the document's display length units, so the text follows
             // the project units at the time of capture.
             _totalThickness = MyUnit.ConvertFromApiToVisibleStringValue(frameHostType.GetThickness(),
-                frameHostType.Document , vt: SpecTypeId.Length);
+                frameHostType.Document, SpecTypeId.Length);
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes
     /// </summary>
     public static class TJoinTypeUtils
     {
-        public static bool IsCustomJoin(TJoinType type) => type == TJoinType._CustomJoin;
+        public static bool IsCustomJoin(this TJoinType type) => type == TJoinType._CustomJoin;
 
         public static int GetPriority(TJoinType type) => IsCustomJoin(type) ? 0 : 1;
 

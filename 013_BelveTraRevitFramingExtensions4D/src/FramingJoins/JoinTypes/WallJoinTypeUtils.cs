@@ -23,6 +23,14 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes
         public static WallJoinType GetOppositeFSplittedJoin(this WallJoinType t) =>
             t == WallJoinType.FS ? WallJoinType.FE : t == WallJoinType.FE ? WallJoinType.FS : t;
 
+        /// <summary>
+        /// The same join once the wall is mirrored: the start and end forms of a free end swap.
+        /// </summary>
+        public static bool IsMirroredEqual(this WallJoinType t, WallJoinType other) =>
+            t == other || GetOppositeFSplittedJoin(t) == other ||
+            (t == WallJoinType.FWS && other == WallJoinType.FWE) || (t == WallJoinType.FWE && other == WallJoinType.FWS) ||
+            (t == WallJoinType.FFS && other == WallJoinType.FFE) || (t == WallJoinType.FFE && other == WallJoinType.FFS);
+
         public static bool IsFreeLJoin(this WallJoinType t) => t == WallJoinType.FLE || t == WallJoinType.FLI;
 
         public static bool IsFVJoin(this WallJoinType t) => t == WallJoinType.VFE || t == WallJoinType.VFI;

@@ -866,7 +866,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 		}
 
 		public static void RotateBeamRevit(
-				TotalFrame.CreateBeamSettings settings, FamilyInstance fi, XYZ direction, bool rotate180, FramingBeam fb = null)
+				TotalFrame.CreateBeamSettings settings, FamilyInstance fi, XYZ direction, bool rotate180 = false, FramingBeam fb = null)
 		{
 			XYZ dir = direction;
 

@@ -28,6 +28,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
         }
 
         /// <summary>
+        /// Outer listener (the settings window) told of every rule row change after the type rows
+        /// have been handled, like the PropertyChangedHandler of the other settings view models.
+        /// </summary>
+        public System.ComponentModel.PropertyChangedEventHandler PropertyChangedHandler;
+
+        /// <summary>
         /// Adds a bool row for Rotate180 of the given layer; the row name ends in the index so each
         /// layer keeps its own flag.
         /// </summary>

@@ -118,7 +118,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 {
                     dlg.Init(ConfData, docInfo,
                     doc,
-                     DefaultConfig.GLOBAL_SETTINGS.GlobalBeamsCache,
+                     GLOBAL_SETTINGS.GlobalBeamsCache,
                     configName,
                     materialType);
                 }

@@ -215,7 +215,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                     if (OpeningToOpeningJoinType == OpeningOpeningJoinType.Invalid)
                     {
                         List<FrameInfoOpeningConfig> configs = CobnfigurationFromToItem.GetAllDimensioningConfigsFull(
-                            ConfData, StructuralMaterialType.Wood, new BeamTypesCahce());
+                            ConfData, StructuralMaterialType.Wood, new BeamTypesCahce(), null); // only GUID and name are read here: no stud block needed
 
                         configs.Where(x => x.OpeningType == OpeniningType).ToList().ForEach(x => validConfigs.Add(new GuidAndName(x.GUID, x.ConfigurationName)));
 

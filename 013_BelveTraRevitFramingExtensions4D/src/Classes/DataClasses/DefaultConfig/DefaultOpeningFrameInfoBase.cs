@@ -485,7 +485,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
         /// Never null by default; the update methods write into this instance rather than replacing
         /// it.
         /// </summary>
-        public OpeningOffsets OffsetInfo { get; set; } = new OpeningOffsets();
+        public OffsetInfo OffsetInfo { get; set; } = new OffsetInfo();
 
 
         /// <summary>

@@ -1,3 +1,4 @@
+using BelveTra.Repository.Configuration;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.LayeredConfigs;
@@ -17,7 +18,7 @@ using System.IO;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 {
     [XmlInclude(typeof(DefaultFrameInfo))]
-    public class FrameConfigurationInfo : DefaultFrameInfo, IXmlConfigurationBase
+    public class FrameConfigurationInfo : DefaultFrameInfo, IXmlConfigurationBase, IXmlConfigurationWithPersistance<FrameConfigurationInfo>
     {
         private bool _isPedefinedConfig = false;
         private string _configurationFileName = "XXX.xml";
@@ -180,6 +181,22 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
             }
             catch { }
             return null;
+        }
+
+        public List<NoggingInfo> GetStandardNoggingsInfos() => GetNoggingInfos(NoggingsConfiguration);
+
+        public List<NoggingInfo> GetVerticalNoggingsInfos() => GetNoggingInfos(VerticalNoggingsConfiguration);
+
+        public List<NoggingInfo> GetVerticalFreeNoggingsInfos() => GetNoggingInfos(VerticalFreeNoggingsConfiguration);
+
+        public List<NoggingInfo> GetCutOpeningNoggingsInfos() => GetNoggingInfos(CutOpeningsConfiguration);
+
+        /// <summary>
+        /// The settings of each row of the configuration; empty when it has no rows.
+        /// </summary>
+        private static List<NoggingInfo> GetNoggingInfos(NoggingsConfiguration configuration)
+        {
+            return configuration?.Noggings?.Where(x => x?.Settings != null).Select(x => x.Settings).ToList() ?? new List<NoggingInfo>();
         }
 
         /// <summary>

@@ -12,5 +12,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
         string DisplayName { get; set; }
 
         StudType StudsType { get; set; }
+
+        /// <summary>
+        /// Prefix of the names of the tab's rule parameters.
+        /// </summary>
+        string GroupName { get; set; }
     }
 }

@@ -28,7 +28,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
             set => SetProperty(ref _isVisible, value);
         }
 
-        public NameIRuleParameterProviderExtended(string name, ObservableCollectionEx<IRuleParameterExtendedProvider> ruleParamProvider, string tag, Visibility visibility = Visibility.Visible)
+        public NameIRuleParameterProviderExtended(string name, ObservableCollectionEx<IRuleParameterExtendedProvider> ruleParamProvider, string tag = "", Visibility visibility = Visibility.Visible)
         {
             Name = name;
             RuleParamProvider = ruleParamProvider;

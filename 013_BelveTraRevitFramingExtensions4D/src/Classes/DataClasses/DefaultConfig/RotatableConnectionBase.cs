@@ -37,7 +37,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
         public double BlockLength { get; set; }
         public double BlockMaxSpacing { get; set; }
-        public double BlockBottomOffset { get; set; }
+        /// <summary>
+        /// The "block bottom offset" switch of the join's blocking (a checkbox in the join view
+        /// model, preset on for an L join without a blocking offset).
+        /// </summary>
+        public bool BlockBottomOffset { get; set; }
 
         public bool LinkToWall { get; set; }
         public bool BuildInPlace { get; set; }

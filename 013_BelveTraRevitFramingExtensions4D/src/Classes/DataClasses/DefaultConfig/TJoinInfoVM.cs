@@ -97,7 +97,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
             string tmp = null;
             // A value of zero is reported as an error, so zero is rejected along with anything the
             // validator flags.
-            double prm1 = RulePameterextendedValidator.ValidateDouble(rp, dma, out tmp);
+            double prm1 = Validator.ValidateDouble(dma, rp, out tmp);
             if (prm1 == 0)
             {
                 tmp = Localization.GetString("messageEnterPossitiveNumericValue");

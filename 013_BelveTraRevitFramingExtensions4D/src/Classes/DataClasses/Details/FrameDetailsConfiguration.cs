@@ -14,7 +14,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
     /// Configuration of the details placed on a wall frame, stored as one XML file per
     /// configuration in the frame details folder.
     /// </summary>
-    public class FrameDetailsConfiguration : IXmlConfigurationBase
+    public class FrameDetailsConfiguration : IXmlConfigurationBase, IXmlConfigurationWithPersistance<FrameDetailsConfiguration>
     {
         public string GUID { get; set; } = Guid.NewGuid().ToString();
         public string ConfigurationName { get; set; } = "";

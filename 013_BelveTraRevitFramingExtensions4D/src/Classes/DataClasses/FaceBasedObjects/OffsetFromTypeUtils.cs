@@ -64,7 +64,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.FaceBasedObject
         /// Localized caption. On a DetailsOnStud, left and right read as the stud's left and right
         /// sides.
         /// </summary>
-        public static string GetCaption(OffsetFromType offsetFrom, StudType studType)
+        public static string GetCaption(this OffsetFromType offsetFrom, StudType studType)
         {
             switch (offsetFrom)
             {

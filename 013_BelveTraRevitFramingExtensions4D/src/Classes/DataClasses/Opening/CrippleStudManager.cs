@@ -30,6 +30,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 
         public int StudCount { get; set; } = 1;
         public double StartOffset { get; set; }
+
+        /// <summary>
+        /// Length of the zone the cripples are spread over, along the opening.
+        /// </summary>
+        public double Length { get; set; }
         public double TopCrippleStudSpacing { get; set; } = 2.0;
         public double BottomCrippleStudSpacing { get; set; } = 2.0;
         public bool DistributeBySpacing { get; set; } = true;

@@ -441,7 +441,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             {
                 if (_openingSettings == null)
                 {
-                    var defaultFrameInfo = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config.DefaultConfigurationName.GetCurrentConfig();
+                    var defaultFrameInfo = BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.DefaultConfigurationName.GetCurrentConfig();
                     var element = OpeningInfo.GetOpening(_doc);
                     double width = FrameOpeningUtils.GetWidth(element);
                     _openingSettings = defaultFrameInfo.GetDefaultOpeningFramingSettings(null, new BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.FrameConfigurationData("", "",
@@ -714,8 +714,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// create-openings phase, element-based openings only refresh the geometry of their
         /// managers. Members of a join are refreshed with their own profiles.
         /// </summary>
-        public void UpdateInfo(Document doc, TotalFrame frame, HostObjectProfileInLayer wallsProfile, BelveTra.Geometry.DataClasses.ProfileCurveModel profileOfOpening, bool createOpeningsPhase = false)
+        public void UpdateInfo(Document doc, TotalFrame frame, HostObjectProfileInLayer wallsProfile, BelveTra.Geometry.DataClasses.ProfileCurveModel profileOfOpening = null, bool createOpeningsPhase = false)
         {
+            // Without a profile given, the opening's stored profile is used.
+            profileOfOpening = profileOfOpening ?? OpeningInfo.ProfileOfOpening;
             try
             {
                 UpdateIsShaftLikeOpening(OpeningInfo.GetOpening(doc), OpeningInfo.IsOpeningFromProfile, frame.CommonWallFrameInfo.FrameHostSlope);

@@ -191,6 +191,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             return loop.Any(x => x.Distance(point) < Tolerance) || !CurveArrayUtils.IsPointInsideLoop(point, loop);
         }
 
+        public bool IsDoor => CategoryOfOpening == BuiltInCategory.OST_Doors;
+
         public Element GetOpening(Document doc)
         {
             return IsOpeningFromProfile || doc == null || string.IsNullOrEmpty(OpeningUID) ? null : doc.GetElement(OpeningUID);
@@ -339,7 +341,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// Left side moved outwards by the left offset (when asked), and lengthened at its ends by
         /// the bottom and top offsets (when asked).
         /// </summary>
-        public Line GetLeftCurveWithOpeningOffset(FrameVectorBase fv, FrameOpening fOpening, bool includeSideOffset, bool includeTopBottomOffsets)
+        public Line GetLeftCurveWithOpeningOffset(FrameVectorBase fv, FrameOpening fOpening = null, bool includeSideOffset = true, bool includeTopBottomOffsets = false)
         {
             var line = GetLeftLine(fv);
             if (includeTopBottomOffsets)
@@ -349,7 +351,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             return includeSideOffset ? (Line)line.CreateTransformed(Transform.CreateTranslation(fv.LeftToRight.Negate() * OffsetInfo.LeftOffset)) : line;
         }
 
-        public Line GetRightCurveWithOpeningOffset(FrameVectorBase fv, FrameOpening fOpening, bool includeSideOffset, bool includeTopBottomOffsets)
+        public Line GetRightCurveWithOpeningOffset(FrameVectorBase fv, FrameOpening fOpening = null, bool includeSideOffset = true, bool includeTopBottomOffsets = false)
         {
             var line = GetRightLine(fv);
             if (includeTopBottomOffsets)

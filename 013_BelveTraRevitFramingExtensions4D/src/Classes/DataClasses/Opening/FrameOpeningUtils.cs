@@ -210,7 +210,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                 if (WallSweepUtils.RemoveSweepsAndReveals((HostObject)frameHostParentFloorWall))
                     DocumentRefreshUtils.RegenerateDocument(frameHost.Document);
 
-                Face faceF = frameHost.GetFaceForOpeningAnalysis(isExterior: frame.CommonWallFrameInfo.ToolsSettings.FrameLayersByCurrentLayerProfile, analysisPlane: hostProfile.ProfilePlane.FramePlane);
+                Face faceF = frameHost.GetFaceForOpeningAnalysis(frame.CommonWallFrameInfo.ToolsSettings.FrameLayersByCurrentLayerProfile, hostProfile.ProfilePlane.FramePlane);
 
                 // HasSweepsOrReveals is read from the parent host after the removal, inside the
                 // same transaction.
@@ -399,7 +399,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                     var cp = frameOpening.OpeningInfo.GetCenterPoint(frameHost.Fv, offsetRatio: 0.4d);
                     Line perp = LineUtils.NewLineUnbound(cp, frameHost.Fv.Normal.Negate());
 
-                    var ints = Geometry.IntersectionUtils.FindIntersectionsWithFaces(perp, frameHost.ParentHost);
+                    var ints = Geometry.IntersectionUtils.FindIntersectionsWithFaces(perp, frameHost.ParentHost, (Transform)null);
 
                     if (ints.Count > 0)
                     {
@@ -459,7 +459,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             if (frameHost.DirectFrameHost is HostObject || useParentHost)
             {
                 var inserts = frameHost.ParentHost.GetInserts();
-                if (GLOBAL_STATE.FRAME_HOST_TYPE != FRAME_HOST_TYPES.TOP_PLATE)
+                if (GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.TopPlate)
                 {
                     var foundSystemOps = SystemOpeningUtilities.GetHostedSystemOpenings(frameHost.ParentHost, element => element.GetHostElement());
                     inserts.AddRange(foundSystemOps);
@@ -612,7 +612,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                         SimpleProfileModel curveloop = openingProfileAnalyzer.FindLoopContainingPoint(locationPointOfOpening);
                         if (curveloop != null)
                         {
-                            CurveArray outerLoop = curveloop.Profile;
+                            var outerLoop = curveloop.Profile;
                             pcm = ProfileCurveModelAnalyzer.GetProfileCurveModel(outerLoop.GetCurveArray(),
                                 null, frameStartToEndDirection, frameBottomToTopDirection, true);
                             pcm.Tag = curveloop.Tag;
@@ -622,7 +622,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                             curveloop = openingProfileAnalyzer.FindLoopContainingPoint(locationPointOfOpening + frameBottomToTopDirection * 0.0001);
                             if (curveloop != null)
                             {
-                                CurveArray outerLoop = curveloop.Profile;
+                                var outerLoop = curveloop.Profile;
                                 pcm = ProfileCurveModelAnalyzer.GetProfileCurveModel(outerLoop.GetCurveArray(),
                                     null, frameStartToEndDirection, frameBottomToTopDirection, true);
                                 pcm.Tag = curveloop.Tag;
@@ -632,7 +632,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                                 curveloop = openingProfileAnalyzer.FindLoopBoxedContainingPoint(locationPointOfOpening);
                                 if (curveloop != null)
                                 {
-                                    CurveArray outerLoop = curveloop.Profile;
+                                    var outerLoop = curveloop.Profile;
                                     pcm = ProfileCurveModelAnalyzer.GetProfileCurveModel(outerLoop.GetCurveArray(),
                                         null, frameStartToEndDirection, frameBottomToTopDirection, true);
                                     pcm.Tag = curveloop.Tag;
@@ -707,7 +707,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             SimpleProfileModel curveloop2 = openingProfileAnalyzer.FindLoopBoxedContainingPoint(testPoint);
             if (curveloop2 != null)
             {
-                CurveArray outerLoop2 = curveloop2.Profile;
+                var outerLoop2 = curveloop2.Profile;
 
                 pcm = ProfileCurveModelAnalyzer.GetProfileCurveModel(outerLoop2.GetCurveArray(),
                     null, frameStartToEndDirection, frameBottomToTopDirection, true);
@@ -767,8 +767,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                     lcP += fv.BottomToTop.Negate() * bottomOffset;
                 }
 
-                var addTopCutOffset = ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(x: opening, parameterName: "Additional Top Cut Offset");
-                var addBottomCutOffset = ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(x: opening, parameterName: "Additional Bottom Cut Offset");
+                var addTopCutOffset = ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(opening, "Additional Top Cut Offset");
+                var addBottomCutOffset = ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(opening, "Additional Bottom Cut Offset");
                 if (!DoubleUtilities.IsZero(addTopCutOffset))
                 {
                     lcP += fv.BottomToTop * addTopCutOffset / 2;
@@ -1255,7 +1255,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                             var masterOp = jOpenings.First();
                             // An XML round-trip gives a separate copy, so changes to the master do
                             // not touch the member stored in OpeningsInJoin.
-                            FrameOpening masterFrame = Utilities.SerializationUtils.Serializer.DeserializeXml(Extentions.Utilities.Serializer.SerializeXml<FrameOpening>(masterOp), typeof(FrameOpening), persistOld: true) as FrameOpening;
+                            FrameOpening masterFrame = Utilities.SerializationUtils.Serializer.DeserializeXml(Extentions.Utilities.Serializer.SerializeXml<FrameOpening>(masterOp), typeof(FrameOpening)) as FrameOpening;
 
                             masterFrame.JoinedOpening = new JoinedFrameOpening() { OpeningsInJoin = new List<FrameOpening>() { masterOp } };
                             frameHostOpenings.Remove(masterOp);
@@ -1307,7 +1307,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                 }
                 else if (op is Opening)
                 {
-                    SystemOpeningUtilities.GetWidthAndHeight(op as Opening, frameHost.ParentHost, out width, out height, frameHost.Fv.BottomToTop, frameHost.Fv.LeftToRight);
+                    SystemOpeningUtilities.GetWidthAndHeight(op as Opening, frameHost.ParentHost, ref width, ref height, frameHost.Fv.BottomToTop, frameHost.Fv.LeftToRight);
                 }
                 else if (op is Wall)
                 {

@@ -97,7 +97,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening {
                 // Takes the top curve of every opening in the join and measures the end points
                 // along the wall's left-to-right direction. The result spans from the outermost
                 // left end to the outermost right end.
-                width = jOpening.OpeningsInJoin.Select(x => x.OpeningInfo.GetTopCurveWithBothOpeningOffsets(fv, x, false, false, true)).GetEndPoints().GetDimensionInVector(fv.LeftToRight);
+                width = jOpening.OpeningsInJoin.Select(x => (Curve)x.OpeningInfo.GetTopCurveWithBothOpeningOffsets(fv, x, false, false, true)).ToList().GetEndPoints().GetDimensionInVector(fv.LeftToRight);
             }
             catch { }
             return width;

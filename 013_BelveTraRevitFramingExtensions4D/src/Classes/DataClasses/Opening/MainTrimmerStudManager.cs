@@ -101,6 +101,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             return all;
         }
 
+        /// <summary>
+        /// No trimmers on this side (a side cut-out opening): the side's count becomes 0 here and
+        /// in every child trimmer manager, as ClearKingStudsOnSide does for the king studs.
+        /// </summary>
+        public void ClearStudCount(FrameSide side)
+        {
+            if (side == FrameSide.Left) CountLeft = 0; else CountRight = 0;
+            Children?.ForEach(child => { if (side == FrameSide.Left) child.CountLeft = 0; else child.CountRight = 0; });
+        }
+
         public bool HasTrimmers()
         {
             // A null Children list counts as having no child trimmers, so only the base result

@@ -3,19 +3,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
     /// <summary>
     /// Offsets of an opening's framing from the opening's sides (positive outwards).
     /// </summary>
-    public class OffsetInfo
+    public class OffsetInfo : OpeningOffsets
     {
         public string OpeningUID { get; set; } = "";
 
-        public double TopOffset { get; set; }
-        public double BottomOffset { get; set; }
-        public double LeftOffset { get; set; }
-        public double RightOffset { get; set; }
         public double TopSlopedOffset { get; set; }
         public double BottomSlopedOffset { get; set; }
 
-        public bool TopOffsetIsNotOnFramePlane { get; set; }
-        public bool BottomOffsetIsNotOnFramePlane { get; set; }
         public bool TopSlopedOffsetIsNotOnFramePlane { get; set; }
         public bool BottomSlopedOffsetIsNotOnFramePlane { get; set; }
 
@@ -38,6 +32,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             TopSlopedOffsetIsNotOnFramePlane = from.TopSlopedOffsetIsNotOnFramePlane;
             BottomSlopedOffsetIsNotOnFramePlane = from.BottomSlopedOffsetIsNotOnFramePlane;
             RecalculateOpeningProfileAfterOffset = from.RecalculateOpeningProfileAfterOffset;
+        }
+
+        public double GetOffsetBySide(Frame.FrameSide side)
+        {
+            return side == Frame.FrameSide.Left ? LeftOffset : RightOffset;
+        }
+
+        public void ClearLeftOffset()
+        {
+            LeftOffset = 0;
+        }
+
+        public void ClearRightOffset()
+        {
+            RightOffset = 0;
         }
     }
 

@@ -41,6 +41,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             return GetAllBeams(doc, false).Any();
         }
 
+        public bool HasAnyBeams(Document doc)
+        {
+            return GetAllBeams(doc).Any();
+        }
+
         /// <summary>
         /// The lowest header member, the one on the opening.
         /// </summary>
@@ -86,6 +91,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         public List<FamilyInstance> GetAllBeams(Document doc, bool getHeaderBraceBeams = true)
         {
             return BottomSegment?.GetAllBeams(doc, getHeaderBraceBeams) ?? new List<FamilyInstance>();
+        }
+
+        public bool HasSillBeams(Document doc)
+        {
+            return GetAllBeams(doc).Any();
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
     public enum OpeningSillType
     {
         S0Y0X,
-        S1Y0X
+        S1Y0X,
+        CustomSillType
     }
 }

@@ -1,5 +1,6 @@
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpening;
@@ -90,6 +91,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 		public SharedSegmentAndSill()
 		{
 		}
+
+		/// <summary>
+		/// The joined-opening configurations of the in-between joins along this sill's shared
+		/// segment (empty when there is none).
+		/// </summary>
+		[XmlIgnore]
+		public IEnumerable<JoinedOpeningConfig> InBetweens =>
+			SharedSegment?.InBetweens?.Where(x => x?.Config != null).Select(x => x.Config) ?? Enumerable.Empty<JoinedOpeningConfig>();
 
 		/// <summary>
 		/// Used when the sill and its settings are filled in afterwards, as in

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using BelveTra.Revit.FramingExtensions4D.Frame.FrameElements.Opening;
 
@@ -62,6 +63,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             return all;
         }
 
+        /// <summary>
+        /// Every segment paired with the uid of the opening the trimmers belong to.
+        /// </summary>
+        public IEnumerable<Tuple<VerticalFrameSegment, string>> GetAllSegmentsWithOpeningUid()
+        {
+            return GetAllSegments().Select(x => new Tuple<VerticalFrameSegment, string>(x, AttachedToOpeningUid));
+        }
+
         public virtual List<VerticalFrameSegment> GetLeftSegments()
         {
             return LeftStuds?.Segments?.Where(x => x != null).ToList() ?? new List<VerticalFrameSegment>();
@@ -104,6 +113,39 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         {
             if (filter != null && !filter(this) || group?.Segments == null) return new List<FamilyInstance>();
             return group.Segments.Where(x => x != null).SelectMany(x => x.GetAllBeams(doc)).ToList();
+        }
+
+        /// <summary>
+        /// How wide the placed studs of the side (both sides when side is null) are along the
+        /// frame's left-to-right direction: from the leftmost stud face to the rightmost one, each
+        /// stud taken as its section width B around its axis. 0 when no stud is placed.
+        /// </summary>
+        public double GetWidth(TotalFrame frame, Document doc, FrameSide? side = null)
+        {
+            var beams = side == FrameSide.Left ? GetLeftBeams(doc)
+                : side == FrameSide.Right ? GetRightBeams(doc)
+                : GetAllBeams(doc);
+            XYZ leftToRight = frame?.CommonWallFrameInfo?.FrameV?.LeftToRight;
+            if (beams == null || beams.Count == 0 || leftToRight == null)
+            {
+                return 0;
+            }
+
+            double min = double.MaxValue;
+            double max = double.MinValue;
+            foreach (var beam in beams)
+            {
+                if (!(beam?.Location is LocationCurve locationCurve) || locationCurve.Curve == null)
+                {
+                    continue;
+                }
+                XYZ center = locationCurve.Curve.Evaluate(0.5, true);
+                double position = center.DotProduct(leftToRight);
+                double halfWidth = FramingBeamUtils.GetB(beam) / 2;
+                min = Math.Min(min, position - halfWidth);
+                max = Math.Max(max, position + halfWidth);
+            }
+            return max > min ? max - min : 0;
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
             _isSillFrame = isSillFrame;
             var result = new BottomProfileModel()
             {
-                MathModel = new FrameInfo(defaultToolSettings: false)
+                MathModel = new FrameInfo(false)
                 {
                     Left = DatumPlane.LeftToRight,
                     Right = DatumPlane.LeftToRight.Negate(),
@@ -108,7 +108,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
             // profile is split at the centre.
             if (DatumPlane.FrameHost.ParentHost is Wall w && UseCenterAnSplitToLeftRightSegmnetGroups)
             {
-                var helper = new AttachedToRoofHelper(_frameHost, _coreLayerInfo);
+                var helper = new AttachedToRoofHelper(_frameHost, _coreLayerInfo, false);
                 helper.FillSlopeForAttachedTopWall(w, result.LeftSegmentGroup, result.RightSegmentGroup, _frame.CommonWallFrameInfo.ToolsSettings.ReactIfFrameHostBottomIsAttachedExteriorWall, _frame.CommonWallFrameInfo.ToolsSettings.ReactIfFrameHostBottomIsAttachedInteriorWall);
             }
             var uncut = result.UnCutSegmentGroup;

@@ -11,6 +11,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Allign;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
@@ -279,8 +280,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign
                         //CALCULATE NEW DGL1 DHR1 : 
                         //STEP 1: CALCULATE NEW WALL WIDTH
                         double totalWidthAllignWithFrame = IntersectUtil.GetDistanceBetweenParallelLines(doc, allignWithFrame.Frames[0].SideSegments[0].ProfileCurve.GetLine(), allignWithFrame.Frames[0].SideSegments[1].ProfileCurve.GetLine()) +
-                            Classes.Framing.FrameEnds.FrameEndUtils.GetSideFamilySymbolOffset(Frame.FrameSide.Left, allignWithFrame.Frames[0], null, doc) +
-                            Classes.Framing.FrameEnds.FrameEndUtils.GetSideFamilySymbolOffset(Frame.FrameSide.Right, allignWithFrame.Frames[0], null, doc);
+                            Classes.Framing.FrameEnds.FrameEndUtils.GetSideFamilySymbolOffset(Frame.FrameSide.Left, allignWithFrame.Frames[0], null, doc, 0) +
+                            Classes.Framing.FrameEnds.FrameEndUtils.GetSideFamilySymbolOffset(Frame.FrameSide.Right, allignWithFrame.Frames[0], null, doc, 0);
                         //STEP 2: CALCULATE NEW DGR1
                         var newDGR1 = CommonFrameInfo.RecalculateDglrFromSpacing(totalWidthAllignWithFrame - allignWithFrame.Frames[0].GetSideOffset(Frame.FrameSide.Left) - allignWithFrame.Frames[0].GetSideOffset(Frame.FrameSide.Right) - allignWithFrame.Frames[0].CommonWallFrameInfo.DGL1 - allignWithFrame.Frames[0].CommonWallFrameInfo.DGR1,
                             allignWithFrame.Frames[0].CommonWallFrameInfo.SPLM, true, frameToAllign.CommonWallFrameInfo.ToolsSettings.AllowFirstLastSpacingBiggerThenStudSpacing);
@@ -320,7 +321,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign
 
                     // DGR1 is recomputed from the full frame width after DGL1 has been set, so the
                     // two values stay consistent with that width.
-                    frameToAllign.RecalculateDGR1(frameWidth);
+                    frameToAllign.RecalculateDGR1(frameWidth, wallFramingMngr.FrameHostProfile);
 
                     if (studProfileCurve2 == null)
                     {

@@ -109,7 +109,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                     _wallFramingManager.FrameHostProfile.GetCurrentLayerCurve(connectingWall,
                         out _connectingLayerWidth);
                     double coreThickness = 0;
-                    var coreCurve = connectingWall.GetCoreLayerCurve(ref coreThickness);
+                    var coreCurve = connectingWall.GetCoreLayerCurve(out coreThickness);
                     _connectingCorePlanes = new TwoBoundingPlanes();
 
                     // The two planes face opposite ways and sit half the core thickness either

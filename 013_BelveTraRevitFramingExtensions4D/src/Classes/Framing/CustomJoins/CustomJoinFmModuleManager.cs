@@ -32,7 +32,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
 
         public void SetFmModuleParameters(List<FramingBeam> framingBeams, Document doc, string fmModuleMark)
         {
-            FmModuleWriter.SetFmModuleParameters(framingBeams.SelectMany(x => x.GetAllBeams(doc)), 
+            FmModuleWriter.SetFmModuleParameters(framingBeams.SelectMany(x => x.GetBeamAndSplittedBeams(doc)), 
                 GetCustomJoinFmModuleType(_customConnection), fmModuleMark);
             SetFmModulePreassembledParameter(framingBeams, doc);
         }

@@ -15,13 +15,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
     /// Pairs picked beams with the join's item definitions by position, so beam order must follow
     /// item order.
     /// </summary>
-    public class CustomJoinToBeamsBinder
+    public static class CustomJoinToBeamsBinder
     {
         /// <summary>
         /// Only the beam count matters here; keys are beam indexes. Beams past the total slot count
         /// get no entry.
         /// </summary>
-        public static Dictionary<int, ItemInJoinVm> BindBeamsToCustomJoinItems<T>( List<T> beams, CustomConnectionBase customConnection ) where T:Element
+        public static Dictionary<int, ItemInJoinVm> BindBeamsToCustomJoinItems<T>( this List<T> beams, CustomConnectionBase customConnection ) where T:Element
         {
             var dic = new Dictionary<int, ItemInJoinVm>();
 
@@ -73,7 +73,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                         {
                             // Keyed by the beam's instance list, with the main beam and its split
                             // pieces together.
-                            dic.Add( beams[i].GetAllBeams( doc ), customConnection.Definition.Items[ii].JoinItemDefinition );
+                            dic.Add( beams[i].GetBeamAndSplittedBeams( doc ), customConnection.Definition.Items[ii].JoinItemDefinition );
                             found = true;
                             break;
                         }
@@ -87,7 +87,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
             return dic;
         }
 
-        public static List<Tuple<FamilyInstance, Tuple<FramingBeam, ItemInJoinVm>>> BindBeamsToCustomJoinItems( List<FramingBeam> beams, CustomConnectionBase customConnection, Document doc )
+        public static List<Tuple<FamilyInstance, Tuple<FramingBeam, ItemInJoinVm>>> BindBeamsToCustomJoinItems( this List<FramingBeam> beams, CustomConnectionBase customConnection, Document doc )
         {
             var tup = new List<Tuple<FamilyInstance, Tuple<FramingBeam, ItemInJoinVm>>>();
 
@@ -105,7 +105,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                         if( countId == i )
                         {
                             // Only the first instance is kept; null if GetAllBeams returns none.
-                            var fi = beams[i ].GetAllBeams( doc ).FirstOrDefault();
+                            var fi = beams[i ].GetBeamAndSplittedBeams( doc ).FirstOrDefault();
                             tup.Add( new Tuple<FamilyInstance, Tuple<FramingBeam, ItemInJoinVm>>( fi, new Tuple<FramingBeam, ItemInJoinVm>( beams[i], customConnection.Definition.Items[ii].JoinItemDefinition ) ) );
 
                             found = true;

@@ -202,7 +202,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
                 }
 
                 Line offsetedLineLeftSide = null;
-                var frameProfileCurves = _frameManager.FrameHostProfile.Profile.ToList();
+                var frameProfileCurves = _frameManager.FrameHostProfile.Profile.Cast<Curve>().ToList();
                 if (curveArrays.Any())
                 {
                     offsetedLineLeftSide = LineUtils.MoveLine(curveArrays.First() as Line, leftDirectionInPlane * sideOffsetLeft);

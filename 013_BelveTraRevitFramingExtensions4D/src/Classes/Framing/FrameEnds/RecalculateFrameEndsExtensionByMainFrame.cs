@@ -46,7 +46,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
         {
             try
             {
-                if (_ct != ConfigurationType.MainFrame)
+                if (_ct != ConfigurationType.Wood)
                 {
                     if (GLOBAL_SETTINGS.IsFrameEndSplitsEnabled(_ct, _doc))
                     {

@@ -175,7 +175,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
                             {
                                 // Core width of the other wall at this corner, returned through
                                 // the ref argument.
-                                HostObjectProfileUtilities.GetCoreLayerCurve((Autodesk.Revit.DB.HostObject)_framingManager.WallConnectionInfo.CoreStartInfo._wall1, ref wallCoreWidth);
+                                HostObjectProfileUtilities.GetCoreLayerCurve((Autodesk.Revit.DB.HostObject)_framingManager.WallConnectionInfo.CoreStartInfo._wall1, out wallCoreWidth);
 
                                 // Only wood frames use the joined wall's core; other types take
                                 // the current layer width.
@@ -227,7 +227,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
                             double wallCoreWidth = 0;
                             if (endIs90Degree)
                             {
-                                HostObjectProfileUtilities.GetCoreLayerCurve((Autodesk.Revit.DB.HostObject)_framingManager.WallConnectionInfo.CoreEndInfo._wall1, ref wallCoreWidth);
+                                HostObjectProfileUtilities.GetCoreLayerCurve((Autodesk.Revit.DB.HostObject)_framingManager.WallConnectionInfo.CoreEndInfo._wall1, out wallCoreWidth);
                                 if (!woodConfig)
                                 {
                                     wallCoreWidth = profileWidth;

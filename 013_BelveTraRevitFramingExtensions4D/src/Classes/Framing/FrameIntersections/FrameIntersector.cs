@@ -110,20 +110,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameIntersections
 
                 if (!hasTouchedThePlate)
                 {
-                    // Start and end are judged separately, so one stud can adjust both ends. Only
-                    // the X distance is affected.
+                    // Start and end are judged separately, so one stud can adjust both ends.
                     if (isValidStart)
                     {
-                        BeamCreator.SetStartData(hor.SegmentBeam, ver.SegmentBeam, 
-                            distanceXAffected: true, 
-                            distanceYAffected: false);
+                        BeamCreator.SetStartData(hor.SegmentBeam, ver.SegmentBeam, true);
                     }
 
                     if (isValidEnd)
                     {
-                        BeamCreator.SetEndData(hor.SegmentBeam, ver.SegmentBeam, 
-                            distanceXAffected:true, 
-                            distanceYAffected:false);
+                        BeamCreator.SetEndData(hor.SegmentBeam, ver.SegmentBeam, true);
                     }
                 }
             }

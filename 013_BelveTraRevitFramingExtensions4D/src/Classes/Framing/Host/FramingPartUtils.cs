@@ -15,7 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Host
         /// </summary>
         public static CompoundStructureLayerInfo GetPartLayer(FramingHost frameHost)
         {
-            return GetPartLayer(frameHost, frameHost.DirectFrameHost);
+            return GetPartLayer(frameHost, frameHost.DirectFrameHost as Part);
         }
 
         public static CompoundStructureLayerInfo GetPartLayer(FramingHost frameHost, Part part)

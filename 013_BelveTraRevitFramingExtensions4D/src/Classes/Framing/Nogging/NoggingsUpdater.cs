@@ -37,9 +37,58 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
 
         private static bool IsSplittingOthers(NoggingInfo info) => info != null && info.InsertNoggings && info.ThisElementsSplitsOtherNoggings;
 
+        /// <summary>
+        /// Inserted noggings run through the studs, which are split at them.
+        /// </summary>
+        public static bool IsSplitingStuds(TotalFrame frame, NoggingInfo info) => info != null && info.InsertNoggings;
+
+        /// <summary>
+        /// A bay between two crossings holds a nogging unless the crossings coincide, are the two
+        /// sides of one opening, run from a plate to a stud where that is not allowed, or the bay's
+        /// middle lies outside the frame.
+        /// </summary>
+        public static bool IsNoggingBetweenSegmentsValid(CurveAndSegmentInfo current, CurveAndSegmentInfo next, bool crossTopBottomToStud,
+            FramePolygon framePolygon, Document doc, FrameDatumPlane datumPlane, NoggingInfo noggingInfo)
+        {
+            if (current?.Point == null || next?.Point == null || current.Point.IsAlmostEqualTo(next.Point) || current.IsEqualOpenings(next))
+                return false;
+
+            if (!crossTopBottomToStud && (current.Seg?.IsBottomOrTopPlate() == true) != (next.Seg?.IsBottomOrTopPlate() == true))
+                return false;
+
+            return framePolygon == null || framePolygon.IsPointInFrame((current.Point + next.Point) / 2);
+        }
+
+        /// <summary>
+        /// A nogging may not pass an opening it has to skip; where noggings are allowed only in
+        /// some places (through openings), it must lie in one of them, whose opening is handed
+        /// back.
+        /// </summary>
+        public static bool IsNoggingBetweenSegmentsValid(Nogging.Profile.FrameAsCurveModel frameCurveModel, Curve noggingCenterLine, Curve noggingBottomLine, Document doc, out string segmentName)
+        {
+            segmentName = null;
+            if (noggingCenterLine == null)
+                return false;
+            if (frameCurveModel == null)
+                return true;
+
+            var lines = new[] { noggingCenterLine, noggingBottomLine }.Where(x => x != null).ToList();
+            if (frameCurveModel.ProtectionBoxesOpenings.Any(box => lines.Any(line => box.IsIntersecting(line, false))))
+                return false;
+
+            if (frameCurveModel.AllowedBoxes.Any())
+            {
+                var allowed = frameCurveModel.AllowedBoxes.FirstOrDefault(box => box.IsIntersecting(noggingCenterLine, true));
+                if (allowed == null)
+                    return false;
+                segmentName = allowed.OpeningUID;
+            }
+            return true;
+        }
+
         public static void CreateUpdateNoggings(NoggingsManager nm, FramePolygon framePolygon, Document doc, TotalFrame frame, FramingHost frameHost,
             HostObjectProfileInLayer frameHostProfile, FramingUpdater framingUpdater, List<OrientedXYZBox> openingBoxes, List<OrientedXYZBox> openingBoxesRealHeight,
-            bool isCutOpenings, FamilySymbol verticalSymbol, List<OrientedBoundingBoxFromElements> openingBoxesFromElements, AutoNoggingSplitter autoNoggingSplitter,
+            bool isCutOpenings, FamilySymbol verticalSymbol, List<OrientedBoundingBoxFromElements> openingBoxesFromElements, AutoNoggingSplitter autoNoggingSplitter = null,
             bool isLastRound = false)
         {
             var info = nm?.Settings?.Settings;

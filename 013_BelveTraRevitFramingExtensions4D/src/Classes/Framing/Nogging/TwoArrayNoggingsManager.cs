@@ -187,7 +187,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
         /// </summary>
         private NoggingBridgingMode GetUseLongNoggings()
         {
-            if (_noggingInfo.UseBaysForLongNoggings())
+            if (LongBayCountManager.UseBaysForLongNoggings(_noggingInfo))
             {
                 return NoggingBridgingMode.Short;
             }

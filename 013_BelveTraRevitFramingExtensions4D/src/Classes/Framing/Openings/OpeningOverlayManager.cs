@@ -56,7 +56,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
             _frameStartToEnd = frame.CommonWallFrameInfo.StartToEndDirection.GetXYZ();
             _frameBottomToTop = frame.CommonWallFrameInfo.FrameV.BottomToTop;
             Intersector = new OpeningIntersector(frame, doc);
-            _openingBoxes = OrientedXyzBoxUtils.GetOpeningBoxes(frame, _doc);
+            // Real-height boxes: IsPassedBoxAbove compares openings above one another.
+            _openingBoxes = OrientedXyzBoxUtils.GetOpeningBoxes(frame, _doc, true, false, false, false);
             frame.GetAllBottomPlateBeams(doc).ForEach(beam => _topBottomPlateBoxes.Add(new OrientedBoundingBoxFromElement(beam)));
             frame.GetAllTopPlateBeams(doc).ForEach(beam => _topBottomPlateBoxes.Add(new OrientedBoundingBoxFromElement(beam)));
         }
@@ -164,7 +165,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
                             bool overlapIfIntersectAtOnlyPointTooBig = false;
                             bool onlyIntersectAtPointOfLines = false;
 
-                            if (cantCrossBox.IsIntersecting(insertLine, overlapIfIntersectAtOnlyPointTooBig, onlyIntersectAtPointOfLines))
+                            if (cantCrossBox.IsIntersecting(insertLine as Line, overlapIfIntersectAtOnlyPointTooBig, onlyIntersectAtPointOfLines))
                                 return false;
 
                             if (cantCrossBox.IsIntersecting(line1, overlapIfIntersectAtOnlyPointTooBig, onlyIntersectAtPointOfLines))

@@ -66,7 +66,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs {
 
 
 						foreach (var cji in customJoinsToPlace) {
-							var lineTranslatedFromZeroXAxis = originalLineFromZeroXAxis.Transform(Transform.CreateTranslation(cji.TranslationFromZeroXAxis));
+							var lineTranslatedFromZeroXAxis = originalLineFromZeroXAxis.CreateTransformed(Transform.CreateTranslation(cji.TranslationFromZeroXAxis)) as Line;
 							var insertLine = GetInsertLine(segment, lineTranslatedFromZeroXAxis, out var startProfileSegment, out var endProfileSegment);
 
 							if (insertLine == null) {
@@ -79,7 +79,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs {
 							// The Y shift is applied only after the insert line is found from the
 							// X-shifted line, then the line is recalculated against its start and
 							// end profile segments.
-							insertLine = insertLine.Transform(Transform.CreateTranslation(cji.TranslationFromXAxisToYAxis));
+							insertLine = insertLine.CreateTransformed(Transform.CreateTranslation(cji.TranslationFromXAxisToYAxis)) as Line;
 							insertLine = ReCalculateYTranslatedLine(insertLine, cji.TranslationFromXAxisToYAxis, startProfileSegment, endProfileSegment);
 
 							// IsAllowedToPlace takes the line by reference and may change it

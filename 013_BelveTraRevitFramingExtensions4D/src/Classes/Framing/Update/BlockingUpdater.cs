@@ -796,7 +796,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 
             try
             {
-                bool isDiagonal = noggingInfo.DiagonalSettings.PlacementType != DiagonalPlacementType.NONE;
+                bool isDiagonal = noggingInfo.DiagonalSettings.PlacementType != DiagonalNoggingPlacementType.None;
 
                 if (isDiagonal && bouningRangeOfValidShorthenToStud != null)
                 {
@@ -2094,5 +2094,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
             return slope;
         }
         #endregion mathematics methods
+
+        // Pair types of the nogging cut-height search (a crossing and its distance to the nogging
+        // intersection, before and after ordering by distance).
+        private sealed class cw<TSegment, TDistance>
+        {
+            public readonly TSegment intersecting;
+            public readonly TDistance distance;
+            public cw(TSegment intersecting, TDistance distance) { this.intersecting = intersecting; this.distance = distance; }
+        }
+
+        private sealed class cl<TDistance, TSegment>
+        {
+            public readonly TDistance Distance;
+            public readonly TSegment Segment;
+            public cl(TDistance distance, TSegment segment) { Distance = distance; Segment = segment; }
+        }
     }
 }

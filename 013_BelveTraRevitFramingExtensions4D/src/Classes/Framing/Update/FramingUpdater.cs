@@ -23,6 +23,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.AdditionalDetails;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.AdditionalOpeningUpdaters;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace;
@@ -1052,7 +1053,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 
                 if (Progress.IsShown && Progress.WasTerminatedByUser) { return true; }
 
-                topPadBottomSegmentUpdater.UpdateBottomSegments(currentTopPadBottomProfileModel, _frameManager.GetNeededBottomProfileModel(true), ignoreFlangeWidths: true, ignoreBottomPadSettings: false);
+                topPadBottomSegmentUpdater.UpdateBottomSegments(currentTopPadBottomProfileModel, _frameManager.GetNeededBottomProfileModel(true), isBottomPlate: false);
 
                 if (Progress.IsShown && Progress.WasTerminatedByUser) { return true; }
 
@@ -1376,7 +1377,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                                                                                     _neededTopBottomPlateSplits, SetFlangeForTop, true);
                 var currentTopPadBottomProfileModel = _frame.GetCurrentBottomPadProfileModel();
                 var neededBottomProfileModel = _frameManager.GetNeededBottomProfileModel(true);
-                topPadBottomSegmentUpdater.UpdateBottomSegments(currentTopPadBottomProfileModel, neededBottomProfileModel, ignoreFlangeWidths: true, ignoreBottomPadSettings: false);
+                topPadBottomSegmentUpdater.UpdateBottomSegments(currentTopPadBottomProfileModel, neededBottomProfileModel, isBottomPlate: false);
 
                 if (Progress.IsShown && Progress.WasTerminatedByUser) { return true; }
 

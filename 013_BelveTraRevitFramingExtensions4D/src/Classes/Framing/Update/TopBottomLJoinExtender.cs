@@ -62,7 +62,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                     beamsForExtendingConnectingFrame[i].Item2.ForEach(x => FramingParameterUtils.SetParameterValue(x, lenghtenEndConnecting, lenghtenDistance));
                     // Records which end was extended: 1 when the end name is the end parameter,
                     // otherwise 0.
-                    beamsForExtendingConnectingFrame[i].Item2.ForEach(x => BeamCreator.SetExtended(x, end));
+                    beamsForExtendingConnectingFrame[i].Item2.ForEach(x => BeamCreator.SetExtended(x, end, true));
 
                     beamsForExtendingCurrentFrame[i].Item2.ForEach(x => FramingParameterUtils.SetParameterValue(x, lenghtenEndCurrent, h));
                 }
@@ -143,7 +143,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                     // The current frame is pulled back by the connecting frame's plate height, and
                     // its extended end is recorded below.
                     beamsForExtendingCurrentFrame[i].Item2.ForEach(x => FramingParameterUtils.SetParameterValue(x, lenghtenEndCurrent, lenghtenDistance));
-                    beamsForExtendingCurrentFrame[i].Item2.ForEach(x => BeamCreator.SetExtended(x, end));
+                    beamsForExtendingCurrentFrame[i].Item2.ForEach(x => BeamCreator.SetExtended(x, end, true));
                 }
                 catch
                 {

@@ -11,7 +11,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering
     /// Numbering setup serialized to XML. The sort lists are fixed-size slot lists, and a slot
     /// whose Id is "-1" means the slot is empty.
     /// </summary>
-    public class NumberingSetupConfiguration : IXmlConfigurationWithPersistance<NumberingSetupConfiguration>
+    public class NumberingSetupConfiguration : IXmlConfiguration, IXmlConfigurationWithPersistance<NumberingSetupConfiguration>
     {
         #region Properties
         public SortAndNumberingConfiguration SortAndNumbering { get; set; } = new SortAndNumberingConfiguration();

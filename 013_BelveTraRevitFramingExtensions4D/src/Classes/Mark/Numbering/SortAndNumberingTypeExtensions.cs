@@ -1,6 +1,5 @@
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering
 {
-    using BelveTra.Config;
     using BelveTra.Revit.Extentions;
 
     public static class SortAndNumberingTypeExtensions

@@ -14,7 +14,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort.SortMarkers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using MessageBoxExV01;
 using System;
 using System.Linq;
 

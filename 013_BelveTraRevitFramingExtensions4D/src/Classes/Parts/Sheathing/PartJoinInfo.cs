@@ -83,7 +83,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Sheathing
                 {
                     Curve wall0Curve = join._wall0.GetLocationCurveCurve();
                     XYZ vectorOfCurve = wall0Curve.GetVectorOfCurve();
-                    join._wall0.GetWallStartEndPoints(out var wall0StartPointIndex, out var wall0EndPointIndex);
+                    CoreConnectionInfo.GetWallStartEndPoints(join._wall0, out var wall0StartPointIndex, out var wall0EndPointIndex);
                     XYZ wall0Point = CurveUtils.GetEndPoint(wall0Curve, wall0StartPointIndex);
 
                     if (isEnd)

@@ -15,7 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Peristance.Frame
     /// </summary>
     public class FramesToLayersAndPanelsPersistance
     {
-        public void PersistOn(TotalFrame frame, HostObject host, HostObjectLayerForConfig layerConfig)
+        public void PersistOn(TotalFrame frame, Element host, HostObjectLayerForConfig layerConfig)
         {
             var schema = WallFrameDataPerisistance.GetOrCreateSchema();
             var field = schema.GetField(WallFrameDataPerisistance.FieldName);

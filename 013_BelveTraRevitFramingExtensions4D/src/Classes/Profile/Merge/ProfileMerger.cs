@@ -60,7 +60,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.Merge
                 nonMergibleSplitCurves = ProjectionUtils.CurvesProjectionOnPlane(plane, nonMergibleSplitCurves.ConnectAllConnectedOrIntersectedParallelCurves(null, _frameVectors.Normal));
             }
 
-            DrawUtils.LoadDocument(_sheetingPart.Document);
+            // (The original loaded the document into the debug drawing helper here; this
+            // DrawUtils takes the document in each call, and nothing is drawn in this class.)
 
             // Merge type only decides the order of the passes; each pass works on _solidInfos as
             // left by the one before it.

@@ -1,3 +1,4 @@
+using BelveTra.CollectionExtensions;
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
@@ -105,7 +106,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley
 
                 // Type info is refreshed only after every type has been resolved against the
                 // model.
-                configs.ForEach(x => x.Item.UpdateTypeInfo(_doc));
+                configs.ForEachExt(x => x.Item.UpdateTypeInfo(_doc));
             }
             catch { }
             
@@ -237,9 +238,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley
                 if (!Directory.Exists(directoryPath)) Directory.CreateDirectory(directoryPath);
 
                 if (string.IsNullOrWhiteSpace(name))
-                    this.SerializeXmlWithPath(Path.Combine(directoryPath, ConfigurationName + ".xml"));
+                    ApplicationData.SerializeXmlWithPath(this, Path.Combine(directoryPath, ConfigurationName + ".xml"));
                 else
-                    this.SerializeXmlWithPath(Path.Combine(directoryPath, name + ".xml"));
+                    ApplicationData.SerializeXmlWithPath(this, Path.Combine(directoryPath, name + ".xml"));
             }
             catch { }
 

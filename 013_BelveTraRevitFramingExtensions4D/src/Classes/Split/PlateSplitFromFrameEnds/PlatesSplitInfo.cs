@@ -17,6 +17,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
         public PlateSplitShortenSettings BottomPlate { get; set; } = new PlateSplitShortenSettings();
         public PlateSplitShortenSettings TopCover { get; set; } = new PlateSplitShortenSettings();
         public PlateSplitShortenSettings BottomPad { get; set; } = new PlateSplitShortenSettings();
+
+        public bool HasAnyActiveShorten() => new[] { TopPlate, BottomPlate, TopCover, BottomPad }.Any(x => x?.HasActiveShorten() == true);
     }
 
     /// <summary>
@@ -25,6 +27,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
     public class PlateSplitShortenSettings
     {
         public List<FrameJoinSplitData> PlateSplitData { get; set; } = new List<FrameJoinSplitData>() { new FrameJoinSplitData() };
+
+        public bool HasActiveSplits() => PlateSplitData.Any(x => x != null && x.HasSplitAndValidStudNumber());
+
+        public bool HasActiveShorten() => PlateSplitData.Any(x => x != null && x.HasShortenAndValidStudNumber());
 
         /// <summary>
         /// Keeps the rows of the plates still in the block and adds or drops rows so there is one

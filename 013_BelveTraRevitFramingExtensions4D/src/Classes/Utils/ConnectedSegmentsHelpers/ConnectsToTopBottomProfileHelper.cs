@@ -17,7 +17,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelp
     {
         private readonly List<ProfileSegment> _topSegments;
         private readonly List<ProfileSegment> _bottomSegments;
-        private readonly double _searchDistance;
+        private double _searchDistance;
 
         public ConnectsToTopBottomProfileHelper(IEnumerable<ProfileSegment> topSegments, IEnumerable<ProfileSegment> bottomSegments, double searchDistance = 0)
         {
@@ -53,6 +53,71 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelp
         public string GetConnectedTopSegmentUid(XYZ topPoint) => GetNearestUid(_topSegments, topPoint);
 
         public string GetConnectedBottomSegmentUid(XYZ bottomPoint) => GetNearestUid(_bottomSegments, bottomPoint);
+
+        /// <summary>
+        /// Sets the search distance: a segment farther than it from the end point is not taken
+        /// (0: the nearest one is always taken).
+        /// </summary>
+        public void SetTolerance(double searchDistance)
+        {
+            _searchDistance = Math.Max(0, searchDistance);
+        }
+
+        /// <summary>
+        /// The top plate segment nearest to the top point, and in topPoint the point of that
+        /// segment's line straight above or below the given point (null when none is found).
+        /// </summary>
+        public ProfileSegment GetConnectedTopSegment(XYZ point, out XYZ topPoint)
+        {
+            topPoint = null;
+            ProfileSegment nearest = GetNearest(_topSegments, point);
+            Curve curve = nearest?.ProfileCurve?.GetCurve();
+            if (curve == null)
+            {
+                return nearest;
+            }
+
+            XYZ a = curve.GetEndPoint(0);
+            XYZ b = curve.GetEndPoint(1);
+            XYZ ab = b - a;
+            double horizontalLengthSquared = ab.X * ab.X + ab.Y * ab.Y;
+            if (horizontalLengthSquared < 1e-12)
+            {
+                // A vertical plate segment: the nearest point of it.
+                topPoint = curve.Project(point)?.XYZPoint;
+                return nearest;
+            }
+
+            double t = ((point.X - a.X) * ab.X + (point.Y - a.Y) * ab.Y) / horizontalLengthSquared;
+            topPoint = a + ab * t;
+            return nearest;
+        }
+
+        private ProfileSegment GetNearest(List<ProfileSegment> segments, XYZ point)
+        {
+            if (point == null)
+            {
+                return null;
+            }
+            ProfileSegment nearest = null;
+            double nearestDistance = double.MaxValue;
+            foreach (var segment in segments)
+            {
+                var curve = segment.ProfileCurve?.GetCurve();
+                if (curve == null) continue;
+                double distance = curve.Distance(point);
+                if (distance < nearestDistance)
+                {
+                    nearest = segment;
+                    nearestDistance = distance;
+                }
+            }
+            if (nearest == null || (_searchDistance > 0 && nearestDistance > _searchDistance))
+            {
+                return null;
+            }
+            return nearest;
+        }
 
         private string GetNearestUid(List<ProfileSegment> segments, XYZ point)
         {

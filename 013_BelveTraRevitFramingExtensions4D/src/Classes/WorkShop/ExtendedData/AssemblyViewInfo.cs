@@ -5,13 +5,11 @@ using System.Reflection;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using Autodesk.Revit.DB;
 using System.Xml.Serialization;
-using BelveTra.Utilities.ReflectionHelper;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Utilities.SerializationUtils;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Cache.GlobalCache;
-using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartAssemblies;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
 {

@@ -7,6 +7,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
     using BelveTra.CollectionExtensions;
     using BelveTra.Repository.Repositories.Interfaces;
     using BelveTra.Utilities.AppDomainUtils;
+    using Model;
     using Model.Configurations;
 
     /// <summary>

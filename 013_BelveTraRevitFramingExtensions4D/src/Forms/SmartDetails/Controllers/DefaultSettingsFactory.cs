@@ -3,6 +3,8 @@ using BelveTra.Repository.Data.Factory.Interfaces;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
 {
+    using ConfigurationPathConfig = BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model.ConfigurationPathConfig;
+
     /// <summary>
     /// Settings used when the template project path file does not exist yet: no location chosen.
     /// </summary>

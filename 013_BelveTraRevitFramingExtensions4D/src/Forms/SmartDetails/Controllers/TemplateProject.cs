@@ -9,6 +9,9 @@ using Autodesk.Revit.DB;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
 {
+    // The repository-path settings of 005, not the smart details ConfigurationPathConfig of the enclosing namespace.
+    using ConfigurationPathConfig = BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model.ConfigurationPathConfig;
+
     public class TemplateProject
     {
         public TemplateProject()

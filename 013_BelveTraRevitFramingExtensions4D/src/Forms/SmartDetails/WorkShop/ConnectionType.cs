@@ -1,10 +1,11 @@
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
 {
     /// <summary>
-    /// Kind of connection a smart detail rule searches for; 0 is no valid connection (ConnectionTypeExtensions.IsValidConnection).
+    /// Kind of connection a smart detail rule searches for; None (0) is no valid connection (ConnectionTypeExtensions.IsValidConnection).
     /// </summary>
     public enum ConnectionType
     {
+        None = 0,
         Horizontal = 1,
         Vertical,
         HorizontalNoIntersection,

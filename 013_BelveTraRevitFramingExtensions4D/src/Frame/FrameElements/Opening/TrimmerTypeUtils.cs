@@ -33,6 +33,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Frame.FrameElements.Opening
             return false;
         }
 
+        /// <summary>
+        /// The trimmer starts at the header (and goes up to the top frame).
+        /// </summary>
+        public static bool IsFromHeader(this TrimmerType trimmerType)
+        {
+            return trimmerType == TrimmerType.HeaderToTopFrame;
+        }
+
         public static bool IsSplitedSill(TrimmerType trimmerType)
         {
             return trimmerType == TrimmerType.SplittedSillToHeader || trimmerType == TrimmerType.SplittedSillToSplittedHeader;

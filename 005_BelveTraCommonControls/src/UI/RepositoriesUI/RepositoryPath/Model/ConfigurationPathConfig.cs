@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BelveTra.Repository.Data.Factory.Interfaces;
 using BelveTra.Repository.Data.Xml.Implemantations;
 using BelveTra.Repository.Repositories.Implementations;
@@ -61,6 +63,28 @@ namespace BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model
             if (Shared5 && Exists(SharedPath5)) return SharedPath5;
             if (Shared6 && Exists(SharedPath6)) return SharedPath6;
             return null;
+        }
+
+        /// <summary>
+        /// The folders of the locations that are switched on and named but missing are created.
+        /// </summary>
+        public void CreateIfNotExists()
+        {
+            var on = new[] { (Personal, PersonalPath), (Shared, SharedPath), (Shared1, SharedPath1), (Shared2, SharedPath2), (Shared3, SharedPath3),
+                (Shared4, SharedPath4), (Shared5, SharedPath5), (Shared6, SharedPath6) };
+            foreach (var (isOn, path) in on)
+            {
+                if (isOn && !string.IsNullOrWhiteSpace(path) && !Exists(path)) Directory.CreateDirectory(path);
+            }
+        }
+
+        /// <summary>
+        /// Every named location, switched on or not, in the order of GetPath.
+        /// </summary>
+        public List<string> GetAllNotEmptyPaths()
+        {
+            return new List<string> { PersonalPath, SharedPath, SharedPath1, SharedPath2, SharedPath3, SharedPath4, SharedPath5, SharedPath6 }
+                .Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
         }
 
         private static bool Exists(string path)

@@ -366,10 +366,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.ProfileCompa
                 if (tJoinWallIds.Count == tJoinWallIds1.Count && tJoinWallIds.Count != 0)
                 {
                     var tJoinPoints = tJoinWallIds.Select(x =>
-                        TotalFrameUtils.GetTIntersectionPoint(x, host0.ProfilePlane.FrameHost, x._wall0, x._wall0.GetLocationCurveCurveAsCopy(), x._wall1.GetLocationCurveCurveAsCopy(), host0.ProfilePlane));
-                    // The intersection point for host1 is computed with host0's profile plane.
+                        TotalFrameUtils.GetTIntersectionPoint(x, host0.ProfilePlane.FrameHost, x._wall0, x._wall0.GetLocationCurveCurveAsCopy(), x._wall1.GetLocationCurveCurveAsCopy(), host0.ProfilePlane, 0));
+                    // The intersection point for host1 is computed with host0's profile plane. Both
+                    // use layer width 0 (the core lines themselves), so the points compare.
                     var tJoinPoints1 = tJoinWallIds1.Select(x =>
-                        TotalFrameUtils.GetTIntersectionPoint(x, host1.ProfilePlane.FrameHost, x._wall0, x._wall0.GetLocationCurveCurveAsCopy(), x._wall1.GetLocationCurveCurveAsCopy(), host0.ProfilePlane));
+                        TotalFrameUtils.GetTIntersectionPoint(x, host1.ProfilePlane.FrameHost, x._wall0, x._wall0.GetLocationCurveCurveAsCopy(), x._wall1.GetLocationCurveCurveAsCopy(), host0.ProfilePlane, 0));
 
                     // This is a one-way match: each T-point of host0 needs some coincident T-point
                     // of host1, and duplicates are not paired off.

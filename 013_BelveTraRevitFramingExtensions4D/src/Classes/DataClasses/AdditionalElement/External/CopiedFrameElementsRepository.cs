@@ -47,7 +47,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
 
     public void SetFramingMark(FrameMarker frameMarker)
     {
-      CopiedFrameElements.ForEach(x => frameMarker.SetFramingMark(x.FrameElement, x.StudsType));
+      // Each copied element is marked with its beam and the pieces split from it.
+      CopiedFrameElements.ForEach(x => frameMarker.SetFramingMark(new FramingBeamBeams(x.FrameElement), x.StudsType));
+    }
+
+    private sealed class FramingBeamBeams : IBeamProvider<FamilyInstance>
+    {
+      private readonly FramingBeam _framingBeam;
+      public FramingBeamBeams(FramingBeam framingBeam) { _framingBeam = framingBeam; }
+      public List<FamilyInstance> GetAllBeams(Document doc) => _framingBeam?.GetBeamAndSplittedBeams(doc) ?? new List<FamilyInstance>();
     }
 
     /// <summary>

@@ -6,6 +6,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
     /// </summary>
     public class AdditionalVerticalAdditionalStudCreateData : AdditionalVerticalCreateData
     {
+        /// <summary>
+        /// The frame side of a support stud made from a curtain wall's frame mullion.
+        /// </summary>
+        public Frame.FrameSide Side { get; set; }
+
         public AdditionalVerticalAdditionalStudCreateData()
         {
             StudsType = Mark.StudType.VerAdditionalElementSupportStud;

@@ -102,7 +102,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.C
 
 						// Names that fail the file name check are dropped without any message,
 						// because the name becomes the XML file name.
-						if (FileNameUtils.IsFileNameValid(name, checkKeyWords: true))
+						if (FileNameUtils.IsFileNameValid(name, false))
 						{
 							UpdateRuleParameters();
 							// Persist(name) writes the copy under the new name. It is then read
@@ -185,7 +185,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.C
 				{
 					string name = f.tbValue.Text;
 
-					if (FileNameUtils.IsFileNameValid(name, checkKeyWords: true))
+					if (FileNameUtils.IsFileNameValid(name, false))
 					{
 						// The old file is deleted first, because Persist("") writes under the
 						// configuration's name. Without the delete, both names would stay on disk.

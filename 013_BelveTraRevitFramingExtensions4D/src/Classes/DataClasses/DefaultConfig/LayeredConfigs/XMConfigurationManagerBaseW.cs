@@ -7,7 +7,6 @@ using BelveTra.CommonControls.Resources;
 
 using BelveTra.CommonControls.UI.GetValueViews;
 
-using BelveTra.CommonControls.UI.MessageBoxes;
 
 using BelveTra.Revit.Extentions.Utilities;
 

@@ -7,7 +7,7 @@ using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
-using BelveTra.Revit.FramingExtensions4D.Classes.Cache.GlobalCache;
+using GlobalCache = BelveTra.Revit.FramingExtensions4D.Classes.Cache.GlobalCache;
 using BelveTra.Revit.FramingExtensions4D.Classes.Cache;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 

@@ -162,12 +162,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 Mui.Localization.GetString("globalCaptionUseForAllFramingElementsStud"), _base.UseForAllFramingElementsStud, true, null));
 
             bool framePanelsVisible = true;
-            // Frame panels are always shown, but they are editable only for Primary or
-            // SecondaryFrame configurations with a wood host in the wood tool. Otherwise the
-            // stored value is shown read-only and still written back.
-            bool framePanelsEnabled = (_base.ConfigType == ConfigurationType.Primary ||
+            // Frame panels are always shown, but they are editable only for the main wood
+            // (ConfigurationType.Wood) or SecondaryFrame configurations of a wall frame in the
+            // wood tool (panels are split at wall T/V joins). Otherwise the stored value is shown
+            // read-only and still written back.
+            bool framePanelsEnabled = (_base.ConfigType == ConfigurationType.Wood ||
                 _base.ConfigType == ConfigurationType.SecondaryFrame) &&
-                GLOBAL_STATE.FRAME_HOST_TYPE == AllFramingHostType.WOOD && GLOBAL_STATE.IsWoodTool();
+                GLOBAL_STATE.FRAME_HOST_TYPE == FrameHostType.WallFrame && GLOBAL_STATE.IsWoodTool();
 
             RuleParameterExtended framePanels = new RuleParameterExtended
             {

@@ -53,6 +53,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         public bool PrioritizeTopBottomCutSegmentsCorrectBugResolutionWhenHasDifferentHorSlopedOffset { get; set; }
         public bool AlwaysSetStartEndSlopesOnFramePlane { get; set; }
 
+        // missing beam types: the user's choice to load them from the library or create them without asking
+        public bool AutomaticallyLoadTypesByNameFromLibrary { get; set; }
+        public bool AllowToCreateNewTypes { get; set; }
+
         // studs, splits and lengths
         public bool AllowFirstLastSpacingBiggerThenStudSpacing { get; set; }
         public bool? RecalculateFirstLastStudSpacing { get; set; } = false;
@@ -136,6 +140,80 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             RecalculateFirstLastStudSpacing ??= false;
             StudsBetweenOpeningOptions ??= new StudsBetweenOpeningOptions();
             OpeningSizeLimits ??= new FrameOpeningLimitSettings();
+        }
+
+        /// <summary>
+        /// The settings that belong to the tool, not to a frame (edited by TypeToolSettingsVM);
+        /// every other property is an instance setting that a frame keeps in its own copy.
+        /// </summary>
+        public static readonly string[] TypeToolSettingNames =
+        {
+            nameof(AutomaticallyLoadTypesByNameFromLibrary),
+            nameof(AllowToCreateNewTypes),
+            nameof(ActivateTypesFilter),
+        };
+
+        /// <summary>
+        /// Takes the instance settings (all but TypeToolSettingNames) from the given settings, e.g.
+        /// a frame's own copy, keeping this object's tool-wide ones. Nothing happens for null.
+        /// </summary>
+        public void SetInstanceParameterFields(ToolSettings source)
+        {
+            if (source == null || ReferenceEquals(source, this))
+            {
+                return;
+            }
+
+            foreach (var property in typeof(ToolSettings).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+            {
+                if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+                if (System.Array.IndexOf(TypeToolSettingNames, property.Name) >= 0)
+                {
+                    continue;
+                }
+                property.SetValue(this, CopyValue(property.GetValue(source), property.PropertyType));
+            }
+        }
+
+        /// <summary>
+        /// Values and strings as they are; settings objects (the stud-between-openings options,
+        /// the opening size limits) as an XML copy, so the two settings do not share them.
+        /// </summary>
+        private static object CopyValue(object value, System.Type type)
+        {
+            if (value == null || type.IsValueType || type == typeof(string))
+            {
+                return value;
+            }
+            try
+            {
+                var serializer = new System.Xml.Serialization.XmlSerializer(type);
+                using (var writer = new StringWriter())
+                {
+                    serializer.Serialize(writer, value);
+                    using (var reader = new StringReader(writer.ToString()))
+                    {
+                        return serializer.Deserialize(reader);
+                    }
+                }
+            }
+            catch
+            {
+                return value;
+            }
+        }
+
+        /// <summary>
+        /// Puts the tool-wide switches into GLOBAL_SETTINGS, where the framing code reads them.
+        /// </summary>
+        public void SetSettingsToStaticFields(Autodesk.Revit.DB.Document doc)
+        {
+            GLOBAL_SETTINGS.AutomaticallyLoadTypesByNameFromLibrary = AutomaticallyLoadTypesByNameFromLibrary;
+            GLOBAL_SETTINGS.AutomaticallyCreateNewTypes = AllowToCreateNewTypes;
+            GLOBAL_SETTINGS.ActivateTypesFilter = ActivateTypesFilter;
         }
 
         private static string GetPath() => Path.Combine(ApplicationData.GetApplicationDataAndToolFolder(), FileName);

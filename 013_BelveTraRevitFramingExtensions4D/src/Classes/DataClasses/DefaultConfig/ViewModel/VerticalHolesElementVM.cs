@@ -141,7 +141,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
 
             // The shared parameters are created first. The ruleBeamType and ruleDepthByCore
             // lookups that follow need them to exist already.
-            CreateRuleParameters(_ruleParameters, doc, lengthFormat, globalHoles, zalomaty, useTypeUIDInsteadOfTypeName: true, updateLengthParamaterAsNewStyle: false, GLOBAL_STATE.GetFamilyStrictByFiltervalue(ct, isOpening: false), family: null, strictLengthForDetail: false, requiredFunding: false, changed_frame_GROUP: false);
+            CreateRuleParameters(_ruleParameters, doc, lengthFormat, globalHoles, zalomaty, useTypeUIDInsteadOfTypeName: true, updateLengthParamaterAsNewStyle: false, GLOBAL_STATE.GetFamilyStrictByFiltervalue(ct), family: null, strictLengthForDetail: false, requiredFunding: false, changed_frame_GROUP: false);
             // The depth-by-core parameter name carries the group name as a prefix. It is shown
             // only for wood configurations.
             try { _ruleParameters.SetVisibilityForParameter(_base.GroupName + "ruleDepthByCore", _base.IsWoodConfiguration()); } catch { }
@@ -153,7 +153,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                     ruleBeamType.ComboBoxRevitVMDataContext = new ComboBoxRevitVM();
 
                     DefaultSettingsUtilities.FillBeamTypesWithFamilySymbols(doc, _typesFilter, globalHoles, _base.GetStrMaterialType(),
-                        ruleBeamType, new List<string>(), ct, GLOBAL_STATE.GetFamilyStrictByFiltervalue(ct, isOpening: true), useTypeUIDInsteadOfTypeName: true, checkExists: false);
+                        ruleBeamType, new List<string>(), ct, GLOBAL_STATE.GetFamilyStrictByFiltervalue(ct), useTypeUIDInsteadOfTypeName: true, checkExists: false);
 
 
                     try
@@ -178,10 +178,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             ruleCutHoles.SetDataType(typeof(bool));
             _ruleParameters.Add(ruleCutHoles);
             _ruleParameters.Add(RuleParameterExtended.CreateBooleanParameter("AddDetailsOnlyIfVerticalElementHasLeftRight",
-               name: Localization.GetString("globalCaptionIfStudsAreLeftOrRight"),
+               caption: Localization.GetString("globalCaptionIfStudsAreLeftOrRight"),
                value: _base.AddDetailsOnlyIfVerticalElementHasLeftRight,
-               visible: true,
-               keyValues: null));
+               isVisible: true));
             var ruleUseAddDetailsCommand = new RuleParameterExtended
             {
                 Name = "ruleUseAddDetailsCommand",
@@ -238,7 +237,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             // enum name, which Enum.Parse reads back later.
             foreach (var ef in (OffsetFromType[])Enum.GetValues(typeof(OffsetFromType)))
             {
-                if (ef.IsValid(_studsType))
+                if (OffsetFromTypeUtils.IsValid(ef))
                 {
                     ruleOffsetFrom.AddKeyValue(Enum.GetName(typeof(OffsetFromType), ef), ef.GetCaption(_studsType));
                 }
@@ -720,9 +719,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             _ruleParameters.Add(ruleUseNestedElements);
             // Shown only for VerHoleElement.
             _ruleParameters.Add(RuleParameterExtended.CreateBooleanParameter("AddDetailsOnAllPlatesIfStudsAreNested",
-                name: Localization.GetString("globalCaptionAddDetailsOnAllPlatesIfStudsAreNested"),
+                caption: Localization.GetString("globalCaptionAddDetailsOnAllPlatesIfStudsAreNested"),
                 value: _base.AddDetailsOnAllPlatesIfStudsAreNested,
-                visible: _studsType == StudType.VerHoleElement));
+                isVisible: _studsType == StudType.VerHoleElement));
 
             // These two calls run only after every parameter has been added, because SetReadOnly
             // and the handlers look parameters up with First, which throws when a name is missing.

@@ -249,7 +249,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
                             {
                                 // Details are turned to face against the frame host's Fv normal,
                                 // so every detail faces the same way whatever face it sits on.
-                                newElement.FlipFacingToDirection(frameHost.Fv.Normal.Negate());
+                                DetailsUpdaterBase.FlipFacingToDirection(newElement, frameHost.Fv.Normal.Negate());
 
                                 listNewElements.Add(newElement);
 

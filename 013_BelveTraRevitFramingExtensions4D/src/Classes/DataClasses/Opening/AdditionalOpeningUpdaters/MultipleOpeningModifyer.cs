@@ -225,7 +225,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Additio
             {
                 var model = new SelectItemVm()
                 {
-                    Items = new List<DisplayModel>(frameLayerTypes.Select(x => new DisplayModel(x.ToString(), x.GetMultilanguageString())))
+                    Items = new List<DisplayModel>(frameLayerTypes.Select(x => new DisplayModel(x.ToString(), MultilangEnumerationConv.GetMultilanguageString(x))))
                 };
 
                 if (model.Items.Any(x => x.Id == FrameLayerType.Frame.ToString()))

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D.Classes.Actions;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Modify;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Parameters;

@@ -79,6 +79,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Header
         }
 
         /// <summary>
+        /// The members of the frame's studs (its vertical segments).
+        /// </summary>
+        public List<FamilyInstance> GetHeaderFrameStudBeams(Document doc)
+        {
+            return VerticalSegmentGroups?.Where(x => x?.Segments != null).SelectMany(x => x.Segments).Where(x => x != null)
+                .SelectMany(x => x.GetAllBeams(doc)).ToList() ?? new List<FamilyInstance>();
+        }
+
+        public List<FamilyInstance> GetMostLeftBeams(Document doc) => GetMostLeftSegment()?.GetAllBeams(doc) ?? new List<FamilyInstance>();
+
+        public List<FamilyInstance> GetMostRightBeams(Document doc) => GetMostRightSegment()?.GetAllBeams(doc) ?? new List<FamilyInstance>();
+
+        /// <summary>
         /// Plates, studs and ridge cripples of all pieces.
         /// </summary>
         public List<FamilyInstance> GetAllBeams(Document doc)

@@ -22,6 +22,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer
 
         public CustomTopBottomTrimmerType CustomTopTrimmerType { get; set; }
 
+        /// <summary>
+        /// Uid of the in-between trimmers of a joined opening this manager belongs to.
+        /// </summary>
+        public string InBetweenUid { get; set; }
+
         public SingleTrimmerStudManager() : base() { }
 
         public SingleTrimmerStudManager(int count) : base(count) { }

@@ -18,6 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments
         public LeftTopProfileSegment(Curve curve, int number, FrameSide frameSide = FrameSide.Left)
         {
             ProfileCurve = new ProfileCurve(curve);
+            Number = number;
             Side = frameSide;
             UID = System.Guid.NewGuid().ToString();
         }

@@ -1,3 +1,6 @@
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
+using BelveTra.Revit.FramingExtensions4D.Frame;
+using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments
@@ -7,5 +10,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments
     /// </summary>
     public class TopProfileSegment : ProfileSegment
     {
+        /// <summary>
+        /// Default constructor for Xml serializer
+        /// </summary>
+        public TopProfileSegment()
+        {
+        }
+
+        public TopProfileSegment(Curve curve, int number, FrameSide frameSide)
+        {
+            ProfileCurve = new ProfileCurve(curve);
+            Number = number;
+            Side = frameSide;
+            UID = System.Guid.NewGuid().ToString();
+        }
     }
 }

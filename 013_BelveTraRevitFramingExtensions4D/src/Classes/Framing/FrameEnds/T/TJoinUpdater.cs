@@ -83,7 +83,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
                     {
                         for (int j = allTJoinIntersectFilters.Count - 1; j >= 0; j--)
                         {
-                            DeleteElementsIfIntersects(allTJoinIntersectFilters[i], allTJoinIntersectFilters[j]);
+                            DeleteElementsIfIntersects(doc, allTJoinIntersectFilters[i], allTJoinIntersectFilters[j]);
                         }
                     }
                 }
@@ -99,7 +99,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
         /// Deletes each element of `second` that passes any filter in `first`. The lists are shared
         /// with the caller, so removals carry over to later pairs.
         /// </summary>
-        private static void DeleteElementsIfIntersects(List<ElementIntersectsElementFilter> first, List<ElementIntersectsElementFilter> second)
+        private static void DeleteElementsIfIntersects(Document doc, List<ElementIntersectsElementFilter> first, List<ElementIntersectsElementFilter> second)
         {
             try
             {
@@ -109,7 +109,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
                     // been visited yet.
                     for (int j = second.Count - 1; j >= 0; j--)
                     {
-                        Element elm = second[j].GetElement();
+                        Element elm = doc.GetElement(second[j].GetElement());
                         bool intersects = first[i].PassesFilter(elm);
                         if (intersects)
                         {
@@ -287,7 +287,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
             {
 
             }
-            bool delbeam = OrientedXyzBoxUtils.IsIntersectingBoxesBySolidBound(nbl, openingBoxes, fs, customJoinItem, frame.CommonWallFrameInfo.FrameV.LeftToRight);
+            bool delbeam = OrientedXyzBoxUtils.IsIntersectingBoxesBySolidBound(nbl as Line, openingBoxes, fs, customJoinItem, frame.CommonWallFrameInfo.FrameV.LeftToRight);
             if (!BeamCreator.IsBeamLocked(beam))
             {
 
@@ -348,7 +348,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
                 }
 
                 // These setters also run when beam is null after deletion or a skipped creation.
-                OpeningElementUpdaters.CustomJoinUpdaterUtils.SetRowParameter(beam, customJoinItem);
+                Classes.Framing.Update.Openings.OpeningElementUpdaters.CustomJoinUpdaterUtils.SetRowParameter(beam, customJoinItem);
                 BeamCreator.SetRotatedParametersSpecialCase180(beam, customJoinItem);
                 FrameEndsUpdater.SetInsertLeftRight(beam, customJoinItem.Item);
             }

@@ -28,7 +28,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Cut
         {
             _uiDoc = uiDoc;
             _beamsToCutProvider = new FuncProvider<IEnumerable<FamilyInstance>>(
-                () =>BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Cut.MultiHostCutBeamsService.GetBeams(uiDoc, Localization.GetString("messageSelectBeamToCutWith"))
+                () =>BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.MultiHostCutBeamsService.GetBeams(uiDoc, Localization.GetString("messageSelectBeamToCutWith"))
                 );
             _intersectingElementsAtEndProvider = new FucValueProvider<FamilyInstance, List<Element>>(
                 el=>

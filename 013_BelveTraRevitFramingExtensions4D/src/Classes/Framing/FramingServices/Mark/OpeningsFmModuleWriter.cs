@@ -35,7 +35,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mar
                 // Only wood frames mark the door or window elements themselves; see the blocks
                 // guarded by this flag.
                 var isWoodFrame = TotalFrameExtensionMethods.GetConfigurationType(frame) ==
-                                  DefaultConfig.Config.ConfigurationType.Wood;
+                                  DataClasses.DefaultConfig.Config.ConfigurationType.Wood;
                 var separator = " ";
                 // Opening numbers come from a numberer built for the whole frame, so the same
                 // opening always gets the same number within this frame.

@@ -101,15 +101,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
           distanceOnArc = this.djs.DatumPlane.CurrentArc.GetDistanceOnArc(distanceOnArc, WallFramingManager.GetDistanceFromCurentLayerCenterToExternalArcLastSheating(this.djs.FrameHostProfile));
           linearDistanceFromArDistance = this.djs.DatumPlane.CurrentArc.GetLinearDistanceFromArDistance(distanceOnArc);
         }
-        double distanceOnSurface1 = this.djs.DatumPlane.GetDistanceOnSurface(in point1, in point2, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
+        double distanceOnSurface1 = this.djs.DatumPlane.GetDistanceOnSurface(point1, point2, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
         bool addStudOnCenter = this.djs.IsStudInCenterNeeded(distanceOnArc, this._frame, distanceOnSurface1);
-        Curve unboundCurveOnSurface = this.djs.DatumPlane.GetUnboundCurveOnSurface(in point1, in leftToRight);
-        Line lineUnbound = LineUtils.NewLineUnbound(this.djs.GetProfileTopCenterRecalculated(in point1, in leftToRight), bottomToTop);
+        Curve unboundCurveOnSurface = this.djs.DatumPlane.GetUnboundCurveOnSurface(point1, leftToRight);
+        Line lineUnbound = LineUtils.NewLineUnbound(this.djs.GetProfileTopCenterRecalculated(point1, leftToRight), bottomToTop);
         List<XYZ> intersectPointsReal = IntersectionUtils.GetIntersectPointsReal((Curve) lineUnbound, unboundCurveOnSurface);
         // Takes the first real intersection of the vertical through the profile top centre; an
         // empty list throws, and the catch below then returns whatever group has been built.
         XYZ point2_1 = intersectPointsReal.First<XYZ>();
-        double leftToCenter = this.djs.DatumPlane.GetDistanceOnSurface(in point1, in point2_1, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
+        double leftToCenter = this.djs.DatumPlane.GetDistanceOnSurface(point1, point2_1, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
         int firstStudNumber = BySpacingStudCalculator.CalculateNumberOfStudsLeft(distanceOnArc, this.djs.DatumPlane.GetDistanceOnSurface(offsetFromStart), this._frame, ref leftOver, addStudOnCenter, leftToCenter);
         CurveArray profileForStuds = TopBottomProfileDetector.GetFrameFrameHostProfileForStuds(this.djs);
         Classes.Intersect.IntersectManager intersectManager = new Classes.Intersect.IntersectManager(profileForStuds, this.djs.DatumPlane);
@@ -163,11 +163,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         XYZ point2 = (XYZ) null;
         XYZ_ByDirectionComparer xyzDirComparer = new XYZ_ByDirectionComparer(bottomToTop);
         this.djs.GetStartEndPointsForVerticalStudPlacement(this._frame, leftToRight, ref point1, ref point2);
-        Curve unboundCurveOnSurface = this.djs.DatumPlane.GetUnboundCurveOnSurface(in point2, in rightToLeft);
-        Line lineUnbound = LineUtils.NewLineUnbound(this.djs.GetProfileTopCenterRecalculated(in point1, in leftToRight), bottomToTop);
+        Curve unboundCurveOnSurface = this.djs.DatumPlane.GetUnboundCurveOnSurface(point2, rightToLeft);
+        Line lineUnbound = LineUtils.NewLineUnbound(this.djs.GetProfileTopCenterRecalculated(point1, leftToRight), bottomToTop);
         List<XYZ> intersectPointsReal = IntersectionUtils.GetIntersectPointsReal((Curve) lineUnbound, unboundCurveOnSurface);
         XYZ point = intersectPointsReal.First<XYZ>();
-        double rightToCenter = this.djs.DatumPlane.GetDistanceOnSurface(in point2, in point, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
+        double rightToCenter = this.djs.DatumPlane.GetDistanceOnSurface(point2, point, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
         double linearDistanceFromArDistance = distanceOnArc;
         if (this.djs.DatumPlane.CurrentArc != null)
         {

@@ -63,8 +63,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Services
             List<WallStudSelectionManager.FrameHostAndStudsWithFrame> selectedStudsByFrame)
         {
             foreach (var data in selectedStudsByFrame)
-            foreach (var (studs, selectedFrame) in data.StudsInFrames)
+            foreach (var studsInFrame in data.StudsInFrames)
             {
+                var studs = studsInFrame.Item1;
+                var selectedFrame = studsInFrame.Item2;
                 // A stud whose frame could not be resolved is skipped rather than failing the
                 // whole command.
                 if (selectedFrame == null)

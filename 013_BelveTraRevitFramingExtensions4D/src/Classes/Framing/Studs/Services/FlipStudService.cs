@@ -30,8 +30,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Services
                 FramingLocalizationUtils.GetString("messageSelectStud"));
 
             foreach (var data in selectedStudsByFrame)
-            foreach (var (studs, selectedFrame) in data.StudsInFrames)
+            foreach (var studsInFrame in data.StudsInFrames)
             {
+                var studs = studsInFrame.Item1;
+                var selectedFrame = studsInFrame.Item2;
                 if (selectedFrame == null)
                     continue;
 

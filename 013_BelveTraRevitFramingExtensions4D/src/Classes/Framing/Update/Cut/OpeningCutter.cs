@@ -246,11 +246,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                 // This is the first pass. Opening beams are coped against plates, headers and
                 // sills using the configured inverse setting.
                 frame.CopeBeamsNEW(doc, beamsForCoping, copingDistance, cutBeams, plateAndSupportBeams, false, true, emptyList, true, false, boundingBoxOnlyFromPassedAllBeams,
-                    inverseEndCut: inverseEndCut, isSteelFrame: isSteelFrame, cutWallBeams: false);
+                    inverseEndCut: inverseEndCut, isSteelFrame: isSteelFrame);
                 // This is the second pass, against header and sill beams of every opening in the
-                // frame. It always uses an inverse end cut and wall beam cutting.
+                // frame. It always uses an inverse end cut. (The calls passed a 'cutWallBeams' flag that
+                // TotalFrame.CopeBeamsNEW has no parameter for; it is not reproduced - open point.)
                 frame.CopeBeamsNEW(doc, beamsForCoping, copingDistance, cutBeams, allOpeningsBeams, false, true, emptyList, true, false, boundingBoxOnlyFromPassedAllBeams,
-                    inverseEndCut: true, isSteelFrame: isSteelFrame, cutWallBeams: true);
+                    inverseEndCut: true, isSteelFrame: isSteelFrame);
 
                 // Everything used so far is merged into plateBeams, which becomes the cut-against
                 // set for the king beams below.
@@ -278,7 +279,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                 if (beamsForCoping != null & cutBeams)
                 {
                     frame.CopeBeamsNEW(doc, beamsForCoping, copingDistance, cutBeams, plateBeams, false, false, emptyList, true, false,
-                        boundingBoxOnlyFromPassedAllBeams, inverseEndCut: inverseEndCut, isSteelFrame: isSteelFrame, cutWallBeams: false);
+                        boundingBoxOnlyFromPassedAllBeams, inverseEndCut: inverseEndCut, isSteelFrame: isSteelFrame);
                 }
 
                 if (cutBeams)

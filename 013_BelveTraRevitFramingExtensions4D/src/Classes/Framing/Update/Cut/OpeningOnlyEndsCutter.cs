@@ -158,7 +158,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                                         // its own cutting member, so each one binds to the
                                         // connection independently.
                                         var beamList = new List<FramingBeam>() {framingBeam};
-                                        var close = framingBeam.GetAllBeams(_doc);
+                                        var close = framingBeam.GetBeamAndSplittedBeams(_doc);
 
                                         var cutter = new CustomConnectionOnlySeparateEndsCutter(
                                             true,

@@ -44,7 +44,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 
                 // The verticals are collected once and shared by both plate passes, so the bottom
                 // plates are cut against the same set as the top plates.
-                var collectedVertical = _frame.GetVerticalLinesAndBeams(_doc, settings: fetchSettings).Select(x => x.SegmentBeam).ToList();
+                var collectedVertical = _frame.GetVerticalLinesAndBeams(_doc, fetchSettings: fetchSettings).Select(x => x.SegmentBeam).ToList();
 
                 CutTopPlates(collectedVertical);
                 CutBottomPlates(collectedVertical);
@@ -88,7 +88,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                     {
                         // The inverse parameters are set on both ends before uncutting, so the
                         // uncutter sees the plates already marked as inverted.
-                        if (GLOBAL_SETTINGS.AllowSeparateCutsOnEnd) { plates.ForEach(plate => FramingCutsCncInverseCommands.SetInversedParameters(plate, EndPointType.Both)); }
+                        if (GLOBAL_SETTINGS.AllowSeparateCutsOnEnd) { plates.ForEach(plate => FramingCutsCncInverseCommands.SetInversedParameters(plate, EndPointType.Both, true)); }
                         plates.ForEach(plate => unCutter.Cut(plate, vertical));
                     }
 

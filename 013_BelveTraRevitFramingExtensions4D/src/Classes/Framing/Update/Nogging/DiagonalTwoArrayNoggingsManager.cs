@@ -191,7 +191,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging
                         .ToList();
                     XYZ vector = Frame.CommonWallFrameInfo.FrameV.BottomToTop;
                     XYZ mostTopPoint =
-                        curves.Select(x => x.Curve).GetMostDistantPoint(vector);
+                        BelveTra.Geometry.CurveUtils.GetMostDistantPoint(curves.Select(x => x.Curve), vector);
                     // If several horizontal segments share the extreme level, only the first in
                     // list order is kept.
                     var mostTopSegment = curves
@@ -216,7 +216,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging
                     // reversed.
                     XYZ vector = Frame.CommonWallFrameInfo.FrameV.BottomToTop.Negate();
                     XYZ mostTopPoint =
-                        curves.Select(x => x.Curve).GetMostDistantPoint(vector);
+                        BelveTra.Geometry.CurveUtils.GetMostDistantPoint(curves.Select(x => x.Curve), vector);
                     var mostTopSegment = curves
                         .Where(seg => IsHorizontal(seg.Curve))
                         .FirstOrDefault(curve =>

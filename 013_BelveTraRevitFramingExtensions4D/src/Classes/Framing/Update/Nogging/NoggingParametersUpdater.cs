@@ -349,7 +349,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging
                     FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.SIDING_FROM_END, currentArray.ArrayDirection == ArrayFromTopBottom.FromTop || currentArray.ArrayDirection == ArrayFromTopBottom.FromHigherElementInPairFromTop);
                 }
 
-                if (_noggingInfo.DiagonalSettings.PlacementType != DiagonalNogginsPlacement.NoDiagonals)
+                if (_noggingInfo.DiagonalSettings.PlacementType != DiagonalNoggingPlacementType.None)
                 {
                     // A side counts as diagonal only when the joined element there is found as a
                     // wall-end stud.
@@ -449,7 +449,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging
                     {
                         foreach (Extentions.Calculate.Intersections.OrientedXYZBox member in protectionBoxCantSecondartyVerticalStud.members)
                         {
-                            _doc.DeleteElement(member.ElemenUid);
+                            DocumentUtils.DeleteElement(_doc, member.ElemenUid);
                         }
                     }
                 }
@@ -477,7 +477,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging
         }
 
         /// <summary>
-        /// Each end is extended unless its option is NoExtend. Null settings leave the element
+        /// Each end is extended unless its option is DontExtend. Null settings leave the element
         /// unchanged.
         /// </summary>
         public static void SetExtendedEnds(Autodesk.Revit.DB.Element element, Joins.CustomFramingJoins.ViewModel.ExtendEndsData settings)
@@ -488,8 +488,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging
                 return;
             }
 
-            BeamEndExtendService.SetStartExtended(element, settings.ExtendStart != Joins.CustomFramingJoins.ViewModel.ExtendEndEnum.NoExtend);
-            BeamEndExtendService.SetEndExtended(element, settings.ExtendEnd != Joins.CustomFramingJoins.ViewModel.ExtendEndEnum.NoExtend);
+            BeamEndExtendService.SetStartExtended(element, settings.ExtendStart != Joins.CustomFramingJoins.ViewModel.ExtendEndType.DontExtend);
+            BeamEndExtendService.SetEndExtended(element, settings.ExtendEnd != Joins.CustomFramingJoins.ViewModel.ExtendEndType.DontExtend);
         }
 
     }

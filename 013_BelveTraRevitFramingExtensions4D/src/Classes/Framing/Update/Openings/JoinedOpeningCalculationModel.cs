@@ -8,8 +8,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
-using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpening.JoinedOpeningUpdater;
-using static BelveTra.Revit.FramingExtensions4D.GlobalConstants;
+using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpeningUpdater;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 {

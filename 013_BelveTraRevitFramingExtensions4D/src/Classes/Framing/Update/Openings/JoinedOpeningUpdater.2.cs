@@ -50,7 +50,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 
                         for (var i = start; i < jOpening.BottomCrippleManagers.Count; i++)
                         {
-                            _doc.DeleteElements(jOpening.BottomCrippleManagers[i].GetAllBeams(_doc));
+                            DocumentUtils.DeleteElements(jOpening.BottomCrippleManagers[i].GetAllBeams(_doc), _doc);
                         }
 
                         jOpening.BottomCrippleManagers.RemoveRange(start, count);
@@ -102,7 +102,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                             newLine = new LengthenCrippleZoneSpecialCaseJoinedOpening(_wallFramingManager, sharedSillSegment.SharedSegment.InBetweens.FirstOrDefault().IsMostLeftInBetweenInJoinedOpening
                             && !jOpening.LeftKingManager.CustomKingType.HasCount(FrameSide.Left), sharedSillSegment.SharedSegment.InBetweens.LastOrDefault().IsMostRightInBetweenInJoinedOpening
                             && !jOpening.RightKingManager.CustomKingType.HasCount(FrameSide.Right), jOpening.LeftTrimmerManager.CustomTrimmerType, jOpening.RightTrimmerManager.CustomTrimmerType)
-                                .LengthenSillCrippleZone(sillLine);
+                                .LengthenSillCrippleZone(sillLine, null);
                         }
                         catch
                         {

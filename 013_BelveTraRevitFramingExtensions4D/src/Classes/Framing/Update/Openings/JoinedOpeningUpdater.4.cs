@@ -71,7 +71,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                         jOpening.LeftTrimmerManager.CustomTrimmerType = trimmerSettings;
                         jOpening.LeftTrimmerManager.AttachedToOpeningUid = inBetween.InBetween.Right.Item;
 
-                        DefaultConfig.TrimmerVM.UpdateTrimmerManager(jOpening.LeftTrimmerManager, trimmerSettings, _doc, _frame, false);
+                        DataClasses.DefaultConfig.TrimmerVM.UpdateTrimmerManager(jOpening.LeftTrimmerManager, trimmerSettings, _doc, _frame, false);
 
                         var sills = jOpening.SillPool.FindSegmentByInBetween(inBetween);
                         var headers = jOpening.HeaderPool.FindSegmentByInBetween(inBetween);
@@ -119,7 +119,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                         jOpening.RightTrimmerManager.CustomTrimmerType = trimmerSettings;
                         jOpening.RightTrimmerManager.AttachedToOpeningUid = inBetween.InBetween.Left.Item;
 
-                        DefaultConfig.TrimmerVM.UpdateTrimmerManager(jOpening.RightTrimmerManager,
+                        DataClasses.DefaultConfig.TrimmerVM.UpdateTrimmerManager(jOpening.RightTrimmerManager,
                             trimmerSettings, _doc, _frame, false, true);
 
                         var sills = jOpening.SillPool.FindSegmentByInBetween(inBetween);
@@ -227,7 +227,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                         if (Progress.IsShown && Progress.WasTerminatedByUser)
                             return true;
 
-                        DefaultConfig.TrimmerVM.UpdateTrimmerManager(inBetweenTrimmerLeft, trimmerLeftCustom,
+                        DataClasses.DefaultConfig.TrimmerVM.UpdateTrimmerManager(inBetweenTrimmerLeft, trimmerLeftCustom,
                            _doc, _frame, useTriple, false);
 
                        
@@ -276,7 +276,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                             }
                         }
 
-                        DefaultConfig.TrimmerVM.UpdateTrimmerManager(inBetweenManagerRight, trimmerRightCustom,
+                        DataClasses.DefaultConfig.TrimmerVM.UpdateTrimmerManager(inBetweenManagerRight, trimmerRightCustom,
                             _doc, _frame, useTriple, false);
 
                         if (Progress.IsShown && Progress.WasTerminatedByUser)
@@ -312,7 +312,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 
                         CustomTrimmerType trimmerMiddleCustom = inBetween.Config.Trimmer.CenterCustom;
 
-                        DefaultConfig.TrimmerVM.UpdateTrimmerManager(inBetweenTrimmerMiddle, trimmerMiddleCustom,
+                        DataClasses.DefaultConfig.TrimmerVM.UpdateTrimmerManager(inBetweenTrimmerMiddle, trimmerMiddleCustom,
                             _doc, _frame, useTriple, false);
 
                         // Worked example for the centre offset. With a left width of 0.15, a
@@ -358,7 +358,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 
                         CustomTrimmerType trimmerMiddleRotatedCustom = inBetween.Config.Trimmer.CenterCustomRotated;
 
-                        DefaultConfig.TrimmerVM.UpdateTrimmerManager(inBetweenTrimmerRotatedMiddle, trimmerMiddleRotatedCustom,
+                        DataClasses.DefaultConfig.TrimmerVM.UpdateTrimmerManager(inBetweenTrimmerRotatedMiddle, trimmerMiddleRotatedCustom,
                            _doc, _frame, useTriple, false);
 
                         // The rotated centre stud is offset by half of its first item's size on

@@ -24,7 +24,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using Autodesk.Revit.DB;
-using ExceptionHandler = BelveTra.Revit.FramingExtensions4D.Classes.Exceptions.ExceptionHandler;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 {
@@ -356,12 +355,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                     }
                     else
                     {
+                        // The joined opening's cripples take the block and the top trimmer type of
+                        // the biggest opening of the virtual join; offset is the one prepared above.
                         var studUpdater = new TopCrippleUpdaterCustom(_wallFramingManager, OpeningUpdater.OverlayManagerSingelton, null, _intersectManager, cripData.Header, manager, jOpening.OpeningUid,
-                            connectionType: cripData.BiggestOpeningInThisVirtualJoin?.OpeningSettings?.TopCrippleBlock?.CustomConnection,
+                            topOffset: offset,
+                            block: cripData.BiggestOpeningInThisVirtualJoin?.OpeningSettings?.TopCrippleBlock?.CustomConnection,
                             verticalSegments: _verticalSegmenstForCripples,
-                        
-                            createUpdateFramingCollection: Frame.CommonWallFrameInfo.ToolsSettings.AutoAllignCripplesWithStuds.Value,
-                            typeByDepthAndCount: cripData.BiggestOpeningInThisVirtualJoin?.OpeningSettings?.TopTrimmerLayeredTypes?.Types?.FirstOrDefault());
+                            useVerticalSegments: Frame.CommonWallFrameInfo.ToolsSettings.AutoAllignCripplesWithStuds.Value,
+                            topBottomTrimmerSymbol: cripData.BiggestOpeningInThisVirtualJoin?.OpeningSettings?.TopTrimmerLayeredTypes?.Types?.FirstOrDefault());
                         var studToOpeningPairs = studUpdater.CreateUpdateTopCrippleBySide(creationData);
                         _topCripplesFroBottomCrippleAllign.AddRange(studToOpeningPairs);
                     }

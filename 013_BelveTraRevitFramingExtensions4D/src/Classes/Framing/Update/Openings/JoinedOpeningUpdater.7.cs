@@ -251,7 +251,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 
                         new OpeningCripplesFreeAlligner(Frame, _doc);
 
-                    alligner.Allign(topCrippleManager);
+                    alligner.Allign(topCrippleManager, topCrippleData.BiggestOpeningInThisVirtualJoin);
                 }
                 else
                 {

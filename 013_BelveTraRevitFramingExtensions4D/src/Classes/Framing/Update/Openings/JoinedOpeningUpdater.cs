@@ -1,13 +1,10 @@
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Frame;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.Revit.FramingExtensions4D.Classes.Logger;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Validation.FramingValidation;
 using BelveTra.Revit.FramingExtensions4D.Frame;
 using Autodesk.Revit.DB;
 using System;
@@ -20,10 +17,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedO
 using Ac.ProgressBar;
 using BelveTra.Revit.UnitUtilities;
 using Autodesk.Revit.DB.Structure;
-using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpeningUpdater.JoinedOpeningCalculationModel;
-using BelveTra.GlobalConstants;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.DimensionChecking;
-using BelveTra.Revit.FramingExtensions4D.Classes.Logic;
+using static BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpeningCalculationModel;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 {

@@ -59,6 +59,63 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
             return topSegment1InsertCurve;
         }
 
+        /// <summary>
+        /// The line of a ridge stud: the ridge's line run up to (at a top node) or down to (at a
+        /// bottom node) the plate segment's insert line. onLeftOrRight tells which end of the
+        /// segment the node is at (endIndex when given).
+        /// </summary>
+        protected Line GetInsertCurve(Ridge ridge, ProfileNode profileNode, ProfileSegment segment, XYZ cutDirection, out int onLeftOrRight, int? endIndex = null)
+        {
+            bool isTop = !(profileNode is BottomProfileNode);
+            Curve plateCurve = isTop ? GetTopSegmentCurve(segment) : GetBottomSegmentCurve(segment);
+            onLeftOrRight = endIndex ?? (isTop
+                ? GetNeededEndPontForProfileNode(profileNode as TopProfileNode, plateCurve)
+                : GetNeededEndPontForProfileNode(profileNode as BottomProfileNode, plateCurve));
+
+            Line ridgeLine = ridge.ProfileCurve.GetLine();
+            return isTop ? FixTopRidgeCurveWhenPushedToSide(ridgeLine, plateCurve, ridge) : FixBottomRidgeCurveWhenPushedToSide(ridgeLine, plateCurve, ridge);
+        }
+
+        /// <summary>
+        /// A stud moved sideways under a sloped plate gets its top on the plate line again; the
+        /// line is kept when it does not reach the plate.
+        /// </summary>
+        protected Line FixTopRidgeCurveWhenPushedToSide(Line insertLine, Curve plateCurve, Ridge ridge)
+        {
+            return EndOnPlate(insertLine, plateCurve, true);
+        }
+
+        /// <summary>
+        /// A stud moved sideways over a sloped plate gets its bottom on the plate line again; the
+        /// line is kept when it does not reach the plate.
+        /// </summary>
+        protected Line FixBottomRidgeCurveWhenPushedToSide(Line insertLine, Curve plateCurve, Ridge ridge)
+        {
+            return EndOnPlate(insertLine, plateCurve, false);
+        }
+
+        private Line EndOnPlate(Line insertLine, Curve plateCurve, bool top)
+        {
+            if (insertLine == null || plateCurve == null)
+                return insertLine;
+
+            XYZ up = _fv.BottomToTop;
+            XYZ low = insertLine.GetEndPoint(0), high = insertLine.GetEndPoint(1);
+            if ((high - low).DotProduct(up) < 0)
+            {
+                XYZ tmp = low; low = high; high = tmp;
+            }
+
+            Curve plate = plateCurve is Line plateLine ? CurveUtils.MakeUnbound(plateLine) : plateCurve;
+            XYZ onPlate = IntersectionUtils.GetCurvesIntersectionPoint(LineUtils.NewLineUnbound(top ? low : high, up), plate);
+            if (onPlate == null)
+                return insertLine;
+
+            return top
+                ? ((onPlate - low).DotProduct(up) > 0 ? LineUtils.NewLineBound(low, onPlate) : insertLine)
+                : ((high - onPlate).DotProduct(up) > 0 ? LineUtils.NewLineBound(onPlate, high) : insertLine);
+        }
+
         protected static int GetPlateSubNumber(int mostTop)
         {
             return mostTop;

@@ -42,8 +42,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
 
         public TrimmerData TrimmerData { get; set; }
 
-        public BuildInPlaceRows BuildInPlaceSettings { get; set; } = new BuildInPlaceRows();
+        public BuildInPlaceSettings BuildInPlaceSettings { get; set; } = new BuildInPlaceSettings();
 
         public CustomCutSettings CutSettings { get; set; } = new CustomCutSettings();
+
+        /// <summary>
+        /// The members are placed with their facing flipped.
+        /// </summary>
+        public bool Flip { get; set; }
+
+        /// <summary>
+        /// The members cut the members they meet (not the other way round).
+        /// </summary>
+        public bool CutsOtherElements => CutSettings?.CutType == BridgingCutType.BridgingElementCutsOtherElements;
     }
 }

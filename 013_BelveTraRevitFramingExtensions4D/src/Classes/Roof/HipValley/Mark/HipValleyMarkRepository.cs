@@ -1,10 +1,8 @@
 using BelveTra.ElementUtils;
-using BelveTra.GlobalConstants;
 using BelveTra.Repository.Common;
 using BelveTra.Repository.Repositories.Implementations;
 using BelveTra.Repository.Repositories.Interfaces;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
-using BelveTra.Revit.FramingExtensions4D.Classes.Profile.Marking;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Utilities;

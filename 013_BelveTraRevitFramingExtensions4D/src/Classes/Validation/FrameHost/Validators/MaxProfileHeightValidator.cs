@@ -29,7 +29,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.Valida
             var profileCurves = BaseProfileManager.CalculateProfile(_host.ParentHost, null, null);
             if (profileCurves != null)
             {
-                var listPoints = profileCurves.ToList().GetEndPoints().ToList();
+                var listPoints = profileCurves.Cast<Curve>().ToList().GetEndPoints().ToList();
                 // Sorting end points along BottomToTop puts the lowest point first and the highest
                 // last, so the distance between them is the full profile height measured along
                 // that axis.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.CompoundStructureExtensions.Classes;
-using BelveTra.CompoundStructureExtensions.Structs;
 using BelveTra.CompoundStructureExtensions.Utilities;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
@@ -13,7 +12,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.HostObjUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.VisibilityByLayer

@@ -1,4 +1,5 @@
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using BelveTra.Revit.WPFStyles.Base;
@@ -38,14 +39,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.InserdDetails
         public SmartDetailsFilterConfigurationsByGroupVm(
             SettingsConfigurationRepository configurationsRepository,
             ConfigurationsGroupRepositoryWithNoneAndNotAssigned groupsRepository,
-            string activeGroupName,
-            ConfigurationGroupItem currentGroup,
-            string selectedConfigurationName)
+            string activeGroupName = null,
+            ConfigurationGroupItem currentGroup = null,
+            string activeConfigurationName = null)
             : base(groupsRepository, null)
         {
             // Set before the group is chosen, because setting CurrentGroup raises
             // AvailableConfigurations, which can replace this name with the placeholder.
-            SelectedConfigurationName = selectedConfigurationName;
+            SelectedConfigurationName = activeConfigurationName;
             // Must be assigned before any CurrentGroup assignment, because the overridden setter
             // writes to this repository.
             _configurationsRepository = configurationsRepository;

@@ -1,3 +1,4 @@
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.WPFStyles.Base;
 using System.Collections.Generic;

@@ -80,7 +80,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Creat
 			_title = title;
 			// Names are read once, when the provider is constructed, so group types created after
 			// that are not seen.
-			_unavailableNames = doc.GetElementTypesOfClass<GroupType>().Select(x => x.Name).ToList();
+			_unavailableNames = CollectorUtils.GetElementTypes<GroupType>(doc).Select(x => x.Name).ToList();
 		}
 
 		public string Provide() {

@@ -18,7 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
         /// </summary>
         public JoinedCrippleSettings(DataClasses.Opening.OpeningModel.Configurations.TopCrippleSettings settings)
         {
-            settings.CopyBaseClassValuesToDerivedClass(this);
+            ReflectionUtils.CopyBaseClassValuesToDerivedClass(settings, this);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.JoinedOpening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Joins;

@@ -125,7 +125,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         public string Validate(RuleParameterExtended rp)
         {
             string msg = null;
-            double ovrHang = RulePameterextendedValidator.ValidateDouble(rp, dma, out msg);
+            double ovrHang = Validator.ValidateDouble(dma, rp, out msg);
             if (ovrHang == 0)
             {
                 msg = Ac.Mui.Localization.GetString("messageEnterPossitiveNumericValue");

@@ -4,18 +4,12 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.CompoundStructureExtensions.Enums;
-using BelveTra.Repository.AssemblyStates;
-using BelveTra.Revit.FramingExtensions4D.Action.Creation.Bracing;
-using BelveTra.Revit.FramingExtensions4D.Action.Installation.Joins;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings;
-using BelveTra.Revit.FramingExtensions4D.Classes.Distances;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Layer;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
@@ -95,7 +89,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             {
                 foreach (ExternalInternalType enumVal in Enum.GetValues(typeof(ExternalInternalType)))
                 {
-                    exIntCondition.AddKeyValue(Enum.GetName(typeof(ExternalInternalType), enumVal), enumVal.GetMultilanguageString());
+                    exIntCondition.AddKeyValue(Enum.GetName(typeof(ExternalInternalType), enumVal), MultilangEnumerationConv.GetMultilanguageString(enumVal));
                 }
                 // The stored enum value is written as its name, because the keys added above are
                 // enum names.

@@ -78,7 +78,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         {
           RuleParameterExtended p = vm?.RuleParameters.FindParameter(propertyName);
           if (p != null)
-            vm.PropertyChangedMy(p);
+            vm.PropertyChangedMy(p, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
       }
       catch

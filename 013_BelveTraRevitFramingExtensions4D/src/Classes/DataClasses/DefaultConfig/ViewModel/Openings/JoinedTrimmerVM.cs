@@ -136,7 +136,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 for (int j = 0; j < joinedTrimmerLayeredTypes.Types.Count; j++)
                 {
                     // A blank row separates each layer's rules in the list.
-                    AddEmptyRule();
+                    _ruleParameters.Add(BottomPlateFrameInfoSingle.GetEmptyRule(GroupName));
                     var item = joinedTrimmerLayeredTypes.Types[j];
                     var suf = index.ToString();
 

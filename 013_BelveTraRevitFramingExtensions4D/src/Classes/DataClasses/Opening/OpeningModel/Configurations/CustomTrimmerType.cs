@@ -1,3 +1,4 @@
+using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel;
@@ -103,6 +104,22 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
                     item.JoinItemDefinition.Count = 0;
                 }
             }
+        }
+
+        /// <summary>
+        /// Width of the (left) trimmer block laid out across the opening side.
+        /// </summary>
+        public double GetWidth(Autodesk.Revit.DB.Document doc, double coreLayerWidth, BelveTra.GeometryAnalyzer.ValueObjects.FrameVectorBase fv)
+        {
+            return new Framing.CustomJoins.CustomTrimmerPassThroughAnalyzer(GetCustomConnection(true), coreLayerWidth, doc, fv.LeftToRight, fv.Normal, null).GetWidth();
+        }
+
+        /// <summary>
+        /// True when an item of either side is a trimmer of the given kind.
+        /// </summary>
+        public bool ContainsTrimmerPosition(BelveTra.Revit.FramingExtensions4D.Frame.FrameElements.Opening.TrimmerType trimmerType)
+        {
+            return new[] { CustomTypeLeft, CustomTypeRight }.Any(x => x?.Definition?.Items?.Any(i => i?.JoinItemDefinition?.TrimmerData?.TrimmerType == trimmerType) == true);
         }
 
         public bool IsExtendSillAndHeaderRequired(FrameSide side, StudType studType)

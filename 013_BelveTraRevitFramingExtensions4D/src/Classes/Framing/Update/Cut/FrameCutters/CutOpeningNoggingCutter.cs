@@ -205,7 +205,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.FrameCut
                         var segmentBeams = segment.GetAllBeams(_doc);
                         var customConnectionBeamCutterDoubleCutSettings = new CustomConnectionDoubleCutSettingsCutterWithSplitBeams(_frame, _doc, nm.Settings.Block.Block,
                             segment.ProfileCurve.FramingBeamsMngr.FramingBeams, segmentBeams,
-                            beamsToCut, openings, allowEndExtensions, allowExtensionsAvoidCollision: allowEndExtensions);
+                            beamsToCut, openings, allowEndExtensions, allowEndExtensions);
                         customConnectionBeamCutterDoubleCutSettings.Cut();
                     }
                 }

@@ -194,7 +194,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
 
         private BottomProfileModel GetHeaderProfileModel(ProfileCurveModel openingInfoProfileOfOpening, Action<BottomProfileModel> addSideOffset, RidgeBlock crippleRidgeBlock)
         {
-            var calc = new BottomProfileModelCalculator(DatumPlane, null, null, Frame, DatumPlane.FrameHost)
+            var calc = new BottomProfileModelCalculator(DatumPlane, null, null, Frame, DatumPlane.FrameHost, 0, null) // no core layer: opening header/sill profile only
             { UseCenterAnSplitToLeftRightSegmnetGroups = false };
             var neededModel = calc.GetBottomProfileModel(openingInfoProfileOfOpening, null,
                 !_isHeader, _rotateBySlope 
@@ -235,7 +235,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
                     applyMiter,
                     Frame.CommonWallFrameInfo.ToolsSettings.ApplyMitterOffToWallToolMitterTopBottomPlates);
 
-                    PlateSegmentSyncWithNeeded sync = new PlateSegmentSyncWithNeeded(_doc);
+                    PlateSegmentSyncWithNeeded sync = new PlateSegmentSyncWithNeeded(_doc, false); // as BottomProfileUpdater's default: nodes are not moved
                     sync.Sync(openingHeaderFrame?.Segments?.Segments,
                         neededModel?.LeftSegmentGroup?.Segments);
                 

@@ -146,7 +146,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
                                     bool disallowJoins = _framingManager.Frame.CommonWallFrameInfo.ToolsSettings.DissallowJoins.Value;
                                     if (fb != null)
                                     {
-                                        UtilsWallPlus.AssignLocationCurve(fb, l, _fs, verticalSegment.ProfileCurve.FramingBeamsMngr, disallowJoins);
+                                        UtilsWallPlus.AssignLocationCurve(fb as FamilyInstance, l, _fs, verticalSegment.ProfileCurve.FramingBeamsMngr, disallowJoins);
                                     }
                                     else
                                     {

@@ -107,7 +107,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
                     {
                         // Both lines are lengthened by 1 ft so plates that stop short of each
                         // other still intersect.
-                        XYZ intersectionPoint = IntersectionUtils.GetCurvesIntersectionPoint(bbBeam.Line.LengthenLine(1), ttBeam.Line.LengthenLine(1));
+                        XYZ intersectionPoint = IntersectionUtils.GetCurvesIntersectionPoint(bbBeam.Line.LengthenLine(1, 1), ttBeam.Line.LengthenLine(1, 1));
                         if (intersectionPoint != null)
                         {
                             bbBeam.Intersections.Add(intersectionPoint);

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.HeaderFrame
@@ -16,5 +18,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
         public LineBeamAndSegmentUID Left { get; set; }
 
         public LineBeamAndSegmentUID Right { get; set; }
+
+        /// <summary>
+        /// The member of the top or bottom line with the segment UID a stud end joins, with that
+        /// line's midpoint; null when the UID is on neither.
+        /// </summary>
+        public PointAndElement FindJoinsToOnEnd(string segmentUid)
+        {
+            var line = Top.Concat(Bottom).FirstOrDefault(x => x != null && x.SegmentUID == segmentUid);
+            return line == null ? null : new PointAndElement(line.SegmentLine?.Evaluate(0.5, true), line.SegmentBeam);
+        }
     }
 }

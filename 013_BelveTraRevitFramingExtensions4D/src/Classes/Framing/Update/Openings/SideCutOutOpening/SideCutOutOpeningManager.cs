@@ -8,6 +8,7 @@ using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes;

@@ -104,7 +104,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Top
                                 {
                                     var isLastBeamModified = GLOBAL_STATE.IsSteelTool() && topSupportHeader.HeaderSettings.CustomConnection?.IsLastItemRotate90() == true;
                                     dim = isLastBeamModified
-                                        ? BeamCreator.GetStartEndExtension(lastBeam, _framingManager.DatumPlane.BottomToTop)
+                                        ? BeamCreator.GetStartEndExtension(lastBeam, _framingManager.DatumPlane.BottomToTop, null)
                                         : -lastBeam.GetB() / 2;
                                 }
                                 else

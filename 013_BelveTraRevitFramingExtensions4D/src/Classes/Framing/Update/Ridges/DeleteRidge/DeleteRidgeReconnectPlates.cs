@@ -15,6 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.Delet
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;
     using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
     using BelveTra.Geometry;
+    using BelveTra.Utilities;
 
     /// <summary>
     /// Collects corners whose ridge member is skipped because it would hit an opening, and rejoins

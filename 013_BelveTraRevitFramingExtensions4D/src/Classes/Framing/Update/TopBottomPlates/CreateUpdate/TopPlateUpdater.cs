@@ -181,7 +181,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
 
             loadedBlock.SetYAxisSymbolSizeRecalculator(recalculateYSlope);
 
-            var items = loadedBlock.AnalyzeEnd(basePoint, xAxis, slopeBottomCutPlace);
+            // -1: a plate is not at a wall end (as BottomPlateUpdater).
+            var items = loadedBlock.AnalyzeEnd(basePoint, xAxis, slopeBottomCutPlace, -1);
             return items;
         }
 
@@ -356,7 +357,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                     BeamRotator.RotateTopBottomPlate(_frameManager, item.Item.JoinItemDefinition, beam, _frame.GetCreateBeamData(), _fv, isTopPlates);
 
                     BeamCreator.SetAngle(beam, BeamCreator.GetSlope(insertCurve.GetVectorOfCurve(), _fv, _frame.IsTopRotateBySlope(segment)), !isTopPlates);
-                    BeamCreator.SetAttachedRoofSlope(beam, segment, _frame);
+                    BeamCreator.SetAttachedRoofSlope(beam, segment, _frame, false);
 
                     BeamCreator.MitterByParameter(beam, item, segment, _frame, frameInfo.RidgeSettings.IsTopCornerRidges());
 

@@ -50,7 +50,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         }
 
         public void Update(TopProfileModel current, TopProfileModel neededTopProfileModel, bool addStartEndOffset = false,
-            bool canChangeProfileNodes = false, bool calledFromCreateFrame = false, bool isTopPlate = true, bool isFinalRoundOfUpdate = true)
+            bool canChangeProfileNodes = false, bool calledFromCreateFrame = false, bool isTopPlate = true, bool isFinalRoundOfUpdate = true,
+            bool ignoreFlangeWidths = false)
         {
             try
             {
@@ -62,7 +63,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                     new TopRidgeUpdater(_frameManager, _openingBoxes, null).UpdateProfileNodes(_frame.TopProfileNodes, neededTopProfileModel.ProfileNodes);
                     FramingUpdater.UPDATE_RIDGE_BEAMS = true;
                 }
-                ApplyOffsets(neededTopProfileModel, addStartEndOffset);
+                ApplyOffsets(neededTopProfileModel, addStartEndOffset, _frame.IsTopRotateBySlope(), ignoreFlangeWidths);
 
                 SplitPlateUtilities.CalculateSplits(_frameHost.Document, neededTopProfileModel.LeftSegmentGroup, neededTopProfileModel.RightSegmentGroup,
                     _neededTJoinSplits.FindAll(x => !x.GetSettingBool(SettingsConstants.SplitReasonIsTJoinWithGap)), _neededTopBottomPlateSplits, 0, 0, _frame, _studType);
@@ -82,14 +83,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         /// Mitres and the slopes of triangle frame ends, then the frame end offsets; plates are
         /// shortened to the middle of the sides when the global setting asks for it.
         /// </summary>
-        public void ApplyOffsets(TopProfileModel neededTopProfileModel, bool addStartEndOffset)
+        /// <remarks>With ignoreFlangeWidths the end members' flanges are not asked for.</remarks>
+        public void ApplyOffsets(TopProfileModel neededTopProfileModel, bool addStartEndOffset, bool rotateBySlope, bool ignoreFlangeWidths = false)
         {
             try
             {
                 if (addStartEndOffset)
                 {
                     MitterByParameters.FillMiterByParameterValues(_frame.CommonWallFrameInfo.FrameV.BottomToTop,
-                        _frame.GetDefaultFrameInfo().RidgeSettings.IsBottomCornerRidges(), 0, _setMostLeftandRightFlangeCallback, _frame, GLOBAL_STATE.IsRoof(),
+                        _frame.GetDefaultFrameInfo().RidgeSettings.IsBottomCornerRidges(), 0, ignoreFlangeWidths ? null : _setMostLeftandRightFlangeCallback, _frame, rotateBySlope,
                         neededTopProfileModel?.LeftSegmentGroup?.Segments, neededTopProfileModel?.RightSegmentGroup?.Segments, false,
                         _frame.CommonWallFrameInfo.ToolsSettings.MitterTopBottomPlates.Value,
                         _frame.CommonWallFrameInfo.ToolsSettings.ApplyMitterOffToWallToolMitterTopBottomPlates);
@@ -126,6 +128,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                     ApplyFrameEndOffset(frame, leftSegmentGroup, rightSegmentGroup, end, FrameSide.Right, false, frame.CommonWallFrameInfo.EndToStartDirection.GetXYZ());
             }
             catch { }
+        }
+
+        /// <summary>
+        /// Side width of the top cover, as BottomProfileUpdater.GetBottomPadSideWidth gives it for
+        /// the bottom pad.
+        /// </summary>
+        internal double GetTopCoverSideWidth()
+        {
+            return TmpProfileSideDataUtils.GetProfileSideData(_frame, false).SideWidth;
         }
 
         private void ApplyFrameEndOffset(TotalFrame frame, LeftProfileSegmentGroup<TopProfileSegment> leftSegmentGroup,

@@ -82,7 +82,7 @@ namespace Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes
 			var valid = LinkValidity.Valid;
 			if (GLOBAL_STATE.SMART_WALLS)
 			{
-				bool valid_t = LayerInfo.Where(x => !x.IsReadOnly).All(x => x.ConfigurationName != DefaultConfig.Config.ConfigurationType.NONE.GetDescription());
+				bool valid_t = LayerInfo.Where(x => !x.IsReadOnly).All(x => x.ConfigurationName != ConfigurationType.NONE.GetDescription());
 				if (valid_t && WallTypeToDecomoseWallsConfig.AllSmartWallsSingleLayerWalls != null)
 					{
 						valid_t = LayerInfo.Where(x => !x.IsReadOnly).All(x => WallTypeToDecomoseWallsConfig.AllSmartWallsSingleLayerWalls.Any(y => y.Name == x.ConfigurationName));
@@ -256,8 +256,8 @@ namespace Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes
 			
 			// Virtual internal and external layers stay in the list but their rows are hidden when
 			// the type does not need them. This keeps their stored configuration.
-			if (!HostObjectProfileUtilities.IsAdditionalVirtualInternalLayerNeeded(frameHostType)) { LayerInfoNew.Where(x => x.TmpLayerInfo != null && x.TmpLayerInfo.IsAdditionalInternalVirtualLayer()).ForEach(x => x.IsRowVisible = false); }
-			if (!HostObjectProfileUtilities.IsAdditionalVirtualExternalLayerNeeded(frameHostType)) { LayerInfoNew.Where(x => x.TmpLayerInfo != null && x.TmpLayerInfo.IsAdditionalExternalVirtualLayer()).ForEach(x => x.IsRowVisible = false); }
+			if (!HostObjectProfileUtilities.IsAdditionalVirtualInternalLayerNeeded(frameHostType)) { LayerInfoNew.Where(x => x.TmpLayerInfo != null && x.TmpLayerInfo.IsAdditionalInternalVirtualLayer()).ToList().ForEach(x => x.IsRowVisible = false); }
+			if (!HostObjectProfileUtilities.IsAdditionalVirtualExternalLayerNeeded(frameHostType)) { LayerInfoNew.Where(x => x.TmpLayerInfo != null && x.TmpLayerInfo.IsAdditionalExternalVirtualLayer()).ToList().ForEach(x => x.IsRowVisible = false); }
 		}
 
 		private static void UpdateConfigurationName(List<FrameConfigurationBase> allFramingConfigurations, List<FrameConfigurationBase> allSheathingConfigurations, List<FrameConfigurationBase> allPartConfigurations, HostObjectLayerConfigVM existingLayer)

@@ -15,7 +15,6 @@ using Autodesk.Revit.DB.Structure;
 using Prism.Events;
 using System.ComponentModel;
 using System.Linq;
-using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultLibraryPathProvider;
 using Ac.Mui;
 using Localization = Ac.Mui.Localization;
 using Autodesk.Revit.UI;

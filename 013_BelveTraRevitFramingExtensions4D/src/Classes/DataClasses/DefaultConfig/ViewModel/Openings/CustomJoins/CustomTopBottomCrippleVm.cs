@@ -21,7 +21,6 @@ using System.Windows;
 using System.ComponentModel;
 
 
-using static BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util.DefaultLibraryPathProvider;
 using Prism.Events;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Openings.CustomJoins

@@ -482,7 +482,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
                     beam.SetRoofSlope(
                         segment,
                         _frame,
-                        Joins.CustomFramingJoins.ViewModel.ExtendEndsData.GetDefault(), true, true,
+                        Classes.Joins.CustomFramingJoins.ViewModel.ExtendEndsData.GetDefault(), true, true,
                         null, null, false, false, true);
 
                     OpeningUpdater.SetTopSlopeAndFlangeForBottomOpening(

@@ -113,7 +113,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
             {
                 // The top plate is searched only when nothing custom was hit; it also sets the top
                 // point through out.
-                var topProfileSegment = BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.ConnectsToTopBottomProfileHelper
+                var topProfileSegment = BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers.ConnectsToTopBottomProfileHelper
                                              .GetFromFrame(_frame, 0)
                                              .GetConnectedTopSegment(end, out crippleCDWithBlockIntersection);
 
@@ -151,7 +151,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
 
                 // Rebuilt from the adjusted start, because only the end point of the shortened
                 // line is kept.
-                result.InsertLine = LineUtils.NewLineBound(start, CurveUtils.GetEndPoint(result.InsertLine));
+                result.InsertLine = LineUtils.NewLineBound(start, result.InsertLine.GetEndPoint(1));
             }
             else
             {

@@ -364,6 +364,49 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
         }
 
         /// <summary>
+        /// Places count diagonal cripples across the zone, which is shortened by the outside and
+        /// inside lengthening at its ends: cripple i runs from the header at station i up to the
+        /// top at station i + 1, the stations being evenly spaced. Returns one segment per cripple.
+        /// </summary>
+        public List<VerticalFrameSegment> CreateUpdateTopCrippleBySideDiagonal(int count, VerticalFrameSegment leftsec,
+            Autodesk.Revit.DB.XYZ pushVector, double lengthenOutside, double lengthenInside, List<VerticalFrameSegment> verticalSegments,
+            bool useVerticalSegments, double length, string openingUid, OffsetInfo offsetInfo)
+        {
+            List<VerticalFrameSegment> result = new List<VerticalFrameSegment>();
+            try
+            {
+                if (leftsec?.ProfileCurve == null || count <= 0 || leftsec.ProfileCurve.IsAnyBeamLocked(_doc)) { return result; }
+
+                _topCrippleStudsManager.Length = length;
+                double stepOffset = _fOpening == null ? 0 : TopCrippleSegmentsCalculator.GetTopCrippleInitialOffset(_fOpening, _frame, _doc, FrameSide.Left, out _);
+                AddRemoveCrippleFramingBeams(count, _fOpening, leftsec, _doc);
+
+                TopCrippleInsertLineProvider lineProvider = GetLineProvider(openingUid, _fOpening?.GetTopOffset(true) ?? 0);
+                Autodesk.Revit.DB.XYZ baseEnd = leftsec.ProfileCurve.GetEndPoint() + pushVector.Negate() * stepOffset;
+                double step = (length - lengthenOutside - lengthenInside) / count;
+                Func<int, Autodesk.Revit.DB.Line> stationLine = k =>
+                {
+                    Autodesk.Revit.DB.XYZ point = baseEnd + pushVector * (lengthenOutside + k * step);
+                    return lineProvider.GetTopCrippleInsertLineData(ref point).InsertLine;
+                };
+
+                leftsec.BottomUID = _openingHeader.Header.TopSegment.UID;
+                for (int i = 0; i < count; i++)
+                {
+                    Autodesk.Revit.DB.Line insertLine = BelveTra.Geometry.LineUtils.NewLineBound(stationLine(i).GetEndPoint(0), stationLine(i + 1).GetEndPoint(1));
+                    Autodesk.Revit.DB.Element createdBeam = CreateUpdateTopCrippleBeam(leftsec, i, ref insertLine, openingUid, null);
+                    if (createdBeam != null)
+                    {
+                        _overlayManagerSingleton.Add(createdBeam, Classes.Mark.StudType.TopCrippleStud, openingUid, leftsec.TMP_TAG);
+                    }
+                    result.Add(new VerticalFrameSegment(insertLine, 0, FrameSide.Undefined));
+                }
+            }
+            catch { }
+            return result;
+        }
+
+        /// <summary>
         /// Updates, creates or deletes the beam at the given index of the segment. insertLine can
         /// be moved by stud settings. Returns null when the beam is removed.
         /// </summary>
@@ -383,7 +426,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
             // If the header check throws, the header is treated as present.
             try { headerExists = _openingHeader.Header.HeaderExists(_doc); } catch { }
             if (beam.IsBeamLocked()) { }
-            else if (framingBeam.DeleteStudIfHasDeleteSetting(_doc, segment.ProfileCurve))
+            else if (DeleteStudService.DeleteStudIfHasDeleteSetting(framingBeam, _doc, segment.ProfileCurve))
             {
 
             }
@@ -430,7 +473,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
 
                         if (beam != null)
                         {
-                            beam.SetCenterAndOtherCommonParameters(data: _frame.GetCreateBeamData());
+                            beam.SetCenterAndOtherCommonParameters(_frame.GetCreateBeamData());
                             if (customRotate == null)
                             {
                                 CommonTypeInfoBase.RotateBeamRevit(_frame.GetCreateBeamData(), beam as Autodesk.Revit.DB.FamilyInstance, _frame.CommonWallFrameInfo.StartToEndDirection.GetXYZ(), _topCrippleStudsManager.Rotate180First, framingBeam);
@@ -439,7 +482,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
                             {
                                 customRotate(beam as Autodesk.Revit.DB.FamilyInstance, framingBeam);
                             }
-                            beam.SetRoofSlope(segment, _frame, Classes.Joins.CustomFramingJoins.ViewModel.ExtendEndsData.GetDefault());
+                            beam.SetRoofSlope(segment, _frame, Classes.Joins.CustomFramingJoins.ViewModel.ExtendEndsData.GetDefault(), true);
                             OpeningUpdater.SetTopSlopeAndFlangeForTopOpening(_openingHeader, beam, framingBeam, _frame);
                         }
                     }

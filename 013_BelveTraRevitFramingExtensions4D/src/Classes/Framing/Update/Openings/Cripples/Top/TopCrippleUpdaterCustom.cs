@@ -151,7 +151,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
 						FamilyInstance familyInstance = framingBeam.GetBeam(_doc) as FamilyInstance;
 						// A beam deleted by its delete setting, or a locked beam, is skipped
 						// without advancing i, so the next item reuses the same beam slot.
-						if (DeleteStudService.DeleteStudIfHasDeleteSetting(framingBeam, _doc, verticalFrameSegment.ProfileCurve, singleLocked: true))
+						if (DeleteStudService.DeleteStudIfHasDeleteSetting(framingBeam, _doc, verticalFrameSegment.ProfileCurve, onlyFramingBeam: true))
 						{
 							continue;
 						}
@@ -236,7 +236,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
 				StudCreatorUpdaterBase.UpdateParameters(_frameManager, beam, item, segment, joinsToTopSegment, joinsToBottomSegment, fb, false);
 				// Top slope and flange are taken from the opening header after the general stud
 				// parameters, so they override them.
-				OpeningUpdater.SetTopSlopeAndFlangeForTopOpening(_openingHeader, beam, fb, _frame, applyToBottom: true);
+				OpeningUpdater.SetTopSlopeAndFlangeForTopOpening(_openingHeader, beam, fb, _frame, setFlanges: true);
 			}
 		}
 

@@ -161,7 +161,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                 endPoint += vectorToRidge * (connectedElementsWidth / 2).ConvertDistanceInSrcVectorToDistanceInDestVector(PlateV, vectorToRidge);
                 customOffsetSetting = connectedElementsWidth / 2;
                 // A zero vector means no move, so the stored offset must be zero too.
-                if (vectorToRidge.IsZero())
+                if (vectorToRidge.IsZeroLength())
                 {
                     customOffsetSetting = 0;
                 }

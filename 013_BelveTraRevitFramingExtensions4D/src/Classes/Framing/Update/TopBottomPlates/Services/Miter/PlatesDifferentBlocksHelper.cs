@@ -6,7 +6,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Services.Miter
 {
-    public class PlatesDifferentBlocksHelper
+    public static class PlatesDifferentBlocksHelper
     {
         /// <summary>
         /// Only applies when sloped and level layouts differ; a null segment or a symmetrical
@@ -34,7 +34,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
             return false;
         }
 
-        public static bool IsPlatesSymmetrical(TotalFrame frame, StudType plateType)
+        public static bool IsPlatesSymmetrical(this TotalFrame frame, StudType plateType)
         {
             return IsPlatesSymmetrical(frame?.DefaultFrameInfo, plateType);
         }

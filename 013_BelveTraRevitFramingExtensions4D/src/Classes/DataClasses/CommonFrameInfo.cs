@@ -1,21 +1,24 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Frame;
+using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 
-namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {
     /// <summary>
     /// What a frame keeps about its host and its own layout: the host it frames, its directions
     /// and slope, the stud spacing and first-stud distances, the plate offsets, and the tool
     /// settings and type filter it was framed with.
     /// </summary>
-    public class CommonFrameInfo
+    public class CommonFrameInfo : IRuleParameterExtendedProvider
     {
         /// <summary>
         /// How much the first or last spacing may exceed the stud spacing (a factor of it).
@@ -55,6 +58,30 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
         public ToolSettings ToolsSettings { get; set; } = new ToolSettings();
         public TypesFilter Filter { get; set; } = new TypesFilter();
+
+        /// <summary>
+        /// The rows of the configuration window's common tab; the window adds the frame's offset
+        /// rows (WallFrameOffsetInfo) to them.
+        /// </summary>
+        [XmlIgnore]
+        public ObservableCollection<RuleParameterExtended> RuleParameters { get; set; } = new ObservableCollection<RuleParameterExtended>();
+
+        [XmlIgnore]
+        public string GroupName { get; set; } = "Common";
+
+        [XmlIgnore]
+        public string TAG { get => GroupName; set { } }
+
+        [XmlIgnore]
+        public string DisplayName { get; set; }
+
+        [XmlIgnore]
+        public Mark.StudType StudsType { get; set; }
+
+        public void CreateRuleParameters(Document doc, string lengthFormat, string groupIdent)
+        {
+            RuleParameters = new ObservableCollection<RuleParameterExtended>();
+        }
 
         public CommonFrameInfo()
         {

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelveTra.GeometryAnalyzer.ValueObjects;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using Autodesk.Revit.DB;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
+{
+    /// <summary>
+    /// Sizes of the header placed over an opening, measured on its members.
+    /// </summary>
+    public static class OpeningHeaderExtensions
+    {
+        /// <summary>
+        /// The depth the header's members take up across the header (upwards for a level header);
+        /// 0 without members.
+        /// </summary>
+        public static double GetHeaderHeight(this SharedSegmentAndHeader header, bool getHeaderBraceBeams = true)
+        {
+            return GetHeight(header?.Header?.GetAllBeams(header.Doc, getHeaderBraceBeams), header?.Fv,
+                header?.Header?.GetVectorOfSingleHeaderSegment(header.Fv?.Normal));
+        }
+
+        public static double GetTopSupportHeaderHeight(this SharedSegmentAndHeaderSimple topSupportHeader)
+        {
+            return GetHeight(topSupportHeader?.Header?.GetAllBeams(topSupportHeader.Doc), topSupportHeader?.Fv,
+                topSupportHeader?.Header?.GetVectorOfSingleHeaderSegment(topSupportHeader.Fv?.Normal));
+        }
+
+        public static double GetBottomOffsetForTopTrimmer(this SharedSegmentAndHeader header, double topOffset, out double bottomFlange)
+        {
+            return GetBottomOffsetForTopTrimmer(header, topOffset, out bottomFlange, out _);
+        }
+
+        /// <summary>
+        /// A top trimmer starts above the header: at the opening's top offset plus the header
+        /// height. The width of the topmost header member and its index (bottom to top, -1 without
+        /// members) are handed back.
+        /// </summary>
+        public static double GetBottomOffsetForTopTrimmer(this SharedSegmentAndHeader header, double topOffset,
+            out double lastHeaderElementSideWidth, out int flangeElementIndex, bool recalculateIfNotRotateBySlope = false, bool getHeaderBraceBeams = true)
+        {
+            List<FamilyInstance> beams = OpeningBeamsByHeight.Get(header?.Header?.GetAllBeams(header.Doc, getHeaderBraceBeams) ?? new List<FamilyInstance>());
+            flangeElementIndex = beams.Count - 1;
+            lastHeaderElementSideWidth = beams.Any() ? FramingBeamUtils.GetB(beams.Last()) : 0;
+            return topOffset + GetHeaderHeight(header, getHeaderBraceBeams);
+        }
+
+        /// <summary>
+        /// The direction across the header in the frame plane (up for a level header); null when
+        /// the header has no segment.
+        /// </summary>
+        public static XYZ GetVectorOfSingleHeaderSegment(this OpeningHeader header, XYZ normal)
+        {
+            return GetAcrossVector(header?.TopSegment?.ProfileCurve?.GetVector(), normal);
+        }
+
+        internal static XYZ GetAcrossVector(XYZ segmentVector, XYZ normal)
+        {
+            if (segmentVector == null || normal == null || segmentVector.IsZeroLength())
+                return null;
+
+            XYZ across = normal.CrossProduct(segmentVector);
+            return across.IsZeroLength() ? null : across.Normalize();
+        }
+
+        /// <summary>
+        /// Extent of the members' bounding boxes along the given direction (the frame's
+        /// bottom-to-top direction when none is given).
+        /// </summary>
+        internal static double GetHeight(List<FamilyInstance> beams, FrameVectorBase fv, XYZ direction)
+        {
+            direction = direction ?? fv?.BottomToTop;
+            if (beams == null || direction == null)
+                return 0;
+
+            double min = double.MaxValue, max = double.MinValue;
+            foreach (FamilyInstance beam in beams)
+            {
+                BoundingBoxXYZ box = beam?.get_BoundingBox(null);
+                if (box == null)
+                    continue;
+
+                for (int i = 0; i < 8; i++)
+                {
+                    XYZ corner = new XYZ((i & 1) == 0 ? box.Min.X : box.Max.X, (i & 2) == 0 ? box.Min.Y : box.Max.Y, (i & 4) == 0 ? box.Min.Z : box.Max.Z);
+                    double along = corner.DotProduct(direction);
+                    min = Math.Min(min, along);
+                    max = Math.Max(max, along);
+                }
+            }
+            return max > min ? max - min : 0;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters
+{
+    /// <summary>
+    /// Creates or updates the top trimmer studs of an opening: the members of the top trimmer
+    /// block stand on the header, at the trimmers' positions, and run up to the top of the frame.
+    /// </summary>
+    public class TopTrimmerUpdater
+    {
+        private readonly FramingHost _frameHost;
+        private readonly Document _doc;
+        private readonly TotalFrame _frame;
+        private readonly FrameOpening _fOpening;
+        private readonly Level _level;
+        private readonly IProfileIntersectionProvider _intersectManager;
+
+        public TopTrimmerUpdater(FramingHost frameHost, Document doc, TotalFrame frame, FrameOpening fOpening, Level level, IProfileIntersectionProvider intersectManager)
+        {
+            _frameHost = frameHost;
+            _doc = doc;
+            _frame = frame;
+            _fOpening = fOpening;
+            _level = level;
+            _intersectManager = intersectManager;
+        }
+
+        public void Update()
+        {
+            var manager = _fOpening.TopTrimmerStudsManager;
+            var trimmerType = _fOpening.OpeningSettings?.CustomTopTrimmerType;
+            if (manager == null || trimmerType == null)
+                return;
+
+            var fv = _frame.CommonWallFrameInfo.FrameV;
+            // The studs start above the header: at the opening's top edge plus the top offset and
+            // the header height.
+            Line topEdge = _fOpening.OpeningInfo.GetTopCurveWithBothOpeningOffsets(fv, _fOpening, false, false);
+            double bottomOffset = _fOpening.GetBottomOffsetForTopTrimmer(_doc, _frame);
+            System.Func<XYZ, XYZ> bottomAt = point => TrimmerUpdater.GetPointOnLine(point, fv.BottomToTop, topEdge)?.Add(fv.BottomToTop * bottomOffset);
+            System.Func<XYZ, XYZ> topAt = point => null;
+
+            TrimmerUpdater.PlaceVerticalBlock(_frame, _frameHost, _level, _intersectManager, trimmerType.Left, manager.GetLeftSegment(),
+                fv.LeftToRight.Negate(), _fOpening.GetSideOffsetForTopTrimmerLeft(_doc, _frame), _fOpening.OpeningInfo.OpeningUID, bottomAt, topAt);
+            TrimmerUpdater.PlaceVerticalBlock(_frame, _frameHost, _level, _intersectManager, trimmerType.IsSymetrical ? trimmerType.Left : trimmerType.Right, manager.GetRightSegment(),
+                fv.LeftToRight, _fOpening.GetSideOffsetForTopTrimmerRight(_doc, _frame), _fOpening.OpeningInfo.OpeningUID, bottomAt, topAt);
+        }
+    }
+}

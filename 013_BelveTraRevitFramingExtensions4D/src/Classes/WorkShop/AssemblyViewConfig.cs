@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly.Model;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Rotate;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
+using BelveTra.Utilities.AppDomainUtils;
+using Autodesk.Revit.DB;
+
+namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
+{
+    /// <summary>
+    /// The views of a Smart Assemblies workshop configuration (AssemblyViewsConfig.xml in the
+    /// tool's folder), with the settings that hold for all assemblies made by it. It is also the
+    /// workshop tab of the framing configuration window.
+    /// </summary>
+    public class AssemblyViewConfig : IViewConfig, IRuleParameterExtendedProvider
+    {
+        public static string FileName = "AssemblyViewsConfig.xml";
+
+        /// <summary>
+        /// When set, metric and imperial configurations are kept in separate unit folders.
+        /// </summary>
+        public static bool ASSEMBLY_VIEW_CONFIGS_SPARATE_FOR_METRIC_IMPERIAL = false;
+
+        public List<AssemblyViewConfigItem> AssemblyViewConfigItems { get; set; } = new List<AssemblyViewConfigItem>();
+
+        public bool Lock3DViews { get; set; }
+
+        public bool ReverseFrontBackViews { get; set; }
+
+        public ViewSectionRotation ViewSectionRotationType { get; set; } = ViewSectionRotation.None;
+
+        public DetailViewNameModel DetailViewNameSettings { get; set; }
+
+        [XmlIgnore]
+        public string TAG { get; set; } = "";
+
+        [XmlIgnore]
+        public string DisplayName { get; set; } = "";
+
+        [XmlIgnore]
+        public StudType StudsType { get; set; }
+
+        [XmlIgnore]
+        public string GroupName { get; set; } = "";
+
+        public bool ExtendViewers { get; set; }
+
+        public bool TagWithLeaders { get; set; }
+
+        public bool IncludeOpeningsToAssembly { get; set; }
+
+        public bool CreateDetailViewsLaterWithOtherCommand { get; set; }
+
+        public bool GetReverseFrontBackViews(FramingHost frameHost)
+        {
+            return ReverseFrontBackViews;
+        }
+
+        public bool GetReverseFrontBackViews(Element mainElement)
+        {
+            return ReverseFrontBackViews;
+        }
+
+        public AssemblyViewConfigItem GetViewParameters(View view)
+        {
+            return SmartViewConfig.FindItemOfView(AssemblyViewConfigItems, view);
+        }
+
+        public IViewConfigItem GetIViewParameters(View view)
+        {
+            return GetViewParameters(view);
+        }
+
+        public static List<ElementAndIdAndName> InitAllViewTemplates(Document doc)
+        {
+            return SmartViewConfig.InitAllViewTemplatesInner(doc);
+        }
+
+        private static string GetPath()
+        {
+            var folder = ApplicationData.GetApplicationDataAndToolFolder();
+            if (ASSEMBLY_VIEW_CONFIGS_SPARATE_FOR_METRIC_IMPERIAL)
+                folder = Path.Combine(folder, GLOBAL_PARAMETERS.CONF_PREFIX);
+            return Path.Combine(folder, FileName);
+        }
+
+        /// <summary>
+        /// The saved configuration (a new, empty one when none is saved), its items bound to the
+        /// document's view templates.
+        /// </summary>
+        public static AssemblyViewConfig GetConfig(Document doc)
+        {
+            AssemblyViewConfig config = null;
+            try
+            {
+                if (File.Exists(GetPath()))
+                    config = ApplicationData.DeserializeXmlFromPath(typeof(AssemblyViewConfig), GetPath()) as AssemblyViewConfig;
+            }
+            catch
+            {
+            }
+            config = config ?? new AssemblyViewConfig();
+            var templates = InitAllViewTemplates(doc);
+            foreach (var item in config.AssemblyViewConfigItems.Where(x => x != null))
+            {
+                item.SetDoc(doc);
+                item.ViewTemplate?.SetAllViewTemplates(doc, templates, item.AssemblieViewType);
+            }
+            return config;
+        }
+
+        public void Persist()
+        {
+            ApplicationData.SerializeXmlWithPath(this, GetPath());
+        }
+    }
+}
