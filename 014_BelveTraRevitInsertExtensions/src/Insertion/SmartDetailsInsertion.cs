@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using BelveTra.Revit.InsertExtensions.Insertion.Inserters;
@@ -16,8 +17,22 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
     /// inserted there, then flipped as the rule asks. All of it happens in the smart details
     /// transaction.
     /// </summary>
-    public static class SmartDetailsInsertion
+    public static partial class SmartDetailsInsertion
     {
+        /// <summary>
+        /// Runs every rule of the configuration that inserts details on the elements of the
+        /// configuration's category (on all of them when it names none).
+        /// </summary>
+        public static List<DetailInsertion> InsertDetails(IEnumerable<Element> elements, SmartDetailsConfiguration configuration)
+        {
+            var category = SmartDetailSupportedCategories.GetBuiltInCategoryFromName(configuration.ElementCategory);
+            var hosts = elements.Where(e => category == BuiltInCategory.INVALID || e.Category?.Id.IntegerValue == (int)category).ToList();
+            return configuration.GetAllConfigRules()
+                .Where(rule => rule.DetailSettings.InsertDetails)
+                .SelectMany(rule => InsertDetails(hosts, rule))
+                .ToList();
+        }
+
         public static List<DetailInsertion> InsertDetails(IEnumerable<Element> elements, SDRule rule)
         {
             var result = new List<DetailInsertion>();

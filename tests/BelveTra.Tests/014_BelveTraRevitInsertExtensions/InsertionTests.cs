@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.InserdDetailsDialog;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using BelveTra.Revit.InsertExtensions;
 using BelveTra.Revit.InsertExtensions.Insertion;
@@ -39,6 +42,60 @@ namespace BelveTra.Tests.InsertExtensions
             var points = inserted.Select(i => ((LocationPoint)i.Detail.Location).Point).OrderBy(p => p.X).ToList();
             Assert.Equal(new[] { 1.0, 3, 5, 7, 9 }, points.Select(p => System.Math.Round(p.X, 6)));
             Assert.All(points, p => Assert.Equal(-0.25, p.Y, 6));
+        }
+
+        /// <summary>A configuration for walls runs its active rules on the wall only: the 5 side details of the first test, none on the beam.</summary>
+        [Fact]
+        public void ConfigurationRunsItsRulesOnElementsOfItsCategory()
+        {
+            var doc = new Document();
+            var wall = Wall(doc, XYZ.Zero, new XYZ(10, 0, 0));
+            var configuration = new SmartDetailsConfiguration { ElementCategory = SmartDetailSupportedCategories.GetCategoryNameFromBuiltInCategory(BuiltInCategory.OST_Walls) };
+            var rule = configuration.PointSideFaces;
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymbolId = Detail(doc).Id;
+            rule.XAxis.LayoutDirection = LayoutDirection.Start;
+            rule.XAxis.LayoutRule = LayoutRule.FixedSpacing;
+            rule.XAxis.FixedMaximalDistance = 2;
+            rule.XAxis.StartOffset = 1;
+
+            var inserted = SmartDetailsInsertion.InsertDetails(new Element[] { wall, Beam(doc) }, configuration);
+
+            Assert.Equal(5, inserted.Count);
+            Assert.All(inserted, i => Assert.Equal(-0.25, ((LocationPoint)i.Detail.Location).Point.Y, 6));
+        }
+
+        /// <summary>
+        /// Started from the insert details dialog: the configuration saved in the folder and last
+        /// chosen there runs on the wall, its detail type found in the model by its unique id.
+        /// </summary>
+        [Fact]
+        public void InsertionStartedFromInsertDetailsDialog()
+        {
+            var doc = new Document();
+            var wall = Wall(doc, XYZ.Zero, new XYZ(10, 0, 0));
+            var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
+            System.IO.Directory.CreateDirectory(folder);
+            var configuration = new SmartDetailsConfiguration
+            {
+                ConfigurationName = "Wall brackets",
+                ElementCategory = SmartDetailSupportedCategories.GetCategoryNameFromBuiltInCategory(BuiltInCategory.OST_Walls)
+            };
+            var rule = configuration.PointSideFaces;
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymboUID = Detail(doc).UniqueId;
+            rule.XAxis.LayoutDirection = LayoutDirection.Start;
+            rule.XAxis.LayoutRule = LayoutRule.FixedSpacing;
+            rule.XAxis.FixedMaximalDistance = 2;
+            rule.XAxis.StartOffset = 1;
+            BelveTra.Utilities.AppDomainUtils.ApplicationData.SerializeXmlWithPath(configuration, System.IO.Path.Combine(folder, "Wall brackets.xml"));
+            new BelveTra.Repository.Configuration.DefaultConfigurationNameProvider(folder) { ConfigurationName = "Wall brackets" }.Persist();
+
+            var start = new StartInsertingVm(true, doc, folder);
+            var inserted = SmartDetailsInsertion.InsertDetails(new[] { wall }, start);
+
+            Assert.Equal("Wall brackets", start.GroupsAndConfigurations.SelectedConfigurationName);
+            Assert.Equal(5, inserted.Count);
         }
 
         /// <summary>A beam 10 long along X, 0.2 wide, 0.4 high, its location line through its middle at height 3.</summary>
