@@ -202,7 +202,7 @@ internal partial class ConfigureRulesControl : System.Windows.Forms.UserControl
         _controlerGroupingConfiguration = new GroupingConfiguration();
         _controlerGroupingConfiguration.GetFilter(ref filter, ref filterSelected);
         UtilitiesVB.SetCaptions(ref filter);
-        var frm = new FormConfgirueFilterModify2(filter, filterSelected, buttonConfigureGrouping.Text);
+        var frm = new FormConfgirueFilter(filter, filterSelected, buttonConfigureGrouping.Text);
         frm.ShowDialog();
         if (frm.DialogResult == DialogResult.OK)
             InitFilterGroups(false);

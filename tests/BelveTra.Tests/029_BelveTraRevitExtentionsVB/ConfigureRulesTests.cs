@@ -12,7 +12,7 @@ namespace BelveTra.Tests.RevitExtentionsVB
 {
     /// <summary>
     /// The insertion rules editor: a rule added in the rules form's grid is saved, and the insertion
-    /// reads it back for the family types it fits.
+    /// reads it back for the family types it fits; the grouping chosen in its dialog regroups the tree.
     /// </summary>
     public class ConfigureRulesTests
     {
@@ -38,6 +38,22 @@ namespace BelveTra.Tests.RevitExtentionsVB
                 row.Cells["HostType"].Value = (int)HostType.Wall;
                 row.Cells["Rule"].Value = (int)ElementInserRulesType.ElementsUnderWindow;
                 row.Cells["Elevation"].Value = "300";
+                // Grouping by the rule's name alone: the tree under the root lists the rule names.
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.GetType().Name == "FormConfgirueFilter");
+                    if (dialog == null) return;
+                    timer.Stop();
+                    foreach (ListViewItem field in ((ListView)dialog.Controls.Find("listViewFields", true).Single()).Items)
+                        field.Checked = (string)field.Tag == "Name";
+                    ((Button)dialog.Controls.Find("buttonOK", true).Single()).PerformClick();
+                };
+                timer.Start();
+                ((Button)form.Controls.Find("buttonConfigureGrouping", true).Single()).PerformClick();
+                var root = ((TreeView)form.Controls.Find("tvFilterData", true).Single()).Nodes[0];
+                root.Expand();
+                Assert.Equal(new[] { "Socket under window" }, root.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 ((Button)form.Controls.Find("buttonSave", true).Single()).PerformClick();
             }
 

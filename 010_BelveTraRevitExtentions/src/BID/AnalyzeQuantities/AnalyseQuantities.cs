@@ -9,6 +9,9 @@ using BelveTra.Revit.Extentions.Common.Controls.DataSerializations;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using View = Autodesk.Revit.DB.View;
+using Panel = System.Windows.Forms.Panel;
+using ElementFilter = BelveTra.Revit.Extentions.Common.Controls.DataSerializations.ElementFilter;
 
 namespace BelveTra.Revit.Extentions.BID.AnalyzeQuantities
 {

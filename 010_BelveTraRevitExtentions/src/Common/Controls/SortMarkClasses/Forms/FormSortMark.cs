@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -9,15 +10,71 @@ using BelveTra.Common.ValueProviders.Implementations.ParameterValues.Double;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer;
 using BelveTra.Common.ValueProviders.Implementations.ParameterValues.String;
 using BelveTra.Common.ValueProviders.Interfaces;
+using BelveTra.Repository.Common;
+using BelveTra.Revit.Extentions.Common.ConfigurationFiles;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config;
 
 namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Forms
 {
     /// <summary>
-    /// The sort-mark dialog. Only the filter list the numbering needs is written here.
+    /// The sort-mark dialog: the configurations of a category, the elements filter of the chosen one and
+    /// the buttons that ask its presenter (SMMultiConfigPresenter) to keep them. Only what the presenter
+    /// and the numbering call is written here.
     /// </summary>
-    public partial class FormSortMark : Form
+    public partial class FormSortMark : Form, IConfigurationView<DeserializedObjectFromFile<SMConfig>>
     {
+        public event EventHandler ConfigurationChanged;
+        public event Action<string> ReloadConfigurations;
+        public event EventHandler NewConfiguration;
+        public event EventHandler SaveConfiguration;
+        public event EventHandler DeleteConfiguration;
+        public event EventHandler RenameConfiguration;
+        public event EventHandler SetDefaultConfiguration;
+
+        private readonly ComboBox cbConfigurations = new ComboBox { Name = "cbConfigurations", Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ListBox lbFilters = new ListBox { Name = "lbFilters", Dock = DockStyle.Fill };
+
+        public FormSortMark()
+        {
+            var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
+            foreach (var (name, click) in new (string, Func<EventHandler>)[] {
+                ("buttonNew", () => NewConfiguration), ("buttonSave", () => SaveConfiguration), ("buttonDelete", () => DeleteConfiguration),
+                ("buttonRename", () => RenameConfiguration), ("buttonSetDefault", () => SetDefaultConfiguration) })
+            {
+                var button = new Button { Name = name, Text = Ac.Mui.Localization.GetString(name, name) };
+                button.Click += (s, e) => click()?.Invoke(this, e);
+                buttons.Controls.Add(button);
+            }
+            cbConfigurations.Format += (s, e) => e.Value = ((DeserializedObjectFromFile<SMConfig>)e.ListItem).Item.ConfigurationName;
+            cbConfigurations.SelectedIndexChanged += (s, e) => ConfigurationChanged?.Invoke(this, e);
+            Controls.AddRange(new Control[] { lbFilters, cbConfigurations, buttons });
+        }
+
+        public DeserializedObjectFromFile<SMConfig> SelectedConfiguration => cbConfigurations.SelectedItem as DeserializedObjectFromFile<SMConfig>;
+
+        public void LoadConfigurations(IEnumerable<DeserializedObjectFromFile<SMConfig>> configurations)
+        {
+            cbConfigurations.Items.Clear();
+            cbConfigurations.Items.AddRange(configurations.Cast<object>().ToArray());
+        }
+
+        /// <summary>Chooses the configuration, or the one read from the same file.</summary>
+        public void SetConfiguration(DeserializedObjectFromFile<SMConfig> configuration)
+        {
+            cbConfigurations.SelectedItem = cbConfigurations.Items.Cast<DeserializedObjectFromFile<SMConfig>>()
+                .FirstOrDefault(x => x == configuration || x.FileInformation?.FullName == configuration?.FileInformation?.FullName);
+        }
+
+        public void LoadConfiguration(DeserializedObjectFromFile<SMConfig> configuration)
+        {
+            lbFilters.Items.Clear();
+            if (configuration?.Item.ElementsFilter != null)
+                lbFilters.Items.AddRange(configuration.Item.ElementsFilter.Cast<object>().ToArray());
+        }
+
+        /// <summary>The elements filter rows the dialog shows.</summary>
+        public List<SMFilter> GetCurrentFilterConfigFromUI() => lbFilters.Items.Cast<SMFilter>().ToList();
+
         /// <summary>
         /// One filter per parameter read from the elements (calculated ones are left out), found by the
         /// parameter's guid and reading the parameter from the element it comes from.
