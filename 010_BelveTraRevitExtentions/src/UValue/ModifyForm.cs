@@ -13,6 +13,7 @@ using System.Data;
 using BelveTra.ElementExtentions;
 using System.Linq;
 using System.ComponentModel;
+using UValueElementInfoControler = BelveTra.Revit.Extentions.Common.Controls.ElementInfoControlerModify2;
 
 namespace BelveTra.Revit.Extentions.UValue
 {

@@ -3780,6 +3780,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         public System.Windows.Forms.Button btGeneric;
         public System.Windows.Forms.Button btGeneric1;
         public System.Windows.Forms.Button buttonExport2Excel;
+        /// <summary>The export button and button row under the names of the older BidBrowser.</summary>
+        public System.Windows.Forms.Button buttonExportToExcel => buttonExport2Excel;
+        public System.Windows.Forms.TableLayoutPanel tableLayoutPanel4 => tableLayoutPanelButtons;
         public System.Windows.Forms.Button buttonImportFromExcel;
         public System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
         public System.Windows.Forms.SplitContainer splitContainer1;
