@@ -1,27 +1,15 @@
-using System;
-using System.Linq;
-using Autodesk.Revit.DB;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Forms.RP;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins;
-using BelveTra.Revit.FramingExtensions4D.FramingJoins.Configuration;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using Prism.Events;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Joins
 {
     /// <summary>
-    /// Settings tab of one free end (F, FTS, FLI, FLE, FTI, FS, FE) wall end join: its end type and the rows of its connection
-    /// configuration, read from and written back to the wall defaults (as LJoinInfoVM for L joins).
+    /// Settings tab of one free end (F, FTS, FLI, FLE, FTI, FS, FE) wall end join (see EndJoinInfoWPFBase).
     /// </summary>
-    public class FJoinInfoWPF : RotatableConnectionBaseVM
+    public class FJoinInfoWPF : EndJoinInfoWPFBase
     {
-        private readonly WallJoinType _joinType;
-
         private bool _isVisible = true;
 
         /// <summary>
@@ -34,68 +22,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         }
 
         public FJoinInfoWPF(WallJoinType jt, TypesFilter typesFilter, bool extendEndsEnabled, IEventAggregator eventAggregator)
-            : base(typesFilter, extendEndsEnabled, eventAggregator)
+            : base(jt, typesFilter, extendEndsEnabled, eventAggregator, "F Connections", Mark.StudType.WallEndFEnd, false)
         {
-            _joinType = jt;
-            GroupName = "F Connections";
-            TAG = jt.ToString();
-            StudsType = Mark.StudType.WallEndFEnd;
         }
 
-        public void CreateRuleParameters(DefaultFrameInfo defaultFrameInfo, Document doc, BeamTypesCahce beamCache, ConfigurationType ct)
-        {
-            var mt = GLOBAL_STATE.GetCurrentStructuralMaterialType();
-            var wallFrame = defaultFrameInfo.DefaultWallFrame;
-            FrameEndType val = wallFrame.GetFrameEndType(_joinType);
-            Init(doc, beamCache, ct, wallFrame.GetFConnectionConfig(_joinType), mt, _joinType, false);
-
-            var r1 = new RuleParameterExtended()
-            {
-                Name = "ruleLeftWallEndType",
-                Caption = "    " + Ac.Mui.Localization.GetString("globalCaption" + _joinType + "Connection", _joinType.ToString()),
-                IsVisible = !MigrateFrameEndsAndTToCustomJoins.EnableMigrate,
-            };
-            foreach (var endType in FrameEndTypeUtils.GetSortedLJoinEnumValues())
-            {
-                if (FrameEndTypeUtils.IsConfigurationAllowed(endType, _joinType, ct, mt))
-                    r1.AddKeyValue(Enum.GetName(typeof(FrameEndType), endType), endType.GetDescription(),
-                        FrameEndTypeUtils.GenereateFrameEndTag(endType, _joinType));
-            }
-            r1.ValueString = Enum.GetName(typeof(FrameEndType), val);
-            r1.SetDataType(typeof(string));
-            _ruleParameters.Add(r1);
-
-            CreateFrameEndOffsetRuleParameters(false);
-            var blkInfo = TJoinConfigurationBase.IsBlockingAndDistance(val);
-            CreateSideStudOffsetRuleParameters(blkInfo, val);
-            CreateBlockRuleParameters(blkInfo);
-            CreateLinkToWallRuleParameters(defaultFrameInfo, false, false);
-            r1.ValueString = r1.ValueString;
-        }
-
-        public override void PropertyChangedMy(object sender, System.ComponentModel.PropertyChangedEventArgs e)
-        {
-            base.PropertyChangedMy(sender, e);
-            if (sender is RuleParameterExtended rp && rp.Name == "ruleLeftWallEndType")
-            {
-                FrameEndType val = (FrameEndType)Enum.Parse(typeof(FrameEndType), rp.GetValueString());
-                var blkInfo = TJoinConfigurationBase.IsBlockingAndDistance(val);
-                SetSideStudOffsetRuleParametersVisibility(blkInfo, val);
-                SetBlockingRuleParametersVisibility(blkInfo);
-            }
-        }
-
-        /// <summary>
-        /// Writes the rows back to the wall defaults.
-        /// </summary>
-        public void UpdateFromRuleParameters(DefaultWallFrameInfo joinInfo, Document doc)
-        {
-            UpdateLinkToWallRuleParameters();
-            UpdateSideStudOffsetRuleParameters();
-            joinInfo.SetFrameEndType(_joinType, (FrameEndType)Enum.Parse(typeof(FrameEndType),
-                _ruleParameters.First(x => x.Name == "ruleLeftWallEndType").GetValueString()));
-            UpdateFrameEndOffsetRuleParameters();
-            UpdateBlockRuleParameters();
-        }
+        protected override RotatableConnectionBase GetConnectionConfig(DefaultWallFrameInfo wallFrame) => wallFrame.GetFConnectionConfig(_joinType);
     }
 }
