@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace BelveTra.Revit.Extentions.UValue
 {
@@ -21,6 +20,7 @@ namespace BelveTra.Revit.Extentions.UValue
         {
             Document document = uiApp.ActiveUIDocument.Document;
             var result = new List<ElementCategoryFamilyType>();
+            var seen = new HashSet<(string, string, string)>();
 
             foreach (Element element in new FilteredElementCollector(document).WhereElementIsNotElementType())
             {
@@ -29,7 +29,7 @@ namespace BelveTra.Revit.Extentions.UValue
                 if (element.Category == null || type == null)
                     continue;
 
-                if (!result.Any(x => x.elementCategory == element.Category.Name && x.familyName == type.FamilyName && x.familyType == type.Name))
+                if (seen.Add((element.Category.Name, type.FamilyName, type.Name)))
                     result.Add(new ElementCategoryFamilyType { elementCategory = element.Category.Name, familyName = type.FamilyName, familyType = type.Name });
             }
 
