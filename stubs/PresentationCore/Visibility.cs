@@ -1,6 +1,12 @@
 // Stand-in for WPF's PresentationCore under Mono (see PresentationCore.csproj): the visibility of an element,
-// which view models (011's TaskAction) hold for their views.
+// which view models (011's TaskAction) hold for their views, and the element that has one (Ac's progress
+// window asks its window for it).
 namespace System.Windows
 {
     public enum Visibility : byte { Visible = 0, Hidden = 1, Collapsed = 2 }
+
+    public class UIElement
+    {
+        public Visibility Visibility { get; set; }
+    }
 }

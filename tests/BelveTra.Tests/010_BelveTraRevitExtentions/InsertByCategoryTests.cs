@@ -4,24 +4,25 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
 using BelveTra.ElementExtentions;
-using BelveTra.ElementUtils;
+using BelveTra.Revit.Extentions.Common.Controls;
 using BelveTra.Revit.Extentions.InsertElements.ByCategory;
-using BelveTra.Revit.Extentions.InsertElements.ByCategory.Rules;
 using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
 using Xunit;
 
 namespace BelveTra.Tests.RevitExtentions
 {
     /// <summary>
-    /// Insertion by category: with a rule "socket under window" for windows saved, the wall-hosted
-    /// socket type gets that rule, and Insert places a socket under the window, on the room side of
-    /// its wall, at the rule's elevation.
+    /// Insertion by category in the insert form, with a rule "socket under window" for windows saved
+    /// and a window selected: "Add types" lists the wall-hosted socket type with that rule (not the
+    /// ceiling lamp, which no rule fits), and Insert places a socket under the window, on the room
+    /// side of its wall, at the rule's elevation.
     /// </summary>
     public class InsertByCategoryTests
     {
         [Fact]
-        public void InsertPlacesTheSocketTypeUnderTheWindow()
+        public void AddTypesListsTheSocketTypeAndInsertPlacesItUnderTheWindow()
         {
             var doc = new Document("Flat");
             Level level = Level.Create(doc, 0);
@@ -32,6 +33,9 @@ namespace BelveTra.Tests.RevitExtentions
             var sockets = new Family(doc, "Socket", BuiltInCategory.OST_ElectricalFixtures);
             sockets.AddParameter(new Parameter(BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, "Host", StorageType.Integer, (int)FamilyHostingBehavior.Wall));
             var socket = new FamilySymbol(sockets, "Double");
+            var lamps = new Family(doc, "Lamp", BuiltInCategory.OST_LightingFixtures);
+            lamps.AddParameter(new Parameter(BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, "Host", StorageType.Integer, (int)FamilyHostingBehavior.Ceiling));
+            new FamilySymbol(lamps, "Round");
 
             var rules = new DataGridView();
             var configuration = new RulesConfiguration { Rules = new System.Data.DataTable() };
@@ -44,17 +48,29 @@ namespace BelveTra.Tests.RevitExtentions
             rule.Cells["Elevation"].Value = "1";
             configuration.Serialize(rules, null);
 
-            // What Insert runs for a type row: its rules for the related category and host, the
-            // first one chosen, placed by RulesMain at the related elements. (The insert form itself
-            // shows Ac's WPF progress window first, which does not load under Mono.)
-            var typeInfo = new ElementInfoCS(socket);
-            var controller = new FamilySymbolController { RelatedCategory = window.Category };
-            controller.SetRulesConfiguration(ref typeInfo, socket.GetFamilyHostingBehavior());
-            var typeRules = (List<RulesConfigurationItem>)typeInfo.AdditionalProperties.GetValue(FamilySymbolController.ConfigurationRulesList_ParameterName);
-            Assert.Equal("Socket under window", typeRules.Single().RuleName);
-            typeInfo.AddOrRefreshAdditionalProperty(FamilySymbolController.SelectedConfigurationRule_ParameterName, typeRules[0]);
-            Assert.True(new RulesMain(typeInfo, new List<ElementInfoCS> { new ElementInfoCS(window) }).InsertElements());
+            // What ShowDialog2 does for the selected window after its progress window (Ac's WPF
+            // window, which does not load under Mono); the form's Load then links the two grids.
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            var form = new InsertElements();
+            var related = new List<ElementInfoCS> { new ElementInfoCS(window) };
+            form.elementBrowser.Init("sp_Windows.xml");
+            form.elementBrowser.controler = new ElementInfoControlerModify2("grouping_sp_Windows.xml", "sp_Windows.xml");
+            string category = "Windows";
+            form.elementBrowser.Init(uiApp, new List<Document> { doc }, related, new HashSet<ElementInfoCS>(related), null, true, ref category, false);
+            form.elementBrowserSymbols.InitData(uiApp);
+            string[] listed = null;
+            form.Shown += (s, e) => form.BeginInvoke((MethodInvoker)delegate
+            {
+                form.elementBrowserSymbols.bidBrowser.tableLayoutPanel1.Controls.OfType<FamilySymbolManagementControl>().Single().buttonAddTypes.PerformClick();
+                DataGridView types = form.elementBrowserSymbols.bidBrowser.dataGridView;
+                listed = types.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Type"].Value + ": " + r.Cells[FamilySymbolController.InsertRule_ParameterName].Value).ToArray();
+                types.Rows[0].Cells[0].Selected = true;
+                form.elementBrowserSymbols.bidBrowser.GenericButton.PerformClick();
+                form.Close();
+            });
+            form.ShowDialog();
 
+            Assert.Equal(new[] { "Double: Socket under window" }, listed);
             var placed = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(f => f.Symbol.Id == socket.Id);
             Assert.Equal(wall.Id, placed.Host.Id);
             Assert.Equal(5, ((LocationPoint)placed.Location).Point.X, 6);

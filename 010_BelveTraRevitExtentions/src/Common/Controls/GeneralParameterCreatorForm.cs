@@ -1,13 +1,18 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelveTra.Revit.Extentions.Common.Controls.DataReader;
+using BelveTra.Revit.Extentions.Utilities;
 
 namespace BelveTra.Revit.Extentions.Common.Controls
 {
     /// <summary>
-    /// Creates parameters from a data table file: the data reader shows the file, OK accepts it.
+    /// Creates parameters from a data table file: the data reader shows the file, OK accepts it and
+    /// creates its value columns as shared parameters of the project.
     /// </summary>
     public class GeneralParameterCreatorForm : Form
     {
@@ -48,6 +53,39 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             base.OnShown(e);
             if (AutoRun)
                 DialogResult = DialogResult.OK;
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            base.OnFormClosed(e);
+            if (DialogResult == DialogResult.OK)
+                CreateParameters();
+        }
+
+        /// <summary>
+        /// Binds the columns of the opened table (not its Guid and ID columns) as shared text
+        /// parameters to the categories of the elements, or else to the category the file's name
+        /// holds; parameters bound already gain the categories they lack.
+        /// </summary>
+        private void CreateParameters()
+        {
+            Document document = _uiApp.ActiveUIDocument.Document;
+            CategorySet categories = document.Application.Create.NewCategorySet();
+            foreach (Element element in _elementsList ?? new List<Element>())
+                if (element.Category != null)
+                    categories.Insert(element.Category);
+            var fileNameData = DataReaderData.FileNameInfoData.Init(dataReader._openFiles.FirstOrDefault() ?? dataReader.InitialFilePath);
+            if (categories.IsEmpty && fileNameData != null)
+                categories.Insert(document.Settings.Categories.get_Item(fileNameData.Category));
+            if (dataReader.dataTable == null || categories.IsEmpty)
+                return;
+
+            var definitions = new Dictionary<string, SharedParameters.Definition>();
+            foreach (DataColumn column in dataReader.dataTable.Columns)
+                if (!column.ColumnName.Equals(DataReaderGlobalParameters.columnName_Guid, StringComparison.OrdinalIgnoreCase) && !column.ColumnName.Contains(DataReaderGlobalParameters.header_ID))
+                    definitions[column.ColumnName] = new SharedParameters.Definition(column.ColumnName, SpecTypeId.String.Text, categories, GroupTypeId.Data);
+            SharedParameters.CreateSharedParametersNew(document, SharedParameters.tools4RevitSharedFile, "", definitions, false, true, false, true);
+            CreateProjectParametersRun = SharedParameters.CreatedParameters.Length > 0;
         }
     }
 }

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using BelveTra.Revit.Extentions.Common.Controls.DataReader;
+using BelveTra.Revit.Extentions.Common.Controls.DataSerializations;
 
 namespace BelveTra.Revit.Extentions.Common.Controls
 {
@@ -17,6 +20,21 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         {
             Fields.AddRange(fields ?? new List<string>());
             ParameterNumber = parameterNumber;
+        }
+
+        /// <summary>
+        /// The grouping filter over the fields, kept in the data reader's configure filter file
+        /// (which the reader deletes for each new table); no field is grouped at first.
+        /// </summary>
+        public override void GetFilter(out ElementFilter filter, out ElementFilterSelected filterSelected)
+        {
+            filter = new ElementFilter { Fields = Fields.Select(f => new Field { Name = f, mlCode = f }).ToList(), Groups = new List<Group>(), SerializationName = GlobalParametersDataReader.XML_ReadDataConfigureFilter_DataFile };
+            filterSelected = filter.DeserializeSelected();
+            if (filterSelected == null)
+            {
+                filterSelected = new ElementFilterSelected { Fields = new List<string>(), Groups = new List<string>() };
+                filter.SerializeSelected(filterSelected);
+            }
         }
     }
 }
