@@ -29,6 +29,8 @@ namespace BelveTra.ElementExtentions
         /// <summary>The document active in the session now, which may have changed since this was made.</summary>
         public UIDocument ActiveUiDocument => UiApp.ActiveUIDocument;
         public Document CurrentProjectDocument => ActiveUiDocument?.Document ?? Doc;
+        /// <summary>The name in the project information of the document, or null.</summary>
+        public string ProjectInformationName => CurrentProjectDocument?.ProjectInformation?.Name;
         /// <summary>The linked documents, each with its placement, and the document itself last.</summary>
         public List<DocumentInfo> AllDocumentsInfo { get; }
         public List<DocumentInfo> LinkedDocumentsInfo => AllDocumentsInfo.Where(x => x.LinkDocInst != null).ToList();

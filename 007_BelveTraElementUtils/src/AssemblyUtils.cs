@@ -728,7 +728,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="assemblyInstance"></param>
         /// <returns></returns>
-        public static Element GetMainElementOfAssembly(AssemblyInstance assemblyInstance)
+        public static Element GetMainElementOfAssembly(this AssemblyInstance assemblyInstance)
         {
             List<Element> members;
             return GetMainElementOfAssembly(assemblyInstance, out members);

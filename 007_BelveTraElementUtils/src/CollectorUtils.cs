@@ -36,6 +36,9 @@ namespace BelveTra.ElementUtils
 
         public static Element GetElement(UIDocument uiDoc, ElementId id) => GetElement(uiDoc?.Document, id);
 
+        /// <summary>The element with this integer id in the active document, or null.</summary>
+        public static Element GetElement(UIApplication uiApp, int id) => GetElement(uiApp?.ActiveUIDocument?.Document, new ElementId(id));
+
         /// <summary>The element a reference points at, looked up in each of the documents (the host and its links) in turn.</summary>
         public static Element GetElement(this List<Document> docs, Reference reference) =>
             docs == null || reference == null ? null : docs.Select(d => d.GetElement(reference)).FirstOrDefault(e => e != null);

@@ -103,7 +103,7 @@ namespace BelveTra.ElementUtils
         #endregion
 
         #region Refresh
-        public static void RefreshActiveView(Document document)
+        public static void RefreshActiveView(this Document document)
         {
             try
             {

@@ -87,7 +87,7 @@ namespace BelveTra.ElementUtils
             return "";
         }
 
-        public static string GetFamilyName(ElementType elementType)
+        public static string GetFamilyName(this ElementType elementType)
         {
             string strFamilyName;
             try

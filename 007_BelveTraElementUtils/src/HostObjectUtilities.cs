@@ -228,7 +228,7 @@ namespace BelveTra.ElementUtils
 
                 // Any null from the normal or origin lookup throws inside NewPlane, and the method
                 // then returns null.
-                return wallNormal.NewPlane(wallOrigin);
+                return wallOrigin.NewPlane(wallNormal);
             }
             catch
             { }
@@ -951,6 +951,15 @@ namespace BelveTra.ElementUtils
             }
 
             return outputs;
+        }
+
+        /// <summary>
+        /// Every element that depends on the host (inserts, parts, sketches, ...), without the host itself.
+        /// </summary>
+        public static List<Element> GetAllDependantElements(this HostObject host)
+        {
+            return host.GetDependentElements(null).Where(id => id != host.Id)
+                .Select(id => host.Document.GetElement(id)).Where(e => e != null).ToList();
         }
 
         public static HostObject GetParentHostObject(this Element frameHost)

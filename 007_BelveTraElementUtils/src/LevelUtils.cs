@@ -596,6 +596,12 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// Collects all levels, then delegates. The sorted list it produces is discarded.
         /// </summary>
+        /// <summary>The level at the elevation, or the nearest one.</summary>
+        public static Level GetLevelByElevation(double elevation, Document doc, bool lookForNearest = true)
+        {
+            return GetLevelByElevation(elevation, lookForNearest, doc);
+        }
+
         public static Level GetLevelByElevation(double elevation, bool lookForNearest, Document document,
             bool takeBotom = false)
         {

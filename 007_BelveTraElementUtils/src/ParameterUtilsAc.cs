@@ -3093,7 +3093,7 @@ namespace BelveTra.ElementUtils
             return GetParameterValueString(element, BuiltInParameter.ALL_MODEL_MARK);
         }
 
-        public static void SetMark(Element element, string mark)
+        public static void SetMark(this Element element, string mark)
         {
             SetParameterValue(element, BuiltInParameter.ALL_MODEL_MARK, mark);
         }

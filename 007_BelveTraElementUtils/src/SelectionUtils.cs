@@ -962,7 +962,11 @@ el.Category.Id != ElementId.InvalidElementId
 
             return null;
         }
-        public static Element PromptUserToSelectInModel(this UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool clearBeforeSelection = true)
+        /// <summary>
+        /// Null when nothing is picked; without allowCancel a pick the user cancels is passed on
+        /// as the host's cancel exception.
+        /// </summary>
+        public static Element PromptUserToSelectInModel(this UIDocument uiDoc, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool clearBeforeSelection = true, bool allowCancel = true)
         {
             try
             {
@@ -977,6 +981,10 @@ el.Category.Id != ElementId.InvalidElementId
                     return uiDoc.Document.GetElement(reference);
                 }
 
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException) when (!allowCancel)
+            {
+                throw;
             }
             catch (Exception)
             {

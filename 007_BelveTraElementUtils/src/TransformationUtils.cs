@@ -124,7 +124,7 @@ namespace BelveTra.ElementUtils
             }
             catch (Exception) { }
         }
-        public static bool MoveElement(this Element element, XYZ translation, bool regenerate)
+        public static bool MoveElement(this Element element, XYZ translation, bool regenerate = true)
         {
             try
             {

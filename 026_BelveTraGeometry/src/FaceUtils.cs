@@ -58,9 +58,10 @@ namespace BelveTra.Geometry
 
         /// <summary>
         /// The faces of the element's own solids, or else of its instance's symbol solids; then the instance
-        /// transform to the model is handed back (null for the element's own solids).
+        /// transform to the model is handed back (null for the element's own solids). Without
+        /// sideWalls the faces square to the largest face (its side walls) are left out.
         /// </summary>
-        public static List<Face> GetFacesAll(this Element element, out Transform transform, bool onlyMaxVolumeSolid = false, bool includeNotVisible = false)
+        public static List<Face> GetFacesAll(this Element element, out Transform transform, bool onlyMaxVolumeSolid = false, bool includeNotVisible = false, bool sideWalls = true)
         {
             transform = null;
             var geometry = GeometryObjectUtils.GetGeometryElement(element, null, true, includeNotVisible);
@@ -76,7 +77,9 @@ namespace BelveTra.Geometry
                 }
             }
             if (onlyMaxVolumeSolid) solids = solids.OrderByDescending(s => s.Volume).Take(1).ToList();
-            return solids.SelectMany(GetFacesAll).ToList();
+            var faces = solids.SelectMany(GetFacesAll).ToList();
+            var main = faces.OfType<PlanarFace>().OrderByDescending(f => f.Area).FirstOrDefault();
+            return sideWalls || main == null ? faces : faces.Where(f => !(f is PlanarFace pf) || Math.Abs(pf.FaceNormal.DotProduct(main.FaceNormal)) > 1e-9).ToList();
         }
 
         /// <summary>The faces of the element's solids, or of its instance's symbol solids taken into the model.</summary>
@@ -107,6 +110,21 @@ namespace BelveTra.Geometry
 
         public static List<PlanarFace> FindPlannarFacesByDirection(XYZ direction, List<Face> faces) =>
             FindPlannarFacesByDirection(direction, null, faces);
+
+        /// <summary>The planar faces whose normal, in model coordinates (taken by each face's transform), points along the direction.</summary>
+        public static List<FaceAndTransfom> FindPlannarFacesByDirection(XYZ direction, List<FaceAndTransfom> faces) =>
+            faces.Where(f => f.Face is PlanarFace && f.GetNormal().Normalize().IsAlmostEqualTo(direction.Normalize(), Tolerance)).ToList();
+
+        /// <summary>The element's biggest planar faces (all of the biggest area) whose normal, in model coordinates, points
+        /// along the direction, each with the transform to the model; empty when there is none.</summary>
+        public static List<FaceAndTransfom> GetBiggestFacesAndTransformByDirection(Element element, XYZ direction)
+        {
+            if (element == null || direction == null) return new List<FaceAndTransfom>();
+            var all = element.GetFacesAll(out Transform transform);
+            var faces = FindPlannarFacesByDirection(direction, transform, all);
+            double maxArea = faces.Select(f => f.Area).DefaultIfEmpty(0).Max();
+            return faces.Where(f => f.Area > maxArea - Tolerance).Select(f => new FaceAndTransfom(f, transform) { Element = element }).ToList();
+        }
 
         /// <summary>The element's biggest planar face whose normal, in model coordinates, points along the direction, or null;
         /// onlyMaxVolumeSolid searches only its biggest solid.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for WPF's PresentationCore under Mono (see PresentationCore.csproj): the visibility of an element,
 // which view models (011's TaskAction) hold for their views, and the element that has one (Ac's progress
-// window asks its window for it).
+// window asks its window for it); the routed event handler type that Ac's progress window handlers have.
 namespace System.Windows
 {
     public enum Visibility : byte { Visible = 0, Hidden = 1, Collapsed = 2 }
@@ -9,4 +9,10 @@ namespace System.Windows
     {
         public Visibility Visibility { get; set; }
     }
+
+    public class RoutedEventArgs : System.EventArgs
+    {
+    }
+
+    public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 }

@@ -16,6 +16,7 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>The open documents: the project and the models loaded as its links.</summary>
         public Autodesk.Revit.DB.DocumentSet Documents { get; } = new Autodesk.Revit.DB.DocumentSet();
         public LanguageType Language { get; set; } = LanguageType.English_USA;
+        public Autodesk.Revit.DB.AddInId ActiveAddInId { get; set; } = new Autodesk.Revit.DB.AddInId(System.Guid.Empty);
         /// <summary>The open document with that path, or a new (empty) document opened from it.</summary>
         public Autodesk.Revit.DB.Document OpenDocumentFile(string filePath)
         {
@@ -32,6 +33,11 @@ namespace Autodesk.Revit.ApplicationServices
             Documents.Insert(document);
             return document;
         }
+
+        private System.Collections.Generic.Dictionary<string, string> _libraryPaths = new System.Collections.Generic.Dictionary<string, string>();
+        /// <summary>The library paths (name -> folder); a copy: changes count only once handed back through SetLibraryPaths.</summary>
+        public System.Collections.Generic.IDictionary<string, string> GetLibraryPaths() => new System.Collections.Generic.Dictionary<string, string>(_libraryPaths);
+        public void SetLibraryPaths(System.Collections.Generic.IDictionary<string, string> paths) => _libraryPaths = new System.Collections.Generic.Dictionary<string, string>(paths);
 
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosingEventArgs> DocumentClosing;
         public event System.EventHandler<Autodesk.Revit.DB.Events.DocumentClosedEventArgs> DocumentClosed;

@@ -6,7 +6,7 @@ namespace Autodesk.Revit.DB
 {
     public class AssemblyInstance : Element
     {
-        public AssemblyInstance(Document document) : base(document) { }
+        public AssemblyInstance(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Assemblies); }
 
         /// <summary>An assembly of the elements with a new assembly type, named after the naming category's members.</summary>
         public static AssemblyInstance Create(Document document, ICollection<ElementId> assemblyMemberIds, ElementId namingCategoryId)

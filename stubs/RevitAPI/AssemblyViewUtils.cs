@@ -21,6 +21,8 @@ namespace Autodesk.Revit.DB
             For(ViewSchedule.CreateSchedule(document, ElementId.InvalidElementId), assemblyInstanceId);
         public static ViewSchedule CreateMaterialTakeoff(Document document, ElementId assemblyInstanceId) =>
             For(ViewSchedule.CreateSchedule(document, ElementId.InvalidElementId), assemblyInstanceId);
+        public static ViewSchedule CreateSingleCategorySchedule(Document document, ElementId assemblyInstanceId, ElementId scheduleCategoryId) =>
+            For(ViewSchedule.CreateSchedule(document, scheduleCategoryId), assemblyInstanceId);
         public static ViewSheet CreateSheet(Document document, ElementId assemblyInstanceId, ElementId titleBlockId) =>
             For(ViewSheet.Create(document, titleBlockId), assemblyInstanceId);
     }

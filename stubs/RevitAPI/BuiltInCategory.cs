@@ -34,6 +34,7 @@ namespace Autodesk.Revit.DB
         OST_Viewports = -2000510,
         OST_Rooms = -2000160,
         OST_StructuralFraming = -2001320,
+        OST_StructuralFramingOther = -2001327,
         OST_StructuralColumns = -2001330,
         OST_Columns = -2000100,
         OST_SpecialityEquipment = -2001350,
@@ -154,5 +155,8 @@ namespace Autodesk.Revit.DB
         OST_StructuralFramingTags = -2990038,
         OST_MultiCategoryTags = -2990039,
         OST_StructuralConnectionHandlerTags = -2990040,
+        OST_DivisionProfiles = -2000462,
+        OST_FabricReinforcement = -2009016,
+        OST_FabricReinforcementTags = -2009017,
     }
 }

@@ -93,5 +93,25 @@ namespace Autodesk.Revit.DB
         public Color CutBackgroundPatternColor { get; set; } = new Color(255, 255, 255);
         public Color SurfaceBackgroundPatternColor { get; set; } = new Color(255, 255, 255);
         public static ElementId Create(Document document, string name) => new Material(document) { Name = name }.Id;
+        /// <summary>The PropertySetElement holding the material's structural asset (density).</summary>
+        public ElementId StructuralAssetId { get; set; } = ElementId.InvalidElementId;
+    }
+
+    /// <summary>Physical properties of a material; Density in internal units (kg/ft³).</summary>
+    public class StructuralAsset
+    {
+        public StructuralAsset(string name, StructuralAssetClass assetClass) { Name = name; }
+        public string Name { get; set; }
+        public double Density { get; set; }
+    }
+
+    public enum StructuralAssetClass { Undefined = -1, Basic = 0, Generic = 1, Metal = 2, Concrete = 3, Wood = 4, Liquid = 5, Gas = 6, Plastic = 7 }
+
+    public class PropertySetElement : Element
+    {
+        private readonly StructuralAsset _asset;
+        private PropertySetElement(Document document, StructuralAsset asset) : base(document) { _asset = asset; Name = asset.Name; }
+        public static PropertySetElement Create(Document document, StructuralAsset structuralAsset) => new PropertySetElement(document, structuralAsset);
+        public StructuralAsset GetStructuralAsset() => _asset;
     }
 }

@@ -69,6 +69,12 @@ namespace Autodesk.Revit.DB.Structure
         public XYZ GetOffset(AnalyticalElementSelector selector) => _offsets.TryGetValue(selector, out var o) ? o : XYZ.Zero;
     }
 
+    /// <summary>The analytical model of a beam, brace or column: one stick along its element's curve.</summary>
+    public class AnalyticalModelStick : AnalyticalModel
+    {
+        public AnalyticalModelStick(Document document, Element element) : base(document, element) { }
+    }
+
     /// <summary>A beam system: beams laid in a sketched profile; it keeps the ids of its beams.</summary>
     public class BeamSystem : Element
     {

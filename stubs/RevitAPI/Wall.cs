@@ -16,7 +16,9 @@ namespace Autodesk.Revit.DB
     public class WallType : HostObjAttributes
     {
         public WallType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Walls); }
-        public double Width { get; set; }
+        private double? _width;
+        /// <summary>The width set on the type, else that of its layers.</summary>
+        public double Width { get => _width ?? GetCompoundStructure()?.GetWidth() ?? 0.0; set => _width = value; }
         public WallKind Kind { get; set; } = WallKind.Basic;
         public WallFunction Function { get; set; } = WallFunction.Exterior;
     }

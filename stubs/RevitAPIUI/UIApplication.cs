@@ -37,6 +37,8 @@ namespace Autodesk.Revit.UI
         public UIApplication(Autodesk.Revit.ApplicationServices.Application application) { _application = application; }
 
         public event System.EventHandler<Events.IdlingEventArgs> Idling;
+        /// <summary>Raised by the host before it shows a dialog (the stand-in shows none).</summary>
+        public event System.EventHandler<Events.DialogBoxShowingEventArgs> DialogBoxShowing;
         /// <summary>Host side: Revit has nothing to do and raises Idling.</summary>
         public void RaiseIdling() => Idling?.Invoke(this, new Events.IdlingEventArgs());
         /// <summary>The id of the add-in whose command or application is running.</summary>

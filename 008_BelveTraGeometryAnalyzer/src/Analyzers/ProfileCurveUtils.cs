@@ -21,16 +21,18 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
     public static class ProfileCurveUtils
     {
 
-        public static ProfileCurveModel GetFaceProfileModel(PlanarFace face, XYZ leftDir, XYZ topDir, bool fixTopBottomDirections = true)
+        public static ProfileCurveModel GetFaceProfileModel(PlanarFace face, XYZ leftDir, XYZ topDir, bool inverseProfileCurves = true)
         {
-            return GetFaceProfileModel(face, leftDir, topDir, out _, fixTopBottomDirections);
+            return GetFaceProfileModel(face, leftDir, topDir, out _, inverseProfileCurves);
         }
 
         /// <summary>
-        /// Returns null, with a null out profile, when face is null. fixTopBottomDirections is
-        /// passed through to the profile manager unchanged.
+        /// Returns null, with a null out profile, when face is null. inverseProfileCurves (the
+        /// profile manager's fixTopBottomDirections: top and bottom curves turned to run along
+        /// leftDir) is passed through unchanged. With forceCalculateOffEdgesIfNoShapes an empty
+        /// profile is taken from the face's outer edge loop instead.
         /// </summary>
-        public static ProfileCurveModel GetFaceProfileModel(PlanarFace face, XYZ leftDir, XYZ topDir, out CurveArray faceProfile, bool fixTopBottomDirections = true)
+        public static ProfileCurveModel GetFaceProfileModel(PlanarFace face, XYZ leftDir, XYZ topDir, out CurveArray faceProfile, bool inverseProfileCurves = true, bool forceCalculateOffEdgesIfNoShapes = false)
         {
             ProfileCurveModel result = null;
             faceProfile = null;
@@ -38,7 +40,9 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
             if (face != null)
             {
                 faceProfile = BaseProfileManager.CalculateProfileFromFace(face);
-                result = BaseProfileManager.GetProfileCurveModel(faceProfile, leftDir, topDir, fixTopBottomDirections);
+                if (forceCalculateOffEdgesIfNoShapes && faceProfile.Size == 0)
+                    faceProfile = (BaseProfileManager.GetClosedLoopsOrderedByLength(face).LastOrDefault() ?? new List<Curve>()).GetCurveArray();
+                result = BaseProfileManager.GetProfileCurveModel(faceProfile, leftDir, topDir, inverseProfileCurves);
             }
 
             return result;
@@ -63,11 +67,13 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 
         // Returns list of loops that represents holes that could be filled with cut outs
         // For Door will be used curves of Bottom side and some user picked direction
-        public static List<List<Curve>> CalculateDoorVirtualClosedLoops(ProfileCurveModel partProfileModel, XYZ bottomToTopDirection = null, bool tryToCutWithMostBottom = true)
+        // With inverseProfileCurves each loop is handed back reversed (curves and their order).
+        public static List<List<Curve>> CalculateDoorVirtualClosedLoops(ProfileCurveModel partProfileModel, XYZ bottomToTopDirection = null, bool tryToCutWithMostBottom = true, bool inverseProfileCurves = false)
         {
             if (partProfileModel != null)
             {
-                return CalculateDoorVirtualClosedLoops(partProfileModel.BottomCurves, bottomToTopDirection, tryToCutWithMostBottom);
+                var loops = CalculateDoorVirtualClosedLoops(partProfileModel.BottomCurves, bottomToTopDirection, tryToCutWithMostBottom);
+                return inverseProfileCurves ? loops.Select(loop => loop.Select(c => c.ReverseCurve()).Reverse().ToList()).ToList() : loops;
             }
             return new List<List<Curve>>();
         }

@@ -103,7 +103,7 @@ namespace BelveTra.Revit.Extentions.Forms
       this.Text = caption;
     }
 
-    public void Initialize(UIApplication uiApp, HashSet<ElementId> familyHash)
+    public void Initialize(UIApplication uiApp, HashSet<ElementId> familyHash, List<FamilyPlacementType> placementTypes = null)
     {
       // Restores the size, position and splitter saved when the last instance closed.
       SetPosition();
@@ -163,7 +163,7 @@ namespace BelveTra.Revit.Extentions.Forms
       HashSet<ElementId> familyFamilySymbolHash = FormatFamilyHashFromCategoryHash(familyHash);
       familySearchControl.SetFamilyIdHash(familyFamilySymbolHash);
 
-      catBrowser.Init(uiApp, familyHash);
+      catBrowser.Init(uiApp, familyHash, placementTypes);
       catBrowser.treeAfterSelectCallBack(TreeAfterSelectEventHandler);
       catBrowser.selectedItemChangedCallBack(ItemSelectedEventHandler);
       DeserializeAndSetSearchRequest();

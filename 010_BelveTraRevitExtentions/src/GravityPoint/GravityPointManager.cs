@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
@@ -6,6 +8,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
+using BelveTra.Geometry;
 
 namespace BelveTra.Revit.Extentions.GravityPoint
 {
@@ -94,6 +97,86 @@ namespace BelveTra.Revit.Extentions.GravityPoint
                     locations[element] = (box.Min + box.Max) / 2;
             }
             return locations;
+        }
+            /// <summary>What kept an element's mass from being calculated.</summary>
+        public enum GravityPointMissinCommponent { Material, Density, Volume, Parameter }
+
+        /// <summary>The warning text logged for an element whose mass could not be calculated.</summary>
+        public class GravityPointErroLogItemTextData
+        {
+            public GravityPointErroLogItemTextData(string message) { Message = message; }
+            public string Message { get; set; }
+            public override string ToString() => Message;
+        }
+
+        /// <summary>
+        /// A gravity point is a generic model instance of a family named as a gravity point
+        /// ("Gravity" in the family name), placed by this manager.
+        /// </summary>
+        public static bool IsElementPelreLiaGravityPoint(Element element)
+        {
+            return element is FamilyInstance fi && fi.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_GenericModel
+                && (fi.Symbol?.FamilyName ?? string.Empty).IndexOf("Gravity", StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        public static List<Element> FindGravityPoints(IEnumerable<Element> elements)
+        {
+            return elements?.Where(IsElementPelreLiaGravityPoint).ToList() ?? new List<Element>();
+        }
+
+        /// <summary>
+        /// Mass = volume of the element's solids times the density of its first material with a
+        /// structural asset, written to the parameter massParameterName. Returns what was missing
+        /// (empty when the mass was set).
+        /// </summary>
+        public static List<Tuple<ElementId, Element, GravityPointMissinCommponent, GravityPointErroLogItemTextData>> CalculateAndSetElementMass(Element element, UIApplication uiApp, string massParameterName)
+        {
+            var warnings = new List<Tuple<ElementId, Element, GravityPointMissinCommponent, GravityPointErroLogItemTextData>>();
+            void Warn(GravityPointMissinCommponent missing, string text) =>
+                warnings.Add(Tuple.Create(element.Id, element, missing, new GravityPointErroLogItemTextData(text)));
+
+            Document doc = element.Document;
+            List<Material> materials = element.GetMaterialIds(false).Select(id => doc.GetElement(id)).OfType<Material>().ToList();
+            if (materials.Count == 0)
+            {
+                Warn(GravityPointMissinCommponent.Material, "No material: " + element.Name);
+                return warnings;
+            }
+            StructuralAsset asset = materials.Select(m => (doc.GetElement(m.StructuralAssetId) as PropertySetElement)?.GetStructuralAsset())
+                .FirstOrDefault(a => a != null && a.Density > 0);
+            if (asset == null)
+            {
+                Warn(GravityPointMissinCommponent.Density, "No density: " + materials[0].Name);
+                return warnings;
+            }
+            double volume = element.GetSolids().Sum(s => s.Volume);
+            if (volume <= 0)
+            {
+                Warn(GravityPointMissinCommponent.Volume, "No volume: " + element.Name);
+                return warnings;
+            }
+            Parameter massParameter = element.LookupParameter(massParameterName);
+            if (massParameter == null || massParameter.IsReadOnly)
+            {
+                Warn(GravityPointMissinCommponent.Parameter, "No parameter: " + massParameterName);
+                return warnings;
+            }
+            massParameter.Set(volume * asset.Density);
+            return warnings;
+        }
+
+        /// <summary>One row per warning: assembly name, element id, element name, warning text (column messageCaption).</summary>
+        public static DataTable CreateDataTableAssmblies(List<Tuple<AssemblyInstance, List<Tuple<ElementId, Element, GravityPointMissinCommponent, GravityPointErroLogItemTextData>>>> assemblyWarnings, string messageCaption)
+        {
+            var table = new DataTable();
+            table.Columns.Add("Assembly");
+            table.Columns.Add("Element Id", typeof(int));
+            table.Columns.Add("Element");
+            table.Columns.Add(messageCaption);
+            foreach (var assemblyWarning in assemblyWarnings)
+                foreach (var warning in assemblyWarning.Item2)
+                    table.Rows.Add(assemblyWarning.Item1?.Name, warning.Item1.IntegerValue, warning.Item2?.Name, warning.Item4?.Message);
+            return table;
         }
     }
 }

@@ -13,7 +13,7 @@ using BelveTra.Revit.Extentions.Common.Controls.Modify3.Classes;
 
 namespace BelveTra.Revit.Extentions.Utilities
 {
-    public class DataSetUtilities
+    public static class DataSetUtilities
     {
 
         #region Public Methods
@@ -249,7 +249,7 @@ namespace BelveTra.Revit.Extentions.Utilities
             return dataView;
         }
 
-        public static bool GetValueBool(DataRow dataRow, string fieldName)
+        public static bool GetValueBool(this DataRow dataRow, string fieldName)
         {
             try
             {

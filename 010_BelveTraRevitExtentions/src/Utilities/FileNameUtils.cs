@@ -14,7 +14,7 @@ namespace BelveTra.Revit.Extentions.Utilities
         /// </summary>
         /// <param name="fileName">Name of the file.</param>
         /// <returns></returns>
-        public static bool IsFileNameValid(string fileName, bool showDialog = true)
+        public static bool IsFileNameValid(this string fileName, bool showDialog = true)
         {
             // An empty or null name counts as invalid, so the warning also shows for a blank name.
             var isValid = IsValidFileName(fileName);

@@ -7,7 +7,7 @@ namespace BelveTra.Revit.Extentions.Utilities
     /// Wraps Revit transactions like SubTransactionUtilities: failures never throw to the caller,
     /// and a failed start yields null.
     /// </summary>
-    public class TransactionUtilities
+    public static class TransactionUtilities
     {
         /// <summary>
         /// Starts a named transaction; init may set its failure handling options before the start.
@@ -55,7 +55,7 @@ namespace BelveTra.Revit.Extentions.Utilities
         /// <summary>
         /// Commits the work so far and starts the same transaction again for what follows.
         /// </summary>
-        public static void CommitAndStartAgain(Transaction transaction)
+        public static void CommitAndStartAgain(this Transaction transaction)
         {
             Commit(transaction);
             try

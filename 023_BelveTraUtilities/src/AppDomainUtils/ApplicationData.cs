@@ -185,6 +185,8 @@ namespace BelveTra.Utilities.AppDomainUtils
             }
 
             string path = finalPath + "\\" + fileD47;
+            if (fileExistsAction == FileExistsAction.ThrowIfNotExists && !File.Exists(path))
+                throw new FileNotFoundException(path);
             if (File.Exists(path))
             {
                 switch (fileExistsAction)
@@ -224,6 +226,9 @@ namespace BelveTra.Utilities.AppDomainUtils
                             path = Path.Combine(finalPath, n);
                             index3++;
                         } while (File.Exists(path));
+                        break;
+                    case FileExistsAction.CleanContent:
+                        File.WriteAllText(path, string.Empty);
                         break;
                     case FileExistsAction.RenameWithSuffix:
                         int index4 = 1;
@@ -670,7 +675,17 @@ namespace BelveTra.Utilities.AppDomainUtils
             /// <summary>
             /// The name is joined to the folder; the same as None, an existing one is kept
             /// </summary>
-            ConcatenateFileName = None
+            ConcatenateFileName = None,
+
+            /// <summary>
+            /// The existing file is emptied
+            /// </summary>
+            CleanContent = 5,
+
+            /// <summary>
+            /// A missing file throws FileNotFoundException
+            /// </summary>
+            ThrowIfNotExists = 6
         }
 
         /// <summary>

@@ -12,8 +12,10 @@ namespace Autodesk.Revit.Creation
 
         internal Document(Autodesk.Revit.DB.Document document) : base(document) { _document = document; }
 
+        /// <summary>A framing family driven by a curve gets a one-foot curve along X from the point (the caller sets its curve).</summary>
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType) =>
-            new FamilyInstance(_document, symbol, new LocationPoint(location), level, null, structuralType);
+            new FamilyInstance(_document, symbol, symbol?.Family?.FamilyPlacementType == FamilyPlacementType.CurveDrivenStructural
+                ? new LocationCurve(Line.CreateBound(location, location + XYZ.BasisX)) : (Location)new LocationPoint(location), level, null, structuralType);
 
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationPoint(location), level, host, structuralType);

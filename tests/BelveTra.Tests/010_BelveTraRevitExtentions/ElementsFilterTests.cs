@@ -25,7 +25,7 @@ namespace BelveTra.Tests.RevitExtentions
             var windowType = new FamilySymbol(new Family(doc, "Window", BuiltInCategory.OST_Windows), "1200");
             var doors = new[] { 0.0, 5 }.Select(x => doc.Create.NewFamilyInstance(new XYZ(x, 0, 0), doorType, (Level)null, StructuralType.NonStructural)).ToList();
             doc.Create.NewFamilyInstance(new XYZ(10, 0, 0), windowType, (Level)null, StructuralType.NonStructural);
-            ApplicationData.GetFileName(GlobalConstants.File_FilterFile, true);
+            ApplicationData.GetFileName(Revit.Extentions.ElementsFilter.GlobalConstants.File_FilterFile, true);
 
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
@@ -65,6 +66,18 @@ namespace Ac.ProgressBar
             _progressVM.Title = Title;
             Show(reset);
         }
+        /// <summary>
+        /// Shows the window for a run the user may stop: with executeCancel its cancel button too.
+        /// </summary>
+        public static void Show(string Title, bool executeCancel, bool reset = true)
+        {
+            Show(Title, reset);
+            if (executeCancel)
+            {
+                ShowCancelButton();
+            }
+        }
+
         public static void Show(string Title, bool reset, System.Windows.Forms.IWin32Window parentWindowHandl)
         {
             _progressVM.Title = Title;
@@ -82,7 +95,14 @@ namespace Ac.ProgressBar
             {
                 // WPF windows need an STA thread; the thread is background so it never keeps the
                 // process alive.
-                var t = new Thread(() => CreateFormAsync(parentWindowHandl));
+                _windowUnavailable = false;
+                var t = new Thread(() =>
+                {
+                    // Where WPF cannot make the window (the Mono test host), the run goes on
+                    // without it: the wait below ends and every setter sees it not shown.
+                    try { CreateFormAsync(parentWindowHandl); }
+                    catch (Exception) { _windowUnavailable = true; }
+                });
                 t.IsBackground = true;
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
@@ -91,14 +111,14 @@ namespace Ac.ProgressBar
             {
                 // Runs synchronously, so the cancel button is reset before the show below is
                 // queued.
-                _instance.Dispatcher.Invoke(() => _instance.InternalResetCancelButton());
+                OnWindow(() => _instance.InternalResetCancelButton());
 
-                _instance.Dispatcher.BeginInvoke(new Action(() => _instance.Show()));
+                OnWindowAsync(() => _instance.Show());
             }
 
             // Blocks the caller until the window has loaded and is visible, checking every 100 ms;
             // the reset and flag clear below need it shown.
-            while (!IsShown)
+            while (!IsShown && !_windowUnavailable)
             {
                 Thread.Sleep(100);
             }
@@ -113,6 +133,18 @@ namespace Ac.ProgressBar
             // Cleared after showing so a cancel from an earlier run does not stop the new one.
             _terminatedByUser = false;
         }
+
+        private static bool _windowUnavailable;
+
+        /// <summary>
+        /// Runs the action on the window's thread and waits for it. A method of its own, so that
+        /// the callers, which call it only while the window is shown, need no WPF to run.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void OnWindow(Action action) => _instance.Dispatcher.Invoke(action);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void OnWindowAsync(Action action) => _instance.Dispatcher.BeginInvoke(action);
 
         public static void BringToFront()
         {
@@ -176,7 +208,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Dispatcher.Invoke(() => _instance.InternalProgressInit(maximum));
+                    OnWindow(() => _instance.InternalProgressInit(maximum));
                 }
                 catch { } // Object is already disposed
             }
@@ -188,7 +220,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Dispatcher.Invoke(() => _instance.InternalProgressNext());
+                    OnWindow(() => _instance.InternalProgressNext());
                 }
                 catch { } // Object is already disposed
             }
@@ -200,7 +232,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Dispatcher.Invoke(() => _instance.InternalProgressValue(value));
+                    OnWindow(() => _instance.InternalProgressValue(value));
                 }
                 catch { } // Object is already disposed
             }
@@ -212,7 +244,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Dispatcher.Invoke(() => _instance.InternalProgressMargue());
+                    OnWindow(() => _instance.InternalProgressMargue());
                 }
                 catch
                 {
@@ -226,7 +258,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Dispatcher.Invoke(() => _instance.InternalProgressStatus(text));
+                    OnWindow(() => _instance.InternalProgressStatus(text));
                 }
                 catch { } // Object is already disposed
             }
@@ -238,7 +270,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Dispatcher.Invoke(() => _instance.InternalProgressTitle(title));
+                    OnWindow(() => _instance.InternalProgressTitle(title));
                 }
                 catch { } // Object is already disposed
 
@@ -253,7 +285,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Dispatcher.Invoke(() => _instance.InternalProgressComment(text));
+                    OnWindow(() => _instance.InternalProgressComment(text));
                 }
                 catch { } // Object is already disposed
             }
@@ -263,7 +295,7 @@ namespace Ac.ProgressBar
         {
             if (IsShown)
             {
-                try { _instance.Dispatcher.Invoke(() => _instance.InternalShowCancelButton()); }
+                try { OnWindow(() => _instance.InternalShowCancelButton()); }
                 catch { } // Object is already disposed
             }
         }
@@ -272,7 +304,7 @@ namespace Ac.ProgressBar
         {
             if (IsShown)
             {
-                try { _instance.Dispatcher.Invoke(() => _instance.InternalHideCancelButton()); }
+                try { OnWindow(() => _instance.InternalHideCancelButton()); }
                 catch { } // Object is already disposed
             }
         }
@@ -283,7 +315,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Dispatcher.Invoke(() => _instance.InternalHide());
+                    OnWindow(() => _instance.InternalHide());
                 }
                 catch { } // Object is already disposed
             }
@@ -300,7 +332,7 @@ namespace Ac.ProgressBar
                         // A fresh view model, so nothing set on the closed view carries into the
                         // next one.
                         _progressVM = new ProgressViewModel("...");
-                        _instance.Dispatcher.Invoke(() => _instance.InternalClose());
+                        OnWindow(() => _instance.InternalClose());
                         // Null makes the next Show create a new window and thread.
                         _instance = null;
                     }

@@ -19,6 +19,12 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataTableBuilder
         }
 
         /// <summary>Counts the grouping columns as present on the current element.</summary>
+        /// <summary>The grouping parameters of the grids built on the bid data grid.</summary>
+        public static List<ParameterInfo> GetInfiniBimParameters(bool addBidGroupingParameters)
+        {
+            return GetBidGroupingParameterInfos(addBidGroupingParameters);
+        }
+
         public static void AddCurentElementParameters(List<string> currentElementParameters)
         {
             currentElementParameters.AddRange(GlobalConstantsBid.BidGroupingParameters);

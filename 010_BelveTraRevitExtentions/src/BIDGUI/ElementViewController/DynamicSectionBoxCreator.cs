@@ -15,6 +15,7 @@ using BelveTra.Revit.Extentions.BIDGUI.UserControls;
 
 using BelveTra.ElementExtentions;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.Extentions.BIDGUI.Utils;
 using BelveTra.Revit.Extentions.Utilities.RevitDialogs;

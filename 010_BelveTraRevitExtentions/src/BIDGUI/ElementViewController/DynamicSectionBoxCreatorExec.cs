@@ -9,6 +9,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.ElementViewController
   using BelveTra.Revit.Extentions.BIDGUI.Utils;
   using BelveTra.Revit.Extentions.BIDGUI.UserControls;
   using BelveTra.Utilities;
+  using AppDomainUtils = BelveTra.Utilities.AppDomainUtils;
   using Autodesk.Revit.DB;
   using Autodesk.Revit.DB.ExtensibleStorage;
   using Common.Excecutors.Interfaces;

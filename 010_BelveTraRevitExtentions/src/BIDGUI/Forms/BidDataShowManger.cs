@@ -320,7 +320,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.Forms
         /// </summary>
         protected void formBidData_FormClosing(object sender, FormClosingEventArgs e)
         {
-            BelveTra.Utilities.FormUtilities.CloseForm(nameof(FormElementsBidInsert));
+            BelveTra.Utilities.FormUtilities.CloseForm("FormElementsBidInsert");
         }
 
         private void AssignMultiConfigurationController()

@@ -763,7 +763,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 					foreach (Element item in elements)
 					{
 						parameterIsTypeParameter = false;
-						Parameter parameter = ParameterUtilsAc.GetParameter_InstanceOrType(item, parameterName, out parameterIsTypeParameter);
+						Parameter parameter = ParameterUtilsAc.GetParameter_InstanceOrType(item, parameterName, ref parameterIsTypeParameter);
 						if (parameter != null)
 						{
 							result = new ParameterInfo(parameter, !parameterIsTypeParameter);

@@ -773,7 +773,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                 if (elementsForProcessing != null && elementsForProcessing.Count > 0)
                 {
                     Family elementsFamliy = null;
-                    if (ElementInfoUtils.CheckIfChangeTypeIsAvailable(elementsForProcessing, ref elementsFamliy))
+                    if (ElementInfoUtils.CheckIfChangeTypeIsAvailable(elementsForProcessing, out elementsFamliy))
                     {
                         if (elementsFamliy != null)
                         {

@@ -31,6 +31,7 @@ using System.Windows.Forms;
 using EU = BelveTra.ElementUtils.ParameterUtilsAc;
 using MU = BelveTra.Revit.Extentions.Utilities.MessageBoxUtilities;
 using Lang = Ac.Mui.Localization;
+using OrientationForm = BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands.OrientationForm;
 
 namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 {

@@ -14,6 +14,8 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using BelveTra.Common.Excecutors;
+using AppDomainBasedStatic = BelveTra.Common.Excecutors.AppDomainBasedStatic;
+using SortMarkClasses = BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
 
 using System.Collections.Generic;
 using BelveTra.Common;

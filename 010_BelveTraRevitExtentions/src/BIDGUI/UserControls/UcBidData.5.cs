@@ -29,8 +29,6 @@ using BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses;
 using BelveTra.Revit.Extentions.Common.Controls;
 
-using Common;
-using Common.Controls.Sort;
 
 using Ac.Products;
 using BelveTra.Revit.Extentions.Migrate2013.Schedules;

@@ -25,6 +25,9 @@ using BelveTra.Revit.Extentions.BIDGUI.Utils;
 using System.Data;
 using BelveTra.Repository;
 
+using SelectElementsForm = BelveTra.Revit.Extentions.Common.Controls.SelectElementsForm;
+using GlobalColorValues = BelveTra.Revit.WPFStyles.GlobalColorValues;
+
 namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 {
     public partial class UcBidData : UserControl
@@ -817,7 +820,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                     try
                     {
                         DataTable dataTableForExcel = BidDataUtils.GetDataForExcel(dataGridView);
-                        Revit.ExcelReader.ExcelExportImport.Export.ExportToExcel(dataTableForExcel);
+                        Export.Excel.ExportToExcel(dataTableForExcel);
                         // A failed export is ignored without any message.
                         return;
                     }

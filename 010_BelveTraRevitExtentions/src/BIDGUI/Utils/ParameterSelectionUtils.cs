@@ -171,7 +171,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.Utils
                 //Якщо нічого не знайшли і обрали тільки один елемент - треба пошукати інші елемети інщої системи
                 if (p == null && elements.Count == 1)
                 {
-                    elements = Common.Utils.BidDataUtils.GetGridViewRowsElements(dgv, "");
+                    elements = BidDataUtils.GetGridViewRowsElements(dgv, "");
                     // A replacement list of one or zero elements is not searched again; with one
                     // element, that element was likely the one already tried.
                     if (elements != null && elements.Count > 1)
@@ -404,7 +404,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.Utils
                 {
                     // Unlike the Element version, no filter argument is passed when reading all
                     // grid rows.
-                    elements = Common.Utils.BidDataUtils.GetGridViewRowsElementInfos(dgv);
+                    elements = BidDataUtils.GetGridViewRowsElementInfos(dgv);
                     if (elements != null && elements.Count > 1)
                     {
                         foreach (var pp in elements)

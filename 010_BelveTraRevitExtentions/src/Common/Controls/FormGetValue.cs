@@ -12,6 +12,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
     public class FormGetValue : Form
     {
         public TextBox TexBoxValue = new TextBox { Dock = DockStyle.Top };
+        public TextBox tbValue => TexBoxValue;
         public Label labelValue = new Label { Dock = DockStyle.Top, AutoSize = false, Height = 20 };
         public string ReturnValue = "";
         public object ReturnValueObject;

@@ -283,13 +283,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls
       fillTreeView(categoryId);
     }
 
-    public void Init(Autodesk.Revit.UI.UIApplication uiApp, HashSet<ElementId> familiesHash)
+    public void Init(Autodesk.Revit.UI.UIApplication uiApp, HashSet<ElementId> familiesHash, List<FamilyPlacementType> placementTypes = null)
     {
       InitDataTable();
       familyHash = familiesHash;
       _uiApp = uiApp;      
       _document = uiApp.ActiveUIDocument.Document;
-      FillDataTable(familiesHash);
+      FillDataTable(familiesHash, placementTypes);
 
       if (_reselectLeavesForWindowsCase)
       {
@@ -1059,14 +1059,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls
     /// categories without element types are skipped. Only the tree is cleared here; callers reset
     /// the table through InitDataTable.
     /// </summary>
-    private void FillDataTable(HashSet<ElementId> familiesHash)
+    private void FillDataTable(HashSet<ElementId> familiesHash, List<FamilyPlacementType> placementTypes = null)
     {
       familyTree.Nodes.Clear();
 
       foreach (ElementId familyId in familiesHash)
       {
         FilteredElementCollector categoryCollector = new FilteredElementCollector(_document);
-        IList<Autodesk.Revit.DB.Element> categoryList = categoryCollector.OfCategoryId(familyId).WhereElementIsElementType().ToElements();
+        // With placement types given, only family types of those placement types are listed.
+        IList<Autodesk.Revit.DB.Element> categoryList = categoryCollector.OfCategoryId(familyId).WhereElementIsElementType().ToElements()
+          .Where(e => placementTypes == null || (e is FamilySymbol f && f.Family != null && placementTypes.Contains(f.Family.FamilyPlacementType))).ToList();
         if (categoryList.Count == 0)
           continue;
         var source = from e in categoryList

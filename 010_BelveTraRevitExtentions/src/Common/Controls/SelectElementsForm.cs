@@ -24,6 +24,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
         public List<ParameterInfo> SelectedParameters = new List<ParameterInfo>();
 
+        public SelectElementsForm(List<ParameterInfo> allParameters, List<ParameterInfo> commonParameters, List<ParameterInfo> selectedParameters)
+            : this(ByName(allParameters), ByName(commonParameters), selectedParameters)
+        {
+        }
+
+        static Dictionary<string, ParameterInfo> ByName(List<ParameterInfo> parameters)
+        {
+            return (parameters ?? new List<ParameterInfo>()).GroupBy(p => p.Name).ToDictionary(g => g.Key, g => g.First());
+        }
+
         public SelectElementsForm(Dictionary<string, ParameterInfo> allParameters, Dictionary<string, ParameterInfo> commonParameters, List<ParameterInfo> selectedParameters)
         {
             Text = Ac.Mui.Localization.GetString("globalCaptionSelectParameters");

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace BelveTra.Revit.Extentions.Common.Forms
@@ -101,6 +102,21 @@ namespace BelveTra.Revit.Extentions.Common.Forms
             }
             if (fillLastColumn && dataGrid.Columns.Count > 0)
                 dataGrid.Columns[dataGrid.Columns.Count - 1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+        }
+
+        /// <summary>Selects the first row whose column holds the value (once the rows are shown).</summary>
+        public void SetSelectedRow(string columnName, string value)
+        {
+            dataGrid.DataBindingComplete += (s, e) =>
+            {
+                foreach (DataGridViewRow row in dataGrid.Rows)
+                    if (dataGrid.Columns.Contains(columnName) && Convert.ToString(row.Cells[columnName].Value) == value)
+                    {
+                        dataGrid.CurrentCell = row.Cells[columnName].Visible ? row.Cells[columnName] : row.Cells.Cast<DataGridViewCell>().FirstOrDefault(c => c.Visible);
+                        row.Selected = true;
+                        break;
+                    }
+            };
         }
 
         protected virtual void btOK_Click(object sender, EventArgs e)

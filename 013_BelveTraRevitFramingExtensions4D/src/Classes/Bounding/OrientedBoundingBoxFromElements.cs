@@ -85,7 +85,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Bounding
             }
         }
 
-        public bool IsIntersecting(FamilyInstance beam, bool includeIntersectionsOnEdge)
+        public bool IsIntersecting(FamilyInstance beam, bool includeIntersectionsOnEdge = true)
         {
             return IsIntersecting(beam, out bool _, includeIntersectionsOnEdge);
         }

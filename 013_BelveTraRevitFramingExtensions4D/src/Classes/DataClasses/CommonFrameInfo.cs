@@ -31,9 +31,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         public WallFunction WallTypeFunction { get; set; } = WallFunction.Exterior;
         public double FrameHostSlope { get; set; }
 
+        /// <summary>
+        /// Worked out from the host when framing; not stored (its transform has no XML form).
+        /// </summary>
+        [XmlIgnore]
         public FrameVectors FrameV { get; set; }
         public BelveTra.Revit.Extentions.Serialization.XYZ StartToEndDirection { get; set; }
-        public BelveTra.Revit.Extentions.Serialization.XYZ EndToStartDirection { get; set; }
+        private BelveTra.Revit.Extentions.Serialization.XYZ _endToStartDirection;
+        /// <summary>
+        /// The reverse of StartToEndDirection unless set.
+        /// </summary>
+        public BelveTra.Revit.Extentions.Serialization.XYZ EndToStartDirection
+        {
+            get => _endToStartDirection ?? (StartToEndDirection == null ? null : new BelveTra.Revit.Extentions.Serialization.XYZ(StartToEndDirection.GetXYZ().Negate()));
+            set => _endToStartDirection = value;
+        }
         public BelveTra.Revit.Extentions.Serialization.XYZ TopProfileCenterPoint { get; set; }
         public double TopProfileCenterPointDistanceFromStart { get; set; }
 

@@ -8,7 +8,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
     /// </summary>
     public class ProfileSegmentGroup<T>
     {
-        public List<T> Segments { get; set; }
+        public List<T> Segments { get; set; } = new List<T>();
 
         public FrameSide Side { get; set; }
     }

@@ -17,17 +17,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         }
 
         /// <summary>
-        /// Plates of floors and roofs are turned by the slope of the host; wall plates stand
-        /// upright.
+        /// Plates lie in the plane of the host: a wall's plates in the wall, those of floors and
+        /// roofs turned by their slope (the profile is then not shifted by the host's angle with
+        /// the ground, which is a right angle for a wall).
         /// </summary>
         public static bool IsTopRotateBySlope(this TotalFrame frame, ProfileSegment segment = null)
         {
-            return !GLOBAL_STATE.IsWall();
+            return true;
         }
 
         public static bool IsBottomRotateBySlope(this TotalFrame frame, ProfileSegment segment = null)
         {
-            return !GLOBAL_STATE.IsWall();
+            return true;
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Library
         /// </summary>
         public static MultiSelcectModel<string> GetLoadFamiliesViewModel(string libraryPath, bool overwriteParameters)
         {
-            var model = new MultiSelcectModel<string>();
+            var model = new MultiSelcectModel<string> { OverwriteParameters = overwriteParameters };
             model.Items.ItemsEditable.Add(new MultiSelectItemWithBrowseCommandModel { Item = libraryPath, DisplayName = Path.GetFileName(libraryPath) });
             var customPaths = LoadFramingTypesFromLibraryModel.GetPersisted()?.CustomPaths;
             if (customPaths != null)

@@ -12,6 +12,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Library
 
         public CustomItemList CustomItems { get; set; } = new CustomItemList();
 
+        /// <summary>Whether loading replaces the parameter values of families already in the document.</summary>
+        public bool OverwriteParameters { get; set; }
+
         public class ItemList
         {
             public List<MultiSelectItemWithBrowseCommandModel> ItemsEditable { get; set; } = new List<MultiSelectItemWithBrowseCommandModel>();

@@ -169,7 +169,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 
                                     if (beams != null && beams.Count > 0)
                                     {
-                                        var logCurves = CncElementUtils.ExtractLocationCurvesForTrussMembers(beams, CNCElementType.FramingMember);
+                                        var logCurves = CncElementUtils.ExtractLocationCurvesForTrussMembers(beams, CNCElementType.log);
                                         if (logCurves != null && logCurves.Count > 0)
                                         {
                                             // Lengthening data must be collected first, since the
@@ -179,7 +179,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                                             {
                                                 if (cncLogCurve != null && cncLogCurve.InstanceElement != null && cncLogCurve.CurveOfInstance != null)
                                                 {
-                                                    var logCurve = CNCElementCollection.CollectConnectedElementsForLog(tpl.Item1.FrameHost.DirectFrameHost, CNCElementType.StudWall, cncLogCurve, true);
+                                                    var logCurve = CNCElementCollection.CollectConnectedElementsForLog(tpl.Item1.FrameHost.DirectFrameHost, CNCElementType.stud, cncLogCurve, true);
                                                     if (logCurve != null && logCurve.ConnectedElements != null && logCurve.ConnectedElements.Count > 0)
                                                     {
                                                         var endOfBeam = CurveUtils.GetEndPoint(logCurve.LenghtenedLine, 0);

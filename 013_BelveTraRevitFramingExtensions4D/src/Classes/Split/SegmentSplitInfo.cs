@@ -11,6 +11,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split
     /// </summary>
     public class SegmentSplitInfo : AdditionalSerializableSettingsBase
     {
+        /// <summary>
+        /// Worked out from the host when splitting; not stored (a datum plane has no XML form).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
         public FrameDatumPlane SplitPlane { get; set; }
 
         public double SplitOffset { get; set; }

@@ -24,7 +24,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// <summary>
         /// The join at one end of the wall. Of the walls the model joins at that end, the valid ones
         /// are analysed as WallConnectionUtilities does: walls that list each other at their ends
-        /// form an L, a wall whose end touches the other's side forms a T; with none the end is free.
+        /// form an L, a wall whose end touches the other's side forms a T; with none the end is free:
+        /// an end-to-end join with the wall itself, so the core point is the wall's own end.
         /// </summary>
         public static WallJoinInfo GetWallJoinTypeExtendedRefactored(Document doc, Wall wall, HostObjectProfileInLayer walls0Profile, int wallEnd, double verticalStudB)
         {
@@ -48,7 +49,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                 }
             }
 
-            return new WallJoinInfo(wall, null, WallConnectionType.Free, WallJoinType.F, WallJoinType.F, WallJoinType.NotSet, wallEnd, -1);
+            return new WallJoinInfo(wall, wall, WallConnectionType.Wall_End_To_End, WallJoinType.F, WallJoinType.F, WallJoinType.NotSet, wallEnd, wallEnd);
         }
 
         /// <summary>A wall is framed against another only when both stand over a common height.</summary>

@@ -1,3 +1,4 @@
+using BelveTra.GlobalConstants;
 using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Markup;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions {
     /// <summary>

@@ -3,6 +3,8 @@ using BelveTra.CommonControls.UI.TreeConfiguration.Classes.Interfaces;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Cnc;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
+using BelveTra.ElementExtentions;
+using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNailing;
 using System.Reflection;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration

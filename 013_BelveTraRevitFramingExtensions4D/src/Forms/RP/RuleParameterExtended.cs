@@ -509,7 +509,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.RP
         /// <param name="doc"></param>
         /// <param name="defauldValue"></param>
         /// <returns></returns>
-        public double GetLenghtValueDoubleFromDoubleOfFractional(Document doc, double defauldValue)
+        public double GetLenghtValueDoubleFromDoubleOfFractional(Document doc, double defauldValue = 0)
         {
             bool isCorrect = false;
             // The converter reports through isCorrect whether the text was readable in the

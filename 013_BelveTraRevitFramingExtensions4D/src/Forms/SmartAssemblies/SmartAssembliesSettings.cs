@@ -3,6 +3,8 @@ using System.Windows.Controls;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using Ac.Mui;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.DynamicUpdate;
+using Localization = Ac.Mui.Localization;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies
 {

@@ -22,7 +22,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
         string _tmpLengthParameterName = "BID_Tmp_Length";
         bool _isSetTmpLengthParameter = false;
 
-        public CalculateCoordinates(UIApplication revitApplication, bool setLengthParameter)
+        public CalculateCoordinates(UIApplication revitApplication, bool setLengthParameter = true)
         {
             _application = revitApplication;
 

@@ -129,10 +129,15 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
               switch (locationMarkType)
               {
                 case LocationMarkType.LocationMark:
+                case LocationMarkType.ForceIntToAlpha:
                   // lines coincide
                   if (compareResult == SetComparisonResult.Equal)
                   {
-                    if (parFW.Set(gridLine.Item1.Name))
+                    // ForceIntToAlpha writes a grid numbered 1, 2 ... 27 as A, B ... AA.
+                    var gridName = gridLine.Item1.Name;
+                    if (locationMarkType == LocationMarkType.ForceIntToAlpha && int.TryParse(gridName, out int gridNumber) && gridNumber > 0)
+                      gridName = Extentions.Forms.NamingConfigurationForm.NumberToLetter(gridNumber);
+                    if (parFW.Set(gridName))
                     {
                       // if we need to collect processed elements
                       if (collectProcessedElements)
@@ -193,14 +198,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
     #region Emums
 
     /// <summary>
-    /// Values are 0, 1 and 2, so they cannot be combined as flags; they are used as plain cases.
+    /// Values are 0 to 3, so they cannot be combined as flags; they are used as plain cases.
     /// </summary>
     [Flags]
     public enum LocationMarkType
     {
       StartLocationMark,
       EndLocationMark,
-      LocationMark
+      LocationMark,
+      /// <summary>As LocationMark, with grid numbers written as letters.</summary>
+      ForceIntToAlpha
     }
 
     #endregion

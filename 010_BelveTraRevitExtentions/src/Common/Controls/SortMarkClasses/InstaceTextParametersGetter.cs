@@ -16,22 +16,22 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses
         /// <summary>The tools' shared-parameter file (<see cref="Utilities.SharedParameters.tools4RevitSharedFile"/>).</summary>
         public static string tools4RevitSharedFile => Utilities.SharedParameters.tools4RevitSharedFile;
 
-        public static string GetTextParameter(Document doc, Category category, string preferredName, string caption = null)
+        public static string GetTextParameter(Document doc, Category category, string elementCategoryForSortMarkCombobox, string caption = null)
         {
-            return GetParameter(doc, category, preferredName, SpecTypeId.String.Text, caption ?? string.Empty, 0, 0, false, false);
+            return GetParameter(doc, category, elementCategoryForSortMarkCombobox, SpecTypeId.String.Text, caption ?? string.Empty, 0, 0, false, false);
         }
 
         /// <summary>Any visible, writable parameter, or only those of the given data type.</summary>
-        public static string GetAllVisibleNotReadOnlyParameters(Document doc, Category category, string preferredName, ForgeTypeId dataType = null, string caption = "")
+        public static string GetAllVisibleNotReadOnlyParameters(Document doc, Category category, string preferredName = "", ForgeTypeId dataType = null, string captionMessage = "")
         {
-            return Choose(GetParameterNames(doc, category, dataType, false, false), preferredName, caption, 0, 0);
+            return Choose(GetParameterNames(doc, category, dataType, false, false), preferredName, captionMessage, 0, 0);
         }
 
         /// <summary>
         /// Text data types take every string parameter. The dialog opens at (x, y) on the screen
         /// when either is set; type parameters and read-only ones are listed only when asked for.
         /// </summary>
-        public static string GetParameter(Document doc, Category category, string preferredName, ForgeTypeId dataType, string caption, int x, int y, bool withTypeParameters, bool withReadOnly)
+        public static string GetParameter(Document doc, Category category, string preferredName, ForgeTypeId dataType, string caption, int x = 0, int y = 0, bool withTypeParameters = false, bool withReadOnly = false)
         {
             return Choose(GetParameterNames(doc, category, dataType, withTypeParameters, withReadOnly), preferredName, caption, x, y);
         }
@@ -55,6 +55,17 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses
                 }
             }
             return parameters;
+        }
+
+        /// <summary>The parameters of the element's type that show under the given parameter group.</summary>
+        public static List<ParameterInfo> GetAllTypeParameters(Document doc, Element element, ForgeTypeId groupTypeId)
+        {
+            Element type = doc?.GetElement(element.GetTypeId());
+            if (type == null)
+            {
+                return new List<ParameterInfo>();
+            }
+            return type.Parameters.Cast<Parameter>().Where(p => p.Definition.GetGroupTypeId() == groupTypeId).Select(p => new ParameterInfo(p, false)).ToList();
         }
 
         public static List<string> GetParameterNames(Document doc, Category category, ForgeTypeId dataType, bool withTypeParameters, bool withReadOnly)
@@ -100,9 +111,23 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses
                 return parameters.ToList();
             }
             List<Element> elements = new FilteredElementCollector(doc).OfCategoryId(category.Id).WhereElementIsNotElementType().ToElements().ToList();
+            return GetParametersCalculateValue(elements, storageType, isExtended);
+        }
+
+        /// <summary>The visible parameters of the elements (and with isExtended of their types) fitting the storage type.</summary>
+        public static Dictionary<string, ParameterInfo> GetAllVisibleParametersInfoForCalculateValue(List<Element> elements, StorageType storageType, bool isExtended)
+        {
+            return GetParametersCalculateValue(elements, storageType, isExtended)
+                .ToDictionary(p => p.Key, p => new ParameterInfo((Parameter)p.Value, !(((Parameter)p.Value).Element is ElementType)));
+        }
+
+        static List<KeyValuePair<string, object>> GetParametersCalculateValue(List<Element> elements, StorageType storageType, bool isExtended)
+        {
+            var parameters = new Dictionary<string, object>();
+            elements = new List<Element>(elements);
             if (isExtended)
             {
-                elements.AddRange(elements.Select(e => doc.GetElement(e.GetTypeId())).Where(t => t != null).ToList());
+                elements.AddRange(elements.Select(e => e.Document.GetElement(e.GetTypeId())).Where(t => t != null).ToList());
             }
             foreach (Element element in elements)
             {

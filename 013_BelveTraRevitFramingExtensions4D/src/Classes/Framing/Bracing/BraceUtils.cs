@@ -1,11 +1,10 @@
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing
 {
     /// <summary>
-    /// Brace helpers. Only the floor/roof rotation switch is here so far; the interactive brace
-    /// insertion (AddBrace) and the left/right insert side (SetBraceInsertLeftRight) that
-    /// MultiHostBracingService and BraceUpdater call are not written yet.
+    /// Brace helpers: the floor/roof rotation switch here; the interactive brace insertion
+    /// (AddBrace) and the left/right insert side in BraceUtils.AddBrace.cs.
     /// </summary>
-    public static class BraceUtils
+    public static partial class BraceUtils
     {
         /// <summary>
         /// Tool switch: braces in floors and roofs follow the same rotation logic as in walls

@@ -28,5 +28,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing
         {
             PickedSegment = pickedSegment;
         }
+
+        /// <summary>
+        /// The two members that meet at this end of the brace, found in the model by their beam
+        /// UIDs: the vertical one (the picked member when it is vertical, else the closest
+        /// crossing one) and the horizontal one. A member that is gone comes back null.
+        /// </summary>
+        public void GetCornerBeams(Autodesk.Revit.DB.Document doc, out Autodesk.Revit.DB.FamilyInstance vertical,
+            out Autodesk.Revit.DB.FamilyInstance horizontal)
+        {
+            var picked = BelveTra.ElementUtils.CollectorUtils.GetElement(doc, PickedSegment?.SegmentBeamUID) as Autodesk.Revit.DB.FamilyInstance;
+            var crossing = BelveTra.ElementUtils.CollectorUtils.GetElement(doc, ClosestIntersectingSegment?.SegmentBeamUID) as Autodesk.Revit.DB.FamilyInstance;
+            vertical = PickedSegmentType == BracePickedType.Vertical ? picked : crossing;
+            horizontal = PickedSegmentType == BracePickedType.Vertical ? crossing : picked;
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley
         /// Finds the saved beam type among the model's types, by unique id and else by family and
         /// type name, and binds the saved type to it; FoundInCurrentProject tells whether it was found.
         /// </summary>
-        public static void FindAndSetType(SerializedType type, List<FamilySymbol> beamTypes)
+        public static void FindAndSetType(this SerializedType type, List<FamilySymbol> beamTypes)
         {
             if (type == null || beamTypes == null)
                 return;

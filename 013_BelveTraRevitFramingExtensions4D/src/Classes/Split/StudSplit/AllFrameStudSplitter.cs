@@ -19,9 +19,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
         private readonly FramingHost _frameHost;
         private readonly bool _updateFrameAfterSplit;
 
-        public AllFrameStudSplitter(TotalFrame frame, FramingHost frameHost, bool updateFrameAfterSplit)
+        /// <summary>
+        /// splittedHorSegmentsOnly: the frame is updated after the splits are added (the stud split
+        /// commands pass it by this name, the framing passes it by position).
+        /// </summary>
+        public AllFrameStudSplitter(TotalFrame frame, FramingHost frameHost, bool splittedHorSegmentsOnly)
         {
-            _updateFrameAfterSplit = updateFrameAfterSplit;
+            _updateFrameAfterSplit = splittedHorSegmentsOnly;
             _frameHost = frameHost;
             _frame = frame;
             _splitter = new StudSplitter(frame, _frameHost.Document);

@@ -5,6 +5,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
+using BelveTra.Revit.Extentions.GravityPoint;
 using BelveTra.ElementUtils;
 using Ac.Mui;
 using Ac.ProgressBar;
@@ -52,7 +54,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils.Calculation
                         foreach (var el in elements)
                         {
                             GravityPointManager.CalculateAndSetElementMass(el, uiDoc.Application, "Framing Member Mass");
-                            el.SetSortMarkCutAndVolumeForFrameElement();
+                            FrameMarker.SetSortMarkCutAndVolumeForFrameElement(el);
                             // Cancel is checked only after both steps for an element, so a cancel
                             // never splits one element's update.
                             if (Progress.IsShown && Progress.WasTerminatedByUser)

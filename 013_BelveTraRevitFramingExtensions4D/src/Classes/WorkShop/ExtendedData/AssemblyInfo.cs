@@ -282,26 +282,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
         /// <returns></returns>
         public static bool HasExtendedData(Autodesk.Revit.DB.Element assembly)
         {
-            try
-            {
-                if (assembly != null)
-                {
-                    var schema = AssemblyPersistance.GetSchema();
-                    if (schema != null)
-                    {
-                        var entity = assembly.GetEntity(schema);
-                        if (entity != null)
-                        {
-                            if (entity.IsValid())
-                            {
-                                return true;
-                            }
-                        }
-                    }
-                }
-            }
-            catch { }
-            return false;
+            return AssemblyPersistance.HasExtendedData(assembly);
         }
         /// <summary>
         /// Check if element has instance of configuration

@@ -114,5 +114,32 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
                 return null;
             }
         }
+
+        /// <summary>
+        ///     Check if smart assembly information has extended data stored
+        /// </summary>
+        public static bool HasExtendedData(this Autodesk.Revit.DB.Element assembly)
+        {
+            try
+            {
+                if (assembly != null)
+                {
+                    var schema = GetSchema();
+                    if (schema != null)
+                    {
+                        var entity = assembly.GetEntity(schema);
+                        if (entity != null)
+                        {
+                            if (entity.IsValid())
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                }
+            }
+            catch { }
+            return false;
+        }
     }
 }

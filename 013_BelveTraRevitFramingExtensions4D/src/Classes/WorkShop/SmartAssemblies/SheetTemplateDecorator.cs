@@ -23,7 +23,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartAssemblies
         /// <param name="doc">doc</param>
         /// <param name="newSheet">newSheet</param>
         /// <returns></returns>
-        public static ViewSheet GetSheetTemplate(IViewConfigItem it, Document doc, ViewSheet newSheet)
+        public static ViewSheet GetSheetTemplate(IViewConfigItem it, Document doc, ViewSheet newSheet = null)
         {
             // The current document's template is the fallback, kept whenever no usable template
             // project exists or it yields nothing.

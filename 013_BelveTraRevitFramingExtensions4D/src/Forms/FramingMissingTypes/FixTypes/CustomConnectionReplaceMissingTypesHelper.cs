@@ -26,7 +26,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes.FixTypes
         public void PromptToRepair(List<AssemblyErrorLogItemFraming> items,
             ReplaceTypesInAllCustomConnectionConfigurations helper)
         {
-            var fixer = DefaultSettingsUtilities.InitMaterialClassTypes(_doc, loadOnlyFraming: true, sortDescending: true);
+            var fixer = DefaultSettingsUtilities.InitMaterialClassTypes(_doc, true, true);
 
             // A null result from the type lookup is treated as no available types.
             var compatibleSolutions = fixer.GetCurrentToolValidTypes(false) ?? new List<ElementAndKeyValue>();

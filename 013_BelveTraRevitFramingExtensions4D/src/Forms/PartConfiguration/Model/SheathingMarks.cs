@@ -4,9 +4,7 @@ using Ac.Mui;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Signals;
 
-using BelveTra.Revit.FramingExtensions4D.Forms.Common.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using System.Collections.Generic;

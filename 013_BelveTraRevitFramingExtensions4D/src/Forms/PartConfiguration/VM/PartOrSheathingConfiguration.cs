@@ -1,8 +1,6 @@
 using BelveTra.Repository.Configuration;
 using BelveTra.Revit.FramingExtensions4D.Classes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Models;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Models.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Sheathing;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.SheetingDimensions;

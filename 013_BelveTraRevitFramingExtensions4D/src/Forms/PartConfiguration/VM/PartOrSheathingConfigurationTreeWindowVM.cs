@@ -1,18 +1,15 @@
-using BelveTra.CommonControls.UI.Collections;
-using BelveTra.CommonControls.UI.Controls.PropertyGrid;
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes.Interfaces;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Cnc;
-using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.CustomCut;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.F;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.L;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Layout;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Shared;
-using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Shared.DivisionLayering;
-using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.T;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
+using BelveTra.ElementExtentions;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Utilities.ErrorLogUtils;
 using Autodesk.Revit.DB;
 using System;
@@ -70,7 +67,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
             {
                 // The path is read on each access. Nodes built in one InitTabs call all see the
                 // globals as they stood at that moment.
-                if (GLOBAL_STATE.FRAME_HOST_TYPE != FRAME_HOST_TYPE.PART)
+                if (GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
                 {
                     if (GLOBAL_STATE.IsSteelTool())
                     {
@@ -94,7 +91,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
         {
             get
             {
-                if (GLOBAL_STATE.FRAME_HOST_TYPE != FRAME_HOST_TYPE.PART)
+                if (GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
                 {
                     if (GLOBAL_STATE.IsSteelTool())
                     {
@@ -121,7 +118,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
                 // Hidden nodes are the L, V and T connection nodes and the start-end tabs. They
                 // show only when the host is a PART, or when OPEN_ALL_TREE forces the full tree
                 // for any host.
-                if (GLOBAL_STATE.FRAME_HOST_TYPE != FRAME_HOST_TYPE.PART && !GLOBAL_SETTINGS.OPEN_ALL_TREE)
+                if (GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame && !GLOBAL_SETTINGS.OPEN_ALL_TREE)
                     isVisibleTreeOrTab = false;
 
                 // The two type checks are separate ifs, not else-if. A T that matched neither

@@ -4,9 +4,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
 {
     using BelveTra.Repository.Configuration;
     using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
-    using BelveTra.Revit.FramingExtensions4D.Frame.Layers.Framing;
     using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-    using BelveTra.Revit.FramingExtensions4D.Frame.Sheet.Extrusions;
 
     /// <summary>
     /// Chooses a sheathing or panel configuration from the layer type, with each repository fetched

@@ -1,4 +1,3 @@
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Models;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
 {

@@ -1,6 +1,5 @@
 namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
 {
-    using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Models;
 
     /// <summary>
     /// Groups the connection settings for a single sheathing layer: two free-end settings and one

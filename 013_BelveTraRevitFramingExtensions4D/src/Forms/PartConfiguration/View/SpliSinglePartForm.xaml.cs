@@ -1,7 +1,5 @@
 using BelveTra.Common.UI;
 
-using BelveTra.Revit.FramingExtensions4D.Forms.CuttingListWindow.Models;
-using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View.Models;
 
 
 using Autodesk.Revit.DB;

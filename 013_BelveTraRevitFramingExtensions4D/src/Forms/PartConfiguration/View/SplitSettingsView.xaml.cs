@@ -1,5 +1,4 @@
 using BelveTra.Common.UI;
-using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View.Models;
 
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Models;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM;
 using Autodesk.Revit.DB;

@@ -2,13 +2,11 @@ using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM;
-using BelveTra.Revit.FramingExtensions4D.Helpers;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
 {
     using BelveTra.CollectionExtensions;
     using BelveTra.Utilities.AppDomainUtils;
-    using Model.Dimensions;
     using Autodesk.Revit.DB;
 
     /// <summary>

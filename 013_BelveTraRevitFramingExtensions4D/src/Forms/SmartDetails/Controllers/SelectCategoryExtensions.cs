@@ -45,7 +45,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
         /// <summary>
         /// Categories not in the map fall back to allcategories.
         /// </summary>
-        public static SelectCategory ToSelectCategory(BuiltInCategory bic)
+        public static SelectCategory ToSelectCategory(this BuiltInCategory bic)
         {
             if (SmartDetailSupportedCategories.DetailCategoryToNameMap.ContainsKey(bic))
             {

@@ -4,6 +4,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
     using Ac.Mui;
 
     using BelveTra.Repository.Common;
+    using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
     using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
     using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Markup;
-using BelveTra.Revit.Extentions.Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;

@@ -138,5 +138,30 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model
         {
             return new HashSet<string>(GetSwapEndTopCategoryNames());
         }
+
+        /// <summary>
+        /// The language-independent folder name of a host category given by its caption (the
+        /// category name without "OST_", e.g. "StructuralFraming"); an unknown caption is returned
+        /// unchanged.
+        /// </summary>
+        public static string ConvertFromCategoryDisplayNameToRepositoryFolderName(string categoryDisplayName)
+        {
+            var bic = SmartDetailSupportedCategories.GetBuiltInCategoryFromName(categoryDisplayName);
+            return bic == BuiltInCategory.INVALID ? categoryDisplayName : bic.ToString().Replace("OST_", "");
+        }
+
+        /// <summary>
+        /// The caption of a host category given by its folder name; anything else (a caption
+        /// already) is returned unchanged.
+        /// </summary>
+        public static string ConvertFromRepositoryFolderNameToCategoryDisplayName(string repositoryFolderName)
+        {
+            foreach (var item in SmartDetailSupportedCategories.HostCategoryToNameMapFull)
+            {
+                if (item.Key.ToString().Replace("OST_", "") == repositoryFolderName)
+                    return item.Value;
+            }
+            return repositoryFolderName;
+        }
     }
 }

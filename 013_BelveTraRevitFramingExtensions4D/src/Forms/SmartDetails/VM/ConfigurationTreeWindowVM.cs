@@ -15,6 +15,8 @@ using System.Text;
 using System.Windows;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers;
 using Autodesk.Revit.DB;
+using BelveTra.ElementExtentions;
+using Localization = Ac.Mui.Localization;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM
 {

@@ -85,7 +85,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop
         /// Returns the LT join type for a category that may have end connections, or null for any
         /// other category.
         /// </summary>
-        public static ConnectionType? GetLtJoinFromCategory(BuiltInCategory bic)
+        public static ConnectionType? GetLtJoinFromCategory(this BuiltInCategory bic)
         {
             if (ConnectionEnumUtils.IsConfigurationOfCategoryIsAllowedToHaveEndConnections(bic))
             {

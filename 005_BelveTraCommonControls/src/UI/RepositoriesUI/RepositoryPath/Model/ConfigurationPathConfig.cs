@@ -66,6 +66,16 @@ namespace BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model
         }
 
         /// <summary>
+        /// Makes path the personal location and the one in use (only the personal location stays on).
+        /// </summary>
+        public void SetPath(string path)
+        {
+            Shared = Shared1 = Shared2 = Shared3 = Shared4 = Shared5 = Shared6 = false;
+            Personal = true;
+            PersonalPath = path;
+        }
+
+        /// <summary>
         /// The folders of the locations that are switched on and named but missing are created.
         /// </summary>
         public void CreateIfNotExists()

@@ -82,7 +82,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHos
             {
                 // Only main configuration frames are reset and copied. Secondary configurations
                 // are dropped from this list in place.
-                selectedHost.Frames.RemoveAll(x => x.GetConfigurationType() != ConfigurationType.Main);
+                selectedHost.Frames.RemoveAll(x => x.GetConfigurationType() != ConfigurationType.Wood);
 
                 // If the selection held no main frame, the host's main frame is fetched. It may be
                 // null, which then fails in the assembly lookup and is caught.

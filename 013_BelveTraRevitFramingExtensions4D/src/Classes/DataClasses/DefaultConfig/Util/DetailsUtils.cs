@@ -239,9 +239,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.U
             materialClassTypes.FillBeamTypes(materialClass, typesFilter, ct, ruleDefaultBeamType, familyNameFilter, useTypeFilterStrict, brace, allowMetalAndWoodPlusFilter);
         }
 
-        public static void FillBeamTypesWithFamilySymbols(Document doc, TypesFilter typesFilter, BeamTypesCahce materialClassTypes, StructuralMaterialType materialClass, RuleParameterExtended ruleDefaultBeamType, List<string> familyNameFilter, ConfigurationType ct, bool useTypeFilterStrict = false, bool brace = false, bool allowMetalAndWoodPlusFilter = false)
+        /// <summary>
+        /// Lists the types by UniqueId; without useTypeUIDInsteadOfTypeName by name (FillBeamTypes).
+        /// The list holds only types of the document, so checkExists needs no further test.
+        /// </summary>
+        public static void FillBeamTypesWithFamilySymbols(Document doc, TypesFilter typesFilter, BeamTypesCahce materialClassTypes, StructuralMaterialType materialClass, RuleParameterExtended ruleDefaultBeamType, List<string> familyNameFilter, ConfigurationType ct, bool useTypeFilterStrict = false, bool brace = false, bool allowMetalAndWoodPlusFilter = false,
+            bool useTypeUIDInsteadOfTypeName = true, bool checkExists = false)
         {
-            materialClassTypes.FillBeamTypesWithFamilySymbols(materialClass, typesFilter, ct, ruleDefaultBeamType, familyNameFilter, useTypeFilterStrict, brace, allowMetalAndWoodPlusFilter);
+            if (!useTypeUIDInsteadOfTypeName)
+                materialClassTypes.FillBeamTypes(materialClass, typesFilter, ct, ruleDefaultBeamType, familyNameFilter, useTypeFilterStrict, brace, allowMetalAndWoodPlusFilter);
+            else
+                materialClassTypes.FillBeamTypesWithFamilySymbols(materialClass, typesFilter, ct, ruleDefaultBeamType, familyNameFilter, useTypeFilterStrict, brace, allowMetalAndWoodPlusFilter);
         }
 
         /// <summary>

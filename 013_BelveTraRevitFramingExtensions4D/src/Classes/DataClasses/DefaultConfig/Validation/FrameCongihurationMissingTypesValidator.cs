@@ -124,7 +124,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                     if (logItem.TypeInfo2 != null)
                     {
                       CommonTypeInfoBase cti = listCti.Find(x => x.Equals(logItem.TypeInfo2));
-                      CommonTypeInfoBase cti2 = listCti.Find(x => x == logItem.TypeInfo2);
+                      CommonTypeInfoBase cti2 = listCti.Find(x => ReferenceEquals(x, logItem.TypeInfo2));
                       if (cti != null && cti2 != null)
                       {
                         logItem.LocationOnForm = name.Name + " -> " + ruleParamProvider.DisplayName;
@@ -346,7 +346,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                     if (logItem.TypeInfo2 != null)
                     {
                       CommonTypeInfoBase cti = listCti.Find(x => x.Equals(logItem.TypeInfo2));
-                      CommonTypeInfoBase cti2 = listCti.Find(x => x == logItem.TypeInfo2);
+                      CommonTypeInfoBase cti2 = listCti.Find(x => ReferenceEquals(x, logItem.TypeInfo2));
                       if (cti != null && cti2 != null)
                       {
                         logItem.LocationOnForm = name.Name + " -> " + ruleParamProvider.DisplayName;
@@ -358,7 +358,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                     if (logItem.TypeInfo3 != null)
                     {
                       CommonTypeInfoBase cti = listCti.Find(x => x.Equals(logItem.TypeInfo3));
-                      CommonTypeInfoBase cti2 = listCti.Find(x => x == logItem.TypeInfo3);
+                      CommonTypeInfoBase cti2 = listCti.Find(x => ReferenceEquals(x, logItem.TypeInfo3));
                       if (cti != null && cti2 != null)
                       {
                         logItem.LocationOnForm = name.Name + " -> " + ruleParamProvider.DisplayName;
@@ -545,7 +545,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                       if (logItem.TypeInfo2 != null)
                       {
                         CommonTypeInfoBase cti = listCti.Find(x => x.Equals(logItem.TypeInfo2));
-                        CommonTypeInfoBase cti2 = listCti.Find(x => x == logItem.TypeInfo2);
+                        CommonTypeInfoBase cti2 = listCti.Find(x => ReferenceEquals(x, logItem.TypeInfo2));
                         if (cti != null && cti2 != null)
                         {
                           logItem.LocationOnForm = nameorname.Name + " -> " + ruleParamProvider.DisplayName;

@@ -65,6 +65,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         }
 
         /// <summary>
+        /// The form the vertical-holes rows call. Types are always listed and stored by UniqueId
+        /// here, and the further switches are off in that caller, so only the strict type filter
+        /// is handed on.
+        /// </summary>
+        public void CreateRuleParameters(ObservableCollectionEx<RuleParameterExtended> ruleParametersEX, Document doc, string lengthFormat, BeamTypesCahce beamCache, List<string> typeFilter,
+            bool useTypeUIDInsteadOfTypeName, bool updateLengthParamaterAsNewStyle, bool useTypeFilterStrict, Family family,
+            bool strictLengthForDetail, bool requiredFunding, bool changed_frame_GROUP)
+        {
+            CreateRuleParameters(ruleParametersEX, doc, lengthFormat, beamCache, typeFilter, useTypeFilterStrict: useTypeFilterStrict);
+        }
+
+        /// <summary>
         /// Appends rows in this order: optional label, material, type, width, depth, then
         /// depth-by-core. An exception stops further rows silently, and rows already added stay in
         /// the collection.

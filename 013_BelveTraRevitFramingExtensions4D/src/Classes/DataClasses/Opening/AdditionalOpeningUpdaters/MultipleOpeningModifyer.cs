@@ -194,7 +194,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Additio
                     {
                         foreach (var gr in grouped)
                         {
-                            var frame = WallAndFrames.GetFrame(new FramingHost(CollectorUtils.GetElement(uiDoc.Document, gr.Key)), DefaultConfig.Config.ConfigurationTypeToFrameLayerTypeMapper.MapTo(type));
+                            var frame = WallAndFrames.GetFrame(new FramingHost(CollectorUtils.GetElement(uiDoc.Document, gr.Key)), FramingCommonQualifiction.ConfigurationTypeToFrameLayerTypeMapper.MapTo(type));
                             // Hosts with no frames for the chosen layer are dropped, together with
                             // their openings.
                             if (frame != null && frame.Frames.Any())

@@ -16,6 +16,7 @@ using Autodesk.Revit.UI.Selection;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.Extentions.InsertElements;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Modify;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Forms;
 

@@ -8,6 +8,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments
     /// <summary>
     /// A segment of the bottom plates (bottom plate, pad) along the bottom of the frame profile.
     /// </summary>
+    [System.Xml.Serialization.XmlInclude(typeof(BottomLeftProfileSegment))]
+    [System.Xml.Serialization.XmlInclude(typeof(BottomRightProfileSegment))]
     public class BottomProfileSegment : ProfileSegment
     {
         /// <summary>

@@ -8,6 +8,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments
     /// <summary>
     /// A segment of the top plates (top plate, cover) along the top of the frame profile.
     /// </summary>
+    [System.Xml.Serialization.XmlInclude(typeof(LeftTopProfileSegment))]
+    [System.Xml.Serialization.XmlInclude(typeof(RightTopProfileSegment))]
     public class TopProfileSegment : ProfileSegment
     {
         /// <summary>

@@ -12,7 +12,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Mo
     {
         public SerializedTypeByDepth TypeDefinition { get; set; }
 
-        public ItemInJoinVm JoinItemDefinition { get; set; }
+        public ItemInJoinVm JoinItemDefinition { get; set; } = new ItemInJoinVm();
 
         /// <summary>
         /// Type selector of the item in the joint editor (not saved).

@@ -2,6 +2,7 @@ using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Forms.Converters;
 using System;
 using System.Xml.Serialization;
+using BelveTra.Revit.UnitUtilities;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNailing
 {

@@ -1,5 +1,6 @@
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Persistance;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 

@@ -1,4 +1,5 @@
 using BelveTra.ElementUtils;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;

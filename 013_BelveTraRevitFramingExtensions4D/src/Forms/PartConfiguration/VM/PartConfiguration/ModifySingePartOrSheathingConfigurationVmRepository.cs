@@ -4,6 +4,7 @@ using BelveTra.Repository.Repositories.Implementations;
 using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -73,7 +74,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConf
 
                 if (configorigin != null)
                 {
-                    var copy = config.Copy();
+                    var copy = config.CloneXML();
                     // The copy takes the original's name and GUID, so the stored entry keeps its
                     // identity rather than the instance's.
                     copy.ConfigurationName = configorigin.Item.ConfigurationName;

@@ -11,19 +11,14 @@ using BelveTra.Repository.Repositories.Implementations;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations.LayeredTypes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common.Solid.VMmodel;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common.Utils;
 using Castle.Core.Internal;
+using BelveTra.CollectionExtensions;
 using System.Linq;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common.Solid.ValidationAware;
 using BelveTra.Revit.WPFStyles.Forms.CommonControls.View;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common.Solid.Attributes;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common.Solid;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 
 
-using BelveTra.Revit.FramingExtensions4D.Forms.Common;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConfiguration
 {
@@ -120,7 +115,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConf
 
                 // Each item is tried as both view-model types, so either kind is filled by the
                 // same loop.
-                configurations.ForEach(x =>
+                configurations.ForEachExt(x =>
                 {
                     {
                         var config = x.Item as PartConfigurationVM;

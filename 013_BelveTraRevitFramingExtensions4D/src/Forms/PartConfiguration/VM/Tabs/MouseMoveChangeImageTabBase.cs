@@ -1,6 +1,7 @@
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View;
 using BelveTra.Revit.WPFStyles.Base;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using System;
 using System.Linq;
 using System.Windows.Input;
@@ -81,7 +82,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs
             if (this.BaseImagePath.Contains("NonSheathingParts"))
             {
                 path = "pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component\\Forms\\PartConfiguration\\Resources\\NonSheathingParts\\Images";
-                if (GLOBAL_STATE.FRAME_HOST_TYPE != FramingElementHostType.WALL)
+                if (GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
                 {
                     if (GLOBAL_STATE.IsSteelTool())
                     {
@@ -105,7 +106,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs
                 return this.BaseImagePath;
             }
 
-            if (GLOBAL_STATE.FRAME_HOST_TYPE != FramingElementHostType.WALL)
+            if (GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.WallFrame)
             {
                 if (GLOBAL_STATE.IsSteelTool())
                 {

@@ -150,14 +150,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurat
             }
         }
 
-        public static bool IfFabricationParts(BuiltInCategory bic)
+        public static bool IfFabricationParts(this BuiltInCategory bic)
         {
             return bic == BuiltInCategory.OST_FabricationDuctwork || bic == BuiltInCategory.OST_FabricationPipework
                                                                   || bic == BuiltInCategory.OST_FabricationContainment;
 
         }
 
-        public static bool IsMep(BuiltInCategory bic)
+        public static bool IsMep(this BuiltInCategory bic)
         {
             return MepHostToAvailableMepFittings.ContainsKey(bic) || MepHostToAvailableMepFittings.Values.Contains(bic);
         }

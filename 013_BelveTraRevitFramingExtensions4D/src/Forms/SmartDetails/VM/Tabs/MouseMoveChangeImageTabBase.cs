@@ -1,11 +1,11 @@
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
-using BelveTra.CommonControls.UI.TreeConfiguration.Models;
 using BelveTra.Revit.Extentions.Forms;
 using BelveTra.Revit.Extentions.Forms.Moddles;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers;
 using BelveTra.Revit.WPFStyles.Base;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

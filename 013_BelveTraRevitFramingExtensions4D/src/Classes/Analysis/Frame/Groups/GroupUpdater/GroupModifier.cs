@@ -140,7 +140,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
             }
             finally
             {
-                ProgressUtilities.Close();
+                ProgressUtilities.Hide();
 
                 FrameCopyTriggerUpdater.AllowExecution = true;
             }

@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.CNC.ExportConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConfiguration;
 using BelveTra.Revit.WPFStyles.EventsHandlers.WeakAction;

@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.CNC.ExportConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Cnc

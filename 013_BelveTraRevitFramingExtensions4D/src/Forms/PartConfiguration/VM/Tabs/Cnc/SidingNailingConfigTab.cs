@@ -1,6 +1,5 @@
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
 using BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.CNC.ExportConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.WPFStyles.EventsHandlers.WeakAction;
 

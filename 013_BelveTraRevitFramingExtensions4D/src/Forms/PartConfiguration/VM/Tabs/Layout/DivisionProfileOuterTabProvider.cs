@@ -18,7 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Lay
             SetDefaultImages();
         }
 
-        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConfiguration.SheathingConfigurationVM settings)
+        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.SheathingConfigurationVM settings)
         {
             try
             {
@@ -43,7 +43,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Lay
             SetDefaultImages();
         }
 
-        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConfiguration.SheathingConfigurationVM settings)
+        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.SheathingConfigurationVM settings)
         {
             try
             {
@@ -68,7 +68,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Lay
             SetDefaultImages();
         }
 
-        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConfiguration.SheathingConfigurationVM settings)
+        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.SheathingConfigurationVM settings)
         {
             try
             {
@@ -93,7 +93,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Lay
             SetDefaultImages();
         }
 
-        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConfiguration.SheathingConfigurationVM settings)
+        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.SheathingConfigurationVM settings)
         {
             try
             {
@@ -118,7 +118,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Lay
             SetDefaultImages();
         }
 
-        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConfiguration.SheathingConfigurationVM settings)
+        public void RefreshTabImages(BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.SheathingConfigurationVM settings)
         {
             try
             {

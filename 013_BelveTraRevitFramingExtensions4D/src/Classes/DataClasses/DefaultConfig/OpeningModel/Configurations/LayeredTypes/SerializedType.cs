@@ -89,9 +89,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
             string typeFamilyName,
             string typeName,
             string typeUID,
-            double width,
-            double depth,
-            bool rotate180)
+            double width = 0,
+            double depth = 0,
+            bool rotate180 = false)
         {
             this.typeFamilyName = typeFamilyName;
             this.typeName = typeName;

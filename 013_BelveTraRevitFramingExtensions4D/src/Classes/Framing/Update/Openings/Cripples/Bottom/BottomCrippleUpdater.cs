@@ -20,6 +20,9 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
+using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils.ConnectedSegmentsHelpers;
 
 #endregion
 
@@ -516,6 +519,75 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
             }
             
             return beam;
+        }
+
+        /// <summary>
+        /// The insert line of one bottom cripple, drawn from its bottom up to its top. The top is
+        /// topPoint lowered under the sill by the opening's bottom offset and the sill height
+        /// (topFlange gets the width of the lowest sill member). The bottom is the first member of
+        /// another opening straight below (regularOpeningSillPoint, kept as the start join of slot
+        /// counter of the segment, its flange in bottomFlange), else the lowest point of the
+        /// frame profile below, else the level of the segment's end (bottomFlange: that of the
+        /// bottom plate there). bottomPoint is set to it.
+        /// Null when both ends meet.
+        /// </summary>
+        public Line GetBottomCrippleInsertLine(
+            VerticalFrameSegment segment,
+            SharedSegmentAndSill openingSill,
+            string openingUid,
+            XYZ frameBottomToTopVector,
+            double offset,
+            int counter,
+            XYZ topPoint,
+            ref double bottomFlange,
+            ref XYZ bottomPoint,
+            ref double topFlange,
+            out PointAndElement regularOpeningSillPoint)
+        {
+            var down = frameBottomToTopVector.Negate();
+            var top = topPoint + down * openingSill.GetTopOffsetForBottomTrimmer(offset, out topFlange);
+
+            regularOpeningSillPoint = OpeningUpdater.OverlayManagerSingelton?.Intersector?.IntersectWithElementOrOpeningEdgeHeader(
+                top, down, openingUid, StudType.BottomCripleStud, _frame.CommonWallFrameInfo.FrameV.Normal);
+
+            XYZ bottom = regularOpeningSillPoint?.Point;
+            if (bottom != null)
+            {
+                try
+                {
+                    bottomFlange = BeamCreator.GetFlange(regularOpeningSillPoint.Element as FamilyInstance, frameBottomToTopVector);
+                }
+                catch
+                {
+                }
+            }
+            else
+            {
+                _intersectManager?.ProvideIntersection(_doc, top, down, out _, out bottom);
+                if (bottom == null && segment?.ProfileCurve != null)
+                {
+                    bottom = top + down * down.DotProduct(segment.ProfileCurve.GetEndPoint() - top);
+                }
+                if (bottom != null)
+                {
+                    var plate = _frame.SearchBottomProfileSegment(ConnectsToTopBottomProfileHelper.GetFromFrame(_frame).GetConnectedBottomSegmentUid(bottom));
+                    bottomFlange = BottomProfileInsertLineCalculator.GetLastConnectableElementFlange(_frame, _doc, plate, true);
+                }
+            }
+
+            var framingBeams = segment?.ProfileCurve?.FramingBeamsMngr?.FramingBeams;
+            if (framingBeams != null && counter >= 0 && counter < framingBeams.Count && framingBeams[counter] != null)
+            {
+                framingBeams[counter].JoinstoOnStart = regularOpeningSillPoint;
+            }
+
+            if (bottom == null || bottom.IsAlmostEqualTo(top))
+            {
+                return null;
+            }
+
+            bottomPoint = bottom;
+            return LineUtils.NewLineBound(bottom, top);
         }
 
         public static bool IsTopCripplesAllowed(FrameOpening fOpening, bool headerFrameExists)
