@@ -80,6 +80,11 @@ namespace BelveTra.Revit.InsertExtensions
 
         public abstract XYZ GetLocationLineDirection();
 
+        /// <summary>
+        /// The location line as far as the element reaches (a part's is clipped to the part).
+        /// </summary>
+        public Line RealLengthLocationLine => GetLocationLine();
+
         public virtual bool IsFacingFlipped() => false;
 
         public virtual bool IsHandFlipped() => false;
@@ -308,6 +313,7 @@ namespace BelveTra.Revit.InsertExtensions
                 case MEPCurve mepCurve: return new MepHost(mepCurve);
                 case FabricationPart fabricationPart: return new FabricationMepHost(fabricationPart);
                 case Panel panel: return new CurtainPanelHost(panel);
+                case Part part: return new PartHost(part);
                 case FamilyInstance fi:
                     if (IsStrColumnHostSmartDetails(fi)) return new StrColumnHost(fi);
                     if (fi.IsElementOfCategory(BuiltInCategory.OST_StructuralFraming)) return new StructuralFramingHost(fi, topByProject);

@@ -163,7 +163,7 @@ namespace Autodesk.Revit.DB
         public void GetSketchCurves(out IList<Curve> curves) { curves = SketchCurves.ToList(); }
     }
 
-    /// <summary>Parts: CreateParts makes one part per source element, with a part maker; parts can be divided further.</summary>
+    /// <summary>Parts: CreateParts makes one part per source element, of its geometry, with a part maker; parts can be divided further.</summary>
     public static class PartUtils
     {
         public static bool AreElementsValidForCreateParts(Document document, ICollection<ElementId> elementIds) =>
@@ -176,7 +176,7 @@ namespace Autodesk.Revit.DB
             {
                 var source = document.GetElement(id);
                 var part = new Part(document, new[] { id });
-                part.GeometryObjects.AddRange(source.GeometryObjects);
+                part.GeometryObjects.AddRange((IEnumerable<GeometryObject>)source.get_Geometry(new Options()) ?? source.GeometryObjects);
             }
         }
 

@@ -30,6 +30,9 @@ namespace Autodesk.Revit.DB
             return new Line(origin, direction.Normalize(), 0, 1, false);
         }
 
+        /// <summary>Makes the line unbound, and gives it back (callers use it both ways).</summary>
+        public new Line MakeUnbound() { base.MakeUnbound(); return this; }
+
         internal override XYZ PointAt(double t) => Origin + Direction * t;
         internal override XYZ Derivative(double t, int order) => order == 1 ? Direction : XYZ.Zero;
         internal override Curve Copy() => new Line(Origin, Direction, T0, T1, IsBound);

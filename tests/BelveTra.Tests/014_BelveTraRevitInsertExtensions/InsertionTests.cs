@@ -65,6 +65,33 @@ namespace BelveTra.Tests.InsertExtensions
             Assert.All(inserted, i => Assert.Equal(-0.25, ((LocationPoint)i.Detail.Location).Point.Y, 6));
         }
 
+        /// <summary>A configuration for parts runs on the part of a one-layer wall, not on the wall: the 5 side details
+        /// of the first test, hosted by the part.</summary>
+        [Fact]
+        public void ConfigurationForPartsInsertsDetailsOnWallPart()
+        {
+            var doc = new Document();
+            var type = new WallType(doc);
+            type.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new[] { new CompoundStructureLayer(0.5, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId) }));
+            var wall = Autodesk.Revit.DB.Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), type.Id, Level.Create(doc, 0).Id, 8, 0, false, false);
+            PartUtils.CreateParts(doc, new[] { wall.Id });
+            var part = new FilteredElementCollector(doc).OfClass(typeof(Part)).Single();
+            var configuration = new SmartDetailsConfiguration { ElementCategory = SmartDetailSupportedCategories.GetCategoryNameFromBuiltInCategory(BuiltInCategory.OST_Parts) };
+            var rule = configuration.PointSideFaces;
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymbolId = Detail(doc).Id;
+            rule.XAxis.LayoutDirection = LayoutDirection.Start;
+            rule.XAxis.LayoutRule = LayoutRule.FixedSpacing;
+            rule.XAxis.FixedMaximalDistance = 2;
+            rule.XAxis.StartOffset = 1;
+
+            var inserted = SmartDetailsInsertion.InsertDetails(new[] { wall, part }, configuration);
+
+            Assert.Equal(new[] { 1.0, 3, 5, 7, 9 }, inserted.Select(i => System.Math.Round(((LocationPoint)i.Detail.Location).Point.X, 6)).OrderBy(x => x));
+            Assert.All(inserted, i => Assert.Equal(-0.25, ((LocationPoint)i.Detail.Location).Point.Y, 6));
+            Assert.All(inserted, i => Assert.Equal(part.Id, ((FamilyInstance)i.Detail).Host.Id));
+        }
+
         /// <summary>
         /// Started from the insert details dialog: the configuration saved in the folder and last
         /// chosen there runs on the wall, its detail type found in the model by its unique id.

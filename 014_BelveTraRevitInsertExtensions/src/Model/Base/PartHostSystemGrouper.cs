@@ -1,6 +1,7 @@
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.PartUtilities;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.InsertExtensions.Model.Hosts;
 using Autodesk.Revit.DB;

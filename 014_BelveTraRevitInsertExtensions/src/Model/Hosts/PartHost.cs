@@ -4,6 +4,7 @@ using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using BelveTra.Revit.InsertExtensions.Intersections.Validators;
 using BelveTra.Revit.InsertExtensions.Model.Base;
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.GeometryUtils;

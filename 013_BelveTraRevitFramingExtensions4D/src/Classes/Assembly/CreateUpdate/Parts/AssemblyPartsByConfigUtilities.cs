@@ -439,7 +439,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
         /// Binds each layer of the parent host to its parts, using the frame's bottom-to-top
         /// direction to place the parts.
         /// </summary>
-        public static List<Tuple<CompoundStructureLayerInfo, List<Part>>> GetLayersWithPartsBinding(FramingHost frameHost)
+        public static List<Tuple<CompoundStructureLayerInfo, List<Part>>> GetLayersWithPartsBinding(this FramingHost frameHost)
         {
             List<Part> parts = frameHost.ParentHost.GetAllParts();
             var layers = HostObjectProfileUtilities.GetAllLayers(frameHost.ParentHost);
