@@ -47,6 +47,9 @@ namespace BelveTra.Tests.RevitExtentions
                 manager.formBidData.Close();
             });
             manager.ShowBidData();
+            // The choice saved for walls is dropped again (the Modify elements grid reads the same file).
+            BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("sp_Walls.xml", true);
+            BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("grouping_sp_Walls.xml", true);
             Assert.Null(error);
             return walls;
         }

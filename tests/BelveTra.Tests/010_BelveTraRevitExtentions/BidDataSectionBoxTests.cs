@@ -49,6 +49,8 @@ namespace BelveTra.Tests.RevitExtentions
                 manager.formBidData.Close();
             });
             manager.ShowBidData();
+            BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("sp_Walls.xml", true);
+            BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("grouping_sp_Walls.xml", true);
 
             Assert.Null(error);
             BoundingBoxXYZ box = view.GetSectionBox();

@@ -18,6 +18,9 @@ namespace BelveTra.Tests.RevitExtentions
         [Fact]
         public void EditedMarksAreWrittenToTheirWalls()
         {
+            // A parameter choice saved for walls by an earlier run would replace the Mark column asked for below.
+            BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("sp_Walls.xml", true);
+            BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("grouping_sp_Walls.xml", true);
             var doc = new Document();
             Level level = Level.Create(doc, 0);
             var type = new WallType(doc) { Name = "Wall", Width = 1 };
