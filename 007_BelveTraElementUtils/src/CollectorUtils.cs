@@ -102,6 +102,17 @@ namespace BelveTra.ElementUtils
             return collector.ToElements().ToList();
         }
 
+        /// <summary>The elements drawn only in the view (its annotations, detail items, legend components).</summary>
+        public static List<Element> GetElementsOfViewViewSpecific(View view) =>
+            new FilteredElementCollector(view.Document).WhereElementIsNotElementType().Where(e => e.OwnerViewId == view.Id).ToList();
+
+        /// <summary>The element types of the categories.</summary>
+        public static List<Element> GetElementsOfCategoriesWhereIsElementType(Document doc, List<Category> categories) =>
+            categories.SelectMany(c => new FilteredElementCollector(doc).OfCategoryId(c.Id).WhereElementIsElementType().ToElements()).ToList();
+
+        public static List<Element> GetElementsOfCategoriesWhereIsElementType(Document doc, BuiltInCategory category) =>
+            new FilteredElementCollector(doc).OfCategory(category).WhereElementIsElementType().ToElements().ToList();
+
         public static HashSet<Element> GetElementsByType(UIApplication uiApp, Type type) =>
             new HashSet<Element>(new FilteredElementCollector(uiApp.ActiveUIDocument.Document).OfClass(type).ToElements());
 

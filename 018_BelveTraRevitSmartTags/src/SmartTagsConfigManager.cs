@@ -138,35 +138,12 @@ namespace BelveTra.Revit.SmartTags
                     // dialog is shown again for every view in the loop.
                     if (confign.Count > 1)
                     {
-                        ConfigSelectionMainView cs = new ConfigSelectionMainView();
-                        {
-                            var csVm = new ConfigSelectionMainVM<DeserializedObjectFromFile<TaggingConfiguration>>(cs);
-                            csVm.AvailableConfigurations = confign.Select(e => new DeserializedObjectFromFile<TaggingConfiguration>(e, null)).ToList();
-                            // Preselects the configuration chosen last time in this session by
-                            // name, otherwise the first one.
-                            csVm.CurrentConfig = csVm.AvailableConfigurations.FirstOrDefault(x => x.Item.ConfigurationName == LastSelectedTaggingConfigName) ??
-                                csVm.AvailableConfigurations.FirstOrDefault();
-
-                            cs.Title = Localization.GetString("SelectSmartTagsConfiguration");
-                            cs.DataContext = csVm;
-
-                            BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(cs, "SmartTagsConfigSelectionMainView.xml");
-
-                            bool? diaologRes = cs.ShowDialog();
-                            if (diaologRes == true)
-                            {
-                                var vm = cs.DataContext as ConfigSelectionMainVM<DeserializedObjectFromFile<TaggingConfiguration>>;
-                                config = vm.CurrentConfig.Item;
-                                 LastSelectedTaggingConfigName = config.ConfigurationName;
-                            }
-                            else
-                            {
-                                // Cancelling the dialog returns at once, so views after this one
-                                // are not tagged and the final commit and view restore are
-                                // skipped.
-                                return;
-                            }
-                        }
+                        // The dialog is a method of its own, so that tagging by one configuration needs no WPF.
+                        config = ChooseTaggingConfiguration(confign);
+                        // Cancelling the dialog returns at once, so views after this one are not
+                        // tagged and the final commit and view restore are skipped.
+                        if (config == null)
+                            return;
                     }
                 }
 
@@ -270,6 +247,39 @@ namespace BelveTra.Revit.SmartTags
                     (tr ?? GlobalTransaction.Transaction).Start();
                 }
             }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static TaggingConfiguration ChooseTaggingConfiguration(List<TaggingConfiguration> confign)
+        {
+            TaggingConfiguration config = null;
+            ConfigSelectionMainView cs = new ConfigSelectionMainView();
+            {
+                var csVm = new ConfigSelectionMainVM<DeserializedObjectFromFile<TaggingConfiguration>>(cs);
+                csVm.AvailableConfigurations = confign.Select(e => new DeserializedObjectFromFile<TaggingConfiguration>(e, null)).ToList();
+                // Preselects the configuration chosen last time in this session by
+                // name, otherwise the first one.
+                csVm.CurrentConfig = csVm.AvailableConfigurations.FirstOrDefault(x => x.Item.ConfigurationName == LastSelectedTaggingConfigName) ??
+                    csVm.AvailableConfigurations.FirstOrDefault();
+
+                cs.Title = Localization.GetString("SelectSmartTagsConfiguration");
+                cs.DataContext = csVm;
+
+                BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(cs, "SmartTagsConfigSelectionMainView.xml");
+
+                bool? diaologRes = cs.ShowDialog();
+                if (diaologRes == true)
+                {
+                    var vm = cs.DataContext as ConfigSelectionMainVM<DeserializedObjectFromFile<TaggingConfiguration>>;
+                    config = vm.CurrentConfig.Item;
+                     LastSelectedTaggingConfigName = config.ConfigurationName;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            return config;
         }
 
         /// <summary>

@@ -21,10 +21,12 @@ namespace Autodesk.Revit.ApplicationServices
         public Autodesk.Revit.DB.Document OpenDocumentFile(string filePath)
         {
             foreach (Autodesk.Revit.DB.Document d in Documents) if (d.PathName == filePath) return d;
-            var document = new Autodesk.Revit.DB.Document(System.IO.Path.GetFileNameWithoutExtension(filePath)) { PathName = filePath };
-            Documents.Insert(document);
+            var document = new Autodesk.Revit.DB.Document(System.IO.Path.GetFileNameWithoutExtension(filePath), this) { PathName = filePath };
             return document;
         }
+
+        public Autodesk.Revit.DB.Document OpenDocumentFile(Autodesk.Revit.DB.ModelPath modelPath, Autodesk.Revit.DB.OpenOptions openOptions) =>
+            OpenDocumentFile(Autodesk.Revit.DB.ModelPathUtils.ConvertModelPathToUserVisiblePath(modelPath));
 
         /// <summary>A new project from the template: an empty document named after it.</summary>
         public Autodesk.Revit.DB.Document NewProjectDocument(string templateFileName)

@@ -10,8 +10,14 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<ElementId, Element> _elements = new Dictionary<ElementId, Element>();
         private int _nextId = 100000;
 
-        public Document(string title = "Project1")
+        public Document(string title = "Project1") : this(title, null)
         {
+        }
+
+        /// <summary>A document opened in a running session belongs to that session's application.</summary>
+        internal Document(string title, Autodesk.Revit.ApplicationServices.Application application)
+        {
+            Application = application ?? Application;
             Title = title;
             Settings = new Settings(this);
             Create = new Autodesk.Revit.Creation.Document(this);

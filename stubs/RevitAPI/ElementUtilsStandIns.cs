@@ -41,6 +41,15 @@ namespace Autodesk.Revit.DB
             return result;
         }
 
+        /// <summary>Copies view-specific elements into the destination view (of the same or another document).</summary>
+        public static ICollection<ElementId> CopyElements(View sourceView, ICollection<ElementId> elementsToCopy, View destinationView,
+            Transform additionalTransform, CopyPasteOptions options)
+        {
+            var result = CopyElements(sourceView.Document, elementsToCopy, destinationView.Document, additionalTransform, options);
+            foreach (var id in result) destinationView.Document.GetElement(id).OwnerViewId = destinationView.Id;
+            return result;
+        }
+
         /// <summary>Mirrors the elements about the plane, or mirrored copies of them; the ids of the mirrored elements.</summary>
         public static IList<ElementId> MirrorElements(Document document, ICollection<ElementId> elementsToMirror, Plane plane, bool mirrorCopies)
         {

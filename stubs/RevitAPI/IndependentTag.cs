@@ -1,6 +1,7 @@
 // Stand-in for the Revit host (RevitAPI): tags. IndependentTag.Create adds a tag of the referenced
 // element to a view at the head position; subelements of elements (the stand-in's elements have none).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -20,6 +21,18 @@ namespace Autodesk.Revit.DB
         public bool HasLeader { get; set; }
         public TagOrientation TagOrientation { get; set; }
         public XYZ TagHeadPosition { get; set; }
+
+        /// <summary>The box of the tag's head in the view: one foot wide and half a foot high around the head.</summary>
+        public override BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            XYZ right = (view?.RightDirection ?? XYZ.BasisX) * 0.5, up = (view?.UpDirection ?? XYZ.BasisY) * 0.25;
+            var corners = new[] { TagHeadPosition + right + up, TagHeadPosition + right - up, TagHeadPosition - right + up, TagHeadPosition - right - up };
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(corners.Min(c => c.X), corners.Min(c => c.Y), corners.Min(c => c.Z)),
+                Max = new XYZ(corners.Max(c => c.X), corners.Max(c => c.Y), corners.Max(c => c.Z))
+            };
+        }
     }
 
     public class Subelement

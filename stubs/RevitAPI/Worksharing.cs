@@ -19,5 +19,13 @@ namespace Autodesk.Revit.DB
         public string CentralModelPath { get; set; }
         public bool IsWorkshared => !string.IsNullOrEmpty(CentralModelPath);
         public ModelPath GetWorksharingCentralModelPath() => IsWorkshared ? new ModelPath(CentralModelPath) : null;
+        /// <summary>A cloud model is opened again through its model path (here its PathName).</summary>
+        public bool IsModelInCloud { get; set; }
+        public ModelPath GetCloudModelPath() => IsModelInCloud ? new ModelPath(PathName) : null;
+    }
+
+    /// <summary>How a document is opened; the stand-in opens every document the same way.</summary>
+    public class OpenOptions
+    {
     }
 }

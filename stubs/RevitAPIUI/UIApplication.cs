@@ -33,6 +33,8 @@ namespace Autodesk.Revit.UI
         /// <summary>Opens the file (or finds it open) and makes it the active document.</summary>
         public UIDocument OpenAndActivateDocument(string fileName) =>
             ActiveUIDocument = new UIDocument((Application ?? ActiveUIDocument.Document.Application).OpenDocumentFile(fileName));
+        public UIDocument OpenAndActivateDocument(Autodesk.Revit.DB.ModelPath modelPath, Autodesk.Revit.DB.OpenOptions openOptions, bool detachAndPrompt) =>
+            OpenAndActivateDocument(Autodesk.Revit.DB.ModelPathUtils.ConvertModelPathToUserVisiblePath(modelPath));
         /// <summary>A session of the application, its open document active.</summary>
         public UIApplication(Autodesk.Revit.ApplicationServices.Application application) { _application = application; }
 

@@ -1,6 +1,8 @@
 using System;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.TemplateProject;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.SmartAssemblies.RebarImages;
 
 namespace BelveTra.Revit.SmartAssemblies.Core
@@ -85,6 +87,18 @@ namespace BelveTra.Revit.SmartAssemblies.Core
                     break;
                 case "cGenerateProjectRebarImages":
                     Result = RebarImageGenerator.GenerateForProject(uiApp.ActiveUIDocument.Document);
+                    break;
+                case "cPathConfiguration":
+                    ConfigurationRepositoryPathUtils.ConfigurePath(TransactionGroupName);
+                    break;
+                case "cRevitTemplateFilePathConfiguration":
+                    Result = TemplateProjectLocationService.TempalteFilesPathConfiguration(uiApp, TransactionGroupName);
+                    break;
+                case "cTransferProjectStandarts":
+                    Result = TemplateProjectLocationService.TransferProjectStandarts(uiApp);
+                    break;
+                case "cLoadAnnotationSymbols":
+                    Result = TemplateProjectLocationService.LoadAnnotationSymbols(uiApp.ActiveUIDocument.Document, TransactionGroupName);
                     break;
             }
         }

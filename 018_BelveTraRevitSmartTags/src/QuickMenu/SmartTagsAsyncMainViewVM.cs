@@ -1,12 +1,9 @@
 using BelveTra.Common;
-using BelveTra.ElementUtils.Reviting;
 using BelveTra.Revit.Extentions;
 using BelveTra.Revit.FramingDimensioning.Common.Executors;
-using BelveTra.Revit.FramingDimensioning.Model.Checkings;
 using BelveTra.Revit.FramingDimensioning.Plugin;
 using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
-using BelveTra.Revit.FramingDimensioning.QuickMenu;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags;
 using BelveTra.Revit.SmartTags.Resources.BelveTra.Revit.SmartTags;
@@ -121,6 +118,9 @@ namespace BelveTra.Revit.SmartTags.QuickMenu
                 itemsProvider.Messenger.ShowError(Localization.GetString("messageCannotTagIn3dViews"), Localization.GetString("captionTaggingFailed"));
                 return;
             }
+
+            // The configuration folder and the filter parameters of the document, which the tagging reads.
+            SmartTagsConfigManager.TryInitialize(uiApp);
 
             // One transaction covers the optional pre-step and the tag creation, so an update
             // deletes old tags and adds new ones as a single undoable change.

@@ -1,6 +1,4 @@
 #region USING
-using BelveTra.CollectionExtensions.Extensions.ObservableCollectionExtensions;
-using BelveTra.CommonControls.DataProvider.Interfaces;
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes.Interfaces;
 using BelveTra.Common.ValueProviders.Interfaces;

@@ -1,7 +1,5 @@
 #region USING
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes.Interfaces;
-using BelveTra.Revit.FramingDimensioning.UI.TreeViews;
-using BelveTra.Revit.FramingDimensioning.UI.TreeViews.ViewModels;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Base;
 using BelveTra.Revit.WPFStyles.Base;

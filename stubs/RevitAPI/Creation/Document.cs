@@ -20,6 +20,10 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationPoint(location), level, host, structuralType);
 
+        /// <summary>A tag of the room in the view, its head at the point.</summary>
+        public Autodesk.Revit.DB.Architecture.RoomTag NewRoomTag(LinkElementId roomId, UV point, ElementId viewId) =>
+            new Autodesk.Revit.DB.Architecture.RoomTag(_document) { OwnerViewId = viewId, TagHeadPosition = new XYZ(point.U, point.V, 0), Location = new LocationPoint(new XYZ(point.U, point.V, 0)) };
+
         /// <summary>A group of the elements, of a new group type whose origin is the first member's location point.</summary>
         public Group NewGroup(ICollection<ElementId> elementIds)
         {
@@ -128,8 +132,18 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewUnionFitting(Connector connector1, Connector connector2) =>
             NewFitting(RoutingPreferenceRuleGroupType.Unions, PartType.Union, connector1, connector2);
 
-        public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve) =>
-            NewFitting(RoutingPreferenceRuleGroupType.Junctions, PartType.Tee, connector);
+        /// <summary>A tap: the run gets a curve connector where the branch meets it, joined to the fitting.</summary>
+        public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve)
+        {
+            var fitting = NewFitting(RoutingPreferenceRuleGroupType.Junctions, PartType.Tee, connector);
+            var frame = new Transform(Transform.Identity) { Origin = ((LocationCurve)curve.Location).Curve.Project(connector.Origin).XYZPoint };
+            var tap = curve.ConnectorManager.Add(ConnectorType.Curve, () => frame);
+            tap.Radius = connector.Radius;
+            var own = fitting.MEPModel.ConnectorManager.Add(ConnectorType.End, () => frame);
+            own.Radius = connector.Radius;
+            own.ConnectTo(tap);
+            return fitting;
+        }
 
         private const double UnionLength = 0.001;
 

@@ -56,7 +56,7 @@ namespace BelveTra.Tests.SmartAssemblies
         private static string Name(Element e) => e.Id.IntegerValue.ToString();
 
         /// <summary>Plays the user: closes the next message box, keeping its text.</summary>
-        private static Func<string> CloseNextMessage()
+        internal static Func<string> CloseNextMessage()
         {
             string text = null;
             EventHandler idle = null;

@@ -3,9 +3,6 @@ using BelveTra.Revit.Extentions;
 using BelveTra.Revit.Extentions.Common.Enums;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Interfaces;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.View.Common;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.View.Helpers.RuleConfiguration;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags.Enums;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using Autodesk.Revit.DB;
@@ -288,10 +285,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags
             {
                 var listHorValues = Enum.GetValues(typeof(TagginRulePositionHorizontal))
                     .Cast<TagginRulePositionHorizontal>()
-                    .ToDictionary(t => t, t => t.GetLocalizationKeyDescription());
+                    .ToDictionary(t => t, t => EnumHelper.GetLocalizationKeyDescription(t));
                 var listVertValues = Enum.GetValues(typeof(TagginRulePositionVertical))
                     .Cast<TagginRulePositionVertical>()
-                    .ToDictionary(t => t, t => t.GetLocalizationKeyDescription());
+                    .ToDictionary(t => t, t => EnumHelper.GetLocalizationKeyDescription(t));
 
                 // Positioning by host only makes sense for point-based groups, so the other rules
                 // do not offer that choice.

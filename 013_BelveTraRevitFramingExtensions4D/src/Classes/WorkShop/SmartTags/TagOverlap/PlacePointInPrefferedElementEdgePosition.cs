@@ -60,8 +60,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags.TagOverl
             _elForGeometryMeasure = elToTag;
             ElementGeometryBoundaryUtils.GetMostDistantPointsOfElement(elToTag,
                 view.RightDirection, view.ViewDirection, view.UpDirection,
-                ref bottomLeft,
-                ref bottomRight, ref topLeft, ref topRight,
+                out bottomLeft,
+                out bottomRight, out topLeft, out topRight,
                 true, assemblyInstancePoints);
         }
 

@@ -54,7 +54,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags.TagOverl
                     };
                     // Horizontal tags are shifted up the view, others along the view's right
                     // direction.
-                    if (tag.TagOrientation == TagOrientation.Horizontal)
+                    if (tag.TagOrientation == (int)TagOrientation.Horizontal)
                     {
                         preferredPositionCorrection.TagginPositionCorrectionDirection =
                             TagginRulePositionCorrection.Vertical;
@@ -86,7 +86,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags.TagOverl
                         TagginPositionCorrectionDirection = TagginRulePositionCorrection.Horizontal,
                         PositionCorrectionSearchDistance = 50,
                     };
-                    if (tag.TagOrientation == TagOrientation.Horizontal)
+                    if (tag.TagOrientation == (int)TagOrientation.Horizontal)
                     {
                         preferredPositionCorrection.TagginPositionCorrectionDirection =
                             TagginRulePositionCorrection.Vertical;

@@ -76,5 +76,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Factor
             string name = rule.MeasureDetails?.FirstOrDefault(d => d.ViewType == viewType)?.Name;
             return string.IsNullOrEmpty(name) ? Localization.GetString("caption" + viewType, viewType.ToString()) : name;
         }
+
+        /// <summary>The same for a tagging rule's details.</summary>
+        public static string GetName(BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags.TaggingRule rule, ElementViewType viewType)
+        {
+            string name = rule.TaggingDetails?.FirstOrDefault(d => d.ViewType == viewType)?.Name;
+            return string.IsNullOrEmpty(name) ? Localization.GetString("caption" + viewType, viewType.ToString()) : name;
+        }
     }
 }
