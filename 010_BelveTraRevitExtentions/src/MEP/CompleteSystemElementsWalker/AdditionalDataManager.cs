@@ -12,6 +12,9 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
     /// </summary>
     public class AdditionalDataManager
     {
+        /// <summary>The sprinkler count above which a fitting is a design point (the older walker's value).</summary>
+        public static int FireRatingMaxValue => SystemElementsWalker.SystemElementsWalkerManager.FireRatingMaxValue;
+
         private readonly SystemTreeElement _root;
         private readonly UIApplication _uiApp;
 

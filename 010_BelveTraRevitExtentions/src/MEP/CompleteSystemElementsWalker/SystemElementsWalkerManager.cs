@@ -203,7 +203,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                         #endregion
                         cancelled = false;
                         r = SelectionUtils.PromptUserToSelectInModelReference(uiApp.ActiveUIDocument
-                            , ObjectType.Element, this.selectionFilter, promptMessage, out cancelled);
+                            , ObjectType.Element, this.selectionFilter, promptMessage, ref cancelled);
                         try
                         {
                             // A null reference throws here and is swallowed, so pickedPoint keeps
@@ -407,7 +407,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                                         string prompt = Ac.Mui.Localization.GetString("messageSelectPipeDuct");
                                         cancelled = false;
                                         r = SelectionUtils.PromptUserToSelectInModelReference(uiApp.ActiveUIDocument
-                                            , ObjectType.Element, conectoElementCategoryFilter, prompt, out cancelled);
+                                            , ObjectType.Element, conectoElementCategoryFilter, prompt, ref cancelled);
                                         if (cancelled)
                                         {
                                             return DialogResult.Cancel;
@@ -1024,12 +1024,12 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                     TreeWalkDirection.Direction direction = TreeWalkDirection.Direction.Supply;
                     direction = DefineDirectionOfSystemBySelectedMepCurve(eSystem, direction);
                     SystemManager sysMan = new SystemManager(this._uiApp);
-                    root = sysMan.BuildLineTreeWithInvisiblePointsForRange(eSystem, r, out rangeType, out untilBending, StartPoint, direction);
+                    root = sysMan.BuildLineTreeWithInvisiblePointsForRange(eSystem, r, ref rangeType, ref untilBending, StartPoint, direction);
                 }
                 else
                 {
                     SystemManager sysMan = new SystemManager(this._uiApp);
-                    root = sysMan.BuildLineTreeWithInvisiblePointsForRange(eSystem, r, out rangeType, out untilBending, StartPoint, TreeWalkDirection.Direction.Bidirectional);
+                    root = sysMan.BuildLineTreeWithInvisiblePointsForRange(eSystem, r, ref rangeType, ref untilBending, StartPoint, TreeWalkDirection.Direction.Bidirectional);
                 }
                 if (root != null)
                 {
@@ -1287,7 +1287,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                     string prompt = Ac.Mui.Localization.GetString("messageSelectPipeDuct");
                     cancelled = false;
                     r = SelectionUtils.PromptUserToSelectInModelReference(_uiApp.ActiveUIDocument
-                                        , ObjectType.Element, selectionFilter, prompt, out cancelled);
+                                        , ObjectType.Element, selectionFilter, prompt, ref cancelled);
                     if (cancelled)
                     {
                         eSystem = null;

@@ -33,6 +33,10 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
         public static string CenterRadius_ParameterName = Ac.Mui.Localization.GetString("parameterNameCenterRadius");
         public static string NominalDiameter_ParameterName = Ac.Mui.Localization.GetString("parameterNameNominalDiameter");
         public static string DesignPoint_ParameterName = Ac.Mui.Localization.GetString("DesignPoint_ParameterName");
+        public static string ParameterName_RangeConnectionType = "RangeConnectionType";
+        public static string ParameterName_NPF = "NPF";
+        public static string ParameterName_RangeSprinklersCount = "RangeSprinklersCount";
+        public static string ParameterName_RangeNumber = "RangeNumber";
 
         /// <summary>
         /// Writes the value only to a writable Yes/No parameter with the localized design-point
