@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingExtensions4D;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Model;
+using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
+using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
+using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
+using BelveTra.Utilities.AppDomainUtils;
+using Xunit;
+
+namespace BelveTra.Tests.FramingExtensions4D
+{
+    public class WallFramingTests
+    {
+        private const string UserFolderKey = "PelreLiaRevitBidExtentionsD47.SpecialFolderForUserSpecificFiles";
+
+        [Fact]
+        public void AWallWithAFramedLayerGetsStudsAtTheConfiguredSpacingBetweenItsPlates()
+        {
+            // The folder the user chose for the framing settings (ConfigurePaths), for the wood wall tool.
+            var userFolder = Path.Combine(Path.GetTempPath(), "f4d-framing-" + Guid.NewGuid().ToString("N"));
+            var settingsFolder = Directory.CreateDirectory(Path.Combine(userFolder, "settings")).FullName;
+            ConfigAppDomain.SetValue(UserFolderKey, userFolder);
+            new ConfigurationPathConfig { Personal = true, PersonalPath = settingsFolder }.Persist(userFolder);
+            GLOBAL_STATE.WPT = WallPlusType.Wood;
+            try
+            {
+                // A 10 ft long, 8 ft high wall of one 145 mm timber layer, and a wood stud type.
+                var doc = new Document();
+                var level = Level.Create(doc, 0);
+                var wallType = new WallType(doc) { Name = "Framed wall" };
+                wallType.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new[]
+                    { new CompoundStructureLayer(145 / 304.8, MaterialFunctionAssignment.Structure, Material.Create(doc, "Timber")) }));
+                var wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), wallType.Id, level.Id, 8, 0, false, false);
+                var family = new Family(doc, "M_WF Stud", BuiltInCategory.OST_StructuralFraming)
+                    { FamilyPlacementType = FamilyPlacementType.CurveDrivenStructural, StructuralMaterialType = StructuralMaterialType.Wood };
+                var stud = new FamilySymbol(family, "45x145");
+                stud.AddParameter(new Parameter("b", StorageType.Double, 45 / 304.8));
+                stud.AddParameter(new Parameter("h", StorageType.Double, 145 / 304.8));
+                stud.AddParameter(new Parameter("Usage", StorageType.String, "Stud"));
+                DefaultSettingsUtilities.ResetThenInitMaterialClassTypes(doc);
+
+                // A framing configuration with studs 1.5 ft apart, the stud type for every member.
+                var config = new FrameConfigurationInfo("Test wall");
+                config.DefaultVerticalStudsInfo.SPLM = 1.5;
+                foreach (var typeInfo in new CommonTypeInfoBase[] { config.DefaultCommonFramingSettings, config.DefaultCommonFramingSettings.HorizontalPlatesTypeInfo })
+                {
+                    typeInfo.TypeFamilyName = family.Name;
+                    typeInfo.TypeName = stud.Name;
+                    typeInfo.TypeUID = stud.UniqueId;
+                }
+                config.DefaultCommonFramingSettings.UseForAllFramingElementsStud = true;
+                config.DefaultCommonFramingSettings.UseForAllFramingElementsPlate = true;
+                // One plate at the bottom and one at the top, no top cover or bottom pad (the plate
+                // rows of the configuration window).
+                foreach (var plate in new PlateSettings[] { config.BottomPlateSettings, config.TopPlateSettings, config.TopCoverSettings, config.BottomPadSettings })
+                    plate.Block = new CustomConnectionBase();
+                config.BottomPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+                config.TopPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+                WallPlusConfigRepository.GetConfigurationsRepository().Persist(config, null, config.ConfigurationName);
+
+                // The wall type's layer is linked to it for framing (the layer link window).
+                var link = new HostObjectAttrbutesAndLayerInfo(wallType);
+                var layer = link.LayerInfo.Single();
+                layer.FramingLayerType = FrameLayerType.Frame;
+                layer.CreateWall = true;
+                layer.ConfigurationGUID = config.GUID;
+                layer.ConfigurationName = config.ConfigurationName;
+                link.PersistOn(wallType);
+
+                var result = new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(wall) }, FrameLayerType.Frame);
+
+                Assert.Equal(Result.Succeeded, result);
+                var members = doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == stud).ToList();
+                Func<FamilyInstance, Curve> axis = f => ((LocationCurve)f.Location).Curve;
+                var studs = members.Where(f => axis(f).GetEndPoint(0).X.Equals(axis(f).GetEndPoint(1).X)).OrderBy(f => axis(f).GetEndPoint(0).X).ToList();
+                var plates = members.Except(studs).OrderBy(f => axis(f).GetEndPoint(0).Z).ToList();
+                Assert.Equal(2, plates.Count);
+                double bottom = axis(plates[0]).GetEndPoint(0).Z, top = axis(plates[1]).GetEndPoint(0).Z;
+                Assert.InRange(bottom, 0, 1);
+                Assert.InRange(top, 7, 8);
+                Assert.Equal(6, studs.Count);
+                Assert.All(studs, s =>
+                {
+                    Assert.Equal(level.Id, s.LevelId);
+                    Assert.InRange(Math.Min(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), bottom, top);
+                    Assert.InRange(Math.Max(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), bottom, top);
+                });
+                var gaps = studs.Zip(studs.Skip(1), (a, b) => axis(b).GetEndPoint(0).X - axis(a).GetEndPoint(0).X).ToList();
+                Assert.All(gaps, g => Assert.Equal(1.5, g, 6));
+                // The frame is stored on the wall with the spacing it was framed with.
+                var stored = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(wall)));
+                Assert.Equal(wall.UniqueId, stored.CommonWallFrameInfo.WallUID);
+                Assert.Equal(1.5, stored.CommonWallFrameInfo.SPLM);
+            }
+            finally
+            {
+                GLOBAL_STATE.WPT = WallPlusType.WoodAndSteel;
+                ConfigAppDomain.SetValue(UserFolderKey, null);
+                Directory.Delete(userFolder, true);
+            }
+        }
+    }
+}
