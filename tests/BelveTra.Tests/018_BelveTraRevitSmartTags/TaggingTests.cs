@@ -13,9 +13,11 @@ using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags.Enums;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
+using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.MessageViewModels;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
 using BelveTra.Revit.SmartTags;
+using BelveTra.Revit.SmartTags.BusinessLogic.Model.Rule;
 using BelveTra.Revit.SmartTags.QuickMenu;
 using BelveTra.Utilities.AppDomainUtils;
 using Xunit;
@@ -168,6 +170,36 @@ namespace BelveTra.Tests.SmartTags
             SmartTagsAsyncMainViewVM.TagElementsInView(ActiveIn(_plan));
 
             Assert.Equal(_columnTag.Id, Tags().Single(t => t.TaggedReference.ElementId == column.Id).GetTypeId());
+        }
+
+        // The editor (ShowStags) is a WPF window; its tree view models take it in their constructors and derive from a base bound to
+        // WPF's FrameworkElement, so Mono cannot load them: their new, rename and save commands are followed through what they hand
+        // on to, in the order they call it ("New Config" is the name GetNonExestingName gives where no configuration holds it).
+        [Fact]
+        public void TheEditorsNewConfigurationIsRenamedAndSavedInTheTaggingFolderButNotUnderAnEmptyOrTakenName()
+        {
+            SmartTagsConfigManager.TryInitialize(ActiveIn(_plan), forceFullReload: true);
+            var repository = SmartTagsConfigManager.GetRepository(false);
+            var configurations = repository.Get().Select(c => new TaggingConfigurationWrapper(c)).ToList();
+
+            var created = new TaggingConfigurationWrapper(TaggingConfiguration.CreateDefault("New Config"));
+            repository.Save(created.Model);
+            configurations.Add(created);
+
+            var name = new GetValueViewModel(created.Name);
+            name.SetReservedValues(configurations.Select(c => c.Name).ToArray());
+            name.Value = "";
+            Assert.False(name.OkCommand.CanExecute(null));
+            name.Value = "Walls";
+            Assert.False(name.OkCommand.CanExecute(null));
+            name.Value = "Roofs";
+            Assert.True(name.OkCommand.CanExecute(null));
+            repository.Delete(created.Model.Name);
+            created.Name = name.Value;
+            repository.Save(created.Model);
+
+            Assert.Equal(new[] { "Roofs", "Walls" }, Directory.GetFiles(Path.Combine(_folder, "Tags", "Metric")).Select(Path.GetFileNameWithoutExtension).OrderBy(n => n));
+            Assert.Equal(created.Model.ID, TaggingRepository.GetTaggingConfigs(false).Single(c => c.Name == "Roofs").ID);
         }
     }
 }
