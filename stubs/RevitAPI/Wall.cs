@@ -15,12 +15,17 @@ namespace Autodesk.Revit.DB
 
     public class WallType : HostObjAttributes
     {
-        public WallType(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_Walls); }
+        public WallType(Document document) : base(document)
+        {
+            Category = Category.GetCategory(document, BuiltInCategory.OST_Walls);
+            AddParameter(new Parameter(BuiltInParameter.FUNCTION_PARAM, "Function", StorageType.Integer, (int)WallFunction.Exterior));
+        }
         private double? _width;
         /// <summary>The width set on the type, else that of its layers.</summary>
         public double Width { get => _width ?? GetCompoundStructure()?.GetWidth() ?? 0.0; set => _width = value; }
         public WallKind Kind { get; set; } = WallKind.Basic;
-        public WallFunction Function { get; set; } = WallFunction.Exterior;
+        /// <summary>The type's Function parameter.</summary>
+        public WallFunction Function { get => (WallFunction)get_Parameter(BuiltInParameter.FUNCTION_PARAM).AsInteger(); set => get_Parameter(BuiltInParameter.FUNCTION_PARAM).Set((int)value); }
     }
 
     public enum WallKind { Unknown = -1, Basic = 0, Curtain = 1, Stacked = 2 }

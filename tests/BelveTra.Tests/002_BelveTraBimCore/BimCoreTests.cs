@@ -126,8 +126,9 @@ namespace BelveTra.Tests.BimCore
             var docH = new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
             var infos = new ParamInfosByElementsProvider(docH).Provide(new[] { first, second }).ToList();
 
-            Assert.Equal(new[] { "Length", "Mark", "Fire Rating" }, infos.Select(p => p.Name));
-            Assert.Equal(new[] { ParameterSource.Instance, ParameterSource.Instance, ParameterSource.Type }, infos.Select(p => p.Source).ToArray());
+            // A wall type also has its Function.
+            Assert.Equal(new[] { "Length", "Mark", "Fire Rating", "Function" }, infos.Select(p => p.Name));
+            Assert.Equal(new[] { ParameterSource.Instance, ParameterSource.Instance, ParameterSource.Type, ParameterSource.Type }, infos.Select(p => p.Source).ToArray());
             Assert.Equal(2.0, infos[0][second.E]);
             Assert.Equal("A10", second[infos[1]]);
         }

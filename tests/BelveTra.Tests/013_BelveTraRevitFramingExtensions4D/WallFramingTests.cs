@@ -69,6 +69,12 @@ namespace BelveTra.Tests.FramingExtensions4D
                     plate.Block = new CustomConnectionBase();
                 config.BottomPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
                 config.TopPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+                // One stud at each free wall end (the frame end rows).
+                foreach (var end in new[] { config.DefaultWallFrame.FConnectionConfig, config.DefaultWallFrame.FStartConnectionConfig })
+                {
+                    end.CustomConnection = new CustomConnectionBase();
+                    end.CustomConnection.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+                }
                 WallPlusConfigRepository.GetConfigurationsRepository().Persist(config, null, config.ConfigurationName);
 
                 // The wall type's layer is linked to it for framing (the layer link window).
@@ -85,20 +91,25 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(Result.Succeeded, result);
                 var members = doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == stud).ToList();
                 Func<FamilyInstance, Curve> axis = f => ((LocationCurve)f.Location).Curve;
-                var studs = members.Where(f => axis(f).GetEndPoint(0).X.Equals(axis(f).GetEndPoint(1).X)).OrderBy(f => axis(f).GetEndPoint(0).X).ToList();
+                var studs = members.Where(f => Math.Abs(axis(f).GetEndPoint(0).X - axis(f).GetEndPoint(1).X) < 1e-9).OrderBy(f => axis(f).GetEndPoint(0).X).ToList();
                 var plates = members.Except(studs).OrderBy(f => axis(f).GetEndPoint(0).Z).ToList();
                 Assert.Equal(2, plates.Count);
-                double bottom = axis(plates[0]).GetEndPoint(0).Z, top = axis(plates[1]).GetEndPoint(0).Z;
-                Assert.InRange(bottom, 0, 1);
-                Assert.InRange(top, 7, 8);
-                Assert.Equal(6, studs.Count);
+                // Plates lie flat (45 mm high) on the floor and under the wall top; the studs stand
+                // between them, one at each wall end and the others 1.5 ft apart.
+                double b = 45 / 304.8, bottom = axis(plates[0]).GetEndPoint(0).Z, top = axis(plates[1]).GetEndPoint(0).Z;
+                Assert.Equal(b / 2, bottom, 6);
+                Assert.Equal(8 - b / 2, top, 6);
+                Assert.Equal(8, studs.Count);
                 Assert.All(studs, s =>
                 {
                     Assert.Equal(level.Id, s.LevelId);
-                    Assert.InRange(Math.Min(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), bottom, top);
-                    Assert.InRange(Math.Max(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), bottom, top);
+                    Assert.Equal(bottom + b / 2, Math.Min(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), 6);
+                    Assert.Equal(top - b / 2, Math.Max(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), 6);
                 });
-                var gaps = studs.Zip(studs.Skip(1), (a, b) => axis(b).GetEndPoint(0).X - axis(a).GetEndPoint(0).X).ToList();
+                Assert.Equal(b / 2, axis(studs.First()).GetEndPoint(0).X, 6);
+                Assert.Equal(10 - b / 2, axis(studs.Last()).GetEndPoint(0).X, 6);
+                var inner = studs.Skip(1).Take(6).ToList();
+                var gaps = inner.Zip(inner.Skip(1), (a, c) => axis(c).GetEndPoint(0).X - axis(a).GetEndPoint(0).X).ToList();
                 Assert.All(gaps, g => Assert.Equal(1.5, g, 6));
                 // The frame is stored on the wall with the spacing it was framed with.
                 var stored = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(wall)));

@@ -158,7 +158,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                 // Логгирование, если не найдена настройка TextNote
                 if (logTextNoteTypesMissing && !String.IsNullOrWhiteSpace(this.Name) && typeof(T) == typeof(TextNoteType))
                 {
-                    AssemblyErrorLoger.Log(ReportItemType.TextNoteTypeNotFoundInCurrentProject, String.Format(SmartAssembliesML.GetString(SmartAssemblies.warnTextNoteTypeNotFoundInCurrentProject), this.Name));
+                    AssemblyErrorLoger.Log(ReportItemType.TextNoteTypeNotFoundInCurrentProject, String.Format(SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnTextNoteTypeNotFoundInCurrentProject), this.Name));
                 }
             }
             catch { }
@@ -206,7 +206,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                 // Логгирование, если не найдена настройка DimensionType
                 if (!String.IsNullOrWhiteSpace(this.Name))
                 {
-                    AssemblyErrorLoger.Log(ReportItemType.DimensonTypeNotFoundnCurrentProject, String.Format(SmartAssembliesML.GetString(SmartAssemblies.warnDimensonTypeNotFoundnCurrentProject), this.Name));
+                    AssemblyErrorLoger.Log(ReportItemType.DimensonTypeNotFoundnCurrentProject, String.Format(SmartAssembliesML.GetString(Resources.ML.SmartAssemblies.warnDimensonTypeNotFoundnCurrentProject), this.Name));
                 }
             }
             catch { }

@@ -35,8 +35,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                 intoFrame = intoFrame.Negate();
             }
             var intersectManager = new ProfileIntersectionProvider(_frameManager.FrameHostProfile.Profile, _frameManager.DatumPlane);
+            // The end line runs through the first member's centre; the block is laid from the wall end.
+            var toWallEnd = FrameEndUtils.GetSideFamilySymbolOffset(frameEnd.Side, frame, _frameManager.FrameHostProfile, doc, 0);
             new KingUpdater(frameHost, frame, "", level, intersectManager, _frameManager, null)
-                .CreateUpdateKingStudsBySide(block, frameEnd, intoFrame, 0, frameEnd.Side);
+                .CreateUpdateKingStudsBySide(block, frameEnd, intoFrame, -toWallEnd, frameEnd.Side);
             FrameEndsUpdater.SetBuildInPlaceAnLinkToWallParameters(frameEnd, doc);
         }
     }

@@ -132,10 +132,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
                 pointsOfInterectionLeft = pointsOfInterectionLeft.OrderBy(x => x.Z).ToList();
                 pointsOfInterectionRight = pointsOfInterectionRight.OrderBy(x => x.Z).ToList();
 
-                // The stud lines keep the core start and end in plan and take only their heights
-                // from the hits. Sorting by Z first makes First the bottom and Last the top.
-                var startLine = LineUtils.NewLineBound(connectionStartEnd.CoreStart.GetXYZWithZ(pointsOfInterectionLeft.First().Z), connectionStartEnd.CoreStart.GetXYZWithZ(pointsOfInterectionLeft.Last().Z));
-                var endLine = LineUtils.NewLineBound(connectionStartEnd.CoreEnd.GetXYZWithZ(pointsOfInterectionRight.First().Z), connectionStartEnd.CoreEnd.GetXYZWithZ(pointsOfInterectionRight.Last().Z));
+                // The stud lines run through the stud centres in plan, half a stud in from the core
+                // start and end, as the frame width and the side offsets count them. Sorting by Z
+                // first makes First the bottom and Last the top.
+                var startLine = LineUtils.NewLineBound(offsetedPointLeft.GetXYZWithZ(pointsOfInterectionLeft.First().Z), offsetedPointLeft.GetXYZWithZ(pointsOfInterectionLeft.Last().Z));
+                var endLine = LineUtils.NewLineBound(offsetedPointRight.GetXYZWithZ(pointsOfInterectionRight.First().Z), offsetedPointRight.GetXYZWithZ(pointsOfInterectionRight.Last().Z));
 
                 // A side with no outline curves is a triangle end whose hits can collapse to one
                 // height, so it gets the shortest line the document allows instead.

@@ -9,6 +9,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Bounding;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
@@ -73,8 +74,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs
             startProfileSegment = _frame.SearchBottomProfileSegment(segment.BottomUID) ?? FindPlate(_frame.GetBottomPlateSegments(false), line);
             endProfileSegment = (ProfileSegment)_frame.SearchTopProfileSegment(segment.TopUID) ?? FindPlate(_frame.GetTopPlateSegments(), line);
 
-            var start = PointOnPlate(line, startProfileSegment, line.GetEndPoint(0)) + up * GetPlateStackHeight(startProfileSegment);
-            var end = PointOnPlate(line, endProfileSegment, line.GetEndPoint(1)) - up * GetPlateStackHeight(endProfileSegment);
+            var start = PointOnPlate(line, startProfileSegment, line.GetEndPoint(0)) + up * (startProfileSegment?.ProfileCurve == null ? 0 : BottomProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, startProfileSegment));
+            var end = PointOnPlate(line, endProfileSegment, line.GetEndPoint(1)) - up * (endProfileSegment?.ProfileCurve == null ? 0 : TopProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, endProfileSegment));
             if ((end - start).DotProduct(up) <= _doc.Application.ShortCurveTolerance) return null;
             return Line.CreateBound(start, end);
         }
@@ -97,15 +98,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs
         private static XYZ PointOnPlate(Line line, ProfileSegment plate, XYZ fallback)
         {
             return plate?.ProfileCurve == null ? fallback : Intersect(line, plate) ?? fallback;
-        }
-
-        /// <summary>
-        /// Height of the members stacked on a plate segment.
-        /// </summary>
-        private double GetPlateStackHeight(ProfileSegment plate)
-        {
-            if (plate?.ProfileCurve == null) return 0;
-            return plate.ProfileCurve.GetAllBeams(_doc).Sum(x => BeamUtils.GetH(x));
         }
 
         protected internal Line ReCalculateYTranslatedLine(Line line, XYZ yTranslation, ProfileSegment startProfileSegment, ProfileSegment endProfileSegment)

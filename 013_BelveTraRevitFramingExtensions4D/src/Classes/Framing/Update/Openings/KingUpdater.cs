@@ -6,6 +6,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters.PostUpdate;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
@@ -15,8 +16,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 {
     /// <summary>
     /// Creates or updates the king studs beside an opening. The members of a side's king block
-    /// stand outward of the opening's side line, past the trimmers, and run over the whole height
-    /// of the frame's profile at their position. Locked members are left alone; a slot whose
+    /// stand outward of the opening's side line, past the trimmers, and run over the height of the
+    /// frame's profile at their position between the bottom and the top plates. Locked members are left alone; a slot whose
     /// position misses the profile loses its member.
     /// </summary>
     public class KingUpdater
@@ -103,7 +104,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                         continue;
                     }
 
-                    var insertLine = LineUtils.NewLineBound(bottom, top);
+                    var insertLine = LineUtils.NewLineBound(bottom + fv.BottomToTop * BottomProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, null),
+                        top - fv.BottomToTop * TopProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, null));
                     if (beam != null)
                     {
                         (beam.Location as LocationCurve).Curve = insertLine;
