@@ -24,68 +24,12 @@ namespace BelveTra.Tests.FramingExtensions4D
 {
     public class WallFramingTests
     {
-        private const string UserFolderKey = "PelreLiaRevitBidExtentionsD47.SpecialFolderForUserSpecificFiles";
-
         [Fact]
         public void AWallWithAFramedLayerGetsStudsAtTheConfiguredSpacingBetweenItsPlates()
         {
-            // The folder the user chose for the framing settings (ConfigurePaths), for the wood wall tool.
-            var userFolder = Path.Combine(Path.GetTempPath(), "f4d-framing-" + Guid.NewGuid().ToString("N"));
-            var settingsFolder = Directory.CreateDirectory(Path.Combine(userFolder, "settings")).FullName;
-            ConfigAppDomain.SetValue(UserFolderKey, userFolder);
-            new ConfigurationPathConfig { Personal = true, PersonalPath = settingsFolder }.Persist(userFolder);
-            GLOBAL_STATE.WPT = WallPlusType.Wood;
-            try
+            using (var model = new FramedWallModel("Test wall", 1.5))
             {
-                // A 10 ft long, 8 ft high wall of one 145 mm timber layer, and a wood stud type.
-                var doc = new Document();
-                var level = Level.Create(doc, 0);
-                var wallType = new WallType(doc) { Name = "Framed wall" };
-                wallType.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new[]
-                    { new CompoundStructureLayer(145 / 304.8, MaterialFunctionAssignment.Structure, Material.Create(doc, "Timber")) }));
-                var wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), wallType.Id, level.Id, 8, 0, false, false);
-                var family = new Family(doc, "M_WF Stud", BuiltInCategory.OST_StructuralFraming)
-                    { FamilyPlacementType = FamilyPlacementType.CurveDrivenStructural, StructuralMaterialType = StructuralMaterialType.Wood };
-                var stud = new FamilySymbol(family, "45x145");
-                stud.AddParameter(new Parameter("b", StorageType.Double, 45 / 304.8));
-                stud.AddParameter(new Parameter("h", StorageType.Double, 145 / 304.8));
-                stud.AddParameter(new Parameter("Usage", StorageType.String, "Stud"));
-                DefaultSettingsUtilities.ResetThenInitMaterialClassTypes(doc);
-
-                // A framing configuration with studs 1.5 ft apart, the stud type for every member.
-                var config = new FrameConfigurationInfo("Test wall");
-                config.DefaultVerticalStudsInfo.SPLM = 1.5;
-                foreach (var typeInfo in new CommonTypeInfoBase[] { config.DefaultCommonFramingSettings, config.DefaultCommonFramingSettings.HorizontalPlatesTypeInfo })
-                {
-                    typeInfo.TypeFamilyName = family.Name;
-                    typeInfo.TypeName = stud.Name;
-                    typeInfo.TypeUID = stud.UniqueId;
-                }
-                config.DefaultCommonFramingSettings.UseForAllFramingElementsStud = true;
-                config.DefaultCommonFramingSettings.UseForAllFramingElementsPlate = true;
-                // One plate at the bottom and one at the top, no top cover or bottom pad (the plate
-                // rows of the configuration window).
-                foreach (var plate in new PlateSettings[] { config.BottomPlateSettings, config.TopPlateSettings, config.TopCoverSettings, config.BottomPadSettings })
-                    plate.Block = new CustomConnectionBase();
-                config.BottomPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
-                config.TopPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
-                // One stud at each free wall end (the frame end rows).
-                foreach (var end in new[] { config.DefaultWallFrame.FConnectionConfig, config.DefaultWallFrame.FStartConnectionConfig })
-                {
-                    end.CustomConnection = new CustomConnectionBase();
-                    end.CustomConnection.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
-                }
-                WallPlusConfigRepository.GetConfigurationsRepository().Persist(config, null, config.ConfigurationName);
-
-                // The wall type's layer is linked to it for framing (the layer link window).
-                var link = new HostObjectAttrbutesAndLayerInfo(wallType);
-                var layer = link.LayerInfo.Single();
-                layer.FramingLayerType = FrameLayerType.Frame;
-                layer.CreateWall = true;
-                layer.ConfigurationGUID = config.GUID;
-                layer.ConfigurationName = config.ConfigurationName;
-                link.PersistOn(wallType);
-
+                var doc = model.Doc; var wall = model.Wall; var stud = model.Stud; var level = model.Level;
                 var result = new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(wall) }, FrameLayerType.Frame);
 
                 Assert.Equal(Result.Succeeded, result);
@@ -116,12 +60,85 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(wall.UniqueId, stored.CommonWallFrameInfo.WallUID);
                 Assert.Equal(1.5, stored.CommonWallFrameInfo.SPLM);
             }
-            finally
+        }
+    }
+
+    /// <summary>
+    /// A 10 ft long, 8 ft high wall of one 145 mm timber layer, a wood stud type, and a framing
+    /// configuration saved in a user folder of its own, with the wall type's layer linked to it.
+    /// </summary>
+    internal sealed class FramedWallModel : IDisposable
+    {
+        private const string UserFolderKey = "PelreLiaRevitBidExtentionsD47.SpecialFolderForUserSpecificFiles";
+        private readonly string userFolder;
+        public readonly Document Doc;
+        public readonly Level Level;
+        public readonly Wall Wall;
+        public readonly FamilySymbol Stud;
+
+        public FramedWallModel(string configurationName, double spacing)
+        {
+            // The folder the user chose for the framing settings (ConfigurePaths), for the wood wall tool.
+            userFolder = Path.Combine(Path.GetTempPath(), "f4d-framing-" + Guid.NewGuid().ToString("N"));
+            var settingsFolder = Directory.CreateDirectory(Path.Combine(userFolder, "settings")).FullName;
+            ConfigAppDomain.SetValue(UserFolderKey, userFolder);
+            new ConfigurationPathConfig { Personal = true, PersonalPath = settingsFolder }.Persist(userFolder);
+            GLOBAL_STATE.WPT = WallPlusType.Wood;
+            // A 10 ft long, 8 ft high wall of one 145 mm timber layer, and a wood stud type.
+            Doc = new Document(); var doc = Doc;
+            Level = Level.Create(doc, 0);
+            var wallType = new WallType(doc) { Name = "Framed wall" };
+            wallType.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new[]
+                { new CompoundStructureLayer(145 / 304.8, MaterialFunctionAssignment.Structure, Material.Create(doc, "Timber")) }));
+            Wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), wallType.Id, Level.Id, 8, 0, false, false);
+            var family = new Family(doc, "M_WF Stud", BuiltInCategory.OST_StructuralFraming)
+                { FamilyPlacementType = FamilyPlacementType.CurveDrivenStructural, StructuralMaterialType = StructuralMaterialType.Wood };
+            Stud = new FamilySymbol(family, "45x145");
+            Stud.AddParameter(new Parameter("b", StorageType.Double, 45 / 304.8));
+            Stud.AddParameter(new Parameter("h", StorageType.Double, 145 / 304.8));
+            Stud.AddParameter(new Parameter("Usage", StorageType.String, "Stud"));
+            DefaultSettingsUtilities.ResetThenInitMaterialClassTypes(doc);
+
+            // A framing configuration with studs the given spacing apart, the stud type for every member.
+            var config = new FrameConfigurationInfo(configurationName);
+            config.DefaultVerticalStudsInfo.SPLM = spacing;
+            foreach (var typeInfo in new CommonTypeInfoBase[] { config.DefaultCommonFramingSettings, config.DefaultCommonFramingSettings.HorizontalPlatesTypeInfo })
             {
-                GLOBAL_STATE.WPT = WallPlusType.WoodAndSteel;
-                ConfigAppDomain.SetValue(UserFolderKey, null);
-                Directory.Delete(userFolder, true);
+                typeInfo.TypeFamilyName = family.Name;
+                typeInfo.TypeName = Stud.Name;
+                typeInfo.TypeUID = Stud.UniqueId;
             }
+            config.DefaultCommonFramingSettings.UseForAllFramingElementsStud = true;
+            config.DefaultCommonFramingSettings.UseForAllFramingElementsPlate = true;
+            // One plate at the bottom and one at the top, no top cover or bottom pad (the plate
+            // rows of the configuration window).
+            foreach (var plate in new PlateSettings[] { config.BottomPlateSettings, config.TopPlateSettings, config.TopCoverSettings, config.BottomPadSettings })
+                plate.Block = new CustomConnectionBase();
+            config.BottomPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+            config.TopPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+            // One stud at each free wall end (the frame end rows).
+            foreach (var end in new[] { config.DefaultWallFrame.FConnectionConfig, config.DefaultWallFrame.FStartConnectionConfig })
+            {
+                end.CustomConnection = new CustomConnectionBase();
+                end.CustomConnection.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+            }
+            WallPlusConfigRepository.GetConfigurationsRepository().Persist(config, null, config.ConfigurationName);
+
+            // The wall type's layer is linked to it for framing (the layer link window).
+            var link = new HostObjectAttrbutesAndLayerInfo(wallType);
+            var layer = link.LayerInfo.Single();
+            layer.FramingLayerType = FrameLayerType.Frame;
+            layer.CreateWall = true;
+            layer.ConfigurationGUID = config.GUID;
+            layer.ConfigurationName = config.ConfigurationName;
+            link.PersistOn(wallType);
+        }
+
+        public void Dispose()
+        {
+            GLOBAL_STATE.WPT = WallPlusType.WoodAndSteel;
+            ConfigAppDomain.SetValue(UserFolderKey, null);
+            Directory.Delete(userFolder, true);
         }
     }
 }
