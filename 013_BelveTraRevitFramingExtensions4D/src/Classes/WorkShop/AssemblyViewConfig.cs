@@ -10,6 +10,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Rotate;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.DB;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
 {
@@ -118,6 +119,28 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         public void Persist()
         {
             ApplicationData.SerializeXmlWithPath(this, GetPath());
+        }
+
+        /// <summary>
+        /// Marks each item that makes a view which another such item would make too (same
+        /// comparison as the update uses to find a view); true when there is none.
+        /// </summary>
+        public bool IsAllItemsUniquelyComparable(Document doc, string configurationName)
+        {
+            var comparer = UniqueComparer.GetComparer();
+            var created = AssemblyViewConfigItems.Where(x => x != null && x.IsCreateViewOrCreateFreeView()).ToList();
+            foreach (var item in AssemblyViewConfigItems.Where(x => x != null))
+                item.IsDuplicateConfigItem = created.Contains(item) && created.Any(other => other != item && (comparer(item, other, doc) || comparer(other, item, doc)));
+            return !created.Any(x => x.IsDuplicateConfigItem);
+        }
+
+        /// <summary>
+        /// The dimensioning configurations that the items choose, each once.
+        /// </summary>
+        public List<SmartAssembliesSettingsVM> GetDistinctDimensionConfigs(List<SmartAssembliesSettingsVM> allConfigs)
+        {
+            var guids = AssemblyViewConfigItems.Where(x => x?.DimensioningTemplate != null).Select(x => x.DimensioningTemplate.DimensioningGUID.GUID).ToList();
+            return allConfigs.Where(c => c != null && guids.Contains(c.GUID)).GroupBy(c => c.GUID).Select(g => g.First()).ToList();
         }
     }
 }

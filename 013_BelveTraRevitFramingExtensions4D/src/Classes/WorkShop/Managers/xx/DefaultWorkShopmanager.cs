@@ -1,5 +1,4 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel;
-using BelveTra.Revit.FramingExtensions4D.Classes.Model.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
@@ -113,13 +112,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
 			try
 			{
 
-				if (e.PropertyName == nameof(RevitAssemblyViewConfigItem.AssemblieViewType) ||
-					   e.PropertyName == nameof(RevitAssemblyViewConfigItem.ViewTemplateId) ||
-					   e.PropertyName == nameof(RevitAssemblyViewConfigItem.CreateView) ||
-					   e.PropertyName == nameof(RevitAssemblyViewConfigItem.LayerType) ||
-					   e.PropertyName == nameof(RevitAssemblyViewConfigItem.ViewNumber) ||
-					   e.PropertyName == nameof(RevitAssemblyViewConfigItem.SheetNumberPostfix) ||
-					   e.PropertyName == nameof(RevitAssemblyViewConfigItem.SheetNumberPrefix)
+				if (e.PropertyName == nameof(AssemblyViewConfigItem.AssemblieViewType) ||
+					   e.PropertyName == nameof(ViewTemplateConfigItem.ViewTemplateId) ||
+					   e.PropertyName == nameof(AssemblyViewConfigItem.CreateView) ||
+					   e.PropertyName == nameof(AssemblyViewConfigItem.LayerType) ||
+					   e.PropertyName == nameof(AssemblyViewConfigItem.ViewNumber) ||
+					   e.PropertyName == nameof(AssemblyViewSheetConfigItem.SheetNumberPostfix) ||
+					   e.PropertyName == nameof(AssemblyViewSheetConfigItem.SheetNumberPrefix)
 
 					   )
 					AssemblyViewsConfig.IsAllItemsUniquelyComparable(Doc, ConfigurationName);
