@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Windows.Forms;
 using BelveTra.Revit.Extentions.BIDGUI.UserControls;
@@ -16,10 +15,13 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
     {
         string _appSubFolder = "SFS";
         public bool FromSelection = false;
+        // The files are those of the Modify elements grid's controller: reading, renaming and deleting go through it.
+        readonly SortFilterController2 _files;
 
         public SortFilterController(string appSubFolder)
         {
             _appSubFolder = appSubFolder;
+            _files = new SortFilterController2(appSubFolder);
         }
 
         /// <summary>The picked tree node and its parents (not the root) become the row filter.</summary>
@@ -38,19 +40,10 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
             ApplicationData.SerializeXml(new SortFilterSerialization2 { Sort = f.Sort, RowFilter = f.RowFilter, RowFilterGrid = f.RowFilterGrid }, Path.Combine(_appSubFolder, categoryName, serializationName));
         }
 
-        SortFilterSerialization2 Deserialize(string categoryName, string serializationName)
-        {
-            try
-            {
-                return ApplicationData.DeserializeXml(typeof(SortFilterSerialization2), Path.Combine(_appSubFolder, categoryName, serializationName)) as SortFilterSerialization2;
-            }
-            catch { return null; }
-        }
-
         /// <summary>Puts the saved sort and filters into the grid's filter control.</summary>
         public void GetSortAndFilter(ref UcBidData bidData, string categoryName, string serializationName)
         {
-            SortFilterSerialization2 saved = Deserialize(categoryName, serializationName);
+            SortFilterSerialization2 saved = _files.Deserialize(categoryName, serializationName);
             if (saved == null || FromSelection)
                 return;
             bidData.FilterAndSortControl.Sort = saved.Sort;
@@ -69,22 +62,8 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
             }
         }
 
-        public void Rename(string categoryName, string oldConfigName, string configurationName)
-        {
-            try
-            {
-                ApplicationData.RenameFile(Path.Combine(_appSubFolder, categoryName, oldConfigName + ".xml"), Path.Combine(_appSubFolder, categoryName, configurationName + ".xml"));
-            }
-            catch (Exception) { }
-        }
+        public void Rename(string categoryName, string oldConfigName, string configurationName) => _files.Rename(categoryName, oldConfigName, configurationName);
 
-        public void Delete(string categoryName, string configurationName)
-        {
-            try
-            {
-                ApplicationData.GetFileName(Path.Combine(_appSubFolder, categoryName, configurationName + ".xml"), true);
-            }
-            catch (Exception) { }
-        }
+        public void Delete(string categoryName, string configurationName) => _files.Delete(categoryName, configurationName);
     }
 }
