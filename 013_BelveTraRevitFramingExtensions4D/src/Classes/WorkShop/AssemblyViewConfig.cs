@@ -83,13 +83,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
             return SmartViewConfig.InitAllViewTemplatesInner(doc);
         }
 
-        private static string GetPath()
-        {
-            var folder = ApplicationData.GetApplicationDataAndToolFolder();
-            if (ASSEMBLY_VIEW_CONFIGS_SPARATE_FOR_METRIC_IMPERIAL)
-                folder = Path.Combine(folder, GLOBAL_PARAMETERS.CONF_PREFIX);
-            return Path.Combine(folder, FileName);
-        }
+        private static string GetPath() => TemplateConfigFile.GetPath(FileName);
 
         /// <summary>
         /// The saved configuration (a new, empty one when none is saved), its items bound to the
@@ -97,16 +91,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         /// </summary>
         public static AssemblyViewConfig GetConfig(Document doc)
         {
-            AssemblyViewConfig config = null;
-            try
-            {
-                if (File.Exists(GetPath()))
-                    config = ApplicationData.DeserializeXmlFromPath(typeof(AssemblyViewConfig), GetPath()) as AssemblyViewConfig;
-            }
-            catch
-            {
-            }
-            config = config ?? new AssemblyViewConfig();
+            AssemblyViewConfig config = TemplateConfigFile.Read<AssemblyViewConfig>(FileName);
             var templates = InitAllViewTemplates(doc);
             foreach (var item in config.AssemblyViewConfigItems.Where(x => x != null))
             {

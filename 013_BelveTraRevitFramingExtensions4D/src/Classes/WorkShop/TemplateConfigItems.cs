@@ -52,16 +52,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
 
     /// <summary>
     /// Reads a template file from the tool's folder (the unit folder when metric and imperial
-    /// configurations are kept apart, as AssemblyViewConfig); a new item when none is saved.
+    /// configurations are kept apart); a new item when none is saved.
     /// </summary>
     internal static class TemplateConfigFile
     {
-        public static T Read<T>(string fileName) where T : class, new()
+        public static string GetPath(string fileName)
         {
             var folder = ApplicationData.GetApplicationDataAndToolFolder();
             if (AssemblyViewConfig.ASSEMBLY_VIEW_CONFIGS_SPARATE_FOR_METRIC_IMPERIAL)
                 folder = Path.Combine(folder, GLOBAL_PARAMETERS.CONF_PREFIX);
-            var path = Path.Combine(folder, fileName);
+            return Path.Combine(folder, fileName);
+        }
+
+        public static T Read<T>(string fileName) where T : class, new()
+        {
+            var path = GetPath(fileName);
             T config = null;
             try
             {
