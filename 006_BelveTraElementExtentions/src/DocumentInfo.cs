@@ -17,7 +17,7 @@ namespace BelveTra.ElementExtentions
         public Document Doc { get; set; }
         public Instance LinkDocInst { get; set; }
 
-        public DocumentInfo(Document document, Instance instance)
+        public DocumentInfo(Document document, Instance instance = null)
         {
             Doc = document;
             LinkDocInst = instance;

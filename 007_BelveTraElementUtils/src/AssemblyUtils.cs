@@ -783,7 +783,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="assemblyInstance"></param>
         /// <returns></returns>
-        public static List<Element> GetMainElementsOfAssembly(AssemblyInstance assemblyInstance, out List<Element> members)
+        public static List<Element> GetMainElementsOfAssembly(this AssemblyInstance assemblyInstance, out List<Element> members)
         {
             members = new List<Element>();
             List<Element> mainElements = new List<Element>();
@@ -801,7 +801,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="assembly"></param>
         /// <param name="memberToAdd"></param>
-        public static void AddValidMembers(AssemblyInstance assembly, List<ElementId> memberToAdd)
+        public static void AddValidMembers(this AssemblyInstance assembly, List<ElementId> memberToAdd)
         {
             try
             {

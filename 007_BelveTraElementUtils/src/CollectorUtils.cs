@@ -36,6 +36,10 @@ namespace BelveTra.ElementUtils
 
         public static Element GetElement(UIDocument uiDoc, ElementId id) => GetElement(uiDoc?.Document, id);
 
+        /// <summary>The element a reference points at, or null.</summary>
+        public static Element GetElement(Document doc, Reference reference) =>
+            doc == null || reference == null ? null : doc.GetElement(reference);
+
         /// <summary>The element with this integer id in the active document, or null.</summary>
         public static Element GetElement(UIApplication uiApp, int id) => GetElement(uiApp?.ActiveUIDocument?.Document, new ElementId(id));
 
@@ -198,6 +202,14 @@ namespace BelveTra.ElementUtils
         public static List<View> GetAllAssemblyViews(this AssemblyInstance assembly) =>
             new FilteredElementCollector(assembly.Document).OfClass(typeof(View)).Cast<View>()
                 .Where(v => v.AssociatedAssemblyInstanceId == assembly.Id).ToList();
+
+        /// <summary>The elements of the class that carry data of the extensible storage schema.</summary>
+        public static List<T> GetElementsWithSchema<T>(Document doc, Guid schemaGuid) where T : Element
+        {
+            var schema = Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup(schemaGuid);
+            if (schema == null) return new List<T>();
+            return new FilteredElementCollector(doc).OfClass(typeof(T)).OfType<T>().Where(e => e.GetEntity(schema).IsValid()).ToList();
+        }
 
         #endregion
     }

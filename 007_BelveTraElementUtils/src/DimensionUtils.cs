@@ -165,7 +165,7 @@ namespace BelveTra.ElementUtils
             }
         }
 
-        public static List<DimensionType> GetLinearDimensionTypesInProject(Document doc)
+        public static List<DimensionType> GetLinearDimensionTypesInProject(this Document doc)
         {
             List<Element> e = CollectorUtils.GetElementTypesOfClass(doc, typeof(DimensionType));
             List<DimensionType> dts = new List<DimensionType>();
@@ -530,7 +530,7 @@ namespace BelveTra.ElementUtils
             return elements;
         }
 
-        public static bool IsDimensionOrdinate(Dimension dim)
+        public static bool IsDimensionOrdinate(this Dimension dim)
         {
             bool ret = false;
 

@@ -344,7 +344,7 @@ namespace BelveTra.ElementUtils
 		/// Takes every category in the document settings whose type is Model. Each id is cast
 		/// straight to BuiltInCategory.
 		/// </summary>
-		public static ElementMulticategoryFilter ModelCategoriesMultiFilter(Document doc)
+		public static ElementMulticategoryFilter ModelCategoriesMultiFilter(this Document doc)
 		{
 			// Collect model categories.
 

@@ -4,9 +4,9 @@ using Autodesk.Revit.DB;
 
 namespace BelveTra.ElementUtils;
 
-public class IndependentTagUtils
+public static class IndependentTagUtils
 {
-    public static IndependentTag CreateTag(Document doc, View currentView, Element element,
+    public static IndependentTag CreateTag(this Document doc, View currentView, Element element,
         bool useLeader, TagMode tagMode, TagOrientation tagOrientation, XYZ point)
     {
         Reference reference;

@@ -18,6 +18,8 @@ namespace BelveTra.ElementUtils
         ValleySlope,
         WallCoreCenterline,
         Simple,
+        /// <summary>A roof panel's face (sleepers are laid on it).</summary>
+        Panel,
         /// <summary>
         /// Other name of Undifiend.
         /// </summary>

@@ -604,7 +604,7 @@ namespace BelveTra.ElementUtils
             return ElementId.InvalidElementId;
         }
 
-        public static ElementId GetTypeParameterValueAsElementId(Element element, string parameterName)
+        public static ElementId GetTypeParameterValueAsElementId(this Element element, string parameterName)
         {
             try
             {
@@ -853,7 +853,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static bool? GetParameterValueAsBooleanNullable(Element oElement, string name)
+        public static bool? GetParameterValueAsBooleanNullable(this Element oElement, string name)
         {
             try
             {
@@ -1871,7 +1871,7 @@ namespace BelveTra.ElementUtils
         /// <param name="_element"></param>
         /// <param name="ParameterName"></param>
         /// <returns></returns>
-        public static int GetParameterValueInstaceOrTypeIntegerNotNulable(Element _element, string ParameterName)
+        public static int GetParameterValueInstaceOrTypeIntegerNotNulable(this Element _element, string ParameterName)
         {
             int output = 0;
             try

@@ -35,6 +35,9 @@ namespace BelveTra.ElementUtils
         TrimmerRafter = Trimer,
         Trimmer = Trimer,
         RoofBeam = Rafter,
+        /// <summary>Other names of Hip and Valley, the two beams the hip/valley commands place.</summary>
+        HipValleyRafter = Hip,
+        ValleyBeamOnMultilayerRoof = Valley,
     }
 
 }

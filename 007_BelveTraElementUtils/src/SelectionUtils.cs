@@ -536,7 +536,7 @@ el.Category.Id != ElementId.InvalidElementId
             }
         }
 
-        public static void SelectElements(UIDocument doc, List<Element> elements, bool clearSelection = true)
+        public static void SelectElements(this UIDocument doc, List<Element> elements, bool clearSelection = true)
         {
             try
             {
@@ -1225,7 +1225,7 @@ el.Category.Id != ElementId.InvalidElementId
             return null;
         }
 
-        public static Element PromptUserToSelectInModel(UIApplication uiApp, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool clearBeforeSelection = true)
+        public static Element PromptUserToSelectInModel(this UIApplication uiApp, ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt, bool clearBeforeSelection = true)
         {
             try
             {

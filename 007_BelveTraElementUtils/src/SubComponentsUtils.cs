@@ -526,7 +526,7 @@ namespace BelveTra.ElementUtils
         {
             List<Element> foundElements = GetSubComponents(fi);
 
-            return GeneralUtils.ConvertToElementSet(foundElements);
+            return GeneralUtils.ConvertToElementSet(foundElements ?? new List<Element>());
         }
 
         /// <summary>

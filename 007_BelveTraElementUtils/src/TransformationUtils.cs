@@ -95,7 +95,7 @@ namespace BelveTra.ElementUtils
         /// A zero-length move changes nothing geometrically but still marks the element as
         /// modified, which makes the model refresh it.
         /// </summary>
-        public static void MoveElementToRefresh(Element element)
+        public static void MoveElementToRefresh(this Element element)
         {
             try
             {

@@ -20,6 +20,8 @@ namespace BelveTra.SplitExtentions
         public double MinWallLength { get; set; }
         public double PanelOrSheatLength { get; set; }
         public bool FitOpeningInCompleteSplitSegment { get; set; }
+        /// <summary>Whether the split by these settings runs as a round of its own after the frame's splits.</summary>
+        public bool SplitBySmartWallsLogicAfterFrameFinishedSplitting { get; set; }
 
         public SplitByElementsSettings SplitByElementsConfig { get; set; } = new SplitByElementsSettings();
 

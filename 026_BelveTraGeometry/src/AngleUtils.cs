@@ -328,7 +328,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static double GetAngle(XYZ vector1, XYZ vector2, double defaultValue)
+        public static double GetAngle(XYZ vector1, XYZ vector2, double defaultValue = 0)
         {
             try
             {

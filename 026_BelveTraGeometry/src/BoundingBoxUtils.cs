@@ -96,7 +96,7 @@ namespace BelveTra.Geometry {
         /// Return Revit outline from given <paramref name="element"/>.
         /// <para>Based on <see cref="Element.get_BoundingBox(View)"/>. Used if bbox need to get from some specific view.</para>
         /// </summary>
-        public static Outline GetOutline( Element element, View view ) {
+        public static Outline GetOutline( this Element element, View view ) {
             return GetOutline( GetBoundingBox( element, view ) );
         }
 

@@ -952,7 +952,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsPointOnAnyOfCurves(List<Curve> curves, XYZ point, double distanceToPoint)
+        public static bool IsPointOnAnyOfCurves(this List<Curve> curves, XYZ point, double distanceToPoint)
         {
             return curves.Any(curve => IsPointOnCurve(curve, point, distanceToPoint));
         }
@@ -2174,7 +2174,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsPointEqualToAnyOfCurveEndPoints(Curve curve, XYZ point)
+        public static bool IsPointEqualToAnyOfCurveEndPoints(this Curve curve, XYZ point)
         {
             try
             {

@@ -19,14 +19,15 @@ namespace BelveTra.Geometry
         #region collecting
 
         /// <summary>All faces of the element in model coordinates (instance geometry transformed).</summary>
-        public static List<Face> GetFacesAll(this Element element) => GetFacesAll(element, (View)null);
+        public static List<Face> GetFacesAll(this Element element) => GetFacesAll(element, (View)null).Select(f => f.Face).ToList();
 
-        public static List<Face> GetFacesAll(this Element element, View view)
+        /// <summary>The element's faces as seen in the view, in model coordinates (no transform).</summary>
+        public static List<FaceAndTransfom> GetFacesAll(this Element element, View view)
         {
             var geometry = GeometryObjectUtils.GetGeometryElement(element, null, true, false, ViewDetailLevel.Fine, view);
-            if (geometry == null) return new List<Face>();
+            if (geometry == null) return new List<FaceAndTransfom>();
             return geometry.SelectMany(g => g is GeometryInstance gi ? gi.GetInstanceGeometry().AsEnumerable() : new[] { g })
-                .OfType<Solid>().SelectMany(GetFacesAll).ToList();
+                .OfType<Solid>().SelectMany(GetFacesAll).Select(f => new FaceAndTransfom(f, null)).ToList();
         }
 
         /// <summary>
@@ -110,6 +111,10 @@ namespace BelveTra.Geometry
 
         public static List<PlanarFace> FindPlannarFacesByDirection(XYZ direction, List<Face> faces) =>
             FindPlannarFacesByDirection(direction, null, faces);
+
+        /// <summary>Planar faces whose normal points along the direction, then those pointing against it.</summary>
+        public static List<PlanarFace> FindFacesByDirectionAndNegate(XYZ direction, Transform transform, List<Face> faces) =>
+            FindPlannarFacesByDirection(direction, transform, faces).Concat(FindPlannarFacesByDirection(direction.Negate(), transform, faces)).ToList();
 
         /// <summary>The planar faces whose normal, in model coordinates (taken by each face's transform), points along the direction.</summary>
         public static List<FaceAndTransfom> FindPlannarFacesByDirection(XYZ direction, List<FaceAndTransfom> faces) =>

@@ -265,7 +265,7 @@ namespace BelveTra.Geometry
             return GetIntersections(curve, element, ref faces);
         }
 
-        public static List<XYZ> FindIntersectionsMethod(Curve curve, Element element, ref List<Face> faces) =>
+        public static List<XYZ> FindIntersectionsMethod(this Curve curve, Element element, ref List<Face> faces) =>
             GetIntersections(curve, element, ref faces);
 
         public static List<XYZ> FindIntersectionsMethod(Curve curve, Element element, ref List<Face> faces, Application app) =>

@@ -571,7 +571,7 @@ namespace BelveTra.Geometry
             return false;
         }
 
-        public static bool IsPointOnPlane(DB.XYZ point, DB.Plane p, double treshold)
+        public static bool IsPointOnPlane(this DB.XYZ point, DB.Plane p, double treshold)
         {
             try
             {

@@ -600,7 +600,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static XYZ Get2DVector(Curve curve)
+        public static XYZ Get2DVector(this Curve curve)
         {
             try
             {

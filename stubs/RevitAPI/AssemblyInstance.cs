@@ -28,10 +28,21 @@ namespace Autodesk.Revit.DB
             set { if (Document.GetElement(GetTypeId()) is Element type) type.Name = value; }
         }
         public ICollection<ElementId> GetMemberIds() => _members.ToList();
-        public void AddMemberIds(ICollection<ElementId> memberIds) => _members.AddRange(memberIds.Where(id => !_members.Contains(id)));
+        public void AddMemberIds(ICollection<ElementId> memberIds)
+        {
+            foreach (ElementId id in memberIds.Where(id => !_members.Contains(id)).ToList())
+            {
+                _members.Add(id);
+                if (Document.GetElement(id) is Element member) member.AssemblyInstanceId = Id;
+            }
+        }
         public Transform GetTransform() => new Transform(Transform);
         public void SetTransform(Transform transform) => Transform = new Transform(transform);
-        public void RemoveMemberIds(ICollection<ElementId> memberIds) => _members.RemoveAll(memberIds.Contains);
+        public void RemoveMemberIds(ICollection<ElementId> memberIds)
+        {
+            foreach (ElementId id in memberIds)
+                if (_members.Remove(id) && Document.GetElement(id) is Element member) member.AssemblyInstanceId = ElementId.InvalidElementId;
+        }
         /// <summary>Releases the members from the assembly and deletes it; the members' ids are returned.</summary>
         public ICollection<ElementId> Disassemble()
         {

@@ -15,8 +15,23 @@ namespace Autodesk.Revit.DB
 
         public static View3D Create3DOrthographic(Document document, ElementId assemblyInstanceId) =>
             For(View3D.CreateIsometric(document, ElementId.InvalidElementId), assemblyInstanceId);
-        public static ViewSection CreateDetailSection(Document document, ElementId assemblyInstanceId, AssemblyDetailViewOrientation direction) =>
-            For(new ViewSection(document, direction), assemblyInstanceId);
+        /// <summary>A detail view looking at the assembly from the given side: its right, up and view directions in the assembly's axes.</summary>
+        public static ViewSection CreateDetailSection(Document document, ElementId assemblyInstanceId, AssemblyDetailViewOrientation direction)
+        {
+            var t = (document.GetElement(assemblyInstanceId) as AssemblyInstance)?.GetTransform() ?? Transform.Identity;
+            XYZ x = t.BasisX, y = t.BasisY, z = t.BasisZ, right, up;
+            switch (direction)
+            {
+                case AssemblyDetailViewOrientation.ElevationTop: case AssemblyDetailViewOrientation.HorizontalDetail: right = x; up = y; break;
+                case AssemblyDetailViewOrientation.ElevationBottom: right = x; up = y.Negate(); break;
+                case AssemblyDetailViewOrientation.ElevationLeft: case AssemblyDetailViewOrientation.DetailSectionA: right = y.Negate(); up = z; break;
+                case AssemblyDetailViewOrientation.ElevationRight: case AssemblyDetailViewOrientation.DetailSectionB: right = y; up = z; break;
+                case AssemblyDetailViewOrientation.ElevationBack: right = x.Negate(); up = z; break;
+                default: right = x; up = z; break;
+            }
+            var view = new ViewSection(document, direction) { RightDirection = right, UpDirection = up, ViewDirection = right.CrossProduct(up), Origin = t.Origin };
+            return For(view, assemblyInstanceId);
+        }
         public static ViewSchedule CreatePartList(Document document, ElementId assemblyInstanceId) =>
             For(ViewSchedule.CreateSchedule(document, ElementId.InvalidElementId), assemblyInstanceId);
         public static ViewSchedule CreateMaterialTakeoff(Document document, ElementId assemblyInstanceId) =>

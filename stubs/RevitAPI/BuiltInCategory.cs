@@ -156,6 +156,8 @@ namespace Autodesk.Revit.DB
         OST_MultiCategoryTags = -2990039,
         OST_StructuralConnectionHandlerTags = -2990040,
         OST_DivisionProfiles = -2000462,
+        /// <summary>The division profile types as the part divisions name them.</summary>
+        OST_Divisions = OST_DivisionProfiles,
         OST_FabricReinforcement = -2009016,
         OST_FabricReinforcementTags = -2009017,
         OST_DuctTags = -2991001,

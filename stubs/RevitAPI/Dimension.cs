@@ -33,6 +33,10 @@ namespace Autodesk.Revit.DB
         public XYZ Origin { get; }
         /// <summary>Where the value's text stands; at the segment's middle until moved.</summary>
         public XYZ TextPosition { get => _owner.GetTextPosition(_index) ?? Origin; set => _owner.SetTextPosition(_index, value); }
+        /// <summary>The value as the dimension shows it, in the document's length units.</summary>
+        public string ValueString => Value.HasValue ? UnitFormatUtils.Format(_owner.Document.GetUnits(), SpecTypeId.Length, Value.Value, false, null) : null;
+        /// <summary>Text shown in place of the value.</summary>
+        public string ValueOverride { get; set; }
     }
 
     public class DimensionSegmentArray : IEnumerable

@@ -48,6 +48,12 @@ namespace Autodesk.Revit.DB
             _elements[element.Id] = element;
         }
 
+        internal void RestoreElements(IEnumerable<Element> elements)
+        {
+            _elements.Clear();
+            foreach (var element in elements) _elements[element.Id] = element;
+        }
+
         public Element GetElement(ElementId id) =>
             id != null && _elements.TryGetValue(id, out var e) ? e : null;
 
@@ -59,8 +65,13 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> Delete(ElementId id)
         {
             var removed = new List<ElementId>();
+            var maker = id == null ? null : GetElement(id) as PartMaker;
             if (id != null && _elements.Remove(id))
                 removed.Add(id);
+            // A part maker takes the parts it made with it.
+            if (maker != null)
+                foreach (var part in Elements.OfType<Part>().Where(p => p.GetSourceElementIds().All(s => maker.Sources.Contains(s.HostElementId))).ToList())
+                    removed.AddRange(Delete(part.Id));
             return removed;
         }
 

@@ -19,3 +19,16 @@ namespace Autodesk.Revit.DB
         }
     }
 }
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A type of a family nested in a family document, by its family and type name.</summary>
+    public class NestedFamilyTypeReference : ElementType
+    {
+        public NestedFamilyTypeReference(Document document, string familyName, string typeName) : base(document)
+        {
+            FamilyName = familyName;
+            Name = typeName;
+        }
+        public string TypeName => Name;
+    }
+}

@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB
             return new List<ElementId> { copy.Id };
         }
 
-        /// <summary>Copies the elements into the destination document, moved by the transform's translation.</summary>
+        /// <summary>Copies the elements into the destination document, moved by the transform's translation (a group with copies of its members).</summary>
         public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument,
             Transform transform, CopyPasteOptions options)
         {
@@ -37,6 +37,10 @@ namespace Autodesk.Revit.DB
                 var copy = sourceDocument.GetElement(id).CopyInDocument(destinationDocument);
                 if (transform != null) MoveElement(destinationDocument, copy.Id, transform.Origin);
                 result.Add(copy.Id);
+                // A group is copied with copies of its members.
+                if (copy is Group group)
+                    foreach (var member in CopyElements(sourceDocument, ((Group)sourceDocument.GetElement(id)).GetMemberIds(), destinationDocument, transform, options))
+                        destinationDocument.GetElement(member).GroupId = group.Id;
             }
             return result;
         }

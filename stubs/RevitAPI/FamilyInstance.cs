@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB
     {
         internal FamilyInstance(Document document, FamilySymbol symbol, Location location, Level level, Element host, StructuralType structuralType) : base(document)
         {
+            // A beam placed at a point gets a location line from there along X, as the host gives it one.
+            if (structuralType == StructuralType.Beam && location is LocationPoint at)
+                location = new LocationCurve(Line.CreateBound(at.Point, at.Point + XYZ.BasisX));
             Symbol = symbol;
             TypeId = symbol.Id;
             Name = symbol.Name;
@@ -21,6 +24,15 @@ namespace Autodesk.Revit.DB
             // A point-placed instance on a level carries its height above that level.
             if (location is LocationPoint point && level != null)
                 AddParameter(new Parameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM, "Elevation from Level", StorageType.Double, point.Point.Z - level.Elevation));
+            // A structural member on a level carries that level as its reference level.
+            if (structuralType != StructuralType.NonStructural && level != null)
+                AddParameter(new Parameter(BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM, "Reference Level", StorageType.ElementId, level.Id));
+            // A member along a curve on a level carries the heights of its ends above that level.
+            if (location is LocationCurve along && along.Curve.IsBound && level != null)
+            {
+                AddParameter(new Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION, "Start Level Offset", StorageType.Double, along.Curve.GetEndPoint(0).Z - level.Elevation));
+                AddParameter(new Parameter(BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION, "End Level Offset", StorageType.Double, along.Curve.GetEndPoint(1).Z - level.Elevation));
+            }
         }
 
         public FamilySymbol Symbol { get; }

@@ -13,7 +13,10 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector(Document document) { _items = document.Elements; }
         public FilteredElementCollector(Document document, ElementId viewId)
         {
-            _items = document.Elements.Where(e => e.OwnerViewId == viewId || e.OwnerViewId == ElementId.InvalidElementId);
+            // An assembly view shows the assembly's members (and what is drawn in it), other views every model element.
+            var members = (document.GetElement(viewId) as View)?.AssociatedAssemblyInstanceId is ElementId a && a != ElementId.InvalidElementId
+                ? (document.GetElement(a) as AssemblyInstance)?.GetMemberIds() ?? new List<ElementId>() : null;
+            _items = document.Elements.Where(e => e.OwnerViewId == viewId || e.OwnerViewId == ElementId.InvalidElementId && (members == null || members.Contains(e.Id)));
         }
         public FilteredElementCollector(Document document, ICollection<ElementId> ids)
         {

@@ -135,6 +135,28 @@ namespace Autodesk.Revit.DB
         }
     }
 
+    public abstract class FilterNumericRuleEvaluator
+    {
+        internal abstract bool Evaluate(int value, int ruleValue);
+    }
+
+    public class FilterNumericEquals : FilterNumericRuleEvaluator
+    {
+        internal override bool Evaluate(int value, int ruleValue) => value == ruleValue;
+    }
+
+    public class FilterElementIdRule : FilterRule
+    {
+        private readonly ParameterValueProvider _provider; private readonly FilterNumericRuleEvaluator _evaluator; private readonly ElementId _value;
+        public FilterElementIdRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, ElementId ruleValue)
+        { _provider = valueProvider; _evaluator = evaluator; _value = ruleValue; }
+        internal override bool Passes(Element element)
+        {
+            var p = _provider.Find(element);
+            return p?.AsElementId() != null && _evaluator.Evaluate(p.AsElementId().IntegerValue, _value.IntegerValue);
+        }
+    }
+
     public class ElementMulticlassFilter : ElementFilter
     {
         private readonly IList<Type> _types; private readonly bool _inverted;

@@ -1,5 +1,7 @@
 // Stand-in for the Revit host (RevitAPI): floors, roofs and parts. A floor finds its top or bottom face among the
-// planar faces of its geometry; a part knows the elements it was made from.
+// planar faces of its geometry; a part knows the elements it was made from (a wall of several layers gives one part
+// per layer), and its planar faces can be offset.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -160,6 +162,8 @@ namespace Autodesk.Revit.DB
         internal List<Curve> SketchCurves { get; } = new List<Curve>();
         public ElementId ProfileType { get; set; } = ElementId.InvalidElementId;
         public double DivisionGap { get; set; }
+        public bool ProfileFlipAcross { get; set; }
+        public bool ProfileFlipAlong { get; set; }
         public void GetSketchCurves(out IList<Curve> curves) { curves = SketchCurves.ToList(); }
     }
 
@@ -175,8 +179,24 @@ namespace Autodesk.Revit.DB
             foreach (var id in elementIds)
             {
                 var source = document.GetElement(id);
-                var part = new Part(document, new[] { id });
-                part.GeometryObjects.AddRange((IEnumerable<GeometryObject>)source.get_Geometry(new Options()) ?? source.GeometryObjects);
+                var layers = (source as Wall)?.WallType?.GetCompoundStructure()?.GetLayers();
+                if (layers != null && layers.Count > 1 && source.GeometryObjects.Count == 0 && ((LocationCurve)source.Location).Curve is Line line)
+                {
+                    // A wall of several layers gives one part per layer: its slab of the wall box,
+                    // the first layer on the exterior side.
+                    var wall = (Wall)source;
+                    var solid = wall.get_Geometry(new Options()).OfType<Solid>().First();
+                    double outer = wall.Width / 2;
+                    foreach (var layer in layers)
+                    {
+                        var part = new Part(document, new[] { id });
+                        part.GeometryObjects.Add(Part.Slab(solid, wall.Orientation, outer - layer.Width, outer));
+                        outer -= layer.Width;
+                    }
+                    continue;
+                }
+                var whole = new Part(document, new[] { id });
+                whole.GeometryObjects.AddRange((IEnumerable<GeometryObject>)source.get_Geometry(new Options()) ?? source.GeometryObjects);
             }
         }
 
@@ -190,6 +210,53 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The divide method of the part maker, or null when it does not divide volumes.</summary>
         public static PartMakerMethodToDivideVolumes GetPartMakerMethodToDivideVolumeFW(PartMaker partMaker) => partMaker?.DivideMethod;
+
+        /// <summary>Parts can be divided or merged while they are parts that are not yet divided or merged further.</summary>
+        public static bool ArePartsValidForDivide(Document document, ICollection<ElementId> elementIdsToDivide) =>
+            elementIdsToDivide.Count > 0 && elementIdsToDivide.All(id => document.GetElement(id) is Part && !HasAssociatedParts(document, id));
+
+        public static bool ArePartsValidForMerge(Document document, ICollection<ElementId> partIds) =>
+            partIds.Count > 1 && ArePartsValidForDivide(document, partIds);
+
+        /// <summary>
+        /// Divides each part by the lines on the sketch plane: a line cuts a piece along the plane through it and the
+        /// sketch plane's normal where it runs across the whole piece; one new part a piece, made from the divided part.
+        /// </summary>
+        public static PartMaker DivideParts(Document document, ICollection<ElementId> elementIdsToDivide, ICollection<ElementId> intersectingReferenceIds, IList<Curve> curveArray, ElementId sketchPlaneId)
+        {
+            var normal = ((SketchPlane)document.GetElement(sketchPlaneId)).GetPlane().Normal;
+            var maker = new PartMaker(document, elementIdsToDivide) { DivideMethod = new PartMakerMethodToDivideVolumes() };
+            maker.DivideMethod.SketchCurves.AddRange(curveArray);
+            foreach (var id in elementIdsToDivide)
+            {
+                var pieces = document.GetElement(id).GeometryObjects.OfType<Solid>().ToList();
+                foreach (var line in curveArray.OfType<Line>())
+                {
+                    XYZ dir = line.Direction, side = dir.CrossProduct(normal).Normalize(), p0 = line.GetEndPoint(0);
+                    if (side.IsZeroLength()) continue;
+                    pieces = pieces.SelectMany(s =>
+                    {
+                        var pts = s.Edges.Cast<Edge>().SelectMany(e => e.Tessellate()).ToList();
+                        var along = pts.Select(p => (p - p0).DotProduct(dir)).ToList();
+                        var across = pts.Select(p => (p - p0).DotProduct(side)).ToList();
+                        bool spans = along.Min() >= -1e-6 && along.Max() <= line.Length + 1e-6;
+                        if (!spans || across.Max() <= 1e-6 || across.Min() >= -1e-6) return new[] { s };
+                        return new[] { BooleanOperationsUtils.CutWithHalfSpace(s, Plane.CreateByNormalAndOrigin(side, p0)),
+                            BooleanOperationsUtils.CutWithHalfSpace(s, Plane.CreateByNormalAndOrigin(side.Negate(), p0)) }.Where(x => x != null);
+                    }).ToList();
+                }
+                foreach (var piece in pieces) new Part(document, new[] { id }).GeometryObjects.Add(piece);
+            }
+            return maker;
+        }
+
+        /// <summary>One part made from the given parts, of their geometry together.</summary>
+        public static PartMaker CreateMergedPart(Document document, ICollection<ElementId> partIds)
+        {
+            var maker = new PartMaker(document, partIds);
+            new Part(document, partIds).GeometryObjects.AddRange(partIds.SelectMany(id => document.GetElement(id).GeometryObjects));
+            return maker;
+        }
 
         public static PartMaker GetAssociatedPartMaker(Document document, ElementId elementId) =>
             document.Elements.OfType<PartMaker>().FirstOrDefault(m => m.Sources.Contains(elementId));
@@ -215,6 +282,7 @@ namespace Autodesk.Revit.DB
         {
             _sources = sourceElementIds.Select(id => new LinkElementId(id)).ToList();
             Category = Category.GetCategory(document, BuiltInCategory.OST_Parts);
+            AddParameter(new Parameter(BuiltInParameter.DPART_EXCLUDED, "Exclude", StorageType.Integer, 0));
         }
 
         public ICollection<LinkElementId> GetSourceElementIds() => _sources.ToList();
@@ -222,7 +290,60 @@ namespace Autodesk.Revit.DB
         public ElementId OriginalCategoryId => _sources.Select(s => Document.GetElement(s.HostElementId)?.Category?.Id).FirstOrDefault(id => id != null) ?? ElementId.InvalidElementId;
         /// <summary>The part maker that made this part from its sources.</summary>
         public PartMaker PartMaker => Document.Elements.OfType<PartMaker>().FirstOrDefault(m => _sources.Any(s => m.Sources.Contains(s.HostElementId)));
-        /// <summary>Gives the part back the shape of its source (drops its own shape edits).</summary>
-        public void ResetPartShape() { }
+        private List<GeometryObject> _original;
+        private readonly Dictionary<int, double> _faceOffsets = new Dictionary<int, double>();
+
+        /// <summary>Gives the part back the shape of its source (drops its face offsets).</summary>
+        public void ResetPartShape()
+        {
+            if (_original != null) { GeometryObjects.Clear(); GeometryObjects.AddRange(_original); }
+            _faceOffsets.Clear();
+        }
+
+        /// <summary>A planar face of the part's solid can be offset.</summary>
+        public bool CanOffsetFace(Face face) => FaceIndex(face) >= 0;
+
+        public double GetFaceOffset(Face face) => _faceOffsets.TryGetValue(FaceIndex(face), out var offset) ? offset : 0;
+
+        /// <summary>
+        /// Moves the face along its normal to the given distance from its original place: the
+        /// corners on its plane move, so the faces beside it stretch with it.
+        /// </summary>
+        public void SetFaceOffset(Face face, double offset)
+        {
+            int index = FaceIndex(face);
+            if (index < 0) throw new Exceptions.ArgumentException("The face cannot be offset.");
+            var solid = GeometryObjects.OfType<Solid>().First();
+            var moved = solid.Faces.Cast<PlanarFace>().ElementAt(index);
+            var shift = moved.FaceNormal * (offset - GetFaceOffset(face));
+            Func<XYZ, XYZ> move = p => Math.Abs((p - moved.Origin).DotProduct(moved.FaceNormal)) < 1e-9 ? p + shift : p;
+            var faces = solid.Faces.Cast<PlanarFace>().Select(f => new PlanarFace(f.EdgeLoops.Cast<EdgeArray>()
+                .Select(l => CurveLoop.Create(l.Cast<Edge>().Select(e => (Curve)Line.CreateBound(move(e.AsCurve().GetEndPoint(0)), move(e.AsCurve().GetEndPoint(1)))).ToList())).ToList())).ToList();
+            if (_original == null) _original = GeometryObjects.ToList();
+            GeometryObjects[GeometryObjects.IndexOf(solid)] = new Solid(faces);
+            _faceOffsets[index] = offset;
+        }
+
+        private int FaceIndex(Face face)
+        {
+            var solid = GeometryObjects.OfType<Solid>().FirstOrDefault();
+            if (!(face is PlanarFace pf) || solid == null) return -1;
+            var faces = solid.Faces.Cast<Face>().ToList();
+            return faces.FindIndex(f => f is PlanarFace q && q.FaceNormal.IsAlmostEqualTo(pf.FaceNormal) && Math.Abs((pf.Origin - q.Origin).DotProduct(q.FaceNormal)) < 1e-9);
+        }
+
+        /// <summary>The part of the solid between two planes parallel to the side direction, at the given distances from its middle.</summary>
+        internal static Solid Slab(Solid solid, XYZ side, double from, double to)
+        {
+            var faces = solid.Faces.Cast<PlanarFace>().ToList();
+            double middle = faces.Select(f => f.Origin.DotProduct(side)).Min() + (faces.Select(f => f.Origin.DotProduct(side)).Max() - faces.Select(f => f.Origin.DotProduct(side)).Min()) / 2;
+            Func<XYZ, XYZ> clamp = p =>
+            {
+                double d = p.DotProduct(side) - middle;
+                return d > to ? p - side * (d - to) : d < from ? p + side * (from - d) : p;
+            };
+            return new Solid(faces.Select(f => new PlanarFace(f.EdgeLoops.Cast<EdgeArray>()
+                .Select(l => CurveLoop.Create(l.Cast<Edge>().Select(e => (Curve)Line.CreateBound(clamp(e.AsCurve().GetEndPoint(0)), clamp(e.AsCurve().GetEndPoint(1)))).ToList())).ToList())).ToList());
+        }
     }
 }

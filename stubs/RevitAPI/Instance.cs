@@ -46,6 +46,8 @@ namespace Autodesk.Revit.DB
     }
 
     public enum FamilyInstanceReferenceType { CenterLeftRight = 0, CenterFrontBack = 1, CenterElevation = 2, Left = 3, Right = 4, Front = 5, Back = 6, Bottom = 7, Top = 8, StrongReference = 9, WeakReference = 10, NotAReference = 11 }
+    /// <summary>The older name of the family instance reference kinds (FamilyInstance.get_Reference).</summary>
+    public enum SpecialReferenceType { Left = 0, CenterLR = 1, Right = 2, Front = 3, CenterFB = 4, Back = 5, Bottom = 6, CenterElevation = 7, Top = 8 }
 }
 
 namespace Autodesk.Revit.DB.Analysis

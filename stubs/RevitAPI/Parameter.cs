@@ -1,4 +1,5 @@
-// Stand-in for the Revit host (RevitAPI): Parameter, Definition and ParameterSet; values are stored.
+// Stand-in for the Revit host (RevitAPI): Parameter, Definition and ParameterSet; values are stored (a framing
+// member's end heights are those of its location line).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -72,7 +73,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The document's display unit for the parameter's spec.</summary>
         public ForgeTypeId GetUnitTypeId() => Element.Document.GetUnits().GetFormatOptions(Definition.GetDataType()).GetUnitTypeId();
 
-        public double AsDouble() => _value is double d ? d : 0.0;
+        public double AsDouble() => EndElevation(out int end, out LocationCurve along, out Level level) ? along.Curve.GetEndPoint(end).Z - level.Elevation : _value is double d ? d : 0.0;
         public int AsInteger() => _value is int i ? i : 0;
         public string AsString() => _value as string;
         public ElementId AsElementId() => _value as ElementId ?? ElementId.InvalidElementId;
@@ -100,7 +101,26 @@ namespace Autodesk.Revit.DB
             if (IsReadOnly || type != StorageType)
                 return false;
             _value = value;
+            // Setting a member's end height moves that end of its location line.
+            if (EndElevation(out int end, out LocationCurve along, out Level level))
+            {
+                XYZ moved = along.Curve.GetEndPoint(end), other = along.Curve.GetEndPoint(1 - end);
+                moved = new XYZ(moved.X, moved.Y, level.Elevation + (double)value);
+                if (!moved.IsAlmostEqualTo(along.Curve.GetEndPoint(end)) && !moved.IsAlmostEqualTo(other))
+                    along.Curve = end == 0 ? Line.CreateBound(moved, other) : Line.CreateBound(other, moved);
+            }
             return true;
+        }
+
+        /// <summary>The end heights of a framing member above its level are those of the ends of its location line.</summary>
+        private bool EndElevation(out int end, out LocationCurve along, out Level level)
+        {
+            var builtIn = (Definition as InternalDefinition)?.BuiltInParameter;
+            end = builtIn == BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION ? 1 : 0;
+            along = Element?.Location as LocationCurve;
+            level = Element?.Document?.GetElement(Element.LevelId) as Level;
+            return (builtIn == BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION || builtIn == BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION)
+                && along?.Curve is Line && level != null;
         }
     }
 

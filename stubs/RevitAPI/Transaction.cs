@@ -45,20 +45,23 @@ namespace Autodesk.Revit.DB
         public void Dispose() { if (Status == TransactionStatus.Started) RollBack(); }
     }
 
-    /// <summary>Groups transactions; like Transaction here it tracks its status only.</summary>
+    /// <summary>Groups transactions; a roll back restores the elements the document held at its start.</summary>
     public class TransactionGroup : IDisposable
     {
+        private readonly Document _document;
+        private List<Element> _elementsAtStart;
+
         public TransactionGroup(Document document) : this(document, string.Empty) { }
-        public TransactionGroup(Document document, string name) { Name = name; }
+        public TransactionGroup(Document document, string name) { _document = document; Name = name; }
 
         public string Name { get; set; }
         public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
 
         public TransactionStatus Start() => Start(Name);
-        public TransactionStatus Start(string name) { Name = name; return Status = TransactionStatus.Started; }
+        public TransactionStatus Start(string name) { Name = name; _elementsAtStart = new List<Element>(_document.Elements); return Status = TransactionStatus.Started; }
         public TransactionStatus Commit() => Status = TransactionStatus.Committed;
         public TransactionStatus Assimilate() => Status = TransactionStatus.Committed;
-        public TransactionStatus RollBack() => Status = TransactionStatus.RolledBack;
+        public TransactionStatus RollBack() { if (_elementsAtStart != null) _document.RestoreElements(_elementsAtStart); return Status = TransactionStatus.RolledBack; }
         public bool HasStarted() => Status == TransactionStatus.Started;
         public bool HasEnded() => Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack;
 

@@ -2,7 +2,9 @@
 // View3D.CreateIsometric add a view of the given ViewFamilyType to the document.
 namespace Autodesk.Revit.DB
 {
-    public enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, DraftingView = 10, Legend = 11, AreaPlan = 116, EngineeringPlan = 115, Section = 117, Detail = 118 }
+    public enum ViewType { Undefined = 0, FloorPlan = 1, CeilingPlan = 2, Elevation = 3, ThreeD = 4, Schedule = 5, DrawingSheet = 6, DraftingView = 10, Legend = 11, AreaPlan = 116, EngineeringPlan = 115, Section = 117, Detail = 118, ColumnSchedule = 122 }
+
+    public enum DisplayStyle { Undefined = 0, Wireframe = 1, HLR = 2, Shading = 3, ShadingWithEdges = 4, Rendering = 5, Realistic = 6, FlatColors = 7, RealisticWithEdges = 8 }
 
     public enum ViewFamily { Invalid = 0, ThreeDimensional = 102, Schedule = 105, Legend = 109, StructuralPlan = 112, Elevation = 113, Section = 114, Detail = 115, FloorPlan = 116, CeilingPlan = 117, Drafting = 119, Sheet = 120 }
 
@@ -34,6 +36,11 @@ namespace Autodesk.Revit.DB
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
         public XYZ RightDirection { get; set; } = XYZ.BasisX;
+        public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Coordination;
+        public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
+        /// <summary>Drawn views have a discipline and a display style; sheets and schedules have none.</summary>
+        public bool CanModifyViewDiscipline() => ViewType != ViewType.Schedule && ViewType != ViewType.DrawingSheet;
+        public bool CanModifyDisplayStyle() => CanModifyViewDiscipline();
         /// <summary>A template of the same kind of view (not a sheet or schedule) may be applied.</summary>
         public bool IsValidViewTemplate(ElementId templateId) =>
             Document.GetElement(templateId) is View t && t.IsTemplate && t.ViewType == ViewType;

@@ -1,5 +1,5 @@
-// Stand-in for the Revit host (RevitAPI): sheets. ViewSheet.Create adds a sheet with its title block
-// type; the views placed on it are those of the viewports on the sheet.
+// Stand-in for the Revit host (RevitAPI): sheets. ViewSheet.Create adds a sheet with an instance of its
+// title block type; the views placed on it are those of the viewports on the sheet.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,7 +9,14 @@ namespace Autodesk.Revit.DB
     {
         private ViewSheet(Document document) : base(document, ViewType.DrawingSheet, ElementId.InvalidElementId) { }
 
-        public static ViewSheet Create(Document document, ElementId titleBlockTypeId) => new ViewSheet(document) { TitleBlockTypeId = titleBlockTypeId };
+        /// <summary>The title block type, when one is given, is placed on the sheet at its origin.</summary>
+        public static ViewSheet Create(Document document, ElementId titleBlockTypeId)
+        {
+            var sheet = new ViewSheet(document) { TitleBlockTypeId = titleBlockTypeId };
+            if (titleBlockTypeId != null && document.GetElement(titleBlockTypeId) is FamilySymbol titleBlock)
+                new FamilyInstance(document, titleBlock, new LocationPoint(XYZ.Zero), null, null, Structure.StructuralType.NonStructural) { OwnerViewId = sheet.Id };
+            return sheet;
+        }
         internal ElementId TitleBlockTypeId { get; private set; }
         public string SheetNumber { get; set; } = "";
         public ISet<ElementId> GetAllPlacedViews() =>

@@ -11,7 +11,7 @@ namespace BelveTra.Common.UI
         public static double DefaultWindowDistanceFromLeft = 100;
         public static double DefaultWindowDistanceFromTop = 100;
 
-        public static void BindWindowSettingsToFile(Window window, string fileName)
+        public static void BindWindowSettingsToFile(this Window window, string fileName)
         {
             window.SourceInitialized += (sender, e) =>
             {

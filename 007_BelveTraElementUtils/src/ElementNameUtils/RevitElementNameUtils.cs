@@ -7,7 +7,7 @@ namespace BelveTra.ElementUtils.ElementNameUtils
         /// <summary>
         /// A null name gives false, because the lifted comparison with null is false.
         /// </summary>
-        public static bool IsContainingInvalidRevitNameCharacters(string name)
+        public static bool IsContainingInvalidRevitNameCharacters(this string name)
         {
             bool isIncluded = name?.IndexOfAny(InvalidRevitElementNameCharacters) >= 0;
             return isIncluded;

@@ -106,7 +106,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             lastPoint = points.LastOrDefault();
         }
 
-        public static void GetMostDistantPointsOfElement(Element element, XYZ mainVector, 
+        public static void GetMostDistantPointsOfElement(this Element element, XYZ mainVector, 
             XYZ secondaryVector, XYZ thirdVector, out XYZ firstPoint, out XYZ lastPoint)
         {
             firstPoint = null;
@@ -133,7 +133,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             catch { }
         }
 
-        public static void GetMostDistantPointsOfElement(Element element, XYZ leftVector, XYZ frontVector, XYZ topVector,
+        public static void GetMostDistantPointsOfElement(this Element element, XYZ leftVector, XYZ frontVector, XYZ topVector,
             out XYZ bottomLeft, out XYZ bottomRight, out XYZ topLeft, out XYZ topRight, bool stags = false, List<XYZ> myPoints = null,
             bool forceFindCurvesIfCantNoramlly = false)
         {
@@ -412,7 +412,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             return points;
         }
 
-        public static List<XYZ> GetAllPointsInGeometry(Element element)
+        public static List<XYZ> GetAllPointsInGeometry(this Element element)
         {
             var points = new List<XYZ>();
 

@@ -332,7 +332,7 @@ namespace BelveTra.ElementUtils.PartUtilities
             return false;
         }
 
-        public static double GetPartHeight(Part part)
+        public static double GetPartHeight(this Part part)
         {
             // This reads the value in Revit internal units, feet. The NotNullable getter is
             // assumed to give a default when the parameter is absent.
@@ -340,12 +340,12 @@ namespace BelveTra.ElementUtils.PartUtilities
                 ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(part, BuiltInParameter.DPART_HEIGHT_COMPUTED);
         }
 
-        public static double GetPartLength(Part part)
+        public static double GetPartLength(this Part part)
         {
             return ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(part, BuiltInParameter.DPART_LENGTH_COMPUTED);
         }
 
-        public static double GetPartThickness(Part part)
+        public static double GetPartThickness(this Part part)
         {
             return ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(part, BuiltInParameter.DPART_LAYER_WIDTH);
         }
@@ -427,7 +427,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         /// <param name="partFacesTransform"></param>
         /// <param name="frontVector"></param>
         /// <returns></returns>
-        public static PlanarFace GetPartFrontFace(List<Face> partFaces, Transform partFacesTransform, XYZ frontVector)
+        public static PlanarFace GetPartFrontFace(this List<Face> partFaces, Transform partFacesTransform, XYZ frontVector)
         {
             List<PlanarFace> planarSelectedFace = FaceUtils.FindPlannarFacesByDirection(frontVector, partFacesTransform, partFaces);
 
@@ -469,7 +469,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         /// </summary>
         /// <param name="part"></param>
         /// <returns></returns>
-        public static ElementId GetPartMaterialId(Part part)
+        public static ElementId GetPartMaterialId(this Part part)
         {
             return ParameterUtilsAc.GetParameterValueAsElementId(part, BuiltInParameter.DPART_MATERIAL_ID_PARAM);
         }

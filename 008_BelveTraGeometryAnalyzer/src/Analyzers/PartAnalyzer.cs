@@ -13,7 +13,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
     /// </summary>
     public static class PartAnalyzer
     {
-        public static ProfileCurveModel GetPartProfileCurveModel(Part part, FrameVectorBase fv)
+        public static ProfileCurveModel GetPartProfileCurveModel(this Part part, FrameVectorBase fv)
         {
             PlanarFace pf = PartUtilities.GetPartFrontFace(fv.Normal, part);
             ProfileCurveModel curveModel = ProfileCurveUtils.GetFaceProfileModel(pf, fv.LeftToRight, fv.BottomToTop, true);

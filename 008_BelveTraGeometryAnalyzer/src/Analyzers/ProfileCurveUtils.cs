@@ -21,7 +21,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
     public static class ProfileCurveUtils
     {
 
-        public static ProfileCurveModel GetFaceProfileModel(PlanarFace face, XYZ leftDir, XYZ topDir, bool inverseProfileCurves = true)
+        public static ProfileCurveModel GetFaceProfileModel(this PlanarFace face, XYZ leftDir, XYZ topDir, bool inverseProfileCurves = true)
         {
             return GetFaceProfileModel(face, leftDir, topDir, out _, inverseProfileCurves);
         }

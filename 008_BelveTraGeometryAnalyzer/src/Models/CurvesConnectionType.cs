@@ -10,6 +10,8 @@ namespace BelveTra.GeometryAnalyzer.Models
         AreEqual,
         Common,
         ByVariantPoints,
+        /// <summary>Curves joined end to end, the second running the other way.</summary>
+        ReversedEndToEnd,
         /// <summary>Other names of AreEqual (a shared edge) and Common (edges lying on one another).</summary>
         Full = AreEqual,
         MULTIPLE = AreEqual,

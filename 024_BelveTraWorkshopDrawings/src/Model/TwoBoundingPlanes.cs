@@ -20,6 +20,12 @@ namespace BelveTra.WorkshopDrawings.Model
 		public int IndexOfThisElementInOriginal { get; set; }
 
 		/// <summary>
+		/// Whether Plane1 is the bottom (start) and Plane2 the top (end) of the element the band was cut from.
+		/// </summary>
+		public bool Plane1IsBottomOfOriginal { get; set; }
+		public bool Plane2IsTopOfOriginal { get; set; }
+
+		/// <summary>
 		/// The plane halfway between the two, parallel to the first.
 		/// </summary>
 		public Plane GetMidPlane()

@@ -569,7 +569,7 @@ namespace BelveTra.CompoundStructureExtensions.Utilities
         /// <param name="parts">Wall parts.</param>
         /// <param name="frameHostBottomToTopDirection">Framing host bottom to top direction.</param>
         /// <returns></returns>
-        public static List<Tuple<CompoundStructureLayerInfo, List<Part>>> BindLayersWithParts(List<CompoundStructureLayerInfo> allLayers,
+        public static List<Tuple<CompoundStructureLayerInfo, List<Part>>> BindLayersWithParts(this List<CompoundStructureLayerInfo> allLayers,
             List<Part> parts, XYZ frameHostBottomToTopDirection)
         {
             var result = new List<Tuple<CompoundStructureLayerInfo, List<Part>>>();

@@ -251,6 +251,10 @@ namespace Autodesk.Revit.DB
             foreach (var f in faces) Faces.Append(f);
             foreach (var e in faces.SelectMany(f => f.EdgeLoops.Cast<EdgeArray>().SelectMany(l => l.Cast<Edge>())))
                 Edges.Append(e);
+            // Faces, then edges, are numbered in order: the index that their references' stable representations carry.
+            int id = 0;
+            foreach (Face f in Faces) f.Id = ++id;
+            foreach (Edge e in Edges) if (e.Id < 0) e.Id = ++id;
         }
 
         public FaceArray Faces { get; } = new FaceArray();

@@ -49,7 +49,7 @@ namespace BelveTra.Tests.GeometryAnalyzer
             Assert.Null(new BeamRoofProviderFactory(docH).Construct().Provide(rafter));
         }
 
-        /// <summary>Of a gable roof's top faces, only the edge the two share is a beam edge, and it is a ridge.</summary>
+        /// <summary>The edge a gable roof's two top faces share is its ridge (its other edges meet the end and eaves faces).</summary>
         [Fact]
         public void GableRoofTopFacesMeetInARidge()
         {
@@ -61,8 +61,7 @@ namespace BelveTra.Tests.GeometryAnalyzer
             var analyzer = new RoofAnalyzer(HostM.Create(new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(doc) }), roof, null));
 
             Assert.True(analyzer.AnalyzeLayerFacesForBeamTypes());
-            var beam = Assert.Single(analyzer.RoofEdgeBeams);
-            Assert.Equal(RoofBeamType.Ridge, beam.RoofbeamType);
+            var beam = Assert.Single(analyzer.RoofEdgeBeams, b => b.RoofbeamType == RoofBeamType.Ridge);
             Assert.True(beam.LC.GetEndPoint(0).IsAlmostEqualTo(new XYZ(5, 0, 3.3)) && beam.LC.GetEndPoint(1).IsAlmostEqualTo(new XYZ(5, 8, 3.3)));
         }
     }

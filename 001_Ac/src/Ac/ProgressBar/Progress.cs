@@ -68,8 +68,9 @@ namespace Ac.ProgressBar
         }
         /// <summary>
         /// Shows the window for a run the user may stop: with executeCancel its cancel button too.
+        /// The window is the same whether the caller asks for it modal (isModal) or not.
         /// </summary>
-        public static void Show(string Title, bool executeCancel, bool reset = true)
+        public static void Show(string Title, bool executeCancel = false, bool reset = true, bool isModal = true)
         {
             Show(Title, reset);
             if (executeCancel)

@@ -40,6 +40,13 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositorie
         }
 
         /// <summary>
+        /// The configurations folder of the tool (made when missing).
+        /// </summary>
+        public static string GetPath() => GetPathToFrameDimensioningNewConfigurationsMainFolder(true);
+
+        public static SmartDimensionConfigurationRepository GetRepository(Document doc) => GetRepository(doc, GetPath());
+
+        /// <summary>
         /// The repository of the folder; an empty folder is first given the default configuration.
         /// </summary>
         public static SmartDimensionConfigurationRepository GetRepository(Document doc, string path)

@@ -5,7 +5,7 @@ using BelveTra.Repository.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.FramingDimensionConfig;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.InserdDetailsDialog;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using BelveTra.Revit.FramingExtensions4D.Forms;
@@ -98,11 +98,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly
             if (isUpdate)
             {
                 startCreateWindow.Title = FramingLocalizationUtils.GetString("cUpdateAssemblies", "");
-                startCreateWindow.buttonCreate.Content = Localization.GetString("buttonOK");
+                startCreateWindow.buttonCreate.Content = Ac.Mui.Localization.GetString("buttonOK");
             }
             else
             {
-                startCreateWindow.Title = Localization.GetString("cCreateAssembly", "Create Assembly");
+                startCreateWindow.Title = Ac.Mui.Localization.GetString("cCreateAssembly", "Create Assembly");
             }
             RevitOwnerWindowHandler.SetOwner(startCreateWindow);
             var result = startCreateWindow.ShowDialog();

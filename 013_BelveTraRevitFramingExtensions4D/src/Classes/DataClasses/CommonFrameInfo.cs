@@ -157,6 +157,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         public static CommonFrameInfo ApplyDefaults(CommonFrameInfo current, DefaultFrameInfo defaults, bool keepFrameData)
         {
             var result = keepFrameData && current != null ? current : new CommonFrameInfo();
+            // The frame keeps the name of the configuration it was first framed with.
+            if (string.IsNullOrEmpty(result.InitialConfigurationName))
+            {
+                result.InitialConfigurationName = (defaults as FrameConfigurationInfo)?.ConfigurationName ?? "";
+            }
             var studs = defaults.DefaultVerticalStudsInfo;
             if (studs != null)
             {

@@ -14,6 +14,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return host == null ? null : new FramingHost(host);
         }
 
+        /// <summary>The element of the host this member frames, or null when it is not in the document.</summary>
+        public Element GetFrameHostAsElement(Document doc) => GetFrameHost(doc)?.DirectFrameHost;
+
         /// <summary>
         /// The opening this member belongs to, or null when it belongs to none in the document.
         /// </summary>

@@ -2421,7 +2421,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
                     JoinedFrameOpeningExtensions.MigrateKingsTrimmersToOwnFromMostSideOpenings(result);
 
-                    foreach (var fo in result.FrameOpenings)
+                    foreach (var fo in result.FrameOpenings ?? new List<FrameOpening>())
                     {
                         if (fo.IsJoinedOpening())
                         {

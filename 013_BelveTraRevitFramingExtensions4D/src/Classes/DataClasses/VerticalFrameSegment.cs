@@ -45,6 +45,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             var result = (T)MemberwiseClone();
             result.UID = withUid.UID;
+            if (result.ProfileCurve != null && withUid.ProfileCurve != null)
+            {
+                result.ProfileCurve.FramingBeamsMngr = withUid.ProfileCurve.FramingBeamsMngr;
+            }
             return result;
         }
 

@@ -9,18 +9,11 @@ using BelveTra.ElementUtils;
 using BelveTra.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Comparers;
-using BelveTra.ElementUtils.Walls;
 using BelveTra.ElementUtils.GeometryUtils;
 using static BelveTra.Geometry.LineUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Common;
-using BelveTra.Revit.Extentions.WpfApps.Dialogs;
 using BelveTra.Repository;
-using BelveTra.Revit.Transfrom;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.StackedWalls.Classes;
 using BelveTra.BimCore;
-using BelveTra.Revit.FramingIntegration.Classes;
-using BelveTra.Base.ElementUtils.Walls;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
 {
@@ -146,7 +139,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         // (-1,0,0), horizontal in the view.
                         var hostlineEndPoint = CurveUtils.GetEndPoint(BelveTra.Geometry.LocationUtils.GetLocationCurveCurve(beam1), 0);
                         var vector1 = view.ViewDirection.CrossProduct(FrameHostBottomToTopDirection);
-                        var hostline = NewLineUnbound(hostlineEndPoint, vector1);
+                        var hostline = LineUtils.NewLineUnbound(hostlineEndPoint, vector1);
 
                         dimLine = GetSheetingWidthDimLine(doc, beam1, beam2, view, topBiggestZPoint, bottomLowestZPoint, dtConfig, dimType, raList, hostline);
                     }
@@ -210,7 +203,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                     {
                         var hostlineEndPoint = CurveUtils.GetEndPoint(BelveTra.Geometry.LocationUtils.GetLocationCurveCurve(beam1), 0);
                         var vector1 = view.ViewDirection.CrossProduct(FrameHostBottomToTopDirection);
-                        var hostline = NewLineUnbound(hostlineEndPoint, vector1);
+                        var hostline = LineUtils.NewLineUnbound(hostlineEndPoint, vector1);
 
                         // The same per-panel list is used both to place the line and to build the
                         // dimension.

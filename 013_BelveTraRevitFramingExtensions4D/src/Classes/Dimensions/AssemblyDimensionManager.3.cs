@@ -12,7 +12,6 @@ using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Repository;
 using static BelveTra.Revit.FramingExtensions4D.GLOBAL_STATE;
 using ARAPI = Autodesk.Revit.DB.ReferenceArray;
-using cnst = BelveTra.GlobalConstants.Global_Constants;
 using RevitLocationCurveAPI = Autodesk.Revit.DB.Curve;
 using RevitLocationLineAPI = Autodesk.Revit.DB.Line;
 using RevitLocationPointAPI = Autodesk.Revit.DB.XYZ;

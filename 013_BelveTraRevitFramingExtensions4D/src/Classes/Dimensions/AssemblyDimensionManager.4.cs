@@ -1,4 +1,3 @@
-using Ac.Revit.FramingIntegration.Models;
 using BelveTra.ElementExtentions;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
@@ -9,8 +8,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Frame;
-using BelveTra.Revit.FramingExtensions4D.View;
-using BelveTra.Workshop.Drawings.ViewFinder;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;

@@ -150,7 +150,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         {
                             // A joined opening expands into its single openings here, so each one
                             // gets its own dimension string.
-                            foreach (FrameOpening singleOpening in frameOpening.GetSingleFrameOpenings(useWallOpenings: false))
+                            foreach (FrameOpening singleOpening in frameOpening.GetSingleFrameOpenings(false))
                             {
                                 if (singleOpening != null)
                                 {

@@ -7,19 +7,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Comparers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Views;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
-using BelveTra.Revit.FramingExtensions4D.Repository;
-using BelveTra.Revit.FramingExtensions4D.Repository.FramingClasses;
-using BelveTra.Revit.FramingExtensions4D.Repository.Windows;
-using BelveTra.Revit.FramingExtensions4D.Repository.WorkShop.Windows;
-using BelveTra.Revit.FramingExtensions4D.Services;
 using BelveTra.Revit.FramingExtensions4D.ViewModels;
-using BelveTra.Revit.FramingExtensions4D.WorkShop.ViewModels;
-using BelveTra.Revit.FramingUtils;
-using BelveTra.Specialized_Collections.Extensions;
-using EllaVik.FramingDimensioning;
-using LorsaRa;
 using BelveTra.ElementUtils;
-using BelveTra.ElementExtentions.HostObjectExtensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -273,8 +262,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         else
                         {
                             oCurve = LineUtils.NewLineUnbound(
-                                XYZUtils.XYZ(t.Inverse.OfPoint(oCurve.Evaluate(0, false))),
-                                XYZUtils.XYZ(t.Inverse.OfVector((oCurve as Line).Direction)));
+                                t.Inverse.OfPoint(oCurve.Evaluate(0, false)),
+                                t.Inverse.OfVector((oCurve as Line).Direction));
                         }
 
                        

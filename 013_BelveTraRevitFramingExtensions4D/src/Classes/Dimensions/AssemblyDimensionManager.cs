@@ -4,13 +4,11 @@ using BelveTra.ElementUtils.StorageClasses;
 using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Repository.Framing;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
-using BelveTra.Revit.Extentions.ElementsWrapping;
 using BelveTra.CollectionExtensions;
 using BelveTra.Utilities;
 

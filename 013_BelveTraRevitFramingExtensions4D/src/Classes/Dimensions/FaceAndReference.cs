@@ -16,9 +16,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
     {
         public Face Face { get; set; }
 
-        public BelveTra.ElementUtils.StorageClasses.PointAndItem Edge { get; set; }
-        public BelveTra.ElementUtils.StorageClasses.PointAndItem Edge0 { get; set; }
-        public BelveTra.ElementUtils.StorageClasses.PointAndItem Edge1 { get; set; }
+        public BelveTra.Geometry.DataClasses.PointAndItem Edge { get; set; }
+        public BelveTra.Geometry.DataClasses.PointAndItem Edge0 { get; set; }
+        public BelveTra.Geometry.DataClasses.PointAndItem Edge1 { get; set; }
         public Reference Reference { get; set; }
         public Transform T { get; set; }
         public Element E { get; set; }
@@ -48,7 +48,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
             T = t;
         }
 
-        public FaceAndReference(Reference reference, BelveTra.ElementUtils.StorageClasses.PointAndItem edge, Transform t = null)
+        public FaceAndReference(Reference reference, BelveTra.Geometry.DataClasses.PointAndItem edge, Transform t = null)
         {
             Edge = edge;
             Reference = reference;

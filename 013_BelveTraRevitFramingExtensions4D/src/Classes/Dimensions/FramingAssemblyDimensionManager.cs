@@ -1,27 +1,19 @@
-using BelveTra.Common.Common.Helpers.UnitUtilities;
-using BelveTra.Common.GeometryExtensions;
 using BelveTra.Common.ValueProviders.Implementations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measurement;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Providers;
 using BelveTra.Revit.FramingDimensioning.Common.Factories;
 using BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories;
 using BelveTra.Revit.FramingDimensioning.DataAccess.DimensionRepositories;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
-using BelveTra.Revit.FramingDimensioning.DataAccess.XmlDefinitions.Measurement;
-using BelveTra.Revit.FramingDimensioning.PersistFramingDimensioning;
-using BelveTra.Revit.FramingDimensioning.PersistFramingDimensioning.Converters.MeasurementProject;
-using BelveTra.Revit.FramingDimensioning.PersistFramingDimensioning.Converters.MeasurementProject.Rule;
-using BelveTra.Revit.FramingDimensioning.PersistFramingDimensioning.Converters.MeasureRule;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.WorkshopDrawings.Model;
+using BelveTra.WorkshopDrawings.TextNote;
 using BelveTra.WorkshopDrawings.TextNote.TextNotePossition;
-using BelveTra.WpfPersistenceCore.DataAccess.Repository;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
@@ -171,7 +163,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                 var measurementManagerFactory = new MeasurementManagerFactoryByConfig(measurer.ViewProvider);
                 DimensionPersister dimensionPersister = new DimensionPersister(configuration, dimensionRepository);
 
-                var dimensions = measurer.MeasureElements(elementsToDimension.Select(x => new ElementOrLinkedElement(x, _uiDoc.Document)), infoFactory, measurementManagerFactory.Create(configuration.Settings), parametersProvider, out IList<TextNote> textNotes, out IList<DimensionAndTag> dimensionsAndTags, true, true, includeTags: true, moveOutIntersectedDimensionText: configuration.Settings.TotalMeasureDetails.MoveOutIntersectedDimensionText);
+                var dimensions = measurer.MeasureElements(elementsToDimension.Select(x => new ElementOrLinkedElement(x, _uiDoc.Document)), infoFactory, measurementManagerFactory.Create(configuration.Settings), parametersProvider, out IList<TextNote> textNotes, out IList<DimensionAndTag> dimensionsAndTags, true, true, true, moveOutIntersectedDimensionText: configuration.Settings.TotalMeasureDetails.MoveOutIntersectedDimensionText);
 
                 var measureGroupID = dimensionPersister.SaveDimensions(dimensions);
 

@@ -8,16 +8,11 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
 {
-    // Piece of WallFramingManager: the steps on the framed host's parts (the original bodies of
-    // the calls in WallFramingManager.cs). Needs the Parts subsystem (PartResetManager,
-    // PartSplitter); include it in the build once that subsystem builds.
+    // Piece of WallFramingManager: the part splitting steps after framing (the original bodies of
+    // the calls in WallFramingManager.cs; hiding the host's parts is in WallFramingManager.PartHiding.cs).
+    // Needs PartSplitter; include it in the build once that builds.
     public partial class WallFramingManager
     {
-        partial void HidePartsOfFrameHost()
-        {
-            PartResetManager.HideParts(FrameHost);
-        }
-
         static partial void SplitPartsOfFrameHost(FramingHost frameHost, TotalFrame frame)
         {
             new PartSplitter(frameHost.Document).SplitParts(Classes.Utils.FramingLocalizationUtils.GetString("cSplitParts", ""), new List<WallAndFrames>() { WallAndFrames.Get(frameHost, frame) });

@@ -1111,10 +1111,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             }
         }
 
-        // The parts steps (hide the host's parts, split parts by the frame, cut a part host with
-        // the frame beams) are implemented in WallFramingManager.Parts.cs, which needs the Parts
-        // subsystem (PartResetManager, PartSplitter). Built without that piece, these calls are
-        // removed by the compiler and the frame is made without touching parts.
+        // The parts steps are implemented in pieces: hiding the host's parts in
+        // WallFramingManager.PartHiding.cs (PartResetManager), splitting parts by the frame and
+        // cutting a part host with the frame beams in WallFramingManager.Parts.cs (PartSplitter).
+        // Built without a piece, its calls are removed by the compiler.
         partial void HidePartsOfFrameHost();
 
         static partial void SplitPartsOfFrameHost(FramingHost frameHost, TotalFrame frame);

@@ -1,12 +1,9 @@
 using Ac.ProgressBar;
 using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
 using BelveTra.CollectionExtensions;
-using BelveTra.CommonControls.Utilities;
 using BelveTra.CompoundStructureExtensions;
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.CompoundStructureExtensions.Utilities;
-using BelveTra.CYR.CommonMethods;
-using BelveTra.Ecf.Core.Classes.ShafCommonTypes;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.GeometryUtils;
@@ -14,17 +11,11 @@ using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.ElementUtils.ReflectionUtils;
 using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Analyzers;
-using BelveTra.GlobalConstants.Extentions;
-using BelveTra.GlobalModels.Frames.FramingCommonFeaturesUtils.FrameLayers;
 using BelveTra.Repository;
-using BelveTra.Revit.CommonWallElementsManager;
-using BelveTra.Revit.CompoundStructures.Utilis;
 using BelveTra.Revit.Extentions;
-using BelveTra.Revit.Extentions.BID.FindWalls;
 using BelveTra.Revit.Extentions.BID.WallJoins.Enums;
-using BelveTra.Revit.Extentions.BID.WallJoins.Geometry;
-using BelveTra.Revit.Extentions.BID.WallJoins.Structures;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
@@ -34,7 +25,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.OffsetSplit;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Sheathing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
@@ -44,20 +34,15 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
-using BelveTra.Revit.FramingExtensions4D.FramingInterface.ArrangeFrame.PartsArranging;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Revit.UnitUtilities;
 using BelveTra.SplitExtentions;
 using BelveTra.Utilities;
 using BelveTra.WorkshopDrawings.Model;
-using BelveTra.WorkshopDrawings.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Visual;
 using Autodesk.Revit.UI;
-using Eolienne.Utilities;
-using MessageBoxExV01;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -474,10 +459,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
             {
                 ElementGeometryBoundaryUtils.GetMostDistantPointsOfElement(sheetingPart, _starToEndDirection,
                     _frameV.Normal,
-                    _frameV.BottomToTop, ref partStartPoint,
-                    ref partEndPoint,
-                    ref partTopStartPoint,
-                    ref partTopEndPoint);
+                    _frameV.BottomToTop, out partStartPoint,
+                    out partEndPoint,
+                    out partTopStartPoint,
+                    out partTopEndPoint);
             }
 
             PartJoinInfo partJoinInfo = new PartJoinInfo()
@@ -725,10 +710,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
 
                 ElementGeometryBoundaryUtils.GetMostDistantPointsOfElement(sheetingPart, starToEndDirection,
                     _frameV.Normal,
-                    _frameV.BottomToTop, ref partStartPoint,
-                    ref partEndPoint,
-                    ref partTopStartPoint,
-                    ref partTopEndPoint);
+                    _frameV.BottomToTop, out partStartPoint,
+                    out partEndPoint,
+                    out partTopStartPoint,
+                    out partTopEndPoint);
 
                 // The stored points are refreshed so that later steps see the part's final extent.
                 partJoinInfo.PartStartPoint = partStartPoint;

@@ -3014,7 +3014,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.ROTATED180, isRotated180);
         }
 
-        public static bool IsBuildInPlace(Element element)
+        public static bool IsBuildInPlace(this Element element)
         {
             return FramingParameterUtils.GetParameterValueAsBooleanNotNullable(element, GLOBAL_PARAMETERS.BUILD_IN_PLACE);
         }

@@ -237,7 +237,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             return FramingParameterUtils.GetCachedParameterValue<string>(element, parameterName, () => ParameterUtilsAc.GetParameterValueString(element, parameterName));
         }
 
-        internal static string GetParameterValueAsString(Element element, BuiltInParameter bic)
+        internal static string GetParameterValueAsString(this Element element, BuiltInParameter bic)
         {
             return FramingParameterUtils.GetCachedParameterValue<string>(element, bic.ToString(), () => ParameterUtilsAc.GetParameterValueString(element, bic));
         }

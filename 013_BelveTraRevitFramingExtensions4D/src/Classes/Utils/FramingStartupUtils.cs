@@ -1,3 +1,4 @@
+using Autodesk.Revit.DB;
 using BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
@@ -13,6 +14,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         public static string GetMainLibraryFilesLocation()
         {
             return ConfigAppDomain.GetComponentLibaryPath();
+        }
+
+        /// <summary>
+        /// Makes the transaction's warnings go through the framing failures preprocessor.
+        /// </summary>
+        public static void InitFailureHandlingOptions(Transaction transaction)
+        {
+            FailureHandlingUtilities.SetFailureHandling(ref transaction, new FramingFailuresPreprocessor());
         }
     }
 }

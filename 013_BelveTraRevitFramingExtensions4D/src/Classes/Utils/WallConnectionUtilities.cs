@@ -174,9 +174,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 		/// Merged parts add T joins found from each merged parent wall, so the result can hold
 		/// entries for several host walls.
 		/// </summary>
-		public static List<WallAndInteger> GetTTypeConnectionsFromWall(FramingHost frameHost, double verticalStudB)
+		public static List<WallAndInteger> GetTTypeConnectionsFromWall(FramingHost frameHost, double thickness)
 		{
-			List<WallAndInteger> list = GetTTypeConnectionsFromWall(frameHost.Document, frameHost.ParentHost as Wall, verticalStudB);
+			List<WallAndInteger> list = GetTTypeConnectionsFromWall(frameHost.Document, frameHost.ParentHost as Wall, thickness);
 			Part part = frameHost.DirectFrameHost as Part;
 			if (part != null)
 			{
@@ -187,7 +187,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 						List<Element> mergedParentHostsWithoutMain = frameHost.GetMergedParentHostsWithoutMain();
 						foreach (Element element in mergedParentHostsWithoutMain)
 						{
-							list.AddRange(GetTTypeConnectionsFromWall(frameHost.Document, element as Wall, verticalStudB));
+							list.AddRange(GetTTypeConnectionsFromWall(frameHost.Document, element as Wall, thickness));
 						}
 					}
 				}

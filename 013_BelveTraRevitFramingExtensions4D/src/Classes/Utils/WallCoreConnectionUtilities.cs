@@ -27,7 +27,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// form an L, a wall whose end touches the other's side forms a T; with none the end is free:
         /// an end-to-end join with the wall itself, so the core point is the wall's own end.
         /// </summary>
-        public static WallJoinInfo GetWallJoinTypeExtendedRefactored(Document doc, Wall wall, HostObjectProfileInLayer walls0Profile, int wallEnd, double verticalStudB)
+        public static WallJoinInfo GetWallJoinTypeExtendedRefactored(Document doc, Wall wall, HostObjectProfileInLayer walls0Profile, int wallEnd, double verticalStudB = 0)
         {
             var pretenders = new List<Wall>();
             foreach (Element e in wall.GetLocationCurve().get_ElementsAtJoin(wallEnd))

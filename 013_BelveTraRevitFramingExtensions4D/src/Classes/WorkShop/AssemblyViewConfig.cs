@@ -9,6 +9,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Rotate;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Utilities.AppDomainUtils;
+using BelveTra.ElementUtils;
+using BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
 
@@ -57,6 +59,66 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         public bool IncludeOpeningsToAssembly { get; set; }
 
         public bool CreateDetailViewsLaterWithOtherCommand { get; set; }
+
+        /// <summary>
+        /// When set, the 3D views of an assembly take the orientation of the 3D views on the
+        /// template sheet.
+        /// </summary>
+        public bool Sync3DViewsOrientationFromTemplate { get; set; }
+
+        public bool TransferAnnotationsFromTemplateSheet { get; set; }
+
+        /// <summary>
+        /// The views of a template sheet that no configuration item makes (legends, drafting
+        /// views...): they are placed on the assembly's sheet as they are.
+        /// </summary>
+        public List<View> GetAllViewsToCopyToNewSheet(ViewSheet templateSheet, Document doc)
+        {
+            return ViewUtils.GetViewsOnSheet(templateSheet).Where(v => AssemblyViewConfigItem.GetViewType(v) == RevitAssemblyViewType.Invalid).ToList();
+        }
+
+        /// <summary>
+        /// True when two template sheets hold the same view (a legend aside), as when two sheet
+        /// items name one template sheet: each such sheet is reported and none is applied.
+        /// </summary>
+        public static bool CheckSheetTemplates(Document doc, List<ViewSheet> templateSheets)
+        {
+            bool invalid = false;
+            var placed = new HashSet<ElementId>();
+            foreach (var sheet in templateSheets)
+            {
+                var views = ViewUtils.GetViewsOnSheet(sheet).Where(v => v.ViewType != ViewType.Legend).ToList();
+                if (views.Count(v => !placed.Add(v.Id)) > 0)
+                {
+                    invalid = true;
+                    AssemblyErrorLoger.Log(ReportItemType.SheetTemplatesContainsSameView, sheet, sheet.Name);
+                }
+            }
+            return invalid;
+        }
+
+        /// <summary>
+        /// Gives every item the choices of its dimensioning, tagging and tag type templates: the
+        /// dimensioning configurations (None first), the tagging configurations, and the
+        /// document's structural framing, structural column and wall tag types.
+        /// </summary>
+        public void SetAllDimensioningAndTaggingTemplates(Document doc)
+        {
+            var dimensionings = new List<GuidAndName> { new DimensioningConfigItem().DimensioningGUID };
+            dimensionings.AddRange(SmartAssembliesCache.GetAllDimensioningConfigsFull(doc).Select(x => new GuidAndName(x.GUID, x.ConfigurationName)));
+            var taggings = SmartTags.TaggingRepository.GetAllTaggingConfigs(true);
+            var framingTags = TagTemplateConfigItem.GetAllTemplatesInProject(doc, BuiltInCategory.OST_StructuralFramingTags);
+            var columnTags = TagTemplateConfigItem.GetAllTemplatesInProject(doc, BuiltInCategory.OST_StructuralColumnTags);
+            var wallTags = TagTemplateConfigItem.GetAllTemplatesInProject(doc, BuiltInCategory.OST_WallTags);
+            foreach (var item in AssemblyViewConfigItems.Where(x => x != null))
+            {
+                (item.DimensioningTemplate ?? (item.DimensioningTemplate = new DimensioningConfigItem())).SetAllTemplates(dimensionings);
+                item.SetAllTaggingTemplates(taggings);
+                item.TagTemplate.SetAllTemplates(framingTags, doc);
+                item.TagTemplateSecond.SetAllTemplates(columnTags, doc);
+                item.TagTemplateThird.SetAllTemplates(wallTags, doc);
+            }
+        }
 
         public bool GetReverseFrontBackViews(FramingHost frameHost)
         {

@@ -23,7 +23,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         {
         }
 
-        public AssemblyViewConfigItem(RevitAssemblyViewType viewType, bool createView, string viewName, bool createFreeView)
+        public AssemblyViewConfigItem(RevitAssemblyViewType viewType, bool createView, string viewName, bool createFreeView = false)
             : base(viewType, createFreeView, viewName)
         {
             _createView = createView;
@@ -76,6 +76,38 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                 _viewsAreVisible = value;
                 OnPropertyChanged("ViewsAreVisible");
             }
+        }
+
+        /// <summary>
+        /// When false, an existing view of the item is kept as it is by an update (only missing
+        /// views are made).
+        /// </summary>
+        public bool UpdateView { get; set; } = true;
+
+        TagTemplateConfigItem _tagTemplate;
+        TagTemplateConfigItem _tagTemplateSecond;
+        TagTemplateConfigItem _tagTemplateThird;
+
+        /// <summary>
+        /// The tag types of the view: structural framing, structural column and wall tags (an
+        /// empty choice until one is set).
+        /// </summary>
+        public TagTemplateConfigItem TagTemplate
+        {
+            get { return _tagTemplate ?? (_tagTemplate = new TagTemplateConfigItem()); }
+            set { _tagTemplate = value; }
+        }
+
+        public TagTemplateConfigItem TagTemplateSecond
+        {
+            get { return _tagTemplateSecond ?? (_tagTemplateSecond = new TagTemplateConfigItem()); }
+            set { _tagTemplateSecond = value; }
+        }
+
+        public TagTemplateConfigItem TagTemplateThird
+        {
+            get { return _tagTemplateThird ?? (_tagTemplateThird = new TagTemplateConfigItem()); }
+            set { _tagTemplateThird = value; }
         }
 
         public bool GravityPointIsVisible
@@ -139,6 +171,35 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         public static RevitAssemblyViewType GetViewType(AssemblyViewInfo info)
         {
             return info?.AssemblieViewType ?? RevitAssemblyViewType.Invalid;
+        }
+
+        /// <summary>
+        /// Sets the view's "hide at scales coarser than" to 1:scale.
+        /// </summary>
+        public static void SetHideAtScalesCoarserThatParameter(View view, int scale)
+        {
+            view.get_Parameter(BuiltInParameter.VIEWER_HIDE_AT_SMALLER_SCALE)?.Set(scale);
+        }
+
+        // The settings of a view on the template sheet, taken over by the view made for an assembly.
+        public static void CopyDetailLevel(View view, View templateView)
+        {
+            view.DetailLevel = templateView.DetailLevel;
+        }
+
+        public static void CopyFarClipOffset(View view, View templateView)
+        {
+            ParameterUtilsAc.CopyParameterValue(templateView, view, BuiltInParameter.VIEW_FAR_CLIP_OFFSET);
+        }
+
+        public static void CopyHideAtScalesCoarserThatParameter(View view, View templateView)
+        {
+            ParameterUtilsAc.CopyParameterValue(templateView, view, BuiltInParameter.VIEWER_HIDE_AT_SMALLER_SCALE);
+        }
+
+        public static void CopyDetailNumber(View view, View templateView)
+        {
+            ParameterUtilsAc.CopyParameterValue(templateView, view, BuiltInParameter.VIEWER_DETAIL_NUMBER);
         }
 
         /// <summary>The frame layer the view was made for; INVALID for other views.</summary>

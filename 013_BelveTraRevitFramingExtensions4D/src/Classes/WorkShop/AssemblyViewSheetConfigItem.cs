@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
@@ -28,7 +29,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         }
 
         public AssemblyViewSheetConfigItem(ViewSheet templateSheet, RevitAssemblyViewType viewType, bool createView, string viewName,
-            Document doc, FamilySymbol titleBlock, bool createFreeView)
+            Document doc, FamilySymbol titleBlock = null, bool createFreeView = false)
             : base(viewType, createView, viewName, createFreeView)
         {
             SetDoc(doc);
@@ -53,12 +54,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         {
             if (doc == null)
                 return null;
-            var titleBlocks = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_TitleBlocks)
-                .OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().ToList();
+            var titleBlocks = GetTitleBlocksFamilySymbols(doc);
             return titleBlocks.FirstOrDefault(x => !string.IsNullOrEmpty(TitleBlockUID) && x.UniqueId == TitleBlockUID)
                 ?? titleBlocks.FirstOrDefault(x => !string.IsNullOrWhiteSpace(TitleBlockName) && x.Name == TitleBlockName
                     && (string.IsNullOrWhiteSpace(TitleBlockFamilyName) || x.FamilyName == TitleBlockFamilyName))
                 ?? titleBlocks.FirstOrDefault(x => x.Id.IntegerValue == TitleBlockID);
+        }
+
+        /// <summary>The title block types of the document.</summary>
+        public static List<FamilySymbol> GetTitleBlocksFamilySymbols(Document doc)
+        {
+            return new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_TitleBlocks)
+                .OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().ToList();
         }
 
         public ElementId GetTitleBlockId(Document doc)

@@ -16,6 +16,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         AssemblyViewViewNumberId ViewNumber { get; }
         ViewTemplateConfigItem ViewTemplate { get; }
         TaggingConfigItem TaggingTemplate { get; }
+        DimensioningConfigItem DimensioningTemplate { get; }
         bool IsCreateViewOrCreateFreeView(WorkshopViewType workshopViewType);
         bool SetViewName(View view, string name, string viewNamePrefix = "", bool tryToSetOtherNameIfFailedToSetPassedOne = false, bool addErrorsToLog = true);
     }

@@ -5,7 +5,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Layer
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Autodesk.Revit.DB;
-using MessageBoxExV01;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using Autodesk.Revit.DB;
 using BelveTra.Utilities.AppDomainUtils;
 
@@ -20,9 +24,50 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
     /// </summary>
     public class TagTemplateConfigItem
     {
+        [XmlIgnore()]
+        public Document _doc;
+
+        /// <summary>
+        /// The chosen tag type by id; the name finds it again in another project.
+        /// </summary>
+        public int TagTemplateId { get; set; } = -1;
+
+        public string TagTemplateName { get; set; } = "";
+
+        [XmlIgnore()]
+        public List<ElementAndIdAndName> AllTemplates { get; set; }
+
         public static TagTemplateConfigItem GetConfig(Document doc)
         {
             return TemplateConfigFile.Read<TagTemplateConfigItem>("TagTemplate.xml");
+        }
+
+        public void SetAllTemplates(List<ElementAndIdAndName> allTemplates, Document doc)
+        {
+            _doc = doc;
+            AllTemplates = allTemplates;
+        }
+
+        /// <summary>
+        /// The tag types of the document of one tag category.
+        /// </summary>
+        public static List<ElementAndIdAndName> GetAllTemplatesInProject(Document doc, BuiltInCategory tagCategory)
+        {
+            return new FilteredElementCollector(doc).OfCategory(tagCategory).OfClass(typeof(FamilySymbol))
+                .Select(x => new ElementAndIdAndName(x, x.Id, x.Name)).ToList();
+        }
+
+        /// <summary>
+        /// The chosen tag type of the document (by id, else by name); null when none is chosen or
+        /// found.
+        /// </summary>
+        public FamilySymbol GetTemplate(Document doc)
+        {
+            if (doc == null || (TagTemplateId == -1 && string.IsNullOrWhiteSpace(TagTemplateName)))
+                return null;
+            return doc.GetElement(new ElementId(TagTemplateId)) as FamilySymbol
+                ?? new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
+                    .FirstOrDefault(x => x.Name == TagTemplateName);
         }
     }
 

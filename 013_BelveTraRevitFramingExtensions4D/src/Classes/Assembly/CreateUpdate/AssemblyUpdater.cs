@@ -4,7 +4,6 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.MultiHost
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
-using BelveTra.Revit.FramingExtensions4D.Classes.StartUp;
 using BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport;
 using Autodesk.Revit.DB;
 using Ac.ProgressBar;

@@ -354,56 +354,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
             }
             catch{ }
         }
-        /// <summary>
-        /// The shared parameters for Parts are created from the component-library file. The
-        /// application's shared parameter file path is then restored, because creating the
-        /// parameters changes it. That path is not restored if the creation throws.
-        /// </summary>
-        public static void SetPartsMarkParameters(
-            FramingHost frameHost, 
-            List<Part> partsInAssembly, 
-            string wallmark, 
-            StudMarkParameters markParameters)
-        {
-            if (partsInAssembly != null)
-            {
-                if (partsInAssembly.Count > 0)
-                {
-                    try
-                    {
-                        string path = frameHost.Document.Application.SharedParametersFilename;
-                        SharedParametersUtilities.CreateSharedParameters(
-                            frameHost.Document,
-                            new List<Category>()
-                            {
-                            frameHost.Document.Settings.Categories[BuiltInCategory.OST_Parts]
-                            },
-                            Path.Combine(ConfigAppDomain.GetComponentLibaryPathToMetricOrImperial(), "WallFrameSharedParameters.txt"),
-                            GroupTypeId.Construction);
-
-                        frameHost.Document.Application.SharedParametersFilename = path;
-                    }
-                    catch { }
-
-                    foreach (Part frame in partsInAssembly)
-                    {
-                        if (frame != null)
-                        {
-                            FrameMarker fm = new FrameMarker(Config.ConfigurationType.Wood, frameHost, wallmark);
-                            fm.SetFramingMark(frame, markParameters, wallmark);
-
-                            if (markParameters.AdditionalData != null)
-                            {
-                                foreach (KeyValuePair<string, string> ad in markParameters.AdditionalData)
-                                {
-                                    ParameterUtilsAc.SetParameterValue(frame, ad.Key, ad.Value);
-                                }
-                            }
-                        }
-                    }
-                }
-            }
-        }
         #endregion
 
         public static void ApplySheetTemplate(

@@ -32,7 +32,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager
         /// <summary>
         /// The first assembly that owns views, or null when none does.
         /// </summary>
-        public static AssemblyInstance GetMainAssemblieByOwningViews(List<AssemblyInstance> assemblies)
+        public static AssemblyInstance GetMainAssemblieByOwningViews(IEnumerable<AssemblyInstance> assemblies)
         {
             return assemblies?.FirstOrDefault(IsMainAssemblieByOwningViews);
         }

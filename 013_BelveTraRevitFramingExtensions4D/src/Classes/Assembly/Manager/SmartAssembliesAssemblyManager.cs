@@ -13,8 +13,7 @@ using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.MessageBoxWpfTemplates;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.WorkshopDrawings;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.MessageBoxWpfTemplates.Abstract;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Ac.ProgressBar;
 using Ac.Mui;
 using BelveTra.Common.UI;
@@ -517,7 +516,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager
                 {
                     _tr = new Transaction(_mainAssemblyAndCopies.MainAssemblie.Document, "Smart Assemblies");
 
-                    AssemblyFailuresPreprocessor failures = new AssemblyFailuresPreprocessor();
+                    FramingFailuresPreprocessor failures = new FramingFailuresPreprocessor();
                     FailureHandlingUtilities.SetFailureHandling(ref _tr, failures);
 
                     // The transaction is started with the assembly failure preprocessor attached,

@@ -320,7 +320,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
             return frameElements;
         }
 
-        public static List<Element> GetAdditonalElementsForFrameAssembly<T>(FramingHost frameHost, List<Element> assemblyMembers, List<T> allFrameElements, bool searchForLinked)
+        public static List<Element> GetAdditonalElementsForFrameAssembly<T>(this FramingHost frameHost, List<Element> assemblyMembers, List<T> allFrameElements, bool searchForLinked)
             where T : Element
         {
             List<Element> additionalElements = new List<Element>();
@@ -609,7 +609,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
         /// Changes the list in place. Each path or area reinforcement is removed and its
         /// rebar-in-system elements are appended at the end.
         /// </summary>
-        public static void GetRebarsFromPathAndArea(List<Element> elements)
+        public static void GetRebarsFromPathAndArea(this List<Element> elements)
         {
             try
             {

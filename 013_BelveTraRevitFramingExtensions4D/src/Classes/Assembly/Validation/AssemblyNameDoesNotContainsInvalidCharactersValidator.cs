@@ -6,7 +6,6 @@ using System.Text;
 using Ac.ProgressBar;
 using Brite.Controls;
 
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.FramingExtentions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 using BelveTra.ElementUtils.ElementNameUtils;

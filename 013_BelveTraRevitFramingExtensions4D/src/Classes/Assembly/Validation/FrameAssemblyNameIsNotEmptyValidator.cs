@@ -4,7 +4,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.DB;
-using Pribedex.Controls;
+using Brite.Controls;
 using System.Collections.Generic;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Validation

@@ -2,7 +2,7 @@ using Ac.ProgressBar;
 using BelveTra.ElementUtils;
 using BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.DB;
-using Pribedex.Controls;
+using Brite.Controls;
 using System.Collections.Generic;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Validation

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
-using BelveTra.CommonControls.Controls.Helper;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View;
-using BelveTra.Revit.FramingExtensions4D.TransferData;
-using BelveTra.Repository.Utils;
 using BelveTra.Utilities;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig

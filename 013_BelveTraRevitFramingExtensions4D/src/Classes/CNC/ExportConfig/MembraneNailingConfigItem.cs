@@ -1,8 +1,6 @@
 using System.Xml.Serialization;
-using BelveTra.CommonControls.Controls.Helper;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View;
-using BelveTra.Repository.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig
 {

@@ -1,3 +1,4 @@
+using BelveTra.Revit.UnitUtilities;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.Common.Filtering.Implementations.Filters;
 using BelveTra.Common.Filtering.Interfaces;

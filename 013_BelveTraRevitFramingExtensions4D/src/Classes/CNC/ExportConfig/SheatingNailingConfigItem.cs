@@ -1,3 +1,4 @@
+using BelveTra.Revit.UnitUtilities;
 using System.Windows.Input;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using BelveTra.CommonControls.Controls.Helper;
 using BelveTra.Revit.FramingExtensions4D.BlockedAreasLogic;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View;
-using BelveTra.Revit.FramingExtensions4D.TransferData;
-using BelveTra.Repository.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig
 {

@@ -1,9 +1,7 @@
 using System.Text;
 using System.Xml.Serialization;
-using BelveTra.CommonControls.Controls.Helper;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View;
-using BelveTra.Repository.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig
 {

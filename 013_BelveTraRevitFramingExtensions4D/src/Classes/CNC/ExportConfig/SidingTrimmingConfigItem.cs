@@ -1,6 +1,5 @@
 using System.Text;
 using System.Xml.Serialization;
-using BelveTra.CommonControls.Controls.Helper;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View;
 

@@ -1,5 +1,3 @@
-using BelveTra.Revit.FramingExtensions4D.UI.Views;
-using BelveTra.UI.MvvmBaseClasses;
 using Prism.Commands;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;

@@ -1,6 +1,4 @@
-using BelveTra.Revit.FramingExtensions4D.UI.Views;
 using System.Windows.Controls;
-using static BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig.MarkingByParametersSettings;
 
 //===========================================
 namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig

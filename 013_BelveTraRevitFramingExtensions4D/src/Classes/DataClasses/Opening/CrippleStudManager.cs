@@ -158,6 +158,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             {
                 data.StartOffset = length - data.StartOffset - (data.NeededCount - 1) * data.Spacing;
             }
+            if (fOpening != null && !isBottom)
+            {
+                // The top cripple zone runs along the opening's top line, from its left end less
+                // the first cripple's offset, for the zone length.
+                var fv = frame.CommonWallFrameInfo.FrameV;
+                Line top = fOpening.OpeningInfo.GetTopLine(fv);
+                XYZ left = top.GetEndPoint(0).DotProduct(fv.LeftToRight) <= top.GetEndPoint(1).DotProduct(fv.LeftToRight) ? top.GetEndPoint(0) : top.GetEndPoint(1);
+                data.GeomericInfo.CrippleZoneStartPoint = left - fv.LeftToRight * TopCrippleSegmentsCalculator.GetTopCrippleInitialOffset(fOpening, frame, doc, Frame.FrameSide.Left, out _);
+                data.GeomericInfo.CrippleZoneEndPoint = data.GeomericInfo.CrippleZoneStartPoint + fv.LeftToRight * length;
+            }
             return data;
         }
 

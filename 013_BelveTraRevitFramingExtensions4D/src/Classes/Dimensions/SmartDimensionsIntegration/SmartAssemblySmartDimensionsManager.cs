@@ -18,6 +18,7 @@ using BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories;
 using BelveTra.Revit.FramingDimensioning.DataAccess.DimensionRepositories;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.WorkshopDrawings.Model;
+using BelveTra.WorkshopDrawings.TextNote;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,14 +1,7 @@
 using Autodesk.Revit.DB;
-using BelveTra.GLOBAL_CONSTS;
 using BelveTra.Repository.Configuration;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.CompilationRule.CompilationRules;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.CompilationRule.CustomRules;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.CompilationRule.SimpleRules;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.DimensionSettings;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.RuleItem.BoundRuleConfigurationItems;
-using BelveTra.Revit.FramingDimensioning.BusinessLogic.Properties;
 using BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories;
 using BelveTra.Utilities.AppDomainUtils;
 using BelveTra.Common.Model;

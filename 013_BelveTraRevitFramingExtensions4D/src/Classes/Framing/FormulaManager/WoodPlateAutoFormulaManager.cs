@@ -272,9 +272,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FormulaManager
         }
         double B_Start_90()
         {
-            // Off unless the wall-tool mitre setting is enabled. It then only acts on members with
-            // |Slope| = 90 and a square end.
-            if(!_frame.CommonWallFrameInfo.ToolsSettings.ApplyMitterOffToWallToolMitterTopBottomPlates)
+            // Off without a frame or unless the wall-tool mitre setting is enabled. It then only
+            // acts on members with |Slope| = 90 and a square end.
+            if (_frame?.CommonWallFrameInfo.ToolsSettings.ApplyMitterOffToWallToolMitterTopBottomPlates != true)
             {
                 return 0;
             }
@@ -283,7 +283,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FormulaManager
         }
         double B_End_90()
         {
-            if (!_frame.CommonWallFrameInfo.ToolsSettings.ApplyMitterOffToWallToolMitterTopBottomPlates)
+            if (_frame?.CommonWallFrameInfo.ToolsSettings.ApplyMitterOffToWallToolMitterTopBottomPlates != true)
             {
                 return 0;
             }

@@ -8,6 +8,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewM
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit;
@@ -38,9 +39,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
         private static bool IsSplittingOthers(NoggingInfo info) => info != null && info.InsertNoggings && info.ThisElementsSplitsOtherNoggings;
 
         /// <summary>
-        /// Inserted noggings run through the studs, which are split at them.
+        /// Inserted noggings run through the studs, which are split at them; the free vertical
+        /// noggings are the pieces of the frame's split studs.
         /// </summary>
-        public static bool IsSplitingStuds(TotalFrame frame, NoggingInfo info) => info != null && info.InsertNoggings;
+        public static bool IsSplitingStuds(TotalFrame frame, NoggingInfo info) => info != null && (info.InsertNoggings || IsStudPieces(frame, info));
+
+        private static bool IsStudPieces(TotalFrame frame, NoggingInfo info) =>
+            info.StudsType == Mark.StudType.VerticalFreeNoggingStud && VerticalFreeNoggingsFromHorSplitter.HasSplitingHorizontals(frame);
 
         /// <summary>
         /// A bay between two crossings holds a nogging unless the crossings coincide, are the two
@@ -98,12 +103,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
             var arrays = new TwoArrayNoggingsManager(nm, frameHost, framePolygon, frame, frame.GetConfigurationType());
             arrays.InitData(frameHostProfile, openingBoxes, openingBoxesRealHeight, framingUpdater._frameManager, framingUpdater);
 
-            nm.Noggings = Sync(nm.Noggings, Calculate(arrays, info.Array1, 0), doc);
-            nm.Noggings2 = Sync(nm.Noggings2, Calculate(arrays, info.Array2, 1), doc);
+            // Free vertical noggings are the pieces of the studs split by the stud splits and the
+            // splitting horizontals; they are kept in the second list.
+            var isStudPieces = IsStudPieces(frame, info);
+            nm.Noggings = Sync(nm.Noggings, isStudPieces ? new List<HorizontalFrameSegment>() : Calculate(arrays, info.Array1, 0), doc);
+            nm.Noggings2 = Sync(nm.Noggings2, isStudPieces ? arrays.CalculateNeededNoggings(new VerticalFreeNoggingsFromHorSplitter(frameHost, frame, framingUpdater._frameManager.DatumPlane.FramePlane))
+                : Calculate(arrays, info.Array2, 1), doc);
 
+            // The pieces of a split stud take its parameters and its place (the stud is deleted).
+            var parametersUpdater = isStudPieces ? new NoggingParametersUpdater(framingUpdater._frameManager, info, verticalSymbol, false, new List<OrientedBoundingBoxFromElements>()) : null;
             foreach (var segment in nm.GetAllSegments())
             {
-                PlaceBlock(block, segment, doc, framingUpdater._frameManager, openingBoxesFromElements);
+                PlaceBlock(block, segment, doc, framingUpdater._frameManager, openingBoxesFromElements, parametersUpdater, info.Array1);
             }
         }
 
@@ -137,7 +148,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
         /// a member that can't pass the openings' members is removed.
         /// </summary>
         private static void PlaceBlock(CustomConnectionBase block, HorizontalFrameSegment segment, Document doc, WallFramingManager frameManager,
-            List<OrientedBoundingBoxFromElements> openingBoxesFromElements)
+            List<OrientedBoundingBoxFromElements> openingBoxesFromElements, NoggingParametersUpdater parametersUpdater = null, ArrayNoggings array = null)
         {
             var frame = frameManager.Frame;
             var fv = frame.CommonWallFrameInfo.FrameV;
@@ -169,6 +180,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                     segment.ProfileCurve.FramingBeamsMngr.FramingBeams[i] = new FramingBeam(beam, framingBeam, "");
                 }
                 BeamCreator.SetCenterAndOtherCommonParameters(beam, frame.GetCreateBeamData(), false);
+                parametersUpdater?.UpdateSetParametersValues(item, array, beam, segment.ProfileCurve.FramingBeamsMngr.FramingBeams[i], new List<OrientedBoundingBoxFromElements>(),
+                    segment, false, false, false, false, line, 0);
             }
         }
     }

@@ -20,6 +20,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering
             }
         }
 
+        private bool _isReadOnly;
+
+        /// <summary>
+        /// Set by the numbering setup view for a slot that points at no configuration; not saved.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        public bool IsReadOnly
+        {
+            get => _isReadOnly;
+            set => SetProperty(ref _isReadOnly, value);
+        }
+
         public PersistableConfigurationSelectItemModel(DisplayModel item, bool isSelected)
            : base(isSelected, string.Empty, item)
         {

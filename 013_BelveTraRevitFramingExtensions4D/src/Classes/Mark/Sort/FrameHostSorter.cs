@@ -2,8 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.ElementExtentions;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config;
-using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers.SMNumbering;
-using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Numbering.NumeralSystemDescriptors;
+using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using System;
@@ -115,7 +114,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
                 var premarks = new List<Element>();
                 // Passes a copy of the list, so the shared host list keeps its contents for the
                 // next configuration.
-                var result = SMNumbering.SortMarkElements(new DocumentContainer(new UIApplication(_doc.Application)), hosts.ToList(), smConfig, out premarks);
+                SMNumbering.SortMarkElements(new DocumentContainer(new UIApplication(_doc.Application)), hosts.ToList(), smConfig, out premarks);
             }
         }
 

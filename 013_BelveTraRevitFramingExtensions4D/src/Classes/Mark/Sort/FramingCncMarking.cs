@@ -4,7 +4,6 @@ using System.Linq;
 using Ac.ProgressBar;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
-using BelveTra.ElementUtils.StudSelection;
 using BelveTra.GeometryAnalyzer.FrameModel;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.PositionVectorsCalculators.PositionVectorsByFrameCorrection;
@@ -14,10 +13,8 @@ using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.GeometryAnalyzer.Utils;
 using BelveTra.Geometry;
 using BelveTra.Repository.Data.Factory.Interfaces;
-using BelveTra.Revit.Extentions.InsertElements.ByCategory.BeamCreation;
 using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
 using BelveTra.Revit.Extentions.Utilities;
-using BelveTra.Revit.FramingDimensioning.Models.JoistSettings;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
@@ -30,7 +27,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using View_Models.GlobalState;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
 {
@@ -145,10 +141,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
 
                     #endregion Progress notification
 
-                    // Only wooden frames with the Normal configuration type are marked. Other
+                    // Only wooden frames of the main frame (Wood) configuration are marked. Other
                     // materials and configurations are skipped without touching their members.
                     var validFrames = wallAndFrames.Frames.FindAll(x => x.DefaultFrameInfo.DefaultCommonFramingSettings.GetStrMaterialType() == StructuralMaterialType.Wood);
-                    validFrames.RemoveAll(x => TotalFrameExtensionMethods.GetConfigurationType(x) != ConfigurationType.Normal);
+                    validFrames.RemoveAll(x => TotalFrameExtensionMethods.GetConfigurationType(x) != Classes.DataClasses.DefaultConfig.Config.ConfigurationType.Wood);
 
                     if (!validFrames.IsNullOrEmptyIList())
                     {

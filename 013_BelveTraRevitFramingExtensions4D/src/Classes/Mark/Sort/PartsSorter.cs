@@ -5,8 +5,7 @@ using System.Linq;
 using BelveTra.ElementExtentions;
 using BelveTra.Repository.Common;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config;
-using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config.SMConfigClasses;
-using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers.SMNumbering;
+using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.MultiConfig;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering;
@@ -97,7 +96,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
             // A part with no host keeps its current sort mark.
             var host = p.GetPartsHost();
             if (host != null)
-                FramingSortMarkUtils.SetFMHostMemberSortMark(host.GetParameterValueAsString(BuiltInParameter.ALL_MODEL_MARK), p);
+                FramingSortMarkUtils.SetHostMemberSortMark(host.GetParameterValueAsString(BuiltInParameter.ALL_MODEL_MARK), p);
         }
 
         List<Element> GetAllProjectParts(Document doc)

@@ -5,8 +5,6 @@ using BelveTra.ElementUtils;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.MultiConfig;
-using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Parameters;
-using BelveTra.Revit.FramingExtensions4D.Classes.Constants;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort.Number;

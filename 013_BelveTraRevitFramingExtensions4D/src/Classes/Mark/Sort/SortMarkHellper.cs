@@ -2,7 +2,6 @@ using BelveTra.ElementExtentions;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.MultiConfig;
-using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Parameters;
 using BelveTra.Utilities.AppDomainUtils;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;

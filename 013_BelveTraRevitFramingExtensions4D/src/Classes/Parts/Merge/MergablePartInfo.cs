@@ -1,10 +1,8 @@
 using System.Linq;
 using BelveTra.Geometry;
-using BelveTra.Geometry.ComparerProviders.Curves;
 using BelveTra.Geometry.DataClasses;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.ProfileAligning;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
 using BelveTra.Utilities;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Merge

@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.Extentions;
-using BelveTra.Revit.FramingExtensions4D.Framing.Classes.WallFramer.FramingElements;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 {

@@ -2,39 +2,24 @@ using Ac.Mui;
 using Ac.ProgressBar;
 using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
 using Autodesk.Revit.UI;
-using BelveTra.BimCore.Base;
 using BelveTra.CollectionExtensions;
 using BelveTra.ElementExtentions;
-using BelveTra.ElementExtentions._Base;
-using BelveTra.ElementExtentions._Base.Models;
-using BelveTra.ElementExtentions.CeilingAndFloors;
-using BelveTra.ElementExtentions.StructuralFraming;
-using BelveTra.ElementExtentions.StructuralFraming.Parts;
-using BelveTra.ElementExtentions.Walls;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.CutUtils;
-using BelveTra.ElementUtils.DimensionUtils;
 using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.ElementUtils.SelectionFilter;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Repository.Repositories;
 using BelveTra.Revit.Extentions.InsertElements;
-using BelveTra.Revit.UnitUtilities.Classes.Utils;
 using BelveTra.Utilities;
 using BelveTra.WorkshopDrawings.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.Kit;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.CeilingAndFloors;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Dimensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Merge;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Reset;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Generation;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Settings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Sheathing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Walls;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model;
@@ -50,6 +35,7 @@ using BelveTra.ElementUtils.GeometryUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.NRound;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Modify;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 {
@@ -1012,7 +998,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 
                             // get the most distant points of the sheathing part
                             p.GetMostDistantPointsOfElement(this.FrameHost.Fv.LeftToRight, this.FrameHost.Fv.Normal, this.FrameHost.Fv.BottomToTop,
-                                ref minPoint, ref maxPoint, ref min2Point, ref max2Point);
+                                out minPoint, out maxPoint, out min2Point, out max2Point);
 
                             // These width bounds use planes normal to starToEndDirection through
                             // the child's extreme points. A curve is kept if its start point lies
@@ -1130,7 +1116,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 
                             // get the most distant points of the sheathing part
                             p.GetMostDistantPointsOfElement(this.FrameHost.Fv.LeftToRight, this.FrameHost.Fv.Normal, this.FrameHost.Fv.BottomToTop,
-                                ref minPoint, ref maxPoint, ref min2Point, ref max2Point);
+                                out minPoint, out maxPoint, out min2Point, out max2Point);
 
                             TwoBoundingPlanes bpPartWidth = new TwoBoundingPlanes()
                             {
@@ -1200,7 +1186,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 
                         // get the most distant points of the sheathing part
                         p.GetMostDistantPointsOfElement(this.FrameHost.Fv.LeftToRight, this.FrameHost.Fv.Normal, this.FrameHost.Fv.BottomToTop,
-                            ref minPoint, ref maxPoint, ref min2Point, ref max2Point);
+                            out minPoint, out maxPoint, out min2Point, out max2Point);
 
                         TwoBoundingPlanes bp = new TwoBoundingPlanes()
                         {

@@ -6,7 +6,6 @@ using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementExtentions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley.Mark;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.ConfigsSelection
 {

@@ -4,7 +4,6 @@ using BelveTra.ElementExtentions;
 using BelveTra.Repository.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley.Mark;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Ac.Mui;
 using System.Linq;

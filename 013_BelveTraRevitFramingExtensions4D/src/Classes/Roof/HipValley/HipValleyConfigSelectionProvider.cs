@@ -2,8 +2,6 @@ using BelveTra.Common.ValueProviders.Interfaces;
 using System.Linq;
 using System.Windows;
 using BelveTra.Common.Model;
-using BelveTra.Revit.FramingExtensions4D.Forms.Common;
-using BelveTra.BimCore.Models.Product;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.ConfigsSelection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley.Mark;
 

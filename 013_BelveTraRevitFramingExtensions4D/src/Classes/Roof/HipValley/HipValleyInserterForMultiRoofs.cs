@@ -1,4 +1,3 @@
-using BelveTra.CommonControls.ErrorComment;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.SelectionFilter;

@@ -1,7 +1,6 @@
 using BelveTra.ElementUtils.PersistanceUtils;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BelveTra.Utilities;
-using BelveTra.Utilities.ExtentionMethods;
 using BelveTra.Utilities.SerializationUtils;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;

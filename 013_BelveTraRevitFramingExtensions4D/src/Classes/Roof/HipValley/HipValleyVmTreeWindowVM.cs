@@ -2,6 +2,7 @@ using BelveTra.CommonControls.UI.TreeConfiguration.Classes;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley.Mark;
 using BelveTra.Revit.FramingExtensions4D.Forms;
 using BelveTra.Utilities.AppDomainUtils;
+using BelveTra.ElementExtentions;
 using System.ComponentModel;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley

@@ -2,13 +2,10 @@ using BelveTra.CommonControls.UI.TreeConfiguration;
 using Autodesk.Revit.UI;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
-using BelveTra.Revit.FramingExtensions4D.Abstract;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Roof.SimpleDimensioning;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms;
-using BelveTra.Revit.FramingExtensions4D.Pages;
 using BelveTra.Utilities.AppDomainUtils;
 using System.Windows;
 
@@ -54,7 +51,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley
 
 
                 // Size and position are restored from this file and saved back to it.
-                Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(shower.Form, "HipValleyConfigurationWindowSettings.xml");
+                BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(shower.Form, "HipValleyConfigurationWindowSettings.xml");
 
                 return shower.Form.ShowDialog();
             }

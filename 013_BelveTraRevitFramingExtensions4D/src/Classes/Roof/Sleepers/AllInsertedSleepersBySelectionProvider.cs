@@ -14,7 +14,6 @@ using BelveTra.Common.Filtering.Implementations;
 using BelveTra.Common.Filtering.Implementations.Filters.ElementFilters;
 using BelveTra.Common.Filtering.Interfaces;
 using BelveTra.BimCore.Models.BimElement;
-using BelveTra.Common.ParameterProviders;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.Sleepers
 {

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BelveTra.Utilities;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Models;
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.ConfigsSelection;
@@ -15,7 +16,6 @@ using BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Sleepers.DTO;
 using BelveTra.BimCore.Models.Parameters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders;
-using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.FillModels;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Sleepers.Persistance;
 using BelveTra.ElementUtils.PersistanceUtils;
 

@@ -49,7 +49,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.MultiConfig
 		/// Any failure here is swallowed, so the repository can be left with no path and no list;
 		/// later calls then fail inside their own catch blocks.
 		/// </summary>
-		public SMConfigRepository(string path, Category category, string internalParameter, bool fromConfigParam,
+		public SMConfigRepository(string path, Category category, string internalParameter = null, bool fromConfigParam = false,
 			bool loadAllOnlyByCategory = false,
 			SmConfigType type = SmConfigType.Marking)
 		{

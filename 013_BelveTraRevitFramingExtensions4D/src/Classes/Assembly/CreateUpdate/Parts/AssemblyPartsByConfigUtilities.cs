@@ -475,7 +475,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
         /// Returns the first part member that carries frame info, else the first part member, else
         /// null; a null assembly also gives null.
         /// </summary>
-        public static Part GetMainPartFromAssemblie(Autodesk.Revit.DB.AssemblyInstance assemblie)
+        public static Part GetMainPartFromAssemblie(this Autodesk.Revit.DB.AssemblyInstance assemblie)
         {
             if (assemblie != null)
             {

@@ -14,7 +14,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils.SmartAssembl
         /// elements. Any exception is swallowed and whatever was gathered so far is returned, so a
         /// failure yields a partial or empty list rather than an error.
         /// </summary>
-        public static List<Element> GetAssemblyElementsForCreateUpdateAssembly(List<Element> mainElements, bool isT4rConfiguration,
+        public static List<Element> GetAssemblyElementsForCreateUpdateAssembly(this List<Element> mainElements, bool isT4rConfiguration,
             bool includeOpeningsToAssemblie, ElementId currentAssemblieId = null, bool removeElementsAlreadyInAssemblie = true)
         {
             List<Element> elements = new List<Element>();

@@ -179,7 +179,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mar
                         fmModuleWriter.SetStudsFmModule(frame);
                     }
 
-                    if (frame.MiddleStudManager.Segment != null)
+                    if (frame.MiddleStudManager?.Segment != null)
                     {
                         SetFramingMark(frame.MiddleStudManager.Segment, StudType.RidgeStud);
                         FmModuleWriter fmModuleWriter = new(_doc, _frameHostMark);

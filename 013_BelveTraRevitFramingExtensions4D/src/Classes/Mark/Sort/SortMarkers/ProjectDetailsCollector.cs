@@ -2,7 +2,7 @@ using BelveTra.ElementUtils;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
-using static BelveTra.Revit.FramingExtensions4D.Classes.Constants.GLOBAL_STATE;
+using static BelveTra.Revit.FramingExtensions4D.GLOBAL_STATE;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort.SortMarkers
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
+using BelveTra.Geometry.DataClasses;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.ElementUtils.GeometryUtils;
@@ -17,7 +18,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.Opening;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM;
 using BelveTra.Utilities;
 using BelveTra.WorkshopDrawings;
-using GLOBAL_SETTINGS = Ac.Revit.FramingIntegration.Config.Constants.GlobalSettings;
+using GLOBAL_SETTINGS = BelveTra.Revit.FramingExtensions4D.GLOBAL_SETTINGS;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds;
 using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model;
@@ -139,7 +140,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
         {
             if (sheathingLayout.HorizontalSplitOnOpeningSide)
             {
-                SplitHorizontalyOnOpeningTopBottom splitHorizontalyOnOpeningTopBottom =
+                ISplitHorizontalyOnOpeningTopBottom splitHorizontalyOnOpeningTopBottom =
                 SplitHorizontalyOnOpeningTopBottomFactory.Create(sheathingLayout, _splitByFrames, dgb, additionalOpeningOffset?.Offset);
 
                 return splitHorizontalyOnOpeningTopBottom.Generate();
@@ -280,7 +281,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
 
             if (sheathingLayout.SplitBySteepedTopRidge)
             {
-                PartProfileCurveModel partProfileCurveModel = part.GetPartProfileCurveModel(FrameV);
+                ProfileCurveModel partProfileCurveModel = part.GetPartProfileCurveModel(FrameV);
 
                 List<Curve> toSplit = partProfileCurveModel.TopCurves;
                 // Only top-profile segments parallel to BottomToTop within 0.01, meaning the
@@ -294,7 +295,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
 
             if (sheathingLayout.SplitBySteepedBottomRidge)
             {
-                PartProfileCurveModel partProfileCurveModel = part.GetPartProfileCurveModel(FrameV);
+                ProfileCurveModel partProfileCurveModel = part.GetPartProfileCurveModel(FrameV);
 
                 List<Curve> toSplit = partProfileCurveModel.BottomCurves;
                 List<Curve> forSplitting = toSplit.Where(x => x.AreParallel(FrameV.BottomToTop, 0.01))

@@ -17,7 +17,8 @@ using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using BelveTra.WorkshopDrawings.Model;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Calculators;
+using BelveTra.ElementUtils;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
 {

@@ -15,6 +15,7 @@ using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.BeamWithDivisionProfile;
 using BelveTra.WorkshopDrawings.Model;
 using BelveTra.Utilities;
+using BelveTra.ElementUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
 {

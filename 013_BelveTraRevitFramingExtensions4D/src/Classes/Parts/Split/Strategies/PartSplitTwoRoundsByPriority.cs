@@ -11,12 +11,12 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.SmartWal
 using BelveTra.Revit.Extentions.InsertElements;
 using BelveTra.WorkshopDrawings.Model;
 using BelveTra.ElementUtils.GeometryUtils;
-using BelveTra.ElementExtentions.InsertElements;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.PartIntersections;
 using BelveTra.Geometry;
 using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.BeamWithDivisionProfile;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
 {

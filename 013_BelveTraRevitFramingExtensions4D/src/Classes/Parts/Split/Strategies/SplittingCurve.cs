@@ -22,7 +22,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
             IntersectsOuterProfile = intersectsOuterProfile;
             SplitCurveGeneratingElement = splitCurveGeneratingElement;
         }
-        public SplittingCurve(Curve intersectionLine, string tag, bool intersectsOuterProfile = false, bool isInnerSplittingCurve = false, Element splitCurveGeneratingElement = null)
+        public SplittingCurve(Curve intersectionLine, string tag = null, bool intersectsOuterProfile = false, bool isInnerSplittingCurve = false, Element splitCurveGeneratingElement = null)
         {
             SplitCurve = intersectionLine;
             Tag = tag;

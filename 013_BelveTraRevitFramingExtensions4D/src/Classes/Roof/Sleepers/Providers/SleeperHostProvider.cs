@@ -42,7 +42,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.Sleepers.Providers
 					HostObject roof = null;
 					// Fills roof and tr by ref; tr is the transform of the document that holds the
 					// roof, which may be a linked model.
-					var face = RoofUtilities.GetFaceAndRoofByReference(_docH.AllDocuments, r, _layerType, ref roof, ref tr);
+					var face = RoofUtilities.GetFaceAndRoofByReference(_docH.AllDocuments, r, _layerType, out roof, out tr);
 
 
 					// The face filter can still hand back a host from another category, so the

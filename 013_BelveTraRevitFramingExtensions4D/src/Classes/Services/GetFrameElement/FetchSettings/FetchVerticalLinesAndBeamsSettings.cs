@@ -141,12 +141,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameElement.Fe
         /// Starts from the field values and also turns on support studs and vertical noggings. The
         /// argument only decides whether openings skip the build-in place.
         /// </summary>
-        internal static FetchVerticalLinesAndBeamsSettings GetAllVerticalSettings(bool openigsDoNotTakeBuildInPlace = true)
+        internal static FetchVerticalLinesAndBeamsSettings GetAllVerticalSettings(bool takeAdjutedCouples = true)
         {
             var settings = new FetchVerticalLinesAndBeamsSettings();
             settings.SupportStuds = true;
             settings.VerticalNoggings = true;
-            settings.OpeningSettings.DontTakeBuildInPlace = openigsDoNotTakeBuildInPlace;
+            settings.OpeningSettings.DontTakeBuildInPlace = takeAdjutedCouples;
             return settings;
         }
 

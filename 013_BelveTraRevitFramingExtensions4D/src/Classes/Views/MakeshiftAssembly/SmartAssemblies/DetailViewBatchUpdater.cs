@@ -136,7 +136,7 @@ public class DetailViewBatchUpdater
                         var manager = new SmartAssembliesMultiAssemblyPlusFreeDetailViewsManager(new UIDocument(info.MainAssemblie.Document)
                             , info
                             , mainConfig
-                            , SmartAssembliesAssemblyManager.GenerateCreateDimensionsCallBack(dimConfigs, tr, info.MainAssemblie.Document));
+                            , SmartAssembliesAssemblyManager.GenerateCreateDimensionsCallBack?.Invoke(dimConfigs, tr, info.MainAssemblie.Document));
                         manager.Update();
                     }
                     // Cancellation is checked after each type; an exception in one type is

@@ -1,7 +1,7 @@
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
-using BelveTra.Revit.FramingExtensions4D.DynamicAssemblyView.Configuration;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.DynamicUpdate;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
 using BelveTra.Revit.WPFStyles.Base;
 using Autodesk.Revit.DB;

@@ -3,7 +3,6 @@ using BelveTra.CommonControls.UI.GetValueViews;
 using BelveTra.Repository.Common;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
-using BelveTra.Revit.FramingExtensions4D.Forms.MoreSettings;
 using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.CommonControls.UI.MessageBoxEx;
 using BelveTra.Utilities.AppDomainUtils;
@@ -15,6 +14,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
 using BelveTra.Revit.FramingExtensions4D.Forms;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using BelveTra.Repository;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx

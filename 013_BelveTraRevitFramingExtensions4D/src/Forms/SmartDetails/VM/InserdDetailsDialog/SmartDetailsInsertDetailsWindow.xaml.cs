@@ -5,6 +5,7 @@ using BelveTra.Revit.FramingExtensions4D.Forms.UserControls;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs.ConfigurationGroup;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,20 +16,8 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using BelveTra.Revit.FramingExtensions4D.Forms.UserControls.MagrenAdjust;
-using BelveTra.Revit.Extentions.Classes;
 using BelveTra.Revit.WPFStyles;
 using Autodesk.Revit.DB;
-using Ac.Revit.FramingIntegration.Functions;
-using BelveTra.Utilities.FilterManager2;
-using BelveTra.BimCore.FilterManager2;
-using BelveTra.Core;
-using BelveTra.Core.FilterManager2;
-using WindowsInput;
-using BelveTra.Revit.ActionProgressDialog;
-using BelveTra.ElementUtils.InsertDetails;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.DataExtraction.GroupSelectionPerformer;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.DataExtraction.ElementFilter;
 using System.Windows.Forms;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.InserdDetailsDialog

@@ -1,6 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLigItem;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLogItem;
 using Ac.Mui;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.ElementUtils;

@@ -1,14 +1,14 @@
 using Ac.Mui;
 using BelveTra.Common.UI;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLigItem;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLogItem;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using static BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLigItem.SmartDetailsErrorManager;
+using static BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLogItem.SmartDetailsErrorManager;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLogItem
 {

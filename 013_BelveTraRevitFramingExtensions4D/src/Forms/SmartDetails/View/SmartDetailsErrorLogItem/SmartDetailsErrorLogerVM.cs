@@ -1,8 +1,8 @@
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLigItem;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLogItem;
 using System.Collections.Generic;
 using System.Linq;
-using static BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLigItem.SmartDetailsErrorManager;
+using static BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLogItem.SmartDetailsErrorManager;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetailsErrorLogItem
 {

@@ -59,6 +59,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
                         Rotate180 = typeInfo.Rotate180,
                         Rotate90 = rotated || typeInfo.Rotate90,
                         TypeDefinition = new SerializedTypeByDepth(typeInfo),
+                        TrimmerData = new TrimmerData { TrimmerType = typeInfo.TrimmerPosition },
                     }
                 });
             }

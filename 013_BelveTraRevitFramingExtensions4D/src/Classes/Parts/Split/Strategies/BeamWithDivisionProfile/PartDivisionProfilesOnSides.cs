@@ -89,7 +89,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.Beam
             {
                 foreach (var partData in partSidesCreatedBySplitLine)
                 {
-                    new PartsSplitting.PartSplitterToAchieveProfileOnSide(this._part.Document, this._fv, this._origin, this._part).Split(partData.Part, partData);
+                    new PartSplitterToAchieveProfileOnSide(this._part.Document, this._fv, this._origin, this._part).Split(partData.Part, partData);
                 }
             }
             catch

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using BelveTra.ElementExtentions.ModelLine;
-using BelveTra.ElementUtils.OverrideGraphicsSettings;
 using BelveTra.ElementUtils.PartUtilities;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.GeometryAnalyzer.ValueObjects;
@@ -11,10 +9,8 @@ using BelveTra.WorkshopDrawings.Model;
 using Autodesk.Revit.DB;
 using BelveTra.Geometry;
 using BelveTra.ElementUtils;
-using BelveTra.ElementUtils.TextNoteExtentions;
 using Autodesk.Revit.UI;
 using BelveTra.ElementUtils.GeometryUtils;
-using BelveTra.ElementUtils.GraphicsStyleUtils;
 using System.Linq;
 using BelveTra.Revit.Extentions.InsertElements;
 

@@ -9,6 +9,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
+using BelveTra.ElementUtils;
+using BelveTra.Geometry;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.NRound
 {

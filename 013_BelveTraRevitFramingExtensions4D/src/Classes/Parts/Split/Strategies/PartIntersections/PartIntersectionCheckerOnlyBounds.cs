@@ -1,6 +1,6 @@
 using BelveTra.ElementUtils.GeometryUtils;
 using BelveTra.Geometry;
-using BelveTra.Geometry.Extensions.PointExtensions;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.WorkshopDrawings.Model;
 using Autodesk.Revit.DB;

@@ -3,6 +3,7 @@ using BelveTra.Geometry;
 using BelveTra.WorkshopDrawings.Model;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.ElementUtils;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.PartIntersections
 {

@@ -1,8 +1,7 @@
 using BelveTra.ElementUtils.GeometryUtils;
 using BelveTra.Geometry;
-using BelveTra.Geometry.Extensions.PointExtensions;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Analyzers;
-using BelveTra.WorkshopDrawings.CurveSplittingFactory;
 using BelveTra.WorkshopDrawings.Model;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using BelveTra.Geometry;
-using BelveTra.Geometry.Extensions.PointExtensions;
+using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;

@@ -5,16 +5,12 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley;
 using BelveTra.SplitExtentions.Models;
 using BelveTra.Geometry;
-using BelveTra.Geometry.BoundBox.Models;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Models;
-using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Providers.BeamLocation;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.UnitUtilities.Services.Converters.UnitConverter;
 using BelveTra.Utilities;
 using System.Collections.Generic;
 using BelveTra.ElementUtils;
 using BelveTra.SplitExtentions.Persistance.Schemas;
-using BelveTra.SplitExtentions.Models.FrameSetups;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Providers.GirderHostRoof
 {

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using BelveTra.BimCore.Models.BimElement;
 using BelveTra.BimCore.Services.ElementFilterProviders;
 using BelveTra.BimCore.Services.ElementProviders;
-using BelveTra.BimCore.Services.Elements.CategoryElements;
 using BelveTra.Common.Filtering.Implementations;
 using BelveTra.Common.Filtering.Interfaces;
 using BelveTra.Common.ValueProviders.Interfaces;

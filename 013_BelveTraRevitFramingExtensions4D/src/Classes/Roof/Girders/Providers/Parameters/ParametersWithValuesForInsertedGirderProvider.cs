@@ -5,10 +5,8 @@ using BelveTra.Common.ValueProviders.Implementations.ParameterValues.String;
 using BelveTra.Common.ValueProviders.Implementations.Parameters;
 using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.ElementExtentions;
-using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Elements.MiscWithoutImplementation;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Models;
 using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Providers.SideBeams;
-using BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Roof;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
@@ -17,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Providers.Parameters
 {

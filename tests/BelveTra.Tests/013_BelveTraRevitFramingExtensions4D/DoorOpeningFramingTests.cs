@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
+using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
+using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
+using Xunit;
+
+namespace BelveTra.Tests.FramingExtensions4D
+{
+    public class DoorOpeningFramingTests
+    {
+        [Fact]
+        public void ADoorIsFramedWithAHeaderTrimmersKingStudsAndACripple()
+        {
+            using (var model = new FramedWallModel("Door wall", 1.5))
+            {
+                var doc = model.Doc;
+                // A 3 ft wide, 7 ft high door in the middle of the 10 ft wall.
+                var door = DoorInWall.Add(model, 3, 7, 5);
+                var result = new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+
+                Assert.Equal(Result.Succeeded, result);
+                double b = 45 / 304.8;
+                Func<FamilyInstance, Curve> axis = f => ((LocationCurve)f.Location).Curve;
+                var members = doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).ToList();
+                var vertical = members.Where(f => Math.Abs(axis(f).GetEndPoint(0).X - axis(f).GetEndPoint(1).X) < 1e-9).ToList();
+                Func<FamilyInstance, double> x = f => axis(f).GetEndPoint(0).X;
+                Func<FamilyInstance, double> low = f => Math.Min(axis(f).GetEndPoint(0).Z, axis(f).GetEndPoint(1).Z);
+                Func<FamilyInstance, double> high = f => Math.Max(axis(f).GetEndPoint(0).Z, axis(f).GetEndPoint(1).Z);
+
+                // The header lies on the door head, across the door's width.
+                var header = Assert.Single(members.Except(vertical), f => axis(f).GetEndPoint(0).Z > 1 && axis(f).GetEndPoint(0).Z < 8 - b);
+                Assert.Equal(7 + b / 2, axis(header).GetEndPoint(0).Z, 6);
+                Assert.Equal(3.5, Math.Min(axis(header).GetEndPoint(0).X, axis(header).GetEndPoint(1).X), 6);
+                Assert.Equal(6.5, Math.Max(axis(header).GetEndPoint(0).X, axis(header).GetEndPoint(1).X), 6);
+                // A trimmer at each door side carries the header; a full-height king stud stands beside it.
+                foreach (var side in new[] { 3.5 - b / 2, 6.5 + b / 2 })
+                    Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(high(f) - 7) < 1e-6);
+                foreach (var side in new[] { 3.5 - 1.5 * b, 6.5 + 1.5 * b })
+                    Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(low(f) - b) < 1e-6 && Math.Abs(high(f) - (8 - b)) < 1e-6);
+                // No stud stands in the door; a cripple stands above the header in its middle.
+                Assert.DoesNotContain(vertical, f => x(f) > 3.5 && x(f) < 6.5 && low(f) < 7);
+                Assert.Single(vertical, f => Math.Abs(x(f) - 5) < 1e-6 && low(f) >= 7 - 1e-6);
+                // The studs outside the door keep the spacing; the frame holds the door opening.
+                Assert.Contains(vertical, f => Math.Abs(x(f) - 2) < 1e-6);
+                Assert.Contains(vertical, f => Math.Abs(x(f) - 8) < 1e-6);
+                var opening = Assert.Single(Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall))).FrameOpenings);
+                Assert.Equal(door.UniqueId, opening.OpeningInfo.OpeningUID);
+                Assert.True(opening.OpeningInfo.IsDoor);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A door of the given size hosted in the fixture's wall at x along it, and a door opening
+    /// configuration (header, trimmers, king studs and sill of the stud type) chosen for doors up
+    /// to 4 ft wide in the wall's framing configuration, as the opening ranges of the
+    /// configuration window do.
+    /// </summary>
+    internal static class DoorInWall
+    {
+        public static FamilyInstance Add(FramedWallModel model, double width, double height, double x)
+        {
+            var doc = model.Doc;
+            var doorType = new FamilySymbol(new Family(doc, "M_Single-Flush", BuiltInCategory.OST_Doors), width + "x" + height);
+            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, width));
+            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM, "Height", StorageType.Double, height));
+            var door = doc.Create.NewFamilyInstance(new XYZ(x, 0, 0), doorType, model.Wall, model.Level, StructuralType.NonStructural);
+
+            var repository = WallPlusConfigRepository.GetConfigurationsRepository();
+            var config = repository.Configurations.Single().Item;
+            var opening = new FrameInfoOpeningConfig { ConfigurationName = "Door", OpeningType = WallOpeningType.Door };
+            opening.HeaderTypeFamilyName = opening.KingTypeFamilyName = opening.TrimmerTypeFamilyName = opening.SillTypeFamilyName = model.Stud.Family.Name;
+            opening.HeaderTypeName = opening.KingTypeName = opening.TrimmerTypeName = opening.SillTypeName = model.Stud.Name;
+            opening.HeaderTypeUID = opening.KingStudTypeUID = opening.TrimmerStudTypeUID = opening.SillTypeUID = model.Stud.UniqueId;
+            var bearing = model.Wall.GetBearingType();
+            opening.Persist(new FrameConfigurationData { ConfigurationGUID = config.GUID, ConfigurationName = config.ConfigurationName, BearingTypeOf = bearing, OpeningType = WallOpeningType.Door });
+            var range = (bearing == BearingType.NonBearing ? config.DoorOpeningsRanges.NonBearingWalls : config.DoorOpeningsRanges.BearingWalls).Ranges.Single();
+            range.To = 4;
+            range.ConfigurationGUID = new GuidAndName(opening.GUID, opening.ConfigurationName);
+            repository.Persist(config, null, config.ConfigurationName);
+            return door;
+        }
+    }
+}
