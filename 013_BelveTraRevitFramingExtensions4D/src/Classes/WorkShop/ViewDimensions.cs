@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.ExtensibleStorage;
+using BelveTra.ElementUtils.PersistanceUtils;
 using BelveTra.Revit.FramingExtensions4D.NewFolder;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
@@ -16,8 +15,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
     /// </summary>
     public class ViewDimensions
     {
-        private static readonly Guid SchemaGuid = new Guid("9D4C2B71-3E5A-4F86-B0D2-6C1E8A7F3D54");
-        private const string FieldName = "ViewDimensions";
+        private static readonly GeneralElementSchema<ViewDimensions> Storage = new GeneralElementSchema<ViewDimensions>(
+            new Guid("9D4C2B71-3E5A-4F86-B0D2-6C1E8A7F3D54"), "ViewDimensions", "What the tools dimensioned in a view", "ViewDimensions");
 
         [XmlIgnore]
         public ElementId ViewId { get; private set; } = ElementId.InvalidElementId;
@@ -34,38 +33,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         /// <summary>The record stored on the view; an empty one when nothing is stored.</summary>
         public static ViewDimensions GetViewDimensions(View view)
         {
-            var schema = Schema.Lookup(SchemaGuid);
-            var entity = schema == null ? null : view.GetEntity(schema);
-            string xml = entity != null && entity.IsValid() ? entity.Get<string>(FieldName) : null;
-            ViewDimensions result = new ViewDimensions();
-            if (!string.IsNullOrEmpty(xml))
-            {
-                using (var reader = new StringReader(xml))
-                    result = (ViewDimensions)new XmlSerializer(typeof(ViewDimensions)).Deserialize(reader);
-            }
+            var result = Storage.GetInfo(view) ?? new ViewDimensions();
             result.ViewId = view.Id;
             return result;
         }
 
         public void Persist(View view)
         {
-            var schema = Schema.Lookup(SchemaGuid);
-            if (schema == null)
-            {
-                var builder = new SchemaBuilder(SchemaGuid);
-                builder.SetReadAccessLevel(AccessLevel.Public);
-                builder.SetWriteAccessLevel(AccessLevel.Public);
-                builder.SetSchemaName("ViewDimensions");
-                builder.AddSimpleField(FieldName, typeof(string));
-                schema = builder.Finish();
-            }
-            var entity = new Entity(schema);
-            using (var writer = new StringWriter())
-            {
-                new XmlSerializer(typeof(ViewDimensions)).Serialize(writer, this);
-                entity.Set(FieldName, writer.ToString());
-            }
-            view.SetEntity(entity);
+            Storage.SaveInfo(view, this);
             ViewId = view.Id;
         }
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.ExtensibleStorage;
+using BelveTra.ElementUtils.PersistanceUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
 {
@@ -14,22 +12,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
     /// </summary>
     public class SheetExtendedData
     {
-        private static readonly Guid SchemaGuid = new Guid("3F7A9C2E-6B14-4D58-8E03-B9C5D1A2E476");
-        private const string FieldName = "SheetViews";
+        private static readonly GeneralElementSchema<SheetExtendedData> Storage = new GeneralElementSchema<SheetExtendedData>(
+            new Guid("3F7A9C2E-6B14-4D58-8E03-B9C5D1A2E476"), "SheetExtendedData", "The template views placed on an assembly sheet", "SheetViews");
 
         public List<int> ViewIds { get; set; } = new List<int>();
 
         /// <summary>Null when the sheet holds no record.</summary>
-        public static SheetExtendedData GetPersisted(ViewSheet sheet)
-        {
-            var schema = Schema.Lookup(SchemaGuid);
-            var entity = schema == null ? null : sheet.GetEntity(schema);
-            string xml = entity != null && entity.IsValid() ? entity.Get<string>(FieldName) : null;
-            if (string.IsNullOrEmpty(xml))
-                return null;
-            using (var reader = new StringReader(xml))
-                return (SheetExtendedData)new XmlSerializer(typeof(SheetExtendedData)).Deserialize(reader);
-        }
+        public static SheetExtendedData GetPersisted(ViewSheet sheet) => Storage.GetInfo(sheet);
 
         public void Add(View view)
         {
@@ -52,25 +41,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
             ViewIds.RemoveAll(dropped.Contains);
         }
 
-        public void PersistOn(ViewSheet sheet)
-        {
-            var schema = Schema.Lookup(SchemaGuid);
-            if (schema == null)
-            {
-                var builder = new SchemaBuilder(SchemaGuid);
-                builder.SetReadAccessLevel(AccessLevel.Public);
-                builder.SetWriteAccessLevel(AccessLevel.Public);
-                builder.SetSchemaName("SheetExtendedData");
-                builder.AddSimpleField(FieldName, typeof(string));
-                schema = builder.Finish();
-            }
-            var entity = new Entity(schema);
-            using (var writer = new StringWriter())
-            {
-                new XmlSerializer(typeof(SheetExtendedData)).Serialize(writer, this);
-                entity.Set(FieldName, writer.ToString());
-            }
-            sheet.SetEntity(entity);
-        }
+        public void PersistOn(ViewSheet sheet) => Storage.SaveInfo(sheet, this);
     }
 }
