@@ -1,9 +1,23 @@
 using System;
+using System.Linq;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelveTra.Common.UI;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.TemplateProject;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
+using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
+using BelveTra.Revit.FramingExtensions4D.Forms;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Revit.SmartAssemblies.RebarImages;
+using BelveTra.Revit.SmartTags;
 
 namespace BelveTra.Revit.SmartAssemblies.Core
 {
@@ -77,8 +91,45 @@ namespace BelveTra.Revit.SmartAssemblies.Core
                 return;
             }
             // Action strings must match the command class names exactly.
+            Document doc = uiApp.ActiveUIDocument?.Document;
             switch (action)
             {
+                case "cUpdateAssembly":
+                    Result = new AssemblyUpdater(uiApp, FrameAssemblyType.Frame, new SmartTagsConfigManager()).UpdateAssembly();
+                    break;
+                case "cWorkshopConfig":
+                    ShowWorkshopConfig(doc, AssemblyViewConfigRepository.GetRepository(doc).DefaultConfigInfo.ConfigurationName);
+                    break;
+                case "cShowToolConfig":
+                    ShowToolConfig();
+                    break;
+                case "cSetCurrentWorkshopConfigByAssembly":
+                {
+                    var assembly = SelectedAssembly();
+                    var configuration = assembly == null ? null : new FrameAssemblyConfigurationSystem(doc).GetAssemblyConfigFramingTools(assembly);
+                    if (configuration == null) { Result = Result.Cancelled; break; }
+                    var repository = AssemblyViewConfigRepository.GetRepository(doc);
+                    repository.DefaultConfigInfo.ConfigurationName = configuration.ConfigurationName;
+                    repository.DefaultConfigInfo.Persist();
+                    break;
+                }
+                case "cOpenAssInstanceConfig":
+                {
+                    var assembly = SelectedAssembly();
+                    var instanceConfiguration = assembly == null ? null : AssemblyInfo.GetOrCreateInstanceConfiguration(assembly);
+                    if (instanceConfiguration == null) { Result = Result.Cancelled; break; }
+                    ShowInstanceConfig(doc, instanceConfiguration);
+                    break;
+                }
+                case "cSaveConfigurationFromAssembly":
+                {
+                    // Saved under the configuration's own name (Persist's fallback).
+                    var assembly = SelectedAssembly();
+                    var instanceConfiguration = assembly == null ? null : AssemblyInfo.GetInstanceConfiguration(assembly);
+                    if (instanceConfiguration?.Configuration == null) { Result = Result.Cancelled; break; }
+                    instanceConfiguration.Configuration.Persist();
+                    break;
+                }
                 case "cGenerateSelectedRebarImage":
                     Result = RebarImageGenerator.GenerateSelected(uiApp.ActiveUIDocument);
                     break;
@@ -101,6 +152,38 @@ namespace BelveTra.Revit.SmartAssemblies.Core
                     Result = TemplateProjectLocationService.LoadAnnotationSymbols(uiApp.ActiveUIDocument.Document, TransactionGroupName);
                     break;
             }
+        }
+
+        /// <summary>
+        /// The first selected Smart Assembly, or the one the user picks; null when none is picked.
+        /// </summary>
+        private static AssemblyInstance SelectedAssembly()
+        {
+            return FramedHostObjectSelectionManager.GetSelectedAssembliesOrPrompt(uiApp.ActiveUIDocument,
+                Ac.Mui.Localization.GetString("globalMessageSelectFrameAssembly")).FirstOrDefault();
+        }
+
+        // The windows open in methods of their own: a method that names a WPF window type cannot
+        // even start where WPF is missing, and the other actions must not depend on it.
+        private static void ShowWorkshopConfig(Document doc, string currentConfigurationName)
+        {
+#pragma warning disable CS0618 // Type or member is obsolete
+            new FramingWorkshopConfigShower(doc).InitWorkshopDrawingForm(currentConfigurationName, true).ShowDialog();
+#pragma warning restore CS0618 // Type or member is obsolete
+        }
+
+        private static void ShowToolConfig()
+        {
+            var settings = new SmartAssembliesSettings();
+            RevitOwnerWindowHandler.SetOwner(settings);
+            settings.ShowDialog();
+        }
+
+        private static void ShowInstanceConfig(Document doc, AssemblyViewInstanceConfig instanceConfiguration)
+        {
+            var form = new MainWindow(FrameHostType.WallFrame);
+            new ConfigManagerWithCommands(form, doc, instanceConfiguration);
+            form.ShowDialog();
         }
     }
 }

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingExtensions4D;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Persistance;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
+using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
+using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
+using BelveTra.Tests.FramingExtensions4D;
+using Xunit;
+using SaCore = BelveTra.Revit.SmartAssemblies.Core.Core;
+
+namespace BelveTra.Tests.SmartAssemblies
+{
+    /// <summary>
+    /// Smart Assemblies' Core actions on a selected assembly of a framed wall, behind the licence
+    /// check. The configuration windows (cWorkshopConfig, cShowToolConfig, cOpenAssInstanceConfig)
+    /// are WPF and do not open under Mono.
+    /// </summary>
+    [Collection("Modal dialogs")]
+    public class AssemblyActionsTests : IDisposable
+    {
+        private readonly string _oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private readonly string _config = Path.Combine(Path.GetTempPath(), "sa-" + Guid.NewGuid().ToString("N"));
+
+        // The workshop configurations and the current one's name are kept under the user's settings.
+        public AssemblyActionsTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _config);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _oldConfig);
+            if (Directory.Exists(_config)) Directory.Delete(_config, true);
+        }
+
+        private static Result Run(UIApplication uiApp, string action, Element selected)
+        {
+            SaCore.uiApp = uiApp;
+            SaCore.TransactionGroupName = "Smart Assemblies";
+            uiApp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { selected.Id });
+            var core = new SaCore { action = action, actionParam = "" };
+            core.RunAction();
+            return core.Result;
+        }
+
+        private static DefaultWorkShopmanager Save(string name)
+        {
+            var config = new DefaultWorkShopmanager { ConfigurationName = name };
+            string folder = GLOBAL_PARAMETERS.GetWorkshopDrawingConfigurationPath();
+            Directory.CreateDirectory(folder);
+            using (var writer = File.CreateText(Path.Combine(folder, name + ".xml")))
+                new XmlSerializer(typeof(DefaultWorkShopmanager)).Serialize(writer, config);
+            return config;
+        }
+
+        [Fact]
+        public void UpdateAssemblyBringsTheSelectedAssemblyBackToItsWallsFrame()
+        {
+            using (var model = new FramedWallModel("Update wall", 2))
+            {
+                var doc = model.Doc;
+                var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+                new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                new FrameAssemblyCreator(uiApp, null).CreateAssemblyMock(new List<WallAndFrames> { WallAndFrames.Get(new FramingHost(model.Wall)) });
+                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var frameMembers = doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).Select(f => f.Id).ToList();
+                assembly.RemoveMemberIds(frameMembers.Take(2).ToList());
+                AssemblyInfo.PersistAsOriginal(assembly, new AssemblyViewInstanceConfig(new DefaultWorkShopmanager(), null, null));
+                AssemblyInfo.PersistAsOriginal(assembly, new AssemblyViewInstanceConfig(new DefaultWorkShopmanager(), null, null));
+
+                try { Run(uiApp, "cUpdateAssembly", assembly); }
+                // The error report's WPF window type, which Mono lacks, is loaded at the end of the update.
+                catch (TypeLoadException) { }
+
+                Assert.Equal(frameMembers.Append(model.Wall.Id).OrderBy(id => id.IntegerValue), assembly.GetMemberIds().OrderBy(id => id.IntegerValue));
+            }
+        }
+
+        [Fact]
+        public void TheConfigurationTheSelectedAssemblyNamesBecomesTheCurrentOne()
+        {
+            using (var model = new FramedWallModel("Configured wall", 2))
+            {
+                var doc = model.Doc;
+                Save("Shop A");
+                var shopB = Save("Shop B");
+                var assembly = AssemblyInstance.Create(doc, new List<ElementId> { model.Wall.Id }, model.Wall.Category.Id);
+                new FrameAssemblyInfo(new GuidAndName(shopB.GUID, "Shop B")).Perist(assembly);
+                AssemblyInfo.PersistAsOriginal(assembly, new AssemblyViewInstanceConfig(shopB, null, null));
+
+                Assert.Equal(Result.Succeeded, Run(new UIApplication { ActiveUIDocument = new UIDocument(doc) }, "cSetCurrentWorkshopConfigByAssembly", assembly));
+
+                Assert.Equal("Shop B", AssemblyViewConfigRepository.GetRepository(doc).DefaultConfigInfo.ConfigurationName);
+            }
+        }
+
+        [Fact]
+        public void SavingFromAnAssemblyWritesItsInstanceConfigurationAndWithoutOneIsCancelled()
+        {
+            using (var model = new FramedWallModel("Instance wall", 2))
+            {
+                var doc = model.Doc;
+                var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+                var assembly = AssemblyInstance.Create(doc, new List<ElementId> { model.Wall.Id }, model.Wall.Category.Id);
+                // Made with a configuration, not yet given one of its own.
+                AssemblyInfo.PersistAsOriginal(assembly, new AssemblyViewInstanceConfig(new DefaultWorkShopmanager { ConfigurationName = "Shop B" }, null, null));
+                Assert.Equal(Result.Cancelled, Run(uiApp, "cSaveConfigurationFromAssembly", assembly));
+
+                AssemblyInfo.PersistAsInstance(assembly, new AssemblyViewInstanceConfig(new DefaultWorkShopmanager { ConfigurationName = "Shop C" }, null, null));
+                Assert.Equal(Result.Succeeded, Run(uiApp, "cSaveConfigurationFromAssembly", assembly));
+
+                Assert.Equal("Shop C", AssemblyViewConfigRepository.GetConfigByName(doc, "Shop C")?.ConfigurationName);
+            }
+        }
+    }
+}
