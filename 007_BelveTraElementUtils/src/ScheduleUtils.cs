@@ -132,7 +132,7 @@ namespace BelveTra.ElementUtils
         /// Returns the schedule's fields in display order; fields that fail to load are left out,
         /// so the list may be shorter than the field order.
         /// </summary>
-        public static List<ScheduleField> GetExistingScheduleFields(ViewSchedule schedule)
+        public static List<ScheduleField> GetExistingScheduleFields(this ViewSchedule schedule)
         {
             List<ScheduleField> result = new List<ScheduleField>();
 
@@ -221,7 +221,7 @@ namespace BelveTra.ElementUtils
         /// Pairs each filter with the schedule field it refers to, matched by FieldId; a filter
         /// whose field is not found is dropped, so the result can be shorter than the filter list.
         /// </summary>
-        public static List<ScheduleFieldExtended> GetScheduleFiltersExtended(ViewSchedule inputSchedule)
+        public static List<ScheduleFieldExtended> GetScheduleFiltersExtended(this ViewSchedule inputSchedule)
         {
             List<ScheduleFieldExtended> result = new List<ScheduleFieldExtended>();
 
@@ -267,7 +267,7 @@ namespace BelveTra.ElementUtils
         /// Pairs each sort/group entry with its schedule field by FieldId, in sort order; entries
         /// with no matching field are dropped.
         /// </summary>
-        public static List<ScheduleSortGroupFieldExtended> GetScheduleSortFiledsExtended(ViewSchedule inputSchedule)
+        public static List<ScheduleSortGroupFieldExtended> GetScheduleSortFiledsExtended(this ViewSchedule inputSchedule)
         {
             List<ScheduleSortGroupFieldExtended> result = new List<ScheduleSortGroupFieldExtended>();
 

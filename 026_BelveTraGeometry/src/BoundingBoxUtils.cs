@@ -126,7 +126,7 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Get point in a middle of bounding box.
         /// </summary>
-        public static XYZ GetBoundingBoxMidPoint( BoundingBoxXYZ oBoundingBoxXYZ ) {
+        public static XYZ GetBoundingBoxMidPoint( this BoundingBoxXYZ oBoundingBoxXYZ ) {
             try {
                 if( oBoundingBoxXYZ != null ) {
                     // The midpoint is the component average. For example, Min (0,0,0) and Max

@@ -67,7 +67,8 @@ namespace Autodesk.Revit.DB
         /// <summary>Elements that hang on this one: instances it hosts, parts made from it, its sketches, stairs runs and railings.</summary>
         public IList<ElementId> GetDependentElements(ElementFilter filter) =>
             Document.Elements.Where(e => (e is FamilyInstance fi && fi.Host == this) || (e is Part p && p.GetSourceElementIds().Any(s => s.HostElementId == Id)) || (e is Sketch sk && sk.OwnerId == Id)
-                || (e is Architecture.StairsRun run && run.StairsId == Id) || (e is Architecture.Railing railing && railing.HostId == Id))
+                || (e is Architecture.StairsRun run && run.StairsId == Id) || (e is Architecture.Railing railing && railing.HostId == Id)
+                || (this is View && e.OwnerViewId == Id && e.Id != Id))
                 .Where(e => filter == null || filter.PassesFilter(e)).Select(e => e.Id).ToList();
         public virtual BoundingBoxXYZ get_BoundingBox(View view) => get_Geometry(null)?.GetBoundingBox();
         public GeometryObject GetGeometryObjectFromReference(Reference reference) => reference?.ElementId == Id ? reference.GeometryObject : null;

@@ -13,6 +13,8 @@ namespace Autodesk.Revit.DB
             var e = document.GetElement(elementToMove);
             e.Location?.Move(translation);
             if (e is Instance i) i.Transform = Transform.CreateTranslation(translation).Multiply(i.Transform);
+            if (e is Viewport vp) vp.SetBoxCenter(vp.GetBoxCenter() + translation);
+            if (e is ScheduleSheetInstance ssi) ssi.Point += translation;
         }
 
         public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation)

@@ -22,7 +22,10 @@ namespace Autodesk.Revit.DB
             SheetId = sheetId; ViewId = viewId; _center = center; _halfSize = halfSize;
         }
 
-        private readonly XYZ _center, _halfSize;
+        private XYZ _center;
+        private readonly XYZ _halfSize;
+        public ViewportRotation Rotation { get; set; }
+        public void SetBoxCenter(XYZ center) => _center = center;
         public ElementId SheetId { get; }
         public ElementId ViewId { get; }
         public XYZ GetBoxCenter() => _center;
@@ -31,9 +34,21 @@ namespace Autodesk.Revit.DB
         public static bool CanAddViewToSheet(Document document, ElementId viewSheetId, ElementId viewId) =>
             document.GetElement(viewSheetId) is ViewSheet && document.GetElement(viewId) is View v && !(v is ViewSheet)
             && !System.Linq.Enumerable.Any(System.Linq.Enumerable.OfType<Viewport>(document.Elements), p => p.ViewId == viewId);
-        public static Viewport Create(Document document, ElementId viewSheetId, ElementId viewId, XYZ point) =>
-            new Viewport(document, viewSheetId, viewId, point, XYZ.Zero) { OwnerViewId = viewSheetId, Category = Category.GetCategory(document, BuiltInCategory.OST_Viewports) };
+        /// <summary>The viewport gets the next detail number of the sheet, which the view reads too, and the view's name.</summary>
+        public static Viewport Create(Document document, ElementId viewSheetId, ElementId viewId, XYZ point)
+        {
+            string number = (System.Linq.Enumerable.Count(System.Linq.Enumerable.OfType<Viewport>(document.Elements), p => p.SheetId == viewSheetId) + 1).ToString();
+            var viewport = new Viewport(document, viewSheetId, viewId, point, XYZ.Zero) { OwnerViewId = viewSheetId, Category = Category.GetCategory(document, BuiltInCategory.OST_Viewports) };
+            var view = document.GetElement(viewId);
+            viewport.AddParameter(new Parameter(BuiltInParameter.VIEWPORT_DETAIL_NUMBER, "Detail Number", StorageType.String, number));
+            viewport.AddParameter(new Parameter(BuiltInParameter.VIEW_NAME, "View Name", StorageType.String, view?.Name));
+            if (view?.get_Parameter(BuiltInParameter.VIEWPORT_DETAIL_NUMBER) is Parameter p0) p0.Set(number);
+            else view?.AddParameter(new Parameter(BuiltInParameter.VIEWPORT_DETAIL_NUMBER, "Detail Number", StorageType.String, number));
+            return viewport;
+        }
     }
+
+    public enum ViewportRotation { None = 0, Clockwise = 1, Counterclockwise = 2 }
 
     /// <summary>A schedule placed on a sheet, at Point (its top-left corner).</summary>
     public class ScheduleSheetInstance : Element

@@ -111,6 +111,11 @@ namespace Autodesk.Revit.DB
         internal ScheduleDefinition(ElementId categoryId) { CategoryId = categoryId; }
         internal ScheduleDefinition(Document document, ElementId categoryId) : this(categoryId) { _document = document; }
         public bool IsItemized { get; set; } = true;
+        public bool ShowGrandTotal { get; set; }
+        public bool ShowGrandTotalCount { get; set; }
+        public bool ShowGrandTotalTitle { get; set; }
+        public bool IncludeLinkedFiles { get; set; }
+        public void ClearFields() { _fields.Clear(); _filters.Clear(); _sorts.Clear(); }
         public bool CanFilter() => true;
         public int GetFieldCount() => _fields.Count;
         public ScheduleField GetField(int index) => _fields[index];
@@ -183,6 +188,9 @@ namespace Autodesk.Revit.DB
         }
         public ScheduleDefinition Definition { get; }
         public bool IsTitleblockRevisionSchedule { get; set; }
+        public ElementId BodyTextTypeId { get; set; } = ElementId.InvalidElementId;
+        public ElementId HeaderTextTypeId { get; set; } = ElementId.InvalidElementId;
+        public ElementId TitleTextTypeId { get; set; } = ElementId.InvalidElementId;
     }
 }
 

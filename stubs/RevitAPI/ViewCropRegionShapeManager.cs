@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB
     {
         public bool CropBoxActive { get; set; }
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
+        /// <summary>The view's extent on paper: its crop box over the scale.</summary>
+        public BoundingBoxUV Outline => new BoundingBoxUV(CropBox.Min.X / Scale, CropBox.Min.Y / Scale, CropBox.Max.X / Scale, CropBox.Max.Y / Scale);
         public ViewCropRegionShapeManager GetCropRegionShapeManager() => new ViewCropRegionShapeManager(this);
     }
 

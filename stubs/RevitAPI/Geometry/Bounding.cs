@@ -23,6 +23,14 @@ namespace Autodesk.Revit.DB
         public void set_BoundEnabled(int bound, int dim, bool value) { if (bound == 0) _minEnabled[dim] = value; else _maxEnabled[dim] = value; }
     }
 
+    /// <summary>A box in a view's own UV plane (View.Outline).</summary>
+    public class BoundingBoxUV
+    {
+        public BoundingBoxUV(double minU, double minV, double maxU, double maxV) { Min = new UV(minU, minV); Max = new UV(maxU, maxV); }
+        public UV Min { get; set; }
+        public UV Max { get; set; }
+    }
+
     public class Outline
     {
         public Outline(XYZ minimumPoint, XYZ maximumPoint) { MinimumPoint = minimumPoint; MaximumPoint = maximumPoint; }

@@ -21,7 +21,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         /// <summary>
         /// Returns the first sheet view matching the template view, or null when none matches.
         /// </summary>
-        public static T GetEqualView<T>(List<T> sheetViews, T viewOnTemplateSheet) where T : View
+        public static T GetEqualView<T>(this List<T> sheetViews, T viewOnTemplateSheet) where T : View
         {
             if (IsFramingTool)
             {

@@ -21,14 +21,11 @@ using BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport;
 using BelveTra.Revit.FramingExtensions4D.Migrate2014;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Revit.FramingExtensions4D.Resources.ML;
-using Autodesk.Revit.DB.Structure.StructuralSections;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement._3DViewOrientationSync;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.VisibilityByLayer;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.CustomViews;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils.SORT_AND_COPE;
 using BelveTra.Utilities.AppDomainUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils.Table;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views;
 using BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Schedule;
@@ -1253,7 +1250,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
         /// matter what their own crop boxes are. Returns null if any step throws. The templateScale
         /// argument is not read.
         /// </summary>
-        private static XYZ GetStdMIN(ViewSheet newSheet, View neededViewOnSheet, int templateScale)
+        internal static XYZ GetStdMIN(ViewSheet newSheet, View neededViewOnSheet, int templateScale)
         {
             XYZ min = null;
 
@@ -1322,7 +1319,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
         /// Copies the template viewport's type, scale, detail level and rotation. Then it nudges
         /// viewPortView so the viewport picks up the changes before it is measured.
         /// </summary>
-        private static void ChangeViewPortTypeAndCopyViewPortParameters(
+        internal static void ChangeViewPortTypeAndCopyViewPortParameters(
             Element newViewPort, 
             Element viewPort,
             Element viewPortView)
@@ -1434,13 +1431,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
                     // example, template top-left (1,5), new top-left (3,4) and centre (4,3):
                     // topLefts = (-2,1), the moved corner is (1,5), the corner-to-centre offset is
                     // (1,-1), and the final centre is (2,4) when the delta is zero.
-                    UV finalLoc = movedNewViewPortTopLeft + topLeftTemplate + deltaBetweenTopLefts;
+                    UV finalLocNew = movedNewViewPortTopLeft + topLeftTemplate + deltaBetweenTopLefts;
 
                     if (template)
                     {
-                        templateAllignU = (finalLoc - newViewPortAllignPoint).U;
+                        templateAllignU = (finalLocNew - newViewPortAllignPoint).U;
                         templateU = templateAllignU;
-                        templateXRez = finalLoc;
+                        templateXRez = finalLocNew;
                     }
 
                     if (applyTemplate)
@@ -1457,7 +1454,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
                             if (templateX != null)
                             {
                                 double xtx = (templateX - newViewPortAllignPoint).U;
-                                trraaannssssfaaaat = new XYZ(xtx, (finalLoc - newViewPortAllignPoint).V, 0);
+                                trraaannssssfaaaat = new XYZ(xtx, (finalLocNew - newViewPortAllignPoint).V, 0);
                             }
                             else
                             {

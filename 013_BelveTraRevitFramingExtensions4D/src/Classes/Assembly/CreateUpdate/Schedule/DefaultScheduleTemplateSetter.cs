@@ -34,7 +34,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Sched
           var layerField = fields.FirstOrDefault(x => x.ColumnHeading == "Framing Layer");
           if (layerField != null) {
             FrameLayerType layerType = AssemblyViewConfigItem.GetLayerType(schedule);
-            if (layerType != FrameLayerType.Undefined) {
+            if (layerType != FrameLayerType.INVALID) {
               // Adds an equality filter on the layer description taken from the schedule, so each
               // copy shows only its own layer. An undefined layer adds no filter.
               filters.Add(new ScheduleFieldExtended(

@@ -31,7 +31,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Sched
                         // The layer comes from the schedule, not the template, so one template can
                         // serve schedules for different layers.
                         var layerName = AssemblyViewConfigItem.GetLayerType(schedule);
-                        if (layerName != BelveTra.Revit.FramingExtensions4D.Frame.Layers.FrameLayerType.None)
+                        if (layerName != BelveTra.Revit.FramingExtensions4D.Frame.Layers.FrameLayerType.INVALID)
                         {
                             additionalFilters.Add(new ScheduleFilter(
                                 framingLayerField.FieldId,

@@ -6,7 +6,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Sheet
 {
     using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
     using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
-    using BelveTra.ElementUtils.RevitUiUtils;
     using BelveTra.ElementUtils;
     using Autodesk.Revit.UI;
     using BelveTra.Revit.FramingExtensions4D.Migrate2014;
