@@ -10,6 +10,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.TemplateProject;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
+using BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly.SmartAssemblies;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
@@ -97,6 +98,10 @@ namespace BelveTra.Revit.SmartAssemblies.Core
                 case "cUpdateAssembly":
                     Result = new AssemblyUpdater(uiApp, FrameAssemblyType.Frame, new SmartTagsConfigManager()).UpdateAssembly();
                     break;
+                case "cWorkShopDrawing":
+                    // The transaction is only handed to the dimensions callback, which nothing sets.
+                    Result = new DetailViewBatchUpdater(doc).CreateUpdateDetailViews(SelectedAssemblies(), null, false);
+                    break;
                 case "cWorkshopConfig":
                     ShowWorkshopConfig(doc, AssemblyViewConfigRepository.GetRepository(doc).DefaultConfigInfo.ConfigurationName);
                     break;
@@ -159,8 +164,13 @@ namespace BelveTra.Revit.SmartAssemblies.Core
         /// </summary>
         private static AssemblyInstance SelectedAssembly()
         {
+            return SelectedAssemblies().FirstOrDefault();
+        }
+
+        private static System.Collections.Generic.List<AssemblyInstance> SelectedAssemblies()
+        {
             return FramedHostObjectSelectionManager.GetSelectedAssembliesOrPrompt(uiApp.ActiveUIDocument,
-                Ac.Mui.Localization.GetString("globalMessageSelectFrameAssembly")).FirstOrDefault();
+                Ac.Mui.Localization.GetString("globalMessageSelectFrameAssembly"));
         }
 
         // The windows open in methods of their own: a method that names a WPF window type cannot

@@ -8,6 +8,9 @@ using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Persistance;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.MultiHostAssembly.Persistance;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
+using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
@@ -119,6 +122,38 @@ namespace BelveTra.Tests.SmartAssemblies
                 Assert.Equal(Result.Succeeded, Run(uiApp, "cSaveConfigurationFromAssembly", assembly));
 
                 Assert.Equal("Shop C", AssemblyViewConfigRepository.GetConfigByName(doc, "Shop C")?.ConfigurationName);
+            }
+        }
+
+        [Fact]
+        public void WorkshopDrawingRestoresTheViewsAndSheetTheSelectedAssemblysConfigurationAsksFor()
+        {
+            using (var model = new FramedWallModel("Drawn wall", 2))
+            {
+                var doc = model.Doc;
+                var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+                new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                new FrameAssemblyCreator(uiApp, null).CreateAssemblyMock(new List<WallAndFrames> { new WallAndFrames(model.Wall) });
+                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var titleBlock = new FamilySymbol(new Family(doc, "Sheet", BuiltInCategory.OST_TitleBlocks), "A3");
+                var saved = new DefaultWorkShopmanager(doc) { ConfigurationName = "Shop W" };
+                var items = saved.AssemblyViewsConfig.AssemblyViewConfigItems;
+                items.Clear();
+                items.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.ElevationFront, true, "Front") { LayerType = FrameLayerType.Frame });
+                items.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.ElevationTop, true, "Top") { LayerType = FrameLayerType.Frame });
+                items.Add(new AssemblyViewSheetConfigItem(null, RevitAssemblyViewType.Sheet, true, "Sheet", doc, titleBlock) { SheetNumberPrefix = "W-", LayerType = FrameLayerType.NotSet });
+                saved.Persist("");
+                new AssemblyInfo { ConfigurationName = "Shop W" }.Persist(assembly);
+                var hostAndFrames = MultiHostAssemblyInstanceInfo.GetFromMembers(assembly).FrameHostAndFrames.Single();
+                FrameAssemblyUtilities.CreateAllAssemblyViewsGetDetailSectionA(doc, new List<ElementId> { assembly.Id },
+                    AssemblyViewConfigRepository.GetConfigByName(doc, "Shop W").AssemblyViewsConfig, out _, out _, out _, out _, hostAndFrames);
+                // Only the front view is left.
+                doc.Delete(assembly.GetAllAssemblyViews().Where(v => AssemblyViewConfigItem.GetViewType(v) != RevitAssemblyViewType.ElevationFront).Select(v => v.Id).ToList());
+
+                Assert.Equal(Result.Succeeded, Run(uiApp, "cWorkShopDrawing", assembly));
+
+                Assert.Equal(new[] { RevitAssemblyViewType.ElevationTop, RevitAssemblyViewType.ElevationFront, RevitAssemblyViewType.Sheet },
+                    assembly.GetAllAssemblyViews().Select(AssemblyViewConfigItem.GetViewType).OrderBy(t => t).ToArray());
             }
         }
     }
