@@ -43,6 +43,11 @@ namespace BelveTra.ElementExtentions
 		/// <summary>
 		/// Not loaded because a parameter was not found.
 		/// </summary>
-		ParameterNotFoundNotLoaded
+		ParameterNotFoundNotLoaded,
+
+		/// <summary>
+		/// Not loaded.
+		/// </summary>
+		Failed
 	}
 }

@@ -248,7 +248,7 @@ namespace BelveTra.ElementUtils
         /// </summary>
         /// <param name="e"></param>
         /// <returns></returns>
-        public static AssemblyInstance GetAssemblyFromElement(Element e)
+        public static AssemblyInstance GetAssemblyFromElement(this Element e)
         {
             try
             {

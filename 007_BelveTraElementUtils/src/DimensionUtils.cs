@@ -211,7 +211,7 @@ namespace BelveTra.ElementUtils
             return false;
         }
 
-        public static DimensionType GetDefaultLinearDimensionType(Document doc)
+        public static DimensionType GetDefaultLinearDimensionType(this Document doc)
         {
             if (doc != null)
             {

@@ -2132,7 +2132,7 @@ namespace BelveTra.ElementUtils
             return "";
         }
 
-        public static string GetTypeParameterValueString(Element element, string parameterName)
+        public static string GetTypeParameterValueString(this Element element, string parameterName)
         {
             try
             {

@@ -10,7 +10,7 @@ namespace BelveTra.ElementUtils
     /// </summary>
     public static class VolumeUtils
     {
-        public static bool IsNonZeroVolume(Element e)
+        public static bool IsNonZeroVolume(this Element e)
         {
             double volume = VolumeUtils.GetElementVolume(e);
 

@@ -644,7 +644,7 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Clone the given <paramref name="box"/>.
         /// </summary>
-        public static BoundingBoxXYZ Clone( BoundingBoxXYZ box ) {
+        public static BoundingBoxXYZ Clone( this BoundingBoxXYZ box ) {
             try {
                 var newBBox = new BoundingBoxXYZ();
                 // A new Transform is built from the source, so the clone does not share the

@@ -1302,7 +1302,7 @@ namespace BelveTra.Geometry
             return XYZ.Zero;
         }
 
-        public static double GetDistanceBetweenParallelLines(Curve curve1, Curve curve2)
+        public static double GetDistanceBetweenParallelLines(this Curve curve1, Curve curve2)
         {
             try
             {

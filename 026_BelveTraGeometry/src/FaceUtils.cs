@@ -131,6 +131,23 @@ namespace BelveTra.Geometry
             return faces.Where(f => f.Area > maxArea - Tolerance).Select(f => new FaceAndTransfom(f, transform) { Element = element }).ToList();
         }
 
+        /// <summary>The element's biggest planar face whose normal, in model coordinates, points along the direction, with
+        /// the transform to the model (identity when its geometry is in model coordinates), or null.</summary>
+        public static FaceAndTransfom GetBiggestFaceAndTransformByDirection(Element element, XYZ direction) =>
+            GetFacesOnBiggestFacePlaneAndTransformByDirection(element, direction).OrderByDescending(f => f.Face.Area).FirstOrDefault();
+
+        /// <summary>The element's planar faces that point along the direction and lie in the plane of its biggest such face
+        /// (a face split by a notch gives several), each with the transform to the model.</summary>
+        public static List<FaceAndTransfom> GetFacesOnBiggestFacePlaneAndTransformByDirection(Element element, XYZ direction)
+        {
+            if (element == null || direction == null) return new List<FaceAndTransfom>();
+            var all = element.GetFacesAll(out Transform transform);
+            var faces = FindPlannarFacesByDirection(direction, transform, all);
+            var biggest = faces.OrderByDescending(f => f.Area).FirstOrDefault();
+            return faces.Where(f => Math.Abs((f.Origin - biggest.Origin).DotProduct(f.FaceNormal)) < Tolerance)
+                .Select(f => new FaceAndTransfom(f, transform ?? Transform.Identity) { Element = element }).ToList();
+        }
+
         /// <summary>The element's biggest planar face whose normal, in model coordinates, points along the direction, or null;
         /// onlyMaxVolumeSolid searches only its biggest solid.</summary>
         public static PlanarFace GetBiggestFaceByDirection(this Element element, XYZ direction, bool onlyMaxVolumeSolid = false)

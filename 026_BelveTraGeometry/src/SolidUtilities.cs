@@ -492,7 +492,7 @@ namespace BelveTra.Geometry
             return list;
         }
 
-        public static Solid GetInflatedSolid(List<Curve> profileCurves, XYZ extrusionDir, double depth)
+        public static Solid GetInflatedSolid(this List<Curve> profileCurves, XYZ extrusionDir, double depth)
         {
             try
             {
@@ -543,7 +543,7 @@ namespace BelveTra.Geometry
             return null;
         }
 
-        public static Solid GetInflatedSolidBothSidesOfExtrusionDir(List<Curve> profileCurves, XYZ extrusionDir, double depth)
+        public static Solid GetInflatedSolidBothSidesOfExtrusionDir(this List<Curve> profileCurves, XYZ extrusionDir, double depth)
         {
             try
             {

@@ -473,7 +473,7 @@ namespace BelveTra.Geometry
             t.BasisZ = gizmo.BasisX.Negate();
             return t;
         }
-        public static Transform FromFrontToBackView(Transform gizmo)
+        public static Transform FromFrontToBackView(this Transform gizmo)
         {
             Transform t = Transform.Identity;
             t.BasisX = gizmo.BasisX.Negate();
@@ -481,7 +481,7 @@ namespace BelveTra.Geometry
             t.BasisZ = gizmo.BasisZ.Negate();
             return t;
         }
-        public static Transform FromFrontToTopView(Transform gizmo)
+        public static Transform FromFrontToTopView(this Transform gizmo)
         {
             Transform t = Transform.Identity;
             t.BasisX = gizmo.BasisX;
@@ -489,7 +489,7 @@ namespace BelveTra.Geometry
             t.BasisZ = gizmo.BasisY;
             return t;
         }
-        public static Transform FromFrontToBottomView(Transform gizmo)
+        public static Transform FromFrontToBottomView(this Transform gizmo)
         {
             Transform t = Transform.Identity;
             t.BasisX = gizmo.BasisX;
@@ -497,7 +497,7 @@ namespace BelveTra.Geometry
             t.BasisZ = gizmo.BasisY.Negate();
             return t;
         }
-        public static Transform FromFrontToLeftView(Transform gizmo)
+        public static Transform FromFrontToLeftView(this Transform gizmo)
         {
             Transform t = Transform.Identity;
             t.BasisX = gizmo.BasisZ;
@@ -505,7 +505,7 @@ namespace BelveTra.Geometry
             t.BasisZ = gizmo.BasisX.Negate();
             return t;
         }
-        public static Transform FromFrontToRightView(Transform gizmo)
+        public static Transform FromFrontToRightView(this Transform gizmo)
         {
             Transform t = Transform.Identity;
             t.BasisX = gizmo.BasisZ.Negate();

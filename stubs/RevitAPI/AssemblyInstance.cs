@@ -16,6 +16,11 @@ namespace Autodesk.Revit.DB
             assembly.AddMemberIds(assemblyMemberIds);
             foreach (ElementId id in assemblyMemberIds)
                 if (document.GetElement(id) is Element member) member.AssemblyInstanceId = assembly.Id;
+            // Its origin (location point) is the centre of its members' boxes.
+            var boxes = assemblyMemberIds.Select(id => { try { return document.GetElement(id)?.get_BoundingBox(null); } catch { return null; } }).Where(b => b != null).ToList();
+            if (boxes.Any())
+                assembly.SetTransform(Transform.CreateTranslation((new XYZ(boxes.Min(b => b.Min.X), boxes.Min(b => b.Min.Y), boxes.Min(b => b.Min.Z))
+                    + new XYZ(boxes.Max(b => b.Max.X), boxes.Max(b => b.Max.Y), boxes.Max(b => b.Max.Z))) / 2));
             return assembly;
         }
         public Transform Transform { get; set; } = Transform.Identity;
@@ -37,7 +42,7 @@ namespace Autodesk.Revit.DB
             }
         }
         public Transform GetTransform() => new Transform(Transform);
-        public void SetTransform(Transform transform) => Transform = new Transform(transform);
+        public void SetTransform(Transform transform) { Transform = new Transform(transform); Location = new LocationPoint(transform.Origin); }
         public void RemoveMemberIds(ICollection<ElementId> memberIds)
         {
             foreach (ElementId id in memberIds)

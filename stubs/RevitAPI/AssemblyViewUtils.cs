@@ -4,9 +4,9 @@ namespace Autodesk.Revit.DB
 {
     public enum AssemblyDetailViewOrientation { ElevationTop = 0, ElevationBottom = 1, ElevationLeft = 2, ElevationRight = 3, ElevationFront = 4, ElevationBack = 5, DetailSectionA = 6, DetailSectionB = 7, HorizontalDetail = 8 }
 
-    public class ViewSection : View
+    public partial class ViewSection : View
     {
-        internal ViewSection(Document document, AssemblyDetailViewOrientation orientation) : base(document, ViewType.Detail, ElementId.InvalidElementId) { Name = orientation.ToString(); }
+        internal ViewSection(Document document, AssemblyDetailViewOrientation orientation) : base(document, ViewType.Detail, ElementId.InvalidElementId) { Name = orientation.ToString(); new Viewer(this); }
     }
 
     public static class AssemblyViewUtils
@@ -30,6 +30,7 @@ namespace Autodesk.Revit.DB
                 default: right = x; up = z; break;
             }
             var view = new ViewSection(document, direction) { RightDirection = right, UpDirection = up, ViewDirection = right.CrossProduct(up), Origin = t.Origin };
+            view.CropBox.Transform = view.ViewTransform();
             return For(view, assemblyInstanceId);
         }
         public static ViewSchedule CreatePartList(Document document, ElementId assemblyInstanceId) =>

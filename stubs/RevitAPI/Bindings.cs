@@ -65,6 +65,14 @@ namespace Autodesk.Revit.DB
     {
         private BindingMap _parameterBindings;
         public BindingMap ParameterBindings => _parameterBindings ?? (_parameterBindings = new BindingMap());
+        /// <summary>A new instance gets the parameters bound per instance to its category (empty values).</summary>
+        internal void AddBoundParameters(Element element)
+        {
+            for (var it = ParameterBindings.ForwardIterator(); it.MoveNext();)
+                if (it.Current is InstanceBinding binding && element.Category != null && binding.Categories.Contains(element.Category) && element.get_Parameter(it.Key) == null)
+                    element.AddParameter(new Parameter(it.Key, it.Key.GetDataType() == SpecTypeId.String.Text ? StorageType.String
+                        : it.Key.GetDataType() == SpecTypeId.Int.Integer || it.Key.GetDataType() == SpecTypeId.Boolean.YesNo ? StorageType.Integer : StorageType.Double));
+        }
         /// <summary>The family a family document defines.</summary>
         public Family OwnerFamily { get; set; }
     }

@@ -61,7 +61,8 @@ namespace Autodesk.Revit.DB
             TypeId = type?.Id ?? ElementId.InvalidElementId;
         }
 
-        public Curve Curve { get; }
+        /// <summary>The line it is drawn on; moving the dimension moves the line (ElementTransformUtils.MoveElement).</summary>
+        public Curve Curve { get; internal set; }
         public ReferenceArray References { get; }
 
         private readonly Dictionary<int, XYZ> _textPositions = new Dictionary<int, XYZ>();
@@ -135,6 +136,17 @@ namespace Autodesk.Revit.DB
                     for (int i = 0; i + 1 < t.Count; i++) segments.Add(new DimensionSegment(this, i, t[i + 1] - t[i], At((t[i] + t[i + 1]) / 2)));
                 return new DimensionSegmentArray(segments);
             }
+        }
+    }
+
+    /// <summary>A spot elevation or coordinate: the height of a point of the referenced face, its text at the leader's end.</summary>
+    public class SpotDimension : Dimension
+    {
+        internal SpotDimension(Document document, View view, Reference reference, XYZ point, XYZ leaderEnd)
+            : base(document, view, point.IsAlmostEqualTo(leaderEnd) ? null : Line.CreateBound(point, leaderEnd), new ReferenceArray(), document.Elements.OfType<SpotDimensionType>().FirstOrDefault())
+        {
+            References.Append(reference);
+            TextPosition = leaderEnd;
         }
     }
 

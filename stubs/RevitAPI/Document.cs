@@ -72,6 +72,10 @@ namespace Autodesk.Revit.DB
             if (maker != null)
                 foreach (var part in Elements.OfType<Part>().Where(p => p.GetSourceElementIds().All(s => maker.Sources.Contains(s.HostElementId))).ToList())
                     removed.AddRange(Delete(part.Id));
+            // A view takes what is drawn in it (its viewer, dimensions, tags) with it.
+            if (removed.Contains(id))
+                foreach (var owned in Elements.Where(e => e.OwnerViewId == id).ToList())
+                    removed.AddRange(Delete(owned.Id));
             return removed;
         }
 

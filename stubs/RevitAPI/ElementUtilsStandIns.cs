@@ -15,6 +15,8 @@ namespace Autodesk.Revit.DB
             if (e is Instance i) i.Transform = Transform.CreateTranslation(translation).Multiply(i.Transform);
             if (e is Viewport vp) vp.SetBoxCenter(vp.GetBoxCenter() + translation);
             if (e is ScheduleSheetInstance ssi) ssi.Point += translation;
+            if (e is Viewer viewer) viewer.View.Turn(Transform.CreateTranslation(translation));
+            if (e is Dimension d) d.Curve = d.Curve.CreateTransformed(Transform.CreateTranslation(translation));
         }
 
         public static void MoveElements(Document document, ICollection<ElementId> elementsToMove, XYZ translation)
@@ -77,6 +79,7 @@ namespace Autodesk.Revit.DB
             var e = document.GetElement(elementToRotate);
             e.Location?.Rotate(axis, angle);
             if (e is Instance i && !(e.Location is LocationPoint)) i.Transform = Location.RotationAbout(axis, angle).Multiply(i.Transform);
+            if (e is Viewer viewer) viewer.View.Turn(Location.RotationAbout(axis, angle));
         }
     }
 

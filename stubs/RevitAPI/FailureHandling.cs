@@ -1,8 +1,41 @@
 // Stand-in for the Revit host (RevitAPI): a transaction's failure handling options, which name the
-// preprocessor that Revit hands the warnings of the transaction to when it is committed.
+// preprocessor that Revit hands the warnings of the transaction to when it is committed; the failures
+// posted in a transaction (Document.PostFailure), which its commit hands to the FailuresProcessing
+// handlers (a rollback asked for there rolls the transaction back).
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public interface IFailuresPreprocessor { }
+
+    public interface IFailuresProcessor
+    {
+        FailureProcessingResult ProcessFailures(FailuresAccessor failuresAccessor);
+        void Dismiss(Document document);
+    }
+
+    /// <summary>The kinds of failure an add-in made; a failure posted with an id is of that kind's severity.</summary>
+    public class FailureDefinition
+    {
+        internal static readonly System.Collections.Generic.Dictionary<FailureDefinitionId, FailureDefinition> Registry = new System.Collections.Generic.Dictionary<FailureDefinitionId, FailureDefinition>();
+        private FailureDefinition(FailureSeverity severity, string messageString) { Severity = severity; MessageString = messageString; }
+        internal FailureSeverity Severity { get; }
+        internal string MessageString { get; }
+        public static FailureDefinition CreateFailureDefinition(FailureDefinitionId id, FailureSeverity severity, string messageString)
+        {
+            if (Registry.ContainsKey(id))
+                throw new Exceptions.ArgumentException("A failure definition with this id was already created.");
+            return Registry[id] = new FailureDefinition(severity, messageString);
+        }
+    }
+
+    public class FailureMessage
+    {
+        public FailureMessage(FailureDefinitionId id) { Id = id; }
+        internal FailureDefinitionId Id { get; }
+        internal System.Collections.Generic.List<ElementId> FailingElements { get; } = new System.Collections.Generic.List<ElementId>();
+        public FailureMessage SetFailingElement(ElementId id) { FailingElements.Clear(); FailingElements.Add(id); return this; }
+    }
 
     public class FailureHandlingOptions
     {
@@ -60,5 +93,41 @@ namespace Autodesk.Revit.DB
         public System.Collections.Generic.IList<FailureResolutionType> GetAttemptedResolutionTypes(FailureMessageAccessor failure) => new System.Collections.Generic.List<FailureResolutionType>();
         public string TransactionName { get; set; } = string.Empty;
         public string GetTransactionName() => TransactionName;
+        /// <summary>The transaction whose failures these are (null when made without one): its options, and whether it can roll back.</summary>
+        internal Transaction Transaction { get; set; }
+        public bool CanRollBackPendingTransaction() => Transaction?.HasStarted() == true;
+        public FailureHandlingOptions GetFailureHandlingOptions() => Transaction?.GetFailureHandlingOptions() ?? (_options ?? (_options = new FailureHandlingOptions()));
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) { if (Transaction != null) Transaction.SetFailureHandlingOptions(options); else _options = options; }
+        private FailureHandlingOptions _options;
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public partial class Document
+    {
+        /// <summary>The failures posted in the running transaction; its commit processes them.</summary>
+        internal System.Collections.Generic.List<FailureMessage> PostedFailures { get; } = new System.Collections.Generic.List<FailureMessage>();
+        public void PostFailure(FailureMessage message) => PostedFailures.Add(message);
+    }
+
+    public partial class Transaction
+    {
+        /// <summary>
+        /// At commit: the failures posted meanwhile are handed to the FailuresProcessing handlers; when one asks for
+        /// a rollback, the transaction is rolled back and the elements it added are removed, those it deleted restored.
+        /// </summary>
+        private bool ProcessPostedFailures()
+        {
+            if (_document.PostedFailures.Count == 0) return false;
+            var accessor = new FailuresAccessor(_document.PostedFailures.Select(f => new FailureMessageAccessor(
+                FailureDefinition.Registry.TryGetValue(f.Id, out var d) ? d.Severity : FailureSeverity.Warning, f.Id))) { Transaction = this, TransactionName = Name };
+            _document.PostedFailures.Clear();
+            var args = new Events.FailuresProcessingEventArgs(accessor);
+            ApplicationServices.ControlledApplication.RaiseFailuresProcessing(_document, args);
+            if (args.GetProcessingResult() != FailureProcessingResult.ProceedWithRollBack) return false;
+            if (_elementsAtStart != null) _document.RestoreElements(_elementsAtStart);
+            return true;
+        }
     }
 }

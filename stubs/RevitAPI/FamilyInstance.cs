@@ -17,6 +17,7 @@ namespace Autodesk.Revit.DB
             TypeId = symbol.Id;
             Name = symbol.Name;
             Category = symbol.Category;
+            document?.AddBoundParameters(this);
             Location = location;
             LevelId = level?.Id ?? ElementId.InvalidElementId;
             Host = host;
@@ -24,9 +25,15 @@ namespace Autodesk.Revit.DB
             // A point-placed instance on a level carries its height above that level.
             if (location is LocationPoint point && level != null)
                 AddParameter(new Parameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM, "Elevation from Level", StorageType.Double, point.Point.Z - level.Elevation));
+            // A sprinkler or plumbing fixture placed at a point has one pipe connector there.
+            if (location is LocationPoint end && (symbol.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Sprinklers || symbol.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_PlumbingFixtures))
+                (MEPModel = new MEPModel(this)).ConnectorManager.Add(ConnectorType.End, () => new Transform(Transform.Identity) { Origin = end.Point }).Domain = Domain.DomainPiping;
             // A structural member on a level carries that level as its reference level.
             if (structuralType != StructuralType.NonStructural && level != null)
                 AddParameter(new Parameter(BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM, "Reference Level", StorageType.ElementId, level.Id));
+            // Framing along a curve carries the rotation of its section about the curve.
+            if (location is LocationCurve && Category?.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming)
+                AddParameter(new Parameter(BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE, "Cross-Section Rotation", StorageType.Double, 0.0));
             // A member along a curve on a level carries the heights of its ends above that level.
             if (location is LocationCurve along && along.Curve.IsBound && level != null)
             {
@@ -58,9 +65,35 @@ namespace Autodesk.Revit.DB
         public XYZ HandOrientation => GetTransform().BasisX;
         public XYZ FacingOrientation => GetTransform().BasisY;
 
-        /// <summary>Its own geometry when it has some, else its type's geometry placed by its transform.</summary>
+        /// <summary>Its own geometry when it has some, else its type's geometry placed by its transform, else a framing member's swept section.</summary>
         public override GeometryElement get_Geometry(Options options) =>
-            (base.get_Geometry(options) ?? (Symbol?.GeometryObjects.Count > 0 ? new GeometryElement(new[] { new GeometryInstance(new GeometryElement(Symbol.GeometryObjects), GetTransform()) { Symbol = Symbol } }) : null)).WithReferences(this, options);
+            (base.get_Geometry(options) ?? (Symbol?.GeometryObjects.Count > 0 ? new GeometryElement(new[] { new GeometryInstance(new GeometryElement(Symbol.GeometryObjects), GetTransform()) { Symbol = Symbol } })
+                : FramingSolid() is Solid solid ? new GeometryElement(new GeometryObject[] { solid }) : null)).WithReferences(this, options);
+
+        /// <summary>
+        /// Structural framing along a line: its section (b by h, from the instance or its type), centred on the line,
+        /// swept along it and lengthened by its end extensions. Unrotated, b stands upright across the line (a vertical
+        /// member's b lies along its placement's X, which turns with it) and h lies across it level, as the framing
+        /// engine lays plates b high and studs b wide in the wall's plane; the cross-section rotation turns both.
+        /// </summary>
+        private Solid FramingSolid()
+        {
+            if (Category?.Id.IntegerValue != (int)BuiltInCategory.OST_StructuralFraming || !(Location is LocationCurve lc) || !(lc.Curve is Line line) || !line.IsBound) return null;
+            double Size(params string[] names) => names.Select(n => LookupParameter(n) ?? Symbol?.LookupParameter(n)).FirstOrDefault(p => p?.StorageType == StorageType.Double)?.AsDouble() ?? 0;
+            double b = Size("b", "bf", "B", "BF"), h = Size("h", "d", "H", "D");
+            if (b <= 0 || h <= 0) return null;
+            XYZ x = line.Direction, u = System.Math.Abs(x.Z) > 0.999 ? Transform.BasisX - x * Transform.BasisX.DotProduct(x) : x.CrossProduct(XYZ.BasisZ.CrossProduct(x));
+            u = u.Normalize();
+            XYZ v = x.CrossProduct(u);
+            double a = get_Parameter(BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE)?.AsDouble() ?? 0;
+            XYZ w = (u * System.Math.Cos(a) + v * System.Math.Sin(a)) * (b / 2), d = (v * System.Math.Cos(a) - u * System.Math.Sin(a)) * (h / 2);
+            XYZ p0 = line.GetEndPoint(0) - x * (_extension?.get_Extension(0) ?? 0);
+            double length = line.Length + (_extension?.get_Extension(0) ?? 0) + (_extension?.get_Extension(1) ?? 0);
+            if (length <= 0) return null;
+            var corners = new[] { p0 - w - d, p0 + w - d, p0 + w + d, p0 - w + d };
+            var profile = CurveLoop.Create(corners.Select((p, i) => (Curve)Line.CreateBound(p, corners[(i + 1) % 4])).ToList());
+            return GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { profile }, x, length);
+        }
 
         /// <summary>The face the instance is hosted on; the stand-in's instances are hosted on none.</summary>
         public Reference HostFace => null;

@@ -16,7 +16,8 @@ namespace Autodesk.Revit.DB
             // An assembly view shows the assembly's members (and what is drawn in it), other views every model element.
             var members = (document.GetElement(viewId) as View)?.AssociatedAssemblyInstanceId is ElementId a && a != ElementId.InvalidElementId
                 ? (document.GetElement(a) as AssemblyInstance)?.GetMemberIds() ?? new List<ElementId>() : null;
-            _items = document.Elements.Where(e => e.OwnerViewId == viewId || e.OwnerViewId == ElementId.InvalidElementId && (members == null || members.Contains(e.Id)));
+            // A view's viewer (its crop region) is drawn in it only while its crop box is shown.
+            _items = document.Elements.Where(e => (e.OwnerViewId == viewId && !(e is Viewer v && !v.View.CropBoxVisible)) || e.OwnerViewId == ElementId.InvalidElementId && (members == null || members.Contains(e.Id)));
         }
         public FilteredElementCollector(Document document, ICollection<ElementId> ids)
         {

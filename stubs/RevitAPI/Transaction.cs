@@ -6,7 +6,7 @@ namespace Autodesk.Revit.DB
 {
     public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
 
-    public class Transaction : IDisposable
+    public partial class Transaction : IDisposable
     {
         private static readonly Dictionary<Document, int> _open = new Dictionary<Document, int>();
         private readonly Document _document;
@@ -24,11 +24,13 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Start(string name)
         {
             Name = name;
+            _elementsAtStart = new List<Element>(_document.Elements);
             _open[_document] = (_open.TryGetValue(_document, out var n) ? n : 0) + 1;
             return Status = TransactionStatus.Started;
         }
 
-        public TransactionStatus Commit() { Close(); return Status = TransactionStatus.Committed; }
+        private List<Element> _elementsAtStart;
+        public TransactionStatus Commit() { if (ProcessPostedFailures()) return RollBack(); Close(); return Status = TransactionStatus.Committed; }
         public TransactionStatus RollBack() { Close(); return Status = TransactionStatus.RolledBack; }
         public bool HasStarted() => Status == TransactionStatus.Started;
         public bool HasEnded() => Status == TransactionStatus.Committed || Status == TransactionStatus.RolledBack;

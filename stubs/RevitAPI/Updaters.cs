@@ -1,5 +1,6 @@
 // Stand-in for the Revit host (RevitAPI): dynamic model updaters. UpdaterRegistry keeps the registered
-// updaters and their triggers in memory; the stand-in host never fires them on its own.
+// updaters and their triggers in memory; the stand-in host does not follow changes, so whoever plays the
+// host hands a transaction's changes to ExecuteUpdaters before committing it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +62,7 @@ namespace Autodesk.Revit.DB
     public static class UpdaterRegistry
     {
         private static readonly Dictionary<UpdaterId, IUpdater> Updaters = new Dictionary<UpdaterId, IUpdater>();
-        private static readonly Dictionary<UpdaterId, List<ChangeType>> Triggers = new Dictionary<UpdaterId, List<ChangeType>>();
+        private static readonly Dictionary<UpdaterId, List<(Func<ElementId, Document, bool> Passes, ChangeType Change)>> Triggers = new Dictionary<UpdaterId, List<(Func<ElementId, Document, bool>, ChangeType)>>();
 
         public static void RegisterUpdater(IUpdater updater) => RegisterUpdater(updater, false);
         public static void RegisterUpdater(IUpdater updater, bool isOptional)
@@ -69,7 +70,7 @@ namespace Autodesk.Revit.DB
             if (Updaters.ContainsKey(updater.GetUpdaterId()))
                 throw new Exceptions.ArgumentException("The updater is already registered.");
             Updaters[updater.GetUpdaterId()] = updater;
-            Triggers[updater.GetUpdaterId()] = new List<ChangeType>();
+            Triggers[updater.GetUpdaterId()] = new List<(Func<ElementId, Document, bool>, ChangeType)>();
         }
         public static void RegisterUpdater(IUpdater updater, Document document, bool isOptional) => RegisterUpdater(updater, isOptional);
 
@@ -79,15 +80,25 @@ namespace Autodesk.Revit.DB
         public static void UnregisterUpdater(UpdaterId id) { Updaters.Remove(id); Triggers.Remove(id); }
         public static void UnregisterUpdater(UpdaterId id, Document document) => UnregisterUpdater(id);
 
-        public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change) => AddTrigger(id, change);
-        public static void AddTrigger(UpdaterId id, Document document, ElementFilter filter, ChangeType change) => AddTrigger(id, change);
-        public static void AddTrigger(UpdaterId id, Document document, ICollection<ElementId> elements, ChangeType change) => AddTrigger(id, change);
+        public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change) => AddTrigger(id, (e, d) => d.GetElement(e) is Element x && filter.PassesFilter(x), change);
+        public static void AddTrigger(UpdaterId id, Document document, ElementFilter filter, ChangeType change) => AddTrigger(id, (e, d) => d == document && d.GetElement(e) is Element x && filter.PassesFilter(x), change);
+        public static void AddTrigger(UpdaterId id, Document document, ICollection<ElementId> elements, ChangeType change) => AddTrigger(id, (e, d) => d == document && elements.Contains(e), change);
 
-        private static void AddTrigger(UpdaterId id, ChangeType change)
+        private static void AddTrigger(UpdaterId id, Func<ElementId, Document, bool> passes, ChangeType change)
         {
             if (!Triggers.ContainsKey(id))
                 throw new Exceptions.ArgumentException("The updater is not registered.");
-            Triggers[id].Add(change);
+            Triggers[id].Add((passes, change));
+        }
+
+        /// <summary>Host side: runs each registered updater once when one of its triggers matches a changed element
+        /// (a deleted element is matched by its id only, as it is gone).</summary>
+        public static void ExecuteUpdaters(UpdaterData data)
+        {
+            var ids = data.GetAddedElementIds().Concat(data.GetModifiedElementIds()).Concat(data.GetDeletedElementIds()).ToList();
+            foreach (var entry in Updaters.ToList())
+                if (Triggers[entry.Key].Any(t => ids.Any(e => data.IsChangeTriggered(e, t.Change) && (data.GetDeletedElementIds().Contains(e) || t.Passes(e, data.GetDocument())))))
+                    entry.Value.Execute(data);
         }
 
     }

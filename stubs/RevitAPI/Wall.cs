@@ -59,6 +59,8 @@ namespace Autodesk.Revit.DB
         /// <summary>
         /// A box along the straight location line, as wide as the type and as high as the
         /// unconnected height, from the base offset up; the given geometry when it has some.
+        /// The doors it hosts cut their width and height out of it: one standing at the wall's
+        /// foot notches its outline, a higher one leaves a hole.
         /// </summary>
         public override GeometryElement get_Geometry(Options options)
         {
@@ -67,9 +69,34 @@ namespace Autodesk.Revit.DB
             double height = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
             XYZ side = XYZ.BasisZ.CrossProduct(line.Direction) * (Width / 2);
             XYZ a = new XYZ(line.GetEndPoint(0).X, line.GetEndPoint(0).Y, bottom), b = new XYZ(line.GetEndPoint(1).X, line.GetEndPoint(1).Y, bottom);
+            var doors = Document.Elements.OfType<FamilyInstance>().Where(d => d.Host == this && d.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_Doors && d.Location is LocationPoint)
+                .Select(d => DoorOpening(d, a, line)).Where(o => o != null).OrderBy(o => o[0]).ToList();
+            if (doors.Count > 0)
+            {
+                // The elevation outline in the wall's back face, swept through its width.
+                XYZ At(double s, double z) => a - side + line.Direction * s + XYZ.BasisZ * z;
+                CurveLoop Loop(params XYZ[] pts) => CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Length])).ToList());
+                var outline = new List<XYZ> { At(0, 0) };
+                foreach (var o in doors.Where(o => o[2] <= 1e-9)) outline.AddRange(new[] { At(o[0], 0), At(o[0], o[3]), At(o[1], o[3]), At(o[1], 0) });
+                outline.AddRange(new[] { At(line.Length, 0), At(line.Length, height), At(0, height) });
+                var loops = new List<CurveLoop> { Loop(outline.ToArray()) };
+                loops.AddRange(doors.Where(o => o[2] > 1e-9).Select(o => Loop(At(o[0], o[2]), At(o[0], o[3]), At(o[1], o[3]), At(o[1], o[2]))));
+                return new GeometryElement(new GeometryObject[] { GeometryCreationUtilities.CreateExtrusionGeometry(loops, side, Width) }).WithReferences(this, options);
+            }
             var profile = CurveLoop.Create(new List<Curve> { Line.CreateBound(a - side, b - side), Line.CreateBound(b - side, b + side), Line.CreateBound(b + side, a + side), Line.CreateBound(a + side, a - side) });
             var solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { profile }, XYZ.BasisZ, height);
             return new GeometryElement(new GeometryObject[] { solid }).WithReferences(this, options);
+        }
+
+        /// <summary>A door's opening along the wall and above its foot (start, end, bottom, top), within the wall; null when it misses it.</summary>
+        private double[] DoorOpening(FamilyInstance door, XYZ foot, Line line)
+        {
+            double Size(BuiltInParameter p) => (door.get_Parameter(p) ?? door.Symbol?.get_Parameter(p))?.AsDouble() ?? 0;
+            double height = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0, w = Size(BuiltInParameter.FAMILY_WIDTH_PARAM);
+            XYZ at = ((LocationPoint)door.Location).Point;
+            double s = (at - foot).DotProduct(line.Direction), z = System.Math.Max(0, at.Z - foot.Z);
+            var o = new[] { System.Math.Max(0, s - w / 2), System.Math.Min(line.Length, s + w / 2), z, System.Math.Min(height, z + Size(BuiltInParameter.FAMILY_HEIGHT_PARAM)) };
+            return o[1] - o[0] > 1e-9 && o[3] - o[2] > 1e-9 ? o : null;
         }
 
         /// <summary>The exterior side: left of the location line looking down from above (right when flipped).</summary>

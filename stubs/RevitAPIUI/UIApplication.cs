@@ -5,7 +5,7 @@ namespace Autodesk.Revit.UI
     {
         private UIDocument _activeUIDocument;
 
-        /// <summary>Setting another document's UIDocument raises ViewActivated.</summary>
+        /// <summary>Setting another document's UIDocument raises ViewActivating, then ViewActivated.</summary>
         public UIDocument ActiveUIDocument
         {
             get
@@ -18,6 +18,8 @@ namespace Autodesk.Revit.UI
             set
             {
                 var previous = _activeUIDocument;
+                if (value != null && value != previous)
+                    ViewActivating?.Invoke(this, new Events.ViewActivatingEventArgs(value.ActiveView, previous?.ActiveView));
                 _activeUIDocument = value;
                 if (value != null && value != previous)
                     ViewActivated?.Invoke(this, new Events.ViewActivatedEventArgs(value.Document, value.ActiveView, previous?.ActiveView));
@@ -25,6 +27,7 @@ namespace Autodesk.Revit.UI
         }
 
         public event System.EventHandler<Events.ViewActivatedEventArgs> ViewActivated;
+        public event System.EventHandler<Events.ViewActivatingEventArgs> ViewActivating;
         public Autodesk.Revit.ApplicationServices.Application Application => _application ?? ActiveUIDocument?.Document?.Application;
         private readonly Autodesk.Revit.ApplicationServices.Application _application;
 

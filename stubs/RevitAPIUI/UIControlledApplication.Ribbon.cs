@@ -19,6 +19,8 @@ namespace Autodesk.Revit.UI
 
         /// <summary>Host side: Revit has nothing to do and raises Idling.</summary>
         public void RaiseIdling() => Idling?.Invoke(this, new IdlingEventArgs());
+        /// <summary>Host side, as Revit does it: the running session is the sender.</summary>
+        public void RaiseIdling(UIApplication session) => Idling?.Invoke(session, new IdlingEventArgs());
 
         public void CreateRibbonTab(string tabName)
         {

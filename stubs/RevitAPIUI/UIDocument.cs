@@ -35,6 +35,7 @@ namespace Autodesk.Revit.UI
         /// <summary>Zooms the view to the elements; the stand-in has no screen, so nothing changes.</summary>
         public void ShowElements(ElementSet elements) { }
         public void ShowElements(ElementId elementId) { }
+        public void ShowElements(Element element) { }
         public void ShowElements(System.Collections.Generic.ICollection<ElementId> elementIds) { }
         private UIApplication _application;
         public UIApplication Application => _application ?? (_application = new UIApplication { ActiveUIDocument = this });

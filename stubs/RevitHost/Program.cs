@@ -25,7 +25,7 @@ namespace RevitHost
 {
     internal static class Program
     {
-        private class AddIn { public string Type, FullClassName, AssemblyPath; public Type Class; }
+        private class AddIn { public string Type, FullClassName, AssemblyPath, AddInId; public Type Class; }
 
         private static int Main(string[] args)
         {
@@ -48,7 +48,10 @@ namespace RevitHost
             List<AddIn> addIns = manifests.SelectMany(ReadManifest).ToList();
             var application = new UIControlledApplication();
             foreach (AddIn addIn in addIns.Where(a => a.Type == "Application" && a.Class != null))
+            {
+                application.ActiveAddInId = new AddInId(Guid.TryParse(addIn.AddInId, out Guid id) ? id : Guid.Empty);
                 Console.WriteLine("OnStartup " + addIn.FullClassName + ": " + Call(() => ((IExternalApplication)Activator.CreateInstance(addIn.Class, true)).OnStartup(application)));
+            }
             PrintRibbon(application);
             PrintDockablePanes();
 
@@ -67,7 +70,7 @@ namespace RevitHost
             if (!File.Exists(path)) return result;
             foreach (XElement entry in XDocument.Load(path).Root.Elements("AddIn"))
             {
-                var addIn = new AddIn { Type = (string)entry.Attribute("Type"), FullClassName = (string)entry.Element("FullClassName"), AssemblyPath = Path.Combine(folder, (string)entry.Element("Assembly")) };
+                var addIn = new AddIn { Type = (string)entry.Attribute("Type"), FullClassName = (string)entry.Element("FullClassName"), AddInId = (string)entry.Element("AddInId"), AssemblyPath = Path.Combine(folder, (string)entry.Element("Assembly")) };
                 string state;
                 if (!File.Exists(addIn.AssemblyPath))
                     state = "not built yet (no " + Path.GetFileName(addIn.AssemblyPath) + " beside the manifest)";

@@ -39,6 +39,13 @@ namespace BelveTra.ElementUtils.CreateElementUtils
             return doc.Create.NewFamilyInstance(origin, symbol, view);
         }
 
+        /// <summary>A line-based detail instance along the line in the view.</summary>
+        public static FamilyInstance NewFamilyInstance(this Document doc, Line line, FamilySymbol symbol, View view)
+        {
+            ActivateSymbolIfNeeded(symbol);
+            return doc.Create.NewFamilyInstance(line, symbol, view);
+        }
+
         /// <summary>A face-based instance on the referenced face, at the point or along the line.</summary>
         public static FamilyInstance NewFamilyInstance(this Document doc, Reference faceReference, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
         {

@@ -16,7 +16,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
         /// <param name="v">The view to filter graphical display by.</param>
         /// <param name="recursivePredicate">The recursive predicate to check what elements to check recursively.</param>
         /// <returns></returns>
-        public static List<Curve> GetEdgesAsCurves(Element el, View v, Predicate<Element> recursivePredicate = null)
+        public static List<Curve> GetEdgesAsCurves(this Element el, View v, Predicate<Element> recursivePredicate = null)
             => GetEdgesAsCurves(el, new Options()
             {
                 View = v
@@ -32,7 +32,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
         /// not be relevant. False by default.
         /// </param>
         /// <returns></returns>
-        public static List<Curve> GetEdgesAsCurves(Element el, bool forceGettingCurvesIfCantFindNormally = false)
+        public static List<Curve> GetEdgesAsCurves(this Element el, bool forceGettingCurvesIfCantFindNormally = false)
             => GetEdgesAsCurves(el, new Options(), forceGettingCurvesIfCantFindNormally: forceGettingCurvesIfCantFindNormally);
 
         /// <summary>

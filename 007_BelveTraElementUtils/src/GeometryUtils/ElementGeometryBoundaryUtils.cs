@@ -399,7 +399,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
             return d;
         }
 
-        public static List<XYZ> GetAllPointsInGeometry<T>(List<T> elements) where T : Element
+        public static List<XYZ> GetAllPointsInGeometry<T>(this List<T> elements) where T : Element
         {
             var points = new List<XYZ>();
 

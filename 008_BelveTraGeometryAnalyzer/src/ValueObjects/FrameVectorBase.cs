@@ -176,7 +176,7 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
         /// The Y and Z axes of the transform are reassigned: BottomToTop takes BasisZ and Normal
         /// takes the negated BasisY, overwriting the values set just above.
         /// </summary>
-        public static FrameVectorBase FromTransform(Transform t, bool isFlippedFront)
+        public static FrameVectorBase FromTransform(Transform t, bool isFlippedFront = false)
         {
             FrameVectorBase frameVectorBase = new FrameVectorBase();
             frameVectorBase.LeftToRight = t.BasisX;

@@ -7,6 +7,23 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
     public partial class DefaultFrameInfoWPF
     {
         /// <summary>
+        /// Writes the tabs of the framing configuration (studs, common settings, plates, ridge,
+        /// noggings, brace groups) into the configuration shown.
+        /// </summary>
+        public void PersistDefaultSettings(Document doc)
+        {
+            _defaultsFrameInfo.DefaultVerticalStudsInfo.UpdateFromRuleParameters(doc);
+            CommonSettingsVm?.UpdateFromRuleParameters(doc);
+            _plateVmsManager?.UpdateFromRuleParameters(doc);
+            _ridgeVmsManager?.UpdateFromRuleParameters(doc);
+            StandartNoggingsManager?.UpdateFromRuleParameters(doc);
+            VerticalNoggingsManager?.UpdateFromRuleParameters(doc);
+            VerticalFreeNoggingsManager?.UpdateFromRuleParameters(doc);
+            CutOpeningNoggingsManager?.UpdateFromRuleParameters(doc);
+            _bracingGroupInfoVM?.UpdateFromRuleParameters(doc);
+        }
+
+        /// <summary>
         /// Writes the opening tabs into the opening configuration, or the joined opening tabs into
         /// the joined opening configuration.
         /// </summary>

@@ -23,6 +23,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit;
 using BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit.ViewModel;
+using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms
 {
@@ -180,6 +181,34 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             _globalDetails = globalDetails;
             _detailsController = new DetailsMultiConfigController(this, repository, getLastUsedConfigurationName, doc, cbConfigs, btSave, btSaveAs,
                 btRename, btDelete, beamCache, globalDetails, ref _refreshControls);
+        }
+
+        /// <summary>Framing configurations: the controller lists them and binds the selected one; Save writes it.</summary>
+        public void Init(Document doc, BeamTypesCahce beamCache, BeamTypesCahce globalDetails)
+        {
+            InitDocumentAndBeams(doc, beamCache);
+            _globalDetails = globalDetails;
+            _ConfigController = new MultiConfigController(doc, cbConfigs, btSave, btSaveAs, btRename, btDelete, beamCache, globalDetails, ref _refreshControls);
+            btSave.Click += btSave_Click;
+            // The controller selected its first configuration before it was set here: shown again with it.
+            cbConfigs_SelectionChanged(cbConfigs, null);
+        }
+
+        /// <summary>The tabs are written into the selected framing configuration, which is then saved.</summary>
+        private void btSave_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                FrameConfigurationInfo configuration = _ConfigController.GetCurrentlySelectedConfiguration();
+                if (configuration != null)
+                {
+                    WPF?.PersistDefaultSettings(_doc);
+                    WallPlusConfigRepository.GetCachedConfigurationsRepository(true).Persist(configuration, null, "");
+                }
+            }
+            catch
+            {
+            }
         }
 
         public FrameDetailsConfiguration GetCurrentlySelectedConfiguration()

@@ -6,6 +6,10 @@ using BelveTra.Common.UI;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly.MainAndSecondarySelection;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly.MainAndSecondarySelection.Commands;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Services.Parameters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.TemplateProject;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
@@ -99,8 +103,24 @@ namespace BelveTra.Revit.SmartAssemblies.Core
                     Result = new AssemblyUpdater(uiApp, FrameAssemblyType.Frame, new SmartTagsConfigManager()).UpdateAssembly();
                     break;
                 case "cWorkShopDrawing":
-                    // The transaction is only handed to the dimensions callback, which nothing sets.
+                    // The transaction is only handed to the dimensions callback (set by StartUp), which does not use it.
                     Result = new DetailViewBatchUpdater(doc).CreateUpdateDetailViews(SelectedAssemblies(), null, false);
+                    break;
+                case "cShowAssemblies":
+                    ShowAssemblies();
+                    break;
+                case "cUpdateRecalculate":
+                    // The service writes the parameters without a transaction of its own; what it
+                    // wrote before a cancel stays.
+                    using (var transaction = new Transaction(doc, TransactionGroupName))
+                    {
+                        transaction.Start();
+                        Result = new CalculateAssemblyDimensionParametersService(uiApp.ActiveUIDocument).PromptToCalculateAssemblyDimensionParameters(TransactionGroupName);
+                        transaction.Commit();
+                    }
+                    break;
+                case "cUpdateByDefaultConfiguration":
+                    Result = UpdateByDefaultConfiguration(doc);
                     break;
                 case "cWorkshopConfig":
                     ShowWorkshopConfig(doc, AssemblyViewConfigRepository.GetRepository(doc).DefaultConfigInfo.ConfigurationName);
@@ -160,6 +180,34 @@ namespace BelveTra.Revit.SmartAssemblies.Core
         }
 
         /// <summary>
+        /// No file states this action; it is read from its neighbours: cUpdateAssembly and
+        /// cWorkShopDrawing update by each assembly's own configuration, cSetCurrentWorkshopConfigByAssembly
+        /// makes an assembly's configuration the repository's default. Here the default goes the other
+        /// way: the selected assemblies' types (main and copies) take the default configuration in
+        /// place of their own (also in an instance configuration), then their views and sheet are
+        /// brought to it as in cWorkShopDrawing. Cancelled without a default or a selection.
+        /// </summary>
+        private static Result UpdateByDefaultConfiguration(Document doc)
+        {
+            var configuration = AssemblyViewConfigRepository.GetDefaultConfig(doc);
+            var assemblies = configuration == null ? null : SelectedAssemblies();
+            if (assemblies == null || assemblies.Count == 0)
+                return Result.Cancelled;
+            foreach (var assembly in assemblies.SelectMany(FramingAssemblyManagerUtils.GetAllAssemblyInstancesOfSameType).GroupBy(x => x.Id).Select(x => x.First()))
+            {
+                var info = AssemblyInfo.Get(assembly);
+                info.ConfigurationName = configuration.ConfigurationName;
+                info.Persist(assembly);
+                var instanceConfiguration = AssemblyInfo.GetInstanceConfiguration(assembly);
+                if (instanceConfiguration == null)
+                    continue;
+                instanceConfiguration.Configuration = configuration;
+                AssemblyInfo.PersistAsInstance(assembly, instanceConfiguration);
+            }
+            return new DetailViewBatchUpdater(doc).CreateUpdateDetailViews(assemblies, null, false);
+        }
+
+        /// <summary>
         /// The first selected Smart Assembly, or the one the user picks; null when none is picked.
         /// </summary>
         private static AssemblyInstance SelectedAssembly()
@@ -180,6 +228,13 @@ namespace BelveTra.Revit.SmartAssemblies.Core
 #pragma warning disable CS0618 // Type or member is obsolete
             new FramingWorkshopConfigShower(doc).InitWorkshopDrawingForm(currentConfigurationName, true).ShowDialog();
 #pragma warning restore CS0618 // Type or member is obsolete
+        }
+
+        // The modeless assemblies window; no tool commands are registered on its provider, as no
+        // file names any (FramingAssembliesCommandProvider.AddToolCommandAction).
+        private static void ShowAssemblies()
+        {
+            new MainAndCopiesShowManager().ShowFloatingMenu(uiApp, new FramingAssembliesCommandProvider(), TransactionGroupName);
         }
 
         private static void ShowToolConfig()

@@ -5,10 +5,8 @@ using BelveTra.WorkshopDrawings.Dimensioning.Text;
 using BelveTra.WorkshopDrawings.Model;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
-using BelveTra.Revit.FramingDimensioning.Classes.Settings.SmartAssemblies.DimensioningConfig;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
-using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Settings;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
 using BelveTra.Revit.SmartAssemblies.SmartDimensions;
 using BelveTra.Revit.SmartAssemblies.TMP.Annotate;
@@ -24,7 +22,8 @@ using System.Linq;
 #pragma warning disable CA1416, ARG004, CA1806, S1066, S6966, S1215
 
 using UnitExtensions = BelveTra.Revit.UnitUtilities.MyUnit;
-using BelveTra.Revit.FramingDimensioning.Classes.Scopes;
+using BelveTra.Geometry.DataClasses;
+using BelveTra.GeometryAnalyzer.ValueObjects;
 
 namespace BelveTra.Revit.SmartAssemblies.TMP
 {
@@ -33,7 +32,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
     /// them to the view; the returned list holds each dimension placed, including pieces produced
     /// by equality splitting.
     /// </summary>
-    public class AssemblyDimensionManager
+    public partial class AssemblyDimensionManager
     {
         private SmartAssembliesSettingsVM _settings;
         private ElementCuts _ec;

@@ -90,6 +90,10 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewFamilyInstance(XYZ origin, FamilySymbol symbol, View specView) => symbol is AnnotationSymbolType ast ? new AnnotationSymbol(_document, ast, origin, specView) :
             new FamilyInstance(_document, symbol, new LocationPoint(origin), null, null, StructuralType.NonStructural) { OwnerViewId = specView.Id };
 
+        /// <summary>A line-based detail instance drawn in the view along the line.</summary>
+        public FamilyInstance NewFamilyInstance(Line line, FamilySymbol symbol, View specView) =>
+            new FamilyInstance(_document, symbol, new LocationCurve(line), null, null, StructuralType.NonStructural) { OwnerViewId = specView.Id };
+
         public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) =>
             new FamilyInstance(_document, symbol, new LocationCurve(curve), level, null, structuralType);
 

@@ -16,7 +16,13 @@ namespace Autodesk.Revit.Creation
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView) =>
             new ReferencePlane(Doc, bubbleEnd, freeEnd, cutVec);
 
+        public DetailCurve NewDetailCurve(View view, Curve geometryCurve) =>
+            geometryCurve is Line line ? new DetailLine(Doc, line, view) : new DetailCurve(Doc, geometryCurve, view);
+
         public Dimension NewDimension(View view, Line line, ReferenceArray references) => new Dimension(Doc, view, line, references, null);
+        /// <summary>A spot elevation of the referenced face in the view: at the point, its leader to the end, of the document's first spot type.</summary>
+        public SpotDimension NewSpotElevation(View view, Reference reference, XYZ origin, XYZ bend, XYZ end, XYZ refPt, bool hasLeader) =>
+            new SpotDimension(Doc, view, reference, origin, hasLeader ? end : origin);
 
         public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType) =>
             new Dimension(Doc, view, line, references, dimensionType);

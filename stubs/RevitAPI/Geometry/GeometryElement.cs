@@ -131,22 +131,45 @@ namespace Autodesk.Revit.DB
             double D(XYZ p) => (p - plane.Origin).DotProduct(plane.Normal);
             var faces = new List<PlanarFace>();
             var cut = new List<XYZ>();
+            var segments = new List<XYZ[]>();
             foreach (PlanarFace f in solid.Faces)
             {
                 var poly = f.EdgeLoops.get_Item(0).Cast<Edge>().SelectMany(e => e.Tessellate().Skip(1)).ToList();
                 var kept = new List<XYZ>();
+                var mine = new List<XYZ>();
                 for (int i = 0; i < poly.Count; i++)
                 {
                     XYZ p = poly[i], q = poly[(i + 1) % poly.Count];
                     if (D(p) >= -1e-9) kept.Add(p);
-                    if (Math.Abs(D(p)) <= 1e-9) cut.Add(p);
-                    if (D(p) * D(q) < 0 && Math.Abs(D(p)) > 1e-9 && Math.Abs(D(q)) > 1e-9) { var x = p + (q - p) * (D(p) / (D(p) - D(q))); kept.Add(x); cut.Add(x); }
+                    if (Math.Abs(D(p)) <= 1e-9) mine.Add(p);
+                    if (D(p) * D(q) < 0 && Math.Abs(D(p)) > 1e-9 && Math.Abs(D(q)) > 1e-9) { var x = p + (q - p) * (D(p) / (D(p) - D(q))); kept.Add(x); mine.Add(x); }
                 }
+                cut.AddRange(mine);
+                // Where the face crosses the plane: its crossings in pairs along the crossing line.
+                var along = f.FaceNormal.CrossProduct(plane.Normal);
+                if (along.GetLength() > 1e-9 && mine.Count % 2 == 0)
+                    for (int i = 0, n = (mine = mine.OrderBy(p => p.DotProduct(along)).ToList()).Count; i + 1 < n; i += 2)
+                        if (!mine[i].IsAlmostEqualTo(mine[i + 1], 1e-9)) segments.Add(new[] { mine[i], mine[i + 1] });
                 if (kept.Count > 2 && kept.Any(p => D(p) > 1e-9)) faces.Add(Polygon(kept));
             }
             cut = cut.Where((p, i) => !cut.Take(i).Any(q => q.IsAlmostEqualTo(p, 1e-9))).ToList();
             if (faces.Count == 0) return null;
-            if (cut.Count > 2)
+            // The crossings chained into one loop close the cut of any solid that the plane cuts in one piece.
+            var chain = segments.Count > 2 ? new List<XYZ> { segments[0][0], segments[0][1] } : null;
+            for (var rest = segments.Skip(1).ToList(); chain != null && rest.Count > 0;)
+            {
+                var next = rest.FirstOrDefault(g => g.Any(p => p.IsAlmostEqualTo(chain.Last(), 1e-9)));
+                if (next == null) chain = null;
+                else { rest.Remove(next); chain.Add(next[0].IsAlmostEqualTo(chain.Last(), 1e-9) ? next[1] : next[0]); }
+            }
+            if (chain != null && chain.Last().IsAlmostEqualTo(chain[0], 1e-9) && chain.Count > 3)
+            {
+                chain.RemoveAt(chain.Count - 1);
+                var cutFace = Polygon(chain);
+                if (cutFace.FaceNormal.DotProduct(plane.Normal) > 0) { chain.Reverse(); cutFace = Polygon(chain); }
+                faces.Add(cutFace);
+            }
+            else if (cut.Count > 2)
             {
                 var c = cut.Aggregate(XYZ.Zero, (a, p) => a + p) / cut.Count;
                 XYZ x = plane.XVec, y = plane.YVec.Negate();

@@ -72,11 +72,9 @@ namespace Autodesk.Revit.DB
                 if (hi < lo - Tol) { set = SetComparisonResult.Disjoint; return none; }
                 set = SetComparisonResult.Overlap;
                 if (hi - lo <= Tol) return new List<XYZ> { a.Evaluate(lo, false) };
-                bool aInB = a0 >= s0 - Tol && a1 <= s1 + Tol, bInA = s0 >= a0 - Tol && s1 <= a1 + Tol;
-                if (aInB && bInA) set = SetComparisonResult.Equal;
-                else if (aInB) set = SetComparisonResult.Subset;
-                else if (bInA) set = SetComparisonResult.Superset;
-                return set == SetComparisonResult.Overlap ? new List<XYZ> { a.Evaluate(lo, false), a.Evaluate(hi, false) } : none;
+                // Bound lines that lie on each other over a stretch are Equal, whichever is the longer.
+                set = SetComparisonResult.Equal;
+                return none;
             }
             // closest points of the two infinite lines
             var w = a.Origin - b.Origin;

@@ -15,6 +15,8 @@ using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Services.Frame;
 using BelveTra.Revit.FramingExtensions4D.Classes.Dimensions;
+using BelveTra.Revit.FramingExtensions4D.Classes.Dimensions.SmartDimensionsIntegration;
+using BelveTra.Repository.Configuration;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
@@ -113,6 +115,33 @@ namespace BelveTra.Tests.FramingExtensions4D
                 assembly.FrontItem.DimensioningTemplate = new DimensioningConfigItem();
                 assembly.Dimension(assembly.Front);
                 Assert.Equal(second.Select(d => d.Id), assembly.Dimensions(assembly.Front).Select(d => d.Id));
+            }
+        }
+
+        private sealed class UseTemplate : IUseSmartDimensionsSettings
+        {
+            public bool UseSmartDimensionCofiguration => true;
+            public ConfigurationNameAndGuid SmartDimensionsConfiguration { get; set; }
+        }
+
+        [Fact]
+        public void ATemplateReadBackFromTheSmartAssembliesRepositoryDimensionsTheView()
+        {
+            using (var assembly = new DimensionedAssembly("Wall front"))
+            {
+                var doc = assembly.Model.Doc;
+                var template = new DefaultMeasureConfigurationFactory().Create("Saved front");
+                var repository = SmartDimensionsInSmartAssembliesConfigurationRepository.GetRepository(doc);
+                repository.Save(template);
+                var settings = new UseTemplate { SmartDimensionsConfiguration = new ConfigurationNameAndGuid { ConfigurationName = template.Name, GUID = template.ID.ToString() } };
+
+                var pairs = new SmartAssemblySmartDimensionsManager<View>(new UIDocument(doc), settings, SmartDimensionsAvailableParametersProvider.Create(doc))
+                    .CreateDimensions(assembly.Front, out _, out var persister).ToList();
+                repository.Delete(template.Name);
+
+                // The template read back measures the wall: its length and its height.
+                Assert.Equal(new[] { 8.0, 10.0 }, pairs.Select(p => Math.Round(p.Item1.Value.Value, 6)).OrderBy(v => v));
+                Assert.NotNull(persister);
             }
         }
 

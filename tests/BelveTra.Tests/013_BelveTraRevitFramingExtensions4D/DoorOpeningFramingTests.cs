@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingExtensions4D;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
@@ -25,7 +26,10 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var doc = model.Doc;
                 // A 3 ft wide, 7 ft high door in the middle of the 10 ft wall.
                 var door = DoorInWall.Add(model, 3, 7, 5);
+                // The document the engine reads plate sizes from, as the framing start sets it.
+                GLOBAL_SETTINGS.SetStaticDocument(doc);
                 var result = new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                GLOBAL_SETTINGS.SetStaticDocument(null);
 
                 Assert.Equal(Result.Succeeded, result);
                 double b = 45 / 304.8;
@@ -46,9 +50,18 @@ namespace BelveTra.Tests.FramingExtensions4D
                     Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(high(f) - 7) < 1e-6);
                 foreach (var side in new[] { 3.5 - 1.5 * b, 6.5 + 1.5 * b })
                     Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(low(f) - b) < 1e-6 && Math.Abs(high(f) - (8 - b)) < 1e-6);
-                // No stud stands in the door; a cripple stands above the header in its middle.
+                // No stud stands in the door; a cripple in its middle and the studs over the
+                // trimmers run from the header's top face up to the underside of the top plate.
                 Assert.DoesNotContain(vertical, f => x(f) > 3.5 && x(f) < 6.5 && low(f) < 7);
-                Assert.Single(vertical, f => Math.Abs(x(f) - 5) < 1e-6 && low(f) >= 7 - 1e-6);
+                foreach (var at in new[] { 3.5 - b / 2, 5, 6.5 + b / 2 })
+                    Assert.Single(vertical, f => Math.Abs(x(f) - at) < 1e-6 && Math.Abs(low(f) - (7 + b)) < 1e-6 && Math.Abs(high(f) - (8 - b)) < 1e-6);
+                // The bottom plate is cut at the door: a piece on each side, none across it, each
+                // ending on the trimmer's centre line (the family cuts it back by half the trimmer).
+                var bottom = members.Except(vertical).Where(f => Math.Abs(axis(f).GetEndPoint(0).Z - b / 2) < 1e-6)
+                    .Select(f => Tuple.Create(Math.Min(axis(f).GetEndPoint(0).X, axis(f).GetEndPoint(1).X), Math.Max(axis(f).GetEndPoint(0).X, axis(f).GetEndPoint(1).X))).OrderBy(p => p.Item1).ToList();
+                Assert.Equal(2, bottom.Count);
+                Assert.Equal(3.5 - b / 2, bottom[0].Item2, 6);
+                Assert.Equal(6.5 + b / 2, bottom[1].Item1, 6);
                 // The studs outside the door keep the spacing; the frame holds the door opening.
                 Assert.Contains(vertical, f => Math.Abs(x(f) - 2) < 1e-6);
                 Assert.Contains(vertical, f => Math.Abs(x(f) - 8) < 1e-6);

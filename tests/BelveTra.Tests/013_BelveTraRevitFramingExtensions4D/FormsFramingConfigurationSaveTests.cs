@@ -7,8 +7,9 @@ namespace BelveTra.Tests.FramingExtensions4D
 {
     public class FormsFramingConfigurationSaveTests
     {
-        // The window's controller (DefaultFrameInfoWPF) holds its MainWindow and cannot load under Mono; its
-        // stud tab is built here as the controller builds it, and written back and saved as its save does.
+        // The window (MainWindow, its Save handler) and its tabs' controller (DefaultFrameInfoWPF) hold WPF
+        // controls and cannot load under Mono; the stud tab is built here as the controller builds it, and
+        // written back and saved as the Save handler does (PersistDefaultSettings, then the repository).
         [Fact]
         public void AStudSpacingEnteredInTheStudTabIsSavedInTheConfigurationFile()
         {
@@ -23,7 +24,7 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 spacing.ValueString = "600";
                 studs.UpdateFromRuleParameters(model.Doc);
-                WallPlusConfigRepository.GetConfigurationsRepository().Persist(config, null, config.ConfigurationName);
+                WallPlusConfigRepository.GetCachedConfigurationsRepository(true).Persist(config, null, "");
 
                 Assert.Equal(600 / 304.8, WallPlusConfigRepository.GetConfigurationsRepository().GetConfiguration("Spacing wall").DefaultVerticalStudsInfo.SPLM, 9);
             }

@@ -27,7 +27,7 @@ namespace BelveTra.Tests.FramingExtensions4D
         [Fact]
         public void AWallWithAFramedLayerGetsStudsAtTheConfiguredSpacingBetweenItsPlates()
         {
-            using (var model = new FramedWallModel("Test wall", 1.5))
+            using (var model = new FramedWallModel("Test wall", 2))
             {
                 var doc = model.Doc; var wall = model.Wall; var stud = model.Stud; var level = model.Level;
                 var result = new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(wall) }, FrameLayerType.Frame);
@@ -39,11 +39,14 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var plates = members.Except(studs).OrderBy(f => axis(f).GetEndPoint(0).Z).ToList();
                 Assert.Equal(2, plates.Count);
                 // Plates lie flat (45 mm high) on the floor and under the wall top; the studs stand
-                // between them, one at each wall end and the others 1.5 ft apart.
+                // between them, one at each wall end and the others 2 ft apart; none stands
+                // outside the wall or on its neighbour (the end studs included).
                 double b = 45 / 304.8, bottom = axis(plates[0]).GetEndPoint(0).Z, top = axis(plates[1]).GetEndPoint(0).Z;
                 Assert.Equal(b / 2, bottom, 6);
                 Assert.Equal(8 - b / 2, top, 6);
-                Assert.Equal(8, studs.Count);
+                Assert.All(studs, s => Assert.InRange(axis(s).GetEndPoint(0).X, b / 2 - 1e-6, 10 - b / 2 + 1e-6));
+                Assert.All(studs.Zip(studs.Skip(1), (s, t) => axis(t).GetEndPoint(0).X - axis(s).GetEndPoint(0).X), g => Assert.True(g >= b, "studs overlap"));
+                Assert.Equal(6, studs.Count);
                 Assert.All(studs, s =>
                 {
                     Assert.Equal(level.Id, s.LevelId);
@@ -52,13 +55,13 @@ namespace BelveTra.Tests.FramingExtensions4D
                 });
                 Assert.Equal(b / 2, axis(studs.First()).GetEndPoint(0).X, 6);
                 Assert.Equal(10 - b / 2, axis(studs.Last()).GetEndPoint(0).X, 6);
-                var inner = studs.Skip(1).Take(6).ToList();
+                var inner = studs.Skip(1).Take(4).ToList();
                 var gaps = inner.Zip(inner.Skip(1), (a, c) => axis(c).GetEndPoint(0).X - axis(a).GetEndPoint(0).X).ToList();
-                Assert.All(gaps, g => Assert.Equal(1.5, g, 6));
+                Assert.All(gaps, g => Assert.Equal(2, g, 6));
                 // The frame is stored on the wall with the spacing it was framed with.
                 var stored = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(wall)));
                 Assert.Equal(wall.UniqueId, stored.CommonWallFrameInfo.WallUID);
-                Assert.Equal(1.5, stored.CommonWallFrameInfo.SPLM);
+                Assert.Equal(2, stored.CommonWallFrameInfo.SPLM);
             }
         }
     }

@@ -156,5 +156,48 @@ namespace BelveTra.Tests.SmartAssemblies
                     assembly.GetAllAssemblyViews().Select(AssemblyViewConfigItem.GetViewType).OrderBy(t => t).ToArray());
             }
         }
+
+        [Fact]
+        public void UpdateByDefaultConfigurationDrawsTheSelectedAssemblyByTheDefaultInPlaceOfItsOwn()
+        {
+            using (var model = new FramedWallModel("Default wall", 1.5))
+            {
+                var doc = model.Doc;
+                var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+                new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                new FrameAssemblyCreator(uiApp, null).CreateAssemblyMock(new List<WallAndFrames> { new WallAndFrames(model.Wall) });
+                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var titleBlock = new FamilySymbol(new Family(doc, "Sheet", BuiltInCategory.OST_TitleBlocks), "A3");
+                foreach (var name in new[] { "Shop O", "Shop D" })
+                {
+                    var saved = new DefaultWorkShopmanager(doc) { ConfigurationName = name };
+                    var items = saved.AssemblyViewsConfig.AssemblyViewConfigItems;
+                    items.Clear();
+                    items.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.ElevationFront, true, "Front") { LayerType = FrameLayerType.Frame });
+                    if (name == "Shop D")
+                    {
+                        items.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.ElevationTop, true, "Top") { LayerType = FrameLayerType.Frame });
+                        items.Add(new AssemblyViewSheetConfigItem(null, RevitAssemblyViewType.Sheet, true, "Sheet", doc, titleBlock) { SheetNumberPrefix = "D-", LayerType = FrameLayerType.NotSet });
+                    }
+                    saved.Persist("");
+                }
+                // Drawn by its own configuration, a front view only, which its instance configuration holds too.
+                new AssemblyInfo { ConfigurationName = "Shop O" }.Persist(assembly);
+                AssemblyInfo.PersistAsInstance(assembly, new AssemblyViewInstanceConfig(AssemblyViewConfigRepository.GetConfigByName(doc, "Shop O"), null, null));
+                var hostAndFrames = MultiHostAssemblyInstanceInfo.GetFromMembers(assembly).FrameHostAndFrames.Single();
+                FrameAssemblyUtilities.CreateAllAssemblyViewsGetDetailSectionA(doc, new List<ElementId> { assembly.Id },
+                    AssemblyViewConfigRepository.GetConfigByName(doc, "Shop O").AssemblyViewsConfig, out _, out _, out _, out _, hostAndFrames);
+                var repository = AssemblyViewConfigRepository.GetRepository(doc);
+                repository.DefaultConfigInfo.ConfigurationName = "Shop D";
+                repository.DefaultConfigInfo.Persist();
+
+                Assert.Equal(Result.Succeeded, Run(uiApp, "cUpdateByDefaultConfiguration", assembly));
+
+                Assert.Equal("Shop D", AssemblyInfo.Get(assembly).ConfigurationName);
+                Assert.Equal("Shop D", AssemblyInfo.GetInstanceConfiguration(assembly).Configuration.ConfigurationName);
+                Assert.Equal(new[] { RevitAssemblyViewType.ElevationTop, RevitAssemblyViewType.ElevationFront, RevitAssemblyViewType.Sheet },
+                    assembly.GetAllAssemblyViews().Select(AssemblyViewConfigItem.GetViewType).OrderBy(t => t).ToArray());
+            }
+        }
     }
 }

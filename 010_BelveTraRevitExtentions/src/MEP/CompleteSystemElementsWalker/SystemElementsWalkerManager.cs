@@ -104,7 +104,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         public SystemElementsWalkerManager()
         {
             predefinedCategoryIds = new HashSet<int>();
-            // Elements of these category ids are refused as start elements in every pick loop.
+            // Only elements of these category ids are taken as start elements in every pick loop.
             predefinedCategoryIds.Add(-2008130);
             predefinedCategoryIds.Add(-2008000);
             predefinedCategoryIds.Add(-2008044);
@@ -236,10 +236,10 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                 }
                 if (eSystem != null)
                 {
-                    // Elements in predefinedCategoryIds are rejected and the user is asked again.
+                    // Elements outside predefinedCategoryIds are rejected and the user is asked again.
                     // This also covers elements with no category.
                     if (eSystem.Category == null || eSystem.Category.Id == null
-                        || this.predefinedCategoryIds.Contains(eSystem.Category.Id.IntegerValue)
+                        || !this.predefinedCategoryIds.Contains(eSystem.Category.Id.IntegerValue)
                         || eSystem.Category == null || eSystem.Category.Id == null)
                     {
                         eSystem = null;
@@ -418,7 +418,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                                         }
                                     }
                                     if (eSystem == null || eSystem.Category == null || eSystem.Category.Id == null
-                                        || this.predefinedCategoryIds.Contains(eSystem.Category.Id.IntegerValue)
+                                        || !this.predefinedCategoryIds.Contains(eSystem.Category.Id.IntegerValue)
                                         || eSystem.Category == null || eSystem.Category.Id == null)
                                     {
                                         eSystem = null;
@@ -1264,7 +1264,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         }
 
         /// <summary>
-        /// Loops until an element outside predefinedCategoryIds is picked. On cancel both outputs
+        /// Loops until an element of predefinedCategoryIds is picked. On cancel both outputs
         /// are null.
         /// </summary>
         private void PromptUserToSelectPipe(ref Element eSystem, ref Reference r)
@@ -1300,7 +1300,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                     }
                 }
                 if (eSystem == null || eSystem.Category == null || eSystem.Category.Id == null
-                    || this.predefinedCategoryIds.Contains(eSystem.Category.Id.IntegerValue)
+                    || !this.predefinedCategoryIds.Contains(eSystem.Category.Id.IntegerValue)
                     || eSystem.Category == null || eSystem.Category.Id == null)
                 {
                     eSystem = null;

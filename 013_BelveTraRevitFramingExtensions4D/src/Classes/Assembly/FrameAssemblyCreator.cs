@@ -7,6 +7,11 @@ using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
+using BelveTra.Revit.Extentions.GravityPoint;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly
 {
@@ -68,6 +73,111 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly
             }
 
             return created.Any() ? Result.Succeeded : Result.Failed;
+        }
+
+        /// <summary>
+        /// One assembly per host the steps below accept (the caller holds the transaction): its
+        /// members and additional elements, its stored data by the workshop configuration (the
+        /// default one, or the user's pick), its name by the host's mark and its views. Cancelled
+        /// when nothing is given, Failed when no assembly could be made.
+        /// </summary>
+        public Result CreateAssembly(List<WallAndFrames> wallsAndFrames)
+        {
+            if (wallsAndFrames == null || !wallsAndFrames.Any())
+                return Result.Cancelled;
+
+            Document doc = wallsAndFrames[0].FrameHost.Document;
+            var conf = new FrameAssemblyConfigurationSystem(doc).GetAssemblyConfigFramingTools(wallsAndFrames) as DefaultWorkShopmanager;
+            var created = new List<AssemblyInstance>();
+            foreach (WallAndFrames wallAndFrames in wallsAndFrames)
+            {
+                if (!IsValidForAssemblyCreation(wallAndFrames))
+                    continue;
+
+                Element host = wallAndFrames.FrameHost.DirectFrameHost;
+                List<Element> members = GetMembersForCreateAssembly(wallAndFrames);
+                members.AddRange(GetAdditionalElementsForAssembly(wallAndFrames.FrameHost));
+                CreateAddParts(wallAndFrames, members);
+                AssemblyInstance assembly = AssemblyInstance.Create(doc, members.Select(x => x.Id).Distinct().ToList(), host.Category.Id);
+                if (assembly == null)
+                    continue;
+
+                PostAssemblyCreationCreateAddParts(wallAndFrames, assembly, conf?.AssemblyViewsConfig);
+                if (conf != null)
+                    SetAssemblyExtendedData(assembly, conf);
+                FrameAssemblyUpdater.UpdateAssemblyName(assembly, host, false);
+                if (IsCalculateAssemblyMassAndGravityPointRequired())
+                    assembly.GetMembers().ForEach(x => GravityPointManager.CalculateAndSetElementMass(x, _uiApp, "Element Mass"));
+                if (IsInsertGravityPointRequired(conf))
+                    SetMarkParametersForGravityPoint(assembly);
+                if (conf != null)
+                    FrameAssemblyUtilities.CreateAllAssemblyViewsGetDetailSectionA(doc, new List<ElementId> { assembly.Id }, conf.AssemblyViewsConfig,
+                        out _, out _, out _, out _, wallAndFrames, CreateViewsOnlyIfLayerFramesExists(wallAndFrames));
+                created.Add(assembly);
+            }
+
+            foreach (var sameName in created.GroupBy(x => x.AssemblyTypeName))
+            {
+                foreach (AssemblyInstance assembly in sameName)
+                    assembly.SetParameterValue(GLOBAL_PARAMETERS.IS_ASSEMBLY_INSTANCE_MAIN_ASSEMBLY, assembly.Id == sameName.First().Id);
+            }
+
+            return created.Any() ? Result.Succeeded : Result.Failed;
+        }
+
+        /// <summary>A host not yet in an assembly.</summary>
+        protected virtual bool IsValidForAssemblyCreation(WallAndFrames frameHost)
+        {
+            return frameHost?.FrameHost.DirectFrameHost.AssemblyInstanceId == ElementId.InvalidElementId;
+        }
+
+        /// <summary>The frame elements of the host (with the parts of its framed layers).</summary>
+        protected virtual List<Element> GetMembersForCreateAssembly(WallAndFrames frameHost)
+        {
+            return FrameAssemblyUtilities.GetAllFrameElementsAsInFramingAssembly(frameHost, true);
+        }
+
+        /// <summary>The host itself.</summary>
+        protected virtual List<Element> GetAdditionalElementsForAssembly(FramingHost frameHost)
+        {
+            return new List<Element> { frameHost.DirectFrameHost };
+        }
+
+        /// <summary>The parts come with the members (GetAllFrameElementsAsInFramingAssembly).</summary>
+        protected virtual void CreateAddParts(WallAndFrames layerFrames, List<Element> subComponents)
+        {
+        }
+
+        /// <summary>The parts come with the members (GetAllFrameElementsAsInFramingAssembly).</summary>
+        protected virtual void PostAssemblyCreationCreateAddParts(WallAndFrames frameHost, AssemblyInstance assembly, AssemblyViewConfig assemblyConfig)
+        {
+        }
+
+        protected virtual void SetAssemblyExtendedData(AssemblyInstance instance, DefaultWorkShopmanager conf)
+        {
+            new FrameAssemblyInfo(conf.GetConfigurationData()) { FrameAssemblyType = FrameAssemblyType.Frame }.Perist(instance);
+        }
+
+        /// <summary>Views of the configuration are made only for the layers that have frames.</summary>
+        protected virtual bool CreateViewsOnlyIfLayerFramesExists(WallAndFrames frameHost)
+        {
+            return true;
+        }
+
+        /// <summary>No configuration setting asks for the mass.</summary>
+        protected virtual bool IsCalculateAssemblyMassAndGravityPointRequired()
+        {
+            return false;
+        }
+
+        /// <summary>No configuration setting asks for a gravity point.</summary>
+        protected virtual bool IsInsertGravityPointRequired(DefaultWorkShopmanager conf)
+        {
+            return false;
+        }
+
+        protected virtual void SetMarkParametersForGravityPoint(AssemblyInstance assembly)
+        {
         }
     }
 }

@@ -26,8 +26,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
         public static SpecialReferenceType refType = SpecialReferenceType.CenterFB;
 
         /// <summary>
-        /// World Z is the bottom-to-top direction. Height references are sorted along it, and
-        /// crossing it with the view direction gives the horizontal width direction.
+        /// The frame host's bottom-to-top and start-to-end directions (set by the constructor).
+        /// Height references are sorted along the first, and crossing it with the view direction
+        /// gives the horizontal width direction.
         /// </summary>
         private Autodesk.Revit.DB.XYZ FrameHostBottomToTopDirection =
                Autodesk.Revit.DB.XYZ.BasisZ;

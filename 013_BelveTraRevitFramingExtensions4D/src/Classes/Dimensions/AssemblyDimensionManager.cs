@@ -18,6 +18,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
     {
         private FramingHost _hostObject;
 
+        /// <summary>
+        /// Dimensions the views of the given frame host, measured along its own directions.
+        /// </summary>
+        public AssemblyDimensionManager(FramingHost hostObject)
+        {
+            _hostObject = hostObject;
+            FrameHostBottomToTopDirection = hostObject.Fv.BottomToTop;
+            FrameHostStartToEndDirection = hostObject.Fv.LeftToRight;
+        }
+
         //WIDTH DIMENSION
 
 
@@ -168,10 +178,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
         /// <summary>
         /// Collects every face of the given members, as the view displays them, and returns the two
         /// outermost boundaries along searchDirection, lowest first. The result always holds two
-        /// entries when the extreme points are found.
+        /// entries when the extreme points are found. The members' extreme points along the frame
+        /// host's directions are kept for placing the dimension line on its configured side.
         /// </summary>
-        private static List<FaceAndReference> GetMostDistantGabarits(View view, XYZ searchDirection, List<FamilyInstance> elements)
+        private List<FaceAndReference> GetMostDistantGabarits(View view, XYZ searchDirection, List<FamilyInstance> elements)
         {
+            _mostDistantPoints = ElementGeometryBoundaryUtils.GetFourMostDistantPointsDirections(elements, FrameHostBottomToTopDirection, FrameHostStartToEndDirection);
             bool showBalloon = true;
 
             var allPlanarFacesByDirection = new List<PlanarFace>();
@@ -214,10 +226,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
 
             try
             {
-
-                // The passed vector is ignored; height is always searched along the view's right
-                // direction.
-                vector = view.RightDirection;
 
                 var priority = GetMostDistantGabarits(view, vector, elements);
                 if (priority.Count > 0)

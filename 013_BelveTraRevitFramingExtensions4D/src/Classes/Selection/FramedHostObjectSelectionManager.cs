@@ -851,7 +851,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
             return selectedElements.Select(x => new FramingHost(x)).ToList();
         }
 
-        public static List<AssemblyInstance> GetSelectedAssembliesOrPrompt(UIDocument uiDoc, string message, bool promt = true, ISelectionFilter additionalOrFilter = null)
+        public static List<AssemblyInstance> GetSelectedAssembliesOrPrompt(UIDocument uiDoc, string message = null, bool promt = true, ISelectionFilter additionalOrFilter = null)
         {
             List<AssemblyInstance> res = new List<AssemblyInstance>();
 

@@ -57,7 +57,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
             return selectedFrameHosts;
         }
 
-        public static List<T> SortByLevelAndId<T>(List<T> elements) where T : Element
+        public static List<T> SortByLevelAndId<T>(this List<T> elements) where T : Element
         {
             try
             {

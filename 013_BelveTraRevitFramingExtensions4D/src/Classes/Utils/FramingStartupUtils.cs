@@ -17,6 +17,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         }
 
         /// <summary>
+        /// Where the workshop's grid and gravity point families are: the component library folder.
+        /// </summary>
+        public static string GetWorkshopGridAndGravityPointMainLibraryFilesLocation()
+        {
+            return GetMainLibraryFilesLocation();
+        }
+
+        /// <summary>
         /// Makes the transaction's warnings go through the framing failures preprocessor.
         /// </summary>
         public static void InitFailureHandlingOptions(Transaction transaction)

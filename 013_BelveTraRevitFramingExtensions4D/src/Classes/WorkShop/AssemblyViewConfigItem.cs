@@ -154,6 +154,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
             SetViewByConfig(view, settings, assemblyData, this, isUpdate, allowRotateOfNotrevitViews, viewNamePrefix, setViewName, isMakeshiftAssembly);
         }
 
+        /// <summary>Grids are marked in the drawn views (not in 3D views, schedules or sheets).</summary>
+        public bool IsGridsInsertable()
+        {
+            return !AssemblyViewTypeUtiltes.IsSchedule(AssemblieViewType) && AssemblieViewType != RevitAssemblyViewType.TreeDOrtho
+                && AssemblieViewType != RevitAssemblyViewType.Sheet && AssemblieViewType != RevitAssemblyViewType.Invalid;
+        }
+
         /// <summary>
         /// Hides the given elements (those that can be hidden) in the view.
         /// </summary>

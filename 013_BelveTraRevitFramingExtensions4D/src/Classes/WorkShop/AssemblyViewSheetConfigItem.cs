@@ -39,6 +39,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                 SetTitleBlock(titleBlock);
         }
 
+        /// <summary>The sheet its template names (from the template project when there is one), or null.</summary>
+        public ViewSheet GetSheetTemplate(Document doc) => SmartAssemblies.SheetTemplateDecorator.GetSheetTemplate(this, doc);
+
         public void SetTitleBlock(FamilySymbol titleBlock)
         {
             TitleBlockUID = titleBlock.UniqueId;

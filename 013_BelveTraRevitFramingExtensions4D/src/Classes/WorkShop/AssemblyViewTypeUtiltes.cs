@@ -1,3 +1,6 @@
+using Autodesk.Revit.DB;
+using BelveTra.Geometry;
+
 namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
 {
     /// <summary>
@@ -32,6 +35,47 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         public static bool IsSectionView(this RevitAssemblyViewType viewType)
         {
             return IsDetailSectionA(viewType) || IsDetailSectionB(viewType) || IsPlanDetail(viewType);
+        }
+
+        /// <summary>The reversed variant of a detail section (made by flipping it): section A from the back, B from the right, the plan detail from below.</summary>
+        public static bool IsFlipableSection(RevitAssemblyViewType viewType)
+        {
+            return viewType == RevitAssemblyViewType.DetailSectionABack || viewType == RevitAssemblyViewType.DetailSectionBRight || viewType == RevitAssemblyViewType.PlanDetailUp;
+        }
+
+        /// <summary>Looks at the top or bottom of the element.</summary>
+        public static bool IsTopBasedView(this RevitAssemblyViewType viewType)
+        {
+            return viewType == RevitAssemblyViewType.ElevationTop || viewType == RevitAssemblyViewType.PlanDetail
+                || viewType == RevitAssemblyViewType.ElevationBottom || viewType == RevitAssemblyViewType.PlanDetailUp;
+        }
+
+        /// <summary>
+        /// The crop box axes (right, up, view direction) of a view of the given kind made for an
+        /// assembly whose axes are the given transform (the same turns as the free views' sides).
+        /// </summary>
+        public static Transform FromAssemblyTransformToView(RevitAssemblyViewType viewType, Transform assemblyTransform)
+        {
+            switch (viewType)
+            {
+                case RevitAssemblyViewType.ElevationBack:
+                case RevitAssemblyViewType.DetailSectionABack:
+                    return TransformUtils.FromGizmoToBackView(assemblyTransform);
+                case RevitAssemblyViewType.PlanDetail:
+                case RevitAssemblyViewType.ElevationTop:
+                    return TransformUtils.FromGizmoToTopView(assemblyTransform);
+                case RevitAssemblyViewType.ElevationBottom:
+                case RevitAssemblyViewType.PlanDetailUp:
+                    return TransformUtils.FromGizmoToBottomView(assemblyTransform);
+                case RevitAssemblyViewType.ElevationLeft:
+                case RevitAssemblyViewType.DetailSectionBRight:
+                    return TransformUtils.FromGizmoToLeftView(assemblyTransform);
+                case RevitAssemblyViewType.DetailSectionB:
+                case RevitAssemblyViewType.ElevationRight:
+                    return TransformUtils.FromGizmoToRightView(assemblyTransform);
+                default:
+                    return TransformUtils.FromGizmoToFrontView(assemblyTransform);
+            }
         }
 
     }

@@ -4,7 +4,6 @@ using BelveTra.Repository.Configuration;
 using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.FramingExtensions4D.Classes.Resource;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.ConfigurationManagerVM;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNailing;
 using System.Windows.Controls;

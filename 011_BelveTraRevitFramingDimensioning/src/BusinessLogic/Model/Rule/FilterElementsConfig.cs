@@ -1,30 +1,25 @@
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using BelveTra.Common.Filtering.Implementations.Filters.ElementFilters;
 
 namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
 {
     /// <summary>
-    /// Keeps only the elements whose parameter has the given value, while active.
+    /// Keeps only the family instances of one structural material type (the int of a
+    /// StructuralMaterialType); -1 filters nothing.
     /// </summary>
     public class FilterElementsConfig
     {
-        public bool IsActive { get; set; }
-        public string ParameterName { get; set; } = string.Empty;
-        public string ParameterValue { get; set; } = string.Empty;
+        public int FilterByStructuralMaterialType = -1;
 
         public bool IsFilterActive()
         {
-            return IsActive && !string.IsNullOrEmpty(ParameterName);
+            return FilterByStructuralMaterialType != -1;
         }
 
         public bool PassesFilter(Element element)
         {
-            Parameter parameter = element?.LookupParameter(ParameterName);
-            if (parameter == null)
-            {
-                return false;
-            }
-            string value = parameter.StorageType == StorageType.String ? parameter.AsString() : parameter.AsValueString();
-            return (value ?? string.Empty) == (ParameterValue ?? string.Empty);
+            return new FamilyInstanceStructuralMaterialFilter((StructuralMaterialType)FilterByStructuralMaterialType).Belongs(element);
         }
     }
 }

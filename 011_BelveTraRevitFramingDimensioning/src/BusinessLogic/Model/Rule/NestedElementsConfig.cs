@@ -4,6 +4,6 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
 {
     public class NestedElementsConfig
     {
-        public NestedElementsFiltering NestedElementsMeasurementType { get; set; } = NestedElementsFiltering.Separately;
+        public NestedElementsFiltering NestedElementsMeasurementType = NestedElementsFiltering.Separately;
     }
 }

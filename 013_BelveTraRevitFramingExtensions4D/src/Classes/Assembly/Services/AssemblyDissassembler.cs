@@ -8,14 +8,12 @@ using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartAssemblies;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
-using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartAssemblies.AssemblyActions;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.UI.Selection;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDimension;
-using BelveTra.Revit.FramingExtensions4D.Views.SmartDimension;
 using System.Windows.Forms;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Services
 {

@@ -9,7 +9,7 @@ using BelveTra.Common.Filtering.Model;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.CommonControls.UI.ItemsSelection;
 using BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig.NamingRules;
-using BelveTra.Revit.FramingExtensions4D.Classes.MarkingConfig;
+using BelveTra.ElementExtentions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.Tabs.Cnc;
 using BelveTra.Revit.WPFStyles.ObservableCollections;

@@ -12,7 +12,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig
     /// A CNC marking configuration (one XML file of the marking configurations folder): which
     /// framing members, parts and wooden details are marked, by their filter rules.
     /// </summary>
-    public class MarkingConfigVM : INotifyPropertyChanged
+    public partial class MarkingConfigVM : INotifyPropertyChanged
     {
         public string GUID { get; set; } = Guid.NewGuid().ToString();
 

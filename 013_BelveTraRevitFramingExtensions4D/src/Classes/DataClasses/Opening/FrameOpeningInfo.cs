@@ -248,15 +248,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 
         /// <summary>
         /// The side's own line when the profile gives exactly one line there, turned to run along
-        /// the given direction; else the side of the extents box.
+        /// the given direction and put in the plane of the location point, as the box is; else the
+        /// side of the extents box.
         /// </summary>
-        private Line GetSide(List<Curve> sideCurves, XYZ runDirection, XYZ boxStart, XYZ boxEnd)
+        private Line GetSide(FrameVectorBase fv, List<Curve> sideCurves, XYZ runDirection, XYZ boxStart, XYZ boxEnd)
         {
             if (sideCurves != null && sideCurves.Count == 1 && sideCurves[0] is Line line)
             {
-                return (line.GetEndPoint(1) - line.GetEndPoint(0)).DotProduct(runDirection) >= 0
-                    ? line
-                    : LineUtils.NewLineBound(line.GetEndPoint(1), line.GetEndPoint(0));
+                XYZ p0 = PointAt(fv, line.GetEndPoint(0).DotProduct(fv.LeftToRight), line.GetEndPoint(0).DotProduct(fv.BottomToTop));
+                XYZ p1 = PointAt(fv, line.GetEndPoint(1).DotProduct(fv.LeftToRight), line.GetEndPoint(1).DotProduct(fv.BottomToTop));
+                return (p1 - p0).DotProduct(runDirection) >= 0 ? LineUtils.NewLineBound(p0, p1) : LineUtils.NewLineBound(p1, p0);
             }
             return LineUtils.NewLineBound(boxStart, boxEnd);
         }
@@ -267,7 +268,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         public Line GetTopLine(FrameVectorBase fv)
         {
             GetExtents(fv, out double left, out double right, out double bottom, out double top);
-            return GetSide(ProfileOfOpening?.TopCurves, fv.LeftToRight, PointAt(fv, left, top), PointAt(fv, right, top));
+            return GetSide(fv, ProfileOfOpening?.TopCurves, fv.LeftToRight, PointAt(fv, left, top), PointAt(fv, right, top));
         }
 
         /// <summary>
@@ -276,7 +277,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         public Line GetBottomLine(FrameVectorBase fv)
         {
             GetExtents(fv, out double left, out double right, out double bottom, out double top);
-            return GetSide(ProfileOfOpening?.BottomCurves, fv.LeftToRight, PointAt(fv, left, bottom), PointAt(fv, right, bottom));
+            return GetSide(fv, ProfileOfOpening?.BottomCurves, fv.LeftToRight, PointAt(fv, left, bottom), PointAt(fv, right, bottom));
         }
 
         /// <summary>
@@ -285,7 +286,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         public Line GetLeftLine(FrameVectorBase fv)
         {
             GetExtents(fv, out double left, out double right, out double bottom, out double top);
-            return GetSide(ProfileOfOpening?.LeftSideCurves, fv.BottomToTop, PointAt(fv, left, bottom), PointAt(fv, left, top));
+            return GetSide(fv, ProfileOfOpening?.LeftSideCurves, fv.BottomToTop, PointAt(fv, left, bottom), PointAt(fv, left, top));
         }
 
         /// <summary>
@@ -294,7 +295,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         public Line GetRightLine(FrameVectorBase fv)
         {
             GetExtents(fv, out double left, out double right, out double bottom, out double top);
-            return GetSide(ProfileOfOpening?.RightSideCurves, fv.BottomToTop, PointAt(fv, right, bottom), PointAt(fv, right, top));
+            return GetSide(fv, ProfileOfOpening?.RightSideCurves, fv.BottomToTop, PointAt(fv, right, bottom), PointAt(fv, right, top));
         }
 
         /// <summary>

@@ -52,6 +52,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
             UpdateAssemblyName();
             if (conf != null)
                 SetAssemblyExtendedData(conf);
+            if (IsInsertGravityPointRequired(conf))
+                SetMarkParametersForGravityPoint(AssemblyInstance);
+        }
+
+        /// <summary>No configuration setting asks for a gravity point.</summary>
+        protected virtual bool IsInsertGravityPointRequired(DefaultWorkShopmanager conf)
+        {
+            return false;
+        }
+
+        protected virtual void SetMarkParametersForGravityPoint(AssemblyInstance assembly)
+        {
         }
 
         protected virtual void SetAssemblyExtendedData(DefaultWorkShopmanager conf)

@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Ac.ProgressBar;
-using BelveTra.Common.Utils;
-using BelveTra.Common.Utils.Log;
-using BelveTra.CompoundStructureExtensions.Utils;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.GlobalConstants;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Posts.Box;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
@@ -26,7 +21,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Services;
 using Autodesk.Revit.DB.Structure;
-using BelveTra.Revit.UnitUtilities.DataClasses;
 using Autodesk.Revit.ApplicationServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views.Annotations;
@@ -140,7 +134,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     UpdateAssembly.DeleteSchedules(allViewsOfHost);
                     UpdateAssembly.DeleteDimensionsAndTags(allViewsOfHost, UiDoc.Document, null);
                     UpdateAssembly.DeleteNotNeededViewsUpdateExistingByConfig(ref allViewsOfHost, assemblyConfig, layerTypeToFramesBinding, 
-                        UiDoc.Document, WorkshopViewType.FreeSectionView, default(ElementType), DetailViewMakeshiftAssemblyCreator.GetViewNamePrefix(framingHost.DirectFrameHost),
+                        UiDoc.Document, WorkshopViewType.FreeSectionView, default(AssemblyInstance), DetailViewMakeshiftAssemblyCreator.GetViewNamePrefix(framingHost.DirectFrameHost),
                         (c, view, config, isUpdate) => { SetViewByConfig(c, view, config, isUpdate, framingHost.ParentHost); });
 
                     if (Progress.IsShown && Progress.WasTerminatedByUser)
@@ -475,7 +469,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
 
                                 // ViewNumber + 1 copies are made, so a ViewNumber of 0 still
                                 // creates one view.
-                                for (int i = 0; i < c.ViewNumber + 1; i++)
+                                for (int i = 0; i < (int)c.ViewNumber + 1; i++)
                                 {
                                     View3D view = View3D.CreateIsometric(first.Document, viewFamilyType.Id);
                                     var BoundingBox = DetailViewSectionBoxCalculator.GetViewSectionBoxSmartViews(viewConfig, c, lFramingHost, out ElementInDetailViewGabarits gab, false, useForStackElementViews, stackViewFv);
@@ -511,7 +505,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                                 var BoundingBox = DetailViewSectionBoxCalculator.GetViewSectionBoxSmartViews(viewConfig, c, lFramingHost, out ElementInDetailViewGabarits gab, false, useForStackElementViews, stackViewFv);
                                 var detailViewTypeId = DetailViewMakeshiftAssemblyUtils.GetDetailViewTypeId(first.Document);
 
-                                for (int i = 0; i < c.ViewNumber + 1; i++)
+                                for (int i = 0; i < (int)c.ViewNumber + 1; i++)
                                 {
                                     var section = ViewSection.CreateDetail(first.Document, detailViewTypeId, BoundingBox);
                                     if (section != null)

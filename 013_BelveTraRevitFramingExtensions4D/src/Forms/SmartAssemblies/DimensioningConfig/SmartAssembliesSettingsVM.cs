@@ -9,7 +9,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningC
     /// configurations folder and picked by its GUID from a view's dimensioning template.
     /// </summary>
     [Serializable]
-    public class SmartAssembliesSettingsVM : BindableBase
+    public partial class SmartAssembliesSettingsVM : BindableBase
     {
         private string _configurationName;
         private string _GUID = Guid.NewGuid().ToString();

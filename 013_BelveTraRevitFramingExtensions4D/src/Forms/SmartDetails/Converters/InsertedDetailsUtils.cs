@@ -4,7 +4,6 @@ using BelveTra.CollectionExtensions;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using Autodesk.Revit.DB;
-using static BelveTra.Revit.Extentions.Autodesk.Revit.DB.ElementExtensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
 {

@@ -4,6 +4,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumeratio
     {
         Separately,
         CombinedWithMain,
-        SharedNestedElementsAsMainElement
+        /// <summary>
+        /// The name the measuring reads for the choice the rule window offers as CombinedWithMain.
+        /// </summary>
+        SharedNestedElementsAsMainElement = CombinedWithMain
     }
 }

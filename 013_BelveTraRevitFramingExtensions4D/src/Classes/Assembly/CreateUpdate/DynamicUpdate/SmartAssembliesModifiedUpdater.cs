@@ -4,7 +4,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
     using System.Collections.Generic;
     using System.Linq;
     using BelveTra.ElementUtils;
-    using BelveTra.Revit.Extentions.Utilities.LibraryUtilities;
+    using BelveTra.Revit.Extentions.Utilities;
     using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
     using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager;
     using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly;
@@ -22,6 +22,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
     using Autodesk.Revit.UI.Selection;
     using BelveTra.ElementUtils.RevitUiUtils;
     using System.Windows;
+    using Localization = Ac.Mui.Localization;
     /// <summary>
     /// Dynamic updater on assembly instances. When an assembly's type name no longer matches its
     /// stored assembly info, it asks the user how to proceed, then updates copies, recalculates the

@@ -9,7 +9,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Membe
     public static class AssemblyMembersManager
     {
         public static List<Element> GetAdditonalElementsForFrameAssembly<T>(this List<FramingHost> frameHosts,
-            List<Element> assemblyMembers, List<T> allFrameElements, bool searchForLinked) where T : Element
+            List<Element> assemblyMembers, List<T> allFrameElements, bool searchForLinked = true) where T : Element
         {
            // Concatenates the additional elements of every host. Duplicates across hosts are kept.
            return frameHosts.SelectMany(frameHost =>  frameHost.GetAdditonalElementsForFrameAssembly<T>(assemblyMembers, allFrameElements, searchForLinked)).ToList();
@@ -19,7 +19,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Membe
         /// <param name="frameHosts">Framing elements hosts</param>
         /// <param name="superComponents">additional elements for framing</param>
         public static List<Element> GetSubComponents<T>
-            (this List<T> elements, List<FramingHost> frameHosts, 
+            (this List<FramingHost> frameHosts, List<T> elements, 
             List<Element> superComponents, bool removeElementsAlreadyInAssembly = true,
             bool filterOutBuildInPlaceAndLinkToConnected = true) where T : Element
         {

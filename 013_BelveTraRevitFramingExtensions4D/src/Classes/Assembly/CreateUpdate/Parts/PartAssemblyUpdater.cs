@@ -169,6 +169,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
             correctMembers = correctMembers.DistinctByExt(x => x.Id).ToList();
 
             correctMembers.AddRange(PartAssmeblyCreator.GetPartAssemblyPartsFromPartHost(framingHosts));
+            // The part host itself stays a member, as it was made one by PartAssmeblyCreator.
+            correctMembers.AddRange(framingHosts.Select(x => x.DirectFrameHost));
             assemblyMembers = AssemblyInstance.GetMembers();
             var membersToAdd = new List<Element>();
 

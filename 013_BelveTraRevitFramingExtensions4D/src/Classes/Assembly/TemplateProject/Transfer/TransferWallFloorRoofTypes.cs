@@ -9,6 +9,7 @@ using BelveTra.Revit.WPFStyles.Base;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -8,17 +8,12 @@ using BelveTra.ElementUtils.GridUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.Dimensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Messaging.Dto.Editors;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
-using BelveTra.Revit.FramingExtensions4D.Classes.StartUp;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
-using BelveTra.Repository.Helpers;
 using BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.DB;
-using MessageBoxEx.ViewModels;
 using View = Autodesk.Revit.DB.View;
-using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ManageLabels;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement;
 using BelveTra.Revit.FramingExtensions4D.NewFolder;
 

@@ -8,21 +8,16 @@ using BelveTra.ElementUtils.GridUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.Dimensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Messaging.Dto.Editors;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
-using BelveTra.Revit.FramingExtensions4D.Classes.StartUp;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
-using BelveTra.Repository.Helpers;
 using BelveTra.Utilities.AppDomainUtils;
 using Autodesk.Revit.DB;
-using MessageBoxEx.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using View = Autodesk.Revit.DB.View;
-using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ManageLabels;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement;
 using BelveTra.Revit.FramingExtensions4D.NewFolder;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views.Annotations
@@ -121,7 +116,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views.Annotations
                                             gridAnnotationEndPoint = IntersectionUtils.CurvePlaneIntersection(annotationLine, idealBoundary.RightPlane, true);
                                         }
                                         var finalAnnotationLine = LineUtils.NewLineBound(gridAnnotationStartPoint, gridAnnotationEndPoint);
-                                        var annotationInstance = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(frameHost.Document, finalAnnotationLine, symbol, view);
+                                        var annotationInstance = CreateFamilyInstanceUtils.NewFamilyInstance(frameHost.Document, finalAnnotationLine, symbol, view);
                                         if (annotationInstance != null)
                                         {
                                             // The document is regenerated after the instance is
@@ -247,7 +242,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views.Annotations
                     resourceFileLocation = Path.Combine(FramingStartupUtils.GetWorkshopGridAndGravityPointMainLibraryFilesLocation(), gridFileName);
                 }
                 var result = LoadFamilyResult.Failed;
-                var symbol = FamilyLoaderUtilities.LoadFamilySymbol(doc, resourceFileLocation, "Grid", true, out result, ConfigAppDomain.GetComponentDisplayName());
+                var symbol = FamilyLoaderUtilities.LoadFamilySymbol(doc, resourceFileLocation, "Grid", true, ref result, ConfigAppDomain.GetComponentDisplayName());
                 return symbol;
             }
             catch (Exception ex)

@@ -7,8 +7,6 @@ using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Dimensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.Dimensions.Tags;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Messaging.Dto.Editors;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Settings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;

@@ -1,4 +1,3 @@
-using Ac.Revit.FramingIntegration.Classes.Station;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -6,15 +6,12 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNailing;
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndFrame;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.Seek;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
-using BelveTra.Revit.FramingExtensions4D.FramingExtensions4D.Classes.Materials;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Common.Filtering.Interfaces;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.StudThickness;
-using BelveTra.Revit.FramingIntegration.Classes.FramingFamilies.FramingBeamFamilies;
 using BelveTra.Utilities.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndFrame
@@ -28,7 +25,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
     using BelveTra.CompoundStructureExtensions.Classes;
     using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
     using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNailing;
-    using BelveTra.Utilities.Extensions.DoubleExtensionMethods;
     using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.PartConfiguration;
     using Autodesk.Revit.UI.Selection;
     using BelveTra.CompoundStructureExtensions.Utilities;
@@ -37,15 +33,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
     using BelveTra.Geometry.Extensions;
     using BelveTra.ElementUtils;
     using Autodesk.Revit.UI.Events;
-    using BelveTra.Revit.FramingIntegration.WallUpdaters.FramingWallUpdater.WallHandling;
     using Autodesk.Revit.Exceptions;
     using BelveTra.Utilities;
-    using AcTrc;
-    using AcTrc.Implementations.Tracing;
     using BelveTra.Revit.Extentions.Utilities;
-    using BelveTra.Revit.FramingDimensioning.Implementations.ImperialFormat;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Framing.StudThickness.Services;
-    using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.Seek.PartAndTotalBeam;
 
     /// <summary>
     /// helper class to calculate cnc nailing lines

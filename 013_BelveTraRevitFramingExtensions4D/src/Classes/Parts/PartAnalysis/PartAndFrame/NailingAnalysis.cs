@@ -1,22 +1,11 @@
 using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.CompoundStructureExtensions.Utilities;
 using BelveTra.ElementUtils;
-using BelveTra.ElementUtils.CrossSectionCenter;
-using BelveTra.ElementUtils.LocationUtils;
 using BelveTra.Geometry;
-using BelveTra.Revit.Extentions.ScheduleLegacy;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.ConfigurationMaps.FramingConfigurationMap;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Core.Sheathing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Parameters.PartParameterValuesEngines;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.Base;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNailing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndFaming.QuadrilateralHost;
-using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Tags.Base;
-using BelveTra.Revit.FramingExtensions4D.Classes.PartTags.Base;
-using BelveTra.Revit.FramingExtensions4D.Extentions;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
@@ -160,7 +149,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
             var closestFrame =
                 FindClosestFarmeToLayer(frameHost.Document, allLayers, totalFramesFromElement, partLayer, sheetingLayersVm);
 
-            var allParts = PartUtilities.PartUtilities.GetAllParts(frameHost.ParentHost);
+            var allParts = ElementUtils.PartUtilities.PartUtilities.GetAllParts(frameHost.ParentHost);
 
             layerParts = AssemblyPartsByConfigUtilities.GetLayerParts(frameHost,
                 new List<CompoundStructureLayerInfo> { partLayer }, allParts, frameHost.Fv.BottomToTop);

@@ -9,6 +9,7 @@ using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNailing;
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Utilities;
 using Autodesk.Revit.DB;
 using System;

@@ -1,6 +1,5 @@
 using BelveTra.CollectionExtensions;
 using BelveTra.Geometry;
-using BelveTra.Geometry.Sorters;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using Autodesk.Revit.DB;

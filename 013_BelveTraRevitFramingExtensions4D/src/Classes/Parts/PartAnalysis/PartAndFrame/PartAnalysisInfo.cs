@@ -1,7 +1,6 @@
 using BelveTra.CollectionExtensions;
 using BelveTra.Geometry;
 using BelveTra.Geometry.DataClasses;
-using BelveTra.Geometry.Sorters;
 using BelveTra.GeometryAnalyzer.Analyzers;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;

@@ -2,8 +2,10 @@ using BelveTra.CommonControls.UI.DisplayModel;
 using BelveTra.Common.Model;
 using System.Collections.ObjectModel;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using System.Windows;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Models
 {
@@ -13,7 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Models
     /// </summary>
     public class NestedElementsFilteringComboboxVm : ComboBoxVm<NestedElementsFiltering>
     {
-        private readonly FilterNestedElementsConfiguration _model;
+        private readonly NestedElementsConfig _model;
 
         private Visibility _nestedElementsFilteringVisibility = Visibility.Visible;
 
@@ -26,7 +28,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Models
         /// <summary>
         /// The chosen value lives in the configuration, not in this view model.
         /// </summary>
-        public NestedElementsFilteringComboboxVm(FilterNestedElementsConfiguration model)
+        public NestedElementsFilteringComboboxVm(NestedElementsConfig model)
         {
             _model = model;
             Init();

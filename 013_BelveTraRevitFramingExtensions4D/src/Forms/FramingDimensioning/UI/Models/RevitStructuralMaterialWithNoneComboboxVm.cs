@@ -15,7 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Models
     /// </summary>
     public class RevitStructuralMaterialWithNoneComboboxVm : ComboBoxVm<int>
     {
-        private readonly FilterElementsConfiguration _model;
+        private readonly FilterElementsConfig _model;
 
         private Visibility _structuralMaterialFilterVisibility = Visibility.Visible;
 
@@ -25,7 +25,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Models
             private set { SetProperty(ref _structuralMaterialFilterVisibility, value); }
         }
 
-        public RevitStructuralMaterialWithNoneComboboxVm(FilterElementsConfiguration model)
+        public RevitStructuralMaterialWithNoneComboboxVm(FilterElementsConfig model)
         {
             _model = model;
             Init();

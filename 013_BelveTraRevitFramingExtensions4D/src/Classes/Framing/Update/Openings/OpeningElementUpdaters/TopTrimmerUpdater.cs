@@ -8,7 +8,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
 {
     /// <summary>
     /// Creates or updates the top trimmer studs of an opening: the members of the top trimmer
-    /// block stand on the header, at the trimmers' positions, and run up to the top of the frame.
+    /// block stand on the header, at the trimmers' positions, and run up to the top plates.
     /// </summary>
     public class TopTrimmerUpdater
     {
@@ -42,7 +42,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
             Line topEdge = _fOpening.OpeningInfo.GetTopCurveWithBothOpeningOffsets(fv, _fOpening, false, false);
             double bottomOffset = _fOpening.GetBottomOffsetForTopTrimmer(_doc, _frame);
             System.Func<XYZ, XYZ> bottomAt = point => TrimmerUpdater.GetPointOnLine(point, fv.BottomToTop, topEdge)?.Add(fv.BottomToTop * bottomOffset);
-            System.Func<XYZ, XYZ> topAt = point => null;
+            // They end under the top plates, as the top cripples do (TopCrippleInsertLineProvider).
+            var plates = Utils.ConnectedSegmentsHelpers.ConnectsToTopBottomProfileHelper.GetFromFrame(_frame);
+            System.Func<XYZ, XYZ> topAt = point => plates.GetConnectedTopSegment(point, out XYZ top) is DataClasses.Profile.ProfileSegment plate && top != null
+                ? top - fv.BottomToTop * Utils.ProfileTopOffsetCalculator.GetTopOffset(_frame, plate) : null;
 
             TrimmerUpdater.PlaceVerticalBlock(_frame, _frameHost, _level, _intersectManager, trimmerType.Left, manager.GetLeftSegment(),
                 fv.LeftToRight.Negate(), _fOpening.GetSideOffsetForTopTrimmerLeft(_doc, _frame), _fOpening.OpeningInfo.OpeningUID, bottomAt, topAt);

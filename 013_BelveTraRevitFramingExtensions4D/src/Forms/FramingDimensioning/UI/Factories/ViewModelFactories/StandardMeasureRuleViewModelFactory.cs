@@ -1,22 +1,13 @@
 using System.Collections.ObjectModel;
 using Ac.Mui;
-using BelveTra.CommonControls.UI.SortableCollection;
-using BelveTra.Common.Collection;
-using BelveTra.Common.Constants;
 using BelveTra.Common.Model;
-using BelveTra.Common.Properties;
-using BelveTra.BimCore.Model;
 using BelveTra.Revit.FramingDimensioning.Common.Factories;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Base;
-using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Factories.FactoryHelpers;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Factories.FactoryModels;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Models;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ModelWrappers;
-using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Properties;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.ViewModels;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
-using SectionShape = BelveTra.BimCore.Model.SectionShape;
-using SetOfViews = BelveTra.Revit.FramingDimensioning.Common.Collection.SetOfViews;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Factories.ViewModelFactories
 {

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using BelveTra.Common.ValueProviders.Implementations;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Providers;
+using BelveTra.Revit.FramingDimensioning.Common.Factories;
+using BelveTra.Revit.FramingDimensioning.DataAccess.DimensionRepositories;
+using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
+using BelveTra.Revit.SmartAssemblies.TMP;
+using BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.Config;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
+using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
+using BelveTra.Tests.FramingExtensions4D;
+using Autodesk.Revit.UI;
+using BelveTra.ElementUtils;
+using Xunit;
+
+namespace BelveTra.Tests.SmartAssemblies
+{
+    /// <summary>
+    /// Smart Assemblies' dimensioning of an assembly's section view (TMP.AssemblyDimensionManager):
+    /// a 1 ft thick, 8 ft high concrete wall with members inside it, made an assembly, cut by its
+    /// detail section A (right = -Y, up = Z).
+    /// </summary>
+    public class SectionViewDimensioningTests
+    {
+        private sealed class WallWithMembers
+        {
+            public readonly Document Doc = new Document();
+            public readonly Wall Wall;
+            public readonly List<Element> Members = new List<Element>();
+            public readonly ViewSection Section;
+            public readonly SmartAssembliesSettingsVM Settings = new SmartAssembliesSettingsVM { ConfigurationName = "Precast wall" };
+
+            /// <param name="members">Each member: material, its centre's Y and Z, and its size (square).</param>
+            public WallWithMembers(params (StructuralMaterialType material, double y, double z, double size)[] members)
+            {
+                var level = Level.Create(Doc, 0);
+                var wallType = new WallType(Doc) { Name = "Concrete 300" };
+                wallType.SetCompoundStructure(CompoundStructure.CreateSimpleCompoundStructure(new[]
+                    { new CompoundStructureLayer(1, MaterialFunctionAssignment.Structure, Material.Create(Doc, "Concrete")) }));
+                Wall = Wall.Create(Doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), wallType.Id, level.Id, 8, 0, false, true);
+                Members.Add(Wall);
+                var family = new Family(Doc, "Embedded profile", BuiltInCategory.OST_StructuralFraming) { FamilyPlacementType = FamilyPlacementType.CurveDrivenStructural };
+                foreach (var m in members)
+                {
+                    var symbol = new FamilySymbol(family, m.material + " " + m.size);
+                    symbol.AddParameter(new Parameter("b", StorageType.Double, m.size));
+                    symbol.AddParameter(new Parameter("h", StorageType.Double, m.size));
+                    var member = Doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, m.y, m.z), new XYZ(10, m.y, m.z)), symbol, level, StructuralType.Beam);
+                    member.StructuralMaterialType = m.material;
+                    Members.Add(member);
+                }
+
+                // A dimension type snapping 1/4" apart on paper: 0.5 ft at the section's 1:24, three of them apart by default.
+                var dimensionType = new DimensionType(Doc) { Name = "Linear 1/4\"" };
+                dimensionType.AddParameter(new Parameter(BuiltInParameter.DIM_SNAP_DISTANCE, "Dimension Line Snap Distance", StorageType.Double, 0.25 / 12));
+                Settings.CommonDimensionType = new DimensionTypeConfigItem { UID = dimensionType.UniqueId };
+                new TextNoteType(Doc) { Name = "2.5 mm" }.AddParameter(new Parameter(BuiltInParameter.TEXT_SIZE, "Text Size", StorageType.Double, 2.5 / 304.8));
+
+                var assembly = AssemblyInstance.Create(Doc, Members.Select(x => x.Id).ToList(), Wall.Category.Id);
+                Section = AssemblyViewUtils.CreateDetailSection(Doc, assembly.Id, AssemblyDetailViewOrientation.DetailSectionA);
+                Section.Scale = 24;
+            }
+
+            public List<Dimension> Dimension() =>
+                new AssemblyDimensionManager(new MainConfig(Settings), SmartDimensionsAvailableParametersProvider.Create(Doc))
+                    .CreateDetailSectionDimension(Section, Members, Wall, null, new AssemblyViewConfigItem(RevitAssemblyViewType.DetailSectionA, true, "A"));
+
+            public static double[] Values(Dimension d) => d.NumberOfSegments > 0 ? d.Segments.Cast<DimensionSegment>().Select(s => Math.Round(s.Value.Value, 6)).ToArray() : new[] { Math.Round(d.Value.Value, 6) };
+        }
+
+        private static bool Along(Dimension d, XYZ direction) => ((Line)d.Curve).Direction.CrossProduct(direction).IsZeroLength();
+
+        [Fact]
+        public void TheSectionOfAWallWithASteelMemberIsDimensionedAroundIt()
+        {
+            var model = new WallWithMembers((StructuralMaterialType.Steel, 0, 6.5, 0.5));
+
+            var dimensions = model.Dimension();
+
+            Assert.Equal(4, dimensions.Count);
+            Assert.All(dimensions, d => Assert.Equal(model.Section.Id, d.OwnerViewId));
+            var horizontal = dimensions.Where(d => Along(d, XYZ.BasisY)).OrderByDescending(d => ((Line)d.Curve).Origin.Z).ToList();
+            var vertical = dimensions.Where(d => Along(d, XYZ.BasisZ)).OrderByDescending(d => ((Line)d.Curve).Origin.Y).ToList();
+            // Above the wall its thickness; below it the member's place across it.
+            Assert.Equal(new[] { 1.0 }, WallWithMembers.Values(horizontal[0]));
+            Assert.True(((Line)horizontal[0].Curve).Origin.Z > 8);
+            Assert.Equal(new[] { 0.25, 0.5, 0.25 }, WallWithMembers.Values(horizontal[1]));
+            Assert.True(((Line)horizontal[1].Curve).Origin.Z < 0);
+            // On the left of the view (+Y) the wall's height; on the right (-Y) the member's height in it.
+            Assert.Equal(new[] { 8.0 }, WallWithMembers.Values(vertical[0]));
+            Assert.True(((Line)vertical[0].Curve).Origin.Y > 0.5);
+            Assert.Equal(new[] { 6.25, 0.5, 1.25 }, WallWithMembers.Values(vertical[1]));
+            Assert.True(((Line)vertical[1].Curve).Origin.Y < -0.5);
+
+            // The member's dimensions are named by notes; everything is stored with the view under the configuration.
+            var notes = model.Doc.Elements.OfType<TextNote>().Where(n => n.OwnerViewId == model.Section.Id).ToList();
+            Assert.Equal(2, notes.Count);
+            Assert.All(notes, n => Assert.Contains("Steel 0.5", n.Text));
+            Assert.Equal(2, model.Doc.Elements.OfType<DetailLine>().Count(l => l.OwnerViewId == model.Section.Id));
+            var stored = new DimensionGroupEntityRepository(new QuickProvider<Element>(model.Section), new DimensionSchemaProvider(new SchemaFactory("DimensionRepository")), (DimensionGroup dg) => dg.ID).Get();
+            var group = Assert.Single(stored);
+            Assert.Equal("Precast wall", group.ConfigName);
+            Assert.Equal(dimensions.Select(d => d.Id.IntegerValue).OrderBy(x => x), group.Dimensions.OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ConcreteAndSteelMembersGetARowEachStackedAwayFromTheWall()
+        {
+            var model = new WallWithMembers((StructuralMaterialType.Concrete, 0.2, 2, 0.4), (StructuralMaterialType.Steel, -0.2, 6, 0.2));
+
+            var below = model.Dimension().Where(d => Along(d, XYZ.BasisY) && ((Line)d.Curve).Origin.Z < 0).OrderByDescending(d => ((Line)d.Curve).Origin.Z).ToList();
+
+            // Concrete first, then steel, each chained between the wall's faces (+Y on the left of the view).
+            Assert.Equal(new[] { 0.1, 0.4, 0.5 }, WallWithMembers.Values(below[0]));
+            Assert.Equal(new[] { 0.6, 0.2, 0.2 }, WallWithMembers.Values(below[1]));
+            // 1/4" snap x 24 x factor 3 = 1.5 ft below the wall, and as much again between the rows.
+            Assert.Equal(-1.5, ((Line)below[0].Curve).Origin.Z, 6);
+            Assert.Equal(-3.0, ((Line)below[1].Curve).Origin.Z, 6);
+        }
+        [Fact]
+        public void TheWorkshopDrawingsUpdateDimensionsTheSectionViewWhoseConfigurationNamesADimensioningConfiguration()
+        {
+            using (var model = new FramedWallModel("T17 wall", 2))
+            {
+                var doc = model.Doc;
+                new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                new FrameAssemblyCreator(new UIApplication(doc.Application), null).CreateAssemblyMock(new List<WallAndFrames> { new WallAndFrames(model.Wall) });
+                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var settings = new SmartAssembliesSettingsVM { ConfigurationName = "Section dimensions" };
+                var workshop = new DefaultWorkShopmanager(doc) { ConfigurationName = "T17 workshop" };
+                var items = workshop.AssemblyViewsConfig.AssemblyViewConfigItems;
+                items.Clear();
+                var section = new AssemblyViewConfigItem(RevitAssemblyViewType.DetailSectionA, true, "A") { LayerType = FrameLayerType.Frame };
+                section.DimensioningTemplate = new DimensioningConfigItem { DimensioningGUID = new GuidAndName(settings.GUID, settings.ConfigurationName) };
+                items.Add(section);
+                items.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.ElevationFront, true, "Front") { LayerType = FrameLayerType.Frame });
+
+                new SmartAssembliesMultiAssemblyPlusFreeDetailViewsManager(new UIDocument(doc), assembly, workshop,
+                    AssemblyDimensionManager.GenerateCreateDimensionsCallBack(new List<SmartAssembliesSettingsVM> { settings }, null, doc)).Update();
+
+                var views = assembly.GetAllAssemblyViews();
+                var sectionView = views.Single(v => AssemblyViewConfigItem.GetViewType(v) == RevitAssemblyViewType.DetailSectionA);
+                var front = views.Single(v => AssemblyViewConfigItem.GetViewType(v) == RevitAssemblyViewType.ElevationFront);
+                var dimensions = doc.Elements.OfType<Dimension>().Where(d => d.OwnerViewId == sectionView.Id).ToList();
+                // The wall's 145 mm thickness above it and its 8 ft height beside it; the front view names no configuration.
+                Assert.Contains(dimensions, d => d.NumberOfSegments == 0 && Math.Abs(d.Value.Value - 145 / 304.8) < 1e-6);
+                Assert.Contains(dimensions, d => d.NumberOfSegments == 0 && Math.Abs(d.Value.Value - 8) < 1e-6);
+                Assert.Empty(doc.Elements.OfType<Dimension>().Where(d => d.OwnerViewId == front.Id));
+            }
+        }
+    }
+}
