@@ -9,6 +9,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNailing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndFrame;
+using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Sheathing;
+using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Xunit;
@@ -77,6 +79,39 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var expected = new[] { "10,0.05>0,0.05", "10,7.95>0,7.95" }
                     .Concat(new[] { 9.96, 7.98, 6.48, 4.98, 3.48, 1.98, 0.48, 0.04 }.Select(x => $"{x},{low}>{x},{high}"));
                 Assert.Equal(expected, drawn.Select(Describe));
+            }
+        }
+
+        [Fact]
+        public void WhereTheBoardStopsShortOfTheStudsEachEndOfTheirLinesStopsTheEdgeOffsetShortOfItsFreeEdge()
+        {
+            using (var model = new FramedWallModel("Nailed wall", 1.5))
+            {
+                // The board trimmed 0.25 ft at the bottom and at the top, so that every stud runs
+                // out past both of its free edges; lines 0.05 ft in from those edges.
+                var sheathing = SheathingConfigurationVM.GetConfig();
+                var layout = sheathing.SheatingLayoutSettings.OuterSheathing.FirstLayer;
+                layout.BottomOffset = 0.25;
+                layout.TopOffset = -0.25;
+                foreach (var sheet in new[] { sheathing.SheatingDimensionSettings.Vertical, sheathing.SheatingDimensionSettings.Horizontal })
+                {
+                    sheet.Width = 4;
+                    sheet.Length = 8;
+                }
+                var fromEdge = sheathing.CncNailingSettings.ConfigItems.Single(x => x.NailingOffsetType == NailingLineOffsetType.FromSideEdge_Nr1);
+                fromEdge.FirstLayer = 0.05;
+                fromEdge.FirstLayerLayout = NailingLinePosition.Calculated;
+                FrameSheathedWall(model, sheathing);
+                Assert.Equal(Result.Succeeded, new SheathingManager(model.Doc).ApllySheathing(new WallAndFrames(model.Wall)));
+                var uiDoc = new UIDocument(model.Doc);
+                uiDoc.Selection.SetElementIds(new List<ElementId> { model.Wall.Id });
+
+                Assert.Equal(Result.Succeeded, CncNailingCalculator.PromptToDrawNailingLines(uiDoc));
+
+                // Only the eight studs lie under the board (0.25 to 7.75), the plates out of it.
+                var drawn = model.Doc.Elements.OfType<ModelCurve>().Select(c => (Line)c.GeometryCurve).ToList();
+                Assert.Equal(8, drawn.Count);
+                Assert.All(drawn, l => { Assert.Equal(0.3, l.GetEndPoint(0).Z, 6); Assert.Equal(7.7, l.GetEndPoint(1).Z, 6); });
             }
         }
 

@@ -5,9 +5,14 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.DynamicUpdate;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
+using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Revit.SmartAssemblies.Applications;
 using Xunit;
 
@@ -35,6 +40,7 @@ namespace BelveTra.Tests.SmartAssemblies
         public void Dispose()
         {
             SmartAssembliesModifiedUpdater.UnregisterUpdater(_addInId);
+            SmartAssembliesModifiedUpdater.Tasks.Clear();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _oldConfig);
             if (Directory.Exists(_config)) Directory.Delete(_config, true);
         }
@@ -99,6 +105,57 @@ namespace BelveTra.Tests.SmartAssemblies
             Assert.Equal(TransactionStatus.Committed, ChangeType(main, copy.GetTypeId()));
             Assert.Empty(shown);
             System.Windows.Forms.Application.Idle -= _pending;
+        }
+
+        [Fact]
+        public void RecalculatingTheChangedMainAssemblyDrawsItByItsConfigurationAndTheUpdateGoesOn()
+        {
+            Start(true);
+            var doc = new Document();
+            var (main, copy, otherType) = MainAndCopy(doc);
+            Configure(doc, main, copy);
+
+            // On the main assembly's question, No means recalculate.
+            var shown = Answer("No");
+            Assert.Equal(TransactionStatus.Committed, ChangeType(main, otherType));
+            Assert.Contains("Main assembly", shown.Single());
+            // The configured views are made beside the 3D view it had.
+            Assert.Equal(3, main.GetAllAssemblyViews().Count);
+            Assert.Subset(new HashSet<RevitAssemblyViewType>(main.GetAllAssemblyViews().Select(AssemblyViewConfigItem.GetViewType)),
+                new HashSet<RevitAssemblyViewType> { RevitAssemblyViewType.ElevationTop, RevitAssemblyViewType.ElevationFront });
+            Assert.Equal(main.AssemblyTypeName, AssemblyInfo.Get(main).AssemblyName);
+            Assert.True(SmartAssembliesModifiedUpdater.ALLOW_TO_EXECUTE);
+            // Its copies take its new type at idle.
+            Assert.Single(SmartAssembliesModifiedUpdater.Tasks);
+        }
+
+        [Fact]
+        public void ACopyMadeANewAssemblyKeepsItsTypeAndIsDrawnAsItsMainAssembly()
+        {
+            Start(true);
+            var doc = new Document();
+            var (main, copy, otherType) = MainAndCopy(doc);
+            Configure(doc, main, copy);
+
+            Answer("Yes");
+            Assert.Equal(TransactionStatus.Committed, ChangeType(copy, otherType));
+            Assert.Equal(otherType, copy.GetTypeId());
+            Assert.True(copy.IsMainAssemblieByOwningViews());
+            Assert.Equal(new[] { RevitAssemblyViewType.ElevationTop, RevitAssemblyViewType.ElevationFront },
+                copy.GetAllAssemblyViews().Select(AssemblyViewConfigItem.GetViewType).OrderBy(t => t).ToArray());
+            Assert.True(SmartAssembliesModifiedUpdater.ALLOW_TO_EXECUTE);
+        }
+
+        /// <summary>The assemblies drawn by one instance configuration: a front and a top view.</summary>
+        private static void Configure(Document doc, params AssemblyInstance[] assemblies)
+        {
+            var config = new DefaultWorkShopmanager(doc) { ConfigurationName = "Shop" };
+            var items = config.AssemblyViewsConfig.AssemblyViewConfigItems;
+            items.Clear();
+            items.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.ElevationFront, true, "Front") { LayerType = FrameLayerType.Frame });
+            items.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.ElevationTop, true, "Top") { LayerType = FrameLayerType.Frame });
+            foreach (var assembly in assemblies)
+                AssemblyInfo.PersistAsInstance(assembly, new AssemblyViewInstanceConfig(config, null, null));
         }
 
         /// <summary>A main assembly (it owns a view) and its copy, of one type whose name their info keeps, and another type.</summary>

@@ -1,6 +1,6 @@
 using BelveTra.ElementUtils.SelectionFilter;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.ExternalAssemblyToSmartAssembly.Filter;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.Selection;
+using BelveTra.Revit.FramingExtensions4D.Classes.Selection.Filters.Assembly;
 
 using Autodesk.Revit.UI.Selection;
 
@@ -15,12 +15,12 @@ public class SmartAssembliesServiceLocator
     public static ISelectionFilter GetCreateAssembliesSelectionFilter()
     {
         return new LogicalOrSelectionFilter(
-            new SmartAssemblySelectionFilter(false),
+            new FramingAssemblySelectionFilter(false),
             new NotZaltezaAssemblySelectionFilter());
     }
 
     public static ISelectionFilter GetUpdateAssembliesSelectionFilter()
     {
-        return new SmartAssemblySelectionFilter(true);
+        return new FramingAssemblySelectionFilter(true);
     }
 }

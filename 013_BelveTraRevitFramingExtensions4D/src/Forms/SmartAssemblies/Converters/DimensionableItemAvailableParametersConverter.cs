@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Markup;
 
+using BelveTra.Revit.FramingExtensions4D.BIM;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.Priority;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.Converters;

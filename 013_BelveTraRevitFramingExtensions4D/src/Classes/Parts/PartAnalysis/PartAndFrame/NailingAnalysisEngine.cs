@@ -587,7 +587,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                                     {
                                         if (partEdge.EdgeType == PartEdgeType.FreeSideEdge)
                                         {
-                                            startAddition = -GetAppropriateSideOffsetNr1(frameHost, partEdge.EdgeCurve, nailingSource.NailingSource, currentConfig, vectorFrompartEdgeToInsidePart);
+                                            endAddition = -GetAppropriateSideOffsetNr1(frameHost, partEdge.EdgeCurve, nailingSource.NailingSource, currentConfig, vectorFrompartEdgeToInsidePart);
 
                                             if (partEdge.EdgePositionByProfile == PartEdgePosition.SideEdge)
                                             {

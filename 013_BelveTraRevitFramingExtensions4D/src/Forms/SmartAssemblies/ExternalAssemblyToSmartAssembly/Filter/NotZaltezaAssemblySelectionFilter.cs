@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.SelectionFilter;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection.Filters.Assembly;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.Selection;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
@@ -21,7 +20,7 @@ using Element = Autodesk.Revit.DB.Element;
 public class NotZaltezaAssemblySelectionFilter : NestedSelectionFilter
 {
     private readonly ISelectionFilter _frameAssemblySelectionFilter = new FramingAssemblySelectionFilter(false);
-    private readonly ISelectionFilter _smartAssembliesSelectionFilter = new SmartAssemblySelectionFilter(false);
+    private readonly ISelectionFilter _smartAssembliesSelectionFilter = new FramingAssemblySelectionFilter(false);
 
     public NotZaltezaAssemblySelectionFilter()
     {
