@@ -29,6 +29,8 @@ namespace RevitHost
 
         private static int Main(string[] args)
         {
+            // Revit is a WPF program, which knows the pack: URIs of the add-ins' resources.
+            if (!UriParser.IsKnownScheme("pack")) UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
             string model = null, command = null;
             var selection = new List<ElementId>();
             var manifests = new List<string>();

@@ -94,6 +94,20 @@ namespace BelveTra.Tests.SmartAssemblies
         }
 
         [Fact]
+        public void SmartTagsPanelCommandMakesItsPackUriIconAndIsRefusedByTheLicenceCheck()
+        {
+            // Revit, a WPF program, knows pack: URIs, as the host stand-in does.
+            if (!UriParser.IsKnownScheme("pack")) UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            var command = (IExternalCommand)Activator.CreateInstance(typeof(cGenerateProjectRebarImages).Assembly.GetType("BelveTra.Revit.SmartAssemblies.Commands.cSmartTaggingConfiguration"), true);
+            var shown = CloseNextMessage();
+            string message = null;
+
+            command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
+
+            Assert.NotNull(shown());
+        }
+
+        [Fact]
         public void SelectedRebarImageDrawsTheBarShapeInItsPlane()
         {
             Assert.Equal(Result.Succeeded, Run("cGenerateSelectedRebarImage", _lBar, _wall2));
