@@ -92,7 +92,7 @@ namespace Autodesk.Revit.DB.Structure
 
     public enum AnalyticalCurveType { ActiveCurves = 0, RigidLinkHead = 1, RigidLinkTail = 2, RawCurves = 3, ApproximatedCurves = 4 }
 
-    public enum RebarLayoutRule { Single = 0, FixedNumber = 1, MaximumSpacing = 2, NumberWithSpacing = 3, MinimumClearSpacing = 4 }
+    public enum RebarLayoutRule { None = -1, Single = 0, FixedNumber = 1, MaximumSpacing = 2, NumberWithSpacing = 3, MinimumClearSpacing = 4 }
 
     public enum MultiplanarOption { IncludeOnlyPlanarCurves = 0, IncludeAllMultiplanarCurves = 1 }
 
@@ -128,6 +128,10 @@ namespace Autodesk.Revit.DB.Structure
         }
 
         internal Curve Path => _centerline.FirstOrDefault();
+
+        /// <summary>A bar draws as its centre line.</summary>
+        public override GeometryElement get_Geometry(Options options) =>
+            new GeometryElement(_centerline.Select(c => (GeometryObject)c.Clone())).WithReferences(this, options);
 
         public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius,
             MultiplanarOption multiplanarOption, int barPositionIndex) => _centerline.Select(c => c.Clone()).ToList();

@@ -75,12 +75,12 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
 
             if (_settings.SmartDimensionSettings.UseSmartDimensionCofiguration)
             {
-                top.Add(new DimensionInfo(null, DimensioningType.SmartDimensions, null, PositionType.None));
+                top.Add(new DimensionInfo(null, DimensioningType.SmartDimensions, new List<Element>(), PositionType.None));
             }
 
             if (_settings.RebarSettings.UseSmartDimensionCofiguration)
             {
-                bottomDimensions.Add(new DimensionInfo(null, DimensioningType.Rebar, null, PositionType.None));
+                bottomDimensions.Add(new DimensionInfo(null, DimensioningType.Rebar, new List<Element>(), PositionType.None));
             }
 
             return top;
@@ -110,7 +110,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
 
                 if (_settings.SmartDimensionSettings.UseSmartDimensionCofiguration)
                 {
-                    pair.TopOrLeftDimensions.Add(new DimensionInfo(null, DimensioningType.SmartDimensions, null, PositionType.None));
+                    pair.TopOrLeftDimensions.Add(new DimensionInfo(null, DimensioningType.SmartDimensions, new List<Element>(), PositionType.None));
                 }
             }
             else
@@ -129,14 +129,14 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
 
                 if (_settings.RebarSettings.UseSmartDimensionCofiguration)
                 {
-                    pair.BottomOrRightDimensions.Add(new DimensionInfo(null, DimensioningType.Rebar, null, PositionType.None));
+                    pair.BottomOrRightDimensions.Add(new DimensionInfo(null, DimensioningType.Rebar, new List<Element>(), PositionType.None));
                 }
             }
 
             return pair;
         }
 
-        // The rebar stage: its RebarDimensionManager stays out (README), so the rebar placeholders stay empty.
+        // The rebar stage (AssemblyDimensionManager.Rebars.cs).
         partial void PlaceRebarDimensionsInPlaceholders(ViewSection view, List<DimensionInfo> top, List<DimensionInfo> bottom, DimensionsPair left, DimensionsPair right, Line topLine, Line bottomLine,
             Line leftLine, Line rightLine, List<FaceAndReference> priorityLeftRight, List<FaceAndReference> priorityTopBottom, DimensionType dimensionType, List<Element> createdTags, List<Dimension> created);
 

@@ -6,5 +6,16 @@ namespace BelveTra.Utilities.EnumUtils
     {
         /// <summary>Whether the value is one of the enum's members; false for null.</summary>
         public static bool IsEnumDefined(Type enumType, object value) => value != null && Enum.IsDefined(enumType, value);
+
+        /// <summary>Whether the value holds the other: by its bits for a [Flags] enum, else when the two are equal.</summary>
+        public static bool Has<T>(this T value, T other) where T : struct
+        {
+            if (typeof(T).IsDefined(typeof(FlagsAttribute), false))
+            {
+                long o = Convert.ToInt64(other);
+                return (Convert.ToInt64(value) & o) == o;
+            }
+            return value.Equals(other);
+        }
     }
 }

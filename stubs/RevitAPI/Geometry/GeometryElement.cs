@@ -17,8 +17,9 @@ namespace Autodesk.Revit.DB
         public View View { get; set; }
     }
 
-    public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+    public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>, IDisposable
     {
+        public void Dispose() { }
         private readonly List<GeometryObject> _objects;
         public GeometryElement(IEnumerable<GeometryObject> objects) { _objects = objects.ToList(); }
 

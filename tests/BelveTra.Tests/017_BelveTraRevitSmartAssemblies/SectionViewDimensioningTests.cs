@@ -130,6 +130,26 @@ namespace BelveTra.Tests.SmartAssemblies
             Assert.Equal(-3.0, ((Line)below[1].Curve).Origin.Z, 6);
         }
         [Fact]
+        public void TheSectionOfAWallWithAStirrupIsDimensionedAcrossTheStirrupsLegs()
+        {
+            var model = new WallWithMembers();
+            // A U stirrup in the section's plane, its legs 0.1 ft inside the wall's faces.
+            var stirrup = new Rebar(model.Doc, model.Wall, new Curve[] { Line.CreateBound(new XYZ(5, 0.4, 7.5), new XYZ(5, 0.4, 0.5)),
+                Line.CreateBound(new XYZ(5, 0.4, 0.5), new XYZ(5, -0.4, 0.5)), Line.CreateBound(new XYZ(5, -0.4, 0.5), new XYZ(5, -0.4, 7.5)) }) { RebarShapeId = new RebarShape(model.Doc).Id };
+            ((AssemblyInstance)model.Doc.GetElement(model.Section.AssociatedAssemblyInstanceId)).AddMemberIds(new[] { stirrup.Id });
+            model.Members.Add(stirrup);
+
+            var dimensions = model.Dimension();
+
+            // Beside the wall's thickness and height, the stirrup's legs 0.8 ft apart, in the row below the wall.
+            Assert.Equal(3, dimensions.Count);
+            var bar = Assert.Single(dimensions, d => d.References.Cast<Reference>().All(r => r.ElementId == stirrup.Id));
+            Assert.True(Along(bar, XYZ.BasisY));
+            Assert.Equal(new[] { 0.8 }, WallWithMembers.Values(bar));
+            Assert.True(((Line)bar.Curve).Origin.Z < 0);
+        }
+
+        [Fact]
         public void TheWorkshopDrawingsUpdateDimensionsTheSectionViewWhoseConfigurationNamesADimensioningConfiguration()
         {
             using (var model = new FramedWallModel("T17 wall", 2))

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.WorkshopDrawings.TextNote;
 
@@ -17,6 +18,12 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem
             DimensionType = dimensionType;
             Elements = elements ?? new List<Element>();
             Position = position;
+        }
+
+        /// <summary>A rebar dimension: the elements are the measured bar sets.</summary>
+        public DimensionInfo(Dimension dimension, DimensioningType dimensionType, List<Rebars.RebarPredimensionInfo> rebars, PositionType position)
+            : this(dimension, dimensionType, rebars?.Select(x => x.RebarOrRebarInSystem).ToList(), position)
+        {
         }
 
         public Dimension Dimension { get; set; }

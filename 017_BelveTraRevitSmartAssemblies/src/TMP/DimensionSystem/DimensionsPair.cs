@@ -9,6 +9,8 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem
     {
         public List<DimensionInfo> TopOrLeftDimensions { get; set; } = new List<DimensionInfo>();
         public List<DimensionInfo> BottomOrRightDimensions { get; set; } = new List<DimensionInfo>();
+        /// <summary>Dimensions along neither of the view's directions.</summary>
+        public List<DimensionInfo> Others { get; set; } = new List<DimensionInfo>();
 
         public DimensionsPair()
         {

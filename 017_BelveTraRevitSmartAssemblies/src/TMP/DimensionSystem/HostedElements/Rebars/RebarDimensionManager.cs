@@ -1,8 +1,7 @@
 using BelveTra.ElementUtils;
-using BelveTra.Extentions;
 using BelveTra.Geometry;
+using BelveTra.Geometry.DataClasses;
 using BelveTra.Geometry.Comparers;
-using BelveTra.Revit.Common;
 using BelveTra.Revit.Extentions.Common.StorageClasses;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
@@ -566,8 +565,8 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                 // isStraight is true when REBAR_ARRAY_LINEAR_HIDE_FIRST is off, and isReversed is
                 // true when REBAR_ARRAY_LINEAR_HIDE_LAST is off. A hidden end bar pulls that end
                 // of the box in by one MaxSpacing.
-                bool isStraight = rInfo.RebarOrRebarInSystem.ParameterValueAsBooleanNotNullable(BuiltInParameter.REBAR_ARRAY_LINEAR_HIDE_FIRST) == false;
-                bool isReversed = rInfo.RebarOrRebarInSystem.ParameterValueAsBooleanNotNullable(BuiltInParameter.REBAR_ARRAY_LINEAR_HIDE_LAST) == false;
+                bool isStraight = rInfo.RebarOrRebarInSystem.GetParameterValueAsBooleanNotNullable(BuiltInParameter.REBAR_ARRAY_LINEAR_HIDE_FIRST) == false;
+                bool isReversed = rInfo.RebarOrRebarInSystem.GetParameterValueAsBooleanNotNullable(BuiltInParameter.REBAR_ARRAY_LINEAR_HIDE_LAST) == false;
 
                 Line distP = rInfo.GetDistributionPath();
                 if (distP != null)
@@ -1650,7 +1649,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
 
                 if (dtSimple != null)
                 {
-                    return (dtSimple.GetDimensionSnapDistance() * view.Scale) * factor;
+                    return (DimensionUtils.GetDimensionSnapDistance(dtSimple) * view.Scale) * factor;
                 }
             }
             catch { }
