@@ -6,17 +6,7 @@ namespace BelveTra.Revit.SortAndCope.Classes
     /// Deletes the warnings raised in the transaction it is attached to, so that coping many
     /// members does not stop on each warning; errors are left to the host.
     /// </summary>
-    public class FailuresPreprocessor : IFailuresPreprocessor
+    public class FailuresPreprocessor : BelveTra.ElementExtentions.AssemblyDisassembleFailuresPreprocessor
     {
-        public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
-        {
-            foreach (FailureMessageAccessor failure in failuresAccessor.GetFailureMessages())
-            {
-                if (failure.GetSeverity() == FailureSeverity.Warning)
-                    failuresAccessor.DeleteWarning(failure);
-            }
-
-            return FailureProcessingResult.Continue;
-        }
     }
 }

@@ -35,14 +35,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
     /// <summary>
     /// Drops the warnings Revit gives when assemblies are made, so they do not stop the command.
     /// </summary>
-    public class NewAssemblyCreatedMessageSwallower : IFailuresPreprocessor
+    public class NewAssemblyCreatedMessageSwallower : BelveTra.ElementExtentions.AssemblyDisassembleFailuresPreprocessor
     {
-        public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
-        {
-            foreach (FailureMessageAccessor failure in failuresAccessor.GetFailureMessages())
-                if (failure.GetSeverity() == FailureSeverity.Warning)
-                    failuresAccessor.DeleteWarning(failure);
-            return FailureProcessingResult.Continue;
-        }
     }
 }

@@ -6,17 +6,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
     /// Deletes the warnings raised while assemblies and parts of a frame are made (joins, parts
     /// created from divided layers), so the work does not stop on each; errors are left to Revit.
     /// </summary>
-    public class FramingFailuresPreprocessor : IFailuresPreprocessor
+    public class FramingFailuresPreprocessor : BelveTra.ElementExtentions.AssemblyDisassembleFailuresPreprocessor
     {
-        public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
-        {
-            foreach (FailureMessageAccessor failure in failuresAccessor.GetFailureMessages())
-            {
-                if (failure.GetSeverity() == FailureSeverity.Warning)
-                    failuresAccessor.DeleteWarning(failure);
-            }
-
-            return FailureProcessingResult.Continue;
-        }
     }
 }
