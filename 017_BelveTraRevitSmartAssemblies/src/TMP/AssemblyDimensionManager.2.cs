@@ -61,17 +61,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 AddDimension(top, view, new List<FaceAndReference> { mainElementFaces.First(), mainElementFaces.Last() }, topLine, dimensionType, DimensioningType.MainElement, new List<Element>(), PositionType.Top);
             }
 
-            foreach (var kind in new[] { DimensioningType.HostedMassesConrete, DimensioningType.HostedDetailsSteel })
-            {
-                var hosted = GetHostedElements(elements, mainElement, kind);
-                var faces = hosted.SelectMany(x => _cp.Parse(x, view).LeftRightFaces).ToList();
-                if (faces.Count > 0 && mainElementFaces.Count > 1)
-                {
-                    faces.Insert(0, mainElementFaces.First());
-                    faces.Add(mainElementFaces.Last());
-                    AddDimension(bottomDimensions, view, faces, bottomLine, dimensionType, kind, hosted, PositionType.Bottom);
-                }
-            }
+            AddHostedElementChains(bottomDimensions, view, elements, mainElement, cuts => cuts.LeftRightFaces, mainElementFaces, bottomLine, dimensionType, PositionType.Bottom);
 
             if (_settings.SmartDimensionSettings.UseSmartDimensionCofiguration)
             {
@@ -115,17 +105,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
             }
             else
             {
-                foreach (var kind in new[] { DimensioningType.HostedMassesConrete, DimensioningType.HostedDetailsSteel })
-                {
-                    var hosted = GetHostedElements(elements, mainElement, kind);
-                    var faces = hosted.SelectMany(x => _cp.Parse(x, view).TopBottomFaces).ToList();
-                    if (faces.Count > 0 && mainElementTopBottomFaces.Count > 1)
-                    {
-                        faces.Insert(0, mainElementTopBottomFaces.First());
-                        faces.Add(mainElementTopBottomFaces.Last());
-                        AddDimension(pair.BottomOrRightDimensions, view, faces, placeholderLine, dimensionType, kind, hosted, PositionType.Right);
-                    }
-                }
+                AddHostedElementChains(pair.BottomOrRightDimensions, view, elements, mainElement, cuts => cuts.TopBottomFaces, mainElementTopBottomFaces, placeholderLine, dimensionType, PositionType.Right);
 
                 if (_settings.RebarSettings.UseSmartDimensionCofiguration)
                 {
@@ -134,6 +114,26 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
             }
 
             return pair;
+        }
+
+        /// <summary>
+        /// One dimension per hosted kind (concrete, then steel): the hosted elements' faces on the
+        /// given sides, chained between the main element's outer faces.
+        /// </summary>
+        private void AddHostedElementChains(List<DimensionInfo> target, ViewSection view, List<Element> elements, Element mainElement, Func<ElementCuts, List<FaceAndReference>> sideFaces,
+            List<FaceAndReference> mainFaces, Line line, DimensionType dimensionType, PositionType position)
+        {
+            foreach (var kind in new[] { DimensioningType.HostedMassesConrete, DimensioningType.HostedDetailsSteel })
+            {
+                var hosted = GetHostedElements(elements, mainElement, kind);
+                var faces = hosted.SelectMany(x => sideFaces(_cp.Parse(x, view))).ToList();
+                if (faces.Count > 0 && mainFaces.Count > 1)
+                {
+                    faces.Insert(0, mainFaces.First());
+                    faces.Add(mainFaces.Last());
+                    AddDimension(target, view, faces, line, dimensionType, kind, hosted, position);
+                }
+            }
         }
 
         // The rebar stage (AssemblyDimensionManager.Rebars.cs).
