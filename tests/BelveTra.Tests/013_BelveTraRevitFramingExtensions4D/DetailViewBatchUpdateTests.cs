@@ -5,12 +5,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.MultiHostAssembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
@@ -27,9 +24,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             using (var model = new FramedWallModel("U updated wall", 2))
             {
                 var doc = model.Doc;
-                new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
-                new FrameAssemblyCreator(new UIApplication(doc.Application), null).CreateAssemblyMock(new List<WallAndFrames> { new WallAndFrames(model.Wall) });
-                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var assembly = model.FrameAndAssemble();
                 var titleBlock = new FamilySymbol(new Family(doc, "Sheet", BuiltInCategory.OST_TitleBlocks), "A3");
 
                 var saved = new DefaultWorkShopmanager(doc) { ConfigurationName = "U workshop drawing" };

@@ -3,14 +3,10 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Common.Excecutors.AppDomainBasedStatic;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly.MainAndSecondarySelection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly.MainAndSecondarySelection.Commands;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Services.Parameters;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
-using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Xunit;
 
 namespace BelveTra.Tests.FramingExtensions4D
@@ -76,9 +72,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             {
                 var doc = model.Doc;
                 var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
-                new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
-                new FrameAssemblyCreator(uiApp, null).CreateAssemblyMock(new List<WallAndFrames> { WallAndFrames.Get(new FramingHost(model.Wall)) });
-                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var assembly = model.FrameAndAssemble(uiApp);
                 var names = new[] { "Assembly Length", "Assembly Height", "Assembly Depth", "Assembly Width", "Assembly Volume", "Assembly Area" };
                 // The project's shared parameters, on assemblies and walls.
                 foreach (var element in new Element[] { assembly, model.Wall })

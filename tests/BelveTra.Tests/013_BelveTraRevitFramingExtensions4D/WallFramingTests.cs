@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
@@ -14,6 +15,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
+using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
@@ -135,6 +137,15 @@ namespace BelveTra.Tests.FramingExtensions4D
             layer.ConfigurationGUID = config.GUID;
             layer.ConfigurationName = config.ConfigurationName;
             link.PersistOn(wallType);
+        }
+
+        /// <summary>The wall framed, then made a Smart Assembly with its frame, as the two tools do.</summary>
+        public AssemblyInstance FrameAndAssemble(UIApplication uiApp = null)
+        {
+            uiApp = uiApp ?? new UIApplication { ActiveUIDocument = new UIDocument(Doc) };
+            new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(Wall) }, FrameLayerType.Frame);
+            new FrameAssemblyCreator(uiApp, null).CreateAssemblyMock(new List<WallAndFrames> { WallAndFrames.Get(new FramingHost(Wall)) });
+            return Doc.Elements.OfType<AssemblyInstance>().Single();
         }
 
         public void Dispose()

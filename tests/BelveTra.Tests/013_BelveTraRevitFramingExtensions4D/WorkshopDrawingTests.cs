@@ -2,13 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.MultiHostAssembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
@@ -27,9 +23,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             {
                 var doc = model.Doc;
                 model.Wall.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, "W7"));
-                new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
-                new FrameAssemblyCreator(new UIApplication(doc.Application), null).CreateAssemblyMock(new List<WallAndFrames> { new WallAndFrames(model.Wall) });
-                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var assembly = model.FrameAndAssemble();
                 var titleBlock = new FamilySymbol(new Family(doc, "Sheet", BuiltInCategory.OST_TitleBlocks), "A3");
 
                 // The workshop configuration, saved and read back as the tool does: a front

@@ -6,13 +6,10 @@ using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.MultiHostAssembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
 using BelveTra.ElementUtils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
@@ -72,9 +69,7 @@ namespace BelveTra.Tests.SmartAssemblies
             {
                 var doc = model.Doc;
                 var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
-                new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
-                new FrameAssemblyCreator(uiApp, null).CreateAssemblyMock(new List<WallAndFrames> { WallAndFrames.Get(new FramingHost(model.Wall)) });
-                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var assembly = model.FrameAndAssemble(uiApp);
                 var frameMembers = doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).Select(f => f.Id).ToList();
                 assembly.RemoveMemberIds(frameMembers.Take(2).ToList());
                 AssemblyInfo.PersistAsOriginal(assembly, new AssemblyViewInstanceConfig(new DefaultWorkShopmanager(), null, null));
@@ -132,9 +127,7 @@ namespace BelveTra.Tests.SmartAssemblies
             {
                 var doc = model.Doc;
                 var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
-                new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
-                new FrameAssemblyCreator(uiApp, null).CreateAssemblyMock(new List<WallAndFrames> { new WallAndFrames(model.Wall) });
-                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var assembly = model.FrameAndAssemble(uiApp);
                 var titleBlock = new FamilySymbol(new Family(doc, "Sheet", BuiltInCategory.OST_TitleBlocks), "A3");
                 var saved = new DefaultWorkShopmanager(doc) { ConfigurationName = "Shop W" };
                 var items = saved.AssemblyViewsConfig.AssemblyViewConfigItems;
@@ -164,9 +157,7 @@ namespace BelveTra.Tests.SmartAssemblies
             {
                 var doc = model.Doc;
                 var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
-                new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
-                new FrameAssemblyCreator(uiApp, null).CreateAssemblyMock(new List<WallAndFrames> { new WallAndFrames(model.Wall) });
-                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var assembly = model.FrameAndAssemble(uiApp);
                 var titleBlock = new FamilySymbol(new Family(doc, "Sheet", BuiltInCategory.OST_TitleBlocks), "A3");
                 foreach (var name in new[] { "Shop O", "Shop D" })
                 {

@@ -13,10 +13,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
 using BelveTra.Revit.SmartAssemblies.TMP;
 using BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.Config;
-using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
-using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
@@ -155,9 +152,7 @@ namespace BelveTra.Tests.SmartAssemblies
             using (var model = new FramedWallModel("T17 wall", 2))
             {
                 var doc = model.Doc;
-                new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
-                new FrameAssemblyCreator(new UIApplication(doc.Application), null).CreateAssemblyMock(new List<WallAndFrames> { new WallAndFrames(model.Wall) });
-                var assembly = doc.Elements.OfType<AssemblyInstance>().Single();
+                var assembly = model.FrameAndAssemble();
                 var settings = new SmartAssembliesSettingsVM { ConfigurationName = "Section dimensions" };
                 var workshop = new DefaultWorkShopmanager(doc) { ConfigurationName = "T17 workshop" };
                 var items = workshop.AssemblyViewsConfig.AssemblyViewConfigItems;

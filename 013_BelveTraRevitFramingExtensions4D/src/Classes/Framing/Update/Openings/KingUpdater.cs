@@ -77,16 +77,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                 var items = new CustomJoinAnalyzer(kingBlock, _frame.GetCurrentLayerWidth(), _doc, null, null, _frame.GetIFamilySymbolAndDimensionDataProvider())
                     .AnalyzeT(XYZ.Zero, pushDirection, fv.Normal, fv.Normal, 0);
 
+                UtilsWallPlus.RemoveAddSegmentFramingBeams(segment.ProfileCurve, items.Count, _doc);
                 var beamsManager = segment.ProfileCurve.FramingBeamsMngr;
-                while (beamsManager.FramingBeams.Count < items.Count)
-                {
-                    beamsManager.AddEmptyFramingBeam(_doc);
-                }
-                while (beamsManager.FramingBeams.Count > items.Count)
-                {
-                    beamsManager.FramingBeams.Last().RemoveAll(_doc);
-                    beamsManager.FramingBeams.RemoveAt(beamsManager.FramingBeams.Count - 1);
-                }
 
                 for (int i = 0; i < items.Count; i++)
                 {

@@ -105,16 +105,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.Middl
             var items = new CustomJoinAnalyzer(block, frame.GetCurrentLayerWidth(), doc, null, null, frame.GetIFamilySymbolAndDimensionDataProvider())
                 .AnalyzeT(XYZ.Zero, fv.LeftToRight, fv.Normal, fv.Normal, 0);
 
+            UtilsWallPlus.RemoveAddSegmentFramingBeams(segment.ProfileCurve, items.Count, doc);
             var beamsManager = segment.ProfileCurve.FramingBeamsMngr;
-            while (beamsManager.FramingBeams.Count < items.Count)
-            {
-                beamsManager.AddEmptyFramingBeam(doc);
-            }
-            while (beamsManager.FramingBeams.Count > items.Count)
-            {
-                beamsManager.FramingBeams.Last().RemoveAll(doc);
-                beamsManager.FramingBeams.RemoveAt(beamsManager.FramingBeams.Count - 1);
-            }
 
             for (int i = 0; i < items.Count; i++)
             {
