@@ -53,6 +53,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                 assembly.SetParameterValue(GLOBAL_PARAMETERS.IS_ASSEMBLY_INSTANCE_MAIN_ASSEMBLY, true);
         }
 
+        /// <summary>
+        /// Turns a new assembly about the vertical so that its front view looks along the host's
+        /// normal (007's SetAssemblyTransform, the host its main element); flipFrontView turns it
+        /// to look the other way. bottomToTop is not needed for a turn about the vertical.
+        /// </summary>
+        public static bool UpdateTransform(AssemblyInstance assembly, FramingHost host, XYZ normal, XYZ bottomToTop, bool flipFrontView)
+        {
+            return AssemblyUtils.SetAssemblyTransform(assembly, normal, host?.DirectFrameHost, flipFrontView);
+        }
+
         /// <summary>UpdateAssemblyName for a framing or framed-part assembly and its hosts.</summary>
         public static void UpdateAssemblyNameFramingTools(MultiHostAssemblyInstanceInfo assemblyWithFrames, Element mainElement, bool isMainAssembly, FrameAssemblyType frameAssemblyType)
         {
