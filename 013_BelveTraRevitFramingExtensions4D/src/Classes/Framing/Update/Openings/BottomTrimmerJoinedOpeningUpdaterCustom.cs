@@ -83,11 +83,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
 
                     if (beam != null)
                     {
-                        (beam.Location as LocationCurve).Curve = insertLine;
-                        if (beam.GetTypeId() != item.Symbol.Symbol.Id)
-                        {
-                            beam.ChangeTypeId(item.Symbol.Symbol.Id);
-                        }
+                        beam.AssignLocationCurve(insertLine, item.Symbol.Symbol);
                     }
                     else
                     {

@@ -100,11 +100,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                         top - fv.BottomToTop * TopProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, null));
                     if (beam != null)
                     {
-                        (beam.Location as LocationCurve).Curve = insertLine;
-                        if (beam.GetTypeId() != item.Symbol.Symbol.Id)
-                        {
-                            beam.ChangeTypeId(item.Symbol.Symbol.Id);
-                        }
+                        beam.AssignLocationCurve(insertLine, item.Symbol.Symbol);
                     }
                     else
                     {

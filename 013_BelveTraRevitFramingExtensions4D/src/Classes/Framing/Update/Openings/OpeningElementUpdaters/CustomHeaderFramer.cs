@@ -92,11 +92,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
                     var insertLine = LineUtils.NewLineBound(start + move, end + move);
                     if (beam != null)
                     {
-                        (beam.Location as LocationCurve).Curve = insertLine;
-                        if (beam.GetTypeId() != item.Symbol.Symbol.Id)
-                        {
-                            beam.ChangeTypeId(item.Symbol.Symbol.Id);
-                        }
+                        beam.AssignLocationCurve(insertLine, item.Symbol.Symbol);
                     }
                     else
                     {

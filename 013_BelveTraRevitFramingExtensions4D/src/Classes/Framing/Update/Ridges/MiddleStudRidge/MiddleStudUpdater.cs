@@ -127,11 +127,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.Middl
 
                 if (beam != null)
                 {
-                    (beam.Location as LocationCurve).Curve = insertLine;
-                    if (beam.GetTypeId() != item.Symbol.Symbol.Id)
-                    {
-                        beam.ChangeTypeId(item.Symbol.Symbol.Id);
-                    }
+                    beam.AssignLocationCurve(insertLine, item.Symbol.Symbol);
                 }
                 else
                 {
