@@ -90,7 +90,7 @@ namespace BelveTra.ElementUtils
         }
 
         /// <summary>Name of the category in the document; null when it cannot be resolved.</summary>
-        public static string GetLabelFor(this Document document, BuiltInCategory category) => GetCategory(document, category)?.Name;
+        public static string GetLabelFor(this Document document, BuiltInCategory category) => GetCategoryName(document, category, null);
 
         public static CategorySet CombineCategorySet(Document doc, params BuiltInCategory[] biCategories)
         {

@@ -40,7 +40,7 @@ namespace BelveTra.Revit.Extentions.GravityPoint
         public bool CheckIfAnyGenericFamilyIsAvailableForInsertionAsGravityPoint()
         {
             _symbol = new FilteredElementCollector(Document).OfCategory(BuiltInCategory.OST_GenericModel).WhereElementIsElementType()
-                .OfType<FamilySymbol>().FirstOrDefault(s => HostUtils.GetFamilyHostingBehavior(s) == FamilyHostingBehavior.None);
+                .OfType<FamilySymbol>().FirstOrDefault(BelveTra.ElementUtils.GeometryUtils.LocationExtensionUtils.CheckIfFamilyIsPointBased);
             return _symbol != null;
         }
 

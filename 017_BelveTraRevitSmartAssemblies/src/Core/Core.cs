@@ -69,9 +69,7 @@ namespace BelveTra.Revit.SmartAssemblies.Core
         /// </summary>
         public void StartProtected()
         {
-            Ac.Mui.Utils.Culture.ResetCurrentCultureToOriginal();
-            Ac.Mui.Localization.Language = BelveTra.Utilities.AppDomainUtils.ConfigAppDomain.GetDesiredLanguage("en");
-            Ac.Mui.Utils.Culture.SetEnglishDecimalNumberFormat();
+            BelveTra.Revit.Extentions.Common.Culture.CultureUtils.SetUiCulture("en");
 
             if (BelveTra.Revit.Extentions.Nlm.Nl.CheckLicence(CurrentPackage.Package, CurrentPackage.InstalledPackage, CurrentComponent.Component, CurrentComponentId.Id) == false)
             {

@@ -1,6 +1,7 @@
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using BelveTra.ElementUtils.ExtensibleStorageUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 {
@@ -17,16 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
         private static Schema GetOrCreateSchema()
         {
-            var schema = Schema.Lookup(_schemaGuid);
-            if (schema != null)
-                return schema;
-
-            var schemaBuilder = new SchemaBuilder(_schemaGuid);
-            schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetWriteAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetSchemaName(_schemaName);
-            schemaBuilder.AddSimpleField(nameof(OpeningUID), typeof(string));
-            return schemaBuilder.Finish();
+            return Schema.Lookup(_schemaGuid) ?? SchemaUtils.CreateSchemaPublicString(_schemaName, _schemaGuid, nameof(OpeningUID));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using BelveTra.ElementUtils.ExtensibleStorageUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Utilities.SerializationUtils;
 
@@ -22,19 +23,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
         private static Schema GetOrCreateSchema()
         {
-            var schema = Schema.Lookup(_schemaGuid);
-            if (schema != null)
-                return schema;
-
-            var schemaBuilder = new SchemaBuilder(_schemaGuid);
-            schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetWriteAccessLevel(AccessLevel.Public);
-            schemaBuilder.SetSchemaName(_schemaName);
-            schemaBuilder.AddSimpleField(nameof(FrameUID), typeof(string));
-            schemaBuilder.AddSimpleField(nameof(OpeningUID), typeof(string));
-            schemaBuilder.AddSimpleField(nameof(StudUid), typeof(string));
-            schemaBuilder.AddSimpleField(nameof(PersistedParameters), typeof(string));
-            return schemaBuilder.Finish();
+            return Schema.Lookup(_schemaGuid) ?? SchemaUtils.CreateSchemaPublicString(_schemaName, _schemaGuid,
+                new[] { nameof(FrameUID), nameof(OpeningUID), nameof(StudUid), nameof(PersistedParameters) });
         }
 
         /// <summary>

@@ -40,8 +40,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             location.Curve = curve;
             if (disallowJoins)
             {
-                StructuralFramingUtils.DisallowJoinAtEnd(beam, 0);
-                StructuralFramingUtils.DisallowJoinAtEnd(beam, 1);
+                BeamCreator.DisallowJoins(beam);
             }
             var framingBeam = framingBeamsManager?.Find(beam.UniqueId);
             if (framingBeam != null)

@@ -12,8 +12,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager
     {
         public static List<AssemblyInstance> GetAllAssemblyInstancesOfType(Document doc, string assemblyTypeName)
         {
-            return new FilteredElementCollector(doc).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>()
-                .Where(x => x.AssemblyTypeName == assemblyTypeName).ToList();
+            return BelveTra.ElementUtils.AssemblyUtils.GetAllAssemblyInstances(doc).Where(x => x.AssemblyTypeName == assemblyTypeName).ToList();
         }
 
         public static List<AssemblyInstance> GetAllAssemblyInstancesOfSameType(AssemblyInstance assembly)

@@ -1,6 +1,7 @@
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using BelveTra.ElementUtils.ExtensibleStorageUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
 {
@@ -45,15 +46,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
 
         public static Schema GetOrCreateSchema()
         {
-            var schema = Schema.Lookup(SchemaGuid);
-            if (schema != null)
-                return schema;
-            var builder = new SchemaBuilder(SchemaGuid);
-            builder.SetReadAccessLevel(AccessLevel.Public);
-            builder.SetWriteAccessLevel(AccessLevel.Public);
-            builder.SetSchemaName("MakeshiftAssemblyIdentity");
-            builder.AddSimpleField(FieldName, typeof(string));
-            return builder.Finish();
+            return Schema.Lookup(SchemaGuid) ?? SchemaUtils.CreateSchemaPublicString("MakeshiftAssemblyIdentity", SchemaGuid, FieldName);
         }
     }
 }
