@@ -18,7 +18,7 @@ namespace BelveTra.Utilities
         /// <summary>
         /// True when the name is not blank and holds no character that a file name can't hold.
         /// </summary>
-        public static bool ValidateFileName(string fileName) => StringUtils.CheckForValidName(fileName);
+        public static bool ValidateFileName(string fileName) => !StringUtils.CheckForValidName(fileName);
 
         public static bool CreateDirectory(string path)
         {

@@ -28,8 +28,12 @@ namespace BelveTra.Utilities
             return new string(fileName.Trim().Select(c => InvalidPathChars.Contains(c) ? '_' : c).ToArray());
         }
 
+        /// <summary>
+        /// True when the name is blank or holds a character a file name can't hold (010's
+        /// StringUtilities.CheckForValidName rejects a name on true).
+        /// </summary>
         public static bool CheckForValidName(string name)
-            => !string.IsNullOrWhiteSpace(name) && name.IndexOfAny(InvalidNameChars) < 0;
+            => string.IsNullOrWhiteSpace(name) || name.IndexOfAny(InvalidNameChars) >= 0;
 
         public static List<string> Clone(List<string> list) => list == null ? null : new List<string>(list);
 

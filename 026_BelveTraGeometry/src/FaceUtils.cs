@@ -232,7 +232,7 @@ namespace BelveTra.Geometry
             return projected != null && projected.Distance < shortCurveTolerance ? across : across.Negate();
         }
 
-        public static double GetCylindricalFaceRadius(this CylindricalFace face) => face.get_Radius(0).GetLength();
+        public static double GetCylindricalFaceRadius(this CylindricalFace face) => BelveTra.Geometry.Extensions.FaceExtensions.CylindricalFaceRadius(face);
 
         #endregion
 

@@ -41,7 +41,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
             {
                 faceProfile = BaseProfileManager.CalculateProfileFromFace(face);
                 if (forceCalculateOffEdgesIfNoShapes && faceProfile.Size == 0)
-                    faceProfile = (BaseProfileManager.GetClosedLoopsOrderedByLength(face).LastOrDefault() ?? new List<Curve>()).GetCurveArray();
+                    faceProfile = BaseProfileManager.GetOuterLoopsFromFace(face).GetCurveArray();
                 result = BaseProfileManager.GetProfileCurveModel(faceProfile, leftDir, topDir, inverseProfileCurves);
             }
 

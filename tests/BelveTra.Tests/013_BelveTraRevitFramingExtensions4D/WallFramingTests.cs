@@ -68,6 +68,29 @@ namespace BelveTra.Tests.FramingExtensions4D
         }
     }
 
+    public class StudSpacingTests
+    {
+        /// <summary>
+        /// At 6 ft spacing the 10 ft wall leaves 8 ft after its 2 ft first spacing: one spacing
+        /// and 2 ft over, or, where the configuration allows a last spacing up to 1.5 spacings,
+        /// one 8 ft spacing.
+        /// </summary>
+        [Theory]
+        [InlineData(false, new[] { 2.0, 8 })]
+        [InlineData(true, new[] { 8.0 })]
+        public void TheLastSpacingIsKeptWholeUpToOneAndAHalfSpacingsOnlyWhereTheConfigurationAllowsIt(bool allowBigger, double[] innerStudsAt)
+        {
+            using (var model = new FramedWallModel("Spacing " + allowBigger, 6, allowBigger))
+            {
+                new MultiHostFramingService(new UIDocument(model.Doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+
+                var studsAt = model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).Select(f => ((LocationCurve)f.Location).Curve)
+                    .Where(c => Math.Abs(c.GetEndPoint(0).X - c.GetEndPoint(1).X) < 1e-9).Select(c => Math.Round(c.GetEndPoint(0).X, 6)).OrderBy(x => x).ToList();
+                Assert.Equal(innerStudsAt, studsAt.Skip(1).Take(studsAt.Count - 2));
+            }
+        }
+    }
+
     /// <summary>
     /// A 10 ft long, 8 ft high wall of one 145 mm timber layer, a wood stud type, and a framing
     /// configuration saved in a user folder of its own, with the wall type's layer linked to it.
@@ -81,7 +104,7 @@ namespace BelveTra.Tests.FramingExtensions4D
         public readonly Wall Wall;
         public readonly FamilySymbol Stud;
 
-        public FramedWallModel(string configurationName, double spacing)
+        public FramedWallModel(string configurationName, double spacing, bool allowLastSpacingBiggerThanStudSpacing = false)
         {
             // The folder the user chose for the framing settings (ConfigurePaths), for the wood wall tool.
             userFolder = Path.Combine(Path.GetTempPath(), "f4d-framing-" + Guid.NewGuid().ToString("N"));
@@ -107,6 +130,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             // A framing configuration with studs the given spacing apart, the stud type for every member.
             var config = new FrameConfigurationInfo(configurationName);
             config.DefaultVerticalStudsInfo.SPLM = spacing;
+            config.DefaultWallFrame.ToolsSettings.AllowFirstLastSpacingBiggerThenStudSpacing = allowLastSpacingBiggerThanStudSpacing;
             foreach (var typeInfo in new CommonTypeInfoBase[] { config.DefaultCommonFramingSettings, config.DefaultCommonFramingSettings.HorizontalPlatesTypeInfo })
             {
                 typeInfo.TypeFamilyName = family.Name;

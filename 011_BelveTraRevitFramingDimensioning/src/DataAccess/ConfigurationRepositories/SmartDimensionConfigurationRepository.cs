@@ -33,10 +33,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositorie
         /// </summary>
         public static string GetPathToFrameDimensioningNewConfigurationsMainFolder(bool createIfNotExists)
         {
-            string path = Path.Combine(BelveTra.Utilities.AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "Configurations");
-            if (createIfNotExists)
-                Directory.CreateDirectory(path);
-            return path;
+            return BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFolderInApplicationDataAndToolFolder("Configurations", createIfNotExists);
         }
 
         /// <summary>

@@ -131,9 +131,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
         /// <summary>
         /// The distance left over at the end of a run of studs: the length less the whole stud
-        /// spacings it holds (a whole spacing when they fill it exactly, so that no stud stands on
-        /// the end). Without the remainder the length itself is taken, limited to the spacing
-        /// unless a bigger first or last spacing is allowed.
+        /// spacings it holds, by 022's SplitUtilities rule (a whole spacing when they fill it
+        /// exactly, so that no stud stands on the end; a length up to its allowed coefficient of
+        /// spacings kept whole when a bigger first or last spacing is allowed). Without the
+        /// remainder the length itself is taken, limited to the spacing unless a bigger first or
+        /// last spacing is allowed.
         /// </summary>
         public static double RecalculateDglrFromSpacing(double length, double spacing, bool remainder, bool allowBiggerThanStudSpacing)
         {
@@ -145,9 +147,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             {
                 return allowBiggerThanStudSpacing ? length : Math.Min(length, spacing * AllowedSpacingCoef);
             }
-            double whole = Math.Floor(length / spacing + 1e-9);
-            double rest = length - whole * spacing;
-            return rest < 1e-9 ? spacing : rest;
+            return BelveTra.SplitExtentions.Utilities.SplitUtilities.RecalculateDglrFromSpacing(length, spacing, allowBiggerThanStudSpacing);
         }
 
         /// <summary>

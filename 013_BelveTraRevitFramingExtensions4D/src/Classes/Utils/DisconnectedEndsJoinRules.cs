@@ -12,7 +12,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// </summary>
         public static bool IsDisconnectedTJoinAllowed(Wall otherWall)
         {
-            return otherWall != null && otherWall.WallType?.Kind != WallKind.Curtain;
+            return otherWall != null && !BelveTra.ElementUtils.HostObjectUtilities.IsCurtainWall(otherWall);
         }
     }
 }

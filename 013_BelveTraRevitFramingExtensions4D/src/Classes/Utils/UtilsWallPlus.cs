@@ -102,7 +102,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         /// </summary>
         public static int GetLocationCurveEndFromPoint(Curve curve, XYZ point)
         {
-            return curve.GetEndPoint(0).DistanceTo(point) <= curve.GetEndPoint(1).DistanceTo(point) ? 0 : 1;
+            return curve.CloserEndToPoint(point);
         }
     }
 }

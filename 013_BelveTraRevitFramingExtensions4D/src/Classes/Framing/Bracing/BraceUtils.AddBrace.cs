@@ -104,13 +104,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing
         }
 
         /// <summary>
-        /// Clears both insert-side switches of a brace, so it sits on its axis until the side is
-        /// set again.
+        /// Clears both insert-side switches of a brace and its side offset, so it sits on its axis
+        /// until the side is set again.
         /// </summary>
         public static void ResetBraceInsertLeftRightParameter(this FamilyInstance brace)
         {
-            FramingParameterUtils.SetParameterValue(brace, GLOBAL_PARAMETERS.BRACE_INSERT_LEFT, false);
-            FramingParameterUtils.SetParameterValue(brace, GLOBAL_PARAMETERS.BRACE_INSERT_RIGHT, false);
+            brace.NullifyInsertLeftRightParameters();
         }
 
         /// <summary>

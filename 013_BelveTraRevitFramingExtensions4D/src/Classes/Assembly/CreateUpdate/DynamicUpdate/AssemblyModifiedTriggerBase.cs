@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Autodesk.Revit.DB;
-using BelveTra.ElementUtils;
+using BelveTra.ElementUtils.Extensions;
 using BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.DynamicUpdate
@@ -14,11 +14,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
     /// </summary>
     public abstract class AssemblyModifiedTriggerBase
     {
-        public static List<Element> GetAddedElements(UpdaterData data, Document doc) => GetElements(data.GetAddedElementIds(), doc);
+        public static List<Element> GetAddedElements(UpdaterData data, Document doc) => data.GetAddedElements().Where(x => x != null).ToList();
 
-        public static List<Element> GetModifiedElements(UpdaterData data, Document doc) => GetElements(data.GetModifiedElementIds(), doc);
+        public static List<Element> GetModifiedElements(UpdaterData data, Document doc) => data.GetModifiedElements().Where(x => x != null).ToList();
 
-        public static List<Element> GetDeletedElements(UpdaterData data, Document doc) => GetElements(data.GetDeletedElementIds(), doc);
+        public static List<Element> GetDeletedElements(UpdaterData data, Document doc) => data.GetDeletedElements().Where(x => x != null).ToList();
 
         /// <summary>"Yes": update the copies to the modified main assembly; "No": recalculate the main assembly; "Cancel": undo.</summary>
         public static string PromptToSelectUpdateOrRecaluclateMain(AssemblyInstance mainAssembly) =>
@@ -32,8 +32,5 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
 
         private static string Prompt(string text) =>
             MessageBox.Show(text, ConfigAppDomain.GetComponentDisplayName(), MessageBoxButton.YesNoCancel, MessageBoxImage.Question).ToString();
-
-        private static List<Element> GetElements(IEnumerable<ElementId> ids, Document doc) =>
-            ids.Select(id => CollectorUtils.GetElement(doc, id)).Where(x => x != null).ToList();
     }
 }

@@ -20,18 +20,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         #region Heights
 
         /// <summary>Height of the frame's level top plate joint.</summary>
-        public static double GetTop_Plate_h(this TotalFrame frame) => GetBlockHeight(frame, GLOBAL_SETTINGS.DocumentStatic, null, StudType.TopStud);
+        public static double GetTop_Plate_h(this TotalFrame frame) => TopProfileInsertLineCalculator.GetBlockHeight(frame, GLOBAL_SETTINGS.DocumentStatic, null);
 
         /// <summary>Height of the frame's level bottom plate joint.</summary>
-        public static double GetBottom_Plate_h(this TotalFrame frame) => GetBlockHeight(frame, GLOBAL_SETTINGS.DocumentStatic, null, StudType.BottomStud);
+        public static double GetBottom_Plate_h(this TotalFrame frame) => BottomProfileInsertLineCalculator.GetBlockHeight(frame, GLOBAL_SETTINGS.DocumentStatic, null);
 
         /// <summary>Top plates and top cover together.</summary>
         public static double GetTopPlateTotalHeight(this TotalFrame frame, Document doc) =>
-            GetBlockHeight(frame, doc, null, StudType.TopStud) + GetBlockHeight(frame, doc, null, StudType.TopCover);
+            TopProfileInsertLineCalculator.GetBlockHeight(frame, doc, null) + GetBlockHeight(frame, doc, null, StudType.TopCover);
 
         /// <summary>Bottom plates and bottom pad together.</summary>
         public static double GetBottomPlateTotalHeight(this TotalFrame frame, Document doc) =>
-            GetBlockHeight(frame, doc, null, StudType.BottomStud) + GetBlockHeight(frame, doc, null, StudType.BottomPad);
+            BottomProfileInsertLineCalculator.GetBlockHeight(frame, doc, null) + GetBlockHeight(frame, doc, null, StudType.BottomPad);
 
         /// <summary>
         /// How far beams are searched beyond the frame ends when they are cut: the higher of the
@@ -91,7 +91,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         private static CustomConnectionBase GetBlock(TotalFrame frame, ProfileSegment segment, StudType plateType) =>
             PlateSegmentSeparateBlock.GetSegmentPlateSetting(segment, frame, plateType)?.Block;
 
-        /// <summary>Full custom dimension of the plate joint, 0 without a joint or when the analysis fails.</summary>
+        /// <summary>Full custom dimension of the top cover or bottom pad joint, 0 without a joint or when the analysis fails.</summary>
         private static double GetBlockHeight(TotalFrame frame, Document doc, ProfileSegment segment, StudType plateType)
         {
             try
