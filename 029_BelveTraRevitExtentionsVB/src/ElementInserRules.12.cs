@@ -115,7 +115,7 @@ namespace BelveTra.Revit.Extentions.VB
         }
 
         private static bool NeedFlip4SpatialElement(FamilyInstance familyInstance, XYZ vector, double delta) =>
-            NeedFlip(familyInstance, vector, delta);
+            BelveTra.Revit.Extentions.InsertElements.ByCategory.Rules.RulesMain.NeedFlip4SpatialElement(familyInstance, vector, delta);
 
         /// <summary>
         /// An element at the point on the room side of the wall, turned like the related instance,
