@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using System.Linq;
 using Autodesk.Revit.DB;
+using BelveTra.ElementUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 {
@@ -11,18 +11,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
     {
         public static List<PlanarFace> GetTopFaces(Wall wall)
         {
-            return ToPlanarFaces(wall, HostObjectUtils.GetTopFaces(wall));
+            return wall.GetPlanarFaces(LayerType.Top) ?? new List<PlanarFace>();
         }
 
         public static List<PlanarFace> GetBottomFaces(Wall wall)
         {
-            return ToPlanarFaces(wall, HostObjectUtils.GetBottomFaces(wall));
-        }
-
-        private static List<PlanarFace> ToPlanarFaces(Wall wall, IList<Reference> references)
-        {
-            return references?.Select(x => wall.GetGeometryObjectFromReference(x) as PlanarFace).Where(x => x != null).ToList()
-                   ?? new List<PlanarFace>();
+            return wall.GetPlanarFaces(LayerType.Bottom) ?? new List<PlanarFace>();
         }
     }
 }
