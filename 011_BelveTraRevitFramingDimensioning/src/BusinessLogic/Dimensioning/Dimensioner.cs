@@ -12,11 +12,12 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning
     /// </summary>
     public class Dimensioner : IDimensioner
     {
-        private readonly Autodesk.Revit.Creation.Document _docCreate;
-
+        /// <summary>
+        /// docCreate is the creation object of the document the callers dimension; the dimensions
+        /// are made through the view's own document, which is that one.
+        /// </summary>
         public Dimensioner(Autodesk.Revit.Creation.Document docCreate)
         {
-            _docCreate = docCreate;
         }
 
         public DimensionType DimensionType { get; set; }
@@ -24,7 +25,10 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning
         public SplitDimensionOnEqualitySettings SplitSettings { get; set; }
 
         /// <summary>
-        /// A measurement with fewer than two references gives no dimension.
+        /// A measurement with fewer than two references gives no dimension. The dimension is made
+        /// by 010's DimensionUtilities.CreateDimension in the view's document: its zero-length
+        /// segments rebuilt away, a "Flipped" type drawn along the reversed line; one that cannot
+        /// be made gives none.
         /// </summary>
         public IEnumerable<Dimension> CreateDimension(View view, Measurement measurement)
         {
@@ -33,10 +37,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning
                 yield break;
             }
 
-            Line line = measurement.MeasureLine;
-            yield return DimensionType == null
-                ? _docCreate.NewDimension(view, line, measurement.References)
-                : _docCreate.NewDimension(view, line, measurement.References, DimensionType);
+            var dimension = BelveTra.Revit.Extentions.Utilities.DimensionUtilities.CreateDimension(view, measurement.MeasureLine, measurement.References, DimensionType);
+            if (dimension != null)
+            {
+                yield return dimension;
+            }
         }
     }
 }
