@@ -28,9 +28,9 @@ namespace BelveTra.ElementUtils
             return result;
         }
 
-        /// <summary>The placed groups of the group's type; the group itself only with includeGroup.</summary>
-        public static List<Group> GetGroupTypeGroups(this Group group, bool includeGroup) =>
-            group?.GroupType == null ? new List<Group>() : group.GroupType.Groups.Cast<Group>().Where(g => includeGroup || g.Id != group.Id).ToList();
+        /// <summary>The placed groups of the group's type; with excludeGroup the group itself is left out.</summary>
+        public static List<Group> GetGroupTypeGroups(this Group group, bool excludeGroup) =>
+            group?.GroupType == null ? new List<Group>() : group.GroupType.Groups.Cast<Group>().Where(g => !excludeGroup || g.Id != group.Id).ToList();
 
         public static Group NewGroup(Document doc, ICollection<ElementId> elementIds) => doc.Create.NewGroup(elementIds);
 

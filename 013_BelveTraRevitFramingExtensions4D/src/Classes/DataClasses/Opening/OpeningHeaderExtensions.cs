@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using Autodesk.Revit.DB;
@@ -66,8 +67,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         }
 
         /// <summary>
-        /// Extent of the members' bounding boxes along the given direction (the frame's
-        /// bottom-to-top direction when none is given).
+        /// Extent of the members along the given direction (the frame's bottom-to-top direction
+        /// when none is given): their axes' ends widened by half their width in the frame plane.
         /// </summary>
         internal static double GetHeight(List<FamilyInstance> beams, FrameVectorBase fv, XYZ direction)
         {
@@ -78,16 +79,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             double min = double.MaxValue, max = double.MinValue;
             foreach (FamilyInstance beam in beams)
             {
-                BoundingBoxXYZ box = beam?.get_BoundingBox(null);
-                if (box == null)
+                Curve axis = beam?.GetLocationCurveCurve();
+                if (axis == null || !axis.IsBound)
                     continue;
 
-                for (int i = 0; i < 8; i++)
+                double halfWidth = FramingBeamUtils.GetB(beam) / 2;
+                foreach (XYZ end in new[] { axis.GetEndPoint(0), axis.GetEndPoint(1) })
                 {
-                    XYZ corner = new XYZ((i & 1) == 0 ? box.Min.X : box.Max.X, (i & 2) == 0 ? box.Min.Y : box.Max.Y, (i & 4) == 0 ? box.Min.Z : box.Max.Z);
-                    double along = corner.DotProduct(direction);
-                    min = Math.Min(min, along);
-                    max = Math.Max(max, along);
+                    double along = end.DotProduct(direction);
+                    min = Math.Min(min, along - halfWidth);
+                    max = Math.Max(max, along + halfWidth);
                 }
             }
             return max > min ? max - min : 0;

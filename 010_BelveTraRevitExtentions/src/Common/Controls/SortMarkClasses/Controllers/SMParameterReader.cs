@@ -23,7 +23,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
 
         /// <summary>
         /// The element a parameter of the given source is read from: the element itself, its type, its family,
-        /// its host or the host's type. <paramref name="shared"/> tells whether the parameter is a shared one.
+        /// its host, the host's type or its space. <paramref name="shared"/> tells whether the parameter is a shared one.
         /// </summary>
         public static Element GetParameterElementSource(SMParameter param, Element element, ref bool shared)
         {
@@ -44,6 +44,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                 case ParameterSource.HostType:
                     var host = (element as FamilyInstance)?.Host;
                     return host == null ? null : host.Document.GetElement(host.GetTypeId());
+                case ParameterSource.Space:
+                    return BelveTra.ElementUtils.CalculatedParams.GetSpace(element);
                 default:
                     return element;
             }
