@@ -127,7 +127,10 @@ namespace BelveTra.Revit.InsertExtensions
         {
             switch (connectionDirection)
             {
+                // Mep2Mep and Mep2Mep_Vertical (left) are a vertical fabrication part's two planes,
+                // as a vertical MEP run's are right and left.
                 case ConnectionDirection.Right: case ConnectionDirection.RightByIntersectionPointBased: case ConnectionDirection.RightByIntersectionPointBasedOwnHosted:
+                case ConnectionDirection.Mep2Mep:
                     return Location.Right;
                 case ConnectionDirection.LeftAndRight: case ConnectionDirection.LeftAndRightByIntersectionPointBased: case ConnectionDirection.LeftAndRightByIntersectionPointBasedOwnHosted:
                     return Location.LeftAndRight;
