@@ -209,7 +209,8 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
 
         private static void AddSmartDimensionTagsToCreatedCollection(List<Element> createdTags, List<DimensionInfo> bottom, List<DimensionInfo> top, DimensionsPair left, DimensionsPair right)
         {
-            createdTags.AddRange(top.Concat(bottom).Concat(new DimensionsPair(left, right).TopOrLeftDimensions).Concat(new DimensionsPair(left, right).BottomOrRightDimensions)
+            var sides = new DimensionsPair(left, right);
+            createdTags.AddRange(top.Concat(bottom).Concat(sides.TopOrLeftDimensions).Concat(sides.BottomOrRightDimensions)
                 .Where(x => x.SmartDimensionsTag != null).Select(x => (Element)x.SmartDimensionsTag));
         }
 

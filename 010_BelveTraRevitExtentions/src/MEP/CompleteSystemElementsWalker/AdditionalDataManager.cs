@@ -71,8 +71,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         /// <summary>Fixture counts, sprinkler classification and range numbers of a tree with invisible points.</summary>
         public void CollectAdditionalDataForSystemWithInvisiblePoints()
         {
-            CountFixtures(_root);
-            SystemManager.CollectAdditionalInformationForSystemWithInvisiblePoints(ref _root, _elementsPipeFixtureInformation, ref _systemTreeSpecificElements);
+            CollectAdditionalDataForSystemOnlyForPipeTypes();
             SystemManager.CountRangeNumber(ref _root, true, _elementsPipeFixtureInformation);
         }
 

@@ -66,13 +66,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly
                 created.Add(assembly);
             }
 
-            foreach (var sameName in created.GroupBy(x => x.AssemblyTypeName))
-            {
-                foreach (AssemblyInstance assembly in sameName)
-                    assembly.SetParameterValue(GLOBAL_PARAMETERS.IS_ASSEMBLY_INSTANCE_MAIN_ASSEMBLY, assembly.Id == sameName.First().Id);
-            }
-
-            return created.Any() ? Result.Succeeded : Result.Failed;
+            return FlagMainAssemblies(created);
         }
 
         /// <summary>
@@ -116,6 +110,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly
                 created.Add(assembly);
             }
 
+            return FlagMainAssemblies(created);
+        }
+
+        /// <summary>
+        /// The first assembly made of each type name is its main one, the others its copies;
+        /// Failed when none was made.
+        /// </summary>
+        private static Result FlagMainAssemblies(List<AssemblyInstance> created)
+        {
             foreach (var sameName in created.GroupBy(x => x.AssemblyTypeName))
             {
                 foreach (AssemblyInstance assembly in sameName)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
@@ -67,7 +68,9 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.Rebars
 
         public Line GetDistributionPath()
         {
-            return R?.GetShapeDrivenAccessor()?.GetDistributionPath() ?? RIS?.GetDistributionPath() ?? RbContainerItem?.GetDistributionPath();
+            Curve path = R != null ? RebarUtils.GetRebarDistributionPath(R) : RIS != null ? RebarUtils.GetRebarDistributionPath(RIS)
+                : RbContainerItem != null ? RebarUtils.GetRebarDistributionPath(RbContainerItem) : null;
+            return path as Line;
         }
 
         public double GetBarDiameter()
