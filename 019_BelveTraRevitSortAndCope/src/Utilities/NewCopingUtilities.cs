@@ -239,7 +239,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 									}
 
 									var H = ElementUtils.BeamUtils.GetBeamBTransformed(oBeam);
-									H = ElementUtils.BeamUtils.GetBeamB(oBeam) / 2;
+									H = ElementUtils.BeamUtils.GetBeamB(oBeam);
 									delta1 = deltaBeam / Math.Sin(angle) + H / 2 / Core.Core.Tangent(angle);
 								}
 								else {

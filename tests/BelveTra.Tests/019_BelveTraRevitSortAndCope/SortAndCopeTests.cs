@@ -137,7 +137,8 @@ namespace BelveTra.Tests.SortAndCope
         public void SelectedBeamsAreCopedWhereTheyEndOnEachOther()
         {
             FamilyInstance main = Beam(0, 0, 10, 0), endsOn = Beam(3, 5, 3, 0), startsOn = Beam(7, 0, 7, -5), notSelected = Beam(5, 5, 5, 0);
-            Select(main, endsOn, startsOn);
+            FamilyInstance skewed = Beam(9 - 4 * Math.Cos(Math.PI / 3), 4 * Math.Sin(Math.PI / 3), 9, 0);
+            Select(main, endsOn, startsOn, skewed);
             Answer(("CopingDistanceTo", 12));
 
             Assert.Equal(Result.Succeeded, ExternalCommandCopingSelected.CopingSelected(_uiApp, false));
@@ -146,6 +147,8 @@ namespace BelveTra.Tests.SortAndCope
             Assert.Equal(-B / 2, Get(endsOn, BuiltInParameter.STRUCTURAL_BEAM_END1_EXTENSION), 9);
             Assert.Equal(-B / 2, Get(startsOn, BuiltInParameter.STRUCTURAL_BEAM_END0_EXTENSION), 9);
             Assert.Equal(12 * Mm, Get(startsOn, BuiltInParameter.STRUCTURAL_COPING_DISTANCE), 6);
+            // At 60°: half the main beam's width over sin 60° plus half its own over tan 60°.
+            Assert.Equal(-(B / 2 / Math.Sin(Math.PI / 3) + B / 2 / Math.Tan(Math.PI / 3)), Get(skewed, BuiltInParameter.STRUCTURAL_BEAM_END1_EXTENSION), 9);
         }
 
         [Fact]
