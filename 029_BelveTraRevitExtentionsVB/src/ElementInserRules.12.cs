@@ -274,10 +274,11 @@ namespace BelveTra.Revit.Extentions.VB
         }
 
         /// <summary>
-        /// Lays elements along one boundary segment of the room, the distance apart, from
-        /// offsetStart after its start to offsetEnd before its end; offsetStart is handed on as
-        /// what is left of the distance at the segment's end, so the spacing runs on around the
-        /// room.
+        /// Lays elements along one boundary segment of the room, the distance apart, walked from
+        /// end 1 to end 0 counter-clockwise. offsetStart and offsetEnd belong to the curve's ends 0
+        /// and 1: a negative one trims that end; at the end the walk starts from, a positive one is
+        /// what is left of the distance from the segment before. That rest is handed on at the end
+        /// the next segment's walk starts from, so the spacing runs on around the room.
         /// </summary>
         private void InsetElements2RoomLine(UIApplication uiApp, InsertedElementData oElementSet, BoundarySegment boundarySegment, ref double offsetStart, ref double offsetEnd, double distance, double elevation, double offset,
             Justification justification, LayoutDirection layoutDirection, HostType hostType, FamilySymbol oFamilySymbol, SpatialElement room, FamilyInstance ownerElement, ref ParameterChanger parameterChanger)
@@ -290,8 +291,8 @@ namespace BelveTra.Revit.Extentions.VB
             var start = CurveUtils.GetEndPoint(curve, reverse ? 1 : 0);
             var end = CurveUtils.GetEndPoint(curve, reverse ? 0 : 1);
             var direction = (end - start).Normalize();
-            double length = start.DistanceTo(end) + Math.Min(offsetEnd, 0);
-            double position = Math.Max(offsetStart, 0);
+            double length = start.DistanceTo(end) + Math.Min(reverse ? offsetStart : offsetEnd, 0);
+            double position = Math.Abs(reverse ? offsetEnd : offsetStart);
             for (; position <= length + 1e-9; position += distance)
             {
                 FamilyInstance familyInstance = null;
@@ -301,8 +302,8 @@ namespace BelveTra.Revit.Extentions.VB
                 parameterChanger.Change(ownerElement, familyInstance, true);
                 oElementSet.AddItem(ownerElement, familyInstance);
             }
-            offsetStart = position - length;
-            offsetEnd = 0;
+            offsetStart = reverse ? 0 : position - length;
+            offsetEnd = reverse ? position - length : 0;
         }
     }
 }

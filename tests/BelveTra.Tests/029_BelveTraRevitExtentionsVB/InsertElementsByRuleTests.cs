@@ -74,6 +74,30 @@ namespace BelveTra.Tests.RevitExtentionsVB
             Assert.Equal(new[] { 10.0 }, sockets.Select(s => System.Math.Round(((LocationPoint)s.Location).Point.X, 6)));
         }
 
+        /// <summary>
+        /// A 19.34 by 9.34 ft room inside four walls: from the door (5 ft along the first wall) the
+        /// sockets run 10 ft apart around it, 0.1 ft inside, and the last one stops short of the door.
+        /// </summary>
+        [Theory]
+        [InlineData("0", new[] { 5, 0.43, 15, 0.43, 19.57, 5.66, 13.68, 9.57, 3.68, 9.57, 0.43, 3.02 })]
+        [InlineData("1", new[] { 5, 0.43, 0.43, 5.66, 6.32, 9.57, 16.32, 9.57, 19.57, 3.02, 12.36, 0.43 })]
+        public void SocketsRunAroundTheRoomFromBesideTheDoorTheRuleDistanceApart(string layoutDirection, double[] xy)
+        {
+            var level = _doc.GetElement(_wall.LevelId) as Level;
+            var c = new[] { new XYZ(20, 0, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0), XYZ.Zero };
+            for (int i = 0; i < 3; i++)
+                Wall.Create(_doc, Line.CreateBound(c[i], c[i + 1]), _wall.WallType.Id, level.Id, 10, 0, false, false);
+            var p = new[] { new XYZ(0.33, 0.33, 0), new XYZ(19.67, 0.33, 0), new XYZ(19.67, 9.67, 0), new XYZ(0.33, 9.67, 0) };
+            new Room(_doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 10);
+            var doorType = new FamilySymbol(new Family(_doc, "Single Door", BuiltInCategory.OST_Doors), "900");
+            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
+            var door = _doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), doorType, _wall, null, StructuralType.NonStructural);
+
+            var sockets = Insert(Rule(ElementInserRulesType.RoomBoundary, ("LayoutRuleValue", "3048"), ("Justification", "1"), ("LayoutDirection", layoutDirection)), door);
+
+            Assert.Equal(xy, sockets.Select(s => ((LocationPoint)s.Location).Point).SelectMany(x => new[] { System.Math.Round(x.X, 6), System.Math.Round(x.Y, 6) }));
+        }
+
         [Fact]
         public void ALightSwitchGoesBesideTheDoorOnTheRoomSideOfItsWall()
         {
