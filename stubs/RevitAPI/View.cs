@@ -22,6 +22,7 @@ namespace Autodesk.Revit.DB
             ViewType = viewType;
             TypeId = typeId;
             Category = Category.GetCategory(document, BuiltInCategory.OST_Views);
+            AddParameter(new Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL, "Detail Level", StorageType.Integer, (int)ViewDetailLevel.Medium));
         }
 
         public ViewType ViewType { get; }
@@ -32,7 +33,8 @@ namespace Autodesk.Revit.DB
         public bool IsTemplate { get; set; }
         public XYZ Origin { get; set; } = XYZ.Zero;
         public SketchPlane SketchPlane { get; set; }
-        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
+        /// <summary>Its parameter, Detail Level, holds it as an integer.</summary>
+        public ViewDetailLevel DetailLevel { get => (ViewDetailLevel)get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL).AsInteger(); set => get_Parameter(BuiltInParameter.VIEW_DETAIL_LEVEL).Set((int)value); }
         public XYZ ViewDirection { get; set; } = XYZ.BasisZ;
         public XYZ UpDirection { get; set; } = XYZ.BasisY;
         public XYZ RightDirection { get; set; } = XYZ.BasisX;

@@ -27,7 +27,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 var pv = calculator?.Calculate(mainElement, Transform.Identity);
                 foreach (var view in views.OfType<ViewSection>())
                 {
-                    var item = workshop?.AssemblyViewsConfig?.AssemblyViewConfigItems.FirstOrDefault(x => x.AssemblieViewType == AssemblyViewConfigItem.GetViewType(view));
+                    var item = workshop?.AssemblyViewsConfig?.GetViewParameters(view);
                     var settings = configurations?.FirstOrDefault(x => x.GUID == item?.DimensioningTemplate?.DimensioningGUID?.GUID);
                     if (settings == null || mainElement == null)
                     {

@@ -24,7 +24,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
 
             top.AddRange(width.TopOrLeftDimensions);
             bottom.AddRange(width.BottomOrRightDimensions);
-            left.BottomOrRightDimensions.AddRange(height.TopOrLeftDimensions);
+            left.TopOrLeftDimensions.AddRange(height.TopOrLeftDimensions);
             right.BottomOrRightDimensions.AddRange(height.BottomOrRightDimensions);
             created.AddRange(new[] { width, height }.SelectMany(x => x.TopOrLeftDimensions.Concat(x.BottomOrRightDimensions).Concat(x.Others)).Select(x => x.Dimension).Where(x => x != null));
             createdTags.AddRange(manager.CreatedTextNotes);

@@ -290,7 +290,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                                     {
                                         // Switches the equality display parameter to 2 on the
                                         // dimension instead of splitting it into separate pieces.
-                                        sd.Dimension.SetParameterValue(BuiltInParameter.DIM_DISPLAY_EQ, 2);
+                                        ParameterUtilsAc.SetParameterValue(sd.Dimension, BuiltInParameter.DIM_DISPLAY_EQ, 2);
                                     }
                                 }
                                 

@@ -157,6 +157,8 @@ namespace BelveTra.Tests.SmartAssemblies
                 var workshop = new DefaultWorkShopmanager(doc) { ConfigurationName = "T17 workshop" };
                 var items = workshop.AssemblyViewsConfig.AssemblyViewConfigItems;
                 items.Clear();
+                // A second section A of the frame, listed first, names no configuration.
+                items.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.DetailSectionA, true, "A2") { LayerType = FrameLayerType.Frame, ViewNumber = AssemblyViewViewNumberId.Two });
                 var section = new AssemblyViewConfigItem(RevitAssemblyViewType.DetailSectionA, true, "A") { LayerType = FrameLayerType.Frame };
                 section.DimensioningTemplate = new DimensioningConfigItem { DimensioningGUID = new GuidAndName(settings.GUID, settings.ConfigurationName) };
                 items.Add(section);
@@ -166,13 +168,16 @@ namespace BelveTra.Tests.SmartAssemblies
                     AssemblyDimensionManager.GenerateCreateDimensionsCallBack(new List<SmartAssembliesSettingsVM> { settings }, null, doc)).Update();
 
                 var views = assembly.GetAllAssemblyViews();
-                var sectionView = views.Single(v => AssemblyViewConfigItem.GetViewType(v) == RevitAssemblyViewType.DetailSectionA);
+                var sectionView = views.Single(v => workshop.AssemblyViewsConfig.GetViewParameters(v) == section);
+                var otherSection = views.Single(v => AssemblyViewConfigItem.GetViewType(v) == RevitAssemblyViewType.DetailSectionA && v != sectionView);
                 var front = views.Single(v => AssemblyViewConfigItem.GetViewType(v) == RevitAssemblyViewType.ElevationFront);
                 var dimensions = doc.Elements.OfType<Dimension>().Where(d => d.OwnerViewId == sectionView.Id).ToList();
-                // The wall's 145 mm thickness above it and its 8 ft height beside it; the front view names no configuration.
+                // The wall's 145 mm thickness above it and its 8 ft height beside it; the front view and the other section name no configuration.
                 Assert.Contains(dimensions, d => d.NumberOfSegments == 0 && Math.Abs(d.Value.Value - 145 / 304.8) < 1e-6);
                 Assert.Contains(dimensions, d => d.NumberOfSegments == 0 && Math.Abs(d.Value.Value - 8) < 1e-6);
-                Assert.Empty(doc.Elements.OfType<Dimension>().Where(d => d.OwnerViewId == front.Id));
+                Assert.Empty(doc.Elements.OfType<Dimension>().Where(d => d.OwnerViewId == front.Id || d.OwnerViewId == otherSection.Id));
+                // Each view is drawn at fine detail.
+                Assert.All(views, v => Assert.Equal(ViewDetailLevel.Fine, v.DetailLevel));
             }
         }
     }

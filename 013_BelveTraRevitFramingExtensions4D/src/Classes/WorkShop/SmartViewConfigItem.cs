@@ -521,7 +521,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
             {
                 if (view != null)
                 {
-                    view.SetParameterValue(BuiltInParameter.VIEW_DETAIL_LEVEL, (int)detailLevels);
+                    ParameterUtilsAc.SetParameterValue(view, BuiltInParameter.VIEW_DETAIL_LEVEL, (int)detailLevels);
                 }
             }
             catch

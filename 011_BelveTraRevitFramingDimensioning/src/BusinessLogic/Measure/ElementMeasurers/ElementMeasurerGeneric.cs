@@ -245,7 +245,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
                                 SplitDimensionOnEqualitySettings.GetEqualSegments(createdDimension.Item1).Any(x =>
                                     x.Size - 1 >= createdDimension.Item2.SplitSettings
                                         .MinimumNumberOfEqualSegmentsToSplit))
-                                createdDimension.Item1.SetParameterValue(BuiltInParameter.DIM_DISPLAY_EQ, 2);
+                                ParameterUtilsAc.SetParameterValue(createdDimension.Item1, BuiltInParameter.DIM_DISPLAY_EQ, 2);
                         }
 
                         finalDimensionsMeasures.Add(createdDimension);
