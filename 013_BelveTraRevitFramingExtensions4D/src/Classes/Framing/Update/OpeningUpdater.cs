@@ -581,11 +581,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                     try
                     {
                         // Trimmers are rebuilt only when every horizontal element was repaired and
-                        // the trimmer setting asks for a join to the top plate where the trimmer
-                        // meets the support header at its end points.
+                        // the left or right trimmer's setting asks for a join to the top plate where
+                        // the trimmer meets the support header at its end points.
                         allJoinsAreFine = deletedElementManager.FixHorizontalElements();
 
-                        if (allJoinsAreFine && (fOpening.OpeningSettings.CustomTrimmerType.CustomTypeLeft.ConnectToTopPlateIfTrimmerToSupportHeaderJoinsWithEndPoints || fOpening.OpeningSettings.CustomTrimmerType.CustomTypeLeft.ConnectToTopPlateIfTrimmerToSupportHeaderJoinsWithEndPoints))
+                        if (allJoinsAreFine && (fOpening.OpeningSettings.CustomTrimmerType.CustomTypeLeft.ConnectToTopPlateIfTrimmerToSupportHeaderJoinsWithEndPoints || fOpening.OpeningSettings.CustomTrimmerType.GetCustomConnection(false).ConnectToTopPlateIfTrimmerToSupportHeaderJoinsWithEndPoints))
                         {
                             TrimmerUpdater updater = new TrimmerUpdater(frameManager, frameHost, frame, l, intersectManager);
                             updater.CreateUpdateTrimmerStuds(fOpening);
