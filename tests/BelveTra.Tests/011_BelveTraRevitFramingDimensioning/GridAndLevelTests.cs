@@ -9,7 +9,7 @@ namespace BelveTra.Tests.FramingDimensioning
 {
     public class GridAndLevelTests
     {
-        private static MeasureConfiguration MeasuringWallsWith(BuiltInCategory near)
+        private static MeasureConfiguration MeasuringWallsWith(BuiltInCategory near, bool flip = false)
         {
             var configuration = new DefaultMeasureConfigurationFactory().Create("Default");
             foreach (var rule in configuration.Rules.Where(r => r.Category == (int)BuiltInCategory.OST_Walls || r.Category == (int)near))
@@ -24,8 +24,11 @@ namespace BelveTra.Tests.FramingDimensioning
             var walls = configuration.Rules.First(r => r.Category == (int)BuiltInCategory.OST_Walls).CommonDetails.IncludeToMeasureSettings;
             walls.IncludeGrids = near == BuiltInCategory.OST_Grids;
             walls.IncludeLevels = near == BuiltInCategory.OST_Levels;
+            configuration.Rules.First(r => r.Category == (int)BuiltInCategory.OST_Walls).CommonDetails.FlipDimension = flip;
             return configuration;
         }
+
+        private static bool Along(Dimension d, XYZ direction) => ((Line)d.Curve).Direction.CrossProduct(direction).IsZeroLength();
 
         [Fact]
         public void WallDimensionsReachTheGridInAPlanAndTheLevelInASection()
@@ -38,6 +41,15 @@ namespace BelveTra.Tests.FramingDimensioning
 
             var chain = toGrid.Single(d => d.References.Size == 3 && d.References.Cast<Reference>().Any(r => r.ElementId == grid.Id));
             Assert.Equal(new double?[] { 10, 2 }, chain.Segments.Cast<DimensionSegment>().Select(s => s.Value));
+
+            // The wall rule set to flip its dimensions draws its chain across the walls along the reversed line.
+            var flippedPlan = new DimensionElementsTests.Model();
+            flippedPlan.Elements = new List<Element> { flippedPlan.Elements[0], flippedPlan.Elements[1], new Grid(flippedPlan.Doc, Line.CreateBound(new XYZ(12, -5, 0), new XYZ(12, 10, 0))) };
+            var flipped = flippedPlan.Dimension(MeasuringWallsWith(BuiltInCategory.OST_Grids, true), out _, out _);
+            var across = toGrid.Single(d => d.References.Size == 3 && Along(d, XYZ.BasisY));
+            var acrossFlipped = flipped.Single(d => d.References.Size == 3 && Along(d, XYZ.BasisY));
+            Assert.True(((Line)acrossFlipped.Curve).Direction.IsAlmostEqualTo(-((Line)across.Curve).Direction));
+            Assert.Equal(across.Segments.Cast<DimensionSegment>().Select(x => x.Value).Reverse(), acrossFlipped.Segments.Cast<DimensionSegment>().Select(x => x.Value));
 
             var section = new DimensionElementsTests.Model();
             var level = Level.Create(section.Doc, 9);

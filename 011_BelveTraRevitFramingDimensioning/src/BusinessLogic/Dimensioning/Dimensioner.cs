@@ -28,7 +28,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning
         /// A measurement with fewer than two references gives no dimension. The dimension is made
         /// by 010's DimensionUtilities.CreateDimension in the view's document: its zero-length
         /// segments rebuilt away, a "Flipped" type drawn along the reversed line; one that cannot
-        /// be made gives none.
+        /// be made gives none. A measurement of a rule that flips its dimensions gets it redrawn
+        /// along the reversed line (007's DimensionUtils.FlipDimension).
         /// </summary>
         public IEnumerable<Dimension> CreateDimension(View view, Measurement measurement)
         {
@@ -38,6 +39,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning
             }
 
             var dimension = BelveTra.Revit.Extentions.Utilities.DimensionUtilities.CreateDimension(view, measurement.MeasureLine, measurement.References, DimensionType);
+            if (dimension != null && measurement.FlipDimension)
+            {
+                dimension = BelveTra.ElementUtils.DimensionUtils.FlipDimension(dimension);
+            }
+
             if (dimension != null)
             {
                 yield return dimension;
