@@ -107,9 +107,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols
 									if (!ErrorMessageShownDisabledTypeCreation)
 									{
 										MessageBoxUtilities.ShowMessage1(
-											$"Can't create {fs.GetFamilyAndTypeName()} type with 0 as one of its dimensions. " +
+											$"Can't create {ElementInfoUtils.GetFamilyAndTypeName(fs)} type with 0 as one of its dimensions. " +
 											$"Check to make sure that neither the layer thickness of the wall nor parameters " +
-											$"of initial element {fs.GetFamilyAndTypeName()} are equal to 0:"
+											$"of initial element {ElementInfoUtils.GetFamilyAndTypeName(fs)} are equal to 0:"
 											+ Environment.NewLine + Environment.NewLine +
 											$"{Localization.GetString("ruleWidth")} - {width.ConvertLengthFromApiToVisibleStringValue(doc)}"
 											+ Environment.NewLine +

@@ -30,7 +30,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         protected readonly Predicate<ProfileSegment> _isSegmentValidToCreate;
         protected Func<FramingBeam, Curve, bool> _isSegmentAllowedToCreate;
         protected UncutPlatesThroughOpeningSettings _uncutPlatesThroughOpeningSettings;
-        private bool _isFinalRoundOfUpdate;
+        internal bool _isFinalRoundOfUpdate;
         private readonly StudType _studType;
         private bool _isSill;
         private string _openingUid;

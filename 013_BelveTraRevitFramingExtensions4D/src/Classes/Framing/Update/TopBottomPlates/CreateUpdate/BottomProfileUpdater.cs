@@ -37,6 +37,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         private readonly List<OrientedXYZBox> _openingBoxes = new List<OrientedXYZBox>();
         private readonly Func<bool, ProfileSegment, double> _setMostLeftandRightFlangeCallback;
         private bool _isBottomPlate = true;
+        private bool _isFinalRoundOfUpdate = true;
         private readonly StudType _studType = StudType.BottomStud;
         private FrameVectors _frameVectors;
 
@@ -63,6 +64,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
             try
             {
                 _isBottomPlate = isBottomPlate;
+                _isFinalRoundOfUpdate = isFinalRoundOfUpdate;
                 _frameVectors = _frameHost.Fv;
 
                 // Bottom pads always allow profile node changes, but the ridge node update further
@@ -297,6 +299,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
             try
             {
                 var bottomPlateUpdater = BottomPlateUpdater.GetUpdater(_frameManager, _studType);
+                bottomPlateUpdater._isFinalRoundOfUpdate = _isFinalRoundOfUpdate;
                 bottomPlateUpdater.Update(bottomSegment);
 
             }

@@ -39,7 +39,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         private readonly Predicate<ProfileSegment> _isSegmentValidToCreate;
         private readonly Func<FramingBeam, Curve, bool> _isSegmentAllowedToCreate;
 
-        private bool _isFinalRoundOfUpdate;
+        internal bool _isFinalRoundOfUpdate;
 
         private readonly StudType _studType;
 

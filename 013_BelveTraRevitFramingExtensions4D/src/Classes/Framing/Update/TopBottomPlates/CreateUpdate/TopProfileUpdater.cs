@@ -73,6 +73,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                 syncer.Sync(current.RightSegmentGroup.Segments, neededTopProfileModel.RightSegmentGroup?.Segments);
 
                 var plateUpdater = TopPlateUpdater.GetUpdater(_frameManager, _studType);
+                plateUpdater._isFinalRoundOfUpdate = isFinalRoundOfUpdate;
                 current.LeftSegmentGroup.Segments.Concat(current.RightSegmentGroup.Segments).Where(x => x != null).ToList()
                     .ForEach(x => plateUpdater.Update(x));
             }
@@ -91,7 +92,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                 if (addStartEndOffset)
                 {
                     MitterByParameters.FillMiterByParameterValues(_frame.CommonWallFrameInfo.FrameV.BottomToTop,
-                        _frame.GetDefaultFrameInfo().RidgeSettings.IsBottomCornerRidges(), 0, ignoreFlangeWidths ? null : _setMostLeftandRightFlangeCallback, _frame, rotateBySlope,
+                        _frame.GetDefaultFrameInfo().RidgeSettings.IsTopCornerRidges(), 0, ignoreFlangeWidths ? null : _setMostLeftandRightFlangeCallback, _frame, rotateBySlope,
                         neededTopProfileModel?.LeftSegmentGroup?.Segments, neededTopProfileModel?.RightSegmentGroup?.Segments, false,
                         _frame.CommonWallFrameInfo.ToolsSettings.MitterTopBottomPlates.Value,
                         _frame.CommonWallFrameInfo.ToolsSettings.ApplyMitterOffToWallToolMitterTopBottomPlates);
