@@ -87,12 +87,14 @@ namespace BelveTra.Tests.FramingExtensions4D
         {
             using (var model = new FramedWallModel("Nailed wall", 1.5))
             {
-                // The board trimmed 0.25 ft at the bottom and at the top, so that every stud runs
-                // out past both of its free edges; lines 0.05 ft in from those edges.
+                // The board trimmed 0.5 ft at the bottom and 0.25 ft at the top, so that every stud
+                // runs out past both of its free edges; lines 0.05 ft in from those edges, or, where
+                // a stud runs out a width or more past the edge, 0.02 ft as from a joint.
                 var sheathing = SheathingConfigurationVM.GetConfig();
                 var layout = sheathing.SheatingLayoutSettings.OuterSheathing.FirstLayer;
-                layout.BottomOffset = 0.25;
+                layout.BottomOffset = 0.5;
                 layout.TopOffset = -0.25;
+                sheathing.CncNailingSettings.ConfigItems.Add(new CncNailingConfigItem(NailingLineOffsetType.FromSplitingEdgeVertical_Nr5, 0.02, 0, 0));
                 foreach (var sheet in new[] { sheathing.SheatingDimensionSettings.Vertical, sheathing.SheatingDimensionSettings.Horizontal })
                 {
                     sheet.Width = 4;
@@ -108,10 +110,10 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 Assert.Equal(Result.Succeeded, CncNailingCalculator.PromptToDrawNailingLines(uiDoc));
 
-                // Only the eight studs lie under the board (0.25 to 7.75), the plates out of it.
+                // Only the eight studs lie under the board (0.5 to 7.75), the plates out of it.
                 var drawn = model.Doc.Elements.OfType<ModelCurve>().Select(c => (Line)c.GeometryCurve).ToList();
                 Assert.Equal(8, drawn.Count);
-                Assert.All(drawn, l => { Assert.Equal(0.3, l.GetEndPoint(0).Z, 6); Assert.Equal(7.7, l.GetEndPoint(1).Z, 6); });
+                Assert.All(drawn, l => { Assert.Equal(0.52, l.GetEndPoint(0).Z, 6); Assert.Equal(7.7, l.GetEndPoint(1).Z, 6); });
             }
         }
 

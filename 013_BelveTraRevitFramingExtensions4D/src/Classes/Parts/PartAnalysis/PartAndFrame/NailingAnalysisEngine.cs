@@ -562,13 +562,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                                             if (partEdge.EdgePositionByProfile == PartEdgePosition.SideEdge)
                                             {
                                                 var proectedNail = nailingSource.NailingSource.ElementCurveMoved.CurveProjectionOnPlane(facePlane);
-                                                // The end is trimmed by the Nr5 value as well, but
-                                                // only when the moved beam curve starts at least one
+                                                // The start is trimmed by the Nr5 value instead
+                                                // when the moved beam curve starts at least one
                                                 // beam width away from where the line meets the
                                                 // edge.
                                                 if(proectedNail.GetEndPoint(0).DistanceTo(nailingLinePoint).IsMoreOrEqual(nailingSource.NailingSource.Width))
                                                 {
-                                                    endAddition = -GetAppropriateSideOffset(frameHost, nailingSource.NailingSource.NailingCurves.FirstOrDefault(), defaultDistance, defaultDistanceVert);
+                                                    startAddition = -GetAppropriateSideOffset(frameHost, nailingSource.NailingSource.NailingCurves.FirstOrDefault(), defaultDistance, defaultDistanceVert);
                                                 }
                                             }
                                         }
