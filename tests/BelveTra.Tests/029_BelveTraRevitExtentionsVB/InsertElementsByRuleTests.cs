@@ -66,6 +66,15 @@ namespace BelveTra.Tests.RevitExtentionsVB
         }
 
         [Fact]
+        public void AtAFixedDistanceTheSocketsRunFromTheWallsStartTheDistanceApart()
+        {
+            var sockets = Insert(Rule(ElementInserRulesType.FaceLocationCurve,
+                ("LayoutRule", "0"), ("LayoutRuleValue", "2438.4"), ("SEExtensionOption", "3"), ("Justification", "0")));
+
+            Assert.Equal(new[] { 0.0, 8.0, 16.0, 20.0 }, sockets.Select(s => System.Math.Round(((LocationPoint)s.Location).Point.X, 6)).OrderBy(x => x));
+        }
+
+        [Fact]
         public void WithoutEndExtensionOnlyTheInnerPointsGetASocket()
         {
             var sockets = Insert(Rule(ElementInserRulesType.FaceLocationCurve,

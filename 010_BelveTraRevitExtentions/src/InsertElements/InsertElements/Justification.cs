@@ -9,8 +9,8 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements
         Start = 0,
         Center = 1,
         End = 2,
-        Left = 3,
-        Right = 4,
+        Left = Start,
+        Right = End,
         Even = 5,
         CenterInside = 6,
     }
