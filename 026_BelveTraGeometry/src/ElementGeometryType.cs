@@ -9,7 +9,7 @@ namespace BelveTra.Geometry
         Solid = 1,
         Instance =2,
         solid = Solid,
-        geometryReference = 3,
+        geometryReference = Instance,
         HorizontalFace = 4,
         VerticalFace = 5
     }

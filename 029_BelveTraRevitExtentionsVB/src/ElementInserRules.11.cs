@@ -258,7 +258,7 @@ namespace BelveTra.Revit.Extentions.VB
                         // The offset parameter name combines a fixed prefix with the host-type
                         // text. A family without that parameter just misses the value; placement
                         // still goes ahead.
-                        var paramName = "gOffset " + FamilyInstanceHost.TranslateHostTypesBased(hostType);
+                        var paramName = "Offset " + FamilyInstanceHost.TranslateHostTypesBased(hostType);
                         BelveTra.ElementUtils.ParameterUtilsAc.SetParameterValue(oFamilyInstance, paramName, offset);
                         
                         parameterChanger.Change(familyInstance, oFamilyInstance, true);

@@ -31,6 +31,17 @@ namespace BelveTra.Tests.RevitExtentions
             Assert.Equal(walls.Select(w => w.Id.IntegerValue), rows.Rows.Cast<DataRow>().Select(r => (int)r["WallId"]));
             Assert.Equal(new[] { 10.0, 8, 10, 8 }, rows.Rows.Cast<DataRow>().Select(r => System.Math.Round((double)r["Length"], 6)));
             Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal(room.Id.IntegerValue, (int)r["RoomId"]));
+
+            // The room data shown for a selection joins the two runs of the first wall's face into one.
+            var points = new[] { XYZ.Zero, new XYZ(4, 0, 0) }.Concat(faces.Skip(1)).ToList();
+            var split = new Room(doc, Enumerable.Range(0, 5).Select(i => (Curve)Line.CreateBound(points[i], points[(i + 1) % 5])), 0, 9);
+            var selection = new DataTable();
+            selection.Columns.Add("ElementObject", typeof(object));
+            selection.Rows.Add(split);
+            var shown = new DataSet();
+            Assert.True(RoomWalls.GetRoomsWalls(uiApp, ref shown, ref selection, WallCalculationMetod.Room));
+            // Shown in the project's millimetres.
+            Assert.Equal(new[] { 3048, 2438.4, 3048, 2438.4 }, shown.Tables["RoomCurves"].Rows.Cast<DataRow>().Select(r => System.Math.Round((double)r["Length"], 6)));
         }
     }
 }

@@ -52,18 +52,26 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
         }
 
         /// <summary>
-        /// Sets the wall data of the walls table (SetWallData), then copies it onto the display
-        /// rows of the same agaId.
+        /// Sets the wall data of the walls table (SetWallData), then fills the empty cells of the
+        /// display rows of the same agaId with it; the display rows keep their own values, which
+        /// are in the project's units.
         /// </summary>
         public static void SetWallData(UIApplication app, DataTable dtRoomsWalls, DataTable dtDisplyData)
         {
+            // The column SetWallData groups family instance segments by, as GetRoomsWalls adds it
+            // when the wall table structure lacks it.
+            if (!dtRoomsWalls.Columns.Contains("BoundarySegmentElementTypeName"))
+            {
+                dtRoomsWalls.Columns.Add("BoundarySegmentElementTypeName");
+            }
+
             SetWallData(app, dtRoomsWalls);
             if (dtDisplyData == null || !dtDisplyData.Columns.Contains("agaId"))
                 return;
             foreach (DataRow wall in dtRoomsWalls.Rows)
                 foreach (DataRow shown in dtDisplyData.Select("agaId = " + wall["agaId"]))
                     foreach (DataColumn column in dtDisplyData.Columns)
-                        if (column.ColumnName != "agaId" && dtRoomsWalls.Columns.Contains(column.ColumnName) && wall[column.ColumnName] != DBNull.Value)
+                        if (column.ColumnName != "agaId" && dtRoomsWalls.Columns.Contains(column.ColumnName) && wall[column.ColumnName] != DBNull.Value && shown[column] == DBNull.Value)
                             shown[column] = wall[column.ColumnName];
         }
 

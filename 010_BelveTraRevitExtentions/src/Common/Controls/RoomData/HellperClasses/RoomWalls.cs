@@ -520,8 +520,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
                             DataView nextDataViewRoomData = new DataView(dtDisplyData, "agaId=" + rowNext["agaId"]?.ToString(), "", DataViewRowState.CurrentRows);
                             DataView nextDataViewWalls = new DataView(dtRoomsWalls, "agaId=" + rowNext["agaId"]?.ToString(), "", DataViewRowState.CurrentRows);
 
-                            if (row["RoomId"] != rowNext["RoomId"]
-                                || row["WallId"] != rowNext["WallId"])
+                            if (!Equals(row["RoomId"], rowNext["RoomId"])
+                                || !Equals(row["WallId"], rowNext["WallId"]))
                             {
                                 break;
                             }
