@@ -28,8 +28,8 @@ namespace BelveTra.Revit.Extentions.CalculateValue
         }
 
         /// <summary>
-        /// Each name in the formula is replaced by the row's value, longer names first so that a
-        /// name inside another is not replaced on its own.
+        /// Each name standing as a whole word in the formula is replaced by the row's value, longer
+        /// names first, so neither a name inside another nor the letters of a function name are.
         /// </summary>
         public void Calculate()
         {
@@ -43,7 +43,7 @@ namespace BelveTra.Revit.Extentions.CalculateValue
                 {
                     object value = _values[i][row];
                     string text = value is string s ? "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"" : "(" + System.Convert.ToString(value, CultureInfo.InvariantCulture) + ")";
-                    formula = formula.Replace(_names[i], text);
+                    formula = System.Text.RegularExpressions.Regex.Replace(formula, @"(?<![\w.])" + System.Text.RegularExpressions.Regex.Escape(_names[i]) + @"(?!\w)", text.Replace("$", "$$"));
                 }
                 object result = null;
                 if (calculator.CompileFormula(formula, ref result))

@@ -52,7 +52,10 @@ namespace BelveTra.Tests.RevitExtentions
             var rules = Call<RuleParameterSet>(calc, "InitDefaultSet");
             rules.GetRuleParameter(AreasCalculator.RoomParameter_RuleParameterName).DataSource.SelectedDisplayName = "Openings Area";
             rules.GetRuleParameter(AreasCalculator.IncludedWindows_RuleParameterName).ValueString = false.ToString();
+            // The room's list may hold an opening of another room first (the pass lists them by the room's box).
+            var farWall = Wall.Create(doc, Line.CreateBound(new XYZ(0, 20, 0), new XYZ(10, 20, 0)), wall.WallType.Id, level.Id, 10, 0, false, false);
             var doors = new RelatedElementsList(room) { AdditionalObject = BuiltInCategory.OST_Doors };
+            doors.AddRelatedElement(doc.Create.NewFamilyInstance(new XYZ(3, 20, 0), door.Symbol, farWall, null, StructuralType.NonStructural));
             doors.AddRelatedElement(door);
             var windows = new RelatedElementsList(room) { AdditionalObject = BuiltInCategory.OST_Windows };
             windows.AddRelatedElement(window);

@@ -28,13 +28,13 @@ namespace BelveTra.Tests.RevitExtentions
             {
                 ParameterName = "Heat loss",
                 FormulaDataParameterName = "Heat loss formula",
-                Formula = "round(Area * q ^ 2) + 0.5",
+                Formula = "round(Area * n ^ 2) + 0.5",
                 NormativeData = new NormativeData
                 {
                     NormativeDataItems = new List<NormativeDataItem>
                     {
                         new NormativeDataItem { Name = "Area", Source = NormativeDataItemSource.Element, CalculationDisplayUnitType = UnitTypeId.SquareMeters },
-                        new NormativeDataItem { Name = "q", Source = NormativeDataItemSource.Normative, Value = q },
+                        new NormativeDataItem { Name = "n", Source = NormativeDataItemSource.Normative, Value = q },
                     }
                 }
             };

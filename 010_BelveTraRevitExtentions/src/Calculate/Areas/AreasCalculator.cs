@@ -914,7 +914,7 @@ namespace BelveTra.Revit.Extentions.Calculate.Areas
                     }
                   }
                   else
-                    break;
+                    continue;
                 }
               }
             }
