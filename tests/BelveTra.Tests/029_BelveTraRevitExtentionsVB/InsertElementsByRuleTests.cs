@@ -107,6 +107,25 @@ namespace BelveTra.Tests.RevitExtentionsVB
             Assert.Equal(xy, sockets.Select(s => ((LocationPoint)s.Location).Point).SelectMany(x => new[] { System.Math.Round(x.X, 6), System.Math.Round(x.Y, 6) }));
         }
 
+        /// <summary>
+        /// The in-wall rule by room on the room's boundary line: the elements run across the door,
+        /// the rule distance apart, inside its two sides.
+        /// </summary>
+        [Fact]
+        public void InTheRoomTheWallElementsRunAcrossTheDoorTheRuleDistanceApart()
+        {
+            var level = _doc.GetElement(_wall.LevelId) as Level;
+            var p = new[] { new XYZ(0, 0.33, 0), new XYZ(20, 0.33, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0) };
+            new Room(_doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 10);
+            var doorType = new FamilySymbol(new Family(_doc, "Single Door", BuiltInCategory.OST_Doors), "900");
+            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
+            var door = _doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), doorType, _wall, level, StructuralType.NonStructural);
+            var rule = Rule(ElementInserRulesType.ElementsInWall, ("DistributionBy", "1"), ("DistributionOn", "2"), ("LayoutRule", "0"), ("LayoutRuleValue", "304.8"), ("Justification", "0"), ("LayoutDirection", "0"));
+            rule.InsertFamilyType = HostType.ChildWall_3;
+            var sockets = Insert(rule, door);
+            Assert.Equal(new[] { 4.5, 5.5 }, sockets.Select(s => System.Math.Round(((LocationPoint)s.Location).Point.X, 6)).OrderBy(x => x));
+        }
+
         [Fact]
         public void ALightSwitchGoesBesideTheDoorOnTheRoomSideOfItsWall()
         {

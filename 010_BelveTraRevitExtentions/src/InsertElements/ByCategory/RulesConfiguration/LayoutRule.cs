@@ -11,6 +11,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration
         MinPartLength = 2,
         NumberOfParts = 3,
         FixedSpacing = FixedDistance,
-        fixedSpacing = FixedDistance,
+        /// <summary>The in-wall rule's layout by count (its one-element fallback takes it).</summary>
+        fixedSpacing = FixedNumber,
     }
 }
