@@ -237,15 +237,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
         public static List<Element> GetBeamsInBBox<T>(T selectedBeam) where T : Element
         {
             List<Element> beamsInBBox = selectedBeam.GetByBoundingBoxXYZ(true, GetElementsAroundFilter(selectedBeam));
-            // The second query uses the same filter as the first, so when the first returns
-            // nothing the retry starts from the same result; the RemoveAll then keeps only
-            // elements whose location curve meets the selected beam's curve.
+            // When no element's geometry meets the beam's, the members in its bounding box are
+            // searched without that test, and those whose location curve meets the selected
+            // beam's curve are kept (members that only touch it).
             if (!beamsInBBox.Any())
             {
                 var selectedBeamLc = selectedBeam.GetLocationCurveCurve();
                 if (selectedBeamLc != null)
                 {
-                    beamsInBBox = selectedBeam.GetByBoundingBoxXYZ(true, GetElementsAroundFilter(selectedBeam));
+                    beamsInBBox = selectedBeam.GetByBoundingBoxXYZ(true, GetElementsAroundFilter());
                     // Elements without a location curve reach GetCurvesIntersectionPoint with a
                     // null curve; the outcome depends on that extension.
                     beamsInBBox.RemoveAll(x => x.GetLocationCurveCurve().GetCurvesIntersectionPoint(selectedBeamLc) == null);

@@ -762,7 +762,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                 {
                     if (currentArray.OffsetCalculationType.IsVertical())
                     {
-                        spacing = currentArray.RecalculateOffsetByCalculationType(offset, _frameHostSlope);
+                        spacing = currentArray.RecalculateOffsetByCalculationType(spacing, _frameHostSlope);
                     }
                     else
                     {
