@@ -51,7 +51,7 @@ namespace BelveTra.SplitExtentions.Models
 
             if (!panelProfile.BottomSide.IsNullOrEmptyIList())
             {
-                sidePanel.LayoutProfile.BottomCurves.AddRange(ConvertCurvesToLayoutInRegardsWithMainPanel(doc, panelProfile.BottomSide, mp, faceI.R, FrameSide.Top));
+                sidePanel.LayoutProfile.BottomCurves.AddRange(ConvertCurvesToLayoutInRegardsWithMainPanel(doc, panelProfile.BottomSide, mp, faceI.R, FrameSide.Bottom));
             }
 
             if (!panelProfile.TopSide.IsNullOrEmptyIList())
