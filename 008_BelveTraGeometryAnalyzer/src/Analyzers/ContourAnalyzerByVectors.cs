@@ -1298,7 +1298,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
             {
                 // The plane is rebuilt from its transformed origin and normal, so its in-plane
                 // axes are not kept.
-                P = PlaneUtils.NewPlane(linkedTransfom.OfPoint(P.Origin), linkedTransfom.OfVector(P.Normal));
+                P = PlaneUtils.NewPlane(linkedTransfom.OfVector(P.Normal), linkedTransfom.OfPoint(P.Origin));
             }
         }
 

@@ -185,7 +185,7 @@ namespace BelveTra.GeometryAnalyzer.Models
 
             try
             {
-                var fiPlane = fI.PlaneByCenter.Normal.NewPlane(fI.PlaneByCenter.Origin + fI.PlaneByCenter.Normal * planeOffsetInFaceNormalDir);
+                var fiPlane = PlaneUtils.NewPlane(fI.PlaneByCenter.Normal, fI.PlaneByCenter.Origin + fI.PlaneByCenter.Normal * planeOffsetInFaceNormalDir);
                 foreach (var f in facesAll)
                 {
                     if(fI.GUID != f.GUID)
@@ -268,7 +268,7 @@ namespace BelveTra.GeometryAnalyzer.Models
         {
             if (IsCleanCutFace(fI, bp, facesAll))
             {
-                Plane cutPlane = fI.N.NewPlane(fI.C);
+                Plane cutPlane = PlaneUtils.NewPlane(fI.N, fI.C);
 
                 Plane tSPl = bp.TableSide;
                 Line tSF = IntersectionUtils.PlanePlaneIntersection(cutPlane, tSPl);

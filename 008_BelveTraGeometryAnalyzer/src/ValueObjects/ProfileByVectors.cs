@@ -430,7 +430,7 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
             // The plane is rebuilt from the transformed origin and normal, because a Revit Plane
             // cannot be changed in place.
             if (P != null)
-                P = Geometry.PlaneUtils.NewPlane(linkedTransfom.OfPoint(P.Origin), linkedTransfom.OfVector(P.Normal));
+                P = Geometry.PlaneUtils.NewPlane(linkedTransfom.OfVector(P.Normal), linkedTransfom.OfPoint(P.Origin));
         }
 
         /// <summary>

@@ -50,12 +50,12 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
                 XYZ centroid = new List<XYZ> { cubePt0, cubePt1 }.GetMeanPoint();
                 BoundingPlanes boundaryPlanes = new BoundingPlanes()
                 {
-                    Left = cubeLengthVector.Negate().NewPlane(cubePt0),
-                    Right = cubeLengthVector.NewPlane(cubePt1),
-                    Front = positionVectors.Front.NewPlane(centroid),
-                    Back = positionVectors.Back.NewPlane(centroid),
-                    Bottom = positionVectors.Bottom.NewPlane(centroid),
-                    Top = positionVectors.Top.NewPlane(centroid)
+                    Left = PlaneUtils.NewPlane(cubeLengthVector.Negate(), cubePt0),
+                    Right = PlaneUtils.NewPlane(cubeLengthVector, cubePt1),
+                    Front = PlaneUtils.NewPlane(positionVectors.Front, centroid),
+                    Back = PlaneUtils.NewPlane(positionVectors.Back, centroid),
+                    Bottom = PlaneUtils.NewPlane(positionVectors.Bottom, centroid),
+                    Top = PlaneUtils.NewPlane(positionVectors.Top, centroid)
                 };
                 result.BP = boundaryPlanes;
                 return result;

@@ -640,7 +640,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                                     Plane refPlane = rightSidePlane;
                                     if (planeNormal != null && !PointUtils.IsTwoPointsEqualByDoubleComparison(planeNormal, Autodesk.Revit.DB.XYZ.Zero))
                                     {
-                                        refPlane = planeNormal.NewPlane(refPlane.Origin);
+                                        refPlane = PlaneUtils.NewPlane(planeNormal, refPlane.Origin);
                                     }
                                     Line intersection1 = IntersectionUtils.PlanePlaneIntersection(itemTmp.P, refPlane);
                                     if (intersection1 != null)

@@ -99,7 +99,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile
                         // skipped entirely; only the inner loops and door loops are collected.
                         if (!_hasSweepsOrReveals)
                         {
-                            Plane planeOfFace = _face.GetNormal().NewPlane(_face.Origin);
+                            Plane planeOfFace = PlaneUtils.NewPlane(_face.GetNormal(), _face.Origin);
                             var allCurves = faceProfileArray.ToList()
                                 .Select(x => x.CurveProjectionOnPlane(planeOfFace)).ToList();
 
@@ -338,21 +338,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile
                 // The plane normal is the curve direction crossed with the frame normal, so the
                 // plane holds the curve and stands across the face through the curve's start
                 // point.
-                topLeftPlane = topLeftCurve.GetVectorOfCurve().CrossProduct(_frameVectors.Normal).NewPlane(topLeftCurve.GetEndPoint(0));
+                topLeftPlane = PlaneUtils.NewPlane(topLeftCurve.GetVectorOfCurve().CrossProduct(_frameVectors.Normal), topLeftCurve.GetEndPoint(0));
             }
             if (bottomLeftCurve != null)
             {
-                bottomLeftPlane = bottomLeftCurve.GetVectorOfCurve().CrossProduct(_frameVectors.Normal).NewPlane(
+                bottomLeftPlane = PlaneUtils.NewPlane(bottomLeftCurve.GetVectorOfCurve().CrossProduct(_frameVectors.Normal), 
                     bottomLeftCurve.GetEndPoint(0));
             }
             if (topRightCurve != null)
             {
-                topRightPlane = topRightCurve.GetVectorOfCurve().CrossProduct(_frameVectors.Normal).NewPlane(
+                topRightPlane = PlaneUtils.NewPlane(topRightCurve.GetVectorOfCurve().CrossProduct(_frameVectors.Normal), 
                     topRightCurve.GetEndPoint(0));
             }
             if (bottomRightCurve != null)
             {
-                bottomRightPlane = bottomRightCurve.GetVectorOfCurve().CrossProduct(_frameVectors.Normal).NewPlane(
+                bottomRightPlane = PlaneUtils.NewPlane(bottomRightCurve.GetVectorOfCurve().CrossProduct(_frameVectors.Normal), 
                     bottomRightCurve.GetEndPoint(0));
             }
         }

@@ -1005,8 +1005,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                             // between them.
                             TwoBoundingPlanes bpPartWidth = new TwoBoundingPlanes()
                             {
-                                Plane1 = starToEndDirection.NewPlane(minPoint),
-                                Plane2 = starToEndDirection.NewPlane(maxPoint),
+                                Plane1 = PlaneUtils.NewPlane(starToEndDirection, minPoint),
+                                Plane2 = PlaneUtils.NewPlane(starToEndDirection, maxPoint),
                                 Plane1IsBottomOfOriginal = true,
                                 Plane2IsTopOfOriginal = true
                             };
@@ -1019,7 +1019,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 
                                 // A new sketch plane is created for every division, through the
                                 // host origin and normal to the host.
-                                SketchPlane sp = Autodesk.Revit.DB.SketchPlane.Create(Doc, this.FrameHost.Fv.Normal.NewPlane(this.FrameHost.ParentHost.GetHostObjectOrigin()));
+                                SketchPlane sp = Autodesk.Revit.DB.SketchPlane.Create(Doc, PlaneUtils.NewPlane(this.FrameHost.Fv.Normal, this.FrameHost.ParentHost.GetHostObjectOrigin()));
                                 PartMaker pm = PartUtils.DivideParts(Doc, partsToDivideIds, resultPartsIds, GetDivisionCurves(vertical), sp.Id);
 
                                 Doc.RegenerateDocument();
@@ -1120,8 +1120,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 
                             TwoBoundingPlanes bpPartWidth = new TwoBoundingPlanes()
                             {
-                                Plane1 = starToEndDirection.NewPlane(minPoint),
-                                Plane2 = starToEndDirection.NewPlane(maxPoint),
+                                Plane1 = PlaneUtils.NewPlane(starToEndDirection, minPoint),
+                                Plane2 = PlaneUtils.NewPlane(starToEndDirection, maxPoint),
                                 Plane1IsBottomOfOriginal = true,
                                 Plane2IsTopOfOriginal = true
                             };
@@ -1132,7 +1132,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                             {
                                 IList<ElementId> resultPartsIds = new List<ElementId>();
 
-                                SketchPlane sp = Autodesk.Revit.DB.SketchPlane.Create(Doc, this.FrameHost.Fv.Normal.NewPlane(this.FrameHost.ParentHost.GetHostObjectOrigin()));
+                                SketchPlane sp = Autodesk.Revit.DB.SketchPlane.Create(Doc, PlaneUtils.NewPlane(this.FrameHost.Fv.Normal, this.FrameHost.ParentHost.GetHostObjectOrigin()));
                                 PartMaker pm = PartUtils.DivideParts(Doc, partsToDivideIds, resultPartsIds, GetDivisionCurves(vertical2), sp.Id);
 
                                 Doc.RegenerateDocument();
@@ -1190,8 +1190,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 
                         TwoBoundingPlanes bp = new TwoBoundingPlanes()
                         {
-                            Plane1 = starToEndDirection.NewPlane(minPoint),
-                            Plane2 = starToEndDirection.NewPlane(maxPoint),
+                            Plane1 = PlaneUtils.NewPlane(starToEndDirection, minPoint),
+                            Plane2 = PlaneUtils.NewPlane(starToEndDirection, maxPoint),
                             Plane1IsBottomOfOriginal = true,
                             Plane2IsTopOfOriginal = true
                         };
@@ -1257,7 +1257,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                         {
                             IList<ElementId> resultPartsIds = new List<ElementId>();
 
-                            SketchPlane sp = Autodesk.Revit.DB.SketchPlane.Create(Doc, this.FrameHost.Fv.Normal.NewPlane(this.FrameHost.ParentHost.GetHostObjectOrigin()));
+                            SketchPlane sp = Autodesk.Revit.DB.SketchPlane.Create(Doc, PlaneUtils.NewPlane(this.FrameHost.Fv.Normal, this.FrameHost.ParentHost.GetHostObjectOrigin()));
                             PartMaker pm = PartUtils.DivideParts(Doc, partsToDivideIds, resultPartsIds, GetDivisionCurves(vertical3), sp.Id);
 
                             Doc.RegenerateDocument();

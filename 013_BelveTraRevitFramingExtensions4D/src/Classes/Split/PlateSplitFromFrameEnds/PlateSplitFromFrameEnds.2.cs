@@ -179,7 +179,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
                 result.SplitReason = SplitReasons.TopBottomPlateSplit;
                 // The split plane is normal to the wall direction and passes through the stud
                 // line's first end point.
-                result.SplitPlane = new FrameDatumPlane(_frameManager.FrameHost, _frameManager.DatumPlane.LeftToRight.NewPlane(CurveUtils.GetEndPoint(studSplittingLine, 0)));
+                result.SplitPlane = new FrameDatumPlane(_frameManager.FrameHost, PlaneUtils.NewPlane(_frameManager.DatumPlane.LeftToRight, CurveUtils.GetEndPoint(studSplittingLine, 0)));
                 result.Settings.Add(SettingsConstants.SplitingStudUID, studSplittingUid);
                 result.Settings.Add(SettingsConstants.PlateNumber, plateNumber);
                 result.Settings.Add(splitBottom ? SettingsConstants.SplitBottom : SettingsConstants.SplitTop, true);

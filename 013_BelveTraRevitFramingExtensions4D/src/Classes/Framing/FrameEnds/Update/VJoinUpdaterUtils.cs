@@ -117,7 +117,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.Update
 
             if (sidePoint == null) sidePoint = sideSegment.ProfileCurve.GetStartPoint();
 
-            var sidePlane = sidePlaneNormal.NewPlane(sidePoint);
+            var sidePlane = PlaneUtils.NewPlane(sidePlaneNormal, sidePoint);
 
             return sidePlane;
         }
