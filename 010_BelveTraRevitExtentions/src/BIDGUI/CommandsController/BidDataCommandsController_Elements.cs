@@ -16,6 +16,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.CommandsController
             AddCommand(GlobalConstants.menuItemCopyHostElementMark, BidData.menuItemCopyHostElementMark_Click);
             AddCommand(GlobalConstants.menuItemSetSwingDirection, BidData.menuItemSetSwingDirection_Click);
             AddCommand(GlobalConstants.menuItemCreateSchedule, BidData.menuItemCreateSchedule_Click);
+            AddCommand(GlobalConstants.menuItemChangeValue, BidData.menuItemChangeValue_Click);
         }
     }
 }

@@ -93,10 +93,9 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                 switch (behavior)
                 {
                     case FamilyHostingBehavior.Ceiling:
-                        // When a level is given, the overload without a level is used, and the
-                        // level-taking overload receives null; each hosting case below follows the
-                        // same pattern.
-                        if (l != null)
+                        // With a level the level-taking overload places the instance on it, as the
+                        // wall case does; each hosting case below follows the same pattern.
+                        if (l == null)
                         {
                             famIns = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(document, pInsert, fs, host, StructuralType.NonStructural);
                         }
@@ -129,7 +128,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                         }
                         break;
                     case FamilyHostingBehavior.Floor:
-                        if (l != null)
+                        if (l == null)
                         {
                             famIns = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(document, pInsert, fs, host, StructuralType.NonStructural);
                         }
@@ -139,7 +138,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                         }
                         break;
                     case FamilyHostingBehavior.Roof:
-                        if (l != null)
+                        if (l == null)
                         {
                             famIns = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(document, pInsert, fs, host, StructuralType.NonStructural);
                         }

@@ -203,9 +203,9 @@ namespace BelveTra.WorkshopDrawings.Tag.TagAsTextNote
 			{
 				try
 				{
-					// Both tests compare against ruleCategoryId. The group id argument only
-					// decides whether filtering happens at all.
-					var selectedElemnt = elementsInDimension.FindAll(x => x.Category?.Id?.IntegerValue == ruleCategoryId || _getGroupId(x) == ruleCategoryId);
+					// An element of the rule's category, or of its group, as the text note
+					// formula's element is picked.
+					var selectedElemnt = elementsInDimension.FindAll(x => x.Category?.Id?.IntegerValue == ruleCategoryId || _getGroupId(x) == ruleGroupId);
 					if (selectedElemnt != null)
 					{
 						// When nothing matches, owner becomes null even if a fallback was picked

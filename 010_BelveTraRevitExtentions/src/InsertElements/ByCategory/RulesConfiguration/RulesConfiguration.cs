@@ -104,7 +104,9 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration
                 if (relatedCategory == null || (int)row[Category_ColumnName] != relatedCategory.Id.IntegerValue)
                     continue;
                 var hostType = (HostType)(int)row[HostType_ColumnName];
-                if (hostType.ToString() != familyHostingBehavior.ToString() && !(familyHostingBehavior == FamilyHostingBehavior.None && hostType == HostType.LocationPoint))
+                // The child hosts below LocationPoint name the related element's host, which the
+                // in-wall rule places by, not a hosting of the family.
+                if (hostType >= HostType.LocationPoint && hostType.ToString() != familyHostingBehavior.ToString() && !(familyHostingBehavior == FamilyHostingBehavior.None && hostType == HostType.LocationPoint))
                     continue;
                 var parameters = new RuleParameterSet { Name = row[Name_ColumnName].ToString(), RuleParameters = new List<RuleParameter>() };
                 foreach (string name in Enum.GetNames(typeof(RuleParameterName)))
