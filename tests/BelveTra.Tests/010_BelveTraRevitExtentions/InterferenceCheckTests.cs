@@ -15,7 +15,7 @@ namespace BelveTra.Tests.RevitExtentions
 {
     /// <summary>
     /// The sprinkler interference check: a picked sprinkler in a 20 × 20 ft space is checked against
-    /// the pipes of its system in that space; the clash list shows the pipe it touches only.
+    /// the pipes of its system in that space; the clash list shows the pipes its solids touch only.
     /// </summary>
     public class InterferenceCheckTests
     {
@@ -49,11 +49,14 @@ namespace BelveTra.Tests.RevitExtentions
             new Space(doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 10);
             var sprinklerType = new FamilySymbol(new Family(doc, "Sprinkler", BuiltInCategory.OST_Sprinklers), "K80");
             sprinklerType.GeometryObjects.Add(Box(new XYZ(-0.25, -0.25, -0.25), new XYZ(0.25, 0.25, 0.25)));
+            // A second solid, a frame 1 ft to the side, touches a pipe of its own.
+            sprinklerType.GeometryObjects.Add(Box(new XYZ(-0.25, 0.75, -0.25), new XYZ(0.25, 1.25, 0.25)));
             var sprinkler = doc.Create.NewFamilyInstance(new XYZ(5, 5, 8), sprinklerType, (Level)null, StructuralType.NonStructural);
             Classified(sprinkler, "Wet");
             var pipeType = new PipeType(doc);
             var touched = PipeAlongX(doc, pipeType, 5, "Wet");
             PipeAlongX(doc, pipeType, 15, "Wet");
+            var touchedByTheFrame = PipeAlongX(doc, pipeType, 6, "Wet");
             PipeAlongX(doc, pipeType, 5.1, "Dry");
             uiApp.ActiveUIDocument.Selection.Picks.Enqueue(new Reference(sprinkler));
 
@@ -62,7 +65,8 @@ namespace BelveTra.Tests.RevitExtentions
             var form = Application.OpenForms.Cast<Form>().Single(f => f.Name == "InterferenceCheckForm");
             var rows = ((DataTable)((InterferenceCheckForm)form).dgData.DataSource).Rows.Cast<DataRow>().ToList();
             form.Close();
-            Assert.Equal(new[] { (sprinkler.Id.IntegerValue, touched.Id.IntegerValue) }, rows.Select(r => ((int)r["ElementId"], (int)r["InterferingElementId"])));
+            Assert.Equal(new[] { (sprinkler.Id.IntegerValue, touched.Id.IntegerValue), (sprinkler.Id.IntegerValue, touchedByTheFrame.Id.IntegerValue) },
+                rows.Select(r => ((int)r["ElementId"], (int)r["InterferingElementId"])).OrderBy(x => x.Item2));
         }
     }
 }

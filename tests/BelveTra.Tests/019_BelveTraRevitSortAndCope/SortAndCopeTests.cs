@@ -154,16 +154,18 @@ namespace BelveTra.Tests.SortAndCope
         [Fact]
         public void BeamBetweenTwoMainBeamsIsCopedAtBothEnds()
         {
-            FamilyInstance main1 = Beam(0, 0, 10, 0), main2 = Beam(0, 5, 10, 5), between = Beam(4, 0, 4, 5), outside = Beam(6, 5, 6, 9);
+            // The second main beam twice as wide as the first.
+            var wide = Type("Timber", "90x300", BuiltInCategory.OST_StructuralFraming, 2 * B);
+            FamilyInstance main1 = Beam(0, 0, 10, 0), main2 = Member(wide, new XYZ(0, 5, 3), new XYZ(10, 5, 3)), between = Beam(4, 0, 4, 5), outside = Beam(6, 5, 6, 9);
             Select(main1, main2);
             Answer(("CopingDistanceTo", 10));
 
             Assert.Equal(Result.Succeeded, ExternalCommandCopingBetween.CopingBetween(_uiApp, false));
 
             Assert.True(Coped(between, main1, main2));
-            // Half the main beam's width plus half its own (square joint).
+            // At each end half that main beam's width plus half its own (square joint).
             Assert.Equal(-B, Get(between, BuiltInParameter.STRUCTURAL_BEAM_END0_EXTENSION), 9);
-            Assert.Equal(-B, Get(between, BuiltInParameter.STRUCTURAL_BEAM_END1_EXTENSION), 9);
+            Assert.Equal(-1.5 * B, Get(between, BuiltInParameter.STRUCTURAL_BEAM_END1_EXTENSION), 9);
             Assert.Equal(10 * Mm, Get(between, BuiltInParameter.STRUCTURAL_COPING_DISTANCE), 6);
             Assert.True(Coped(outside) && Coped(main1) && Coped(main2));
         }

@@ -256,10 +256,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                                     {
                                         ElementIntersectsSolidFilter elementIntersectSolidFilter = new ElementIntersectsSolidFilter(coreSolid);
 
-                                        // WherePasses changes the collector itself, so each pass
-                                        // narrows the previous result: an element must intersect
-                                        // this solid and every earlier one.
-                                        var elementsWhichIntersectXYZ = collector.WherePasses(elementIntersectSolidFilter);
+                                        var elementsWhichIntersectXYZ = new FilteredElementCollector(element.Document, elementInSpace).Excluding(excludeElements).WherePasses(elementIntersectSolidFilter);
 
                                         var elementsList = elementsWhichIntersectXYZ.ToElements();
                                         if (elementsList != null && elementsList.Count > 0)

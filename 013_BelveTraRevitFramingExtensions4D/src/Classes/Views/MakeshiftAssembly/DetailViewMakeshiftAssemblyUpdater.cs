@@ -135,7 +135,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     UpdateAssembly.DeleteDimensionsAndTags(allViewsOfHost, UiDoc.Document, null);
                     UpdateAssembly.DeleteNotNeededViewsUpdateExistingByConfig(ref allViewsOfHost, assemblyConfig, layerTypeToFramesBinding, 
                         UiDoc.Document, WorkshopViewType.FreeSectionView, default(AssemblyInstance), DetailViewMakeshiftAssemblyCreator.GetViewNamePrefix(framingHost.DirectFrameHost),
-                        (c, view, config, isUpdate) => { SetViewByConfig(c, view, config, isUpdate, framingHost.ParentHost); });
+                        (c, view, config, isUpdate) => { SetViewByConfig(c, view, config, isUpdate, framingHost.DirectFrameHost); });
 
                     if (Progress.IsShown && Progress.WasTerminatedByUser)
                         return Result.Cancelled;
