@@ -134,14 +134,18 @@ namespace BelveTra.Revit.Extentions.BIDGUI.Utils
             return DgvUtils.GetSelectedRows(dataGridView).Select(GetElementAndReadParameters).Where(e => e != null).ToList();
         }
 
-        /// <summary>A table of the parameters offered for a choice: name and its data type.</summary>
+        /// <summary>
+        /// A table of the parameters offered for a choice, as its callers read it: the name and the
+        /// parameter, sorted by name (as ElementBrowserModify2's table).
+        /// </summary>
         public static DataTable PrepareDataTable(List<KeyValuePair<string, Parameter>> parametersInfo)
         {
             var table = new DataTable();
-            table.Columns.Add("Name", typeof(string));
-            table.Columns.Add("StorageType", typeof(string));
+            table.Columns.Add("Parameter Name", typeof(string));
+            table.Columns.Add("Parameter", typeof(Parameter));
             foreach (var parameter in parametersInfo)
-                table.Rows.Add(parameter.Key, parameter.Value?.StorageType.ToString());
+                table.Rows.Add(parameter.Key, parameter.Value);
+            table.DefaultView.Sort = "Parameter Name";
             return table;
         }
 
