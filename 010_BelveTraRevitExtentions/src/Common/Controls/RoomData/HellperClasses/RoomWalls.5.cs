@@ -392,7 +392,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
                 // row keeps a null WallId and no Vector.
                 if (dvRoomsWallsStart.Count == 1)
                 {
-                    if (dvRoomsWallsStart[0]["CurveType"] == (object)"Autodesk.Revit.DB.Line")
+                    if (Equals(dvRoomsWallsStart[0]["CurveType"], "Autodesk.Revit.DB.Line"))
                     {
 
                         // The empty segment takes the wall, height and room of the neighbour whose
