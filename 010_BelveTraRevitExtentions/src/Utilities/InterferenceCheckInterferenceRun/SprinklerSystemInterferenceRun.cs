@@ -239,14 +239,12 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                                 }
                                 catch { }
 
-                                FilteredElementCollector collector = new FilteredElementCollector(element.Document,elementInSpace);
                                 List<ElementId> excludeElements = new List<ElementId>();
                                 if (elementInfo != null && elementInfo.HostElement != null && elementInfo.HostElement.Id != null)
                                 {
                                     excludeElements.Add(elementInfo.HostElement.Id);
                                 }
                                 excludeElements.Add(element.Id);
-                                collector.Excluding(excludeElements);
 
                                 // Each solid runs its own query. The shared set stops an element
                                 // that touches several solids from being added twice.
@@ -288,7 +286,6 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                                     }
 
                                 }
-                                collector.Dispose();
                             }
                         }
                     }
