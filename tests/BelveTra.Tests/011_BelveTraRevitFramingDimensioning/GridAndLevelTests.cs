@@ -30,12 +30,19 @@ namespace BelveTra.Tests.FramingDimensioning
 
         private static bool Along(Dimension d, XYZ direction) => ((Line)d.Curve).Direction.CrossProduct(direction).IsZeroLength();
 
+        /// <summary>The plan's two walls and a grid 2 ft past the first wall's end.</summary>
+        private static DimensionElementsTests.Model PlanWithGrid(out Grid grid)
+        {
+            var plan = new DimensionElementsTests.Model();
+            grid = new Grid(plan.Doc, Line.CreateBound(new XYZ(12, -5, 0), new XYZ(12, 10, 0)));
+            plan.Elements = new List<Element> { plan.Elements[0], plan.Elements[1], grid };
+            return plan;
+        }
+
         [Fact]
         public void WallDimensionsReachTheGridInAPlanAndTheLevelInASection()
         {
-            var plan = new DimensionElementsTests.Model();
-            var grid = new Grid(plan.Doc, Line.CreateBound(new XYZ(12, -5, 0), new XYZ(12, 10, 0)));
-            plan.Elements = new List<Element> { plan.Elements[0], plan.Elements[1], grid };
+            var plan = PlanWithGrid(out var grid);
 
             var toGrid = plan.Dimension(MeasuringWallsWith(BuiltInCategory.OST_Grids), out _, out _);
 
@@ -43,9 +50,7 @@ namespace BelveTra.Tests.FramingDimensioning
             Assert.Equal(new double?[] { 10, 2 }, chain.Segments.Cast<DimensionSegment>().Select(s => s.Value));
 
             // The wall rule set to flip its dimensions draws its chain across the walls along the reversed line.
-            var flippedPlan = new DimensionElementsTests.Model();
-            flippedPlan.Elements = new List<Element> { flippedPlan.Elements[0], flippedPlan.Elements[1], new Grid(flippedPlan.Doc, Line.CreateBound(new XYZ(12, -5, 0), new XYZ(12, 10, 0))) };
-            var flipped = flippedPlan.Dimension(MeasuringWallsWith(BuiltInCategory.OST_Grids, true), out _, out _);
+            var flipped = PlanWithGrid(out _).Dimension(MeasuringWallsWith(BuiltInCategory.OST_Grids, true), out _, out _);
             var across = toGrid.Single(d => d.References.Size == 3 && Along(d, XYZ.BasisY));
             var acrossFlipped = flipped.Single(d => d.References.Size == 3 && Along(d, XYZ.BasisY));
             Assert.True(((Line)acrossFlipped.Curve).Direction.IsAlmostEqualTo(-((Line)across.Curve).Direction));

@@ -51,6 +51,18 @@ namespace BelveTra.Tests.RevitExtentionsVB
             return data.Items.Select(i => (FamilyInstance)i.InsertedElement).ToList();
         }
 
+        /// <summary>A room bounded by the given corners, 10 ft high.</summary>
+        private void RoomWithin(params XYZ[] p) =>
+            new Room(_doc, Enumerable.Range(0, p.Length).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % p.Length])), 0, 10);
+
+        /// <summary>A 3 ft wide door 5 ft along the wall.</summary>
+        private FamilyInstance Door(Level level = null)
+        {
+            var doorType = new FamilySymbol(new Family(_doc, "Single Door", BuiltInCategory.OST_Doors), "900");
+            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
+            return _doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), doorType, _wall, level, StructuralType.NonStructural);
+        }
+
         [Fact]
         public void SocketsAreSpreadAlongTheWallOffsetAndRaised()
         {
@@ -96,11 +108,8 @@ namespace BelveTra.Tests.RevitExtentionsVB
             var c = new[] { new XYZ(20, 0, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0), XYZ.Zero };
             for (int i = 0; i < 3; i++)
                 Wall.Create(_doc, Line.CreateBound(c[i], c[i + 1]), _wall.WallType.Id, level.Id, 10, 0, false, false);
-            var p = new[] { new XYZ(0.33, 0.33, 0), new XYZ(19.67, 0.33, 0), new XYZ(19.67, 9.67, 0), new XYZ(0.33, 9.67, 0) };
-            new Room(_doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 10);
-            var doorType = new FamilySymbol(new Family(_doc, "Single Door", BuiltInCategory.OST_Doors), "900");
-            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
-            var door = _doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), doorType, _wall, null, StructuralType.NonStructural);
+            RoomWithin(new XYZ(0.33, 0.33, 0), new XYZ(19.67, 0.33, 0), new XYZ(19.67, 9.67, 0), new XYZ(0.33, 9.67, 0));
+            var door = Door();
 
             var sockets = Insert(Rule(ElementInserRulesType.RoomBoundary, ("LayoutRuleValue", "3048"), ("Justification", "1"), ("LayoutDirection", layoutDirection)), door);
 
@@ -115,11 +124,8 @@ namespace BelveTra.Tests.RevitExtentionsVB
         public void InTheRoomTheWallElementsRunAcrossTheDoorTheRuleDistanceApart()
         {
             var level = _doc.GetElement(_wall.LevelId) as Level;
-            var p = new[] { new XYZ(0, 0.33, 0), new XYZ(20, 0.33, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0) };
-            new Room(_doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 10);
-            var doorType = new FamilySymbol(new Family(_doc, "Single Door", BuiltInCategory.OST_Doors), "900");
-            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
-            var door = _doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), doorType, _wall, level, StructuralType.NonStructural);
+            RoomWithin(new XYZ(0, 0.33, 0), new XYZ(20, 0.33, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0));
+            var door = Door(level);
             var rule = Rule(ElementInserRulesType.ElementsInWall, ("DistributionBy", "1"), ("DistributionOn", "2"), ("LayoutRule", "0"), ("LayoutRuleValue", "304.8"), ("Justification", "0"), ("LayoutDirection", "0"));
             rule.InsertFamilyType = HostType.ChildWall_3;
             var sockets = Insert(rule, door);
@@ -129,11 +135,8 @@ namespace BelveTra.Tests.RevitExtentionsVB
         [Fact]
         public void ALightSwitchGoesBesideTheDoorOnTheRoomSideOfItsWall()
         {
-            var p = new[] { new XYZ(0, 0.33, 0), new XYZ(20, 0.33, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0) };
-            var room = new Room(_doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 10);
-            var doorType = new FamilySymbol(new Family(_doc, "Single Door", BuiltInCategory.OST_Doors), "900");
-            doorType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
-            var door = _doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), doorType, _wall, null, StructuralType.NonStructural);
+            RoomWithin(new XYZ(0, 0.33, 0), new XYZ(20, 0.33, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0));
+            var door = Door();
 
             var switches = Insert(Rule(ElementInserRulesType.LightSwitch, ("Offset", "304.8"), ("Elevation", "1100")), door);
 
