@@ -154,7 +154,7 @@ namespace BelveTra.SplitExtentions.Utilities
         {
             if (r != null)
             {
-                Transform t = null;
+                Transform t = r.Transform;
                 HostObject panelingHost = r.Host;
                 // originalRootf keeps the element the user actually picked, even after
                 // panelingHost is swapped for the original host; it is used to build the selection
@@ -176,6 +176,7 @@ namespace BelveTra.SplitExtentions.Utilities
                     {
                         Transform tT = null;
                         panelingHost = docH.GetElement(roofInfo.HostGuid, ref tT) as HostObject;
+                        t = tT;
                     }
                 }
                 // When the message is not requested, a missing original host silently yields null

@@ -7,8 +7,8 @@ using Xunit;
 namespace BelveTra.Tests.RevitExtentions
 {
     /// <summary>
-    /// The "copy host mark" context command of the element grid: a door in a marked wall gets the
-    /// wall's Mark in its text parameter.
+    /// Context commands of the element grid: "copy host mark" (a door in a marked wall gets the
+    /// wall's Mark in its text parameter) and "calculate orientation".
     /// </summary>
     public class ToolsContextCommandTests
     {
@@ -35,6 +35,18 @@ namespace BelveTra.Tests.RevitExtentions
             _wall.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, "W-7"));
             Assert.True(CopyHostElementMarkCommand.CopyHostElementMark("Host Mark", new List<Element> { _door, _wall }));
             Assert.Equal("W-7", _door.LookupParameter("Host Mark").AsString());
+        }
+
+        [Fact]
+        public void AWallFacingNorthWestHasItsOrientationWrittenAsNW()
+        {
+            var wall = Wall.Create(_doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 10, 0)), _wall.WallType.Id, _wall.LevelId, 10, 0, false, false);
+            wall.AddParameter(new Parameter("Orientation", StorageType.String, ""));
+            Assert.True(wall.Orientation.IsAlmostEqualTo(new XYZ(-1, 1, 0).Normalize()), wall.Orientation.ToString());
+
+            Assert.True(OrientationServices.SaveElementOrientation(wall, "Orientation"));
+
+            Assert.Equal("NW", wall.LookupParameter("Orientation").AsString());
         }
     }
 }

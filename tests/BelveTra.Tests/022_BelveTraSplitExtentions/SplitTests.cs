@@ -51,6 +51,22 @@ namespace BelveTra.Tests.SplitExtentions
             Assert.Equal(1, elements.GetOpeningOffsetForCategory(global::BelveTra.GeometryAnalyzer.DataClasses.InsertCategory.System));
         }
 
+        /// <summary>A roof picked in a link moved 100 along X is modelled with the link's placement (its ridges go where it is seen).</summary>
+        [Fact]
+        public void ARoofPickedInALinkKeepsTheLinksPlacement()
+        {
+            var host = new Document();
+            var link = new Document();
+            var roof = SlopedRoof(link);
+            var placement = Transform.CreateTranslation(new XYZ(100, 0, 0));
+            new RevitLinkInstance(host, link, placement);
+            var picked = new HostSplitMSelectionData { Host = roof, Transform = placement, SelectedFace = HostObjectUtilities.GetPlanarFaces(roof, LayerType.Top).Single() };
+
+            var model = HostSplitMUtils.ExtractOriginalHost(Container(host), picked, LayerType.Top, new List<HostInfo>(), HostInfoPersistanceSchema.CreateRoofSplitHostDataSchema(), null, false);
+
+            Assert.True(model.HostModel.TLinked.Origin.IsAlmostEqualTo(new XYZ(100, 0, 0)));
+        }
+
         /// <summary>A roof's top face split into segments: 20 long by 8 from the end gives 4, 8, 8.</summary>
         [Fact]
         public void RoofFaceSplitIntoPanelsBySpacing()
