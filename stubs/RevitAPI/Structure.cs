@@ -127,11 +127,14 @@ namespace Autodesk.Revit.DB.Structure
             return p == null ? null : p.StorageType == StorageType.String ? new StringParameterValue(p.AsString()) : (ParameterValue)new DoubleParameterValue(p.AsDouble());
         }
 
-        internal Curve Path => _centerline.FirstOrDefault();
+        /// <summary>The line the set's bars are laid along, where the model gives one; else the first centre line.</summary>
+        public Curve DistributionPath { get; set; }
+        internal Curve Path => DistributionPath ?? _centerline.FirstOrDefault();
 
-        /// <summary>A bar draws as its centre line.</summary>
+        /// <summary>A bar draws as its centre line; a set with a distribution path draws each of its bars along it.</summary>
         public override GeometryElement get_Geometry(Options options) =>
-            new GeometryElement(_centerline.Select(c => (GeometryObject)c.Clone())).WithReferences(this, options);
+            new GeometryElement(Enumerable.Range(0, DistributionPath == null ? 1 : Quantity).SelectMany(i => _centerline.Select(c => (GeometryObject)(DistributionPath == null || Quantity < 2 ? c.Clone()
+                : c.CreateTransformed(Transform.CreateTranslation((DistributionPath.GetEndPoint(1) - DistributionPath.GetEndPoint(0)) * i / (Quantity - 1))))))).WithReferences(this, options);
 
         public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius,
             MultiplanarOption multiplanarOption, int barPositionIndex) => _centerline.Select(c => c.Clone()).ToList();

@@ -18,6 +18,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             linear.AddParameter(new Parameter(BuiltInParameter.DIM_LINEAR_DIM_TYPE, "Dimension String Type", StorageType.Integer, 0));
             var config = new SmartAssembliesSettingsVM { ConfigurationName = "H23b test dims" };
             config.CommonDimensionType.Name = "Linear 2.5";
+            config.DistanceFromElementFactor = 5;
             string file = Path.Combine(GLOBAL_PARAMETERS.GetDimensioningConfigPath(), "H23b test dims.xml");
             try
             {
@@ -30,6 +31,7 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var copy = read.GetCopy();
                 Assert.Equal(read.GUID, copy.GUID);
                 Assert.NotSame(read.CommonDimensionType, copy.CommonDimensionType);
+                Assert.Equal(5, copy.DistanceFromElementFactor);
             }
             finally
             {

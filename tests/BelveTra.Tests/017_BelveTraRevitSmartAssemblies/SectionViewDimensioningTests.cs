@@ -147,6 +147,28 @@ namespace BelveTra.Tests.SmartAssemblies
         }
 
         [Fact]
+        public void TheSectionOfAWallWithABarSetSeenEndOnIsDimensionedAcrossItsBars()
+        {
+            var model = new WallWithMembers();
+            // Two straight bars along the wall near its foot, seen end-on in the section, laid 0.6 ft apart across the wall.
+            var set = new Rebar(model.Doc, model.Wall, new Curve[] { Line.CreateBound(new XYZ(0.5, 0.3, 0.15), new XYZ(9.5, 0.3, 0.15)) })
+            {
+                RebarShapeId = new RebarShape(model.Doc).Id, LayoutRule = RebarLayoutRule.FixedNumber, Quantity = 2,
+                DistributionPath = Line.CreateBound(new XYZ(0.5, 0.3, 0.15), new XYZ(0.5, -0.3, 0.15))
+            };
+            ((AssemblyInstance)model.Doc.GetElement(model.Section.AssociatedAssemblyInstanceId)).AddMemberIds(new[] { set.Id });
+            model.Members.Add(set);
+
+            var dimensions = model.Dimension();
+
+            // The set's plane is the one through its bars (they lie in no plane of their own), so they are chained below the wall.
+            var bars = Assert.Single(dimensions, d => d.References.Cast<Reference>().All(r => r.ElementId == set.Id));
+            Assert.True(Along(bars, XYZ.BasisY));
+            Assert.Equal(new[] { 0.6 }, WallWithMembers.Values(bars));
+            Assert.True(((Line)bars.Curve).Origin.Z < 0);
+        }
+
+        [Fact]
         public void TheWorkshopDrawingsUpdateDimensionsTheSectionViewWhoseConfigurationNamesADimensioningConfiguration()
         {
             using (var model = new FramedWallModel("T17 wall", 2))

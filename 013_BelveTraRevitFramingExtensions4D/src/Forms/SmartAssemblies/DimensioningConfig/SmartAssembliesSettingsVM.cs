@@ -58,12 +58,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningC
         }
 
         /// <summary>
-        /// A copy to edit without touching this configuration; it keeps the GUID, so views that
-        /// point at this configuration also point at the copy.
+        /// A copy of every saved setting to edit without touching this configuration; it keeps the
+        /// GUID, so views that point at this configuration also point at the copy.
         /// </summary>
         public SmartAssembliesSettingsVM GetCopy()
         {
-            return new SmartAssembliesSettingsVM { ConfigurationName = ConfigurationName, GUID = GUID, CommonDimensionType = CommonDimensionType?.GetCopy() };
+            var copy = Classes.Utils.ObjectCopier.CloneXML(this);
+            copy.CommonDimensionType = CommonDimensionType?.GetCopy();
+            return copy;
         }
     }
 }

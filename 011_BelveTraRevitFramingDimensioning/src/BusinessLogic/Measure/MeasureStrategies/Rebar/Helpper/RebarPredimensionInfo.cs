@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using StructuralRebar = Autodesk.Revit.DB.Structure.Rebar;
 
@@ -29,7 +30,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     : new List<Curve>();
             ElementId shapeId = rebarOrRebarInSystem is StructuralRebar r ? r.GetShapeId() : (rebarOrRebarInSystem as RebarInSystem)?.RebarShapeId;
             Shape = shapeId == null ? null : rebarOrRebarInSystem.Document.GetElement(shapeId) as RebarShape;
-            SetDrivingCurves(curves);
+            SetDrivingCurves(curves, rebarOrRebarInSystem is StructuralRebar sr ? RebarUtils.GetRebarDistributionPath(sr)
+                : rebarOrRebarInSystem is RebarInSystem ris ? RebarUtils.GetRebarDistributionPath(ris) : null);
         }
 
         /// <summary>
@@ -52,7 +54,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
             RbContainerItem = item;
             V = v;
             ForMeasure = forMeasure;
-            SetDrivingCurves(item.GetCenterlineCurves(false, true, true));
+            SetDrivingCurves(item.GetCenterlineCurves(false, true, true), RebarUtils.GetRebarDistributionPath(item));
         }
 
         public Element RebarOrRebarInSystem { get; private set; }
@@ -106,10 +108,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         }
 
         /// <summary>
-        /// The first straight curve drives the set; the plane is the one the curves lie in, or the
-        /// plane through the driving curve and the view direction when they lie in none.
+        /// The first straight curve drives the set; the plane is the one the curves lie in, else the
+        /// one through the driving curve and the distribution path (a straight set's bars), else
+        /// the one through the driving curve and the view direction.
         /// </summary>
-        private void SetDrivingCurves(IList<Curve> curves)
+        private void SetDrivingCurves(IList<Curve> curves, Curve path = null)
         {
             Line driving = curves.OfType<Line>().OrderByDescending(l => l.Length).FirstOrDefault();
             if (driving == null)
@@ -126,6 +129,10 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     normal = cross.Normalize();
                     break;
                 }
+            }
+            if (normal == null && path is Line pathLine && driving.Direction.CrossProduct(pathLine.Direction).GetLength() > 1e-6)
+            {
+                normal = driving.Direction.CrossProduct(pathLine.Direction).Normalize();
             }
             if (normal == null && V != null && driving.Direction.CrossProduct(V.ViewDirection).GetLength() > 1e-6)
             {
