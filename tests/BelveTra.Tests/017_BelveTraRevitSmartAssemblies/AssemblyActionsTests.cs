@@ -16,6 +16,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
+using BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositories;
 using BelveTra.Tests.FramingExtensions4D;
 using Xunit;
 using SaCore = BelveTra.Revit.SmartAssemblies.Core.Core;
@@ -74,12 +76,29 @@ namespace BelveTra.Tests.SmartAssemblies
                 assembly.RemoveMemberIds(frameMembers.Take(2).ToList());
                 AssemblyInfo.PersistAsOriginal(assembly, new AssemblyViewInstanceConfig(new DefaultWorkShopmanager(), null, null));
                 AssemblyInfo.PersistAsOriginal(assembly, new AssemblyViewInstanceConfig(new DefaultWorkShopmanager(), null, null));
+                // The current workshop configuration has the assembly's front view dimensioned by a smart dimensions template.
+                new DimensionType(doc) { Name = "Linear 2.5" }.AddParameter(new Parameter(BuiltInParameter.DIM_LINEAR_DIM_TYPE, "Dimension String Type", StorageType.Integer, 0));
+                var template = new DefaultMeasureConfigurationFactory().Create("Wall front");
+                SmartDimensionConfigurationRepository.GetRepository(doc).Save(template);
+                var saved = new DefaultWorkShopmanager(doc) { ConfigurationName = "Shop U" };
+                saved.AssemblyViewsConfig.AssemblyViewConfigItems.Clear();
+                saved.AssemblyViewsConfig.AssemblyViewConfigItems.Add(new AssemblyViewConfigItem(RevitAssemblyViewType.ElevationFront, true, "Front")
+                    { LayerType = FrameLayerType.Frame, DimensioningTemplate = new DimensioningConfigItem { DimensioningGUID = new GuidAndName(template.ID.ToString(), template.Name) } });
+                saved.Persist("");
+                var repository = AssemblyViewConfigRepository.GetRepository(doc);
+                repository.DefaultConfigInfo.ConfigurationName = "Shop U";
+                repository.DefaultConfigInfo.Persist();
+                FrameAssemblyUtilities.CreateAllAssemblyViewsGetDetailSectionA(doc, new List<ElementId> { assembly.Id }, AssemblyViewConfigRepository.GetConfigByName(doc, "Shop U").AssemblyViewsConfig,
+                    out _, out var fronts, out _, out _, MultiHostAssemblyInstanceInfo.GetFromMembers(assembly).FrameHostAndFrames.Single());
 
                 try { Run(uiApp, "cUpdateAssembly", assembly); }
                 // The error report's WPF window type, which Mono lacks, is loaded at the end of the update.
                 catch (TypeLoadException) { }
 
                 Assert.Equal(frameMembers.Append(model.Wall.Id).OrderBy(id => id.IntegerValue), assembly.GetMemberIds().OrderBy(id => id.IntegerValue));
+                // The view's dimensions are made again: the wall's 10 ft length and 8 ft height.
+                var front = fronts.Single();
+                Assert.Equal(new[] { 8.0, 10.0 }, doc.Elements.OfType<Dimension>().Where(d => d.OwnerViewId == front.Id).Select(d => Math.Round(d.Value.Value, 6)).OrderBy(v => v).ToArray());
             }
         }
 

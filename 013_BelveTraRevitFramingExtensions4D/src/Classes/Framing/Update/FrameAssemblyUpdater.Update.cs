@@ -8,6 +8,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.MultiHostAssembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
+using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views.Dimensions;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
@@ -42,16 +43,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 
         /// <summary>
         /// The workshop configuration is resolved first (the assembly's own, else the default or
-        /// the user's pick); without one the stored data is left as it is.
+        /// the user's pick); without one the stored data and the views are left as they are.
         /// </summary>
         public void Update()
         {
             var conf = _assemblyConfigurationSystem?.GetAssemblyConfigFramingTools(AssemblyInstance) as DefaultWorkShopmanager;
-            UpdateMembers(out _);
+            var members = UpdateMembers(out _);
             UpdateParts();
             UpdateAssemblyName();
             if (conf != null)
+            {
                 SetAssemblyExtendedData(conf);
+                UpdateViewsDimensionsAndTags(conf, members);
+            }
             if (IsInsertGravityPointRequired(conf))
                 SetMarkParametersForGravityPoint(AssemblyInstance);
         }
@@ -64,6 +68,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 
         protected virtual void SetMarkParametersForGravityPoint(AssemblyInstance assembly)
         {
+        }
+
+        /// <summary>
+        /// The tags and dimensions of the assembly's views made again for its members by the given
+        /// tagging manager and parameter provider; as an update, the previous smart tags go first.
+        /// </summary>
+        protected virtual void UpdateViewsDimensionsAndTags(DefaultWorkShopmanager conf, List<Element> members)
+        {
+            ViewDimensionsUpdater.CreateViewDimensionsAndTagging(AllFrameBeams, members, conf, _documentParametersProvider, AssemblyInstance.GetAllAssemblyViews(),
+                AssemblyInstance.Document, AssemblyWithFrames.FrameHostAndFrames, _uiApp, _taggingManager, null, true);
         }
 
         protected virtual void SetAssemblyExtendedData(DefaultWorkShopmanager conf)
