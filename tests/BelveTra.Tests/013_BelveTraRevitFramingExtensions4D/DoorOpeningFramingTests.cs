@@ -70,6 +70,30 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.True(opening.OpeningInfo.IsDoor);
             }
         }
+
+        [Fact]
+        public void ADoorsHeaderLiesOnItsOffsets()
+        {
+            using (var model = new FramedWallModel("Offset door wall", 1.5))
+            {
+                var doc = model.Doc;
+                // The framing keeps 0.1 ft above the 7 ft door head and 0.05 ft beside each of its sides.
+                DoorInWall.Add(model, 3, 7, 5, o => { o.OffsetInfo.TopOffset = 0.1; o.OffsetInfo.LeftOffset = o.OffsetInfo.RightOffset = 0.05; });
+                GLOBAL_SETTINGS.SetStaticDocument(doc);
+                new MultiHostFramingService(new UIDocument(doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                GLOBAL_SETTINGS.SetStaticDocument(null);
+
+                double b = 45 / 304.8;
+                Func<FamilyInstance, Curve> axis = f => ((LocationCurve)f.Location).Curve;
+                var members = doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).ToList();
+                // The header sits on the trimmers, which stop at the top offset beside the side offsets, and carries the cripples.
+                var header = Assert.Single(members, f => Math.Abs(axis(f).GetEndPoint(0).Z - axis(f).GetEndPoint(1).Z) < 1e-9 && axis(f).GetEndPoint(0).Z > 1 && axis(f).GetEndPoint(0).Z < 7.5);
+                Assert.Equal(7.1 + b / 2, axis(header).GetEndPoint(0).Z, 6);
+                Assert.Equal(new[] { 3.45, 6.55 }, new[] { axis(header).GetEndPoint(0).X, axis(header).GetEndPoint(1).X }.Select(v => Math.Round(v, 6)).OrderBy(v => v));
+                Assert.Equal(2, members.Count(f => Math.Abs(axis(f).GetEndPoint(1).Z - 7.1) < 1e-6));
+                Assert.Equal(3, members.Count(f => Math.Abs(axis(f).GetEndPoint(0).Z - (7.1 + b)) < 1e-6));
+            }
+        }
     }
 
     /// <summary>
@@ -80,7 +104,7 @@ namespace BelveTra.Tests.FramingExtensions4D
     /// </summary>
     internal static class DoorInWall
     {
-        public static FamilyInstance Add(FramedWallModel model, double width, double height, double x)
+        public static FamilyInstance Add(FramedWallModel model, double width, double height, double x, Action<FrameInfoOpeningConfig> configure = null)
         {
             var doc = model.Doc;
             var doorType = new FamilySymbol(new Family(doc, "M_Single-Flush", BuiltInCategory.OST_Doors), width + "x" + height);
@@ -94,6 +118,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             opening.HeaderTypeFamilyName = opening.KingTypeFamilyName = opening.TrimmerTypeFamilyName = opening.SillTypeFamilyName = model.Stud.Family.Name;
             opening.HeaderTypeName = opening.KingTypeName = opening.TrimmerTypeName = opening.SillTypeName = model.Stud.Name;
             opening.HeaderTypeUID = opening.KingStudTypeUID = opening.TrimmerStudTypeUID = opening.SillTypeUID = model.Stud.UniqueId;
+            configure?.Invoke(opening);
             var bearing = model.Wall.GetBearingType();
             opening.Persist(new FrameConfigurationData { ConfigurationGUID = config.GUID, ConfigurationName = config.ConfigurationName, BearingTypeOf = bearing, OpeningType = WallOpeningType.Door });
             var range = (bearing == BearingType.NonBearing ? config.DoorOpeningsRanges.NonBearingWalls : config.DoorOpeningsRanges.BearingWalls).Ranges.Single();

@@ -45,7 +45,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
                 return;
             }
             var up = _frameManager.Frame.CommonWallFrameInfo.FrameV.BottomToTop;
-            CreateUpdateCustomHeader(GetCustomHeader(header), segment.ProfileCurve.GetStartPoint(), up, segment.ProfileCurve.GetEndPoint(), segment, up,
+            // The header lies on the opening's offsets, where the trimmers and cripples take its
+            // underside: up by the top offset and over the left and right offsets (the segment
+            // runs from left to right).
+            var start = segment.ProfileCurve.GetStartPoint();
+            var end = segment.ProfileCurve.GetEndPoint();
+            var along = (end - start).Normalize();
+            start += up * (offsets?.TopOffset ?? 0) - along * (offsets?.LeftOffset ?? 0);
+            end += up * (offsets?.TopOffset ?? 0) + along * (offsets?.RightOffset ?? 0);
+            CreateUpdateCustomHeader(GetCustomHeader(header), start, up, end, segment, up,
                 null, null, fOpening.OpeningInfo.OpeningUID, true, null, null);
         }
 
