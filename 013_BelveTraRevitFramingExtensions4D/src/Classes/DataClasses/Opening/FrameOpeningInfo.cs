@@ -363,27 +363,20 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         }
 
         /// <summary>
-        /// Top side moved up by the top offset (when asked) and lengthened by the left and right
-        /// offsets (when asked).
+        /// Top side lengthened by the left and the right offset (each when asked, as the joined
+        /// openings take them only on their outer or trimmed sides) and moved up by the top offset
+        /// (when asked).
         /// </summary>
-        public Line GetTopCurveWithBothOpeningOffsets(FrameVectorBase fv, FrameOpening fOpening, bool includeTopOffset = true, bool includeSideOffsets = true, bool addRecalculatedOffsets = true)
+        public Line GetTopCurveWithBothOpeningOffsets(FrameVectorBase fv, FrameOpening fOpening, bool includeLeftOffset = true, bool includeRightOffset = true, bool includeTopOffset = true)
         {
-            var line = GetTopLine(fv);
-            if (includeSideOffsets)
-            {
-                line = line.LengthenLine(OffsetInfo.LeftOffset, OffsetInfo.RightOffset);
-            }
-            return includeTopOffset ? (Line)line.CreateTransformed(Transform.CreateTranslation(fv.BottomToTop * GetTopOffset(fOpening, addRecalculatedOffsets))) : line;
+            var line = GetTopLine(fv).LengthenLine(includeLeftOffset ? OffsetInfo.LeftOffset : 0, includeRightOffset ? OffsetInfo.RightOffset : 0);
+            return includeTopOffset ? (Line)line.CreateTransformed(Transform.CreateTranslation(fv.BottomToTop * GetTopOffset(fOpening, true))) : line;
         }
 
-        public Line GetBottomCurveWithBothOpeningOffsets(FrameVectorBase fv, FrameOpening fOpening, bool includeBottomOffset = true, bool includeSideOffsets = true, bool addRecalculatedOffsets = true)
+        public Line GetBottomCurveWithBothOpeningOffsets(FrameVectorBase fv, FrameOpening fOpening, bool includeLeftOffset = true, bool includeRightOffset = true, bool includeBottomOffset = true)
         {
-            var line = GetBottomLine(fv);
-            if (includeSideOffsets)
-            {
-                line = line.LengthenLine(OffsetInfo.LeftOffset, OffsetInfo.RightOffset);
-            }
-            return includeBottomOffset ? (Line)line.CreateTransformed(Transform.CreateTranslation(fv.BottomToTop.Negate() * GetBottomOffset(fOpening, addRecalculatedOffsets))) : line;
+            var line = GetBottomLine(fv).LengthenLine(includeLeftOffset ? OffsetInfo.LeftOffset : 0, includeRightOffset ? OffsetInfo.RightOffset : 0);
+            return includeBottomOffset ? (Line)line.CreateTransformed(Transform.CreateTranslation(fv.BottomToTop.Negate() * GetBottomOffset(fOpening, true))) : line;
         }
 
         /// <summary>
@@ -391,7 +384,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// </summary>
         public Line GetBottomCurveWithOpeningOffset(FrameVectorBase fv, FrameOpening fOpening, bool addRecalculatedOffsets = true)
         {
-            return GetBottomCurveWithBothOpeningOffsets(fv, fOpening, true, false, addRecalculatedOffsets);
+            return (Line)GetBottomLine(fv).CreateTransformed(Transform.CreateTranslation(fv.BottomToTop.Negate() * GetBottomOffset(fOpening, addRecalculatedOffsets)));
         }
 
         /// <summary>

@@ -422,7 +422,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
 
                             longCreator?.CreateUpdate(copy, mainGroupSegment, i, frameManager);
 
-                            shortCreator?.Create(mainGroupSegment, copy, i, frameManager);
+                            shortCreator?.Create(copy, mainGroupSegment, i, frameManager);
 
                             newOnes.Add(copy);
                         }

@@ -8,6 +8,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cripples.Top;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.OpeningElementUpdaters;
+using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
@@ -108,6 +109,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                 {
                     BeamCreator.SetCenterAndOtherCommonParameters(beam, _frameManager.Frame.GetCreateBeamData(), false);
                     BeamRotator.RotateStud(_frameManager, beam, fb, item.Item.JoinItemDefinition);
+                    // The roof slope at the bottom, where the top twin sets it at the top.
+                    BeamCreator.SetRoofSlope(beam, segment, _frameManager.Frame, ExtendEndsData.GetDefault(), true, false,
+                        joinsToTopSegment, joinsToBottomSegment, false, false, true);
                     CustomJoinUpdaterUtils.SetRowParameter(beam, item);
                     BeamCreator.SetRotatedParametersSpecialCase180(beam, item);
                     new DeleteTopBottomCrippleIfIntersectsRidge().Delete(beam);

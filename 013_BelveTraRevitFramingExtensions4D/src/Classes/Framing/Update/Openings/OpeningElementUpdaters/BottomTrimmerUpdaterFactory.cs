@@ -47,7 +47,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
 
             var fv = _frame.CommonWallFrameInfo.FrameV;
             // The studs end under the sill's members, or at the opening's bottom edge without a sill.
-            Line underSill = CustomSillFramer.GetSillLine(_fOpening, _frame, _doc) ?? _fOpening.OpeningInfo.GetBottomCurveWithBothOpeningOffsets(fv, _fOpening, false, false);
+            Line underSill = CustomSillFramer.GetSillLine(_fOpening, _frame, _doc) ?? _fOpening.OpeningInfo.GetBottomCurveWithBothOpeningOffsets(fv, _fOpening, false, false, false);
             System.Func<XYZ, XYZ> bottomAt = point => null;
             System.Func<XYZ, XYZ> topAt = point => TrimmerUpdater.GetPointOnLine(point, fv.BottomToTop, underSill);
 

@@ -39,7 +39,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
             var fv = _frame.CommonWallFrameInfo.FrameV;
             // The studs start above the header: at the opening's top edge plus the top offset and
             // the header height.
-            Line topEdge = _fOpening.OpeningInfo.GetTopCurveWithBothOpeningOffsets(fv, _fOpening, false, false);
+            Line topEdge = _fOpening.OpeningInfo.GetTopCurveWithBothOpeningOffsets(fv, _fOpening, false, false, false);
             double bottomOffset = _fOpening.GetBottomOffsetForTopTrimmer(_doc, _frame);
             System.Func<XYZ, XYZ> bottomAt = point => TrimmerUpdater.GetPointOnLine(point, fv.BottomToTop, topEdge)?.Add(fv.BottomToTop * bottomOffset);
             // They end under the top plates, as the top cripples do (TopCrippleInsertLineProvider).

@@ -68,8 +68,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
 
             SetSlopedData(new SlopedHeaderSillData
             {
-                HeaderLine = fOpening.OpeningInfo.GetTopCurveWithBothOpeningOffsets(fv, fOpening, true, false),
-                SillLine = fOpening.OpeningInfo.IsOpeningBottomSideValid() ? fOpening.OpeningInfo.GetBottomCurveWithBothOpeningOffsets(fv, fOpening, true, false) : null
+                HeaderLine = fOpening.OpeningInfo.GetTopCurveWithBothOpeningOffsets(fv, fOpening, false, false),
+                SillLine = fOpening.OpeningInfo.IsOpeningBottomSideValid() ? fOpening.OpeningInfo.GetBottomCurveWithBothOpeningOffsets(fv, fOpening, false, false) : null
             });
 
             CreateUpdateTrimmerBySide(trimmerType.CustomTypeLeft, manager, manager.GetLeftSegment(), header, sill,

@@ -64,6 +64,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                     FramingUpdater.UPDATE_RIDGE_BEAMS = true;
                 }
                 ApplyOffsets(neededTopProfileModel, addStartEndOffset, _frame.IsTopRotateBySlope(), ignoreFlangeWidths);
+                // As for the bottom: while the frame is being created the split calculation gets
+                // temporary beams to split.
+                var topCurveCalculator = new TopProfileInsertLineCalculator(_frameManager, 0d);
+                new PlateSplitUpdater(_frame, _studType, segment => topCurveCalculator.GetTopInsertCurve(segment, PlateInsertLineType.FirstBeamBottom))
+                    .AddTempFramingBeamsForSplit(neededTopProfileModel, calledFromCreateFrame);
 
                 SplitPlateUtilities.CalculateSplits(_frameHost.Document, neededTopProfileModel.LeftSegmentGroup, neededTopProfileModel.RightSegmentGroup,
                     _neededTJoinSplits.FindAll(x => !x.GetSettingBool(SettingsConstants.SplitReasonIsTJoinWithGap)), _neededTopBottomPlateSplits, 0, 0, _frame, _studType);
