@@ -13,6 +13,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 
+using BelveTra.Revit.FramingExtensions4D.Classes.Split;
+
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Bounding
 {
     /// <summary>
@@ -181,7 +183,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Bounding
         }
 
         /// <summary>
-        /// Boxes of the T-join members; a T-join made as a gap in the layer gives a gap box.
+        /// Boxes of the T-join members; a T-join made as a gap in the layer gives gap boxes (the
+        /// gap itself when it has no members, as the nogging protection boxes take it).
         /// </summary>
         public static List<OrientedXYZBox> GetTJoinBoxes(Document doc, Wall wall, TJoinManager tJoinsManager, TotalFrame frame, double currentLayerWidth)
         {
@@ -190,6 +193,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Bounding
             {
                 if (tJoin?.CenterSegment == null) continue;
                 var boxes = ElementBoxes(doc, new[] { (FrameSegment)tJoin.CenterSegment });
+                if (boxes.Count == 0 && tJoin.LayerGap != null)
+                    boxes.Add(SplitPlateUtilities.GetGapBox(frame.CommonWallFrameInfo.FrameV.Normal, frame.CommonWallFrameInfo.StartToEndDirection.GetXYZ(), tJoin.LayerGap));
                 boxes.ForEach(x => x.IsGap = tJoin.LayerGap != null);
                 result.AddRange(boxes);
             }
