@@ -70,12 +70,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                 new PlateSplitUpdater(_frame, _studType, segment => topCurveCalculator.GetTopInsertCurve(segment, PlateInsertLineType.FirstBeamBottom))
                     .AddTempFramingBeamsForSplit(neededTopProfileModel, calledFromCreateFrame);
 
-                SplitPlateUtilities.CalculateSplits(_frameHost.Document, neededTopProfileModel.LeftSegmentGroup, neededTopProfileModel.RightSegmentGroup,
-                    _neededTJoinSplits.FindAll(x => !x.GetSettingBool(SettingsConstants.SplitReasonIsTJoinWithGap)), _neededTopBottomPlateSplits, 0, 0, _frame, _studType);
-
                 var syncer = new PlateSegmentSyncWithNeeded(_frameHost.Document, canChangeProfileNodes);
                 syncer.Sync(current.LeftSegmentGroup.Segments, neededTopProfileModel.LeftSegmentGroup?.Segments);
                 syncer.Sync(current.RightSegmentGroup.Segments, neededTopProfileModel.RightSegmentGroup?.Segments);
+                // As for the bottom, the splits are calculated on the synced current segments,
+                // whose beams the plate updater rebuilds (the sync copies no splits).
+                SplitPlateUtilities.CalculateSplits(_frameHost.Document, current.LeftSegmentGroup, current.RightSegmentGroup,
+                    _neededTJoinSplits.FindAll(x => !x.GetSettingBool(SettingsConstants.SplitReasonIsTJoinWithGap)), _neededTopBottomPlateSplits, 0, 0, _frame, _studType);
 
                 var plateUpdater = TopPlateUpdater.GetUpdater(_frameManager, _studType);
                 plateUpdater._isFinalRoundOfUpdate = isFinalRoundOfUpdate;
