@@ -291,12 +291,14 @@ namespace BelveTra.Revit.InsertExtensions
 
         /// <summary>
         /// A detail's x axis runs along the host's length on the sides, top and bottom, and along
-        /// the height on the end faces.
+        /// the height on the end faces; in the host's own coordinates (its transform's), unless
+        /// top by project, as the framing host maps it back.
         /// </summary>
         protected XYZ GetReferenceDirectionElementHostLevel(XYZ faceSearchingDirection, Line lengthCurve, Line heightCurve, Location location,
             IPlaceOnHostSideValidator placeOnHostSideValidator, bool topByProject)
         {
-            return lengthCurve.Direction.IsVectorsEqualAnySide(faceSearchingDirection) ? heightCurve.Direction : lengthCurve.Direction;
+            var direction = lengthCurve.Direction.IsVectorsEqualAnySide(faceSearchingDirection) ? heightCurve.Direction : lengthCurve.Direction;
+            return topByProject ? direction : _transform.Inverse.OfVector(direction);
         }
 
         /// <summary>

@@ -236,8 +236,10 @@ namespace BelveTra.Geometry
         public static bool IsPointInsideLoop(XYZ point, List<Curve> loop)
         {
             if (loop.Any(c => c.Distance(point) < Tolerance)) return true;
-            var pts = loop.SelectMany(c => c.Tessellate().Skip(1)).ToList();
-            var plane = CurveLoop.Create(GetContinuosLinesFromCurveList(loop)).GetPlane();
+            // The loop's curves may run either way (contour loops are chained without reversing).
+            var chained = GetContinuosLinesFromCurveList(loop);
+            var pts = chained.SelectMany(c => c.Tessellate().Skip(1)).ToList();
+            var plane = CurveLoop.Create(chained).GetPlane();
             UV ToUV(XYZ p) => new UV((p - plane.Origin).DotProduct(plane.XVec), (p - plane.Origin).DotProduct(plane.YVec));
             var uv = ToUV(point);
             var poly = pts.Select(ToUV).ToList();

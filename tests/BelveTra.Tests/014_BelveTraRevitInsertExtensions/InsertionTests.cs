@@ -125,14 +125,15 @@ namespace BelveTra.Tests.InsertExtensions
             Assert.Equal(5, inserted.Count);
         }
 
-        /// <summary>A beam 10 long along X, 0.2 wide, 0.4 high, its location line through its middle at height 3.</summary>
-        private static FamilyInstance Beam(Document doc)
+        /// <summary>A beam 10 long along X (or Y), 0.2 wide, 0.4 high, its location line through its middle at height 3.</summary>
+        private static FamilyInstance Beam(Document doc, bool alongY = false)
         {
             var type = new FamilySymbol(new Family(doc, "Timber", BuiltInCategory.OST_StructuralFraming), "200x400");
-            var beam = doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 0, 3), new XYZ(10, 0, 3)), type, Level.Create(doc, 0), Autodesk.Revit.DB.Structure.StructuralType.Beam);
-            var profile = new[] { new XYZ(0, -0.1, 2.8), new XYZ(0, 0.1, 2.8), new XYZ(0, 0.1, 3.2), new XYZ(0, -0.1, 3.2) };
+            XYZ along = alongY ? XYZ.BasisY : XYZ.BasisX, across = alongY ? -XYZ.BasisX : XYZ.BasisY;
+            var beam = doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 0, 3), new XYZ(0, 0, 3) + along * 10), type, Level.Create(doc, 0), Autodesk.Revit.DB.Structure.StructuralType.Beam);
+            var profile = new[] { across * -0.1 + new XYZ(0, 0, 2.8), across * 0.1 + new XYZ(0, 0, 2.8), across * 0.1 + new XYZ(0, 0, 3.2), across * -0.1 + new XYZ(0, 0, 3.2) };
             var loop = CurveLoop.Create(profile.Select((p, k) => (Curve)Line.CreateBound(p, profile[(k + 1) % 4])).ToList());
-            beam.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new[] { loop }.ToList(), XYZ.BasisX, 10));
+            beam.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new[] { loop }.ToList(), along, 10));
             return beam;
         }
 
@@ -157,6 +158,23 @@ namespace BelveTra.Tests.InsertExtensions
             var points = inserted.Select(i => ((LocationPoint)i.Detail.Location).Point).OrderBy(p => p.X).ToList();
             Assert.Equal(new[] { 0.5, 3.5, 6.5, 9.5 }, points.Select(p => System.Math.Round(p.X, 6)));
             Assert.All(points, p => Assert.Equal(3.2, p.Z, 6));
+        }
+
+        /// <summary>Details on the top of a beam running along Y lie along the beam, as on one along X.</summary>
+        [Fact]
+        public void DetailsOnATurnedBeamRunAlongIt()
+        {
+            var doc = new Document();
+            var beam = Beam(doc, alongY: true);
+            var rule = new PointBased();
+            rule.DetailSettings.InsertDetails = true;
+            rule.DetailSettings.FamilySymbolId = Detail(doc).Id;
+            rule.XAxis.Location = Location.Top;
+            rule.XAxis.LayoutDirection = LayoutDirection.Middle;
+
+            var detail = (FamilyInstance)Assert.Single(SmartDetailsInsertion.InsertDetails(new[] { beam }, rule)).Detail;
+
+            Assert.True(detail.HandOrientation.IsAlmostEqualTo(XYZ.BasisY) || detail.HandOrientation.IsAlmostEqualTo(-XYZ.BasisY), detail.HandOrientation.ToString());
         }
 
         /// <summary>A wall joined to another at its end (L) or in its middle (T): one connector in the middle
