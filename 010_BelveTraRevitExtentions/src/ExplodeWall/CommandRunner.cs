@@ -7,8 +7,8 @@ namespace BelveTra.Revit.Extentions.ExplodeWall
 {
     /// <summary>
     /// Explodes layered walls: each layer becomes a wall of its own, of a one-layer type named
-    /// after the wall type and the layer, along the layer's centre line; the layered wall is
-    /// deleted.
+    /// after the wall type and the layer, along the layer's centre line, at the wall's height and
+    /// base offset; the layered wall is deleted.
     /// </summary>
     public class CommandRunner
     {
@@ -33,12 +33,13 @@ namespace BelveTra.Revit.Extentions.ExplodeWall
                 XYZ exterior = wall.Orientation;
                 double offset = structure.GetWidth() / 2;
                 double height = wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
+                double baseOffset = wall.get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0;
                 for (int i = 0; i < layers.Count; i++)
                 {
                     offset -= layers[i].Width / 2;
                     WallType layerType = GetLayerType(doc, wall.WallType, layers[i], i);
                     Line layerLine = Line.CreateBound(line.GetEndPoint(0) + exterior * offset, line.GetEndPoint(1) + exterior * offset);
-                    Wall.Create(doc, layerLine, layerType.Id, wall.LevelId, height, 0, false, false);
+                    Wall.Create(doc, layerLine, layerType.Id, wall.LevelId, height, baseOffset, false, false);
                     offset -= layers[i].Width / 2;
                 }
                 doc.Delete(wall.Id);
