@@ -104,14 +104,15 @@ namespace BelveTra.Revit.Extentions.Common.Forms
                 dataGrid.Columns[dataGrid.Columns.Count - 1].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
         }
 
-        /// <summary>Selects the first row whose column holds the value (once the rows are shown).</summary>
+        /// <summary>Selects the first row whose column holds the value, once the form is shown (in place of the row given by index).</summary>
         public void SetSelectedRow(string columnName, string value)
         {
-            dataGrid.DataBindingComplete += (s, e) =>
+            Shown += (s, e) =>
             {
                 foreach (DataGridViewRow row in dataGrid.Rows)
                     if (dataGrid.Columns.Contains(columnName) && Convert.ToString(row.Cells[columnName].Value) == value)
                     {
+                        dataGrid.ClearSelection();
                         dataGrid.CurrentCell = row.Cells[columnName].Visible ? row.Cells[columnName] : row.Cells.Cast<DataGridViewCell>().FirstOrDefault(c => c.Visible);
                         row.Selected = true;
                         break;

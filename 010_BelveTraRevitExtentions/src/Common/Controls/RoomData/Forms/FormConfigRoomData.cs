@@ -30,11 +30,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
         }
     }
 
-    /// <summary>The options of the compact room data table.</summary>
+    /// <summary>The options of the compact room data table, saved on OK for the next table.</summary>
     public class FormConfigRoomDataCompact : FormConfigRoomData
     {
         public FormConfigRoomDataCompact(RoomsData roomData, string title) : base(roomData, title)
         {
+            FormClosed += (s, e) =>
+            {
+                if (DialogResult == DialogResult.OK)
+                    BelveTra.Utilities.AppDomainUtils.ApplicationData.SerializeXml(roomData, RoomsData.CompactFileName);
+            };
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
+using BelveTra.Revit.UnitUtilities;
 
 namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
 {
@@ -112,6 +113,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
             row["WallElement"] = elementFace.element;
             row["AreaBrutto"] = elementFace.face.Area;
             row["AreaNetto"] = elementFace.face.Area;
+            // The display area the table takes over by agaId, as CalculateArea gives the walls.
+            row["AreaNettoDisplay"] = elementFace.face.Area.Document_Area_DUT_FromApi(uiApp.ActiveUIDocument.Document);
             row["Material"] = elementFace.materialName;
             dtRoomsWalls.Rows.Add(row);
             dtDisplyData?.ImportRow(row);

@@ -40,10 +40,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
         /// <summary>The room fields rooms can be grouped by.</summary>
         public static readonly string[] GroupingFields = { "RoomNumber", "RoomName", "RoomDepartment", "RoomLevel" };
 
+        /// <summary>The file of the compact room data settings, which the room walls analysis reads too.</summary>
+        public const string CompactFileName = "_RoomDataCompact.xml";
+
         /// <summary>The settings of the compact room data table.</summary>
         public static RoomsData GetRoomDataConfigurationCompact()
         {
-            return init(true, "RoomDataConfigurationCompact.xml");
+            return init(true, CompactFileName);
         }
 
         public bool IsGroupingFieldChecked(string name)
