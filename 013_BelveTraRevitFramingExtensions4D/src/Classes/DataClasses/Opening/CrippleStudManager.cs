@@ -54,8 +54,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         public ProfileCurve OpeningLeftSideCurve { get; set; }
 
         /// <summary>
-        /// Takes the values of top or bottom cripple settings; the spacing goes to the top or the
-        /// bottom spacing by the kind of settings.
+        /// Takes the values of top or bottom cripple settings; their one spacing is both spacings
+        /// of the manager (the layouts read the top or the bottom one by their kind, not by the
+        /// manager's).
         /// </summary>
         public void ApplySettings(CrippleSettingsBase settings)
         {
@@ -70,7 +71,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             UseTrimmerFamilyForTopCripples = settings.UseTrimmerFamilyForTopCripples;
             if (settings is TopCrippleSettings top)
             {
-                TopCrippleStudSpacing = settings.Spacing;
+                TopCrippleStudSpacing = BottomCrippleStudSpacing = settings.Spacing;
                 DiagonalPlacingCripple = top.DiagonalPlacing;
                 DiagonalOffset = top.DiagonalOffset;
                 CreateVerticalsInHeaderSill = top.CreateVerticalsInHeaderSill;
@@ -80,7 +81,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             }
             else if (settings is BottomCrippleSettings bottom)
             {
-                BottomCrippleStudSpacing = settings.Spacing;
+                TopCrippleStudSpacing = BottomCrippleStudSpacing = settings.Spacing;
                 AlignBottomCripplesWithTopCripples = bottom.AlignBottomCripplesWithTopCripples;
                 Rotate180First = bottom.Rotate180First;
             }
@@ -158,12 +159,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             {
                 data.StartOffset = length - data.StartOffset - (data.NeededCount - 1) * data.Spacing;
             }
-            if (fOpening != null && !isBottom)
+            if (fOpening != null)
             {
-                // The top cripple zone runs along the opening's top line, from its left end less
-                // the first cripple's offset, for the zone length.
+                // The cripple zone runs along the opening's top (or, below it, bottom) line, from
+                // its left end less the first cripple's offset, for the zone length.
                 var fv = frame.CommonWallFrameInfo.FrameV;
-                Line top = fOpening.OpeningInfo.GetTopLine(fv);
+                Line top = isBottom ? fOpening.OpeningInfo.GetBottomLine(fv) : fOpening.OpeningInfo.GetTopLine(fv);
                 XYZ left = top.GetEndPoint(0).DotProduct(fv.LeftToRight) <= top.GetEndPoint(1).DotProduct(fv.LeftToRight) ? top.GetEndPoint(0) : top.GetEndPoint(1);
                 data.GeomericInfo.CrippleZoneStartPoint = left - fv.LeftToRight * TopCrippleSegmentsCalculator.GetTopCrippleInitialOffset(fOpening, frame, doc, Frame.FrameSide.Left, out _);
                 data.GeomericInfo.CrippleZoneEndPoint = data.GeomericInfo.CrippleZoneStartPoint + fv.LeftToRight * length;
