@@ -22,7 +22,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
     }
 
     /// <summary>
-    /// One row of split data per plate member of the plate block, in the block's order.
+    /// One row of split data per item of the plate block, in the block's order (an item joining
+    /// several plates splits them all by its row).
     /// </summary>
     public class PlateSplitShortenSettings
     {
@@ -33,12 +34,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
         public bool HasActiveShorten() => PlateSplitData.Any(x => x != null && x.HasShortenAndValidStudNumber());
 
         /// <summary>
-        /// Keeps the rows of the plates still in the block and adds or drops rows so there is one
-        /// per plate member.
+        /// Keeps the rows of the items still in the block and adds or drops rows so there is one
+        /// per block item, as the frame end splits read them.
         /// </summary>
         public void Synch(CustomConnectionBase plateBlock)
         {
-            int count = plateBlock?.Definition?.Items?.Sum(x => x.JoinItemDefinition.Count) ?? 0;
+            int count = plateBlock?.Definition?.Items?.Count ?? 0;
             while (PlateSplitData.Count < count) PlateSplitData.Add(new FrameJoinSplitData());
             if (PlateSplitData.Count > count) PlateSplitData.RemoveRange(count, PlateSplitData.Count - count);
         }
