@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
@@ -39,12 +40,12 @@ namespace BelveTra.Revit.UnitUtilities.HelperUtilities
             return groups;
         }
 
-        /// <summary>The built-in group a data file names as "pg_name" (pg_data, pg_mechanical, ...), or null.</summary>
+        /// <summary>The built-in group a data file names as "pg_name" (pg_data, pg_identity_data, ...), or null; the names come lower-cased, the group ids in camel case.</summary>
         public static ForgeTypeId GetParameterGroup(string name)
         {
             string key = name.Substring(name.IndexOf('_') + 1).Replace("_", "");
             foreach (ForgeTypeId group in ParameterUtils.GetAllBuiltInGroups())
-                if (group.TypeId.Split(':').Last().Split('-')[0].Replace("_", "") == key)
+                if (string.Equals(group.TypeId.Split(':').Last().Split('-')[0].Replace("_", ""), key, StringComparison.OrdinalIgnoreCase))
                     return group;
             return null;
         }
