@@ -26,7 +26,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
         {
             if (!refreshDataNeeded)
                 return;
-            dataGridView.DataSource = table.DefaultView;
+            dataGridView.DataSource = table;
             parameterData?.SetToolTips(ref dataGridView);
             if (columnsWidths != null)
                 foreach (DataGridViewColumn column in dataGridView.Columns.Cast<DataGridViewColumn>().Where(c => columnsWidths.ContainsKey(c.Name)))
