@@ -66,13 +66,6 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.Rebars
         /// <summary>A single bar, or a set that the view shows as one bar.</summary>
         public bool IsRebarAsSingleInView => R != null && (R.LayoutRule == RebarLayoutRule.Single || R.NumberOfBarPositions < 2 || R.GetPresentationMode(V) == RebarPresentationMode.Middle);
 
-        public Line GetDistributionPath()
-        {
-            Curve path = R != null ? RebarUtils.GetRebarDistributionPath(R) : RIS != null ? RebarUtils.GetRebarDistributionPath(RIS)
-                : RbContainerItem != null ? RebarUtils.GetRebarDistributionPath(RbContainerItem) : null;
-            return path as Line;
-        }
-
         public double GetBarDiameter()
         {
             Element type = RebarOrRebarInSystem.Document.GetElement(RebarOrRebarInSystem.GetTypeId());

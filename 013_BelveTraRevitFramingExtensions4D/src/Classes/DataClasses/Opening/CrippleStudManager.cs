@@ -69,9 +69,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             DistributeBySpacing = settings.DistributeBySpacing;
             SpacingType = settings.SpacingType;
             UseTrimmerFamilyForTopCripples = settings.UseTrimmerFamilyForTopCripples;
+            TopCrippleStudSpacing = BottomCrippleStudSpacing = settings.Spacing;
             if (settings is TopCrippleSettings top)
             {
-                TopCrippleStudSpacing = BottomCrippleStudSpacing = settings.Spacing;
                 DiagonalPlacingCripple = top.DiagonalPlacing;
                 DiagonalOffset = top.DiagonalOffset;
                 CreateVerticalsInHeaderSill = top.CreateVerticalsInHeaderSill;
@@ -81,13 +81,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             }
             else if (settings is BottomCrippleSettings bottom)
             {
-                TopCrippleStudSpacing = BottomCrippleStudSpacing = settings.Spacing;
                 AlignBottomCripplesWithTopCripples = bottom.AlignBottomCripplesWithTopCripples;
                 Rotate180First = bottom.Rotate180First;
-            }
-            else
-            {
-                TopCrippleStudSpacing = BottomCrippleStudSpacing = settings.Spacing;
             }
         }
 

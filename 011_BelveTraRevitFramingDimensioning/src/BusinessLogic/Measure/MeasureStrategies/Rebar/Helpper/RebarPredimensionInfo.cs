@@ -30,8 +30,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     : new List<Curve>();
             ElementId shapeId = rebarOrRebarInSystem is StructuralRebar r ? r.GetShapeId() : (rebarOrRebarInSystem as RebarInSystem)?.RebarShapeId;
             Shape = shapeId == null ? null : rebarOrRebarInSystem.Document.GetElement(shapeId) as RebarShape;
-            SetDrivingCurves(curves, rebarOrRebarInSystem is StructuralRebar sr ? RebarUtils.GetRebarDistributionPath(sr)
-                : rebarOrRebarInSystem is RebarInSystem ris ? RebarUtils.GetRebarDistributionPath(ris) : null);
+            SetDrivingCurves(curves, GetDistributionPath());
         }
 
         /// <summary>
@@ -54,7 +53,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
             RbContainerItem = item;
             V = v;
             ForMeasure = forMeasure;
-            SetDrivingCurves(item.GetCenterlineCurves(false, true, true), RebarUtils.GetRebarDistributionPath(item));
+            SetDrivingCurves(item.GetCenterlineCurves(false, true, true), GetDistributionPath());
         }
 
         public Element RebarOrRebarInSystem { get; private set; }
@@ -99,6 +98,18 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         }
 
         /// <summary>
+        /// The line the set's bars are laid along: the rebar's, the system's or the container
+        /// item's; null for a whole container.
+        /// </summary>
+        public Line GetDistributionPath()
+        {
+            Curve path = RebarOrRebarInSystem is StructuralRebar rebar ? RebarUtils.GetRebarDistributionPath(rebar)
+                : RebarOrRebarInSystem is RebarInSystem rebarInSystem ? RebarUtils.GetRebarDistributionPath(rebarInSystem)
+                : RbContainerItem != null ? RebarUtils.GetRebarDistributionPath(RbContainerItem) : null;
+            return path as Line;
+        }
+
+        /// <summary>
         /// Area or path reinforcement, by the system that laid the bars.
         /// </summary>
         public static RebarSystemType GetRebarSystemType(RebarInSystem rebarInSystem)
@@ -112,7 +123,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         /// one through the driving curve and the distribution path (a straight set's bars), else
         /// the one through the driving curve and the view direction.
         /// </summary>
-        private void SetDrivingCurves(IList<Curve> curves, Curve path = null)
+        private void SetDrivingCurves(IList<Curve> curves, Line path = null)
         {
             Line driving = curves.OfType<Line>().OrderByDescending(l => l.Length).FirstOrDefault();
             if (driving == null)
@@ -130,9 +141,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     break;
                 }
             }
-            if (normal == null && path is Line pathLine && driving.Direction.CrossProduct(pathLine.Direction).GetLength() > 1e-6)
+            if (normal == null && path != null && driving.Direction.CrossProduct(path.Direction).GetLength() > 1e-6)
             {
-                normal = driving.Direction.CrossProduct(pathLine.Direction).Normalize();
+                normal = driving.Direction.CrossProduct(path.Direction).Normalize();
             }
             if (normal == null && V != null && driving.Direction.CrossProduct(V.ViewDirection).GetLength() > 1e-6)
             {

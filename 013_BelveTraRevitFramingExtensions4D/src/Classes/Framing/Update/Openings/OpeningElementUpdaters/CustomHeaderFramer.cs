@@ -48,11 +48,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
             // The header lies on the opening's offsets, where the trimmers and cripples take its
             // underside: up by the top offset and over the left and right offsets (the segment
             // runs from left to right).
-            var start = segment.ProfileCurve.GetStartPoint();
-            var end = segment.ProfileCurve.GetEndPoint();
-            var along = (end - start).Normalize();
-            start += up * (offsets?.TopOffset ?? 0) - along * (offsets?.LeftOffset ?? 0);
-            end += up * (offsets?.TopOffset ?? 0) + along * (offsets?.RightOffset ?? 0);
+            var start = segment.ProfileCurve.GetStartPoint() + up * (offsets?.TopOffset ?? 0);
+            var end = segment.ProfileCurve.GetEndPoint() + up * (offsets?.TopOffset ?? 0);
+            LineUtils.LengthenLine(ref start, ref end, offsets?.LeftOffset ?? 0, offsets?.RightOffset ?? 0);
             CreateUpdateCustomHeader(GetCustomHeader(header), start, up, end, segment, up,
                 null, null, fOpening.OpeningInfo.OpeningUID, true, null, null);
         }
