@@ -37,7 +37,7 @@ namespace BelveTra.Tests
                 {
                     Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !f.InvokeRequired);
                     if (form == null || shown != null) return;
-                    shown = string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text));
+                    shown = Texts(form) + " " + form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
                     form.Close();
                 };
                 Application.Idle += idle;
@@ -54,5 +54,7 @@ namespace BelveTra.Tests
             }
             return runs;
         }
+
+        private static string Texts(Control control) => string.Join(" ", new[] { control.Text }.Concat(control.Controls.Cast<Control>().Select(Texts)).Where(t => t.Length > 0));
     }
 }
