@@ -4,6 +4,7 @@ using Autodesk.Revit.UI;
 using BelveTra.Common.ValueProviders.Implementations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Service;
 using BelveTra.Revit.FramingDimensioning.Common.Selectors;
+using BelveTra.Revit.FramingDimensioning.Plugin.Providers;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
 using System;
 
@@ -34,6 +35,12 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Commands
 
     [Transaction(TransactionMode.Manual)]
     public class cOpenAsyncView : StartCommand { public cOpenAsyncView() : base(a => new OpenAsyncView()) { } }
+
+    [Transaction(TransactionMode.Manual)]
+    public class cOpenAsyncCollapsableSubView : StartCommand
+    {
+        public cOpenAsyncCollapsableSubView() : base(a => new OpenAsyncCollapsableSubView(a, vm: new SmartDimensionsAsyncMainViewVM(null, false))) { }
+    }
 
     [Transaction(TransactionMode.Manual)]
     public class cShowCloseDockView : StartCommand { public cShowCloseDockView() : base(a => new ShowCloseDockView()) { } }

@@ -18,6 +18,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Menu
         {
             var mainButton = new DropDownButton(MainButtonName, CurrentComponent.Component.DisplayName);
             mainButton.Items.Add(Command<cOpenAsyncView>("openAsyncView", "Smart Dimensions Panel"));
+            mainButton.Items.Add(Command<cOpenAsyncCollapsableSubView>("openAsyncCollapsableSubView", "Collapsible Smart Dimensions Panel"));
             mainButton.Items.Add(new Separator());
             mainButton.Items.Add(Command<cOpenConfigurations>("openConfigurations", "Configurations"));
             mainButton.Items.Add(Command<cDimensionElementsInView>("dimensionElementsInView", "Dimension Elements in View"));

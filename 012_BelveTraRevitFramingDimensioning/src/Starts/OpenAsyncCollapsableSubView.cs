@@ -15,7 +15,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
     /// Opens a modeless task window, either collapsable with a saved position and expanded state,
     /// or plain with automatic settings binding.
     /// </summary>
-    public class OpenAsyncCollapsableSubView
+    public class OpenAsyncCollapsableSubView : ICommandStart
     {
         private Window _view;
         private AsyncMainViewModel _viewModel;
@@ -32,6 +32,11 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
             }
             _executor = new AsyncExecutor(uiApp);
         }
+
+        /// <summary>
+        /// As a command starts it: the collapsable window of the vm given to the constructor.
+        /// </summary>
+        Result ICommandStart.Start(UIApplication uiApp) => Start(uiApp, _vm);
 
         /// <summary>
         /// The vm passed here replaces any vm given to the constructor and must not be null, since

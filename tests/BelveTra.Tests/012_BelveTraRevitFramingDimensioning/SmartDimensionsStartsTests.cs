@@ -100,7 +100,7 @@ namespace BelveTra.Tests.FramingDimensioningPlugin
             Assert.Equal(Result.Succeeded, new StartUp().OnStartup(application));
 
             var buttons = application.GetRibbonPanels("BelveTra").Single(p => p.Name == "SmartDimensions").GetItems().OfType<PulldownButton>().Single().GetItems();
-            Assert.Equal(13, buttons.Count);
+            Assert.Equal(14, buttons.Count);
             Assert.All(buttons, b => Assert.True(typeof(IExternalCommand).IsAssignableFrom(Assembly.LoadFrom(b.AssemblyName).GetType(b.ClassName, true))));
             var pane = DockablePane.Registered.Single(p => p.Id.Guid == StartUp.dockGuid);
             Assert.IsType<DockViewProvider>(pane.Provider);
