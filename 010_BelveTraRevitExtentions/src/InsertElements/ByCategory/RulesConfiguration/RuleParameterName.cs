@@ -16,5 +16,6 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration
         Group,
         LintelTypeName,
         FixTopHostElevation,
+        SEExtensionOption,
     }
 }
