@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Repository.Common;
-using BelveTra.Repository.Configuration;
+using BelveTra.Repository.Repositories.Implementations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
-using BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model
 {
@@ -14,35 +12,31 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model
     /// configuration and group chosen last. The detail types of their rules are found in the
     /// document by their unique ids.
     /// </summary>
-    public class SettingsConfigurationRepository
+    public class SettingsConfigurationRepository : GenericRepository<SmartDetailsConfiguration>
     {
-        public SettingsConfigurationRepository(string path, Document doc)
+        private readonly string _path;
+        private readonly Document _doc;
+
+        public SettingsConfigurationRepository(string path, Document doc) : base(false)
         {
-            DefaultConfigInfo = DefaultConfigurationNameProvider.GetDefaultConfigInfo(path);
-            var configurations = new List<DeserializedObjectFromFile<SmartDetailsConfiguration>>();
-            if (Directory.Exists(path))
-            {
-                foreach (string file in Directory.GetFiles(path, "*.xml").Where(f => Path.GetFileName(f) != DefaultConfigurationNameProvider.FileName))
-                {
-                    if (ApplicationData.DeserializeXmlFromPath(typeof(SmartDetailsConfiguration), file) is SmartDetailsConfiguration configuration)
-                    {
-                        foreach (var rule in configuration.GetAllConfigRules())
-                        {
-                            Element type = doc?.GetElement(rule.DetailSettings.FamilySymboUID);
-                            if (type != null)
-                            {
-                                rule.DetailSettings.FamilySymbolId = type.Id;
-                            }
-                        }
-                        configurations.Add(new DeserializedObjectFromFile<SmartDetailsConfiguration>(configuration, file));
-                    }
-                }
-            }
-            Configurations = configurations.OrderBy(x => x.Item.ConfigurationName).ToList();
+            _path = path;
+            _doc = doc;
+            Init();
         }
 
-        public DefaultConfigurationNameProvider DefaultConfigInfo { get; }
+        public override string GetPath() => _path;
 
-        public IEnumerable<DeserializedObjectFromFile<SmartDetailsConfiguration>> Configurations { get; }
+        protected override IEnumerable<DeserializedObjectFromFile<SmartDetailsConfiguration>> OnAllConfigurationsWasReadFromRepository(IEnumerable<DeserializedObjectFromFile<SmartDetailsConfiguration>> configs)
+        {
+            foreach (var rule in configs.SelectMany(x => x.Item.GetAllConfigRules()))
+            {
+                Element type = _doc?.GetElement(rule.DetailSettings.FamilySymboUID);
+                if (type != null)
+                {
+                    rule.DetailSettings.FamilySymbolId = type.Id;
+                }
+            }
+            return configs.OrderBy(x => x.Item.ConfigurationName).ToList();
+        }
     }
 }

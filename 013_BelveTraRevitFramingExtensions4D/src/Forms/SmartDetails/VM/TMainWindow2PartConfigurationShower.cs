@@ -13,16 +13,11 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Linq;
 using System.Windows.Controls;
-using BelveTra.Common.HelpTooltipSystem;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Controls;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
-using static BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs.RuleProcessTypes;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
-using static BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.CommonLibraries.CommonFunctions;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers;
-using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.CommonLibraries.Controls;
 using BelveTra.Revit.WPFStyles.General;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM

@@ -22,6 +22,30 @@ using System.Windows.Forms;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.InserdDetailsDialog
 {
+    /// <summary>
+    /// The insert details dialog: the configuration group and configuration to insert with, the
+    /// selection's counts; OK needs a chosen configuration.
+    /// </summary>
+    public partial class SmartDetailsInsertDetailsWindow : System.Windows.Window
+    {
+        private readonly StartInsertingVm _vm;
+
+        public SmartDetailsInsertDetailsWindow(StartInsertingVm vm)
+        {
+            _vm = vm;
+            DataContext = vm;
+            InitializeComponent();
+        }
+
+        private void ButtonOk_Click(object sender, RoutedEventArgs e)
+        {
+            if (_vm.GroupsAndConfigurations.IsConfigurationsEnabled)
+            {
+                DialogResult = true;
+            }
+        }
+    }
+
     public class FilterByConfigGroupsManager : SmartDetailsFilterConfigurationsByGroupVmBase
     {
         private readonly Prism.Events.IEventAggregator _eventAggregator;

@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using BelveTra.Repository.Configuration;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
+using BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs
 {
@@ -15,7 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs
     /// tree node (the slot order is the placement priority within a node), its groups and the
     /// order in which the nodes are placed.
     /// </summary>
-    public class SmartDetailsConfiguration : IXmlConfiguration, INotifyPropertyChanged
+    public class SmartDetailsConfiguration : IXmlConfiguration, IXmlConfigurationWithPersistance<SmartDetailsConfiguration>, INotifyPropertyChanged
     {
         private string _elementCategory = "";
 
@@ -47,6 +50,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs
         /// </summary>
         [XmlIgnore]
         public int SelectedTreeNodeIndex { get; set; }
+
+        /// <summary>
+        /// Tab of the tree node shown in the window.
+        /// </summary>
+        [XmlIgnore]
+        public int SelectedTabIndex { get; set; }
 
         public LineSideFaces LineSideFaces { get; set; } = new LineSideFaces();
         public LineSideFaces LineSideFaces2 { get; set; } = new LineSideFaces();
@@ -223,6 +232,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs
                     return;
                 }
             }
+        }
+
+        /// <summary>
+        /// Saves the configuration in the smart details configurations folder, under the given name
+        /// or else its own.
+        /// </summary>
+        public bool Persist(string name = "")
+        {
+            ApplicationData.SerializeXmlWithPath(this, Path.Combine(ConfigManagerSettings.GetConfigurationPath(), (string.IsNullOrWhiteSpace(name) ? ConfigurationName : name) + ".xml"));
+            return true;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
