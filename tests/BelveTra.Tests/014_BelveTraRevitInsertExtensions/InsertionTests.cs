@@ -17,10 +17,10 @@ namespace BelveTra.Tests.InsertExtensions
 {
     public class InsertionTests
     {
-        private static FamilySymbol Detail(Document doc) =>
+        internal static FamilySymbol Detail(Document doc) =>
             new FamilySymbol(new Family(doc, "Bracket", BuiltInCategory.OST_StructConnections) { FamilyPlacementType = FamilyPlacementType.WorkPlaneBased }, "B1");
 
-        private static Wall Wall(Document doc, XYZ start, XYZ end) =>
+        internal static Wall Wall(Document doc, XYZ start, XYZ end) =>
             Autodesk.Revit.DB.Wall.Create(doc, Line.CreateBound(start, end), new WallType(doc) { Width = 0.5 }.Id, Level.Create(doc, 0).Id, 8, 0, false, false);
 
         /// <summary>Side details on a 10 long wall, every 2 from 1 from the start: 5, on the wall's left face.</summary>
@@ -126,7 +126,7 @@ namespace BelveTra.Tests.InsertExtensions
         }
 
         /// <summary>A beam 10 long along X (or Y), 0.2 wide, 0.4 high, its location line through its middle at height 3.</summary>
-        private static FamilyInstance Beam(Document doc, bool alongY = false)
+        internal static FamilyInstance Beam(Document doc, bool alongY = false)
         {
             var type = new FamilySymbol(new Family(doc, "Timber", BuiltInCategory.OST_StructuralFraming), "200x400");
             XYZ along = alongY ? XYZ.BasisY : XYZ.BasisX, across = alongY ? -XYZ.BasisX : XYZ.BasisY;

@@ -3,7 +3,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.CommonControls.UI.TreeConfiguration;
 using BelveTra.CommonControls.UI.TreeConfiguration.Configuration;
+using BelveTra.Repository.Configuration;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.InserdDetailsDialog;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
@@ -17,14 +19,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
     /// list of the configuration window (filtered by the chosen configuration group; in update
     /// mode or for an element's configuration, on that element's category).
     /// </summary>
-    public class ConfigManagerSettings : GenericConfigManager<SmartDetailsConfiguration, ConfigurationTreeWindowVM>
+    public class ConfigManagerSettings : IConfigManagerVM<ConfigurationTreeWindowVM>
     {
         /// <summary>
         /// Folder of the smart details configurations in the tool's application data folder.
         /// </summary>
         public static string SmartDetailsConfigurationsFolderName = "Smart Details";
 
-        private readonly FilterByConfigGroupsManager _groups;
+        private readonly IConfigManagerVM<ConfigurationTreeWindowVM> _windowManager;
 
         /// <summary>
         /// The family pickers of the window's tabs browse the application's documents; the selected
@@ -34,17 +36,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             List<SmartDetailHost> selectedElements, SmartDetailsConfiguration externalConfigFromElement, bool isOneUpdate)
         {
             MouseMoveChangeImageTabBase.UiApplication = uiApp;
-            var repository = new SettingsConfigurationRepository(GetConfigurationPath(), doc);
-            var eventAggregator = new EventAggregator();
-            _groups = new FilterByConfigGroupsManager(ConfigurationsGroupRepositoryWithNoneAndNotAssigned.GetRepository(), eventAggregator, repository.DefaultConfigInfo.GroupName);
-            _groups.InserUiControls(form);
-            eventAggregator.GetEvent<SmartDetailsConfigurationGroupChangedEvent>().Subscribe(() => ReloadUI());
-            Initalize(repository, x => new ConfigurationTreeWindowVM(x), form, doc, externalConfigFromElement?.ConfigurationName);
-            var defaultCurrent = repository.GetDefaultConfig();
-            if (defaultCurrent != null)
-            {
-                new SmartDetailsConfigurationGroupingByCategoryManager(form.assViewConfigBorder, cbConfigs, isUpdate, eventAggregator).Init(defaultCurrent, externalConfigFromElement);
-            }
+            _windowManager = new WindowConfigManager(form, doc, isUpdate, externalConfigFromElement);
         }
 
         /// <summary>
@@ -57,20 +49,53 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
                    ?? ApplicationData.GetApplicationDataAndToolFolder(SmartDetailsConfigurationsFolderName, createIfNotExists: true);
         }
 
-        /// <summary>The list shows the configurations of the chosen group; none is made when the folder is empty.</summary>
-        protected override void OnNoConfigurationsFound(List<SmartDetailsConfiguration> configsFromRepository) { }
+        public ConfigurationTreeWindowVM GetCurentConfigVM() => _windowManager.GetCurentConfigVM();
 
-        protected override void OnAllConfigurationsWasReadFromRepository(List<SmartDetailsConfiguration> configsFromRepository)
-        {
-            var inGroup = _groups.Filter(configsFromRepository);
-            configsFromRepository.Clear();
-            configsFromRepository.AddRange(inGroup);
-        }
+        public bool SaveAndSetDefaultConfig() => _windowManager.SaveAndSetDefaultConfig();
 
-        protected override void OnNewConfigSaved(SmartDetailsConfiguration result)
+        /// <summary>
+        /// The window's configuration list, menu and save over the folder's configurations. A class
+        /// of its own: the generic manager holds the window's WPF controls, which do not load where
+        /// no window opens (under Mono), and the folder above is read there too.
+        /// </summary>
+        private class WindowConfigManager : GenericConfigManager<SmartDetailsConfiguration, ConfigurationTreeWindowVM>
         {
-            _groups.OnCreateNewConfiguration(result);
-            result.Persist();
+            private readonly FilterByConfigGroupsManager _groups;
+
+            public WindowConfigManager(TreeConfigMainWindow form, Document doc, bool isUpdate, SmartDetailsConfiguration externalConfigFromElement)
+            {
+                var repository = new SettingsConfigurationRepository(GetConfigurationPath(), doc);
+                var eventAggregator = new EventAggregator();
+                _groups = new FilterByConfigGroupsManager(ConfigurationsGroupRepositoryWithNoneAndNotAssigned.GetRepository(), eventAggregator, repository.DefaultConfigInfo.GroupName);
+                _groups.InserUiControls(form);
+                eventAggregator.GetEvent<SmartDetailsConfigurationGroupChangedEvent>().Subscribe(() => ReloadUI());
+                Initalize(repository, x => new ConfigurationTreeWindowVM(x), form, doc, externalConfigFromElement?.ConfigurationName);
+                new SmartDetailsConfigurationGroupingByCategoryManager(form.assViewConfigBorder, cbConfigs, isUpdate, eventAggregator).Init(repository.GetDefaultConfig(), externalConfigFromElement);
+            }
+
+            /// <summary>The list shows the configurations of the chosen group; none is made when the folder is empty.</summary>
+            protected override void OnNoConfigurationsFound(List<SmartDetailsConfiguration> configsFromRepository) { }
+
+            protected override void OnAllConfigurationsWasReadFromRepository(List<SmartDetailsConfiguration> configsFromRepository)
+            {
+                var inGroup = _groups.Filter(configsFromRepository);
+                configsFromRepository.Clear();
+                configsFromRepository.AddRange(inGroup);
+            }
+
+            /// <summary>
+            /// A new configuration is of the chosen configuration group and, when made from none, of
+            /// the window's category.
+            /// </summary>
+            protected override void OnNewConfigSaved(SmartDetailsConfiguration result)
+            {
+                _groups.OnCreateNewConfiguration(result);
+                if (string.IsNullOrEmpty(result.ElementCategory))
+                {
+                    result.ElementCategory = (_form.assViewConfigBorder.DataContext as ConfigurationsGroupingByCategory)?.CurrentCategory ?? "";
+                }
+                result.Persist();
+            }
         }
     }
 }

@@ -48,7 +48,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             var categoryToModify = this.GetCategoryToModify(defaultCurrent, externalConfigFromElement);
 
             _uiContainer.DataContext = new ConfigurationsGroupingByCategory(categoryToModify);
-            _cbConfigs.SelectedItem = defaultCurrent.Item;
+            _cbConfigs.SelectedItem = defaultCurrent?.Item;
             // With a single item it is always selected; an element's own configuration replaces
             // the list only when not updating.
             if (this._cbConfigs.Items.Count == 1)
