@@ -647,6 +647,10 @@ namespace BelveTra.ElementUtils
                     case LayerType.Exterior:
                         faceReferencesLocal = HostObjectUtils.GetSideFaces(ho, ShellLayerType.Exterior);
                         break;
+                    case LayerType.Simple:
+                        // Any face of the host: the face picked decides its layer afterwards.
+                        faceReferencesLocal = ho.GetFacesAll()?.Where((x) => x.Reference != null).Select((x) => x.Reference).ToList();
+                        break;
                     case LayerType.Side:
                         // Side faces are all faces minus the top and bottom ones. Matching uses
                         // stable reference strings because separate Reference objects for the same

@@ -123,24 +123,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Commands
             {
                 var filter = new LocationLineBasedElementSelectionFilter();
                 Element first = docH.UiDoc.PromptUserToSelectInModel(ObjectType.Element, filter, Localization.GetString("messageSelectFirstElementToAlign", "Please select first element to align to"));
+                // The second element is optional: without it the splits align to the first only.
                 Element second = first == null ? null : docH.UiDoc.PromptUserToSelectInModel(ObjectType.Element, filter, Localization.GetString("messageSelectSecondElementToAlign", "Please select second element to align to"));
-                return second != null && roof.AlignSplits(curve, first, second, null);
+                return first != null && roof.AlignSplits(curve, first, second, new LayoutSplitOptions());
             });
         }
 
+        /// <summary>
+        /// The picked split roofs; the deletes keep their saved split themselves.
+        /// </summary>
         private static bool EditRoofs(DocumentContainer docH, Func<HostSplitM, bool> edit)
         {
             var roofs = HostSplitMUtils.GetSelectedRoofs(docH);
-            bool done = false;
-            roofs?.ForEach(roof =>
-            {
-                if (edit(roof))
-                {
-                    Save(roof);
-                    done = true;
-                }
-            });
-            return done;
+            return roofs != null && roofs.Select(edit).ToList().Any(x => x);
         }
 
         /// <summary>

@@ -100,5 +100,19 @@ namespace BelveTra.Tests.SplitExtentions
             Assert.Empty(LinesAt(4).Concat(LinesAt(12)));
             Assert.Equal(Panels()[0].GUID, Assert.Single(LinesAt(20)).SidePanelGuids.Single());
         }
+
+        /// <summary>The delete item on a picked face of a split roof: its layout lines and its saved split are gone.</summary>
+        [Fact]
+        public void DeleteLayoutItemClearsTheSplitOfThePickedRoof()
+        {
+            _uiDoc.Selection.SetElementIds(new List<ElementId> { _roof.Id });
+            Run("cSplitRoof");
+            Assert.Single(Panels());
+
+            Run("cDeleteRoofLayout", _roof);
+
+            Assert.Empty(_doc.Elements.OfType<ModelCurve>());
+            Assert.Empty(HostInfoPersistanceSchema.CreateRoofSplitHostDataSchema().GetAll(_doc));
+        }
     }
 }
