@@ -8,7 +8,10 @@ using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Commands;
 using BelveTra.SplitExtentions.Enums;
 using BelveTra.SplitExtentions.Models;
+using BelveTra.SplitExtentions.Persistance;
+using BelveTra.SplitExtentions.Persistance.Providers.RoofHost;
 using BelveTra.SplitExtentions.Persistance.Schemas;
+using BelveTra.Utilities.AppDomainUtils;
 using Xunit;
 
 namespace BelveTra.Tests.SplitExtentions
@@ -99,6 +102,32 @@ namespace BelveTra.Tests.SplitExtentions
             Assert.Single(Panels());
             Assert.Empty(LinesAt(4).Concat(LinesAt(12)));
             Assert.Equal(Panels()[0].GUID, Assert.Single(LinesAt(20)).SidePanelGuids.Single());
+        }
+
+        /// <summary>
+        /// Settings saved as the split settings window saves them, splitting by neither ridges nor
+        /// openings: the split item splits the roof straight into panels by the panel spacing.
+        /// </summary>
+        [Fact]
+        public void SplitItemSplitsIntoPanelsBySavedSettings()
+        {
+            var settings = new RoofSplitSettingFactory(new DocumentContainer(new UIApplication { ActiveUIDocument = _uiDoc })).Provide().MainSplit;
+            settings.SplitByBottomRidges = false;
+            settings.SplitByElementsConfig.SplitByOpenings = false;
+            try
+            {
+                settings.Save();
+                _uiDoc.Selection.SetElementIds(new List<ElementId> { _roof.Id });
+                Run("cSplitRoof");
+            }
+            finally
+            {
+                ApplicationData.DeleteFile(MainLayoutSplitSettings.GetFileName(settings.DisplayUnitSystem));
+            }
+
+            Assert.Equal(3, Panels().Count);
+            Assert.Single(LinesAt(4));
+            Assert.Single(LinesAt(12));
         }
 
         /// <summary>The delete item on a picked face of a split roof: its layout lines and its saved split are gone.</summary>
