@@ -37,8 +37,8 @@ namespace BelveTra.Tests.RevitExtentionsVB
 
             Assert.Equal(new[] { "cConfigureRules", "cAnalyseQuantities", "cInsertComponents" }, runs.Select(r => r.Command));
             Assert.All(runs, r => Assert.Equal(Result.Failed, r.Result));
-            // The refusal is a message box (its text is painted; its one control is OK), not the tool's window.
-            Assert.All(runs, r => Assert.Equal("OK", r.Shown));
+            // The refusal is the licence message box, not the tool's window.
+            Assert.All(runs, r => Assert.Equal("OK $(messageConfigureLicencePath)", r.Shown));
             Assert.Equal(before, new FilteredElementCollector(_doc).ToElementIds());
         }
 
