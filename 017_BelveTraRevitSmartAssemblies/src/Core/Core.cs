@@ -3,6 +3,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Common.UI;
+using BelveTra.ElementExtentions;
+using BelveTra.Revit.Extentions.BIDGUI.ElementViewController;
 using BelveTra.Revit.FramingDimensioning.Plugin.Starts;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate;
@@ -21,6 +23,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using BelveTra.Revit.FramingExtensions4D.Forms;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
+using BelveTra.Revit.SmartAssemblies.Commands;
 using BelveTra.Revit.SmartAssemblies.RebarImages;
 using BelveTra.Revit.SmartTags;
 
@@ -228,11 +231,30 @@ namespace BelveTra.Revit.SmartAssemblies.Core
 #pragma warning restore CS0618 // Type or member is obsolete
         }
 
-        // The modeless assemblies window; no tool commands are registered on its provider, as no
-        // file names any (FramingAssembliesCommandProvider.AddToolCommandAction).
+        // The modeless assemblies window.
         private static void ShowAssemblies()
         {
-            new MainAndCopiesShowManager().ShowFloatingMenu(uiApp, new FramingAssembliesCommandProvider(), TransactionGroupName);
+            new MainAndCopiesShowManager().ShowFloatingMenu(uiApp, AssembliesTools(uiApp), TransactionGroupName);
+        }
+
+        /// <summary>
+        /// The assemblies window's tools: isolating the picked framed hosts with their frames and
+        /// unhiding them, and the Smart Assemblies commands that work on the selected assemblies (a
+        /// row of the window selects a main assembly and its copies), each started as from outside
+        /// (ISmartRevitAppWithResult), so through its own licence check.
+        /// </summary>
+        public static FramingAssembliesCommandProvider AssembliesTools(UIApplication uiApp)
+        {
+            var tools = new FramingAssembliesCommandProvider();
+            tools.Commands.AddRange(FramingAssembliesCommandProvider.SetIsolateController(
+                new IdenticalFrameHostIsolateCommands(new ElementViewControl(null, null, new DocumentContainer(uiApp)))));
+            foreach (Ac.AppApi.Controllers.Interfaces.ISmartRevitAppWithResult tool in new Ac.AppApi.Controllers.Interfaces.ISmartRevitAppWithResult[]
+                { new cUpdateAssembly(), new cWorkShopDrawing(), new cUpdateRecalculate(), new cSetCurrentWorkshopConfigByAssembly(), new cOpenAssInstanceConfig() })
+            {
+                string name = tool.GetType().Name;
+                tools.AddToolCommandAction(tool.Start, name, Ac.Mui.Localization.GetString(name).Replace("\r\n", " "), Ac.Mui.Localization.GetString(name + "Tooltip", ""));
+            }
+            return tools;
         }
 
         private static void ShowToolConfig()
