@@ -20,7 +20,7 @@ namespace BelveTra.Tests.FramingExtensions4D
         /// The framed wall (studs 1.5 ft apart) gets a 15 mm sheathing layer on its exterior side,
         /// linked to a sheathing configuration of 4 ft wide sheets laid along the studs and attached to them.
         /// </summary>
-        private static FramedWallModel SheathedWall(Action<SheathingConfigurationVM> configure = null)
+        internal static FramedWallModel SheathedWall(Action<SheathingConfigurationVM> configure = null)
         {
             var model = new FramedWallModel("Sheathed wall", 1.5);
             var doc = model.Doc;
@@ -56,11 +56,11 @@ namespace BelveTra.Tests.FramingExtensions4D
         }
 
         /// <summary>The part of the wall's exterior (first) layer.</summary>
-        private static Part SheathingPart(FramedWallModel model) =>
+        internal static Part SheathingPart(FramedWallModel model) =>
             (Part)model.Doc.GetElement(PartUtils.GetAssociatedParts(model.Doc, model.Wall.Id, true, false).OrderBy(id => id.IntegerValue).First());
 
         /// <summary>The widths (or heights) of the pieces the part was divided into, smallest first.</summary>
-        private static List<double> Pieces(Part part, bool heights = false) =>
+        internal static List<double> Pieces(Part part, bool heights = false) =>
             PartUtils.GetAssociatedParts(part.Document, part.Id, false, true).Select(id => part.Document.GetElement(id))
                 .Select(p => p.get_Geometry(new Options()).OfType<Solid>().Single().GetBoundingBox())
                 .Select(b => Math.Round(heights ? b.Max.Z - b.Min.Z : b.Max.X - b.Min.X, 3)).OrderBy(w => w).ToList();
