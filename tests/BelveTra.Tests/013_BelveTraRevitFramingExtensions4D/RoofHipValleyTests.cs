@@ -23,7 +23,7 @@ namespace BelveTra.Tests.FramingExtensions4D
         }
 
         /// <summary>A solid prism of the polygon through the points, pushed along dir by len.</summary>
-        private static Solid Prism(List<XYZ> pts, XYZ dir, double len) =>
+        internal static Solid Prism(List<XYZ> pts, XYZ dir, double len) =>
             GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Count])).ToList()) }, dir, len);
 
         /// <summary>
