@@ -636,6 +636,7 @@ namespace BelveTra.ElementUtils
                 switch (layerType)
                 {
                     case LayerType.Top:
+                    case LayerType.Panel:
                         faceReferencesLocal = HostObjectUtils.GetTopFaces(ho);
                         break;
                     case LayerType.Bottom:

@@ -27,7 +27,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.RafterSymbolProviderBy
             var config = item?.Config;
             SerializedType type = _roofBeamType == RoofBeamType.Hip ? config?.HipType
                 : _roofBeamType == RoofBeamType.Valley ? config?.ValleyType
-                : _roofBeamType == RoofBeamType.Ridge ? config?.RidgeType
+                : _roofBeamType == RoofBeamType.Ridge || _roofBeamType == RoofBeamType.RidgeBeam ? config?.RidgeType
                 : _roofBeamType == RoofBeamType.Girder ? config?.GirderType
                 : _roofBeamType == RoofBeamType.Sleeper ? config?.SleeperType : null;
             return string.IsNullOrEmpty(type?.TypeUID) ? null : CollectorUtils.GetElement(_docH.Doc, type.TypeUID) as ElementType;
