@@ -25,7 +25,7 @@ namespace BelveTra.Tests.FramingExtensions4D
         /// Sort Mark configuration of structural framing (each member numbered S-01, S-02... along X
         /// into "FM SortMark") kept in a folder of its own.
         /// </summary>
-        private static Wall SetUp(FramedWallModel model)
+        internal static Wall SetUp(FramedWallModel model)
         {
             var doc = model.Doc;
             var framing = new CategorySet();
@@ -61,11 +61,11 @@ namespace BelveTra.Tests.FramingExtensions4D
             setup.Persist();
         }
 
-        private static List<FamilyInstance> Members(FramedWallModel model, Wall wall) =>
+        internal static List<FamilyInstance> Members(FramedWallModel model, Wall wall) =>
             model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud && wall.get_BoundingBox(null).Min.X - 1e-6 <= f.get_BoundingBox(null).Min.X
                 && f.get_BoundingBox(null).Max.X <= wall.get_BoundingBox(null).Max.X + 1e-6).ToList();
 
-        private static string Value(Element e, string name) => e.LookupParameter(name).AsString();
+        internal static string Value(Element e, string name) => e.LookupParameter(name).AsString();
 
         [Fact]
         public void NumberingAllFramesBySetupMarksEveryMemberWithItsWallMarkAndOneSequenceAlongX()
