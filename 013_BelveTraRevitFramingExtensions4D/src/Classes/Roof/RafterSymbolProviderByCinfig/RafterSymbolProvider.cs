@@ -8,7 +8,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Roof.ConfigsSelection;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.RafterSymbolProviderByCinfig
 {
     /// <summary>
-    /// The family type a roof configuration sets for one kind of roof beam (hip, valley, ridge, girder or sleeper), found in
+    /// The family type a roof configuration sets for one kind of roof beam (hip, valley, ridge, also asked for as the ridge beam by the sleeper inserter, girder or sleeper), found in
     /// the document by its unique id; null when the configuration sets none or the type is not in the document.
     /// </summary>
     public class RafterSymbolProvider : IValueProvider<RafterInsertionConfig, ElementType>
