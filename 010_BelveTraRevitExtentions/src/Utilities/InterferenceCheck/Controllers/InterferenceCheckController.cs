@@ -425,7 +425,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck.Controllers
             return null;
         }
 
-        private void vzTmpRun(object sender, EventArgs e)
+        public void vzTmpRun(object sender, EventArgs e)
         {
             try
             {

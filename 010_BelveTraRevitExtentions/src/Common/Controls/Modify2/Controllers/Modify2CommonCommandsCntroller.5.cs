@@ -672,6 +672,62 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
             }
         }
 
+        /// <summary>
+        /// Builds the wall joins submenu and inserts it into the grid context menu at the given
+        /// index: allow or disallow the joins at both ends, allow them only at intersections,
+        /// disallow them to the selected walls with the gap of the user's configuration, and that
+        /// configuration. cmGrid_Opening shows it only when every selected element is a wall.
+        /// </summary>
+        private void InitalizeWallJoinsMenuItem(int index)
+        {
+            menuItemAllowWallJoinsAtEnd = NewWallJoinsMenuItem("menuItemAllowWallJoinsAtEnd", menuItemAllowWallJoinsAtEnd_Click);
+            menuItemDisallowWallJoinsAtEnd = NewWallJoinsMenuItem("menuItemDisallowWallJoinsAtEnd", menuItemDisallowWallJoinsAtEnd_Click);
+            menuItemAllowWallJoinsAtEndOnlyIntersections = NewWallJoinsMenuItem("menuItemAllowWallJoinsAtEndOnlyIntersections",
+                (s, e) => ExecuteWallJoinsTask(s, () => new BID.WallJoins.WallJoinsManager(_uiApp).AllowWallJoinsOnlyIntersections(GetSelectwedWalls())));
+            menuItemDisallowWallJoinsToSelected = NewWallJoinsMenuItem("menuItemDisallowWallJoinsToSelected",
+                (s, e) => ExecuteWallJoinsTask(s, () => new BID.WallJoins.WallJoinsManager(_uiApp).DisallowWallJoinsToSelectedFormConfig(GetSelectwedWalls(), _uiApp)));
+            menuItemWallJoinsConfiguration = NewWallJoinsMenuItem("menuItemWallJoinsConfiguration",
+                (s, e) => BID.WallJoins.Configuration.WallJoinsConfiguration.ShowConfigurationForm(_uiApp));
+
+            // The parent has no Click handler and only opens the submenu.
+            menuItemWallJoins = NewWallJoinsMenuItem("menuItemWallJoins", null);
+            menuItemWallJoins.DropDownItems.AddRange(new ToolStripItem[] { menuItemAllowWallJoinsAtEnd, menuItemDisallowWallJoinsAtEnd,
+                menuItemAllowWallJoinsAtEndOnlyIntersections, menuItemDisallowWallJoinsToSelected, menuItemWallJoinsConfiguration });
+            GridContextMenu.Items.Insert(index, menuItemWallJoins);
+        }
+
+        private ToolStripMenuItem NewWallJoinsMenuItem(string name, EventHandler click)
+        {
+            var menuItem = new ToolStripMenuItem();
+            menuItem.Name = name;
+            menuItem.Size = new System.Drawing.Size(203, 22);
+            menuItem.Text = Localization.GetString(name);
+            if (click != null)
+            {
+                menuItem.Click += click;
+            }
+            return menuItem;
+        }
+
+        /// <summary>
+        /// Runs a wall joins change inside the modeless transaction, named after the clicked item.
+        /// </summary>
+        private void ExecuteWallJoinsTask(object sender, Action task)
+        {
+            TaskExecutor.ExecuteTaskModalOrModless(() =>
+            {
+                StartTransactionForModeless((sender as ToolStripItem)?.Text);
+                try
+                {
+                    task();
+                }
+                finally
+                {
+                    CommitModelessTransaction(false);
+                }
+            }, "");
+        }
+
         #endregion Walls allow join at end
 
         private void menuItemWriteHandFlipOrientation_Click(object sender, EventArgs e)

@@ -385,6 +385,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
             GridContextMenu.Items.Insert(i += 1, menuItemSetZone);
 
             InitalizeSetFramingLocationMarkMenuItem(i += 1);
+            InitalizeWallJoinsMenuItem(i += 1);
 
             if (IncludeInserGravityPointMenu)
             {

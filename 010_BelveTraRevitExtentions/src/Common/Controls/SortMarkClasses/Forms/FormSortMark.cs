@@ -18,8 +18,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Forms
 {
     /// <summary>
     /// The sort-mark dialog: the configurations of a category, the elements filter of the chosen one and
-    /// the buttons that ask its presenter (SMMultiConfigPresenter) to keep them. Only what the presenter
-    /// and the numbering call is written here.
+    /// the buttons that ask its presenter (SMMultiConfigPresenter) to keep them, and OK, which sorts with
+    /// the chosen one (SortMarkFunctions.Sort). Only what the presenter and the numbering call is written here.
     /// </summary>
     public partial class FormSortMark : Form, IConfigurationView<DeserializedObjectFromFile<SMConfig>>
     {
@@ -45,6 +45,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Forms
                 button.Click += (s, e) => click()?.Invoke(this, e);
                 buttons.Controls.Add(button);
             }
+            // OK sorts with the chosen configuration; closing the dialog sorts nothing.
+            var buttonOK = new Button { Name = "buttonOK", Text = Ac.Mui.Localization.GetString("buttonOK", "OK"), DialogResult = DialogResult.OK };
+            buttons.Controls.Add(buttonOK);
+            AcceptButton = buttonOK;
+            Text = Ac.Mui.Localization.GetString("FormSortMark_TabPageSortMark");
             cbConfigurations.Format += (s, e) => e.Value = ((DeserializedObjectFromFile<SMConfig>)e.ListItem).Item.ConfigurationName;
             cbConfigurations.SelectedIndexChanged += (s, e) => ConfigurationChanged?.Invoke(this, e);
             Controls.AddRange(new Control[] { lbFilters, cbConfigurations, buttons });
