@@ -59,6 +59,13 @@ namespace Autodesk.Revit.DB
         public static ChangeType GetChangeTypeParameter(ElementId parameterId) => new ChangeType("Parameter " + parameterId);
     }
 
+    /// <summary>What the registry tells of a registered updater.</summary>
+    public class UpdaterInfo
+    {
+        public string UpdaterName { get; internal set; }
+        public string AdditionalInformation { get; internal set; }
+    }
+
     public static class UpdaterRegistry
     {
         private static readonly Dictionary<UpdaterId, IUpdater> Updaters = new Dictionary<UpdaterId, IUpdater>();
@@ -75,6 +82,7 @@ namespace Autodesk.Revit.DB
         public static void RegisterUpdater(IUpdater updater, Document document, bool isOptional) => RegisterUpdater(updater, isOptional);
 
         public static bool IsUpdaterRegistered(UpdaterId id) => Updaters.ContainsKey(id);
+        public static IList<UpdaterInfo> GetRegisteredUpdaterInfos() => Updaters.Values.Select(u => new UpdaterInfo { UpdaterName = u.GetUpdaterName(), AdditionalInformation = u.GetAdditionalInformation() }).ToList();
         public static bool IsUpdaterRegistered(UpdaterId id, Document document) => IsUpdaterRegistered(id);
 
         public static void UnregisterUpdater(UpdaterId id) { Updaters.Remove(id); Triggers.Remove(id); }

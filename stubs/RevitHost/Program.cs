@@ -2,7 +2,7 @@
 // It reads the .addin manifests it is given, loads each assembly and looks up the class each entry
 // names (a missing assembly or class is reported as not built yet), calls OnStartup of each
 // IExternalApplication with the stand-in UIControlledApplication and reports the Result, prints the
-// ribbon that was built (tabs, panels, buttons and the class each names), opens a model from a plain
+// ribbon that was built (tabs, panels, buttons and the class each names), the panes and the updaters registered, opens a model from a plain
 // XML file through the stand-in's own creation calls (Level.Create, ViewPlan.Create, Wall.Create,
 // Document.Create.NewFamilyInstance, ...), prints it, runs a named command's Execute with that model
 // and a selection (also queued as the user's picks), and prints the result and what changed in the model, and the dialogs the command opened, each
@@ -56,6 +56,10 @@ namespace RevitHost
             }
             PrintRibbon(application);
             PrintDockablePanes();
+            Console.WriteLine("Updaters:");
+            foreach (UpdaterInfo updater in UpdaterRegistry.GetRegisteredUpdaterInfos())
+                Console.WriteLine("  \"" + updater.UpdaterName + "\": " + updater.AdditionalInformation);
+            if (UpdaterRegistry.GetRegisteredUpdaterInfos().Count == 0) Console.WriteLine("  none");
 
             Document document = model != null ? OpenModel(model) : new Document();
             Console.WriteLine("Model \"" + document.Title + "\":");
