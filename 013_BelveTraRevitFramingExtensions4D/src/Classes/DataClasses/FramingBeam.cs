@@ -10,7 +10,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
     /// <summary>
     /// One framing member of a profile curve as kept in the frame data: the UniqueId of its
     /// structural framing instance, the pieces it was split into, and its per-member settings
-    /// (deleted, flipped, moved, ...) kept by AdditionalSettingsBase.
+    /// (deleted, flipped, moved, ...) kept in its serialized settings.
     /// </summary>
     public partial class FramingBeam : AdditionalSettingsBase
     {
@@ -132,5 +132,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             return GetSetting(key, out bool value) && value;
         }
+
+        // The member's marks (deleted, flipped, moved, ...) are kept with the frame data it is
+        // stored in, as the frame update and the restore tools read them from the stored frame.
+        public new bool GetSetting<T>(string key, out T value) => GetSerializedSetting(key, out value);
+        public new void SetSetting<T>(string key, T value) => SetSerializedSetting(key, value);
+        public new bool HasSetting(string key) => HasSerializedSetting(key);
+        public new void RemoveSetting(string key) => RemoveSerializedSetting(key);
     }
 }
