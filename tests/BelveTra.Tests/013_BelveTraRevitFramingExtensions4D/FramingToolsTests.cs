@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
@@ -16,8 +18,18 @@ namespace BelveTra.Tests.FramingExtensions4D
     /// The framing tools of the framing add-in's commands, each run as its command runs it on the
     /// framed wall of the model, with the elements the user picked selected.
     /// </summary>
+    [Collection("Modal dialogs")]
     public class FramingToolsTests
     {
+        /// <summary>Runs the tool with each message box it shows closed as the user would.</summary>
+        private static T Answering<T>(Func<T> run)
+        {
+            EventHandler idle = (s, e) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !f.InvokeRequired)?.Close();
+            Application.Idle += idle;
+            try { return run(); }
+            finally { Application.Idle -= idle; }
+        }
+
         private static Curve Axis(FamilyInstance f) => ((LocationCurve)f.Location).Curve;
 
         private static List<FamilyInstance> Members(FramedWallModel model) => model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).ToList();
@@ -97,6 +109,42 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Func<FamilyInstance, bool> flipped = f => frame.FindAnySegmentByBeamUid(f.UniqueId).ProfileCurve.FramingBeamsMngr.Find(f.UniqueId).GetBoolSetting("FlipThisElement");
                 Assert.True(flipped(StudAt(model, 4)));
                 Assert.False(flipped(StudAt(model, 6)));
+            }
+        }
+    
+        [Fact]
+        public void ACopyOfAStudIsAddedToItsFrameAndKeptWhenTheFrameIsUpdated()
+        {
+            using (var model = new FramedWallModel("Copied stud wall", 2))
+            {
+                var uiDoc = Frame(model);
+                var copy = (FamilyInstance)model.Doc.GetElement(ElementTransformUtils.CopyElement(model.Doc, StudAt(model, 4).Id, new XYZ(1, 0, 0)).Single());
+                Select(uiDoc, copy);
+
+                Assert.Equal(Result.Succeeded, Answering(() => AddCopiedElementService.PromtToAddCopiedElement(uiDoc)));
+
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+                Assert.Contains(frame.ExternalAdditionalFrameElements.CopiedFrameElements.GetAllBeams(model.Doc), f => f.Id == copy.Id);
+                Select(uiDoc, model.Wall);
+                new MultiHostFrameUpdater(uiDoc).UpdateFrame();
+                Assert.Contains(5.0, Studs(model));
+            }
+        }
+
+        [Fact]
+        public void ASelectedBeamOfNoFrameIsAddedToThePickedWallsFrame()
+        {
+            using (var model = new FramedWallModel("Free element wall", 2))
+            {
+                var uiDoc = Frame(model);
+                var beam = model.Doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(0, 1, 3), new XYZ(10, 1, 3)), model.Stud, model.Level, StructuralType.Beam);
+                Select(uiDoc, beam);
+                uiDoc.Selection.Picks.Enqueue(new Reference(StudAt(model, 4)));
+
+                Assert.Equal(Result.Succeeded, new AddFreeExternalFrameElementService(uiDoc).PromtToAddExternalFreeFrameElement());
+
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+                Assert.Equal(beam.Id, Assert.Single(frame.ExternalAdditionalFrameElements.AddedExternalFrameElements.GetAllBeams(model.Doc)).Id);
             }
         }
     }
