@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame;
+using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHosts;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Services;
@@ -145,6 +147,149 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
                 Assert.Equal(beam.Id, Assert.Single(frame.ExternalAdditionalFrameElements.AddedExternalFrameElements.GetAllBeams(model.Doc)).Id);
+            }
+        }
+    
+        [Fact]
+        public void TheStudsOfAFrameAreSpacedAgainFromTheSelectedStud()
+        {
+            using (var model = new FramedWallModel("Align stud wall", 2))
+            {
+                var uiDoc = Frame(model);
+                ElementTransformUtils.MoveElement(model.Doc, StudAt(model, 4).Id, new XYZ(0.5, 0, 0));
+                Select(uiDoc, StudAt(model, 4.5));
+
+                Assert.Equal(Result.Succeeded, MultiHostAllignService.AllignStudsBySelectedStud(uiDoc));
+
+                // The inner studs keep the 2 ft spacing, now counted from the moved stud (the
+                // aligned stud's centre half a stud past the picked stud's).
+                double b = 45 / 304.8;
+                var inner = Studs(model).Skip(1).Take(Studs(model).Count - 2).ToList();
+                Assert.Equal(new[] { 0.5, 2.5, 4.5, 6.5, 8.5 }.Select(x => Math.Round(x + b / 2, 6)), inner);
+            }
+        }
+
+        [Fact]
+        public void TheStudsOfAFrameAreSpacedAgainFromAPickedColumn()
+        {
+            using (var model = new FramedWallModel("Align column wall", 2))
+            {
+                var uiDoc = Frame(model);
+                var column = model.Doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(5.3, 3, 0), new XYZ(5.3, 3, 8)), model.Stud, model.Level, StructuralType.Column);
+                uiDoc.Selection.Picks.Enqueue(new Reference(column));
+                uiDoc.Selection.Picks.Enqueue(new Reference(StudAt(model, 6)));
+
+                Assert.Equal(Result.Succeeded, MultiHostAllignService.AllignStudsByExternalStud(uiDoc));
+
+                double b = 45 / 304.8;
+                var inner = Studs(model).Where(x => x != 5.3).ToList();
+                Assert.Equal(new[] { 1.3, 3.3, 5.3, 7.3, 9.3 }.Select(x => Math.Round(x + b / 2, 6)), inner.Skip(1).Take(inner.Count - 2));
+            }
+        }
+    
+        /// <summary>The framed wall's members with their bodies, and a beam across its studs 4 ft up, selected.</summary>
+        private static (List<FamilyInstance> members, FamilyInstance beam, UIDocument uiDoc) BeamAcrossStuds(FramedWallModel model)
+        {
+            var members = CutBeamEndsTests.FrameWithMemberBodies(model);
+            var beam = model.Doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(1, 0, 4), new XYZ(9, 0, 4)), model.Stud, model.Level, StructuralType.Beam);
+            return (members, beam, Select(new UIDocument(model.Doc), beam));
+        }
+
+        [Fact]
+        public void ASelectedBeamCutsTheStudsItCrosses()
+        {
+            using (var model = new FramedWallModel("Cut beams wall", 2))
+            {
+                var (members, beam, uiDoc) = BeamAcrossStuds(model);
+
+                Assert.Equal(Result.Succeeded, MultiHostCutBeamsService.CutBeams(uiDoc));
+
+                var cut = members.Where(m => SolidSolidCutUtils.GetCuttingSolids(m).Contains(beam.Id)).Select(m => Math.Round(Axis(m).GetEndPoint(0).X, 6));
+                Assert.Equal(new[] { 2.0, 4, 6, 8 }, cut.OrderBy(x => x));
+            }
+        }
+
+        [Fact]
+        public void TheCutsOfASelectedBeamAreUndone()
+        {
+            using (var model = new FramedWallModel("Uncut beams wall", 2))
+            {
+                var (members, beam, uiDoc) = BeamAcrossStuds(model);
+                MultiHostCutBeamsService.CutBeams(uiDoc);
+                Select(uiDoc, beam);
+
+                Assert.Equal(Result.Succeeded, MultiHostCutBeamsService.UnCutBeams(uiDoc));
+
+                Assert.All(members, m => Assert.Empty(SolidSolidCutUtils.GetCuttingSolids(m)));
+            }
+        }
+
+        [Fact]
+        public void TheCutsAtASelectedStudsEndsAreUndone()
+        {
+            using (var model = new FramedWallModel("Uncut ends wall", 2))
+            {
+                var members = CutBeamEndsTests.FrameWithMemberBodies(model);
+                var uiDoc = Select(new UIDocument(model.Doc), StudAt(model, 4));
+                MultiHostCutBeamsService.CutBeamEnds(uiDoc);
+                Assert.NotEmpty(SolidSolidCutUtils.GetCuttingSolids(StudAt(model, 4)));
+                Select(uiDoc, StudAt(model, 4));
+
+                Assert.Equal(Result.Succeeded, MultiHostCutBeamsService.UnCutBeamEnds(uiDoc));
+
+                Assert.All(members, m => Assert.Empty(SolidSolidCutUtils.GetCuttingSolids(m)));
+            }
+        }
+
+        private static Wall SimilarWall(FramedWallModel model) =>
+            Wall.Create(model.Doc, Line.CreateBound(new XYZ(0, 20, 0), new XYZ(10, 20, 0)), model.Wall.WallType.Id, model.Level.Id, 8, 0, false, false);
+
+        [Fact]
+        public void TheWallsWithTheSelectedWallsProfileAreSelected()
+        {
+            using (var model = new FramedWallModel("Same profile wall", 2))
+            {
+                var similar = SimilarWall(model);
+                Wall.Create(model.Doc, Line.CreateBound(new XYZ(0, 40, 0), new XYZ(12, 40, 0)), model.Wall.WallType.Id, model.Level.Id, 8, 0, false, false);
+                var uiDoc = Select(new UIDocument(model.Doc), model.Wall);
+
+                Assert.Equal(Result.Succeeded, FrameHostSameProfileFinder.FindWithSameProfile(uiDoc));
+
+                Assert.Equal(new[] { model.Wall.Id, similar.Id }, uiDoc.Selection.GetElementIds().OrderBy(i => i.IntegerValue));
+            }
+        }
+
+        [Fact]
+        public void TheWallsIdenticalToTheSelectedWallAreFramedAsItIs()
+        {
+            using (var model = new FramedWallModel("Identical wall", 2))
+            {
+                var similar = SimilarWall(model);
+                var uiDoc = Frame(model, model.Wall);
+
+                Assert.Equal(Result.Succeeded, SimilarHostUpdater.PrompToUpdateIdenticalHosts(uiDoc, new MultiHostFrameUpdater(uiDoc).UpdateFrame, "Update"));
+
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(similar)));
+                Assert.Equal(similar.UniqueId, frame.CommonWallFrameInfo.WallUID);
+                Assert.Equal(16, Members(model).Count);
+            }
+        }
+
+        [Fact]
+        public void TheFramesOfTheSelectedWallAndOfTheWallsIdenticalToItAreDeleted()
+        {
+            using (var model = new FramedWallModel("Delete identical wall", 2))
+            {
+                var similar = SimilarWall(model);
+                var uiDoc = Frame(model, model.Wall);
+                SimilarHostUpdater.PrompToUpdateIdenticalHosts(uiDoc, new MultiHostFrameUpdater(uiDoc).UpdateFrame, "Update");
+                Select(uiDoc, model.Wall);
+
+                Assert.Equal(Result.Succeeded, SimilarHostDelter.PromptToDeleteIdenticalFrames(uiDoc, new MultiHostFrameDeleter(model.Doc).DeleteFrame, "Delete"));
+
+                Assert.Empty(Members(model));
+                Assert.Empty(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+                Assert.Empty(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(similar)));
             }
         }
     }
