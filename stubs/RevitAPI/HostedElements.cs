@@ -168,7 +168,7 @@ namespace Autodesk.Revit.DB
 
     public class Group : Element
     {
-        public Group(Document document) : base(document) { }
+        public Group(Document document) : base(document) { Category = Category.GetCategory(document, BuiltInCategory.OST_IOSModelGroups); }
         public GroupType GroupType => Document.GetElement(GetTypeId()) as GroupType;
         public IList<ElementId> GetMemberIds() => Document.Elements.Where(e => e.GroupId == Id).Select(e => e.Id).ToList();
 

@@ -6,6 +6,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame;
+using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups;
+using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create.Persistance;
+using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.GroupUpdater;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHosts;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
@@ -290,6 +293,54 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Empty(Members(model));
                 Assert.Empty(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
                 Assert.Empty(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(similar)));
+            }
+        }
+    
+        /// <summary>
+        /// The framed wall and its members made a framing group, as the group tool makes it once its
+        /// name is given (the name window is WPF and does not open under Mono).
+        /// </summary>
+        private static Group FramingGroup(FramedWallModel model)
+        {
+            var group = model.Doc.Create.NewGroup(Members(model).Select(f => f.Id).Concat(new[] { model.Wall.Id }).ToList());
+            new FrameGroupInfoProvider().SetValue(group, new FrameGroupInfo(group.Id.ToString()));
+            return group;
+        }
+
+        [Fact]
+        public void TheFramesOfTheWallsInTheSelectedGroupAreDeleted()
+        {
+            using (var model = new FramedWallModel("Group delete wall", 2))
+            {
+                var uiDoc = Frame(model);
+                Select(uiDoc, FramingGroup(model));
+
+                Assert.Equal(Result.Succeeded, new GroupDeleter(uiDoc, new MultiHostFrameDeleter(model.Doc).DeleteFrame).PromptToCopyGroup("Delete"));
+
+                Assert.Empty(Members(model));
+                Assert.Empty(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+            }
+        }
+
+        [Fact]
+        public void ASelectedFramedWallIsAddedWithItsFrameToThePickedGroup()
+        {
+            using (var model = new FramedWallModel("Group add wall", 2))
+            {
+                var similar = SimilarWall(model);
+                var uiDoc = Frame(model);
+                var group = FramingGroup(model);
+                new MultiHostFramingService(uiDoc).FrameHostObjects(new List<FramingHost> { new FramingHost(similar) }, FrameLayerType.Frame);
+                uiDoc.Selection.Picks.Enqueue(new Reference(group));
+                uiDoc.Selection.Picks.Enqueue(new Reference(similar));
+
+                Assert.Equal(Result.Succeeded, new AddToGroup(uiDoc, "Add").PromptToAddFramingHostsToGroup());
+
+                // The group is made again with the wall and its members added.
+                var regrouped = Assert.Single(model.Doc.Elements.OfType<Group>());
+                Assert.Contains(similar.Id, regrouped.GetMemberIds());
+                Assert.Contains(model.Wall.Id, regrouped.GetMemberIds());
+                Assert.Equal(18, regrouped.GetMemberIds().Count);
             }
         }
     }
