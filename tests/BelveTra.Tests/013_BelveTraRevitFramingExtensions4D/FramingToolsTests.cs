@@ -14,6 +14,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Services;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
+using BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Xunit;
 
@@ -341,6 +342,45 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Contains(similar.Id, regrouped.GetMemberIds());
                 Assert.Contains(model.Wall.Id, regrouped.GetMemberIds());
                 Assert.Equal(18, regrouped.GetMemberIds().Count);
+            }
+        }
+    
+        private static List<FamilyInstance> Plates(FramedWallModel model) => Members(model).Where(f => Math.Abs(Axis(f).GetEndPoint(0).Z - Axis(f).GetEndPoint(1).Z) < 1e-9).OrderBy(f => Axis(f).GetEndPoint(0).Z).ToList();
+
+        [Fact]
+        public void ADeletedPlateStaysDeletedUntilTheDeletedPlatesOfTheSelectedWallAreRestored()
+        {
+            using (var model = new FramedWallModel("Restore plate wall", 2))
+            {
+                var uiDoc = Frame(model);
+                Select(uiDoc, Plates(model)[0]);
+                Assert.Equal(Result.Succeeded, DeleteStudService.PromtToDeletePlatesAndBnb(uiDoc));
+                new MultiHostFrameUpdater(Select(uiDoc, model.Wall)).UpdateFrame();
+                Assert.Single(Plates(model));
+
+                Assert.Equal(Result.Succeeded, DeletedStudRestoreService.PromtToRestoreDeletedPlatesAndNogging(Select(uiDoc, model.Wall)));
+
+                Assert.Equal(2, Plates(model).Count);
+                Assert.Equal(45 / 304.8 / 2, Axis(Plates(model)[0]).GetEndPoint(0).Z, 6);
+            }
+        }
+
+        [Fact]
+        public void APickedMemberIsExtendedToThePickedBoundaryMember()
+        {
+            using (var model = new FramedWallModel("Extend wall", 2))
+            {
+                var uiDoc = Frame(model);
+                var top = Plates(model)[1];
+                var member = model.Doc.Create.NewFamilyInstance(Line.CreateBound(new XYZ(5, 0, 1), new XYZ(5, 0, 5)), model.Stud, model.Level, StructuralType.Column);
+                uiDoc.Selection.Picks.Enqueue(new Reference(top));
+                uiDoc.Selection.Picks.Enqueue(new Reference(member) { GlobalPoint = new XYZ(5, 0, 4) });
+
+                Assert.Equal(Result.Succeeded, new TrimExtendFrameElementService(uiDoc).PromtToTrimExtendFrameElement());
+
+                // The picked end reaches the top plate's line; the other end stays.
+                Assert.True(Axis(member).GetEndPoint(0).IsAlmostEqualTo(new XYZ(5, 0, 1)));
+                Assert.Equal(Axis(top).GetEndPoint(0).Z, Axis(member).GetEndPoint(1).Z, 6);
             }
         }
     }
