@@ -11,6 +11,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create.Pe
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.GroupUpdater;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHosts;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Services;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
@@ -381,6 +382,24 @@ namespace BelveTra.Tests.FramingExtensions4D
                 // The picked end reaches the top plate's line; the other end stays.
                 Assert.True(Axis(member).GetEndPoint(0).IsAlmostEqualTo(new XYZ(5, 0, 1)));
                 Assert.Equal(Axis(top).GetEndPoint(0).Z, Axis(member).GetEndPoint(1).Z, 6);
+            }
+        }
+    
+        [Fact]
+        public void TwoSelectedDoorsOfAFramedWallAreJoinedAndTheWallsJoinsUndone()
+        {
+            using (var model = new FramedWallModel("Joined doors wall", 2))
+            {
+                var uiDoc = Frame(model);
+                var doors = new[] { DoorInWall.Add(model, 2, 7, 3), DoorInWall.Add(model, 2, 7, 6) };
+                Select(uiDoc, doors);
+
+                Assert.Equal(Result.Succeeded, Answering(() => JoinedOpeningManager.PromtToJoinOpenings(uiDoc)));
+
+                var join = Assert.Single(JoinedOpeningManager.GetPersisted(new FramingHost(model.Wall)).OpeningJoins);
+                Assert.Equal(doors.Select(d => d.UniqueId).OrderBy(u => u), join.JoinedOpenings.OrderBy(u => u));
+                Assert.Equal(Result.Succeeded, Answering(() => JoinedOpeningManager.PromtToDisJoinOpenings(Select(uiDoc, model.Wall))));
+                Assert.False(JoinedOpeningManager.HasPersisted(model.Wall));
             }
         }
     }
