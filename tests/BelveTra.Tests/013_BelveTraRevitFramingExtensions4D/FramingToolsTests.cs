@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
+using BelveTra.Revit.FramingExtensions4D;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create.Persistance;
@@ -400,6 +401,35 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(doors.Select(d => d.UniqueId).OrderBy(u => u), join.JoinedOpenings.OrderBy(u => u));
                 Assert.Equal(Result.Succeeded, Answering(() => JoinedOpeningManager.PromtToDisJoinOpenings(Select(uiDoc, model.Wall))));
                 Assert.False(JoinedOpeningManager.HasPersisted(model.Wall));
+            }
+        }
+    
+        [Fact]
+        public void TheCripplesOverADoorAreAlignedWithTheWallsStuds()
+        {
+            using (var model = new FramedWallModel("Cripples wall", 2))
+            {
+                // A 3 ft wide, 7 ft high door in the middle of the wall, framed with one cripple
+                // over its middle.
+                DoorInWall.Add(model, 3, 7, 5);
+                GLOBAL_SETTINGS.SetStaticDocument(model.Doc);
+                try
+                {
+                    var uiDoc = Frame(model);
+                    Func<List<double>> cripples = () => Members(model).Where(f => Math.Abs(Axis(f).GetEndPoint(0).X - Axis(f).GetEndPoint(1).X) < 1e-9
+                        && Axis(f).GetEndPoint(0).X > 3.5 && Axis(f).GetEndPoint(0).X < 6.5).Select(f => Math.Round(Axis(f).GetEndPoint(0).X, 6)).OrderBy(x => x).ToList();
+                    Assert.Equal(new[] { 5.0 }, cripples());
+                    Select(uiDoc, StudAt(model, 5));
+
+                    Assert.Equal(Result.Succeeded, MultiHostAllignService.AllignCripples(uiDoc, true));
+
+                    Assert.Equal(new[] { 4.0, 6 }, cripples());
+                    Assert.True(Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall))).CommonWallFrameInfo.ToolsSettings.AutoAllignCripplesWithStuds);
+                }
+                finally
+                {
+                    GLOBAL_SETTINGS.SetStaticDocument(null);
+                }
             }
         }
     }
