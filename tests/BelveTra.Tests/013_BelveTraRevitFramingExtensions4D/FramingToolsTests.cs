@@ -17,6 +17,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Services;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Calculation;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Xunit;
 
@@ -430,6 +431,30 @@ namespace BelveTra.Tests.FramingExtensions4D
                 {
                     GLOBAL_SETTINGS.SetStaticDocument(null);
                 }
+            }
+        }
+    
+        [Fact]
+        public void TheMembersOfTheSelectedWallGetTheirMassFromTheirVolumeAndDensity()
+        {
+            using (var model = new FramedWallModel("Mass wall", 2))
+            {
+                var uiDoc = Frame(model, model.Wall);
+                // A timber of density 12.5 for every member, and the mass parameter of the members' family.
+                var timber = (Material)model.Doc.GetElement(Material.Create(model.Doc, "C24"));
+                timber.StructuralAssetId = PropertySetElement.Create(model.Doc, new StructuralAsset("C24", StructuralAssetClass.Wood) { Density = 12.5 }).Id;
+                foreach (var member in Members(model))
+                {
+                    member.StructuralMaterialId = timber.Id;
+                    member.AddParameter(new Parameter("Framing Member Mass", StorageType.Double, 0.0));
+                }
+
+                Assert.Equal(Result.Succeeded, FrameElementMassCalculatorService.PromptToCalculalateMassForFrameElements(uiDoc, "Mass"));
+
+                double b = 45 / 304.8, h = 145 / 304.8;
+                var stud = StudAt(model, 4);
+                Assert.Equal(b * h * Axis(stud).Length * 12.5, stud.LookupParameter("Framing Member Mass").AsDouble(), 6);
+                Assert.All(Members(model), m => Assert.True(m.LookupParameter("Framing Member Mass").AsDouble() > 0));
             }
         }
     }
