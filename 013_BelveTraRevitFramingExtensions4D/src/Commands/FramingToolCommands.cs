@@ -33,26 +33,13 @@ using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 namespace BelveTra.Revit.FramingExtensions4D.Commands
 {
     /// <summary>
-    /// The framing tools work in the tools' shared transaction (GlobalTransaction): they commit it and
-    /// start it again around their own transaction groups. A framing command opens it, named by the
-    /// command's caption, runs its tool on the active document and commits what is pending.
+    /// The framing tools work in the tools' shared transaction (GlobalTransaction), as the production
+    /// tools do: a framing command runs its tool on the active document in ToolTransaction.
     /// </summary>
     internal static class FramingTool
     {
-        public static Func<UIApplication, Result> Run(string command, Func<UIDocument, Result> tool) => a =>
-        {
-            GlobalTransaction.Transaction = new Transaction(a.ActiveUIDocument.Document, Localization.GetString(command));
-            try
-            {
-                GlobalTransaction.StartTransaction();
-                return tool(a.ActiveUIDocument);
-            }
-            finally
-            {
-                GlobalTransaction.CommitTransaction();
-                GlobalTransaction.Transaction = null;
-            }
-        };
+        public static Func<UIApplication, Result> Run(string command, Func<UIDocument, Result> tool) =>
+            a => ToolTransaction.Run(a, ToolTransaction.Caption(command), t => tool(a.ActiveUIDocument));
 
         /// <summary>The framing configuration window with the document's framing and detail types, as the details window is shown.</summary>
         public static Result ShowFramingConfiguration(Document doc)

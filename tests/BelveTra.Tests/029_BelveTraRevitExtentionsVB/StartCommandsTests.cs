@@ -38,7 +38,7 @@ namespace BelveTra.Tests.RevitExtentionsVB
             Assert.Equal(new[] { "cConfigureRules", "cAnalyseQuantities", "cInsertComponents" }, runs.Select(r => r.Command));
             Assert.All(runs, r => Assert.Equal(Result.Failed, r.Result));
             // The refusal is the licence message box, not the tool's window.
-            Assert.All(runs, r => Assert.StartsWith("OK ", r.Shown));
+            Assert.All(runs, r => Assert.EndsWith("OK $(messageConfigureLicencePath)", r.Shown));
             Assert.Equal(before, new FilteredElementCollector(_doc).ToElementIds());
         }
 
