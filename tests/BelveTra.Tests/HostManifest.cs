@@ -22,6 +22,7 @@ namespace BelveTra.Tests
             public string Command;
             public Result Result;
             public string Shown;
+            public Exception Error;
         }
 
         public static List<Run> RunCommands(string manifest, UIApplication application)
@@ -46,6 +47,11 @@ namespace BelveTra.Tests
                     string message = null;
                     Result result = ((IExternalCommand)Activator.CreateInstance(type, true)).Execute(new ExternalCommandData(application), ref message, new ElementSet());
                     runs.Add(new Run { Command = name.Substring(name.LastIndexOf('.') + 1), Result = result, Shown = shown });
+                }
+                catch (Exception ex)
+                {
+                    // As the host: a command that throws has failed (a WPF window, which Mono cannot make, throws).
+                    runs.Add(new Run { Command = name.Substring(name.LastIndexOf('.') + 1), Result = Result.Failed, Shown = shown, Error = ex });
                 }
                 finally
                 {
