@@ -167,7 +167,10 @@ namespace BelveTra.Revit.Extentions.Commands
     [Transaction(TransactionMode.Manual)]
     public class cUniversalTypeBrowser : StartCommand
     {
-        public cUniversalTypeBrowser() : base(a => new Forms.Moddles.UniversalBrowser2.ModlessProjectBrowserManager(a).ShowModlesProjecBrowser(familyIdHash: new HashSet<ElementId>(new FilteredElementCollector(a.ActiveUIDocument.Document).OfClass(typeof(FamilySymbol)).ToElementIds()))) { }
+        // The browser groups the types of each family under what the grouping gives for the family's name (it
+        // has no default); without a custom grouping that is the family's name itself.
+        public cUniversalTypeBrowser() : base(a => new Forms.Moddles.UniversalBrowser2.ModlessProjectBrowserManager(a) { getCustomGroupingFieldFromTypeName = name => name }
+            .ShowModlesProjecBrowser(familyIdHash: new HashSet<ElementId>(new FilteredElementCollector(a.ActiveUIDocument.Document).OfClass(typeof(FamilySymbol)).ToElementIds()))) { }
     }
 
     [Transaction(TransactionMode.Manual)]
