@@ -13,7 +13,8 @@ namespace BelveTra.Tests.RevitExtentions
 {
     /// <summary>
     /// A range pipe tapped on a main pipe, with a sprinkler at its far end and one on a drop tapped on its
-    /// body; the newer walker's range pipe tree is started on the range pipe, and its window on the main.
+    /// body; the newer walker's range pipe tree is started on the range pipe, and its window on the main. The
+    /// older walker's window is opened on a supply run.
     /// </summary>
     [Collection("Modal dialogs")]
     public class CompleteSystemWalkerStartsTests
@@ -107,5 +108,51 @@ namespace BelveTra.Tests.RevitExtentions
 
         private static IEnumerable<string> Nodes(TreeNodeCollection nodes) =>
             nodes.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(Nodes(n.Nodes)));
+
+        [Fact]
+        public void TheOlderWalkerListsTheSelectedSystemInItsWindow()
+        {
+            // A supply run: pipe 1 > elbow > pipe 2, flowing from pipe 1 to pipe 2.
+            var doc = new Document();
+            var pipeType = new PipeType(doc);
+            var elbow = new FamilySymbol(new Family(doc, "Elbow", BuiltInCategory.OST_PipeFitting), "Standard");
+            pipeType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Elbows, new RoutingPreferenceRule(elbow.Id, ""));
+            var none = ElementId.InvalidElementId;
+            Pipe pipe1 = Pipe.Create(doc, none, pipeType.Id, none, new XYZ(0, 0, 0), new XYZ(10, 0, 0));
+            Pipe pipe2 = Pipe.Create(doc, none, pipeType.Id, none, new XYZ(11, 1, 0), new XYZ(11, 6, 0));
+            FamilyInstance fitting = BelveTra.MepUtils.FittingUtils.NewElbowFitting(doc, pipe1.ConnectorManager.Lookup(1), pipe2.ConnectorManager.Lookup(0));
+            foreach (Element e in new Element[] { pipe1, pipe2, fitting })
+                e.AddParameter(new Parameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, "System Classification", StorageType.String, "Supply Hydronic"));
+            foreach (MEPCurve pipe in new MEPCurve[] { pipe1, pipe2 })
+            {
+                pipe.ConnectorManager.Lookup(0).Direction = FlowDirectionType.In;
+                pipe.ConnectorManager.Lookup(1).Direction = FlowDirectionType.Out;
+            }
+            foreach (Connector c in fitting.MEPModel.ConnectorManager.Connectors)
+            {
+                c.Domain = Domain.DomainPiping;
+                c.Direction = c.IsConnectedTo(pipe1.ConnectorManager.Lookup(1)) ? FlowDirectionType.In : FlowDirectionType.Out;
+            }
+            pipe1.AddParameter(new Parameter(BuiltInParameter.RBS_DUCT_FLOW_DIRECTION_PARAM, "Flow Direction", StorageType.String, "Supply"));
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            uiApp.ActiveUIDocument.Selection.Picks.Enqueue(new Reference(pipe1) { GlobalPoint = new XYZ(1, 0, 0) });
+            List<string> listed = null;
+            EventHandler read = null;
+            read = (s, e) =>
+            {
+                Form form = Application.OpenForms.OfType<BelveTra.Revit.Extentions.MEP.SystemElementsWalker.SystemElementsForm>().FirstOrDefault(f => f.Visible);
+                if (form == null) return;
+                Application.Idle -= read;
+                listed = form.Controls.Find("treeViewIn", true).OfType<TreeView>().SelectMany(t => Nodes(t.Nodes)).ToList();
+                form.Close();
+            };
+            Application.Idle += read;
+            DialogResult result = new BelveTra.Revit.Extentions.MEP.SystemElementsWalker.SystemElementsWalkerManager(false, uiApp).ShowSelectedElementsSystem(uiApp, "System Element Walker");
+            Application.Idle -= read;
+
+            // The walk follows the flow: pipe 1 > elbow > pipe 2.
+            Assert.Equal(DialogResult.Cancel, result);
+            Assert.Equal(new[] { "PipeCurves", "PipeFitting", "PipeCurves" }, listed.Select(t => t.Split(':')[0]));
+        }
     }
 }
