@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelveTra.Common.Excecutors.AppDomainBasedStatic;
 using BelveTra.Revit.Extentions.Forms;
 using BelveTra.Revit.Extentions.Forms.Moddles;
 using Xunit;
@@ -59,11 +60,15 @@ namespace BelveTra.Tests.RevitExtentions
         [Fact]
         public void TheFamilyBrowserListsTheFamiliesAndTypesOfTheModel()
         {
-            // What ModlessProjectBrowserManager.ShowFamilyBrowser runs.
+            // What ModlessProjectBrowserManager.ShowFamilyBrowser runs. The browser takes the modeless task executor
+            // of the session for itself (nothing hands it back), so the one before is put back after the test.
+            const string executorName = "BelveTra.Revit.Extentions.Modeless_Task_Executor";
+            Action<Action> executor = TaskExecutor.GetModellesTaskExecutor(executorName);
             var manager = new ModlessProjectBrowserManager(_uiApp);
             manager.ShowModlesProjecBrowser();
 
             List<string> listed = Built(manager);
+            TaskExecutor.SetModellesTaskExecutor(executor, executorName);
             Assert.Subset(new HashSet<string>(listed), new HashSet<string> { "Single Door", "800x2100", "900x2100", "Double Door", "1600x2100", "Window", "1200x1500" });
         }
 
