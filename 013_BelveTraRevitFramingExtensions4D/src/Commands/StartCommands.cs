@@ -1,33 +1,20 @@
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.Extentions.Licencing;
 
 namespace BelveTra.Revit.FramingExtensions4D.Commands
 {
     /// <summary>
-    /// The framing add-in's commands (BelveTra.Revit.FramingExtensions4D.addin): each runs its tool only
-    /// through the licence gate of the product's protected tools; refused, the tool does not run and the
-    /// command fails.
+    /// The framing add-in's commands (BelveTra.Revit.FramingExtensions4D.addin): each runs its tool through the element tools' licence gate (010's StartCommand).
     /// </summary>
-    public abstract class StartCommand : IExternalCommand
+    public abstract class StartCommand : BelveTra.Revit.Extentions.Commands.StartCommand
     {
-        private readonly Func<UIApplication, Result> _start;
-
-        protected StartCommand(Func<UIApplication, Result> start)
-        {
-            _start = start;
-        }
-
-        protected StartCommand(Action<UIApplication> start) : this(a => { start(a); return Result.Succeeded; })
+        protected StartCommand(Func<UIApplication, Result> start) : base(start)
         {
         }
 
-        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        protected StartCommand(Action<UIApplication> start) : base(start)
         {
-            Result result = Result.Failed;
-            LicencingManager.LaunchProtectedTool(() => result = _start(commandData.Application));
-            return result;
         }
     }
 }

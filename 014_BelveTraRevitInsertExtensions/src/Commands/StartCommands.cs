@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BelveTra.Revit.Extentions.Licencing;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM;
 using BelveTra.Revit.InsertExtensions.Insertion;
@@ -11,28 +10,16 @@ using BelveTra.Revit.InsertExtensions.Insertion;
 namespace BelveTra.Revit.InsertExtensions.Commands
 {
     /// <summary>
-    /// The Smart Details commands (BelveTra.Revit.InsertExtensions.addin): each runs its tool only
-    /// through the licence gate of the product's protected tools; refused, the tool does not run and the
-    /// command fails.
+    /// The Smart Details commands (BelveTra.Revit.InsertExtensions.addin): each runs its tool through the element tools' licence gate (010's StartCommand).
     /// </summary>
-    public abstract class StartCommand : IExternalCommand
+    public abstract class StartCommand : BelveTra.Revit.Extentions.Commands.StartCommand
     {
-        private readonly Func<UIApplication, Result> _start;
-
-        protected StartCommand(Func<UIApplication, Result> start)
-        {
-            _start = start;
-        }
-
-        protected StartCommand(Action<UIApplication> start) : this(a => { start(a); return Result.Succeeded; })
+        protected StartCommand(Func<UIApplication, Result> start) : base(start)
         {
         }
 
-        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        protected StartCommand(Action<UIApplication> start) : base(start)
         {
-            Result result = Result.Failed;
-            LicencingManager.LaunchProtectedTool(() => result = _start(commandData.Application));
-            return result;
         }
     }
 

@@ -7,33 +7,21 @@ using Autodesk.Revit.UI;
 using BelveTra.ElementExtentions.StorageClasses;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration;
-using BelveTra.Revit.Extentions.Licencing;
 using BelveTra.Utilities.AppDomainUtils;
 
 namespace BelveTra.Revit.Extentions.VB.Commands
 {
     /// <summary>
-    /// The VB tools' commands (BelveTra.Revit.Extentions.VB.addin): each runs its tool only through the
-    /// licence gate of the product's protected tools; refused, the tool does not run and the command fails.
+    /// The VB tools' commands (BelveTra.Revit.Extentions.VB.addin): each runs its tool through the element tools' licence gate (010's StartCommand).
     /// </summary>
-    public abstract class StartCommand : IExternalCommand
+    public abstract class StartCommand : BelveTra.Revit.Extentions.Commands.StartCommand
     {
-        private readonly Func<UIApplication, Result> _start;
-
-        protected StartCommand(Func<UIApplication, Result> start)
-        {
-            _start = start;
-        }
-
-        protected StartCommand(Action<UIApplication> start) : this(a => { start(a); return Result.Succeeded; })
+        protected StartCommand(Func<UIApplication, Result> start) : base(start)
         {
         }
 
-        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        protected StartCommand(Action<UIApplication> start) : base(start)
         {
-            Result result = Result.Failed;
-            LicencingManager.LaunchProtectedTool(() => result = _start(commandData.Application));
-            return result;
         }
     }
 
