@@ -31,8 +31,8 @@ namespace BelveTra.Tests.RevitExtentions
             return doc.Create.NewFamilyInstance(new XYZ(x, -0.5, 0), type, wall, null, StructuralType.NonStructural);
         }
 
-        [Fact]
-        public void TheDoorsOfARoomAreSummedIntoTheChosenParameterAndWindowsLeftOutWhenNotIncluded()
+        /// <summary>A 10 × 8 ft room of a new model and a 1 ft wall along its side on y = 0, on a level at 0.</summary>
+        internal static (Document doc, UIApplication uiApp, Level level, Wall wall, Room room) RoomWithWall()
         {
             var doc = new Document();
             var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
@@ -40,6 +40,13 @@ namespace BelveTra.Tests.RevitExtentions
             var wall = Wall.Create(doc, Line.CreateBound(new XYZ(0, -0.5, 0), new XYZ(10, -0.5, 0)), new WallType(doc) { Name = "1ft", Width = 1 }.Id, level.Id, 10, 0, false, false);
             var p = new[] { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(10, 8, 0), new XYZ(0, 8, 0) };
             var room = new Room(doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 9);
+            return (doc, uiApp, level, wall, room);
+        }
+
+        [Fact]
+        public void TheDoorsOfARoomAreSummedIntoTheChosenParameterAndWindowsLeftOutWhenNotIncluded()
+        {
+            var (doc, uiApp, level, wall, room) = RoomWithWall();
             room.AddParameter(new Parameter(new InternalDefinition { Name = "Openings Area", DataType = SpecTypeId.Area }, StorageType.Double, 0.0));
             room.AddParameter(new Parameter(new InternalDefinition { Name = "Floor Level", DataType = SpecTypeId.Length }, StorageType.Double, 0.0));
             var door = Opening(doc, wall, BuiltInCategory.OST_Doors, 3, 3, 7);

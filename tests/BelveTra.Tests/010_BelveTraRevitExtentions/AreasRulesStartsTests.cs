@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.Extentions.Calculate.Areas;
@@ -36,12 +35,7 @@ namespace BelveTra.Tests.RevitExtentions
         [Fact]
         public void TheRulesChosenInTheDialogAreUsedByTheUpdatesOfAreasAndFloorLevels()
         {
-            var doc = new Document();
-            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
-            Level level = Level.Create(doc, 0);
-            var wall = Wall.Create(doc, Line.CreateBound(new XYZ(0, -0.5, 0), new XYZ(10, -0.5, 0)), new WallType(doc) { Name = "1ft", Width = 1 }.Id, level.Id, 10, 0, false, false);
-            var p = new[] { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(10, 8, 0), new XYZ(0, 8, 0) };
-            var room = new Room(doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(p[i], p[(i + 1) % 4])), 0, 9);
+            var (doc, uiApp, _, wall, room) = AreasCalculatorTests.RoomWithWall();
             foreach (string name in new[] { "Openings Area", "Floor Level", "Floor Rough Level" })
                 room.AddParameter(new Parameter(new InternalDefinition { Name = name, DataType = name == "Openings Area" ? SpecTypeId.Area : SpecTypeId.Length }, StorageType.Double, 0.0));
 

@@ -23,12 +23,7 @@ namespace BelveTra.Tests.RevitExtentions
 
         public ElementToolsBrowsersTests()
         {
-            var doc = new Document();
-            var single = new Family(doc, "Single Door", BuiltInCategory.OST_Doors);
-            new FamilySymbol(single, "800x2100");
-            new FamilySymbol(single, "900x2100");
-            new FamilySymbol(new Family(doc, "Double Door", BuiltInCategory.OST_Doors), "1600x2100");
-            new FamilySymbol(new Family(doc, "Window", BuiltInCategory.OST_Windows), "1200x1500");
+            var doc = ToolsTypeBrowserTests.ModelWithTwoDoorFamiliesAndAWindowFamily();
             new WallType(doc) { Name = "Brick 250" };
             _uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
         }

@@ -6,7 +6,6 @@ using Autodesk.Revit.UI;
 using BelveTra.ElementExtentions;
 using BelveTra.Revit.Extentions.BID.Controllers;
 using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers;
-using BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Xunit;
 
 namespace BelveTra.Tests.RevitExtentions
@@ -22,19 +21,7 @@ namespace BelveTra.Tests.RevitExtentions
         [Fact]
         public void TheBIMViewListsTheSelectedWallsWithoutItsEditingCommands()
         {
-            BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("sp_Walls.xml", true);
-            BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("grouping_sp_Walls.xml", true);
-            var doc = new Document();
-            Level level = Level.Create(doc, 0);
-            var type = new WallType(doc) { Name = "Wall", Width = 1 };
-            var walls = new[] { 0.0, 20.0 }.Select(y => Wall.Create(doc, Line.CreateBound(new XYZ(0, y, 0), new XYZ(10, y, 0)), type.Id, level.Id, 10, 0, false, false)).ToList();
-            foreach (Wall wall in walls)
-                wall.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, ""));
-            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
-            uiApp.ActiveUIDocument.Selection.SetElementIds(walls.Select(w => w.Id).ToList());
-
-            var runner = new Runner(uiApp, "BIM view");
-            runner.FormDefaultParameters = new List<ParameterInfo> { new ParameterInfo(walls[0].get_Parameter(BuiltInParameter.ALL_MODEL_MARK), true) };
+            var (runner, walls) = ModifyElementsTests.RunnerOnTwoSelectedWalls("BIM view", wall => "");
             Result result = runner.ModifyElementsModlessBIMView(new Modless_MulticonfigurationController("BID_MEMC02"), new Modify2BidCntroller(), "", BuiltInCategory.OST_Walls, true);
 
             // The host's next idle call shows the window; it is read as made.

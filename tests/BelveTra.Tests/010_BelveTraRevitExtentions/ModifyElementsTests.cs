@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -15,8 +16,11 @@ namespace BelveTra.Tests.RevitExtentions
     /// </summary>
     public class ModifyElementsTests
     {
-        [Fact]
-        public void EditedMarksAreWrittenToTheirWalls()
+        /// <summary>
+        /// Two walls of a new model, each with the Mark that <paramref name="mark"/> gives it, both selected, and a runner
+        /// named <paramref name="name"/> on them that asks for the Mark column.
+        /// </summary>
+        internal static (Runner runner, List<Wall> walls) RunnerOnTwoSelectedWalls(string name, Func<Wall, string> mark)
         {
             // A parameter choice saved for walls by an earlier run would replace the Mark column asked for below.
             BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("sp_Walls.xml", true);
@@ -26,12 +30,19 @@ namespace BelveTra.Tests.RevitExtentions
             var type = new WallType(doc) { Name = "Wall", Width = 1 };
             var walls = new[] { 0.0, 20.0 }.Select(y => Wall.Create(doc, Line.CreateBound(new XYZ(0, y, 0), new XYZ(10, y, 0)), type.Id, level.Id, 10, 0, false, false)).ToList();
             foreach (Wall wall in walls)
-                wall.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, "M-" + wall.Id.IntegerValue));
+                wall.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, mark(wall)));
             var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
             uiApp.ActiveUIDocument.Selection.SetElementIds(walls.Select(w => w.Id).ToList());
 
-            var runner = new Runner(uiApp, "Modify elements");
+            var runner = new Runner(uiApp, name);
             runner.FormDefaultParameters = new List<ParameterInfo> { new ParameterInfo(walls[0].get_Parameter(BuiltInParameter.ALL_MODEL_MARK), true) };
+            return (runner, walls);
+        }
+
+        [Fact]
+        public void EditedMarksAreWrittenToTheirWalls()
+        {
+            var (runner, walls) = RunnerOnTwoSelectedWalls("Modify elements", wall => "M-" + wall.Id.IntegerValue);
             string[] edited = null, cleared = null;
             runner.BeforeShowModal = form => form.Shown += (s, e) => form.BeginInvoke((MethodInvoker)delegate
             {

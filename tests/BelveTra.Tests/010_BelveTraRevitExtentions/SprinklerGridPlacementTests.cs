@@ -1,15 +1,8 @@
-using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.UI;
-using BelveTra.Revit.Extentions.Forms;
-using BelveTra.Revit.Extentions.InsertElements;
 using BelveTra.Revit.Extentions.InsertElements.Grouping;
 using BelveTra.Revit.Extentions.InsertElements.VirtualGrid;
-using BelveTra.Revit.Extentions.InsertElements.VirtualGrid.Binding;
-using Timer = System.Windows.Forms.Timer;
-using TreeNode = System.Windows.Forms.TreeNode;
 using Xunit;
 
 namespace BelveTra.Tests.RevitExtentions
@@ -21,14 +14,6 @@ namespace BelveTra.Tests.RevitExtentions
     [Collection("Modal dialogs")]
     public class SprinklerGridPlacementTests
     {
-        private static FamilySymbol WithBody(FamilySymbol symbol)
-        {
-            var square = new[] { new XYZ(-1, -1, 0), new XYZ(1, -1, 0), new XYZ(1, 1, 0), new XYZ(-1, 1, 0) };
-            symbol.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(
-                new List<CurveLoop> { CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(square[i], square[(i + 1) % 4])).ToList()) }, XYZ.BasisZ, 0.5));
-            return symbol;
-        }
-
         [Fact]
         public void SprinklersPickedInTheBrowserArePlacedOnTheGridAndGrouped()
         {
@@ -36,26 +21,10 @@ namespace BelveTra.Tests.RevitExtentions
             Level level = Level.Create(doc, 0);
             var corners = new[] { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(10, 10, 0), new XYZ(0, 10, 0) };
             var room = new Room(doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 4])), 0, 9) { LevelId = level.Id };
-            FamilySymbol sprinkler = WithBody(new FamilySymbol(new Family(doc, "Sprinkler", BuiltInCategory.OST_Sprinklers), "K80"));
-            FamilySymbol gridSymbol = WithBody(new FamilySymbol(new Family(doc, "Virtual Grid", BuiltInCategory.OST_GenericModel), "Sprinkler"));
+            FamilySymbol sprinkler = VirtualGridGroupTests.WithBody(new FamilySymbol(new Family(doc, "Sprinkler", BuiltInCategory.OST_Sprinklers), "K80"));
+            FamilySymbol gridSymbol = VirtualGridGroupTests.WithBody(new FamilySymbol(new Family(doc, "Virtual Grid", BuiltInCategory.OST_GenericModel), "Sprinkler"));
             gridSymbol.AddParameter(new Parameter(new InternalDefinition { Name = GlobalParametersVG.VirtualGridSubComponentParameter }, StorageType.String, GlobalParametersVG.VirtualGridSubComponentParameterValueSprinkler));
-            var points = new[] { new XYZ(2, 2, 8), new XYZ(2, 7, 8), new XYZ(7, 2, 8), new XYZ(7, 7, 8) };
-            var placeholders = points.Select(p => doc.Create.NewFamilyInstance(p, gridSymbol, level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural)).ToList();
-            RvtGroup.MakeGroupSubcomponents(placeholders.Select((f, i) => new InsertedElement(f, points[i], i / 2 + 1, i % 2 + 1)).ToList(), "VG1",
-                new VirtualGridInfo(), room, new GroupToGroupBinding(GroupToGroupBindingType.PlaceHolderToObject, ""), null);
-            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
-            uiApp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { placeholders[0].Id });
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                var form = System.Windows.Forms.Application.OpenForms.OfType<CategoryBrowserForm>().FirstOrDefault();
-                if (form == null) return;
-                timer.Stop();
-                var tree = form.catBrowser.familyTree;
-                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).SelectMany(f => f.Nodes.Cast<TreeNode>()).Single(n => n.Text == "K80");
-                ((System.Windows.Forms.Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
-            };
-            timer.Start();
+            var (points, _, uiApp, timer) = VirtualGridGroupTests.GridPickedInTheBrowser(doc, level, room, gridSymbol, "K80");
 
             new VGFamilyInstanceInsertionManager(uiApp).InsertToVirtualGridSprinkler(doc, true, "Sprinklers");
             timer.Stop();

@@ -13,8 +13,8 @@ namespace BelveTra.Tests.RevitExtentions
     /// </summary>
     public class ToolsTypeBrowserTests
     {
-        [Fact]
-        public void TheBrowserListsTheFamilyTypesOfItsCategory()
+        /// <summary>A new model with the door families Single Door (800x2100, 900x2100) and Double Door (1600x2100) and the window family Window (1200x1500).</summary>
+        internal static Document ModelWithTwoDoorFamiliesAndAWindowFamily()
         {
             var doc = new Document();
             var single = new Family(doc, "Single Door", BuiltInCategory.OST_Doors);
@@ -22,6 +22,13 @@ namespace BelveTra.Tests.RevitExtentions
             new FamilySymbol(single, "900x2100");
             new FamilySymbol(new Family(doc, "Double Door", BuiltInCategory.OST_Doors), "1600x2100");
             new FamilySymbol(new Family(doc, "Window", BuiltInCategory.OST_Windows), "1200x1500");
+            return doc;
+        }
+
+        [Fact]
+        public void TheBrowserListsTheFamilyTypesOfItsCategory()
+        {
+            var doc = ModelWithTwoDoorFamiliesAndAWindowFamily();
             var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
 
             using (var browser = new MCategoryBrowserControl1())

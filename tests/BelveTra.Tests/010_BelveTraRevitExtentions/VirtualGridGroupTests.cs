@@ -35,12 +35,38 @@ namespace BelveTra.Tests.RevitExtentions
         }
 
         /// <summary>A 2 × 2 ft box body, so that instances have a bounding box.</summary>
-        private static FamilySymbol WithBody(FamilySymbol symbol)
+        internal static FamilySymbol WithBody(FamilySymbol symbol)
         {
             var square = new[] { new XYZ(-1, -1, 0), new XYZ(1, -1, 0), new XYZ(1, 1, 0), new XYZ(-1, 1, 0) };
             symbol.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(
                 new List<CurveLoop> { CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(square[i], square[(i + 1) % 4])).ToList()) }, XYZ.BasisZ, 0.5));
             return symbol;
+        }
+
+        /// <summary>
+        /// Placeholders of <paramref name="gridSymbol"/> on the four points of a 2 × 2 virtual grid "VG1" of the room, grouped,
+        /// the first one selected; the timer picks the type <paramref name="typeName"/> in the category browser once it opens.
+        /// </summary>
+        internal static (XYZ[] points, List<FamilyInstance> placeholders, UIApplication uiApp, Timer timer) GridPickedInTheBrowser(Document doc, Level level, Room room, FamilySymbol gridSymbol, string typeName)
+        {
+            var points = new[] { new XYZ(2, 2, 8), new XYZ(2, 7, 8), new XYZ(7, 2, 8), new XYZ(7, 7, 8) };
+            var placeholders = points.Select(p => doc.Create.NewFamilyInstance(p, gridSymbol, level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural)).ToList();
+            RvtGroup.MakeGroupSubcomponents(placeholders.Select((f, i) => new InsertedElement(f, points[i], i / 2 + 1, i % 2 + 1)).ToList(), "VG1",
+                new VirtualGridInfo(), room, new GroupToGroupBinding(GroupToGroupBindingType.PlaceHolderToObject, ""), null);
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            uiApp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { placeholders[0].Id });
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var form = System.Windows.Forms.Application.OpenForms.OfType<CategoryBrowserForm>().FirstOrDefault();
+                if (form == null) return;
+                timer.Stop();
+                var tree = form.catBrowser.familyTree;
+                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).SelectMany(f => f.Nodes.Cast<TreeNode>()).Single(n => n.Text == typeName);
+                ((System.Windows.Forms.Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+            };
+            timer.Start();
+            return (points, placeholders, uiApp, timer);
         }
 
         private FamilyInstance Place(double x, double y) =>
@@ -84,23 +110,7 @@ namespace BelveTra.Tests.RevitExtentions
         public void DiffusersPickedInTheBrowserArePlacedOnTheGridAndBoundToIt()
         {
             var gridSymbol = WithBody(new FamilySymbol(new Family(_doc, "Virtual Grid", BuiltInCategory.OST_GenericModel), "Supply"));
-            var points = new[] { new XYZ(2, 2, 8), new XYZ(2, 7, 8), new XYZ(7, 2, 8), new XYZ(7, 7, 8) };
-            var placeholders = points.Select(p => _doc.Create.NewFamilyInstance(p, gridSymbol, _level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural)).ToList();
-            RvtGroup.MakeGroupSubcomponents(placeholders.Select((f, i) => new InsertedElement(f, points[i], i / 2 + 1, i % 2 + 1)).ToList(), "VG1",
-                new VirtualGridInfo(), _room, new GroupToGroupBinding(GroupToGroupBindingType.PlaceHolderToObject, ""), null);
-            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(_doc) };
-            uiApp.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { placeholders[0].Id });
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                var form = System.Windows.Forms.Application.OpenForms.OfType<CategoryBrowserForm>().FirstOrDefault();
-                if (form == null) return;
-                timer.Stop();
-                var tree = form.catBrowser.familyTree;
-                tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).SelectMany(f => f.Nodes.Cast<TreeNode>()).Single(n => n.Text == "600x600");
-                ((System.Windows.Forms.Button)form.Controls.Find("buttonOK", true)[0]).PerformClick();
-            };
-            timer.Start();
+            var (points, placeholders, uiApp, _) = GridPickedInTheBrowser(_doc, _level, _room, gridSymbol, "600x600");
 
             new VGFamilyInstanceInsertionManager(uiApp).InsertToVirtualGrid(_doc, true, "Diffusers");
 

@@ -24,6 +24,33 @@ namespace BelveTra.Tests.FramingExtensions4D
     /// </summary>
     public class PartAssemblyTests
     {
+        /// <summary>
+        /// Gives the model's wall type a 15 mm OSB sheathing layer outside its timber core, the core framed with the
+        /// type's framing configuration; <paramref name="allowToSplitSheathing"/> lets the OSB layer be split into parts.
+        /// </summary>
+        internal static void AddOsbLayerOutsideTheCore(FramedWallModel model, bool allowToSplitSheathing)
+        {
+            var doc = model.Doc;
+            var wallType = model.Wall.WallType;
+            var framing = HostObjectAttrbutesAndLayerInfo.GetHostObjectLinkInfoUpdatedLightweightVersion(wallType, null).LayerInfo.Single();
+            var structure = CompoundStructure.CreateSimpleCompoundStructure(new[]
+            {
+                new CompoundStructureLayer(15 / 304.8, MaterialFunctionAssignment.Substrate, Material.Create(doc, "OSB")),
+                new CompoundStructureLayer(145 / 304.8, MaterialFunctionAssignment.Structure, doc.Elements.OfType<Material>().Single(m => m.Name == "Timber").Id),
+            });
+            structure.SetNumberOfShellLayers(ShellLayerType.Exterior, 1);
+            wallType.SetCompoundStructure(structure);
+            var link = new HostObjectAttrbutesAndLayerInfo(wallType);
+            link.LayerInfo[0].FramingLayerType = FrameLayerType.Sheeting;
+            if (allowToSplitSheathing)
+                link.LayerInfo[0].AllowToSplitParts = true;
+            link.LayerInfo[1].FramingLayerType = FrameLayerType.Frame;
+            link.LayerInfo[1].CreateWall = true;
+            link.LayerInfo[1].ConfigurationGUID = framing.ConfigurationGUID;
+            link.LayerInfo[1].ConfigurationName = framing.ConfigurationName;
+            link.PersistOn(wallType);
+        }
+
         [Fact]
         public void APartAssemblyHoldsTheFramedPartItsFramesAndTheOverlappingSheathingPartAndIsKeptSoOnUpdate()
         {
@@ -31,23 +58,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             {
                 var doc = model.Doc;
                 // An OSB layer outside the timber core; the layer may be split into parts.
-                var wallType = model.Wall.WallType;
-                var framing = HostObjectAttrbutesAndLayerInfo.GetHostObjectLinkInfoUpdatedLightweightVersion(wallType, null).LayerInfo.Single();
-                var structure = CompoundStructure.CreateSimpleCompoundStructure(new[]
-                {
-                    new CompoundStructureLayer(15 / 304.8, MaterialFunctionAssignment.Substrate, Material.Create(doc, "OSB")),
-                    new CompoundStructureLayer(145 / 304.8, MaterialFunctionAssignment.Structure, doc.Elements.OfType<Material>().Single(m => m.Name == "Timber").Id),
-                });
-                structure.SetNumberOfShellLayers(ShellLayerType.Exterior, 1);
-                wallType.SetCompoundStructure(structure);
-                var link = new HostObjectAttrbutesAndLayerInfo(wallType);
-                link.LayerInfo[0].FramingLayerType = FrameLayerType.Sheeting;
-                link.LayerInfo[0].AllowToSplitParts = true;
-                link.LayerInfo[1].FramingLayerType = FrameLayerType.Frame;
-                link.LayerInfo[1].CreateWall = true;
-                link.LayerInfo[1].ConfigurationGUID = framing.ConfigurationGUID;
-                link.LayerInfo[1].ConfigurationName = framing.ConfigurationName;
-                link.PersistOn(wallType);
+                AddOsbLayerOutsideTheCore(model, true);
                 var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
                 Assert.Equal(Result.Succeeded, new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame));
                 var parts = doc.Elements.OfType<Part>().ToList();

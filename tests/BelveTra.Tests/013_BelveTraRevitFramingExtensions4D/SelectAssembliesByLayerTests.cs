@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
@@ -31,21 +30,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             {
                 var doc = model.Doc;
                 var wallType = model.Wall.WallType;
-                var framing = HostObjectAttrbutesAndLayerInfo.GetHostObjectLinkInfoUpdatedLightweightVersion(wallType, null).LayerInfo.Single();
-                var structure = CompoundStructure.CreateSimpleCompoundStructure(new[]
-                {
-                    new CompoundStructureLayer(15 / 304.8, MaterialFunctionAssignment.Substrate, Material.Create(doc, "OSB")),
-                    new CompoundStructureLayer(145 / 304.8, MaterialFunctionAssignment.Structure, doc.Elements.OfType<Material>().Single(m => m.Name == "Timber").Id),
-                });
-                structure.SetNumberOfShellLayers(ShellLayerType.Exterior, 1);
-                wallType.SetCompoundStructure(structure);
-                var link = new HostObjectAttrbutesAndLayerInfo(wallType);
-                link.LayerInfo[0].FramingLayerType = FrameLayerType.Sheeting;
-                link.LayerInfo[1].FramingLayerType = FrameLayerType.Frame;
-                link.LayerInfo[1].CreateWall = true;
-                link.LayerInfo[1].ConfigurationGUID = framing.ConfigurationGUID;
-                link.LayerInfo[1].ConfigurationName = framing.ConfigurationName;
-                link.PersistOn(wallType);
+                PartAssemblyTests.AddOsbLayerOutsideTheCore(model, false);
                 var second = Wall.Create(doc, Line.CreateBound(new XYZ(0, 20, 0), new XYZ(10, 20, 0)), wallType.Id, model.Level.Id, 8, 0, false, false);
                 var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
                 new MultiHostFramingService(uiApp.ActiveUIDocument).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall), new FramingHost(second) }, FrameLayerType.Frame);
