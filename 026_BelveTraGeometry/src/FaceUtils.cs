@@ -101,7 +101,10 @@ namespace BelveTra.Geometry
         {
             var element = doc?.GetElement(reference);
             if (!(element?.GetGeometryObjectFromReference(reference) is Face face)) return null;
-            return new FaceAndTransfom(face, (element as Instance)?.GetTransform()) { Element = element };
+            // Only a face of the type's geometry (a geometry instance) is placed by the instance's
+            // transform; the element's own geometry is in model coordinates already.
+            var placed = element.get_Geometry(new Options())?.OfType<GeometryInstance>().Any() == true;
+            return new FaceAndTransfom(face, placed ? (element as Instance)?.GetTransform() : null) { Element = element };
         }
 
         /// <summary>Planar faces whose normal (taken by the transform when given) points along the direction.</summary>

@@ -31,7 +31,7 @@ namespace BelveTra.Tests.FramingExtensions4D
     public class FramingToolsTests
     {
         /// <summary>Runs the tool with each message box it shows closed as the user would.</summary>
-        private static T Answering<T>(Func<T> run)
+        internal static T Answering<T>(Func<T> run)
         {
             EventHandler idle = (s, e) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !f.InvokeRequired)?.Close();
             Application.Idle += idle;
@@ -39,17 +39,17 @@ namespace BelveTra.Tests.FramingExtensions4D
             finally { Application.Idle -= idle; }
         }
 
-        private static Curve Axis(FamilyInstance f) => ((LocationCurve)f.Location).Curve;
+        internal static Curve Axis(FamilyInstance f) => ((LocationCurve)f.Location).Curve;
 
-        private static List<FamilyInstance> Members(FramedWallModel model) => model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).ToList();
+        internal static List<FamilyInstance> Members(FramedWallModel model) => model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).ToList();
 
         /// <summary>The studs' places along the wall (the members standing upright).</summary>
-        private static List<double> Studs(FramedWallModel model) => Members(model).Select(Axis)
+        internal static List<double> Studs(FramedWallModel model) => Members(model).Select(Axis)
             .Where(c => Math.Abs(c.GetEndPoint(0).X - c.GetEndPoint(1).X) < 1e-9).Select(c => Math.Round(c.GetEndPoint(0).X, 6)).OrderBy(x => x).ToList();
 
-        private static FamilyInstance StudAt(FramedWallModel model, double x) => Members(model).Single(f => Math.Abs(Axis(f).GetEndPoint(0).X - x) < 1e-6 && Math.Abs(Axis(f).GetEndPoint(1).X - x) < 1e-6);
+        internal static FamilyInstance StudAt(FramedWallModel model, double x) => Members(model).Single(f => Math.Abs(Axis(f).GetEndPoint(0).X - x) < 1e-6 && Math.Abs(Axis(f).GetEndPoint(1).X - x) < 1e-6);
 
-        private static UIDocument Frame(FramedWallModel model, params Element[] selected)
+        internal static UIDocument Frame(FramedWallModel model, params Element[] selected)
         {
             var uiDoc = new UIDocument(model.Doc);
             new MultiHostFramingService(uiDoc).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
@@ -57,7 +57,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             return uiDoc;
         }
 
-        private static UIDocument Select(UIDocument uiDoc, params Element[] selected)
+        internal static UIDocument Select(UIDocument uiDoc, params Element[] selected)
         {
             uiDoc.Selection.SetElementIds(selected.Select(e => e.Id).ToList());
             return uiDoc;
@@ -348,7 +348,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             }
         }
     
-        private static List<FamilyInstance> Plates(FramedWallModel model) => Members(model).Where(f => Math.Abs(Axis(f).GetEndPoint(0).Z - Axis(f).GetEndPoint(1).Z) < 1e-9).OrderBy(f => Axis(f).GetEndPoint(0).Z).ToList();
+        internal static List<FamilyInstance> Plates(FramedWallModel model) => Members(model).Where(f => Math.Abs(Axis(f).GetEndPoint(0).Z - Axis(f).GetEndPoint(1).Z) < 1e-9).OrderBy(f => Axis(f).GetEndPoint(0).Z).ToList();
 
         [Fact]
         public void ADeletedPlateStaysDeletedUntilTheDeletedPlatesOfTheSelectedWallAreRestored()
