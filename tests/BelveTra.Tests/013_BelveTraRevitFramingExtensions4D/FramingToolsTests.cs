@@ -39,9 +39,9 @@ namespace BelveTra.Tests.FramingExtensions4D
             finally { Application.Idle -= idle; }
         }
 
-        internal static Curve Axis(FamilyInstance f) => ((LocationCurve)f.Location).Curve;
+        private static Curve Axis(FamilyInstance f) => ((LocationCurve)f.Location).Curve;
 
-        internal static List<FamilyInstance> Members(FramedWallModel model) => model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).ToList();
+        private static List<FamilyInstance> Members(FramedWallModel model) => model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).ToList();
 
         /// <summary>The studs' places along the wall (the members standing upright).</summary>
         internal static List<double> Studs(FramedWallModel model) => Members(model).Select(Axis)
@@ -57,7 +57,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             return uiDoc;
         }
 
-        internal static UIDocument Select(UIDocument uiDoc, params Element[] selected)
+        private static UIDocument Select(UIDocument uiDoc, params Element[] selected)
         {
             uiDoc.Selection.SetElementIds(selected.Select(e => e.Id).ToList());
             return uiDoc;
@@ -348,7 +348,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             }
         }
     
-        internal static List<FamilyInstance> Plates(FramedWallModel model) => Members(model).Where(f => Math.Abs(Axis(f).GetEndPoint(0).Z - Axis(f).GetEndPoint(1).Z) < 1e-9).OrderBy(f => Axis(f).GetEndPoint(0).Z).ToList();
+        private static List<FamilyInstance> Plates(FramedWallModel model) => Members(model).Where(f => Math.Abs(Axis(f).GetEndPoint(0).Z - Axis(f).GetEndPoint(1).Z) < 1e-9).OrderBy(f => Axis(f).GetEndPoint(0).Z).ToList();
 
         [Fact]
         public void ADeletedPlateStaysDeletedUntilTheDeletedPlatesOfTheSelectedWallAreRestored()
