@@ -3,7 +3,10 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using Xunit;
 using static BelveTra.Tests.FramingExtensions4D.FramingToolsTests;
 
@@ -40,6 +43,29 @@ namespace BelveTra.Tests.FramingExtensions4D
                 double b = 45 / 304.8, face = 4.5 + 145 / 304.8 / 2;
                 var inner = Studs(model).Skip(1).Take(Studs(model).Count - 2);
                 Assert.Equal(new[] { -4, -2, 0, 2, 4 }.Select(d => Math.Round(face + b + d, 6)), inner);
+            }
+        }
+
+        [Fact]
+        public void TheDoorsOfTheSelectedWallNoFurtherApartThanTheConfiguredDistanceAreJoined()
+        {
+            using (var model = new FramedWallModel("Auto join wall", 2))
+            {
+                // Doors and windows at most 1 ft apart are joined (the opening join rows of the
+                // configuration window).
+                var config = WallPlusConfigRepository.GetConfigurationByName("Auto join wall");
+                foreach (var ranges in new[] { config.DoorWindowJoinRanges.BearingWalls, config.DoorWindowJoinRanges.NonBearingWalls, config.WindowWindowJoinRanges.BearingWalls, config.WindowWindowJoinRanges.NonBearingWalls })
+                    ranges.Ranges.Add(new CobnfigurationFromToItem(0, 1));
+                WallPlusConfigRepository.GetConfigurationsRepository().Persist(config, null, config.ConfigurationName);
+                // 1.5 ft wide doors 0.5 ft apart, and a third 2.5 ft further on.
+                var doors = new[] { DoorInWall.Add(model, 1.5, 7, 2), DoorInWall.Add(model, 1.5, 7, 4), DoorInWall.Add(model, 1.5, 7, 8) };
+                var uiDoc = Frame(model);
+                uiDoc.Selection.SetElementIds(new[] { model.Wall.Id });
+
+                Assert.Equal(Result.Succeeded, Answering(() => JoinedOpeningManager.PromtToAutoJoinOpenings(uiDoc)));
+
+                var join = Assert.Single(JoinedOpeningManager.GetPersisted(new FramingHost(model.Wall)).OpeningJoins);
+                Assert.Equal(new[] { doors[0].UniqueId, doors[1].UniqueId }.OrderBy(u => u), join.JoinedOpenings.OrderBy(u => u));
             }
         }
     }
