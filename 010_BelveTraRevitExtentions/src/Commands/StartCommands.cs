@@ -73,18 +73,24 @@ namespace BelveTra.Revit.Extentions.Commands
         public static Result InTransaction(UIApplication a, Action tool) => InTransaction(a, () => { tool(); return Result.Succeeded; });
 
         public static string Library => ConfigAppDomain.GetComponentLibaryPathToMetricOrImperial();
+
+        /// <summary>The Modify elements hub's controller with its sort mark, Uniformat and CCS items.</summary>
+        public static Modify2CommonCommandsCntroller HubController() => new Modify2CommonCommandsCntroller { initSortMark = true, createClassificationMenu = true, createClassificationMenuCuneco = true };
+
+        /// <summary>The library's parameter definitions and its shared parameter file.</summary>
+        public static ParameterDefinitions LibraryParameterDefinitions(UIApplication a) => ParameterDefinitions.DeserializeXml(a, Library, "iModelParameters.xml", "T4R_SharedParameters.txt");
     }
 
     [Transaction(TransactionMode.Manual)]
     public class cModifyElements : StartCommand
     {
-        public cModifyElements() : base(a => new Runner(a, "Modify elements").ModifyElementsModal(new Modify2CommonCommandsCntroller { initSortMark = true, createClassificationMenu = true, createClassificationMenuCuneco = true }, ElementTools.Library)) { }
+        public cModifyElements() : base(a => new Runner(a, "Modify elements").ModifyElementsModal(ElementTools.HubController(), ElementTools.Library)) { }
     }
 
     [Transaction(TransactionMode.Manual)]
     public class cModifyElementsModeless : StartCommand
     {
-        public cModifyElementsModeless() : base(a => new Runner(a, "Modify elements").ModifyElementsModless(new Modify2CommonCommandsCntroller { initSortMark = true, createClassificationMenu = true, createClassificationMenuCuneco = true }, ElementTools.Library)) { }
+        public cModifyElementsModeless() : base(a => new Runner(a, "Modify elements").ModifyElementsModless(ElementTools.HubController(), ElementTools.Library)) { }
     }
 
     [Transaction(TransactionMode.Manual)]
@@ -119,19 +125,19 @@ namespace BelveTra.Revit.Extentions.Commands
     [Transaction(TransactionMode.Manual)]
     public class cCreateParameters4BuildingEnergy : StartCommand
     {
-        public cCreateParameters4BuildingEnergy() : base(a => ElementTools.InTransaction(a, () => ParameterDefinitions.DeserializeXml(a, ElementTools.Library, "iModelParameters.xml", "T4R_SharedParameters.txt")?.CreateParameters4BuildingEnergy(a))) { }
+        public cCreateParameters4BuildingEnergy() : base(a => ElementTools.InTransaction(a, () => ElementTools.LibraryParameterDefinitions(a)?.CreateParameters4BuildingEnergy(a))) { }
     }
 
     [Transaction(TransactionMode.Manual)]
     public class cCreateParametersFromXml : StartCommand
     {
-        public cCreateParametersFromXml() : base(a => ElementTools.InTransaction(a, () => ParameterDefinitions.DeserializeXml(a, ElementTools.Library, "iModelParameters.xml", "T4R_SharedParameters.txt")?.CreateParametersFromXml(a))) { }
+        public cCreateParametersFromXml() : base(a => ElementTools.InTransaction(a, () => ElementTools.LibraryParameterDefinitions(a)?.CreateParametersFromXml(a))) { }
     }
 
     [Transaction(TransactionMode.Manual)]
     public class cCreateParametersFromTxt : StartCommand
     {
-        public cCreateParametersFromTxt() : base(a => ElementTools.InTransaction(a, () => ParameterDefinitions.DeserializeXml(a, ElementTools.Library, "iModelParameters.xml", "T4R_SharedParameters.txt")?.CreateParametersFromTxt(a, true))) { }
+        public cCreateParametersFromTxt() : base(a => ElementTools.InTransaction(a, () => ElementTools.LibraryParameterDefinitions(a)?.CreateParametersFromTxt(a, true))) { }
     }
 
     [Transaction(TransactionMode.Manual)]
