@@ -15,7 +15,7 @@ namespace BelveTra.Revit.NetworkLicense.SoftwarePotentialTools.Forms
             Title = Localization.GetString("messageConfigureLicencePath");
             SizeToContent = SizeToContent.WidthAndHeight;
             var userLicense = NetworkLicenseManager.OpenUserLicense();
-            var folder = new TextBox { Width = 300, Text = System.IO.Path.GetDirectoryName(userLicense?.LicensePath ?? string.Empty) };
+            var folder = new TextBox { Width = 300, Text = System.IO.Path.GetDirectoryName(userLicense?.LicensePath) ?? string.Empty };
             var ok = new Button { Content = "OK", IsDefault = true, Width = 88 };
             ok.Click += (s, e) =>
             {
