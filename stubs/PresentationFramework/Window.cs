@@ -80,6 +80,8 @@ namespace System.Windows
             if (!double.IsNaN(framework?.Width ?? double.NaN)) control.Width = (int)framework.Width;
             Thickness margin = framework?.Margin ?? default;
             control.Margin = new Forms.Padding((int)margin.Left, (int)margin.Top, (int)margin.Right, (int)margin.Bottom);
+            control.Left = (int)margin.Left;
+            control.Top = (int)margin.Top;
             return control;
         }
 
@@ -147,7 +149,7 @@ namespace System.Windows.Controls
 
     public class StackPanel : Panel
     {
-        public Orientation Orientation { get; set; }
+        public Orientation Orientation { get; set; } = Orientation.Vertical;
     }
 }
 
