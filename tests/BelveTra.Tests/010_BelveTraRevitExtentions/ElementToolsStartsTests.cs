@@ -33,8 +33,7 @@ namespace BelveTra.Tests.RevitExtentions
 
                 List<HostManifest.Run> runs = HostManifest.RunCommands("BelveTra.Revit.Extentions.addin", uiApp);
 
-                // The two network licence dialogs are not gated; they are WPF windows, which Mono cannot make
-                // (the host reports the same), so they are left out here.
+                // The two network licence dialogs are not gated, so they are left out here (NetworkLicenceDialogsTests).
                 string[] ungated = { nameof(cNetworkLicenceConfiguration), nameof(cNetworkLicenceCheckOut) };
                 // Every command class of the part has its entry.
                 string[] listed = runs.Select(r => r.Command).ToArray();
