@@ -109,6 +109,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
             nm.Noggings = Sync(nm.Noggings, isStudPieces ? new List<HorizontalFrameSegment>() : Calculate(arrays, info.Array1, 0), doc);
             nm.Noggings2 = Sync(nm.Noggings2, isStudPieces ? arrays.CalculateNeededNoggings(new VerticalFreeNoggingsFromHorSplitter(frameHost, frame, framingUpdater._frameManager.DatumPlane.FramePlane))
                 : Calculate(arrays, info.Array2, 1), doc);
+            // The splits picked with the nogging split tool cut the members into pieces.
+            SplitNoggingUtils.CalculateSplits(doc, frameHost, nm, frame.CommonWallFrameInfo.StartToEndDirection.GetXYZ());
 
             // The pieces of a split stud take its parameters and its place (the stud is deleted).
             var parametersUpdater = isStudPieces ? new NoggingParametersUpdater(framingUpdater._frameManager, info, verticalSymbol, false, new List<OrientedBoundingBoxFromElements>()) : null;
@@ -167,6 +169,23 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                 if (OrientedBoundingBoxFromElements.IsIntersectingAndCantFix(frame.Get180(), ref line, openingBoxesFromElements, item.Symbol.Symbol, ElementIntersectsBoundingBoxResolveType.Delete))
                 {
                     framingBeam.RemoveAll(doc);
+                    continue;
+                }
+                if (framingBeam.SplittedBeams?.Count > 0)
+                {
+                    // A split member is placed as its pieces, each on the item's line.
+                    framingBeam.RemoveBeam(doc);
+                    foreach (var piece in framingBeam.SplittedBeams)
+                    {
+                        var pieceLine = Update.TopBottomPlates.CreateUpdate.PlateSplitUpdater.GetSplitInsertCurve(line, piece, fv);
+                        var pieceBeam = piece.GetBeam(doc) as FamilyInstance;
+                        if (pieceBeam != null)
+                            UtilsWallPlus.AssignLocationCurve(pieceBeam, pieceLine, item.Symbol.Symbol, segment.ProfileCurve.FramingBeamsMngr, disallowJoins);
+                        else
+                            piece.Initalize(pieceBeam = BeamCreator.CreateBeam(frame.GetCreateBeamData(), frameManager.FrameHost.UniqueId, doc, item.Symbol.Symbol, frameManager.FrameHostLevel, pieceLine, disallowJoins), "");
+                        if (pieceBeam != null)
+                            BeamCreator.SetCenterAndOtherCommonParameters(pieceBeam, frame.GetCreateBeamData(), false);
+                    }
                     continue;
                 }
                 if (beam != null)
