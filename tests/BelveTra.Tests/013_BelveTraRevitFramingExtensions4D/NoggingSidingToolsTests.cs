@@ -37,7 +37,7 @@ namespace BelveTra.Tests.FramingExtensions4D
         /// the layer kinds as the layer link window links them (a main frame layer to the model's
         /// configuration, the others to the one saved).
         /// </summary>
-        private static FrameConfigurationInfo Save(string configuration, ConfigurationType type, Action<FrameConfigurationInfo> edit, string saveAs = null, WallType wallType = null, params FrameLayerType[] kinds)
+        private static void Save(string configuration, ConfigurationType type, Action<FrameConfigurationInfo> edit, string saveAs = null, WallType wallType = null, params FrameLayerType[] kinds)
         {
             var config = WallPlusConfigRepository.GetConfigurationByName(configuration);
             var main = WallPlusConfigRepository.GetConfigurationByName(configuration);
@@ -59,7 +59,6 @@ namespace BelveTra.Tests.FramingExtensions4D
                 }
                 link.PersistOn(wallType);
             }
-            return config;
         }
 
         /// <summary>A row of members of the stud type (a nogging row of the configuration window).</summary>
