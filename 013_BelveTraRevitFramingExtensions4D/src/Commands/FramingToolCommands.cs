@@ -17,6 +17,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.AdditionalDetails;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.AdditionalOpeningUpdaters;
+using BelveTra.Revit.FramingExtensions4D.Classes.Frames.FrameHost;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.Brace;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
@@ -240,4 +241,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Commands
 
     [Transaction(TransactionMode.Manual)]
     public class cMarkWallLogs : StartCommand { public cMarkWallLogs() : base(FramingTool.Run(nameof(cMarkWallLogs), ui => WallLocationMarker.MarkWallLogs(ui.Application) ? Result.Succeeded : Result.Cancelled)) { } }
+
+    [Transaction(TransactionMode.Manual)]
+    public class cValidateFrames : StartCommand { public cValidateFrames() : base(FramingTool.Run(nameof(cValidateFrames), ui => FrameHostValidationRunner.PromptToValidate(ui, Localization.GetString(nameof(cValidateFrames))))) { } }
 }

@@ -82,7 +82,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             string text = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, manifest));
             string section = text.Substring(text.IndexOf("<!-- Framing tools"), text.IndexOf("<!-- end of framing tools") - text.IndexOf("<!-- Framing tools"));
             var tools = Regex.Matches(section, @"Commands\.(c\w+)</FullClassName>").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
-            Assert.Equal(62, tools.Count);
+            Assert.Equal(63, tools.Count);
 
             using (var model = new FramedWallModel("Refused wall", 2))
             {

@@ -5,11 +5,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost
 {
     /// <summary>
     /// Settings of the pre-frame validation report. The report view model reads and writes the
-    /// three wall parameter filters in HostSettings.Filter.Filters[0..2].
+    /// three wall parameter filters in HostSettings.Filter.Filters[0..2]; the host validation
+    /// (Frames.FrameHost.FrameHostValidationRunner) reads the limits.
     /// </summary>
     public class PreFrameValidationSettings
     {
         public PreFrameValidationHostSettings HostSettings { get; set; } = new PreFrameValidationHostSettings();
+
+        /// <summary>
+        /// The host validators' limits (feet). No file states their values, so they are unset and
+        /// a check whose limit is unset is not run.
+        /// </summary>
+        public double? MaxProfileHeight { get; set; }
+        public double? MinimalGapBetweenOpenings { get; set; }
+        public double? MinimalHeaderHeight { get; set; }
+        public double? MinimalOpeningGapAtInnerCorner { get; set; }
     }
 
     /// <summary>

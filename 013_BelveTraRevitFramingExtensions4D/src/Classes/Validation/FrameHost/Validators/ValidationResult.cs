@@ -5,9 +5,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.Valida
     /// <summary>
     /// Outcome of a pre-frame check: the element it is about, whether it passed, and the message.
     /// </summary>
-    public class ValidationResult
+    public class ValidationResult : IValidationResultBase
     {
         public Element Element { get; set; }
+
+        public string ElementId { get; set; }
+
+        public string ElementName { get; set; }
 
         public bool IsValid { get; set; }
 

@@ -1,4 +1,5 @@
 using System.Windows;
+using BelveTra.Revit.FramingExtensions4D.Classes.Frames.FrameHost;
 using BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.View;
 using BelveTra.Revit.WPFStyles.ObservableCollections;
 using BelveTra.Common.UI;
