@@ -12,8 +12,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
     public static class FrameOpeningSettingsApplier
     {
         /// <summary>
-        /// Deletes the opening's members, takes the settings as the opening's own and rebuilds its
-        /// headers, sill and stud managers from them; the next update frames the opening anew.
+        /// Deletes the opening's members, takes the settings (their offsets too, as framing does)
+        /// as the opening's own and rebuilds its headers, sill and stud managers from them; the
+        /// next update frames the opening anew.
         /// </summary>
         public static void ApplyDefault(FrameOpening fOpening, DefaultOpeningFrameInfoBase settings, Document doc, TotalFrame frame)
         {
@@ -21,6 +22,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 
             DeleteMembers(fOpening, doc, true);
             fOpening.OpeningSettings = settings;
+            fOpening.OpeningInfo.OffsetInfo = settings.OffsetInfo;
             fOpening.InitOpening(frame, settings, doc);
         }
 
