@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.DB;
+using BelveTra.Common.ValueProviders.Interfaces;
 using BelveTra.Revit.FramingExtensions4D;
+using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create;
+using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.AdditionalOpeningUpdaters;
@@ -47,6 +51,35 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var header = Assert.Single(model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud),
                     f => Math.Abs(Axis(f).GetEndPoint(0).Z - Axis(f).GetEndPoint(1).Z) < 1e-9 && Axis(f).GetEndPoint(0).Z > 1 && Axis(f).GetEndPoint(0).Z < 7.5);
                 Assert.Equal(7.1 + b / 2, Axis(header).GetEndPoint(0).Z, 6);
+            }
+        }
+    
+        private class Answer : IProvider<string>
+        {
+            public string Provide() => "Ground floor walls";
+        }
+
+        /// <summary>
+        /// cCreateFramingGroup: the name window's answer (its provider) names a model group made of
+        /// the selected wall, its frame's members and its door, marked as an original framing group.
+        /// </summary>
+        [Fact]
+        public void TheSelectedFramedWallIsGroupedWithItsMembersAndDoorUnderTheGivenName()
+        {
+            using (var model = new FramedWallModel("Group wall", 2))
+            {
+                var door = DoorInWall.Add(model, 1.5, 7, 5);
+                var uiDoc = FramingToolsTests.Frame(model, model.Wall);
+                var members = model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).Select(f => f.Id).ToList();
+                var creater = new GroupCreater(uiDoc, "Create group");
+                typeof(GroupCreater).GetField("_groupNameProvider", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(creater, new Answer());
+
+                Assert.Equal(Autodesk.Revit.UI.Result.Succeeded, creater.PromtToCreateGroup());
+
+                var group = Assert.Single(model.Doc.Elements.OfType<Group>());
+                Assert.Equal("Ground floor walls", group.GroupType.Name);
+                Assert.Equal(members.Concat(new[] { model.Wall.Id, door.Id }).OrderBy(i => i.IntegerValue), group.GetMemberIds().OrderBy(i => i.IntegerValue));
+                Assert.True(new FrameGroupInfoProvider().Provide(group).IsOriginalGroup(group));
             }
         }
     }
