@@ -131,7 +131,7 @@ namespace BelveTra.Geometry
             var all = element.GetFacesAll(out Transform transform);
             var faces = FindPlannarFacesByDirection(direction, transform, all);
             double maxArea = faces.Select(f => f.Area).DefaultIfEmpty(0).Max();
-            return faces.Where(f => f.Area > maxArea - Tolerance).Select(f => new FaceAndTransfom(f, transform) { Element = element }).ToList();
+            return faces.Where(f => f.Area > maxArea - Tolerance).Select(f => new FaceAndTransfom(f, transform ?? Transform.Identity) { Element = element }).ToList();
         }
 
         /// <summary>The element's biggest planar face whose normal, in model coordinates, points along the direction, with

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Autodesk.Revit.DB;
@@ -7,6 +8,8 @@ using BelveTra.Revit.FramingExtensions4D;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Create.Persistance;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.AdditionalDetails;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.AdditionalOpeningUpdaters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
@@ -80,6 +83,38 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal("Ground floor walls", group.GroupType.Name);
                 Assert.Equal(members.Concat(new[] { model.Wall.Id, door.Id }).OrderBy(i => i.IntegerValue), group.GetMemberIds().OrderBy(i => i.IntegerValue));
                 Assert.True(new FrameGroupInfoProvider().Provide(group).IsOriginalGroup(group));
+            }
+        }
+    
+        /// <summary>
+        /// cAddDetailsOnFace: the details window's settings (its data context) and the step its
+        /// Select button queues for each picked stud: the chosen detail type placed on the stud's
+        /// side face, from the start offset, the given number of times the spacing apart.
+        /// </summary>
+        [Fact]
+        public void DetailsAreSpacedAlongTheSideFaceOfAPickedStud()
+        {
+            using (var model = new FramedWallModel("Details on face wall", 2))
+            {
+                var bracket = new FamilySymbol(new Family(model.Doc, "Bracket", BuiltInCategory.OST_StructConnections) { FamilyPlacementType = FamilyPlacementType.WorkPlaneBased }, "B1");
+                DefaultSettingsUtilities.ResetThenInitMaterialClassTypes(model.Doc);
+                var uiDoc = FramingToolsTests.Frame(model);
+                var settings = DetailOnVerticalConfig.Load(uiDoc);
+                settings.RP.ValueString = bracket.UniqueId;
+                settings.TotalAmount = 3;
+                settings.BottomStartOffset = 0.5;
+                settings.DistanceSpacing = 2;
+                var stud = FramingToolsTests.StudAt(model, 4);
+
+                new DetailOnVerticalConfigVm(settings).UpdateDefaultStudsSides();
+                new AdditionalDetailsCreatorSimple(model.Doc, settings).Create(new List<FamilyInstance> { stud });
+
+                // On the stud's side face, from 0.5 ft above its bottom end, 2 ft apart.
+                double b = 45 / 304.8;
+                var details = model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == bracket).ToList();
+                Assert.All(details, d => Assert.Equal(stud.Id, d.Host.Id));
+                Assert.All(details, d => Assert.Equal(4 + b / 2, ((LocationPoint)d.Location).Point.X, 6));
+                Assert.Equal(new[] { 0.5, 2.5, 4.5 }.Select(z => Math.Round(b + z, 6)), details.Select(d => Math.Round(((LocationPoint)d.Location).Point.Z, 6)).OrderBy(z => z));
             }
         }
     }
