@@ -72,7 +72,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// Structural framing along a line: its section (b by h, from the instance or its type), centred on the line,
-        /// swept along it and lengthened by its end extensions. Unrotated, b stands upright across the line (a vertical
+        /// swept along it, lengthened by its end extensions and cut back by its end flanges. Unrotated, b stands upright across the line (a vertical
         /// member's b lies along its placement's X, which turns with it) and h lies across it level, as the framing
         /// engine lays plates b high and studs b wide in the wall's plane; the cross-section rotation turns both.
         /// </summary>
@@ -87,8 +87,10 @@ namespace Autodesk.Revit.DB
             XYZ v = x.CrossProduct(u);
             double a = get_Parameter(BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE)?.AsDouble() ?? 0;
             XYZ w = (u * System.Math.Cos(a) + v * System.Math.Sin(a)) * (b / 2), d = (v * System.Math.Cos(a) - u * System.Math.Sin(a)) * (h / 2);
-            XYZ p0 = line.GetEndPoint(0) - x * (_extension?.get_Extension(0) ?? 0);
-            double length = line.Length + (_extension?.get_Extension(0) ?? 0) + (_extension?.get_Extension(1) ?? 0);
+            // The family cuts its bottom (start) and top (end) back by half the flange of the member it ends on.
+            double start = (_extension?.get_Extension(0) ?? 0) - Size("Bottom Flange") / 2, end = (_extension?.get_Extension(1) ?? 0) - Size("Top Flange") / 2;
+            XYZ p0 = line.GetEndPoint(0) - x * start;
+            double length = line.Length + start + end;
             if (length <= 0) return null;
             var corners = new[] { p0 - w - d, p0 + w - d, p0 + w + d, p0 - w + d };
             var profile = CurveLoop.Create(corners.Select((p, i) => (Curve)Line.CreateBound(p, corners[(i + 1) % 4])).ToList());

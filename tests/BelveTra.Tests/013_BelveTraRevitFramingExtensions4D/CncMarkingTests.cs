@@ -21,7 +21,8 @@ namespace BelveTra.Tests.FramingExtensions4D
     {
         /// <summary>
         /// The framed wall's members as 45 x 145 mm timber boxes along their axes (the 145 mm across
-        /// the wall), each with the tool's "CNC Part Position" parameter.
+        /// the wall), cut back by half their bottom and top flanges as the family is, each with the
+        /// tool's "CNC Part Position" parameter.
         /// </summary>
         private static List<FamilyInstance> FramedMembers(FramedWallModel model)
         {
@@ -30,11 +31,12 @@ namespace BelveTra.Tests.FramingExtensions4D
             foreach (var member in members)
             {
                 var axis = ((LocationCurve)member.Location).Curve;
-                XYZ start = axis.GetEndPoint(0), along = (axis.GetEndPoint(1) - start).Normalize();
+                double cut0 = member.LookupParameter("Bottom Flange").AsDouble() / 2, cut1 = member.LookupParameter("Top Flange").AsDouble() / 2;
+                XYZ along = (axis.GetEndPoint(1) - axis.GetEndPoint(0)).Normalize(), start = axis.GetEndPoint(0) + along * cut0;
                 XYZ across = XYZ.BasisY * (145 / 304.8 / 2), side = along.CrossProduct(XYZ.BasisY).Normalize() * (45 / 304.8 / 2);
                 var corners = new[] { start - across - side, start + across - side, start + across + side, start - across + side };
                 var loop = CurveLoop.Create(corners.Select((c, i) => (Curve)Line.CreateBound(c, corners[(i + 1) % 4])).ToList());
-                member.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, along, axis.Length));
+                member.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, along, axis.Length - cut0 - cut1));
                 member.AddParameter(new Parameter("CNC Part Position", StorageType.String));
             }
             return members;

@@ -45,11 +45,12 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(7 + b / 2, axis(header).GetEndPoint(0).Z, 6);
                 Assert.Equal(3.5, Math.Min(axis(header).GetEndPoint(0).X, axis(header).GetEndPoint(1).X), 6);
                 Assert.Equal(6.5, Math.Max(axis(header).GetEndPoint(0).X, axis(header).GetEndPoint(1).X), 6);
-                // A trimmer at each door side carries the header; a full-height king stud stands beside it.
+                // A trimmer at each door side carries the header; a full-height king stud stands
+                // beside it, between the plates' centre lines.
                 foreach (var side in new[] { 3.5 - b / 2, 6.5 + b / 2 })
                     Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(high(f) - 7) < 1e-6);
                 foreach (var side in new[] { 3.5 - 1.5 * b, 6.5 + 1.5 * b })
-                    Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(low(f) - b) < 1e-6 && Math.Abs(high(f) - (8 - b)) < 1e-6);
+                    Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(low(f) - b / 2) < 1e-6 && Math.Abs(high(f) - (8 - b / 2)) < 1e-6);
                 // No stud stands in the door; a cripple in its middle and the studs over the
                 // trimmers run from the header's top face up to the underside of the top plate.
                 Assert.DoesNotContain(vertical, f => x(f) > 3.5 && x(f) < 6.5 && low(f) < 7);

@@ -453,7 +453,9 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 double b = 45 / 304.8, h = 145 / 304.8;
                 var stud = StudAt(model, 4);
-                Assert.Equal(b * h * Axis(stud).Length * 12.5, stud.LookupParameter("Framing Member Mass").AsDouble(), 6);
+                // Its body runs between the plates' faces: its line, on their centre lines, less
+                // the half plate the family cuts off each end.
+                Assert.Equal(b * h * (Axis(stud).Length - b) * 12.5, stud.LookupParameter("Framing Member Mass").AsDouble(), 6);
                 Assert.All(Members(model), m => Assert.True(m.LookupParameter("Framing Member Mass").AsDouble() > 0));
             }
         }

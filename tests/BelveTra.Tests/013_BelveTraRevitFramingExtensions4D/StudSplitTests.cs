@@ -45,9 +45,9 @@ namespace BelveTra.Tests.FramingExtensions4D
             {
                 FrameAndSplitStud(model);
 
-                // The whole stud is gone; its two pieces meet 3 ft above its foot (45 mm up, on
-                // the bottom plate) and run on to the plates; the other studs stay whole.
-                double foot = 45 / 304.8;
+                // The whole stud is gone; its two pieces meet 3 ft above its foot (22.5 mm up, on
+                // the bottom plate's centre line) and run on to the plates; the other studs stay whole.
+                double foot = 45 / 304.8 / 2;
                 var pieces = MembersAt(model.Doc, 3.5);
                 Assert.Equal(2, pieces.Count);
                 Assert.Equal(foot + 3, pieces[0].GetEndPoint(1).Z, 6);
@@ -68,9 +68,10 @@ namespace BelveTra.Tests.FramingExtensions4D
                 frame.SplitsOfFrame.StudSplits.RemoveAllSplitsForOriginalStud(StudSplitter.GetStudSegmentUid(segment), segment.TMP_TAG2);
                 Assert.False(FramingUpdater.GetUpdaterForFrame(host, frame).UpdateFrame(frame));
 
+                // Whole again, between the plates' centre lines.
                 var stud = Assert.Single(MembersAt(model.Doc, 3.5));
-                Assert.Equal(45 / 304.8, stud.GetEndPoint(0).Z, 6);
-                Assert.Equal(8 - 45 / 304.8, stud.GetEndPoint(1).Z, 6);
+                Assert.Equal(45 / 304.8 / 2, stud.GetEndPoint(0).Z, 6);
+                Assert.Equal(8 - 45 / 304.8 / 2, stud.GetEndPoint(1).Z, 6);
             }
         }
 
@@ -88,8 +89,9 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Func<StudSplitSettings, IEnumerable<double>> cuts = settings => new StudSplitter(frame, doc)
                     .GenerateVirtualPerpendicularLinesToSplitStud(segment, settings, plane, new StudSplitInstance { SplitSettings = settings })
                     .Select(c => Math.Round(c.C.GetEndPoint(0).Z, 6));
-                // The stud runs from 45 mm (on the bottom plate) to 8 ft less 45 mm (under the top plate).
-                double bottom = 45 / 304.8, top = 8 - 45 / 304.8;
+                // The stud's line runs from 22.5 mm (the bottom plate's centre line) to 8 ft less
+                // 22.5 mm (the top plate's).
+                double bottom = 45 / 304.8 / 2, top = 8 - 45 / 304.8 / 2;
 
                 Assert.Equal(new[] { bottom + 3, bottom + 5, bottom + 7 }.Select(z => Math.Round(z, 6)), cuts(new StudSplitSettings { Offset = 3, Spacing = 2, Number = 3 }));
                 Assert.Equal(new[] { top - 3, top - 5, top - 7 }.Select(z => Math.Round(z, 6)), cuts(new StudSplitSettings { Offset = 3, Spacing = 2, Number = 3, ArrayDirection = ArrayFromTopBottom.FromTop }));

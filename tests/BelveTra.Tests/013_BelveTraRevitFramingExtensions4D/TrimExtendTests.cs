@@ -38,7 +38,8 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 Assert.Equal(Result.Succeeded, new TrimExtendToFace(uiDoc).PromptToTrim());
 
-                Assert.Equal(45 / 304.8, Axis(stud).GetEndPoint(0).Z, 6);
+                // Its foot stays on the bottom plate's centre line.
+                Assert.Equal(45 / 304.8 / 2, Axis(stud).GetEndPoint(0).Z, 6);
                 Assert.Equal(6, Axis(stud).GetEndPoint(1).Z, 6);
                 Assert.True(stud.Pinned);
             }
@@ -54,8 +55,9 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 Assert.Equal(Result.Succeeded, new TrimExtendToFace(uiDoc).PromptToTrim());
 
+                // Its head stays on the top plate's centre line.
                 Assert.Equal(6, Axis(stud).GetEndPoint(0).Z, 6);
-                Assert.Equal(8 - 45 / 304.8, Axis(stud).GetEndPoint(1).Z, 6);
+                Assert.Equal(8 - 45 / 304.8 / 2, Axis(stud).GetEndPoint(1).Z, 6);
             }
         }
 
@@ -69,7 +71,7 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var face = uiDoc.Selection.Picks.Dequeue(); uiDoc.Selection.Picks.Clear(); uiDoc.Selection.Picks.Enqueue(face);
 
                 Assert.Equal(Result.Cancelled, new TrimExtendToFace(uiDoc).PromptToTrim());
-                Assert.Equal(8 - 45 / 304.8, Axis(stud).GetEndPoint(1).Z, 6);
+                Assert.Equal(8 - 45 / 304.8 / 2, Axis(stud).GetEndPoint(1).Z, 6);
             }
         }
     }

@@ -41,8 +41,10 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var plates = members.Except(studs).OrderBy(f => axis(f).GetEndPoint(0).Z).ToList();
                 Assert.Equal(2, plates.Count);
                 // Plates lie flat (45 mm high) on the floor and under the wall top; the studs stand
-                // between them, one at each wall end and the others 2 ft apart; none stands
-                // outside the wall or on its neighbour (the end studs included).
+                // between them (their lines on the plates' centre lines, their bodies, cut back by
+                // half a plate at each end, on the plates' faces), one at each wall end and the
+                // others 2 ft apart; none stands outside the wall or on its neighbour (the end
+                // studs included).
                 double b = 45 / 304.8, bottom = axis(plates[0]).GetEndPoint(0).Z, top = axis(plates[1]).GetEndPoint(0).Z;
                 Assert.Equal(b / 2, bottom, 6);
                 Assert.Equal(8 - b / 2, top, 6);
@@ -52,8 +54,10 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.All(studs, s =>
                 {
                     Assert.Equal(level.Id, s.LevelId);
-                    Assert.Equal(bottom + b / 2, Math.Min(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), 6);
-                    Assert.Equal(top - b / 2, Math.Max(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), 6);
+                    Assert.Equal(bottom, Math.Min(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), 6);
+                    Assert.Equal(top, Math.Max(axis(s).GetEndPoint(0).Z, axis(s).GetEndPoint(1).Z), 6);
+                    Assert.Equal(bottom + b / 2, s.get_BoundingBox(null).Min.Z, 6);
+                    Assert.Equal(top - b / 2, s.get_BoundingBox(null).Max.Z, 6);
                 });
                 Assert.Equal(b / 2, axis(studs.First()).GetEndPoint(0).X, 6);
                 Assert.Equal(10 - b / 2, axis(studs.Last()).GetEndPoint(0).X, 6);
@@ -112,6 +116,8 @@ namespace BelveTra.Tests.FramingExtensions4D
             ConfigAppDomain.SetValue(UserFolderKey, userFolder);
             new ConfigurationPathConfig { Personal = true, PersonalPath = settingsFolder }.Persist(userFolder);
             GLOBAL_STATE.WPT = WallPlusType.Wood;
+            // A new document: the parameter values the framing remembers by element id start afresh.
+            GLOBAL_STATE.ResetParameterPersistor();
             // A 10 ft long, 8 ft high wall of one 145 mm timber layer, and a wood stud type.
             Doc = new Document(); var doc = Doc;
             Level = Level.Create(doc, 0);
@@ -125,6 +131,11 @@ namespace BelveTra.Tests.FramingExtensions4D
             Stud.AddParameter(new Parameter("b", StorageType.Double, 45 / 304.8));
             Stud.AddParameter(new Parameter("h", StorageType.Double, 145 / 304.8));
             Stud.AddParameter(new Parameter("Usage", StorageType.String, "Stud"));
+            // The family's end flanges, which the framing sets and by half of which it cuts a member back.
+            var framing = new CategorySet();
+            framing.Insert(family.FamilyCategory);
+            foreach (var name in new[] { "Bottom Flange", "Top Flange" })
+                doc.ParameterBindings.Insert(new ExternalDefinition { Name = name, DataType = SpecTypeId.Length }, new InstanceBinding(framing));
             DefaultSettingsUtilities.ResetThenInitMaterialClassTypes(doc);
 
             // A framing configuration with studs the given spacing apart, the stud type for every member.

@@ -64,8 +64,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs
         }
 
         /// <summary>
-        /// The line from the top of the bottom plate to the underside of the top plate, and the
-        /// plate segments it joins (by the segment's uids, else the plates it meets). Null when
+        /// The line from the centre line of the bottom plates' last connectable member to that of
+        /// the top plates (the family cuts the stud back by half their flanges), and the plate
+        /// segments it joins (by the segment's uids, else the plates it meets). Null when
         /// nothing is left between them.
         /// </summary>
         protected internal virtual Line GetInsertLine(VerticalFrameSegment segment, Line line, out ProfileSegment startProfileSegment, out ProfileSegment endProfileSegment)
@@ -74,8 +75,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs
             startProfileSegment = _frame.SearchBottomProfileSegment(segment.BottomUID) ?? FindPlate(_frame.GetBottomPlateSegments(false), line);
             endProfileSegment = (ProfileSegment)_frame.SearchTopProfileSegment(segment.TopUID) ?? FindPlate(_frame.GetTopPlateSegments(), line);
 
-            var start = PointOnPlate(line, startProfileSegment, line.GetEndPoint(0)) + up * (startProfileSegment?.ProfileCurve == null ? 0 : BottomProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, startProfileSegment));
-            var end = PointOnPlate(line, endProfileSegment, line.GetEndPoint(1)) - up * (endProfileSegment?.ProfileCurve == null ? 0 : TopProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, endProfileSegment));
+            var start = PointOnPlate(line, startProfileSegment, line.GetEndPoint(0)) + up * (startProfileSegment?.ProfileCurve == null ? 0 : BottomProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, startProfileSegment) - BottomProfileInsertLineCalculator.GetLastConnectableElementFlange(_frame, _doc, startProfileSegment) / 2);
+            var end = PointOnPlate(line, endProfileSegment, line.GetEndPoint(1)) - up * (endProfileSegment?.ProfileCurve == null ? 0 : TopProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, endProfileSegment) - TopProfileInsertLineCalculator.GetLastConnectableElementFlange(_frame, _doc, endProfileSegment) / 2);
             if ((end - start).DotProduct(up) <= _doc.Application.ShortCurveTolerance) return null;
             return Line.CreateBound(start, end);
         }

@@ -96,8 +96,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                         continue;
                     }
 
-                    var insertLine = LineUtils.NewLineBound(bottom + fv.BottomToTop * BottomProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, null),
-                        top - fv.BottomToTop * TopProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, null));
+                    // From the centre line of the plates' last connectable member, by half of whose flange the family cuts the member back.
+                    double bottomFlange = BottomProfileInsertLineCalculator.GetLastConnectableElementFlange(_frame, _doc, null), topFlange = TopProfileInsertLineCalculator.GetLastConnectableElementFlange(_frame, _doc, null);
+                    var insertLine = LineUtils.NewLineBound(bottom + fv.BottomToTop * (BottomProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, null) - bottomFlange / 2),
+                        top - fv.BottomToTop * (TopProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, null) - topFlange / 2));
                     if (beam != null)
                     {
                         beam.AssignLocationCurve(insertLine, item.Symbol.Symbol);
@@ -108,6 +110,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                             _frame.CommonWallFrameInfo.ToolsSettings.DissallowJoins.Value, false, _openingUid, false);
                         beamsManager.FramingBeams[i] = new FramingBeam(beam, framingBeam, "");
                     }
+                    BeamCreator.SetBottomFlange(beam, bottomFlange);
+                    BeamCreator.SetTopFlange(beam, topFlange);
                 }
             }
             catch
