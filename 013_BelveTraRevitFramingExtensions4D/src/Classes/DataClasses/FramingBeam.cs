@@ -97,6 +97,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             return result;
         }
 
+        /// <summary>
+        /// Deletes the instance; the UID stays, so the member is still found by it after its
+        /// beams are removed (as deleting a brace looks its segment up).
+        /// </summary>
         public void RemoveBeam(Document doc)
         {
             var beam = GetBeam(doc);
@@ -104,7 +108,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             {
                 doc.Delete(beam.Id);
             }
-            UID = "";
         }
 
         public void RemoveSplittedBeams(Document doc)

@@ -332,6 +332,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 
                                 DiagonalFrameSegment braceSegment = frame.BracingManager.GetBraceByBeamUid(id);
                                 DeleteBrace(braceSegment, uiDoc.Document, id, frame);
+                                // The removal is kept with the frame also when no frame update follows, as deleting a stud keeps it.
+                                frame.PersistOn(item.FrameHost, frame.LayerInfo.MainLayer);
 
                                 if (!GLOBAL_SETTINGS.UseShortUpdateWerePossible &&
                                     !GLOBAL_SETTINGS.BraceOperationsAlwaysForceShortUpdate)
