@@ -109,12 +109,12 @@ namespace BelveTra.Tests.FramingExtensions4D
                 new DetailOnVerticalConfigVm(settings).UpdateDefaultStudsSides();
                 new AdditionalDetailsCreatorSimple(model.Doc, settings).Create(new List<FamilyInstance> { stud });
 
-                // On the stud's side face, from 0.5 ft above its bottom end, 2 ft apart.
+                // On the stud's side face, from 0.5 ft above its location line's start (on the plate's centre line), 2 ft apart.
                 double b = 45 / 304.8;
                 var details = model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == bracket).ToList();
                 Assert.All(details, d => Assert.Equal(stud.Id, d.Host.Id));
                 Assert.All(details, d => Assert.Equal(4 + b / 2, ((LocationPoint)d.Location).Point.X, 6));
-                Assert.Equal(new[] { 0.5, 2.5, 4.5 }.Select(z => Math.Round(b + z, 6)), details.Select(d => Math.Round(((LocationPoint)d.Location).Point.Z, 6)).OrderBy(z => z));
+                Assert.Equal(new[] { 0.5, 2.5, 4.5 }.Select(z => Math.Round(b / 2 + z, 6)), details.Select(d => Math.Round(((LocationPoint)d.Location).Point.Z, 6)).OrderBy(z => z));
             }
         }
     }
