@@ -37,12 +37,11 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 Assert.Equal(Result.Succeeded, Answering(() => MultiHostAllignService.AllignStudsByExternalFaceAndStudFace(uiDoc)));
 
-                // The picked stud's centre line set on the low wall's face (x = 4.5 + its half
-                // thickness) half a stud off it, the inner studs 2 ft apart from there, and the
-                // same half stud further as when aligning by a selected stud.
+                // The picked stud's centre line set half a stud off the low wall's face (x = 4.5 +
+                // its half thickness), the inner studs 2 ft apart from there.
                 double b = 45 / 304.8, face = 4.5 + 145 / 304.8 / 2;
                 var inner = Studs(model).Skip(1).Take(Studs(model).Count - 2);
-                Assert.Equal(new[] { -4, -2, 0, 2, 4 }.Select(d => Math.Round(face + b + d, 6)), inner);
+                Assert.Equal(new[] { -4, -2, 0, 2, 4 }.Select(d => Math.Round(face + b / 2 + d, 6)), inner);
             }
         }
 

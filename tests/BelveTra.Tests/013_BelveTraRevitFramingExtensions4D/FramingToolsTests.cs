@@ -168,11 +168,9 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 Assert.Equal(Result.Succeeded, MultiHostAllignService.AllignStudsBySelectedStud(uiDoc));
 
-                // The inner studs keep the 2 ft spacing, now counted from the moved stud (the
-                // aligned stud's centre half a stud past the picked stud's).
-                double b = 45 / 304.8;
+                // The inner studs keep the 2 ft spacing, now counted from the moved stud.
                 var inner = Studs(model).Skip(1).Take(Studs(model).Count - 2).ToList();
-                Assert.Equal(new[] { 0.5, 2.5, 4.5, 6.5, 8.5 }.Select(x => Math.Round(x + b / 2, 6)), inner);
+                Assert.Equal(new[] { 0.5, 2.5, 4.5, 6.5, 8.5 }, inner);
             }
         }
 
@@ -188,9 +186,9 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 Assert.Equal(Result.Succeeded, MultiHostAllignService.AllignStudsByExternalStud(uiDoc));
 
-                double b = 45 / 304.8;
-                var inner = Studs(model).Where(x => x != 5.3).ToList();
-                Assert.Equal(new[] { 1.3, 3.3, 5.3, 7.3, 9.3 }.Select(x => Math.Round(x + b / 2, 6)), inner.Skip(1).Take(inner.Count - 2));
+                // A stud on the column's line, beside it, and the others 2 ft apart from there.
+                var inner = Studs(model);
+                Assert.Equal(new[] { 1.3, 3.3, 5.3, 5.3, 7.3, 9.3 }, inner.Skip(1).Take(inner.Count - 2));
             }
         }
     

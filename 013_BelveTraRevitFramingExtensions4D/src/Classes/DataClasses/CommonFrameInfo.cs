@@ -122,10 +122,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
         /// <summary>
         /// The last stud distance at the end: what is left of the frame width after the start
-        /// distance and the whole stud spacings.
+        /// distance and the whole stud spacings. FreeBoth keeps the end distance as it was set.
         /// </summary>
         public void RecalculateDGR1(double frameWidth, double leftOffset, double rightOffset, HostObjectProfileInLayer hostProfile, bool allowBiggerThanStudSpacing)
         {
+            if (StudSpacingType == SpacingType.FreeBoth)
+            {
+                return;
+            }
             DGR1 = RecalculateDglrFromSpacing(frameWidth - leftOffset - rightOffset - DGL1, SPLM, true, allowBiggerThanStudSpacing);
         }
 

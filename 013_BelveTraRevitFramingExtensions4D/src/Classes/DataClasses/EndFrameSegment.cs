@@ -98,7 +98,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                 return;
             }
 
-            double layerWidth = frameHostProfile.GetCurrentLayerWidth();
+            // Callers measuring a frame's width pass no profile; the frame's layer width is used then.
+            double layerWidth = frameHostProfile?.GetCurrentLayerWidth() ?? totalFrame?.GetCurrentLayerWidth() ?? 0;
             foreach (var item in items.Where(x => x.JoinItemDefinition?.Count > 0))
             {
                 dimensionInLeftToRightAxis += item.JoinItemDefinition.Count * item.GetItemSideWidth(doc, layerWidth);

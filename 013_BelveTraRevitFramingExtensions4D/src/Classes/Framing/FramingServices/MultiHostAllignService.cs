@@ -214,8 +214,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
         //*******************************************************************************************************
         public static Autodesk.Revit.UI.Result AllignStudsByTwoFaces(Autodesk.Revit.UI.UIDocument uiDoc)
         {
-            // This command starts from Failed and returns Succeeded only when the update reports
-            // success, unlike the other commands.
+            // This command starts from Failed and returns Succeeded only when the update ran to
+            // its end (the update returns true when it was stopped), unlike the other commands.
             Autodesk.Revit.UI.Result result = Result.Failed;
             try
             {
@@ -268,7 +268,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                             lcStudLine = lcStudLine.CreateTransformed(
                                     Transform.CreateTranslation(frameDest.CommonWallFrameInfo.FrameV.LeftToRight.Negate() * wfManager.FramingSymbols.VerticalStudSymbol.B / 2)) as Line;
 
-                            if (framingUpdater.UpdateStudAlignmentByTwoExternalStuds(uiDoc.Document, frameDest, null, wfManager, lcStudLine, lcExternalLine, false, ""))
+                            if (!framingUpdater.UpdateStudAlignmentByTwoExternalStuds(uiDoc.Document, frameDest, null, wfManager, lcStudLine, lcExternalLine, false, ""))
                                 return Result.Succeeded;
                         }
                     }
