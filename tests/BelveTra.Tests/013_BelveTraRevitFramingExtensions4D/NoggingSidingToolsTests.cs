@@ -183,12 +183,11 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 // The secondary frame (laid from the wall's far end) is spaced again from the main
                 // frame's second stud from that end, at 6 ft: its studs stay 1.5 ft apart and one
-                // stands on that stud, within the half-stud offset of the align tools (i39b, 3).
-                double b = 45 / 304.8;
+                // stands on that stud.
                 var inner = studs(ConfigurationType.SecondaryFrame).Skip(1).ToList();
                 inner.RemoveAt(inner.Count - 1);
                 Assert.All(inner.Zip(inner.Skip(1), (s, t) => t - s), g => Assert.Equal(1.5, g, 6));
-                Assert.Contains(inner, x => Math.Abs(x - 6) <= b / 2 + 1e-6);
+                Assert.Contains(inner, x => Math.Abs(x - 6) < 1e-6);
                 Assert.Equal(new[] { 2.0, 4, 6, 8 }, studs(ConfigurationType.Wood).Skip(1).Take(4));
             }
         }
