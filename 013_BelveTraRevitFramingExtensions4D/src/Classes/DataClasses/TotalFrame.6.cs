@@ -21,7 +21,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
     public partial class TotalFrame
     {
         /// <summary>
-        /// The studs and additional studs from the wall start to its end, each with its distance
+        /// The studs and additional studs (no kings or trimmers) from the wall start to its end, each with its distance
         /// from the first one along the wall; filter, when given, keeps only the segments it
         /// accepts.
         /// </summary>
@@ -29,7 +29,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             Predicate<VerticalFrameSegment> filter = null, bool addTJoins = true, bool addOpeningStuds = false, bool includeSegmentsWithNoBeams = false)
         {
             XYZ startToEndDir = CommonWallFrameInfo.StartToEndDirection.GetXYZ();
-            var segments = GetVerticalSegmentsSortedFromStart(doc, addTJoins, addOpeningStuds, includeSegmentsWithNoBeams, true, false, true)
+            var segments = GetVerticalSegmentsSortedFromStart(doc, addTJoins, addOpeningStuds, includeSegmentsWithNoBeams, false, false, true)
                 .Where(x => x?.ProfileCurve != null && (filter == null || filter(x))).ToList();
             if (!segments.Any())
                 return new List<Tuple<VerticalFrameSegment, double>>();

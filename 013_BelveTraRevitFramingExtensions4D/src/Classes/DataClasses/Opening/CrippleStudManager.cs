@@ -126,7 +126,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// Where the cripples go along a zone of the given length, by the spacing type. A centered
         /// layout spaced by a distance stretches its spacing to fill the zone unless that is not
         /// allowed. The offset is measured from the zone's left end; from the right end when
-        /// placing right to left (from the end: the other way round).
+        /// placing right to left (from the end: the other way round; an offset from the start: never).
         /// </summary>
         public CripplePlacementData GetCripplePlacementData(double length, TotalFrame frame, Document doc,
             FrameOpening fOpening = null, bool isBottom = false, bool leftToRight = true, bool allowStretchCripples = true)
@@ -149,37 +149,30 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             }
 
             var data = strategy.CalculateTopCrippleData(length);
-            bool fromOtherEnd = (SpacingType == CrippleSpacingType.FromEnd) == leftToRight;
+            // The offset the nearest-left-stud aligner sets is always measured from the zone's start.
+            bool fromOtherEnd = (SpacingType == CrippleSpacingType.FromEnd) == leftToRight && SpacingType != CrippleSpacingType.OffsetFromStart;
             if (SpacingType != CrippleSpacingType.Centered && fromOtherEnd && data.NeededCount > 0)
             {
                 data.StartOffset = length - data.StartOffset - (data.NeededCount - 1) * data.Spacing;
             }
             if (fOpening != null)
             {
-                // The cripple zone runs along the opening's top (or, below it, bottom) line, from
-                // its left end less the first cripple's offset, for the zone length.
-                var fv = frame.CommonWallFrameInfo.FrameV;
-                Line top = isBottom ? fOpening.OpeningInfo.GetBottomLine(fv) : fOpening.OpeningInfo.GetTopLine(fv);
-                XYZ left = top.GetEndPoint(0).DotProduct(fv.LeftToRight) <= top.GetEndPoint(1).DotProduct(fv.LeftToRight) ? top.GetEndPoint(0) : top.GetEndPoint(1);
-                data.GeomericInfo.CrippleZoneStartPoint = left - fv.LeftToRight * TopCrippleSegmentsCalculator.GetTopCrippleInitialOffset(fOpening, frame, doc, Frame.FrameSide.Left, out _);
-                data.GeomericInfo.CrippleZoneEndPoint = data.GeomericInfo.CrippleZoneStartPoint + fv.LeftToRight * length;
+                data.GeomericInfo.CrippleZoneStartPoint = GetCrippleStartPoint(frame, doc, isBottom, fOpening);
+                data.GeomericInfo.CrippleZoneEndPoint = data.GeomericInfo.CrippleZoneStartPoint + frame.CommonWallFrameInfo.FrameV.LeftToRight * length;
             }
             return data;
         }
 
         /// <summary>
-        /// The end of the cripple zone the cripples are laid out from: the opening's left side,
-        /// or the point one zone length along the frame from it.
+        /// The start of the cripple zone, where the offset of the first cripple is measured from: the left
+        /// end of the opening's top (or, below it, bottom) line less the first cripple's offset.
         /// </summary>
-        public XYZ GetCrippleStartPoint(TotalFrame frame, Document doc, bool leftToRight, FrameOpening fOpening)
+        public XYZ GetCrippleStartPoint(TotalFrame frame, Document doc, bool isBottom, FrameOpening fOpening)
         {
-            XYZ left = OpeningLeftSideCurve.GetStartPoint();
-            if (leftToRight)
-            {
-                return left;
-            }
-            double length = TopCrippleUpdater.GetTopCrippleLength(doc, frame, fOpening);
-            return left + frame.CommonWallFrameInfo.StartToEndDirection.GetXYZ() * length;
+            var fv = frame.CommonWallFrameInfo.FrameV;
+            Line top = isBottom ? fOpening.OpeningInfo.GetBottomLine(fv) : fOpening.OpeningInfo.GetTopLine(fv);
+            XYZ left = top.GetEndPoint(0).DotProduct(fv.LeftToRight) <= top.GetEndPoint(1).DotProduct(fv.LeftToRight) ? top.GetEndPoint(0) : top.GetEndPoint(1);
+            return left - fv.LeftToRight * TopCrippleSegmentsCalculator.GetTopCrippleInitialOffset(fOpening, frame, doc, Frame.FrameSide.Left, out _);
         }
 
         /// <summary>
