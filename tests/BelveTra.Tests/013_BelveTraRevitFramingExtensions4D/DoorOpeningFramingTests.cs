@@ -52,10 +52,16 @@ namespace BelveTra.Tests.FramingExtensions4D
                 foreach (var side in new[] { 3.5 - 1.5 * b, 6.5 + 1.5 * b })
                     Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(low(f) - b / 2) < 1e-6 && Math.Abs(high(f) - (8 - b / 2)) < 1e-6);
                 // No stud stands in the door; a cripple in its middle and the studs over the
-                // trimmers run from the header's top face up to the underside of the top plate.
+                // trimmers run from the header's centre line up to the top plate's. Cut back by
+                // half of each (their Bottom/Top Flange), their bodies fill the gap from the
+                // header's top face to the underside of the top plate.
                 Assert.DoesNotContain(vertical, f => x(f) > 3.5 && x(f) < 6.5 && low(f) < 7);
                 foreach (var at in new[] { 3.5 - b / 2, 5, 6.5 + b / 2 })
-                    Assert.Single(vertical, f => Math.Abs(x(f) - at) < 1e-6 && Math.Abs(low(f) - (7 + b)) < 1e-6 && Math.Abs(high(f) - (8 - b)) < 1e-6);
+                {
+                    var over = Assert.Single(vertical, f => Math.Abs(x(f) - at) < 1e-6 && Math.Abs(low(f) - (7 + b / 2)) < 1e-6 && Math.Abs(high(f) - (8 - b / 2)) < 1e-6);
+                    Assert.Equal(7 + b, over.get_BoundingBox(null).Min.Z, 6);
+                    Assert.Equal(8 - b, over.get_BoundingBox(null).Max.Z, 6);
+                }
                 // The bottom plate is cut at the door: a piece on each side, none across it, each
                 // ending on the trimmer's centre line (the family cuts it back by half the trimmer).
                 var bottom = members.Except(vertical).Where(f => Math.Abs(axis(f).GetEndPoint(0).Z - b / 2) < 1e-6)
@@ -92,7 +98,7 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(7.1 + b / 2, axis(header).GetEndPoint(0).Z, 6);
                 Assert.Equal(new[] { 3.45, 6.55 }, new[] { axis(header).GetEndPoint(0).X, axis(header).GetEndPoint(1).X }.Select(v => Math.Round(v, 6)).OrderBy(v => v));
                 Assert.Equal(2, members.Count(f => Math.Abs(axis(f).GetEndPoint(1).Z - 7.1) < 1e-6));
-                Assert.Equal(3, members.Count(f => Math.Abs(axis(f).GetEndPoint(0).Z - (7.1 + b)) < 1e-6));
+                Assert.Equal(3, members.Count(f => f != header && Math.Abs(axis(f).GetEndPoint(0).Z - (7.1 + b / 2)) < 1e-6 && Math.Abs(f.get_BoundingBox(null).Min.Z - (7.1 + b)) < 1e-6));
             }
         }
     }

@@ -35,9 +35,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         }
 
         /// <summary>
-        /// A top trimmer starts above the header: at the opening's top offset plus the header
-        /// height. The width of the topmost header member and its index (bottom to top, -1 without
-        /// members) are handed back.
+        /// A top trimmer starts on the topmost header member's centre line: at the opening's top
+        /// offset plus the header height, less half that member's width (the stud's Bottom Flange,
+        /// which the family cuts back by half). The width of the topmost header member and its
+        /// index (bottom to top, -1 without members) are handed back.
         /// </summary>
         public static double GetBottomOffsetForTopTrimmer(this SharedSegmentAndHeader header, double topOffset,
             out double lastHeaderElementSideWidth, out int flangeElementIndex, bool recalculateIfNotRotateBySlope = false, bool getHeaderBraceBeams = true)
@@ -45,7 +46,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             List<FamilyInstance> beams = OpeningBeamsByHeight.Get(header?.Header?.GetAllBeams(header.Doc, getHeaderBraceBeams) ?? new List<FamilyInstance>());
             flangeElementIndex = beams.Count - 1;
             lastHeaderElementSideWidth = beams.Any() ? FramingBeamUtils.GetB(beams.Last()) : 0;
-            return topOffset + GetHeaderHeight(header, getHeaderBraceBeams);
+            return topOffset + GetHeaderHeight(header, getHeaderBraceBeams) - lastHeaderElementSideWidth / 2;
         }
 
         /// <summary>

@@ -99,10 +99,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
         /// Lays the block out from the segment's line, moved by offset in the push direction, one
         /// member per slot of the segment. Each member runs over the profile's height at its
         /// position, from bottomAt (when it gives a point) up to topAt (when it gives a point).
+        /// setParameters, when given, is applied to each placed member.
         /// </summary>
         internal static void PlaceVerticalBlock(TotalFrame frame, FramingHost frameHost, Level level, IProfileIntersectionProvider intersectManager,
             CustomConnectionBase block, VerticalFrameSegment segment, XYZ pushDirection, double offset, string openingUid,
-            Func<XYZ, XYZ> bottomAt, Func<XYZ, XYZ> topAt)
+            Func<XYZ, XYZ> bottomAt, Func<XYZ, XYZ> topAt, Action<FamilyInstance, FramingBeam> setParameters = null)
         {
             Document doc = frameHost.Document;
             try
@@ -147,6 +148,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
                             frame.CommonWallFrameInfo.ToolsSettings.DissallowJoins.Value, false, openingUid, false);
                         beamsManager.FramingBeams[i] = new FramingBeam(beam, framingBeam, "");
                     }
+                    setParameters?.Invoke(beam, beamsManager.FramingBeams[i]);
                 }
             }
             catch
