@@ -63,7 +63,9 @@ namespace Autodesk.Revit.DB
         }
 
         public XYZ HandOrientation => GetTransform().BasisX;
-        public XYZ FacingOrientation => GetTransform().BasisY;
+        /// <summary>The family's Y; on a framing member drawn as its swept section, the direction of the section's b, as a framing family's width runs along its Y.</summary>
+        public XYZ FacingOrientation => Location is LocationCurve lc && lc.Curve is Line line && line.IsBound && GeometryObjects.Count == 0 && !(Symbol?.GeometryObjects.Count > 0)
+            && Category?.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralFraming ? SectionWidthDirection(line) : GetTransform().BasisY;
 
         /// <summary>Its own geometry when it has some, else its type's geometry placed by its transform, else a framing member's swept section.</summary>
         public override GeometryElement get_Geometry(Options options) =>
@@ -82,11 +84,8 @@ namespace Autodesk.Revit.DB
             double Size(params string[] names) => names.Select(n => LookupParameter(n) ?? Symbol?.LookupParameter(n)).FirstOrDefault(p => p?.StorageType == StorageType.Double)?.AsDouble() ?? 0;
             double b = Size("b", "bf", "B", "BF"), h = Size("h", "d", "H", "D");
             if (b <= 0 || h <= 0) return null;
-            XYZ x = line.Direction, u = System.Math.Abs(x.Z) > 0.999 ? Transform.BasisX - x * Transform.BasisX.DotProduct(x) : x.CrossProduct(XYZ.BasisZ.CrossProduct(x));
-            u = u.Normalize();
-            XYZ v = x.CrossProduct(u);
-            double a = get_Parameter(BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE)?.AsDouble() ?? 0;
-            XYZ w = (u * System.Math.Cos(a) + v * System.Math.Sin(a)) * (b / 2), d = (v * System.Math.Cos(a) - u * System.Math.Sin(a)) * (h / 2);
+            XYZ x = line.Direction, across = SectionWidthDirection(line);
+            XYZ w = across * (b / 2), d = x.CrossProduct(across) * (h / 2);
             // The family cuts its bottom (start) and top (end) back by half the flange of the member it ends on.
             double start = (_extension?.get_Extension(0) ?? 0) - Size("Bottom Flange") / 2, end = (_extension?.get_Extension(1) ?? 0) - Size("Top Flange") / 2;
             XYZ p0 = line.GetEndPoint(0) - x * start;
@@ -95,6 +94,15 @@ namespace Autodesk.Revit.DB
             var corners = new[] { p0 - w - d, p0 + w - d, p0 + w + d, p0 - w + d };
             var profile = CurveLoop.Create(corners.Select((p, i) => (Curve)Line.CreateBound(p, corners[(i + 1) % 4])).ToList());
             return GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { profile }, x, length);
+        }
+
+        /// <summary>Where a framing member's b lies: upright across a level line, along its placement's X on a vertical one, turned by the cross-section rotation.</summary>
+        private XYZ SectionWidthDirection(Line line)
+        {
+            XYZ x = line.Direction, u = System.Math.Abs(x.Z) > 0.999 ? Transform.BasisX - x * Transform.BasisX.DotProduct(x) : x.CrossProduct(XYZ.BasisZ.CrossProduct(x));
+            u = u.Normalize();
+            double a = get_Parameter(BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE)?.AsDouble() ?? 0;
+            return u * System.Math.Cos(a) + x.CrossProduct(u) * System.Math.Sin(a);
         }
 
         /// <summary>The face the instance is hosted on; the stand-in's instances are hosted on none.</summary>

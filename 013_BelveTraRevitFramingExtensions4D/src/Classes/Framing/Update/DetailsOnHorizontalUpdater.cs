@@ -13,10 +13,12 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 {
     /// <summary>
-    /// Places the details on horizontal members (noggings, headers, additional horizontals) of the
-    /// frame's details-on-horizontal settings, one pass for the main tab and one per additional tab.
+    /// Places the details on horizontal members (plates, top covers, bottom pads, sills, noggings,
+    /// headers, additional horizontals) of the frame's details-on-horizontal settings, where the
+    /// studs cross them, as the holes are placed; one pass for the main tab and one per additional
+    /// tab.
     /// </summary>
-    public class DetailsOnHorizontalUpdater : DetailsUpdaterBase
+    public class DetailsOnHorizontalUpdater : VerticalHolesUpdater
     {
         public DetailsOnHorizontalUpdater(FrameDatumPlane datumPlane, TotalFrame frame, FramingHost frameHost, bool isRunningFromSeparateAddDetailsCommand)
             : base(datumPlane, frame, frameHost, false, isRunningFromSeparateAddDetailsCommand)

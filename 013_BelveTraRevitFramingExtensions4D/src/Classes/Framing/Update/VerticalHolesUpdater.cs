@@ -25,6 +25,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
         }
 
         /// <summary>
+        /// For the details on plates and horizontals, which are placed as the holes are.
+        /// </summary>
+        protected VerticalHolesUpdater(FrameDatumPlane datumPlane, TotalFrame frame, FramingHost frameHost, bool isHoles, bool isRunningFromSeparateAddDetailsCommand) : base(datumPlane, frame, frameHost, isHoles, isRunningFromSeparateAddDetailsCommand)
+        {
+        }
+
+        /// <summary>
         /// Runs once for the main vertical-hole settings and then once per additional tab. Each
         /// pass resets Holes and both created-element maps, so the results of one tab never leak
         /// into the next. Any exception abandons the remaining tabs silently.
