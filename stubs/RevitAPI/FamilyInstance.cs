@@ -46,17 +46,15 @@ namespace Autodesk.Revit.DB
         public Element Host { get; }
         public StructuralType StructuralType { get; }
 
-        /// <summary>Placement: at the location point (turned by its rotation), or at the start of the location curve with X along it
-        /// (Y level across it, or for a vertical member along the placement's X).</summary>
+        /// <summary>Placement: at the location point (turned by its rotation), or at the start of the location curve with X along it.</summary>
         public override Transform GetTransform()
         {
             if (Location is LocationCurve lc && lc.Curve.IsBound)
             {
                 var t = Transform.Identity;
                 var x = (lc.Curve.GetEndPoint(1) - lc.Curve.GetEndPoint(0)).Normalize();
-                // A vertical member faces along its placement's X (its section's b, see FramingSolid), which turns with it.
-                var y = System.Math.Abs(x.Z) > 0.999 ? Transform.BasisX - x * Transform.BasisX.DotProduct(x) : XYZ.BasisZ.CrossProduct(x);
-                t.Origin = lc.Curve.GetEndPoint(0); t.BasisX = x; t.BasisY = y.Normalize(); t.BasisZ = x.CrossProduct(t.BasisY);
+                var up = System.Math.Abs(x.Z) > 0.999 ? XYZ.BasisX : XYZ.BasisZ;
+                t.Origin = lc.Curve.GetEndPoint(0); t.BasisX = x; t.BasisY = up.CrossProduct(x).Normalize(); t.BasisZ = x.CrossProduct(t.BasisY);
                 return t;
             }
             var rotation = Transform.CreateRotation(XYZ.BasisZ, (Location as LocationPoint)?.Rotation ?? 0).Multiply(base.GetTransform());
