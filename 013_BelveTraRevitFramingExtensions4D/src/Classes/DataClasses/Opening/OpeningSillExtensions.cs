@@ -21,14 +21,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         }
 
         /// <summary>
-        /// A bottom trimmer ends below the sill: at the opening's bottom offset plus the sill
-        /// height. The width of the lowest sill member is handed back (0 without members).
+        /// A bottom trimmer ends on the lowest sill member's centre line: at the opening's bottom
+        /// offset plus the sill height, less half that member's width (the stud's Top Flange,
+        /// which the family cuts back by half). That width is handed back (0 without members).
         /// </summary>
         public static double GetTopOffsetForBottomTrimmer(this SharedSegmentAndSill sill, double bottomOffset, out double topFlange)
         {
             List<FamilyInstance> beams = OpeningBeamsByHeight.Get(sill?.Sill?.GetAllBeams(sill.Doc) ?? new List<FamilyInstance>());
             topFlange = beams.Any() ? FramingBeamUtils.GetB(beams.First()) : 0;
-            return bottomOffset + GetSillHeight(sill);
+            return bottomOffset + GetSillHeight(sill) - topFlange / 2;
         }
 
         public static XYZ GetVectorOfSingleSillSegment(this OpeningSill sill, XYZ normal)

@@ -148,18 +148,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
         }
 
         /// <summary>
-        /// The line under the sill's members (the sill segment moved down by the depth of the
-        /// opening's sill block), or null without a sill segment.
+        /// The sill segment's line, on the opening profile, from which the sill's members are laid
+        /// out downwards and the studs below take their ends (less the sill height,
+        /// GetTopOffsetForBottomTrimmer), or null without a sill segment.
         /// </summary>
         public static Line GetSillLine(FrameOpening fOpening, TotalFrame frame, Document doc)
         {
             try
             {
-                var line = fOpening?.OpeningSill?.BottomSegment?.ProfileCurve?.GetLine();
-                if (line == null) return null;
-                var depth = new CustomJoinDimensionAnalyzer(fOpening.OpeningSettings.CustomSillType, frame.GetCurrentLayerWidth(), doc)
-                    .GetCustomDimension(XYZ.BasisX, XYZ.BasisY);
-                return LineUtils.MoveLine(line, frame.CommonWallFrameInfo.FrameV.BottomToTop.Negate() * depth);
+                return fOpening?.OpeningSill?.BottomSegment?.ProfileCurve?.GetLine();
             }
             catch
             {

@@ -523,12 +523,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
 
         /// <summary>
         /// The insert line of one bottom cripple, drawn from its bottom up to its top. The top is
-        /// topPoint lowered under the sill by the opening's bottom offset and the sill height
-        /// (topFlange gets the width of the lowest sill member). The bottom is the first member of
-        /// another opening straight below (regularOpeningSillPoint, kept as the start join of slot
-        /// counter of the segment, its flange in bottomFlange), else the lowest point of the
-        /// frame profile below, else the level of the segment's end (bottomFlange: that of the
-        /// bottom plate there). bottomPoint is set to it.
+        /// topPoint lowered by the opening's bottom offset to the lowest sill member's centre line
+        /// (GetTopOffsetForBottomTrimmer; topFlange gets that member's width). The bottom is the
+        /// first member of another opening straight below (regularOpeningSillPoint, kept as the
+        /// start join of slot counter of the segment, its flange in bottomFlange), else the lowest
+        /// point of the frame profile below, else the level of the segment's end, raised to the
+        /// bottom plate's centre line there (bottomFlange: that plate's). bottomPoint is set to it.
         /// Null when both ends meet.
         /// </summary>
         public Line GetBottomCrippleInsertLine(
@@ -572,6 +572,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
                 {
                     var plate = _frame.SearchBottomProfileSegment(ConnectsToTopBottomProfileHelper.GetFromFrame(_frame).GetConnectedBottomSegmentUid(bottom));
                     bottomFlange = BottomProfileInsertLineCalculator.GetLastConnectableElementFlange(_frame, _doc, plate, true);
+                    // Up to the plate's centre line, as the studs stand (StudCreatorUpdaterBase.GetInsertLine).
+                    bottom += frameBottomToTopVector * (BottomProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, plate) - bottomFlange / 2);
                 }
             }
 
