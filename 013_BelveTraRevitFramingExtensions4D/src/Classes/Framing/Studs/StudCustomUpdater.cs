@@ -55,6 +55,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs
                     }
                     insertLine = insertLine.Transform(Transform.CreateTranslation(item.TranslationFromXAxisToYAxis));
                     insertLine.InsertLine = _updater.ReCalculateYTranslatedLine(insertLine.InsertLine, item.TranslationFromXAxisToYAxis, bottom, top);
+                    insertLine.InsertLine = MoveStudService.MoveStudLineIfHasSettings(insertLine.InsertLine, framingBeam, _manager.Frame.CommonWallFrameInfo.FrameV.LeftToRight);
 
                     if (IsAllowedToPlace(ref insertLine, item.Symbol.Symbol) && _updater.IsCutLengthValid(segment, insertLine.InsertLine))
                     {
