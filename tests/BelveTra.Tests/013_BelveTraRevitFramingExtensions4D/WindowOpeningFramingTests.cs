@@ -77,6 +77,9 @@ namespace BelveTra.Tests.FramingExtensions4D
                 // king stud stands beside it between the plates' centre lines (b/2 ... 8 - b/2).
                 foreach (var side in new[] { 3.5 - b / 2, 6.5 + b / 2 })
                     Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(high(f) - 6) < 1e-6);
+                // The bottom plate runs under them: they stand on its centre line with its flange, so
+                // their bodies start at its top face, b.
+                Assert.Equal(2, vertical.Count(f => Math.Abs(high(f) - 6) < 1e-6 && Math.Abs(f.get_BoundingBox(null).Min.Z - b) < 1e-6));
                 foreach (var side in new[] { 3.5 - 1.5 * b, 6.5 + 1.5 * b })
                     Assert.Single(vertical, f => Math.Abs(x(f) - side) < 1e-6 && Math.Abs(low(f) - b / 2) < 1e-6 && Math.Abs(high(f) - (8 - b / 2)) < 1e-6);
                 // Over the window: a cripple in the middle and the studs over the trimmers, from the

@@ -81,7 +81,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs
             return Line.CreateBound(start, end);
         }
 
-        private static ProfileSegment FindPlate(List<ProfileSegment> plates, Line line)
+        internal static ProfileSegment FindPlate(List<ProfileSegment> plates, Line line)
         {
             return plates?.FirstOrDefault(x => x?.ProfileCurve != null && Intersect(line, x) != null);
         }

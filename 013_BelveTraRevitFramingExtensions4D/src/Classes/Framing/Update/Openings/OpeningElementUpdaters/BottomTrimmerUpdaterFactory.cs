@@ -51,12 +51,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
 
             var fv = _frame.CommonWallFrameInfo.FrameV;
             // The studs end on the lowest sill member's centre line, or at the opening's bottom edge
-            // without a sill, and stand on the bottom plates' centre line, as the bottom cripples do
-            // (BottomCrippleUpdater.GetBottomCrippleInsertLine), with the same flanges, by half of
-            // which the family cuts them back.
+            // without a sill, each below the bottom offset, and stand on the bottom plates' centre
+            // line, as the bottom cripples do (BottomCrippleUpdater.GetBottomCrippleInsertLine), with
+            // the same flanges, by half of which the family cuts them back.
             var sill = new SharedSegmentAndSill(_fOpening, _doc, _frame);
             Line sillLine = CustomSillFramer.GetSillLine(_fOpening, _frame, _doc) ?? _fOpening.OpeningInfo.GetBottomCurveWithBothOpeningOffsets(fv, _fOpening, false, false, false);
-            double topOffset = sill.GetTopOffsetForBottomTrimmer(0, out _);
+            double topOffset = sill.GetTopOffsetForBottomTrimmer(_fOpening.GetBottomOffset(true), out _);
             var plates = Utils.ConnectedSegmentsHelpers.ConnectsToTopBottomProfileHelper.GetFromFrame(_frame);
             System.Func<XYZ, DataClasses.Profile.ProfileSegment> plateAt = point => _frame.SearchBottomProfileSegment(plates.GetConnectedBottomSegmentUid(point));
             System.Func<XYZ, XYZ> bottomAt = point =>

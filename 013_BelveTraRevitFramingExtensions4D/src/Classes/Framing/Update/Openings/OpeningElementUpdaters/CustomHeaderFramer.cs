@@ -136,7 +136,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
                 return;
             }
             var up = _frameManager.Frame.CommonWallFrameInfo.FrameV.BottomToTop;
-            CreateUpdateCustomSill(fOpening.OpeningSettings.CustomSillType, segment.ProfileCurve.GetStartPoint(), up.Negate(), segment.ProfileCurve.GetEndPoint(), segment, up,
+            // The sill lies on the opening's offsets, as the header does: down by the bottom offset
+            // and over the left and right offsets.
+            var start = segment.ProfileCurve.GetStartPoint() - up * (offsets?.BottomOffset ?? 0);
+            var end = segment.ProfileCurve.GetEndPoint() - up * (offsets?.BottomOffset ?? 0);
+            LineUtils.LengthenLine(ref start, ref end, offsets?.LeftOffset ?? 0, offsets?.RightOffset ?? 0);
+            CreateUpdateCustomSill(fOpening.OpeningSettings.CustomSillType, start, up.Negate(), end, segment, up,
                 null, null, fOpening.OpeningInfo.OpeningUID, true, null);
         }
 
@@ -148,9 +153,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
         }
 
         /// <summary>
-        /// The sill segment's line, on the opening profile, from which the sill's members are laid
-        /// out downwards and the studs below take their ends (less the sill height,
-        /// GetTopOffsetForBottomTrimmer), or null without a sill segment.
+        /// The sill segment's line, on the opening profile, below which (by the bottom offset) the
+        /// sill's members are laid out downwards and the studs below take their ends (less the
+        /// bottom offset and the sill height, GetTopOffsetForBottomTrimmer), or null without a sill
+        /// segment.
         /// </summary>
         public static Line GetSillLine(FrameOpening fOpening, TotalFrame frame, Document doc)
         {

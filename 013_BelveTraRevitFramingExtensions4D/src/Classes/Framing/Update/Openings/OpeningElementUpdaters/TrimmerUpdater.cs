@@ -8,6 +8,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.OpeningMode
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Trimmer;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.CreateUpdate;
 using BelveTra.Revit.FramingExtensions4D.Classes.Intersect;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
@@ -17,9 +19,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
 {
     /// <summary>
     /// Creates or updates the trimmer studs beside an opening. The members of a side's trimmer
-    /// block stand outward of the opening's side line and run from the frame's bottom (or from
-    /// the sill, when the trimmer type starts at the sill) up to the header line. Locked members
-    /// are left alone; a slot whose position misses the profile loses its member.
+    /// block stand outward of the opening's side line and run from the frame's bottom, or the
+    /// bottom plate's centre line where a plate runs under them (or from the sill, when the
+    /// trimmer type starts at the sill), up to the header line. Locked members are left alone; a
+    /// slot whose position misses the profile loses its member.
     /// </summary>
     public class TrimmerUpdater
     {
@@ -90,9 +93,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
             Line sillLine = StartsAtSill(trimmerManager.TrimmersType)
                 ? _slopedData?.SillLine ?? openingSill?.Sill?.BottomSegment?.ProfileCurve?.GetLine()
                 : null;
+            // Where a bottom plate runs under the trimmer (found as the studs find theirs), it stands
+            // on the plate's centre line with the plate's flange as Bottom Flange, as the studs do.
+            var plate = sillLine == null && segment?.ProfileCurve != null ? StudCreatorUpdaterBase.FindPlate(_frame.GetBottomPlateSegments(false), segment.ProfileCurve.GetLine()) : null;
+            double plateFlange = BottomProfileInsertLineCalculator.GetLastConnectableElementFlange(_frame, _doc, plate);
+            double onPlate = plate == null ? 0 : BottomProfileInsertLineCalculator.GetBlockHeight(_frame, _doc, plate) - plateFlange / 2;
 
             PlaceVerticalBlock(_frame, _frameHost, _level, _intersectManager, trimmerBlock, segment, pushDirection, offset, openingUid,
-                point => GetPointOnLine(point, fv.BottomToTop, sillLine), point => GetPointOnLine(point, fv.BottomToTop, headerLine));
+                point => GetPointOnLine(point, fv.BottomToTop, sillLine) ?? GetPointOnLine(point, fv.BottomToTop, plate?.ProfileCurve.GetLine())?.Add(fv.BottomToTop * onPlate),
+                point => GetPointOnLine(point, fv.BottomToTop, headerLine), plate == null ? null : (Action<FamilyInstance, FramingBeam>)((beam, framingBeam) => BeamCreator.SetBottomFlange(beam, plateFlange)));
         }
 
         /// <summary>
