@@ -48,7 +48,8 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    if (_instance != null && _instance.Visibility == Visibility.Visible)
+                    var instance = _instance;
+                    if (instance != null && OnWindow(instance, () => instance.Visibility) == Visibility.Visible)
                     {
                         return _isShown;
                     }
@@ -145,6 +146,9 @@ namespace Ac.ProgressBar
         private static void OnWindow(Action action) => _instance.Dispatcher.Invoke(action);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        private static T OnWindow<T>(ProgressView view, Func<T> read) => view.Dispatcher.Invoke(read);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void OnWindowAsync(Action action) => _instance.Dispatcher.BeginInvoke(action);
 
         public static void BringToFront()
@@ -153,7 +157,7 @@ namespace Ac.ProgressBar
             {
                 try
                 {
-                    _instance.Activate();
+                    OnWindow(() => _instance.Activate());
                 }
                 catch { } // Object is already disposed
             }
