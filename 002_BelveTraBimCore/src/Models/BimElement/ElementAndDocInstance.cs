@@ -58,8 +58,10 @@ namespace BelveTra.BimCore.Models.BimElement
 
         public bool Equals(IBimElement other)
         {
-            // Two objects are equal when their hash codes match.
-            return GetHashCode() == other?.GetHashCode();
+            // Two objects are equal when their element and instance ids match.
+            return other is ElementAndDocInstance o
+                && string.Equals(E?.UniqueId, o.E?.UniqueId, StringComparison.Ordinal)
+                && string.Equals(DocInst?.UniqueId, o.DocInst?.UniqueId, StringComparison.Ordinal);
         }
 
         public override int GetHashCode()
