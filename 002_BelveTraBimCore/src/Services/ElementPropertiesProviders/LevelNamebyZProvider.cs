@@ -15,7 +15,7 @@ namespace BelveTra.BimCore.Services.ElementPropertiesProviders {
         public object Provide(IBimElement item) {
             // Levels are loaded once from the first item's document and reused for every later
             // item, including items from other documents.
-            if (_levels == null) _levels = LevelUtils.GetAllLevels(item?.DocInst?.Document) ?? new List<Level>();
+            if (_levels == null) _levels = LevelUtils.GetAllLevels(item?.DocInst?.Document ?? item?.E?.Document) ?? new List<Level>();
 
             XYZ ip = LocationUtils.GetLocationPointPoint(item?.E);
 
