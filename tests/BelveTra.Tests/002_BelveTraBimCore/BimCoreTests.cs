@@ -58,6 +58,23 @@ namespace BelveTra.Tests.BimCore
         }
 
         [Fact]
+        public void ElementsKeepTheirOrderWhenALaterGroupCannotBeSorted()
+        {
+            var doc = new Document();
+            var a2 = Wall(doc, "A2", 1.0);
+            var noLength = new Element(doc) { Category = Category.GetCategory(doc, BuiltInCategory.OST_Walls), Name = "B1" };
+            noLength.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, "B1"));
+            var b1 = new ElementAndDocInstance { E = noLength };
+
+            var sorter = new SorterByGrouping(new List<ISortingKeyProvider<IBimElement>>
+            {
+                Key("Mark", SortOrder.Ascending), Key("Length", SortOrder.Descending)
+            });
+
+            Assert.Equal(new IBimElement[] { b1, a2 }, sorter.Provide(new IBimElement[] { b1, a2 }).ToArray());
+        }
+
+        [Fact]
         public void ElementsOfCategoriesAreInstancesOfThoseCategoriesPassingTheFilter()
         {
             var doc = new Document();

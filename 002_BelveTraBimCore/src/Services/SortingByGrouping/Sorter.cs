@@ -46,8 +46,8 @@ public class Sorter<T> : IValueProvider<IEnumerable<T>, IEnumerable<T>>
                 }
             }
         }
-        catch { }
-        // Any exception leaves only the groups already added, so a failure partway can return
+        catch { throw; }
+        // Any exception is passed on to the caller, so a failure partway never returns
         // fewer items than were passed in.
         return result;
     }
