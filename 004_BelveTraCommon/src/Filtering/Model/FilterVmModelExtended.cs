@@ -55,6 +55,7 @@ namespace BelveTra.Common.Filtering.Model
         // refresh after the filter changes.
         OnPropertyChanged(nameof(AvailableCriterias));
         OnPropertyChanged(nameof(CurrentCriteria));
+        CheckIfSearchCriteriasAreAvailable();
 
         if (this.Lodaded)
         {
@@ -78,7 +79,7 @@ namespace BelveTra.Common.Filtering.Model
       set
       {
         SetProperty(ref _currentCriteria, value);
-        // Must run after the field is set because the check reads _currentCriteria.
+        // Must run after the field is set because the check reads the current criterion.
         CheckIfSearchCriteriasAreAvailable();
         OnPropertyChanged(nameof(CurrentSearchTerm));
       }
@@ -140,14 +141,15 @@ namespace BelveTra.Common.Filtering.Model
     {
       // These criteria need no user value (empty, null, not null and the yes/no checks), so the
       // search term is disabled and cleared.
-      if (_currentCriteria != null && (
-        _currentCriteria?.Guid == BelveTra.Common.Filtering.Implementations.CriteriaComparers.CriteriaComparersConstants.EmptyCriteriaComparerGuid ||
-        _currentCriteria?.Guid == Implementations.CriteriaComparers.ParameterNotNullCriteriaComparer< TElement, TParameter>.ValueNotNullCriteriaComparerGUID ||
-        _currentCriteria?.Guid == Implementations.CriteriaComparers.ParameterNullCriteriaComparer<TElement, TParameter>.ValueNullCriteriaComparerGUID ||
-        _currentCriteria?.Guid == Implementations.CriteriaComparers.BooleanComparers.BooleanYes<TElement, TParameter>.BooleanYesGuid ||
-        _currentCriteria?.Guid == Implementations.CriteriaComparers.BooleanComparers.BooleanNo<TElement, TParameter>.BooleanNoGuid ||
-        _currentCriteria?.Guid == Implementations.CriteriaComparers.BooleanComparers.BooleanNotYes<TElement, TParameter>.BooleanNotYesGuid || 
-        _currentCriteria?.Guid == Implementations.CriteriaComparers.BooleanComparers.BooleanNotNo<TElement, TParameter>.BooleanNotNoGuid))
+      var criteria = CurrentCriteria;
+      if (criteria != null && (
+        criteria?.Guid == BelveTra.Common.Filtering.Implementations.CriteriaComparers.CriteriaComparersConstants.EmptyCriteriaComparerGuid ||
+        criteria?.Guid == Implementations.CriteriaComparers.ParameterNotNullCriteriaComparer< TElement, TParameter>.ValueNotNullCriteriaComparerGUID ||
+        criteria?.Guid == Implementations.CriteriaComparers.ParameterNullCriteriaComparer<TElement, TParameter>.ValueNullCriteriaComparerGUID ||
+        criteria?.Guid == Implementations.CriteriaComparers.BooleanComparers.BooleanYes<TElement, TParameter>.BooleanYesGuid ||
+        criteria?.Guid == Implementations.CriteriaComparers.BooleanComparers.BooleanNo<TElement, TParameter>.BooleanNoGuid ||
+        criteria?.Guid == Implementations.CriteriaComparers.BooleanComparers.BooleanNotYes<TElement, TParameter>.BooleanNotYesGuid || 
+        criteria?.Guid == Implementations.CriteriaComparers.BooleanComparers.BooleanNotNo<TElement, TParameter>.BooleanNotNoGuid))
       {
         SearchTermAvailable = false;
         // Writes the field directly, so no change notification is raised for this assignment
@@ -171,9 +173,8 @@ namespace BelveTra.Common.Filtering.Model
       {
         var error = "";
 
-        // Assumes a filter is chosen; with CurrentFilter null this throws while the term is
-        // available.
-        if(!_currentFilter.CriteriaValueChecker.CheckValue(_currentSearchTerm))
+        // The value can only be checked once a filter is chosen.
+        if(_currentFilter != null && !_currentFilter.CriteriaValueChecker.CheckValue(_currentSearchTerm))
         {
           error = _currentFilter.CriteriaValueChecker.CheckMessage;
         }
