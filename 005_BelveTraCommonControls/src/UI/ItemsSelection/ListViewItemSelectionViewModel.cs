@@ -128,8 +128,8 @@ namespace BelveTra.CommonControls.UI.ItemsSelection
                     else
                     {
                         // When items stay in the available list, the selected list receives the
-                        // delegate's result instead of the same instance.
-                        SelectedItems.Add(_cloneItemAddedToSelected(item));
+                        // delegate's result instead of the same instance, if a delegate was given.
+                        SelectedItems.Add(_cloneItemAddedToSelected != null ? _cloneItemAddedToSelected(item) : item);
                     }
                     if (_removeSelectedFromAvailable)
                     {
