@@ -297,7 +297,7 @@ namespace BelveTra.ElementExtentions
         {
             try
             {
-                List<DocumentInfo> linkedDocuments = GetLinkedDocumentsInformation(inst.Document);
+                List<DocumentInfo> linkedDocuments = GetLinkedDocumentsInformationIncludeCopyPastedLinks(inst.Document);
                 string targetInstanceUniqueId = inst.UniqueId;
                 foreach (var x in linkedDocuments)
                 {
