@@ -1196,7 +1196,7 @@ namespace BelveTra.ElementExtentions
 							rebars.AddRange(lowSubcomponents);
 							lowSubcomponents.ForEach(x =>
 							{
-								rebars.AddRange(GetHostedElements(x));
+								rebars.AddRange(GetHostedElements(x) ?? new List<Element>());
 							});
 						}
 					}
@@ -1215,7 +1215,7 @@ namespace BelveTra.ElementExtentions
 									rebars.AddRange(lowSubcomponents);
 									lowSubcomponents.ForEach(x =>
 									{
-										rebars.AddRange(GetHostedElements(x));
+										rebars.AddRange(GetHostedElements(x) ?? new List<Element>());
 									});
 								}
 							}

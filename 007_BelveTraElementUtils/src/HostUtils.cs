@@ -398,7 +398,7 @@ namespace BelveTra.ElementUtils
 								// Each subcomponent runs its own bounding-box collection and
 								// recursion, so elements hosted inside hosted instances are
 								// gathered as well.
-								subCompnents.ForEach(x => rebars.AddRange(GetHostedElements(x, getHostElementCS, skipParts, skipWindowsDoors)));
+								subCompnents.ForEach(x => rebars.AddRange(GetHostedElements(x, getHostElementCS, skipParts, skipWindowsDoors) ?? new List<Element>()));
 							}
 						}
 						else
@@ -445,7 +445,7 @@ namespace BelveTra.ElementUtils
 								SubComponentsUtils.GetAllLowestLevelSubcomonents(el, ref subCompnents, true);
 								rebars.AddRange(subCompnents);
 
-								subCompnents.ForEach(x => rebars.AddRange(GetHostedElements(x, getHostElementCS, skipParts, skipWindowsDoors)));
+								subCompnents.ForEach(x => rebars.AddRange(GetHostedElements(x, getHostElementCS, skipParts, skipWindowsDoors) ?? new List<Element>()));
 							}
 						}
 					}
