@@ -268,9 +268,9 @@ namespace BelveTra.ElementExtentions
                     // horizontal branch.
                     if (Math.Abs(insertionDirectionVector.Z) > 0.001)
                     {
-                        // AngleTo is unsigned in the range 0 to π, so a connector pointing
-                        // straight up or straight down gets the same magnitude, π/2.
-                        double YRot = insertionDirectionVector.AngleTo(XYZ.BasisX);
+                        // The angle is signed around Y, from X to the connector direction, so a
+                        // connector pointing straight up or straight down gets a different angle.
+                        double YRot = XYZ.BasisX.AngleOnPlaneTo(insertionDirectionVector, XYZ.BasisY);
                         if (connectionType == FormExitCodes.CONNECTOR_TYPE_ROUND)
                         {
                             YRot += Math.PI;
