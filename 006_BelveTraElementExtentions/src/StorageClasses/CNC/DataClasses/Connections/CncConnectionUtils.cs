@@ -104,6 +104,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
 					CncConnectionUtils.BothMembersAreStudsPickStudAndPlate(first, second, studBasis, ref stud, ref plate);
 				if (stud != null && plate != null)
 				{
+					isSecondStud = ReferenceEquals(stud, second);
 					var vectorOfCurve = VectorUtils.GetVectorOfCurve(plate.CurveOfInstance);
 					// Lengthening data must be collected before startLenght and endLenght are read
 					// below.
