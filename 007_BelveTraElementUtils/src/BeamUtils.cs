@@ -2444,7 +2444,7 @@ namespace BelveTra.ElementUtils
                                         if (beamBlength == beamAlength && supportB == supportA && beamBheight == beamAheight)
                                         {
                                             var validResult = beamAlength - beamSecondB - 2 * supportA;
-                                            if (validResult >= 0 && validResult < bestclippingLengthsValue)
+                                            if (validResult >= 0 && validResult < validResultMin)
                                             {
                                                 validResultMin = validResult;
                                                 optimalBeam1 = list.ElementAt(i);
