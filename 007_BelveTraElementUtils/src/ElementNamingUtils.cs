@@ -178,7 +178,7 @@ namespace BelveTra.ElementUtils
 
 				if (DoubleUtilities.IsDoublesEqual(selfElementWidth, 0))
 				{
-					unitSymbol = paramSymbolWidth.GetUnitTypeId().GetLenghtUnitsSymbol();
+					unitSymbol = paramSymbolWidth?.GetUnitTypeId().GetLenghtUnitsSymbol() ?? "";
 					stringWidth = paramSymbolWidth?.AsValueString() ?? "0";
 					stringHeight = symbol.GetParameter(BuiltInParameter.FURNITURE_HEIGHT)?.AsValueString() ?? "0";
 				}
@@ -191,8 +191,8 @@ namespace BelveTra.ElementUtils
 			}
 			else
 			{
-				stringWidth = element.GetParameter(BuiltInParameter.FURNITURE_WIDTH).AsValueString();
-				stringHeight = element.GetParameter(BuiltInParameter.FURNITURE_HEIGHT).AsValueString();
+				stringWidth = element.GetParameter(BuiltInParameter.FURNITURE_WIDTH)?.AsValueString() ?? "0";
+				stringHeight = element.GetParameter(BuiltInParameter.FURNITURE_HEIGHT)?.AsValueString() ?? "0";
 			}
 
 			return unitSymbol;
@@ -247,8 +247,8 @@ namespace BelveTra.ElementUtils
 			}
 			else
 			{
-				stringWidth = element.GetParameter(BuiltInParameter.FURNITURE_WIDTH).AsValueString();
-				stringHeight = element.GetParameter(BuiltInParameter.FURNITURE_HEIGHT).AsValueString();
+				stringWidth = element.GetParameter(BuiltInParameter.FURNITURE_WIDTH)?.AsValueString() ?? "0";
+				stringHeight = element.GetParameter(BuiltInParameter.FURNITURE_HEIGHT)?.AsValueString() ?? "0";
 			}
 		}
 	}
