@@ -24,6 +24,8 @@ namespace Autodesk.Revit.DB
             return (value - u.Offset) / u.Factor;
         }
 
+        public static System.Collections.Generic.IList<ForgeTypeId> GetValidUnits(ForgeTypeId specTypeId) => SpecTypeId.Info(specTypeId).Units;
+
         public static bool IsMeasurableSpec(ForgeTypeId specTypeId) => SpecTypeId.Info(specTypeId)?.Measurable == true;
 
         /// <summary>LENGTH, AREA, ...; only measurable specs have one.</summary>

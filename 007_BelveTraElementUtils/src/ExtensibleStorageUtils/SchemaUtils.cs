@@ -98,7 +98,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
                 {
                     fieldBuilder.SetDocumentation(documentation);
                 }
-                if (type != typeof(string))
+                if (fieldBuilder.NeedsUnits())
                 {
                     fieldBuilder.SetSpec(unitType);
                 }
@@ -129,7 +129,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
                 {
                     fieldBuilder.SetDocumentation(documentation);
                 }
-                if (type != typeof(string))
+                if (fieldBuilder.NeedsUnits())
                 {
                     fieldBuilder.SetSpec(unitType);
                 }
@@ -361,7 +361,16 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
                 }
                 else if (fieldData is double)
                 {
-                    entity.Set<double>(schemaField, (double)fieldData);
+                    var spec = field?.GetSpecTypeId();
+                    if (spec != null && !spec.Empty() && Autodesk.Revit.DB.UnitUtils.IsMeasurableSpec(spec))
+                    {
+                        var unit = Autodesk.Revit.DB.UnitUtils.GetValidUnits(spec).First();
+                        entity.Set<double>(schemaField, Autodesk.Revit.DB.UnitUtils.ConvertFromInternalUnits((double)fieldData, unit), unit);
+                    }
+                    else
+                    {
+                        entity.Set<double>(schemaField, (double)fieldData);
+                    }
                 }
                 else if (fieldData is float)
                 {

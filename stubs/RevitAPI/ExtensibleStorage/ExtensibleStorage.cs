@@ -18,6 +18,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Type KeyType { get; }
         public string Documentation { get; internal set; }
         public ForgeTypeId Spec { get; internal set; }
+        public ForgeTypeId GetSpecTypeId() => Spec ?? new ForgeTypeId();
     }
 
     public class FieldBuilder
@@ -26,6 +27,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal Field Field { get; }
         public FieldBuilder SetDocumentation(string documentation) { Field.Documentation = documentation; return this; }
         public FieldBuilder SetSpec(ForgeTypeId spec) { Field.Spec = spec; return this; }
+        /// <summary>Only floating-point values (and points, vectors) are kept with units.</summary>
+        public bool NeedsUnits() => Field.ValueType == typeof(double) || Field.ValueType == typeof(float) || Field.ValueType == typeof(XYZ) || Field.ValueType == typeof(UV);
     }
 
     public class SchemaBuilder
