@@ -547,9 +547,9 @@ namespace BelveTra.ElementUtils
                 FamilyInstance fi = e as FamilyInstance;
                 if (fi != null)
                 {
-                    // Location and length are compared with exact equality, so values differing
-                    // only by rounding do not match.
-                    if (holeSymbol.Id == fi.Symbol.Id && (fi.Location as LocationPoint).Point == holePoint)
+                    // Location is compared within Revit's default tolerance; length is compared
+                    // with exact equality, so lengths differing only by rounding do not match.
+                    if (holeSymbol.Id == fi.Symbol.Id && (fi.Location as LocationPoint).Point.IsAlmostEqualTo(holePoint))
                     {
                         // The length parameter is tried under three spellings in turn; the first
                         // one found is the only one compared.
