@@ -131,10 +131,9 @@ namespace BelveTra.ElementUtils.GeometryUtils
                             _Faces.Add(face);
                             _FacesAndTransforms.Add(new FaceAndTransfom(face, tuple.Item1));
                             aFaces.Append(face);
-                            // A face with no reference adds nothing to References, so that list
-                            // then no longer lines up index for index with _Faces.
-                            if (face.Reference != null)
-                                References.Add(face.Reference.ConvertToStableRepresentation(oElement.Document));
+                            // A face with no reference stores null in References, so that list
+                            // still lines up index for index with _Faces.
+                            References.Add(face.Reference?.ConvertToStableRepresentation(oElement.Document));
                         }
                     }
                 }
@@ -196,8 +195,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
                                     // faces carry the identity transform.
                                     _FacesAndTransforms.Add(new FaceAndTransfom(face, Transform.Identity));
                                     aFaces.Append(face);
-                                    if (face.Reference != null)
-                                        References.Add(face.Reference.ConvertToStableRepresentation(oElement.Document));
+                                    References.Add(face.Reference?.ConvertToStableRepresentation(oElement.Document));
                                 }
                             }
                         }
@@ -232,8 +230,7 @@ namespace BelveTra.ElementUtils.GeometryUtils
                                                 _Faces.Add(face);
                                                 _FacesAndTransforms.Add(new FaceAndTransfom(face, instInst.Transform));
                                                 aFaces.Append(face);
-                                                if (face.Reference != null)
-                                                    References.Add(face.Reference.ConvertToStableRepresentation(oElement.Document));
+                                                References.Add(face.Reference?.ConvertToStableRepresentation(oElement.Document));
                                                 // When there are several instances, T ends up
                                                 // holding the transform of the last instance that
                                                 // contributed a face.
