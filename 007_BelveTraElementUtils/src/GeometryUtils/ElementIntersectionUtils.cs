@@ -44,10 +44,11 @@ namespace BelveTra.ElementUtils.GeometryUtils
             try
             {
                 // see which element is a valid input to the ElementIntersectsElementFilter
-                ElementIntersectsElementFilter elementInt = new ElementIntersectsElementFilter(element1);
+                ElementIntersectsElementFilter elementInt = null;
+                try { elementInt = new ElementIntersectsElementFilter(element1); } catch { }
                 // The filter is tried in both directions because an element may be an invalid
                 // filter input; either direction passing counts as an intersection.
-                if (!elementInt.PassesFilter(element2))
+                if (elementInt == null || !elementInt.PassesFilter(element2))
                 {
                     elementInt = new ElementIntersectsElementFilter(element2);
                     if (elementInt.PassesFilter(element1))
