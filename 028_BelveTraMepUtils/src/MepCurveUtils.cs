@@ -265,14 +265,27 @@ namespace BelveTra.MepUtils
                             doc.RegenerateWithRefreshActiveView();
                             // The copy is offset by the length of the shortened part along its
                             // direction, so it starts at the split point before its curve is reset
-                            // explicitly.
-                            XYZ pointAdd = CurveUtils.GetEndPoint(line001, 1) - CurveUtils.GetEndPoint(line001, 0);
-                            newPipe = ElementUtils.TransformationUtils.CopyElement(pipe, pointAdd) as Pipe;
-                            if (newPipe != null)
+                            // explicitly. If the copy fails, the original gets its whole line back.
+                            try
                             {
-                                LocationCurve locationCurveNew = LocationUtils.GetLocationCurve(newPipe);
-                                Line lineNew = LineUtils.NewLineBound(pointProjected, p1);
-                                locationCurveNew.Curve = lineNew;
+                                XYZ pointAdd = CurveUtils.GetEndPoint(line001, 1) - CurveUtils.GetEndPoint(line001, 0);
+                                newPipe = ElementUtils.TransformationUtils.CopyElement(pipe, pointAdd) as Pipe;
+                                if (newPipe != null)
+                                {
+                                    LocationCurve locationCurveNew = LocationUtils.GetLocationCurve(newPipe);
+                                    Line lineNew = LineUtils.NewLineBound(pointProjected, p1);
+                                    locationCurveNew.Curve = lineNew;
+                                }
+                                else
+                                {
+                                    locationCurve.Curve = line;
+                                }
+                            }
+                            catch
+                            {
+                                if (newPipe != null) doc.Delete(newPipe.Id);
+                                locationCurve.Curve = line;
+                                throw;
                             }
                             doc.RegenerateWithRefreshActiveView();
                         }

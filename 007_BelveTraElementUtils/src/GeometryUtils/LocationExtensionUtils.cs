@@ -222,13 +222,27 @@ namespace BelveTra.ElementUtils.GeometryUtils
 
                             // The copy is offset by the length of the first part so it sits after
                             // it before its curve is set.
-                            var transVector = LineUtils.GetEndPoint(line1, 1) - LineUtils.GetEndPoint(line1, 0);
-                            copyOfPipe = TransformationUtils.CopyElement(element, transVector);
-                            if (copyOfPipe != null)
+                            try
                             {
-                                var loc2 = LocationUtils.GetLocationCurve(copyOfPipe);
-                                var line2 = LineUtils.NewLineBound(projectedPoint, endPoint);
-                                loc2.Curve = line2;
+                                var transVector = LineUtils.GetEndPoint(line1, 1) - LineUtils.GetEndPoint(line1, 0);
+                                copyOfPipe = TransformationUtils.CopyElement(element, transVector);
+                                if (copyOfPipe != null)
+                                {
+                                    var loc2 = LocationUtils.GetLocationCurve(copyOfPipe);
+                                    var line2 = LineUtils.NewLineBound(projectedPoint, endPoint);
+                                    loc2.Curve = line2;
+                                }
+                                else
+                                {
+                                    // CopyElement reports a failed copy as null, not by throwing.
+                                    loc1.Curve = plLinePipe;
+                                }
+                            }
+                            catch
+                            {
+                                if (copyOfPipe != null) doc.Delete(copyOfPipe.Id);
+                                loc1.Curve = plLinePipe;
+                                throw;
                             }
 
                             DocumentRefreshUtils.RegenerateDocument(doc);
