@@ -469,8 +469,8 @@ namespace BelveTra.ElementUtils
 
                 // Wall thickness is the sum of the compound layer widths. A wall type with no
                 // compound structure, such as a curtain wall, makes GetCompoundStructure return
-                // null, and GetLayers then throws.
-                foreach (var wallLayer in wall.WallType.GetCompoundStructure().GetLayers())
+                // null, and the wall thickness then stays 0.
+                foreach (var wallLayer in wall.WallType.GetCompoundStructure()?.GetLayers() ?? new List<CompoundStructureLayer>())
                 {
                     if (wallLayer != null)
                     {
