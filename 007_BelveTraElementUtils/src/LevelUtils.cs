@@ -882,12 +882,12 @@ namespace BelveTra.ElementUtils
                 }
 
                 // If no level lies at or below the elevation, it retries without takeBotom so the
-                // nearest level overall is returned. The retry also resets takeProjectElevation to
-                // false.
+                // nearest level overall is returned. The retry keeps the same takeProjectElevation
+                // setting.
                 if (takeBotom && level_ is null)
                 {
                     level_ = GetLevelByElevationOrNearest(elevation, lookForNearest, document, levelsList: levelsList,
-                        takeBotom: false, takeProjectElevation: false);
+                        takeBotom: false, takeProjectElevation: takeProjectElevation);
                 }
 
                 return level_;
