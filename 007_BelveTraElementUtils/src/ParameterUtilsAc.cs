@@ -2505,8 +2505,9 @@ namespace BelveTra.ElementUtils
             bool output = true;
             try
             {
-                // This mirrors SetParameterValueNonApi for family parameters. Values that are not
-                // double are stringified and sent to the string Set overload.
+                // This mirrors SetParameterValueNonApi for family parameters. Integer and
+                // element-id values use their typed Set overloads, and other values are
+                // stringified and sent to the string Set overload.
                 if ((!(value is DBNull)) && (value != null) && parameter.StorageType == StorageType.Double)
                 {
                     if (value is string)
@@ -2527,6 +2528,23 @@ namespace BelveTra.ElementUtils
                         double xOut = MyUnit.ConvertToInternalUnitsParameter((double)value, parameter);
                         familyDoc.FamilyManager.Set(parameter, xOut);
                     }
+                }
+                else if (parameter.StorageType == StorageType.Integer && (value is int || value is bool || value is string))
+                {
+                    int intValue;
+                    if (value is bool)
+                        intValue = (bool)value ? 1 : 0;
+                    else if (value is int)
+                        intValue = (int)value;
+                    else if (bool.TryParse((string)value, out bool xBool))
+                        intValue = xBool ? 1 : 0;
+                    else
+                        intValue = int.Parse((string)value);
+                    familyDoc.FamilyManager.Set(parameter, intValue);
+                }
+                else if (parameter.StorageType == StorageType.ElementId && value is ElementId)
+                {
+                    familyDoc.FamilyManager.Set(parameter, (ElementId)value);
                 }
                 else
                 {
@@ -2979,11 +2997,11 @@ namespace BelveTra.ElementUtils
                                 value = familyType.AsValueString(familyParameter);
                             }
 
-                            if (forTypeCatalogExport && !string.IsNullOrWhiteSpace(value))
+                            if (forTypeCatalogExport && !string.IsNullOrWhiteSpace(value) && value.Contains("."))
                             {
                                 // Trailing zeros, then a trailing dot, are removed. For example,
                                 // "12.500" becomes "12.5", and "3.000" becomes "3". A value
-                                // without a decimal point, such as "100", would lose zeros too.
+                                // without a decimal point, such as "100", is left as it is.
                                 value = value.TrimEnd('0');
                                 if (value.EndsWith("."))
                                 {
@@ -3176,14 +3194,14 @@ namespace BelveTra.ElementUtils
                         // names carry the prefix, so removing the prefix gives the source name.
                         // For example, with prefix "X_", the target "X_Width" reads from the
                         // source "Width".
-                        parametersNamesAvailable.ForEach(x => parametersToCopy.Add(new Tuple<string, string>(x, x.Replace(startsWith, ""))));//parameter name from TO, parameter name from FROM
+                        parametersNamesAvailable.ForEach(x => parametersToCopy.Add(new Tuple<string, string>(x, x.Substring(startsWith.Length))));//parameter name from TO, parameter name from FROM
                     }
                     else
                     {
                         // The order is reversed from the branch above. The source names carry the
                         // prefix, so the target gets the name without it. For example, the source
                         // "X_Width" writes to the target "Width".
-                        parametersNamesAvailable.ForEach(x => parametersToCopy.Add(new Tuple<string, string>(x.Replace(startsWith, ""), x)));//parameter name to TO, parameter name FROM
+                        parametersNamesAvailable.ForEach(x => parametersToCopy.Add(new Tuple<string, string>(x.Substring(startsWith.Length), x)));//parameter name to TO, parameter name FROM
                     }
 
                     CopyParameterValuesInstanceOrType(from, to, parametersToCopy, trySetAsString);

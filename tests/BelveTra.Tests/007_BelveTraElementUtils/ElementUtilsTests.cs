@@ -56,5 +56,14 @@ namespace BelveTra.Tests.ElementUtils
             var post = CreateFamilyInstanceUtils.NewFamilyInstance(doc, XYZ.Zero, type, level, StructuralType.Column);
             Assert.False(BeamUtils.isBeam(post));
         }
+
+        [Fact]
+        public void TypeCatalogValueOfAWholeNumberKeepsItsZeros()
+        {
+            var familyDoc = new Document("Window") { IsFamilyDocument = true };
+            var width = new FamilyParameter(familyDoc, new InternalDefinition { Name = "Width", DataType = SpecTypeId.Length }, StorageType.Double);
+            familyDoc.FamilyManager.Set(width, 100 / 304.8);
+            Assert.Equal("100", ParameterUtilsAc.GetParameterValueAsString(familyDoc, familyDoc.FamilyManager.CurrentType, width, true, true));
+        }
     }
 }
