@@ -47,7 +47,10 @@ namespace BelveTra.ElementUtils.PersistanceUtils
             // The map field is stored under FieldName, and SaveInfo also uses FieldName as the key
             // inside the map, so each element holds one entry.
             FieldBuilder fieldBuilder = schemaBuilder.AddMapField(FieldName, typeof(string), typeof(string));
-            fieldBuilder.SetDocumentation(Documentation);
+            if (this.Documentation != null)
+            {
+                fieldBuilder.SetDocumentation(Documentation);
+            }
 
             Schema schema = schemaBuilder.Finish();
             return schema;

@@ -25,7 +25,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         internal FieldBuilder(Field field) { Field = field; }
         internal Field Field { get; }
-        public FieldBuilder SetDocumentation(string documentation) { Field.Documentation = documentation; return this; }
+        public FieldBuilder SetDocumentation(string documentation) { Field.Documentation = documentation ?? throw new ArgumentNullException(nameof(documentation)); return this; }
         public FieldBuilder SetSpec(ForgeTypeId spec) { Field.Spec = spec; return this; }
         /// <summary>Only floating-point values (and points, vectors) are kept with units.</summary>
         public bool NeedsUnits() => Field.ValueType == typeof(double) || Field.ValueType == typeof(float) || Field.ValueType == typeof(XYZ) || Field.ValueType == typeof(UV);
