@@ -254,9 +254,11 @@ namespace BelveTra.ElementUtils
         {
             RebarOrientation orientation = RebarOrientation.None;
 
-            // Can be null if the direction read fails. The d.X access below then throws, and
-            // nothing here catches it.
+            // Can be null if the direction read fails. In that case None is returned.
             XYZ d = GetRebarDirection(rebar);
+
+            if (d == null)
+                return orientation;
 
             if (d.X == 0 && d.Y == 0 && d.Z == 0)
             {
