@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace BelveTra.ElementUtils.ReflectionUtils
 {
@@ -158,9 +159,29 @@ namespace BelveTra.ElementUtils.ReflectionUtils
     {
         public List<T> _found = new List<T>();
 
+        private readonly HashSet<object> _visited = new HashSet<object>(new ReferenceComparer());
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            bool IEqualityComparer<object>.Equals(object x, object y)
+            {
+                return ReferenceEquals(x, y);
+            }
+
+            int IEqualityComparer<object>.GetHashCode(object obj)
+            {
+                return RuntimeHelpers.GetHashCode(obj);
+            }
+        }
+
         public void FindProperties(object obj)
         {
             if (obj == null)
+            {
+                return;
+            }
+
+            if (!obj.GetType().IsValueType && !_visited.Add(obj))
             {
                 return;
             }
@@ -205,10 +226,6 @@ namespace BelveTra.ElementUtils.ReflectionUtils
                             }
                             else
                             {
-                                if (property.PropertyType == typeof(T))
-                                {
-                                    _found.Add(value as T);
-                                }
                                 FindProperties(value);
                             }
                         }
@@ -306,7 +323,7 @@ namespace BelveTra.ElementUtils.ReflectionUtils
                             }
                             else
                             {
-                                if (property.PropertyType == typeof(T))
+                                if (property.PropertyType == typeof(T) && counterNew > 20)
                                 {
                                     _found.Add(value as T);
                                 }
@@ -375,7 +392,7 @@ namespace BelveTra.ElementUtils.ReflectionUtils
                                         }
                                         else
                                         {
-                                            if (field.FieldType == typeof(T))
+                                            if (field.FieldType == typeof(T) && counterNew > 20)
                                             {
                                                 _found.Add(value as T);
                                             }
