@@ -282,8 +282,8 @@ namespace BelveTra.ElementUtils
                 Transform t2 = Transform.CreateRotationAtPoint(vn, alpha, XYZ.Zero);
                 if (!VectorUtils.IsVectorsEqual(t2.Inverse.OfVector(v2).Normalize(), XYZ.BasisZ, epsilon))
                 {
-                    // The retry rotates about leftToRight, while the first try used vn.
-                    t2 = Transform.CreateRotationAtPoint(leftToRight, -alpha, XYZ.Zero);
+                    // The retry rotates the other way about the same axis, vn.
+                    t2 = Transform.CreateRotationAtPoint(vn, -alpha, XYZ.Zero);
                 }
                 // The first rotation is applied after the second in the composed transform (t *
                 // t2).
@@ -637,7 +637,7 @@ namespace BelveTra.ElementUtils
                 Transform t2 = Transform.CreateRotationAtPoint(vn, alpha, XYZ.Zero);
                 if (!VectorUtils.IsVectorsEqual(t2.Inverse.OfVector(v2).Normalize(), XYZ.BasisZ, epsilon))
                 {
-                    t2 = Transform.CreateRotationAtPoint(leftToRightDir, -alpha, XYZ.Zero);
+                    t2 = Transform.CreateRotationAtPoint(vn, -alpha, XYZ.Zero);
                 }
                 t2 = t * t2;
                 return t2;

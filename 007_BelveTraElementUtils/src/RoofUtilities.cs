@@ -269,9 +269,9 @@ namespace BelveTra.ElementUtils
                 // does not bring bottom-to-top onto the Z axis within 0.008.
                 if (!transform2.Inverse.OfVector(xYZ2).Normalize().IsVectorsEqual(XYZ.BasisZ, precision))
                 {
-                    // The flipped rotation uses leftToRightDir as its axis, not the rotated
-                    // direction used in the first attempt.
-                    transform2 = Transform.CreateRotationAtPoint(leftToRightDir, 0.0 - num, XYZ.Zero);
+                    // The flipped rotation uses the same rotated direction as its axis as the
+                    // first attempt.
+                    transform2 = Transform.CreateRotationAtPoint(direction, 0.0 - num, XYZ.Zero);
                 }
                 // The result combines the in-plane rotation with the tilt; the identity transform
                 // is returned if any step throws.
