@@ -429,11 +429,11 @@ namespace BelveTra.ElementUtils
                                     allowedElement = true;
                                 }
 
-                                // When present, the additional check's result replaces the
-                                // instance test instead of combining with it, so a non-instance
-                                // can still pass with chekForInstance set.
+                                // When present, the additional check's result combines with the
+                                // instance test, so a non-instance cannot pass with
+                                // chekForInstance set.
                                 if(AdditionalElementCheck != null)
-                                    allowedElement = AdditionalElementCheck(element);
+                                    allowedElement = allowedElement && AdditionalElementCheck(element);
 
                                 return allowedElement;
                             }
