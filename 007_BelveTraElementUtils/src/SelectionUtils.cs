@@ -1401,7 +1401,7 @@ el.Category.Id != ElementId.InvalidElementId
                     if (selectedElement != null)
                     {
                         var p = ParameterUtilsAc.GetParameter(selectedElement, builtInParameter);
-                        if (p != null && p.StorageType == StorageType.String && p.AsString().ToLower().Equals(valueForCheck.ToLower()))
+                        if (p != null && p.StorageType == StorageType.String && p.AsString()?.ToLower().Equals(valueForCheck.ToLower()) == true)
                         {
                             return selectedElement;
                         }
@@ -1409,7 +1409,7 @@ el.Category.Id != ElementId.InvalidElementId
                         {
                             var symbol = (selectedElement as FamilyInstance).Symbol;
                             p = ParameterUtilsAc.GetParameter(symbol, builtInParameter);
-                            if (p != null && p.StorageType == StorageType.String && p.AsString().ToLower().Equals(valueForCheck.ToLower()))
+                            if (p != null && p.StorageType == StorageType.String && p.AsString()?.ToLower().Equals(valueForCheck.ToLower()) == true)
                             {
                                 return selectedElement;
                             }
