@@ -298,12 +298,11 @@ namespace BelveTra.ElementUtils
           if (line.StartsWith("PARAM\t"))
           {
             string[] parameters = line.Split('\t');
-            if (parameters != null && parameters.Length == 7 && parameters[2] == parameterName)
+            if (parameters != null && parameters.Length >= 7 && parameters[2] == parameterName)
             {
               parameters[1] = guid.ToString();
               noError = true;
-              line = string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}", parameters[0], parameters[1],
-                           parameters[2], parameters[3], parameters[4], parameters[5], parameters[6]);
+              line = string.Join("\t", parameters);
             }
           }
           fileContents += line + Environment.NewLine;

@@ -478,9 +478,9 @@ namespace BelveTra.Revit.Extentions.Utilities
 					{
 						//*TYPE	{bbdb69c1-b28b-43db-b50e-8835be1ec8e6}	KC_PRESSURE	KC_PRESSURE ( , )	STRING	VISIBLE	0
 						string[] dats = line.Split("\t".ToCharArray());
-						// Only rows of exactly seven tab-separated fields are parsed as parameter
+						// Only rows of at least seven tab-separated fields are parsed as parameter
 						// rows; the seventh is the visibility flag.
-						if (dats.Length == 7)
+						if (dats.Length >= 7)
 						{
 							bool Visible = false;
 							// Throws on a non-numeric field; values other than 0 and 1 count as
