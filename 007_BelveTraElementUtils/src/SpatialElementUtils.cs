@@ -628,9 +628,10 @@ namespace BelveTra.ElementUtils
                         {
                             return room;
                         }
-                        // For doors, FromRoom is assigned after ToRoom, so when both are set,
-                        // FromRoom wins. The phaseless properties are always read here and
-                        // override the phased result.
+                        // For doors with a phase, the phased ToRoom wins over FromRoom. The
+                        // phaseless properties are read only when the element has no phase and
+                        // skipIfPhasesNull is off; then FromRoom is assigned after ToRoom, so
+                        // when both are set, FromRoom wins.
                         if (famIns.Category.Id.IntegerValue == ((int)BuiltInCategory.OST_Doors))
                         {
                             if (phase != null)
@@ -645,11 +646,11 @@ namespace BelveTra.ElementUtils
                                         room = famIns.get_FromRoom(phase);
                                 }
                             }
-                            if (famIns.ToRoom != null)
+                            if (phase == null && !skipIfPhasesNull && famIns.ToRoom != null)
                             {
                                 room = famIns.ToRoom;
                             }
-                            if (famIns.FromRoom != null)
+                            if (phase == null && !skipIfPhasesNull && famIns.FromRoom != null)
                             {
                                 room = famIns.FromRoom;
                             }
@@ -715,16 +716,15 @@ namespace BelveTra.ElementUtils
                     ICollection<Element> elements = GroupUtils.GetGroupElements(group);
                     if (elements != null && elements.Count > 0)
                     {
-                        // This filter keeps ElementType items even though the variable name says
-                        // FamilyInstances.
-                        IEnumerable<Element> FamilyInstances = elements.Cast<Element>().Where(el => el is ElementType);
+                        // This filter keeps the FamilyInstance members of the group.
+                        IEnumerable<Element> FamilyInstances = elements.Cast<Element>().Where(el => el is FamilyInstance);
                         if (FamilyInstances.Count() > 0)
                         {
                             // The recursion turns off group checking, so it cannot recurse again
                             // through the same group. If the members map to more than one distinct
-                            // room, SingleOrDefault throws, and the exception is not caught here.
-                            IEnumerable<Room> tRooms = FamilyInstances.Select(el => GetRoom(el, false, false)).Where(r => r != null).Distinct(ElementComparer<Room>.Instance);
-                            room = tRooms.SingleOrDefault();
+                            // room, no room is returned.
+                            List<Room> tRooms = FamilyInstances.Select(el => GetRoom(el, false, false)).Where(r => r != null).Distinct(ElementComparer<Room>.Instance).Take(2).ToList();
+                            room = tRooms.Count == 1 ? tRooms[0] : null;
                         }
                     }
                 }
@@ -864,14 +864,14 @@ namespace BelveTra.ElementUtils
         public static double CalculateRoomHeigth(Room oRoom)
         {
             // Returns -1 for a null room. The height is the upper limit elevation plus the limit
-            // offset, minus the room's level elevation, plus the base offset. For example: upper
-            // 10, limit offset 1, level 0, base offset 0.5 gives 11.5. A missing upper limit or
+            // offset, minus the room's level elevation and the base offset. For example: upper
+            // 10, limit offset 1, level 0, base offset 0.5 gives 10.5. A missing upper limit or
             // level throws, because nothing here catches it.
             double height = -1;
             if (oRoom != null)
             {
                 Level roomLevel = LevelUtils.Level(oRoom);
-                height = (oRoom.UpperLimit.Elevation + oRoom.LimitOffset) - roomLevel.Elevation + oRoom.BaseOffset;
+                height = (oRoom.UpperLimit.Elevation + oRoom.LimitOffset) - (roomLevel.Elevation + oRoom.BaseOffset);
             }
             return height;
         }

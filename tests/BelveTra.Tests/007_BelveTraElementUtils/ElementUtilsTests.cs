@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.CreateElementUtils;
@@ -64,6 +65,26 @@ namespace BelveTra.Tests.ElementUtils
             var width = new FamilyParameter(familyDoc, new InternalDefinition { Name = "Width", DataType = SpecTypeId.Length }, StorageType.Double);
             familyDoc.FamilyManager.Set(width, 100 / 304.8);
             Assert.Equal("100", ParameterUtilsAc.GetParameterValueAsString(familyDoc, familyDoc.FamilyManager.CurrentType, width, true, true));
+        }
+
+        [Fact]
+        public void AWallInAGroupGetsTheRoomOfTheGroupsInstancesAndNoneWhenTheyAreInTwoRooms()
+        {
+            var (doc, type, level) = Model();
+            var corners = new[] { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(10, 8, 0), new XYZ(0, 8, 0) };
+            var room = new Room(doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 4])), 0, 9);
+            var wall = Wall.Create(doc, Line.CreateBound(new XYZ(20, 0, 0), new XYZ(20, 8, 0)), new WallType(doc).Id, level.Id, 10, 0, false, false);
+            var post = CreateFamilyInstanceUtils.NewFamilyInstance(doc, new XYZ(5, 4, 0), type, level, StructuralType.NonStructural);
+            doc.Create.NewGroup(new[] { wall.Id, post.Id });
+            Assert.Same(room, SpatialElementUtils.GetRoom(wall));
+
+            var other = new[] { new XYZ(30, 0, 0), new XYZ(40, 0, 0), new XYZ(40, 8, 0), new XYZ(30, 8, 0) };
+            new Room(doc, Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(other[i], other[(i + 1) % 4])), 0, 9);
+            var wall2 = Wall.Create(doc, Line.CreateBound(new XYZ(50, 0, 0), new XYZ(50, 8, 0)), new WallType(doc).Id, level.Id, 10, 0, false, false);
+            var post2 = CreateFamilyInstanceUtils.NewFamilyInstance(doc, new XYZ(5, 4, 0), type, level, StructuralType.NonStructural);
+            var post3 = CreateFamilyInstanceUtils.NewFamilyInstance(doc, new XYZ(35, 4, 0), type, level, StructuralType.NonStructural);
+            doc.Create.NewGroup(new[] { wall2.Id, post2.Id, post3.Id });
+            Assert.Null(SpatialElementUtils.GetRoom(wall2));
         }
     }
 }
