@@ -58,9 +58,9 @@ namespace BelveTra.ElementUtils
         {
             try
             {
-                // True when a top-level owner is found. A top-level instance returns itself, so
-                // this also holds for an element that is not nested at all.
-                return GetSuperComponentFromElement(component) != null;
+                // True when the instance has an owner and a top-level owner is found. A top-level
+                // instance has no owner, so it is not counted.
+                return component?.SuperComponent != null && GetSuperComponentFromElement(component) != null;
             }
             catch { }
             return false;
