@@ -84,6 +84,10 @@ namespace BelveTra.ElementUtils.SystemOpeningUtils {
                     }
                     else {
                         GetWidthHeigthtForNorRectBound(opening, frameBottomToTopVector, frameLeftToRight, ref Width, ref Height);
+                        if (frameHost is Autodesk.Revit.DB.Wall) {
+                            var zs = opening.BoundaryCurves.ToList().SelectMany(x => x.GetEndPoints()).Select(x => x.Z).ToList();
+                            Height = zs.Max() - zs.Min();
+                        }
                     }
                 }
             }

@@ -4,6 +4,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
 using BelveTra.ElementUtils;
 using BelveTra.ElementUtils.CreateElementUtils;
+using BelveTra.ElementUtils.SystemOpeningUtils;
 using Xunit;
 
 namespace BelveTra.Tests.ElementUtils
@@ -85,6 +86,21 @@ namespace BelveTra.Tests.ElementUtils
             var post3 = CreateFamilyInstanceUtils.NewFamilyInstance(doc, new XYZ(35, 4, 0), type, level, StructuralType.NonStructural);
             doc.Create.NewGroup(new[] { wall2.Id, post2.Id, post3.Id });
             Assert.Null(SpatialElementUtils.GetRoom(wall2));
+        }
+
+        [Fact]
+        public void AnOpeningCutByCurvesInAWallIsAsHighAsItsCurvesRise()
+        {
+            var (doc, _, level) = Model();
+            var wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), new WallType(doc).Id, level.Id, 10, 0, false, false);
+            var points = new[] { new XYZ(2, 0, 1), new XYZ(5, 0, 1), new XYZ(5, 0, 4), new XYZ(3.5, 0, 5), new XYZ(2, 0, 4) };
+            var curves = new CurveArray();
+            for (int i = 0; i < points.Length; i++) curves.Append(Line.CreateBound(points[i], points[(i + 1) % points.Length]));
+            var opening = new Opening(doc, wall) { BoundaryCurves = curves };
+            double width = 0, height = 0;
+            SystemOpeningUtilities.GetWidthAndHeight(opening, wall, ref width, ref height, XYZ.BasisZ, XYZ.BasisX);
+            Assert.Equal(3, width, 9);
+            Assert.Equal(4, height, 9);
         }
     }
 }
