@@ -58,14 +58,11 @@ namespace BelveTra.ElementUtils
 
             try
             {
-                // Vertical flags (top, bottom, middle) map to Right, as does right. Unknown values
-                // fall to the default and stay Left.
-                switch (textAlign)
+                // Only the horizontal flags are considered; vertical flags (top, bottom, middle) are
+                // ignored. Values with no horizontal flag fall to the default and stay Left.
+                switch (textAlign & (TextAlignFlags.TEF_ALIGN_LEFT | TextAlignFlags.TEF_ALIGN_CENTER | TextAlignFlags.TEF_ALIGN_RIGHT))
                 {
                     case TextAlignFlags.TEF_ALIGN_RIGHT:
-                    case TextAlignFlags.TEF_ALIGN_TOP:
-                    case TextAlignFlags.TEF_ALIGN_BOTTOM:
-                    case TextAlignFlags.TEF_ALIGN_MIDDLE:
                         result = HorizontalTextAlignment.Right;
                         break;
                     case TextAlignFlags.TEF_ALIGN_LEFT:
