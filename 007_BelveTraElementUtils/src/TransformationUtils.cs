@@ -207,7 +207,7 @@ namespace BelveTra.ElementUtils
                     {
                         if (System.Math.Abs(angleForRotation) > 0.001)
                         {
-                            Line rotationAxis = LineUtils.NewLineUnbound(anchorPoint, famInstCrossProduct * -1);
+                            Line rotationAxis = LineUtils.NewLineUnbound(anchorPoint, famInstCrossProduct);
                             TransformationUtils.RotateElement(uiApp.ActiveUIDocument.Document, familyInstance.Id, rotationAxis, angleForRotation, true);
                         }
                     }
