@@ -34,7 +34,7 @@ namespace BelveTra.ElementUtils.TypeCatalogUtilities
                 var catalogParameters = new List<TypeCatalogParameter>();
                 if (InputOutputUtilities.FileExists(file))
                 {
-                    var lines = System.IO.File.ReadAllLines(file, System.Text.Encoding.Default).ToList();
+                    var lines = System.IO.File.ReadAllLines(file, System.Text.Encoding.UTF8).ToList();
                     if (!CollectionUtils.IsNullOrEmptyIList(lines))
                     {
                         // Empty entries are dropped, so the leading blank cell before the first
@@ -120,6 +120,7 @@ namespace BelveTra.ElementUtils.TypeCatalogUtilities
                             typeCatalogInfo.FamilyTypesParameters = familyTypesParameters;
                             typeCatalogInfo.FamilyTypes = familyTypes;
                             typeCatalogInfo.CatalogParameters = TypeCatalogParameter.FormCatalogParameters(familyTypesParameters);
+                            familyTypesParameters.RemoveAll(fp => !typeCatalogInfo.CatalogParameters.Any(c => c.FP == fp));
                             typeCatalogInfo.TypeDescriptionLines = CollectFamilyTypeDescriptionLines(familyDoc, familyTypes, familyTypesParameters);
                             if (!CollectionUtils.IsNullOrEmptyIList(typeCatalogInfo.TypeDescriptionLines))
                             {
@@ -219,9 +220,9 @@ namespace BelveTra.ElementUtils.TypeCatalogUtilities
         {
             try
             {
-                // Every occurrence of ".rfa" in the path is replaced, not only the extension, and
-                // the path is case-sensitive, so ".RFA" is left as it is.
-                var catalogFilePath = FamilyDoc.PathName.Replace(".rfa", ".txt");
+                // Only the extension of the path is replaced, whatever its case, and a path
+                // without an extension gets ".txt" added.
+                var catalogFilePath = Path.ChangeExtension(FamilyDoc.PathName, ".txt");
                 // An existing catalog file whose read-only flag cannot be cleared stops the export
                 // without writing.
                 if (InputOutputUtilities.FileExists(catalogFilePath) && !InputOutputUtilities.RemoveReadOnlyAtribute(catalogFilePath))
