@@ -428,6 +428,7 @@ namespace BelveTra.ElementUtils
 			try
 			{
 				view.ApplyViewTemplateParameters(original);
+				return true;
 			}
 			catch (Exception ex)
 			{
@@ -506,7 +507,7 @@ namespace BelveTra.ElementUtils
 				{
 					Parameter parameter2 = ParameterUtilsAc.GetParameter(element, BuiltInParameter.VIEWPORT_DETAIL_NUMBER);
 					Parameter parameter3 = ParameterUtilsAc.GetParameter(element, BuiltInParameter.VIEWPORT_VIEW_NAME);
-					if (parameter.AsString() == parameter3.AsString() && parameter2.AsString() == view.Name)
+					if (parameter.AsString() == parameter3.AsString() && parameter2.AsString() == ParameterUtilsAc.GetParameter(view, BuiltInParameter.VIEWPORT_DETAIL_NUMBER).AsString())
 					{
 						result = element;
 						break;
