@@ -307,9 +307,9 @@ namespace BelveTra.ElementUtils
         }
 
         /// <summary>
-        /// Pushes both ends outward along the line direction by 1000 ft each. The arithmetic puts
-        /// the new start 1000 ft past the original end 0 in +Direction, and the new end 1000 ft
-        /// past end 1 in -Direction, so the new line runs opposite to the input. Any curve other
+        /// Pushes both ends outward along the line direction by 1000 ft each. The new start lies
+        /// 1000 ft before the original end 0 in -Direction, and the new end 1000 ft past end 1 in
+        /// +Direction, so the new line runs the same way as the input. Any curve other
         /// than a line is returned unchanged.
         /// </summary>
         public static Curve LengthenCurve(Curve curve, Document doc)
@@ -322,8 +322,8 @@ namespace BelveTra.ElementUtils
                 #region IF IT IS LINE
 
                 Line line = curve as Line;
-                XYZ start = CurveUtils.GetEndPoint(line, 0) + line.Direction * xRight;
-                XYZ end = CurveUtils.GetEndPoint(line, 1) + line.Direction.Negate() * xLeft;
+                XYZ start = CurveUtils.GetEndPoint(line, 0) + line.Direction.Negate() * xLeft;
+                XYZ end = CurveUtils.GetEndPoint(line, 1) + line.Direction * xRight;
 
                 Line transformedCurve = LineUtils.NewLineBound(start, end);
                 #endregion
