@@ -1093,10 +1093,10 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                                         List<ContourAnalyzerByVectors> cAs = new List<ContourAnalyzerByVectors>();
                                         foreach (List<Curve> cp in loops)
                                         {
-                                            // PV.Left is passed as the left-to-right vector, so
-                                            // the new analyzer's Left and Right are swapped
-                                            // relative to this one.
-                                            ContourAnalyzerByVectors cA = CreateContourAnalyzer(Doc, P, cp, PV.Left, PV.Top);
+                                            // PV.Right is passed as the left-to-right vector, so
+                                            // the new analyzer's Left and Right match
+                                            // this one.
+                                            ContourAnalyzerByVectors cA = CreateContourAnalyzer(Doc, P, cp, PV.Right, PV.Top);
                                             cA.DefineGeneralBoundings();
                                             if (cA.CalculateProfileFromCurves(false))
                                             {
