@@ -489,10 +489,9 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                     orderedCurves.Add(leftLowStartCurve);
 
 
-                    // The walk continues from the far end of the first curve as found, not from
-                    // the end of the possibly reversed start curve; for a line made to point away
-                    // from leftLP both are the same point.
-                    XYZ curveP = tempLeftSideCurve.GetCurvePoints(false, false).Find(p => !p.IsTwoPointsEqualByDoubleComparison(leftLP, curvesTolerance));
+                    // The walk continues from the end of the start curve as placed, so the chain
+                    // stays continuous when an arc has been reversed.
+                    XYZ curveP = leftLowStartCurve.GetEndPoint(1);
 
                     for (int i = 0; i < curves.Count; i++)
                     {
