@@ -168,7 +168,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers.PositionAnalyzers.RafterBeamsHostL
                     }
                 }
             }
-            catch { }
+            catch { throw; }
             
             return result;
         }
