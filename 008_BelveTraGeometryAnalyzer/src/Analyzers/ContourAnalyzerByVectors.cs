@@ -841,10 +841,10 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                 List<Curve> impossibleToTessellateCurves = allNotConnectedCurves.FindAll(x => (x is Arc && !x.IsBound) || CollectionUtils.IsNullOrEmptyIList(CurveUtils.GetConnectedCurvesOnEndsOfCurve(allNotConnectedCurves, x, tolerance)) || CurveUtils.GetConnectedCurvesOnEndsOfCurve(allNotConnectedCurves, x, tolerance).Count == 1);
                 if (impossibleToTessellateCurves.Count() > 0)
                 {
-                    // The same predicate is evaluated again over the shrinking list, so the
-                    // removal may differ from the list found above if neighbours were removed
-                    // earlier.
-                    allNotConnectedCurves.RemoveAll(x => (x is Arc && !x.IsBound) || CollectionUtils.IsNullOrEmptyIList(CurveUtils.GetConnectedCurvesOnEndsOfCurve(allNotConnectedCurves, x, tolerance)) || CurveUtils.GetConnectedCurvesOnEndsOfCurve(allNotConnectedCurves, x, tolerance).Count == 1);
+                    // The same predicate is evaluated again over a copy of the list, so the
+                    // removal matches the list found above.
+                    var curvesBefore = allNotConnectedCurves.ToList();
+                    allNotConnectedCurves.RemoveAll(x => (x is Arc && !x.IsBound) || CollectionUtils.IsNullOrEmptyIList(CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBefore, x, tolerance)) || CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBefore, x, tolerance).Count == 1);
                     notDefinedEdges = impossibleToTessellateCurves.ToList();
                 }
 
@@ -1026,12 +1026,12 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                     int ci = 0;
                     for (; ci < ContourLoop.Count; ci++)
                     {
-                        // An opening is added once for each contour curve it meets, so this list
-                        // can hold duplicates.
+                        // An opening is added once, when it meets any contour curve.
                         var iPCwC = oh.ProfileCurves.GetIntersectionPointsAndCurvesWithCurve(ContourLoop[ci]);
                         if (!CollectionUtils.IsNullOrEmptyIList(iPCwC))
                         {
                             intersectingHostOpenings.Add(oh);
+                            break;
                         }
                     }
                 }

@@ -85,9 +85,10 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 				{
 					// The same test is run again so these curves leave the working list before the
 					// outer loop search.
+					var curvesBefore = curves.ToList();
 					curves.RemoveAll(x =>
-						!((!(x is Arc) || x.IsBound) && !CurveUtils.GetConnectedCurvesOnEndsOfCurve(curves, x, curvesTolerance).IsNullOrEmptyIList()) ||
-						CurveUtils.GetConnectedCurvesOnEndsOfCurve(curves, x, curvesTolerance).Count == 1
+						!((!(x is Arc) || x.IsBound) && !CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBefore, x, curvesTolerance).IsNullOrEmptyIList()) ||
+						CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBefore, x, curvesTolerance).Count == 1
 					);
 					// The out list is only replaced when something was set aside; otherwise the
 					// caller's list is kept as it was.
@@ -273,15 +274,16 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 
 		/// <summary>
 		/// Replaces the profile's inner loops with the openings whose profile lies inside the
-		/// contour. InnerLoops must not be null.
+		/// contour. A null InnerLoops is created when an inside opening is found.
 		/// </summary>
 		public static void AddAnyInsideOpeningLoops(ProfileByVectors profile, List<HostOpening> openings)
 		{
-			profile.InnerLoops.Clear();
+			profile.InnerLoops?.Clear();
 			var finedOpenings = FindInnerOpenings(profile, openings);
 
 			if (!finedOpenings.IsNullOrEmptyIList())
 			{
+				if (profile.InnerLoops == null) profile.InnerLoops = new List<List<Curve>>();
 				profile.InnerLoops.AddRange(finedOpenings.Select(x => x.ProfileCurves).ToList());
 			}
 		}
@@ -404,8 +406,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 		}
 
 		/// <summary>
-		/// An opening is added once for each contour curve it crosses, so the same opening can
-		/// appear more than once.
+		/// An opening is added once when it crosses any contour curve.
 		/// </summary>
 		public static List<HostOpening> FindIntersectingHostOpenings(ProfileByVectors profile, List<HostOpening> openings)
 		{
@@ -420,6 +421,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 						if (!lst.IsNullOrEmptyIList())
 						{
 							res.Add(op);
+							break;
 						}
 					}
 				}
