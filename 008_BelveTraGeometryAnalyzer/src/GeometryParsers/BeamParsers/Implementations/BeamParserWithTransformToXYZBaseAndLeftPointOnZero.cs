@@ -38,12 +38,13 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
             translation = TransformUtils.GetTransformToXYZPlane(pv.Right, pv.TopSide, pv.FenceSideOp, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ, XYZ.Zero);
             pv.GetTransformTo(translation);
             
-            // When Right is exactly −X, the extra rotation is applied to the vectors but left out
-            // of the solid transform. In every other case it is combined into translation.
+            // When Right is not +X, the extra rotation is applied to the vectors and combined
+            // into translation, so the solids follow the same orientation.
             if (pv.Right.AreEqual(XYZ.BasisX.Negate()))
             {
                 var tRight = TransformUtils.GetTransformToXPlane(pv.Right);
                 pv.GetTransformTo(tRight);
+                translation *= tRight;
                 pv.AppliedTransform = translation;
             }
             else if (!PointUtils.IsTwoPointsEqualByDoubleComparison(pv.Right, XYZ.BasisX))
