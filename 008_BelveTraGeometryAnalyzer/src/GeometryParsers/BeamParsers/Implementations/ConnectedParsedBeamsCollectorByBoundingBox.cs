@@ -26,17 +26,17 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
                     // 10 mm is turned into feet, Revit's internal length unit, for the search
                     // radius around the start point; beamM itself is passed in the id list.
                     var fec = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointContains(beamM.E.Document, point, 10.0.MillimetersToFeet(), new List<ElementId>() { beamM.E.Id });
-                    var columns = fec.OfCategory(BuiltInCategory.OST_Columns).Cast<FamilyInstance>().ToList();
-                    // The start point matches only when columns are found and each one is beamM
-                    // itself; any other column in the radius rejects it.
+                    var columns = fec.WherePasses(new ElementMulticategoryFilter(new List<BuiltInCategory>() { BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralFraming })).Cast<FamilyInstance>().ToList();
+                    // The start point matches only when columns or framing elements are found and
+                    // each one is beamM itself; any other element in the radius rejects it.
                     if (!CollectionUtils.IsNullOrEmptyIList(columns) && columns.All(x => x.UniqueId == beamM.E.UniqueId))
                     {
                         res.Add(new ConnectedParsedBeamInfo(otherBeam));
                     }
                     else
                     {
-                        // The end point is tried only if the start did not match, and it filters
-                        // structural framing instead of columns.
+                        // The end point is tried only if the start did not match, and it filters only
+                        // structural framing.
                         var fec1 = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointContains(beamM.E.Document, epoint, 10.0.MillimetersToFeet(), new List<ElementId>() { beamM.E.Id });
                         var columns1 = fec1.OfCategory(BuiltInCategory.OST_StructuralFraming).Cast<FamilyInstance>().ToList();
                         if (!CollectionUtils.IsNullOrEmptyIList(columns1) && columns1.All(x => x.UniqueId == beamM.E.UniqueId))
