@@ -132,11 +132,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.
                                         centerParallelCurveForDummy_2, leftPlane, true);
                                     XYZ end2_c_1_2 = IntersectionUtils.CurvePlaneIntersection(
                                         centerParallelCurveForDummy_2, rightPlane, true);
-                                    centerParallelCurveForDummy_2 = LineUtils.NewLineBound(end1_c_1_2, end2_c_1_2);
+                                    centerParallelCurveForDummy_2 = LineUtils.NewLineBound(end2_c_1_2, end1_c_1_2);
 
                                     // curves L_2_2_1 and L_2_1_2 - lines perpendicular to "depth" curves
                                     Curve L_2_2_1 = LineUtils.NewLineBound(end2_c_1, end2_c_1_2);
-                                    Curve L_2_1_2 = LineUtils.NewLineBound(end1_c_1, end1_c_1_2);
+                                    Curve L_2_1_2 = LineUtils.NewLineBound(end1_c_1_2, end1_c_1);
 
                                     // The order goes long edge, right end, other long edge, left
                                     // end, so each curve ends where the next begins and the four
