@@ -194,7 +194,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
                     if (start != null && end != null)
                         return LineUtils.NewLine(start, end, true);
                 }
-                else if (BP != null)
+                else if (LC == null && BP != null)
                 {
                     LC = BP.CenterL;
                 }
