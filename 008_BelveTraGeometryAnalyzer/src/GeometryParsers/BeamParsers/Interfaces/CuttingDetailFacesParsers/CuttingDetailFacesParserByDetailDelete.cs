@@ -44,26 +44,32 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces.Cutti
                 Solid beamSolidClone = SolidUtils.Clone(parsedElement.JoinedSolid);
                 Solid beamSolidPlusCuts = null;
                 _docH.StartSubTransaction();
-                // The delete must come after the sub-transaction starts and before the regenerate,
-                // so the visible solid shows the beam without this detail.
-                DocumentUtils.DeleteElement(hosted);
-                _docH.RegenerateDocument();
-                List<Solid> resultingSolids = _solidsExtractor.Get(parsedElement.E, t, SolidUtilities.GetVisibleSolids);
-                if (!resultingSolids.IsNullOrEmptyIList())
+                try
                 {
-                    // Zero-volume solids are dropped, and only the first remaining solid is used.
-                    resultingSolids?.RemoveAll(x => x.Volume.IsLessOrEqual(0));
+                    // The delete must come after the sub-transaction starts and before the regenerate,
+                    // so the visible solid shows the beam without this detail.
+                    DocumentUtils.DeleteElement(hosted);
+                    _docH.RegenerateDocument();
+                    List<Solid> resultingSolids = _solidsExtractor.Get(parsedElement.E, t, SolidUtilities.GetVisibleSolids);
                     if (!resultingSolids.IsNullOrEmptyIList())
                     {
-                        // The solid is cloned while the deletion is still in effect so it survives
-                        // the commit call and the second regenerate.
-                        beamSolidPlusCuts = SolidUtils.Clone(resultingSolids.FirstOrDefault());
+                        // Zero-volume solids are dropped, and only the first remaining solid is used.
+                        resultingSolids?.RemoveAll(x => x.Volume.IsLessOrEqual(0));
+                        if (!resultingSolids.IsNullOrEmptyIList())
+                        {
+                            // The solid is cloned while the deletion is still in effect so it survives
+                            // the commit call and the second regenerate.
+                            beamSolidPlusCuts = SolidUtils.Clone(resultingSolids.FirstOrDefault());
+                        }
                     }
                 }
-                // The arguments passed here are expected to undo the delete; the document is
-                // regenerated again so later reads see the detail restored.
-                _docH.CommitSubTransaction(true, false);
-                _docH.RegenerateDocument();
+                finally
+                {
+                    // The arguments passed here are expected to undo the delete; the document is
+                    // regenerated again so later reads see the detail restored.
+                    _docH.CommitSubTransaction(true, false);
+                    _docH.RegenerateDocument();
+                }
 
                 if (beamSolidPlusCuts != null)
                 {
