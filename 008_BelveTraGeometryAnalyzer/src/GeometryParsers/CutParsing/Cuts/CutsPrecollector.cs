@@ -141,6 +141,15 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                             ParseAlongSideCutOfBoundingFaces(bp, bf.TopFaces, CutPosition.FenceSide, allFacesCur);
                             ParseAlongSideCutOfBoundingFaces(bp, bf.BottomFaces, CutPosition.FenceOpSide, allFacesCur);
 
+                            //look for longitudional cuts (ripping or tapering cut)
+                            if (parsedElement.UseBpOriginalGeometry)
+                            {
+                                ParseLongitiudionalSideCutOfBoundingFaces(bp, bf.BackFaces, CutPosition.TableSide, allFacesCur);
+                                ParseLongitiudionalSideCutOfBoundingFaces(bp, bf.FrontFaces, CutPosition.TopSide, allFacesCur);
+                                ParseLongitiudionalSideCutOfBoundingFaces(bp, bf.TopFaces, CutPosition.FenceSide, allFacesCur);
+                                ParseLongitiudionalSideCutOfBoundingFaces(bp, bf.BottomFaces, CutPosition.FenceOpSide, allFacesCur);
+                            }
+
                             if (!remainingFaces.IsNullOrEmptyIList())
                             {
                                 AnalyzeRemainingFaces(parsedElement, bp, bf, allFacesCur, remainingFaces);
@@ -217,10 +226,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                     }
 
                     cutInfo.MainFace = bf.UndefinedSideBoundingFaces[0];
-                    // The cut holds a reference to the bounding-face list itself, not a copy. The
-                    // later RemoveAll and Clear on UndefinedSideBoundingFaces also change this
-                    // cut's faces.
-                    cutInfo.CutFaces = bf.UndefinedSideBoundingFaces;
+                    // The cut holds a copy of the bounding-face list, so the later RemoveAll and
+                    // Clear on UndefinedSideBoundingFaces leave this cut's faces as they are.
+                    cutInfo.CutFaces = bf.UndefinedSideBoundingFaces.ToList();
 
                     remainingCuts.Add(cutInfo);
                 }
@@ -824,9 +832,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                 }
 
                 // Reached when no drill was split off, and also after an exception in the block
-                // above. In that case the cut may be added a second time: the grouping helper can
-                // already have added it once for each drill it recognised.
-                newCuts.Add(cut);
+                // above. The cut is not added here when the grouping helper has already added it.
+                if (!newCuts.Any(c => ReferenceEquals(c, cut)))
+                    newCuts.Add(cut);
             }
 
             return newCuts;
@@ -835,7 +843,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
         /// <summary>
         /// Splits round holes out of a cut. It looks for cylindrical faces that share radius and
         /// origin, have a full 2π period and whose arc edges close a loop. Each group found becomes
-        /// a RoundHole cut, and the reduced parent cut is added after it. Exceptions are swallowed
+        /// a RoundHole cut, and the reduced parent cut is added once, after the first. Exceptions are swallowed
         /// for each group.
         /// </summary>
         private static void ExtractPossibleDrillCutsByGroupingCylindricalFaces(
@@ -910,11 +918,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                                         new_ci.Position = oposite;
    
                                         newCuts.Add(new_ci);
-                                        // The same cut object is added again for every qualifying
-                                        // cylinder group, so newCuts can hold the parent cut
-                                        // several times, each time with fewer faces.
+                                        // The parent cut is added once, after the first qualifying
+                                        // cylinder group; later groups only take faces from it.
                                         cut.CutFaces.RemoveAll(x => oFaces.Any(y => y.GUID == x.GUID));
-                                        newCuts.Add(cut);
+                                        if (!newCuts.Any(c => ReferenceEquals(c, cut)))
+                                            newCuts.Add(cut);
                                     }
                                 }
                             }
