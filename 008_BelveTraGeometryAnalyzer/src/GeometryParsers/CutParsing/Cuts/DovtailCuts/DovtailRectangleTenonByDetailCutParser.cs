@@ -131,10 +131,10 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.DovtailCuts
 
                                     // Create Cone one
                                     XYZ detailNormal = CutsByDetailsHelperUtils.GetDetailNormal(detail);
-                                    XYZ locationPointLineOne = intersectionOne + (detailNormal * depth / 2);
-                                    // Line one is sampled at its face end and line two at its far
-                                    // end, each raised by half the depth; this pairing feeds the
-                                    // opposite seat cuts below.
+                                    // Both lines are sampled at their far ends, on the face opposite
+                                    // the tenon face, each raised by half the depth; this pairing
+                                    // feeds the opposite seat cuts below.
+                                    XYZ locationPointLineOne = projectedOne + (detailNormal * depth / 2);
                                     XYZ locationPointLineTwo = projectedTwo + (detailNormal * depth / 2);
 
                                     SeatCut seatOne = new SeatCut(null);
