@@ -145,7 +145,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.DovtailCuts.
                                             Position = beamM.BP.FindPositionByNormal(leftPlaneForWidthSide.Normal),
                                             Angle = Math.PI / 2,
                                             Bevel = sideAteRightSide,
-                                            CutDepth = leftPointextended.DistanceTo(ProjectionUtils.PointProjectionOnPlane(leftPlaneForWidthSide, leftPointextended)),
+                                            CutDepth = leftPoint.DistanceTo(ProjectionUtils.PointProjectionOnPlane(leftPlaneForWidthSide, leftPoint)),
                                             CutLenght = dovetailLenght,
                                             DistanceFromStart1 = CutParsingHelperUtils.DistanceFromStart(leftPointMiddle, beamM.BP.StartPlaneForDistance),
                                         };
