@@ -69,9 +69,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.FrontSlotCut
 
                                 Line centerFaceNormalCurve = LineUtils.NewLineBound(faceWithMaxNormalsCount[0].C, faceWithMaxNormalsCount[0].C + (faceWithMaxNormalsCount[0].N * 100000d));
                                 // A ray along the centre face normal that reaches the beam's right
-                                // plane means the slot opens at the left end, so the left plane
+                                // plane means the slot opens at the right end, so the right plane
                                 // becomes the end plane.
-                                CutPosition cutPosition = IntersectionUtils.CurvePlaneIntersection(centerFaceNormalCurve, item.BeamM.BP.Right) != null ? CutPosition.Left : CutPosition.Right;
+                                CutPosition cutPosition = IntersectionUtils.CurvePlaneIntersection(centerFaceNormalCurve, item.BeamM.BP.Right) != null ? CutPosition.Right : CutPosition.Left;
 
                                 var ep = cutPosition == CutPosition.Left ? item.BeamM.BP.Left : item.BeamM.BP.Right;
                                 // OCPP is the beam face opposite the cut position plane; together
@@ -120,8 +120,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.FrontSlotCut
                                                 CutDirToEndSidePlane = centerLine.Direction(),
                                                 CutDirToCutPositionPlane = centerFaceProfile.Left.Direction(),
                                                 CutDirToRightSidePlane = centerFaceProfile.Top.Direction(),
-                                                StartBoundingLines = centerFaceProfileOnCutP,
-                                                EndBoundingLines = centerFaceProfile,
+                                                StartBoundingLines = centerFaceProfile,
+                                                EndBoundingLines = centerFaceProfileOnCutP,
                                                 TopLeft = LineUtils.NewLineBound(centerFaceProfile.Top.EndPoint(0), centerFaceProfileOnCutP.Top.EndPoint(0)),
                                                 TopRight = LineUtils.NewLineBound(centerFaceProfile.Top.EndPoint(1), centerFaceProfileOnCutP.Top.EndPoint(1)),
                                                 BottomLeft = LineUtils.NewLineBound(centerFaceProfile.Bottom.EndPoint(0), centerFaceProfileOnCutP.Bottom.EndPoint(0)),
