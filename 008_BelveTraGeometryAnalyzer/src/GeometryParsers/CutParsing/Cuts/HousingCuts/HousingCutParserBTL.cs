@@ -145,9 +145,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.HousingCuts
                         hCut.DistanceFromStart1 = hCut.InsertionPoint.DistanceTo(beamM.BP.StartPlaneForDistance, true);
                         hCut.DistanceFromReferenceSide = hCut.InsertionPoint.DistanceTo(hCut.RightSidePlane, true);
                         hCut.Angle = beamM.BP.Right.Normal.GetAngleOnPlane(detailLenghtDir, detailNormal, false, false, false);
-                        // Angles above π become negative this way, so 4 rad becomes π − 4 ≈ −0.86.
+                        // Angles above π become negative this way, so 4 rad becomes 4 − 2π ≈ −2.28.
                         if (hCut.Angle > Math.PI)
-                            hCut.Angle = Math.PI - hCut.Angle;
+                            hCut.Angle = hCut.Angle - 2 * Math.PI;
 
                         resList.Add(hCut);
                     }
