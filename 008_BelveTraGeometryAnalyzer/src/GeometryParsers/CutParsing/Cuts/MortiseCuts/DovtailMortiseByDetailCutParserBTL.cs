@@ -107,13 +107,13 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                   dovetailTenon.Position = cutPossition;
                   dovetailTenon.CutLength = length;
                   dovetailTenon.Angle = dir.GetAngleOnPlane(leftmost.Normal, cutPosPlane);
-                  // Angles above 90° are replaced by 90° minus the angle, and an angle of zero is
+                  // Angles above 90° are replaced by 180° minus the angle, and an angle of zero is
                   // changed to 90°. These are the only two adjustments made.
                   if (dovetailTenon.Angle.IsMoreAndNotEqual(System.Math.PI / 2))
                   {
-                    dovetailTenon.Angle = System.Math.PI / 2 - dovetailTenon.Angle;
+                    dovetailTenon.Angle = System.Math.PI - dovetailTenon.Angle;
                   }
-                  else if (dovetailTenon.Angle.IsDoublesEqual(0))
+                  if (dovetailTenon.Angle.IsDoublesEqual(0))
                   {
                     dovetailTenon.Angle = System.Math.PI / 2;
                   }
