@@ -160,7 +160,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                                                     p11.CutWidth = cncWidth;
                                                     p11.CutPositionPlane = posPlane;
                                                     p11.DepthPoint = curveMortiseInitPoint;
-                                                    p11.InsertionPoint = depthCurveMortisePoint;
+                                                    p11.InsertionPoint = curveMortiseInitPoint + dirDepthMortise * cncDepth;
                                                     p11.DistanceFromStart1 = curveMortiseInitPoint.DistanceTo(beamM.BP.StartPlaneForDistance);
                                                     // The reference side is always the right side plane
                                                     // of the entry face, whichever side the length
