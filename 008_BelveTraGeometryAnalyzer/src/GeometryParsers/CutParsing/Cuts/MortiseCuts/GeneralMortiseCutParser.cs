@@ -113,6 +113,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                       if (DistancePoint != null)
                       {
                         var baseLine = LineUtils.MakeLineUnbound(beamM.LC_by_Solids as Line);
+                        var UnprojectedInsPoint = GeometricInsPoint;
 
                         // From here the insertion point lies on the cut-position plane, so depth
                         // and length are measured from the beam surface.
@@ -170,7 +171,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                             mortiseCut.CutPositionPlane = CutPositionPlane;
                             mortiseCut.LeftSidePlane = LeftPlane;
                             mortiseCut.RightSidePlane = RightPlane;
-                            mortiseCut.DistanceFromReferenceSide = GeometricInsPoint.DistanceTo(DistancePoint);
+                            mortiseCut.DistanceFromReferenceSide = UnprojectedInsPoint.DistanceTo(DistancePoint);
                             mortiseCut.CutDepth = depth;
                             mortiseCut.InsertionPoint = GeometricInsPoint;
                             mortiseCut.DepthPoint = DepthPoint;

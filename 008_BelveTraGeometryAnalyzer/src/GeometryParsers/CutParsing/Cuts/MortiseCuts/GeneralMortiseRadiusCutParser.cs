@@ -75,6 +75,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                       if (DistancePoint != null)
                       {
                         var baseLine = LineUtils.MakeLineUnbound(beamM.LC_by_Solids as Line);
+                        var UnprojectedInsPoint = GeometricInsPoint;
 
                         GeometricInsPoint = ProjectionUtils.PointProjectionOnPlane(CutPositionPlane, GeometricInsPoint);
                         // This ray runs 1000 units into the beam from the surface point. A cut
@@ -136,7 +137,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                           mortiseCut.CutPositionPlane = CutPositionPlane;
                           mortiseCut.LeftSidePlane = LeftPlane;
                           mortiseCut.RightSidePlane = RightPlane;
-                          mortiseCut.DistanceFromReferenceSide = GeometricInsPoint.DistanceTo(DistancePoint);
+                          mortiseCut.DistanceFromReferenceSide = UnprojectedInsPoint.DistanceTo(DistancePoint);
                           mortiseCut.CutDepth = depth;
                           mortiseCut.InsertionPoint = GeometricInsPoint;
                           mortiseCut.DepthPoint = DepthPoint;
