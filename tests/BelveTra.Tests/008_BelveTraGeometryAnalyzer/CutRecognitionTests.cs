@@ -17,15 +17,18 @@ namespace BelveTra.Tests.GeometryAnalyzer
     {
         // A 10 ft beam (0.15 x 0.64) along world Y, made as its side profile extruded across the width:
         // the end at x = 10 is cut on a slope (0.3 back at the top) and the bottom carries the given notch.
-        private static List<ICut> Cuts(params XYZ[] notch)
+        private static List<ICut> Cuts(params XYZ[] notch) =>
+            Parse(Loop(new[] { new XYZ(0, -0.075, -0.64) }.Concat(notch).Concat(new[] { new XYZ(10, -0.075, -0.64), new XYZ(9.7, -0.075, 0), new XYZ(0, -0.075, 0) }).ToList()));
+
+        private static CurveLoop Loop(List<XYZ> pts) => CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Count])).ToList());
+
+        private static List<ICut> Parse(params CurveLoop[] loops)
         {
             var doc = new Document();
             var type = new FamilySymbol(new Family(doc, "Timber", BuiltInCategory.OST_StructuralFraming), "45x195");
             type.AddParameter(new Parameter("b", StorageType.Double, 0.15));
             type.AddParameter(new Parameter("h", StorageType.Double, 0.64));
-            var pts = new[] { new XYZ(0, -0.075, -0.64) }.Concat(notch).Concat(new[] { new XYZ(10, -0.075, -0.64), new XYZ(9.7, -0.075, 0), new XYZ(0, -0.075, 0) }).ToList();
-            var loop = CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Count])).ToList());
-            type.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisY, 0.15));
+            type.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisY, 0.15));
             var beam = CreateFamilyInstanceUtils.NewFamilyInstance(doc, Line.CreateBound(new XYZ(2, 1, 3), new XYZ(2, 11, 3)), type, Level.Create(doc, 0), StructuralType.Beam);
             var docH = new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
             return new BeamParserForCutsHundegerProvider(docH).Provide().Parse(beam, Transform.Identity).Cuts;
@@ -58,6 +61,20 @@ namespace BelveTra.Tests.GeometryAnalyzer
             Assert.Equal(CutType.BirdsMouth, notch.Type);
             Assert.Equal(4, notch.DistanceFromStart1, 6);
             Assert.Equal(0.15, notch.CutWidth, 6);
+        }
+
+        [Fact]
+        public void HoleWithChamferedCornersIsAMortiseWithTheirRadius()
+        {
+            // A 1 x 0.2 hole through the width, centred 4.5 along, each corner cut off by a chord 0.05 from it:
+            // the rounding tangent to both sides at those chord ends has radius 0.05.
+            var xz = new[] { 4.05, -0.42, 4, -0.37, 4, -0.27, 4.05, -0.22, 4.95, -0.22, 5, -0.27, 5, -0.37, 4.95, -0.42 };
+            var hole = Loop(Enumerable.Range(0, 8).Select(i => new XYZ(xz[2 * i], -0.075, xz[2 * i + 1])).ToList());
+            var cuts = Parse(Loop(new List<XYZ> { new XYZ(0, -0.075, -0.64), new XYZ(10, -0.075, -0.64), new XYZ(10, -0.075, 0), new XYZ(0, -0.075, 0) }), hole);
+
+            var mortise = Assert.IsType<MortiseCut>(cuts.Single(c => c.Type == CutType.MortiseRadius));
+            Assert.Equal(4.5, mortise.DistanceFromStart1, 6);
+            Assert.Equal(0.05, mortise.CornerRadius, 6);
         }
     }
 }

@@ -198,13 +198,16 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
 
             if (iPt != null)
             {
-              // An arc through the two chord ends and that corner point gives the radius, and this
-              // method takes that arc's radius as the corner radius.
+              // The two chord ends and that corner point must form a valid arc. The corner radius is
+              // the fillet tangent to both sides, from the tangent length and the corner angle.
               var retArc = CurveUtils.NewArc(CurveUtils.GetEndPoint(curve, 0), CurveUtils.GetEndPoint(curve, 1), iPt);
+              var chordEnd0 = CurveUtils.GetEndPoint(curve, 0);
+              var chordEnd1 = CurveUtils.GetEndPoint(curve, 1);
 
               if (retArc != null)
               {
-                radius = retArc.Radius;
+                var cornerAngle = (chordEnd0 - iPt).AngleTo(chordEnd1 - iPt);
+                radius = iPt.DistanceTo(chordEnd0) * Math.Tan(cornerAngle / 2);
                 CutParsingHelperUtils.GetWHCurves(connectedCurves, curves, ref lenghtCurve, ref widthCurve);
               }
             }
