@@ -259,10 +259,14 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RectangularH
 															var pp2 = measPlane1.PointProjectionOnPlane(point0);
 															machiningOp.CrossMeas2 = pp2.DistanceTo(point0);
 
-															// For a round opening nothing is returned inside the
-															// block and control falls through to the empty list.
+															// Round openings are returned in the branch that
+															// follows this block.
 															return new List<ICut>() { machiningOp };
 														}
+													}
+													else if (type == CutType.RoundOpening)
+													{
+														return new List<ICut>() { machiningOp };
 													}
 												}
 											}
