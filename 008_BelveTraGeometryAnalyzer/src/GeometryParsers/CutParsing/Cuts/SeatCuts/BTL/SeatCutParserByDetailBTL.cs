@@ -63,10 +63,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.BTL
                         // Moves the insertion point back by half the cut length along the detail
                         // length direction, so a cut 200 long shifts 100 before being projected
                         // onto the right side plane.
-                        seatCut.InsertionPoint = (seatCut.InsertionPoint + (lengthDir.Negate() * (seatCut.CutLenght/2))).GetOnPlane(seatCut.RightSidePlane);
-                        // Built from the already shifted InsertionPoint, so the opposite point
-                        // lands at the original centre and not at the far end.
-                        seatCut.InsertionPointOp = (seatCut.InsertionPoint + (lengthDir * (seatCut.CutLenght/2))).GetOnPlane(seatCut.RightSidePlane);
+                        var centrePoint = seatCut.InsertionPoint;
+                        seatCut.InsertionPoint = (centrePoint + (lengthDir.Negate() * (seatCut.CutLenght/2))).GetOnPlane(seatCut.RightSidePlane);
+                        // Built from the original centre point, so the opposite point
+                        // lands at the far end.
+                        seatCut.InsertionPointOp = (centrePoint + (lengthDir * (seatCut.CutLenght/2))).GetOnPlane(seatCut.RightSidePlane);
 
                         seatCut.DistanceFromStart1 = seatCut.InsertionPoint.DistanceTo(beamM.BP.StartPlaneForDistance);
                         seatCut.DistanceFromStartOp = seatCut.InsertionPointOp.DistanceTo(beamM.BP.StartPlaneForDistance);
