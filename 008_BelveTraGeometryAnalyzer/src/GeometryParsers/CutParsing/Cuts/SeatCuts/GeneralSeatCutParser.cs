@@ -32,6 +32,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
         {
             try
             {
+                var originalPosition = cut.Position;
                 var sCuts = CalculateSeatCutsForFaces(beam, cut, false);
 
                 // When nothing is found at the cut's own position, a cut that goes through is
@@ -39,6 +40,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
                 // so the caller's CutInfo keeps its original position.
                 if (CollectionUtils.IsNullOrEmptyIList(sCuts))
                 {
+                    cut.Position = originalPosition;
                     var position = cut.Position;
                     var opositePosition = cut.Position;
 
@@ -595,7 +597,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
                 // ends in front of the cut position plane.
                 if (groupedFaces.All(x => x.Count == 1))
                 {
-                    cFace = groupedFaces.Find(x => PlaneUtils.IsPointInFrontOfPlaneByNormal(x[0].C + x[0].N * 10000d, cutPositionPlane, false, 0.017)).FirstOrDefault();
+                    cFace = groupedFaces.Find(x => PlaneUtils.IsPointInFrontOfPlaneByNormal(x[0].C + x[0].N * 10000d, cutPositionPlane, false, 0.017))?.FirstOrDefault();
                 }
 
                 if (cFace != null)
