@@ -364,8 +364,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
                             c.LeftSideCenterFaceCurve = firstLine;
                             c.RightSideCenterFaceCurve = secondLine;
 
-                            c.TopSideCenterFaceCurve = LineUtils.NewLineBound(p1r, p3);
-                            c.BottomSideCenterFaceCurve = LineUtils.NewLineBound(p1l, p4);
+                            c.TopSideCenterFaceCurve = LineUtils.NewLineBound(p1l, p4);
+                            c.BottomSideCenterFaceCurve = LineUtils.NewLineBound(p1r, p3);
 
                         }
                         else
