@@ -207,9 +207,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                     // A fence or fence-opposite reference takes top as its left
                                     // reference; any other reference takes fence.
                                     var leftReferenceSide = (referenceSide1 == CutPosition.FenceOpSide || referenceSide1 == CutPosition.FenceSide) ? CutPosition.TopSide : CutPosition.FenceSide;
-                                    // leftReferenceSide is never TableSide, so rightReferenceSide
-                                    // is always FenceSide.
-                                    var rightReferenceSide = (leftReferenceSide == CutPosition.TableSide) ? CutPosition.TopSide : CutPosition.FenceSide;
+                                    // rightReferenceSide is the other of top and fence, so it never
+                                    // matches leftReferenceSide.
+                                    var rightReferenceSide = (leftReferenceSide == CutPosition.FenceSide) ? CutPosition.TopSide : CutPosition.FenceSide;
 
                                     var leftReference = beamM.BP.GetBoundingPlaneByPosition(leftReferenceSide);
 
