@@ -164,7 +164,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                         // Position Of Plane Crossed By Connecting Edge
                                         CutPosition crossPosition = referencePosition == CutPosition.TableSide
                                             ? CutPosition.TopSide
-                                            : CutPosition.FenceSide;
+                                            : CutPosition.FenceOpSide;
 
                                         // Fence-type cuts are measured from the fence side and all
                                         // others from the table side, so different cuts share a
