@@ -506,7 +506,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.PartParsers
                             if (fy != null)
                             {
                                 var l = LineUtils.NewLineBound(fi.C, fy.C);
-                                overlaps = !CutParsingHelperUtils.IsIntersectingFaces(l, parsedSheat.Faces.FindAll(x => x.GUID != fi.GUID && x.GUID == fy.GUID));
+                                overlaps = !CutParsingHelperUtils.IsIntersectingFaces(l, parsedSheat.Faces.FindAll(x => x.GUID != fi.GUID && x.GUID != fy.GUID));
                             }
                             else
                             {
