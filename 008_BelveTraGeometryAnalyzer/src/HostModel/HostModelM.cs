@@ -190,6 +190,11 @@ namespace BelveTra.GeometryAnalyzer.HostModel
 				else top = VectorUtils.GetVector(projPoint, point);
 				if(dir != null && top != null)
 				{
+					if (_faceI.TLinked != null && _faceI.TLinked != Transform.Identity)
+					{
+						dir = _faceI.TLinked.Inverse.OfVector(dir);
+						top = _faceI.TLinked.Inverse.OfVector(top);
+					}
 					_faceVectors = FrameVectorBase.Create(_faceI.N, dir, top);
 					InitFaceProfile();
 				}
@@ -473,9 +478,9 @@ namespace BelveTra.GeometryAnalyzer.HostModel
 						hostM.SelectedFace = hostM.HostAllFaces.Find(x => x.FaceI.F.Equals(pf.F) || x.FaceI.StableReprezentationGuid == pf.StableReprezentationGuid);
 						try
 						{
-							// Only applies when the flag is false and the selected face is
+							// Only applies when the flag is true and the selected face is
 							// horizontal. A null SelectedFace throws here and is swallowed.
-							if (!initSelectedFaceVectorsByNearestEdgeIfHorizontal && pf.R != null && pf.R.GlobalPoint != null && VectorUtils.IsVertical(hostM.SelectedFace.FaceVectors.Normal))
+							if (initSelectedFaceVectorsByNearestEdgeIfHorizontal && pf.R != null && pf.R.GlobalPoint != null && VectorUtils.IsVertical(hostM.SelectedFace.FaceVectors.Normal))
 								hostM.SelectedFace.InitFaceVectorsByNearestProfileCurveToPoint(pf.R.GlobalPoint);
 						}
 						catch { }
