@@ -407,7 +407,7 @@ namespace BelveTra.GeometryAnalyzer.Models
                     // set by the model and annotation constructors.
                     var xSRTR = x.F.Reference != null ? x.F.Reference.ConvertToStableRepresentation(doc) : x.StableReprezentationGuid;
 
-                    if (F.Reference.ConvertToStableRepresentation(doc) == xSRTR)
+                    if (F.Reference != null && F.Reference.ConvertToStableRepresentation(doc) == xSRTR)
                     {
                         return true;
                     }
@@ -1930,7 +1930,7 @@ namespace BelveTra.GeometryAnalyzer.Models
                         if (!fi.Equals(subfi))
                         {
 
-                            List<Edge> subEdges = fi.EdgesAll.FindAll(e => (e.AreEqual(allConnectionEdges.FirstOrDefault(ce => ce.AreEqual(e))) == false));
+                            List<Edge> subEdges = fi.EdgesAll.FindAll(e => subfi.EdgesAll.Any(se => se.AreEqual(e)) && !allConnectionEdges.Any(ce => ce.AreEqual(e)));
                             if (!CollectionUtils.IsNullOrEmptyIList(subEdges))
                             {
                                 allConnectionEdges.AddRange(subEdges);
@@ -1975,7 +1975,7 @@ namespace BelveTra.GeometryAnalyzer.Models
                             {
                                 if (!groupedCylindricalFacesAndOtherInner.Any(g => g.Any(gf => gf.GUID == fi1.GUID)) && !(fiGroupedCylindererFaces.Any(gf => gf.GUID == fi1.GUID)))
                                 {
-                                    if (cf.CylindricalFaceAxis().IsOnCurve((fi1.F as CylindricalFace).Origin) && DoubleExtensionMethods.IsDoubleEqual(cf.CylindricalFaceRadius(), (fi1.F as CylindricalFace).CylindricalFaceRadius()))
+                                    if (fi1.F is CylindricalFace && cf.CylindricalFaceAxis().IsOnCurve((fi1.F as CylindricalFace).Origin) && DoubleExtensionMethods.IsDoubleEqual(cf.CylindricalFaceRadius(), (fi1.F as CylindricalFace).CylindricalFaceRadius()))
                                     {
                                         fiGroupedCylindererFaces.Add(fi1);
                                     }
