@@ -16,8 +16,8 @@ namespace BelveTra.GeometryAnalyzer.Providers.FrameVectorsProviders
             if (item is HostObject)
             {
                 var faces = FaceInfo.GetPlanarFacesInfo(item as HostObject, LayerType.Interior);
-                // OrderBy on area takes the smallest planar Interior face as the top surface.
-                var topSurface = faces.Where(x => x.F is PlanarFace).OrderBy(x => x.F.Area).FirstOrDefault();
+                // OrderByDescending on area takes the largest planar Interior face as the top surface.
+                var topSurface = faces.Where(x => x.F is PlanarFace).OrderByDescending(x => x.F.Area).FirstOrDefault();
                 if(topSurface != null)
                 {
                     // A sloped face gets slope and right vectors derived from its plane and the Z
