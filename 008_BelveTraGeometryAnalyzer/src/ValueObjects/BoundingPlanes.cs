@@ -597,15 +597,15 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
                         // the plane within PlaneUtils.TRESHOLD.
                         fI = faces.Find(x => x.C.IsPointInFrontOfPlaneByNormal(Bottom, false, 0.017)
                             && ProjectionUtils.PointProjectionOnPlane(Bottom, x.C).DistanceTo(x.C) < PlaneUtils.TRESHOLD);
+                    }
 
-                        if (fI != null)
-                        {
-                            // Bottom maps to FenceOpSide, Top to FenceSide, Back to TableSide and
-                            // Front to TopSide, as in GetBoundingPlaneByPosition.
-                            position = CutPosition.FenceOpSide;
-                            p = Bottom;
-                            return true;
-                        }
+                    if (fI != null)
+                    {
+                        // Bottom maps to FenceOpSide, Top to FenceSide, Back to TableSide and
+                        // Front to TopSide, as in GetBoundingPlaneByPosition.
+                        position = CutPosition.FenceOpSide;
+                        p = Bottom;
+                        return true;
                     }
                 }
 
