@@ -59,7 +59,7 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
                 var serializedXmlData = Serialize(item);
 
                 // Null or blank output means serialization failed; the file is then left
-                // untouched, yet true is still returned.
+                // untouched and false is returned.
                 if (!string.IsNullOrWhiteSpace(serializedXmlData))
                 {
                     // Throws if the target file does not exist, and the outer catch turns that
@@ -79,9 +79,10 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
                             File.Delete(_repositoryPath);
                         }
                         File.Move(tempFile, _repositoryPath);
+                        throw;
                     }
                 }
-                return true;
+                return !string.IsNullOrWhiteSpace(serializedXmlData);
             }
             catch
             {
