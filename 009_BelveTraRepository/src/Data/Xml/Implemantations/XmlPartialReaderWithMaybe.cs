@@ -92,6 +92,7 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
                                     File.Delete(fullPath);
                                 }
                                 File.Move(tempFullPath, fullPath);
+                                throw;
                             }
                         });
         }
