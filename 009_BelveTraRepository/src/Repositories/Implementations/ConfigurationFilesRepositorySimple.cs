@@ -17,7 +17,7 @@ namespace BelveTra.Repository.Repositories.Implementations
     {
         private string _path;
 
-        private IEnumerable<DeserializedObjectFromFile<T>> _configurations;
+        private IEnumerable<DeserializedObjectFromFile<T>> _configurations = new List<DeserializedObjectFromFile<T>>();
 
         private DefaultConfigurationNameProvider _defaultConfigInfo;
         public DefaultConfigurationNameProvider DefaultConfigInfo
@@ -32,8 +32,7 @@ namespace BelveTra.Repository.Repositories.Implementations
 
         public ConfigurationFilesRepositorySimple(string path)
         {
-            // Any failure here is swallowed, so a bad path leaves Configurations null and later
-            // calls that enumerate it throw.
+            // Any failure here is swallowed, so a bad path leaves Configurations empty.
             try
             {
                 _path = path;
