@@ -112,7 +112,7 @@ namespace BelveTra.Repository.Repositories.Implementations
             {
             }
 
-            return Configurations.FirstOrDefault(x => x.Item.ConfigurationName != "-1");
+            return Configurations?.FirstOrDefault(x => x != null && x.Item != null && x.Item.ConfigurationName != "-1");
         }
 
         public T GetDefaultConfiggg()
