@@ -140,10 +140,11 @@ namespace BelveTra.Revit.Extentions.BID.AnalyzeQuantities
                     if (_form.ExitCode == FormAnalyseQuantities1.ExitCodes.RefreshData)
                     {
                         _form.ExitCode = FormAnalyseQuantities1.ExitCodes.Undefined;
-                        // Only _allElements is cleared here, while _selectedElements keeps its
-                        // earlier entries. GetData then adds a fresh ElementInfoCS for every
-                        // collected element to both collections.
+                        // Both _allElements and _selectedElements are cleared here. GetData then
+                        // adds a fresh ElementInfoCS for every collected element to both
+                        // collections.
                         _allElements.Clear();
+                        _selectedElements.Clear();
                         if (!GetData())
                         {
                             break;
