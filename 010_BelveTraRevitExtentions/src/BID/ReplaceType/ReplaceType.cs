@@ -78,8 +78,8 @@ namespace BelveTra.Revit.Extentions.BID.ReplaceType
                 return Result.Failed;
         }
         /// <summary>
-        /// Returns Succeeded whenever the dialog closes with OK, even if an exception during the
-        /// type change was swallowed.
+        /// Returns Succeeded when the dialog closes with OK and the type change raises no
+        /// exception.
         /// </summary>
         private static Result ReplaceElements(List<FamilyInstance> famInstances, UIApplication uiApp)
         {
@@ -127,7 +127,7 @@ namespace BelveTra.Revit.Extentions.BID.ReplaceType
                             Ac.ProgressBar.Progress.Hide();
                     }
                 }
-                catch { }
+                catch { return Result.Failed; }
                 return Result.Succeeded;
             }
             else
