@@ -54,8 +54,8 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins
         //********************* 
         public void AddJoiningWall(IdWallEndType joiningWall)
         {
-            // JoinsTo stays null until the first join is added. The Get methods and the Is methods
-            // below iterate it without a null check.
+            // JoinsTo stays null until the first join is added. GetJoiningWalls returns an empty list
+            // then; the other Get methods and the Is methods below iterate it without a null check.
             if (JoinsTo == null)
             {
                 JoinsTo = new List<IdWallEndType>
@@ -88,6 +88,11 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins
         public List<Wall> GetJoiningWalls(Document doc)
         {
             var retvalList = new List<Wall>();
+
+            if (JoinsTo == null)
+            {
+                return retvalList;
+            }
 
             foreach (var j in JoinsTo)
             {
@@ -218,11 +223,16 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins
 
                     if (wallEnds != null)
                     {
-                        var wallEnd = wallEnds.wallEnds[j.EndType];
-                        if (wallEnd.Shortened)
+                        try
                         {
-                            return wallEnds.wallEnds[j.EndType].GapDistance;
+                            var wallEnd = wallEnds.wallEnds[j.EndType];
+                            if (wallEnd.Shortened)
+                            {
+                                return wallEnds.wallEnds[j.EndType].GapDistance;
+                            }
                         }
+                        catch (KeyNotFoundException)
+                        { }
                     }
                 }
             }
