@@ -382,14 +382,22 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins
                 foreach (IdWallEndType idWallEndType in wallEnds[endType].JoinsTo)
                 {
                     Wall wall1 = idWallEndType.GetWall(uiApp.ActiveUIDocument.Document);
+                    if (wall1 == null)
+                    {
+                        continue;
+                    }
                     LocationCurve lc1 = wall1.GetLocationCurve();
                     Curve newCurve = WallUtilities.LengthenCurve(lc1.Curve, uiApp.ActiveUIDocument.Document);
                     XYZ pointProjected = newCurve.GetPointProjected(endPoint);
                     if (pointProjected != null)
                     {
                         XYZ v = VectorUtils.GetVector(endPoint, pointProjected);
-                        // Assumes this wall's location is a Line; for an arc, Direction is read
-                        // from null.
+                        // Only a straight wall has a single direction; for other curves no gap
+                        // is measured.
+                        if (!(lc0.Curve is Line))
+                        {
+                            return -1;
+                        }
                         XYZ orientation = (lc0.Curve as Line).Direction;
                         if (v.IsAlmostEqualTo(orientation) || v.IsAlmostEqualTo(orientation.Negate()))
                         {
