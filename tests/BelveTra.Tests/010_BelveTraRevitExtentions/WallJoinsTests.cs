@@ -77,6 +77,19 @@ namespace BelveTra.Tests.RevitExtentions
         }
 
         [Fact]
+        public void EverySelectedWallIsGappedNotOnlyTheLastOne()
+        {
+            InUserSettings(() =>
+            {
+                // B, selected last, has no joint at its start; A's joint is still broken.
+                using (var t = new Transaction(_doc, "Break joins")) { t.Start(); new WallJoinsManager(_uiApp).DisallowWallJoinsToSelectedFormConfig(new List<Wall> { _a, _b }, _uiApp); t.Commit(); }
+
+                Assert.True(Start(_a).IsAlmostEqualTo(new XYZ(1.0, 0, 0)));
+                Assert.True(End(_b).IsAlmostEqualTo(new XYZ(0, -0.5, 0)));
+            });
+        }
+
+        [Fact]
         public void TheGapOfTheWallTypeReplacesTheUserGapAndALockedTypeKeepsItsJoin()
         {
             InUserSettings(() =>

@@ -121,21 +121,25 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins
                 switch (shorteningType)
                 {
                     case WallShorteningType.AtBothEnds:
-                        // listOfParsedWalls is replaced, not added to, on each pass. Only the list
-                        // built for the last wall in selectedWalls reaches the loop below.
-                        listOfParsedWalls = WallConnections.InvestigateWallsConnections22(w0, selectedWalls);
+                        // The connections found for each wall are added to listOfParsedWalls, so
+                        // every wall in selectedWalls reaches the loop below.
+                        listOfParsedWalls.AddRange(WallConnections.InvestigateWallsConnections22(w0, selectedWalls));
                         break;
 
                     case WallShorteningType.AtStartPoint:
-                        listOfParsedWalls = WallConnections.InvestigateWallsConnectionsOneEnd(w0, WallEndType.StartingEnd);
+                        listOfParsedWalls.AddRange(WallConnections.InvestigateWallsConnectionsOneEnd(w0, WallEndType.StartingEnd));
                         break;
 
                     case WallShorteningType.AtEndPoint:
-                        listOfParsedWalls = WallConnections.InvestigateWallsConnectionsOneEnd(w0, WallEndType.EndEnd);
+                        listOfParsedWalls.AddRange(WallConnections.InvestigateWallsConnectionsOneEnd(w0, WallEndType.EndEnd));
                         break;
                 }
 
             }
+
+            // A joint of two selected walls is found from both walls; it is kept once, so it is
+            // shortened and recorded only once.
+            listOfParsedWalls = listOfParsedWalls.FindAll(c => listOfParsedWalls.Find(x => x.IsConnectionEqualTo(c.Wall0, c.Wall1)) == c);
 
             foreach (WallsToConnectJoin wtc in listOfParsedWalls)
             {
