@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
@@ -8,6 +9,7 @@ using BelveTra.ElementExtentions;
 using BelveTra.Global;
 using BelveTra.Revit.Extentions.BIDGUI.Forms;
 using BelveTra.Revit.Extentions.BIDGUI.UserControls;
+using BelveTra.Revit.Extentions.Common.Controls;
 using Xunit;
 
 namespace BelveTra.Tests.RevitExtentions
@@ -97,6 +99,36 @@ namespace BelveTra.Tests.RevitExtentions
 
             Assert.Equal(new[] { "wall 2" }, filtered);
             Assert.Equal(3, all);
+        }
+
+        [Fact]
+        public void RenamingASavedSetToTheNameOfAnotherIsRefusedAndBothStay()
+        {
+            string[] listed = null;
+            OpenGrid(bidData =>
+            {
+                var controller = bidData.FormMultiConfigurationController;
+                // The name dialog is answered, and the warning that follows is closed.
+                void Answer(string name, Action action)
+                {
+                    EventHandler idle = (s, e) =>
+                    {
+                        Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && (f is FormGetValue || f.GetType().Name.Contains("MessageBox")));
+                        if (form is FormGetValue dialog) { dialog.tbValue.Text = name; dialog.AcceptButton.PerformClick(); }
+                        else form?.Close();
+                    };
+                    Application.Idle += idle;
+                    try { action(); } finally { Application.Idle -= idle; }
+                }
+                Answer("Set A", controller.SaveFileAs);
+                Answer("Set B", controller.SaveFileAs);
+                Answer("Set A", controller.RenameClick);
+                listed = controller._comboBoxSavedConfiguration.Items.Cast<DataRowView>().Where(r => !(r["Value"] is DBNull)).Select(r => r["Value"].ToString()).ToArray();
+            });
+            foreach (string file in new[] { "Walls/sp_Set A.xml", "Walls/sg_Set A.xml", "Walls/sp_Set B.xml", "Walls/sg_Set B.xml", "SortingFilters/Walls/Set A.xml", "SortingFilters/Walls/Set B.xml" })
+                BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName("MultiConfigurations/" + file, true);
+
+            Assert.Equal(new[] { "Set A", "Set B" }, listed);
         }
     }
 }

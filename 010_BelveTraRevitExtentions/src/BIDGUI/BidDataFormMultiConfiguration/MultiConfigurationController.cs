@@ -139,8 +139,11 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                 {
                     // The combo box must already have been created by an earlier full init.
                     // Otherwise these calls fail inside their own try blocks.
+                    bool wasLoaded = IsLoaded;
+                    IsLoaded = false;
                     SetSavedConfiguration();
                     SetConfigurationControls();
+                    IsLoaded = wasLoaded;
                 }
             }
         }
@@ -966,6 +969,17 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                 }
                 if (FileNameUtils.IsFileNameValid(newName, true))
                 {
+                    if (!string.Equals(newName, dspFileNameOld, StringComparison.OrdinalIgnoreCase))
+                    {
+                        string dspExisting = null;
+                        string dsgExisting = null;
+                        GetFiles(newName, out dspExisting, out dsgExisting);
+                        if (File.Exists(dspExisting))
+                        {
+                            MessageBoxUtilities.ShowText(Localization.GetString("messageConfiguration001", newName), MessageBoxIcon.Warning);
+                            return;
+                        }
+                    }
                     string dspFFN1 = null;
                     string dsgFFN1 = null;
                     GetFiles(dspFileNameOld, out dspFFN1, out dsgFFN1);
