@@ -940,7 +940,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
             RenameClick();
         }
         /// <summary>
-        /// Rename deletes the old pair, then writes the current working files under the new name.
+        /// Rename writes the current working files under the new name, then deletes the old pair.
         /// Unsaved changes in the working files therefore go into the renamed set. Formulas are
         /// moved, not copied.
         /// </summary>
@@ -983,18 +983,23 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                     string dspFFN1 = null;
                     string dsgFFN1 = null;
                     GetFiles(dspFileNameOld, out dspFFN1, out dsgFFN1);
-                    // The old files are deleted before the new ones are written. If the new name
-                    // equals the old one, the copy below recreates them.
-                    InputOutputUtilities.DeleteFile(dspFFN1);
-                    InputOutputUtilities.DeleteFile(dsgFFN1);
                     string sp = ApplicationData.GetFileName(_selectedParametersFileName);
                     string sg = ApplicationData.GetFileName(_groupingFileName);
                     ElementFilterSelected.SetConfigurationName(sg, newName);
                     string dspFFN2 = null;
                     string dsgFFN2 = null;
                     GetFiles(newName, out dspFFN2, out dsgFFN2);
-                    InputOutputUtilities.CopyFile(sp, dspFFN2);
-                    InputOutputUtilities.CopyFile(sg, dsgFFN2);
+                    // The old files are deleted only after both files are written under the new
+                    // name, so a failed copy leaves the set as it was.
+                    if (!InputOutputUtilities.CopyFile(sp, dspFFN2) || !InputOutputUtilities.CopyFile(sg, dsgFFN2))
+                    {
+                        return;
+                    }
+                    if (!string.Equals(newName, dspFileNameOld, StringComparison.OrdinalIgnoreCase))
+                    {
+                        InputOutputUtilities.DeleteFile(dspFFN1);
+                        InputOutputUtilities.DeleteFile(dsgFFN1);
+                    }
                     //formulas
                     if (_formulasController != null)
                     {
@@ -1055,10 +1060,8 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                     string dspFFN = null;
                     string dsgFFN = null;
                     GetFiles(configName, out dspFFN, out dsgFFN);
-                    // The old files are deleted before copying, so a failed copy can leave the set
-                    // without files.
-                    InputOutputUtilities.DeleteFile(dspFFN);
-                    InputOutputUtilities.DeleteFile(dsgFFN);
+                    // The saved files are overwritten in place by the copies below, so a failed
+                    // copy leaves the set as it was.
                     string sp = ApplicationData.GetFileName(_selectedParametersFileName);
                     string sg = ApplicationData.GetFileName(_groupingFileName);
                     ElementFilterSelected.SetConfigurationName(sg, configName);

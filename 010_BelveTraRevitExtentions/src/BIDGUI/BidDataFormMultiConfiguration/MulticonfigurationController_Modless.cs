@@ -160,10 +160,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                         , out fileNameSelectedParameters
                         , out fileNameGrouping);
 
-                    // Overwrite is delete then copy; if a copy fails afterwards, the old files are
-                    // already gone and the empty catch hides the failure.
-                    InputOutputUtilities.DeleteFile(fileNameSelectedParameters);
-                    InputOutputUtilities.DeleteFile(fileNameGrouping);
+                    // The saved files are overwritten in place by the copies below.
 
                     string OldFileNameSelectedParameters =
                         ApplicationData
@@ -181,16 +178,17 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                     ElementFilterSelected.SetConfigurationName(
                         OldFileNameGrouping, configurationFileName);
 
-                    InputOutputUtilities.CopyFile(OldFileNameSelectedParameters, fileNameSelectedParameters);
-                    InputOutputUtilities.CopyFile(OldFileNameGrouping, fileNameGrouping);
+                    File.Copy(OldFileNameSelectedParameters, fileNameSelectedParameters, true);
+                    File.Copy(OldFileNameGrouping, fileNameGrouping, true);
 
                     // Uses SelectedValue rather than the local name; both come from the same
                     // selected row.
                     SerializeSortFilterController(_comboBoxSavedConfiguration.SelectedValue.ToString());
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                MessageBoxUtilities.ShowText(ex.Message, MessageBoxIcon.Error);
             }
         }
 
@@ -208,8 +206,8 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
 
                 DataRowView dataRowView = _comboBoxSavedConfiguration.SelectedItem as DataRowView;
 
-                // dataRowView is not null-checked here; a null selection throws and is swallowed
-                // by the catch, ending the rename.
+                // dataRowView is not null-checked here; a null selection throws and is caught,
+                // ending the rename.
                 if (dataRowView["Value"] is System.DBNull)
                 {
                     return;
@@ -227,8 +225,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                     newConfigurationFileName = _frm.ReturnValue;
                 }
 
-                // Unlike Save As, no existing-file check is made, so renaming onto a name in use
-                // overwrites that layout's files.
+                // As in Save As, a name already used by another saved layout is refused.
                 if (!FileNameUtils.IsFileNameValid(newConfigurationFileName, true))
                 {
                     return;
@@ -241,10 +238,25 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                     , out fileNameSelectedParameters
                     , out fileNameGrouping);
 
-                // The old layout's files are removed by name; the copies below are made from the
-                // working files, not from these deleted ones.
-                InputOutputUtilities.DeleteFile(fileNameSelectedParameters);
-                InputOutputUtilities.DeleteFile(fileNameGrouping);
+                string newFileNameSelectedParameters = null;
+                string newFileNameGrouping = null;
+
+                GetFiles(newConfigurationFileName
+                    , out newFileNameSelectedParameters
+                    , out newFileNameGrouping);
+
+                bool sameName = string.Equals(
+                    oldConfigurationFileName, newConfigurationFileName, System.StringComparison.OrdinalIgnoreCase);
+
+                if (!sameName && File.Exists(newFileNameSelectedParameters))
+                {
+                    MessageBoxUtilities.ShowText(
+                        Localization.GetString(
+                            "messageConfiguration001"
+                        , newConfigurationFileName)
+                        , MessageBoxIcon.Exclamation);
+                    return;
+                }
 
 
                 string OldFileNameSelectedParameters =
@@ -264,13 +276,16 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                 ElementFilterSelected.SetConfigurationName(
                     OldFileNameGrouping, newConfigurationFileName);
 
-                // The out variables are reused, now pointing at the new name's files.
-                GetFiles(newConfigurationFileName
-                    , out fileNameSelectedParameters
-                    , out fileNameGrouping);
+                // The copies are made from the working files; the old layout's files are removed
+                // by name only after both copies succeed.
+                File.Copy(OldFileNameSelectedParameters, newFileNameSelectedParameters, true);
+                File.Copy(OldFileNameGrouping, newFileNameGrouping, true);
 
-                InputOutputUtilities.CopyFile(OldFileNameSelectedParameters, fileNameSelectedParameters);
-                InputOutputUtilities.CopyFile(OldFileNameGrouping, fileNameGrouping);
+                if (!sameName)
+                {
+                    InputOutputUtilities.DeleteFile(fileNameSelectedParameters);
+                    InputOutputUtilities.DeleteFile(fileNameGrouping);
+                }
 
                 if (SortFilterController != null)
                 {
@@ -293,8 +308,9 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                 _comboBoxSavedConfiguration.SelectedIndexChanged +=
                     new System.EventHandler(comboBoxSavedConfiguration_SelectedIndexChanged);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                MessageBoxUtilities.ShowText(ex.Message, MessageBoxIcon.Error);
             }
         }
 
