@@ -685,7 +685,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.ElementViewController
                         xyzMax = xyzMax.GetXYZWithZ(minSelected);
                         xyzMin = xyzMin.GetXYZWithZ(maxdiff);
 
-                        BoundingBoxXYZ boundingBoxXYZ = new BoundingBoxXYZ { Min = xyzMax.GetXYZMax(xyzMin), Max = xyzMax.GetXYZMax(xyzMin), Enabled = true };
+                        BoundingBoxXYZ boundingBoxXYZ = new BoundingBoxXYZ { Min = PointUtils.GetXYZMin(xyzMax, xyzMin), Max = xyzMax.GetXYZMax(xyzMin), Enabled = true };
                         BoundingBoxUtils.SetSectionBox(ref currentView, boundingBoxXYZ);
                         _docHolder.CommitSubTransaction(false);
                         _docHolder.RegenerateWithRefreshActiveView();
