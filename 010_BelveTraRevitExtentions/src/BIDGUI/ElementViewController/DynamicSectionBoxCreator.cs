@@ -539,7 +539,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.ElementViewController
                                 }
                                 // Tall selections keep their bottom, and the top is lowered by
                                 // half a unit. Example: Z 0 to 10 becomes 0 to 9.5.
-                                if (Math.Abs(min.Z - max.Z) >= 4)
+                                else if (Math.Abs(min.Z - max.Z) >= 4)
                                 {
                                     min = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z);
                                     max = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z - 0.5);

@@ -418,10 +418,9 @@ namespace BelveTra.Revit.Extentions.BIDGUI.ElementViewController
                   minSelected = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z - 1);
                   maxSelected = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z + 1);
                 }
-                // This test reads the widened values but rebuilds from the outline. So Z 0 to 2
-                // ends as 0 to 1.5, while a true range of 4 or more loses 0.5 at the top. A range
-                // of exactly 3 is left unchanged.
-                if (Math.Abs(minSelected.Z - maxSelected.Z) >= 4) {
+                // This test reads the outline range and rebuilds from the outline. A true range
+                // of 4 or more loses 0.5 at the top, and a smaller range keeps any widening above.
+                if (Math.Abs(outline.MinimumPoint.Z - outline.MaximumPoint.Z) >= 4) {
                   minSelected = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z);
                   maxSelected = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z - 0.5);
                 }
@@ -513,7 +512,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.ElementViewController
             point1 = point1.GetXYZWithZ(minSelected);
             point2 = point2.GetXYZWithZ(maxAbsoluteSelected);
 
-            var finalBox = new BoundingBoxXYZ { Min = PointUtils.GetXYZMax(point1, point2), Max = PointUtils.GetXYZMax(point1, point2), Enabled = true };
+            var finalBox = new BoundingBoxXYZ { Min = PointUtils.GetXYZMin(point1, point2), Max = PointUtils.GetXYZMax(point1, point2), Enabled = true };
             BoundingBoxUtils.SetSectionBox(ref current3DView, finalBox);
             _docHolder.CommitSubTransaction(false, false);
             _docHolder.RegenerateWithRefreshActiveView();
