@@ -269,6 +269,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                     {
                         MU.ShowMessage1(Lang.GetString("messageNoScheduleSavedConf"), MessageBoxIcon.Warning);
 
+                        this.ExecuteUpdater = true;
                         return;
                     }
 
@@ -335,7 +336,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                 }
             }
 
-            this.ExecuteUpdater = false;
+            this.ExecuteUpdater = true;
         }
         
         /// <summary>
