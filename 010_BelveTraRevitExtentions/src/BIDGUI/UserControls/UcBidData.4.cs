@@ -105,9 +105,13 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                                         dataColumn_2.ColumnName.Equals(GlobalParameters.column_CCSSubClassCodeAndDescription) ||
                                         dataColumn_2.ColumnName.Equals(GlobalParameters.column_CCSSpaceMainClassDescription))
                                     {
+                                        dictionary[dataColumn_2.ColumnName] =
+                                            new SharedParameters.Definition(dataColumn_2.ColumnName, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, false, false);
                                     }
                                     else
                                     {
+                                        dictionary[dataColumn_2.ColumnName] =
+                                            new SharedParameters.Definition(dataColumn_2.ColumnName, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, true, false);
                                     }
                                 }
                             }
@@ -167,16 +171,6 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                                 return;
                             }
 
-                            subTransaction_2.Commit();
-
-                            if (!form.Modal)
-                            {
-                                if (transaction_2 != null && transaction_2.GetStatus() == TransactionStatus.Started)
-                                {
-                                    transaction_2.Commit();
-                                }
-                            }
-
                             List<string> list = new List<string>();
 
                             foreach (ElementDataRow elementDataRow_2 in elementDataRowList)
@@ -218,6 +212,16 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                                         {
                                         }
                                     }
+                                }
+                            }
+
+                            subTransaction_2.Commit();
+
+                            if (!form.Modal)
+                            {
+                                if (transaction_2 != null && transaction_2.GetStatus() == TransactionStatus.Started)
+                                {
+                                    transaction_2.Commit();
                                 }
                             }
 

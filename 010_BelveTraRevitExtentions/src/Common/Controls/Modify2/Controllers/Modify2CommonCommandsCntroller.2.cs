@@ -153,12 +153,6 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
 
                         }
 
-                        // Same order as the rollback: the SubTransaction is committed first, then
-                        // the outer Transaction it belongs to.
-                        _subTransactionHMD.Commit();
-                        if (!sharedParameterParentForm.Modal &&
-                            transactionSharedParameters != null && transactionSharedParameters.GetStatus() == TransactionStatus.Started) {transactionSharedParameters.Commit();}
-
                         #endregion
 
 
@@ -205,6 +199,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                                 }
                             }
                         }
+
+                        // Same order as the rollback: the SubTransaction is committed first, then
+                        // the outer Transaction it belongs to, once the values are written.
+                        _subTransactionHMD.Commit();
+                        if (!sharedParameterParentForm.Modal &&
+                            transactionSharedParameters != null && transactionSharedParameters.GetStatus() == TransactionStatus.Started) {transactionSharedParameters.Commit();}
 
                         #endregion
 
