@@ -409,8 +409,8 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                         markName = InstaceTextParametersGetter.GetParameter(this.DocumentHolder.CurrentProjectDocument, category, "", SpecTypeId.String.Text, "", 0, 0, false, false);
                     }
                     // Returning here still runs the finally block, so the transaction is ended and
-                    // the updater flag is restored below.
-                    if (string.IsNullOrWhiteSpace(markName)) { return; }
+                    // the updater flag is restored before returning.
+                    if (string.IsNullOrWhiteSpace(markName)) { this.ExecuteUpdater = true; return; }
 
                     if (processedElements.Count == 0) { processedElements = this.BidDataHolder.GetAllElementsAsElementsForCategory(category.Id.IntegerValue); }
                     if (processedElements.Count == 1) { processedElements = this.BidDataHolder.GetAllElementsAsElementsForCategory(category.Id.IntegerValue); }
@@ -689,6 +689,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 
                             List<ElementAndObject> values = calculateAreas.Calculate(processedElements);
                             EndSubTransaction(true);
+                            subTransactionInit.Commit();
 
                             if (values != null && values.Count > 0)
                             {
