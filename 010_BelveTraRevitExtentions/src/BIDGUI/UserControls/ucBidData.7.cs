@@ -578,9 +578,9 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                         ProgressUtilities.ShowProgress(Ac.Mui.Localization.GetString("messageRecalculatingParameterValuesByFormulas"), true, true);
 
                         // The family file prefix depends on the display unit system. Imperial
-                        // gives "M_FormulaCheckFamily.rfa" and any other system gives
-                        // "I_FormulaCheckFamily.rfa".
-                        string familyPath = Path.Combine(LibraryLocation, ($"{(DocumentHolder.DisplayUnitSystem == DisplayUnit.IMPERIAL ? "M" : "I")}_FormulaCheckFamily.rfa"));
+                        // gives "I_FormulaCheckFamily.rfa" and any other system gives
+                        // "M_FormulaCheckFamily.rfa".
+                        string familyPath = Path.Combine(LibraryLocation, ($"{(DocumentHolder.DisplayUnitSystem == DisplayUnit.IMPERIAL ? "I" : "M")}_FormulaCheckFamily.rfa"));
 
                         foreach (var formula in FormMultiConfigurationController._formulasController.AvailableFormulasForParameters.Formulas)
                         {
