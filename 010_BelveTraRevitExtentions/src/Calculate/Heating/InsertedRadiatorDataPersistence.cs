@@ -611,7 +611,7 @@ namespace BelveTra.Revit.Extentions.Calculate.Heating
                 dr[SpatialElementNumber_FieldName] = spatialElement.Number;
 
                 Common.Serializations.RuleParameters.RuleParameterSet rps = dr[_rss_Object_FieldName] as Common.Serializations.RuleParameters.RuleParameterSet;
-                double offset = rps.GetValueDouble("Offset", 0);
+                double offset = rps != null ? rps.GetValueDouble("Offset", 0) : 0;
 
                 // A nonzero Offset moves the check point from the boundary along the vector the
                 // space utility gives from the boundary point and wall orientation.
