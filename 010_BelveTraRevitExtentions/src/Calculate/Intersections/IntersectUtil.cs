@@ -129,19 +129,19 @@ namespace BelveTra.Revit.Extentions.Calculate.Intersections
                 }
             }
             
-            // From here every face test needs a strict sign change and uses closed face bounds,
-            // whatever the caller passed. This is reached when the start is outside, or when no
-            // second point was found.
+            // From here every face test uses closed face bounds, whatever the caller passed, and
+            // needs a strict sign change only when contact does not count. This is reached when
+            // the start is outside, or when no second point was found.
             checkForIsEqual = true;
             // Faces are tried in the order min X, Y, Z, then max X, Y, Z. Hit is taken from the
             // first one crossed inside its bounds.
             if (
-                GetIntersection(L1.X - B1.X, L2.X - B1.X, L1, L2, ref Hit, checkForIsEqual) && InBox(Hit, B1, B2, 1, checkForIsEqual) ||
-                GetIntersection(L1.Y - B1.Y, L2.Y - B1.Y, L1, L2, ref Hit, checkForIsEqual) && InBox(Hit, B1, B2, 2, checkForIsEqual) ||
-                GetIntersection(L1.Z - B1.Z, L2.Z - B1.Z, L1, L2, ref Hit, checkForIsEqual) && InBox(Hit, B1, B2, 3, checkForIsEqual) ||
-                GetIntersection(L1.X - B2.X, L2.X - B2.X, L1, L2, ref Hit, checkForIsEqual) && InBox(Hit, B1, B2, 1, checkForIsEqual) ||
-                GetIntersection(L1.Y - B2.Y, L2.Y - B2.Y, L1, L2, ref Hit, checkForIsEqual) && InBox(Hit, B1, B2, 2, checkForIsEqual) ||
-                GetIntersection(L1.Z - B2.Z, L2.Z - B2.Z, L1, L2, ref Hit, checkForIsEqual) && InBox(Hit, B1, B2, 3, checkForIsEqual)
+                GetIntersection(L1.X - B1.X, L2.X - B1.X, L1, L2, ref Hit, !_checkForIsEqual) && InBox(Hit, B1, B2, 1, checkForIsEqual) ||
+                GetIntersection(L1.Y - B1.Y, L2.Y - B1.Y, L1, L2, ref Hit, !_checkForIsEqual) && InBox(Hit, B1, B2, 2, checkForIsEqual) ||
+                GetIntersection(L1.Z - B1.Z, L2.Z - B1.Z, L1, L2, ref Hit, !_checkForIsEqual) && InBox(Hit, B1, B2, 3, checkForIsEqual) ||
+                GetIntersection(L1.X - B2.X, L2.X - B2.X, L1, L2, ref Hit, !_checkForIsEqual) && InBox(Hit, B1, B2, 1, checkForIsEqual) ||
+                GetIntersection(L1.Y - B2.Y, L2.Y - B2.Y, L1, L2, ref Hit, !_checkForIsEqual) && InBox(Hit, B1, B2, 2, checkForIsEqual) ||
+                GetIntersection(L1.Z - B2.Z, L2.Z - B2.Z, L1, L2, ref Hit, !_checkForIsEqual) && InBox(Hit, B1, B2, 3, checkForIsEqual)
             )
             {
 
