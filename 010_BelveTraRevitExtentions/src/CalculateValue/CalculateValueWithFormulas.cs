@@ -681,8 +681,8 @@ namespace BelveTra.Revit.Extentions.CalculateValue
             // The caller has already parsed this text successfully, so d is the same value that
             // was applied to the elements.
             double.TryParse(trimedTxt, out d);
-            double dut = d.To_Parameter_Dut(_selectedParameter.P);
-            _formulasForParameter.AddFormulaDouble(_selectedParameter, trimedTxt, d, dut);
+            double api = d.Parameter_DUT_ToApi(_selectedParameter.P);
+            _formulasForParameter.AddFormulaDouble(_selectedParameter, trimedTxt, d, api);
         }
 
         public List<Object> SelectedCalculatedValues
