@@ -216,7 +216,7 @@ namespace BelveTra.Revit.Extentions.CalculateValue {
 									else {
 										// Parameter values are quoted so the calculator treats
 										// them as string literals.
-										formula += "\"" + ParameterUtilsAc.GetParameterValueString(parameter1, true) + "\"";
+										formula += "\"" + (ParameterUtilsAc.GetParameterValueString(parameter1, true) ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
 									}
 								}
 							}
@@ -960,9 +960,9 @@ namespace BelveTra.Revit.Extentions.CalculateValue {
 			resultFormula.FormulaElements = new List<object>();
 			List<string> mathChars = CommonForCalculateValue.GetMathChars();
 			foreach (var p in parameters) {
-				// The key is put into the pattern without escaping, so regex characters in a
-				// parameter name change the match. Each parameter is added at most once.
-				Match match = Regex.Match(txtFormula, @"\b" + p.Key + @"\b");
+				// The key is escaped and matched as a literal not joined to other word
+				// characters. Each parameter is added at most once.
+				Match match = Regex.Match(txtFormula, @"(?<!\w)" + Regex.Escape(p.Key) + @"(?!\w)");
 				if (match != null && match.Success) {
 					int index = match.Index;
 					int length = match.Length;
