@@ -34,7 +34,7 @@ namespace BelveTra.Revit.Extentions.CommandExecuteExtentions
         public void Execute(UIDocument uiDoc)
         {
             // Any exception from starting the transaction, the callback or the commit is
-            // swallowed, so the caller never learns that the command failed.
+            // passed on, so the caller learns that the command failed.
             try
             {
                 Transaction transaction = TransactionUtilities.Start(uiDoc.Document, ConfigAppDomain.GetComponentDisplayName());
@@ -59,10 +59,10 @@ namespace BelveTra.Revit.Extentions.CommandExecuteExtentions
                             TransactionUtilities.RollBack(transaction);
                         }
                     }
-                    catch { }
+                    catch { throw; }
                 }
             }
-            catch { }
+            catch { throw; }
         }
     }
 }
