@@ -30,9 +30,9 @@ namespace BelveTra.Revit.Extentions.Common
                 {
                     softwareKey = Registry.CurrentUser.CreateSubKey(softwareNameOur);
                 }
-                // A missing value, or one that is not a string, yields null rather than
-                // defaultValue. defaultValue is returned only when registry access throws.
-                string texto = softwareKey.GetValue(name) as string;
+                // A missing value, or one that is not a string, yields defaultValue, as does
+                // a failure in registry access.
+                string texto = softwareKey.GetValue(name) as string ?? defaultValue;
 
                 return texto;
             }
