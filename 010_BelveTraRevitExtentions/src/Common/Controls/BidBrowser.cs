@@ -1793,6 +1793,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             {
                 DataTable currentDataTable = this.dataGridView.DataSource as DataTable;
 
+                Dictionary<DataRow, DataRow> oldRows = new Dictionary<DataRow, DataRow>(_newOldRows);
                 _newOldRows.Clear();
 
                 if (currentDataTable != null)
@@ -1817,7 +1818,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                                 }
                             }
                             tmp.Rows.Add(dr);
-                            _newOldRows.Add(dr, dr);
+                            _newOldRows.Add(dr, oldRows.ContainsKey(row.Row) ? oldRows[row.Row] : row.Row);
                         }
                     }
                     else
