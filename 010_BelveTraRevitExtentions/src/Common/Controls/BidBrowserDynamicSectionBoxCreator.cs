@@ -403,9 +403,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                                     max = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z + 1);
                                 }
                                 // Tall extents (4 or more) are trimmed 0.5 at the top. Padded flat
-                                // extents reach this test too: a 2.5-high one padded to 4.5 is
-                                // reset to the raw extent with 0.5 trimmed, giving 2.0.
-                                if (Math.Abs(min.Z - max.Z) >= 4)
+                                // extents skip this test and keep their padding.
+                                else if (Math.Abs(min.Z - max.Z) >= 4)
                                 {
                                     min = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z);
                                     max = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z - 0.5);
