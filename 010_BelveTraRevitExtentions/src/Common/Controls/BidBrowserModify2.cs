@@ -1742,7 +1742,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                     if (treeView.Nodes.Count > 0 && treeView.SelectedNode == null)
                         treeView.SelectedNode = treeView.Nodes[0];
-                    else
+                    else if (treeView.SelectedNode != null)
                         treeView.SelectedNode.Expand();
 
                     if (SortTreeView)
@@ -2888,6 +2888,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             try
             {
                 System.Data.DataTable dt = dataGridView.DataSource as System.Data.DataTable;
+                Dictionary<DataRow, DataRow> previousRows = new Dictionary<DataRow, DataRow>(_newOldRows);
                 // Mappings are cleared first because every display row is replaced.
                 _newOldRows.Clear();
                 if (dt != null)
@@ -2910,9 +2911,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                                     nr[c.ColumnName] = drv[c.ColumnName];
                             }
                             tmp.Rows.Add(nr);
-                            // Each sorted row is keyed to itself, so lookups made after this sort
-                            // return the display row.
-                            _newOldRows.Add(nr, nr);
+                            // Each sorted row is keyed to the source row of the row it was copied
+                            // from, so edits and deletes still reach _dataTable.
+                            _newOldRows.Add(nr, previousRows.ContainsKey(drv.Row) ? previousRows[drv.Row] : drv.Row);
                         }
                     }
                     else
@@ -3257,7 +3258,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                         Autodesk.Revit.DB.Parameter par = ElementUtils.ParameterUtilsAc.GetParameter(elem, nearbyElementParameterForAssemblyInstanceMark);
                         // The value is turned into text: doubles through the unit conversion with
                         // rounding, yes/no integers as true or false, element ids as the
-                        // referenced element's name, and a negative id as empty.
+                        // referenced element's name, and a negative id as empty. A host
+                        // without the parameter keeps an empty value.
+                        if (par != null)
                         switch (par.StorageType)
                         {
                             case Autodesk.Revit.DB.StorageType.Double:
@@ -3332,13 +3335,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     cntItr = iterCnt;
 
                 // Renames each assembly type. A refused name gets a counter appended and is tried
-                // again, for example Wall, then Wall1, then Wall2. A blank name leaves the type as
-                // it is.
+                // again, for example Wall, then Wall1, then Wall2. A blank or invalid name leaves
+                // the type as it is.
                 while (true)
                 {
                     try
                     {
-                        if (!String.IsNullOrWhiteSpace(attName))
+                        if (!String.IsNullOrWhiteSpace(attName) && Autodesk.Revit.DB.NamingUtils.IsValidName(attName))
                             dt.Key.AssemblyTypeName = attName;
 
                         break;
