@@ -33,7 +33,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         public string MultiConfigurationFolder = "MC";
         /// <summary>
-        /// Only listing and Save As apply this prefix. Open, Save, Rename and Delete build paths
+        /// Listing, Save As, Open, Save and Delete apply this prefix. Rename builds paths
         /// from the folder and the name alone.
         /// </summary>
         public string ConfigurationPrefix = "";
@@ -286,7 +286,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         private void OpenConfiguration1(string configurationName)
         {
-            string srcFileName = Path.Combine(MultiConfigurationFolder, configurationName + ".xml");
+            string srcFileName = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + configurationName + ".xml");
             string srcFFN = ApplicationData.GetFileName(srcFileName, ApplicationData.FileExistsAction.DoNothing);
 
             string dspFFN = ApplicationData.GetFileName(SelectedItemFileName, ApplicationData.FileExistsAction.CleanContent);
@@ -331,7 +331,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     string cfgName = r["Value"].ToString();
                     if (!MulticonfigurationController.ChangeConfigurationName(cfgName)) { return; }
 
-                    string dstFileName = Path.Combine(MultiConfigurationFolder, cfgName + ".xml");
+                    string dstFileName = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + cfgName + ".xml");
                     string dstFFN = ApplicationData.GetFileName(dstFileName, ApplicationData.FileExistsAction.DoNothing);
                     // The existing file is removed first so the copy writes the active settings
                     // under the same name. The list is unchanged, so the form is not refreshed.
@@ -397,7 +397,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 int selectedIndex = _comboBoxSavedConfiguration.SelectedIndex;
                 // The display text is used as the file name. For saved rows it equals Value.
                 string configurationName = _comboBoxSavedConfiguration.Text;
-                string fileName = Path.Combine(MultiConfigurationFolder, configurationName + ".xml");
+                string fileName = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + configurationName + ".xml");
                 string ffn = ApplicationData.GetFileName(fileName, ApplicationData.FileExistsAction.DoNothing);
 
                 // Selecting the caption row before deleting means the change handler sees an empty
