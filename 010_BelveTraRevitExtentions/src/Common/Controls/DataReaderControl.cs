@@ -998,6 +998,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 {
                     this.menuItemSaveOpendFile.Enabled = false;
                 }
+                else if (_openFiles.Count == 1 && !ExcelMode)
+                {
+                    this.menuItemSaveOpendFile.Enabled = true;
+                }
             }
             catch { }
         }
