@@ -24,7 +24,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.DataSerializations
 
         public static ElementFilter Load(string filename)
         {
-            ElementFilter filter = null;
+            ElementFilter filter = new ElementFilter();
             filter.SerializationName = filename;
             return filter;
         }
