@@ -608,8 +608,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 				//element types as one element; GetObjectTypeAsElement
 				if (elementsToCopy.Count == 1)
 				{
-					elementsToCopy = GetAllElementsAsElements();
 					selectedRows = GetAllRows().Where(r => !r.ReadOnly).ToList();
+					elementsToCopy = selectedRows.Select(r => (GetBoundRow(r)["AGAElementHid"] as ElementInfoCS).Element).ToList();
 				}
 
 				var allColumns = from DataGridViewColumn col in bidBrowser.DataGridView.Columns
@@ -739,7 +739,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 										// parameter value, or DBNull, used when the column is
 										// absent.
 										Autodesk.Revit.DB.Element rowElementAbelongToType = element.GetObjectTypeAsElement();
-										selectedParameter = rowElementAbelongToType.GetParameter(allCompatibleColumns[iii].Key);
+										if (rowElementAbelongToType != null)
+										{
+											selectedParameter = rowElementAbelongToType.GetParameter(allCompatibleColumns[iii].Key);
+										}
+									}
+
+									if (selectedParameter == null)
+									{
+										vals.Add(DBNull.Value);
+										continue;
 									}
 
 									try
