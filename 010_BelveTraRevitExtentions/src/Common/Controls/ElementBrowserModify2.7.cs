@@ -135,11 +135,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                         {
                             var localZ = z;
                             // The zone is matched by integer id because the cached instance and
-                            // the one read from the space may be different objects. Single throws
-                            // if the zone is missing from the cache or appears twice. Because the
+                            // the one read from the space may be different objects. A zone missing
+                            // from the cache gives null, and removing null changes nothing. Because the
                             // cache refills itself when empty, this lookup can trigger a new
                             // query.
-                            Zone bb = Zones.Where(zn => zn.Id.IntegerValue == localZ.Id.IntegerValue).Single();
+                            Zone bb = Zones.Where(zn => zn.Id.IntegerValue == localZ.Id.IntegerValue).FirstOrDefault();
                             Zones.Remove(bb);
                             DocumentUtils.DeleteElement(uiApp.ActiveUIDocument.Document, z);
                         }
