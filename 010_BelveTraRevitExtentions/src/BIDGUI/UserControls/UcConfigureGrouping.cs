@@ -1026,18 +1026,10 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                             bool notPresentedInEpp = true;
                             foreach (var fieldInFilter in _filter.Fields)
                             {
-                                if (fieldInFilter.GroupCollection.Any(x => x == "Selected Parameters"))
+                                if (listItem.Tag as string == fieldInFilter.Name)
                                 {
-                                    notPresentedInEpp = true;
+                                    notPresentedInEpp = fieldInFilter.GroupCollection.Any(x => x == "Selected Parameters");
                                     break;
-                                }
-                                else
-                                {
-                                    if (listItem.Text == fieldInFilter.Name)
-                                    {
-                                        notPresentedInEpp = false;
-                                        break;
-                                    }
                                 }
                             }
                             if (notPresentedInEpp)

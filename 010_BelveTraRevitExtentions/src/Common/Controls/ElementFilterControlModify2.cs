@@ -1076,14 +1076,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 							ListViewItem lvi_1 = (ListViewItem)item1;
 							foreach (var field in _filter.Fields)
 							{
-								if (field.GroupCollection.Any(x => x == "Selected Parameters"))
+								if (lvi_1.Tag as string == field.Name)
 								{
-									flag = true;
-									break;
-								}
-								else if (lvi_1.Text == field.Name)
-								{
-									flag = false;
+									flag = field.GroupCollection.Any(x => x == "Selected Parameters");
 									break;
 								}
 							}
@@ -1282,7 +1277,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 		{
 			foreach (ListViewItem item1 in listViewFields.Items)
 			{
-                if (item1.Text == value)
+                if (item1.Tag as string == value)
 				{
 					return true;
 				}
