@@ -187,7 +187,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         {
             if (!FilterAssemblys)
             {
-                var searchManager = new SearchManager(_familyIdHash, searchRequest, _uiApp);
+                var searchManager = new SearchManagerElementType(_familyIdHash, searchRequest, _uiApp);
                 var searchIdList = searchManager.Search();
                 if (searchIdList != null)
                 {                
