@@ -298,7 +298,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     // These fixed columns are written before the parameter values. A parameter
                     // that has the same name as a fixed column overwrites it.
                     row["Type"] = elementInfo.Element.Name;
-                    row["Document"] = elementInfo.Element.Document;
+                    row["Document"] = elementInfo.Document;
                     row["Id"] = elementInfo.Id;
                     row["Category"] = elementInfo.Category;
                     row["Phase"] = elementInfo.Phase;
