@@ -19,11 +19,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
 
         /// <summary>
-        /// No InitializeComponent call here, so the designer controls stay null until that method
-        /// runs.
+        /// Creates the designer controls through InitializeComponent.
         /// </summary>
         public FamilySearchControl()
         {
+            InitializeComponent();
         }
 
         #endregion
