@@ -72,6 +72,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 case "System.Integer":
                     labelValue.Visible = true;
                     tbValue.Visible = true;
+                    this.ClientSize = new Size(this.ClientSize.Width, this.ClientSize.Height + tbValue.Bottom - comboBoxValues2.Bottom);
                     tbValue.Focus();
                     tbValue.Select();
                     break;
