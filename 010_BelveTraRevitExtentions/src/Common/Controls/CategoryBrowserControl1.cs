@@ -909,9 +909,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         }
 
         /// <summary>
-        /// Every selected id must name a FamilyInstance, because the cast throws otherwise.
-        /// hashSelected is keyed by family, and Dictionary.Add throws when two selected instances
-        /// share a family.
+        /// Every selected id must name a FamilyInstance, because the cast throws otherwise. Each
+        /// selected instance gives its own row, so several instances may share a family.
         /// </summary>
         private void FillDataTableAssemblies(ElementId categoryId, List<int> selectedElementsIds)
         {
@@ -929,12 +928,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 windowFamInstance.Add(fi);
                 windowFamNames.Add(fi.Symbol.Name);
                 windowFams.Add(fi.Symbol.Family);
-                hashSelected.Add(fi.Symbol.Family, fi.Symbol.Name);
+                hashSelected[fi.Symbol.Family] = fi.Symbol.Name;
             }
             int iii = 0;
-            foreach (KeyValuePair<Family, string> pair_1 in hashSelected)
+            foreach (FamilyInstance window in windowFamInstance)
             {
-                FamilyInstance window = windowFamInstance[iii];
+                KeyValuePair<Family, string> pair_1 = new KeyValuePair<Family, string>(window.Symbol.Family, window.Symbol.Name);
                 iii++;
                 // Only the type named like the selected instance's type is added, and break stops
                 // at the first one.

@@ -848,9 +848,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
       var families = new List<Family>();
       var Names = new List<string>();
       var instances = new List<FamilyInstance>();
-      // Every id must name a FamilyInstance, or the cast throws. The family is the dictionary key,
-      // so the selected instances must belong to distinct families, or Add throws
-      // ArgumentException.
+      // Every id must name a FamilyInstance, or the cast throws. Each selected instance gives its
+      // own row, so several instances may belong to the same family.
       foreach (var i in selectedElementsIds)
       {
         var el = CollectorUtils.GetElement(_document, i);
@@ -858,13 +857,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         instances.Add(instance);
         Names.Add(instance.Symbol.Name);
         families.Add(instance.Symbol.Family);
-        categoryList.Add(instance.Symbol.Family, instance.Symbol.Name);
+        categoryList[instance.Symbol.Family] = instance.Symbol.Name;
       }
 
       int n = 0;
-      foreach (var kvp in categoryList)
+      foreach (var instance in instances)
       {
-        var instance = instances[n];
+        var kvp = new KeyValuePair<Family, string>(instance.Symbol.Family, instance.Symbol.Name);
         n++;
 
         var symbols = ElementInfoUtils.Symbols(kvp.Key);
