@@ -446,7 +446,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                 if (categories.Count == 1)
                 {
-                    foreach (Element element in selection)
+                    foreach (Element element in elementsDictionary.Keys.Where(k => k != null && k.Category != null))
                     {
                         categorySelectedParametersXmlFile = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
@@ -634,7 +634,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                 if (categories.Count == 1)
                 {
-                    foreach (Element element in selection)
+                    foreach (Element element in elementsDictionary.Keys.Where(k => k != null && k.Category != null))
                     {
                         categorySelectedParametersXmlFile = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
@@ -1178,7 +1178,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                 if (categories.Count == 1)
                 {
-                    foreach (Element element in selection)
+                    foreach (Element element in selection.Where(x => x != null && x.Category != null && (FilterElementFunction == null || FilterElementFunction(x))))
                     {
                         categorySelectedParametersXmlFile = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
@@ -1373,8 +1373,18 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     }
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                if (ProgressUtilities.IsShown())
+                    ProgressUtilities.Hide();
+                try
+                {
+                    elementBrowser.RefreshDataHEAVY(false, true);
+                }
+                catch
+                {
+                }
+                MessageBoxUtilities.ShowText(ex.Message, MessageBoxIcon.Error);
             }
             elementBrowser.ExecuteUpdater = true;
         }
@@ -1435,10 +1445,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         {
             // These are stored in the static fields so the next instance opened in this session
             // starts where this one closed.
-            locationX = Location.X;
-            locationY = Location.Y;
-            height = Height;
-            width = Width;
+            System.Drawing.Rectangle bounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            height = bounds.Height;
+            width = bounds.Width;
 
             try
             {
