@@ -51,12 +51,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers.ModifyMo
         }
                 
         /// <summary>
-        /// This registers a ModifyModlessTriger instance, not this class, so its id comes from that
-        /// type.
+        /// This registers an instance of this class, so its id matches the one unregister looks for.
         /// </summary>
         public static void RegisterUpdater(AddInId addInId)
         {
-            IUpdater updater = new ModifyModlessTriger(addInId);            
+            IUpdater updater = new OpeningModlessTrigger(addInId);            
             
             if (!UpdaterRegistry.IsUpdaterRegistered(updater.GetUpdaterId()))
             {
