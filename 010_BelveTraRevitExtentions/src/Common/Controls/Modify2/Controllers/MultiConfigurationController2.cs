@@ -1080,15 +1080,14 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                     name = oForm1.ReturnValue;
                 }
                 
-                if (!FileNameUtils.IsFileNameValid(name, true))
+                if (FileNameUtils.IsFileNameValid(name, true))
                 {
                     string dspFFN;
                     string dsgFFN;
+                    string dspFFNOld;
+                    string dsgFFNOld;
 
-                    GetFiles(oldName, out dspFFN, out dsgFFN);
-
-                    InputOutputUtilities.DeleteFile(dspFFN);
-                    InputOutputUtilities.DeleteFile(dsgFFN);
+                    GetFiles(oldName, out dspFFNOld, out dsgFFNOld);
 
                     string sp = ApplicationData.GetFileName(_selectedParametersFileName);
                     string sg = ApplicationData.GetFileName(_groupingFileName);
@@ -1097,8 +1096,17 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
 
                     GetFiles(name, out dspFFN, out dsgFFN);
 
-                    InputOutputUtilities.CopyFile(sp, dspFFN);
-                    InputOutputUtilities.CopyFile(sg, dsgFFN);
+                    // The old files are deleted only after both files are written under the new
+                    // name, so a failed copy leaves the configuration as it was.
+                    if (!InputOutputUtilities.CopyFile(sp, dspFFN) || !InputOutputUtilities.CopyFile(sg, dsgFFN))
+                    {
+                        return;
+                    }
+                    if (!string.Equals(name, oldName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        InputOutputUtilities.DeleteFile(dspFFNOld);
+                        InputOutputUtilities.DeleteFile(dsgFFNOld);
+                    }
 
                     if (_formulasController != null)
                     {
@@ -1142,8 +1150,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
 
         /// <summary>
         /// Overwrites the selected configuration with the current working files. When only the
-        /// placeholder is listed, or the placeholder is selected, this becomes Save As. The old
-        /// files are deleted before the copy, so a failed copy leaves neither version in place.
+        /// placeholder is listed, or the placeholder is selected, this becomes Save As. The saved
+        /// files are overwritten in place by the copy, so a failed copy leaves the set as it was.
         /// </summary>
         public virtual void SaveClick()
         {
@@ -1170,9 +1178,6 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                     string dsgFFN = null;
 
                     GetFiles(selectedName, out dspFFN, out dsgFFN);
-
-                    InputOutputUtilities.DeleteFile(dspFFN);
-                    InputOutputUtilities.DeleteFile(dsgFFN);
 
                     string sp = ApplicationData.GetFileName(_selectedParametersFileName);
                     string sg = ApplicationData.GetFileName(_groupingFileName);
