@@ -287,10 +287,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                         }
                         else
                         {
-                            // With ProjectElevation the sign is reversed (level minus element),
-                            // while the other branch keeps element minus level. The two branches
-                            // therefore return opposite signs for the same geometry.
-                            return level.ProjectElevation - boundingBottomPoint.Z;
+                            // Both branches return element minus level.
+                            return boundingBottomPoint.Z - level.ProjectElevation;
                         }
                     }
                 }
@@ -321,7 +319,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                         }
                         else
                         {
-                            return level.ProjectElevation - boundingBottomPoint.Z;
+                            return boundingBottomPoint.Z - level.ProjectElevation;
                         }
                     }
                 }
@@ -355,7 +353,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                         }
                         else
                         {
-                            return level.ProjectElevation - z;
+                            return z - level.ProjectElevation;
                         }
                     }
                 }
@@ -504,12 +502,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                             case CurveCalculationtype.SharedMiddlePoint:
                             case CurveCalculationtype.SharedEndPoint:
                                 {
-                                    // The shared origin is found by transforming the internal
-                                    // origin, and that result is subtracted from the point.
-                                    XYZ pb = ProjectBasePointUtils.GetTransformedByProjectSurveyPoint(element.Document, XYZ.Zero);
-                                    pb = new XYZ(pb.X, pb.Y, 0);
-
-                                    point = point - pb;
+                                    // The location's total transform maps shared coordinates to
+                                    // internal ones, so its inverse takes the point into shared
+                                    // coordinates, rotation included.
+                                    point = element.Document.ActiveProjectLocation.GetTotalTransform().Inverse.OfPoint(point);
+                                    point = new XYZ(point.X, point.Y, 0);
                                     break;
                                 }
                             case CurveCalculationtype.ProjectStartPoint:
