@@ -91,7 +91,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
           var phase = CollectorUtils.GetElement(uiApp.ActiveUIDocument.Document, elemId) as Phase;
           Zone zone = uiApp.ActiveUIDocument.Document.Create.NewZone(space.Level(), phase);
           zone.Name = newZoneName;
-          if (zones.Any(x => x.Name == newZoneName))
+          if (!zones.Any(x => x.Name == newZoneName))
             zones.Add(zone);
 
           ChangeSpaceZone(zone, ref zones, dgElements, uiApp);
