@@ -27,16 +27,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             Screen curr_screen = Screen.FromPoint(Control.MousePosition);
 
             // проверяем, чтобы X верхнего угла находился в пределах Screen (!!!)
-            if (form_new_center.X < 0)
-                form_new_center = new Point(0, form_new_center.Y);
-            else if ((form_new_center.X + form.Width) > curr_screen.WorkingArea.Width)
-                form_new_center = new Point(curr_screen.WorkingArea.Width - form.Width, form_new_center.Y);
+            if (form_new_center.X < curr_screen.WorkingArea.Left)
+                form_new_center = new Point(curr_screen.WorkingArea.Left, form_new_center.Y);
+            else if ((form_new_center.X + form.Width) > curr_screen.WorkingArea.Right)
+                form_new_center = new Point(curr_screen.WorkingArea.Right - form.Width, form_new_center.Y);
 
             // проверяем, чтобы Y верхнего угла находился в пределах Screen (!!!)
-            if (form_new_center.Y < 0)
-                form_new_center = new Point(form_new_center.X, 0);
-            else if ((form_new_center.Y + form.Height) > curr_screen.WorkingArea.Height)
-                form_new_center = new Point(form_new_center.X, curr_screen.WorkingArea.Height - form.Height);
+            if (form_new_center.Y < curr_screen.WorkingArea.Top)
+                form_new_center = new Point(form_new_center.X, curr_screen.WorkingArea.Top);
+            else if ((form_new_center.Y + form.Height) > curr_screen.WorkingArea.Bottom)
+                form_new_center = new Point(form_new_center.X, curr_screen.WorkingArea.Bottom - form.Height);
 
             // устанавливаем новое положение формы
             form.Location = form_new_center;
@@ -144,10 +144,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 lastBgColors[tb.Parent.Name + " : " + tb.Name] = tb.BackColor;
             }
 
-            // Works only because the branch above has just stored a colour under this key; if the
-            // box is already red, light coral or yellow on its first check, no key exists yet and
-            // the lookup throws KeyNotFoundException.
-            okColor = lastBgColors[tb.Parent.Name + " : " + tb.Name];
+            // Uses the colour stored under this key; if the box is already red, light coral or
+            // yellow on its first check, no key exists yet and the window colour is kept.
+            Color storedColor;
+            if (lastBgColors.TryGetValue(tb.Parent.Name + " : " + tb.Name, out storedColor))
+                okColor = storedColor;
 
             if (MyUnit.CheckStringForFractions(str) == false)
             {
