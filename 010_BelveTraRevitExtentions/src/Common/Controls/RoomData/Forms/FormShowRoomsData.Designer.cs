@@ -556,9 +556,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
                 dv.RowFilter = "RoomId=" + drRoom["Id"].ToString();
                 foreach (DataRowView drv in dv)
                 {
-                    dAreaBrutto = dAreaBrutto + Convert.ToDouble(drv.Row["AreaBrutto"]);
+                    dAreaBrutto = dAreaBrutto + DataSetUtilities.GetValueDouble(drv, "AreaBrutto");
                     dAreaNetto = dAreaNetto + Convert.ToDouble(drv.Row["AreaNetto"]);
-                    dPerimeter = dPerimeter + Convert.ToDouble(drv.Row["Length"]);
+                    dPerimeter = dPerimeter + DataSetUtilities.GetValueDouble(drv, "Length");
                 }
                 drRoom["AreaBrutto"] = dAreaBrutto;
                 drRoom["AreaNetto"] = dAreaNetto;
@@ -601,9 +601,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
                     for (int j = 0; j <= dv.Count - 1; j++)
                     {
                         DataRow dr = dtDataSource.NewRow();
-                        dr["Length"] = Math.Round(double.Parse(dv[j]["Length"].ToString()), 3);
-                        dr["CalculatingHeigth"] = Math.Round(double.Parse(dv[j]["CalculatingHeigth"].ToString()), 3);
-                        dr["AreaBruttoS"] = Math.Round(double.Parse(dv[j]["AreaBrutto"].ToString()), 3);
+                        dr["Length"] = Math.Round(DataSetUtilities.GetValueDouble(dv[j], "Length"), 3);
+                        dr["CalculatingHeigth"] = Math.Round(DataSetUtilities.GetValueDouble(dv[j], "CalculatingHeigth"), 3);
+                        dr["AreaBruttoS"] = Math.Round(DataSetUtilities.GetValueDouble(dv[j], "AreaBrutto"), 3);
                         dr["AreaNettoS"] = Math.Round(double.Parse(dv[j]["AreaNetto"].ToString()), 3);
                         dr["Material"] = dv[j]["Material"];
                         dr["WallId"] = dv[j]["WallId"];
@@ -641,7 +641,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
                     iMaxNumberOfWallsInRoom = dv.Count;
                 foreach (DataRowView drv in dv)
                 {
-                    dAreaBrutto = dAreaBrutto + Convert.ToDouble(drv.Row["AreaBrutto"]);
+                    dAreaBrutto = dAreaBrutto + DataSetUtilities.GetValueDouble(drv, "AreaBrutto");
                     dAreaNetto = dAreaNetto + Convert.ToDouble(drv.Row["AreaNetto"]);
                 }
                 drRoom["AreaBrutto"] = dAreaBrutto;
@@ -658,12 +658,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
             dtData.Columns.Add("Perimeter", typeof(double));
             for (int i = 0; i <= iMaxNumberOfWallsInRoom - 1; i++)
             {
-                dtData.Columns.Add("Length" + i.ToString() + 1, typeof(double));
-                dtData.Columns.Add("CalculatingHeigth" + i.ToString() + 1, typeof(double));
-                dtData.Columns.Add("AreaBrutto" + i.ToString() + 1, typeof(double));
-                dtData.Columns.Add("AreaNetto" + i.ToString() + 1, typeof(double));
-                dtData.Columns.Add("Material" + i.ToString() + 1);
-                dtData.Columns.Add("WallId" + i.ToString() + 1, typeof(int));
+                dtData.Columns.Add("Length" + (i + 1).ToString(), typeof(double));
+                dtData.Columns.Add("CalculatingHeigth" + (i + 1).ToString(), typeof(double));
+                dtData.Columns.Add("AreaBrutto" + (i + 1).ToString(), typeof(double));
+                dtData.Columns.Add("AreaNetto" + (i + 1).ToString(), typeof(double));
+                dtData.Columns.Add("Material" + (i + 1).ToString());
+                dtData.Columns.Add("WallId" + (i + 1).ToString(), typeof(int));
             }
             foreach (DataRow drRoom in _selection.Rows)
             {
@@ -677,13 +677,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
                     drInsert["RoomUnboundedHeight"] = dv[0]["RoomUnboundedHeight"];
                     for (int i = 0; i <= dv.Count - 1; i++)
                     {
-                        drInsert["Length" + i.ToString() + 1] = Math.Round(double.Parse(dv[i]["Length"].ToString()), 3);
-                        drInsert["CalculatingHeigth" + i.ToString() + 1] = Math.Round(double.Parse(dv[i]["CalculatingHeigth"].ToString()), 3);
-                        drInsert["AreaBrutto" + i.ToString() + 1] = Math.Round(double.Parse(dv[i]["AreaBrutto"].ToString()), 3);
-                        drInsert["AreaNetto" + i.ToString() + 1] = Math.Round(double.Parse(dv[i]["AreaNetto"].ToString()), 3);
-                        drInsert["Material" + i.ToString() + 1] = dv[i]["Material"];
-                        drInsert["WallId" + i.ToString() + 1] = dv[i]["WallId"];
-                        p = p + double.Parse(drInsert["Length" + i.ToString() + 1].ToString());
+                        drInsert["Length" + (i + 1).ToString()] = Math.Round(DataSetUtilities.GetValueDouble(dv[i], "Length"), 3);
+                        drInsert["CalculatingHeigth" + (i + 1).ToString()] = Math.Round(DataSetUtilities.GetValueDouble(dv[i], "CalculatingHeigth"), 3);
+                        drInsert["AreaBrutto" + (i + 1).ToString()] = Math.Round(DataSetUtilities.GetValueDouble(dv[i], "AreaBrutto"), 3);
+                        drInsert["AreaNetto" + (i + 1).ToString()] = Math.Round(double.Parse(dv[i]["AreaNetto"].ToString()), 3);
+                        drInsert["Material" + (i + 1).ToString()] = dv[i]["Material"];
+                        drInsert["WallId" + (i + 1).ToString()] = dv[i]["WallId"];
+                        p = p + double.Parse(drInsert["Length" + (i + 1).ToString()].ToString());
                     }
                     drInsert["AreaBrutto"] = Math.Round(double.Parse(drRoom["AreaBrutto"].ToString()), 3);
                     drInsert["AreaNetto"] = Math.Round(double.Parse(drRoom["AreaNetto"].ToString()), 3);
@@ -849,6 +849,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.Forms
             this.miCopyToClipboard.Name = "miCopyToClipboard";
             this.miCopyToClipboard.Size = new System.Drawing.Size(177, 22);
             this.miCopyToClipboard.Text = "miCopyToClipboard";
+            this.miCopyToClipboard.Click += new System.EventHandler(this.miCopyToClipboard_Click);
             //
             // buttonConfigure
             //
