@@ -428,10 +428,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
                                             {
                                                 // When neither side matches, the item is kept only
                                                 // if its own point lies in this room. The
-                                                // GetRoomAtPoint result is used without a null
-                                                // check.
+                                                // item is dropped when its point lies in no
+                                                // room.
                                                 Autodesk.Revit.DB.Architecture.Room oRoomFromPoint = doc.GetRoomAtPoint(fromPoint);//Находим комнату от точки 
-                                                if (oRoomFromPoint.Id.IntegerValue == int.Parse(dr["RoomId"].ToString()))
+                                                if (oRoomFromPoint != null && oRoomFromPoint.Id.IntegerValue == int.Parse(dr["RoomId"].ToString()))
                                                 {
                                                     //Если точка, от которой зависит курная стена, находится в текущей комнате, то продолжаем
                                                 }
@@ -466,7 +466,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses
                                         if (oRoomP.Id.IntegerValue != int.Parse(dr["RoomId"].ToString()))
                                         {
                                             Autodesk.Revit.DB.Architecture.Room oRoomFromPoint = doc.GetRoomAtPoint(fromPoint);//Находим комнату от точки 
-                                            if (oRoomFromPoint.Id.IntegerValue == int.Parse(dr["RoomId"].ToString()))
+                                            if (oRoomFromPoint != null && oRoomFromPoint.Id.IntegerValue == int.Parse(dr["RoomId"].ToString()))
                                             {
                                                 //Если точка, от которой зависит курная стена, находится в текущей комнате, то продолжаем
                                             }
