@@ -55,9 +55,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 						if (elemType != null && elemType is ElementType)
 						{
 							ElementType elemType1 = elemType as ElementType;
-							// Both modes match on ElementType.Name; they differ only in which
-							// result set the id goes to.
-							if (CompareType(this.SearchSettings.SearchText, elemType1.Name, false, this.SearchSettings.SearchCondition))
+							// This mode matches on ElementType.FamilyName and the type mode on
+							// ElementType.Name; each adds ids to its own result set.
+							if (CompareType(this.SearchSettings.SearchText, elemType1.FamilyName, false, this.SearchSettings.SearchCondition))
 							{
 								FoundFamilies.Add(element);
 							}
