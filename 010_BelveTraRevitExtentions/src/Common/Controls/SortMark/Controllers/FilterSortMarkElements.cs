@@ -28,7 +28,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMark.Controllers
         {
             try
             {
-                // Settings are only rebuilt when every row is non-null, has at least one of its
+                // Settings are only rebuilt when some row is non-null, has at least one of its
                 // two GUIDs set, and lacks a value provider or comparer.
                 if (IsFiltersMissingData(config.ElementsFilter))
                 {
@@ -180,7 +180,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMark.Controllers
             Predicate<SMFilter> isFilterInvalid =
                 filter => string.IsNullOrWhiteSpace(filter.FilterByGuid) && string.IsNullOrWhiteSpace(filter.FilterCriteriaGuid);
 
-            return elementsFilter.All(x => x != null && 
+            return elementsFilter.Any(x => x != null && 
                                            !isFilterInvalid(x) && 
                                            (x.ValueProvider == null || x.CriteriaComparer == null));
         }
