@@ -94,5 +94,22 @@ namespace BelveTra.Tests.RevitExtentions
             Assert.Equal(new[] { placed[0], placed[2] }, sorted);
             Assert.Equal(new[] { "D-01", null, "D-02" }, placed.Select(x => x.LookupParameter("Mark").AsString()));
         }
+
+        [Fact]
+        public void AFilterInTheFirstRowWithTheOtherRowsBlankStillRejectsElements()
+        {
+            var (doc, docH, level, family) = Model();
+            var a = new FamilySymbol(family, "A");
+            var placed = new[] { Place(doc, a, 1, level), Place(doc, a, 2, level), Place(doc, a, 3, level) };
+            var zones = new[] { "Z1", "Z2", "Z1" };
+            for (int i = 0; i < placed.Length; i++)
+                placed[i].AddParameter(new Parameter("Zone", StorageType.String, zones[i]));
+            var zone = new SMFilter { FilterByGuid = "Zone-Instance-Parameter", FilterCriteriaGuid = new IsStringEqual<Element, Parameter>().Guid, Criteria = "Z1" };
+            var config = Config(false, new List<SMFilter> { zone, new SMFilter(), new SMFilter() });
+
+            SMNumbering.SortMarkElements(docH, placed.Cast<Element>().ToList(), config, out List<Element> sorted);
+
+            Assert.Equal(new[] { placed[0], placed[2] }, sorted);
+        }
     }
 }

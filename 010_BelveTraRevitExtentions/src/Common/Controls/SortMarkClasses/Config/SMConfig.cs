@@ -130,16 +130,15 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config
                     _elementsFilter.Clear();
                 }
                 // The getter always returns exactly three slots. A null, empty or short list is
-                // replaced by three new SMFilter instances, and any entries that were kept are
-                // lost.
+                // padded with new SMFilter instances, and any entries that were kept stay first.
                 if (_elementsFilter.IsNullOrEmptyIList() || _elementsFilter.Count < 3)
                 {
-                    _elementsFilter = new List<SMFilter>()
+                    _elementsFilter = (_elementsFilter ?? new List<SMFilter>()).Concat(new List<SMFilter>()
                     {
                         new SMFilter(),
                         new SMFilter(),
                         new SMFilter()
-                    };
+                    }).Take(3).ToList();
                 }
                 return _elementsFilter;
             }
@@ -557,9 +556,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config
                         // Zero-padded to five digits so the marks compare correctly as strings.
                         // For example, curve 2 and element 13 give "00002-00013".
                         ed.SMmark = curveSortId.ToString("00000") + "-" + grN.ToString("00000");
-                        // The ordering mark is not padded, so curve 1 element 11 and curve 11
-                        // element 1 both yield "111".
-                        ed.OrderingMark = $"{curveSortId}{grN}";
+                        // The ordering mark is padded the same way, without the separator.
+                        ed.OrderingMark = $"{curveSortId:00000}{grN:00000}";
                         item.Elements.Add(ed);
                     }
                 }

@@ -108,10 +108,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                         Config.ElementData ed = new Config.ElementData();
                         ed.Element = element;
                         ed.ElementUID = element.UniqueId;
-                        // For curve 1, third element: SMmark "1-2", OrderingMark "12". Without the
-                        // dash, curve 1 index 12 and curve 11 index 2 both give "112".
+                        // For curve 1, third element: SMmark "1-2", OrderingMark "0000100002". The
+                        // ordering key is zero-padded, so curve 1 index 12 and curve 11 index 2 differ.
                         ed.SMmark = $"{i}-{itemIndex}";
-                        ed.OrderingMark = $"{i}{itemIndex}";
+                        ed.OrderingMark = $"{i:00000}{itemIndex:00000}";
                         scd.Elements.Add(ed);
                     }
 
