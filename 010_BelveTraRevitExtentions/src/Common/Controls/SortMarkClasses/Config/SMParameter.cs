@@ -329,9 +329,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config
                 if (Enum.TryParse<BuiltInParameter>(internalName, true, out bip))
                 {
                     res = LabelUtils.GetLabelFor(bip) == InternalDisplayName;
-                    // InternalName is replaced with the argument whenever the argument parses as a
-                    // built-in parameter, even when the labels differ and false is returned.
-                    InternalName = internalName;
+                    // InternalName is replaced with the argument only when the argument parses as a
+                    // built-in parameter and the labels match.
+                    if (res)
+                    {
+                        InternalName = internalName;
+                    }
                 }
             }
             return res;
