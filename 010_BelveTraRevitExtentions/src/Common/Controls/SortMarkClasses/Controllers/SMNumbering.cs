@@ -402,7 +402,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                         }
                         if (part.Spaces > 0)
                         {
-                            if (!part.ConversionToIntNeeded())
+                            if (!part.Letters && !part.ConversionToIntNeeded())
                             {
                                 int ddbp = DBValueToInteger(row[part.Parameter.ID().Value]);
                                 // Indexes are 1-based, so StartNr moves the first value: with
