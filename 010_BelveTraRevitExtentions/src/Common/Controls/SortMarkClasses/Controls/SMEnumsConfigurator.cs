@@ -165,7 +165,7 @@ internal partial class SMEnumsConfigurator : System.Windows.Forms.UserControl
                     // EnumValue is stored as text in the table, so it is parsed back to the
                     // integer key used by Marks.
                     int id = int.Parse(row["EnumValue"].ToString());
-                    var mark = (string)row["EnumMark"];
+                    var mark = row["EnumMark"] as string ?? string.Empty;
                     // Marks are stored trimmed, so " A1 " is saved as "A1".
                     enums.Marks[id] = mark.Trim();
                 }
