@@ -30,6 +30,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controls
             }
         }
         private SMMark _mark = null;
+        private bool _loadingMark = false;
 
         /// <summary>
         /// Parameter list of Revit families
@@ -132,9 +133,17 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controls
             // The grid is cleared first so that assigning a new mark does not append to the old
             // rows.
             DataGridViewMark.Rows.Clear();
-            foreach (SMMarkPart part in _mark)
+            _loadingMark = true;
+            try
             {
-                MarkPartToRow(part);
+                foreach (SMMarkPart part in _mark)
+                {
+                    MarkPartToRow(part);
+                }
+            }
+            finally
+            {
+                _loadingMark = false;
             }
             // The numbers shown follow row order.
             RenumberMarkParts();
@@ -145,7 +154,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controls
         /// </summary>
         private void SaveMark()
         {
-            if (_mark == null)
+            if (_mark == null || _loadingMark)
             {
                 return;
             }
@@ -307,10 +316,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controls
                 (SMParameter)row.Cells[DataGridViewTextBoxColumnParameter.Name].Value,
                 int.Parse(row.Cells[DataGridViewTextBoxColumnSpaces.Name].Value.ToString()),
                 int.Parse(row.Cells[DataGridViewTextBoxColumnStartNr.Name].Value.ToString()),
-                (string)row.Cells[DataGridViewTextBoxColumnPrefix.Name].Value, 
-                (string)row.Cells[DataGridViewTextBoxColumnSuffix.Name].Value, 
+                row.Cells[DataGridViewTextBoxColumnPrefix.Name].Value as string, 
+                row.Cells[DataGridViewTextBoxColumnSuffix.Name].Value as string, 
                 (bool)row.Cells[DataGridViewCheckBoxColumnLetters.Name].Value,
-                (string)row.Cells[DataGridViewTextBoxColumnSplitBy.Name].Value, 
+                row.Cells[DataGridViewTextBoxColumnSplitBy.Name].Value as string, 
                 int.Parse(row.Cells[DataGridViewTextBoxColumnTakeMember.Name].Value.ToString()),
                 int.Parse(row.Cells[DataGridViewTextBoxColumnTakeSymbols.Name].Value.ToString()), 
                 int.Parse(row.Cells[DataGridViewTextBoxColumnRemoveSymbols.Name].Value.ToString())
@@ -346,8 +355,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controls
         /// <returns></returns>
         private List<DataGridViewRow> GetSelectedRows()
         {
-            // A row can appear more than once in the result, once from SelectedRows and once per
-            // selected cell, so callers see it repeated.
+            // Each row appears at most once in the result, even when it is selected as a row and
+            // through several of its cells.
             List<DataGridViewRow> rows = new List<DataGridViewRow>();
             foreach (DataGridViewRow row in DataGridViewMark.SelectedRows)
             {
@@ -362,7 +371,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controls
                     cell.Selected = false;
                     SelectRow(cell.RowIndex);
                 }
-                rows.Add(DataGridViewMark.Rows[cell.RowIndex]);
+                if (!rows.Contains(DataGridViewMark.Rows[cell.RowIndex]))
+                {
+                    rows.Add(DataGridViewMark.Rows[cell.RowIndex]);
+                }
             }
             return rows;
         }
