@@ -179,8 +179,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.MultiConfig
 			    && !string.IsNullOrWhiteSpace(defaultParamName)
 			    || (smConfig.ConfigurationGUID == "-1"))
 			{
-				smConfig.ConfigurationParameter = smConfig.PredefinedParameters.ParameterSortMark.CloneObjectByXml();
 				smConfig.PredefinedParameters.ParameterSortMark.InternalName = defaultParamName;
+				smConfig.ConfigurationParameter = smConfig.PredefinedParameters.ParameterSortMark.CloneObjectByXml();
 			}
 			else if (smConfig.ConfigurationParameter != null &&
 			         !string.IsNullOrWhiteSpace(smConfig.ConfigurationParameter.InternalName))
