@@ -325,13 +325,13 @@ namespace BelveTra.Revit.Extentions.Common.Forms
                     // The name check skips rows whose parameter does not match the list position.
                     if (rp2 != null && rp2.Name == rp.Name)
                     {
-                        rp.ValueString = rw.Cells["Value"].Value.ToString();
+                        rp.ValueString = Convert.ToString(rw.Cells["Value"].Value);
 
-                        if (MyUnit.IsValidUnitType(rp.UnitType))
+                        double val1;
+                        if (MyUnit.IsValidUnitType(rp.UnitType) && double.TryParse(rp.ValueString, out val1))
                         {
-                            // A non-numeric value throws here, and the outer catch ends the loop.
-                            // Later parameters then keep their earlier values.
-                            double val1 = Convert.ToDouble(rp.ValueString);
+                            // A non-numeric value skips this block, and ValueDouble keeps its
+                            // earlier value.
                             double val2 = val1;
 
                             // If unit conversion fails, the entered number is stored unconverted.
