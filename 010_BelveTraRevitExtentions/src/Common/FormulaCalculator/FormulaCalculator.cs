@@ -638,7 +638,7 @@ namespace BelveTra.Revit.Extentions.Common.FormulaCalculator
                     {
                         try
                         {
-                            _changedValue = Convert.ToDouble(s.Replace(",", "."));
+                            _changedValue = Convert.ToDouble(s.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                         }
                         catch (Exception)
                         {
