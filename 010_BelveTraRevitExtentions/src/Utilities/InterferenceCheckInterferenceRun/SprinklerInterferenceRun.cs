@@ -199,8 +199,9 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                                 }
                                 catch
                                 { }
-                                // One collector serves every solid. The host and the instance are
-                                // excluded once, before the loop.
+                                // The host and the instance are excluded once, before the loop;
+                                // each solid gets a fresh collector, as WherePasses narrows the one
+                                // it is called on.
                                 FilteredElementCollector col = new FilteredElementCollector(familyInstance.Document, spaceElementIds);
 
                                 List<ElementId> idsToExclude = new List<ElementId>();
@@ -216,7 +217,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                                     {                                        
 
                                         ElementIntersectsSolidFilter intersectsSolidFilter = new ElementIntersectsSolidFilter(solid);
-                                        var elements = col.WherePasses(intersectsSolidFilter).ToElements();
+                                        var elements = new FilteredElementCollector(familyInstance.Document, spaceElementIds).Excluding(idsToExclude).WherePasses(intersectsSolidFilter).ToElements();
                                         if (elements != null && elements.Count > 0)
                                         {
                                             if (intersectingElements == null)
@@ -246,8 +247,6 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                                             elements.Clear();
                                     }
                                 }
-                                // Disposed only after the last solid, since all solids share this
-                                // collector.
                                 col.Dispose();
                             }
                         }

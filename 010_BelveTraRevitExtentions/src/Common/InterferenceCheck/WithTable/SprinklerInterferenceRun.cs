@@ -209,8 +209,8 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                 {
                                 }
 
-                                // One collector, with the exclusions applied once, is shared by
-                                // every solid below.
+                                // The exclusions are built once and applied to a fresh collector
+                                // for every solid below.
                                 var col = new FilteredElementCollector(element2.Document, elementIds);
 
                                 List<ElementId> ids = new List<ElementId>();
@@ -240,7 +240,9 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                     {
                                         ElementIntersectsSolidFilter solidFilter = new ElementIntersectsSolidFilter(solid);
 
-                                        var elements = col.WherePasses(solidFilter).ToElements();
+                                        var solidCol = new FilteredElementCollector(element2.Document, elementIds).Excluding(ids);
+
+                                        var elements = solidCol.WherePasses(solidFilter).ToElements();
 
                                         if (elements != null && elements.Count > 0)
                                         {
@@ -269,6 +271,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                         }
 
                                         solidFilter.Dispose();
+                                        solidCol.Dispose();
 
                                         if (elements != null)
                                         {
