@@ -95,7 +95,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 								TreeViewTag tag;
 								// Rows without an ElementInfoCS fall back to showing the raw
 								// unique id as the node text.
-								if (dataRow2["AGAElementHid"] is ElementInfoCS)
+								if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
 								{
 									string text2 = "";
 									string text3 = "";
@@ -170,7 +170,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 										{
 											TreeNode treeNode3 = null;
 											TreeViewTag tag;
-											if (dataRow2["AGAElementHid"] is ElementInfoCS)
+											if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
 											{
 												string text2 = "";
 												string text3 = "";

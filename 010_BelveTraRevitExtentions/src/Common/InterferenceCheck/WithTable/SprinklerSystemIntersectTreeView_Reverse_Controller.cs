@@ -66,7 +66,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 								TreeNode treeNode3 = null;
 								TreeViewTag tag;
 								// Without an ElementInfoCS, the unique id itself is the label.
-								if (dataRow2["AGAElementHid"] is ElementInfoCS)
+								if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
 								{
 									string text2 = "";
 									string text3 = "";
