@@ -13,9 +13,9 @@ namespace BelveTra.Revit.Extentions.Common
     public static class Logger
     {
         /// <summary>
-        /// Shared by every caller in the add-in. Its columns are fixed when it is created: the
-        /// first Init or WriteLine call after Dispose decides the schema. Later overloads never add
-        /// a missing column.
+        /// Shared by every caller in the add-in. Its columns are set when it is created: the
+        /// first Init or WriteLine call after Dispose decides the schema. The element, element-array
+        /// and element-list overloads and WriteLines add their own column when it is missing.
         /// </summary>
         private static DataTable data;
 
@@ -185,9 +185,8 @@ namespace BelveTra.Revit.Extentions.Common
         {
             try
             {
-                // Only a table created here gets the ElementArray column. A table that already
-                // exists keeps its own columns, and the element array goes into whatever second
-                // column it has.
+                // A table created here gets the ElementArray column. A table that already
+                // exists gets that column added when it is missing.
                 if (data == null)
                 {
                     data = new DataTable();
@@ -195,7 +194,7 @@ namespace BelveTra.Revit.Extentions.Common
                     data.Columns.Add(columnName_ElementArray, typeof(Element[]));
                 }
 
-                data.Rows.Add(text, elements);
+                AddRow(text, columnName_ElementArray, typeof(Element[]), elements);
             }
 
             catch (Exception)
@@ -211,8 +210,8 @@ namespace BelveTra.Revit.Extentions.Common
         {
             try
             {
-                // Only a table created here gets the ElementList column. An existing table keeps
-                // its own schema.
+                // A table created here gets the ElementList column. A table that already exists
+                // gets that column added when it is missing.
                 if (data == null)
                 {
                     data = new DataTable();
@@ -220,7 +219,7 @@ namespace BelveTra.Revit.Extentions.Common
                     data.Columns.Add(columnName_ElementList, typeof(List<Element>));
                 }
 
-                data.Rows.Add(text, elements);
+                AddRow(text, columnName_ElementList, typeof(List<Element>), elements);
             }
 
             catch (Exception)
@@ -236,8 +235,8 @@ namespace BelveTra.Revit.Extentions.Common
         {
             try
             {
-                // Only a table created here gets the ElementObject column, which is the column
-                // LoggerDataGrid_SelectionChanged reads.
+                // The ElementObject column, which is the column LoggerDataGrid_SelectionChanged
+                // reads, is created here or added to an existing table when missing.
                 if (data == null)
                 {
                     data = new DataTable();
@@ -245,11 +244,24 @@ namespace BelveTra.Revit.Extentions.Common
                     data.Columns.Add(columnName_ElementObject, typeof(Element));
                 }
 
-                data.Rows.Add(text, element);
+                AddRow(text, columnName_ElementObject, typeof(Element), element);
             }
 
             catch (Exception)
             {}
+        }
+
+        private static void AddRow(string text, string columnName, Type columnType, object value)
+        {
+            if (!data.Columns.Contains(columnName))
+            {
+                data.Columns.Add(columnName, columnType);
+            }
+
+            DataRow row = data.NewRow();
+            row[columnName_LogData] = text;
+            row[columnName] = value ?? (object)DBNull.Value;
+            data.Rows.Add(row);
         }
 
         /// <summary>
@@ -276,7 +288,7 @@ namespace BelveTra.Revit.Extentions.Common
                         // written has text.
                         if (elementAndMessage != null && !string.IsNullOrEmpty(elementAndMessage.Message))
                         {
-                            data.Rows.Add(elementAndMessage.Message, elementAndMessage.oElement);
+                            AddRow(elementAndMessage.Message, columnName_ElementObject, typeof(Element), elementAndMessage.oElement);
                         }
                     }
                 }
