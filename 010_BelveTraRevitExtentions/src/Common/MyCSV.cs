@@ -61,7 +61,8 @@ namespace BelveTra.Revit.Extentions.Common {
                 }
             }
 
-            // The input must have at least two lines, because index 1 is read without a check.
+            // The input must have at least two lines; otherwise the read returns null.
+            if (arrayOfLines.Length < 2) return null;
             Dictionary<string, string> columnTypes = ReadLineToTypes(arrayOfLines[1], columnNames);
             if (columnTypes == null) return null;
 
