@@ -97,11 +97,13 @@ namespace BelveTra.Revit.Extentions.Common {
             // Needs an active UI document.
             parameterDataManager._document = uiApp.ActiveUIDocument.Document;
 
-            // SetData failures are swallowed, so the returned manager may have null _dataSet and
+            // When SetData fails, the manager falls back to an empty in-memory _dataSet and
             // _toolTipsData.
             try {
                 parameterDataManager.SetData();
-            } catch (Exception ex) { }
+            } catch (Exception ex) {
+                parameterDataManager.InitToolTipsDataSet();
+            }
 
             return parameterDataManager;
         }
@@ -281,7 +283,7 @@ namespace BelveTra.Revit.Extentions.Common {
         /// </summary>
         public void Serialize() {
             // Writes the whole DataSet back to ProjectInformation and needs an open transaction;
-            // failures are swallowed, so the caller gets no signal.
+            // failures are passed on to the caller.
             try {
                 Autodesk.Revit.DB.ProjectInfo projectInfo = this._document.ProjectInformation;
                 string strData = Revit.Extentions.Utilities.Serializer.SerializeXml(this._dataSet);
@@ -292,7 +294,9 @@ namespace BelveTra.Revit.Extentions.Common {
 
                 projectInfo.SetEntity(entity);
                 BelveTra.ElementUtils.DocumentRefreshUtils.RegenerateDocument(this._document);
-            } catch (System.Exception ex) { }
+            } catch (System.Exception ex) {
+                throw;
+            }
         }
 
         /// <summary>
