@@ -156,7 +156,7 @@ namespace BelveTra.Revit.Extentions.Common {
 
                 projectInfo.SetEntity(entity);
                 BelveTra.ElementUtils.DocumentRefreshUtils.RegenerateDocument(this._document);
-            } catch (System.Exception ex) { }
+            } catch (System.Exception ex) { throw; }
         }
 
         /// <summary>
@@ -238,8 +238,8 @@ namespace BelveTra.Revit.Extentions.Common {
                 }
 
                 // Every SetValue rewrites the whole set in the model and needs an open
-                // transaction. Serialize swallows its own errors, so true only means the in-memory
-                // table took the value.
+                // transaction. A failed write to the model returns false, though the in-memory
+                // table keeps the value.
                 this.Serialize();
                 return true;
             } catch (System.Exception ex) { }
