@@ -125,6 +125,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.RuleParameters
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 
