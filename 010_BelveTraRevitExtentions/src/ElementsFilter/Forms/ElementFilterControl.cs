@@ -113,7 +113,10 @@ namespace BelveTra.Revit.Extentions.ElementsFilter.Forms
                         var reverseCatIndex = fixedCategories.Count - 1 - fixedCategories.IndexOf(item.Name);
                         var index = listViewFilterLevelList.Items.Count - 1 - reverseCatIndex;
 
+                        var oldIndex = item.Index;
                         listViewFilterLevelList.Items.Remove(item);
+                        for (int i = 0; i < _fixedIndices.Count; i++)
+                            if (_fixedIndices[i] > oldIndex) _fixedIndices[i]--;
 
                         // After the removal the list is one shorter, so the last fixed name's slot
                         // equals Count and is appended instead.
@@ -243,7 +246,8 @@ namespace BelveTra.Revit.Extentions.ElementsFilter.Forms
             {
                 var item = listViewFilterLevelList.SelectedItems[i];
 
-                if (item.Index < listViewFilterLevelList.Items.Count - 1)
+                if (item.Index < listViewFilterLevelList.Items.Count - 1
+                    && !(_fixedIndices != null && _fixedIndices.Contains(item.Index + 1)))
                 {
                     int index = item.Index;
                     ListViewItem itemToReplace = item;
