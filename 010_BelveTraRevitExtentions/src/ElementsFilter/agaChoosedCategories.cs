@@ -79,7 +79,7 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
             foreach (agaChoosedCategoryGroupingField item in this.GroupingFields)
             {
                 // The id field is written unquoted: a string value is inserted as is, DBNull
-                // becomes "is null", and any other type adds only " AND " with no term.
+                // becomes "is null", and any other value is inserted as its text.
                 if (item.FieldName == GlobalConstants.Global_Id)
                 {
                     string and = " AND ";
@@ -91,6 +91,8 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
                         var v = fv as string;
                         and = and + "[" + item.FieldName + "]=" + v;
                     }
+                    else
+                        and = and + "[" + item.FieldName + "]=" + fv;
                     rowFilter += and;
                 }
                 else

@@ -91,8 +91,7 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
             string retVal = "";
             foreach (var field in GroupingFields)
             {
-                // An Id value that is neither DBNull nor string adds a bare " AND " with no
-                // condition.
+                // An Id value that is neither DBNull nor string is inserted as its text.
                 if (field.FieldName == "Id")
                 {
                     string s = " AND ";
@@ -105,6 +104,10 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
                     {
                         string vv = Convert.ToString(oValue);
                         s += "[" + field.FieldName + "]=" + vv;
+                    }
+                    else
+                    {
+                        s += "[" + field.FieldName + "]=" + oValue;
                     }
                     retVal += s;
                 }
