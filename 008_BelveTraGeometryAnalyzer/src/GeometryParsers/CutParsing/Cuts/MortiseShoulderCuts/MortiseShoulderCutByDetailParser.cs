@@ -126,9 +126,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseShoul
                     var adBackFrontLine = p1.NewLine(widthVector);
                     var intersect = PlaneUtils.NewPlane(lengthDirection, locPoint).Intersect(adBackFrontLine);
                     var locPointToIntersectVector = p1.GetVector(intersect);
-                    // The second cut's insertion point is found by scaling the p1-to-intersection
-                    // vector by half the length, not by normalising it. So its distance from p1
-                    // grows with both that vector and the length.
+                    // The second cut's insertion point lies half the length from p1 towards the
+                    // intersection (GetVector gives the unit vector).
                     var centerEnd = p1 + locPointToIntersectVector * (cncLength / 2);
 
                     HousingCut depthCut = new HousingCut(cutInfo);
