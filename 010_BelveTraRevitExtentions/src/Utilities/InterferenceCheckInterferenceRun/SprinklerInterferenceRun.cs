@@ -199,18 +199,15 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                                 }
                                 catch
                                 { }
-                                // The host and the instance are excluded once, before the loop;
-                                // each solid gets a fresh collector, as WherePasses narrows the one
-                                // it is called on.
-                                FilteredElementCollector col = new FilteredElementCollector(familyInstance.Document, spaceElementIds);
-
+                                // The host and the instance are excluded from every solid's
+                                // collector; each solid gets a fresh one, as WherePasses narrows the
+                                // one it is called on.
                                 List<ElementId> idsToExclude = new List<ElementId>();
                                 if (hostData != null && hostData.HostElement != null && hostData.HostElement.Id != null)
                                 {
                                     idsToExclude.Add(hostData.HostElement.Id);
                                 }
                                 idsToExclude.Add(familyInstance.Id);
-                                col.Excluding(idsToExclude);
                                 foreach (Solid solid in solids)
                                 {
                                     if (solid != null)
@@ -247,7 +244,6 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                                             elements.Clear();
                                     }
                                 }
-                                col.Dispose();
                             }
                         }
                     }

@@ -211,8 +211,6 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 
                                 // The exclusions are built once and applied to a fresh collector
                                 // for every solid below.
-                                var col = new FilteredElementCollector(element2.Document, elementIds);
-
                                 List<ElementId> ids = new List<ElementId>();
 
                                 if (host != null)
@@ -226,11 +224,9 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                     }
                                 }
 
-                                ids.Add(element2.Id);
-
                                 // Leaves out the host and the fixture itself, which would
                                 // otherwise always report a collision.
-                                col.Excluding(ids);
+                                ids.Add(element2.Id);
 
                                 foreach (Solid solid in solids)
                                 {
@@ -280,10 +276,6 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                     }
 
                                 }
-
-                                // The shared collector is disposed only after all solids are
-                                // processed. An exception skips this step.
-                                col.Dispose();
 
                             }
                         }
