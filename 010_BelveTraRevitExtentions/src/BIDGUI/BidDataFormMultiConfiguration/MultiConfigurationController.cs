@@ -969,16 +969,14 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                 }
                 if (FileNameUtils.IsFileNameValid(newName, true))
                 {
-                    if (!string.Equals(newName, dspFileNameOld, StringComparison.OrdinalIgnoreCase))
+                    bool sameName = string.Equals(newName, dspFileNameOld, StringComparison.OrdinalIgnoreCase);
+                    string dspFFN2 = null;
+                    string dsgFFN2 = null;
+                    GetFiles(newName, out dspFFN2, out dsgFFN2);
+                    if (!sameName && File.Exists(dspFFN2))
                     {
-                        string dspExisting = null;
-                        string dsgExisting = null;
-                        GetFiles(newName, out dspExisting, out dsgExisting);
-                        if (File.Exists(dspExisting))
-                        {
-                            MessageBoxUtilities.ShowText(Localization.GetString("messageConfiguration001", newName), MessageBoxIcon.Warning);
-                            return;
-                        }
+                        MessageBoxUtilities.ShowText(Localization.GetString("messageConfiguration001", newName), MessageBoxIcon.Warning);
+                        return;
                     }
                     string dspFFN1 = null;
                     string dsgFFN1 = null;
@@ -986,16 +984,13 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormMultiConfiguration
                     string sp = ApplicationData.GetFileName(_selectedParametersFileName);
                     string sg = ApplicationData.GetFileName(_groupingFileName);
                     ElementFilterSelected.SetConfigurationName(sg, newName);
-                    string dspFFN2 = null;
-                    string dsgFFN2 = null;
-                    GetFiles(newName, out dspFFN2, out dsgFFN2);
                     // The old files are deleted only after both files are written under the new
                     // name, so a failed copy leaves the set as it was.
                     if (!InputOutputUtilities.CopyFile(sp, dspFFN2) || !InputOutputUtilities.CopyFile(sg, dsgFFN2))
                     {
                         return;
                     }
-                    if (!string.Equals(newName, dspFileNameOld, StringComparison.OrdinalIgnoreCase))
+                    if (!sameName)
                     {
                         InputOutputUtilities.DeleteFile(dspFFN1);
                         InputOutputUtilities.DeleteFile(dsgFFN1);
