@@ -216,6 +216,7 @@ namespace BelveTra.Revit.Extentions.Forms
 					// Специально добавил условие, если семейство старого окна не размещаемое на хосте.
 					if (oldWindowBehavior == FamilyHostingBehavior.None)
 					{
+						try { trNewType.Commit(); } catch { }
 						continue;
 					}
 				}
@@ -459,7 +460,7 @@ namespace BelveTra.Revit.Extentions.Forms
 					// Пересоздаем сборку.
 					if (fsAssemblyId != null)
 					{
-						Element oldAssembly = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assId);
+						Element oldAssembly = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assId ?? fsAssemblyId);
 						FamilySymbol assemblyFS = (FamilySymbol)oldAssembly;
 
 						FamilySymbol foundFamilySymbol = FindFamilySymbolInFamily(assemblyFS.Family, info.Length, info.Heigth, doc);
@@ -534,6 +535,7 @@ namespace BelveTra.Revit.Extentions.Forms
 					if (oldinfBehaviour == FamilyHostingBehavior.None)
 					{
 						DocumentUtils.DeleteElement(doc, modelLine);
+						try { tr.Commit(); } catch { }
 						continue;
 					}
 				}
@@ -1114,7 +1116,7 @@ namespace BelveTra.Revit.Extentions.Forms
 					FixFamilyInstanceHandOrientation(fiAssemblyInstance, info);
 
 					// Поворачиваем окно.
-					double angle = fiAssemblyInstance.FacingOrientation.AngleTo(info.Direction);
+					double angle = fiAssemblyInstance.FacingOrientation.AngleOnPlaneTo(info.FacingFliped ? info.Direction : info.Direction.Negate(), XYZ.BasisZ);
 					XYZ ip1 = info.InsertionPoint;
 					XYZ ip2 = ip1 + XYZ.BasisZ;
 					Line rotationAxis = LineUtils.NewLineBound(ip1, ip2);
@@ -1707,7 +1709,7 @@ namespace BelveTra.Revit.Extentions.Forms
 					FixFamilyInstanceHandOrientation(fiNN, info);
 
 					// Поворачиваем окно.
-					double angle = fiNN.FacingOrientation.AngleTo(info.Direction);
+					double angle = fiNN.FacingOrientation.AngleOnPlaneTo(info.FacingFliped ? info.Direction : info.Direction.Negate(), XYZ.BasisZ);
 					XYZ ip1 = info.InsertionPoint;
 					XYZ ip2 = ip1 + XYZ.BasisZ;
 					Line rotationAxis = LineUtils.NewLineBound(ip1, ip2);
@@ -2239,6 +2241,10 @@ namespace BelveTra.Revit.Extentions.Forms
 				if (Math.Abs(requiredWidth - width) <= 0.0001 && Math.Abs(requiredHeight - height) <= 0.0001)
 				{
 					ElementId itemId = GetAssemblyId(item);
+					if (itemId == null)
+					{
+						continue;
+					}
 
 					Element elemId = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, itemId);
 
@@ -4111,7 +4117,7 @@ namespace BelveTra.Revit.Extentions.Forms
 					{
 						// A locked assembly cannot follow the window, so the window is resized to
 						// the assembly instead.
-						replaceWindowByAssemblyDimension(assemblyId);
+						replaceWindowByAssemblyDimensionOne(assemblyId, item, doc);
 					}
 				}
 			}
@@ -4272,7 +4278,7 @@ namespace BelveTra.Revit.Extentions.Forms
 				string tempTypeName = newTypeName;
 				tempTypeName = tempTypeName + " " + i;
 
-				while (!FamilySymbolUtilities.IsFamilyTypeNameValid(tempTypeName, elementFs.Family))
+				while (!FamilySymbolUtilities.IsFamilyTypeNameValid(tempTypeName, windowFamily))
 				{
 					tempTypeName = newTypeName;
 					// Суффикс.
@@ -4329,7 +4335,7 @@ namespace BelveTra.Revit.Extentions.Forms
 				string tempTypeName = newTypeName;
 				tempTypeName = tempTypeName + " " + i;
 
-				while (!FamilySymbolUtilities.IsFamilyTypeNameValid(tempTypeName, elementFs.Family))
+				while (!FamilySymbolUtilities.IsFamilyTypeNameValid(tempTypeName, windowFamily))
 				{
 					tempTypeName = newTypeName;
 					// Суффикс.

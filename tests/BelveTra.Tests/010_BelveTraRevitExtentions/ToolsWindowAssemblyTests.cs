@@ -28,5 +28,20 @@ namespace BelveTra.Tests.RevitExtentions
 
             Assert.Same(wide, CategoryBrowserController.FindFamilySymbolInFamily(family, 1200, 1500, doc));
         }
+
+        [Fact]
+        public void TheDefaultNameOfANewWindowTypeIsFreeInTheWindowFamily()
+        {
+            var doc = new Document();
+            var assembly = new FamilySymbol(new Family(doc, "Window Assembly", BuiltInCategory.OST_Windows), "1200x1500");
+            assembly.AddParameter(new Parameter(BuiltInParameter.WINDOW_WIDTH, "Width", StorageType.Double, 1200 / 304.8));
+            assembly.AddParameter(new Parameter(BuiltInParameter.WINDOW_HEIGHT, "Height", StorageType.Double, 1500 / 304.8));
+            var window = new Family(doc, "Window", BuiltInCategory.OST_Windows);
+            string name = CategoryBrowserController.FormatDefaultName(assembly, assembly, window, doc);
+            new FamilySymbol(window, name);
+            new FamilySymbol(window, name + " 1");
+
+            Assert.Equal(name + " 2", CategoryBrowserController.FormatDefaultName(assembly, assembly, window, doc));
+        }
     }
 }
