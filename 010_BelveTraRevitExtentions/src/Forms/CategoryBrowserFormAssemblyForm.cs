@@ -240,7 +240,6 @@ namespace BelveTra.Revit.Extentions.Forms
         public void ShowKeepOldDimensionsCheckBox(bool visible)
         {
             checkBoxKeepOldDimensions.Visible = visible;
-            checkBoxKeepOldDimensions.Visible = true;
         }
 
         public void SetBIDForm(Form bid)
@@ -694,6 +693,11 @@ namespace BelveTra.Revit.Extentions.Forms
             else if (ele is FamilySymbol)
             {
                 fs = (FamilySymbol)ele;
+            }
+
+            if (fs == null)
+            {
+                return;
             }
 
             NamingConfigurationForm namingForm = new NamingConfigurationForm();
