@@ -17,7 +17,7 @@ namespace BelveTra.Revit.Extentions.Forms
     {
         private bool _multiSelect = false;
         private bool _useSavedSize = false;
-        private IEnumerable<int> _disabledIndices;
+        private readonly List<ListViewItem> _disabledItems = new List<ListViewItem>();
         private bool _showValues;
 
         public string SelectedText
@@ -116,11 +116,11 @@ namespace BelveTra.Revit.Extentions.Forms
 
             if (disabledIndices != null)
             {
-                _disabledIndices = disabledIndices;
                 foreach (int index in disabledIndices)
                 {
                     ListViewItem listItem = listView.Items[index];
                     listItem.ForeColor = SystemColors.InactiveCaptionText;
+                    _disabledItems.Add(listItem);
                 }
             }
 
@@ -196,8 +196,8 @@ namespace BelveTra.Revit.Extentions.Forms
 
         private void listView_ItemCheck(object sender, ItemCheckEventArgs e)
         {
-            List<int> disabledIndices = _disabledIndices as List<int>;
-            if (disabledIndices.Contains(e.Index))
+            // The items themselves are kept, as the sort moves their indices.
+            if (_disabledItems.Contains(listView.Items[e.Index]))
             {
                 e.NewValue = CheckState.Unchecked;
             }
@@ -287,6 +287,7 @@ namespace BelveTra.Revit.Extentions.Forms
             listView.UseCompatibleStateImageBehavior = false;
             listView.View = View.Details;
             listView.DoubleClick += listView_DoubleClick;
+            listView.ItemCheck += listView_ItemCheck;
             // 
             // nameColumn
             // 
@@ -306,6 +307,7 @@ namespace BelveTra.Revit.Extentions.Forms
             buttonDeselect.Text = "Select none";
             buttonDeselect.UseVisualStyleBackColor = true;
             buttonDeselect.Visible = false;
+            buttonDeselect.Click += buttonDeselect_Click;
             // 
             // FormListSelector
             // 
