@@ -260,6 +260,7 @@ namespace BelveTra.Revit.Extentions.Forms
       SetPosition();
 
       _uiApp = uiApp;
+      _document = _uiApp.ActiveUIDocument.Document;
       familySearchControl.SetuiApp(uiApp);
       HashSet<ElementId> hash = new HashSet<ElementId>();
       hash.Add(categoryId);
@@ -278,6 +279,7 @@ namespace BelveTra.Revit.Extentions.Forms
       SetPosition();
 
       _uiApp = uiApp;
+      _document = _uiApp.ActiveUIDocument.Document;
       familySearchControl.SetuiApp(uiApp);
       HashSet<ElementId> hash = new HashSet<ElementId>();
       hash.Add(categoryId);
@@ -917,7 +919,7 @@ namespace BelveTra.Revit.Extentions.Forms
       cat = cats.get_Item(BuiltInCategory.OST_Doors);
       if (cat != null) { categories.Add(cat); }
       cat = cats.get_Item(BuiltInCategory.OST_DuctAccessory);
-      categories.Add(cat);
+      if (cat != null) { categories.Add(cat); }
       cat = cats.get_Item(BuiltInCategory.OST_DuctFitting);
       if (cat != null) { categories.Add(cat); }
       cat = cats.get_Item(BuiltInCategory.OST_ElectricalEquipment);
