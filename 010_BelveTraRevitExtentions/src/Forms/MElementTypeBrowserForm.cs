@@ -289,9 +289,10 @@ public partial class MElementTypeBrowserForm : Form, IF1Help
     /// <param name="uiApp">A revit application</param>
     public void Initialize(UIApplication uiApp, ElementId categoryId, List<int> selectedElementsIds, Form parentForm, bool onlySkyligths)
     {
-        // This overload does not set _document, which FormatFamilyHashFromCategoryHash reads.
+        // This overload sets _document to the active document, which FormatFamilyHashFromCategoryHash reads.
         SetPosition();
         _uiApp = uiApp;
+        _document = _uiApp.ActiveUIDocument.Document;
 
         familySearchControl.SetuiApp(uiApp);
         HashSet<ElementId> hs = new HashSet<ElementId>();
@@ -312,10 +313,11 @@ public partial class MElementTypeBrowserForm : Form, IF1Help
     /// <param name="uiApp">A revit application</param>
     public void Initialize(UIApplication uiApp, ElementId categoryId, List<int> selectedElementsIds, Form parentForm, CategoryBrowserController cbc)
     {
-        // This overload does not set _document either. cbc is kept in _cbc for
+        // This overload also sets _document to the active document. cbc is kept in _cbc for
         // buttonTypeNameConfiguration_Click.
         SetPosition();
         _uiApp = uiApp;
+        _document = _uiApp.ActiveUIDocument.Document;
 
         familySearchControl.SetuiApp(uiApp);
 
@@ -350,6 +352,7 @@ public partial class MElementTypeBrowserForm : Form, IF1Help
     {
         SetPosition();
         _uiApp = uiApp;
+        _document = _uiApp.ActiveUIDocument.Document;
         try
         {
             List<Element> elements = SelectionUtils.GetSelectionElements(uiApp.ActiveUIDocument);
@@ -1056,7 +1059,9 @@ public partial class MElementTypeBrowserForm : Form, IF1Help
         {
             var element = CollectorUtils.GetElement(_document, selectedElementId);
 
-            FamilySymbol symbol = (FamilySymbol)element;
+            FamilySymbol symbol = element as FamilySymbol;
+            if (symbol == null)
+                return;
             Family family = symbol.Family;
             try
             {
