@@ -197,8 +197,14 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles
             {
                 UIApplication app = (UIApplication)sender;
 
+                // Tasks handed in from now on run at once, as with no browser open.
+                BelveTra.Common.Excecutors.AppDomainBasedStatic.TaskExecutor.SetModellesTaskExecutor(null, "BelveTra.Revit.Extentions.Modeless_Task_Executor");
+
                 //выполняем задачи, которые были в очереди
-                ProceedTasks();
+                while (_tasks.Count > 0)
+                {
+                    ProceedTasks();
+                }
 
                 catBrowserForm = null;
 
@@ -265,11 +271,11 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles
         {
             try
             {
-                // Prevents a second browser from opening while one named MCategoryBrowserForm is
-                // open.
+                // Prevents a second browser from opening while this one, an MCategoryBrowserForm named
+                // MCategoryBrowserFormElementType, is open.
                 foreach (Form openForm in Application.OpenForms)
                 {
-                    if (openForm.Name.Equals("MCategoryBrowserForm"))
+                    if (openForm is MCategoryBrowserForm && openForm.Name.Equals("MCategoryBrowserFormElementType"))
                     {
                         return Result.Succeeded;
                     }
