@@ -1967,10 +1967,11 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
             }
 
             // These handlers read the leaves at depth 4, which is the type level of the grouped
-            // layout built in fillTreeViewFiltered. From level 0 the search goes four levels down,
-            // from level 1 three, from level 2 two, and from level 3 one. Level 4 is a single
-            // type.
-            if (e.Node.Level == 0)
+            // layout built in fillTreeViewFiltered. Shallower trees are shifted so that their type
+            // level counts as 4. From level 0 the search goes four levels down, from level 1
+            // three, from level 2 two, and from level 3 one. Level 4 is a single type.
+            int level = e.Node.Level + 4 - GetLeafLevel(e.Node);
+            if (level == 0)
             {
                 ListViewImages.Clear();
                 ListViewImages.Scrollable = true;
@@ -1979,7 +1980,7 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
 
             }
 
-            if (e.Node.Level == 1)
+            if (level == 1)
             {
                 ListViewImages.Clear();
                 ListViewImages.Scrollable = true;
@@ -1989,22 +1990,36 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
             }
 
             // Level 2 and level 3 do not set Scrollable or call Refresh the way levels 0 and 1 do.
-            if (e.Node.Level == 2)
+            if (level == 2)
             {
                 ListViewImages.Clear();
                 addTypeImagesToListViewXXX(tagInfo.TypeId, e.Node);
             }
-            if (e.Node.Level == 3)
+            if (level == 3)
             {
                 ListViewImages.Clear();
                 addTypeImagesToListView(tagInfo.TypeId, e.Node);
             }
-            if (e.Node.Level == 4)
+            if (level == 4)
             {
                 ListViewImages.Clear();
                 addCTypeImagesToListView(tagInfo.TypeId);
             }
 
+        }
+
+        private static int GetLeafLevel(TreeNode node)
+        {
+            TreeNode n = node;
+            while (n.Parent != null)
+            {
+                n = n.Parent;
+            }
+            while (n.Nodes.Count > 0)
+            {
+                n = n.Nodes[0];
+            }
+            return n.Level > 0 ? n.Level : 4;
         }
 
         /// <summary>
