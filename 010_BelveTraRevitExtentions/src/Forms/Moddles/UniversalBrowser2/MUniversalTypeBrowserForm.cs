@@ -283,6 +283,7 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
         {
             SetPosition();
             _uiApp = uiApp;
+            _document = _uiApp.ActiveUIDocument.Document;
             familySearchControl.SetuiApp(uiApp);
             HashSet<ElementId> categoryHash = new HashSet<ElementId>();
             categoryHash.Add(categoryId);
@@ -306,6 +307,7 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
         {
             SetPosition();
             _uiApp = uiApp;
+            _document = _uiApp.ActiveUIDocument.Document;
             familySearchControl.SetuiApp(uiApp);
             HashSet<ElementId> categoryHash = new HashSet<ElementId>();
             categoryHash.Add(categoryId);
@@ -352,6 +354,7 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                 }
             }
             catch { }
+            _document = _uiApp.ActiveUIDocument.Document;
             familySearchControl.SetuiApp(uiApp);
             HashSet<ElementId> categoryHash = new HashSet<ElementId>();
             categoryHash.Add(categoryId);
