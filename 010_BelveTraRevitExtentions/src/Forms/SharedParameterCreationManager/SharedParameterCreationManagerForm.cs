@@ -209,6 +209,7 @@ namespace BelveTra.Revit.Extentions.Forms.SharedParameterCreationManager
         {
             menuStrip.Visible = false;
 
+            this.dataTable = dataTable;
             this.bidBrowser.Init(uiApp, dataTable, controler);
 
             this.columnInfo = columnInfom;
@@ -1196,6 +1197,11 @@ namespace BelveTra.Revit.Extentions.Forms.SharedParameterCreationManager
         private void FillSelectedRowsCollection()
         {
             _selectedRowsForCreation = new List<DataRow>();
+
+            if (dataTable == null)
+            {
+                return;
+            }
 
             foreach (DataRow dataRow in dataTable.Rows)
             {
