@@ -373,7 +373,7 @@ namespace BelveTra.Revit.Extentions.Forms
                                 #region Без пустых десятых
                                 // The integer part is cut at the last decimal point or comma. For
                                 // "1200.0" the cut is at 4, giving "1200". With neither separator
-                                // the index is -1 and the Substring below throws.
+                                // the whole string is kept.
                                 try
                                 {
                                     int trimPointLenPoint = nLen.LastIndexOf('.');
@@ -390,6 +390,10 @@ namespace BelveTra.Revit.Extentions.Forms
                                         trimPointLen = trimPointLenPoint;
                                         trimPointHdg = trimPointHdgPoint;
                                     }
+                                    if (trimPointLen == -1)
+                                        trimPointLen = nLen.Length;
+                                    if (trimPointHdg == -1)
+                                        trimPointHdg = nHdg.Length;
                                 }
                                 catch
                                 {
@@ -591,9 +595,13 @@ namespace BelveTra.Revit.Extentions.Forms
                 trimPointLen = trimPointLenPoint;
                 trimPointHdg = trimPointHdgPoint;
             }
+            if (trimPointLen == -1)
+                trimPointLen = nLen.Length;
+            if (trimPointHdg == -1)
+                trimPointHdg = nHdg.Length;
 
-            // This first value is replaced below, after the unit pattern is known; the Substring
-            // here still throws if neither string has a separator.
+            // This first value is replaced below, after the unit pattern is known. With no
+            // separator the whole string is kept.
             string windSizeRepresent = nLen.Substring(0, trimPointLen) + " x " + nHdg.Substring(0, trimPointHdg);
 
             string units = string.Empty;
