@@ -58,7 +58,7 @@ namespace BelveTra.Revit.Extentions.IFC
         public IfcStepLine(string line)
         {
             this.LineFull = line;
-            string[] parts = this.LineFull.Substring(1).Split('=');
+            string[] parts = this.LineFull.Substring(1).Split(new char[] { '=' }, 2);
             this.Number = Convert.ToInt64(parts[0]);
             this.LineCommand = parts[1];
             // The command name is the text before the first '(', with any spaces kept.
