@@ -474,15 +474,16 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
                 return;
             }
 
-            // The configuration file name comes from the current UI selection, not from the
-            // dictionary keys.
+            // Without a FormController a single category is named from the dictionary keys; the
+            // controller is given the current UI selection.
             List<Element> selectionElements = SelectionUtils.GetSelectionElements(uiApp.ActiveUIDocument);
             if (FormController == null)
             {
                 if (categories.Count == 1)
                 {
-                    foreach (Element element in selectionElements)
+                    foreach (Element element in elementsDictionary.Keys)
                     {
+                        if (element == null || element.Category == null) continue;
                         separatorFileName = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
                         break;
