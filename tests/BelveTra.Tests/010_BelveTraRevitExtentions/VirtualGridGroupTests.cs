@@ -91,6 +91,18 @@ namespace BelveTra.Tests.RevitExtentions
         }
 
         [Fact]
+        public void UngroupedElementsAreGivenGroupsOfTheirOwn()
+        {
+            var coords = new XYZ[1, 1] { { new XYZ(2, 2, 8) } };
+            FamilyInstance a = Place(2, 2), b = Place(7, 7);
+            RvtGroup.UpdateGroupElementsXYAuto(new DiffuserInsertManager(), ref a, new List<InsertedElement> { new InsertedElement(a, new XYZ(2, 2, 8), 1, 1) }, 1, coords, _doc, "", _level);
+            RvtGroup.UpdateGroupElementsXYAuto(new DiffuserInsertManager(), ref b, new List<InsertedElement> { new InsertedElement(b, new XYZ(7, 7, 8), 1, 1) }, 1, coords, _doc, "", _level);
+
+            Assert.NotEqual(RvtGroup.invalidGroup, RvtGroup.GetGroup(a));
+            Assert.NotEqual(RvtGroup.GetGroup(a), RvtGroup.GetGroup(b));
+        }
+
+        [Fact]
         public void PickingOneMemberSelectsItsGroupInTheRoomOnly()
         {
             var groupA = new[] { Place(2, 2), Place(7, 7), Place(15, 15) };

@@ -157,6 +157,8 @@ namespace BelveTra.Revit.Extentions.InsertElements.Grouping
                     // the same identity; when it cannot be read, MakeGroupXY creates a new Guid
                     // name.
                     oldGroupName = RvtGroup.GetGroup(groupElements[0].Fi);
+                    if (oldGroupName == invalidGroup)
+                        oldGroupName = "";
                 }
                 catch { }
                 RvtGroup.MakeGroupXY(groupElements, fi.GetSpatialElement(), "", binding, oldGroupName, vgManager);
@@ -170,6 +172,8 @@ namespace BelveTra.Revit.Extentions.InsertElements.Grouping
                     // For the grid subcomponents the group key is the GroupID field rather than
                     // GroupName.
                     oldGroupName = RvtGroup.GetGroupID(groupElements[0].Fi);
+                    if (oldGroupName == "--INVALID--")
+                        oldGroupName = Guid.NewGuid().ToString();
                 }
                 catch { }
 
