@@ -667,30 +667,22 @@ namespace BelveTra.Revit.InsertExtensions
                 }
                 else
                 {
-                    // Start or End justification is replaced by the one matching plan direction.
-                    // For a reversed curve the layout direction is mirrored too.
+                    // For a reversed curve Start and End justification are swapped, and the
+                    // layout direction is mirrored too.
                     if (Abs(startPoint.X - endPoint.X) < 0.001)  //vertical
                     {
                         if (startPoint.Y > endPoint.Y)
                         {
-                            _justification = FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End;
+                            _justification = _justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start ? FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End : FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start;
                             ChangeSEExtensionOption(ref layoutDirection);
-                        }
-                        else
-                        {
-                            _justification = FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start;
                         }
                     }
                     else
                     {
                         if (startPoint.X > endPoint.X)
                         {
-                            _justification = FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End;
+                            _justification = _justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start ? FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End : FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start;
                             ChangeSEExtensionOption(ref layoutDirection);
-                        }
-                        else
-                        {
-                            _justification = FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start;
                         }
                     }
                 }

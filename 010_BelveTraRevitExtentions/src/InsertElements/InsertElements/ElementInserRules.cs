@@ -59,17 +59,17 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements {
 
                 if (Math.Abs(point1.X - point2.X) < 0.001) {
                     if (point1.Y > point2.Y) {
-                        _justification = Justification.End;
+                        _justification = _justification == Justification.Start ? Justification.End : Justification.Start;
                         ChangeSEExtensionOption(ref optSE);
                     } else {
-                        _justification = Justification.Start;
+                        // Run drawn forward: the chosen justification is kept.
                     }
                 } else {
                     if (point1.X > point2.X) {
-                        _justification = Justification.End;
+                        _justification = _justification == Justification.Start ? Justification.End : Justification.Start;
                         ChangeSEExtensionOption(ref optSE);
                     } else {
-                        _justification = Justification.Start;
+                        // Run drawn forward: the chosen justification is kept.
                     }
                 }
             } catch (Exception) {
