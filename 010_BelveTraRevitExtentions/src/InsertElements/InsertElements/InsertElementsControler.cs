@@ -94,17 +94,20 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements
 
                 if (dataTable != null)
                 {
+                    _setsNull = true;
                     _dataGridViewRules.DataSource = dataTable;
                     // These column names must exist in the table, else the lookup throws and the
                     // catch skips the header text and selection restore below.
                     _dataGridViewRules.Columns["Id"].Visible = false;
                     _dataGridViewRules.Columns["RulesConfigurationItem"].Visible = false;
                     _dataGridViewRules.Columns["Name"].HeaderText = Rules_HeaderText;
+                    _setsNull = false;
                     SetRulesSelection(false);
                 }
             }
             catch (Exception)
             {
+                _setsNull = false;
             }
         }
 
