@@ -116,11 +116,11 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                                 }
                                 catch (Exception ex)
                                 {
-
+                                    MessageBoxUtilities.ShowMessage1(ex.Message, MessageBoxIcon.Error, okBtn: true, cancelBtn: false);
                                 }
                                 // This is reached whether placement succeeded or threw, since the
-                                // catch above swallows errors, so the temporary host is removed in
-                                // both cases.
+                                // catch above reports errors without rethrowing, so the temporary
+                                // host is removed in both cases.
                                 if (tmpFloor != null) DocumentUtils.DeleteElement(tmpFloor);
                             }
 
@@ -205,10 +205,10 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                             }
                             catch (Exception ex)
                             {
-
+                                MessageBoxUtilities.ShowMessage1(ex.Message, MessageBoxIcon.Error, okBtn: true, cancelBtn: false);
                             }
-                            // This runs after the swallowing catch, so the temporary floor is
-                            // deleted whether or not placement threw.
+                            // This runs after the catch, which does not rethrow, so the temporary
+                            // floor is deleted whether or not placement threw.
                             if (tmpFloor != null) DocumentUtils.DeleteElement(tmpFloor);
                         }
                     }
