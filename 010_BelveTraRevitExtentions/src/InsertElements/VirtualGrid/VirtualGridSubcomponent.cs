@@ -79,6 +79,8 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                 string spaceElementId = spaceFound.UniqueId;
                 // A null view gives the model-space bounding box of the room or space.
                 BoundingBoxXYZ bbiFirst = spaceFound.get_BoundingBox(null);
+                if (bbiFirst == null)
+                    continue;
 
                 Outline outline = new Outline(bbiFirst.Min, bbiFirst.Max);
                 if (outline == null)
@@ -151,6 +153,8 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
             {
                 string spaceElementId = spaceFound.UniqueId;
                 BoundingBoxXYZ bbiFirst = spaceFound.get_BoundingBox(null);
+                if (bbiFirst == null)
+                    continue;
 
                 Outline outline = new Outline(bbiFirst.Min, bbiFirst.Max);
                 if (outline == null)
