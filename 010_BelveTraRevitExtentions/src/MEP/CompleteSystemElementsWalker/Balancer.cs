@@ -135,8 +135,8 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         /// <summary>
         /// Moves the smallest extra drop in a set to the shared parent and leaves each member only
         /// the remainder. For example, 300, 500 and 800 become 0, 200 and 500, and the parent gets
-        /// 300. The set must not be empty, and every member and the parent must carry the
-        /// parameter.
+        /// 300. The set must not be empty, and the parent must carry the parameter; a member
+        /// without it keeps the remainder in memory only.
         /// </summary>
         void BalanceSet(List<BalancingSystemTreeElement> set)
         {
@@ -154,7 +154,10 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             {
                 Parameter par = e.Element.GetParameter(BalancingGlobalParameters.PressureDropB_ParameterName);
                 e.PressureDropB = e.PressureDropB - minPDR;
-                par.Set(e.PressureDropB);
+                if (par != null)
+                {
+                    par.Set(e.PressureDropB);
+                }
                 e.Optimized = true;
             }
             Parameter parParent = parent.Element.GetParameter(BalancingGlobalParameters.PressureDropB_ParameterName);
@@ -610,8 +613,8 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         }
         /// <summary>
         /// Walks against the flow, from flow-in connectors to the flow-out connectors they link to,
-        /// and records on each node the connector pair used for loss formulas. The system type
-        /// parameter must exist, or AsString throws.
+        /// and records on each node the connector pair used for loss formulas. An element without
+        /// the system type parameter is walked like one with an empty system type.
         /// </summary>
         bool BuildLine(BalancingSystemTreeElement e, List<ElementId> visited, TreeWalkDirection direction)
         {
@@ -619,7 +622,8 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             {
                 return false;
             }
-            string name = e.Element.GetParameter(BuiltInParameter.RBS_DUCT_PIPE_SYSTEM_TYPE_PARAM).AsString();
+            Parameter parSystemType = e.Element.GetParameter(BuiltInParameter.RBS_DUCT_PIPE_SYSTEM_TYPE_PARAM);
+            string name = parSystemType != null ? parSystemType.AsString() : null;
             if (name != null && name.IndexOf(direction.GetDirection()) < 0)
             {
                 return false;
