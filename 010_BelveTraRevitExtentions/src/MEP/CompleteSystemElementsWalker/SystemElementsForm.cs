@@ -149,7 +149,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             Element element = elementInfo.Element;
             string colName = dataGridView.Columns[e.ColumnIndex].Name;
             Parameter param = ParameterUtilsAc.GetParameter(element, colName);
-            if (param != null)
+            if (param != null && !(row.Cells[e.ColumnIndex].Value is DBNull))
             {
                 switch (param.StorageType)
                 {
@@ -682,6 +682,11 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         public void SetDesignPoints(SystemTreeElement e, ref List<Element> setElements)
         {
             showDesignPointParameterMissing = true;
+            SetDesignPointsInTree(e, ref setElements);
+        }
+
+        private void SetDesignPointsInTree(SystemTreeElement e, ref List<Element> setElements)
+        {
             if (setElements == null)
             {
                 setElements = new List<Element>();
@@ -695,7 +700,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                     CheckLeaves(trE, ref setElements);
                 }
 
-                SetDesignPoints(trE, ref setElements);
+                SetDesignPointsInTree(trE, ref setElements);
             }
         }
 

@@ -172,7 +172,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
 			string columnName = dataGridView.Columns[e.ColumnIndex].Name;
 
 			var parameter = ParameterUtilsAc.GetParameter(element, columnName);
-			if (parameter != null)
+			if (parameter != null && !(row.Cells[e.ColumnIndex].Value is DBNull))
 			{
 				switch (parameter.StorageType)
 				{
