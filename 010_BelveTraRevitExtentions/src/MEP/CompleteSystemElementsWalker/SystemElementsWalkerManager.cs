@@ -182,6 +182,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             Element eSystem = null;
             Reference r = null;
             bool cancelled = false;
+            bool startElementUsed = false;
             // The loop repeats the pick until an element passes the category check. Cancelling the
             // prompt returns Cancel.
             while(true)
@@ -192,7 +193,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                     // When StartPoint is set, no prompt is shown and StartElement is used as
                     // given. If it then fails the category check, eSystem becomes null and the
                     // next pass prompts with pickedPoint already set.
-                    if (this.StartPoint == null)
+                    if (this.StartPoint == null || startElementUsed)
                     {
                         #region Prompt Message
                         string promptMessage = this.StatusPromptText;
@@ -216,6 +217,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                     {
                         pickedPoint = this.StartPoint;
                         eSystem = this.StartElement;
+                        startElementUsed = true;
                     }
                     
                     if (cancelled)
@@ -385,7 +387,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                             {
                                 try
                                 {
-                                    if (r == null && this.StartPoint == null)
+                                    if (r == null && (this.StartPoint == null || eSystem == null))
                                     {
                                         if (!this.HideProgress)
                                         {
@@ -560,6 +562,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                                         // No usable end connector was found, so the reference is
                                         // cleared and the user is prompted again.
                                         r = null;
+                                        eSystem = null;
                                         continue;
                                     }
                                 }
@@ -941,14 +944,14 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                                 foreach (DataRow row in this.DesignPointRulesSetDT.Rows)
                                 {
                                     // A row with SprinklerCount -1 and a centred junction sets the
-                                    // cap from the last row of the table. Several matching rows
+                                    // cap from the last row of the sorted view. Several matching rows
                                     // all write the same value. An invalid cast in any row ends
                                     // the loop through the empty catch, and the cap keeps whatever
                                     // it had.
                                     if ((int)row["SprinklerCount"] == -1 
                                         && (RangeConnectionType)row["JunctionType"] == RangeConnectionType.Centerd)
                                     {
-                                        adm1.MaxSprinklerCount = (int)this.DesignPointRulesSetDT.Rows[this.DesignPointRulesSetDT.Rows.Count - 1]["MaxSprinklerCount"];
+                                        adm1.MaxSprinklerCount = (int)this.DesignPointRulesSetDT.DefaultView[this.DesignPointRulesSetDT.DefaultView.Count - 1]["MaxSprinklerCount"];
                                     }
                                 }
                             }
