@@ -549,13 +549,14 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         private bool BalanceSystem(SystemTreeElement tree, TreeWalkDirection direction)
         {
             bool balance = true;
+            if (tree.Childs.All(c => c.Balanced)) return true;
             foreach(SystemTreeElement child in tree.Childs)
             {
-                // Reaching an already balanced child ends this level immediately and reports
-                // success, so the remaining siblings are not visited on this pass.
+                // An already balanced child is passed over, and the remaining siblings are still
+                // visited on this pass.
                 if (child.Balanced)
                 {
-                    return true;
+                    continue;
                 }
                 balance &= BalanceSystem(child, direction);
             }
@@ -606,13 +607,17 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             //now need to calculate pressure drop for balancing
             foreach (SystemTreeElement child in tree.Childs)
             {
+                if (child.Balanced)
+                {
+                    continue;
+                }
                 GetSectionResult res = GetSectionPressureDrop(child, direction);
                 double presureByElement = child.PressureDrop + child.TotalLineDrop + res.sectionDrop;
 
                 Parameter p1 = child.Element.GetParameter(
                     SystemGlobalParameters.PressureDropB_ParameterName);
-                // The value is written without a null check, so every child that is still in the
-                // tree after BuildBalancingTree must carry the balancing parameter.
+                // The value is written without a null check; children without the balancing
+                // parameter were marked balanced by BuildBalancingTree and are passed over above.
                 p1.Set(maxPreasure - presureByElement);
                 child.PressureDropB = maxPreasure - presureByElement;
                 child.Balanced = true;

@@ -920,12 +920,14 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
         private bool BalanceSystem(SystemTreeElement tree, TreeWalkDirection direction)
         {
             bool result = true;
+            if (tree.Childs.All(c => c.Balanced))
+                return true;
             // обходим все потребляющие ветви
             foreach (SystemTreeElement child in tree.Childs)
             {
-                // потребляющая ветвь сбалансирована, значит все остальные тоже
+                // сбалансированную ветвь пропускаем, остальные обходим
                 if (child.Balanced)
-                    return true;
+                    continue;
                 result &= BalanceSystem(child, direction);
             }
 
@@ -963,6 +965,8 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
             // сбалансировать элементы системы
             foreach (SystemTreeElement child in tree.Childs)
             {
+                if (child.Balanced)
+                    continue;
                 var v = GetSectionPressureDrop(child, direction);
                 double preasure = child.PressureDrop + child.TotalLineDrop + v.sectionDrop;
                 Parameter p = child.Element.GetParameter(SystemGlobalParameters.PressureDropB_ParameterName);
