@@ -519,10 +519,9 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                         {
                             systemTreeElement.SystemTreeElementAdditionalInfo.FittingType = FittingType.Range;
                             int sk = 0; int cRange = 0; int cDistrib = 0;
-                            // Parent.Element is read without a null check. An invisible-point
-                            // parent throws into the inner catch, and the fitting keeps only
-                            // FittingType.Range, with no counts.
-                            if (systemTreeElement.Parent != null && systemTreeElement.Parent.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeCurves)
+                            // An invisible-point parent has no element and counts as the
+                            // distribution side.
+                            if (systemTreeElement.Parent != null && systemTreeElement.Parent.Element != null && systemTreeElement.Parent.Element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeCurves)
                             {
                                 if (!SystemManager.IsRangePipe(systemTreeElement.Parent.Element))
                                 {
@@ -841,10 +840,11 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 
                 if(parSystemType != null)
                 {
-                    // AsString is called twice without a null check, so a system-type parameter
-                    // with no string value throws here.
-                    if(parSystemType.AsString().IndexOf(SystemGlobalParameters.returnDirection)>=0
-                        || parSystemType.AsString().IndexOf(SystemGlobalParameters.supplyDirection) >= 0)
+                    // The value is read as text, or as its displayed name when the parameter
+                    // stores an element id.
+                    string systemTypeText = parSystemType.AsString() ?? parSystemType.AsValueString();
+                    if(systemTypeText != null && (systemTypeText.IndexOf(SystemGlobalParameters.returnDirection)>=0
+                        || systemTypeText.IndexOf(SystemGlobalParameters.supplyDirection) >= 0))
                     {
                         hasReturnElements = true;
                     }
