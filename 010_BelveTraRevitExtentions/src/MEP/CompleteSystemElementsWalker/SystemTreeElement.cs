@@ -46,7 +46,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         public SystemTreeElement(Element e) : this()
         {
             this.e = e;
-            Parameter p = ParameterUtilsAc.GetParameter(e, BuiltInParameter.RBS_CALCULATED_SIZE);
+            Parameter p = ParameterUtilsAc.GetParameter(e, BuiltInParameter.RBS_PIPE_VELOCITY_PARAM);
             if (p != null)
             {
                 velocity = p.AsDouble();
@@ -113,7 +113,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         public double TotalLineDrop { get => totalLineDrop; set => totalLineDrop = value; }
         public double Flow { get => flow; set => flow = value; }
         /// <summary>
-        /// Calculated size. Initialize in the ctor
+        /// Pipe velocity. Initialize in the ctor
         /// </summary>
         public double Velocity { get => velocity; set => velocity = value; }
 
