@@ -278,18 +278,22 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         }
 
         /// <summary>
-        /// Balances depth first. A node is levelled only after all its children have been levelled,
-        /// and an already balanced child ends the walk at that node.
+        /// Balances depth first. A node is levelled only after all its children have been levelled;
+        /// already balanced children are passed over.
         /// </summary>
         Boolean BalanceSystem(BalancingSystemTreeElement tree, TreeWalkDirection direction)
         {
             bool balance = true;
+            if (tree.Childs.All(c => c.Balanced))
+            {
+                return true;
+            }
             foreach (BalancingSystemTreeElement te in tree.Childs)
             {
-                // если хоть один сбалансированный то выйти
+                // сбалансированную ветвь пропускаем, остальные обходим
                 if (te.Balanced)
                 {
-                    return true;
+                    continue;
                 }
                 balance &= BalanceSystem(te, direction);
             }
@@ -336,10 +340,14 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             }
             foreach (BalancingSystemTreeElement te in tree.Childs)
             {
+                if (te.Balanced)
+                {
+                    continue;
+                }
                 GetSectionResult r = GetSectionPressureDrop(te, direction);
                 double cp = te.PressureDrop + te.TotalLineDrop + r.sectionDrop;
                 Parameter par = te.Element.GetParameter(BalancingGlobalParameters.PressureDropB_ParameterName);
-                // Every child must have "Pressure Drop B", or par is null and Set throws.
+                // Every unbalanced child must have "Pressure Drop B", or par is null and Set throws.
                 par.Set(maxp - cp);
                 te.PressureDropB = maxp - cp;
                 te.Balanced = true;

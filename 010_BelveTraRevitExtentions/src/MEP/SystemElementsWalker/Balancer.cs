@@ -292,6 +292,10 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
         private bool BalanceSystem(BalancingSystemTreeElement tree, TreeWalkDirection direction)
         {
             bool balanced = true;
+            if (tree.Childs.All(c => c.Balanced))
+            {
+                return true;
+            }
             using (List<BalancingSystemTreeElement>.Enumerator enumerator = tree.Childs.GetEnumerator())
             {
                 while (enumerator.MoveNext())
@@ -299,9 +303,9 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                     BalancingSystemTreeElement child = enumerator.Current;
                     if (child.Balanced)
                     {
-                        // An already balanced child ends the whole check for this node as
-                        // successful, and its later siblings are not visited.
-                        return true;
+                        // An already balanced child is skipped, and its later siblings are still
+                        // visited.
+                        continue;
                     }
                     balanced &= BalanceSystem(child, direction);
                 }
@@ -344,6 +348,10 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
             }
             foreach (BalancingSystemTreeElement child in tree.Childs)
             {
+                if (child.Balanced)
+                {
+                    continue;
+                }
                 GetSectionResult section = GetSectionPressureDrop(child, direction);
                 double drop = child.PressureDrop + child.TotalLineDrop + section.sectionDrop;
                 Parameter parameter = child.Element.GetParameter(BalancingGlobalParameters.PressureDropB_ParameterName);
@@ -579,8 +587,8 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
             {
                 return false;
             }
-            // Assumes every element reached has a classification parameter; a null throws here.
-            string text = e.Element.GetParameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM).AsString();
+            // An element without a classification parameter is treated as having no classification.
+            string text = e.Element.GetParameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM)?.AsString();
             if (text != null && text.IndexOf(direction.GetDirection()) < 0)
             {
                 return false;
