@@ -106,6 +106,31 @@ namespace BelveTra.Tests.RevitExtentions
             Assert.Contains("NPF=2;", listed[0]);
         }
 
+        [Fact]
+        public void TheOlderWalkerListsAPipeSystemWithoutADuctFlowDirectionInItsWindow()
+        {
+            var m = new Model();
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(m.Doc) };
+            uiApp.ActiveUIDocument.Selection.Picks.Enqueue(new Reference(m.Main) { GlobalPoint = new XYZ(1, 0, 0) });
+            List<string> listed = null;
+            EventHandler read = null;
+            read = (s, e) =>
+            {
+                Form form = Application.OpenForms.OfType<BelveTra.Revit.Extentions.MEP.SystemElementsWalker.SystemElementsForm>().FirstOrDefault(f => f.Visible);
+                if (form == null) return;
+                Application.Idle -= read;
+                listed = form.Controls.Find("treeViewIn", true).OfType<TreeView>().SelectMany(t => Nodes(t.Nodes)).ToList();
+                form.Close();
+            };
+            Application.Idle += read;
+            new BelveTra.Revit.Extentions.MEP.SystemElementsWalker.SystemElementsWalkerManager(false, uiApp).ShowSelectedElementsSystem(uiApp, "System Element Walker");
+            Application.Idle -= read;
+
+            // Pipes carry no duct flow direction parameter; the main is walked along its connectors' flow and listed first.
+            Assert.NotNull(listed);
+            Assert.Equal("PipeCurves", listed[0].Split(':')[0]);
+        }
+
         private static IEnumerable<string> Nodes(TreeNodeCollection nodes) =>
             nodes.Cast<TreeNode>().SelectMany(n => new[] { n.Text }.Concat(Nodes(n.Nodes)));
 

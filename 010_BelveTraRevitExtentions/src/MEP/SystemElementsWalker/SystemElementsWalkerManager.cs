@@ -185,9 +185,9 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                             Parameter pFlowDirection = eSelected.get_Parameter(BuiltInParameter.RBS_DUCT_FLOW_DIRECTION_PARAM);
                             if (pFlowDirection != null)
                             {
-                                // AsString can return null here, and the resulting exception is
-                                // not inside the try below.
-                                if (pFlowDirection.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0)
+                                // AsString can return null here, so it is checked before the
+                                // text is searched.
+                                if (pFlowDirection.AsString() != null && pFlowDirection.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0)
                                 {
                                     direction = TreeWalkDirection.Direction.Return;                                    
                                 }
@@ -200,7 +200,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                                 {
 
                                     SystemElementsForm ratingForm = new SystemElementsForm(uiApp, false,
-                                            eSelected.get_Parameter(BuiltInParameter.RBS_DUCT_FLOW_DIRECTION_PARAM).AsString());
+                                            pFlowDirection != null ? pFlowDirection.AsString() : null);
                                     ratingForm.DesignPointMode = DesignPointMode;
                                     if (DesignPointMode)
                                     {
@@ -374,8 +374,9 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                                     SystemTreeElement ste = systemManager.BuildLineTree(eSelected, selectedDuctConnector, this.SelectOnlyInModel, DesignPointMode);
                                     if (!SelectOnlyInModel)
                                     {
+                                        Parameter pNeutralDirection = eSelected.get_Parameter(BuiltInParameter.RBS_DUCT_FLOW_DIRECTION_PARAM);
                                         SystemElementsForm ratingForm = new SystemElementsForm(uiApp, false,
-                                            eSelected.get_Parameter(BuiltInParameter.RBS_DUCT_FLOW_DIRECTION_PARAM).AsString());
+                                            pNeutralDirection != null ? pNeutralDirection.AsString() : null);
                                         ratingForm.DesignPointMode = DesignPointMode;
                                         // Fixture information is filled here whenever the tree
                                         // lacks it, so the same check inside DesignPointMode only
