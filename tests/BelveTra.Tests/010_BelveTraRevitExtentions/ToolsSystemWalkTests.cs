@@ -55,5 +55,16 @@ namespace BelveTra.Tests.RevitExtentions
             Assert.Equal(_pipe2.Id, Assert.Single(fitting.Childs).Id);
             Assert.Empty(fitting.Childs.Single().Childs);
         }
+
+        [Fact]
+        public void TheWalkTakesAPipesDropFromItsPressureDropNotFromItsFlow()
+        {
+            _pipe1.AddParameter(new Parameter(BuiltInParameter.RBS_PIPE_FLOW_PARAM, "Flow", StorageType.Double, 0.02));
+            _pipe1.AddParameter(new Parameter(BuiltInParameter.RBS_PIPE_PRESSUREDROP_PARAM, "Pressure Drop", StorageType.Double, 0.5));
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(_doc) };
+            SystemTreeElement root = new SystemManager(uiApp).BuildLineTree(_pipe1, TreeWalkDirection.Direction.Supply, false);
+
+            Assert.Equal(0.5, root.PressureDrop);
+        }
     }
 }

@@ -759,7 +759,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         {
             FamilyInstance fi = te.Element as FamilyInstance;
 
-            if ((te.ConnectorIn == null || te.ConnectorOut == null) || _uiApp==null)
+            if (te.ConnectorIn == null || te.ConnectorOut == null)
                 return;
 
             if (fi != null)
@@ -815,7 +815,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
 
         /// <summary>
         /// r is the distance from the inlet to where the two connector axes cross. Parallel axes
-        /// leave r at 0, and kc then becomes infinite.
+        /// leave r at 0, and then no drop is assigned.
         /// </summary>
         private void CalculatePreasureDropForElbow(SystemTreeElement te, double g)
         {
@@ -846,6 +846,8 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                 double ro = GetDiameter(te.ConnectorOut);
 
                 double rc = r / ro;
+                if (!(rc > 0))
+                    return;
                 // The coefficient falls with the square of r over the outlet size, and it is
                 // scaled linearly by the bend angle, with π/2 giving the full kc.
                 double kc = 0.2758 / Math.Pow(rc, 2);

@@ -290,7 +290,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                                     // it contains the return label, the walk is Return; otherwise
                                     // it stays Supply. On a Russian UI the label is switched to
                                     // the localized text above, so that the match works there.
-                                    if (p1.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0)
+                                    if (p1.AsString() != null && p1.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0)
                                     {
                                         direction = TreeWalkDirection.Direction.Return;
                                     }
@@ -875,7 +875,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             Parameter p1 = eSystem.GetParameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM);
             if (p1 != null)
             {
-                if (p1.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0)
+                if (p1.AsString() != null && p1.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0)
                 {
                     direction = TreeWalkDirection.Direction.Return;
                 }

@@ -809,10 +809,9 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             SystemTreeElement teTogoFrom = new SystemTreeElement(eSystem);
             List<SystemTreeElement> elements = new List<SystemTreeElement>();
 
-            // Adding this entry throws if the element already has an entry in elementConnectors,
-            // so this method expects a fresh map for each start element.
-            elementConnectors.Add(eSystem.Id.IntegerValue, 
-                new Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>());
+            // A second walk from the same start element replaces its entry in elementConnectors.
+            elementConnectors[eSystem.Id.IntegerValue] =
+                new Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>();
 
             // The start connector is marked as OUT so that the walk leaves through it. For a pipe,
             // the other ends are marked as IN below.

@@ -121,10 +121,10 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         }
 
         /// <summary>
-        /// The tee loss is k·v²/(2g). k is 1 only when the domain connectors count one in and two
-        /// out, or two in and one out; any other count gives a drop of 0. For example, v = 5 and g
-        /// = 9.81 give 25 / 19.62 ≈ 1.27. The connector angles are read but do not affect the
-        /// result.
+        /// The tee loss is k·v²/(2g), with v in metres per second, converted to pascals at 9807 Pa
+        /// per metre of water and stored in API units. k is 1 only when the domain connectors
+        /// count one in and two out, or two in and one out; any other count gives a drop of 0.
+        /// The connector angles are read but do not affect the result.
         /// </summary>
         private void CalculatePreasureDropForTee(MechanicalFitting mf, SystemTreeElement te, Connector inC, Connector outC, double g)
         {
@@ -149,7 +149,8 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             {
                 k = 1.0;
             }
-            te.PressureDrop = k * Math.Pow(te.Velocity, 2) / (2 * g);
+            double velocity = UnitUtilities.UnitsFromApiConversionExtensionMethods.DUT_METERS_PER_SECOND_FromApi(te.Velocity);
+            te.PressureDrop = UnitUtilities.UnitsToApiConversionExtensionMethods.DUT_PASCALS_ToApi(k * Math.Pow(velocity, 2) / (2 * g) * 9807);
         }
         #region Constructors
         public SystemManager()
@@ -325,8 +326,8 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             if (param != null)
             {
                 // A classification that contains the return or supply text makes the walk keep to
-                // that one direction. AsString is assumed not to return null here.
-                if (param.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0 || param.AsString().IndexOf(SystemGlobalParameters.supplyDirection) >= 0)
+                // that one direction; an empty classification leaves it off.
+                if (!String.IsNullOrEmpty(param.AsString()) && (param.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0 || param.AsString().IndexOf(SystemGlobalParameters.supplyDirection) >= 0))
                 {
                     isSmartFabricationOfOneDirection = true;
                 }

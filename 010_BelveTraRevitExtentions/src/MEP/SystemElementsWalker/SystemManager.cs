@@ -580,7 +580,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
 
             FamilyInstance fi;
             fi = te.Element as FamilyInstance;
-            if (te.ConnectorIn == null || te.ConnectorOut == null || _uiApp == null)
+            if (te.ConnectorIn == null || te.ConnectorOut == null)
             {
                 return;
             }
@@ -671,9 +671,12 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                 }
                 double diameterIn = GetDiameter(te.ConnectorIn);
                 double diameterOut = GetDiameter(te.ConnectorOut);
-                // If the lines do not meet, r stays 0 and ratio is 0, so zeta1 becomes infinite;
-                // the result is still assigned.
+                // If the lines do not meet, r stays 0 and ratio is 0, so no drop is assigned.
                 double ratio = r / diameterOut;
+                if (!(ratio > 0))
+                {
+                    return;
+                }
                 double zeta1 = 0.2758 / Math.Pow(ratio, 2);
                 // Scales the 90-degree coefficient by the bend angle. Example: ratio 1 and an
                 // angle of π/4 give 0.2758 × 0.5 = 0.1379.
@@ -896,9 +899,11 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
             {
                 zeta = 1;
             }
-            // Unlike the other estimates, velocity and result are used in API units here, without
-            // conversion to pascals.
-            te.PressureDrop = zeta * Math.Pow(te.Velocity, 2) / (2 * g);
+            // Velocity is converted to metres per second and the result from pascals to API units,
+            // as in the other estimates.
+            double velocity = UnitsFromApiConversionExtensionMethods.DUT_METERS_PER_SECOND_FromApi(te.Velocity);
+            double preasureDrop = (zeta * Math.Pow(velocity, 2) / (2 * g)) * 9807;
+            te.PressureDrop = UnitsToApiConversionExtensionMethods.DUT_PASCALS_ToApi(preasureDrop);
         }
 
         /// <summary>
@@ -1159,8 +1164,8 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
         /// <summary>
         /// Per-element record, keyed by element integer id, of each connector origin and whether
         /// the walk entered through it (OUT) or left through it (IN). BuildLine and the velocity
-        /// search trace flow using these entries. It is never cleared here, so a second
-        /// BuildLineTree on the same start element throws on Add.
+        /// search trace flow using these entries. It is never cleared here; a second
+        /// BuildLineTree on the same start element replaces that element's entry.
         /// </summary>
         public Dictionary<int, Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>> elementConnectors = new Dictionary<int, Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>>();
         private SystemTypeEnumeration.SystemType _systemTypeEnum = SystemTypeEnumeration.SystemType.Other;
@@ -1178,7 +1183,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
             List<SystemTreeElement> elementsV = new List<SystemTreeElement>();
 
             // The start connector is recorded as OUT and every other connector of a curve as IN.
-            elementConnectors.Add(eSystem.Id.IntegerValue, new Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>());
+            elementConnectors[eSystem.Id.IntegerValue] = new Dictionary<XYZ, SystemTypeEnumeration.ConnectorFlowDirection>();
             elementConnectors[eSystem.Id.IntegerValue].Add(conectorToGoFrom.Origin, SystemTypeEnumeration.ConnectorFlowDirection.OUT);
 
             #region MEPEelements
@@ -1787,11 +1792,11 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
             Parameter p = null;
             try
             {
-                p = e.Element.GetParameter(BuiltInParameter.RBS_PIPE_FLOW_PARAM);
+                p = e.Element.GetParameter(BuiltInParameter.RBS_PIPE_PRESSUREDROP_PARAM);
 
                 if (p == null)
                 {
-                    p = e.Element.GetParameter(BuiltInParameter.RBS_DUCT_FLOW_PARAM);
+                    p = e.Element.GetParameter(BuiltInParameter.RBS_PRESSURE_DROP);
                 }
             }
             catch
@@ -1810,8 +1815,8 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                 {
                     if (e.Element.Category.Id != null)
                     {
-                        // Elements in these categories do not take their drop from the flow
-                        // parameter.
+                        // Elements in these categories do not take their drop from the
+                        // pressure-drop parameter.
                         if (idIntegers.Contains(e.Element.Category.Id.IntegerValue))
                         {
                             p = null;
@@ -1838,7 +1843,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                         if (e.Element.Category.Id != null)
                         {
                             // For elements in these categories the drop is read from the inflow
-                            // connector, unless the flow parameter assigns it afterwards.
+                            // connector, unless the pressure-drop parameter assigns it afterwards.
                             if (idIntegersCategories.Contains(e.Element.Category.Id.IntegerValue))
                             {
                                 foreach (Connector c1 in cm.Connectors)
@@ -1867,8 +1872,8 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
 
 
 
-            // A flow parameter, when present and not cleared above, overrides the connector value;
-            // the flow value is stored as the drop.
+            // A pressure-drop parameter, when present and not cleared above, overrides the
+            // connector value.
             if (p != null)
             {
                 e.PressureDrop = p.AsDouble();
@@ -1972,8 +1977,8 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
             if (p != null)
             {
                 // Filtering by classification is turned on only when the start element's
-                // classification names supply or return. AsString is called without a null check.
-                if (p.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0 || p.AsString().IndexOf(SystemGlobalParameters.supplyDirection) >= 0)
+                // classification names supply or return; an empty classification leaves it off.
+                if (!String.IsNullOrEmpty(p.AsString()) && (p.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0 || p.AsString().IndexOf(SystemGlobalParameters.supplyDirection) >= 0))
                 {
                     checkSystemClasification = true;
                 }
