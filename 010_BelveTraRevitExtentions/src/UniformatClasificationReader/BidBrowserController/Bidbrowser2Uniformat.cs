@@ -57,6 +57,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.BidBrowserContr
                 CollectAllRowsForEntry(entry, rows);
                 foreach (DataRow row in rows)
                 {
+                    if (row == null) continue;
                     // Every row in this entry's subtree gets the group-level name column for
                     // entry.Level set to "Key - Note", so descendant rows carry the name of each
                     // ancestor level.
@@ -80,6 +81,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.BidBrowserContr
                 CollectAllRowsForEntry(entry, rows);
                 foreach (DataRow row in rows)
                 {
+                    if (row == null) continue;
                     row[GlobalParameters.GetLevelNameTitle(LevelTitle, entry.Level)] = entry.Key + " - " + entry.Note;
                 }
 
@@ -348,9 +350,9 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.BidBrowserContr
 
             // Child rows are added recursively only when no category filter is active. With a
             // filter, only the node's own list is shown, which after CheckForDataRows may already
-            // include its descendants' rows. If SelectedCategoryForFilter is empty, children are
-            // never included.
-            if (!string.IsNullOrEmpty(SelectedCategoryForFilter) && (SelectedCategoryForFilter.Equals(GlobalParameters.All_CategoryName) || !FilterDataByCategories))
+            // include its descendants' rows. If SelectedCategoryForFilter is empty, no filter is
+            // active and children are included.
+            if (string.IsNullOrEmpty(SelectedCategoryForFilter) || SelectedCategoryForFilter.Equals(GlobalParameters.All_CategoryName) || !FilterDataByCategories)
             {
                 foreach (TreeNode _node in node.Nodes)
                 {
