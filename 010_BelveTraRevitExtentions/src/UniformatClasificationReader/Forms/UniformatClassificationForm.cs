@@ -420,9 +420,42 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
                             uniformatEntries.Add(newEntry);
 
                             DataRow row = _dt.NewRow();
-                            // Sibling roots store the raw fourth field here, not a category name
-                            // resolved through _categories.
-                            row[GlobalParameters.Column_Category] = chars[3];
+                            // Sibling roots resolve the fourth field to a category name through
+                            // _categories, as the other rows do.
+                            try
+                            {
+                                int catindex = 0;
+                                if (!string.IsNullOrEmpty(chars[3]) && int.TryParse(chars[3], out catindex))
+                                {
+                                    Category cat = null;
+                                    try
+                                    {
+                                        cat = _categories[(BuiltInCategory)catindex];
+                                    }
+                                    catch
+                                    {
+                                        cat = null;
+                                    }
+
+                                    if (!(cat is null))
+                                    {
+                                        if (!OpenedFileCategories.ContainsKey(catindex))
+                                        {
+                                            OpenedFileCategories.Add(catindex, cat);
+                                        }
+                                        if (!string.IsNullOrEmpty(SelectedElementCategoryName) && !SelectedElementCategoryName.Equals(GlobalParameters.All_CategoryName) && !FilterDataByCategories && SelectedElementCategoryName.Equals(cat.Name))
+                                        {
+                                            FilterDataByCategories = true;
+                                        }
+                                        row[GlobalParameters.Column_Category] = cat.Name;
+                                        if (!FileCategoryNames.Contains(cat.Name))
+                                        {
+                                            FileCategoryNames.Add(cat.Name);
+                                        }
+                                    }
+                                }
+                            }
+                            catch { }
                             row[Column_Code] = chars[0];
                             if (isFlat)
                             {
