@@ -98,7 +98,7 @@ namespace BelveTra.Revit.Extentions
 
 		/// <summary>
 		/// Copies only columns present in both tables, then deletes the source row. An add that
-		/// fails is swallowed and the source row is still deleted.
+		/// fails is swallowed and the source row is kept.
 		/// </summary>
 		public static void MoveDataRow(ref System.Data.DataRow oDataRow, ref System.Data.DataTable dtTo)
 		{
@@ -117,6 +117,7 @@ namespace BelveTra.Revit.Extentions
 			{
 				ProjectData.SetProjectError(exc);
 				ProjectData.ClearProjectError();
+				return;
 			}
 
 			try

@@ -115,9 +115,9 @@ namespace BelveTra.Revit.Extentions.Utilities
 
             if (value is double || value is int || value is bool)
             {
-                // Numbers and bools are left unquoted and use the current culture's ToString, so a
-                // double like 1,5 under a comma-decimal culture is not a valid filter literal.
-                return "[" + field + "]= " + SqlEncode(value.ToString());
+                // Numbers and bools are left unquoted and formatted with the invariant culture, so a
+                // double is always written with a dot as decimal separator.
+                return "[" + field + "]= " + SqlEncode(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             return "";
@@ -361,8 +361,8 @@ namespace BelveTra.Revit.Extentions.Utilities
 
         /// <summary>
         /// Copies only columns present in both tables, then deletes the source row. Both steps
-        /// swallow errors, so the source may be deleted even when the add failed, such as on a
-        /// constraint violation.
+        /// swallow errors; when the add fails, such as on a constraint violation, the source row
+        /// is kept.
         /// </summary>
         public static void MoveDataRow(ref DataRow oDataRow, ref DataTable dtTo)
         {
@@ -383,7 +383,9 @@ namespace BelveTra.Revit.Extentions.Utilities
                 dtTo.Rows.Add(newRow);
             }
             catch
-            { }
+            {
+                return;
+            }
 
             try
             {
