@@ -62,7 +62,8 @@ namespace BelveTra.Revit.Extentions.Utilities
 				res = RemoveZeroSegments(new List<Dimension>() { res },view)
 					.FirstOrDefault();
 				//wrong ordinate flip 180
-				res = FlipIfIsOrdinateAndFlipped(res, view);
+				if (res != null)
+					res = FlipIfIsOrdinateAndFlipped(res, view);
 			}
 			return res;
 		}
