@@ -353,6 +353,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck.Controllers
                     DataSet ds = RulesConfiguration.Data;
                     DataTable dt = ds.Tables[Data_FieldName];
                     int i = 0;
+                    bool loadFailed = false;
                     DataGridView dg = RulesControl.dgData;
                     // Rows are added in the same order as the data rows, so index i always points
                     // at the row just added.
@@ -362,6 +363,8 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck.Controllers
                         DataGridViewRow dgr = dg.Rows[i];
                         foreach (RuleParameterConfigurationField field in RulesConfiguration.Fields.Fields)
                         {
+                            try
+                            {
                             if (field.Name == InterferenceCheckConstants.RuleParameterSet_FieldName)
                             {
                                 // The serialized set is stored in a column whose name carries the
@@ -378,9 +381,16 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck.Controllers
                                 if (field.Name == InterferenceCheckConstants.Shape_FieldName)
                                     SetShape(dgr);
                             }
+                            }
+                            catch (Exception)
+                            {
+                                loadFailed = true;
+                            }
                         }
                         i++;
                     }
+                    if (loadFailed)
+                        MessageBox.Show("Some rule values could not be loaded.");
                 }
             }
             catch (Exception)
