@@ -543,10 +543,15 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck
 
                 XYZ origin = CurveUtils.GetEndPoint(line, 0);
                 XYZ zAxis = line.GetVectorOfCurve();
-                // A horizontal vector perpendicular to the line. It is zero when the line is
-                // parallel to Z.
+                // A horizontal unit vector perpendicular to the line. When the line is parallel
+                // to Z, the X axis is used instead.
                 XYZ xAxis = zAxis.CrossProduct(XYZ.BasisZ);
-                XYZ yAxis = zAxis.CrossProduct(xAxis);
+                if (xAxis.IsZeroLength())
+                {
+                    xAxis = XYZ.BasisX;
+                }
+                xAxis = xAxis.Normalize();
+                XYZ yAxis = zAxis.CrossProduct(xAxis).Normalize();
                 var sectionSize = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(
                     element, BuiltInParameter.RBS_PIPE_OUTER_DIAMETER);
                 // Clearance is measured from the pipe surface, not its axis. Example: rule 0.5 ft

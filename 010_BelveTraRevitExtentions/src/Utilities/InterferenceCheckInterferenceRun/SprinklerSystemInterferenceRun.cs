@@ -312,9 +312,15 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
             XYZ curveMinPoint = CurveUtils.GetEndPoint(curve, 0);
             XYZ normalCurveVector = curve.GetVectorOfCurve();
 
-            // Fails for vertical lines, where the cross product with BasisZ is a zero vector.
+            // For vertical lines, where the cross product with BasisZ is a zero vector, the X
+            // axis is used instead; both axes are made unit length.
             XYZ vecNormalX = normalCurveVector.CrossProduct(XYZ.BasisZ);
-            XYZ vecNormalY = normalCurveVector.CrossProduct(vecNormalX);
+            if (vecNormalX.IsZeroLength())
+            {
+                vecNormalX = XYZ.BasisX;
+            }
+            vecNormalX = vecNormalX.Normalize();
+            XYZ vecNormalY = normalCurveVector.CrossProduct(vecNormalX).Normalize();
 
             List<CurveLoop> curveLoop = CurveArrayUtils.GetCircle(element.Document.Application, curveMinPoint, radius, vecNormalX, vecNormalY);
 
