@@ -307,6 +307,7 @@ namespace BelveTra.Revit.Extentions.Utilities
 			}
 			catch
 			{
+				throw;
 			}
 			finally
 			{
