@@ -41,13 +41,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality
 
         public int GetHashCode(FaceMeasureBase measure)
         {
-            // Each direction is XORed with its negation, so measures with reversed directions hash
-            // alike. Count is included because Equals requires equal counts.
-            return _pointEqualityComparer.GetHashCode(measure.RightDirection) ^
-                _pointEqualityComparer.GetHashCode(measure.UpDirection) ^
-                _pointEqualityComparer.GetHashCode(-measure.RightDirection) ^
-                _pointEqualityComparer.GetHashCode(-measure.UpDirection) ^
-                measure.Count.GetHashCode();
+            // Only Count is hashed, because Equals does not compare directions and compares
+            // lengths within a tolerance.
+            return measure.Count.GetHashCode();
         }
     }
 }
