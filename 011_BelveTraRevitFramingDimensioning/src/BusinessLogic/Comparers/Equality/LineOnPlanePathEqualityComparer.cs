@@ -25,7 +25,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality
 
         public int GetHashCode(Line obj)
         {
-            return _linePathEqualityComparer.GetHashCode(obj);
+            return _linePathEqualityComparer.GetHashCode(Plane.Project(obj));
         }
     }
 }
