@@ -223,7 +223,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories
                 null,
                 measureConfiguration.Settings.TotalMeasureDetails.VerticalTextNote,
                 measureConfiguration.Settings.TotalMeasureDetails.HorizontalTextNote,
-                measureRules.FirstOrDefault().GeneralTextNoteSettings,
+                measureRules.FirstOrDefault()?.GeneralTextNoteSettings,
                 measureConfiguration.Settings.TotalMeasureDetails.VerticalTotalDimensionSide,
                 measureConfiguration.Settings.TotalMeasureDetails.HorizontalTotalDimensionSide,
                 measureConfiguration.Settings.JoinSameDirectionDimensionsAcrossCategories
@@ -716,7 +716,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories
                     // direction, so the element then gets a second, rotated measure.
                     if (viewPlaneIntersectionDirection.IsVectorsEqual(_rightDirection) && isSection)
                     {
-                        viewPlaneIntersectionDirection = e.TransformPointFromLinkedIfNeeded(
+                        viewPlaneIntersectionDirection = e.TransformVectorFromLinkedIfNeeded(
                             VectorUtils.GetFacingOrientation(e.Instance));
                         if (viewPlaneIntersectionDirection != null &&
                             !viewPlaneIntersectionDirection.IsVectorsEqual(_rightDirection) &&
