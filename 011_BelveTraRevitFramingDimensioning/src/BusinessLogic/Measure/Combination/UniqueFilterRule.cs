@@ -35,9 +35,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Combination
             
             foreach (var measurement in measurements)
             {
-                // Compared against the whole input, not just kept items, so two mutual subsets
-                // both get dropped. The injected equality comparer is not used here.
-                if(measurements.Where(m => measurement != m && !measurement.IsBound(m)).Any(m => measurement.IsSubSetOf(m)))
+                // Compared against the whole input; of two mutual subsets only the first one
+                // is kept. The injected equality comparer is not used here.
+                if(measurements.Where(m => measurement != m && !measurement.IsBound(m)).Any(m => measurement.IsSubSetOf(m) && (!m.IsSubSetOf(measurement) || uniqueMeasurements.Contains(m))))
                 {
                     continue;
                 }
