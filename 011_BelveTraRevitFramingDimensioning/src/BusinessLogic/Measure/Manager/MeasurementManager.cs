@@ -538,7 +538,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Manager
             // The side point is flattened onto the plane through the center, then compared with
             // the center's projection in the same view-normal plane. This makes the direction
             // point outward from the center toward the chosen side.
-            var sideInPlane = sidePlane.Project(side);
+            var sideInPlane = sidePlane?.Project(side) ?? side;
             var plane = PlaneUtils.NewPlane(_upDirection, sideInPlane);
 
             XYZ offsetDirection;
@@ -566,7 +566,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Manager
 
         private Offset CreateHorizontalOffset(XYZ side, XYZ verticalCenter, VerticalDirection verticalSide, Plane sidePlane)
         {
-            var sideInPlane = sidePlane.Project(side);
+            var sideInPlane = sidePlane?.Project(side) ?? side;
             var plane = PlaneUtils.NewPlane(_upDirection, sideInPlane);
 
             XYZ offsetDirection;
