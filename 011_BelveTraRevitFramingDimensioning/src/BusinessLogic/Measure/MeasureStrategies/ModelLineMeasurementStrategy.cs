@@ -316,6 +316,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
       if (grid == null) 
         return null;
       var curve = grid.Curve as Line;
+      if (curve == null)
+        return null;
       if (measurable.Element.LinkedInstance != null)
         curve = measurable.Element.LinkedInstance.TransformLineToModel(curve);
       // A grid from a linked model carries on even when the curve has no reference, because the
