@@ -36,7 +36,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                 // two lines for each hook current view is shorter colapse the direction of the horizontal line
                 var finalLines = RebarMeasurementStrategy.RemoveOverlaped(lines);
                 // Only for radial curve - remove lines that are in different planes and overlapes each other in final view
-                lines = RebarMeasurementStrategy.RemoveOverlapedOnViewPlane(lines, measureDirection.CrossProduct(_view.ViewDirection).Normalize());
+                finalLines = RebarMeasurementStrategy.RemoveOverlapedOnViewPlane(finalLines, measureDirection.CrossProduct(_view.ViewDirection).Normalize());
 
                 // Create reference lines
                 return RebarMeasurementStrategy.GetReferenceArrayNotSingleLR(rInfo, finalLines);
