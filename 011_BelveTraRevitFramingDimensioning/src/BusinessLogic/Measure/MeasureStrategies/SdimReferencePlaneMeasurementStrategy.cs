@@ -29,8 +29,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         protected override List<Tuple<Line, Tuple<Transform, XYZ>>> GetReferencePlaneLines(
             IEnumerable<Tuple<Line, Tuple<Transform, XYZ>>> lines, FamilyInstance fi)
         {
-            Predicate<string> isNameValid = name => _validRefPlaneNames.Any(nameFilter => name.Contains(nameFilter));
-            // A reference with no name yields null and is passed into the predicate as it stands.
+            Predicate<string> isNameValid = name => name != null && _validRefPlaneNames.Any(nameFilter => name.Contains(nameFilter));
+            // A reference with no name yields null, which the predicate rejects.
             var list = lines.Where(x => isNameValid(fi.GetReferenceName(((Curve)x.Item1).Reference)?.ToLower())).ToList();
             return list;
         }
