@@ -136,7 +136,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure
                         }
                         else
                         {
-                            ElementOrLinkedElement linked = measureInfo.Measurables.FirstOrDefault().Element;
+                            ElementOrLinkedElement linked = item.FirstOrDefault().Element;
                             // Only lines with a reference are used, and each is moved by its own
                             // transform and the link transform, so the points are in host
                             // coordinates.
