@@ -30,10 +30,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs
             foreach (var item in Measurements)
                 yield return item;
 
-            // Both totals are always yielded, even when built with the one-argument constructor;
-            // they are then null, so a consumer sees two null items after the face measurements.
-            yield return TotalHorizontal;
-            yield return TotalVertical;
+            // Totals are yielded only when set; the one-argument constructor leaves them null.
+            if (TotalHorizontal != null)
+                yield return TotalHorizontal;
+            if (TotalVertical != null)
+                yield return TotalVertical;
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
