@@ -89,5 +89,16 @@ namespace BelveTra.Tests.FramingDimensioning
             Assert.Equal("Not found: Dimension doesn't have any configuration.", messenger.Last);
             Assert.All(dimensions, d => Assert.NotNull(model.Doc.GetElement(d.Id)));
         }
+
+        [Fact]
+        public void AGroupStoredWithTheOlderElementIdListKeepsItsElements()
+        {
+            var stored = "<DimensionGroup><ConfigName>Default</ConfigName><Dimensions><int>5</int></Dimensions><Elements><int>7</int><int>8</int></Elements></DimensionGroup>";
+
+            var group = (BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs.DimensionGroup)BelveTra.Utilities.SerializationUtils.Serializer.DeserializeXml(stored,
+                typeof(BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs.DimensionGroup));
+
+            Assert.Equal(new[] { 7, 8 }, group.ElementsInDocument.Select(e => e.ElementId));
+        }
     }
 }

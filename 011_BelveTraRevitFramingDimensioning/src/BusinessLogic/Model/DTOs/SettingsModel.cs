@@ -43,7 +43,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs
             {
                 // Lazily builds ElementsInDocument from the legacy Elements ids, with no document
                 // id, when only the old list is present.
-                if(_elementsInDocument == null && Elements != null)
+                if((_elementsInDocument == null || _elementsInDocument.Count == 0) && Elements?.Count > 0)
                 {
                     this._elementsInDocument = Elements
                         .Select(x => new ElementInDocument(x, null))
@@ -62,8 +62,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.DTOs
             ConfigName = string.Empty;
             Dimensions = new List<int>();
             Elements = new List<int>();
-            // Set to an empty list, so the lazy rebuild from Elements does not happen unless this
-            // is later set to null.
+            // Starts empty; a read rebuilds it from legacy Elements ids as long as it stays empty,
+            // since the serializer reads this list before it fills Elements.
             ElementsInDocument = new List<ElementInDocument>();
         }
     }
