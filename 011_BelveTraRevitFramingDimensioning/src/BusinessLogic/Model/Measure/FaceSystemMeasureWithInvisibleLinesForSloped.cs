@@ -67,6 +67,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure
         /// </summary>
         public Reference GetLineReference(XYZ point, XYZ direction)
         {
+            if (_lineInModelAndLineInGeometry == null)
+                InitLines();
             var orderedLines = _lineInModelAndLineInGeometry.FindAll(x => x.Item1.Direction.IsVectorsPerpendicular(direction));
 
             // Right × up is the view-plane normal, so a line that differs from point only in depth
