@@ -47,6 +47,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                         if (dim?.Segments == null || dim.NumberOfSegments < 2 || (dim.NumberOfSegments < settings.MinimumNumberOfEqualSegmentsToSplit)) continue;
                         // Each dimension gets its own sub-transaction, so a failed split rolls
                         // back only that dimension's new dimensions.
+                        int resultsStart = results.Count;
                         SubTransaction trans = SubTransactionUtilities.Start(v.Document);
                         try
                         {
@@ -153,6 +154,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                             if (failedByOpenings)
                             {
                                 SubTransactionUtilities.RollBack(trans);
+                                results.RemoveRange(resultsStart, results.Count - resultsStart);
                                 continue;
                             }
 
@@ -184,11 +186,18 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                             if (failedByOpenings)
                             {
                                 SubTransactionUtilities.RollBack(trans);
+                                results.RemoveRange(resultsStart, results.Count - resultsStart);
                                 continue;
                             }
                             // The original is deleted only after every replacement was created
                             // without minus segments.
                             DocumentUtils.DeleteElement(dim);
+                        }
+                        catch
+                        {
+                            SubTransactionUtilities.RollBack(trans);
+                            results.RemoveRange(resultsStart, results.Count - resultsStart);
+                            throw;
                         }
                         finally
                         {
