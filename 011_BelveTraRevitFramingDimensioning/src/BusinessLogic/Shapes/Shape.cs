@@ -103,7 +103,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 			if (shape.IsHiding(line.GetEndPoint(0)) &&
 				shape.IsHiding(line.GetEndPoint(1)))
 			{
-				return null;
+				return Tuple.Create(0.0, 1.0);
 			}
 
 			foreach (var shapeP in shape)
@@ -156,6 +156,13 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 					}
 				}
 
+				if (rightPos < leftPos && leftPos % 2 == 0)
+				{
+					intervals.Insert(leftPos, part.Item2);
+					intervals.Insert(leftPos, part.Item1);
+					continue;
+				}
+
 				// Change lower border
 				if (leftPos % 2 == 0)
 				{
@@ -183,10 +190,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 					}
 				}
 
-				int pointsCount = rightPos - leftPos;
-				if (pointsCount > 0)
+				int removeFrom = leftPos % 2 == 0 ? leftPos + 1 : leftPos;
+				int removeTo = rightPos % 2 == 1 ? rightPos - 1 : rightPos;
+				if (removeTo >= removeFrom)
 				{
-					intervals.RemoveRange(leftPos, pointsCount + 1);
+					intervals.RemoveRange(removeFrom, removeTo - removeFrom + 1);
 				}
 			}
 
