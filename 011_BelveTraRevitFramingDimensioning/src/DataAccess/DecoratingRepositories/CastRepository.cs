@@ -39,7 +39,9 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.DecoratingRepositories
         public Maybe<TCast> Get(string id)
         {
             var item = _repository.Get(id);
-            return Maybe<TCast>.Some(_caster.Invoke(item.Value));
+            Maybe<TCast> result = Maybe<TCast>.None();
+            item.Do(i => result = Maybe<TCast>.Some(_caster.Invoke(i)));
+            return result;
         }
     }
 
@@ -69,7 +71,9 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.DecoratingRepositories
         public Maybe<TCast> Get(string id)
         {
             var item = _repository.Get(id);
-            return Maybe<TCast>.Some(_caster.Invoke(item.Value));
+            Maybe<TCast> result = Maybe<TCast>.None();
+            item.Do(i => result = Maybe<TCast>.Some(_caster.Invoke(i)));
+            return result;
         }
 
         public List<TCast> GetForCatagory(int categoryId)
