@@ -58,6 +58,10 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.Repositories
                 foreach (var paramsEntry in _parametersRepository.CachedParametersByCategory)
                 {
                     var categoryId = paramsEntry.Key;
+                    if (_cachedParametersByCategory.ContainsKey(categoryId))
+                    {
+                        continue;
+                    }
                     foreach (var parameter in paramsEntry.Value)
                     {
                         var equalityComparer = new ElementEqualityComparerParameterValueProvider(parameter.ValueProvider);
