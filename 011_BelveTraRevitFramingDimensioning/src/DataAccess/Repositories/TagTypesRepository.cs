@@ -60,14 +60,14 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.Repositories
             return _tagTypeModels;
         }
 
-        public DimensionType GetTagType(string id)
+        public ElementType GetTagType(string id)
         {
             Maybe<DisplayModel> m = Get(id);
-            DimensionType ss = null;
-            m.Do(d => ss = (DimensionType)_documentProvider.Provide().GetElement(d.Id));
+            ElementType ss = null;
+            m.Do(d => ss = _documentProvider.Provide().GetElement(d.Id) as ElementType);
             // An id that is missing or unresolved falls back to the first entry of Get(), which is
             // always the none entry.
-            return ss ?? (DimensionType)_documentProvider.Provide().GetElement(Get().First().Id);
+            return ss ?? (ElementType)_documentProvider.Provide().GetElement(Get().First().Id);
         }
 
         public static IEnumerable<Element> GetRebarTagTypes(Document doc)
