@@ -15,6 +15,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Services;
+using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
 using BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils.Calculation;
@@ -277,6 +278,24 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(similar)));
                 Assert.Equal(similar.UniqueId, frame.CommonWallFrameInfo.WallUID);
                 Assert.Equal(16, Members(model).Count);
+            }
+        }
+
+        [Fact]
+        public void EachWallIdenticalToTheSelectedWallsIsHandedOnceToTheAssemblyCreation()
+        {
+            using (var model = new FramedWallModel("Assembly identical walls", 2))
+            {
+                var similar = SimilarWall(model);
+                var third = Wall.Create(model.Doc, Line.CreateBound(new XYZ(0, 40, 0), new XYZ(10, 40, 0)), model.Wall.WallType.Id, model.Level.Id, 8, 0, false, false);
+                var uiDoc = Frame(model, model.Wall);
+                SimilarHostUpdater.PrompToUpdateIdenticalHosts(uiDoc, new MultiHostFrameUpdater(uiDoc).UpdateFrame, "Update");
+                List<WallAndFrames> handed = null;
+
+                Assert.Equal(Result.Succeeded, AssemblyCreatorForSimmilar.CreateAssemblyForSimilar(uiDoc,
+                    new List<WallAndFrames> { WallAndFrames.Get(model.Wall), WallAndFrames.Get(similar) }, w => { handed = w; return Result.Succeeded; }));
+
+                Assert.Equal(new[] { model.Wall.Id, similar.Id, third.Id }, handed.Select(w => w.FrameHost.ParentHost.Id).OrderBy(i => i.IntegerValue));
             }
         }
 

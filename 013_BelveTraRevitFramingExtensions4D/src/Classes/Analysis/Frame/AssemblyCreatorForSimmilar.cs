@@ -74,10 +74,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame
                         if (!UniqueFrameFilter.IsUniqueFrame(h))
                         {
                             var simmilars = FrameHostSameProfileFinder.GetSimmilarHosts(uiDoc, h, FrameHostComaringOptions.GetFindIdenticalOptions());
-                            // Drops hosts that are already selected, so a selected wall is not
-                            // added twice. A wall that is identical to more than one selected host
-                            // can still be added more than once.
-                            var simmilarHostsWithoutAssigned = simmilars.Where(x => hosts.All(y => y.ParentHost.Id != x.Id)).Cast<HostObject>();
+                            // Drops hosts that are already selected or already found, so a wall is
+                            // not added twice, even when it is identical to more than one selected host.
+                            var simmilarHostsWithoutAssigned = simmilars.Where(x => simmilarHosts.All(y => y.ParentHost.Id != x.Id)).Cast<HostObject>();
                             var newHostsToProcess = simmilarHostsWithoutAssigned.Select(x => new FramingHost(x)).ToList();
                             simmilarHosts.AddRange(newHostsToProcess);
                             directFrameHostsToProcess.AddRange(newHostsToProcess.Select(x => x.DirectFrameHost));
