@@ -50,9 +50,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame
             {
                 cs.Add(elIdForSimilars);
             }
-            // A null id is never added to the list, but it still reaches this lookup; when the id
-            // is missing from the map the result is empty.
-            if (hostsGeometry.ContainsKey(elIdForSimilars))
+            // A null id is never added to the list and is not looked up; when the id is null
+            // or missing from the map the result is empty.
+            if (elIdForSimilars != null && hostsGeometry.ContainsKey(elIdForSimilars))
             {
                 List<double> _elLines = hostsGeometry[elIdForSimilars];
                 foreach (KeyValuePair<ElementId, List<double>> item in hostsGeometry)
