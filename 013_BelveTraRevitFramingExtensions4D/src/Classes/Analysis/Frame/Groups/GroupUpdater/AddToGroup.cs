@@ -77,8 +77,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
       {
          try
          {
-            // Any exception in this method ends the operation silently and leaves the group as it
-            // was at that point.
+            // Any exception before the group is ungrouped ends the operation silently and leaves
+            // the group as it was at that point.
             var elements = selected.SelectMany(x => FrameGroupUtils.GetElementsFromFrame(x, _uiDoc.Document)).Cast<Element>().ToList();
 
             if(includeHost)
@@ -114,10 +114,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
             GroupState state = new GroupState(group);
             group.UngroupMembers();
 
-            var modifier = new GroupModifier(_uiDoc.Document, state, _progressTitle);
+            try
+            {
+               var modifier = new GroupModifier(_uiDoc.Document, state, _progressTitle);
 
-            // The group is rebuilt from the saved state plus the combined element list.
-            modifier.ReCreateGroup(elements);
+               // The group is rebuilt from the saved state plus the combined element list.
+               modifier.ReCreateGroup(elements);
+            }
+            catch(System.Exception ex)
+            {
+               MessageBoxUtilities.ShowMessage1($"The group could not be recreated: {ex.Message}", MessageBoxIcon.Error, true, false);
+            }
          }
          catch
          {
