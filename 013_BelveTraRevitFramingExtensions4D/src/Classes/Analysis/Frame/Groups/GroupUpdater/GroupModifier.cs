@@ -186,7 +186,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
             }
             catch
             {
-                // ignored
+                throw;
             }
         }
 

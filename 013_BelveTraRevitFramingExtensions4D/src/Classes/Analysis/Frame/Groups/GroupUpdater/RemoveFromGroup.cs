@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using BelveTra.ElementUtils;
+using BelveTra.Revit.Extentions.Utilities;
 using BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Selection;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+using System.Windows.Forms;
 using Document = Autodesk.Revit.DB.Document;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.GroupUpdater
@@ -54,7 +56,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
                 }
             }
 
-            // Succeeded is returned even when groups were skipped or an error was swallowed.
+            // Succeeded is returned even when groups were skipped or an error was reported.
             return Result.Succeeded;
         }
 
@@ -67,9 +69,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
 
                 new GroupModifier(group.Document, gs, _progressTitle).RemoveFromGroup(group, selected);
             }
-            catch
+            catch (System.Exception ex)
             {
-                // ignored
+                MessageBoxUtilities.ShowMessage1($"The group could not be recreated: {ex.Message}", MessageBoxIcon.Error, true, false);
             }
         }
     }
