@@ -117,7 +117,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
 
 									// One host with no mirrored counterpart disqualifies the whole
 									// group in all-hosts mode.
-									if (!groupHasHostOriginalEquality) {
+									if (!groupHasHostOriginalEquality && !checkOnlySingleHostEquality) {
 										groupDorHostOriginal = false;
 										break;
 									}
