@@ -33,8 +33,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Selec
    }
 
    /// <summary>
-   /// Combines a not-in-group check with the framed-host filter and the framing-group predicate on
-   /// the element's group.
+   /// Combines a not-in-group check with the framed-host filter.
    /// </summary>
    public class FramedHostObjectNotInGroupFilter: NestedSelectionFilter
    {
@@ -45,8 +44,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Selec
       {
 
          var filters = new List<Predicate<Element>>() { e => e?.GroupId == ElementId.InvalidElementId,
-                                                        e => _framehdHostObjectFilter.AllowElement(e),
-                                                        _isFramingGroup };
+                                                        e => _framehdHostObjectFilter.AllowElement(e) };
          Filter = new PredicatesSelectionFilter(filters);
       }
 
