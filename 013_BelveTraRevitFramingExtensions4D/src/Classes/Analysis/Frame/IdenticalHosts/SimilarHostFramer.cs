@@ -44,14 +44,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHos
 
                 if (hosts.Any())
                 {
-                    // When the first prompt returns several hosts, the user is asked for one more
-                    // host, so the count is at least two and the flow always ends cancelled.
+                    // When the first prompt returns several hosts, the user is asked for one host,
+                    // which replaces the earlier selection. An empty pick leaves it and cancels.
                     if (hosts.Count > 1)
                     {
                         var host2 = FramedHostObjectSelectionManager.PrompToSelectHostObject(uiDoc);
 
                         if (host2 != null)
                         {
+                            hosts.Clear();
                             hosts.Add(host2);
                         }
                     }
