@@ -71,7 +71,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
                     });
                     // The trigger fires only when an assembly's type changes, not on any other
                     // parameter or geometry edit.
-                    ElementId elementId = new ElementId(BuiltInParameter.ELEMENT_IS_CUT_PARAM);
+                    ElementId elementId = new ElementId(BuiltInParameter.ELEM_TYPE_PARAM);
                     UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), elementFilter, Element.GetChangeTypeParameter(elementId));
                 }
             }
@@ -119,10 +119,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
                     if (assemblies.Any())
                     {
                         SmartAssembliesAssemblyManager.SetUiAplication(new Autodesk.Revit.UI.UIApplication(doc.Application));
+                        Tuple<AssemblyInstance, AssemblyInfo> current = null;
                         try
                         {
                             foreach (var ass in assemblies)
                             {
+                                current = ass;
                                 // The changed instance is added explicitly because it no longer
                                 // has the old type and would not be found by that type name.
                                 var list = FramingAssemblyManagerUtils.GetAllAssemblyInstancesOfType(doc, ass.Item2.AssemblyName);
@@ -244,6 +246,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
                         }
                         catch (Exception)
                         {
+                            ALLOW_TO_EXECUTE = true;
+                            if (current != null)
+                            {
+                                PostFailure(current, doc);
+                            }
                         }
                     }
                 }
