@@ -32,10 +32,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Membe
             if (elements.Any())
             {
                 // For this category id the first gathered member is dropped instead of inserting
-                // the first element. This throws when members is empty.
+                // the first element. Nothing is dropped when members is empty.
                 if (elements[0].Category.Id.IntegerValue == -2001336)
                 {
-                    members.RemoveAt(0);
+                    if (members.Any())
+                        members.RemoveAt(0);
                 }
                 else
                 {
