@@ -119,10 +119,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
                 {
                     var assemblyMembers = AssemblyUtils.GetMembers(assembly);
 
-                    // Keeps only elements that differ from at least one assembly member, so with
-                    // two or more members nearly nothing is dropped; AddMembers still sees
-                    // elements already in the assembly.
-                    elementsToAdd.RemoveAll(x => assemblyMembers.All(y => y.Id == x.Id));
+                    // Drops elements already in the assembly, so AddMembers sees each member
+                    // once.
+                    elementsToAdd.RemoveAll(x => assemblyMembers.Any(y => y.Id == x.Id));
 
                     // AddMembers and the regeneration of views run in one transaction, which is
                     // committed even when the view step fails.
