@@ -46,7 +46,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
 
         public Result CreatePartAssembly()
         {
-            // If selection or creation throws, the default Result value is returned.
+            // If selection or creation throws, Failed is returned, or Cancelled when the user cancels.
             var ret = new Result();
             try
             {
@@ -54,7 +54,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
                 framedParts = SortUtilities.SortByLevelAndId(framedParts);
                 SelectionUtils.ClearSelection(_uiApp.ActiveUIDocument);
                 ret = new PartAssmeblyCreator(_uiApp, _documentParametersProvider, _taggingManager).CreateAssembly(framedParts);
-            } catch { }
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                ret = Result.Cancelled;
+            }
+            catch
+            {
+                ret = Result.Failed;
+            }
             finally
             {
                 if (Ac.ProgressBar.Progress.IsShown)
