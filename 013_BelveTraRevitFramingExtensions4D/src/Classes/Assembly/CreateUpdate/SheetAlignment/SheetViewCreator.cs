@@ -81,7 +81,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Sheet
                     View assemblyView = assViews.GetEqualView(column.TemplateView);
                     if (assemblyView != null)
                     {
+                        Viewport placedByColumn = data.IsRowViewInColumnWithAlignToView(column.TemplateView)
+                            ? SheetUtilities.GetViewport(assemblyView, newSheet) : null;
+                        XYZ columnCenter = placedByColumn?.GetBoxCenter();
                         CreateUpdateViewportAlignTopLeftWithTemplate(sheetViews, column.TemplateView, assemblyView);
+                        if (columnCenter != null)
+                        {
+                            XYZ rowCenter = placedByColumn.GetBoxCenter();
+                            placedByColumn.SetBoxCenter(new XYZ(columnCenter.X, rowCenter.Y, rowCenter.Z));
+                        }
                         if (column.ViewsToApplyTo.Any())
                         {
                             templateAlignedCenterWhenHugeCropBox = 
