@@ -67,8 +67,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly
                 if (allPredefined)
                     isPickConfigMode = false;
             }
-            // Returns null when the repository has no default. PickConfiguration reads
-            // conf.ConfigurationName, so reaching the prompt with a null default throws.
+            // Returns null when the repository has no default. PickConfiguration then opens the
+            // prompt with no preselected configuration name.
             IWorkShopmanager defaultConfiguration = ConfigurationsRepository.GetDefaultConfig()?.Item;
             //set not predifined
             if (isPickConfigMode)
@@ -86,7 +86,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly
             var form = new StartDimensioningVM(true, _doc, ConfigurationsRepository)
             {
                 SelectedInfo = { ShowSelectedCounts = false },
-                SelectedConfigurationName = conf.ConfigurationName,
+                SelectedConfigurationName = conf?.ConfigurationName,
                 ShowConfigs = (x, y) => ShowShopDrawingsForm(_doc, x, y)
             };
             var startCreateWindow = new StartCreateWindow(form)
