@@ -47,7 +47,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly
                     ong.Add(maa);
                 }
             }
-            catch { }
+            catch { throw; }
 
             return ong;
         }
@@ -69,7 +69,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly
                     ong.Add(maa);
                 }
             }
-            catch { }
+            catch { throw; }
 
             return ong;
         }
