@@ -192,12 +192,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager.Frame
                         }
                         finally
                         {
-                            // After a user cancel, a transaction opened here is not committed in
-                            // this block.
-                            if (Progress.IsShown && Progress.WasTerminatedByUser)
-                            {
-                            }
-                            else if (_transactionWasEmptyAndWasInitalizedHere)
+                            // A transaction opened here is committed in this block, also after a
+                            // user cancel, so the copies handled so far stay changed.
+                            if (_transactionWasEmptyAndWasInitalizedHere)
                             {
                                 TransactionUtilities.Commit(_tr);
                             }
