@@ -133,6 +133,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager
                             }
                             else
                             {
+                                if (Progress.IsShown && Progress.WasTerminatedByUser)
+                                {
+                                    return;
+                                }
+
                                 // Answering No matches the copy to the main by deleting the
                                 // members it gained, so after this the copy has no members beyond
                                 // what the main type would give it.
@@ -194,6 +199,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager
 
                         if (Progress.IsShown && Progress.WasTerminatedByUser)
                         {
+                            if (_transactionWasEmptyAndWasInitalizedHere)
+                            {
+                                TransactionUtilities.Commit(_tr);
+                            }
                             return;
                         }
                     }
@@ -288,7 +297,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager
                             // When the user cancelled, the transaction is left open for the caller
                             // to handle; it is only committed here when this class started it
                             // itself in InitIfEmptyTransaction.
-                            if (Progress.IsShown && Progress.WasTerminatedByUser)
+                            if (Progress.IsShown && Progress.WasTerminatedByUser && !_transactionWasEmptyAndWasInitalizedHere)
                             {
                                 //Do not close tr
                             }
