@@ -47,11 +47,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager.TypeChange
                         // then null; the catch then drops every shift.
                         if (!this._deltaOfMainAssemblie.IsAlmostEqualTo(XYZ.Zero))
                         {
-                            var transformOfAssemnlie = assemblie.GetTransform().Inverse;
-                            // Taking the difference of two mapped points keeps only the direction.
-                            // For example, a world delta of (1,0,0) on a copy turned 90° becomes
-                            // (0,-1,0) in the copy's frame.
-                            var cutVectorTransformed = transformOfAssemnlie.OfPoint(this._deltaOfMainAssemblie) - transformOfAssemnlie.OfPoint(XYZ.Zero);
+                            var transformOfAssemnlie = assemblie.GetTransform();
+                            // The world delta is taken back into the main's frame and then mapped
+                            // into world coordinates through the copy's frame, keeping only the direction.
+                            var cutVectorTransformed = transformOfAssemnlie.OfVector(_mainAssemblie.GetTransform().Inverse.OfVector(this._deltaOfMainAssemblie));
 
 
                             ElementTransformUtils.MoveElement(assemblie.Document, assemblie.Id, cutVectorTransformed);
