@@ -93,13 +93,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Services.Frame
                     }
                 }
             }
-            catch
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
             {
-
+                return Result.Cancelled;
+            }
+            catch (Exception ex)
+            {
+                TaskDialog.Show("Error", ex.Message);
+                return Result.Failed;
             }
 
-            // Also reached when nothing is selected or an exception was swallowed above, so
-            // Succeeded does not prove anything was framed.
+            // Also reached when nothing is selected, so Succeeded does not prove anything was
+            // framed.
             return Result.Succeeded;
         }
         
