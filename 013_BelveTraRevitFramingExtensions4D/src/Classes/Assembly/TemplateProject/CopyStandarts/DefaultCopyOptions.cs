@@ -78,7 +78,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.TemplateProject.Co
                     if (existingInProject.Any())
                     {
                         // Dropped from the list first so the filter below no longer sees these
-                        // names as taken.
+                        // names as taken; any that cannot be deleted are added back.
                         projectElements.RemoveAll(x => templateElements.Any(y => y.Name == x.Name));
 
                         using (Transaction tr = new Transaction(_projectDoc))
@@ -89,7 +89,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.TemplateProject.Co
                             {
                                 for (int i = 0; i < existingInProject.Count; i++)
                                 {
-                                    DocumentUtils.DeleteElement(_projectDoc, existingInProject[i]);
+                                    // DeleteElement gives null when the element cannot be deleted.
+                                    if (DocumentUtils.DeleteElement(_projectDoc, existingInProject[i]) == null)
+                                    {
+                                        projectElements.Add(existingInProject[i]);
+                                    }
                                 }
                             }
                             catch { }
