@@ -40,11 +40,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                 //remember current shared parameters file
                 var spFileNameOriginal = doc.Application.SharedParametersFilename;
 
-                SharedParameters.CreateSharedParametersNew(doc, tmpSpFilepath, "Smart Tags", definitions, false, false, true, false, false, false);
-
-                // Restored only when creation succeeds; if an exception is thrown first, the empty
-                // catch leaves the temporary file selected.
-                doc.Application.SharedParametersFilename = spFileNameOriginal;
+                try
+                {
+                    SharedParameters.CreateSharedParametersNew(doc, tmpSpFilepath, "Smart Tags", definitions, false, false, true, false, false, false);
+                }
+                finally
+                {
+                    // Restored even if creation throws.
+                    doc.Application.SharedParametersFilename = spFileNameOriginal;
+                }
             }
             catch
             {

@@ -36,11 +36,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
                 // The user's shared parameter file is saved because creating the parameters
                 // switches the application to the add-in's own file.
                 var oldSharedParameterPath = doc.Application.SharedParametersFilename;
-                SharedParameters.CreateSharedParametersNew(
-                    doc, sharedParameterPath, "Assembly Views", definitions, false, false, true, false, false, false);
-                // This restores the user's file, but if the call above throws, this line is
-                // skipped and the add-in file stays active.
-                doc.Application.SharedParametersFilename = oldSharedParameterPath;
+                try
+                {
+                    SharedParameters.CreateSharedParametersNew(
+                        doc, sharedParameterPath, "Assembly Views", definitions, false, false, true, false, false, false);
+                }
+                finally
+                {
+                    // This restores the user's file, even if the call above throws.
+                    doc.Application.SharedParametersFilename = oldSharedParameterPath;
+                }
             }
             catch (Exception)
             {
