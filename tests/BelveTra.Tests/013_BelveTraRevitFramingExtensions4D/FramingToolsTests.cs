@@ -476,5 +476,28 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.All(Members(model), m => Assert.True(m.LookupParameter("Framing Member Mass").AsDouble() > 0));
             }
         }
+
+        [Fact]
+        public void AMemberMarkedToBeBuiltInPlaceGetsItsMassToo()
+        {
+            using (var model = new FramedWallModel("Mass wall", 2))
+            {
+                var uiDoc = Frame(model, model.Wall);
+                var timber = (Material)model.Doc.GetElement(Material.Create(model.Doc, "C24"));
+                timber.StructuralAssetId = PropertySetElement.Create(model.Doc, new StructuralAsset("C24", StructuralAssetClass.Wood) { Density = 12.5 }).Id;
+                foreach (var member in Members(model))
+                {
+                    member.StructuralMaterialId = timber.Id;
+                    member.AddParameter(new Parameter("Framing Member Mass", StorageType.Double, 0.0));
+                }
+                // Built in place, so left out of the frame's assembly, but still a member of the frame.
+                var stud = StudAt(model, 4);
+                stud.AddParameter(new Parameter("Build in Place", StorageType.Integer, 1));
+
+                Assert.Equal(Result.Succeeded, FrameElementMassCalculatorService.PromptToCalculalateMassForFrameElements(uiDoc, "Mass"));
+
+                Assert.True(stud.LookupParameter("Framing Member Mass").AsDouble() > 0);
+            }
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
         public static List<Element> GetAllFrameElementsAsInFramingAssembly(this FramingHost frameHost, bool removeElementsAlreadyInAssembly = true, bool filterOutBuildInPlaceAndLinkToConnected = true)
         {
             WallAndFrames hostAndFrames = WallAndFrames.Get(frameHost);
-            return GetAllFrameElementsAsInFramingAssembly(hostAndFrames, removeElementsAlreadyInAssembly);
+            return GetAllFrameElementsAsInFramingAssemblyFiltered(hostAndFrames, removeElementsAlreadyInAssembly, filterOutBuildInPlaceAndLinkToConnected);
         }
 
         /// <summary>
@@ -47,6 +47,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
         /// throws.
         /// </summary>
         public static List<Element> GetAllFrameElementsAsInFramingAssembly(WallAndFrames hostAndFrames, bool removeElementsAlreadyInAssembly = true)
+        {
+            return GetAllFrameElementsAsInFramingAssemblyFiltered(hostAndFrames, removeElementsAlreadyInAssembly, true);
+        }
+
+        private static List<Element> GetAllFrameElementsAsInFramingAssemblyFiltered(WallAndFrames hostAndFrames, bool removeElementsAlreadyInAssembly, bool filterOutBuildInPlaceAndLinkToConnected)
         {
             List<Element> allFrameElements = new List<Element>();
             try
@@ -59,7 +64,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
                     // Super components are resolved from the beams of all frames together, so a
                     // component shared by two frames is walked once.
                     List<Element> superComponents = allFrameBeams.Cast<Element>().ToList().GetSuperComponents();
-                    allFrameElements = GetSubComponents(allFrameBeams, hostAndFrames.FrameHost, superComponents, removeElementsAlreadyInAssembly);
+                    allFrameElements = GetSubComponents(allFrameBeams, hostAndFrames.FrameHost, superComponents, removeElementsAlreadyInAssembly, filterOutBuildInPlaceAndLinkToConnected);
 
                     // If part or layer collection fails, the frame elements gathered so far are
                     // still returned without parts.
