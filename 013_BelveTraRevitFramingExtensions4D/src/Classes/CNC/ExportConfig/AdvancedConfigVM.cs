@@ -81,7 +81,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig
           AppDomainUtils.ApplicationData.SerializeXmlWithPath(this, Path.Combine(path, name + ".xml"));
       }
       catch
-      { }
+      {
+        throw;
+      }
     }
 
     /// <summary>
