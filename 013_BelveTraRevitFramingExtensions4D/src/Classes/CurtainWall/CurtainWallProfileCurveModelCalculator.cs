@@ -155,8 +155,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CurtainWall
 
         /// <summary>
         /// Returns null when vertical noggings are off or the settings cannot be read. Otherwise it
-        /// returns true when any vertical nogging manager uses short bays. Callers treat a value of
-        /// false as the long bay mode.
+        /// returns false when any vertical nogging manager uses short bays. Callers treat a value of
+        /// false as the short bay mode.
         /// </summary>
         private bool? IsCurtainWallVerticalsLong()
         {
@@ -164,7 +164,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CurtainWall
             {
                 if (IsVerticalSegmentFromCurtainWallEnabled())
                 {
-                    return _frame.VerticalNoggingManagers?.Managers?.Any(nm => nm.Settings.Settings.IsShortBays());
+                    return !_frame.VerticalNoggingManagers?.Managers?.Any(nm => nm.Settings.Settings.IsShortBays());
                 }
             }
             catch
