@@ -1222,8 +1222,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
 								FramingUpdater wu =
 									FramingUpdater.GetUpdaterForFrame(frameHost.FrameHost, it.Item2);
 								bool modified = wu.UpdateFrame(it.Item2, true);
-								// The method returns after the first frame that changes during the
-								// update, so any frames left in the list are not updated.
+								// UpdateFrame returns true only when the user cancels; the frames
+								// left in the list are then not updated.
 								if (modified)
 								{
 									return Result.Cancelled;
