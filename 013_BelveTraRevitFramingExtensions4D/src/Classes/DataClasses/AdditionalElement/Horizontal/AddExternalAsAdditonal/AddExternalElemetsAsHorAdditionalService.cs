@@ -115,7 +115,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
       var braceAndFrame = _braceProvider.Provide();
       if (braceAndFrame != null)
       {
-        var frame = braceAndFrame.HostAndFrames.Frames.FirstOrDefault();
+        var frame = braceAndFrame.HostAndFrames?.Frames.FirstOrDefault();
         var selectedElems = braceAndFrame.SelectedElements;
 
         if (frame != null && selectedElems.Any())
