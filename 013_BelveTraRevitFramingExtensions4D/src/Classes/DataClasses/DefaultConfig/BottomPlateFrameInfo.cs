@@ -221,7 +221,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
             RowCount = _ruleParameters.UpdateInt(GroupName + "bottomPlateRowCountRule", RowCount);
 
             CutBottomPlate = _ruleParameters.UpdateBoolean(GroupName + "ruleCutBottom", CutBottomPlate);
-            DoNotRotateBySlope = !_ruleParameters.UpdateBoolean(GroupName + "ruleDoNotRotateBySlope", DoNotRotateBySlope);
+            DoNotRotateBySlope = _ruleParameters.UpdateBoolean(GroupName + "ruleDoNotRotateBySlope", DoNotRotateBySlope);
             Rotate90 = _ruleParameters.UpdateBoolean(GroupName + "ruleRotate90", Rotate90);
             ExtendEnds = _ruleParameters.UpdateBoolean(GroupName + "rpExtendEnds", ExtendEnds);
 
