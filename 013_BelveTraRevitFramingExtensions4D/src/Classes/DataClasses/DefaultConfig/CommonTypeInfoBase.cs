@@ -1010,8 +1010,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 				angle = fi.FacingOrientation.AngleOnPlaneTo(direction, locationCurveLineVector);
 
 				double rot = BeamCreator.GetSectionRotation(fi);
-				// The existing section rotation is subtracted when the negated facing is used and
-				// added otherwise, so the stored value is absolute rather than an increment.
+				// The existing section rotation is subtracted whichever facing is used, so the
+				// stored value is absolute rather than an increment.
 				if (!settings.RotateFacingLeftToRight)
 				{
 					angle = fi.FacingOrientation.Negate().AngleOnPlaneTo(direction, locationCurveLineVector);
@@ -1019,7 +1019,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 				}
 				else
 				{
-					angle += rot; 
+					angle -= rot; 
                 }
 
                 if (DoubleUtilities.IsDoublesEqual(angle, 0))
@@ -1074,7 +1074,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 				double rot = BeamCreator.GetSectionRotation(fi);
 				angle -= rot;
 
-				// Unlike the general version, the existing rotation is always subtracted. Example:
+				// As in the general version, the existing rotation is always subtracted. Example:
 				// a measured angle of 0.5 with a rotation of 0.2 gives 0.3, which is stored as 2π
 				// − 0.3.
 				if (angle > 0)
