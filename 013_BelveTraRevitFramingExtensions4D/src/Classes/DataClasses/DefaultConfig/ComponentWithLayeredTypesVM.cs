@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using BelveTra.CommonControls.Filtering.Implementations.Persistance;
 using BelveTra.ElementUtils;
@@ -19,6 +20,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
     /// </summary>
     public class ComponentWithLayeredTypesVM: ComponentWithTypeVM
     {
+        private readonly Dictionary<string, string> _typeRuleIndexByName = new Dictionary<string, string>();
         /// <summary>
         /// Base for setting groups that hold one framing type per layer; adds rows for type, width,
         /// depth, rotation and depth-by-core.
@@ -103,6 +105,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 ToolTipDescription = index,
                 ComboBoxRevitVMDataContext = new CommonControls.UI.ItemsSelection.ComboBoxRevitVM()
             };
+            _typeRuleIndexByName[ruleDefaultBeamType.Name] = index;
 
             DefaultSettingsUtilities.FillBeamTypesWithFamilySymbols(dma,
                     typesFilter, GlobalBeams, mt, ruleDefaultBeamType,
@@ -257,10 +260,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                             double beamWidth = FramingBeamUtils.GetB(typeSym);
                             double beamDepth = FramingBeamUtils.GetH(typeSym);
 
-                            // The width and depth rows are found by the suffix held in the type
-                            // row's ToolTipDescription, so that value must match the suffix used
+                            // The width and depth rows are found by the layer index recorded
+                            // for the type row, so that value must match the suffix used
                             // when those rows were named.
-                            var ruleWidthName = "ruleWidth" + rp.ToolTipDescription;
+                            string suffix;
+                            if (!_typeRuleIndexByName.TryGetValue(rp.Name, out suffix))
+                            {
+                                suffix = rp.ToolTipDescription;
+                            }
+                            var ruleWidthName = "ruleWidth" + suffix;
                             var ruleWidthNew = ruleParametersExternal.ToList().Find((x) => x != null &&
                                 x.Group == GroupName && x.Name == (GroupName + ruleWidthName));
                             if (ruleWidthNew != null)
@@ -270,7 +278,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                                 ruleWidthNew.ValueString = MyUnit.ConvertFromApiToVisibleStringValue(beamWidth, dma,
                                     FramingBeamUtils.GetBParameterUnitType(typeSym));
                             }
-                            var ruleDepthName = "ruleDepth" + rp.ToolTipDescription;
+                            var ruleDepthName = "ruleDepth" + suffix;
                             var ruleDepthNew = ruleParametersExternal.ToList().Find((x) => x != null &&
                                 x.Group == GroupName && x.Name == (GroupName + ruleDepthName));
                             if (ruleDepthNew != null)
