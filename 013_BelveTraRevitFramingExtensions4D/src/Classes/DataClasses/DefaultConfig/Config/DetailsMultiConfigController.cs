@@ -146,7 +146,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.C
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Save", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
     }
 }
