@@ -121,16 +121,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.C
                         }
                         catch
                         {
-                            // The filter compares against a localized caption, but the placeholder
-                            // is created with a fixed name, so it can still be picked here when
-                            // that caption differs.
-                            var c = Configs.FirstOrDefault(x => x.ConfigurationName != Localization.GetString("globalCaptionPleaseSelectConfiguration"));
+                            // The filter skips the placeholder by its fixed name as well as by the
+                            // localized caption.
+                            var c = Configs.FirstOrDefault(x => x.ConfigurationName != "Select Configuration" && x.ConfigurationName != Localization.GetString("globalCaptionPleaseSelectConfiguration"));
                             if (c != null) cb.SelectedItem = c;
                         }
                     }
                     else
                     {
-                        var c = Configs.FirstOrDefault(x => x.ConfigurationName != Localization.GetString("globalCaptionPleaseSelectConfiguration"));
+                        var c = Configs.FirstOrDefault(x => x.ConfigurationName != "Select Configuration" && x.ConfigurationName != Localization.GetString("globalCaptionPleaseSelectConfiguration"));
                         if (c != null)
                         {
                             cb.SelectedItem = c;
