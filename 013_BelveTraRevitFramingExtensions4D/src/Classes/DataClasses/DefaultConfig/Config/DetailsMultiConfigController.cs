@@ -142,7 +142,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.C
                         it.Item.UpdateDetailsWithFrameUpdate = this._updateDetailsWithFrameUpdate_SettingForAllConfigurationsChangedValue;
                         // Writes every stored set, not only the selected one, so the shared
                         // setting matches across all files.
-                        it.Item.Persist("");
+                        PersistOrThrow(it.Item);
                     }
                 }
             }

@@ -187,14 +187,25 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.C
 
 					if (FileNameUtils.IsFileNameValid(name, false))
 					{
-						// The old file is deleted first, because Persist("") writes under the
-						// configuration's name. Without the delete, both names would stay on disk.
-						// This handler has no try/catch, so exceptions reach the caller.
-						DeleteFile(cfg.ConfigurationName);
+						// The old file is deleted after the write under the new name, because
+						// Persist("") writes under the configuration's name. Without the delete,
+						// both names would stay on disk. A failed write keeps the old name and file.
+						string oldName = cfg.ConfigurationName;
 
+						try
+						{
+							cfg.ConfigurationName = name;
+							PersistOrThrow(cfg);
+						}
+						catch (Exception ex)
+						{
+							cfg.ConfigurationName = oldName;
+							MessageBox.Show(dmp, ex.Message);
+							return;
+						}
 
-						cfg.ConfigurationName = name;
-						cfg.Persist("");
+						if (!string.Equals(oldName, name, StringComparison.OrdinalIgnoreCase))
+							DeleteFile(oldName);
 
 						DefaultConfig = name;
 						Reload();
@@ -212,15 +223,25 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.C
 				if (cfg != null)
 				{
 					UpdateRuleParameters();
-					cfg.Persist("");
+					PersistOrThrow(cfg);
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
-				// ignored
+				MessageBox.Show(dmp, ex.Message);
 			}
 
 
+		}
+
+		/// <summary>
+		/// Persist reports a file it could not write by returning false; this throws instead, so
+		/// the caller's catch shows the message.
+		/// </summary>
+		protected static void PersistOrThrow(T cfg)
+		{
+			if (!cfg.Persist(""))
+				throw new System.IO.IOException(Ac.Mui.Localization.GetString("messageConfigurationNotSaved", "The configuration could not be saved."));
 		}
 
 		private void UpdateRuleParameters()
