@@ -48,6 +48,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
         private ObservableCollectionWithItemChangeEvent<CobnfigurationFromToItem> _ranges = new ObservableCollectionWithItemChangeEvent<CobnfigurationFromToItem>();
 
         [XmlIgnore]
+        private PropertyChangedEventHandler _weakItemHandler;
+
+        [XmlIgnore]
         public WallOpeningType OpeniningType = WallOpeningType.Window;
 
         [XmlIgnore]
@@ -253,7 +256,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 {
                     // With weak events enabled, the collection does not keep this object alive.
                     // The lambda detaches the handler when the target is gone.
-                    _ranges.ItemPropertyChanged += EventHandlerUtils.MakeWeakSpecial<PropertyChangedEventHandler>(Ranges_ItemPropertyChanged, (h) => _ranges.ItemPropertyChanged -= h);
+                    _weakItemHandler = EventHandlerUtils.MakeWeakSpecial<PropertyChangedEventHandler>(Ranges_ItemPropertyChanged, (h) => _ranges.ItemPropertyChanged -= h);
+                    _ranges.ItemPropertyChanged += _weakItemHandler;
                 }
                 else
                     _ranges.ItemPropertyChanged += Ranges_ItemPropertyChanged;
@@ -267,7 +271,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
         /// <summary>
         /// This seeds one default range from 0 to 2 when the collection is empty.
         /// </summary>
-        public ConfigurationRanges(bool x)
+        public ConfigurationRanges(bool x) : this()
         {
             try
             {
@@ -293,13 +297,20 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
             }
             set
             {
+                if (_ranges != null)
+                {
+                    _ranges.ItemPropertyChanged -= Ranges_ItemPropertyChanged;
+                    if (_weakItemHandler != null)
+                        _ranges.ItemPropertyChanged -= _weakItemHandler;
+                }
                 _ranges = null;
                 _ranges = value;
                 
                 // Only the new collection is subscribed here.
                 if (GLOBAL_SETTINGS.USE_WEAK_EVENTS)
                 {
-                    _ranges.ItemPropertyChanged += EventHandlerUtils.MakeWeakSpecial<PropertyChangedEventHandler>(Ranges_ItemPropertyChanged, (h) => _ranges.ItemPropertyChanged -= h);
+                    _weakItemHandler = EventHandlerUtils.MakeWeakSpecial<PropertyChangedEventHandler>(Ranges_ItemPropertyChanged, (h) => _ranges.ItemPropertyChanged -= h);
+                    _ranges.ItemPropertyChanged += _weakItemHandler;
                 }
                 else
                     _ranges.ItemPropertyChanged += Ranges_ItemPropertyChanged;
