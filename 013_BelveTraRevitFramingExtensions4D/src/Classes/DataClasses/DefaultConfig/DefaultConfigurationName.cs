@@ -52,10 +52,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 		{
             try
             {
-                // Only writes when configurationName is empty or whitespace. The instance's own
-                // ConfigurationName is what gets serialized, and a non-empty argument does
-                // nothing.
-                if (string.IsNullOrWhiteSpace(configurationName))
+                // The instance's own ConfigurationName is what gets serialized. A non-empty
+                // argument replaces it before writing.
+                if (!string.IsNullOrWhiteSpace(configurationName))
+                    ConfigurationName = configurationName;
 
                 {
 					string repositoryPath;
