@@ -1,4 +1,8 @@
 using System.Linq;
+using Autodesk.Revit.DB.Structure;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Config;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.Util;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using Xunit;
@@ -27,6 +31,21 @@ namespace BelveTra.Tests.FramingExtensions4D
                 WallPlusConfigRepository.GetCachedConfigurationsRepository(true).Persist(config, null, "");
 
                 Assert.Equal(600 / 304.8, WallPlusConfigRepository.GetConfigurationsRepository().GetConfiguration("Spacing wall").DefaultVerticalStudsInfo.SPLM, 9);
+            }
+        }
+
+        [Fact]
+        public void ATopTrimmerStudCountEnteredInTheOpeningTabIsKept()
+        {
+            using (var model = new FramedWallModel("Opening wall", 1.5))
+            {
+                var opening = new FrameInfoOpeningConfig { ConfigurationName = "Window", OpeningType = WallOpeningType.Window };
+                opening.CreateRuleParameters(model.Doc, "", "    ", ConfigurationType.Wood, StructuralMaterialType.Wood);
+                opening.RuleParametersB.Single(p => p.Name == "TopTrimmerStudCount").ValueString = "2";
+
+                opening.UpdateFromRuleParameters(model.Doc);
+
+                Assert.Equal(2, opening.TopTrimmerStudCount);
             }
         }
     }

@@ -1403,8 +1403,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
             // the fields updated above stay changed. Nothing is rolled back.
             TopSupportHeaderType = (OpeningHeaderType)Enum.Parse(typeof(OpeningHeaderType), ruleParametersEX.ToList().Find(x => x.Name == "openingTopSupportHeaderType").GetValueString());
 
-            // TopTrimmerStudCount is not read back in this overload, only BottomTrimmerStudCount.
+            // TopTrimmerStudCount and BottomTrimmerStudCount are both read back in this overload.
             // The current count goes along with the row.
+            TopTrimmerStudCount = ruleParametersEX.ToList().Find(x => x.Name == "TopTrimmerStudCount").GetValueInteger(TopTrimmerStudCount);
             BottomTrimmerStudCount = ruleParametersEX.ToList().Find(x => x.Name == "BottomTrimmerStudCount").GetValueInteger(BottomTrimmerStudCount);
 
             // The offsets are written into the existing OffsetInfo instance, so anything holding
