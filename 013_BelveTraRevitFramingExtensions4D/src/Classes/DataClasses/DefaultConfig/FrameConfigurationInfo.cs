@@ -99,9 +99,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
         /// <summary>
         /// With no name, saves under the current file name. With a name, renames this configuration
-        /// first and then saves. The "Select Configuration" placeholder is never written. Errors
-        /// are swallowed and the method always returns true, so callers can't tell whether the file
-        /// was written.
+        /// first and then saves. The "Select Configuration" placeholder is never written. Returns
+        /// false when saving throws, and true otherwise.
         /// </summary>
         public bool Persist(string configurationName = "")
         {
@@ -140,6 +139,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
             }
             catch
             {
+                return false;
             }
 
             return true;
