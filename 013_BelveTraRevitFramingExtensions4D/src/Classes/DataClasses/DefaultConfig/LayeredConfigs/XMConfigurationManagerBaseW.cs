@@ -734,13 +734,30 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.L
 
                     {
 
-                        // The old file is deleted before the preset is written under the new name;
-                        // if the write fails, the preset exists under neither name.
-                        DeleteFile(y.ConfigurationName);
+                        // The preset is written under the new name before the old file is deleted,
+                        // so a failed write leaves the preset under its old name.
+                        string oldName = y.ConfigurationName;
 
                         y.ConfigurationName = url;
 
-                        y.Persist(confData, "", false);
+                        // Persist returns null when the file could not be written.
+                        if (y.Persist(confData, "", false) == null)
+
+                        {
+
+                            y.ConfigurationName = oldName;
+
+                            return;
+
+                        }
+
+                        if (!string.Equals(oldName, url, StringComparison.OrdinalIgnoreCase))
+
+                        {
+
+                            DeleteFile(oldName);
+
+                        }
 
                         _defaultConfigName = url;
 
