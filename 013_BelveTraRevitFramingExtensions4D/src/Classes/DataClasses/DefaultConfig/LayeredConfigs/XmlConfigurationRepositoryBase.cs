@@ -86,7 +86,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.L
                 // ignored
             }
 
-            return (Configurations.FirstOrDefault(x => x.Item.ConfigurationName != "-1"));
+            return (Configurations?.FirstOrDefault(x => x.Item.ConfigurationName != "-1"));
         }
 
         public List<T> GetConfigBaseInfo(bool addToCount = false)
