@@ -14,7 +14,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.L
         /// <param name="confData">Picks the folder the file goes into.</param>
         /// <param name="name">File name without extension; empty uses ConfigurationName.</param>
         /// <param name="getPerisitedItemBack">When true, the written file is read back and returned.</param>
-        /// <returns>The preset read back from disk, or null when not asked for or when saving failed.</returns>
+        /// <returns>The preset read back from disk, or the preset itself when not asked for; null when saving failed.</returns>
         T Persist(FrameConfigurationData confData, string name = "", bool getPerisitedItemBack = false);
     }
 }

@@ -75,7 +75,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
         /// <returns></returns>
         public JoinedOpeningConfig Persist(FrameConfigurationData confData, string name = "", bool getPerisitedItemBack = false)
         {
-            // Any exception returns null. Null is also returned after a successful write when
+            // Any exception returns null. A successful write returns this instance when
             // getPerisitedItemBack is false.
             try
             {
@@ -111,6 +111,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
                         ApplicationData.DeserializeXmlFromPath(typeof(JoinedOpeningConfig), pathToFile, false) as
                             JoinedOpeningConfig;
                 }
+
+                return this;
             }
             catch { }
             return null;

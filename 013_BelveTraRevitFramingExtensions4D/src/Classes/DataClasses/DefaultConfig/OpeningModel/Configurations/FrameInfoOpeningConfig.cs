@@ -99,8 +99,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
         }
 
         /// <summary>
-        /// Returns null on any failure and also on success unless getPerisitedItemBack is true, so
-        /// null alone does not mean the save failed.
+        /// Returns null on any failure; on success returns the read-back copy when
+        /// getPerisitedItemBack is true, otherwise this instance.
         /// </summary>
         public FrameInfoOpeningConfig Persist(FrameConfigurationData confData, string name = "", bool getPerisitedItemBack = false)
         {
@@ -116,6 +116,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                     // including the loss of XmlIgnore fields.
                     return BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXmlFromPath(t, path, false) as FrameInfoOpeningConfig;
                 }
+
+                return this;
             }
             catch
             { }
