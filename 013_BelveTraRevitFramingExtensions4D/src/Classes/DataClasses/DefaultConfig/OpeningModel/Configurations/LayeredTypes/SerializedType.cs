@@ -456,7 +456,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                 Width = this.Width,
                 Depth = this.Depth,
                 Rotate180 = this.Rotate180,
-                Rotate90 = this.Rotate90
+                Rotate90 = this.Rotate90,
+                UseCoreData = this.IsDepthDefinedByExternalSources
             };
         }
     }
