@@ -458,9 +458,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                             
                             if (rightPassThrough)
                             {
-                                // The final pass check here is given CenterCustom, not LeftCustom,
-                                // unlike the left branch, which passes the block it just measured.
-                                if (inBetween.InBetween.AllowsToPassLeftBottom(CenterCustom, zneZrcadlena))
+                                // The final pass check is given the block it just measured, as in
+                                // the left branch.
+                                if (inBetween.InBetween.AllowsToPassLeftBottom(LeftCustom, zneZrcadlena))
                                 {
                                     distanceToStop += d3;
                                     lengthen = 0d;
@@ -471,7 +471,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                                 }
 
                                 //ako su u nivou ivice headera
-                                if (DoubleUtilities.IsZero(inBetween.InBetween.Right.GetAdditionalOffset(GLOBAL_SETTINGS.StandartHeaderStudType)))
+                                if (DoubleUtilities.IsZero(inBetween.InBetween.Left.GetAdditionalOffset(GLOBAL_SETTINGS.StandartHeaderStudType)))
                                 {
                                     connection = TwoElementsConnectionType.L;
                                 }
@@ -738,9 +738,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
 
                             if (rightPassThrough)
                             {
-                                // Like the bottom method, this check is given CenterCustom rather
-                                // than the left block.
-                                if (inBetween.InBetween.AllowsToPassLeftTop(CenterCustom, zneZrcadlena, headerStudType))
+                                // Like the bottom method, this check is given the left block.
+                                if (inBetween.InBetween.AllowsToPassLeftTop(LeftCustom, zneZrcadlena, headerStudType))
                                 {
                                     distanceToStop += d3;
                                     lengthen = 0d;
@@ -751,7 +750,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                                 }
 
                                 //ako su u nivou ivice headera
-                                if (DoubleUtilities.IsZero(inBetween.InBetween.Right.GetAdditionalOffset(headerStudType)))
+                                if (DoubleUtilities.IsZero(inBetween.InBetween.Left.GetAdditionalOffset(headerStudType)))
                                 {
                                     connection = TwoElementsConnectionType.L;
                                 }
