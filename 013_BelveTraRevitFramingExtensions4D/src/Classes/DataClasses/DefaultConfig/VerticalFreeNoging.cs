@@ -129,8 +129,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
             AddEmptyRule($"{FramingLocalizationUtils.GetString("globalCaptionAddAndAllignWith")}:", $"   ");
             AddBoolRule("includeFrameEnds", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionEndConnectionStud")}", _noggingInfo.Settings.FrameEnds);
             AddBoolRule("includeStuds", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionVerticalStud")}", _noggingInfo.Settings.Studs);
-            AddBoolRule("includeTopRidges", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionBottomRidgeStuds")}", _noggingInfo.Settings.TopRidges);
-            AddBoolRule("includeBottomRidges", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionTopRidgeStuds")}", _noggingInfo.Settings.BottomRidges);
+            AddBoolRule("includeTopRidges", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionTopRidgeStuds")}", _noggingInfo.Settings.TopRidges);
+            AddBoolRule("includeBottomRidges", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionBottomRidgeStuds")}", _noggingInfo.Settings.BottomRidges);
             AddBoolRule("includeTJoinStuds", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionTConnection")}", _noggingInfo.Settings.Tjoin);
             AddBoolRule("includeKings", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionKingStud")}", _noggingInfo.Settings.OpeningSettings.King);
             AddBoolRule("includeTrimmers", $"{p4}{FramingLocalizationUtils.GetString("globalCaptionTrimmer")}", _noggingInfo.Settings.OpeningSettings.Trimmer);
