@@ -48,5 +48,28 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(2, opening.TopTrimmerStudCount);
             }
         }
+
+        // A spacing above the stud spacing limit (SPLM) is not kept: the saved spacing falls back
+        // to the limit, and the start offset (DGL1) is left as it was (to the window's rounding).
+        [Fact]
+        public void AStudSpacingAboveTheLimitIsSavedAsTheLimitAndTheStartOffsetIsKept()
+        {
+            using (var model = new FramedWallModel("Wide spacing wall", 1.5))
+            {
+                var config = WallPlusConfigRepository.GetConfigurationsRepository().GetConfiguration("Wide spacing wall");
+                var studs = config.DefaultVerticalStudsInfo;
+                studs.CreateRuleParameters(model.Doc, "", "    ", DefaultSettingsUtilities.InitMaterialClassTypes(model.Doc),
+                    config.DefaultWallFrame.Filter, config.DefaultCommonFramingSettings.ConfigType, null, false);
+                var startOffset = studs.DGL1;
+
+                studs.RuleParameters.Single(p => p.Name == "SPACING").ValueString = "900";
+                studs.UpdateFromRuleParameters(model.Doc);
+                WallPlusConfigRepository.GetCachedConfigurationsRepository(true).Persist(config, null, "");
+
+                var saved = WallPlusConfigRepository.GetConfigurationsRepository().GetConfiguration("Wide spacing wall").DefaultVerticalStudsInfo;
+                Assert.Equal(saved.SPLM, saved.Spacing, 9);
+                Assert.Equal(startOffset, saved.DGL1, 2);
+            }
+        }
     }
 }

@@ -217,12 +217,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
                 Spacing = RuleParameters.UpdateDoubleLength("SPACING", doc, Spacing);
                 DGR1 = RuleParameters.UpdateDoubleLength("DGR1", doc, DGR1);
-                // The stored Spacing is checked against SPLM and 1.5 × Width, but the fallback
-                // overwrites DGL1, not Spacing. For example, with Width 0.5 and Spacing 0.6, 0.6 <
-                // 0.75, so DGL1 becomes SPLM.
+                // The stored Spacing is checked against SPLM and 1.5 × Width, and the fallback
+                // resets Spacing. For example, with Width 0.5 and Spacing 0.6, 0.6 <
+                // 0.75, so Spacing becomes SPLM.
                 if (!IsDGL1Valid(Spacing))
                 {
-                    DGL1 = SPLM;
+                    Spacing = SPLM;
                 }
 
                 SameStartEndOffset = RuleParameters.UpdateBoolean("ruleSameStartEnd", SameStartEndOffset);
