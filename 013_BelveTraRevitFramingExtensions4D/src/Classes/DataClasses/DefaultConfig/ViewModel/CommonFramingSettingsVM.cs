@@ -485,7 +485,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                             }
                         }
 
-                        RuleParameterExtended rpDepth = ruleParameters.FindParameter("ruleDepth");
+                        RuleParameterExtended rpDepth = ruleParameters.FindParameter(@group + "ruleDepth");
                         if (rpDepth != null)
                         {
                             if (setValue)
@@ -507,7 +507,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                                 }
                             }
 
-                            rpDepth.ReadOnly = ro;
+                            // A row whose depth follows the core stays locked when UseForAll is off.
+                            rpDepth.ReadOnly = ro || ruleParameters.FindParameter(@group + "ruleDepthByCore")?.GetValueBoolean() == true;
 
                             // This global setting overrides ro and keeps depth read-only whatever
                             // the UseForAll flag says.
