@@ -21,7 +21,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         {
             try
             {
-                _ = singleFrameHostOpenings.RemoveAll(fOpening => !PassesMinSize(fOpening, GetMinimumSizeSetting(fOpening.OpeningInfo.CategoryOfOpening)));
+                _ = singleFrameHostOpenings.RemoveAll(fOpening => fOpening?.OpeningInfo is not null && !PassesMinSize(fOpening, GetMinimumSizeSetting(fOpening.OpeningInfo.CategoryOfOpening)));
             }
             catch { }
 
