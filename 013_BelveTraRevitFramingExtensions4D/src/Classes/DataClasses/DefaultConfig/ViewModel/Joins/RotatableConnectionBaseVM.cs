@@ -955,11 +955,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                     {
                         if (rp.GetValueBoolean())
                         {
-                            // This looks in the top-level RuleParameters collection. These entries
-                            // were added to the side stud offset sub-collection, so when the
-                            // lookup finds nothing, First throws and the outer catch ends handling
-                            // of the event.
-                            RuleParameterExtended linkBuildInPlace = RuleParameters.First(x => x.Name == linkToWalllGroupname + "ruleBuildInPlace");
+                            // This looks in the side stud offset sub-collection, where these
+                            // entries were added. When the lookup finds nothing, First throws and
+                            // the outer catch ends handling of the event.
+                            RuleParameterExtended linkBuildInPlace = _sideStudOffsetParameters.First(x => x.Name == linkToWalllGroupname + "ruleBuildInPlace");
                             if (linkBuildInPlace.GetValueBoolean())
                             {
                                 linkBuildInPlace.ValueString = false.ToString();
@@ -970,7 +969,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                     {
                         if (rp.GetValueBoolean())
                         {
-                            RuleParameterExtended linkToWallParam = RuleParameters.First(x => x.Name == linkToWalllGroupname + "ruleLinkToWall");
+                            RuleParameterExtended linkToWallParam = _sideStudOffsetParameters.First(x => x.Name == linkToWalllGroupname + "ruleLinkToWall");
                             if (linkToWallParam.GetValueBoolean())
                             {
                                 linkToWallParam.ValueString = false.ToString();
