@@ -192,8 +192,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             try
             {
                 // Reflection copies every instance field declared on this class, including
-                // auto-property backing fields, so reference-typed values such as Limits,
-                // DiagonalSettings and AdditionalTabs end up shared with the source.
+                // auto-property backing fields, so reference-typed values such as AdditionalTabs
+                // end up shared with the source unless they are rebuilt below.
                 System.Reflection.FieldInfo[] fieldInfos = typeof(NoggingInfo)
                    .GetFields(System.Reflection.BindingFlags.NonPublic
                    | System.Reflection.BindingFlags.Public
@@ -217,9 +217,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 // share them with the source.
                 Array1 = new ArrayNoggings(ni.Array1);
                 Array2 = new ArrayNoggings(ni.Array2);
+                Limits = CloneShallow(ni.Limits);
+                DiagonalSettings = CloneShallow(ni.DiagonalSettings);
+                DeleteOtherIntersectedElementsOptions = CloneShallow(ni.DeleteOtherIntersectedElementsOptions);
             }
             catch
             { }
+        }
+
+        private static T CloneShallow<T>(T source) where T : class
+        {
+            if (source == null) return null;
+            return (T)typeof(object)
+                .GetMethod("MemberwiseClone", System.Reflection.BindingFlags.NonPublic
+                | System.Reflection.BindingFlags.Instance)
+                .Invoke(source, null);
         }
 
 
