@@ -107,8 +107,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
         /// <summary>
         /// Both sides write back before the symmetry flag is read. A final update gives the right
         /// side an XML copy of the left, so later edits to one do not reach the other. A preview
-        /// shares the left instance instead. An asymmetric preview restores the right view model's
-        /// own connection, undoing a shared reference left by an earlier symmetrical preview.
+        /// shares the left instance instead. An asymmetric preview, or a final update still holding
+        /// the shared instance, restores the right view model's own connection, undoing a shared
+        /// reference left by an earlier symmetrical preview.
         /// </summary>
         public void UpdateCustomJoinParameters(bool isPreview)
         {
@@ -131,7 +132,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             }
             else
             {
-                if (isPreview)
+                if (isPreview || ReferenceEquals(_openingConfig.CustomKingType.CustomKingTypeRight, _openingConfig.CustomKingType.CustomKingTypeLeft))
                 {
                     _openingConfig.CustomKingType.CustomKingTypeRight =
                         RightKingsVm.CustomConnection;

@@ -109,8 +109,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
 
         /// <summary>
         /// A final update stores an XML copy of the left side on the right; a preview shares the
-        /// left instance. An asymmetric preview restores the right view model's own connection,
-        /// replacing any shared reference from an earlier preview.
+        /// left instance. An asymmetric preview, or a final update still holding the shared instance,
+        /// restores the right view model's own connection, replacing any shared reference from an earlier preview.
         /// </summary>
         public void UpdateCustomJoinParameters(bool isPreview)
         {
@@ -134,7 +134,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             }
             else
             {
-                if (isPreview)
+                if (isPreview || ReferenceEquals(_customTrimmerType.CustomTypeRight, _customTrimmerType.CustomTypeLeft))
                 {
                     // If the connection is not a CustomTrimmerConnection, as stores null here.
                     _customTrimmerType.CustomTypeRight =
