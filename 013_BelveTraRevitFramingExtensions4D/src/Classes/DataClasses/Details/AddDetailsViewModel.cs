@@ -67,9 +67,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
             // Reloads the list because configurations may have been added, renamed or deleted
             // while editing.
             LoadAvailableConfigurations();
-            // Takes the name without checking it against the reloaded list; if it is missing, the
-            // combo box shows no selection and OK is disabled.
-            SelectedConfiguration = _lastUsedConfigProvider.Provide();
+            // Takes the stored name if it is still in the reloaded list, otherwise the first name;
+            // with an empty list nothing is selected and OK is disabled.
+            SelectedLastUsed();
         }
 
         public RelayCommand CancelCommand { get; private set; }
