@@ -163,13 +163,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
                         // a point on a face.
                         insertPointOrg = RecalculateZeroPointFromVirtualIntersectionIfNeeded(insertPointOrg, stud, out secondElementWasSelected);
 
-                        insertPointOrg = RecalculateZeroPoint(
+                        if (!secondElementWasSelected && _configuration.CalculateOffsetFromAnotherPickedElement && _configuration.AddMultiple)
+                        {
+                            return;
+                        }
+
+                        insertPointOrg = fallbackDefaultFace.T.OfPoint(RecalculateZeroPoint(
                             frameDatumPlane,
-                            insertPointOrg,
+                            fallbackDefaultFace.T.Inverse.OfPoint(insertPointOrg),
                             isStud,
                             fallbackDefaultFace.Face as PlanarFace,
-                            LocationUtils.GetLocationCurveCurve(stud),
-                            placingVector);
+                            LocationUtils.GetLocationCurveCurve(stud).CreateTransformed(fallbackDefaultFace.T.Inverse),
+                            fallbackDefaultFace.T.Inverse.OfVector(placingVector)));
 
                         // The bottom offset is applied once, before the loop. Spacing is added
                         // only after each copy.
@@ -240,7 +245,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
                                                 // The rotation axis runs through the detail's
                                                 // location along the face normal, so the detail
                                                 // turns within the face plane.
-                                                var line = LineUtils.NewLineUnbound(LocationUtils.GetLocationPointPoint(detailsFamilyInstance), (currentFaceAndTransform.Face as PlanarFace).FaceNormal);
+                                                var line = LineUtils.NewLineUnbound(LocationUtils.GetLocationPointPoint(detailsFamilyInstance), currentFaceAndTransform.T.OfVector((currentFaceAndTransform.Face as PlanarFace).FaceNormal));
                                                 TransformationUtils.RotateElement(detailsFamilyInstance, line, _configuration.RotateAngle, true);
                                             }
 
