@@ -47,11 +47,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
 
         private void InitSides()
         {
-            // Plain left and right are mapped to their frame variants before the list is built.
+            // For the wood tool, plain left and right are mapped to their frame variants before the list is built.
             // The wood list offers only the frame variants, so the stored value would otherwise
             // have no matching entry there.
-            if (_model.DefaultStudSide == OffsetFromType.FromLeft) { _model.DefaultStudSide = OffsetFromType.FromFrameLeft; }
-            if (_model.DefaultStudSide == OffsetFromType.FromRight) { _model.DefaultStudSide = OffsetFromType.FromFrameRight; }
+            if (GLOBAL_STATE.IsWoodTool() && _model.DefaultStudSide == OffsetFromType.FromLeft) { _model.DefaultStudSide = OffsetFromType.FromFrameLeft; }
+            if (GLOBAL_STATE.IsWoodTool() && _model.DefaultStudSide == OffsetFromType.FromRight) { _model.DefaultStudSide = OffsetFromType.FromFrameRight; }
 
             _model.RpStudSide = CreateStudSideRuleParameter(_model.DefaultStudSide);
             _model.RpPlateSide = CreatePlateSideRuleParameter(_model.DefaultPlateSide);
