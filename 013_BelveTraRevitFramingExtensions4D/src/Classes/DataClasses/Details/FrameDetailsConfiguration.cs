@@ -132,8 +132,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
 
         /// <summary>
         /// The file name comes from name, or from ConfigurationName when name is blank, and an
-        /// existing file of that name is overwritten. Always returns true: errors are swallowed, so
-        /// true does not prove the file was written.
+        /// existing file of that name is overwritten. Returns false when the file could not be
+        /// written.
         /// </summary>
         public bool Persist(string name = "")
         {
@@ -156,6 +156,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
             }
             catch
             {
+                return false;
             }
             return true;
         }
