@@ -84,9 +84,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Additio
             }
             catch
             {
+                res = Result.Failed;
             }
 
-            // A missing pick or any exception ends with Succeeded.
+            // A missing pick ends with Succeeded; an exception ends with Failed.
             return res;
         }
 
@@ -147,6 +148,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Additio
             }
             catch
             {
+                return Result.Failed;
             }
             finally
             {
@@ -170,7 +172,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Additio
         /// <summary>
         /// Tries the short single-opening update first. It falls back to a full frame update when
         /// the frame has splitting horizontals or short updates are turned off. Returns the short
-        /// updater's result, or Succeeded if an exception is thrown.
+        /// updater's result, or Failed if an exception is thrown.
         /// </summary>
         public static Result UpdateSingleOpening(FrameOpening fOpening, TotalFrame frame, FramingHost frameHost, FramingUpdater framingUpdater, bool startProgress = true)
         {
@@ -211,7 +213,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Additio
             {
             }
 
-            return Result.Succeeded;
+            return Result.Failed;
         }
     }
 }
