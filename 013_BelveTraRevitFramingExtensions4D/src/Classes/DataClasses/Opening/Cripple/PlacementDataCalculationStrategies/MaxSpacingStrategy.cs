@@ -22,8 +22,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Cripple
             int crippleCount = GetCount(length, _spacing);
             // In spacing mode there is always at least one cripple.
             if(crippleCount == 0 && !UseFixedNumber) crippleCount = 1;
-            _spacing = length / crippleCount;
-            return new CenteredStrategy(_spacing, FixedNumber, UseFixedNumber).CalculateTopCrippleData(length);
+            double spacing = length / crippleCount;
+            return new CenteredStrategy(spacing, FixedNumber, UseFixedNumber).CalculateTopCrippleData(length);
         }
 
         protected override int GetCount(double length, double spacing) {
