@@ -959,7 +959,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                     {
 
                         XYZ p1, p2;
-                        opening.GetThisBoxPointsInModel(frame, doc, direction, bottomToTopDirection, boxFacingDirection, out p1, out p2);
+                        opening.GetThisBoxPointsInModel(frame, doc, direction, boxFacingDirection, bottomToTopDirection, out p1, out p2);
                         if (joinedP1 != null && joinedP2 != null)
                         {
                             opening.JoinPoints(joinedP1, joinedP2, p1, p2, out joinedP1, out joinedP2);
