@@ -41,31 +41,35 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         public List<FamilyInstance> GetAllBeams(Document doc)
         {
             List<FamilyInstance> result = new List<FamilyInstance>();
-            // If any manager is null or throws, the loop stops there. Beams already added from
-            // earlier managers are still returned, so the list can be partial.
-            try
+            // Null managers are skipped. A manager that throws is skipped too, so the list holds
+            // the beams of the other managers.
+            foreach (SingleTrimmerStudManager mngr in new[] { Left, Middle, Right, RotatedCenter })
             {
-                result.AddRange(Left.GetAllBeams(doc, null));
-                result.AddRange(Middle.GetAllBeams(doc, null));
-                result.AddRange(Right.GetAllBeams(doc, null));
-                result.AddRange(RotatedCenter.GetAllBeams(doc, null));
-            }
-            catch
-            {
+                if (mngr == null)
+                {
+                    continue;
+                }
+                try
+                {
+                    result.AddRange(mngr.GetAllBeams(doc, null));
+                }
+                catch
+                {
+                }
             }
             return result;
         }
 
         public bool HasTrimmer(string trimmerUid)
         {
-            // Any failure, including a null manager, is reported as false, meaning not present.
+            // Null managers are skipped; any other failure is reported as false, meaning not present.
             try
             {
                 List<VerticalFrameSegment> allSegments = new List<VerticalFrameSegment>();
-                allSegments.AddRange(Left.GetAllSegments());
-                allSegments.AddRange(Middle.GetAllSegments());
-                allSegments.AddRange(Right.GetAllSegments());
-                allSegments.AddRange(RotatedCenter.GetAllSegments());
+                if (Left != null) allSegments.AddRange(Left.GetAllSegments());
+                if (Middle != null) allSegments.AddRange(Middle.GetAllSegments());
+                if (Right != null) allSegments.AddRange(Right.GetAllSegments());
+                if (RotatedCenter != null) allSegments.AddRange(RotatedCenter.GetAllSegments());
 
                 // Segments without framing beams are skipped before their ProfileCurve beam
                 // manager is checked.
