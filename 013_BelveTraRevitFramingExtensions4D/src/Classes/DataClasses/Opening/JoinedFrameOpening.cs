@@ -324,7 +324,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                     if (RightTrimmerManager.AttachedToOpeningUid == openingUid)
                     {
                         width = RightTrimmerManager.GetOffsetWidth(FrameSide.Right);
-                        width += GetMostLeftKingManager(doc, frame).GetOffsetWidth(FrameSide.Right);
+                        width += GetMostRightKingManager(doc, frame).GetOffsetWidth(FrameSide.Right);
                     }
                     else
                     {
@@ -443,7 +443,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
         /// </summary>
         public CustomJoinKingStudManager GetMostLeftKingManager(Document doc, TotalFrame frame)
         {
-            return new CustomJoinKingStudManager(LeftKingManager, RightKingManager.CustomKingType, doc, frame.GetCurrentLayerWidth(), frame.CommonWallFrameInfo.FrameV, frame);
+            return new CustomJoinKingStudManager(LeftKingManager, LeftKingManager?.CustomKingType, doc, frame.GetCurrentLayerWidth(), frame.CommonWallFrameInfo.FrameV, frame);
         }
 
         public CustomJoinKingStudManager GetMostRightKingManager(Document doc, TotalFrame frame)
