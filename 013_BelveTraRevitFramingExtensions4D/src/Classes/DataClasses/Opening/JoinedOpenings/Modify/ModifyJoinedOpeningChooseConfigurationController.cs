@@ -83,6 +83,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.JoinedO
                 AcceptChanges(ref joinedOpeningConfig);
                 return true;
             }
+            _joinedOpeningConfigToModify.ConfigurationName = _originalConfigurationName;
+            _joinedOpeningConfigToModify.GUID = _originalConfigurationGuid;
             return false;
             
         }
