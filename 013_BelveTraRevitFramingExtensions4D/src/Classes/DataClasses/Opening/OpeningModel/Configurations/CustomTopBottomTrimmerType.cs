@@ -32,8 +32,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
         }
 
         /// <summary>
-        /// Left and right counts may differ here, yet IsSymetrical is still set to true, so
-        /// GetCustomConnection returns Left for both sides until something clears the flag.
+        /// Left and right counts may differ here, so IsSymetrical is set only when they match.
         /// </summary>
         public CustomTopBottomTrimmerType(SerializedTypeByDepthAndCount trimmerType, TopTrimmerStudManager bottomTrimmerStudManager)
         {
@@ -47,7 +46,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
                 bottomTrimmerStudManager.Rotate180First);
 
 
-            IsSymetrical = true;
+            IsSymetrical = bottomTrimmerStudManager.CountLeft == bottomTrimmerStudManager.CountRight;
         }
 
         public CustomTopBottomTrimmerType(SerializedTypeByDepthAndCount trimmerType, BottomTrimmerStudManager bottomTrimmerStudManager)
@@ -62,7 +61,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Opening
                 bottomTrimmerStudManager.Rotate180First);
 
 
-            IsSymetrical = true;
+            IsSymetrical = bottomTrimmerStudManager.CountLeft == bottomTrimmerStudManager.CountRight;
         }
 
         /// <summary>
