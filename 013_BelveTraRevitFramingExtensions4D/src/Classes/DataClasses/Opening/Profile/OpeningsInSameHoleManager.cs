@@ -163,7 +163,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.Profile
                 // The grouping is finished before the profile key is set to null below. Once
                 // nulled, these openings fail the null-profile filters elsewhere in this class.
                 List<IGrouping<ProfileCurveModel, FrameOpening>> group =
-                    _frameOpenings
+                    frameOpenings
                         .Where(x => x?.OpeningInfo?.ProfileOfOpening != null)
                         .GroupBy(x => x.OpeningInfo.ProfileOfOpening, new ProfileCurveModelEqualityComparer())
                         .ToList();
