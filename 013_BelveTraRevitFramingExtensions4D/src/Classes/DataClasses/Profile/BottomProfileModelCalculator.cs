@@ -587,7 +587,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
                         }
                         if (ProfileSegment.CurrentPitchIsPerpendicular(rightSegment.GetRealPitch(_isBottomBySlopeNonInversed, frameBottomToTopDirection)))
                         {
-                            if (MitterByParameters.IsAngle90(rightSegment.GetRealPitch(_isBottomBySlopeNonInversed, frameBottomToTopDirection), _forceToCheckAngle90))
+                            if (node.PerpendicularInfo?.LeftSegmentIsPerpendicular == true)
+                            {
+                                // The info set for the perpendicular left segment is kept.
+                            }
+                            else if (MitterByParameters.IsAngle90(rightSegment.GetRealPitch(_isBottomBySlopeNonInversed, frameBottomToTopDirection), _forceToCheckAngle90))
                             {
                                 node.PerpendicularInfo = new PerpendicularSegmentsProfileNodeData()
                                 {

@@ -806,7 +806,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
 
                         if (ProfileSegment.CurrentPitchIsPerpendicular(segmentRight.GetRealPitch(getRealPitchOfTheRightSegment, frameBottomToTopDirection)))
                         {
-                            if (MitterByParameters.IsAngle90(segmentRight.GetRealPitch(getRealPitchOfTheRightSegment, frameBottomToTopDirection), selectTheShortest) == true)
+                            if (curNode.PerpendicularInfo?.LeftSegmentIsPerpendicular == true)
+                            {
+                                // The info set for the perpendicular left segment is kept.
+                            }
+                            else if (MitterByParameters.IsAngle90(segmentRight.GetRealPitch(getRealPitchOfTheRightSegment, frameBottomToTopDirection), selectTheShortest) == true)
                             {
                                 curNode.PerpendicularInfo = new PerpendicularSegmentsProfileNodeData()
                                 {
