@@ -18,9 +18,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
 
         public void Fill(TopProfileModel model)
         {
+            // Each group is filled on its own, so a failure in the left group does not leave the
+            // right group unfilled.
             try
             {
                 Fill(model?.LeftSegmentGroup?.Segments);
+            }
+            catch
+            {
+            }
+            try
+            {
                 Fill(model?.RightSegmentGroup?.Segments);
             }
             catch
