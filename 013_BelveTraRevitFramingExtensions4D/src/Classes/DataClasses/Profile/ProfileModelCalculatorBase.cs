@@ -146,7 +146,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
                                                 _frameHost.Fv.LeftToRight.Negate(), 0.0));
                                         if (fOpening == null)
                                         {
-                                            allOpenings.OrderBy(x => x.OpeningInfo.LocationPoint.GetXYZ().DistanceTo(cutStart)).FirstOrDefault();
+                                            fOpening = allOpenings.OrderBy(x => x.OpeningInfo.LocationPoint.GetXYZ().DistanceTo(cutStart)).FirstOrDefault();
                                         }
 
                                         var vectorToOpening = VectorUtils.GetVector(fOpening.OpeningInfo.LocationPoint.GetXYZ(),
@@ -301,7 +301,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
                                                 _frameHost.Fv.LeftToRight, 0.0));
                                         if (fOpening == null)
                                         {
-                                            allOpenings.OrderBy((x => x.OpeningInfo.LocationPoint.GetXYZ().DistanceTo(cutEnd))).FirstOrDefault();
+                                            fOpening = allOpenings.OrderBy((x => x.OpeningInfo.LocationPoint.GetXYZ().DistanceTo(cutEnd))).FirstOrDefault();
                                         }
 
                                         double flange = 0.0;
