@@ -178,7 +178,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
                     // The right pass walks backward from the last curve down to that index, so the
                     // curve that closed the left side isn't taken again. Its counter starts at 1
                     // when the left side ended on a curve running through the centre point.
-                    FillTopRightFrameInfo(topCurves, centerCurves, ref result, out rightInversedStartCounter, i, topFrame, ProfileTopCenterPoint, true, inversedStartCounter);
+                    if (UseCenterAnSplitToLeftRightSegmnetGroups)
+                    {
+                        FillTopRightFrameInfo(topCurves, centerCurves, ref result, out rightInversedStartCounter, i, topFrame, ProfileTopCenterPoint, true, inversedStartCounter);
+                    }
                 }
 
                 
