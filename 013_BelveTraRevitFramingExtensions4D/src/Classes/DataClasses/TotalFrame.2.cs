@@ -15,7 +15,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         /// Collects every timber member of the given frame for joint making. Each manager is added
         /// only when present, so a frame with missing parts yields a shorter list, and a null frame
         /// yields an empty list. Nothing is removed when a member is reached by more than one
-        /// route. Bottom plate beams are read from this instance, not from the frame argument.
+        /// route. Bottom plate beams are read from the frame argument, like the other members.
         /// </summary>
         public List<FamilyInstance> GetAllFrameBeams(Document doc, TotalFrame frame, bool includeDetails = true, bool includeAdditionalDetailsOnVerticalFace=false)
         {
@@ -24,7 +24,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             if (frame != null)
             {
                 beams.AddRange(frame.GetAllTopPlateBeams(doc, true));
-                beams.AddRange(GetAllBottomPlateBeams(doc));
+                beams.AddRange(frame.GetAllBottomPlateBeams(doc));
                 
                 beams.AddRange(frame.GetAllSideSegmentsBeams(doc));
                 beams.AddRange(frame.GetStudBeams(doc));
