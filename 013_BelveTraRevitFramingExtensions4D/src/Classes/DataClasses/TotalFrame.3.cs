@@ -46,7 +46,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             // enumerated.
             if (includeVerticalBlocks)
             {
-                // Concat throws on enumeration if the block list is null.
                 return beams.Concat(GetAdditionalVerticalBlockBeams(doc, frame));
             }
             else
@@ -61,13 +60,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                 // The manager is checked for null, but the blocks manager is not. A failure in
                 // this call keeps the empty list.
                 beams = frame.AdditionalElementsManager
-                    ?.AdditionalVerticalBlocksManager.GetAllBeams(doc);
+                    ?.AdditionalVerticalBlocksManager.GetAllBeams(doc) ?? beams;
             }
             catch
             {
             }
-            // May return null when the elements manager is null, because the null-conditional call
-            // yields null and replaces the list.
+            // When the elements manager is null, the null-conditional call yields null and the
+            // empty list is kept.
             return beams;
         }
         public List<AdditionlStudGroup> GetAditionalStudGroups()
