@@ -70,6 +70,25 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(2, stored.CommonWallFrameInfo.SPLM);
             }
         }
+
+        [Fact]
+        public void TwoBottomPlatesAreEachListedOnceInTheFramesPlateRows()
+        {
+            using (var model = new FramedWallModel("Double plate wall", 2))
+            {
+                // A second bottom plate row in the configuration.
+                var repository = WallPlusConfigRepository.GetConfigurationsRepository();
+                var config = repository.Configurations.Single().Item;
+                config.BottomPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+                repository.Persist(config, null, config.ConfigurationName);
+                new MultiHostFramingService(new UIDocument(model.Doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+
+                var listed = frame.GetBottomProfileBeamsInRows(model.Doc).SelectMany(row => row.Item2.SelectMany(beams => beams)).ToList();
+                Assert.Equal(2, listed.Count);
+                Assert.Equal(2, listed.Distinct().Count());
+            }
+        }
     }
 
     public class StudSpacingTests

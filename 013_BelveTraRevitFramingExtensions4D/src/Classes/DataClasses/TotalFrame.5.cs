@@ -244,7 +244,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                                 }
                                 else
                                 {
-                                    var groupRow = groupPanel.Item2.Find(x => x.Item1 == (panel % 2));
+                                    var groupRow = groupPanel.Item2.Find(x => x.Item1 == (panel % depthRowCount));
 
                                     if (groupRow != null)
                                     {
@@ -343,8 +343,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                         connection = plateSetting.Block;
                     }
 
-                    // The segment's rows are added once for each non-null beam in its manager
-                    // list. A segment whose list is empty or all null contributes nothing.
+                    // The segment's rows are added once when its manager list holds a non-null
+                    // beam. A segment whose list is empty or all null contributes nothing.
                     for (int i = 0; i < segment.ProfileCurve.FramingBeamsMngr.FramingBeams.Count; i++)
                     {
                         var beam = segment.ProfileCurve.FramingBeamsMngr.FramingBeams[i];
@@ -352,6 +352,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                         if (beam != null)
                         {
                             frameBeamsGorups.AddRange(GetSegmentBeamsInRows(segment, connection, doc));
+                            break;
                         }
                     }
                 }
