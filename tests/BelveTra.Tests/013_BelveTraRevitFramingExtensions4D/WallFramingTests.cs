@@ -72,6 +72,24 @@ namespace BelveTra.Tests.FramingExtensions4D
         }
 
         [Fact]
+        public void AnEndJoinedInLineWithTheNextWallKeepsItsPlainEndOffset()
+        {
+            using (var model = new FramedWallModel("In line wall", 2))
+            {
+                new MultiHostFramingService(new UIDocument(model.Doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+                // The end offset is recalculated by the connection angle; the next wall runs on in
+                // line, its angle a hair under π as the angle between the wall lines comes out.
+                var end = frame.GetRightEndFrameSegment();
+                end.ConnectionConfig.RecalculateEndOffsetByConnectionAngle = true;
+                end.ConnectionConfig.FrameHostEndOffset = 0.1;
+                end.AngleBetweenConnectingWalls = Math.PI - 1e-9;
+
+                Assert.Equal(0.1, frame.GetSideOffset(Revit.FramingExtensions4D.Frame.FrameSide.Right), 6);
+            }
+        }
+
+        [Fact]
         public void TwoBottomPlatesAreEachListedOnceInTheFramesPlateRows()
         {
             using (var model = new FramedWallModel("Double plate wall", 2))

@@ -81,7 +81,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                 // angle opens. An offset of 100 at 45° stays 100 (tan = 1), and at 60° it becomes
                 // about 57.7 (100 / 1.732). Whenever angleT is a whole multiple of π, tan is 0 and
                 // the plain offset is used instead of dividing by zero.
-                if (frameSide.ConnectionConfig.RecalculateEndOffsetByConnectionAngle && !DoubleUtilities.IsDoublesEqual(angleT % Math.PI, 0))
+                if (frameSide.ConnectionConfig.RecalculateEndOffsetByConnectionAngle && !DoubleUtilities.IsDoublesEqual(Math.Tan(angleT), 0))
                 {
                     sideOffset += frameSide.ConnectionConfig.FrameHostEndOffset / Math.Abs(Math.Tan(angleT));
                 }
@@ -93,7 +93,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                 // The second offset is divided by |sin(angleT)|, which can only enlarge it. An
                 // offset of 50 at 30° becomes 100 (sin = 0.5), and at 90° it stays 50. The same
                 // multiple-of-π guard keeps sin = 0 out of the division.
-                if (frameSide.ConnectionConfig.RecalculateEndOffsetByBisectionAngle && !DoubleUtilities.IsDoublesEqual(angleT % Math.PI, 0))
+                if (frameSide.ConnectionConfig.RecalculateEndOffsetByBisectionAngle && !DoubleUtilities.IsDoublesEqual(Math.Sin(angleT), 0))
                 {
                     sideOffset += frameSide.ConnectionConfig.FrameHostEndOffsetSecond / Math.Abs(Math.Sin(angleT));
                 }
@@ -354,7 +354,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             // is sloped, only the bottom plates are used, and the reverse. If both are sloped, the
             // list stays empty and nothing is cut. A segment that cannot be found counts as not
             // sloped.
-            if (!rightFrameEnd.IsInTriangleEnd)
+            if (rightFrameEnd != null && !rightFrameEnd.IsInTriangleEnd)
             {
                 var botSegment                = SegmentsInFameExtensions.SearchBottomProfileSegment(this, rightFrameEnd.BottomUID);
                 var isBottomCutForCutDg       = botSegment != null && !VectorUtils.IsVectorsEqualAnySide(CommonWallFrameInfo.FrameV.LeftToRight, botSegment.ProfileCurve.GetVector());
