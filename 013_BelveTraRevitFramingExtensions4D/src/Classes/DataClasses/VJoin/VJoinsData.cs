@@ -42,6 +42,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.VJoin
             {
                 LengthenV = other.LengthenV;
                 LengthenSolidV = other.LengthenSolidV;
+                LengthenPlateVOpposite = other.LengthenPlateVOpposite;
                 MiterNormal = other.MiterNormal;
                 MiterPlane = other.MiterPlane;
                 OppositeJoinClosestOuterPlane = other.OppositeJoinClosestOuterPlane;
