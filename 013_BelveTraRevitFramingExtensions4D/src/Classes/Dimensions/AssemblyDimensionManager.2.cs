@@ -417,7 +417,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
             {
                 if (backOrFrontSheetngParts.Count == 0)
                 {
-                    foreach (Wall wall in backOrFrontSheetingWalls)
+                    foreach (HostObject wall in backOrFrontSheetingWalls)
                     {
                         pointAndReferences.AddRange(GetWallSideReferences(wall, view.RightDirection));
                     }
