@@ -85,6 +85,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions {
                             var singleOpenings = opening.GetSingleFrameOpenings(false);
 
                             foreach (var singleOpening in singleOpenings) {
+                                try {
                                 if (singleOpening != null) {
                                     var openingLocationPoint = singleOpening.OpeningInfo.LocationPoint.GetXYZ();
 
@@ -231,6 +232,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions {
                                         
                                     }
                                 }
+                                }
+                                catch { }
                             }
                             
                             
@@ -359,8 +362,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions {
             FrameVectors fv,
             out FamilyInstance frameStartBeam, out FamilyInstance frameEndBeam) {
 
-            // Find returns null for a frame with no left or right segment, which would throw in
-            // GetAllBeams.
+            // Find returns null for a frame with no left or right segment; such entries are
+            // skipped before GetAllBeams.
             var leftEndFrameSegments = totalWallFrames.Select(frame => frame.SideSegments.Find(x => x.Side == FrameSide.Left));
             var rightEndFrameSegments = totalWallFrames.Select(frame => frame.SideSegments.Find(x => x.Side == FrameSide.Right));
 
@@ -369,9 +372,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions {
             var fic1 = new FIByDirectionComparer(fv.LeftToRight);
             var fic2 = new FIByDirectionComparer(fv.LeftToRight.Negate());
 
-            frameStartBeam = leftEndFrameSegments.SelectMany(x => x.GetAllBeams(doc)).OrderBy(x => x, fic1).FirstOrDefault();
+            frameStartBeam = leftEndFrameSegments.Where(x => x != null).SelectMany(x => x.GetAllBeams(doc)).OrderBy(x => x, fic1).FirstOrDefault();
 
-            frameEndBeam = rightEndFrameSegments.SelectMany(x => x.GetAllBeams(doc)).OrderBy(x => x, fic2).FirstOrDefault();
+            frameEndBeam = rightEndFrameSegments.Where(x => x != null).SelectMany(x => x.GetAllBeams(doc)).OrderBy(x => x, fic2).FirstOrDefault();
 
 
         }

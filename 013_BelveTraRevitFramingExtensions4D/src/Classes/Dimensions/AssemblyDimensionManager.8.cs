@@ -120,8 +120,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
         /// gets one dimension per single opening, running from the nearest bottom plate through the
         /// sill and header beams. A frame without openings gets one dimension from the sheeting
         /// edges to the bottom and top plates, but only when sheeting parts exist and the frame is
-        /// not a roof frame. Any exception ends the whole loop, and the result then holds only the
-        /// dimensions created up to that point.
+        /// not a roof frame. An exception in one opening skips only that opening; any other
+        /// exception ends the whole loop, and the result then holds only the dimensions created up
+        /// to that point.
         /// </summary>
         private List<Dimension> CretateDimensionsBottomTopOpeningsSheeting(
           Document doc,
@@ -152,6 +153,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                             // gets its own dimension string.
                             foreach (FrameOpening singleOpening in frameOpening.GetSingleFrameOpenings(false))
                             {
+                                try
+                                {
                                 if (singleOpening != null)
                                 {
                                     ReferenceArray ra = new ReferenceArray();
@@ -271,8 +274,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                                         raAllHeaderAndSheeitng.Sort(pointComparerHeader);
 
                                         // First() throws when both lists are empty. The exception
-                                        // is caught by the outer handler and stops all further
-                                        // frames.
+                                        // skips only this opening.
                                         List<PointAndReference> raHeaderAndSheeitng = new List<PointAndReference>()
                                 {
                                     raAllHeaderAndSheeitng.First()
@@ -373,6 +375,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                                         }
                                     }
                                 }
+                                }
+                                catch { }
                             }
                         }
                     }
