@@ -333,10 +333,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
             ReferenceArray ra = new ReferenceArray();
             try
             {
-                // This line is built through both location end points, so it runs along the
-                // member's own axis. If the first two hits lie along neither vector nor its
-                // negation, nothing is appended and the array stays empty.
-                Curve intersectionCurve = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(LocationUtils.GetLocationCurveCurve(beam1), 0), CurveUtils.GetEndPoint(LocationUtils.GetLocationCurveCurve(beam1), 1));
+                // This line starts at the first location end point and follows the member's
+                // location direction, so it runs along the member's own axis. If the first two
+                // hits lie along neither vector nor its negation, nothing is appended and the
+                // array stays empty.
+                Curve intersectionCurve = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(LocationUtils.GetLocationCurveCurve(beam1), 0), LocationUtils.GetVectorOfElementLocationLine(beam1));
                 List<Face> refs = new List<Face>();
                 List<XYZ> points = IntersectionUtils.FindIntersectionsMethod(intersectionCurve, beam1, ref refs);
                 Transform t = null;
