@@ -49,8 +49,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         CurveUtils.GetMiddlePointOfCurve(LocationUtils.GetLocationCurveCurve(wall)) +
                         vector.Negate() * 500;
 
+                    List<int> order =
+                        Enumerable.Range(0, intersection.Count).OrderBy(i => tstP.DistanceTo(intersection[i])).ToList();
+                    wallFaces = order.Select(i => wallFaces[i]).ToList();
                     intersection =
-                        intersection.OrderBy(x => tstP.DistanceTo(x)).ToList();
+                        order.Select(i => intersection[i]).ToList();
 
                     // A dimension between wall sides needs two hits. A single hit, for example a
                     // line that only grazes the wall, yields nothing.
