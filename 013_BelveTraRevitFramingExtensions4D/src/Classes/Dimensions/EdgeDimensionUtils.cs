@@ -47,8 +47,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                 c = new EdgeAndTransfomByTripleDirectionComparer(coordinateSystem.BasisX.Negate(), coordinateSystem.BasisY, coordinateSystem.BasisZ);
                 edges.Sort((x, y) => c.Compare(x, y));
                 EdgeAndTransfom edgeAndTransfom1 = edges.First();
-                left = new PointAndReference(CurveUtils.GetMiddlePointOfCurve(edgeAndTransfom.Edge.AsCurve()), edgeAndTransfom.Edge.Reference, "");
-                right = new PointAndReference(CurveUtils.GetMiddlePointOfCurve(edgeAndTransfom1.Edge.AsCurve()), edgeAndTransfom1.Edge.Reference, "");
+                left = new PointAndReference(CurveUtils.GetMiddlePointOfCurve(edgeAndTransfom.GetCurveInModelCoordinates() ?? edgeAndTransfom.Edge.AsCurve()), edgeAndTransfom.Edge.Reference, "");
+                right = new PointAndReference(CurveUtils.GetMiddlePointOfCurve(edgeAndTransfom1.GetCurveInModelCoordinates() ?? edgeAndTransfom1.Edge.AsCurve()), edgeAndTransfom1.Edge.Reference, "");
             }
             catch
             {
@@ -103,8 +103,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                 c = new EdgeAndTransfomByTripleDirectionComparer(coordinateSystem.BasisX.Negate(), coordinateSystem.BasisY, coordinateSystem.BasisZ);
                 edges.Sort((x, y) => c.Compare(x, y));
                 EdgeAndTransfom edgeAndTransfom1 = edges.First();
-                left = new PointAndReference(CurveUtils.GetMiddlePointOfCurve(edgeAndTransfom.Edge.AsCurve()), edgeAndTransfom.Edge.Reference, "");
-                right = new PointAndReference(CurveUtils.GetMiddlePointOfCurve(edgeAndTransfom1.Edge.AsCurve()), edgeAndTransfom1.Edge.Reference, "");
+                left = new PointAndReference(CurveUtils.GetMiddlePointOfCurve(edgeAndTransfom.GetCurveInModelCoordinates() ?? edgeAndTransfom.Edge.AsCurve()), edgeAndTransfom.Edge.Reference, "");
+                right = new PointAndReference(CurveUtils.GetMiddlePointOfCurve(edgeAndTransfom1.GetCurveInModelCoordinates() ?? edgeAndTransfom1.Edge.AsCurve()), edgeAndTransfom1.Edge.Reference, "");
             }
             catch
             {
