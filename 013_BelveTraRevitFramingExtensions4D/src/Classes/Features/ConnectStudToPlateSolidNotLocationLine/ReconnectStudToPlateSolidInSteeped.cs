@@ -67,8 +67,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Features.ConnectStudToPlate
                                 Trim(studLcLine, plane, studBeam);
                             }
                             // The top-plate check uses the original line, not the one trimmed by
-                            // the bottom plate above. If both trims apply, the second write starts
-                            // from the untrimmed line again.
+                            // the bottom plate above. The trim itself starts from the stud's current
+                            // location line, so a bottom trim is kept.
                             ReconnectStudToPlateSolidInSteeped.IntersectionAndLengthenedSegment lowerIntersection = GetLowerIntersectedTopPlate(solidLengthenedTopSegments, studLcLineOnFramePlane, studSegment, studBeam, studLcLineOnFramePlane);
                             if (lowerIntersection != null)
                             {
@@ -76,7 +76,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Features.ConnectStudToPlate
                                 // the trim works from the top side of the stud.
                                 Plane plane1 = Plane.CreateByNormalAndOrigin(lowerIntersection.SolidLengthenedSegment.PlateSegment.ProfileCurve.GetVector().CrossProduct(_frameManager.FrameHost.Fv.Normal), lowerIntersection.Intersection);
 
-                                Trim(studLcLine, plane1, studBeam);
+                                Trim(studBeam.GetLocationCurveLine(), plane1, studBeam);
                             }
                         }
                     }
