@@ -71,6 +71,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign
 
                         var suc = frameUpdater.UpdateStudAllignement(uiDoc.Document, frameToMod, compoundMainFrame, wallAndFr.FrameHost);
 
+                        // The update returns true only when the user cancelled it.
                         if (!suc)
                         {
                             return Autodesk.Revit.UI.Result.Succeeded;
@@ -272,8 +273,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign
                     // the end spacing carried over from the reference frame, so that both grids
                     // end on the same module.
                     if ((allignWithFrame.Frames[0].CommonWallFrameInfo.StudSpacingType == DefaultConfig.Config.SpacingType.Both ||
-                        allignWithFrame.Frames[0].CommonWallFrameInfo.StudSpacingType == DefaultConfig.Config.SpacingType.FreeBoth ||
-                        frameToAllign.CommonWallFrameInfo.StudSpacingType == DefaultConfig.Config.SpacingType.Both ||
+                        allignWithFrame.Frames[0].CommonWallFrameInfo.StudSpacingType == DefaultConfig.Config.SpacingType.FreeBoth) &&
+                        (frameToAllign.CommonWallFrameInfo.StudSpacingType == DefaultConfig.Config.SpacingType.Both ||
                         frameToAllign.CommonWallFrameInfo.StudSpacingType == DefaultConfig.Config.SpacingType.FreeBoth) &&
                         DoubleUtilities.IsDoublesEqual(allignWithFrame.Frames[0].CommonWallFrameInfo.SPLM, frameToAllign.CommonWallFrameInfo.SPLM))
                     {
@@ -394,7 +395,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign
             // Scaling by the absolute direction cosine keeps only the component along the frame's
             // start-to-end axis. Any offset across the wall does not count toward the spacing.
             var distanceStudToWallSideStart = studStartPOnPlane.DistanceTo(sideCurveStartPOnPlane) * vPToSectionStart;
-            var distanceStudToWallSideend = studStartPOnPlane.DistanceTo(sideCurveEndPOnPlane) * vPToSectionEnd - endOffset;
+            var distanceStudToWallSideend = studStartPOnPlane.DistanceTo(sideCurveEndPOnPlane) * vPToSectionEnd;
 
             if (vectorFromStudOnWallSideToStudAllign.DotProduct(frameToAlign.CommonWallFrameInfo.StartToEndDirection.GetXYZ()) > 0)
             {
