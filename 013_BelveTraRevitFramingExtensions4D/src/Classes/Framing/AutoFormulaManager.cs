@@ -69,9 +69,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
         public double A_Start()
         {
             // Zero Start_Slope with zero Slope gives 0. Zero Start_Slope alone gives _90 -
-            // |Slope|. Start_Slope equal to 90 gives 90 - |Slope|. Any other Start_Slope gives
+            // |Slope|. Start_Slope equal to _90 gives _90 - |Slope|. Any other Start_Slope gives
             // |Slope|.
-            var result = Iif(IsZero(Start_Slope), Iif(IsZero(Slope), 0, _90 - abs(Slope)), Iif(Is90(Start_Slope), 90 - abs(Slope), abs(Slope)));
+            var result = Iif(IsZero(Start_Slope), Iif(IsZero(Slope), 0, _90 - abs(Slope)), Iif(Is90(Start_Slope), _90 - abs(Slope), abs(Slope)));
             return result;
         }
         public double A_End()
