@@ -380,7 +380,7 @@ namespace  BelveTra.Revit.FramingExtensions4D.Classes.Framing.Bracing.BraceGroup
             else
             {
                 rotatedOrFlipped = FlipStudService.UnflipStudIfFlipped(stud1 as FamilyInstance, frame);
-                rotatedOrFlipped = rotatedOrFlipped || FlipStudService.UnflipStudIfFlipped(stud2 as FamilyInstance, frame);
+                rotatedOrFlipped = FlipStudService.UnflipStudIfFlipped(stud2 as FamilyInstance, frame) || rotatedOrFlipped;
             }
 
             // Regenerates only when a stud actually changed, so that later geometry reads see the
