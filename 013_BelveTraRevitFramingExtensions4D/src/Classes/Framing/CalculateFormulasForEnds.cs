@@ -15,16 +15,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
     public static class CalculateFormulasForEndsExtensions
     {
         /// <summary>
-        /// None means both ends are calculated. The combined Start | End value matches neither
-        /// check, so both return false for it.
+        /// None means both ends are calculated. The combined Start | End value also
+        /// means both ends are calculated.
         /// </summary>
         public static bool IsStartCalculatable(this CalculateFormulasForEnds enu)
         {
-            return enu == CalculateFormulasForEnds.None || enu == CalculateFormulasForEnds.Start;
+            return enu == CalculateFormulasForEnds.None || (enu & CalculateFormulasForEnds.Start) != 0;
         }
         public static bool IsEndCalculatable(this CalculateFormulasForEnds enu)
         {
-            return enu == CalculateFormulasForEnds.None || enu == CalculateFormulasForEnds.End;
+            return enu == CalculateFormulasForEnds.None || (enu & CalculateFormulasForEnds.End) != 0;
         }
     }
 }
