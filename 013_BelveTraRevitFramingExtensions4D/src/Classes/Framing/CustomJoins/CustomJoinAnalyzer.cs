@@ -588,7 +588,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                             new Tuple<XYZ, FamilySymbolAndDimensionData>(
                                 GetLocalZero(previousEnd, nextGroup,
                                     previousGroupZero,
-                                    zero, nextFs, joinDefinition, groupIndex, indexInGroup,
+                                    zero, nextFs, joinDefinition, nextIndex, ii,
                                     previouslyAnalysedInfo), nextFs));
                     }
 
@@ -646,7 +646,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                     else
                     {
                         int index = (indexInGroup + 1 - 1) / 2;
-                        ret = centerPoint + _xAxis * (itemWidth + itemWidth -
+                        ret = centerPoint + _xAxis * (itemWidth + itemWidth +
                                                       (index - 1) * itemWidth);
                         //even
                     }
@@ -844,7 +844,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                     else
                     {
                         int index = (indexInGroup + 1 - 1) / 2;
-                        ret = centerPoint + _yAxis * (itemWidth + itemWidth -
+                        ret = centerPoint + _yAxis * (itemWidth + itemWidth +
                                                       (index - 1) * itemWidth);
                         //even
                     }

@@ -507,7 +507,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
                 else
                 {
                     var calculatedIndex = ((item.IndexInGroup + 1) - 1) / 2;
-                    centerSide1TopLeft = new Point(topLeftPoint.X + width / 2.0 + width / 2.0 - (calculatedIndex - 1) * (width / 2.0), topLeftPoint.Y);
+                    centerSide1TopLeft = new Point(topLeftPoint.X + width / 2.0 + width / 2.0 + (calculatedIndex - 1) * (width / 2.0), topLeftPoint.Y);
                 }
             }
             else
