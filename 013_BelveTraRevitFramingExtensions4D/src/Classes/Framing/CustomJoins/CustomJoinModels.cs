@@ -82,7 +82,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                 }
                 else
                 {
-                    var lastKnownHorizontal = analyzedItems.FirstOrDefault(x => x.Item.JoinItemDefinition.Rotate90);
+                    var lastKnownHorizontal = analyzedItems.LastOrDefault(x => x.Item.JoinItemDefinition.Rotate90);
                     if (lastKnownHorizontal != null)
                     {
                         passThroughDistanceFromLastMidPoint = min.GetDistance(lastKnownHorizontal.MidPoint, xAxis);
