@@ -81,12 +81,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
                 }
 
                 // On a clash, the segment records which opening member caused the removal; with no
-                // clash that record is cleared.
+                // clash on the first member that record is cleared.
                 if (isIntersecting)
                 {
                     OnFrameEndCrossedOpening(frame, frameHost, segment, intersectingOpeningUid, totalCounter);
                 }
-                else
+                else if (totalCounter == 0)
                 {
                     segment.ThisElementUidDeletedThisFrameEndBeams = "";
                 }
