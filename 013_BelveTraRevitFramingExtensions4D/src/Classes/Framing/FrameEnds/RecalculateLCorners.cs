@@ -146,7 +146,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
                                 sheathigHostProfileWidth += allLayers[mainLayerIndex - counter].Layer.Width;
                                 counter++;
 
-                                if (layerVM.FramingLayerType.IsSheathing())
+                                if (layerVM != null && layerVM.FramingLayerType.IsSheathing())
                                 {
                                     break;
                                 }
