@@ -179,62 +179,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
                 uniformatEntries.Add(entry);
 
                 DataRow row_0 = _dt.NewRow();
-                if (!string.IsNullOrEmpty(chars_0[3]))
-                {
-                    try
-                    {
-                        int catindex = 0;
-                        if (int.TryParse(chars_0[3], out catindex))
-                        {
-                            Category cat = null;
-
-                            try
-                            {
-                                // The field is cast to BuiltInCategory. An id the document's
-                                // Categories cannot resolve throws, and is treated as no category.
-                                cat = _categories[(BuiltInCategory)catindex];
-                            }
-                            catch
-                            {
-                                cat = null;
-                            }
-
-                            if (!(cat is null))
-                            {
-                                if (!OpenedFileCategories.ContainsKey(catindex))
-                                {
-                                    OpenedFileCategories.Add(catindex, cat);
-                                }
-                            }
-
-                            if (!(cat is null))
-                            {
-                                try
-                                {
-                                    if (!string.IsNullOrEmpty(SelectedElementCategoryName) && !SelectedElementCategoryName.Equals(GlobalParameters.All_CategoryName) && !FilterDataByCategories)
-                                    {
-                                        if (!string.IsNullOrEmpty(cat.Name))
-                                        {
-                                            if (SelectedElementCategoryName.Equals(cat.Name))
-                                            {
-                                                FilterDataByCategories = true;
-                                            }
-                                        }
-                                    }
-                                }
-                                catch { }
-
-                                row_0[GlobalParameters.Column_Category] = cat.Name;
-                                if (!FileCategoryNames.Contains(cat.Name))
-                                {
-                                    FileCategoryNames.Add(cat.Name);
-                                }
-                            }
-                        }
-
-                    }
-                    catch { }
-                }
+                SetRowCategory(row_0, chars_0[3]);
 
                 row_0[Column_Code] = chars_0[0];
                 if (isFlat)
@@ -314,6 +259,70 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
 
 
         /// <summary>
+        /// Resolves a line's fourth field, a BuiltInCategory id, to the category name in the row's
+        /// category column, and records the category as one the file uses.
+        /// </summary>
+        private void SetRowCategory(DataRow row, string categoryField)
+        {
+            if (!string.IsNullOrEmpty(categoryField))
+            {
+                try
+                {
+                    int catindex = 0;
+                    if (int.TryParse(categoryField, out catindex))
+                    {
+                        Category cat = null;
+
+                        try
+                        {
+                            // The field is cast to BuiltInCategory. An id the document's
+                            // Categories cannot resolve throws, and is treated as no category.
+                            cat = _categories[(BuiltInCategory)catindex];
+                        }
+                        catch
+                        {
+                            cat = null;
+                        }
+
+                        if (!(cat is null))
+                        {
+                            if (!OpenedFileCategories.ContainsKey(catindex))
+                            {
+                                OpenedFileCategories.Add(catindex, cat);
+                            }
+                        }
+
+                        if (!(cat is null))
+                        {
+                            try
+                            {
+                                if (!string.IsNullOrEmpty(SelectedElementCategoryName) && !SelectedElementCategoryName.Equals(GlobalParameters.All_CategoryName) && !FilterDataByCategories)
+                                {
+                                    if (!string.IsNullOrEmpty(cat.Name))
+                                    {
+                                        if (SelectedElementCategoryName.Equals(cat.Name))
+                                        {
+                                            FilterDataByCategories = true;
+                                        }
+                                    }
+                                }
+                            }
+                            catch { }
+
+                            row[GlobalParameters.Column_Category] = cat.Name;
+                            if (!FileCategoryNames.Contains(cat.Name))
+                            {
+                                FileCategoryNames.Add(cat.Name);
+                            }
+                        }
+                    }
+
+                }
+                catch { }
+            }
+        }
+
+        /// <summary>
         /// Builds the tree from the shared cursor i, not from j. Deeper lines become children of
         /// entry and recurse. A level-1 line at level 1 starts a new root. Any other line at the
         /// same or a shallower level returns without advancing i, so a caller higher up reads that
@@ -342,60 +351,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
                     {
                         var newEntry = new UniformatEntry(chars[0], chars[1], l, chars[3], lines[j], entry);
                         DataRow row = _dt.NewRow();
-                        if (!string.IsNullOrEmpty(chars[3]))
-                        {
-                            try
-                            {
-                                int catindex = 0;
-                                if (int.TryParse(chars[3], out catindex))
-                                {
-                                    Category cat = null;
-
-                                    try
-                                    {
-                                        cat = _categories[(BuiltInCategory)catindex];
-                                    }
-                                    catch
-                                    {
-                                        cat = null;
-                                    }
-
-                                    if (!(cat is null))
-                                    {
-                                        if (!OpenedFileCategories.ContainsKey(catindex))
-                                        {
-                                            OpenedFileCategories.Add(catindex, cat);
-                                        }
-                                    }
-
-                                    if (!(cat is null))
-                                    {
-                                        try
-                                        {
-                                            if (!string.IsNullOrEmpty(SelectedElementCategoryName) && !SelectedElementCategoryName.Equals(GlobalParameters.All_CategoryName) && !FilterDataByCategories)
-                                            {
-                                                if (!string.IsNullOrEmpty(cat.Name))
-                                                {
-                                                    if (SelectedElementCategoryName.Equals(cat.Name))
-                                                    {
-                                                        FilterDataByCategories = true;
-                                                    }
-                                                }
-                                            }
-                                        }
-                                        catch { }
-
-                                        row[GlobalParameters.Column_Category] = cat.Name;
-                                        if (!FileCategoryNames.Contains(cat.Name))
-                                        {
-                                            FileCategoryNames.Add(cat.Name);
-                                        }
-                                    }
-                                }
-
-                            }
-                            catch { }
-                        }
+                        SetRowCategory(row, chars[3]);
                         row[Column_Code] = chars[0];
                         if (isFlat)
                         {
@@ -422,40 +378,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
                             DataRow row = _dt.NewRow();
                             // Sibling roots resolve the fourth field to a category name through
                             // _categories, as the other rows do.
-                            try
-                            {
-                                int catindex = 0;
-                                if (!string.IsNullOrEmpty(chars[3]) && int.TryParse(chars[3], out catindex))
-                                {
-                                    Category cat = null;
-                                    try
-                                    {
-                                        cat = _categories[(BuiltInCategory)catindex];
-                                    }
-                                    catch
-                                    {
-                                        cat = null;
-                                    }
-
-                                    if (!(cat is null))
-                                    {
-                                        if (!OpenedFileCategories.ContainsKey(catindex))
-                                        {
-                                            OpenedFileCategories.Add(catindex, cat);
-                                        }
-                                        if (!string.IsNullOrEmpty(SelectedElementCategoryName) && !SelectedElementCategoryName.Equals(GlobalParameters.All_CategoryName) && !FilterDataByCategories && SelectedElementCategoryName.Equals(cat.Name))
-                                        {
-                                            FilterDataByCategories = true;
-                                        }
-                                        row[GlobalParameters.Column_Category] = cat.Name;
-                                        if (!FileCategoryNames.Contains(cat.Name))
-                                        {
-                                            FileCategoryNames.Add(cat.Name);
-                                        }
-                                    }
-                                }
-                            }
-                            catch { }
+                            SetRowCategory(row, chars[3]);
                             row[Column_Code] = chars[0];
                             if (isFlat)
                             {
