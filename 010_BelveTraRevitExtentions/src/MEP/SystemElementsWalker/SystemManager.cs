@@ -22,7 +22,6 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
         private SystemTreeElement teReturn;
         private List<SystemTreeElement> elementsSupply;
         private List<SystemTreeElement> elementsReturn;
-        UIApplication _uiApp;
         Autodesk.Revit.Creation.Application _appCreation;
         Application _applicationServices;
         UIDocument _uidoc;
@@ -36,7 +35,6 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
 
         public SystemManager(UIApplication uiApp)
         {
-            _uiApp = uiApp;
             _uidoc = new UIDocument(uiApp.ActiveUIDocument.Document);
             _appCreation = uiApp.ActiveUIDocument.Document.Application.Create;
             _applicationServices = _uidoc.Application.Application;

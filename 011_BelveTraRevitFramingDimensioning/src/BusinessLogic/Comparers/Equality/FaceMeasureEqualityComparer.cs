@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BelveTra.Geometry.Comparers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Base;
 using BelveTra.Utilities.Comparers;
 using Autodesk.Revit.DB;
@@ -12,11 +11,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality
     /// </summary>
     public class FaceMeasureEqualityComparer : IEqualityComparer<FaceMeasureBase>
     {
-        private IEqualityComparer<XYZ> _pointEqualityComparer;
         private IEqualityComparer<double> _doubleEqualityComparer;
         public FaceMeasureEqualityComparer()
         {
-            _pointEqualityComparer = new PointEqualityComparer();
             _doubleEqualityComparer = new DoubleEqualityComparerWithTolerance();
         }
         public bool Equals(FaceMeasureBase measure1, FaceMeasureBase measure2)
