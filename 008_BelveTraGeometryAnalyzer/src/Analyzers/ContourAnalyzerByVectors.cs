@@ -841,10 +841,8 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                 List<Curve> impossibleToTessellateCurves = allNotConnectedCurves.FindAll(x => (x is Arc && !x.IsBound) || CollectionUtils.IsNullOrEmptyIList(CurveUtils.GetConnectedCurvesOnEndsOfCurve(allNotConnectedCurves, x, tolerance)) || CurveUtils.GetConnectedCurvesOnEndsOfCurve(allNotConnectedCurves, x, tolerance).Count == 1);
                 if (impossibleToTessellateCurves.Count() > 0)
                 {
-                    // The same predicate is evaluated again over a copy of the list, so the
-                    // removal matches the list found above.
-                    var curvesBefore = allNotConnectedCurves.ToList();
-                    allNotConnectedCurves.RemoveAll(x => (x is Arc && !x.IsBound) || CollectionUtils.IsNullOrEmptyIList(CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBefore, x, tolerance)) || CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBefore, x, tolerance).Count == 1);
+                    // Exactly the curves found above leave the list.
+                    allNotConnectedCurves.RemoveAll(impossibleToTessellateCurves.Contains);
                     notDefinedEdges = impossibleToTessellateCurves.ToList();
                 }
 

@@ -83,13 +83,8 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 				));
 				if (notDefined.Count() > 0)
 				{
-					// The same test is run again so these curves leave the working list before the
-					// outer loop search.
-					var curvesBefore = curves.ToList();
-					curves.RemoveAll(x =>
-						!((!(x is Arc) || x.IsBound) && !CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBefore, x, curvesTolerance).IsNullOrEmptyIList()) ||
-						CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBefore, x, curvesTolerance).Count == 1
-					);
+					// These curves leave the working list before the outer loop search.
+					curves.RemoveAll(notDefined.Contains);
 					// The out list is only replaced when something was set aside; otherwise the
 					// caller's list is kept as it was.
 					notDefinedEdges = notDefined.ToList();
