@@ -40,14 +40,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
             
             // When Right is not +X, the extra rotation is applied to the vectors and combined
             // into translation, so the solids follow the same orientation.
-            if (pv.Right.AreEqual(XYZ.BasisX.Negate()))
-            {
-                var tRight = TransformUtils.GetTransformToXPlane(pv.Right);
-                pv.GetTransformTo(tRight);
-                translation *= tRight;
-                pv.AppliedTransform = translation;
-            }
-            else if (!PointUtils.IsTwoPointsEqualByDoubleComparison(pv.Right, XYZ.BasisX))
+            if (!PointUtils.IsTwoPointsEqualByDoubleComparison(pv.Right, XYZ.BasisX))
             {
                 var tRight = TransformUtils.GetTransformToXPlane(pv.Right);
                 pv.GetTransformTo(tRight);
