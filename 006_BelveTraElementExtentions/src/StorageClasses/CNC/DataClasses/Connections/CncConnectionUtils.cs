@@ -31,7 +31,6 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
 			isIntersectingEndWithOther = false;
 			try
 			{
-				var isSecondStud = false;
 				CNCElement stud = null;
 				CNCElement plate = null;
 				// A member that is neither stud nor plate leaves its role null, so classification
@@ -41,10 +40,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
 				else if (CNCElementTypeUtils.IsPlate(first.MemberType))
 					plate = first;
 				if (CNCElementTypeUtils.IsStud(second.MemberType))
-				{
 					stud = second;
-					isSecondStud = true;
-				}
 				else if (CNCElementTypeUtils.IsPlate(second.MemberType))
 					plate = second;
 				// The member types above are read before this null check, so a null argument
@@ -104,7 +100,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
 					CncConnectionUtils.BothMembersAreStudsPickStudAndPlate(first, second, studBasis, ref stud, ref plate);
 				if (stud != null && plate != null)
 				{
-					isSecondStud = ReferenceEquals(stud, second);
+					var isSecondStud = ReferenceEquals(stud, second);
 					var vectorOfCurve = VectorUtils.GetVectorOfCurve(plate.CurveOfInstance);
 					// Lengthening data must be collected before startLenght and endLenght are read
 					// below.
