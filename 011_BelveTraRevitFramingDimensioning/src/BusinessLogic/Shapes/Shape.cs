@@ -51,7 +51,6 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 		{
 			List<Tuple<double, double>> hidingParts = _innerShapes
 				.Select(s => GetHidingPart(line, s))
-				.Where(t => t != null)
 				.ToList();
 
 			IList<double> joinedParts = JoinParts(hidingParts);
@@ -136,7 +135,6 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 				// every border.
 				int leftPos = intervals.Count;
 				int rightPos = -1;
-				int last = intervals.Count;
 
 				for (int i = 0; i < intervals.Count; i++)
 				{
@@ -166,14 +164,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 				// Change lower border
 				if (leftPos % 2 == 0)
 				{
-					if (leftPos == last)
-					{
-						intervals.Add(part.Item1);
-					}
-					else
-					{
-						intervals[leftPos] = part.Item1;
-					}
+					intervals[leftPos] = part.Item1;
 				}
 
 				// Change higher border
