@@ -200,9 +200,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
             {
               // The two chord ends and that corner point must form a valid arc. The corner radius is
               // the fillet tangent to both sides, from the tangent length and the corner angle.
-              var retArc = CurveUtils.NewArc(CurveUtils.GetEndPoint(curve, 0), CurveUtils.GetEndPoint(curve, 1), iPt);
               var chordEnd0 = CurveUtils.GetEndPoint(curve, 0);
               var chordEnd1 = CurveUtils.GetEndPoint(curve, 1);
+              var retArc = CurveUtils.NewArc(chordEnd0, chordEnd1, iPt);
 
               if (retArc != null)
               {
