@@ -1266,23 +1266,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 			listViewItem.Text = fieldCaption;
 			listViewItem.Tag = field.Name;
 			listViewItem.Checked = itemChecked;
-			if (!ListViewItemsConains(listViewItem.Tag as string))
+			if (!ContainsField(listViewItem.Tag as string))
 			{
 				listViewFields.Items.Add(listViewItem);
 			}
 			AutoResizeColumns();
-		}
-
-		public bool ListViewItemsConains(string value)
-		{
-			foreach (ListViewItem item1 in listViewFields.Items)
-			{
-                if (item1.Tag as string == value)
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		private void AddNewFieldString(string field, bool itemChecked)
@@ -1297,7 +1285,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             listViewItem.Text = field;
             listViewItem.Tag = field;
             listViewItem.Checked = itemChecked;
-            if (ListViewItemsConains(listViewItem.Tag as string))
+            if (ContainsField(listViewItem.Tag as string))
             {
                 listViewFields.Items.Add(listViewItem);
             }
