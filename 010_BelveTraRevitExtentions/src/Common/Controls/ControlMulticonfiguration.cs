@@ -286,8 +286,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         private void OpenConfiguration1(string configurationName)
         {
-            string srcFileName = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + configurationName + ".xml");
-            string srcFFN = ApplicationData.GetFileName(srcFileName, ApplicationData.FileExistsAction.DoNothing);
+            this.GetFiles(configurationName, out string srcFFN);
 
             string dspFFN = ApplicationData.GetFileName(SelectedItemFileName, ApplicationData.FileExistsAction.CleanContent);
 
@@ -331,8 +330,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     string cfgName = r["Value"].ToString();
                     if (!MulticonfigurationController.ChangeConfigurationName(cfgName)) { return; }
 
-                    string dstFileName = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + cfgName + ".xml");
-                    string dstFFN = ApplicationData.GetFileName(dstFileName, ApplicationData.FileExistsAction.DoNothing);
+                    this.GetFiles(cfgName, out string dstFFN);
                     // The existing file is removed first so the copy writes the active settings
                     // under the same name. The list is unchanged, so the form is not refreshed.
                     InputOutputUtilities.DeleteFile(dstFFN);
@@ -397,8 +395,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 int selectedIndex = _comboBoxSavedConfiguration.SelectedIndex;
                 // The display text is used as the file name. For saved rows it equals Value.
                 string configurationName = _comboBoxSavedConfiguration.Text;
-                string fileName = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + configurationName + ".xml");
-                string ffn = ApplicationData.GetFileName(fileName, ApplicationData.FileExistsAction.DoNothing);
+                this.GetFiles(configurationName, out string ffn);
 
                 // Selecting the caption row before deleting means the change handler sees an empty
                 // value and does not reload the file about to be removed.
