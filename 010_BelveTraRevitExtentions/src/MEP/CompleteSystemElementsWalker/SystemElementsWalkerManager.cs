@@ -283,18 +283,11 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
                             TreeWalkDirection.Direction direction = TreeWalkDirection.Direction.Supply;
                             if (eSystem != null)
                             {
-                                Parameter p1 = eSystem.GetParameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM);
-                                if (p1 != null)
-                                {
-                                    // The direction comes from the system classification text. If
-                                    // it contains the return label, the walk is Return; otherwise
-                                    // it stays Supply. On a Russian UI the label is switched to
-                                    // the localized text above, so that the match works there.
-                                    if (p1.AsString() != null && p1.AsString().IndexOf(SystemGlobalParameters.returnDirection) >= 0)
-                                    {
-                                        direction = TreeWalkDirection.Direction.Return;
-                                    }
-                                }
+                                // The direction comes from the system classification text. If
+                                // it contains the return label, the walk is Return; otherwise
+                                // it stays Supply. On a Russian UI the label is switched to
+                                // the localized text above, so that the match works there.
+                                direction = DefineDirectionOfSystemBySelectedMepCurve(eSystem, direction);
                                 try
                                 {
                                     SystemManager sysMan = new SystemManager(uiApp);
