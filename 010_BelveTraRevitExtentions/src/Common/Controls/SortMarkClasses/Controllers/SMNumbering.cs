@@ -400,25 +400,19 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                             // exception skips the element in the caller.
                             dbp = NumberToLetter(Convert.ToInt32(dbp), part.StartNr);
                         }
+                        else if (!part.ConversionToIntNeeded())
+                        {
+                            int ddbp = DBValueToInteger(row[part.Parameter.ID().Value]);
+                            // Indexes are 1-based, so StartNr moves the first value: with
+                            // StartNr 10, index 1 becomes 10 and index 3 becomes 12.
+                            ddbp = ddbp - 1 + part.StartNr;
+                            dbp = Convert.ToString(ddbp);
+                        }
                         if (part.Spaces > 0)
                         {
-                            if (!part.Letters && !part.ConversionToIntNeeded())
-                            {
-                                int ddbp = DBValueToInteger(row[part.Parameter.ID().Value]);
-                                // Indexes are 1-based, so StartNr moves the first value: with
-                                // StartNr 10, index 1 becomes 10 and index 3 becomes 12.
-                                ddbp = ddbp - 1 + part.StartNr;
-                                dbp = Convert.ToString(ddbp);
-                            }
                             // Zero-pads to at least Spaces characters, so 7 with Spaces 3 becomes
                             // "007". Letters are padded with zeros too.
                             dbp = dbp.PadLeft(part.Spaces, '0');
-                        }
-                        else if (!part.Letters && !part.ConversionToIntNeeded())
-                        {
-                            int ddbp = DBValueToInteger(row[part.Parameter.ID().Value]);
-                            ddbp = ddbp - 1 + part.StartNr;
-                            dbp = Convert.ToString(ddbp);
                         }
                     }
                     else
