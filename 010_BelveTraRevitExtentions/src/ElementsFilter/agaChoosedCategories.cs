@@ -86,11 +86,6 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
                     object fv = oDataGridView.Rows[oCell.RowIndex].Cells[item.FieldName].Value;
                     if (fv is DBNull)
                         and = and + "[" + item.FieldName + "] is null";
-                    else if (fv is string)
-                    {
-                        var v = fv as string;
-                        and = and + "[" + item.FieldName + "]=" + v;
-                    }
                     else
                         and = and + "[" + item.FieldName + "]=" + fv;
                     rowFilter += and;

@@ -91,7 +91,7 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
             string retVal = "";
             foreach (var field in GroupingFields)
             {
-                // An Id value that is neither DBNull nor string is inserted as its text.
+                // An Id value other than DBNull is inserted as its text.
                 if (field.FieldName == "Id")
                 {
                     string s = " AND ";
@@ -99,11 +99,6 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
                     if (oValue is DBNull)
                     {
                         s += "[" + field.FieldName + "] is null";
-                    }
-                    else if (oValue is string)
-                    {
-                        string vv = Convert.ToString(oValue);
-                        s += "[" + field.FieldName + "]=" + vv;
                     }
                     else
                     {
