@@ -648,44 +648,25 @@ namespace BelveTra.Revit.InsertExtensions
                 {
                     return;
                 }
-                else if (_justification != FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End &&
-                         _justification != FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start)
-                {
-                    if (Abs(startPoint.X - endPoint.X) < 0.001)  //vertical
-                    {
-                        if (startPoint.Y > endPoint.Y)
-                        {
-                            ChangeSEExtensionOption(ref layoutDirection);
-                        }
-                    }
-                    else if (startPoint.X > endPoint.X)
-                    {
-                        ChangeSEExtensionOption(ref layoutDirection);
-                    }
 
+                // A curve whose X does not change (vertical) is judged by Y, otherwise by X.
+                bool reversed = Abs(startPoint.X - endPoint.X) < 0.001 ? startPoint.Y > endPoint.Y : startPoint.X > endPoint.X;
+                if (!reversed)
+                {
                     return;
                 }
-                else
+
+                // For a reversed curve Start and End justification are swapped, other
+                // justifications are kept, and the layout direction is mirrored.
+                if (_justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start)
                 {
-                    // For a reversed curve Start and End justification are swapped, and the
-                    // layout direction is mirrored too.
-                    if (Abs(startPoint.X - endPoint.X) < 0.001)  //vertical
-                    {
-                        if (startPoint.Y > endPoint.Y)
-                        {
-                            _justification = _justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start ? FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End : FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start;
-                            ChangeSEExtensionOption(ref layoutDirection);
-                        }
-                    }
-                    else
-                    {
-                        if (startPoint.X > endPoint.X)
-                        {
-                            _justification = _justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start ? FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End : FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start;
-                            ChangeSEExtensionOption(ref layoutDirection);
-                        }
-                    }
+                    _justification = FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End;
                 }
+                else if (_justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End)
+                {
+                    _justification = FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start;
+                }
+                ChangeSEExtensionOption(ref layoutDirection);
             }
             catch (Exception)
             { }

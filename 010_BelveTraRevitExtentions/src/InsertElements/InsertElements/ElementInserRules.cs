@@ -39,39 +39,20 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements {
                 if (Math.Abs(point1.X - point2.X) < 0.001 && Math.Abs(point1.Y - point2.Y) < 0.001)
                     return;
 
-                // Only Start and End justification are rewritten; other justifications keep their
-                // value but still get the extension option swapped for a reversed run.
-                if (_justification == Justification.End || _justification == Justification.Start) { }
-                else {
-                    // X within 0.001 means the run lies along Y, so direction is judged by Y;
-                    // otherwise by X.
-                    if (Math.Abs(point1.X - point2.X) < 0.001) {
-                        if (point1.Y > point2.Y) {
-                            ChangeSEExtensionOption(ref optSE);
-                        }
-                    } else {
-                        if (point1.X > point2.X) {
-                            ChangeSEExtensionOption(ref optSE);
-                        }
-                    }
+                // X within 0.001 means the run lies along Y, so direction is judged by Y;
+                // otherwise by X. A run drawn forward is left as is.
+                bool reversed = Math.Abs(point1.X - point2.X) < 0.001 ? point1.Y > point2.Y : point1.X > point2.X;
+                if (!reversed)
                     return;
-                }
 
-                if (Math.Abs(point1.X - point2.X) < 0.001) {
-                    if (point1.Y > point2.Y) {
-                        _justification = _justification == Justification.Start ? Justification.End : Justification.Start;
-                        ChangeSEExtensionOption(ref optSE);
-                    } else {
-                        // Run drawn forward: the chosen justification is kept.
-                    }
-                } else {
-                    if (point1.X > point2.X) {
-                        _justification = _justification == Justification.Start ? Justification.End : Justification.Start;
-                        ChangeSEExtensionOption(ref optSE);
-                    } else {
-                        // Run drawn forward: the chosen justification is kept.
-                    }
+                // Only Start and End justification are swapped; other justifications keep their
+                // value but still get the extension option swapped.
+                if (_justification == Justification.Start) {
+                    _justification = Justification.End;
+                } else if (_justification == Justification.End) {
+                    _justification = Justification.Start;
                 }
+                ChangeSEExtensionOption(ref optSE);
             } catch (Exception) {
             }
         }
