@@ -914,7 +914,6 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         private void FillDataTableAssemblies(ElementId categoryId, List<int> selectedElementsIds)
         {
-            Dictionary<Family, string> hashSelected = new Dictionary<Family, string>();
             Dictionary<string, FamilyInstance> elementSelected = new Dictionary<string, FamilyInstance>();
 
             List<Family> windowFams = new List<Family>();
@@ -928,13 +927,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 windowFamInstance.Add(fi);
                 windowFamNames.Add(fi.Symbol.Name);
                 windowFams.Add(fi.Symbol.Family);
-                hashSelected[fi.Symbol.Family] = fi.Symbol.Name;
             }
-            int iii = 0;
             foreach (FamilyInstance window in windowFamInstance)
             {
                 KeyValuePair<Family, string> pair_1 = new KeyValuePair<Family, string>(window.Symbol.Family, window.Symbol.Name);
-                iii++;
                 // Only the type named like the selected instance's type is added, and break stops
                 // at the first one.
                 foreach (FamilySymbol fs in pair_1.Key.Symbols())

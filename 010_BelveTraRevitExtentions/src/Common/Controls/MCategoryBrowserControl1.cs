@@ -843,7 +843,6 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
     private void FillDataTableAssemblies(ElementId categoryId, List<int> selectedElementsIds)
     {
-      Dictionary<Family, string> categoryList = new Dictionary<Family, string>();
       Dictionary<string, FamilyInstance> categoryListInst = new Dictionary<string, FamilyInstance>();
       var families = new List<Family>();
       var Names = new List<string>();
@@ -857,14 +856,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         instances.Add(instance);
         Names.Add(instance.Symbol.Name);
         families.Add(instance.Symbol.Family);
-        categoryList[instance.Symbol.Family] = instance.Symbol.Name;
       }
 
-      int n = 0;
       foreach (var instance in instances)
       {
         var kvp = new KeyValuePair<Family, string>(instance.Symbol.Family, instance.Symbol.Name);
-        n++;
 
         var symbols = ElementInfoUtils.Symbols(kvp.Key);
         foreach (FamilySymbol fs in symbols)
