@@ -83,10 +83,6 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                     continue;
 
                 Outline outline = new Outline(bbiFirst.Min, bbiFirst.Max);
-                if (outline == null)
-                {
-                    return null;
-                }
                 BoundingBoxIntersectsFilter bbNonIntersectsFilter = new BoundingBoxIntersectsFilter(outline);
                 // The tolerance is in Revit internal units (feet). The box test only narrows the
                 // candidates; membership is decided below.
@@ -157,10 +153,6 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                     continue;
 
                 Outline outline = new Outline(bbiFirst.Min, bbiFirst.Max);
-                if (outline == null)
-                {
-                    return null;
-                }
                 BoundingBoxIntersectsFilter bbNonIntersectsFilter = new BoundingBoxIntersectsFilter(outline);
                 bbNonIntersectsFilter.Tolerance = 0.1;
                 FilteredElementCollector collector = new FilteredElementCollector(spaceFound.Document);
