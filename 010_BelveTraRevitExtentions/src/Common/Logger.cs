@@ -185,15 +185,6 @@ namespace BelveTra.Revit.Extentions.Common
         {
             try
             {
-                // A table created here gets the ElementArray column. A table that already
-                // exists gets that column added when it is missing.
-                if (data == null)
-                {
-                    data = new DataTable();
-                    data.Columns.Add(columnName_LogData);
-                    data.Columns.Add(columnName_ElementArray, typeof(Element[]));
-                }
-
                 AddRow(text, columnName_ElementArray, typeof(Element[]), elements);
             }
 
@@ -210,15 +201,6 @@ namespace BelveTra.Revit.Extentions.Common
         {
             try
             {
-                // A table created here gets the ElementList column. A table that already exists
-                // gets that column added when it is missing.
-                if (data == null)
-                {
-                    data = new DataTable();
-                    data.Columns.Add(columnName_LogData);
-                    data.Columns.Add(columnName_ElementList, typeof(List<Element>));
-                }
-
                 AddRow(text, columnName_ElementList, typeof(List<Element>), elements);
             }
 
@@ -235,15 +217,7 @@ namespace BelveTra.Revit.Extentions.Common
         {
             try
             {
-                // The ElementObject column, which is the column LoggerDataGrid_SelectionChanged
-                // reads, is created here or added to an existing table when missing.
-                if (data == null)
-                {
-                    data = new DataTable();
-                    data.Columns.Add(columnName_LogData);
-                    data.Columns.Add(columnName_ElementObject, typeof(Element));
-                }
-
+                // ElementObject is the column LoggerDataGrid_SelectionChanged reads.
                 AddRow(text, columnName_ElementObject, typeof(Element), element);
             }
 
@@ -251,8 +225,16 @@ namespace BelveTra.Revit.Extentions.Common
             {}
         }
 
+        /// <summary>
+        /// A missing table is created as Init() makes it (LogData only), and the element column is
+        /// added when the table lacks it, so LogData always comes first.
+        /// </summary>
         private static void AddRow(string text, string columnName, Type columnType, object value)
         {
+            if (data == null)
+            {
+                Init();
+            }
             if (!data.Columns.Contains(columnName))
             {
                 data.Columns.Add(columnName, columnType);
