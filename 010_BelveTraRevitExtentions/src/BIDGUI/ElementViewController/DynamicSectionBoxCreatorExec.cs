@@ -418,9 +418,9 @@ namespace BelveTra.Revit.Extentions.BIDGUI.ElementViewController
                   minSelected = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z - 1);
                   maxSelected = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z + 1);
                 }
-                // This test reads the outline range and rebuilds from the outline. A true range
-                // of 4 or more loses 0.5 at the top, and a smaller range keeps any widening above.
-                if (Math.Abs(outline.MinimumPoint.Z - outline.MaximumPoint.Z) >= 4) {
+                // Tall selections keep their bottom, and the top is lowered by half a unit. A range
+                // from 3 to under 4 is left unchanged.
+                else if (Math.Abs(minSelected.Z - maxSelected.Z) >= 4) {
                   minSelected = new XYZ(outline.MinimumPoint.X, outline.MinimumPoint.Y, outline.MinimumPoint.Z);
                   maxSelected = new XYZ(outline.MaximumPoint.X, outline.MaximumPoint.Y, outline.MaximumPoint.Z - 0.5);
                 }
