@@ -294,14 +294,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Manager
                         }
                         finally
                         {
-                            // When the user cancelled, the transaction is left open for the caller
-                            // to handle; it is only committed here when this class started it
-                            // itself in InitIfEmptyTransaction.
-                            if (Progress.IsShown && Progress.WasTerminatedByUser && !_transactionWasEmptyAndWasInitalizedHere)
-                            {
-                                //Do not close tr
-                            }
-                            else if (_transactionWasEmptyAndWasInitalizedHere)
+                            // A transaction this class started in InitIfEmptyTransaction is
+                            // committed here, also after a user cancel; one from the caller is
+                            // left open for the caller to handle.
+                            if (_transactionWasEmptyAndWasInitalizedHere)
                             {
                                 TransactionUtilities.Commit(_tr);
                             }
