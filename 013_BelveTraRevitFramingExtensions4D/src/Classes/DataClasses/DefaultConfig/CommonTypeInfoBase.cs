@@ -1010,17 +1010,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 				angle = fi.FacingOrientation.AngleOnPlaneTo(direction, locationCurveLineVector);
 
 				double rot = BeamCreator.GetSectionRotation(fi);
-				// The existing section rotation is subtracted whichever facing is used, so the
-				// stored value is absolute rather than an increment.
 				if (!settings.RotateFacingLeftToRight)
 				{
 					angle = fi.FacingOrientation.Negate().AngleOnPlaneTo(direction, locationCurveLineVector);
-					angle -= rot;
 				}
-				else
-				{
-					angle -= rot; 
-                }
+				// The existing section rotation is subtracted whichever facing is used, so the
+				// stored value is absolute rather than an increment.
+				angle -= rot;
 
                 if (DoubleUtilities.IsDoublesEqual(angle, 0))
                 {
