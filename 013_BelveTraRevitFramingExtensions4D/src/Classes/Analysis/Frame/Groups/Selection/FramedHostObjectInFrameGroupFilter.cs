@@ -38,7 +38,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Selec
    public class FramedHostObjectNotInGroupFilter: NestedSelectionFilter
    {
       private ISelectionFilter _framehdHostObjectFilter = new FramedHostObjectSelectionFilter(false, null, false);
-      private Predicate<Element> _isFramingGroup = (Element e) => FrameGroupUtils.IsFramingGroup(e.GetGroup());
 
       public FramedHostObjectNotInGroupFilter( ) : base()
       {
