@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using BelveTra.ElementUtils.ReflectionUtils;
 
 
 
@@ -217,21 +218,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 // share them with the source.
                 Array1 = new ArrayNoggings(ni.Array1);
                 Array2 = new ArrayNoggings(ni.Array2);
-                Limits = CloneShallow(ni.Limits);
-                DiagonalSettings = CloneShallow(ni.DiagonalSettings);
-                DeleteOtherIntersectedElementsOptions = CloneShallow(ni.DeleteOtherIntersectedElementsOptions);
+                Limits = ReflectionUtils.CloneObject(ni.Limits);
+                DiagonalSettings = ReflectionUtils.CloneObject(ni.DiagonalSettings);
+                DeleteOtherIntersectedElementsOptions = ReflectionUtils.CloneObject(ni.DeleteOtherIntersectedElementsOptions);
             }
             catch
             { }
-        }
-
-        private static T CloneShallow<T>(T source) where T : class
-        {
-            if (source == null) return null;
-            return (T)typeof(object)
-                .GetMethod("MemberwiseClone", System.Reflection.BindingFlags.NonPublic
-                | System.Reflection.BindingFlags.Instance)
-                .Invoke(source, null);
         }
 
 
