@@ -39,19 +39,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
         public static List<Element> GetAllFrameElementsAsInFramingAssembly(this FramingHost frameHost, bool removeElementsAlreadyInAssembly = true, bool filterOutBuildInPlaceAndLinkToConnected = true)
         {
             WallAndFrames hostAndFrames = WallAndFrames.Get(frameHost);
-            return GetAllFrameElementsAsInFramingAssemblyFiltered(hostAndFrames, removeElementsAlreadyInAssembly, filterOutBuildInPlaceAndLinkToConnected);
+            return GetAllFrameElementsAsInFramingAssembly(hostAndFrames, removeElementsAlreadyInAssembly, filterOutBuildInPlaceAndLinkToConnected);
         }
 
         /// <summary>
         /// Returns an empty list when the host has no frames or when collecting the frame elements
         /// throws.
         /// </summary>
-        public static List<Element> GetAllFrameElementsAsInFramingAssembly(WallAndFrames hostAndFrames, bool removeElementsAlreadyInAssembly = true)
-        {
-            return GetAllFrameElementsAsInFramingAssemblyFiltered(hostAndFrames, removeElementsAlreadyInAssembly, true);
-        }
-
-        private static List<Element> GetAllFrameElementsAsInFramingAssemblyFiltered(WallAndFrames hostAndFrames, bool removeElementsAlreadyInAssembly, bool filterOutBuildInPlaceAndLinkToConnected)
+        public static List<Element> GetAllFrameElementsAsInFramingAssembly(WallAndFrames hostAndFrames, bool removeElementsAlreadyInAssembly = true, bool filterOutBuildInPlaceAndLinkToConnected = true)
         {
             List<Element> allFrameElements = new List<Element>();
             try
