@@ -49,12 +49,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         CurveUtils.GetMiddlePointOfCurve(LocationUtils.GetLocationCurveCurve(wall)) +
                         vector.Negate() * 500;
 
-                    List<int> order =
-                        Enumerable.Range(0, intersection.Count).OrderBy(i => tstP.DistanceTo(intersection[i])).ToList();
-                    wallFaces = order.Select(i => wallFaces[i]).ToList();
-                    intersection =
-                        order.Select(i => intersection[i]).ToList();
-
                     // A dimension between wall sides needs two hits. A single hit, for example a
                     // line that only grazes the wall, yields nothing.
                     if (intersection != null && intersection.Count > 1)
@@ -94,8 +88,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                             }
                         }
 
-                        // Sorted again on the reference points, so First and Last are the faces
-                        // nearest to and farthest from the -vector side.
+                        // Sorted on the reference points, so First and Last are the faces
+                        // nearest to and farthest from the -vector side. Each point keeps the
+                        // face it was found on.
                         wallReferencesPoint = wallReferencesPoint.OrderBy(x => tstP.DistanceTo(x.Point)).ToList();
 
                         // Only the two extremes are kept. Any inner faces crossed by the line are
