@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BelveTra.Geometry;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
@@ -345,15 +346,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
                     // The segment's rows are added once when its manager list holds a non-null
                     // beam. A segment whose list is empty or all null contributes nothing.
-                    for (int i = 0; i < segment.ProfileCurve.FramingBeamsMngr.FramingBeams.Count; i++)
+                    if (segment.ProfileCurve.FramingBeamsMngr.FramingBeams.Any(beam => beam != null))
                     {
-                        var beam = segment.ProfileCurve.FramingBeamsMngr.FramingBeams[i];
-
-                        if (beam != null)
-                        {
-                            frameBeamsGorups.AddRange(GetSegmentBeamsInRows(segment, connection, doc));
-                            break;
-                        }
+                        frameBeamsGorups.AddRange(GetSegmentBeamsInRows(segment, connection, doc));
                     }
                 }
             }
