@@ -63,8 +63,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.JoinedO
             _form.Width = 810;
             _form.Height = 750;
 
-            // The original name and GUID are saved so AcceptChanges can restore them on whichever
-            // object gets returned.
+            // The original name and GUID are saved so they can be restored on the passed object
+            // when the dialog closes, whether it is accepted or not.
             _originalConfigurationName = _joinedOpeningConfigToModify.ConfigurationName;
             _originalConfigurationGuid = _joinedOpeningConfigToModify.GUID;
 
@@ -78,14 +78,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.JoinedO
 
             ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(_form, "OpeningWindowSettings.xml");
             _form.ShowDialog();
-            if (_form.DialogResult.HasValue && _form.DialogResult.Value)
+            bool accepted = _form.DialogResult.HasValue && _form.DialogResult.Value;
+            if (accepted)
             {
                 AcceptChanges(ref joinedOpeningConfig);
-                return true;
             }
+            // Restored only after AcceptChanges, which compares against the suffixed GUID.
             _joinedOpeningConfigToModify.ConfigurationName = _originalConfigurationName;
             _joinedOpeningConfigToModify.GUID = _originalConfigurationGuid;
-            return false;
+            return accepted;
             
         }
 
@@ -99,19 +100,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.JoinedO
             // JoinedOpeningConfigManagerModifyJoinedOpening.
             var currentConfigEdited = (_form.OpeningConfigOrJoinedOpeningConfigController as JoinedOpeningConfigManagerModifyJoinedOpening).GetCurentConfig();
 
-            // A matching GUID means the passed config itself was edited, so only its name and GUID
-            // are restored. Otherwise the dialog switched configs: the original object is restored
-            // and the chosen one is returned through the ref.
-            if(currentConfigEdited.GUID == _joinedOpeningConfigToModify.GUID)
+            // A matching GUID means the passed config itself was edited and is returned. Otherwise
+            // the dialog switched configs, and the chosen one is returned through the ref.
+            if(currentConfigEdited.GUID != _joinedOpeningConfigToModify.GUID)
             {
-                joinedOpeningConfig.ConfigurationName = _originalConfigurationName;
-                joinedOpeningConfig.GUID = _originalConfigurationGuid;
-                
-            }
-            else
-            {
-                _joinedOpeningConfigToModify.ConfigurationName = _originalConfigurationName;
-                _joinedOpeningConfigToModify.GUID = _originalConfigurationGuid;
                 joinedOpeningConfig = currentConfigEdited;
             }
             
