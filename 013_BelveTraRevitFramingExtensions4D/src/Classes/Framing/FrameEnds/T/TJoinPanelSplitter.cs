@@ -263,9 +263,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
 
                                     var angle = AngleUtils.GetMinAngle(connectionInfo._wall0.GetLocationCurveCurve().GetVectorOfCurve(), connectionInfo._wall1.GetHostObjectNormal());
                                     // The bottom extension takes its added length from the
-                                    // crossing frame's top plate height, using the same cosine
+                                    // crossing frame's bottom plate height, using the same cosine
                                     // rule as ExtendTop.
-                                    var addongLength = PlateFrameExtensionUtils.GetTop_Plate_h(insideFrame) / Math.Cos(angle);
+                                    var addongLength = PlateFrameExtensionUtils.GetBottom_Plate_h(insideFrame) / Math.Cos(angle);
 
                                     Action<Autodesk.Revit.DB.Element> action = (x) =>
                                            {
