@@ -77,11 +77,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
                         allTJoinIntersectFilters.Add(thisFilters);
                     }
 
-                    // Each list except the last is tested against the lists from the end
+                    // Each list except the last is tested against the later lists, from the end
                     // backwards.
                     for (int i = 0; i < allTJoinIntersectFilters.Count - 1; i++)
                     {
-                        for (int j = allTJoinIntersectFilters.Count - 1; j >= 0; j--)
+                        for (int j = allTJoinIntersectFilters.Count - 1; j > i; j--)
                         {
                             DeleteElementsIfIntersects(doc, allTJoinIntersectFilters[i], allTJoinIntersectFilters[j]);
                         }
@@ -167,6 +167,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
                             currentWallProfile,
                             layerGapAsTJoin))
                         {
+                            if (tJoinInfo.TConnectionType.Equals(FramingJoins.JoinTypes.TJoinConnectionType.Cross) && tJoinInfo.JoinType.Equals(FramingJoins.JoinTypes.TJoinType.T2YE2XSA))
+                            {
+                                tJoinInfo.JoinType = FramingJoins.JoinTypes.TJoinType.T2YE1XSA;
+                            }
                             return;
                         }
                     }
@@ -184,7 +188,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
                 }
 
                 // Undoes the swap above. A Cross join that arrived as T2YE2XSA also leaves as
-                // T2YE1XSA. This is not reached when the custom framer succeeded.
+                // T2YE1XSA. When the custom framer succeeded, the same undo runs before returning.
                 if (tJoinInfo.TConnectionType.Equals(FramingJoins.JoinTypes.TJoinConnectionType.Cross) && tJoinInfo.JoinType.Equals(FramingJoins.JoinTypes.TJoinType.T2YE2XSA))
                 {
                     tJoinInfo.JoinType = FramingJoins.JoinTypes.TJoinType.T2YE1XSA;
@@ -332,7 +336,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
                     
                     bool isMultiplyRotated = BeamRotator.RotateTJoin(frame, beam as FamilyInstance, segment, customJoinItem, rotateDirection, rotateYDirection, vectorFromThisToJoiner, wall);
 
-                    if (!customJoinItem.Item.JoinItemDefinition.Rotate90)
+                    if (!(customJoinItem?.Item?.JoinItemDefinition?.Rotate90 ?? false))
                     {
                         BeamCreator.SetRoofSlope(beam, segment, frame, customJoinItem?.Item?.JoinItemDefinition?.ExtendEnds, true, true, null, null, isMultiplyRotated, false, true);
                     }
