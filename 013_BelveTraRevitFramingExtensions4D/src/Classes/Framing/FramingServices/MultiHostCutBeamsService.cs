@@ -337,7 +337,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     }
                 }
             }
-            catch { }
+            catch { result = Autodesk.Revit.UI.Result.Failed; }
             finally
             {
                 if (Progress.IsShown)
@@ -393,7 +393,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     }
                 }
             }
-            catch { }
+            catch { result = Autodesk.Revit.UI.Result.Failed; }
             finally
             {
                 if (Progress.IsShown)
@@ -457,7 +457,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     }
                 }
             }
-            catch { }
+            catch { result = Autodesk.Revit.UI.Result.Failed; }
             finally
             {
                 if (Progress.IsShown)

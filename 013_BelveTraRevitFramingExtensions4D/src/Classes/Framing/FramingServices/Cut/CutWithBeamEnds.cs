@@ -77,6 +77,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Cut
                     
                     // This runs even when the selection produced no tuples.
                     result = MultiHostCutBeamsService.Cut<Element>(dataTuples, false, false);
+                    if (result == Result.Cancelled) return result;
                     if (result != Result.Cancelled)
                     {
                         if (Progress.IsShown) Progress.Hide(true);
@@ -91,7 +92,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Cut
             }
             catch (Exception e)
             {
-                // ignored
+                result = Result.Failed;
             }
             finally
             {
@@ -100,7 +101,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Cut
                 if (Progress.IsShown) Progress.Hide(true);
             }
 
-            // If an exception was swallowed, this is the result of the last step that finished.
+            // If an exception was caught, this is Result.Failed.
             return result;
         }
     }
