@@ -254,16 +254,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Fra
             try
             {
                 modules.Add(GetFmModule(customKingType.CustomKingTypeLeft, kingsManager.GetLeftBeams(doc), fmModuleMarkLeft, FrameModuleSide.Left));
-                modules.Add(GetFmModule(customKingType.CustomKingTypeLeft, kingsManager.GetRightBeams(doc), fmModuleMarkRight, FrameModuleSide.Right));
+                modules.Add(GetFmModule(customKingType.CustomKingTypeRight, kingsManager.GetRightBeams(doc), fmModuleMarkRight, FrameModuleSide.Right));
             }
             catch { }
             return modules;
         }
         /// <summary>
         /// Builds the modules of every opening in the frame. Each opening's modules are merged by
-        /// side before they are added to the overall list. If any opening throws, the outer catch
-        /// ends the loop and returns only the modules of the openings already processed. In that
-        /// case the final empty-module filter does not run, and Export still removes the nulls.
+        /// side before they are added to the overall list. If an opening throws, its modules are
+        /// skipped and the loop goes on with the next opening.
         /// </summary>
         public List<FrameModule> GetOpeningModules(
             List<FrameOpening> frameOpenings, 
@@ -281,6 +280,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Fra
                 var openingNumberer = FrameOpeningsNumberer.Get(frame);
                 foreach (var frameOpening in frameOpenings)
                 {
+                    try
+                    {
                     var currentModules = new List<FrameModule>();
                     // The type and mark stay empty unless a preassembled branch sets them. The
                     // empty values are still passed to the separate-openings writer and to the
@@ -301,7 +302,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Fra
                             .Where(x => x != null).ToList();
 
                         // Aggregate without a seed throws when the list is empty. If none of the
-                        // joined openings resolves, the outer catch stops the export of openings.
+                        // joined openings resolves, this opening is skipped.
                         // An example result for two openings marked "D1" and "D2" is "D1, D2".
                         openingMark = openings
                             .Select(x => x.GetMark())
@@ -478,8 +479,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Fra
                     else
                     {
                         var opening = frameOpening.OpeningInfo.GetOpening(doc);
-                        // An opening that does not resolve makes this throw, which the outer catch
-                        // handles.
+                        // An opening that does not resolve makes this throw, and the opening is
+                        // skipped.
                         openingMark = opening.GetMark();
 
                         // A preassembled opening becomes a single module that holds all its beams,
@@ -552,6 +553,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Fra
                     currentModules = JoinLeftsAndRights(currentModules);
 
                     modules.AddRange(currentModules);
+                    }
+                    catch { }
                 }
                 
                 // This removes the nulls from GetFmModule as well as modules with no elements,
