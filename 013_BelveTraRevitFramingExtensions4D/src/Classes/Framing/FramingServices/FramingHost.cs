@@ -207,6 +207,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     {
                         var normal = rebarInSystem.Normal;
 
+                        if (normal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ) ||
+                            normal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ.Negate()))
+                            normal = Autodesk.Revit.DB.XYZ.BasisY;
+
                         framingHost.Fv = new FrameVectors(FrameVectorBase.Create(normal, Autodesk.Revit.DB.XYZ.BasisZ.CrossProduct(normal), Autodesk.Revit.DB.XYZ.BasisZ));
                         return;
                     }
@@ -220,7 +224,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 
                             // A vertical rebar normal crossed with BasisZ would give a zero X
                             // direction, so BasisY is used instead.
-                            if (bestRebarNormal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ))
+                            if (bestRebarNormal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ) ||
+                                bestRebarNormal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ.Negate()))
                                 bestRebarNormal = Autodesk.Revit.DB.XYZ.BasisY;
 
                             var bestRebarXDirection =
