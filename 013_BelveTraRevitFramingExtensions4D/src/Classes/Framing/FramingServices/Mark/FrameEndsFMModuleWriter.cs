@@ -65,7 +65,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mar
 
                     else
                     {
-                        FmModuleWriter.SetFmModuleParameters(right.GetAllBeams(_doc), "", "");
+                        FmModuleWriter.SetFmModuleParameters(GetEndModuleBeams(right), "", "");
                     }
                 }
             }
