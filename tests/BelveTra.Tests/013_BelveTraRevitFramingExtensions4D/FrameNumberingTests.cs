@@ -8,6 +8,7 @@ using BelveTra.Common.Model;
 using BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mark;
 using BelveTra.Revit.FramingExtensions4D.Classes.Library;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort;
@@ -106,6 +107,25 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 Assert.All(parts, p => Assert.StartsWith("P-", p.LookupParameter("FM SortMark").AsString()));
             }
+        }
+
+        [Fact]
+        public void EachNestedMemberGetsOnlyItsOwnVolume()
+        {
+            var doc = new Document();
+            var type = new FamilySymbol(new Family(doc, "Timber", BuiltInCategory.OST_StructuralFraming), "45x195");
+            var level = Level.Create(doc, 0);
+            var set = new ElementSet();
+            foreach (var volume in new[] { 2.0, 3.0 })
+            {
+                var member = doc.Create.NewFamilyInstance(Line.CreateBound(XYZ.Zero, new XYZ(4, 0, 0)), type, level, Autodesk.Revit.DB.Structure.StructuralType.Beam);
+                member.AddParameter(new Parameter(BuiltInParameter.HOST_VOLUME_COMPUTED, "Volume", StorageType.Double, volume));
+                member.AddParameter(new Parameter("Framing Member Volume", StorageType.Double, 0.0));
+                set.Insert(member);
+            }
+
+            Assert.Equal(5.0, FrameMarker.CalculateStudVolumeSubComponents(set), 9);
+            Assert.Equal(new[] { 2.0, 3.0 }, set.Cast<FamilyInstance>().Select(m => m.LookupParameter("Framing Member Volume").AsDouble()));
         }
     }
 }

@@ -1143,9 +1143,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mar
 
         /// <summary>
         /// Sums the volume of each nested sub-component, recursing through their own
-        /// sub-components. Each sub-component's "Framing Member Volume" is written with the running
-        /// total of the set so far, not only its own volume. With two siblings of 2 and 3 and no
-        /// children, the first gets 2 and the second gets 5. Returns 0 for a null set.
+        /// sub-components. Each sub-component's "Framing Member Volume" is written with its own
+        /// volume plus that of its nested sub-components. With two siblings of 2 and 3 and no
+        /// children, the first gets 2 and the second gets 3. Returns 0 for a null set.
         /// </summary>
         public static double CalculateStudVolumeSubComponents(ElementSet? subComponents)
         {
@@ -1157,17 +1157,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mar
                 foreach (FamilyInstance el in subComponents)
                 {
                     double subVol = el.GetVolume();
-                    vol += subVol;
                     ElementSet subSubComponents = el.GetSubComponentsAsElementSet();
 
                     if (subSubComponents?.Size > 0)
                     {
-                        vol += CalculateStudVolumeSubComponents(subSubComponents);
+                        subVol += CalculateStudVolumeSubComponents(subSubComponents);
                     }
 
-                    // This writes the running sum, so a later sibling's value includes the earlier
-                    // siblings' volumes.
-                    el.SetParameterValue("Framing Member Volume", vol);
+                    vol += subVol;
+                    // This writes the member's own volume with its nested sub-components only.
+                    el.SetParameterValue("Framing Member Volume", subVol);
                 }
             }
             return vol;
