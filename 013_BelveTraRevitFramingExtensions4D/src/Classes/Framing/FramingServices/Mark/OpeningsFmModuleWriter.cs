@@ -54,10 +54,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Mar
                         var openingElements = fOpening.JoinedOpening.OpeningsInJoin
                             .Select(x => x.OpeningInfo.GetOpening(doc)).Where(x => x != null).ToList();
                         // The marks of all opening elements in the join are combined into one
-                        // string, for example "D1, D2". Aggregate throws on an empty list, and the
-                        // outer catch then stops processing the remaining openings.
-                        openingMark = openingElements.Select(ParameterUtilsAc.GetMark)
-                            .Aggregate((a, b) => a + ", " + b);
+                        // string, for example "D1, D2". An empty list gives an empty string.
+                        openingMark = string.Join(", ", openingElements.Select(ParameterUtilsAc.GetMark));
                         // Computed before the branch choice because it is also passed on line 248,
                         // even when the separate-modules branch runs.
                         isPreassembled = IsJoineOpeningPreassembled(fOpening);
