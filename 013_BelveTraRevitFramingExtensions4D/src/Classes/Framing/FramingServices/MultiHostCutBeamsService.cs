@@ -321,8 +321,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     Progress.ShowCancelButton();
                     Progress.SetStatus(Ac.Mui.Localization.GetString("messageCollectingData"));
                     result = UncutBeams(beams);
-                    // On cancel, beams is not refreshed, so the loop runs again with the same
-                    // selection.
+                    // On cancel, the command ends without prompting for a new selection.
+                    if (result == Autodesk.Revit.UI.Result.Cancelled)
+                    {
+                        return result;
+                    }
                     if (result != Autodesk.Revit.UI.Result.Cancelled)
                     {
                         // Committing after each round keeps earlier rounds even if a later one is
@@ -381,6 +384,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     // Inverse mode with solid cuts allowed: each end element cuts the selected
                     // beam.
                     result = Cut(beamAndBeamsToCut, false, true);
+                    if (result == Autodesk.Revit.UI.Result.Cancelled)
+                    {
+                        return result;
+                    }
                     if (Progress.IsShown)
                     {
                         Progress.Hide();
@@ -443,6 +450,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                         beamAndBeamsToCut.Add(new Tuple<FamilyInstance, List<Element>>(beam, intersectingBeams));
                     }
                     result = Uncut(beamAndBeamsToCut);
+                    if (result == Autodesk.Revit.UI.Result.Cancelled)
+                    {
+                        return result;
+                    }
 
                     if (result != Autodesk.Revit.UI.Result.Cancelled)
                     {
