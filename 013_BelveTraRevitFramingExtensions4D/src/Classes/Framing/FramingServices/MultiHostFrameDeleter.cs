@@ -75,8 +75,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
         }
 
         /// <summary>
-        /// Cancellation is checked only after every host has been processed. A cancel therefore
-        /// returns Cancelled without skipping the remaining hosts, and it also skips the
+        /// Cancellation is checked before each host and after the last one. A cancel therefore
+        /// returns Cancelled and skips the remaining hosts, and it also skips the
         /// invalid-stud cleanup.
         /// </summary>
         public Result DeleteFrame(List<WallAndFrames> selectedWalls, List<StudInfo> invalidStuds, bool showProgress)
@@ -96,6 +96,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     int count = 0;
                     foreach (var selectedWall in selectedWalls)
                     {
+                        if (Progress.IsShown && Progress.WasTerminatedByUser)
+                        {
+                            return Result.Cancelled;
+                        }
                         // Null entries are skipped and do not advance the status counter.
                         if (selectedWall != null)
                         {
