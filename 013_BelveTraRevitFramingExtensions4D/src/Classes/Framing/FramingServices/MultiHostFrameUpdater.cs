@@ -115,6 +115,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                                 // Work committed from here on falls inside the group, so a later
                                 // RollBack undoes it.
                                 GlobalTransaction.CommitTransactionWallPlus();
+                                bool updateFailed = false;
                                 // UPDATE
                                 try
                                 {
@@ -127,13 +128,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                                             break;
                                     }
                                 }
-                                catch { }
+                                catch
+                                {
+                                    updateFailed = true;
+                                    result = Result.Failed;
+                                }
                                 GlobalTransaction.CommitTransactionWallPlus();
                                 try
                                 {
-                                    // A cancel rolls back only this frame's group. Frames finished
+                                    // A cancel or a failed update rolls back only this frame's group. Frames finished
                                     // earlier were already assimilated and stay.
-                                    if (Progress.IsShown && Progress.WasTerminatedByUser)
+                                    if (updateFailed || (Progress.IsShown && Progress.WasTerminatedByUser))
                                     {
                                         transGr.RollBack();
                                     }
