@@ -278,8 +278,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 
         /// <summary>
         /// The action is decided, possibly with a prompt, before the transaction group starts. The
-        /// work then runs inside the group. A user cancel or the type-creation error rolls back
-        /// only this layer, and any other outcome assimilates it.
+        /// work then runs inside the group. A user cancel, the type-creation error or an error
+        /// thrown by the work rolls back only this layer, and any other outcome assimilates it.
         /// </summary>
         private void FrameValidatedLayer(FramingHost frameHost, CompoundStructureLayerInfo csl, FrameConfigurationInfo layerFramingConfig, ref FrameAction frameActionForAllConficts)
         {
@@ -295,6 +295,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
             }
             catch { }
             GlobalTransaction.CommitTransactionWallPlus();
+            bool frameFailed = false;
             try
             {
                 switch (frameAction)
@@ -320,11 +321,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                         break;
                 }
             }
-            catch { }
+            catch { frameFailed = true; }
             GlobalTransaction.CommitTransactionWallPlus();
             try
             {
-                if (Progress.IsShown && Progress.WasTerminatedByUser || FramingSymbolUtils.ErrorMessageShownDisabledTypeCreation)
+                if (frameFailed || Progress.IsShown && Progress.WasTerminatedByUser || FramingSymbolUtils.ErrorMessageShownDisabledTypeCreation)
                 {
                     transGr.RollBack();
                 }
