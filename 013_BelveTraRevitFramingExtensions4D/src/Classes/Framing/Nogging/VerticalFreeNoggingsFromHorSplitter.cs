@@ -96,10 +96,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                     }
                 }
 
-                // Unlike HasSplitingHorizontals, this reads the split list without null checks;
-                // any exception lands in the catch, and whatever res holds at that point is
-                // returned.
-                if (_frame.SplitsOfFrame.StudSplits.Splits.Any())
+                // Like HasSplitingHorizontals, a missing split list counts as having no splits. A
+                // split whose lookup throws is skipped, and the others are still added and
+                // de-duplicated below.
+                if (_frame?.SplitsOfFrame?.StudSplits?.Splits?.Any() == true)
                 {
                     StudSplitter commonStudSplitter = new StudSplitter(_frame, _frameHost.Document);
 
@@ -108,6 +108,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                     // be visited valid.
                     for (int index = _frame.SplitsOfFrame.StudSplits.Splits.Count - 1; index >= 0; index--)
                     {
+                        try
+                        {
                         StudSplitInstance studSplit = _frame.SplitsOfFrame.StudSplits.Splits[index];
 
                         VerticalFrameSegment twoCrippleFramesForNogging = studSplit.GetSegmentToSplit(_frame, _frameHost.Document);
@@ -189,6 +191,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                                 // result.
                                 _frame.SplitsOfFrame.StudSplits.Splits.RemoveAt(index);
                             }
+                        }
+                        }
+                        catch
+                        {
                         }
                     }
                 }
