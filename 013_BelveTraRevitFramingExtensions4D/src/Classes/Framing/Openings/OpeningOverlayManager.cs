@@ -315,7 +315,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
                                 if (transform is null)
                                 {
                                     if (result)
+                                    {
                                         stud.DeleteElement();
+                                        _cantCrossBoxes.Remove(bBox);
+                                    }
                                     continue;
                                 }
                                 UtilsWallPlus.AssignLocationCurve(stud, crippleLine, stud.Symbol, null, false);
@@ -383,6 +386,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
                     {
                         //no need for BBox check better be sure element doesn't intersect at all
                         header.DeleteElement();
+                        break;
                     }
                 }
             }
@@ -439,7 +443,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
                             // When deletion is on, a real intersection removes the first box's
                             // beam. Otherwise the shorter of the two beams is marked.
                             if (intersects && deleteElement)
+                            {
                                 box1.Beams[0].DeleteElement();
+                                break;
+                            }
                             else
                             {
                                 var line1 = box1.Beams[0].GetLocationCurveLineAsCopy();
@@ -515,9 +522,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
             => DeleteOutIntersectingElements(boxes, checkAgainstBoxes, true, includeIntersectionsOnEdge);
 
         /// <summary>
-        /// Deletes the first beam of each box that intersects any check box. A box may hit several
-        /// check boxes, so deletion can be requested again on an element already deleted; any
-        /// exception stops the whole pass silently.
+        /// Deletes the first beam of each box that intersects any check box, once, at the first
+        /// check box it hits; any exception stops the whole pass silently.
         /// </summary>
         public static void DeleteOutIntersectingElements(List<OrientedBoundingBoxFromElementsWithOpeningInfo> boxes, List<OrientedBoundingBoxFromElementsWithOpeningInfo> checkAgainstBoxes, bool onlyFromSameOpening, bool includeIntersectionsOnEdge = true, bool inverseChecking = false)
         {
@@ -538,6 +544,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
                             if (box2.IsIntersecting(box1.Beams[0], out bool intersects, includeIntersectionsOnEdge))
                             {
                                 box1.Beams[0].DeleteElement();
+                                break;
                             }
                             else if (inverseChecking)
                             {
@@ -546,6 +553,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
                                 if (box1.IsIntersecting(box2.Beams[0], out intersects, includeIntersectionsOnEdge))
                                 {
                                     box1.Beams[0].DeleteElement();
+                                    break;
                                 }
                             }
                         }
