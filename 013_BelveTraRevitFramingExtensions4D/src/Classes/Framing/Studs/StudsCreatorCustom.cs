@@ -50,6 +50,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs {
 			try {
 				if (segmentGroup?.Segments != null && segmentGroup.Segments.Count > 0) {
 					foreach (VerticalFrameSegment segment in segmentGroup.Segments) {
+						try {
 						if (segment?.ProfileCurve == null) { continue; }
 
 
@@ -97,6 +98,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs {
 							}
 						}
 						CustomJoinUpdaterUtils.SetBuildInPlaceParameter(segment, _doc, _frameManager.Frame.GetStudBlock());
+						} catch { }
 					}
 				}
 			} catch { }
