@@ -10,8 +10,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Symbols.NameGenerat
             return GLOBAL_STATE.IsWoodTool() ?
                 (ITypeNameGenerator)new MetalImperialTypeNameGenerator() :
                 GLOBAL_PARAMETERS.DUT == DisplayUnit.IMPERIAL ? 
-                    new MetalMetricTypeNameGenerator() :
-                    (ITypeNameGenerator)new MetalImperialTypeNameGenerator();
+                    new MetalImperialTypeNameGenerator() :
+                    (ITypeNameGenerator)new MetalMetricTypeNameGenerator();
         }
     }
 }
