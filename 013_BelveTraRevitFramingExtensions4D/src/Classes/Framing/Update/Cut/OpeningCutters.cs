@@ -68,6 +68,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 
                     foreach (var op in _frame.FrameOpenings)
                     {
+                      try
+                      {
                         // Joined openings share their trimmers, kings and pools, so they take a
                         // separate path.
                         if (op.IsJoinedOpening())
@@ -91,6 +93,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                             new CustomConnectionCutter(op.OpeningSettings.CustomSillType, op.GetSillBeams(_doc, true), allOpBeams).Cut();
                             new CustomConnectionCutter(op.OpeningSettings.CustommTopSupportHeaderType, op.GetTopSupportHeaderBeams(_doc, true), allOpBeams).Cut();
                         }
+                      }
+                      catch { }
                     }
                 }
             }

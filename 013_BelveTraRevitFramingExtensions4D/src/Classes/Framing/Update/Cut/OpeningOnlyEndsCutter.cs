@@ -36,8 +36,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
         }
 
         /// <summary>
-        /// Any exception in the whole pass is swallowed, so a failure part-way leaves earlier
-        /// openings cut and later ones untouched.
+        /// An exception while cutting one opening is swallowed, and the remaining openings are
+        /// still cut.
         /// </summary>
         public void Cut()
         {
@@ -61,6 +61,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 
                     foreach (var fOpening in _frame.FrameOpenings)
                     {
+                      try
+                      {
                         // This is the same list instance, not a copy, so anything that changes it
                         // is seen by every later opening.
                         var allFrameBeamsExceptOpening = _allOpeningBeams;
@@ -89,8 +91,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                                 fOpening.TrimmerStudsManager.GetRightSegment(), true).Cut();
 
                             // The null-conditional only yields a null segment when the header is
-                            // missing. GetCutter then dereferences that null, so the outer catch
-                            // ends the whole pass for this and every remaining opening.
+                            // missing. GetCutter then dereferences that null, so the catch ends
+                            // the cutting of this opening.
                             GetCutter(
                                 fOpening.OpeningSettings.CustommHeaderType,
                                 fOpening.OpeningHeader?.TopSegment, false).Cut();
@@ -171,6 +173,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                                 }
                             }
                         }
+                      }
+                      catch
+                      {
+                          // ignored
+                      }
                     }
                 }
             }
