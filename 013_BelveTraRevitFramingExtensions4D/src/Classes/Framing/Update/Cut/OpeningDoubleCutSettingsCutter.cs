@@ -45,8 +45,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                     var allOpeningBeams = _frame.FrameOpenings.Where(x => !x.IsJoinedOpening()).SelectMany(op => op.GetAllBeams(_doc)).ToList();
                     var topSupportHeaderBeams = _frame.FrameOpenings.Where(x => !x.IsJoinedOpening()).SelectMany(op => op.GetTopSupportHeaderBeams(_doc, true)).ToList();
                     var allFrameBeamsExceptOpening = allFrameBeams.ToList();
-                    // This list and the one on line 71 are built but not passed on below; each
-                    // cutter receives the opening beams instead.
+                    // This list is passed to CutJoined; the single-opening cutters receive the
+                    // opening beams instead.
                     allFrameBeamsExceptOpening = allFrameBeamsExceptOpening.Where(b =>
                         allOpeningBeams.All(opB => opB.UniqueId != b.UniqueId)).ToList();
 
@@ -69,7 +69,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                         {
                             // A joined opening has its own managers and shared pools, so the
                             // single-opening steps below do not apply to it.
-                            CutJoined(fOpening, openingBeams);
+                            CutJoined(fOpening, allFrameBeamsExceptOpening);
                             continue;
                         }
 
