@@ -100,8 +100,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                                 fOpening.OpeningSettings.CustommTopSupportHeaderType,
                                 fOpening.TopSupportHeader?.TopSegment, false).Cut();
 
-                            GetCutter(fOpening.OpeningSettings.CustomSillType,
-                                fOpening.OpeningSill?.BottomSegment, false).Cut();
+                            if (fOpening.OpeningSill?.BottomSegment != null)
+                                GetCutter(fOpening.OpeningSettings.CustomSillType,
+                                    fOpening.OpeningSill.BottomSegment, false).Cut();
 
                             // This repeats the top-support-header cut made just above with the
                             // same block and segment.
