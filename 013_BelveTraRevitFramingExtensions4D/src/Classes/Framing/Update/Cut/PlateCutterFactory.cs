@@ -140,6 +140,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
                 // the delegate when it is constructed.
                 Init();
 
+                if (_nestedCutter == null)
+                {
+                    return false;
+                }
+
                 return _nestedCutter.Cut(beam, allVerticalWhichIntersectBBox);
             }
         }
