@@ -542,7 +542,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update {
                                     }
 
                                     var inserted = InsertHole(doc, totalWallFrame, framingSymbol,
-                                        hole.Item2.Seg.UID, hostStud, faceForInsert, hole, insertPoint, _frameStartToEndDir,
+                                        hole.Item2.Seg.UID, hostStud, faceForInsert, hole, insertPoint, vecOfLeft,
                                         offsetTypeLeftRightOrCenter, supportBeam, true, VertHoleSettings.NoggingInsertLocation);
                                     AddToCreatedDictionary(inserted, hostStud, true);
                                 }
