@@ -18,6 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays
 	public class ElementAreTouchingSides
 	{
 		private readonly FrameVectorBase _fv;
+		private static readonly bool DrawDebugBoxes = false;
 
 		public ElementAreTouchingSides(FrameVectorBase fv)
 		{
@@ -35,10 +36,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays
 				var noggingBox = GetElementBox(nogging);
 				var otherNoggingBox = GetElementBox(otherNogging);
 
-				// Each call draws both boxes into the document and regenerates the active view.
+				// When DrawDebugBoxes is set, both boxes are drawn into the document and the active view is regenerated.
 				// Both are drawn in the first box's transform.
-				Draw(noggingBox, noggingBox.T, nogging.Document);
-				Draw(otherNoggingBox, noggingBox.T, nogging.Document);
+				if (DrawDebugBoxes)
+				{
+					Draw(noggingBox, noggingBox.T, nogging.Document);
+					Draw(otherNoggingBox, noggingBox.T, nogging.Document);
+				}
 
 				if (otherNoggingBox.IsIntersecting(noggingBox, out double distance))
 				{
