@@ -118,12 +118,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays
 								{
 									joinedSegments.Add(previous);
 									// next spans touching studs, so it is skipped. The gap after
-									// it starts a new nogging. If next is the last gap, previous
-									// is added a second time by the Add after the loop.
+									// it starts a new nogging. If next is the last gap, nothing
+									// is left for the Add after the loop.
 									i++;
 									if (i < run.Count)
 									{
 										previous = run[i];
+									}
+									else
+									{
+										previous = null;
 									}
 								}
 								else
@@ -143,7 +147,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Nogging.Bays
 						}
 					}
 
-					joinedSegments.Add(previous);
+					if (previous != null)
+					{
+						joinedSegments.Add(previous);
+					}
 					// Gaps that never received a nogging (null NoggingSegmentInFrame) are left
 					// out.
 					segmentsInFrame.AddRange(joinedSegments.Where(x => x.NoggingSegmentInFrame != null).Select(x => x.NoggingSegmentInFrame));
