@@ -94,13 +94,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
         }
 
         /// <summary>
-        /// The copy leaves out BottomIntersectCustom, JoinsOnEnd, UIDs, the move flag and the
-        /// protection flag, so Transform loses them.
+        /// The copy leaves out the move flag, so Transform loses it.
         /// </summary>
         public CrippleInsertLineData(CrippleInsertLineData data)
             : this (data.InsertLine, data.BottomFlange, data.TopFlange, data.TopIntersectCustom,
                     data.JoinsOnStart)
         {
+            BottomIntersectCustom = data.BottomIntersectCustom;
+            JoinsOnEnd            = data.JoinsOnEnd;
+            DoNotDeleteElementCreatedInThisPositionByOpeningProtectionBoxes =
+                data.DoNotDeleteElementCreatedInThisPositionByOpeningProtectionBoxes;
+            TopUID    = data.TopUID;
+            BottomUID = data.BottomUID;
         }
 
 
