@@ -114,8 +114,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
             var crippleList = new List<VerticalFrameSegment>();
 
 
-            // Any exception stops the loop and is swallowed; the lines already added are still
-            // returned.
+            // Any exception stops the loop and is passed on to the caller.
             try
             {
                 _topCrippleStudsManager.Length = placementData.Length;
@@ -176,6 +175,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
             }
             catch
             {
+                throw;
             }
 
 
