@@ -339,7 +339,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
                         }
 
                         //CREATE UPDATE
-                        Autodesk.Revit.DB.Element createdBeam = CreateUpdateTopCrippleBeam(
+                        Autodesk.Revit.DB.Element createdBeam = removeCrippleBeam ? null : CreateUpdateTopCrippleBeam(
                              leftsec,
                              index,
                              ref insertLine,
