@@ -1121,7 +1121,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ext
 
                             if (sillMost != null && headerMost != null)
                             {
-                                if (InsertSupportStud(sillMost, headerMost, openingFrameInfo.JoinedOpening.LeftKingManager.GetAllBeams(_doc).FirstOrDefault(), openingFrameInfo.JoinedOpening.LeftKingManager.GetAllBeams(_doc).FirstOrDefault(), FrameSide.Right, openingUid, true))
+                                if (InsertSupportStud(sillMost, headerMost, openingFrameInfo.JoinedOpening.RightKingManager.GetAllBeams(_doc).FirstOrDefault(), openingFrameInfo.JoinedOpening.RightKingManager.GetAllBeams(_doc).FirstOrDefault(), FrameSide.Right, openingUid, true))
                                 {
                                     atLeastOneCreated = true;
                                 }
