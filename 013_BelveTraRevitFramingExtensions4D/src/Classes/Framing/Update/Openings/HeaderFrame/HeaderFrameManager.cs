@@ -205,9 +205,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
             var curve_i_profile = new ProfileCurveModelWithTriangleData(new List<Curve>(), new List<Curve>(),
                                                                         new List<Curve>(), new List<Curve>());
             var headerBeam = fOpening.OpeningHeader.GetFirstHeaderBeam(_doc);
-            // No null check is made on headerBeam here, so a missing header beam would throw, and
-            // the caller calls this before testing for one.
-            var targetLine = headerBeam.GetLocationCurveLineAsCopy();
+            // A missing header beam leaves targetLine null, and the caller calls this before
+            // testing for one.
+            var targetLine = headerBeam?.GetLocationCurveLineAsCopy();
 
             var topCurve_i = fOpening.OpeningHeader.TopSegment.ProfileCurve.GetCurve().Clone();
             var topCurve_iVector = topCurve_i.GetVectorOfCurve();
@@ -247,7 +247,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
                             currentIsLeftCripple = true;
                         }
 
-                        curve_i_profile.StartIsInTriangle = currentIsLeftCripple;
+                        curve_i_profile.StartIsInTriangle = curve_i_profile.StartIsInTriangle || currentIsLeftCripple;
                         curve_i_profile.EndIsInTriangle = !currentIsLeftCripple;
 
                         Curve topCurve_i_n = null;
