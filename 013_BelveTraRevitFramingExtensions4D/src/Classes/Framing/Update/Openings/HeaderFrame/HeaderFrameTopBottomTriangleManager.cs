@@ -33,7 +33,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
         /// outsideVector points away from the header; the intersection furthest along it is the one
         /// each beam is cut to. fixTop and fixBottom choose which plates are trimmed.
         /// </summary>
-        public void FixTopBottomPlatesPositionsForTriangle(BottomProfileSegment bottomSegment, TopFrameOpeningSegment topSegment, XYZ outsideVector, bool triangleIsAtStart, bool fixTop = true, bool fixBottom = true)
+        public void FixTopBottomPlatesPositionsForTriangle(BottomProfileSegment bottomSegment, FrameOpeningSegment topSegment, XYZ outsideVector, bool triangleIsAtStart, bool fixTop = true, bool fixBottom = true)
         {
             try
             {

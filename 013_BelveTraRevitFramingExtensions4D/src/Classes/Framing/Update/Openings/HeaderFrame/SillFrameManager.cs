@@ -149,11 +149,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
                     // the other way.
                     if (splittetProfiles[i].StartIsInTriangle)
                     {
-                        triangleManager.FixTopBottomPlatesPositionsForTriangle(openingHeaderFrame.GetMostLeftSegment(), fOpening.OpeningHeader.TopSegment, _fv.LeftToRight, true, false);
+                        triangleManager.FixTopBottomPlatesPositionsForTriangle(openingHeaderFrame.GetMostLeftSegment(), fOpening.OpeningSill.BottomSegment, _fv.LeftToRight, true, false);
                     }
                     if (splittetProfiles[i].EndIsInTriangle)
                     {
-                        triangleManager.FixTopBottomPlatesPositionsForTriangle(openingHeaderFrame.GetMostRightSegment(), fOpening.OpeningHeader.TopSegment, _fv.LeftToRight.Negate(), false, false);
+                        triangleManager.FixTopBottomPlatesPositionsForTriangle(openingHeaderFrame.GetMostRightSegment(), fOpening.OpeningSill.BottomSegment, _fv.LeftToRight.Negate(), false, false);
                     }
 
                     
@@ -209,7 +209,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
 
             FamilyInstance sillSupport = fOpening.OpeningSill.GetMostTopSillBeam(_doc);
 
-            Line sillSupportLine = sillSupport.GetLocationCurveLineAsCopy();
+            Line sillSupportLine = sillSupport?.GetLocationCurveLineAsCopy();
 
             // Working copy of the sill curve. After each crossing it is cut back to start at that
             // point, so later crossings are measured on the part still left.
@@ -272,7 +272,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
                             isInTriangle = true;
                         }
 
-                        triangleProfile.StartIsInTriangle = isInTriangle;
+                        triangleProfile.StartIsInTriangle = triangleProfile.StartIsInTriangle || isInTriangle;
                         triangleProfile.EndIsInTriangle = !isInTriangle;
 
                         var sillCurveStart = sillCurve.GetEndPoint(0);
