@@ -245,16 +245,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
                     periodIndex++;
                     tmRight.AttachedToUid = openingHeader.Uid;
 
-                    // Only one side is cleared per header, because of the else-if. The right side
-                    // is cleared only when the header spans the leftmost opening but not the
-                    // rightmost.
+                    // Each side is cleared independently when the header does not span the
+                    // outermost opening on that side.
                     if (PlaceTopTrimmersOnlyOnMostLeftAndRightOpening)
                     {
                         if (!isFirstLeftValid)
                         {
                             tmLeft.CustomTopTrimmerType.NullifyBeamCount(FrameSide.Left);
                         }
-                        else if (!isAtRightValid)
+                        if (!isAtRightValid)
                         {
                             tmRight.CustomTopTrimmerType.NullifyBeamCount(FrameSide.Right);
                         }
