@@ -183,15 +183,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings
             }
 
 
-            // Falls back to the default vertical stud symbol. The custom lookup can still yield
-            // null through the ?. chain, and that null is passed to GetB below.
+            // Falls back to the default vertical stud symbol. When the custom lookup yields
+            // null through the ?. chain, the default symbol is kept.
             topCrippleSymbol = _verticalStudFS;
             try
             {
                 if (topCrippleData.BiggestOpeningInThisVirtualJoin != null)
                 {
-                    topCrippleSymbol = topCrippleData.BiggestOpeningInThisVirtualJoin.OpeningSettings
+                    var customSymbol = topCrippleData.BiggestOpeningInThisVirtualJoin.OpeningSettings
                         ?.TopCrippleBlock?.CustomConnection?.Definition?.GetFirstSymbol(_doc, _coreLayerWidth);
+                    if (customSymbol != null)
+                    {
+                        topCrippleSymbol = customSymbol;
+                    }
                 }
             }
             catch
