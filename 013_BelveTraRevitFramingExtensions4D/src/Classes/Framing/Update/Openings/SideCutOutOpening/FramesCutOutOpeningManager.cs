@@ -68,19 +68,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Sid
 
         /// <summary>
         /// Every registered opening gets its cripple sides added. If one throws, the remaining
-        /// managers are skipped.
+        /// managers still run.
         /// </summary>
         public void PostOpeningsUpdate()
         {
-            try
+            foreach (var sideCutOutOpeningManager in _openingsSideCutOutManagersMap.Values)
             {
-                foreach (var sideCutOutOpeningManager in _openingsSideCutOutManagersMap.Values)
+                try
                 {
                     sideCutOutOpeningManager.AddCrippleSides();
                 }
-            }
-            catch
-            {
+                catch
+                {
+                }
             }
         }
     }
