@@ -284,7 +284,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Sid
                         // This removes the new beam's own box from the candidate list so it is not
                         // deleted together with the boxes that overlap it.
                         cantCrossItemsFromAllOpening.RemoveAll(x =>
-                            x.Beams.Any(y => y.Id == beam.Id));
+                            x.Beams.Where(y => y.IsValidObject)
+                                .Any(y => y.Id == beam.Id));
 
 
                         OpeningOverlayManager.DeleteOutIntersectingElementsInSameOpening(cantCrossItemsFromAllOpening,
@@ -426,7 +427,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Sid
                                 .Find(x => x.Beams.Where(y => y.IsValidObject)
                                     .Any(y => y.Id == beam.Id));
 
-                        // Unlike the top path, invalid elements are filtered out here before
+                        // As in the top path, invalid elements are filtered out here before
                         // matching, so boxes that hold only deleted elements stay among the
                         // candidates.
                         cantCrossItemsFromAllOpening.RemoveAll(x =>
