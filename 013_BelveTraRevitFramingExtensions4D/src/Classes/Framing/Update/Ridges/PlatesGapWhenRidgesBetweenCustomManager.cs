@@ -56,7 +56,27 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                     // one found nothing is trimmed.
                     if (leftRidgeBeam != null && rightRidgeBeam != null)
                     {
-                        CreateUpdateRidgeGap(ridgeGap, leftRidgeBeam, rightRidgeBeam);
+                        if (_doc.IsModifiable)
+                        {
+                            using (var subTransaction = new SubTransaction(_doc))
+                            {
+                                subTransaction.Start();
+                                try
+                                {
+                                    CreateUpdateRidgeGap(ridgeGap, leftRidgeBeam, rightRidgeBeam);
+                                    subTransaction.Commit();
+                                }
+                                catch
+                                {
+                                    subTransaction.RollBack();
+                                    throw;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            CreateUpdateRidgeGap(ridgeGap, leftRidgeBeam, rightRidgeBeam);
+                        }
                     }
                 }
             }
