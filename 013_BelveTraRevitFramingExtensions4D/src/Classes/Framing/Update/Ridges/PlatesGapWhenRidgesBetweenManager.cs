@@ -1,3 +1,5 @@
+using System.Linq;
+
 using Autodesk.Revit.DB;
 
 using BelveTra.Geometry;
@@ -63,17 +65,20 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                             _frameManager.Frame.CommonWallFrameInfo.FrameV.LeftToRight,
                             ridgeR.GetLocationCurveCurve().GetEndPoint(0));
 
-                        // If a side segment is null, listL or listR is null and ForEach throws.
-                        // The catch then skips the rest, and left-side beams that were already
-                        // trimmed stay trimmed.
+                        // If a side segment is null, neither side is trimmed. All trimmed lines
+                        // are computed before any beam is changed.
+                        if (listL == null || listR == null)
+                        {
+                            return;
+                        }
+
+                        var trimmedL = listL.Select(x => x.GetLocationCurveLine().TrimLineToPlane(leftRidgePlane, false)).ToList();
+                        var trimmedR = listR.Select(x => x.GetLocationCurveLine().TrimLineToPlane(rightRidgePlane, false)).ToList();
+
                         listL.ForEach(x =>
                         {
                             x.AssignLocationCurve(
-                                x.GetLocationCurveLine()
-                                    .TrimLineToPlane(
-                                        leftRidgePlane,
-                                        false
-                                    ), disallowJoins: _disallowJoins);
+                                trimmedL[listL.IndexOf(x)], disallowJoins: _disallowJoins);
 
                             // The left plates end at the ridge on their right side, so RIGHT_SIDE
                             // is set and the slope is stored on their end. The right plates mirror
@@ -92,11 +97,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                         listR.ForEach(x =>
                         {
                             x.AssignLocationCurve(
-                                x.GetLocationCurveLine()
-                                    .TrimLineToPlane(
-                                        rightRidgePlane,
-                                        false
-                                    ), disallowJoins: _disallowJoins);
+                                trimmedR[listR.IndexOf(x)], disallowJoins: _disallowJoins);
 
                             FramingParameterUtils.SetParameterValue(
                                 x,
