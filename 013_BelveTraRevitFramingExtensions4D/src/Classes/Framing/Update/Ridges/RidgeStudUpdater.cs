@@ -123,9 +123,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                         bool needsSide = false;
                         bool notInterestectWithOpening = !OrientedXyzBoxUtils.IsLineIntersectingBoxes(insertCurve, _openingBoxes, true);
                         // A ridge counts as a corner ridge when the node asks for a vertical stud
-                        // or either neighbouring segment is vertical. otherSegment can be null
-                        // here, and the outer catch then ends the update.
-                        bool isCornerRidge = profileNode.NeedsVerticalStud || (topSegment1.Pitch.Is90Or270Angle() || otherSegment.Pitch.Is90Or270Angle());
+                        // or either neighbouring segment is vertical. A missing otherSegment
+                        // counts as not vertical.
+                        bool isCornerRidge = profileNode.NeedsVerticalStud || (topSegment1.Pitch.Is90Or270Angle() || (otherSegment != null && otherSegment.Pitch.Is90Or270Angle()));
                         if (!notInterestectWithOpening)
                         {
                             numberOfRidges = _frame.DefaultFrameInfo.RidgeSettings.RidgeSettings.TopCrippleRidgeCount;
@@ -145,7 +145,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                         // and t2 then feed the gap info, the block updaters and the end test
                         // below, so the swap happens before placeOnTwoSegments is cleared for
                         // corner ridges.
-                        if (otherUpdated && placeOnTwoSegments)
+                        if (otherUpdated && placeOnTwoSegments && otherSegment != null)
                         {
                             SwapUtills.Swap(ref t1, ref t2);
                             // onLeftOrRight holds 0 or 1, so (x + 1) % 2 flips it to the other end
@@ -774,7 +774,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
 
                         bool needsSide = false;
                         bool notInterestectWithOpening = !OrientedXyzBoxUtils.IsLineIntersectingBoxes(insertCurve, _openingBoxes, true);
-                        bool isCornerRidge = profileNode.NeedsVerticalStud || segment.Pitch.Is90Or270Angle() || otherSegment.Pitch.Is90Or270Angle();
+                        bool isCornerRidge = profileNode.NeedsVerticalStud || segment.Pitch.Is90Or270Angle() || (otherSegment != null && otherSegment.Pitch.Is90Or270Angle());
                         if (!notInterestectWithOpening)
                         {
                             numberOfRidges = _frame.DefaultFrameInfo.RidgeSettings.RidgeSettings.BottomCrippleRidgeCount;
@@ -794,7 +794,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                         // otherIsOnLeft starts true and FindOtherSegmentBottom sets it to false
                         // only when the chosen segment is the node's left one, so the swap puts
                         // the left-hand segment into s1.
-                        if (otherIsOnLeft && placeOnTwoSegments)
+                        if (otherIsOnLeft && placeOnTwoSegments && otherSegment != null)
                         {
                             SwapUtills.Swap(ref s1, ref s2);
                             onLeftOrRight = (onLeftOrRight + 1) % 2;
@@ -1301,9 +1301,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                                 }
                             }
 
-                            // When fewer than two points were found this throws, either on a null
-                            // Ridge or on First() of an empty list, and the outer catch ends the
-                            // pass for all remaining nodes.
+                            // A node still without a ridge, or without any hit, is skipped so the
+                            // remaining nodes are still handled.
+                            if (profileNode.Ridge == null || foundPts.Count == 0)
+                            {
+                                continue;
+                            }
+
                             profileNode.Ridge.BottomUID = ConnectsToTopBottomProfileHelper.
                                 GetFromFrame(_frame).GetConnectedBottomSegmentUid(foundPts.First());
 
@@ -1618,6 +1622,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                                     profileNode.Ridge.ProfileCurve.SetCurve(
                                         LineUtils.NewLineBound(resultPt2, foundPts.First()));
                                 }
+                            }
+
+                            if (profileNode.Ridge == null || foundPts.Count == 0)
+                            {
+                                continue;
                             }
 
                             // For bottom ridges the segment UID goes to BottomUID, and the top UID
