@@ -105,10 +105,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                         // planes at the shifted position, not at the profile curve.
                         insertCurve = ProfileInsertLineCalculator.LengthenToPlanes(insertCurve, segment);
 
-                        // The post increment passes the old value as beamIndex and the incremented
-                        // one as rowNumber, so for the first item beamIndex is 0 and rowNumber is
-                        // 1, which the tag code then writes as "Row2".
-                        UpdateCustomInner(segment, insertCurve, i++, i, item);
+                        // The same zero-based value is passed as beamIndex and rowNumber, so for
+                        // the first item both are 0, which the tag code then writes as "Row1".
+                        UpdateCustomInner(segment, insertCurve, i, i, item);
+                        i++;
                     }
                 }
                 else
