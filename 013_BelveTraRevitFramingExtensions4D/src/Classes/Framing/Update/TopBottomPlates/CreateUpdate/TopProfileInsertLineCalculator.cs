@@ -118,9 +118,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
 
         public static double GetLastConnectableElementFlange(TotalFrame frame, Document doc, ProfileSegment blockSegment, bool takeRealSizeNotRecalculated = true)
         {
-            // Unlike GetBlockHeight, this has no null check, so a segment with no block setting
-            // throws here.
-            return ProfileInsertLineCalculator.GetLastConnectableElementFlange(frame, doc, PlateSegmentSeparateBlock.GetSegmentPlateSetting(blockSegment, frame, StudType.TopStud).Block);
+            // As in GetBlockHeight, a segment with no block setting passes a null block.
+            return ProfileInsertLineCalculator.GetLastConnectableElementFlange(frame, doc, PlateSegmentSeparateBlock.GetSegmentPlateSetting(blockSegment, frame, StudType.TopStud)?.Block);
         }
     }
 }
