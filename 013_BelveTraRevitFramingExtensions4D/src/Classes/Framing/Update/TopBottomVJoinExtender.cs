@@ -49,9 +49,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                 prCurrent = prSY;
             }
 
-            // Loops up to the largest layer key in the list and indexes by position; a missing
-            // layer throws and is skipped by the catch.
-            for (int i = 0; i <= beamsForExtendingConnectingFrame.Max(x => x.Item1); i++) //отделка верхнего пояса
+            // Loops over every entry in the list by position; the parity comes from the entry's
+            // layer key.
+            for (int i = 0; i < beamsForExtendingConnectingFrame.Count; i++) //отделка верхнего пояса
             {
                 try
                 {
@@ -66,7 +66,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                         // Connecting plates are measured against the join data from wall 1's point
                         // of view, with the current frame's parity.
                         double curVal = connectionInfo.VJoinDataFromWall1Perspective.GetLengthenVSolidValue(LocationUtils.GetLocationCurveCurve(item), leftToRight,
-                            prCurrent(i));
+                            prCurrent(beamsForExtendingConnectingFrame[i].Item1));
 
 
 
@@ -84,7 +84,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                 }
             }
 
-              for (int i = 0; i <= beamsForExtendingCurrentFrame.Max(x => x.Item1); i++) //отделка верхнего пояса
+              for (int i = 0; i < beamsForExtendingCurrentFrame.Count; i++) //отделка верхнего пояса
             {
                 try
                 {                   
@@ -97,7 +97,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                         // Current plates use the wall 0 join data with the connecting frame's
                         // parity, the mirror of the first loop.
                         double curVal = connectionInfo.VJoinData.GetLengthenVSolidValue(LocationUtils.GetLocationCurveCurve(item), leftToRight,
-                            prConnecting(i));
+                            prConnecting(beamsForExtendingCurrentFrame[i].Item1));
 
                         FramingParameterUtils.SetParameterValue(item, lenghtenEndCurrent, curVal);
                     }
