@@ -280,9 +280,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                         updateProfileDataAfterOpeningAnalysis);
 
                     // The filter runs only if the settings chain exists. If any link is missing,
-                    // the openings list becomes null, and the following calls and FrameWall's
-                    // ToList would then meet a null list.
-                    _frameHostOpenings = Frame?.CommonWallFrameInfo?.ToolsSettings?.OpeningSizeLimits?.Filter(_frameHostOpenings);
+                    // the unfiltered openings list is kept.
+                    _frameHostOpenings = Frame?.CommonWallFrameInfo?.ToolsSettings?.OpeningSizeLimits?.Filter(_frameHostOpenings) ?? _frameHostOpenings;
 
                     SetOpeningExtendedDataForCopyFrameReasons(_frameHostOpenings);
 
