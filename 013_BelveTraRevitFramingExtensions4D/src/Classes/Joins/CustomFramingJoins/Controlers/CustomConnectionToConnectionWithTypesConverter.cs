@@ -129,9 +129,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Co
 				{
 					if (item.JoinItemDefinition.TypeDefinition != null)
 					{
-						// This writes the depth flag on the wrapper's type, while the wrapper
-						// added next takes the definition's type.
-						item.TypeDefinition.IsDepthDefinedByExternalSources = item.JoinItemDefinition.DepthByLayer;
+						// This writes the depth flag on the definition's type, which the wrapper
+						// added next takes.
+						item.JoinItemDefinition.TypeDefinition.IsDepthDefinedByExternalSources = item.JoinItemDefinition.DepthByLayer;
 						// This reuses the source item's definition and type objects instead of
 						// copying them, so changes to the result also reach from.
 						to.Items.Add(new CustomJoinItemWithType { JoinItemDefinition = item.JoinItemDefinition, TypeDefinition = item.JoinItemDefinition.TypeDefinition });
