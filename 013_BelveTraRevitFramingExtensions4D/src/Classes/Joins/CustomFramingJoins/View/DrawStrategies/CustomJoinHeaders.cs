@@ -35,8 +35,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
             DrawBeams(join);
             DrawHorizontalWall(_previewData);
 
-            // The rotation uses the same canvas top-left point as its explicit center.
-            canvas.RenderTransformOrigin = _previewData.CanvasTopLeft;
+            // The rotation uses the canvas top-left point as its explicit center, so the relative origin stays at 0,0.
+            canvas.RenderTransformOrigin = new Point(0, 0);
             canvas.RenderTransform = GetTransformFromHorizontalToHeaderSill(identity);
         }
 
