@@ -12,7 +12,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return value == null ? 900 : 600;
+            return value == null ? 900d : 600d;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,
