@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Data;
 using System.Windows.Markup;
 
@@ -16,6 +17,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
     /// </summary>
     public class PositionByJoinTypeBindingConverter : MarkupExtension, IMultiValueConverter
     {
+        private static readonly ConditionalWeakTable<EnumerationMember, string> OriginalDescriptions = new ConditionalWeakTable<EnumerationMember, string>();
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             try
@@ -27,6 +29,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
                 // ToList copies the array, but the EnumerationMember objects inside are shared, so
                 // the Description changes made further down alter the original members too.
                 var allPositionTypes = baseItems.ToList();
+                foreach (var member in allPositionTypes)
+                {
+                    member.Description = OriginalDescriptions.GetValue(member, m => m.Description);
+                }
 
                 return GetValidXPositionTypes(identity, allPositionTypes).ToArray();
             }
