@@ -54,7 +54,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
             }
             catch
             {
-
+                return false;
             }
             return true;
         }
