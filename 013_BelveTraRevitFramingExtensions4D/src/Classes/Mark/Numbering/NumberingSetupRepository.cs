@@ -105,9 +105,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering
             // This query is deferred. It is evaluated after FixItemsSort has run, and it expects
             // Item and SortParts to be non-null.
             var nullSortConfigs = configs?.Where(x => !x.Item.SortParts.Items.Any());
-            // One default instance serves as the template for every setup below. SortParts is
-            // cloned per setup so that setups do not share one list, but the connection and
-            // framing slots are added by reference.
+            // One default instance serves as the template for every setup below. SortParts and
+            // the connection and framing slots are cloned per setup so that setups do not share
+            // them.
             NumberingSetupConfiguration defaultConfig = NumberingSetupConfiguration.ConstructDefault();
 
             if (nullSortConfigs.Any())
@@ -125,7 +125,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering
                 {
                     for (int i = conf.Item.SortStrConnections.Items.Count; i < defaultConfig.SortStrConnections.Items.Count; i++)
                     {
-                        conf.Item.SortStrConnections.Items.Add(defaultConfig.SortStrConnections.Items[i]);
+                        conf.Item.SortStrConnections.Items.Add(ObjectCopier.CloneXML(defaultConfig.SortStrConnections.Items[i]));
                     }
                 }
 
@@ -134,7 +134,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Numbering
                 {
                     for (int i = conf.Item.SortStrFamings.Items.Count; i < defaultConfig.SortStrFamings.Items.Count; i++)
                     {
-                        conf.Item.SortStrFamings.Items.Add(defaultConfig.SortStrFamings.Items[i]);
+                        conf.Item.SortStrFamings.Items.Add(ObjectCopier.CloneXML(defaultConfig.SortStrFamings.Items[i]));
                     }
                 }
 
