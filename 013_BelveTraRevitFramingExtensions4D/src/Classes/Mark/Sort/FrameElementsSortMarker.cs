@@ -152,8 +152,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
         /// </summary>
         public Result SortMark()
         {
-            // Every exception from collecting or marking is swallowed and the method then reports
-            // Succeeded, so a failure is indistinguishable from success for the caller.
+            // Every exception from collecting or marking is caught and the method then reports
+            // Failed, so the caller can tell a failure from success.
             try
             {
                 Progress.Show(_progressCaptionAndStatusPeffix, true);
@@ -180,8 +180,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
                 }
             }
 
-            // Reached only when an exception was swallowed above.
-            return Result.Succeeded;
+            // Reached only when an exception was caught above.
+            return Result.Failed;
         }
 
         /// <summary>
