@@ -224,9 +224,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
 
                                                 #endregion Progress notification
 
-                                                // r starts as Succeeded and is never set to anything
-                                                // else except by returning Cancelled early. A run in
-                                                // which nothing was written still reports Succeeded.
+                                                // r starts as Succeeded and only an error outside the
+                                                // per-frame try sets it to Failed. A run in which
+                                                // nothing was written still reports Succeeded.
                                                 r = Result.Succeeded;
                                             }
                                         }
@@ -256,6 +256,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
             }
             catch
             {
+                r = Result.Failed;
             }
             finally
             {
