@@ -69,7 +69,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
                 }
                 catch
                 {
-
+                    return Result.Failed;
                 }
                 finally
                 {
@@ -85,6 +85,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
 
         public Result Process(List<Element> parts)
         {
+            if (_numberingSetupConfiguration == null)
+                return Result.Succeeded;
             // Host marks are copied onto the parts before any sorting configuration runs, so the
             // configurations work from the host member's mark.
             parts.ForEach(x => CopyHostSortMarkParameterFromHostToPart(x as Part));
