@@ -136,7 +136,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
                 if (ApplySortMarkConfigurations(_numberingSetupConfiguration.SortStrConnections, BuiltInCategory.OST_StructConnections, Ac.Mui.Localization.GetString("labelSortMarkStructuralConnectionsOptions"))
                     == Autodesk.Revit.UI.Result.Cancelled) return Autodesk.Revit.UI.Result.Cancelled;
             }
-            catch { }
+            catch
+            {
+                return Autodesk.Revit.UI.Result.Failed;
+            }
             finally
             {
                 // The progress window is hidden even when it was opened by a caller.
