@@ -50,9 +50,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
                         }
                     }
 
-                    // sortElements defaults to null; with a null list this line throws and the
-                    // catch below turns it into Succeeded.
-                    if(sortElements.Count == 0)
+                    // sortElements defaults to null; a null or empty list means there is
+                    // nothing to sort.
+                    if(sortElements == null || sortElements.Count == 0)
                     {
                         return Result.Cancelled;
                     }
@@ -72,6 +72,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
             }
             catch(Exception e)
             {
+                return Result.Failed;
             }
             return Result.Succeeded;
         }
@@ -124,6 +125,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
             }
             catch (Exception e)
             {
+                return Result.Failed;
             }
             return Result.Succeeded;
         }
