@@ -138,7 +138,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort.SortMarkers
                     return Result.Cancelled;
                 }
             }
-            catch { }
+            catch
+            {
+                return Result.Failed;
+            }
             SetProgressStatus(FramingLocalizationUtils.GetString("globalCaptionSortingFrameDetails", ""));
             SortMarkFramingElements(frameElementsToCleanCncSortMark);
             if (Progress.IsShown && Progress.WasTerminatedByUser)
