@@ -24,7 +24,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.ConfigurationManagerV
         public bool SaveAndSetDefaultConfig()
         {
             var config = GetCurentConfigVM().SAS;
-            config.Persist();
+            if (!config.Persist()) return false;
             new DefaultConfigurationNameProvider(CncNailingConfigurationVM.GetPath()) { ConfigurationName = config.ConfigurationName }.Persist();
             return true;
         }

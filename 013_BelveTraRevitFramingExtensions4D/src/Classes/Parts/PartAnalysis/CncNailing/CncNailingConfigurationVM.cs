@@ -66,7 +66,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNaili
 
 
 
-		internal void Persist(string name="")
+		internal bool Persist(string name="")
 		{
 			try
 			{
@@ -77,8 +77,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNaili
 					Directory.CreateDirectory(configDir);
 				}
 
-				// A blank name falls back to ConfigurationName as the file name. Errors are
-				// swallowed, so a failed save goes unnoticed.
+				// A blank name falls back to ConfigurationName as the file name. A failed
+				// save returns false.
 				if(string.IsNullOrWhiteSpace(name))
 					AppDomainUtils.ApplicationData.SerializeXmlWithPath(this, Path.Combine(configDir, ConfigurationName + ".xml"));
 				else
@@ -87,8 +87,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNaili
 			}
 			catch
 			{
+				return false;
 
 			}
+			return true;
 		}
 
 		/// <summary>
