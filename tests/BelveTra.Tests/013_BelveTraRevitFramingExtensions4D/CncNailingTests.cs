@@ -118,6 +118,35 @@ namespace BelveTra.Tests.FramingExtensions4D
         }
 
         [Fact]
+        public void OfTwoOuterSheathingLayersTheOneOnTheFramingIsNailedAsTheFirstLayer()
+        {
+            using (var model = new FramedWallModel("Nailed wall", 1.5))
+            {
+                // Cladding boards over OSB over the framing, both sheathing layers.
+                var wallType = model.Wall.WallType;
+                var structure = CompoundStructure.CreateSimpleCompoundStructure(new[]
+                {
+                    new CompoundStructureLayer(Osb, MaterialFunctionAssignment.Finish1, Material.Create(model.Doc, "Cladding")),
+                    new CompoundStructureLayer(Osb, MaterialFunctionAssignment.Substrate, Material.Create(model.Doc, "OSB")),
+                    new CompoundStructureLayer(Core, MaterialFunctionAssignment.Structure, model.Doc.Elements.OfType<Material>().Single(m => m.Name == "Timber").Id),
+                });
+                structure.SetNumberOfShellLayers(ShellLayerType.Exterior, 2);
+                wallType.SetCompoundStructure(structure);
+                var link = new HostObjectAttrbutesAndLayerInfo(wallType);
+                link.LayerInfo[0].FramingLayerType = link.LayerInfo[1].FramingLayerType = FrameLayerType.Sheeting;
+                link.PersistOn(wallType);
+                var host = new FramingHost(model.Wall);
+                var layers = FrameAssemblyUtilities.GetSheathingLayers(host);
+                var all = HostObjectProfileUtilities.GetAllLayers(model.Wall);
+
+                var numbers = layers.Select(l => { CncNailingCalculator.Export(l.FindInType(all, model.Doc), host, layers, out var settings); return settings.SheathingLayerNumber; });
+
+                // As the sheathing's first outer layer: layers count from the core outward.
+                Assert.Equal(new[] { 2, 1 }, numbers);
+            }
+        }
+
+        [Fact]
         public void WhereTwoBoardsMeetOverAStudEachIsNailedToItsHalfAndThePlateLinesStopShortOfTheJoint()
         {
             using (var model = new FramedWallModel("Nailed wall", 1.5))

@@ -66,9 +66,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                         List<CompoundStructureLayerInfo> coreLayers =
                             HostObjectProfileUtilities.GetAllLayers(item.FrameHost.ParentHost);
 
-                        // sheathing layers, user could use exterior sheathing and interior at the same time - one assembly, but layer order from interior to exterior 
+                        // sheathing layers, user could use exterior sheathing and interior at the same time - one assembly, layer order from exterior to interior
                         List<HostObjectLayerConfigVM> exteriorLayers = sheetingLayers.FindAll(x => x.IsExteriorFromCore || x.IsInCoreBoundary);
-                        // revert order by thickness from outside to inside
+                        // revert order to run from the core outward, as the export numbers them
                         exteriorLayers.Reverse();
                         List<HostObjectLayerConfigVM> interiorLayers = sheetingLayers.FindAll(x => !x.IsExteriorFromCore && !x.IsInCoreBoundary);
                         PartOrSheathingConfigurationVmRepository<SheathingConfigurationVM> sheathingConfigurationsRepository =
@@ -510,6 +510,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                 // we are going from core to outside
                 // firstly, take layers "exterior from core"
                 List<HostObjectLayerConfigVM> exteriorLayers = sheetingLayersVm.FindAll(x => x.IsExteriorFromCore || x.IsInCoreBoundary);
+                // they are listed from outside to inside, so revert them to start at the core
+                exteriorLayers.Reverse();
                 // then interior ones (from core to inside..)
                 List<HostObjectLayerConfigVM> interiorLayers = sheetingLayersVm.FindAll(x => !x.IsExteriorFromCore && !x.IsInCoreBoundary);
 
