@@ -80,7 +80,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Sheathing
                 }
                 catch
                 {
-
+                    return Result.Failed;
                 }
                 finally
                 {
