@@ -311,9 +311,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
 
                 int numberOfCoreLayers = coreLayersWithIndexes.Count;
                 // Integer division picks the middle slot of the core layers: with 4 core layers
-                // the middle is 2, so indexes 0, 1 and 2 count as external and only 3 counts as
+                // the middle is 1, so indexes 0 and 1 count as external and 2 and 3 count as
                 // internal; with 3 core layers the middle is 1, so indexes 0 and 1 are external.
-                int middleIndex = numberOfCoreLayers / 2;
+                int middleIndex = (numberOfCoreLayers - 1) / 2;
 
                 // The index compared here is the position among core layers only, not the position
                 // in the full layer list, because the Select that numbers them runs after the
