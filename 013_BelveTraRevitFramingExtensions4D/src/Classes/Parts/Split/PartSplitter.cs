@@ -715,6 +715,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
 
                 List<List<Curve>> horizontalCurvesToGetProcessed = new List<List<Curve>>();
 
+                // With no vertical joint there are no columns to stagger, so the original curves
+                // are returned untouched.
+                if (!verticalCurvesFromLeftToRigt.Any())
+                {
+                    return result;
+                }
+
                 // With a single vertical joint, the segments are split into the side the vertical
                 // touches and the rest. The line is shifted 0.05 toward leftToRightDirection, so
                 // "touches" means segments reaching to the right of the joint.
