@@ -46,11 +46,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.NRou
 
             try
             {
-                // A failed split is swallowed; outlines are then read from whatever parts exist.
+                // A failed split rolls the group back and the error is passed on to the caller.
                 _splitParts();
             }
             catch
             {
+                GlobalTransaction.CommitTransactionWallPlus();
+                transGroup.RollBack();
+                throw;
             }
 
             var profileCurveModels = new List<ProfileCurveModel>();
