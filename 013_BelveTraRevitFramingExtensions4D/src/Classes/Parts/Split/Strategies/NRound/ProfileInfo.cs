@@ -423,6 +423,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.NRou
 			}
 			catch
 			{
+				return false;
 			}
 			return true;
 		}
@@ -521,6 +522,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.NRou
 			}
 			catch
 			{
+				return false;
 			}
 			return true;
 		}
