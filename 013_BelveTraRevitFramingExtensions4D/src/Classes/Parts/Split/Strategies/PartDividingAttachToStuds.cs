@@ -461,12 +461,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
             }
 
             // Smart walls splits are measured from the original, unshifted start point.
-            var splitLines = _smartWallsIntegration.SplitBySmartWallsSettings(part, divideStartPointOrigianl, bp);
-            splitLines.ForEach(AddVerticalDivisionLine);
+            if (_smartWallsIntegration != null)
+            {
+                var splitLines = _smartWallsIntegration.SplitBySmartWallsSettings(part, divideStartPointOrigianl, bp);
+                splitLines.ForEach(AddVerticalDivisionLine);
+            }
 
             if (endMarkupSplitCurve != null)
             {
                 AddVerticalDivisionLine(new SplittingCurve(endMarkupSplitCurve));
+            }
+
+            if (!leftToRightDirection.IsVectorsEqual(direction))
+            {
+                partJoinInfo.Flip();
+                InitPartStartEndJoinConnectionSettings();
             }
 
             return _verticalDivisionCurves;
