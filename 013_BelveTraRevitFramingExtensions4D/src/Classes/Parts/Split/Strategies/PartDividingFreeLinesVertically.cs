@@ -70,8 +70,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
          Curve intersectionLineFromEnd = bp.GetLineBetweenBounds(currendDivisionPossitionFromEnd);
 
          // The untouched extremes are kept apart from the positions below, which custom first/last
-         // sheet offsets may move inward; sheet-width generation and smart wall splits start from
-         // these.
+         // sheet offsets may move inward; smart wall splits start from these.
          XYZ verticalSplitStart = currendDivisionPossitionFromStart;
          XYZ verticalSplitEnd = currendDivisionPossitionFromEnd;
 
@@ -122,7 +121,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
          // SplitPart parameter, never both.
          if (!sheathingLayout.VerticalSplitByElementSplitParameter)
          {
-            GenerateSplitLines(isEvenPart, verticalSplitStart, direction, verticalSplitEnd, intersectionLineFromStart, intersectionLineFromEnd, part);
+            GenerateSplitLines(isEvenPart, currendDivisionPossitionFromStart, direction, currendDivisionPossitionFromEnd, intersectionLineFromStart, intersectionLineFromEnd, part);
          }
          else
          {
@@ -356,7 +355,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
             {
                // Cuts are made alternately from both ends toward the middle. The loop ends as soon
                // as either side cannot place a further cut.
-               while (true)
+               while (DoubleUtilities.IsDoublesEqual(sheetDimensions.Width, 0) == false)
                {
                   bool canBeZero = false;
                   if (isSecondRow && sheathingIndex == 0)
