@@ -409,7 +409,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.Part
         }
 
         /// <summary>
-        /// Ray-casting test: an odd number of crossings with a 1000-foot upward ray (lengthened by
+        /// Ray-casting test: an odd number of crossings with a 1000-foot upward ray (projected by
         /// FixCurve) means the point is inside. Only the outer profile is tested, so points inside
         /// openings still count as inside.
         /// </summary>
@@ -425,7 +425,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.Part
                 // what causes the point to got false on this test, even being
                 // outside the profile.
                 var testLine = LineUtils.NewLineBound(point, point + up * 1000);
-                testLine = FixCurve(testLine) as Line;
+                testLine = FixCurve(testLine, 0) as Line;
                 int intersections = _partProfile.Count((x) => x.GetCurvesIntersectionPoint(testLine) != null);
 
                 return intersections % 2 != 0;
