@@ -93,8 +93,8 @@ public class SmartWallsIntegration
                 XYZ splitPointDirection;
 
                 // A side is known for each point only in this branch. If additionalOpeningOffset
-                // is set with any other spacing type, sides stays empty, the lookup below throws,
-                // and the error is logged.
+                // is set with any other spacing type, sides stays empty and no opening offset
+                // is applied.
                 if (additionalOpeningOffset != null && this.Settings?.SplitSpacingTypeOption.Value == SpacingType.SplitOnOpeningSides)
                 {
                     (splitPoints, sides) = GetSplitPointsWithSideNames(part, out var elementInfo);
@@ -110,7 +110,7 @@ public class SmartWallsIntegration
                 {
                     // offset size
                     var offset = PointUtils.GetDistanceInVerctorWithSign(aroundInsertPoint, point, splitPointDirection);
-                    if (additionalOpeningOffset != null)
+                    if (additionalOpeningOffset != null && sides.Count > 0)
                     {
                         // IndexOf returns the first equal point, so duplicate points all take the
                         // side of the first one.
