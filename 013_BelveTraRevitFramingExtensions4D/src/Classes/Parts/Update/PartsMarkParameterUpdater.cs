@@ -12,7 +12,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Update;
 public static class PartsMarkParameterUpdater
 {
     /// <summary>
-    /// Always returns Succeeded unless the user cancels; errors end the loop silently and the hosts
+    /// Returns Cancelled if the user cancels and Failed if an error ends the loop; the hosts
     /// after the failing one are not updated.
     /// </summary>
     public static Result Update(Document doc, string title)
@@ -42,6 +42,7 @@ public static class PartsMarkParameterUpdater
         }
         catch
         {
+            return Result.Failed;
         }
 
         return Result.Succeeded;            
