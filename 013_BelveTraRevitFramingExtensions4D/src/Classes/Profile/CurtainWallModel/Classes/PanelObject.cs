@@ -801,7 +801,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel.Cl
 
 
             //draw panel outline
-            if(this.LLP != null && this.LRP != null && this.LRP != null && this.URP != null)
+            if(this.LLPXML != null && this.LRPXML != null && this.ULPXML != null && this.URPXML != null)
             {
 
                 LRP = LRPXML.GetXYZ();
@@ -1041,13 +1041,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel.Cl
             // The sill height raises Z, and yOffset shifts Y from the stored origin. The level
             // argument is not used for placement.
             XYZ inNstOrigin = new XYZ(OriginXML.GetXYZ().X, (OriginXML.GetXYZ().Y + yOffset), (OriginXML.GetXYZ().Z + sillHeight));
+            // The final Y is stored Y + originAssembly.Y + yOffset. For example, with stored Y 10,
+            // originAssembly Y 5 and yOffset 1, the result is 16. The overload without
+            // originAssembly adds yOffset once as well.
             inNstOrigin = inNstOrigin + originAssembly;
-
-            // yOffset is added a second time here, after originAssembly, so the final Y is stored
-            // Y + originAssembly.Y + 2 * yOffset. For example, with stored Y 10, originAssembly Y
-            // 5 and yOffset 1, the result is 17. The overload without originAssembly adds yOffset
-            // only once.
-            inNstOrigin = new XYZ(inNstOrigin.X, (inNstOrigin.Y + yOffset), inNstOrigin.Z);
 
             try
             {
