@@ -160,9 +160,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel
             {
                 if (selectedWall != null)
                 {
-                    // Only walls that have a curtain grid are analyzed; for any other wall the
-                    // collections stay as they were and the shared steps below run on them.
+                    // Only walls that have a curtain grid are analyzed; for any other wall
+                    // nothing is analyzed and null is returned.
                     CurtainGrid curtainGrid = selectedWall.CurtainGrid;
+
+                    if (curtainGrid == null)
+                    {
+                        return null;
+                    }
 
                     if (curtainGrid != null)
                     {
