@@ -227,6 +227,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
 				// Casts a vertical line 100 units up and down through the start point, so the
 				// curve is moved plumb onto the plane and not along the plane normal.
 				var intPoint = this.FramePlane.LinePlaneIntersectionRealNotProjection(LineUtils.NewLineBound(p1 + XYZ.BasisZ.Negate() * 100, p1 + XYZ.BasisZ * 100));
+				if (intPoint == null)
+					return curve;
 
 				var vec = p1.GetVector(intPoint);
 				var dist = PointUtils.GetDistanceInVerctorWithSign(p1, intPoint, vec);
