@@ -275,8 +275,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
             width = 0;
             try
             {
-                // Passed as the useCache argument, so the wall branch reads that wall's own
-                // layers. The floor and roof branches still read this host's cached layers.
+                // Passed as the useCache argument, so each branch reads that host object's own
+                // layers.
                 bool tIsStructureCore = false;
                 List<CompoundStructureLayerInfo> lstCsl = new List<CompoundStructureLayerInfo>();
 
@@ -457,7 +457,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
 
             try
             {
-                List<CompoundStructureLayerInfo> cslAll = GetAllLayers(useCache);
+                List<CompoundStructureLayerInfo> cslAll = useCache ? GetAllLayers(useCache) : HostObjectProfileUtilities.GetAllLayersOfElement(floor);
 
                 if (cslAll != null && cslAll.Count > 0)
                 {
@@ -480,7 +480,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
 
             try
             {
-                List<CompoundStructureLayerInfo> cslAll = GetAllLayers(useCache);
+                List<CompoundStructureLayerInfo> cslAll = useCache ? GetAllLayers(useCache) : HostObjectProfileUtilities.GetAllLayersOfElement(roof);
 
                 if (cslAll != null && cslAll.Count > 0)
                 {
