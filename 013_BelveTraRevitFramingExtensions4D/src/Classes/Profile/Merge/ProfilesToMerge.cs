@@ -38,6 +38,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.Merge
                 return;
             }
 
+            // A second group that holds the other id is united into this one.
+            List<int> otherList = _merge.Find(x => x != mergeList && x.Contains(idNext));
+            if (otherList != null)
+            {
+                mergeList.AddRange(otherList.Where(id => !mergeList.Contains(id)).ToList());
+                _merge.Remove(otherList);
+            }
+
             // The duplicate checks keep each id at most once within a group.
             if (!mergeList.Contains(idCurrent))
             {
