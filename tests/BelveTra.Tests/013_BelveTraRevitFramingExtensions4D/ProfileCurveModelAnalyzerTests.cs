@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.GeometryAnalyzer.Analyzers;
+using BelveTra.Geometry.DataClasses;
 using BelveTra.GeometryAnalyzer.Providers.FrameVectorsProviders;
+using BelveTra.GeometryAnalyzer.ValueObjects;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
 using Xunit;
 
@@ -57,6 +60,31 @@ namespace BelveTra.Tests.FramingExtensions4D
             Assert.True(model.TopCurves.All(c => c.GetEndPoint(1).X > c.GetEndPoint(0).X));
             Assert.Equal(0, model.TopCurves[0].GetEndPoint(0).X, 6);
             Assert.True(model.BottomCurves[0].GetEndPoint(1).X > model.BottomCurves[0].GetEndPoint(0).X);
+        }
+
+        [Fact]
+        public void OpeningOffsetKeepsBothSegmentsOfATwoPieceSide()
+        {
+            // A 2 x 2 opening whose left and right sides are each drawn as two 1-unit segments.
+            Line L(double x0, double z0, double x1, double z1) => Line.CreateBound(new XYZ(x0, 0, z0), new XYZ(x1, 0, z1));
+            var model = new ProfileCurveModel
+            {
+                BottomCurves = new List<Curve> { L(0, 0, 2, 0) },
+                TopCurves = new List<Curve> { L(0, 2, 2, 2) },
+                LeftSideCurves = new List<Curve> { L(0, 0, 0, 1), L(0, 1, 0, 2) },
+                RightSideCurves = new List<Curve> { L(2, 0, 2, 1), L(2, 1, 2, 2) },
+            };
+            var fv = new FrameVectorBase { LeftToRight = XYZ.BasisX, BottomToTop = XYZ.BasisZ, Normal = XYZ.BasisY };
+
+            ProfileCurveModelOffseter.OffsetProfileCurveModel(model, new OpeningOffsets(), fv);
+
+            foreach (var side in new[] { model.LeftSideCurves, model.RightSideCurves })
+            {
+                Assert.Equal(0, side[0].GetEndPoint(0).Z, 6);
+                Assert.Equal(1, side[0].GetEndPoint(1).Z, 6);
+                Assert.Equal(1, side[1].GetEndPoint(0).Z, 6);
+                Assert.Equal(2, side[1].GetEndPoint(1).Z, 6);
+            }
         }
     }
 }

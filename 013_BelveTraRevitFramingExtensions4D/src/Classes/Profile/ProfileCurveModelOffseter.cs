@@ -19,9 +19,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
             OffsetAllProfileLines(profileModel, offsetInfo, frameV);
             FixLeftRightSideCurvesToGoUp(profileModel, frameV);
             try {
-                // Every left curve is trimmed against the first top and first bottom curve only.
+                // The highest left curve is trimmed against the first top curve and the lowest left
+                // curve against the first bottom curve.
                 // If there are no top or bottom curves, the index throws and the empty catch ends
                 // the whole left-side pass.
+                int leftTopIndex = 0, leftBottomIndex = 0;
+                for (int j = 1; j < profileModel.LeftSideCurves.Count; j++) {
+                    if (profileModel.LeftSideCurves[j].GetEndPoint(1).DotProduct(frameV.BottomToTop) > profileModel.LeftSideCurves[leftTopIndex].GetEndPoint(1).DotProduct(frameV.BottomToTop))
+                        leftTopIndex = j;
+                    if (profileModel.LeftSideCurves[j].GetEndPoint(0).DotProduct(frameV.BottomToTop) < profileModel.LeftSideCurves[leftBottomIndex].GetEndPoint(0).DotProduct(frameV.BottomToTop))
+                        leftBottomIndex = j;
+                }
                 for (int i = 0; i < profileModel.LeftSideCurves.Count; i++) {
                     Curve topCurve = profileModel.TopCurves[0];
                     Curve bottomCurve = profileModel.BottomCurves[0];
@@ -31,14 +39,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                     Curve topCurveUnbounded = CurveUtils.MakeUnbound(topCurve);
                     Curve bottomCurveUnbounded = CurveUtils.MakeUnbound(bottomCurve);
                     XYZ intersection = leftCurveUnbounded.GetCurvesIntersectionPoint(topCurveUnbounded);
-                    if (intersection != null) {
+                    if (i == leftTopIndex && intersection != null) {
                         // The left curve keeps its lower end and ends at the corner, and the first
                         // top curve now starts at that corner.
                         profileModel.LeftSideCurves[i] = ChangeCurve(profileModel.LeftSideCurves[i].GetEndPoint(0), intersection, profileModel.LeftSideCurves[i]);
                         profileModel.TopCurves[0] = ChangeCurve(intersection, profileModel.TopCurves[0].GetEndPoint(1), profileModel.TopCurves[0]);
                     }
                     intersection = leftCurveUnbounded.GetCurvesIntersectionPoint(bottomCurveUnbounded);
-                    if (intersection != null) {
+                    if (i == leftBottomIndex && intersection != null) {
                         // The bottom corner replaces the lower end of the left curve, which was
                         // set just above. The first bottom curve then starts at this corner.
                         profileModel.LeftSideCurves[i] = ChangeCurve(intersection, profileModel.LeftSideCurves[i].GetEndPoint(1), profileModel.LeftSideCurves[i]);
@@ -59,6 +67,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
             try {
                 // This mirrors the left side against the last top and bottom curves, so here the
                 // corner replaces end point 1 of those curves instead of end point 0.
+                int rightTopIndex = 0, rightBottomIndex = 0;
+                for (int j = 1; j < profileModel.RightSideCurves.Count; j++) {
+                    if (profileModel.RightSideCurves[j].GetEndPoint(1).DotProduct(frameV.BottomToTop) > profileModel.RightSideCurves[rightTopIndex].GetEndPoint(1).DotProduct(frameV.BottomToTop))
+                        rightTopIndex = j;
+                    if (profileModel.RightSideCurves[j].GetEndPoint(0).DotProduct(frameV.BottomToTop) < profileModel.RightSideCurves[rightBottomIndex].GetEndPoint(0).DotProduct(frameV.BottomToTop))
+                        rightBottomIndex = j;
+                }
                 for (int i = 0; i < profileModel.RightSideCurves.Count; i++) {
                     Curve topCurve = profileModel.TopCurves[profileModel.TopCurves.Count - 1];
                     Curve bottomCurve = profileModel.BottomCurves[profileModel.BottomCurves.Count - 1];
@@ -66,14 +81,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                     Curve topCurveUnbounded = CurveUtils.MakeUnbound(topCurve);
                     Curve bottomCurveUnbounded = CurveUtils.MakeUnbound(bottomCurve);
                     XYZ intersection = rightCurveUnbounded.GetCurvesIntersectionPoint(topCurveUnbounded);
-                    if (intersection != null) {
+                    if (i == rightTopIndex && intersection != null) {
                         profileModel.RightSideCurves[i] = ChangeCurve(profileModel.RightSideCurves[i].GetEndPoint(0), intersection, profileModel.RightSideCurves[i]);
                         profileModel.TopCurves[profileModel.TopCurves.Count - 1] =
                             ChangeCurve(profileModel.TopCurves[profileModel.TopCurves.Count - 1].GetEndPoint(0),
                             intersection, profileModel.TopCurves[profileModel.TopCurves.Count - 1]);
                     }
                     intersection = rightCurveUnbounded.GetCurvesIntersectionPoint(bottomCurveUnbounded);
-                    if (intersection != null) {
+                    if (i == rightBottomIndex && intersection != null) {
                         profileModel.RightSideCurves[i] = ChangeCurve(intersection, profileModel.RightSideCurves[i].GetEndPoint(1), profileModel.RightSideCurves[i]);
                         profileModel.BottomCurves[profileModel.BottomCurves.Count - 1] =
                             ChangeCurve(profileModel.BottomCurves[profileModel.BottomCurves.Count - 1].GetEndPoint(0),
