@@ -313,7 +313,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
 
                     // The uncut list refers to the list as it was before recalculation. The line
                     // after it replaces BottomCurves with a new result.
-                    curveModel.BottomCurvesUnCut = curveModel.BottomCurves;
+                    curveModel.BottomCurvesUnCut = curveModel.BottomCurves.ToList();
                     curveModel.BottomCurves = ProfileCurveModelAnalyzer.RecalculateProfileBottomCurves(curveModel.BottomCurves, profileWithoutOpenings, wallsProfile.Profile, wallsProfile.ProfileWithOpenings);
                     if (!isProfileInverted && !isRectWithTriangleOnTop)
                     {
@@ -378,9 +378,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
                     // The flip runs again here for both branches, so that the top and bottom are
                     // in their final places before the uncut copies are taken and cut.
                     curveModel.FlipBottomWithTopIfNeeded(xyz_ByDirectionComparer);
-                    curveModel.BottomCurvesUnCut = curveModel.BottomCurves;
-                    curveModel.TopCurvesUnCut = curveModel.TopCurves;
-                    curveModel.BottomCurves = ProfileCurveModelAnalyzer.RecalculateProfileBottomCurves(curveModel.BottomCurves, profileWithoutOpenings, wallsProfile.Profile, wallsProfile.ProfileWithOpenings);
+                    if (!minimizeProfile)
+                    {
+                        curveModel.BottomCurvesUnCut = curveModel.BottomCurves.ToList();
+                    }
+                    curveModel.TopCurvesUnCut = curveModel.TopCurves.ToList();
+                    if (!minimizeProfile)
+                    {
+                        curveModel.BottomCurves = ProfileCurveModelAnalyzer.RecalculateProfileBottomCurves(curveModel.BottomCurves, profileWithoutOpenings, wallsProfile.Profile, wallsProfile.ProfileWithOpenings);
+                    }
                     // The top curves are cut with the same routine that is used for the bottom.
                     curveModel.TopCurves = ProfileCurveModelAnalyzer.RecalculateProfileBottomCurves(curveModel.TopCurves, profileWithoutOpenings, wallsProfile.Profile, wallsProfile.ProfileWithOpenings);
 
@@ -413,7 +419,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
                             if (!curveModel.TopCurves.IsGoingByDirection(leftDir))
                             {
                                 curveModel.TopCurves.Reverse();
-                                curveModel.BottomCurvesUnCut.Reverse();
+                                curveModel.TopCurvesUnCut.Reverse();
                             }
                         }
                     }
@@ -459,9 +465,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
 
                     if (wasFlipped)
                     {
-                        for (int i = 0; i < curveModel.TopCurvesUnCut.Count; i++)
+                        for (int i = 0; i < curveModel.BottomCurvesUnCut.Count; i++)
                         {
-                            curveModel.TopCurvesUnCut[i] = curveModel.TopCurvesUnCut[i].ReverseCurve();
+                            curveModel.BottomCurvesUnCut[i] = curveModel.BottomCurvesUnCut[i].ReverseCurve();
                         }
                     }
                 }
