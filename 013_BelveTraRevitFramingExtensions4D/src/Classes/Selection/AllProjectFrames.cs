@@ -142,6 +142,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 							if (host != null)
 							{
 								allFramesElementsByHost.Add(new Tuple<FramingHost, List<FamilyInstance>>(host, frameElements));
+								allFramesByHost.Add(new Tuple<FramingHost, List<TotalFrame>>(host, new List<TotalFrame> { frame }));
 							}
 						}
 						catch { }
