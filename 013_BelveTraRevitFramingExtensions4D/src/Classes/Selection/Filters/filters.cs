@@ -250,8 +250,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection.Filters
                                 StudType studType = StudType.TypeNotDefined;
                                 // The out stud type is not read afterwards.
                                 var frame = frames.FirstOrDefault(x => x.FindAnySegmentByBeamUid(elem.UniqueId, out studType) != null);
-                                if (frame != null)
-                                    return ExistInFrame(frame, elem);
+                                if (frame != null && ExistInFrame(frame, elem))
+                                    return true;
+                                return frames.Any(x => ExistInFrame(x, elem));
                             }
                         }
                     }
