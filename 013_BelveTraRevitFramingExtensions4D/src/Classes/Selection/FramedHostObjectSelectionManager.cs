@@ -210,7 +210,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                             if (opening?.Host is Wall)
                             {
                                 Wall wall = opening.Host as Wall;
-                                if (TotalFrameUtils.HasFrameInfo(tmpWall))
+                                if (TotalFrameUtils.HasFrameInfo(new FramingHost(wall)))
                                 {
                                     if (!hostObjectsToProcess.Any(x => x != null && x.Id == wall.Id))
                                     {
