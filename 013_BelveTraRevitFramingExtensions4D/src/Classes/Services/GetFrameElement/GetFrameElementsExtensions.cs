@@ -89,7 +89,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameElement
                                 try
                                 {
                                     foreach (var opening in frame.FrameOpenings)
-                                        result.AddRange(opening.HeaderFrame.GetAllBeams(doc));
+                                        if (opening.HeaderFrame != null)
+                                            result.AddRange(opening.HeaderFrame.GetAllBeams(doc));
                                 }
                                 catch { }
                                 break;
@@ -98,7 +99,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.GetFrameElement
                                 try
                                 {
                                     foreach (var opening in frame.FrameOpenings)
-                                        result.AddRange(opening.SillFrame.GetAllBeams(doc));
+                                        if (opening.SillFrame != null)
+                                            result.AddRange(opening.SillFrame.GetAllBeams(doc));
                                 }
                                 catch { }
                                 break;
