@@ -62,7 +62,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit
                     {
                         // Index 1 selects splits meant for the first nogging list and index 2
                         // selects the second. Any other value is never assigned to either list.
-                        List<SegmentSplitInfo> applicableSplits = nm.Splits.Splits.FindAll(x => x != null && x.GetSettingInt(SettingsConstants.IndexOfNoggingsInNoggingManager) == 1);
+                        List<SegmentSplitInfo> applicableSplits = nm.Splits?.Splits?.FindAll(x => x != null && x.GetSettingInt(SettingsConstants.IndexOfNoggingsInNoggingManager) == 1) ?? new List<SegmentSplitInfo>();
                         // Each nogging gets a fresh container, so a nogging that matches no split
                         // ends up with an empty list rather than keeping stale splits.
                         nm.Noggings.ForEach(x => x.Splits = new SegmentSplits());
@@ -73,7 +73,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit
 
                     if (nm.Noggings2 != null && nm.Noggings2.Count > 0)
                     {
-                        List<SegmentSplitInfo> applicableSplits = nm.Splits.Splits.FindAll(x => x != null && x.GetSettingInt(SettingsConstants.IndexOfNoggingsInNoggingManager) == 2);
+                        List<SegmentSplitInfo> applicableSplits = nm.Splits?.Splits?.FindAll(x => x != null && x.GetSettingInt(SettingsConstants.IndexOfNoggingsInNoggingManager) == 2) ?? new List<SegmentSplitInfo>();
                         nm.Noggings2.ForEach(x => x.Splits = new SegmentSplits());
                         nm.Noggings2.ForEach(y => y.Splits.Splits = applicableSplits.FindAll(x => y.Number == x.GetSettingInt(SettingsConstants.NoggingNumber)));
                     }
@@ -212,14 +212,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit
                                 gs.Splits.AddRange(lastInGroupedSplits.Splits);
                             }
 
-                            ///If there are only splits that are applied to all plates, then we create a new group. 
-                            if (groupedSplits.Count == 0)
+                            ///Plates that have no group of their own get a new group with the shared splits. 
+                            if (groupedSplits.Count < segment.ProfileCurve.FramingBeamsMngr.FramingBeams.Count)
                             {
-                                // One group is created per plate, each with its own copy of the
+                                // One group is created per plate lacking one, each with its own copy of the
                                 // shared list, so the groups do not share a single list.
                                 for (int pCount = 0; pCount < segment.ProfileCurve.FramingBeamsMngr.FramingBeams.Count; pCount++)
                                 {
-                                    groupedSplits.Add(new PlateSplitGroup<int, List<SegmentSplitInfo>>(pCount, lastInGroupedSplits.Splits.ToList()));
+                                    if (!groupedSplits.Any(x => x.PlateNumer == pCount))
+                                    {
+                                        groupedSplits.Add(new PlateSplitGroup<int, List<SegmentSplitInfo>>(pCount, lastInGroupedSplits.Splits.ToList()));
+                                    }
                                 }
                             }
                         }
