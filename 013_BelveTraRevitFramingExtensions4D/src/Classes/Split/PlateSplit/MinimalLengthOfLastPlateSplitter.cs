@@ -142,7 +142,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplit
                     // Stepping starts from the extended start of the plate, not from its curve
                     // end, so each step of SplitLength matches a real stock piece that includes
                     // the start extension.
-                    var currentPoint = plateLc.GetEndPoint(0) + measureDirection.Negate() * lengthener.GetStartLengthen();
+                    var currentPoint = plateLc.GetEndPoint(0) + perpendicularDirection.Negate() * lengthener.GetStartLengthen();
                     if (autoSplitSettings.SplitLength.IsMoreThenZero())
                     {
                         // The unbound cutting line runs across the plate inside the frame plane;
