@@ -104,6 +104,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
 
                 foreach (var plateSplitInfo in plateSettings.PlateSplitData)
                 {
+                    var firstPlateNumber = plateNumber;
+
                     if (plateSplitInfo.HasSplitAndValidStudNumber())
                     {
                         // SplitAtStudPossition is 1-based. A row whose stud number is beyond the
@@ -146,15 +148,31 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
                         }
                     }
 
-                    index++;
-                    // This advances past the item's first plate even when no split was made, so
+                    // This advances past all of the item's plates even when no split was made, so
                     // numbering stays aligned with the block items.
+                    plateNumber = Math.Max(plateNumber, firstPlateNumber + GetJoinedPlateCount(index, isBottomPlate) - 1);
+                    index++;
                     plateNumber++;
                 }
             }
             catch { }
 
             return splits;
+        }
+
+        private int GetJoinedPlateCount(int index, bool isBottomPlate)
+        {
+            try
+            {
+                if (isBottomPlate)
+                    return _frameManager.Frame.DefaultFrameInfo.BottomPlateSettings.Block.Definition.Items[index].JoinItemDefinition.Count;
+
+                return _frameManager.Frame.DefaultFrameInfo.TopPlateSettings.Block.Definition.Items[index].JoinItemDefinition.Count;
+            }
+            catch
+            {
+                return 1;
+            }
         }
 
         /// <summary>
