@@ -203,14 +203,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split
                 if (seg.Splits != null || alreadyHaveCreatedPlateBecauseOfCustomTJoins)
                 {
                     // plateCountOffset is passed by ref, so GetNeededSplits may reset it to 0. The
-                    // lookup below must use the value it returns, or plate indices will not match.
+                    // plate numbers it returns are already local to this segment's plate list.
                     List<Tuple<int, List<DataClasses.FramingBeam>>> plateNumberAndFramingBeams =
                         GetNeededSplits(doc, seg, ref plateCountOffset, plateRowOffset, frame, plateType);
                     for (int i = 0; i < seg.ProfileCurve.FramingBeamsMngr.FramingBeams.Count; i++)
                     {
-                        // Returned plate numbers are offset-relative. With offset 2, plate index 0
-                        // of this segment is found under number 2.
-                        int takeIndex = i + plateCountOffset;
+                        // Returned plate numbers are local. Plate index 0 of this segment is found
+                        // under number 0 whatever the offset.
+                        int takeIndex = i;
                         if (plateNumberAndFramingBeams.Any(x => x.Item1 == takeIndex))
                         {
                             DataClasses.FramingBeam framingBeam = seg.ProfileCurve.FramingBeamsMngr.FramingBeams[i];
@@ -305,9 +305,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split
                             segmentLayerSplitInfos.RemoveAll(x => x.Settings.ContainsKey(SettingsConstants.PlateRowNumber));
                         }
 
-                        // Every remaining split is expected to carry a PlateNumber setting. A
-                        // missing key throws, and the outer catch then returns an empty result.
+                        // Splits without a PlateNumber setting are left out of this grouping.
                         List<PlateNumberAndSplits> plateNumberAndSplits = segmentLayerSplitInfos
+                                                                .Where(x => x.Settings.ContainsKey(SettingsConstants.PlateNumber))
                                                                 .GroupBy(x => (int)x.Settings[SettingsConstants.PlateNumber])
                                                                 .Select(x => new PlateNumberAndSplits()
                                                                 {

@@ -191,10 +191,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit
                     List<SegmentSplitInfo> neededSpl = segment.Splits.Splits.FindAll(x => x != null);
                     if (neededSpl.Any())
                     {
-                        // This cast throws if a non-null split has no PlateNumber setting. The
-                        // outer catch then returns an empty result, and every plate's splits get
-                        // deleted.
-                        List<PlateSplitGroup<int, List<SegmentSplitInfo>>> groupedSplits = neededSpl.GroupBy(x => (int)x.Settings[SettingsConstants.PlateNumber]).Select(x => new PlateSplitGroup<int, List<SegmentSplitInfo>>(x.Key, x.ToList())).ToList();
+                        // Splits without a PlateNumber setting are left out of this grouping.
+                        List<PlateSplitGroup<int, List<SegmentSplitInfo>>> groupedSplits = neededSpl.Where(x => x.Settings.ContainsKey(SettingsConstants.PlateNumber)).GroupBy(x => (int)x.Settings[SettingsConstants.PlateNumber]).Select(x => new PlateSplitGroup<int, List<SegmentSplitInfo>>(x.Key, x.ToList())).ToList();
 
                         // The plate number -99 marks splits that apply to every plate.
                         PlateSplitGroup<int, List<SegmentSplitInfo>> lastInGroupedSplits = groupedSplits.Find(x => x.PlateNumer == -99);
