@@ -227,7 +227,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
             }
             catch
             {
-
+                return Result.Failed;
             }
             finally
             {
