@@ -253,7 +253,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
 								.GetVector(x.C.GetMiddlePointOfCurve(), lastSplitPoint).IsVectorPointingToSide(measureDirection, 0) 
 								|| VectorUtils.IsVectorsEqual(VectorUtils.GetVector(x.C.GetMiddlePointOfCurve(), lastSplitPoint), XYZ.Zero)
 							);
-							splits.Add(new CurveAndVerticalSegment(lProjected));
+							var splitVertSeg = new CurveAndVerticalSegment(lProjected);
+							if (splitSettings.SplitBySlope)
+							{
+								splitVertSeg.Tag = GLOBAL_PARAMETERS.IsSplittingElementOnSlopedFrameSplitVertically;
+							}
+							splits.Add(splitVertSeg);
 						}
 					}
 				}
@@ -267,7 +272,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
 					{
 					    Line l = LineUtils.GetLineOfMinimalLengthFromMidPoint(_doc, lastPt, _frame.CommonWallFrameInfo.FrameV.LeftToRight);
 						Line lProjected = l.CurveProjectionOnPlane(framePlane) as Line;
-						splits.Add(new CurveAndVerticalSegment(lProjected));
+						var splitVertSeg = new CurveAndVerticalSegment(lProjected);
+						if (splitSettings.SplitBySlope)
+						{
+							splitVertSeg.Tag = GLOBAL_PARAMETERS.IsSplittingElementOnSlopedFrameSplitVertically;
+						}
+						splits.Add(splitVertSeg);
 					}
 				}
 			}
