@@ -128,10 +128,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
                 };
                 if (!AddChild(node, newNode))
                 {
-                    // Leaves the whole loop at the first neighbour already visited at that end.
-                    // The remaining neighbours and the child expansion below are skipped for this
-                    // node.
-                    return;
+                    // Skips only a neighbour already visited at that end. The remaining neighbours
+                    // and the child expansion below still run for this node.
+                    continue;
                 }
             }
 
