@@ -162,10 +162,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                 // elevations are offsets from this level.
                 SetReferenceLevel(fi, l);
 
-                // This tests the vertical-branch flag even when the element was inserted by the
-                // other branch. A point-inserted plate created with only the top/bottom flag set
-                // is not given its curve here.
-                if (GLOBAL_SETTINGS.USE_KIRIL_INSERT_METHOD)
+                // This tests the insert flag of the branch that created the element, so any
+                // point-inserted instance is given its curve here.
+                if (isVerticalOrHorizontal ? GLOBAL_SETTINGS.USE_KIRIL_INSERT_METHOD : GLOBAL_SETTINGS.USE_KIRILL_INSERT_METHOD_TOP_BOTTOM)
                 {
                     (fi.Location as LocationCurve).Curve = curve;
                 }
@@ -625,7 +624,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     if (joinsToBottom != null)
                     {
                         SetAttachedRoofSlope(beam, joinsToBottom, frame, true);
-                        SetBottomSlopeMetal(beam, joinsToBottom, frame, extendEndsSettings.ExtendStart, setTopBottomSlopeWithMinusSign, miterEnds, true);
+                        SetBottomSlopeMetal(beam, joinsToBottom, frame, extendEndsSettings.ExtendStart, setTopBottomSlopeWithMinusSign, miterEnds, useNewDetection);
                         attachedToBottomPlate = true;
                     }
                 }
