@@ -234,7 +234,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
                 // The rotated result feeds the slope flag, and needFlip marks an earlier
                 // independent flip.
-                Flip(beam, item, rotated, needFlip);
+                rotated = Flip(beam, item, rotated, needFlip);
 
                 return rotated;
             }
