@@ -80,7 +80,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     }
                 }
 
-                string hTypeParameterCacheGuid = beam.GetTypeId()?.ToString() + _HParameterCahcheGuid;
+                string hTypeParameterCacheGuid = (beam is FamilySymbol ? beam.Id : beam.GetTypeId())?.ToString() + _HParameterCahcheGuid;
                 double v = CacheManager.GetBuiltInType<double>(hTypeParameterCacheGuid);
                 if (!DoubleUtilities.IsZero(v))
                 {
@@ -239,7 +239,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         internal static void SetB(FamilySymbol fs, double b)
         {
             BelveTra.ElementUtils.BeamUtils.SetBeamB(fs, b);
-            FramingParameterUtils.SetCachedParameterValue(fs, _BParameterCahcheGuid, b, true);
+            FramingParameterUtils.SetCachedParameterValue(fs, _BParameterCahcheGuid + fs.UniqueId, b, true);
         }
 
         internal static void SetH(FamilySymbol fs, double h)
