@@ -94,5 +94,15 @@ namespace BelveTra.Tests.FramingExtensions4D
                 }
             }
         }
+
+        [Fact]
+        public void AnElementWithoutStudInfoReportsItsStudInfoParametersMissing()
+        {
+            var level = Level.Create(new Document(), 0);
+            var provider = new BelveTra.Revit.FramingExtensions4D.Classes.Utils.StudInfoVirtualParametersProvider(level);
+
+            Assert.Null(provider.GetCachedParameterValue(level, "Left", null, out bool exists));
+            Assert.False(exists);
+        }
     }
 }

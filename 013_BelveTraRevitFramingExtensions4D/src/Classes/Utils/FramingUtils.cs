@@ -130,9 +130,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         private readonly Lazy<ElementPersistedParameters> _persistedVirtualParameters;
         public StudInfoVirtualParametersProvider(Element element)
         {
-            // Stud info is read on first use only. If the element has no stud info, reading Value
-            // throws.
-            _persistedVirtualParameters = new Lazy<ElementPersistedParameters>(() => StudInfo.GetStudInfoFromElement(element).PersistedParameters);
+            // Stud info is read on first use only. If the element has no stud info, Value is null
+            // and every parameter is reported as missing.
+            _persistedVirtualParameters = new Lazy<ElementPersistedParameters>(() => StudInfo.GetStudInfoFromElement(element)?.PersistedParameters);
         }
 
         public object GetCachedParameterValue(Element element, string parameterName, Func<object> factory,
