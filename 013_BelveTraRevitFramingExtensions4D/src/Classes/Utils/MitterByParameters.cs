@@ -123,14 +123,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                             // this loop handles its end.
                             if (i != 0)
                             {
+                                // The start here meets the previous left segment, but the type
+                                // is Self. The joint branch sets only the previous segment's own
+                                // flanges, so the start is set here, with or without right
+                                // segments.
+                                currentLeftSeg.StartFlange = defaultFlange;
+                                currentLeftSeg.StartFlangeType = StartFlangeType.Self;
                                 if (rightSegments != null && rightSegments.Count == 0)
                                 {
-
-                                    currentLeftSeg.StartFlange = defaultFlange;
-                                    // The start here meets the previous left segment, but the type
-                                    // is Self. In the joint branch, the previous iteration set it
-                                    // to External.
-                                    currentLeftSeg.StartFlangeType = StartFlangeType.Self;
 
                                     currentLeftSeg.EndFlange = setMostLeftandRightFlangeCallback(false, currentLeftSeg);
                                     currentLeftSeg.EndFlangeType = StartFlangeType.External;
