@@ -46,6 +46,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 									out wtc,
 									out wall0,
 									out wall1);
+								if (userWallEndNr < 0)
+								{
+									continue;
+								}
 								// A location curve has ends 0 and 1, so (n + 1) % 2 gives the
 								// opposite end.
 								int connectedWallEndNr = (userWallEndNr + 1) % 2;
@@ -584,6 +588,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
 				bool isFind0 = false;
 				bool isFind1 = false;
+				wall1End = -1;
 
 				for (int i = 0; i < 2; i++)
 				{
@@ -691,7 +696,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
 						wtc = WallConnectionType.T;
 						connector = wall0;
-						connectsTo = perp.ConnectsTo;
+						connectsTo = perp.NeighbourWall;
 						neighbourWall = perp.NeighbourWall;
 						return true;
                     }
