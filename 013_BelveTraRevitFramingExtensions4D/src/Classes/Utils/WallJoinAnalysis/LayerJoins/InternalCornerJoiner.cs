@@ -88,10 +88,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils.WallJoinAnalysis.Laye
                     else
                     {
                         // For a butt join, takes the first internal-corner layer of the connected
-                        // wall, or null if it has none. The virtual layer is not used on this
-                        // path.
+                        // wall, or the virtual internal-corner layer if it has none.
                         firstFoundCompoundStructureLayerInfoFromAnotherSideOfWall = internalCornerConnectedWall
-                            .FirstOrDefault();
+                            .FirstOrDefault() ?? _connectedWallsInternalCornerVirtualLayer;
                     }
 
                     foreach (var layer in leftSameFunctionLayersOfCurrentWall)
