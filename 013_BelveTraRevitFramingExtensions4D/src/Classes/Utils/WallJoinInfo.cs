@@ -959,9 +959,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                 coreToCoreCenter = IntersectionUtils.GetCurvesIntersectionPoint(lc0Core, lc1Core, null);
 
                 XYZ lc0CoreProjector = ProjectionUtils.GetPointProjected(lc0Core, coreToCoreCenter);
-                // The d1 check projects onto lc0 but compares against lc1's ends.
+                XYZ lc1CoreProjector = ProjectionUtils.GetPointProjected(lc1Core, coreToCoreCenter);
+                // Each check projects onto its own curve and compares against that curve's ends.
                 bool d0 = !(lc0CoreProjector != null && !lc0CoreProjector.IsAlmostEqualTo(lc0Start)) || lc0CoreProjector.IsAlmostEqualTo(lc0End);
-                bool d1 = !(lc0CoreProjector != null && !lc0CoreProjector.IsAlmostEqualTo(lc1Start)) || lc0CoreProjector.IsAlmostEqualTo(lc1End);
+                bool d1 = !(lc1CoreProjector != null && !lc1CoreProjector.IsAlmostEqualTo(lc1Start)) || lc1CoreProjector.IsAlmostEqualTo(lc1End);
 
                 //Method 2 fix only one wall 
                 if (d1)
