@@ -119,8 +119,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.View
                     }
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
     }
