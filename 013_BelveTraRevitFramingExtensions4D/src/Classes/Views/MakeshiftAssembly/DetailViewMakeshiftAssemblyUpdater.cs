@@ -653,9 +653,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
             View callout = calloutToRotate != null ? calloutToRotate : ViewSection.CreateCallout(framingHost.Document, section.Id, detailViewId, p1, p2);
             tr.Commit();
 
-            RotateViewCrobbox(framingHost.Document, callout, c.ViewSectionRotationType, gabarits.Origin);
-
-            tr.Start();
+            try
+            {
+                RotateViewCrobbox(framingHost.Document, callout, c.ViewSectionRotationType, gabarits.Origin);
+            }
+            finally
+            {
+                tr.Start();
+            }
 
             return callout;
         }
