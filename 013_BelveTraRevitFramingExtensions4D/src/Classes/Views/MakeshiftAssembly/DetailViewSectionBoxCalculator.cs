@@ -282,13 +282,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                         viewSectionBoundingBox.Min = new XYZ(0, 0, -thicknes1);
                     }
 
-                    // Transform is read from the box and changed here. The shift only affects the
-                    // box if that getter returns a live reference and not a copy.
-                    viewSectionBoundingBox.Transform.Origin -= assemblyFv.BottomToTop *
+                    // Transform is read from the box as a copy, shifted here and then assigned
+                    // back to the box.
+                    var shiftedTransform = viewSectionBoundingBox.Transform;
+                    shiftedTransform.Origin -= assemblyFv.BottomToTop *
                                                                assemblyGabaritsOfElement.Height /
                                                                2; //add or subtract if peak direction is oposite
-                    viewSectionBoundingBox.Transform.Origin += assemblyFv.Normal * heigthMin / 2;
-                    viewSectionBoundingBox.Transform.Origin += assemblyFv.LeftToRight.Negate() * lengthMin / 2;
+                    shiftedTransform.Origin += assemblyFv.Normal * heigthMin / 2;
+                    shiftedTransform.Origin += assemblyFv.LeftToRight.Negate() * lengthMin / 2;
+                    viewSectionBoundingBox.Transform = shiftedTransform;
                 }
 
                 // 3D views keep their own crop; the other views copy crop settings from the host
@@ -399,10 +401,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                         viewSectionBoundingBox.Min = new XYZ(0, 0, -thicknes);
                     }
 
-                    viewSectionBoundingBox.Transform.Origin -=
+                    newSectionTransform.Origin -=
                         fv.BottomToTop * assemblyGabaritsOfElement.Height / 2; //add or substract if peak direction is oposite
-                    viewSectionBoundingBox.Transform.Origin += fv.Normal * heigthMin / 2;
-                    viewSectionBoundingBox.Transform.Origin += fv.LeftToRight.Negate() * lengthMin / 2;
+                    newSectionTransform.Origin += fv.Normal * heigthMin / 2;
+                    newSectionTransform.Origin += fv.LeftToRight.Negate() * lengthMin / 2;
+                    viewSectionBoundingBox.Transform = newSectionTransform;
                 }
 
                 return viewSectionBoundingBox;
@@ -490,10 +493,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                         viewSectionBoundingBox.Min = new XYZ(0, 0, -thicknes);
                     }
 
-                    viewSectionBoundingBox.Transform.Origin -=
+                    newSectionTransform.Origin -=
                         fv.BottomToTop * assemblyGabaritsOfElement.Height / 2; //add or subtract if peak direction is oposite
-                    viewSectionBoundingBox.Transform.Origin += fv.Normal * heigthMin / 2;
-                    viewSectionBoundingBox.Transform.Origin += fv.LeftToRight.Negate() * lengthMin / 2;
+                    newSectionTransform.Origin += fv.Normal * heigthMin / 2;
+                    newSectionTransform.Origin += fv.LeftToRight.Negate() * lengthMin / 2;
+                    viewSectionBoundingBox.Transform = newSectionTransform;
                 }
 
                 return viewSectionBoundingBox;
