@@ -98,7 +98,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
                     element.SetEntity(entity);
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <summary>
@@ -304,8 +304,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
         {
             var beforeIstanceConfig = originalConfig.IsInstanceConfiguration;
             originalConfig.IsInstanceConfiguration = isInstance;
-            Persist(element, originalConfig, AssemblyPersistance.ConfigurationFieldName);
-            originalConfig.IsInstanceConfiguration = beforeIstanceConfig;
+            try
+            {
+                Persist(element, originalConfig, AssemblyPersistance.ConfigurationFieldName);
+            }
+            finally
+            {
+                originalConfig.IsInstanceConfiguration = beforeIstanceConfig;
+            }
         }
         /// <summary>
         /// Get actual configuration from the smart assembly
