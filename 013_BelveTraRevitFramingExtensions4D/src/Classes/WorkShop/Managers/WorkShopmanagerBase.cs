@@ -43,7 +43,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers
 
 
 		/// <summary>
-		/// Always returns true; any IO or serialization error is swallowed. Smart-view managers are
+		/// Returns false when an IO or serialization error stops the write. Smart-view managers are
 		/// saved to a separate folder. An empty or whitespace name falls back to ConfigurationName
 		/// as the file name.
 		/// </summary>
@@ -85,7 +85,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers
 			}
 			catch (Exception ex)
 			{
-
+				return false;
 			}
 
 			return true;

@@ -354,11 +354,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
                 if (FileNameUtils.IsFileNameValid(tmp, true))
                 {
                     IsAnySavedChangesInSession = true;
-                    // The old file is deleted before the new one is written. If Persist fails, the
-                    // configuration is lost under both names.
-                    DeleteFile(config.ConfigurationName);
+                    // The new file is written before the old one is deleted. If Persist fails, the
+                    // old file stays in place.
+                    string oldName = config.ConfigurationName;
                     config.ConfigurationName = tmp;
-                    config.Persist("");
+                    if (config.Persist("") && !string.Equals(oldName, tmp, StringComparison.OrdinalIgnoreCase))
+                    {
+                        DeleteFile(oldName);
+                    }
                     _defaultConfigName = tmp;
                     Reload();
                 }
@@ -402,14 +405,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
 
                     if (isItemsComparable == true)
                     {
+                        if (!config.Persist(""))
+                        {
+                            throw new System.IO.IOException(Ac.Mui.Localization.GetString("messageConfigurationNotSaved", "The configuration could not be saved."));
+                        }
                         IsAnySavedChangesInSession = true;
-                        config.Persist("");
                     }
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                System.Windows.MessageBox.Show(_form, ex.Message);
             }
         }
 
