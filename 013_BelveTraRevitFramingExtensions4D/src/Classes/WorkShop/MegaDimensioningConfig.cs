@@ -331,6 +331,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                 }
                 catch
                 {
+                    return false;
                 }
             }
 
