@@ -24,9 +24,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         {
             if (doc != null)
             {
-                // The cached list is keyed only by name, not by document, so a later call with
-                // another document gets whichever list was cached first.
-                return CacheManager.Get("SmartAssembliesDimensionConfigurations",
+                // The cached list is keyed by name and document, so each document gets its own list.
+                return CacheManager.Get("SmartAssembliesDimensionConfigurations-" + doc.GetHashCode(),
                 () =>
                 {
                     return GetAllDimensioningConfigsFullInner(doc);
@@ -50,7 +49,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         {
             if (doc != null)
             {
-                CacheManager.Set("SmartAssembliesDimensionConfigurations",
+                CacheManager.Set("SmartAssembliesDimensionConfigurations-" + doc.GetHashCode(),
                 GetAllDimensioningConfigsFullInner(doc));
             }
             else
