@@ -189,6 +189,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags.TagOverl
                 var width = Math.Sqrt(widthLegX * widthLegX + widthLegY * widthLegY);
                 var height = Math.Sqrt(heightLegY * heightLegY + heightLegX * heightLegX);
 
+                if (double.IsNaN(height) || double.IsInfinity(height) || double.IsNaN(width) || double.IsInfinity(width))
+                    return Tuple.Create(0.0, 0.0);
                 // Item1 is height and Item2 is width; a failure returns (0, 0).
                 return Tuple.Create(height, width);
             }
