@@ -47,7 +47,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags
             BuiltInCategory.OST_RebarTags,
             BuiltInCategory.OST_GenericModelTags,
             BuiltInCategory.OST_StructConnectionTags,
-            BuiltInCategory.OST_GenericModelTags
+            BuiltInCategory.OST_MechanicalEquipmentTags,
+            BuiltInCategory.OST_SpecialityEquipmentTags,
+            BuiltInCategory.OST_ElectricalFixtureTags
         };
 
         private TaggingDetails[] _taggingDetails;
