@@ -58,9 +58,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
           }
         }
       }
-      catch { }
-      // Also reached when view is null, when the combined name is blank, or when any call above
-      // threw.
+      catch
+      {
+        if (addErrorsToLog)
+          AssemblyErrorLoger.Log (ReportItemType.SettingAssemblyViewNameFailed
+                                ,view
+                                ,
+                                  string.Format (Resources.ML.SmartAssembliesML.GetString (Resources.ML.SmartAssemblies.warnSettingAssemblyViewNameFailed)
+                                                ,viewNamePrefix + name
+                                                )
+                                );
+        return false;
+      }
+      // Also reached when view is null or when the combined name is blank.
       return true;
     }
   }
