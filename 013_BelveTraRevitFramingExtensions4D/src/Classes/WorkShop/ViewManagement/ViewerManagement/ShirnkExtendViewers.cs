@@ -54,6 +54,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Vie
                             int lack = -999;
                             double maxMinusBot = lack; double minMinusTOp = lack;
                             double maxMinusRight = lack; double minMinusLeft = lack;
+                            // A side that any view has extended is never shrunk afterwards.
+                            bool topGrown = false; bool botGrown = false; bool rightGrown = false; bool leftGrown = false;
                             // A view's own dimensions never resize its own crop box.
                             foreach (ViewDimensionBoundary dimView in viewDimensionBoundaries)
                             {
@@ -62,8 +64,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Vie
                                     // Extensions are applied at once through the refs, while
                                     // shrinks are only collected and applied after every view is
                                     // seen.
+                                    XYZ maxBefore = maxInViewPort; XYZ minBefore = minInViewPort;
                                     ApplyBoundaries(dimView, ref maxInViewPort, ref minInViewPort, view.UpDirection, out double minMinus, out double maxMinus, allowToShorthen);
+                                    topGrown |= !ReferenceEquals(maxBefore, maxInViewPort);
+                                    botGrown |= !ReferenceEquals(minBefore, minInViewPort);
+                                    maxBefore = maxInViewPort; minBefore = minInViewPort;
                                     ApplyBoundaries(dimView, ref maxInViewPort, ref minInViewPort, view.RightDirection, out double maxMinusRightTmp, out double minMinusLeftTmp, allowToShorthen);
+                                    rightGrown |= !ReferenceEquals(maxBefore, maxInViewPort);
+                                    leftGrown |= !ReferenceEquals(minBefore, minInViewPort);
                                     if (allowToShorthen)
                                     {
                                         if (minMinus < 0 && minMinus > minMinusTOp)
@@ -88,21 +96,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Vie
                             if (allowToShorthen)
                             {
 
-                                if (minMinusTOp != lack)
+                                if (minMinusTOp != lack && !topGrown)
                                 {
                                     // The shrink values are negative, so moving along the
                                     // direction by them pulls the edge inward.
                                     maxInViewPort += (view.UpDirection * minMinusTOp);
                                 }
-                                if (maxMinusBot != lack)
+                                if (maxMinusBot != lack && !botGrown)
                                 {
                                     minInViewPort += (view.UpDirection.Negate() * maxMinusBot);
                                 }
-                                if (maxMinusRight != lack)
+                                if (maxMinusRight != lack && !rightGrown)
                                 {
                                     maxInViewPort += (view.RightDirection * maxMinusRight);
                                 }
-                                if (minMinusLeft != lack)
+                                if (minMinusLeft != lack && !leftGrown)
                                 {
                                     minInViewPort += (view.RightDirection.Negate() * minMinusLeft);
                                 }
