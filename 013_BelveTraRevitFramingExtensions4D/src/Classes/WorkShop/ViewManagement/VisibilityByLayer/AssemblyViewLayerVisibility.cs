@@ -622,8 +622,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Vis
                             if (frameLayerType.IsSheathing())
                             {
                                 List<Element> all = ElementsToHide[frameLayerType].ToList();
-                                if (frameLayerType == FrameLayerType.Sheeting2 && ElementsToHide.ContainsKey(FrameLayerType.Sheeting2))
-                                    all.AddRange(ElementsToHide[FrameLayerType.Sheeting2]);
+                                if (frameLayerType == FrameLayerType.Sheeting2 && ElementsToHide.ContainsKey(FrameLayerType.Sheeting))
+                                    all.AddRange(ElementsToHide[FrameLayerType.Sheeting]);
 
                                 return all;
                             }
