@@ -122,7 +122,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Vis
                     for (int i = existningType.LayerInfo.Count - 1; i >= 0; i--)
                     {
                         HostObjectLayerConfigVM existingType = existningType.LayerInfo[i];
-                        CompoundStructureLayerInfo findLayer = existingType.FindInType(hostType, -1);
+                        CompoundStructureLayerInfo findLayer = existingType.FindInType(hostType, config.LayerNumber);
                         if (findLayer != null)
                         {
                             if (existingType.FramingLayerType == layerType)
