@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.CustomViews;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Rotate;
+using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Xunit;
 
@@ -38,6 +40,25 @@ namespace BelveTra.Tests.FramingExtensions4D
             // The assembly view of the section item is not made, its free section view is.
             Assert.False(sectionItem.IsCreateViewOrCreateFreeView(WorkshopViewType.AssemblyView));
             Assert.True(sectionItem.IsCreateViewOrCreateFreeView(WorkshopViewType.FreeSectionView));
+        }
+
+        [Fact]
+        public void AViewTemplateChosenInOneProjectIsFoundByItsNameInAnother()
+        {
+            var template = View3D.CreateIsometric(new Document(), ElementId.InvalidElementId);
+            template.IsTemplate = true;
+            template.Name = "Assembly 3D";
+            var item = new ViewTemplateConfigItem(RevitAssemblyViewType.TreeDOrtho, template);
+
+            var other = new Document();
+            var view = View3D.CreateIsometric(other, ElementId.InvalidElementId);
+            var sameName = View3D.CreateIsometric(other, ElementId.InvalidElementId);
+            sameName.IsTemplate = true;
+            sameName.Name = "Assembly 3D";
+
+            item.ApplyTo(view, new List<ElementAndIdAndName> { new ElementAndIdAndName(sameName) });
+
+            Assert.Equal(sameName.Id, view.ViewTemplateId);
         }
 
         [Fact]

@@ -88,6 +88,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
             {
                 ViewTemplateId = viewTemplate.Id;
                 ViewTemplateUID = viewTemplate.UniqueId;
+                ViewTemplateName = viewTemplate.Name;
             }
             else
                 ViewTemplateId = Autodesk.Revit.DB.ElementId.InvalidElementId;
