@@ -29,7 +29,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 				{
 					// The profile category is read only when at least six values are bound;
 					// otherwise null is passed.
-					string ProfileCategory = values.Length <= 5 ? null : values[5].ToString();
+					string ProfileCategory = values.Length <= 5 ? null : values[5]?.ToString();
 					MultilangEnumerationExtensionOrdered.EnumerationMember[] members = values[0] as MultilangEnumerationExtensionOrdered.EnumerationMember[];
 					List<MultilangEnumerationExtensionOrdered.EnumerationMember> rules = members.ToList();
 					List<MultilangEnumerationExtensionOrdered.EnumerationMember> removed_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
