@@ -58,7 +58,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                                         {
                                             // First throws when no item matches; the inner catch
                                             // then keeps the list filtered so far.
-                                            AssemblyViewConfigItem mainSheetItem = configitems.First(x => x.AssemblieViewType == RevitAssemblyViewType.Sheet && x.IsCreateViewOrCreateFreeView(WorkshopViewType.AssemblyView) && x.ViewTemplate.ViewTemplateId != Autodesk.Revit.DB.ElementId.InvalidElementId);
+                                            AssemblyViewConfigItem mainSheetItem = configitems.First(x => x.AssemblieViewType == RevitAssemblyViewType.Sheet && x.IsCreateViewOrCreateFreeView(WorkshopViewType.AssemblyView) && x.ViewTemplate != null && x.ViewTemplate.ViewTemplateId != Autodesk.Revit.DB.ElementId.InvalidElementId);
                                             if (mainSheetItem != null)
                                             {
                                                 // The assembly name comes from the list entry
