@@ -17,6 +17,7 @@ using BelveTra.Revit.WPFStyles.ObservableCollections;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
@@ -186,7 +187,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             treeTabs.Add(tJoinInfoTab);
 
             //Triggers
-            ReTriggerBeamType();
+            ReTriggerBeamType(_horAdditionalElementInfoVM.RuleParameters);
             ReInitByConfigurationType(TotalFrameExtensionMethods.GetConfigurationType(frame));
         }
 
@@ -303,7 +304,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             treeTabs.Add(tJoinInfoTab);
 
             //Triggers
-            ReTriggerBeamType();
+            ReTriggerBeamType(_bracingGroupInfoVM.RuleParameters);
             ReInitByConfigurationType(TotalFrameExtensionMethods.GetConfigurationType(frame));
         }
 
@@ -335,7 +336,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tmp0, "Brace") { ImageResourceName = treeInfo.Brace.ResourceImage };
             treeTabs.Add(tJoinInfoTab);
             //Triggers
-            ReTriggerBeamType();
+            ReTriggerBeamType(_bracingInfoVM.RuleParameters);
             ReInitByConfigurationType(TotalFrameExtensionMethods.GetConfigurationType(frame));
         }
         #endregion
@@ -382,7 +383,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             treeTabs.Add(tJoinInfoTab);
 
             //Triggers
-            ReTriggerBeamType();
+            ReTriggerBeamType(_verAdditionalElementInfoVM.RuleParameters);
             ReInitByConfigurationType(TotalFrameExtensionMethods.GetConfigurationType(frame));
         }
 
@@ -428,17 +429,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             }
         }
         /// <summary>
-        /// Retriggers the first rule parameter of tJoinInfo whose name contains "ruleBeamType". The
+        /// Retriggers the first of the dialog view model's rule parameters whose name contains "ruleBeamType". The
         /// match is on a substring, so the group prefix does not matter. A missing match and any
         /// exception are handled the same way as in ReTriggerBeamTypesTJoin.
         /// </summary>
-        private void ReTriggerBeamType()
+        private void ReTriggerBeamType(IEnumerable<RP.RuleParameterExtended> ruleParameters)
         {
             try
             {
                 try
                 {
-                    RetriggerRuleParameter(this.tJoinInfo.RuleParameters.FirstOrDefault(x => x.Name.Contains("ruleBeamType")));
+                    RetriggerRuleParameter(ruleParameters.FirstOrDefault(x => x.Name.Contains("ruleBeamType")));
                 }
                 catch
                 {
