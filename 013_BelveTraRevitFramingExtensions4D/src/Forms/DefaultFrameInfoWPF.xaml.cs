@@ -168,9 +168,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
                 if (!_valueChanging)
                 {
                     _valueChanging = true;
-                    _defaultsFrameInfo.DefaultVerticalStudsInfo.RuleParameters.First(x => x.Name == "DGL1").SetValueDoubleLength(this._doc, newDGL1, true);
-                    _defaultsFrameInfo.DefaultVerticalStudsInfo.RuleParameters.First(x => x.Name == "DGR1").SetValueDoubleLength(this._doc, newDGR1, true);
-                    _valueChanging = false;
+                    try
+                    {
+                        _defaultsFrameInfo.DefaultVerticalStudsInfo.RuleParameters.First(x => x.Name == "DGL1").SetValueDoubleLength(this._doc, newDGL1, true);
+                        _defaultsFrameInfo.DefaultVerticalStudsInfo.RuleParameters.First(x => x.Name == "DGR1").SetValueDoubleLength(this._doc, newDGR1, true);
+                    }
+                    finally
+                    {
+                        _valueChanging = false;
+                    }
                 }
             }
             catch
