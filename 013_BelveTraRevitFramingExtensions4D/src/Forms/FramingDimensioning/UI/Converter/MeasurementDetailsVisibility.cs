@@ -39,11 +39,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Conver
 
         /// <summary>
         /// The parameter must match one of the option names exactly, case included. A view type
-        /// that is not in the map throws KeyNotFoundException, and a null parameter throws on
+        /// that is not in the map returns false, and a null parameter throws on
         /// ToString.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-            => _visibilityMap[(ElementViewType)value].Contains(parameter.ToString());
+            => _visibilityMap.TryGetValue((ElementViewType)value, out var visibleValues) && visibleValues.Contains(parameter.ToString());
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
