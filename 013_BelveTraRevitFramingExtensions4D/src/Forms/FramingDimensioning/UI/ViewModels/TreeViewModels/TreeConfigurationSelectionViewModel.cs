@@ -133,7 +133,10 @@
                 // any other list entry that already has the target name is dropped, so the list
                 // has no duplicate names.
                 _measureConfigRepository.Delete(SelectedMeasureConfiguration.Model.Name);  
-                RemoveIfExists(viewModel.Value);  
+                if (viewModel.Value != SelectedMeasureConfiguration.Name)
+                {
+                    RemoveIfExists(viewModel.Value);
+                }
   
                 SelectedMeasureConfiguration.Name = viewModel.Value;  
                 _measureConfigRepository.Save(SelectedMeasureConfiguration.Model);  
@@ -178,6 +181,7 @@
 
             // The copy shares the Settings and Rules references with the source rather than
             // cloning them.
+            SaveSelecteConfigMeasureRuleOrder();
             MeasureConfiguration measureConfig = Duplicate(SelectedMeasureConfiguration.Model, viewModel.Value);
 
             SaveConfigAsNew(measureConfig, viewModel.Value);
