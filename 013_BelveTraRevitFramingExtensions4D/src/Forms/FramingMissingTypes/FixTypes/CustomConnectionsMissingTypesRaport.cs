@@ -167,7 +167,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes.FixTypes
         private void RefreshMissingTypes()
         {
             OnSomeTypesFixed();
-            var vm = GetVm();
+            var vm = _vm = GetVm();
             if (vm.Count == 0)
             {
                 _view?.Close();
