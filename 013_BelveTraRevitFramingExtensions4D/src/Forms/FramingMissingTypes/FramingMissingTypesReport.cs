@@ -231,8 +231,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes
                     this.Close();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("PDF export failed: " + ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                // The list may already have been moved into the printed page.
+                if (!(ListView.Parent is Grid))
+                {
+                    this.Close();
+                }
             }
         }
 
