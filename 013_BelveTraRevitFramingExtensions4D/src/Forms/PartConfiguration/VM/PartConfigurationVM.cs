@@ -189,7 +189,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
             }
             catch
             {
-
+                return false;
             }
 
             return true;
