@@ -41,9 +41,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
         T _sas = new T();
         public PartOrSheathingConfigurationTreeWindowVM(T sas = null)
         {
-            // Any value passed here replaces the field initializer, including null. Every later
+            // A non-null value passed here replaces the field initializer. Every later
             // step reads _sas, not a fresh T.
-            this._sas = sas;
+            this._sas = sas ?? this._sas;
             // Only settings objects that implement INotifyPropertyChanged get live image refresh.
             // Others show the images chosen at construction. The handler is attached before
             // InitTabs, so a change raised while the tabs are being built also reaches
@@ -651,7 +651,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
                             // only argument.
                             MethodInfo refreshTabImages = l.GetType().GetMethod("RefreshTabImages");
                             if (refreshTabImages != null &&
-                                (refreshTabImages.GetType() == typeof(PartConfigurationVM) || refreshTabImages.GetType() == typeof(SheathingConfigurationVM)))
+                                (SAS is PartConfigurationVM || SAS is SheathingConfigurationVM))
                             {
                                 refreshTabImages.Invoke(l, new object[] { SAS });
                             }
