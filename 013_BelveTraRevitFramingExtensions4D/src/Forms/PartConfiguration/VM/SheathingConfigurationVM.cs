@@ -115,10 +115,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
 
                 }
             }
-            catch { }
+            catch { return false; }
 
-            // Exceptions above are caught, so this returns true whether or not the file was
-            // written.
+            // Exceptions above are caught and return false, so this is reached only when the file
+            // was written.
             return true;
         }
 
