@@ -360,7 +360,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.RP
             double correctValue = MyUnit.ConvertAngleToApiFromVisibleStringValue(ValueString, document, ref isCorrect);
 
             //Доп проверка если isLength false
-            if (!isCorrect) return document.Length_DUT_ToApi(defauldValue);
+            if (!isCorrect) return document.Angle_DUT_ToApi(defauldValue);
             return correctValue;
         }
 
