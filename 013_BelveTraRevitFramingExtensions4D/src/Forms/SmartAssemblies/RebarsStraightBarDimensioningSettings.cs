@@ -80,12 +80,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies
         }
 
         /// <summary>
-        /// MemberwiseClone also copies the PropertyChanged delegate, so the copy's events still
-        /// reach handlers bound to this instance.
+        /// MemberwiseClone also copies the PropertyChanged delegate; the copy's toggle handler is
+        /// rebound to the copy itself.
         /// </summary>
         public RebarsStraightBarDimensioningSettings GetCopy()
         {
             var o = (RebarsStraightBarDimensioningSettings)MemberwiseClone();
+            o.PropertyChanged -= PropertyChangedEventHandler;
+            o.PropertyChanged += o.PropertyChangedEventHandler;
             return o;
         }
     }
