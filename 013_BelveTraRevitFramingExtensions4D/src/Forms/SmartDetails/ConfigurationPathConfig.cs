@@ -537,8 +537,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails
 
 
         /// <summary>
-        /// Every failure is swallowed, so a save that did not happen looks the same to the caller
-        /// as one that did.
+        /// Any failure is reported to the user in a message box rather than thrown to the caller.
         /// </summary>
         public void Persist()
         {
@@ -551,9 +550,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails
                     Directory.CreateDirectory(appconf);
                 }
 
+                BelveTra.Utilities.AppDomainUtils.ApplicationData.SerializeXml(this, ConfigFileName);
+
                 // Only this folder is created, not SharedPath1 to SharedPath6. If Shared is on
-                // while SharedPath is empty, CreateDirectory throws ArgumentException. The catch
-                // below then skips the XML write entirely.
+                // while SharedPath is empty, CreateDirectory throws ArgumentException. The XML
+                // has already been written by then, and the catch below reports the error.
                 if (Shared)
                 {
                     var shared = this.SharedPath;
@@ -562,10 +563,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails
                         Directory.CreateDirectory(shared);
                     }
                 }
-
-                BelveTra.Utilities.AppDomainUtils.ApplicationData.SerializeXml(this, ConfigFileName);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Settings could not be saved completely: " + ex.Message);
+            }
         }
 
         /// <summary>
