@@ -42,7 +42,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             {
                 try
                 {
-                    _familyNameToTypeName = new Dictionary<string, Dictionary<string, Element>>();
+                    ClearCache();
 
                     // The host document and the documents it links to.
                     List<Document> docs = DocumentUtils.GetAllDocuments(doc);
