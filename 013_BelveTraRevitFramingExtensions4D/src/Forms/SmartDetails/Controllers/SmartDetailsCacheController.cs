@@ -414,8 +414,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
         public static void AddToCache(Family family)
         {
             // Symbol ids are resolved in DetailSettings.doc, and ids that do not resolve to an
-            // ElementType are dropped.
-            if (family != null)
+            // ElementType are dropped. An empty cache is built in full instead, which takes in the
+            // loaded family too.
+            if (family != null && _familyNameToTypeName.Keys.Count == 0)
+                ConstructCacheIfEmpty();
+            else if (family != null)
                 AddToCache(family.GetFamilySymbolIds().Select(x => DetailSettings.doc.GetElement(x) as ElementType).Where(x => x != null).ToList());
         }
         private static void AddToCache<T>(List<T> symbols) where T : ElementType

@@ -271,13 +271,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
 
 
         /// <summary>
-        /// Adds the family's types to the lookup only; the sorted lists are not changed, and ids
-        /// that do not resolve to an ElementType are skipped.
+        /// Builds the cache first if it is empty, then adds the family's types to the lookup only;
+        /// the sorted lists are not changed, and ids that do not resolve to an ElementType are skipped.
         /// </summary>
         public void AddToCache(Family family)
         {
             if (family != null)
             {
+                ConstructCacheIfEmpty();
                 AddToCache(
                     family.GetFamilySymbolIds().Select(x => CollectorUtils.GetElement(family.Document, x) as ElementType).Where(x => x != null).ToList());
             }
