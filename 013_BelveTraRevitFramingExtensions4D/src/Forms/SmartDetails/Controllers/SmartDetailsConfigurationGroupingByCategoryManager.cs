@@ -63,7 +63,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             }
             else
             {
-                this._cbConfigs.SelectedItem = defaultCurrent;
+                this._cbConfigs.SelectedItem = defaultCurrent?.Item;
             }
         }
 
