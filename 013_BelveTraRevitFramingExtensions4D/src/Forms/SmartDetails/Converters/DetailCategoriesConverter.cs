@@ -35,7 +35,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                             // Only a point-based split rule on a category with a fitting category
                             // narrows the list to that fitting category plus the fixed extras
                             // below.
-                            var isSplitrule = values[2] is PointBased pointBased && pointBased.IsSplitRule;
+                            var isSplitrule = values.Length > 2 && values[2] is PointBased pointBased && pointBased.IsSplitRule;
                             if (isSplitrule)
                             {
                                 mepSystemsFittingsCategoriesToRemove = SmartDetailSupportedCategories.HostCategoryToNameMapFull.Values.ToList();
