@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model;
+using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using BelveTra.Utilities.AppDomainUtils;
 using Xunit;
@@ -43,6 +44,18 @@ namespace BelveTra.Tests.FramingExtensions4D
             finally
             {
                 Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void EveryCategoryGroupTheConfigurationWindowOffersCanBeChosen()
+        {
+            var grouping = new ConfigurationsGroupingByCategory(SmartDetailSupportedCategories.GetCategoryNameFromBuiltInCategory(BuiltInCategory.OST_Walls));
+
+            foreach (var group in grouping.CategoryGroups)
+            {
+                grouping.CurrentCategoryGroup = group;
+                Assert.NotEmpty(grouping.CurrentCategoriesInGroup);
             }
         }
     }

@@ -34,12 +34,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Model.Configurat
         }
 
         /// <summary>
-        /// Throws KeyNotFoundException if the group was never added; in smart-details mode only
-        /// "Structural" exists, yet CategoryGroups still lists "Systems".
+        /// Throws KeyNotFoundException if the group was never added; CategoryGroups lists only
+        /// the groups that were added.
         /// </summary>
         public List<string> CurrentCategoriesInGroup => _categoryGroupToCategories[CurrentCategoryGroup];
 
-        public List<string> CategoryGroups => GetAvailableCategoryGroups();
+        public List<string> CategoryGroups => GetAvailableCategoryGroups().Where(_categoryGroupToCategories.ContainsKey).ToList();
 
         private string _currentCategory;
         public string CurrentCategory
