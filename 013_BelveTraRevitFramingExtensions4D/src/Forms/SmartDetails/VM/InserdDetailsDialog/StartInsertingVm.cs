@@ -134,7 +134,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.InserdDetails
 
         public DimensioningConfigItem DimesnioningConfig { get => _dimesnioningConfig; set => _dimesnioningConfig = value; }
 
-        public SmartDetailsFilterConfigurationsByGroupVm GroupsAndConfigurations { get => _groupsAndConfigurations; set => _groupsAndConfigurations = value; }
+        public SmartDetailsFilterConfigurationsByGroupVm GroupsAndConfigurations { get => _groupsAndConfigurations; set { _groupsAndConfigurations = value; OnPropertyChanged("GroupsAndConfigurations"); } }
 
         public event PropertyChangedEventHandler PropertyChanged;
         protected void OnPropertyChanged(string name)
