@@ -707,6 +707,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules
                 {
                     // A type from the previous category no longer applies.
                     FamilySymbolId = ElementId.InvalidElementId;
+                    IsEnabledIntersectionFamily = ConnectionType.IsValidConnection() && CategoryId != ElementId.InvalidElementId;
                     EnabledIntersectionFamilyAndType = true;
                     // Same TopAndBottomFaces override as for a type change, applied after the
                     // generic enable above.
