@@ -192,10 +192,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules {
             get { return _xAxis; }
             set {
                 _xAxis = value;
-                // The X axis handler is attached only when connection settings already exist. The
-                // constructor assigns XAxis first, so this subscription happens only on later
-                // assignments.
-                if (_connTypeSettings != null) {
+                // The X axis handler is attached whenever an X axis object is assigned, including
+                // the one created by the constructor.
+                if (_xAxis != null) {
                     _xAxis.PropertyChanged += DetailSettingsPropertyChanged;
                 }
             }
@@ -296,12 +295,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules {
                 this is LineTopBottomBasedCopy4;
         }
         /// <summary>
-        /// Returns a shallow copy. The clone shares the DetailSettings, axis and connection objects
+        /// Returns a copy with its own DetailSettings. The axis and connection objects are shared
         /// with this rule.
         /// </summary>
         public object Clone() {
             DetailSettings cloneDetail = (DetailSettings)DetailSettings.Clone();
-            return MemberwiseClone();
+            var clone = (SDRule)MemberwiseClone();
+            clone.PropertyChanged = null;
+            clone.DetailSettings = cloneDetail;
+            return clone;
         }
         /// <summary>
         /// Resolves the id from the stored UID. A non-FamilySymbol result or any exception leaves
