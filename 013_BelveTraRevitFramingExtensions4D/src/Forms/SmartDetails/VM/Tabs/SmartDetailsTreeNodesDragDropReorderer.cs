@@ -58,9 +58,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs
             // node is lost.
             orderedList.ForEach(x => ordered.Add(x));
 
-            // Indexes are assigned from the original collection order, not from the reordered
-            // result.
-            SetTreeNodeIndex(treeNodes);
+            // Indexes are assigned from the reordered result, not from the original collection
+            // order.
+            SetTreeNodeIndex(ordered);
 
             return ordered;
         }
