@@ -270,7 +270,7 @@ namespace BelveTra.Revit.InsertExtensions
 
                 if (projIE.Count > 1)
                 {
-                    var ttt = new List<PointAndElement>();
+                    var ttt = new List<PointAndElement>(pointsAndIntersectionIElements);
 
                     foreach (PointAndElement iElement in pointsAndIntersectionIElements)
                     {
@@ -280,10 +280,9 @@ namespace BelveTra.Revit.InsertExtensions
 
                         if (LineUtils.IsLinesParallel(lineMain, line1))
                         {
-                            // Each parallel element replaces the list with all hits except that
-                            // element's, so only the last parallel one found is dropped; if none
-                            // is parallel the list becomes empty and nothing attaches.
-                            ttt = pointsAndIntersectionIElements.FindAll(x => x.Element.Id != iElement.Element.Id);
+                            // Hits on each element parallel to the main element are removed; all
+                            // other hits are kept.
+                            ttt = ttt.FindAll(x => x.Element.Id != iElement.Element.Id);
                         }
                     }
 
@@ -345,7 +344,7 @@ namespace BelveTra.Revit.InsertExtensions
                             // the host line.
                             distance = projPoint.DistanceTo(nearestPoint.Point);
                         }
-                        else if (rule.ConnTypeSettings.ConnectionType.IsHorizontal())
+                        else if (rule.ConnTypeSettings.ConnectionType.IsHorizontal() && pEC.Element != null)
                         {
                             // Horizontal types measure from pEC's own element line to the
                             // recalculated point when present, else to pEC.Point.
