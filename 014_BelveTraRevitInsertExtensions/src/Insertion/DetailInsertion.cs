@@ -596,9 +596,8 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
         /// <returns>The copy.</returns>
         public override DetailInsertion<Line> GetCopy()
         {
-            // The copy shares the same Detail, Face and line references. _isBottomFace,
-            // _hostCategory, HostElementId and WorkPlaneIsAlreadyInCorrectPossition are not
-            // copied, so the copy holds their defaults: false, 0, null and false.
+            // The copy shares the same Detail, Face and line references. HostElementId is not
+            // copied, so the copy holds its default: null.
             var copy = new LineDetailInsertion(LayoutLocation)
             {
                 Detail = Detail,
@@ -610,7 +609,10 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                 HasToFlipFace = HasToFlipFace,
                 HasToFlipHand = HasToFlipHand,
                 _hasBeenFlipped = _hasBeenFlipped,
-                _isFacesInsideHost = _isFacesInsideHost
+                _isFacesInsideHost = _isFacesInsideHost,
+                _isBottomFace = _isBottomFace,
+                _hostCategory = _hostCategory,
+                WorkPlaneIsAlreadyInCorrectPossition = WorkPlaneIsAlreadyInCorrectPossition
             };
             return copy;
         }
