@@ -226,6 +226,10 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                         hostingElement = ConnectToElement.ConnectTo.GetHostElement();
                         cutingElement = detail;
                         break;
+                    case CutConnectedElementWithDetailType.cutHostingElementAndCutConnectedElement:
+                        hostingElement = ConnectToElement.ConnectTo;
+                        cutingElement = detail;
+                        break;
                 }
 
                 // For cut types with no matching case, both elements are null and this call does
@@ -235,6 +239,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                 if (cutType == CutConnectedElementWithDetailType.cutHostingElementAndCutConnectedElement
                     && ConnectToElement?.ConnectTo != null)
                 {
+                    Cut(host, ConnectToElement.ConnectTo.GetHostElement(), detail);
                     var links = FilteredElementCollectorUtils
                        .GetFilteredElementCollectorByBoundingBoxXYZ(detail, false)
                        .OfCategoryId(ConnectToElement.ConnectTo.Category.Id)
