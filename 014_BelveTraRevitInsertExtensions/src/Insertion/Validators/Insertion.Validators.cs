@@ -29,8 +29,8 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Validators
 
 
         /// <summary>
-        /// Every validator receives the original inputs, not the previous validator's output, so
-        /// only the last validator's result is returned. With an empty list, the input is returned
+        /// Every validator receives the previous validator's output, so the filters are chained and
+        /// only insertions accepted by all validators are returned. With an empty list, the input is returned
         /// unchanged.
         /// </summary>
         public IEnumerable<InsertInfo> GetValidInsertions(
@@ -39,10 +39,9 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Validators
             XYZ faceSearchingDirection, 
             IEnumerable<InsertInfo> insertInfos)
         {
-            var initialInserts = insertInfos;
             foreach (var validator in _validators)
             {
-                insertInfos = validator.GetValidInsertions(host, rule, faceSearchingDirection, initialInserts);
+                insertInfos = validator.GetValidInsertions(host, rule, faceSearchingDirection, insertInfos);
             }
             return insertInfos;
         }
