@@ -432,8 +432,8 @@ namespace BelveTra.Revit.InsertExtensions.Intersections {
 				// The argument is read before the assignment, so this wraps the T butt checker
 				// built above rather than itself.
 				_tButtConnection = new ColumnTButtConnectionChecker(axisDirection, _tButtConnection);
-				_tButtStartConnection = new ColumnTButtConnectionChecker(axisDirection, _tButtConnection);
-				_tButtEndConnection = new ColumnTButtConnectionChecker(axisDirection, _tButtConnection);
+				_tButtStartConnection = new ColumnTButtConnectionChecker(axisDirection, _tButtStartConnection);
+				_tButtEndConnection = new ColumnTButtConnectionChecker(axisDirection, _tButtEndConnection);
 			}
 		}
 	}
