@@ -44,7 +44,7 @@ namespace BelveTra.Revit.InsertExtensions.Intersections.Factories
 
 
                 if (LocationEnumUtils.IsTopBottomFull(_rule.XAxis.Location))
-                    if (LocationEnumUtils.IsDoubleSidedLocation(_rule.XAxis.Location))
+                    if (!LocationEnumUtils.IsDoubleSidedLocation(_rule.XAxis.Location))
                         joins?.Where(x => x.ConnectionDirection != null).ForEachExt(x => x.ConnectionDirection = null);
             }
             catch
