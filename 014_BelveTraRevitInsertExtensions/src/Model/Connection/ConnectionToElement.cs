@@ -72,10 +72,16 @@ namespace BelveTra.Revit.InsertExtensions.Model.Connection
             }
 
             // A null direction comes back from GetStandardConnectionDirection for types that are
-            // neither vertical nor horizontal. It is passed on unchecked.
+            // neither vertical nor horizontal. No face test can run without one.
+            var standardDirection = GetStandardConnectionDirection(host, connectionSettings.ConnectionType);
+            if (standardDirection == null)
+            {
+                return false;
+            }
+
             var intersections = GetIntersectionsWithElementFacesByFaceSearchingLine(
                 location,
-                GetStandardConnectionDirection(host, connectionSettings.ConnectionType),
+                standardDirection,
                 ConnectTo);
 
             return intersections.Count > 0;
@@ -120,7 +126,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Connection
             {
                 return IntersectionUtils.GetCurvesIntersectionPoint(
                     LocationUtils.GetLocationCurveLine(ConnectTo),
-                    LineUtils.NewLineBound(location, location + direction * 10),
+                    LineUtils.NewLineBound(Transform.Inverse.OfPoint(location), Transform.Inverse.OfPoint(location + direction * 10)),
                     null) != null;
             }
 
@@ -270,11 +276,11 @@ namespace BelveTra.Revit.InsertExtensions.Model.Connection
             }
             
             // A faceless element falls back to the distance from the point to its location curve.
-            // This uses the untransformed point and ignores searchDirection. A missing curve
+            // This uses the point in the element's space and ignores searchDirection. A missing curve
             // leaves -1.
             if (!hasFaces){
                 var line = element.GetLocationCurveCurve();
-                if (line != null) closest = line.Distance(point);
+                if (line != null) closest = line.Distance(pointInFamilyInstanceSpace);
             }
                 
             return closest;
