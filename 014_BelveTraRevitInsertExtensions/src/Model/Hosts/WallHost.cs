@@ -39,7 +39,8 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
 
         public override Line GetLocationLine()
         {
-            Line line = (_element.Location as LocationCurve).Curve as Line;
+            Curve curve = (_element.Location as LocationCurve).Curve;
+            Line line = curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
             // The line is kept only when fr × direction is +Z, and reversed otherwise. For
             // example, fr = Y and a line along X give Y×X = −Z, so the line is reversed to −X.
             if (XYZ.BasisZ.IsAlmostEqualTo(fr.CrossProduct(line.Direction)))
@@ -62,7 +63,8 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
             double heightParameterValue = (double)_element.GetParameterValue(BuiltInParameter.WALL_USER_HEIGHT_PARAM);
             double widthParameterValue = GetWidthParameterValue();
 
-            var line = LocationExtensionUtils.GetLocationCurveCurveRecalculated(_element) as Line;
+            var curve = LocationExtensionUtils.GetLocationCurveCurveRecalculated(_element);
+            var line = curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
             // Both curves are moved into the wall's center plane, which has the facing as its
             // normal and passes through the location line center.
             Line lengthLine = ProjectToCenterPlane(_lengthCurve, line.GetCenter());
