@@ -419,7 +419,7 @@ namespace BelveTra.Revit.InsertExtensions.Model
                                 t,
                                 GetElementLocationLine(e, intersectionSearchDirections[0].CrossProduct(intersectionLine.Direction)),
                                 SmartDetailsGlobalSettings.IsAllowedPointBasedElemenInConnectionIntersectionSearchIsLikeLineBase(e)
-                                    ? t.Inverse.OfPoint(BelveTra.Geometry.LocationUtils.GetLocationPointPoint(e)) : null
+                                    ? t.OfPoint(BelveTra.Geometry.LocationUtils.GetLocationPointPoint(e)) : null
                                 , ElementHost.GetObjectHost(e, false)?.HeightCurve
                                 )
                 );

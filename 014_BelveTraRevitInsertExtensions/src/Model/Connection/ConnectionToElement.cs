@@ -256,7 +256,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Connection
             {
                 return PointUtils.GetDistance(
                     point,
-                    element.GetLocationPointPoint(),
+                    transform.OfPoint(element.GetLocationPointPoint()),
                     searchDirection,
                     0);
             }
