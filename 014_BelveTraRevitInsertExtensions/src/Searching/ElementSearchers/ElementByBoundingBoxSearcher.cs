@@ -46,16 +46,27 @@ namespace BelveTra.Revit.InsertExtensions.Searching.ElementSearchers
                 {
                     var outline = _host.GetOutline();
                     // The host outline is in main-model coordinates; for a linked document it is
-                    // mapped into the link's coordinates. The box is rebuilt from both points
+                    // mapped into the link's coordinates. The box is rebuilt from all eight corners
                     // because rotation can swap corners: a 90° turn about Z maps min (0,0) and max
                     // (2,1) to (0,0) and (-1,2).
                     if(_documentTransform != null)
                     {
+                        var inverse = _documentTransform.Inverse;
+                        var min = outline.MinimumPoint;
+                        var max = outline.MaximumPoint;
                         outline = new XYZ[]
                             {
-                                _documentTransform.Inverse.OfPoint(outline.MinimumPoint),
-                                _documentTransform.Inverse.OfPoint(outline.MaximumPoint),
+                                new XYZ(min.X, min.Y, min.Z),
+                                new XYZ(max.X, min.Y, min.Z),
+                                new XYZ(min.X, max.Y, min.Z),
+                                new XYZ(max.X, max.Y, min.Z),
+                                new XYZ(min.X, min.Y, max.Z),
+                                new XYZ(max.X, min.Y, max.Z),
+                                new XYZ(min.X, max.Y, max.Z),
+                                new XYZ(max.X, max.Y, max.Z),
                             }
+                            .Select(p => inverse.OfPoint(p))
+                            .ToArray()
                             .GetOutlineFromPoints();
                     }
                     var maximalSearchingDistance = _connectionSettings.MaximalSearchingDistance;
@@ -78,7 +89,7 @@ namespace BelveTra.Revit.InsertExtensions.Searching.ElementSearchers
                         .Excluding(_host.GetHostId())
                         .OfCategoryId(_connectionSettings.CategoryId)
                         .Where(Model.IntersectionsFinder.GetValidAroundElementPredicate(_connectionSettings, _mainDocument))
-                        .Select(e => selector(e, Transform.Identity));
+                        .Select(e => selector(e, _documentTransform ?? Transform.Identity));
                 }
             }
             catch { }
