@@ -107,6 +107,28 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(2, listed.Distinct().Count());
             }
         }
+
+        [Fact]
+        public void FourCentredBottomPlatesAreStackedOnePlateApart()
+        {
+            using (var model = new FramedWallModel("Centred plates wall", 2))
+            {
+                var repository = WallPlusConfigRepository.GetConfigurationsRepository();
+                var config = repository.Configurations.Single().Item;
+                var item = config.BottomPlateSettings.Block.Definition.Items.Single().JoinItemDefinition;
+                item.Position = JoinItemPossition.Center;
+                item.Count = 4;
+                repository.Persist(config, null, config.ConfigurationName);
+                new MultiHostFramingService(new UIDocument(model.Doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+
+                // One 45 mm plate above the other, none overlapping its neighbour.
+                var at = frame.GetBottomProfileBeamsInRows(model.Doc).SelectMany(row => row.Item2.SelectMany(beams => beams))
+                    .Select(f => ((LocationCurve)f.Location).Curve.GetEndPoint(0).Z).OrderBy(z => z).ToList();
+                Assert.Equal(4, at.Count);
+                Assert.All(at.Zip(at.Skip(1), (a, b) => b - a), gap => Assert.Equal(45 / 304.8, gap, 6));
+            }
+        }
     }
 
     public class StudSpacingTests

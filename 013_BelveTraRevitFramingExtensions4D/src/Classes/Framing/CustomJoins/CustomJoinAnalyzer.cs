@@ -641,13 +641,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                         //odd
                         int index = (indexInGroup + 1) / 2;
                         ret = centerPoint - _xAxis * (itemWidth + itemWidth +
-                                                      (index - 1) * itemWidth);
+                                                      (index - 1) * 2 * itemWidth);
                     }
                     else
                     {
                         int index = (indexInGroup + 1 - 1) / 2;
                         ret = centerPoint + _xAxis * (itemWidth + itemWidth +
-                                                      (index - 1) * itemWidth);
+                                                      (index - 1) * 2 * itemWidth);
                         //even
                     }
                 }
@@ -660,13 +660,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                     //even index
                     int index = (indexInGroup + 1 + 1) / 2;
                     ret = centerPoint - _xAxis * (itemWidth +
-                                                  (index - 1) * itemWidth);
+                                                  (index - 1) * 2 * itemWidth);
                 }
                 else
                 {
                     int index = (indexInGroup + 1) / 2;
                     ret = centerPoint + _xAxis * (itemWidth +
-                                                  (index - 1) * itemWidth);
+                                                  (index - 1) * 2 * itemWidth);
                 }
             }
 
@@ -839,13 +839,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                         //odd
                         int index = (indexInGroup + 1) / 2;
                         ret = centerPoint - _yAxis * (itemWidth + itemWidth +
-                                                      (index - 1) * itemWidth);
+                                                      (index - 1) * 2 * itemWidth);
                     }
                     else
                     {
                         int index = (indexInGroup + 1 - 1) / 2;
                         ret = centerPoint + _yAxis * (itemWidth + itemWidth +
-                                                      (index - 1) * itemWidth);
+                                                      (index - 1) * 2 * itemWidth);
                         //even
                     }
                 }
@@ -858,13 +858,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins
                     //even index
                     int index = (indexInGroup + 1 + 1) / 2;
                     ret = centerPoint - _yAxis * (itemWidth +
-                                                  (index - 1) * itemWidth);
+                                                  (index - 1) * 2 * itemWidth);
                 }
                 else
                 {
                     int index = (indexInGroup + 1) / 2;
                     ret = centerPoint + _yAxis * (itemWidth +
-                                                  (index - 1) * itemWidth);
+                                                  (index - 1) * 2 * itemWidth);
                 }
             }
 

@@ -457,7 +457,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
                             // Each member of the next group is placed from the same
                             // previousItemTopRight. If that group is also AttachToNext, this
                             // recurses further along the list.
-                            itemsTopLeftPointsInGroup.Add(GetItemsTopLeftPoint(itemWithNextGroupUid, previousItemTopRight, allItems, currentIndex + 1, previouslyDrawnInfo));
+                            itemsTopLeftPointsInGroup.Add(GetItemsTopLeftPoint(itemWithNextGroupUid, previousItemTopRight, allItems, allItems.IndexOf(itemWithNextGroupUid), previouslyDrawnInfo));
                         }
 
                         // The list cannot be empty here, because nextGroupUid came from an
@@ -502,12 +502,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
                 else if (item.IndexInGroup % 2 == 1)
                 {
                     var calculatedIndex = (item.IndexInGroup + 1) / 2;
-                    centerSide1TopLeft = new Point(topLeftPoint.X - width / 2.0 - width / 2.0 - (calculatedIndex - 1) * (width / 2.0), topLeftPoint.Y);
+                    centerSide1TopLeft = new Point(topLeftPoint.X - width / 2.0 - width / 2.0 - (calculatedIndex - 1) * width, topLeftPoint.Y);
                 }
                 else
                 {
                     var calculatedIndex = ((item.IndexInGroup + 1) - 1) / 2;
-                    centerSide1TopLeft = new Point(topLeftPoint.X + width / 2.0 + width / 2.0 + (calculatedIndex - 1) * (width / 2.0), topLeftPoint.Y);
+                    centerSide1TopLeft = new Point(topLeftPoint.X + width / 2.0 + width / 2.0 + (calculatedIndex - 1) * width, topLeftPoint.Y);
                 }
             }
             else
@@ -515,12 +515,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Vi
                 if (item.IndexInGroup % 2 == 0)
                 {
                     var calculatedIndex = ((item.IndexInGroup + 1) + 1) / 2;
-                    centerSide1TopLeft = new Point(topLeftPoint.X - width / 2.0 - (calculatedIndex - 1) * (width / 2.0), topLeftPoint.Y);
+                    centerSide1TopLeft = new Point(topLeftPoint.X - width / 2.0 - (calculatedIndex - 1) * width, topLeftPoint.Y);
                 }
                 else
                 {
                     var calculatedIndex = (item.IndexInGroup + 1) / 2;
-                    centerSide1TopLeft = new Point(topLeftPoint.X + width / 2.0 + (calculatedIndex - 1) * (width / 2.0), topLeftPoint.Y);
+                    centerSide1TopLeft = new Point(topLeftPoint.X + width / 2.0 + (calculatedIndex - 1) * width, topLeftPoint.Y);
                 }
             }
 
