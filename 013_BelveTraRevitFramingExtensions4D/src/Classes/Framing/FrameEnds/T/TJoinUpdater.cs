@@ -152,12 +152,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
 
                 if (tJoinInfo.CenterSegment.ProfileCurve != null)
                 {
+                    bool handledByCustomFramer = false;
                     if (FramingJoins.JoinTypes.TJoinTypeUtils.IsCustomJoin(tJoinInfo.JoinType))
                     {
                         CustomTJoinFramer customTJoinFramer = new CustomTJoinFramer();
                         // A true result means the custom framer handled the join, so the standard
                         // split setting below is skipped.
-                        if (customTJoinFramer.CreateUpdate(
+                        handledByCustomFramer = customTJoinFramer.CreateUpdate(
                             frameHost,
                             doc,
                             totalWallFrame,
@@ -165,30 +166,26 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds.T
                             l,
                             openingBoxes,
                             currentWallProfile,
-                            layerGapAsTJoin))
+                            layerGapAsTJoin);
+                    }
+
+                    if (!handledByCustomFramer)
+                    {
+                        try
                         {
-                            if (tJoinInfo.TConnectionType.Equals(FramingJoins.JoinTypes.TJoinConnectionType.Cross) && tJoinInfo.JoinType.Equals(FramingJoins.JoinTypes.TJoinType.T2YE2XSA))
-                            {
-                                tJoinInfo.JoinType = FramingJoins.JoinTypes.TJoinType.T2YE1XSA;
-                            }
-                            return;
+                            // Copies the first top-plate split entry onto the gap. A null anywhere in
+                            // that chain is swallowed and leaves the setting as it was.
+                            layerGapAsTJoin.SetSerializedSetting(SettingsConstants.SettingsFromTJoinInstance, tJoinInfo.ConnectionConfig.PlatesSplitInfo.TopPlate.PlateSplitData.FirstOrDefault());
                         }
-                    }
+                        catch
+                        {
 
-                    try
-                    {
-                        // Copies the first top-plate split entry onto the gap. A null anywhere in
-                        // that chain is swallowed and leaves the setting as it was.
-                        layerGapAsTJoin.SetSerializedSetting(SettingsConstants.SettingsFromTJoinInstance, tJoinInfo.ConnectionConfig.PlatesSplitInfo.TopPlate.PlateSplitData.FirstOrDefault());
-                    }
-                    catch
-                    {
-
+                        }
                     }
                 }
 
                 // Undoes the swap above. A Cross join that arrived as T2YE2XSA also leaves as
-                // T2YE1XSA. When the custom framer succeeded, the same undo runs before returning.
+                // T2YE1XSA, whether or not the custom framer handled the join.
                 if (tJoinInfo.TConnectionType.Equals(FramingJoins.JoinTypes.TJoinConnectionType.Cross) && tJoinInfo.JoinType.Equals(FramingJoins.JoinTypes.TJoinType.T2YE2XSA))
                 {
                     tJoinInfo.JoinType = FramingJoins.JoinTypes.TJoinType.T2YE1XSA;
