@@ -207,8 +207,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     {
                         var normal = rebarInSystem.Normal;
 
-                        if (normal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ) ||
-                            normal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ.Negate()))
+                        if (normal.IsVectorsEqualAnySide(Autodesk.Revit.DB.XYZ.BasisZ))
                             normal = Autodesk.Revit.DB.XYZ.BasisY;
 
                         framingHost.Fv = new FrameVectors(FrameVectorBase.Create(normal, Autodesk.Revit.DB.XYZ.BasisZ.CrossProduct(normal), Autodesk.Revit.DB.XYZ.BasisZ));
@@ -224,8 +223,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 
                             // A vertical rebar normal crossed with BasisZ would give a zero X
                             // direction, so BasisY is used instead.
-                            if (bestRebarNormal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ) ||
-                                bestRebarNormal.IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisZ.Negate()))
+                            if (bestRebarNormal.IsVectorsEqualAnySide(Autodesk.Revit.DB.XYZ.BasisZ))
                                 bestRebarNormal = Autodesk.Revit.DB.XYZ.BasisY;
 
                             var bestRebarXDirection =
