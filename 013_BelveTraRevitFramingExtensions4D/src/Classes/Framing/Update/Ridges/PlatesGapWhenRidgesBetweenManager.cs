@@ -75,10 +75,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                         var trimmedL = listL.Select(x => x.GetLocationCurveLine().TrimLineToPlane(leftRidgePlane, false)).ToList();
                         var trimmedR = listR.Select(x => x.GetLocationCurveLine().TrimLineToPlane(rightRidgePlane, false)).ToList();
 
-                        listL.ForEach(x =>
+                        for (int i = 0; i < listL.Count; i++)
                         {
+                            var x = listL[i];
                             x.AssignLocationCurve(
-                                trimmedL[listL.IndexOf(x)], disallowJoins: _disallowJoins);
+                                trimmedL[i], disallowJoins: _disallowJoins);
 
                             // The left plates end at the ridge on their right side, so RIGHT_SIDE
                             // is set and the slope is stored on their end. The right plates mirror
@@ -92,12 +93,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                                 x,
                                 GLOBAL_PARAMETERS.SLOPE_END,
                                 x.GetSlope(_frameManager.Frame.CommonWallFrameInfo.FrameV, true));
-                        });
+                        }
 
-                        listR.ForEach(x =>
+                        for (int i = 0; i < listR.Count; i++)
                         {
+                            var x = listR[i];
                             x.AssignLocationCurve(
-                                trimmedR[listR.IndexOf(x)], disallowJoins: _disallowJoins);
+                                trimmedR[i], disallowJoins: _disallowJoins);
 
                             FramingParameterUtils.SetParameterValue(
                                 x,
@@ -108,7 +110,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                                 x,
                                 GLOBAL_PARAMETERS.SLOPE_START,
                                 x.GetSlope(_frameManager.Frame.CommonWallFrameInfo.FrameV, true));
-                        });
+                        }
                     }
                 }
             }
