@@ -114,68 +114,60 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
             var crippleList = new List<VerticalFrameSegment>();
 
 
-            // Any exception stops the loop and is passed on to the caller.
-            try
+            _topCrippleStudsManager.Length = placementData.Length;
+
+            foreach (var frameSegment in _topCrippleStudsManager.LeftStuds.Segments)
             {
-                _topCrippleStudsManager.Length = placementData.Length;
-
-                foreach (var frameSegment in _topCrippleStudsManager.LeftStuds.Segments)
-                {
-                    if (frameSegment?.ProfileCurve == null)
-                        continue;
-
-                        
-                    // The bottom end is tied to the header's top segment; the top end gets its UID
-                    // later, from whatever it meets.
-                    frameSegment.TopUID    = "";
-                    frameSegment.BottomUID = _openingHeader.Header.TopSegment.UID;
-
-                    // Top studs run from the segment's start point upward.
-                    var start   = frameSegment.ProfileCurve.GetStartPoint();
-
-                    var end     = start;
+                if (frameSegment?.ProfileCurve == null)
+                    continue;
 
                     
+                // The bottom end is tied to the header's top segment; the top end gets its UID
+                // later, from whatever it meets.
+                frameSegment.TopUID    = "";
+                frameSegment.BottomUID = _openingHeader.Header.TopSegment.UID;
 
-                    var data     = GetTopCrippleInsertLineData(ref start);
-                    var crippleInfo = data;
+                // Top studs run from the segment's start point upward.
+                var start   = frameSegment.ProfileCurve.GetStartPoint();
 
-                    UtilsWallPlus.RemoveAddSegmentFramingBeams(frameSegment.ProfileCurve,_block.Definition.GetTotalBeamCount(),  _doc);
+                var end     = start;
+
+                
+
+                var data     = GetTopCrippleInsertLineData(ref start);
+                var crippleInfo = data;
+
+                UtilsWallPlus.RemoveAddSegmentFramingBeams(frameSegment.ProfileCurve,_block.Definition.GetTotalBeamCount(),  _doc);
 
 
-                    var joinsItems = this.GetItemsToPlace(_doc);
+                var joinsItems = this.GetItemsToPlace(_doc);
 
-                    foreach (var joinsItem in joinsItems)
-                    {
-                        var m =  Transform.CreateTranslation(joinsItem.TranslationFromZeroXAxis);
+                foreach (var joinsItem in joinsItems)
+                {
+                    var m =  Transform.CreateTranslation(joinsItem.TranslationFromZeroXAxis);
 
-                        var currentPosition = crippleInfo.Transform (m) as CrippleInsertLineData;
+                    var currentPosition = crippleInfo.Transform (m) as CrippleInsertLineData;
 
-                        // end is the unshifted start point, copied before the ref call above could
-                        // change start.
-                        var pointTotal      = m.OfPoint(end);
-                        currentPosition          = GetTopCrippleInsertLineData(ref pointTotal);
+                    // end is the unshifted start point, copied before the ref call above could
+                    // change start.
+                    var pointTotal      = m.OfPoint(end);
+                    currentPosition          = GetTopCrippleInsertLineData(ref pointTotal);
 
-                        if (currentPosition == null)
-                            continue;
+                    if (currentPosition == null)
+                        continue;
 
-                        currentPosition =  currentPosition.Transform(Transform.CreateTranslation (joinsItem.TranslationFromXAxisToYAxis )) as CrippleInsertLineData;
+                    currentPosition =  currentPosition.Transform(Transform.CreateTranslation (joinsItem.TranslationFromXAxisToYAxis )) as CrippleInsertLineData;
 
-                        // The bottom flange comes from the base line and is shared by every item
-                        // on the same stud.
-                        result.Add(new AnalyzedCustomJoinItemWithLine(joinsItem,  
-                                                                       
-                                                                       currentPosition.InsertLine, 
-                                                                       data.BottomFlange, 
-                                                                       0));
-                    }
-
-                    crippleList.Add( new VerticalFrameSegment(crippleInfo.InsertLine, 0, FrameSide.Undefined));
+                    // The bottom flange comes from the base line and is shared by every item
+                    // on the same stud.
+                    result.Add(new AnalyzedCustomJoinItemWithLine(joinsItem,  
+                                                                   
+                                                                   currentPosition.InsertLine, 
+                                                                   data.BottomFlange, 
+                                                                   0));
                 }
-            }
-            catch
-            {
-                throw;
+
+                crippleList.Add( new VerticalFrameSegment(crippleInfo.InsertLine, 0, FrameSide.Undefined));
             }
 
 
