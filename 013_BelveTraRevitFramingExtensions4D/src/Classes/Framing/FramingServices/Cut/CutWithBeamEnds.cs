@@ -78,15 +78,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Cut
                     // This runs even when the selection produced no tuples.
                     result = MultiHostCutBeamsService.Cut<Element>(dataTuples, false, false);
                     if (result == Result.Cancelled) return result;
-                    if (result != Result.Cancelled)
-                    {
-                        if (Progress.IsShown) Progress.Hide(true);
-                        // Each pass is committed on its own, so every selection is a separate
-                        // saved step.
-                        GlobalTransaction.CommitTransactionWallPlus();
-                        DocumentRefreshUtils.RefreshActiveView(_uiDoc);
-                        beamsToCut = _beamsToCutProvider.Provide();
-                    }
+                    if (Progress.IsShown) Progress.Hide(true);
+                    // Each pass is committed on its own, so every selection is a separate
+                    // saved step.
+                    GlobalTransaction.CommitTransactionWallPlus();
+                    DocumentRefreshUtils.RefreshActiveView(_uiDoc);
+                    beamsToCut = _beamsToCutProvider.Provide();
                 }
 
             }
