@@ -326,18 +326,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     {
                         return result;
                     }
-                    if (result != Autodesk.Revit.UI.Result.Cancelled)
+                    // Committing after each round keeps earlier rounds even if a later one is
+                    // cancelled.
+                    GlobalTransaction.CommitTransactionWallPlus();
+                    uiDoc.RegenerateWithRefreshActiveView();
+                    if (Progress.IsShown)
                     {
-                        // Committing after each round keeps earlier rounds even if a later one is
-                        // cancelled.
-                        GlobalTransaction.CommitTransactionWallPlus();
-                        uiDoc.RegenerateWithRefreshActiveView();
-                        if (Progress.IsShown)
-                        {
-                            Progress.Hide();
-                        }
-                        beams = GetBeams(uiDoc, Ac.Mui.Localization.GetString("messageSelectBeamToUnCutWith"));
+                        Progress.Hide();
                     }
+                    beams = GetBeams(uiDoc, Ac.Mui.Localization.GetString("messageSelectBeamToUnCutWith"));
                 }
             }
             catch { result = Autodesk.Revit.UI.Result.Failed; }
@@ -392,12 +389,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     {
                         Progress.Hide();
                     }
-                    if (result != Autodesk.Revit.UI.Result.Cancelled)
-                    {
-                        GlobalTransaction.CommitTransactionWallPlus();
-                        uiDoc.RegenerateWithRefreshActiveView();
-                        beams = GetBeams(uiDoc, Ac.Mui.Localization.GetString("messageSelectBeamToCutWith"));
-                    }
+                    GlobalTransaction.CommitTransactionWallPlus();
+                    uiDoc.RegenerateWithRefreshActiveView();
+                    beams = GetBeams(uiDoc, Ac.Mui.Localization.GetString("messageSelectBeamToCutWith"));
                 }
             }
             catch { result = Autodesk.Revit.UI.Result.Failed; }
@@ -455,17 +449,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                         return result;
                     }
 
-                    if (result != Autodesk.Revit.UI.Result.Cancelled)
+                    if (Progress.IsShown)
                     {
-                        if (Progress.IsShown)
-                        {
-                            Progress.Hide();
-                        }
-
-                        GlobalTransaction.CommitTransactionWallPlus();
-                        uiDoc.RegenerateWithRefreshActiveView();
-                        beams = GetBeams(uiDoc, Ac.Mui.Localization.GetString("messageSelectBeamToUnCutWith"));
+                        Progress.Hide();
                     }
+
+                    GlobalTransaction.CommitTransactionWallPlus();
+                    uiDoc.RegenerateWithRefreshActiveView();
+                    beams = GetBeams(uiDoc, Ac.Mui.Localization.GetString("messageSelectBeamToUnCutWith"));
                 }
             }
             catch { result = Autodesk.Revit.UI.Result.Failed; }
