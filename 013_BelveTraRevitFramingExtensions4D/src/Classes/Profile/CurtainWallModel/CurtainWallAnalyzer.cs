@@ -169,97 +169,94 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel
                         return null;
                     }
 
-                    if (curtainGrid != null)
+                    // Every collection is recreated on each call, so one analyzer instance can
+                    // be reused for several walls without leaking results from the previous
+                    // one.
+                    _curtainGridObject = new CurtainGridObject(selectedWall);
+
+                    _mullionsCollection = new List<MullionObject>();
+
+                    _gridLinesCollectionU = new List<GridLinesObject>();
+                    _gridLinesCollectionV = new List<GridLinesObject>();
+
+                    _cellCollection = new List<CellObject>();
+
+                    _panelCollection = new List<PanelObject>();
+
+                    _insideMullionsList = new List<MullionObject>();
+                    _frameMullionsList = new List<MullionObject>();
+
+                    List<CurtainCell> cells = SubComponentsUtils.GetCurtainGridCell(curtainGrid);
+                    if (cells != null && cells.Count > 0)
                     {
-                        // Every collection is recreated on each call, so one analyzer instance can
-                        // be reused for several walls without leaking results from the previous
-                        // one.
-                        _curtainGridObject = new CurtainGridObject(selectedWall);
+                        CollectGridCells(cells, ref _cellCollection);
+                    }
 
-                        _mullionsCollection = new List<MullionObject>();
+                    List<Element> uGridLines = SubComponentsUtils.GetCurtainGridUGridLines(selectedWall.Document, curtainGrid);
+                    if (uGridLines != null && uGridLines.Count > 0)
+                    {
+                        CollectGridLines(uGridLines, ref _gridLinesCollectionU);
 
-                        _gridLinesCollectionU = new List<GridLinesObject>();
-                        _gridLinesCollectionV = new List<GridLinesObject>();
+                        _curtainGridObject.GridLinesCollectionU = _gridLinesCollectionU;
+                    }
 
-                        _cellCollection = new List<CellObject>();
+                    List<Element> vGridLines = SubComponentsUtils.GetCurtainGridVGridLines(selectedWall.Document, curtainGrid);
+                    if (vGridLines != null && vGridLines.Count > 0)
+                    {
+                        CollectGridLines(vGridLines, ref _gridLinesCollectionV);
 
-                        _panelCollection = new List<PanelObject>();
+                        _curtainGridObject.GridLinesCollectionV = _gridLinesCollectionV;
+                    }
 
-                        _insideMullionsList = new List<MullionObject>();
-                        _frameMullionsList = new List<MullionObject>();
+                    List<Mullion> mullions = SubComponentsUtils.GetCurtainGridMullions(selectedWall.Document, curtainGrid);
+                    if (mullions != null && mullions.Count > 0)
+                    {
+                        CollectGridMullions(mullions, ref _mullionsCollection);
+                    }
 
-                        List<CurtainCell> cells = SubComponentsUtils.GetCurtainGridCell(curtainGrid);
-                        if (cells != null && cells.Count > 0)
+                    List<FamilyInstance> panels = SubComponentsUtils.GetCurtainGridPanels(selectedWall.Document, curtainGrid);
+                    if (panels != null && panels.Count > 0)
+                    {
+                        // The wall orientation is passed so panel corners can be resolved
+                        // relative to the facade face.
+                        CollectGridPanels(panels, selectedWall.Orientation, ref _panelCollection);
+                    }
+
+                    // The dictionaries are reset here as well, because the mullion split below
+                    // fills them by element id and would hit duplicate keys from a previous
+                    // run.
+                    _contourMullionsCollection = new Dictionary<int, MullionObject>(); ;
+                    _insideMullionsCollection = new Dictionary<int, MullionObject>();
+
+                    //Проверка на то, что фасад создан пользователем
+                    if (_mullionsCollection != null && _mullionsCollection.Count > 0 && ((_gridLinesCollectionU != null && _gridLinesCollectionU.Count > 0) || (_gridLinesCollectionV != null && _gridLinesCollectionV.Count > 0)))
+                    {
+                        CollectContourMullions(_mullionsCollection, _gridLinesCollectionU, _gridLinesCollectionV, ref _contourMullionsCollection, ref _insideMullionsCollection);
+
+                        if (_contourMullionsCollection != null && _contourMullionsCollection.Count > 0)
                         {
-                            CollectGridCells(cells, ref _cellCollection);
-                        }
-
-                        List<Element> uGridLines = SubComponentsUtils.GetCurtainGridUGridLines(selectedWall.Document, curtainGrid);
-                        if (uGridLines != null && uGridLines.Count > 0)
-                        {
-                            CollectGridLines(uGridLines, ref _gridLinesCollectionU);
-
-                            _curtainGridObject.GridLinesCollectionU = _gridLinesCollectionU;
-                        }
-
-                        List<Element> vGridLines = SubComponentsUtils.GetCurtainGridVGridLines(selectedWall.Document, curtainGrid);
-                        if (vGridLines != null && vGridLines.Count > 0)
-                        {
-                            CollectGridLines(vGridLines, ref _gridLinesCollectionV);
-
-                            _curtainGridObject.GridLinesCollectionV = _gridLinesCollectionV;
-                        }
-
-                        List<Mullion> mullions = SubComponentsUtils.GetCurtainGridMullions(selectedWall.Document, curtainGrid);
-                        if (mullions != null && mullions.Count > 0)
-                        {
-                            CollectGridMullions(mullions, ref _mullionsCollection);
-                        }
-
-                        List<FamilyInstance> panels = SubComponentsUtils.GetCurtainGridPanels(selectedWall.Document, curtainGrid);
-                        if (panels != null && panels.Count > 0)
-                        {
-                            // The wall orientation is passed so panel corners can be resolved
-                            // relative to the facade face.
-                            CollectGridPanels(panels, selectedWall.Orientation, ref _panelCollection);
-                        }
-
-                        // The dictionaries are reset here as well, because the mullion split below
-                        // fills them by element id and would hit duplicate keys from a previous
-                        // run.
-                        _contourMullionsCollection = new Dictionary<int, MullionObject>(); ;
-                        _insideMullionsCollection = new Dictionary<int, MullionObject>();
-
-                        //Проверка на то, что фасад создан пользователем
-                        if (_mullionsCollection != null && _mullionsCollection.Count > 0 && ((_gridLinesCollectionU != null && _gridLinesCollectionU.Count > 0) || (_gridLinesCollectionV != null && _gridLinesCollectionV.Count > 0)))
-                        {
-                            CollectContourMullions(_mullionsCollection, _gridLinesCollectionU, _gridLinesCollectionV, ref _contourMullionsCollection, ref _insideMullionsCollection);
-
-                            if (_contourMullionsCollection != null && _contourMullionsCollection.Count > 0)
+                            foreach (KeyValuePair<int, MullionObject> pair in _contourMullionsCollection)
                             {
-                                foreach (KeyValuePair<int, MullionObject> pair in _contourMullionsCollection)
-                                {
-                                    _frameMullionsList.Add(pair.Value);
-                                }
-                            }
-
-                            if (_insideMullionsCollection != null && _insideMullionsCollection.Count > 0)
-                            {
-                                foreach (KeyValuePair<int, MullionObject> pair in _insideMullionsCollection)
-                                {
-                                    _insideMullionsList.Add(pair.Value);
-                                }
+                                _frameMullionsList.Add(pair.Value);
                             }
                         }
-                        //Проверка на то, что фасад создан  по категории
-                        else if (_mullionsCollection != null && _mullionsCollection.Count > 0 && ((_gridLinesCollectionU != null && _gridLinesCollectionU.Count <= 0) || (_gridLinesCollectionV != null && _gridLinesCollectionV.Count <= 0)))
+
+                        if (_insideMullionsCollection != null && _insideMullionsCollection.Count > 0)
                         {
-                            foreach (MullionObject mullionObject in _mullionsCollection)
+                            foreach (KeyValuePair<int, MullionObject> pair in _insideMullionsCollection)
                             {
-                                mullionObject.isFrame = true;
-                                _frameMullionsList.Add(mullionObject);
-                                _contourMullionsCollection.Add(mullionObject.ElementId.IntegerValue, mullionObject);
+                                _insideMullionsList.Add(pair.Value);
                             }
+                        }
+                    }
+                    //Проверка на то, что фасад создан  по категории
+                    else if (_mullionsCollection != null && _mullionsCollection.Count > 0 && ((_gridLinesCollectionU != null && _gridLinesCollectionU.Count <= 0) || (_gridLinesCollectionV != null && _gridLinesCollectionV.Count <= 0)))
+                    {
+                        foreach (MullionObject mullionObject in _mullionsCollection)
+                        {
+                            mullionObject.isFrame = true;
+                            _frameMullionsList.Add(mullionObject);
+                            _contourMullionsCollection.Add(mullionObject.ElementId.IntegerValue, mullionObject);
                         }
                     }
                 }
