@@ -378,13 +378,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile
                     // The flip runs again here for both branches, so that the top and bottom are
                     // in their final places before the uncut copies are taken and cut.
                     curveModel.FlipBottomWithTopIfNeeded(xyz_ByDirectionComparer);
-                    if (!minimizeProfile)
-                    {
-                        curveModel.BottomCurvesUnCut = curveModel.BottomCurves.ToList();
-                    }
                     curveModel.TopCurvesUnCut = curveModel.TopCurves.ToList();
                     if (!minimizeProfile)
                     {
+                        curveModel.BottomCurvesUnCut = curveModel.BottomCurves.ToList();
                         curveModel.BottomCurves = ProfileCurveModelAnalyzer.RecalculateProfileBottomCurves(curveModel.BottomCurves, profileWithoutOpenings, wallsProfile.Profile, wallsProfile.ProfileWithOpenings);
                     }
                     // The top curves are cut with the same routine that is used for the bottom.
