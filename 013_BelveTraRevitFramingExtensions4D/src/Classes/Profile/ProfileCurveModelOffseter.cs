@@ -2,6 +2,7 @@ using BelveTra.Geometry;
 using BelveTra.Geometry.Extensions;
 using BelveTra.GeometryAnalyzer.ValueObjects;
 using BelveTra.Geometry.DataClasses;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening;
 
@@ -23,13 +24,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                 // curve against the first bottom curve.
                 // If there are no top or bottom curves, the index throws and the empty catch ends
                 // the whole left-side pass.
-                int leftTopIndex = 0, leftBottomIndex = 0;
-                for (int j = 1; j < profileModel.LeftSideCurves.Count; j++) {
-                    if (profileModel.LeftSideCurves[j].GetEndPoint(1).DotProduct(frameV.BottomToTop) > profileModel.LeftSideCurves[leftTopIndex].GetEndPoint(1).DotProduct(frameV.BottomToTop))
-                        leftTopIndex = j;
-                    if (profileModel.LeftSideCurves[j].GetEndPoint(0).DotProduct(frameV.BottomToTop) < profileModel.LeftSideCurves[leftBottomIndex].GetEndPoint(0).DotProduct(frameV.BottomToTop))
-                        leftBottomIndex = j;
-                }
+                GetHighestAndLowestSideCurveIndexes(profileModel.LeftSideCurves, frameV.BottomToTop, out int leftTopIndex, out int leftBottomIndex);
                 for (int i = 0; i < profileModel.LeftSideCurves.Count; i++) {
                     Curve topCurve = profileModel.TopCurves[0];
                     Curve bottomCurve = profileModel.BottomCurves[0];
@@ -67,13 +62,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
             try {
                 // This mirrors the left side against the last top and bottom curves, so here the
                 // corner replaces end point 1 of those curves instead of end point 0.
-                int rightTopIndex = 0, rightBottomIndex = 0;
-                for (int j = 1; j < profileModel.RightSideCurves.Count; j++) {
-                    if (profileModel.RightSideCurves[j].GetEndPoint(1).DotProduct(frameV.BottomToTop) > profileModel.RightSideCurves[rightTopIndex].GetEndPoint(1).DotProduct(frameV.BottomToTop))
-                        rightTopIndex = j;
-                    if (profileModel.RightSideCurves[j].GetEndPoint(0).DotProduct(frameV.BottomToTop) < profileModel.RightSideCurves[rightBottomIndex].GetEndPoint(0).DotProduct(frameV.BottomToTop))
-                        rightBottomIndex = j;
-                }
+                GetHighestAndLowestSideCurveIndexes(profileModel.RightSideCurves, frameV.BottomToTop, out int rightTopIndex, out int rightBottomIndex);
                 for (int i = 0; i < profileModel.RightSideCurves.Count; i++) {
                     Curve topCurve = profileModel.TopCurves[profileModel.TopCurves.Count - 1];
                     Curve bottomCurve = profileModel.BottomCurves[profileModel.BottomCurves.Count - 1];
@@ -109,6 +98,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                 }
             }
             catch { }
+        }
+        /// <summary>
+        /// Finds the side curve whose upper end (end point 1) lies highest along up and the one whose
+        /// lower end (end point 0) lies lowest. On a tie the earlier curve is kept, and an empty list
+        /// gives 0 for both.
+        /// </summary>
+        private static void GetHighestAndLowestSideCurveIndexes(List<Curve> sideCurves, XYZ up, out int topIndex, out int bottomIndex) {
+            topIndex = 0;
+            bottomIndex = 0;
+            for (int j = 1; j < sideCurves.Count; j++) {
+                if (sideCurves[j].GetEndPoint(1).DotProduct(up) > sideCurves[topIndex].GetEndPoint(1).DotProduct(up))
+                    topIndex = j;
+                if (sideCurves[j].GetEndPoint(0).DotProduct(up) < sideCurves[bottomIndex].GetEndPoint(0).DotProduct(up))
+                    bottomIndex = j;
+            }
         }
         /// <summary>
         /// An arc is rebuilt through its old midpoint, so a large shift of its ends can bend it
