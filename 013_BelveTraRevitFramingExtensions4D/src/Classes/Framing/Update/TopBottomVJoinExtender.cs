@@ -49,9 +49,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                 prCurrent = prSY;
             }
 
-            // Loops over every entry in the list by position; the parity comes from the entry's
-            // layer key.
-            for (int i = 0; i < beamsForExtendingConnectingFrame.Count; i++) //отделка верхнего пояса
+            // The parity comes from each entry's layer key.
+            foreach (var layerBeams in beamsForExtendingConnectingFrame) //отделка верхнего пояса
             {
                 try
                 {
@@ -61,12 +60,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                     if (lenghtenEndConnecting == GLOBAL_PARAMETERS.BEAM_LENGTHEN_START)
                         leftToRight = leftToRight.Negate();
 
-                    foreach (var item in beamsForExtendingConnectingFrame[i].Item2)
+                    foreach (var item in layerBeams.Item2)
                     {
                         // Connecting plates are measured against the join data from wall 1's point
                         // of view, with the current frame's parity.
                         double curVal = connectionInfo.VJoinDataFromWall1Perspective.GetLengthenVSolidValue(LocationUtils.GetLocationCurveCurve(item), leftToRight,
-                            prCurrent(beamsForExtendingConnectingFrame[i].Item1));
+                            prCurrent(layerBeams.Item1));
 
 
 
@@ -76,7 +75,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 
                      // Set once per layer after the lengths so every beam on the layer shares the
                      // same cut angle.
-                     SetVJoinAngle(connectingFrame, lenghtenEndConnecting, beamsForExtendingConnectingFrame[i], joinAngleStartT, joinAngleEndT);
+                     SetVJoinAngle(connectingFrame, lenghtenEndConnecting, layerBeams, joinAngleStartT, joinAngleEndT);
                 }
                 catch
                 {
@@ -84,7 +83,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                 }
             }
 
-              for (int i = 0; i < beamsForExtendingCurrentFrame.Count; i++) //отделка верхнего пояса
+              foreach (var layerBeams in beamsForExtendingCurrentFrame) //отделка верхнего пояса
             {
                 try
                 {                   
@@ -92,17 +91,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                     if (lenghtenEndCurrent == GLOBAL_PARAMETERS.BEAM_LENGTHEN_START)
                         leftToRight = leftToRight.Negate();
 
-                    foreach (var item in beamsForExtendingCurrentFrame[i].Item2)
+                    foreach (var item in layerBeams.Item2)
                     {
                         // Current plates use the wall 0 join data with the connecting frame's
                         // parity, the mirror of the first loop.
                         double curVal = connectionInfo.VJoinData.GetLengthenVSolidValue(LocationUtils.GetLocationCurveCurve(item), leftToRight,
-                            prConnecting(beamsForExtendingCurrentFrame[i].Item1));
+                            prConnecting(layerBeams.Item1));
 
                         FramingParameterUtils.SetParameterValue(item, lenghtenEndCurrent, curVal);
                     }
 
-                    SetVJoinAngle(currentFrame, lenghtenEndCurrent, beamsForExtendingCurrentFrame[i], joinAngleStartT, joinAngleEndT);
+                    SetVJoinAngle(currentFrame, lenghtenEndCurrent, layerBeams, joinAngleStartT, joinAngleEndT);
                 }
                 catch
                 {
