@@ -66,11 +66,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                         List<CompoundStructureLayerInfo> coreLayers =
                             HostObjectProfileUtilities.GetAllLayers(item.FrameHost.ParentHost);
 
-                        // sheathing layers, user could use exterior sheathing and interior at the same time - one assembly, layer order from exterior to interior
-                        List<HostObjectLayerConfigVM> exteriorLayers = sheetingLayers.FindAll(x => x.IsExteriorFromCore || x.IsInCoreBoundary);
-                        // revert order to run from the core outward, as the export numbers them
-                        exteriorLayers.Reverse();
-                        List<HostObjectLayerConfigVM> interiorLayers = sheetingLayers.FindAll(x => !x.IsExteriorFromCore && !x.IsInCoreBoundary);
+                        // sheathing layers, user could use exterior sheathing and interior at the same time - one assembly
+                        SplitSheathingLayersFromCore(sheetingLayers, out List<HostObjectLayerConfigVM> exteriorLayers, out List<HostObjectLayerConfigVM> interiorLayers);
                         PartOrSheathingConfigurationVmRepository<SheathingConfigurationVM> sheathingConfigurationsRepository =
                             PartOrSheathingConfigurationVmRepository<SheathingConfigurationVM>.GetRepository();
                         // make nailing lines
@@ -508,12 +505,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                 // list, 0 index is layer number 1, it defines setting of nailing lines for every sheating layer
 
                 // we are going from core to outside
-                // firstly, take layers "exterior from core"
-                List<HostObjectLayerConfigVM> exteriorLayers = sheetingLayersVm.FindAll(x => x.IsExteriorFromCore || x.IsInCoreBoundary);
-                // they are listed from outside to inside, so revert them to start at the core
-                exteriorLayers.Reverse();
-                // then interior ones (from core to inside..)
-                List<HostObjectLayerConfigVM> interiorLayers = sheetingLayersVm.FindAll(x => !x.IsExteriorFromCore && !x.IsInCoreBoundary);
+                SplitSheathingLayersFromCore(sheetingLayersVm, out List<HostObjectLayerConfigVM> exteriorLayers, out List<HostObjectLayerConfigVM> interiorLayers);
 
                 // With no config given, the default nailing settings are used, so the caller
                 // always gets a config for the layer.
@@ -553,6 +545,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                 // do nothing
             }
             return partsAndNailCurvesRes;
+        }
+
+        /// <summary>
+        /// Splits the sheathing layers into the ones exterior from core (or in the core boundary)
+        /// and the interior ones, both ordered from the core outward, as the nailing settings number
+        /// the layers.
+        /// </summary>
+        private static void SplitSheathingLayersFromCore(List<HostObjectLayerConfigVM> sheetingLayers,
+            out List<HostObjectLayerConfigVM> exteriorLayers, out List<HostObjectLayerConfigVM> interiorLayers)
+        {
+            exteriorLayers = sheetingLayers.FindAll(x => x.IsExteriorFromCore || x.IsInCoreBoundary);
+            // they are listed from outside to inside (exterior to interior), so revert them to start at the core
+            exteriorLayers.Reverse();
+            // then interior ones (from core to inside..)
+            interiorLayers = sheetingLayers.FindAll(x => !x.IsExteriorFromCore && !x.IsInCoreBoundary);
         }
 
         /// <summary>
