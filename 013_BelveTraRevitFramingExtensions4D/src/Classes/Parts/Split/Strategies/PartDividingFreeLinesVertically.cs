@@ -69,10 +69,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
          Curve intersectionLineFromStart = bp.GetLineBetweenBounds(currendDivisionPossitionFromStart);
          Curve intersectionLineFromEnd = bp.GetLineBetweenBounds(currendDivisionPossitionFromEnd);
 
-         // The untouched extremes are kept apart from the positions below, which custom first/last
-         // sheet offsets may move inward; smart wall splits start from these.
+         // The untouched start is kept apart from the position below, which a custom first sheet
+         // offset may move inward; smart wall splits start from it.
          XYZ verticalSplitStart = currendDivisionPossitionFromStart;
-         XYZ verticalSplitEnd = currendDivisionPossitionFromEnd;
 
          if (sheathingLayout.SpecialStartEndSplitLines)
          {
