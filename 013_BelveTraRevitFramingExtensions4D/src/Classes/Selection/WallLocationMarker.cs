@@ -199,7 +199,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                                                             {
                                                                 var d1 = endOfBeam.DistanceTo(cnc.PointOfInstance);
                                                                 var d2 = endOfBeam_1.DistanceTo(cnc.PointOfInstance);
-                                                                if ((d1 < halfLengthOfLog || d1.IsDoublesEqual(halfLengthOfLog)) && (d1 < distToPntMin || d1.IsDoublesEqual(distToPntMin)))
+                                                                if (d1.IsLessOrEqual(halfLengthOfLog) && d1.IsLessOrEqual(distToPntMin))
                                                                 {
                                                                     // A strictly closer stud restarts the list; a stud
                                                                     // at a tolerance-equal distance joins it, so ties
@@ -210,7 +210,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                                                                     startEndStuds.Add(cnc);
                                                                 }
 
-                                                                if ((d2 < halfLengthOfLog || d2.IsDoublesEqual(halfLengthOfLog)) && (d2 < distToPntMax || d2.IsDoublesEqual(distToPntMax)))
+                                                                if (d2.IsLessOrEqual(halfLengthOfLog) && d2.IsLessOrEqual(distToPntMax))
                                                                 {
                                                                     if (d2 < distToPntMax && !d2.IsDoublesEqual(distToPntMax))
                                                                         endStuds = new List<CNCElement>();
