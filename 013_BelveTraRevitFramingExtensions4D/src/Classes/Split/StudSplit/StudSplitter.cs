@@ -164,14 +164,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
 								// than Number cuts can come back.
 								break;
 							}
-							Line l = LineUtils.GetLineOfMinimalLengthFromMidPoint(_doc, point, _frame.CommonWallFrameInfo.FrameV.LeftToRight);
-							Line lProjected = l.CurveProjectionOnPlane(framePlane) as Line;
-							var splitVertSeg = new CurveAndVerticalSegment(lProjected);
-							if (splitSettings.SplitBySlope)
-							{
-								splitVertSeg.Tag = GLOBAL_PARAMETERS.IsSplittingElementOnSlopedFrameSplitVertically;
-							}
-							virtualSplits.Add(splitVertSeg);
+							virtualSplits.Add(CreateSplitAt(point, splitSettings, framePlane));
 						}
 
 						RearangeSplitsToAdhereToLastSplitMinimalDistaceSetting(virtualSplits, offsetDir, splitSettings, firstBeamInStud, framePlane);
@@ -202,6 +195,22 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
 		{
 			return splitSettings.Gap + _lengthener.End_Gap_Start +
 			       _lengthener.End_Gap_End;
+		}
+
+		/// <summary>
+		/// A short cut line across the stud through the point, projected onto the frame plane.
+		/// When splitting by slope it is tagged as a vertical split on a sloped frame.
+		/// </summary>
+		CurveAndVerticalSegment CreateSplitAt(XYZ point, StudSplitSettings splitSettings, Plane framePlane)
+		{
+			Line l = LineUtils.GetLineOfMinimalLengthFromMidPoint(_doc, point, _frame.CommonWallFrameInfo.FrameV.LeftToRight);
+			Line lProjected = l.CurveProjectionOnPlane(framePlane) as Line;
+			var splitVertSeg = new CurveAndVerticalSegment(lProjected);
+			if (splitSettings.SplitBySlope)
+			{
+				splitVertSeg.Tag = GLOBAL_PARAMETERS.IsSplittingElementOnSlopedFrameSplitVertically;
+			}
+			return splitVertSeg;
 		}
 
         void RearangeSplitsToAdhereToLastSplitMinimalDistaceSetting(List<CurveAndVerticalSegment> splits, XYZ measureDirection, StudSplitSettings splitSettings, FamilyInstance studInstance, Plane framePlane)
@@ -239,8 +248,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
 					{
 						splits.Remove(lastSplit);
 						XYZ lastSplitPoint = measureLastPoint + measureDirection.Negate()*(splitSettings.MinimalDistanceOfLastSplit + GetGapOnOneSide(splitSettings, topOrbottom));
-						Line l = LineUtils.GetLineOfMinimalLengthFromMidPoint(_doc, lastSplitPoint, _frame.CommonWallFrameInfo.FrameV.LeftToRight);
-						Line lProjected = l.CurveProjectionOnPlane(framePlane) as Line;
+						CurveAndVerticalSegment movedSplit = CreateSplitAt(lastSplitPoint, splitSettings, framePlane);
 						// The moved cut is kept only if it still lies ahead of the base point.
 						// Otherwise the stud is too short for it, and the close cut is just
 						// dropped.
@@ -253,12 +261,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
 								.GetVector(x.C.GetMiddlePointOfCurve(), lastSplitPoint).IsVectorPointingToSide(measureDirection, 0) 
 								|| VectorUtils.IsVectorsEqual(VectorUtils.GetVector(x.C.GetMiddlePointOfCurve(), lastSplitPoint), XYZ.Zero)
 							);
-							var splitVertSeg = new CurveAndVerticalSegment(lProjected);
-							if (splitSettings.SplitBySlope)
-							{
-								splitVertSeg.Tag = GLOBAL_PARAMETERS.IsSplittingElementOnSlopedFrameSplitVertically;
-							}
-							splits.Add(splitVertSeg);
+							splits.Add(movedSplit);
 						}
 					}
 				}
@@ -270,14 +273,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
 				    bool anySplitSet = VectorUtils.GetVector(measureBasePoint, lastPt).IsVectorPointingToSide(measureDirection, 0);
 					if (anySplitSet)
 					{
-					    Line l = LineUtils.GetLineOfMinimalLengthFromMidPoint(_doc, lastPt, _frame.CommonWallFrameInfo.FrameV.LeftToRight);
-						Line lProjected = l.CurveProjectionOnPlane(framePlane) as Line;
-						var splitVertSeg = new CurveAndVerticalSegment(lProjected);
-						if (splitSettings.SplitBySlope)
-						{
-							splitVertSeg.Tag = GLOBAL_PARAMETERS.IsSplittingElementOnSlopedFrameSplitVertically;
-						}
-						splits.Add(splitVertSeg);
+						splits.Add(CreateSplitAt(lastPt, splitSettings, framePlane));
 					}
 				}
 			}
