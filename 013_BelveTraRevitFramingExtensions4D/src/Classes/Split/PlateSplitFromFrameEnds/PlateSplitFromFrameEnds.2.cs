@@ -105,6 +105,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
                 foreach (var plateSplitInfo in plateSettings.PlateSplitData)
                 {
                     var firstPlateNumber = plateNumber;
+                    // A block item that joins several plates covers that many plate numbers;
+                    // items that are missing or fail to resolve count as a single plate.
+                    var joinedPlateCount = GetJoinedPlateCount(index, isBottomPlate);
 
                     if (plateSplitInfo.HasSplitAndValidStudNumber())
                     {
@@ -126,18 +129,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
                                 try
                                 {
                                     // A block item that joins several plates gets one split per
-                                    // plate, so items that are missing or fail to resolve fall
-                                    // back to a single plate.
-                                    var count = 1;
-
-                                    if (isBottomPlate)
-                                        count = _frameManager.Frame.DefaultFrameInfo.BottomPlateSettings.Block.Definition.Items[index].JoinItemDefinition.Count;
-                                    else
-                                        count = _frameManager.Frame.DefaultFrameInfo.TopPlateSettings.Block.Definition.Items[index].JoinItemDefinition.Count;                                    
-
-                                    // Example: a count of 3 adds two more splits, giving plate
-                                    // numbers n, n+1 and n+2, all at the same stud.
-                                    for (int i = 0; i < count - 1; i++)
+                                    // plate. Example: a count of 3 adds two more splits, giving
+                                    // plate numbers n, n+1 and n+2, all at the same stud.
+                                    for (int i = 0; i < joinedPlateCount - 1; i++)
                                     {
                                         plateNumber++;
                                         splits.Add(CreateSplitFromFrameEndSplitSettings(lineOfStudSplitting, studSplittingUid, plateSplitInfo, splitIsFromLeftFrameEnd, isBottomPlate, plateNumber));
@@ -150,7 +144,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
 
                     // This advances past all of the item's plates even when no split was made, so
                     // numbering stays aligned with the block items.
-                    plateNumber = Math.Max(plateNumber, firstPlateNumber + GetJoinedPlateCount(index, isBottomPlate) - 1);
+                    plateNumber = Math.Max(plateNumber, firstPlateNumber + joinedPlateCount - 1);
                     index++;
                     plateNumber++;
                 }
