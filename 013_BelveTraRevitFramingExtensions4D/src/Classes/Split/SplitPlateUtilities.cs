@@ -202,20 +202,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split
                         seg.ProfileCurve.FramingBeamsMngr.FramingBeams.Any(x => x.SplittedBeams != null && x.SplittedBeams.Count > 0);
                 if (seg.Splits != null || alreadyHaveCreatedPlateBecauseOfCustomTJoins)
                 {
-                    // plateCountOffset is passed by ref, so GetNeededSplits may reset it to 0. The
-                    // plate numbers it returns are already local to this segment's plate list.
+                    // The plate numbers GetNeededSplits returns are already local to this
+                    // segment's plate list.
                     List<Tuple<int, List<DataClasses.FramingBeam>>> plateNumberAndFramingBeams =
-                        GetNeededSplits(doc, seg, ref plateCountOffset, plateRowOffset, frame, plateType);
+                        GetNeededSplits(doc, seg, plateCountOffset, plateRowOffset, frame, plateType);
                     for (int i = 0; i < seg.ProfileCurve.FramingBeamsMngr.FramingBeams.Count; i++)
                     {
                         // Returned plate numbers are local. Plate index 0 of this segment is found
                         // under number 0 whatever the offset.
-                        int takeIndex = i;
-                        if (plateNumberAndFramingBeams.Any(x => x.Item1 == takeIndex))
+                        if (plateNumberAndFramingBeams.Any(x => x.Item1 == i))
                         {
                             DataClasses.FramingBeam framingBeam = seg.ProfileCurve.FramingBeamsMngr.FramingBeams[i];
                             Tuple<int, List<DataClasses.FramingBeam>> plateNumerAndFramingBeam =
-                                plateNumberAndFramingBeams.Find(x => x.Item1 == takeIndex);
+                                plateNumberAndFramingBeams.Find(x => x.Item1 == i);
                             int plateCount = plateNumerAndFramingBeam.Item2.Count;
                             if (framingBeam.SplittedBeams == null)
                             {
@@ -274,11 +273,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split
         /// Builds the split pieces for each plate of the segment, as pairs of plate index and
         /// pieces. Plate numbers in the split settings count across all plates of the frame, so
         /// they are shifted by plateCountOffset to index this segment's plate list. When only
-        /// all-plates splits (-99) exist, plateCountOffset is set to 0 through the ref, and the
-        /// caller then matches indices without an offset.
+        /// all-plates splits (-99) exist, the entries are built per plate of the segment and no
+        /// offset is applied. Either way the returned plate numbers are local to the segment.
         /// </summary>
         public static List<Tuple<int, List<DataClasses.FramingBeam>>>
-            GetNeededSplits(Document doc, ProfileSegment segment, ref int plateCountOffset, int plateRowOffset, TotalFrame frame, StudType plateType)
+            GetNeededSplits(Document doc, ProfileSegment segment, int plateCountOffset, int plateRowOffset, TotalFrame frame, StudType plateType)
         {
             var retVal = new List<Tuple<int, List<DataClasses.FramingBeam>>>();
 
