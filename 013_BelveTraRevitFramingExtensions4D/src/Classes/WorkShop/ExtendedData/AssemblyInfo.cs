@@ -68,37 +68,33 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
 
         public static void Persist(Autodesk.Revit.DB.Element element,object obj,string fieldName)
         {
-            try
+            Autodesk.Revit.DB.ExtensibleStorage.Schema schema = AssemblyPersistance.GetOrCreateSchema();
+            if (schema != null)
             {
-                Autodesk.Revit.DB.ExtensibleStorage.Schema schema = AssemblyPersistance.GetOrCreateSchema();
-                if (schema != null)
+                Autodesk.Revit.DB.ExtensibleStorage.Entity entity = new Autodesk.Revit.DB.ExtensibleStorage.Entity(schema);
+
+                Autodesk.Revit.DB.ExtensibleStorage.Entity entityOld = element.GetEntity(schema);
+
+                IDictionary<string, string> dictionary = new Dictionary<string, string>();
+
+                Autodesk.Revit.DB.ExtensibleStorage.Field field = schema.GetField(AssemblyPersistance.FieldName);
+
+                if (entityOld.IsValid())
                 {
-                    Autodesk.Revit.DB.ExtensibleStorage.Entity entity = new Autodesk.Revit.DB.ExtensibleStorage.Entity(schema);
-
-                    Autodesk.Revit.DB.ExtensibleStorage.Entity entityOld = element.GetEntity(schema);
-
-                    IDictionary<string, string> dictionary = new Dictionary<string, string>();
-
-                    Autodesk.Revit.DB.ExtensibleStorage.Field field = schema.GetField(AssemblyPersistance.FieldName);
-
-                    if (entityOld.IsValid())
-                    {
-                        entity = entityOld;
-                        dictionary = entity.Get<IDictionary<string, string>>(field);
-                    }
-                    if (dictionary.ContainsKey(fieldName))
-                    {
-                        dictionary[fieldName] = Extentions.Utilities.Serializer.SerializeXml(obj);
-                    }
-                    else
-                    {
-                        dictionary.Add(fieldName, Extentions.Utilities.Serializer.SerializeXml(obj));
-                    }
-                    entity.Set(field, dictionary);
-                    element.SetEntity(entity);
+                    entity = entityOld;
+                    dictionary = entity.Get<IDictionary<string, string>>(field);
                 }
+                if (dictionary.ContainsKey(fieldName))
+                {
+                    dictionary[fieldName] = Extentions.Utilities.Serializer.SerializeXml(obj);
+                }
+                else
+                {
+                    dictionary.Add(fieldName, Extentions.Utilities.Serializer.SerializeXml(obj));
+                }
+                entity.Set(field, dictionary);
+                element.SetEntity(entity);
             }
-            catch { throw; }
         }
 
         /// <summary>
