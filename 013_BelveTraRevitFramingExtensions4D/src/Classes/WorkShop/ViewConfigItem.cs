@@ -47,13 +47,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
           if (string.Equals (view.GetViewName (), viewNamePrefix + name) == false)
           {
             if (addErrorsToLog)
-              AssemblyErrorLoger.Log (ReportItemType.SettingAssemblyViewNameFailed
-                                    ,view
-                                    ,
-                                      string.Format (Resources.ML.SmartAssembliesML.GetString (Resources.ML.SmartAssemblies.warnSettingAssemblyViewNameFailed)
-                                                    ,viewNamePrefix + name
-                                                    )
-                                    );
+              LogSetViewNameFailed (view, viewNamePrefix + name);
             return false;
           }
         }
@@ -61,17 +55,24 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
       catch
       {
         if (addErrorsToLog)
-          AssemblyErrorLoger.Log (ReportItemType.SettingAssemblyViewNameFailed
-                                ,view
-                                ,
-                                  string.Format (Resources.ML.SmartAssembliesML.GetString (Resources.ML.SmartAssemblies.warnSettingAssemblyViewNameFailed)
-                                                ,viewNamePrefix + name
-                                                )
-                                );
+          LogSetViewNameFailed (view, viewNamePrefix + name);
         return false;
       }
       // Also reached when view is null or when the combined name is blank.
       return true;
+    }
+
+    private static void LogSetViewNameFailed (View view
+                                             ,string viewName
+                                             )
+    {
+      AssemblyErrorLoger.Log (ReportItemType.SettingAssemblyViewNameFailed
+                            ,view
+                            ,
+                              string.Format (Resources.ML.SmartAssembliesML.GetString (Resources.ML.SmartAssemblies.warnSettingAssemblyViewNameFailed)
+                                            ,viewName
+                                            )
+                            );
     }
   }
 }
