@@ -126,12 +126,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
                     Parent = node,
                     NodeData = new EndPointAndElement<Element>(curveConnExtend.ConnectionInfo.SecondCurveEndPointInConnection, element)
                 };
-                if (!AddChild(node, newNode))
-                {
-                    // Skips only a neighbour already visited at that end. The remaining neighbours
-                    // and the child expansion below still run for this node.
-                    continue;
-                }
+                // A neighbour already visited at that end is not added. The remaining neighbours
+                // and the child expansion below still run for this node.
+                AddChild(node, newNode);
             }
 
             foreach (ConnectedElementsNode<EndPointAndElement<Element>> child in node.Childs)
