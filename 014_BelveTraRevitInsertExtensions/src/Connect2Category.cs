@@ -270,12 +270,12 @@ namespace BelveTra.Revit.InsertExtensions
 
                 if (projIE.Count > 1)
                 {
-                    var ttt = new List<PointAndElement>(pointsAndIntersectionIElements);
+                    var ttt = pointsAndIntersectionIElements;
+
+                    var lineMain = mainElement.GetLocationCurveLine();
 
                     foreach (PointAndElement iElement in pointsAndIntersectionIElements)
                     {
-                        var lineMain = mainElement.GetLocationCurveLine();
-
                         var line1 = iElement.Element.GetLocationCurveLine();
 
                         if (LineUtils.IsLinesParallel(lineMain, line1))
