@@ -213,6 +213,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                 switch (cutType)
                 {
                     case CutConnectedElementWithDetailType.cutConnectedElement:
+                    case CutConnectedElementWithDetailType.cutHostingElementAndCutConnectedElement:
                         hostingElement = ConnectToElement.ConnectTo;
                         cutingElement = detail;
                         break;
@@ -224,10 +225,6 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                         // Assumes ConnectTo is non-null here; a null value would throw before
                         // Cut's own null check is reached.
                         hostingElement = ConnectToElement.ConnectTo.GetHostElement();
-                        cutingElement = detail;
-                        break;
-                    case CutConnectedElementWithDetailType.cutHostingElementAndCutConnectedElement:
-                        hostingElement = ConnectToElement.ConnectTo;
                         cutingElement = detail;
                         break;
                 }
