@@ -637,6 +637,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
             // whichever property setter raised the event.
             try
             {
+                // Only part and sheathing settings are passed on to the tabs.
+                if (!(SAS is PartConfigurationVM || SAS is SheathingConfigurationVM))
+                {
+                    return;
+                }
+
                 foreach (TreeViewNodeProvider f in this.TreeNodes)
                 {
                     foreach (ITreeViewTabProvider l in f.TabsProvider)
@@ -650,8 +656,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
                             // declaring that method. The current settings object is passed as its
                             // only argument.
                             MethodInfo refreshTabImages = l.GetType().GetMethod("RefreshTabImages");
-                            if (refreshTabImages != null &&
-                                (SAS is PartConfigurationVM || SAS is SheathingConfigurationVM))
+                            if (refreshTabImages != null)
                             {
                                 refreshTabImages.Invoke(l, new object[] { SAS });
                             }
