@@ -416,10 +416,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             // Symbol ids are resolved in DetailSettings.doc, and ids that do not resolve to an
             // ElementType are dropped. An empty cache is built in full instead, which takes in the
             // loaded family too.
-            if (family != null && _familyNameToTypeName.Keys.Count == 0)
-                ConstructCacheIfEmpty();
-            else if (family != null)
-                AddToCache(family.GetFamilySymbolIds().Select(x => DetailSettings.doc.GetElement(x) as ElementType).Where(x => x != null).ToList());
+            if (family != null)
+            {
+                if (_familyNameToTypeName.Keys.Count == 0)
+                    ConstructCache(DetailSettings.doc);
+                else
+                    AddToCache(family.GetFamilySymbolIds().Select(x => DetailSettings.doc.GetElement(x) as ElementType).Where(x => x != null).ToList());
+            }
         }
         private static void AddToCache<T>(List<T> symbols) where T : ElementType
         {
