@@ -380,7 +380,7 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             foreach (RibbonItem ribbonItem in ribbonPanel.Source.Items)
             {
                 // compare id !
-                if (ribbonItem.Id.EndsWith("%" + itemName))
+                if (ribbonItem.Id != null && ribbonItem.Id.EndsWith("%" + itemName))
                 {
                     // A null isVisible toggles the current visibility, so calling it twice
                     // restores the original state.
