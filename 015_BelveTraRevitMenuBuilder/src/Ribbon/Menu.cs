@@ -209,8 +209,11 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
                     if (_menuBuilder.GetMenuItemType(item) == MenuItemType.Pull)
                     {
                         IMenuItem pullDown = GetPullDownItem(item);
-                        name = pullDown.Name;
-                        result.Items.Add(pullDown);
+                        if (pullDown != null)
+                        {
+                            name = pullDown.Name;
+                            result.Items.Add(pullDown);
+                        }
                     }
 
                     if (_menuBuilder.GetMenuItemType(item) == MenuItemType.Push)
@@ -270,7 +273,7 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
         {
             PulldownMenuItem item = menuItem as PulldownMenuItem;
 
-            // An unnamed pulldown returns null. A stack that holds one adds that null to its
+            // An unnamed pulldown returns null. A stack that holds one leaves it out of its
             // Items.
             if (string.IsNullOrEmpty(item.Name)) return null;
 
@@ -375,13 +378,13 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             result.ToolTip = GetTooltip(result, isItemNameEnteredManualy, pushMenuItem);
             result.LongDescription = GetLongDescription(result, isItemNameEnteredManualy, pushMenuItem);
 
-            // This overwrites any Title set on the input. The title always comes from the
+            // A Title set on the input is kept. Otherwise the title comes from the
             // localized lookup for the resolved name.
-            result.Title = GetTitle(result.Name);
+            result.Title = string.IsNullOrEmpty(pushMenuItem.Title) ? GetTitle(result.Name) : pushMenuItem.Title;
 
             // A "$" in a returned string is treated as a missing resource. Only a manually named
             // item with a ClassType gets a second lookup under the class name.
-            if (result.Title.Contains("$") & isItemNameEnteredManualy && pushMenuItem.ClassType != null)
+            if (string.IsNullOrEmpty(pushMenuItem.Title) && result.Title.Contains("$") & isItemNameEnteredManualy && pushMenuItem.ClassType != null)
             {
                 var xName = pushMenuItem.ClassType.Name;
                 result.Title = _menuBuilder.GetLocalizedString(xName);

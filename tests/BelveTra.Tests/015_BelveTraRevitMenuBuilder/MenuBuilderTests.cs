@@ -63,5 +63,16 @@ namespace BelveTra.Tests.MenuBuilder
             builder.UpdateMenuItemVisibility("MB.Tab", "MB.Panel", "ExportCommand");
             Assert.False(export.Visible);
         }
+
+        [Fact]
+        public void AnUnnamedPulldownInAStackIsLeftOut()
+        {
+            var builder = new Revit.MenuBuilder.Ribbon.MenuBuilder(new UIControlledApplication(), "Framing.dll", k => "$(" + k + ")", k => null, () => null);
+            var menu = new Menu(builder);
+
+            var stack = (StackMenuItem)menu.CreateStackMenuItem(new StackMenuItem { Name = "MB.Stack", Items = { new PulldownMenuItem(), menu.CreatePushItem<UpCommand>() } });
+
+            Assert.Equal(new[] { "UpCommand" }, stack.Items.Select(i => i.Name));
+        }
     }
 }
