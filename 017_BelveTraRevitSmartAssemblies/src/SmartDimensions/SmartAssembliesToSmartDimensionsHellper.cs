@@ -62,7 +62,7 @@ namespace BelveTra.Revit.SmartAssemblies.SmartDimensions
             out DimensionPersister persister)
         {
             // When both the smart and the rebar passes run, the persister returned is the one from
-            // the rebar pass.
+            // the rebar pass, unless that pass produced none.
             persister = null;
 
             try
@@ -102,7 +102,12 @@ namespace BelveTra.Revit.SmartAssemblies.SmartDimensions
                         smartAssembliesDimensionSettings.RebarSettings,
                         DimensioningType.Rebar,
                         smartAssembliesDimensionSettings,
-                        out persister);
+                        out DimensionPersister rebarPersister);
+
+                    if (rebarPersister != null)
+                    {
+                        persister = rebarPersister;
+                    }
                 }
 
                 // Totals are replaced after both passes, so they see the lists with the smart
