@@ -145,6 +145,8 @@ namespace BelveTra.Revit.SmartTags
                         if (config == null)
                             return;
                     }
+                    if (config == null)
+                        break;
                 }
 
                 doBeforeTagsCreation?.Invoke();

@@ -125,6 +125,16 @@ namespace BelveTra.Tests.SmartTags
         }
 
         [Fact]
+        public void WithNoConfigurationSavedNothingIsTagged()
+        {
+            Directory.Delete(Path.Combine(_folder, "Tags"), true);
+
+            SmartTagsAsyncMainViewVM.TagElementsInView(ActiveIn(_plan));
+
+            Assert.Empty(Tags());
+        }
+
+        [Fact]
         public void AnAssemblyViewIsTaggedByTheConfigurationItsViewConfigurationNames()
         {
             var uiApp = ActiveIn(_plan);
