@@ -169,6 +169,10 @@ namespace BelveTra.Revit.SmartTags.TreeView
 
             SaveConfigAsNew(newRevitTaggingConfig, inputBoxViewModel.Value);
 
+            var existingWrapper = TaggingConfigurations.FirstOrDefault(c => c.Name == inputBoxViewModel.Value);
+            if (existingWrapper != null)
+                TaggingConfigurations.Remove(existingWrapper);
+
             // Reloaded from the repository instead of wrapping the in-memory copy, so the new
             // entry matches what was stored and becomes the selection.
             LoadNewTaggingConfiguration(inputBoxViewModel.Value);
