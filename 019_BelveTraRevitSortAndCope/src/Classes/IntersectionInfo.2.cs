@@ -131,9 +131,9 @@ namespace BelveTra.Revit.SortAndCope.Classes
                         IntersectionInfo info = new IntersectionInfo();
                         info.Beam = beam;
 
-                        // Being a member of the given list decides whether it counts as a chord,
-                        // so the caller's list determines isChord.
-                        bool isChord = IsItAChord(beamsToProceed, beam);
+                        // Whether the given list holds chords decides whether it counts as a chord,
+                        // so the caller's proceedingChords flag determines isChord.
+                        bool isChord = proceedingChords && IsItAChord(beamsToProceed, beam);
 
                         LocationCurve lc = beam.Location as LocationCurve;
 
