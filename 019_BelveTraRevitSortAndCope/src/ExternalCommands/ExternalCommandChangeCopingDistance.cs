@@ -144,7 +144,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         {
                             // Framing hosted by a truss is skipped here, so when trusses are also
                             // collected their members are not changed twice.
-                            if (item1.Host != null)
+                            if (item1.Host != null && _copingDistanceTypes.Contains("Truss"))
                             {
                                 if (item1.Host is Truss)
                                     continue;

@@ -203,6 +203,21 @@ namespace BelveTra.Tests.SortAndCope
         }
 
         [Fact]
+        public void CopingDistanceAlsoChangesOnTrussMembersWhenOnlyBeamsAreSelected()
+        {
+            var truss = Truss.Create(_doc, new TrussType(_doc).Id, ElementId.InvalidElementId, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)));
+            FamilyInstance beam = Beam(0, 2, 10, 2), member = _doc.Create.NewFamilyInstance(XYZ.Zero, _beamType, truss, _level, StructuralType.Beam);
+            member.AddParameter(new Parameter(BuiltInParameter.STRUCTURAL_COPING_DISTANCE, "Coping Distance", StorageType.Double, 25 * Mm));
+            beam.get_Parameter(BuiltInParameter.STRUCTURAL_COPING_DISTANCE).Set(25 * Mm);
+            Select(beam);
+            Answer(("CopingDistanceFrom", 25), ("CopingDistanceTo", 40), ("CopingDistanceAll", false), ("CopingInAllProject", true));
+
+            Assert.Equal(Result.Succeeded, new ExternalCommandChangeCopingDistance().ChangeCopingDistance(new Dictionary<string, object>(), _uiApp));
+
+            Assert.Equal(40 * Mm, Get(member, BuiltInParameter.STRUCTURAL_BEAM_COPING_DISTANCE), 6);
+        }
+
+        [Fact]
         public void BeamsEndingAtASelectedColumnAreCopedAgainstIt()
         {
             var column = Member(_columnType, new XYZ(0, 0, 0), new XYZ(0, 0, 6), StructuralType.Column);
