@@ -45,8 +45,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
         #region Methods
 
         /// <summary>
-        /// Loops until two beams are picked; a failed or cancelled pick leaves the element null, so
-        /// the loop only exits when both picks are beams.
+        /// Loops until two beams are picked; a failed pick leaves the element null, so the loop
+        /// only exits when both picks are beams or when the user cancels a pick.
         /// </summary>
         public static Result CopeSelected(UIApplication uiApp)
         {
@@ -69,14 +69,14 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             while (true)
             {
                 r1 = null;
-                // PickObject throws when the user cancels; swallowing it leaves r1 null so the
-                // check below shows a message and asks again.
-                try { r1 = uidoc.Selection.PickObject(ObjectType.Element); } catch {; }
+                // PickObject throws when the user cancels, which ends the command; other failures
+                // leave r1 null so the check below shows a message and asks again.
+                try { r1 = uidoc.Selection.PickObject(ObjectType.Element); } catch (Autodesk.Revit.Exceptions.OperationCanceledException) { return Result.Cancelled; } catch {; }
                 oBeam1 = null;
                 try { oBeam1 = doc.GetElement(r1) as FamilyInstance; } catch {; }
 
                 r2 = null;
-                try { r2 = uidoc.Selection.PickObject(ObjectType.Element); } catch {; }
+                try { r2 = uidoc.Selection.PickObject(ObjectType.Element); } catch (Autodesk.Revit.Exceptions.OperationCanceledException) { return Result.Cancelled; } catch {; }
                 oBeam2 = null;
                 try { oBeam2 = doc.GetElement(r2) as FamilyInstance; } catch {; }
 
@@ -215,7 +215,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             }
             catch (Exception)
             {
-                oTransaction.RollBack();
+                if (oTransaction.HasStarted()) oTransaction.RollBack();
             }
 
             // The coping step runs even when the extension step failed or was skipped, so a beam

@@ -186,6 +186,14 @@ namespace BelveTra.Tests.SortAndCope
         }
 
         [Fact]
+        public void CancellingThePickEndsTheCopeCommand()
+        {
+            Beam(0, 0, 10, 0);
+
+            Assert.Equal(Result.Cancelled, ExternalCommandCope.CopeSelected(_uiApp));
+        }
+
+        [Fact]
         public void CopingDistanceFromOneValueChangesToAnotherInTheWholeProject()
         {
             FamilyInstance a = Beam(0, 0, 10, 0), b = Beam(0, 2, 10, 2), c = Beam(0, 4, 10, 4);
