@@ -131,12 +131,14 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         return res;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
                     if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
                     {
                         transaction.RollBack();
                     }
+                    Autodesk.Revit.UI.TaskDialog.Show(transactionName, ex.Message);
+                    res = Result.Failed;
                 }
             }
 
@@ -421,7 +423,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                             else
                             {
                                 CutFailureReason cfr = default(CutFailureReason);
-                                if (SolidSolidCutUtils.CanElementCutElement(beam, oMainBeam, out cfr) && SolidSolidCutUtils.IsAllowedForSolidCut(beam))
+                                if (SolidSolidCutUtils.CanElementCutElement(oMainBeam, beam, out cfr) && SolidSolidCutUtils.IsAllowedForSolidCut(beam))
                                 {
                                     SolidSolidCutUtils.AddCutBetweenSolids(uiApp.ActiveUIDocument.Document, beam, oMainBeam, CutUtils.CUT_SPLIT_FACES);
                                 }
