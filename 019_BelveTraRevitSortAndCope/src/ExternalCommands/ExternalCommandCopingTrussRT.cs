@@ -122,9 +122,9 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 // of the method expects.
                 RegistryConfig.SaveLastValue(Resources.SoftwareName, "SetDefaultCopingDistanceTo", Convert.ToString(optionalParameters["CopingDistanceTo"]));
 
-                // Called with all flags at their defaults, so neither cutting nor coping is
-                // enabled and MakeCoping changes nothing; only the saved distance is updated.
-                MakeCoping(trusses, (double)optionalParameters["CopingDistanceTo"]);
+                // Coping is enabled and cutting is not, so every member is coped by the
+                // given distance.
+                MakeCoping(trusses, (double)optionalParameters["CopingDistanceTo"], false, true);
             }
             else
             {
