@@ -28,7 +28,7 @@ namespace BelveTra.Revit.UnitUtilities.HelperUtilities
             // removed. "4' 6\"" gives "6\"".
             if (valArray.Length == 2) {
                 // get just the right pot of the feet france string: 4' - 1- 1/2"
-                rtnVal = valArray[1].Trim().Replace("-", "");
+                rtnVal = valArray[1].Replace("-", "").Trim();
 
                 // if it has a frac denominator
                 if (rtnVal.Contains("/")) {

@@ -89,6 +89,7 @@ namespace BelveTra.Tests.UnitUtilities
             Assert.Equal("OTHER", TypeCatalogUtils.ParameterTypeDescription(new InternalDefinition { DataType = SpecTypeId.String.Text }));
             Assert.Null(TypeCatalogUtils.ParameterUnitsDescription(length));
             Assert.Equal("2\"", "4' 1 1/2\"".GetInchesPartFromFeetFractionalInches());
+            Assert.Equal("2\"", "4' - 1 1/2\"".GetInchesPartFromFeetFractionalInches());
         }
     }
 }
