@@ -112,7 +112,7 @@ namespace BelveTra.Revit.UnitUtilities
         public static double DUT_PASCALS_To_Parameter_Dut(this double val, Parameter p)
         {
             try {
-                var resultVal = val.DUT_PASCALS_FromApi().To_Parameter_Dut(p);
+                var resultVal = val.DUT_PASCALS_ToApi().To_Parameter_Dut(p);
                 return resultVal;
             } catch { return 0; }
         }
@@ -124,7 +124,7 @@ namespace BelveTra.Revit.UnitUtilities
         public static double DUT_LITERS_PER_SECOND_To_Parameter_Dut(this double val, Parameter p)
         {
             try {
-                var resultVal = val.DUT_LITERS_PER_SECOND_FromApi().To_Parameter_Dut(p);
+                var resultVal = val.DUT_LITERS_PER_SECOND_ToApi().To_Parameter_Dut(p);
                 return resultVal;
             } catch { return 0; }
         }
