@@ -17,4 +17,10 @@ namespace System.Windows.Data
 
         object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture);
     }
+
+    public class Binding
+    {
+        // Returned by a converter to leave the other side of the binding as it is.
+        public static readonly object DoNothing = new object();
+    }
 }

@@ -128,6 +128,8 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
                 // Parses with the document captured in Convert; null if Convert never succeeded.
                 double r= MyUnit.ConvertAreaToApiFromVisibleStringValue(v, Document, ref provideUnitsInInches);
+                // The flag tells whether the text parsed; if not, nothing is written back.
+                if (!provideUnitsInInches) return new object[] { System.Windows.Data.Binding.DoNothing };
 
               
                   return new object[] { r };
@@ -138,8 +140,8 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
             }
 
-            // Zero is written back when parsing throws.
-            return new object[] { 0 };
+            // Nothing is written back when parsing throws.
+            return new object[] { System.Windows.Data.Binding.DoNothing };
 
         }
 
