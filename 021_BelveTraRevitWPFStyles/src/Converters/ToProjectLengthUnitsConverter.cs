@@ -130,7 +130,9 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
 
                 // Uses the document captured by the last successful Convert.
-                double r = MyUnit.ConvertLengthToApiFromVisibleStringValue(v, Document);
+                double r = MyUnit.ConvertLengthToApiFromVisibleStringValue(v, Document, ref provideUnitsInInches);
+                // The flag tells whether the text parsed; if not, nothing is written back.
+                if (!provideUnitsInInches) return new object[] { System.Windows.Data.Binding.DoNothing };
 
 
                 return new object[] { r };
@@ -141,7 +143,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
             }
 
-            return new object[] { 0 };
+            return new object[] { System.Windows.Data.Binding.DoNothing };
 
         }
 
