@@ -78,7 +78,10 @@ namespace BelveTra.Revit.WPFStyles.Converters
             {
                 string s = value.ToString();
 
-                double v = MyUnit.ConvertLengthToApiFromVisibleStringValue(s, Doc);
+                bool converted = false;
+                double v = MyUnit.ConvertLengthToApiFromVisibleStringValue(s, Doc, ref converted);
+                // Text that does not parse is reported as a conversion error.
+                if (!converted) return System.Windows.DependencyProperty.UnsetValue;
                 return v;
 
             }
@@ -88,8 +91,8 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
             }
 
-            // An int zero is returned when parsing fails or value is null.
-            return 0;
+            // UnsetValue is returned when parsing fails or value is null, so the binding reports a conversion error.
+            return System.Windows.DependencyProperty.UnsetValue;
 
 
 
