@@ -65,7 +65,10 @@ namespace BelveTra.Revit.WPFStyles.Converters
                 string s = value.ToString();
 
                 // If Convert never succeeded, Document is still null here.
-                double v = MyUnit.ConvertLengthToApiFromVisibleStringValue(s, Document);
+                bool converted = false;
+                double v = MyUnit.ConvertLengthToApiFromVisibleStringValue(s, Document, ref converted);
+                // Nothing is written back when the text does not parse.
+                if (!converted) return new object[] { System.Windows.Data.Binding.DoNothing };
                 return new object[] { v };
 
             }
@@ -76,7 +79,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
             }
 
             // ConvertBack returns a one-element array whatever the number of bindings.
-            return new object[] { 0 };
+            return new object[] { System.Windows.Data.Binding.DoNothing };
 
 
 

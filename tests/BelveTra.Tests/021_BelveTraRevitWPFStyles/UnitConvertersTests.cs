@@ -28,5 +28,19 @@ namespace BelveTra.Tests.WPFStyles
             var degrees = (string)angle.Convert(new object[] { Math.PI / 4, mm }, typeof(string), null, null);
             Assert.Equal(Math.PI / 4, (double)angle.ConvertBack(degrees, new Type[2], null, null)[0], 6);
         }
+
+        [Fact]
+        public void TextThatDoesNotParseLeavesTheSourceAsItWas()
+        {
+            var mm = new Document();
+            var length = new ToProjectLengthUnitsConverter();
+            var area = new ToProjectAreaUnitsConverter();
+            length.Convert(new object[] { 1.0, mm }, typeof(string), null, null);
+            area.Convert(new object[] { 1.0, mm }, typeof(string), null, null);
+            Assert.Same(System.Windows.Data.Binding.DoNothing, length.ConvertBack("abc", new Type[2], null, null)[0]);
+            Assert.Same(System.Windows.Data.Binding.DoNothing, area.ConvertBack("abc", new Type[2], null, null)[0]);
+            Assert.Same(System.Windows.Data.Binding.DoNothing, new ToProjectUnitsConverter().ConvertBack("470", new Type[2], null, null)[0]);
+            Assert.Same(System.Windows.DependencyProperty.UnsetValue, new ToProjectLengthUnitsMarkupExtension(mm).ConvertBack("abc", typeof(double), null, null));
+        }
     }
 }
