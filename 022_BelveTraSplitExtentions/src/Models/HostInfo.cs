@@ -48,15 +48,15 @@ namespace BelveTra.SplitExtentions.Models
 				HostGuid = guid;
 				Layer = layerType;
 				// The host record is saved before curves are pruned and saved, so it is written
-				// even if a later curve save throws; any exception is swallowed and nothing
-				// reports failure.
+				// even if a later curve save throws; any exception is passed on to the
+				// caller.
 				PersistanceSchema.Save( doc, this );
 				HostSides.ForEach( hs => hs.RemoveAllInvalidLayoutCurves() );
 				HostSides.ForEach( hs => hs.AllPanelCurves.ForEach( lc => lc.SaveInfo( lc.ModelCurve, curvePersistanceSchema ) ) );
 			}
-			catch( Exception ex )
+			catch( Exception )
 			{
-				string s = ex.ToString();
+				throw;
 			}
 		}
 
