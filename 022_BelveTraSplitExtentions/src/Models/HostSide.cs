@@ -171,8 +171,8 @@ namespace BelveTra.SplitExtentions.Models
             {
                 
             }
-            // Also reached only after a swallowed exception, and it returns LRV rather than BTV.
-            return HostSideVectors.LRV.GetXYZ();
+            // Also reached only after a swallowed exception, and it returns BTV.
+            return HostSideVectors.BTV.GetXYZ();
         }
 
         [XmlIgnore]
