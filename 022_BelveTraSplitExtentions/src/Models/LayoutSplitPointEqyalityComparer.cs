@@ -23,8 +23,8 @@ namespace BelveTra.SplitExtentions.Models
 
         public int GetHashCode(LayoutSplitPoint bx)
         {
-            // This throws if bx or its P is null.
-            return bx.P.GetHashCode();
+            // All points share one hash so that points equal within the tolerance are always compared by Equals.
+            return 0;
         }
     }
 }
