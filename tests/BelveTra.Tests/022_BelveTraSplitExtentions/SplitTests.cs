@@ -6,6 +6,7 @@ using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils;
 using BelveTra.Geometry;
 using BelveTra.GeometryAnalyzer.Models;
+using BelveTra.SplitExtentions;
 using BelveTra.SplitExtentions.Enums;
 using BelveTra.SplitExtentions.Models;
 using BelveTra.SplitExtentions.Persistance;
@@ -149,6 +150,32 @@ namespace BelveTra.Tests.SplitExtentions
             var vertical = doc.Elements.OfType<ModelCurve>().Skip(before).Select(m => m.GeometryCurve)
                 .Where(c => System.Math.Abs(c.GetEndPoint(0).X - c.GetEndPoint(1).X) < 1e-9).Select(c => c.GetEndPoint(0).X).ToList();
             Assert.Equal(new List<double> { 5, 12 }, vertical.Select(x => System.Math.Round(x, 6)).ToList());
+        }
+    
+        /// <summary>A wall's part divided from the start by the settings passed in (spacing 5), not the saved ones: a line at each piece's start, 0, 5, 10, 15.</summary>
+        [Fact]
+        public void PartSplitPointsByPassedSettings()
+        {
+            var doc = new Document();
+            var wall = PlainWall(doc);
+            PartUtils.CreateParts(doc, new List<ElementId> { wall.Id });
+            var uidoc = new UIDocument(doc);
+            uidoc.Selection.SetElementIds(new List<ElementId> { doc.Elements.OfType<Part>().Single().Id });
+            var before = doc.Elements.OfType<ModelCurve>().Count();
+
+            new DivideProvider(uidoc).Divide(uidoc, SpacingType.Start, null, new SplitSettings { StudSpacing = 5, MaxStudSpacing = 5 });
+
+            var vertical = doc.Elements.OfType<ModelCurve>().Skip(before).Select(m => m.GeometryCurve)
+                .Where(c => System.Math.Abs(c.GetEndPoint(0).X - c.GetEndPoint(1).X) < 1e-9).Select(c => System.Math.Round(c.GetEndPoint(0).X, 6)).ToList();
+            Assert.Equal(new List<double> { 0, 5, 10, 15 }, vertical);
+        }
+
+        private static Wall PlainWall(Document doc)
+        {
+            var type = new WallType(doc) { Name = "W", Width = 0.5 };
+            var wall = Wall.Create(doc, Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0)), type.Id, Level.Create(doc, 0).Id, 10, 0, false, false);
+            wall.GeometryObjects.Add(Prism(XYZ.BasisZ, 10, Loop(new XYZ(0, -0.25, 0), new XYZ(20, -0.25, 0), new XYZ(20, 0.25, 0), new XYZ(0, 0.25, 0))));
+            return wall;
         }
     
         /// <summary>The roof-to-panels tool on a picked top face: a footprint roof whose top lies on the face (slope 1/3 from the eave), recorded on the host.</summary>

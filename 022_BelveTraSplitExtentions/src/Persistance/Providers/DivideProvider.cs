@@ -25,6 +25,7 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
     public class DivideProvider
     {
         UIDocument _uidoc;
+        SplitSettings _splitSettings;
         
         public DivideProvider(UIDocument uidoc)
         {
@@ -97,7 +98,15 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
 
             elementInfo = boundProvider.GetElementInfo(parentObj, spaceType, selectedPart, splitSettings);
 
-            CreateDividePartsBySpacingType(elementInfo, uiDocument, spaceType, allGrids);
+            _splitSettings = splitSettings;
+            try
+            {
+                CreateDividePartsBySpacingType(elementInfo, uiDocument, spaceType, allGrids);
+            }
+            finally
+            {
+                _splitSettings = null;
+            }
         }
         /// <summary>
         /// Each split point becomes a bound line running along the host's bottom-to-top direction;
@@ -109,7 +118,7 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
 
             List<XYZ> splitPoints = new List<XYZ>();
             List<Curve> splitCurves = new List<Curve>();
-            splitPoints = GetSplitPoints(elementInfo, uidoc, spaceType, allGrids);
+            splitPoints = GetSplitPoints(elementInfo, uidoc, spaceType, allGrids, _splitSettings);
 
             if (splitPoints == null)
             {
