@@ -170,6 +170,18 @@ namespace BelveTra.Tests.SplitExtentions
             Assert.Equal(new List<double> { 0, 5, 10, 15 }, vertical);
         }
 
+        /// <summary>A wall's info without a part spans the wall (0 to 20), and split points at one place count once.</summary>
+        [Fact]
+        public void HostInfoWithoutPartAndDistinctSplitPoints()
+        {
+            var doc = new Document();
+            var info = new ElementSplitPointsProvider(doc).GetElementInfo(PlainWall(doc), SpacingType.Start);
+
+            Assert.Equal(new List<double> { 0, 20 }, new[] { info.FirstPoint.X, info.LastPoint.X }.Select(x => System.Math.Round(x, 6)).OrderBy(x => x).ToList());
+            var points = new[] { new LayoutSplitPoint { P = new XYZ(5, 0, 0) }, new LayoutSplitPoint { P = new XYZ(5, 0, 0) } };
+            Assert.Single(points.Distinct(new LayoutSplitPointEqyalityComparer()));
+        }
+
         private static Wall PlainWall(Document doc)
         {
             var type = new WallType(doc) { Name = "W", Width = 0.5 };

@@ -109,7 +109,7 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
         }
 
         /// <summary>
-        /// When part is null the extreme points are measured with a null element. With a null host
+        /// When part is null the extreme points are measured on the host. With a null host
         /// an empty ElementInfo is returned. Inserts are ordered only when a spacing type is given.
         /// </summary>
         public ElementInfo GetElementInfo(HostObject hostObject, SpacingType? spacingType, Part part = null, SplitSettings splitSettings = null)
@@ -129,7 +129,7 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
                 var elementPlanes = new FrameVectorBase(hostObject);
                 elementInfo.Planes = elementPlanes;
                                             
-                ElementGeometryBoundaryUtils.GetMostDistantPointsOfElement(part, elementPlanes.LeftToRight, out XYZ sP
+                ElementGeometryBoundaryUtils.GetMostDistantPointsOfElement(part ?? (Element)hostObject, elementPlanes.LeftToRight, out XYZ sP
                     , out XYZ eP, false, null);
 
                 elementInfo.Parent = hostObject;
