@@ -59,10 +59,9 @@ namespace BelveTra.SplitExtentions.Selection
                 if (layoutCurve != null && layoutCurve1 != null &&
                     layoutCurve.SidePanelGuids.Any(x => layoutCurve1.SidePanelGuids.Any(y => y == x)))
                 {
-                    // Here the casts to ModelCurve give null for FamilyInstance elements, whereas
-                    // GetLayoutCurve stores the raw element.
-                    layoutCurve.ModelCurve = elements[0] as ModelCurve;
-                    layoutCurve1.ModelCurve = elements[1] as ModelCurve;
+                    // Here the raw elements are stored, as GetLayoutCurve does.
+                    layoutCurve.ModelCurve = elements[0];
+                    layoutCurve1.ModelCurve = elements[1];
 
                     splitLayoutCurve = layoutCurve;
                     splitLayoutCurve1 = layoutCurve1;
@@ -144,8 +143,8 @@ namespace BelveTra.SplitExtentions.Selection
                 if (layoutCurve != null && layoutCurve1 != null &&
                     layoutCurve.MainPanelGuids.Any(x => layoutCurve1.MainPanelGuids.Any(y => y == x)))
                 {
-                    layoutCurve.ModelCurve = elements[0] as ModelCurve;
-                    layoutCurve1.ModelCurve = elements[1] as ModelCurve;
+                    layoutCurve.ModelCurve = elements[0];
+                    layoutCurve1.ModelCurve = elements[1];
 
                     splitLayoutCurve = layoutCurve;
                     splitLayoutCurve1 = layoutCurve1;
@@ -275,7 +274,7 @@ namespace BelveTra.SplitExtentions.Selection
                 var lc = LayoutCurve.GetLayoutCurveInfoFromElement(profileElements[0], dataSchema);
                 if (lc != null)
                 {
-                    lc.ModelCurve = profileElements[0] as ModelCurve;
+                    lc.ModelCurve = profileElements[0];
                     return lc;
                 }
             }
