@@ -88,12 +88,15 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
                     case SpacingType.InMiddle:
                         // Only the last segment's length is tested, yet both outer ends are
                         // adjusted by the same amount. With only two curves, indices 0 and 1 are
-                        // also the last two, so each curve is lengthened twice.
+                        // also the last two, so they are adjusted only once.
                         if (curves.Last()?.ApproximateLength < _minLenght)
                         {
                             var diffSize = _minLenght - curves.Last().ApproximateLength;
-                            curves[0] = CurveUtils.LenthenCurve(curves[0], 0, diffSize + halfGap);
-                            curves[1] = CurveUtils.LenthenCurve(curves[1], -(diffSize + halfGap), 0);
+                            if (curves.Count > 2)
+                            {
+                                curves[0] = CurveUtils.LenthenCurve(curves[0], 0, diffSize + halfGap);
+                                curves[1] = CurveUtils.LenthenCurve(curves[1], -(diffSize + halfGap), 0);
+                            }
                             curves[curves.Count - 1] = CurveUtils.LenthenCurve(curves[curves.Count - 1], diffSize + halfGap, 0);
                             curves[curves.Count - 2] = CurveUtils.LenthenCurve(curves[curves.Count - 2], 0, -(diffSize + halfGap));
                         }
