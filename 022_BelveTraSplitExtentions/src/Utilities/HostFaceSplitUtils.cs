@@ -548,12 +548,14 @@ namespace BelveTra.SplitExtentions.Utilities
             {
                 double curveRadians = AngleUtils.SlopeAngle(splitLine);
                 // This undoes the stretch applied before the layout call, so the values returned
-                // through ref are measured square to the split again. dgl and dgr are local
+                // through ref and out are measured square to the split again. dgl and dgr are local
                 // copies, so scaling them back has no effect outside this method.
                 studSpacing = studSpacing * Math.Cos(curveRadians);
                 leftRightSpacing = leftRightSpacing * Math.Cos(curveRadians);
                 dgl *= Math.Cos(curveRadians);
                 dgr *= Math.Cos(curveRadians);
+                calculatedDGL *= Math.Cos(curveRadians);
+                calculatedDGR *= Math.Cos(curveRadians);
             }
 
             return CalculateLayoutPointsIntersectionLines(hostFace, profile, layoutPoints, splitOrientation);

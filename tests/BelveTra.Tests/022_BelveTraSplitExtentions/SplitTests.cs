@@ -87,6 +87,25 @@ namespace BelveTra.Tests.SplitExtentions
                 .Select(xs => System.Math.Round(xs.Max() - xs.Min(), 6)).OrderBy(w => w).ToList();
             Assert.Equal(new List<double> { 4, 8, 8 }, widths);
         }
+
+        /// <summary>The same roof split across its slope by 2.5 from the end: the edge distances are stored measured square to the split (1 and 2.5).</summary>
+        [Fact]
+        public void RoofFaceSplitAcrossSlopeStoresSquareEdgeDistances()
+        {
+            var doc = new Document();
+            var roof = SlopedRoof(doc);
+            var docH = Container(doc);
+            var settings = new RoofSplitSettingFactory(docH).Provide();
+            settings.PanelSplit.SplitOrientation = SplitDirection.Horizontal;
+            settings.PanelSplit.StudSpacing = settings.PanelSplit.Spacing = 2.5;
+
+            var model = HostSplitM.Create(docH, roof, null, HostInfoPersistanceSchema.CreateRoofSplitHostDataSchema(), null);
+            model.SplitSides(settings, SplitType.Panels);
+
+            var applied = Assert.Single(Assert.Single(model.HostInfoPersistance.HostSides).MainPanels).AppliedSettings.PanelSplit;
+            Assert.Equal(1, applied.DGL1, 6);
+            Assert.Equal(2.5, applied.DGR1, 6);
+        }
     
         /// <summary>A floor with a shaft: the top face gets the opening, its profile the hole as an inner loop.</summary>
         [Fact]
