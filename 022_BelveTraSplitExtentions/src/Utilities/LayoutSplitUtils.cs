@@ -150,12 +150,12 @@ namespace BelveTra.SplitExtentions.Utilities
                 // The free modes place the left side first. Its leftover must be passed to the
                 // right side, so this order has to stay.
                 double leftLeftover = 0;
-                List<XYZ> leftPoints = GetLeftInsertPoints(layoutC, leftDir, spacingType, studSpacing, newDGL, newDGR, out leftLeftover, splitOptions.AllowCenterForFreeBoth);
+                List<XYZ> leftPoints = GetLeftInsertPoints(layoutC, leftDir, spacingType, studSpacing, newDGL, newDGR, out leftLeftover, splitOptions.AllowCenterForFreeBoth, false, centerPoint);
                 if (!CollectionUtils.IsNullOrEmptyIList(leftPoints))
                 {
                     leftPoints.ForEach(x => layoutPoints.Add(new LayoutSplitPoint(FrameSide.Left, x)));
                 }
-                List<XYZ> rightPoints = GetRightInsertPoints(layoutC, rightDir, spacingType, studSpacing, newDGR, leftLeftover);
+                List<XYZ> rightPoints = GetRightInsertPoints(layoutC, rightDir, spacingType, studSpacing, newDGR, leftLeftover, centerPoint);
                 if (!CollectionUtils.IsNullOrEmptyIList(rightPoints))
                 {
                     rightPoints.ForEach(x => layoutPoints.Add(new LayoutSplitPoint(FrameSide.Right, x)));
@@ -1158,7 +1158,7 @@ namespace BelveTra.SplitExtentions.Utilities
 
             var vEndToOpening = VectorUtils.GetVector(studStartPOnPlane, endPoint);
 
-            var angleEnd = Math.Abs(vStartToOpening.DotProduct(leftToRightV));
+            var angleEnd = Math.Abs(vEndToOpening.DotProduct(leftToRightV));
 
             var distS = studStartPOnPlane.DistanceTo(startPoint) * angleStart - startOffset;
             var distE = studStartPOnPlane.DistanceTo(endPoint) * angleEnd - endOffset;
