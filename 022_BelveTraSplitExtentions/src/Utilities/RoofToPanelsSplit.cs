@@ -381,6 +381,11 @@ namespace BelveTra.SplitExtentions.Utilities
                                         {
                                             mainPanel.SidePanels = new List<SidePanel>() { sidePanel };
                                         }
+                                        else
+                                        {
+                                            roofM.DocH.Doc.Delete(createdRoof.Id);
+                                            continue;
+                                        }
                                         // The created roof's UniqueId is stored on the first side
                                         // panel and written to the roof, which links the element
                                         // back to its panel data for later updates.
