@@ -137,7 +137,7 @@ namespace BelveTra.SplitExtentions.Utilities
 
 				// Exact comparison works because currEndP is only ever set to the literal 1 at the
 				// end.
-				if (currEndP == 1) break;
+				if (currEndP == 1 && (DoubleUtilities.IsDoublesEqual(firstStep, 0) || DoubleUtilities.IsLessOrEqual(1 - firstStep, LineUtils.ShortCurveTolerance / curveLength))) break;
 
                 if (DoubleUtilities.IsDoublesEqual(firstStep, 0) == false)
                 {
@@ -270,7 +270,7 @@ namespace BelveTra.SplitExtentions.Utilities
 			// A curve shorter than one spacing returns itself as one piece.
 			var alln = (int)(length / spacing);
 
-			if (alln == 0)
+			if (alln == 0 || DoubleUtilities.IsLessOrEqual((length - spacing) / 2, LineUtils.ShortCurveTolerance))
 			{
 				crvs.Add(GetNewCurve(curve, 0, 1));
 				return crvs;

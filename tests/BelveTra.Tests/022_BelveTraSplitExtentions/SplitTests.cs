@@ -13,6 +13,7 @@ using BelveTra.SplitExtentions.Persistance;
 using BelveTra.SplitExtentions.Persistance.Providers;
 using BelveTra.SplitExtentions.Persistance.Providers.RoofHost;
 using BelveTra.SplitExtentions.Persistance.Schemas;
+using BelveTra.SplitExtentions.SplitBusinessLogic;
 using BelveTra.SplitExtentions.Utilities;
 using Xunit;
 
@@ -105,6 +106,19 @@ namespace BelveTra.Tests.SplitExtentions
             var applied = Assert.Single(Assert.Single(model.HostInfoPersistance.HostSides).MainPanels).AppliedSettings.PanelSplit;
             Assert.Equal(1, applied.DGL1, 6);
             Assert.Equal(2.5, applied.DGR1, 6);
+        }
+
+        /// <summary>Segments one spacing (8) long: from the middle the curve stays whole, from the start with a first step of 3 it gives 3 and 5; two middle segments 10 and 2 with a minimum of 5 become 7 and 5.</summary>
+        [Fact]
+        public void SegmentsOfOneSpacingAndShortLastSegment()
+        {
+            var line = Line.CreateBound(XYZ.Zero, new XYZ(8, 0, 0));
+            Assert.Single(SplitUtilities.GetSplitedCurveBySpacingFromMiddle(line, 8));
+            Assert.Equal(new List<double> { 3, 5 }, SplitUtilities.GetSplitedCurveBySpacingFromStart(line, 8, 3).Select(c => System.Math.Round(c.Length, 6)).ToList());
+
+            var curves = new List<Curve> { Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), Line.CreateBound(new XYZ(10, 0, 0), new XYZ(12, 0, 0)) };
+            new SplitSegmentsByMinimalLengthFixer(SpacingType.InMiddle, 5, 0).Provide(curves);
+            Assert.Equal(new List<double> { 7, 5 }, curves.Select(c => System.Math.Round(c.Length, 6)).ToList());
         }
     
         /// <summary>A floor with a shaft: the top face gets the opening, its profile the hole as an inner loop.</summary>
