@@ -159,8 +159,7 @@ namespace BelveTra.SplitExtentions.View.ProfileSplitSettings
 
         /// <summary>
         /// The dialog only closes when both the main settings and the split-by-elements settings
-        /// are valid. If SplitByElementsVisible is false the condition is never met, so Save leaves
-        /// the window open.
+        /// are valid. If SplitByElementsVisible is false only the main settings are checked.
         /// </summary>
         private void buttonSave_Click(object sender, RoutedEventArgs e)
         {
@@ -179,7 +178,7 @@ namespace BelveTra.SplitExtentions.View.ProfileSplitSettings
             
 
 
-      if (SplitS.AllPropertiesValid == true && (_visibilitySettings.SplitByElementsVisible == true && SplitS.SplitByElementsConfig.AllPropertiesValid == true))
+      if (SplitS.AllPropertiesValid == true && (_visibilitySettings.SplitByElementsVisible == false || SplitS.SplitByElementsConfig.AllPropertiesValid == true))
       {
                
 
