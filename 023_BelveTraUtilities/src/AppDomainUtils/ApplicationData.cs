@@ -296,12 +296,12 @@ namespace BelveTra.Utilities.AppDomainUtils
 
             if (!Directory.Exists(finalPath))
             {
-                // Creates the missing folder chain from the segments of FileName. The file's own
-                // name is among them, so it becomes a directory named like the file. Folder itself
-                // is created only as a by-product of that.
+                // Creates Folder and then the missing folder chain from the segments of FileName,
+                // leaving out the file's own name.
+                Directory.CreateDirectory(Folder);
                 string[] folders = FileName.Split('\\');
                 string initFolder = Folder;
-                for (int i = 0; i <= folders.Length - 1; i++)
+                for (int i = 0; i < folders.Length - 1; i++)
                 {
                     initFolder = initFolder + "\\" + folders[i];
                     if (!Directory.Exists(initFolder))

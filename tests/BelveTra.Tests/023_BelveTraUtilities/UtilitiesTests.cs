@@ -44,6 +44,22 @@ namespace BelveTra.Tests.Utilities
         }
 
         [Fact]
+        public void FileInAFolderNotYetMadeCanBeWritten()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "BelveTraUtil" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                string path = ApplicationData.GetFileNameInFolder("set.xml", root, ApplicationData.FileExistsAction.None);
+                File.WriteAllText(path, "x");
+                Assert.Equal("x", File.ReadAllText(path));
+            }
+            finally
+            {
+                if (Directory.Exists(root)) Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void AppDomainSettingsAreSharedAndFallBackToDefaults()
         {
             ConfigAppDomain.SetComponentDisplayName("Framing");
