@@ -69,7 +69,7 @@ namespace BelveTra.Utilities.FileUtils
                             }
 
 
-                            if (convertedOut == null)
+                            if (!excludeRevitBackups || convertedOut == null)
                             {
                                 familyFilePathList.Add(file);
                             }
