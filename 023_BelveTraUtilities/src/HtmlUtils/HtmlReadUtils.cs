@@ -36,17 +36,17 @@ namespace BelveTra.Utilities.HtmlUtils
                     if (InputOutputUtilities.FileExists(fullFilePath))
                     {
                         WebBrowser wb = new WebBrowser() { Url = new Uri(fullFilePath) };
-                        HtmlDocument document = wb.Document;
                         try
                         {
-                            // Pumps the message loop so the browser can process the navigation;
-                            // the document may still be incomplete.
-                            Application.DoEvents();
+                            // Pumps the message loop until the browser has completed the navigation.
+                            while (wb.ReadyState != WebBrowserReadyState.Complete)
+                                Application.DoEvents();
                         }
                         catch
                         {
                         }
 
+                        HtmlDocument document = wb.Document;
                         return document;
                     }
                 }
