@@ -22,9 +22,8 @@ namespace BelveTra.Utilities.XMLUtils
             {
                 this.XMLLocation = path;
 
-                // The reader is opened here and held for the object's lifetime; this class never
-                // closes it.
-                this.oXmlReader = XmlReader.Create(path);
+                // The file is read into memory at once, so no file handle stays open.
+                this.oXmlReader = XmlReader.Create(new MemoryStream(File.ReadAllBytes(path)), new XmlReaderSettings(), path);
             }
             else
             {
