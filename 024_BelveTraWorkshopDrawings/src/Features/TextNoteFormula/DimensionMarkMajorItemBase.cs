@@ -19,7 +19,7 @@ namespace BelveTra.WorkshopDrawings.Features.TextNoteFormula
         /// Written as the standard xml:space attribute with the value preserve. This marks
         /// whitespace in the element, such as in Prefix or Suffix, as significant.
         /// </summary>
-        [XmlAttribute(AttributeName = "xml:space", Namespace = "http://www.w3.org/XML/1998/namespace")]
+        [XmlAttribute(AttributeName = "space", Namespace = "http://www.w3.org/XML/1998/namespace")]
         public string Space = "preserve";
 
         private string _displayName = "";
