@@ -161,7 +161,7 @@ namespace BelveTra.WorkshopDrawings.TextNote
                 double underlineLength = creationData.Possition.DistanceTo(creationData.TextNodeUnderlineStartPossition);
                 CreatedTextNotes.Add(new TextNoteExtendedInfo(tn, creationData.TextNodeUnderlineStartPossition, creationData.TextNodeUnderlineDirection, width + creationData.Offset + underlineLength / _view.Scale, creationData.SimplifiedPosition, dim?.DimensionType?.Name, dim));
 
-                if (_settingsBase.TextNotePositionType == TextNotePosition.AboveLine)
+                if (_settingsBase != null && _settingsBase.TextNotePositionType == TextNotePosition.AboveLine)
                 {
                     double extraDigitsAfetrDecimalPoint = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(dim.DimensionType, BuiltInParameter.DIM_EXTRA_DIGITS_AFTERDECPNT);
                     // These three moves must run in order. First the note goes up by half its

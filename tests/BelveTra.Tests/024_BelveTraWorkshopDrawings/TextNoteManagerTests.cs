@@ -30,5 +30,19 @@ namespace BelveTra.Tests.WorkshopDrawings
             Assert.Equal(PositionType.Top, manager.CreatedTextNotes[0].SimplifiedPosition);
             Assert.True(new XYZ(4, 1, 0).IsAlmostEqualTo(manager.CreatedTextNotes[0].DimensionOrigin));
         }
+
+        [Fact]
+        public void NoteIsCreatedWithoutSettings()
+        {
+            var doc = new Document();
+            var view = ViewPlan.Create(doc, new ViewFamilyType(doc, ViewFamily.FloorPlan).Id, Level.Create(doc, 0).Id);
+            var bounds = FourBoundingPlanes.GetFourBoundingPlanes(XYZ.BasisY, XYZ.BasisX, new List<XYZ> { new XYZ(0, 0, 0), new XYZ(4, 2, 0) });
+            var dimension = doc.Create.NewDimension(view, Line.CreateBound(new XYZ(1, 1, 0), new XYZ(3, 1, 0)), new ReferenceArray());
+            var noteType = new TextNoteType(doc);
+            noteType.AddParameter(new Parameter(BuiltInParameter.TEXT_SIZE, "Text Size", StorageType.Double, 2.5 / 304.8));
+            var manager = new TextNoteManager(noteType, view, null, new ClockwiseStrategy(view, bounds, bounds));
+
+            Assert.Equal("2x", manager.CreateTextNote(dimension, PositionType.Top, "2x").Text);
+        }
     }
 }
