@@ -271,9 +271,8 @@ namespace BelveTra.Geometry
                     XYZ point1 = LineUtils.GetEndPoint(line, 0);
                     XYZ point2 = LineUtils.GetEndPoint(line, 1);
 
-                    // Equal end heights return 0 before the plane is consulted, even when the
-                    // plane itself is not horizontal.
-                    if (Math.Abs(point1.Z - point2.Z) < 0.001)
+                    // Equal end heights return 0 at once when the plane itself is horizontal.
+                    if (Math.Abs(point1.Z - point2.Z) < 0.001 && Math.Abs(Math.Abs(plane.Normal.Z) - 1) < 0.001)
                     {
                         return 0;
                     }
@@ -721,13 +720,13 @@ namespace BelveTra.Geometry
 
         /// <summary>
         /// True for any multiple of π/2 within 0.001 by remainder; values just under a multiple
-        /// leave a remainder near π/2 and are only caught by the exact π/2 check.
+        /// leave a remainder near π/2 and are caught by that too.
         /// </summary>
         public static bool IsAnglePerpendicular(double p)
         {
             try
             {
-                if (Math.Abs(p % (Math.PI / 2)) < 0.001)
+                if (Math.Abs(p % (Math.PI / 2)) < 0.001 || Math.PI / 2 - Math.Abs(p % (Math.PI / 2)) < 0.001)
                 {
                     return true;
                 }
