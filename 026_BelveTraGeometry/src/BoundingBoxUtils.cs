@@ -498,7 +498,7 @@ namespace BelveTra.Geometry {
                 outline.MinimumPoint += ( expandVector * lengthenDistance );
             }
             else {
-                outline.MaximumPoint += ( expandVector.Negate() * lengthenDistance );
+                outline.MaximumPoint += ( expandVector * lengthenDistance );
             }
         }
 
@@ -515,7 +515,7 @@ namespace BelveTra.Geometry {
                 bbox.Min += ( expandVector * lengthenDistance );
             }
             else {
-                bbox.Max += ( expandVector.Negate() * lengthenDistance );
+                bbox.Max += ( expandVector * lengthenDistance );
             }
         }
 
@@ -775,8 +775,8 @@ namespace BelveTra.Geometry {
                     var bBoxVrtxDiag = new XYZ( box.Max.X, box.Max.Y, box.Min.Z );
                     var diagLine = bBoxVrtx0.NewLine( bBoxVrtxDiag, true );
                     var rotateTransform = Transform.CreateRotationAtPoint( XYZ.BasisZ, Math.PI / 2, diagLine.MiddlePoint() );
-                    var bBoxVrtx1 = rotateTransform.OfPoint( bBoxVrtx0 );
-                    var bBoxVrtx2 = rotateTransform.OfPoint( bBoxVrtxDiag );
+                    var bBoxVrtx1 = new XYZ( box.Max.X, box.Min.Y, box.Min.Z );
+                    var bBoxVrtx2 = new XYZ( box.Min.X, box.Max.Y, box.Min.Z );
                     var curves = new List<Curve>();
                     curves.Add( bBoxVrtx0.NewLine( bBoxVrtx1, true ) );
                     curves.Add( bBoxVrtx1.NewLine( bBoxVrtxDiag, true ) );
