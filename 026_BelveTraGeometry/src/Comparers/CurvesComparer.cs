@@ -364,11 +364,11 @@ namespace BelveTra.Geometry.Comparers
             _direction = direction;
 
             // The direction is brought into the face's local coordinates through the inverse
-            // transform, while the projection line keeps the original direction.
+            // transform, and the projection line follows that direction.
             if (t != null)
                 _direction = t.Inverse.OfVector(_direction);
 
-            _tstLine = LineUtils.NewLineUnbound(XYZ.Zero, direction);
+            _tstLine = LineUtils.NewLineUnbound(XYZ.Zero, _direction);
         }
 
         public int Compare(PlanarFace x, PlanarFace y)
@@ -380,10 +380,12 @@ namespace BelveTra.Geometry.Comparers
 
                 var v = VectorUtils.GetVector(p1, p2);
 
-                // A result of -1 only when the vector from x to y matches the stored direction
-                // exactly; every other case, including equal origins, gives 1, so the order is not
-                // symmetric.
-                if (v.IsAlmostEqualTo(_direction))
+                // Equal projected origins give 0; otherwise -1 when the vector from x to y points
+                // with the stored direction and 1 when it points against it.
+                if (p1.IsAlmostEqualTo(p2))
+                    return 0;
+
+                if (v.DotProduct(_direction) > 0)
                     return -1;
                 
                 return 1;
@@ -686,9 +688,8 @@ namespace BelveTra.Geometry.Comparers
 
         int System.Collections.IEqualityComparer.GetHashCode(object bx)
         {
-            // The hash comes from the exact point, so points equal within tolerance may hash
-            // differently.
-            return ((MyXYZ)bx).point.GetHashCode();
+            // Every point hashes alike, so points equal within tolerance always share a bucket.
+            return 0;
         }
 
         #endregion
@@ -707,7 +708,7 @@ namespace BelveTra.Geometry.Comparers
 
         public int GetHashCode(XYZ bx)
         {
-            return bx.GetHashCode();
+            return 0;
         }
     }
 

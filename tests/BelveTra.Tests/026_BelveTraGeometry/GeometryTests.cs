@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -70,6 +71,17 @@ namespace BelveTra.Tests.Geometry
             var sorted = new List<XYZ> { P(3, 0), P(1, 0), P(2, 0) };
             sorted.Sort(new XYZ_ByDirectionComparer(XYZ.BasisX));
             Assert.Equal(new[] { 1.0, 2, 3 }, sorted.Select(p => p.X));
+        }
+
+        [Fact]
+        public void AnglesBoxesAndPointHashesFollowTheirTolerance()
+        {
+            Assert.True(AngleUtils.IsAnglePerpendicular(Math.PI - 1e-9));
+            Assert.Equal(Math.PI / 4, AngleUtils.GetAngleWithPlain(Line.CreateBound(P(0, 0), P(1, 1)), Plane.CreateByNormalAndOrigin(XYZ.BasisX, P(0, 0))), 6);
+            var box = new BoundingBoxXYZ { Min = P(0, 0), Max = P(2, 2, 2) };
+            BoundingBoxUtils.Expand(box, XYZ.BasisX, 1);
+            Assert.True(box.Max.IsAlmostEqualTo(P(3, 2, 2)));
+            Assert.Single(new[] { P(1, 1), P(1 + 1e-10, 1) }.Distinct(new XYZIEqualityComparer()));
         }
     }
 }
