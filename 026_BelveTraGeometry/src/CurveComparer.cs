@@ -19,13 +19,12 @@ namespace BelveTra.Geometry
 
             try
             {
-                // The hash is built from the end points' text, so equal curves only land in the
-                // same bucket when that text matches exactly.
-                hashCode = (CurveUtils.GetEndPoint(obj, 0).ToString() + CurveUtils.GetEndPoint(obj, 1).ToString()).GetHashCode();
+                // Equality uses a tolerance, so no coordinate-based hash stays consistent with it;
+                // every curve shares one hash value and Equals decides.
+                hashCode = 0;
             }
             catch
             {
-                // If the end points cannot be read, the hash falls back to the object's own hash.
                 hashCode = obj.GetHashCode();
             }
 
