@@ -36,9 +36,9 @@ namespace BelveTra.Geometry
                     offset = -Math.Abs(offset);
                 }
 
-                // reversed forces a negative offset whatever the sign chosen above.
+                // reversed flips the sign chosen above.
                 if (reversed)
-                    offset = -Math.Abs(offset);
+                    offset = -offset;
 
                 return arc.CreateOffset(offset, arc.Normal) as Arc;
             }
