@@ -198,7 +198,7 @@ namespace BelveTra.Geometry.DataClasses
                            // The opposite ray must also show an odd count. Both directions have to
                            // agree before the point is accepted.
                            var luch2 = LineUtils.NewLine(point, point + _xVector.Negate() * 1000, true);
-                           var interRes2 = IntersectionUtils.GetIntersectionPointsAndCurvesWithCurve(_polygonCurves, luch2);
+                           var interRes2 = IntersectionUtils.GetIntersectionPointsAndCurvesWithCurve(_polygonCurves, luch2, datumPlane);
 
                            if (!interRes2.IsNullOrEmptyIList() && interRes2.Count % 2 != 0)
                            {
