@@ -148,7 +148,7 @@ namespace BelveTra.Geometry.DataClasses
                     // Faces count as equal when their stable references match. Failing that, they
                     // are equal when their transformed normals and origins agree within the API
                     // tolerance.
-                    if (Face.Reference.ConvertToStableRepresentation(doc) == x.Face.Reference.ConvertToStableRepresentation(doc))
+                    if (Face.Reference != null && x.Face.Reference != null && Face.Reference.ConvertToStableRepresentation(doc) == x.Face.Reference.ConvertToStableRepresentation(doc))
                         return true;
                     if (GetNormal().IsAlmostEqualTo(x.GetNormal()) && GetOrigin().IsAlmostEqualTo(x.GetOrigin()))
                         return true;
