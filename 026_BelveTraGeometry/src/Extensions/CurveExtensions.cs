@@ -310,7 +310,7 @@ namespace BelveTra.Geometry.Extensions
             {
                 // Curves already in the chain are skipped by equality within tolerance, not by
                 // reference. A duplicate of a chain curve is therefore never added twice.
-                if (!curvesLine.Any((x) => CurveUtils.IsCurvesEqual(curves[i], x, curvesTolerance)))
+                if (!curvesLine.Any((x) => CurveUtils.IsCurvesEqualAnyDirection(curves[i], x, curvesTolerance)))
                 {
                     //Получаем точку соединения текущей кривой и кривой цикла
                     XYZ connectionPoint = CurveUtils.GetConnectionPoint(curve, curves[i], curvesTolerance);
