@@ -29,6 +29,12 @@ namespace BelveTra.Geometry.Extensions
             // Flips 0 to 1 and any non-zero end to 0.
             int connectToEnd = end != 0 ? 0 : 1;
 
+            // The far curve may be drawn reversed, so start from whichever of its ends is joined.
+            if (oppositeEnd.UniqueId != mc.UniqueId && oppositeEnd.GetConnectedModelCurveOnEndIfSingle(connectToEnd) == null)
+            {
+                connectToEnd = connectToEnd != 0 ? 0 : 1;
+            }
+
             return oppositeEnd.CollectAllConnectedCurvesByEndInNotClosedContinuosLoop(connectToEnd);
         }
 
