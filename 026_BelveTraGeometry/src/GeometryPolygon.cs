@@ -29,11 +29,11 @@ namespace BelveTra.Geometry
                     // Only end points are taken, plus a midpoint for arcs, so each arc becomes two
                     // straight segments in the test.
                     PointsInModel.Add(CurveUtils.GetEndPoint(c, 0));
-                    PointsInModel.Add(CurveUtils.GetEndPoint(c, 1));
                     if (c is Arc)
                     {
                         PointsInModel.Add(CurveUtils.GetMiddlePointOfCurve(c));
                     }
+                    PointsInModel.Add(CurveUtils.GetEndPoint(c, 1));
                 }
 
                 if (xVector != null && yVector != null)
@@ -69,12 +69,6 @@ namespace BelveTra.Geometry
                         PointsInModel.Add(p0);
                     }
 
-                    var p1 = CurveUtils.GetEndPoint(c.AsCurve(), 1);
-                    if (!PointsInModel.Any(x => x.IsAlmostEqualTo(p1)))
-                    {
-                        PointsInModel.Add(p1);
-                    }
-
                     if (c.AsCurve() is Arc)
                     {
                         var midP = CurveUtils.GetMiddlePointOfCurve(c.AsCurve());
@@ -82,6 +76,12 @@ namespace BelveTra.Geometry
                         {
                             PointsInModel.Add(midP);
                         }
+                    }
+
+                    var p1 = CurveUtils.GetEndPoint(c.AsCurve(), 1);
+                    if (!PointsInModel.Any(x => x.IsAlmostEqualTo(p1)))
+                    {
+                        PointsInModel.Add(p1);
                     }
                 }
 
@@ -159,11 +159,9 @@ namespace BelveTra.Geometry
             for (int i = 0; i < PointsInXYPlane.Count; i++)
             {
                 // An edge counts when testPoint.Y lies between its two end Y values, with the
-                // bounds compared using a tolerance.
-                if ((PointsInXYPlane[i].Y < testPoint.Y || Utilities.DoubleUtilities.IsDoublesEqual(PointsInXYPlane[i].Y, testPoint.Y)) &&
-                    (PointsInXYPlane[j].Y >= testPoint.Y || Utilities.DoubleUtilities.IsDoublesEqual(PointsInXYPlane[j].Y, testPoint.Y)) ||
-                    (PointsInXYPlane[j].Y < testPoint.Y || Utilities.DoubleUtilities.IsDoublesEqual(PointsInXYPlane[j].Y, testPoint.Y)) &&
-                    (PointsInXYPlane[i].Y >= testPoint.Y || Utilities.DoubleUtilities.IsDoublesEqual(PointsInXYPlane[i].Y, testPoint.Y)))
+                // lower bound strict and the upper bound inclusive.
+                if (PointsInXYPlane[i].Y < testPoint.Y && PointsInXYPlane[j].Y >= testPoint.Y ||
+                    PointsInXYPlane[j].Y < testPoint.Y && PointsInXYPlane[i].Y >= testPoint.Y)
                 {
                     // X where the edge crosses the horizontal line through the test point. For
                     // example, the edge (0,0)-(2,4) at Y=1 gives cx = 0 + 1/4*2 = 0.5.
