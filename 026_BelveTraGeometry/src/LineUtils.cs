@@ -620,7 +620,7 @@ namespace BelveTra.Geometry
 
         public static List<Tuple<Line, Transform>> GetLinesAntTransformsAll(Element oElement, View view, out Transform t, bool includeNotVisible = false)
         {
-            var oGeometry = GeometryObjectUtils.GetGeometryElement(oElement, null, true, includeNotVisible, ViewDetailLevel.Fine); ;
+            var oGeometry = GeometryObjectUtils.GetGeometryElement(oElement, null, true, includeNotVisible, ViewDetailLevel.Fine, view);
             var result = LineUtils.GetLinesAntTransformsAll(oGeometry, out t);
             return result;
         }
@@ -759,9 +759,9 @@ namespace BelveTra.Geometry
 
             double denom = n.GetLength();
 
-            // The exact zero test only catches exactly parallel directions. In that case the
+            // Directions parallel within the DoubleUtilities tolerance count as parallel. In that case the
             // distance is measured from line2's start to line1 taken as infinite.
-            if (denom == 0)
+            if (DoubleUtilities.IsDoublesEqual(denom, 0))
             {
                 // collinear line distance
                 Line lineInfinate = Line.CreateUnbound(line1.GetEndPoint(0), line1.Direction);
