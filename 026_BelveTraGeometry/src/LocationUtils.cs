@@ -212,8 +212,8 @@ namespace BelveTra.Geometry
                 // direction at its start. For a straight wall that is the same as the direction
                 // from start to end.
                 XYZ direction = (middlePoint - CurveUtils.GetEndPoint(curve, 0)).Normalize();
-                // Flipping the wall swaps which end counts as left, so the two branches below
-                // choose opposite ends for the same direction test.
+                // Orientation already turns over when the wall is flipped, so the two branches
+                // below choose the same end for the same direction test.
                 if (!wall.Flipped)
                 {
                     // Only an exact reverse match, within tolerance, chooses the start end. Any
@@ -231,7 +231,7 @@ namespace BelveTra.Geometry
                 }
                 else
                 {
-                    if (direction.IsAlmostEqualTo(-normal))
+                    if (!direction.IsAlmostEqualTo(-normal))
                     {
                         leftPoint = CurveUtils.GetEndPoint(curve, 1);
                         return 1;
