@@ -496,14 +496,16 @@ namespace BelveTra.Geometry
         }
 
         /// <summary>
-        /// The transaction is not disposed, and it is not rolled back if workplane creation throws.
+        /// The transaction is disposed, which rolls it back if workplane creation throws.
         /// </summary>
         public static void CreateAndAssignNewWorkplaneTransaction(Document doc, string trName, string sketchPlaneName)
         {
-            Transaction tr = new Transaction(doc, trName);
-            tr.Start();
-            PlaneUtils.CreateAndAssignNewWorkplane(doc, sketchPlaneName);
-            tr.Commit();
+            using (Transaction tr = new Transaction(doc, trName))
+            {
+                tr.Start();
+                PlaneUtils.CreateAndAssignNewWorkplane(doc, sketchPlaneName);
+                tr.Commit();
+            }
         }
 
         public static void CreateAndAssignNewWorkplane(Document doc, string sketchPlaneName)
