@@ -1087,11 +1087,10 @@ namespace BelveTra.Geometry
 		/// <returns></returns>
 		public static List<XYZ> OrderPointsByCentroid(List<XYZ> points, XYZ normal, XYZ dir)
 		{
-			// Angles are keyed in degrees, so two points at the same angle around the mean point
-			// (same direction from it) hit a duplicate key and Add throws; no try block catches it
-			// here.
+			// Angles are kept in degrees alongside each point, so two points at the same angle
+			// around the mean point (same direction from it) are both kept.
 			var meanPoint = GetMeanPoint(points);
-			var retValue = new Dictionary<double, XYZ>();
+			var retValue = new List<KeyValuePair<double, XYZ>>();
 			var dirNormalized = dir;
 
 			foreach (var point in points)
@@ -1101,13 +1100,13 @@ namespace BelveTra.Geometry
 				// converts to degrees, e.g. π/2 becomes 90. Sorting by this angle orders the
 				// points around their mean point starting from dir.
 				var cAngle = pointToMean.AngleOnPlaneTo(dirNormalized, normal) * 57.29577951308232;
-				retValue.Add(cAngle, point);
+				retValue.Add(new KeyValuePair<double, XYZ>(cAngle, point));
 			}
 
 			// Ordering happens on the key-value sequence before it is copied into a new
-			// dictionary; the result list is taken from the Values of that copy.
-			retValue = retValue.OrderBy(kv => kv.Key).ToDictionary(k => k.Key, k => k.Value);
-			var resList = retValue.Values.ToList();
+			// list; the result list is taken from the values of that copy.
+			retValue = retValue.OrderBy(kv => kv.Key).ToList();
+			var resList = retValue.Select(kv => kv.Value).ToList();
 			return resList;
 		}
 
