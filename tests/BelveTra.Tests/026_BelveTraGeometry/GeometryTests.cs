@@ -83,5 +83,24 @@ namespace BelveTra.Tests.Geometry
             Assert.True(box.Max.IsAlmostEqualTo(P(3, 2, 2)));
             Assert.Single(new[] { P(1, 1), P(1 + 1e-10, 1) }.Distinct(new XYZIEqualityComparer()));
         }
+
+        [Fact]
+        public void DiamondCentreIsInsideAndParallelLinesKeepTheirGap()
+        {
+            var diamond = new GeometryPolygon(new List<Curve> { Line.CreateBound(P(0, -1), P(1, 0)), Line.CreateBound(P(1, 0), P(0, 1)),
+                Line.CreateBound(P(0, 1), P(-1, 0)), Line.CreateBound(P(-1, 0), P(0, -1)) }, null, null);
+            Assert.True(diamond.IsPointInPolygon(P(0, 0)));
+            Assert.Equal(5, LineUtils.Distance3D(Line.CreateBound(P(0, 0), P(10, 0)), Line.CreateBound(P(0, 5), P(10, 5 + 1e-9))), 6);
+        }
+
+        [Fact]
+        public void CollinearPointsAreOrderedAroundTheirMeanAndATinySquareGetsABoundingRectangle()
+        {
+            var ordered = PointUtils.OrderPointsByCentroid(new List<XYZ> { P(0, 0), P(1, 0), P(2, 0), P(3, 0) }, XYZ.BasisZ, XYZ.BasisX);
+            Assert.Equal(4, ordered.Count);
+            var square = new[] { P(0, 0), P(0.02, 0), P(0.02, 0.02), P(0, 0.02) };
+            var rectangle = new BelveTra.Geometry.Polygons.Polygons.PolygonXYZ(square) { edge = Line.CreateBound(square[0], square[1]), neededPoint1 = square[0], neededPoint2 = square[1] }.FindSmallestBoundingRectangle();
+            Assert.True(rectangle.All(c => c != null));
+        }
     }
 }

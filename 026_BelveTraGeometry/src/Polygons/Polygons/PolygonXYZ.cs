@@ -526,9 +526,9 @@ namespace BelveTra.Geometry.Polygons.Polygons
             double dy2 = B2 - B1;
 
             // Если векторное произведение близко к 0, линии почти параллельны
-            if (Math.Abs(dx2 * dy1 - dy2 * dx1) < 0.001) return false;
+            if (Math.Abs(dx2 * dy1 - dy2 * dx1) <= 0.001 * Math.Sqrt((dx1 * dx1 + dy1 * dy1) * (dx2 * dx2 + dy2 * dy2))) return false;
 
-            // Lines whose direction cross product is under 0.001 in magnitude count as parallel:
+            // Lines whose direction cross product is at most 0.001 of their lengths' product count as parallel:
             // false is returned and intersect is left as it was. Otherwise t2 is the parameter
             // along the first line, and Z is kept from intersect, or 0 if it was null.
             double t2 = (dx2 * (Y1 - B1) + dy2 * (A1 - X1)) / (dy2 * dx1 - dx2 * dy1);
