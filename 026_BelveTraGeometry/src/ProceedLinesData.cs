@@ -158,7 +158,7 @@ namespace BelveTra.Geometry
 					else
 						firstLine = LineUtils.NewLineBound(firstPoint, next.nextPoint);
 					curves.Add(firstLine);
-					firstPoint = firstLine.GetEndPoint(1);
+					firstPoint = next.nextPoint;
 					next.item.Proceeded = true;
 				}
 			}
