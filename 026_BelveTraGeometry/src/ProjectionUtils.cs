@@ -337,8 +337,8 @@ public static class ProjectionUtils
 
         if (a == null || b == null) return null;
 
-        // The result runs from the second end's image to the first's, opposite to the input line.
-        return Line.CreateBound(b, a);
+        // The result runs from the first end's image to the second's, like the input line.
+        return Line.CreateBound(a, b);
     }
 
     /// <summary>
@@ -411,10 +411,10 @@ public static class ProjectionUtils
         try
         {
             // The vector is scaled by 10 and placed at the origin. The helper then carries its
-            // ends along Z, not along planeNormal, onto the plane through the origin.
+            // ends along planeNormal onto the plane through the origin.
             Line line = LineUtils.NewLineBound(XYZ.Zero, XYZ.Zero + vector * 10);
-            var projectedVector = ProjectionUtils.LineVectorProjectationOnPlaneVerticallyByEndPoints(
-                Plane.CreateByNormalAndOrigin(planeNormal, XYZ.Zero), line);
+            var projectedVector = ProjectionUtils.LineVectorProjectionOnPlaneVerticallyByEndPoints(
+                Plane.CreateByNormalAndOrigin(planeNormal, XYZ.Zero), line, planeNormal);
             return projectedVector;
         }
         catch { }
@@ -453,9 +453,9 @@ public static class ProjectionUtils
             if (makeProjectedToGoByArc)
             {
                 var listOfPoints = new List<XYZ> { sp, ep };
-                // Ordering uses the distance along the projection arc measured from the start
-                // point.
-                listOfPoints = listOfPoints.OrderBy(x => projectionArc.GetDistanceOnArc(sp, x)).ToList();
+                // Ordering uses the distance along the projection arc measured from the arc's
+                // start point.
+                listOfPoints = listOfPoints.OrderBy(x => projectionArc.GetDistanceOnArc(projectionArc.GetEndPoint(0), x)).ToList();
                 sp = listOfPoints[0]; ep = listOfPoints[1];
             }
 
