@@ -224,7 +224,7 @@ namespace BelveTra.Geometry
             XYZ axis = XYZ.BasisX.CrossProduct(xVector).Normalize();
             if (VectorUtils.IsVectorsEqual(axis, XYZ.Zero))
             {
-                axis = XYZ.BasisX;
+                axis = XYZ.BasisZ;
             }
             double angle = xVector.AngleOnPlaneTo(XYZ.BasisX, axis);
             Transform t1 = Transform.CreateRotationAtPoint(axis, angle, origin);
@@ -493,7 +493,7 @@ namespace BelveTra.Geometry
         {
             Transform t = Transform.Identity;
             t.BasisX = gizmo.BasisX;
-            t.BasisY = gizmo.BasisZ.Negate();
+            t.BasisY = gizmo.BasisZ;
             t.BasisZ = gizmo.BasisY.Negate();
             return t;
         }
