@@ -145,7 +145,7 @@ namespace BelveTra.Geometry
                 }
                 // This is also reached when X is equal and p0.Y ≤ p1.Y. Then vector.X is about 0,
                 // so the vector is kept.
-                if (vector.X < 0)
+                if (!DoubleUtilities.IsDoublesEqual(p0.X, p1.X) && vector.X < 0)
                 {
                     return GetVector(p1, p0);
                 }
@@ -300,7 +300,7 @@ namespace BelveTra.Geometry
 
         public static XYZ RotateVectorAroundZ(XYZ vector, double angle)
         {
-            var vectorXY = new XYZ(vector.X, vector.Y, 0).Normalize();
+            var vectorXY = new XYZ(vector.X, vector.Y, 0);
             var rotatedVectorXY = new XYZ(vectorXY.X * Math.Cos(angle) - vectorXY.Y * Math.Sin(angle),
                                          vectorXY.Y * Math.Cos(angle) + vectorXY.X * Math.Sin(angle),
                                          vectorXY.Y);
