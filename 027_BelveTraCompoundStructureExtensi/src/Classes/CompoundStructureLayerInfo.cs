@@ -236,7 +236,7 @@ namespace BelveTra.CompoundStructureExtensions.Classes
                                                     false, true);
 
                 extGridAndMullionLayer =
-                    new CompoundStructureLayerInfo(new CompoundStructureLayer(wallThickness, MaterialFunctionAssignment.Membrane, new ElementId(DummyLayerMaterialIds[6])),
+                    new CompoundStructureLayerInfo(new CompoundStructureLayer(widthExtGridAndMullion, MaterialFunctionAssignment.Membrane, new ElementId(DummyLayerMaterialIds[6])),
                                                     curveExt2GridAndMullion, 0, 0,
                                                     false, true);
 
