@@ -128,11 +128,11 @@ namespace BelveTra.MepUtils
                     MEPCurve mepCurve = element as MEPCurve;
                     if (mepCurve != null)
                     {
-                        if (mepCurve.MEPSystem != null && mepCurve.MEPSystem.ConnectorManager != null &&
-                            mepCurve.MEPSystem.ConnectorManager.Connectors != null &&
-                            mepCurve.MEPSystem.ConnectorManager.Connectors.Size > 0)
+                        if (mepCurve.ConnectorManager != null &&
+                            mepCurve.ConnectorManager.Connectors != null &&
+                            mepCurve.ConnectorManager.Connectors.Size > 0)
                         {
-                            ConnectorManager connectorManager = element.MEPSystem.ConnectorManager;
+                            ConnectorManager connectorManager = mepCurve.ConnectorManager;
                             List<Connector> result = new List<Connector>();
                             foreach (Connector connector in connectorManager.Connectors)
                             {
@@ -946,12 +946,11 @@ namespace BelveTra.MepUtils
                         {
                             if (currentShape == null)
                                 currentShape = conElem.Shape;
-                            // Breaks on a mismatch, but the following check still overwrites the
-                            // Invalid result with the first shape seen, because currentShape is
-                            // already set.
+                            // Breaks on a mismatch and marks the shape as Invalid, so the
+                            // following check reports Invalid.
                             if (conElem.Shape != currentShape)
                             {
-                                result = ConnectorProfileType.Invalid;
+                                currentShape = ConnectorProfileType.Invalid;
                                 break;
                             }
                         }
