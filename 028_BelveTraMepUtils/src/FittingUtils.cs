@@ -204,6 +204,7 @@ namespace BelveTra.MepUtils
             try
             {
                 PipeType ptBackup = null;
+                double diaBackup = 0;
                 Pipe barePipe = connector.Owner as Pipe;
                 if (barePipe != null)
                 {
@@ -218,18 +219,30 @@ namespace BelveTra.MepUtils
                     }
                     if (pipe.Diameter < barePipe.Diameter)
                     {
+                        diaBackup = pipe.Diameter;
                         ParameterUtilsAc.SetParameterValue(pipe, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, barePipe.Diameter);
                         BelveTra.ElementUtils.TransformationUtils.MoveElement(pipe, XYZ.Zero, false);
                     }
                 }
-                FamilyInstance fi = pipe.Document.Create.NewTakeoffFitting(connector, pipe);
-
-                // Restores the original pipe type after placement; the diameter change on the
-                // branch pipe is kept.
-                if (ptBackup != null)
+                FamilyInstance fi = null;
+                try
                 {
-                    barePipe.PipeType = ptBackup;
-                    BelveTra.ElementUtils.TransformationUtils.MoveElement(barePipe, XYZ.Zero, false);
+                    fi = pipe.Document.Create.NewTakeoffFitting(connector, pipe);
+                }
+                finally
+                {
+                    // Restores the original pipe type after placement; the diameter change on the
+                    // branch pipe is kept only when the takeoff was created.
+                    if (ptBackup != null)
+                    {
+                        barePipe.PipeType = ptBackup;
+                        BelveTra.ElementUtils.TransformationUtils.MoveElement(barePipe, XYZ.Zero, false);
+                    }
+                    if (fi == null && diaBackup > 0)
+                    {
+                        ParameterUtilsAc.SetParameterValue(pipe, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, diaBackup);
+                        BelveTra.ElementUtils.TransformationUtils.MoveElement(pipe, XYZ.Zero, false);
+                    }
                 }
                 return fi;
             }
@@ -331,7 +344,10 @@ namespace BelveTra.MepUtils
                                 // passed first so that it becomes the main run.
                                 if (!VectorUtils.IsCollinearVectors(mainVector, cs[0].CoordinateSystem.BasisZ, 0.001))
                                 {
-                                    fi = NewCrossFitting(_document, cs[2], cs[3], cs[0], cs[1]);
+                                    if (LocationUtils.IsCollinearLocationCurveCurves(cs[0].Owner, cs[1].Owner))
+                                        fi = NewCrossFitting(_document, cs[2], cs[3], cs[0], cs[1]);
+                                    else
+                                        fi = NewCrossFitting(_document, cs[1], cs[3], cs[0], cs[2]);
                                     leftRight = true;
                                 }
                             }
@@ -375,10 +391,10 @@ namespace BelveTra.MepUtils
                             {
                                 double pDia = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(conpipi[0], BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
                                 double pDia2 = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(conpipi[1], BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
-                                // Parallel pipes, with an angle under 0.001, get a transition only
+                                // Parallel pipes, with an angle within 0.001 of 0 or pi, get a transition only
                                 // when their diameters differ by more than 0.001; other angles
                                 // place nothing.
-                                if (Math.Abs(ang) < 0.001 && Math.Abs(pDia - pDia2) > 0.001)
+                                if ((Math.Abs(ang) < 0.001 || Math.Abs(Math.PI - ang) < 0.001) && Math.Abs(pDia - pDia2) > 0.001)
                                 {
                                     fi = FittingUtils.NewTransitionFitting(_document, cs[0], cs[1]);
                                     DocumentRefreshUtils.RegenerateDocument(_document);
