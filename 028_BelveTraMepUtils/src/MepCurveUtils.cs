@@ -805,10 +805,10 @@ namespace BelveTra.MepUtils
                                 var fiConnectors = ConnectorUtils.GetConnectors(elementsConnectedOnConnectorOfFi[0]);
                                 if (fiConnectors != null && fiConnectors.Count == 2)
                                 {
-                                    // The farthest connector is chosen from the instance's own
-                                    // connectors, not the neighbour's, and the instance itself is
+                                    // The farthest connector is chosen from the neighbour's
+                                    // connectors, and the instance itself is
                                     // excluded from what is found there.
-                                    var connFarthest = ConnectorUtils.GetConnectorFarthest(connectors, conn.Origin);
+                                    var connFarthest = ConnectorUtils.GetConnectorFarthest(fiConnectors, conn.Origin);
                                     if (connFarthest != null)
                                     {
                                         var elementsConnOnFi = ConnectorUtils.GetConnectedElements(connFarthest, new HashSet<string>() { damper.UniqueId });
