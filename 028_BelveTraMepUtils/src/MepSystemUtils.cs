@@ -168,8 +168,7 @@ namespace BelveTra.MepUtils
         }
 
         /// <summary>
-        /// Curve variant. The connectors are read from the curve's current system's connector
-        /// manager instead of from the curve itself.
+        /// Curve variant. The connectors are read from the curve's own connector manager.
         /// </summary>
         public static void MoveElement2MEPSystemMEPCurve(MEPSystem mepSystem, MEPCurve element2Move)
         {
@@ -179,7 +178,7 @@ namespace BelveTra.MepUtils
 
                 List<MEPSystem> oldSystems = new List<MEPSystem>();
 
-                foreach (Connector con in element2Move.MEPSystem.ConnectorManager.Connectors)
+                foreach (Connector con in element2Move.ConnectorManager.Connectors)
                 {
                     oldSystems.Add(con.MEPSystem);
                 }
@@ -214,8 +213,8 @@ namespace BelveTra.MepUtils
                 if (set.Size > 0)
                     mepSystem.Remove(set.GetElementIds());
 
-                // Adds the connectors of the curve's system as it stands after the removals above.
-                mepSystem.Add(element2Move.MEPSystem.ConnectorManager.Connectors);
+                // Adds the curve's own connectors to the target system.
+                mepSystem.Add(element2Move.ConnectorManager.Connectors);
             }
             catch (Exception)
             {
