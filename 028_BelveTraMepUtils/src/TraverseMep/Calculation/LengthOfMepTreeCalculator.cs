@@ -85,7 +85,7 @@ namespace BelveTra.MepUtils.TraverseMep.Calculation
             if (nextMepCurveNode != null)
             {
                 var previousMepCurveNode = FindPreviousMepCuveNode(fittingNode);
-                if (previousMepCurveNode != null)
+                if (previousMepCurveNode != null && previousMepCurveNode == GetPreviousNode(fittingNode))
                     return GetLengthBetweenTwoMepCurveNodes(previousMepCurveNode, nextMepCurveNode);
             }
             return 0;
