@@ -172,8 +172,10 @@ namespace BelveTra.Revit.Extentions.VB
                         dlg = new FormAnalyseQuantity(this, oChoosedCategories, _transactionGroupName, dtSelectedElementIds, Filter, res, legendBlock);
                 }
 
-                // dlg is only created when bFunctionality is false. With bFunctionality true, this
-                // call throws on the first pass.
+                // dlg is only created when bFunctionality is false. With bFunctionality true, the
+                // loop ends once the data has been counted.
+                if (dlg == null)
+                    break;
                 DialogResult cResult = dlg.ShowDialog();
 
                 try

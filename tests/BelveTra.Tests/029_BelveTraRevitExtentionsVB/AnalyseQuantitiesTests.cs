@@ -94,5 +94,15 @@ namespace BelveTra.Tests.RevitExtentionsVB
             Assert.Equal(new[] { "Level", "Category" }, counts.Last().Columns.Cast<DataColumn>().Take(2).Select(c => c.ColumnName));
             Assert.Equal(new[] { "Doors", "Doors" }, counts.Last().Rows.Cast<DataRow>().Select(r => r["Category"]));
         }
+
+        [Fact]
+        public void WithoutTheDialogTheDoorsAreCountedAndTheAnalysisEnds()
+        {
+            var categories = new BelveTra.Revit.Extentions.VB.PelreLiaSerialization.agaChoosedCategories();
+            categories.AddCategory((int)BuiltInCategory.OST_Doors, "Doors");
+            categories.AddGroupingField("Level");
+
+            Assert.Equal(Result.Succeeded, new AnalyzeQuantities(_uiApp, "Analyse quantities").InformationDetailing1(null, categories, true));
+        }
     }
 }
