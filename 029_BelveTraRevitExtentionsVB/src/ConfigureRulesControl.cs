@@ -330,6 +330,8 @@ internal partial class ConfigureRulesControl : System.Windows.Forms.UserControl
 
                         foreach (DataRow row in distinctTable.Rows)
                         {
+                            if (row.IsNull(field))
+                                continue;
                             var rowFilter = MyDataSet.GetString4RowFilter(field, row[field]);
                             view.RowFilter = rowFilter;
 
