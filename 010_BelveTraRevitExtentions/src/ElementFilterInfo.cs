@@ -415,6 +415,7 @@ public class ElementFilterInfo : IEquatable<ElementFilterInfo>, ICloneable
 		result.HostType = HostType;
 		result.Document = Document;
 		result.HostCategoryId = HostCategoryId;
+		result.CategoryId = CategoryId;
 		result.Mark = Mark;
 		result.SystemType = SystemType;
 		result.SystemName = SystemName;
@@ -432,7 +433,7 @@ public class ElementFilterInfo : IEquatable<ElementFilterInfo>, ICloneable
 		// the filter non-empty.
 		if (string.IsNullOrEmpty(Phase))
 		{
-			if (string.IsNullOrEmpty(Level) && string.IsNullOrEmpty(Department) && string.IsNullOrEmpty(RoomName) && string.IsNullOrEmpty(Category) && string.IsNullOrEmpty(Type) && string.IsNullOrEmpty(Family) && string.IsNullOrEmpty(SpaceName) && string.IsNullOrEmpty(RoomNumber) && string.IsNullOrEmpty(Id) && string.IsNullOrEmpty(ZoneName) && string.IsNullOrEmpty(SpaceNumber) && string.IsNullOrEmpty(Functionality) && string.IsNullOrEmpty(HostType) && string.IsNullOrEmpty(HostFamily) && string.IsNullOrEmpty(Document) && string.IsNullOrEmpty(Mark) && string.IsNullOrEmpty(SystemType) && string.IsNullOrEmpty(SystemName) && string.IsNullOrEmpty(LevelSection) && string.IsNullOrEmpty(HostID) && string.IsNullOrEmpty(Conversions.ToString(HostCategoryId)) && string.IsNullOrEmpty(HostFamily) && string.IsNullOrEmpty(HostType) && string.IsNullOrEmpty(HostMark))
+			if (string.IsNullOrEmpty(Level) && string.IsNullOrEmpty(Department) && string.IsNullOrEmpty(RoomName) && string.IsNullOrEmpty(Category) && string.IsNullOrEmpty(Type) && string.IsNullOrEmpty(Family) && string.IsNullOrEmpty(SpaceName) && string.IsNullOrEmpty(RoomNumber) && string.IsNullOrEmpty(Id) && string.IsNullOrEmpty(ZoneName) && string.IsNullOrEmpty(SpaceNumber) && string.IsNullOrEmpty(Functionality) && string.IsNullOrEmpty(HostType) && string.IsNullOrEmpty(HostFamily) && string.IsNullOrEmpty(Document) && string.IsNullOrEmpty(Mark) && string.IsNullOrEmpty(SystemType) && string.IsNullOrEmpty(SystemName) && string.IsNullOrEmpty(LevelSection) && string.IsNullOrEmpty(HostID) && HostCategoryId == int.MinValue && string.IsNullOrEmpty(HostFamily) && string.IsNullOrEmpty(HostType) && string.IsNullOrEmpty(HostMark))
 			{
 				return string.IsNullOrEmpty(BID_Keynote) && string.IsNullOrEmpty(BID_Phase);
 			}
@@ -463,7 +464,7 @@ public class ElementFilterInfo : IEquatable<ElementFilterInfo>, ICloneable
 		// treats null and empty strings as equal.
 		if (Operators.CompareString(Phase, other.Phase, TextCompare: false) == 0 && Operators.CompareString(Level, other.Level, TextCompare: false) == 0 && Operators.CompareString(Department, other.Department, TextCompare: false) == 0 && Operators.CompareString(RoomName, other.RoomName, TextCompare: false) == 0 && Operators.CompareString(Category, other.Category, TextCompare: false) == 0 && Operators.CompareString(Type, other.Type, TextCompare: false) == 0 && Operators.CompareString(Family, other.Family, TextCompare: false) == 0 && Operators.CompareString(SpaceName, other.SpaceName, TextCompare: false) == 0 && Operators.CompareString(RoomNumber, other.RoomNumber, TextCompare: false) == 0 && Operators.CompareString(Id, other.Id, TextCompare: false) == 0 && Operators.CompareString(ZoneName, other.ZoneName, TextCompare: false) == 0 && Operators.CompareString(SpaceNumber, other.SpaceNumber, TextCompare: false) == 0 && Operators.CompareString(Functionality, other.Functionality, TextCompare: false) == 0 && Operators.CompareString(HostType, other.HostType, TextCompare: false) == 0 && Operators.CompareString(HostFamily, other.HostFamily, TextCompare: false) == 0 && Operators.CompareString(Document, other.Document, TextCompare: false) == 0 && Operators.CompareString(BID_Keynote, other.BID_Keynote, TextCompare: false) == 0 && Operators.CompareString(BID_Phase, other.BID_Phase, TextCompare: false) == 0 && Operators.CompareString(Mark, other.Mark, TextCompare: false) == 0 && Operators.CompareString(SystemType, other.SystemType, TextCompare: false) == 0 && Operators.CompareString(SystemName, other.SystemName, TextCompare: false) == 0 && Operators.CompareString(LevelSection, other.LevelSection, TextCompare: false) == 0 && Operators.CompareString(HostID, other.HostID, TextCompare: false) == 0 && HostCategoryId == other.HostCategoryId && Operators.CompareString(HostFamily, other.HostFamily, TextCompare: false) == 0 && Operators.CompareString(HostType, other.HostType, TextCompare: false) == 0)
 		{
-			return Operators.CompareString(HostMark, other.HostMark, TextCompare: false) == 0;
+			return Operators.CompareString(HostMark, other.HostMark, TextCompare: false) == 0 && CategoryId == other.CategoryId;
 		}
 		return false;
 	}
