@@ -118,6 +118,7 @@ namespace BelveTra.Revit.Extentions.VB
                     // and the whole row is skipped by the outer catch. The first segment whose
                     // projection of the opening lies within one wall width of it is treated as the
                     // wall face beside the opening.
+                    boundaryLine = null;
                     foreach (Line _boundaryLine in boundaryCurves)
                     {
                         var projectedPoint = BelveTra.Geometry.ProjectionUtils.GetPointProjected((Curve)_boundaryLine, famLocation.Point);
@@ -128,9 +129,8 @@ namespace BelveTra.Revit.Extentions.VB
                             break;
                         }
                     }
-                    // boundaryLine is a ref parameter and is not reset for each row. Once one row
-                    // sets it, later rows whose own search finds nothing keep the earlier line
-                    // instead of skipping.
+                    // boundaryLine is a ref parameter and is reset for each row, so a row whose
+                    // own search finds nothing is skipped.
                     if (boundaryLine == null)
                         continue;
 
@@ -181,6 +181,7 @@ namespace BelveTra.Revit.Extentions.VB
                     if (oInsertionPoint == null)
                         continue;
                    
+                    oFamilyInstance = null;
                     if (hostType == HostingType.Face)
                         InsetElementFace(uiApp, oFamilySymbol, wallHost, oInsertionPoint, spatInstance, elevation, boundaryLine, ref oFamilyInstance);
                     else
@@ -239,9 +240,8 @@ namespace BelveTra.Revit.Extentions.VB
                         InsetElementCeiling(uiApp, oFamilySymbol,  oInsertionPoint, familyInstance, wallHost, spatInstance,
                             boundaryLine, offset, elevation, ref oFamilyInstance);
                     }
-                    // oFamilyInstance is a ref parameter and is not cleared between rows. If
-                    // placement fails for a later row, the previous row's instance is still set,
-                    // and its phase and parameters are applied again under the new opening.
+                    // oFamilyInstance is a ref parameter and is cleared before each placement, so
+                    // a row whose placement fails adds nothing.
                     if (oFamilyInstance != null)
                     {
                         try
@@ -430,8 +430,9 @@ namespace BelveTra.Revit.Extentions.VB
                     if (oInsertionPoint == null)
                         continue;
 
-                    // Of the hosting types, only Global places anything here. For every other type
-                    // oFamilyInstance keeps whatever value it arrived with.
+                    // Of the hosting types, only Global places anything here. oFamilyInstance is
+                    // cleared first, so a row whose placement fails adds nothing.
+                    oFamilyInstance = null;
                     if (hostType == HostingType.Face)
                     {
                     }
@@ -511,12 +512,23 @@ namespace BelveTra.Revit.Extentions.VB
                 var oSubTransaction = new SubTransaction(uiApp.ActiveUIDocument.Document);
                 if (oSubTransaction.Start() == TransactionStatus.Started)
                 {
-                    // The sub-transaction is handed to the boundary check, which owns committing
-                    // or rolling back the placement.
-                    oFamilyInstance = InsetElementFace(uiApp, oInsertionPoint,
-                        targetFace, oFamilySymbol);
-                    CheckIfInBoundery(uiApp, ref oSubTransaction,
-                        ref oFamilyInstance, line);
+                    try
+                    {
+                        // The sub-transaction is handed to the boundary check, which owns committing
+                        // or rolling back the placement.
+                        oFamilyInstance = InsetElementFace(uiApp, oInsertionPoint,
+                            targetFace, oFamilySymbol);
+                        CheckIfInBoundery(uiApp, ref oSubTransaction,
+                            ref oFamilyInstance, line);
+                    }
+                    catch
+                    {
+                        oFamilyInstance = null;
+                        if (oSubTransaction.GetStatus() == TransactionStatus.Started)
+                            oSubTransaction.RollBack();
+                        oSubTransaction.Dispose();
+                        throw;
+                    }
                 }
             }
         }
@@ -546,6 +558,8 @@ namespace BelveTra.Revit.Extentions.VB
                 var oSubTransaction = new SubTransaction(uiApp.ActiveUIDocument.Document);
                 if (oSubTransaction.Start() == TransactionStatus.Started)
                 {
+                    try
+                    {
                     familyInstance = BelveTra.ElementUtils.CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(
                         uiApp.ActiveUIDocument.Document, oInsertionPoint, oFamilySymbol, wall, level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
                     try
@@ -573,6 +587,15 @@ namespace BelveTra.Revit.Extentions.VB
                     // placement is kept.
                     CheckIfInBoundery(uiApp, ref oSubTransaction,
                         ref familyInstance, line);
+                    }
+                    catch
+                    {
+                        familyInstance = null;
+                        if (oSubTransaction.GetStatus() == TransactionStatus.Started)
+                            oSubTransaction.RollBack();
+                        oSubTransaction.Dispose();
+                        throw;
+                    }
                 }
             }
         }
