@@ -223,6 +223,8 @@ namespace BelveTra.Revit.Extentions.VB
 
 
 
+                                int itemsBefore = insertElementData.Items?.Count ?? 0;
+
                                 // Insert
                                 switch (rci.Rule)
                                 {
@@ -323,16 +325,15 @@ namespace BelveTra.Revit.Extentions.VB
                                     }
                                 }
 
-                                // Grouping takes every item collected so far, including items
-                                // placed by earlier rows, because insertElementData is shared
-                                // across the loop.
+                                // Grouping takes only the items placed by this row, although
+                                // insertElementData is shared across the loop.
                                 bool isToGroup = _ruleParameterSet.GetValueBoolean("Group");
                                 if (isToGroup == true)
                                 {
                                     try
                                     {
                                         var elementIds = new List<ElementId>();
-                                        foreach (var oElementData in insertElementData.Items)
+                                        foreach (var oElementData in insertElementData.Items.Skip(itemsBefore))
                                             elementIds.Add(oElementData.InsertedElement.Id);
                                         var group = uiApp.ActiveUIDocument.Document.Create.NewGroup(elementIds);
                                     }
