@@ -242,6 +242,8 @@ namespace BelveTra.Revit.Extentions.VB
             catch (Exception)
             {
               subTrans.RollBack();
+              newFamily = null;
+              connectors.Remove(newMEPCurve);
             }
 
             DocumentRefreshUtils.RegenerateDocument(uiApp);
