@@ -161,12 +161,12 @@ namespace BelveTra.Revit.Extentions.VB
 
                         collector.OfCategory(cat);
 
-                        // Reference planes are collected by class from the active document, with
+                        // Reference planes are collected by class from the current document, with
                         // no outline or category filter. Their hit comes from the plane
                         // intersection below.
                         if (cat == BuiltInCategory.OST_CLines)// Reference Planes
                             collector =
-                                FilteredElementCollectorUtils.GetFilteredElementCollectorByClass(oDoc, typeof(ReferencePlane));
+                                FilteredElementCollectorUtils.GetFilteredElementCollectorByClass(docInfo.Doc, typeof(ReferencePlane));
 
                         foreach (Element el in collector)
                         {
