@@ -96,13 +96,10 @@ namespace BelveTra.Revit.Extentions.VB
                         }
                         else if (_justification == Justification.Right)
                         {
-                            // For Right the single point sits on the extended end, which is past
-                            // the reset endP; the loop adds it on the first pass only because the
-                            // break test runs after endP is evaluated against point, and point >
-                            // endP + 0.001 would drop it when the end extension exceeds the
-                            // tolerance.
+                            // For Right the single point sits on the extended end, and endP is
+                            // kept at that point so the loop adds it on the first pass.
                             point = endP;
-                            endP = endParameter;
+                            endP = point;
                         }
                     }
                     for (int i = 0; i < 1000; i++)
