@@ -1033,7 +1033,7 @@ namespace BelveTra.Revit.Extentions.VB
 
         private void RemoveFilterToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            _data.Tables["Elements"].DefaultView.RowFilter = "";
+            _dataTable.DefaultView.RowFilter = "";
             BelveTra.Utilities.DgvUtils.SetDataGridViewRowCount(dgData, labeNumberOfRowsValue);
         }
 
