@@ -238,6 +238,11 @@ namespace BelveTra.Revit.Extentions.VB
                     {
                         DataRow r = dsCalculation.Tables["Walls"].Rows[k];
 
+                        if (r["WallId"] is DBNull)
+                        {
+                            continue;
+                        }
+
                         // Only straight boundary pieces get a skirting board; arcs and rows
                         // without a curve are skipped.
                         if (string.Compare(r["CurveType"].ToString(), "Autodesk.Revit.DB.Line") == 0)
@@ -273,7 +278,7 @@ namespace BelveTra.Revit.Extentions.VB
                             }
 
                             var rNext = dsCalculation.Tables["Walls"].Rows[k + 1];
-                            if (!(Convert.ToInt32(r["WallId"]) == Convert.ToInt32(rNext["WallId"])))
+                            if (rNext["WallId"] is DBNull || !(Convert.ToInt32(r["WallId"]) == Convert.ToInt32(rNext["WallId"])))
                             {
                                 break;
                             }
@@ -650,7 +655,7 @@ namespace BelveTra.Revit.Extentions.VB
                             // This orientation test compares distances from p0, not the projected
                             // ends, so the resulting gap direction can differ from the branch
                             // above.
-                            if (Math.Abs(old0EndPoint0Distance - old0EndPoint1Distance) < 0.001)
+                            if (old0EndPoint0Distance < old0EndPoint1Distance)
                             {
                                 newLine = LineUtils.NewLineBound(endLinePrev, endLineNext);
                             }
