@@ -101,12 +101,11 @@ namespace BelveTra.Revit.Extentions.VB
 
             bool flag1 = false;
             DataTable dTable;
-            // CategoriesCache is shared with GetCategories4ElementInsert and filled only by
-            // FillCategories. Once that has run, this method returns the element-insert set, not
-            // the full model category list.
-            if (CategoriesCache != null)
+            // SystemCategoriesCache is kept apart from the element-insert cache, so this method
+            // always returns the full model category list.
+            if (SystemCategoriesCache != null)
             {
-                dTable = MyCategories.CategoriesCache;
+                dTable = MyCategories.SystemCategoriesCache;
                 flag1 = true;
             }
             else
@@ -140,8 +139,8 @@ namespace BelveTra.Revit.Extentions.VB
                     dTable.Rows[0].Delete();
             }
 
-            // This branch never stores the table in CategoriesCache, so the full list is rebuilt
-            // into a new table on every call until FillCategories has run. The lookup itself is
+            // This branch never stores the table in a cache, so the full list is rebuilt
+            // into a new table on every call. The lookup itself is
             // cached in _modelCategoryIds.
             if (!flag1)
             {
@@ -218,8 +217,7 @@ namespace BelveTra.Revit.Extentions.VB
 
             bool flag1 = false;
             DataTable dTable;
-            // The cache is shared with GetModelCategoryTable, so whichever of the two methods
-            // fills it first decides the rows both return.
+            // CategoriesCache is used only by this method and FillCategories.
             if (CategoriesCache != null)
             {
                 dTable = MyCategories.CategoriesCache;
