@@ -103,9 +103,13 @@ namespace BelveTra.Revit.Extentions
             {
                 string FieldName = dgc.DataGridView.Columns[dgc.ColumnIndex].Name;
                 string fieldValue = dgc.Value.ToString();
+                if (fieldValue.Length == 0)
+                    continue;
                 _ = dtFilter.Rows.Add(new object[] { FieldName, fieldValue });
             }
 
+            if (dtFilter.Rows.Count == 0)
+                return;
             var dvFilter = dtFilter.DefaultView;
             bool needAdd = false;
             string fieldsFilter = "";
