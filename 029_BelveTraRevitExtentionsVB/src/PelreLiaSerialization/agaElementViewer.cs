@@ -797,12 +797,16 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
 
         public void AddSelectedElement(string UniqueId)
         {
-            // SelectedElements is not created by the constructor and stays null until
-            // deserialization or other code sets it.
+            // SelectedElements is not created by the constructor, so it is created here when
+            // deserialization or other code has not set it.
+            if (this.SelectedElements == null)
+                this.SelectedElements = new List<euid>();
             this.SelectedElements.Add(new euid(UniqueId));
         }
         public void AddArrayedElement(string UniqueId)
         {
+            if (this.ArrayedElements == null)
+                this.ArrayedElements = new List<euid>();
             this.ArrayedElements.Add(new euid(UniqueId));
         }
 
