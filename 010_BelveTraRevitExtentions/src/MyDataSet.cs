@@ -346,9 +346,9 @@ namespace BelveTra.Revit.Extentions
 				}
 				foreach (System.Data.DataRow row in result.Rows)
 				{
-					// The value goes in unquoted, so this works for numeric columns; a string
-					// value or DBNull breaks the expression and the method returns null.
-					var view = new System.Data.DataView(data, "[" + distinctColumnName + "]=" + row[distinctColumnName].ToString(), "", System.Data.DataViewRowState.CurrentRows);
+					// The value goes in quoted, and DBNull becomes an "is null" test, so text and
+					// null values give a valid expression.
+					var view = new System.Data.DataView(data, GetString4RowFilter(distinctColumnName, row[distinctColumnName]), "", System.Data.DataViewRowState.CurrentRows);
 					if (view.Count > 0)
 					{
 						foreach (string columnName in additionalColumns)

@@ -43,5 +43,21 @@ namespace BelveTra.Tests.RevitExtentions
             // Shown in the project's millimetres.
             Assert.Equal(new[] { 3048, 2438.4, 3048, 2438.4 }, shown.Tables["RoomCurves"].Rows.Cast<DataRow>().Select(r => System.Math.Round((double)r["Length"], 6)));
         }
+
+        [Fact]
+        public void TheDistinctWallsKeepABoundarySegmentWithoutAWall()
+        {
+            var walls = new DataTable("Walls");
+            walls.Columns.Add("WallId", typeof(int));
+            walls.Columns.Add("WallElement", typeof(object));
+            walls.Rows.Add(7, "wall 7");
+            walls.Rows.Add(7, "wall 7");
+            walls.Rows.Add(System.DBNull.Value, System.DBNull.Value);
+
+            DataTable distinct = BelveTra.Revit.Extentions.MyDataSet.GetDistinct(walls, "WallId", new[] { "WallElement" });
+
+            Assert.Equal(new object[] { 7, System.DBNull.Value }, distinct.Rows.Cast<DataRow>().Select(r => r["WallId"]));
+            Assert.Equal("wall 7", distinct.Rows[0]["WallElement"]);
+        }
     }
 }
