@@ -127,6 +127,8 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
                // The flag is passed by reference, so the unit helper may change it.
                double r =  MyUnit.ConvertAngleToApiFromVisibleStringValue(v, Document, ref provideUnitsInInches);
+               // The flag tells whether the text parsed; if not, nothing is written back.
+               if (!provideUnitsInInches) return new object[] { System.Windows.Data.Binding.DoNothing };
 
 
                 return new object[] { r };
@@ -137,8 +139,8 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
             }
 
-            // A failed parse writes back zero.
-            return new object[] { 0 };
+            // Nothing is written back when parsing throws.
+            return new object[] { System.Windows.Data.Binding.DoNothing };
 
         }
 
