@@ -65,7 +65,10 @@ namespace BelveTra.Revit.WPFStyles.Converters
                 string s = value.ToString();
 
                 // If Doc is not a Document, a null document is passed on.
-                double v = MyUnit.ConvertLengthToApiFromVisibleStringValue(s, Doc as Document);
+                bool converted = false;
+                double v = MyUnit.ConvertLengthToApiFromVisibleStringValue(s, Doc as Document, ref converted);
+                // Text that does not parse is reported as a conversion error.
+                if (!converted) return System.Windows.DependencyProperty.UnsetValue;
                 return v;
 
             }
@@ -75,8 +78,8 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
             }
 
-            // Any failure, including a null value, yields an int zero, not a double.
-            return 0;
+            // UnsetValue is returned when parsing fails or value is null, so the binding reports a conversion error.
+            return System.Windows.DependencyProperty.UnsetValue;
 
 
 
