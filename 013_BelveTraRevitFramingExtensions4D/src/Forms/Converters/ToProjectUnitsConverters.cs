@@ -50,12 +50,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
             try
             {
                 string stringValue = value.ToString();
-                double doubleValue = MyUnit.ConvertLengthToApiFromVisibleStringValue(stringValue, Document);
-                return new object[] { doubleValue };
+                bool converted = false;
+                double doubleValue = MyUnit.ConvertLengthToApiFromVisibleStringValue(stringValue, Document, ref converted);
+                if (converted) return new object[] { doubleValue };
             }
             catch { }
-            // A parse failure writes 0 back to the source instead of keeping the old value.
-            return new object[] { 0 };
+            // A parse failure writes nothing back, so the source keeps its old value.
+            return new object[] { System.Windows.Data.Binding.DoNothing };
         }
 
         public override object ProvideValue(IServiceProvider serviceProvider) { return this; }
@@ -182,13 +183,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                 }
 
                 bool parsedWithError = false;
-                // parsedWithError is set but not read, so a bad entry still returns whatever value
-                // the parser gives.
+                // The flag is true when the text parsed; a bad entry writes nothing back.
                 doubleValue = MyUnit.ConvertLengthToApiFromVisibleStringValue(stringValue, Document, ref parsedWithError);
-                return new object[] { doubleValue };
+                if (parsedWithError) return new object[] { doubleValue };
             }
             catch { }
-            return new object[] { doubleValue };
+            return new object[] { System.Windows.Data.Binding.DoNothing };
         }
 
         public override object ProvideValue(IServiceProvider serviceProvider) { return this; }
@@ -261,10 +261,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 
                 bool parsedWithError = false;
                 double doubleValue = MyUnit.ConvertAngleToApiFromVisibleStringValue(stringValue, Document, ref parsedWithError);
-                return new object[] { doubleValue };
+                if (parsedWithError) return new object[] { doubleValue };
             }
             catch { }
-            return new object[] { 0 };
+            return new object[] { System.Windows.Data.Binding.DoNothing };
         }
 
         public override object ProvideValue(IServiceProvider serviceProvider) { return this; }
