@@ -391,7 +391,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Allign
 
             var vPToSectionStart = Math.Abs(vectorFromStudOnWallSideToStudAllign.DotProduct(frameToAlign.CommonWallFrameInfo.StartToEndDirection.GetXYZ()));
             XYZ vectorFromStudOnWallSideEndToStudAllign = VectorUtils.GetVector(studStartPOnPlane, sideCurveEndPOnPlane);
-            var vPToSectionEnd = Math.Abs(vectorFromStudOnWallSideToStudAllign.DotProduct(frameToAlign.CommonWallFrameInfo.StartToEndDirection.GetXYZ()));
+            var vPToSectionEnd = Math.Abs(vectorFromStudOnWallSideEndToStudAllign.DotProduct(frameToAlign.CommonWallFrameInfo.StartToEndDirection.GetXYZ()));
             // Scaling by the absolute direction cosine keeps only the component along the frame's
             // start-to-end axis. Any offset across the wall does not count toward the spacing.
             var distanceStudToWallSideStart = studStartPOnPlane.DistanceTo(sideCurveStartPOnPlane) * vPToSectionStart;
