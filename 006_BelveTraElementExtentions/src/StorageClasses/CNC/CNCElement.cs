@@ -1689,9 +1689,8 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
         private bool IsConnectionPerpendicullar(CNCElement connectedMember)
         {
             // Each slope counts as perpendicular when, rounded to 5 decimals, it is a multiple of
-            // π/2 within 0.001. A slope of 0 also passes, since 0 % (π/2) is 0. Both members must
-            // pass.
-            return (Math.Abs(Math.Round(Slope, 5) % (Math.PI / 2)) < 0.001) && (Math.Abs(Math.Round(connectedMember.Slope, 5) % (Math.PI / 2)) < 0.001);
+            // π/2 within 0.001 from either side. A slope of 0 also passes. Both members must pass.
+            return AngleUtils.IsAnglePerpendicular(Math.Round(Slope, 5)) && AngleUtils.IsAnglePerpendicular(Math.Round(connectedMember.Slope, 5));
         }
         /// <summary>
         /// Sets the element as rotated and not centered on the frame plane (tag).
