@@ -181,7 +181,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
             {
                 if (Face != null && x.Face != null)
                 {
-                    if (Face.Reference.ConvertToStableRepresentation(doc) == x.Face.Reference.ConvertToStableRepresentation(doc))
+                    if (Face.Reference != null && x.Face.Reference != null && Face.Reference.ConvertToStableRepresentation(doc) == x.Face.Reference.ConvertToStableRepresentation(doc))
                     {
                         return true;
                     }
