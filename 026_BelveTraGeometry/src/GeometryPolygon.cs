@@ -108,9 +108,9 @@ namespace BelveTra.Geometry
         {
 
             XYZ axis = XYZ.BasisX.CrossProduct(xVector).Normalize();
-            // A zero cross product means xVector already lies along the X axis. BasisX is then
+            // A zero cross product means xVector already lies along the X axis. BasisZ is then
             // used as the rotation axis so the rotation has a valid axis.
-            if (VectorUtils.IsVectorsEqual(axis, XYZ.Zero)) axis = XYZ.BasisX; // В случае если дан нормаль в том же направлении
+            if (VectorUtils.IsVectorsEqual(axis, XYZ.Zero)) axis = XYZ.BasisZ; // В случае если дан нормаль в том же направлении
             double tempAngle = xVector.AngleOnPlaneTo(XYZ.BasisX, axis);
             Transform transformFirst = Transform.CreateRotationAtPoint(axis, tempAngle, XYZ.Zero);
 
