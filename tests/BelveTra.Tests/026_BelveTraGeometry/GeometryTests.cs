@@ -62,6 +62,25 @@ namespace BelveTra.Tests.Geometry
         }
 
         [Fact]
+        public void ProjectionsKeepTheInputDirectionAndRunAlongThePlaneNormal()
+        {
+            var plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
+            var projected = ProjectionUtils.LineProjectationOnPlane(plane, Line.CreateBound(P(0, 0, 1), P(1, 0, 1)), P(1, 0, -1));
+            Assert.True(projected.GetEndPoint(0).IsAlmostEqualTo(P(1, 0)) && projected.GetEndPoint(1).IsAlmostEqualTo(P(2, 0)));
+            Assert.True(ProjectionUtils.VectorProjectionOnPlane(P(1, 1), XYZ.BasisX).IsAlmostEqualTo(XYZ.BasisY));
+        }
+
+        [Fact]
+        public void RotationsAlignAReversedFrameKeepTiltAndStayRightHanded()
+        {
+            var t = TransformUtils.GetTransformToXYPlane(-XYZ.BasisX, XYZ.BasisZ);
+            Assert.True(t.OfVector(-XYZ.BasisX).IsAlmostEqualTo(XYZ.BasisX) && t.OfVector(XYZ.BasisZ).IsAlmostEqualTo(XYZ.BasisY));
+            var bottom = Transform.Identity.FromFrontToBottomView();
+            Assert.True(bottom.BasisX.CrossProduct(bottom.BasisY).IsAlmostEqualTo(bottom.BasisZ));
+            Assert.True(VectorUtils.RotateVectorAroundZ(P(3, 0, 4), System.Math.PI / 2).IsAlmostEqualTo(P(0, 0.6, 0.8)));
+        }
+
+        [Fact]
         public void ComparersTreatPointsWithinTheToleranceAsEqualAndSortAlongADirection()
         {
             Assert.Equal(2, new[] { P(1, 1), P(1.00002, 1), P(2, 1) }.Distinct(new PointEqualityComparer()).Count());
