@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using BelveTra.CompoundStructureExtensions.Classes;
 using BelveTra.CompoundStructureExtensions.Utilities;
 using Xunit;
 
@@ -51,6 +52,19 @@ namespace BelveTra.Tests.CompoundStructureExtensions
             Assert.Equal(0.2, width, 9);
             Assert.Equal(-0.015, core.GetEndPoint(0).DotProduct(wall.Orientation), 9);
             Assert.True(HostObjectProfileUtilities.ValidateCoreLayers(wall, out string message) && message == "");
+        }
+
+        [Fact]
+        public void CurtainWallLayersTakeTheWidthsGivenByTheCallback()
+        {
+            var wall = Wall.Create(_doc, Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)), _type.Id, Level.Create(_doc, 0).Id, 10, 0, false, false);
+            CompoundStructureLayerInfo.GetLayerWidthForCurtainWallCallback = (w, l) => 0.1;
+            try
+            {
+                var layers = CompoundStructureLayerInfo.GetDummyCurtainWallCompoundStructureLayerInfo(_type, wall);
+                Assert.All(layers, l => Assert.Equal(0.1, l.Layer.Width, 9));
+            }
+            finally { CompoundStructureLayerInfo.GetLayerWidthForCurtainWallCallback = null; }
         }
 
         private class ToleranceComparer : IEqualityComparer<double>
