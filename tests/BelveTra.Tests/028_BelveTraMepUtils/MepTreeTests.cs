@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.DB.Structure;
 using BelveTra.MepUtils;
 using BelveTra.MepUtils.TraverseMep;
 using BelveTra.MepUtils.TraverseMep.Calculation;
@@ -65,6 +66,16 @@ namespace BelveTra.Tests.MepUtils
             Assert.Equal(10 + Math.Sqrt(2) + 5, new LengthOfMepTreeCalculator(root, _doc).CalculateLength(), 9);
             Assert.Equal(10, new LengthOfMepTreeCalculator(new MepTreeNode(_pipe1.Id, new MepTreeNode(_elbow.Id)), _doc).CalculateLength(), 9);
             Assert.Equal(0, new LengthOfMepTreeCalculator(null, _doc).CalculateLength());
+        }
+
+        [Fact]
+        public void TwoFittingsInARowCountTheGapBetweenTheirPipesOnce()
+        {
+            var valve = _doc.Create.NewFamilyInstance(new XYZ(11, 0, 0), _elbow.Symbol, (Level)null, StructuralType.NonStructural);
+            var root = new MepTreeNode(_pipe1.Id);
+            new MepTreeNode(_pipe2.Id, new MepTreeNode(valve.Id, new MepTreeNode(_elbow.Id, root)));
+
+            Assert.Equal(10 + Math.Sqrt(2) + 5, new LengthOfMepTreeCalculator(root, _doc).CalculateLength(), 9);
         }
     }
 }
