@@ -331,22 +331,11 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
             {
                 DataTable dt = null;
                 bool flag = false;
-                // This shares CategoriesCache with GetCategories4ElementInsert. Only
-                // FillCategories fills it, so once that has run this method returns the
-                // element-insert list and not the model categories.
-                if (CategoriesCache != null)
-                {
-                    // On a cache hit dt is the cached table itself, so the None-row steps below
-                    // change the cache in place.
-                    dt = CategoriesCache;
-                    flag = true;
-                }
-                else
-                {
-                    dt = new DataTable(GlobalConstants.Global_Categories);
-                    dt.Columns.Add(GlobalConstants.Global_Id, typeof(int));
-                    dt.Columns.Add(GlobalConstants.Global_Name);
-                }
+                // CategoriesCache holds the element-insert list, so it is not used here and
+                // this method always returns the model categories.
+                dt = new DataTable(GlobalConstants.Global_Categories);
+                dt.Columns.Add(GlobalConstants.Global_Id, typeof(int));
+                dt.Columns.Add(GlobalConstants.Global_Name);
 
                 if (bAddNone)
                 {
@@ -372,8 +361,8 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
                 }
 
 
-                // On a cache miss the None row is inserted before the categories, so it stays
-                // first. Nothing here stores this table in the cache.
+                // The None row is inserted before the categories, so it stays first. Nothing
+                // here stores this table in the cache.
                 if (!flag)
                 {
                     // Инициализируем список значений категорий
@@ -410,8 +399,7 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
                 bool flag = false;
                 if (CategoriesCache != null)
                 {
-                    // On a cache hit the cached table is changed in place, just as in
-                    // GetModelCategoryTable.
+                    // On a cache hit the cached table is changed in place.
                     dt = CategoriesCache;
                     flag = true;
                 }
