@@ -84,8 +84,6 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
         /// </summary>
         public string GetDataGridCellFilter(DataGridViewCell oCell)
         {
-            // Id is computed but not used below.
-            int Id = Convert.ToInt32(oCell.Value);
             DataGridView objDataGridView = oCell.DataGridView;
 
             string retVal = "";
