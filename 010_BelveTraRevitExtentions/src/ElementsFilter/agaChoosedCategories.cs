@@ -73,7 +73,6 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
         /// </summary>
         public string GetDataGridCellFilter(DataGridViewCell oCell)
         {
-            int Id = (int)oCell.Value;
             DataGridView oDataGridView = oCell.DataGridView;
             string rowFilter = "";
             foreach (agaChoosedCategoryGroupingField item in this.GroupingFields)
