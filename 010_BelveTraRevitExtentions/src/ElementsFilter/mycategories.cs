@@ -329,55 +329,33 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
             }
             else
             {
-                DataTable dt = null;
-                bool flag = false;
                 // CategoriesCache holds the element-insert list, so it is not used here and
-                // this method always returns the model categories.
-                dt = new DataTable(GlobalConstants.Global_Categories);
+                // this method always builds a new table of the model categories.
+                DataTable dt = new DataTable(GlobalConstants.Global_Categories);
                 dt.Columns.Add(GlobalConstants.Global_Id, typeof(int));
                 dt.Columns.Add(GlobalConstants.Global_Name);
 
                 if (bAddNone)
                 {
-                    // Row 0 with id -1 marks the localized None entry. The check stops a second
-                    // None row being added when the cached table is reused.
-                    if (dt.Rows.Count == 0 || (int)dt.Rows[0][GlobalConstants.Global_Id] != -1)
-                    {
-                        DataRow newRow = dt.NewRow();
-                        newRow[GlobalConstants.Global_Id] = -1;
-                        newRow[GlobalConstants.Global_Name] = Localization.GetString("globalCaptionNone");
-                        dt.Rows.InsertAt(newRow, 0);
-                    }
+                    // Row 0 with id -1 marks the localized None entry. It is inserted before the
+                    // categories, so it stays first.
+                    DataRow newRow = dt.NewRow();
+                    newRow[GlobalConstants.Global_Id] = -1;
+                    newRow[GlobalConstants.Global_Name] = Localization.GetString("globalCaptionNone");
+                    dt.Rows.InsertAt(newRow, 0);
                 }
-                else
+
+                // Инициализируем список значений категорий
+                var cats = document.Settings.Categories;
+
+                // Получаем список всех категорий
+                var myCats = GetModelCategories(ref cats, CategorySetType.AllCategories);
+                foreach (KeyValuePair<int, string> idValue in myCats)
                 {
-                    if (dt.Rows.Count > 0 && (int)dt.Rows[0][GlobalConstants.Global_Id] == -1)
-                    {
-                        // Delete only marks the row as deleted. It is removed from the Rows
-                        // collection after AcceptChanges, and the Copy below keeps it as a deleted
-                        // row.
-                        dt.Rows[0].Delete();
-                    }
+                    dt.Rows.Add(new object[] { idValue.Key, idValue.Value });
                 }
 
-
-                // The None row is inserted before the categories, so it stays first. Nothing
-                // here stores this table in the cache.
-                if (!flag)
-                {
-                    // Инициализируем список значений категорий
-                    var cats = document.Settings.Categories;
-
-                    // Получаем список всех категорий
-                    var myCats = GetModelCategories(ref cats, CategorySetType.AllCategories);
-                    foreach (KeyValuePair<int, string> idValue in myCats)
-                    {
-                        dt.Rows.Add(new object[] { idValue.Key, idValue.Value });
-                    }
-                }
-
-                // A copy is returned so that callers cannot change the cached table.
-                return dt.Copy();
+                return dt;
             }
         }
 
