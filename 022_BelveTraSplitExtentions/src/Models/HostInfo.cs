@@ -43,21 +43,13 @@ namespace BelveTra.SplitExtentions.Models
 
 		public void SaveInfo( Document doc, string guid, LayerType layerType, LayoutCurvePersistanceSchema curvePersistanceSchema = null )
 		{
-			try
-			{
-				HostGuid = guid;
-				Layer = layerType;
-				// The host record is saved before curves are pruned and saved, so it is written
-				// even if a later curve save throws; any exception is passed on to the
-				// caller.
-				PersistanceSchema.Save( doc, this );
-				HostSides.ForEach( hs => hs.RemoveAllInvalidLayoutCurves() );
-				HostSides.ForEach( hs => hs.AllPanelCurves.ForEach( lc => lc.SaveInfo( lc.ModelCurve, curvePersistanceSchema ) ) );
-			}
-			catch( Exception )
-			{
-				throw;
-			}
+			HostGuid = guid;
+			Layer = layerType;
+			// The host record is saved before curves are pruned and saved, so it is written
+			// even if a later curve save throws; any exception is passed on to the caller.
+			PersistanceSchema.Save( doc, this );
+			HostSides.ForEach( hs => hs.RemoveAllInvalidLayoutCurves() );
+			HostSides.ForEach( hs => hs.AllPanelCurves.ForEach( lc => lc.SaveInfo( lc.ModelCurve, curvePersistanceSchema ) ) );
 		}
 
 		public static HostInfo GetHostInfoForElementOrInit( Document doc, HostInfoPersistanceSchema persistanceSchema, string guid )
