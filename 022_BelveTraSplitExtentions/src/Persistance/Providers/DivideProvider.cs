@@ -25,7 +25,6 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
     public class DivideProvider
     {
         UIDocument _uidoc;
-        SplitSettings _splitSettings;
         
         public DivideProvider(UIDocument uidoc)
         {
@@ -98,27 +97,19 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
 
             elementInfo = boundProvider.GetElementInfo(parentObj, spaceType, selectedPart, splitSettings);
 
-            _splitSettings = splitSettings;
-            try
-            {
-                CreateDividePartsBySpacingType(elementInfo, uiDocument, spaceType, allGrids);
-            }
-            finally
-            {
-                _splitSettings = null;
-            }
+            CreateDividePartsBySpacingType(elementInfo, uiDocument, spaceType, allGrids, splitSettings);
         }
         /// <summary>
         /// Each split point becomes a bound line running along the host's bottom-to-top direction;
         /// a null point list gives no curves.
         /// </summary>
-        public List<Curve> GetSplitCurves(ElementInfo elementInfo, UIDocument uidoc, SpacingType? spaceType, bool? allGrids)
+        public List<Curve> GetSplitCurves(ElementInfo elementInfo, UIDocument uidoc, SpacingType? spaceType, bool? allGrids, SplitSettings splitSettings = null)
         {
             FrameVectorBase planesCalc = new FrameVectorBase(elementInfo.Parent);
 
             List<XYZ> splitPoints = new List<XYZ>();
             List<Curve> splitCurves = new List<Curve>();
-            splitPoints = GetSplitPoints(elementInfo, uidoc, spaceType, allGrids, _splitSettings);
+            splitPoints = GetSplitPoints(elementInfo, uidoc, spaceType, allGrids, splitSettings);
 
             if (splitPoints == null)
             {
@@ -221,13 +212,13 @@ namespace BelveTra.SplitExtentions.Persistance.Providers
         /// Only draws lines: the profile, the optional panel bounds and one line per split; it does
         /// not divide the parts.
         /// </summary>
-        void CreateDividePartsBySpacingType(ElementInfo elementInfo, UIDocument uidoc, SpacingType? spaceType, bool? allGrids)
+        void CreateDividePartsBySpacingType(ElementInfo elementInfo, UIDocument uidoc, SpacingType? spaceType, bool? allGrids, SplitSettings splitSettings)
         {
             Document doc = uidoc.Document;
             FrameVectorBase dirObj = new FrameVectorBase(elementInfo.Parent);
             List<Curve> divisionCurves = new List<Curve>();
 
-            divisionCurves = GetSplitCurves(elementInfo, uidoc, spaceType, allGrids);
+            divisionCurves = GetSplitCurves(elementInfo, uidoc, spaceType, allGrids, splitSettings);
             Curve profile = elementInfo.ProfileCurveByLocationLineParam;
             DrawUtils.DrawLine(doc, profile);
 
