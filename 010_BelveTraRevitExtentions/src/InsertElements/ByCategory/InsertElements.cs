@@ -476,7 +476,6 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
 
             // Without a FormController a single category is named from the dictionary keys; the
             // controller is given the current UI selection.
-            List<Element> selectionElements = SelectionUtils.GetSelectionElements(uiApp.ActiveUIDocument);
             if (FormController == null)
             {
                 if (categories.Count == 1)
@@ -505,6 +504,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
                 string message = null;
                 if (string.IsNullOrEmpty(separatorFileName))
                 {
+                    List<Element> selectionElements = SelectionUtils.GetSelectionElements(uiApp.ActiveUIDocument);
                     separatorFileName = FormController.GetCategorySelectedParameterXmlFile(categories, selectionElements, ref selectedCategoriesName, ref message, uiApp, CategoryIds);
                 }
                 if (separatorFileName == null)
