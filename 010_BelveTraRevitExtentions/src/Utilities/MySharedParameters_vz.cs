@@ -305,10 +305,6 @@ namespace BelveTra.Revit.Extentions.Utilities
 
 				}
 			}
-			catch
-			{
-				throw;
-			}
 			finally
 			{
 				app.Application.SharedParametersFilename = fn;
