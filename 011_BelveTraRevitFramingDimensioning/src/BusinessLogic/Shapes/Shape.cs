@@ -170,15 +170,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 				// Change higher border
 				if (rightPos % 2 == 1)
 				{
-					if (rightPos == -1)
-					{
-						// At first position
-						intervals.Insert(1, part.Item2);
-					}
-					else
-					{
-						intervals[rightPos] = part.Item2;
-					}
+					intervals[rightPos] = part.Item2;
 				}
 
 				int removeFrom = leftPos % 2 == 0 ? leftPos + 1 : leftPos;
