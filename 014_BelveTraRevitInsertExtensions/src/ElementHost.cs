@@ -327,6 +327,18 @@ namespace BelveTra.Revit.InsertExtensions
             return null;
         }
 
+        /// <summary>
+        /// Arcs and splines become straight chords between their ends: a half circle of radius 1
+        /// becomes a line of length 2. CreateBound throws when the two ends coincide.
+        /// </summary>
+        public Line SelectAsLineOrCreate(Curve curve)
+        {
+            if (curve is Line line)
+                return line;
+
+            return Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
+        }
+
         public static bool IsStrColumnHostSmartDetails(Element element)
         {
             return element is FamilyInstance && element.IsElementOfCategory(BuiltInCategory.OST_StructuralColumns);

@@ -83,17 +83,5 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
             }
             return lines;
         }
-
-        /// <summary>
-        /// A non-line edge becomes its chord: a half circle of radius 1 becomes a line of length 2.
-        /// CreateBound throws when both ends coincide, as on a closed curve.
-        /// </summary>
-        public Line SelectAsLineOrCreate(Curve curve)
-        {
-            if (curve is Line line)
-                return line;
-
-            return Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
-        }
     }
 }

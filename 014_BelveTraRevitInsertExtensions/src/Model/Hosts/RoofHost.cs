@@ -75,17 +75,5 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
             }
             return lines;
         }
-
-        /// <summary>
-        /// Arcs and splines become straight chords between their ends. CreateBound throws when the
-        /// two ends coincide.
-        /// </summary>
-        public Line SelectAsLineOrCreate(Curve curve)
-        {
-            if (curve is Line line)
-                return line;
-
-            return Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
-        }
     }
 }

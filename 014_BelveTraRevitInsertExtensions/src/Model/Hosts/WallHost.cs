@@ -39,8 +39,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
 
         public override Line GetLocationLine()
         {
-            Curve curve = (_element.Location as LocationCurve).Curve;
-            Line line = curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
+            Line line = SelectAsLineOrCreate((_element.Location as LocationCurve).Curve);
             // The line is kept only when fr × direction is +Z, and reversed otherwise. For
             // example, fr = Y and a line along X give Y×X = −Z, so the line is reversed to −X.
             if (XYZ.BasisZ.IsAlmostEqualTo(fr.CrossProduct(line.Direction)))
@@ -63,8 +62,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
             double heightParameterValue = (double)_element.GetParameterValue(BuiltInParameter.WALL_USER_HEIGHT_PARAM);
             double widthParameterValue = GetWidthParameterValue();
 
-            var curve = LocationExtensionUtils.GetLocationCurveCurveRecalculated(_element);
-            var line = curve as Line ?? Line.CreateBound(curve.GetEndPoint(0), curve.GetEndPoint(1));
+            var line = SelectAsLineOrCreate(LocationExtensionUtils.GetLocationCurveCurveRecalculated(_element));
             // Both curves are moved into the wall's center plane, which has the facing as its
             // normal and passes through the location line center.
             Line lengthLine = ProjectToCenterPlane(_lengthCurve, line.GetCenter());
