@@ -39,15 +39,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly
 
             MainAssemblyAndCopies maa;
 
-            try
+            foreach (var assembliesOfSameType in assemblies.GroupBy(x => x.AssemblyTypeName))
             {
-                foreach (var assembliesOfSameType in assemblies.GroupBy(x => x.AssemblyTypeName))
-                {
-                    maa = new MainAssemblyAndCopies(assembliesOfSameType.FirstOrDefault(), Manager.FramingAssemblyManagerUtils.GetMainAssemblieByOwningViews);
-                    ong.Add(maa);
-                }
+                maa = new MainAssemblyAndCopies(assembliesOfSameType.FirstOrDefault(), Manager.FramingAssemblyManagerUtils.GetMainAssemblieByOwningViews);
+                ong.Add(maa);
             }
-            catch { throw; }
 
             return ong;
         }
@@ -58,18 +54,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.MainAssembly
 
             MainAssemblyAndCopies maa;
 
-            try
+            // Same as Group, but the main instance is chosen by the configured framing
+            // callback; a null callback falls back to the default rule.
+            foreach (var assembliesOfSameType in assemblies.GroupBy(x => x.AssemblyTypeName))
             {
-                // Same as Group, but the main instance is chosen by the configured framing
-                // callback; a null callback falls back to the default rule.
-                foreach (var assembliesOfSameType in assemblies.GroupBy(x => x.AssemblyTypeName))
-                {
-                    maa = new MainAssemblyAndCopies
-                        (assembliesOfSameType.FirstOrDefault(), GLOBAL_SETTINGS.FramingMainAssemblyCallback);
-                    ong.Add(maa);
-                }
+                maa = new MainAssemblyAndCopies
+                    (assembliesOfSameType.FirstOrDefault(), GLOBAL_SETTINGS.FramingMainAssemblyCallback);
+                ong.Add(maa);
             }
-            catch { throw; }
 
             return ong;
         }

@@ -66,24 +66,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig
 
     public void Persist(string name, string configurationsFolder)
     {
-      try
-      {
-        var path = GetPath(configurationsFolder);
+      var path = GetPath(configurationsFolder);
 
-        if (!Directory.Exists(path))
-          Directory.CreateDirectory(path);
+      if (!Directory.Exists(path))
+        Directory.CreateDirectory(path);
 
-        // A blank or whitespace name falls back to ConfigurationName for the file name, so the
-        // same config saves to "<ConfigurationName>.xml".
-        if (string.IsNullOrWhiteSpace(name))
-          AppDomainUtils.ApplicationData.SerializeXmlWithPath(this, Path.Combine(path, ConfigurationName + ".xml"));
-        else
-          AppDomainUtils.ApplicationData.SerializeXmlWithPath(this, Path.Combine(path, name + ".xml"));
-      }
-      catch
-      {
-        throw;
-      }
+      // A blank or whitespace name falls back to ConfigurationName for the file name, so the
+      // same config saves to "<ConfigurationName>.xml".
+      if (string.IsNullOrWhiteSpace(name))
+        AppDomainUtils.ApplicationData.SerializeXmlWithPath(this, Path.Combine(path, ConfigurationName + ".xml"));
+      else
+        AppDomainUtils.ApplicationData.SerializeXmlWithPath(this, Path.Combine(path, name + ".xml"));
     }
 
     /// <summary>

@@ -148,45 +148,38 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
 
         public void RemoveFromGroup(Group group, IEnumerable<WallAndFrames> selected)
         {
-            try
+            // Everything that goes with each selected wall is gathered: its frame elements,
+            // the host, items that depend on it, and its openings.
+            var elementsToRemove = selected.SelectMany(x => FrameGroupUtils.GetElementsFromFrame(x, group.Document)).Cast<Element>().ToList();
+            elementsToRemove.AddRange(selected.Select(x => x.FrameHost.ParentHost));
+            elementsToRemove.AddRange(selected.Select(x => x.FrameHost.ParentHost)
+                .SelectMany(h => h.GetAllDependantElements()));
+            
+            elementsToRemove.AddRange(selected.Select(x => x.FrameHost).SelectMany(h => h
+                .GetFrameHostOpenings(true)));
+            
+            // The sources overlap, so duplicates are removed by id.
+            elementsToRemove = elementsToRemove.DistinctByExt(x => x.Id).ToList();
+            
+            var groupElementIds = group.GetMemberIds();
+            
+            // True if all group members are to be removed
+            var shouldRemoveGroup = groupElementIds.All(x => elementsToRemove.Any(remove => remove.Id == x));
+            
+            // If every member would be removed, nothing is done and the group is left as it
+            // is.
+            if (!shouldRemoveGroup)
             {
-                // Everything that goes with each selected wall is gathered: its frame elements,
-                // the host, items that depend on it, and its openings.
-                var elementsToRemove = selected.SelectMany(x => FrameGroupUtils.GetElementsFromFrame(x, group.Document)).Cast<Element>().ToList();
-                elementsToRemove.AddRange(selected.Select(x => x.FrameHost.ParentHost));
-                elementsToRemove.AddRange(selected.Select(x => x.FrameHost.ParentHost)
-                    .SelectMany(h => h.GetAllDependantElements()));
+                group.UngroupMembers();
+                // The rebuild merges in OriginalElementsInGroup, so removed ids must be
+                // dropped from it first.
+                _groupState.OriginalElementsInGroup.RemoveAll(existing => elementsToRemove.Any(toDelete => toDelete.Id == existing));
                 
-                elementsToRemove.AddRange(selected.Select(x => x.FrameHost).SelectMany(h => h
-                    .GetFrameHostOpenings(true)));
+                RemoveAnalyticalModelSticks(elementsToRemove);
                 
-                // The sources overlap, so duplicates are removed by id.
-                elementsToRemove = elementsToRemove.DistinctByExt(x => x.Id).ToList();
-                
-                var groupElementIds = group.GetMemberIds();
-                
-                // True if all group members are to be removed
-                var shouldRemoveGroup = groupElementIds.All(x => elementsToRemove.Any(remove => remove.Id == x));
-                
-                // If every member would be removed, nothing is done and the group is left as it
-                // is.
-                if (!shouldRemoveGroup)
-                {
-                    group.UngroupMembers();
-                    // The rebuild merges in OriginalElementsInGroup, so removed ids must be
-                    // dropped from it first.
-                    _groupState.OriginalElementsInGroup.RemoveAll(existing => elementsToRemove.Any(toDelete => toDelete.Id == existing));
-                    
-                    RemoveAnalyticalModelSticks(elementsToRemove);
-                    
-                    // No new elements are passed; the group is rebuilt from the remaining original
-                    // members only.
-                    ReCreateGroup(new List<FamilyInstance>());
-                }
-            }
-            catch
-            {
-                throw;
+                // No new elements are passed; the group is rebuilt from the remaining original
+                // members only.
+                ReCreateGroup(new List<FamilyInstance>());
             }
         }
 
