@@ -210,8 +210,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
             // steps from the result of all three.
             zeroPoint = RecalculateZeroPointFromVirtualIntersectionIfNeeded(zeroPoint, stud, out var isStrongWall);
 
-            zeroPoint = faceForInsert.T.OfPoint(RecalculateZeroPoint(datumPlane, faceForInsert.T.Inverse.OfPoint(zeroPoint), isStud, faceForInsert.Face as PlanarFace,
-                stud.GetLocationCurveCurve().CreateTransformed(faceForInsert.T.Inverse), faceForInsert.T.Inverse.OfVector(placingVector)));
+            zeroPoint = RecalculateZeroPointOnFace(datumPlane, zeroPoint, isStud, faceForInsert,
+                stud.GetLocationCurveCurve(), placingVector);
 
             zeroPoint = datumPlane.OffsetPointOnLayerSurface(zeroPoint, placingVector, this._configuration.BottomStartOffset, false, true);
 

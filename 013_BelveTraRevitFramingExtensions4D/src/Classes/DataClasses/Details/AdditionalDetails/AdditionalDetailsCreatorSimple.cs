@@ -168,13 +168,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
                             return;
                         }
 
-                        insertPointOrg = fallbackDefaultFace.T.OfPoint(RecalculateZeroPoint(
+                        insertPointOrg = RecalculateZeroPointOnFace(
                             frameDatumPlane,
-                            fallbackDefaultFace.T.Inverse.OfPoint(insertPointOrg),
+                            insertPointOrg,
                             isStud,
-                            fallbackDefaultFace.Face as PlanarFace,
-                            LocationUtils.GetLocationCurveCurve(stud).CreateTransformed(fallbackDefaultFace.T.Inverse),
-                            fallbackDefaultFace.T.Inverse.OfVector(placingVector)));
+                            fallbackDefaultFace,
+                            LocationUtils.GetLocationCurveCurve(stud),
+                            placingVector);
 
                         // The bottom offset is applied once, before the loop. Spacing is added
                         // only after each copy.
@@ -549,6 +549,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
             }
 
             return insertPointOrg;
+        }
+
+        /// <summary>
+        /// RecalculateZeroPoint on a face given with its transform: the point, curve and vector
+        /// are taken into the face's own coordinates and the result is brought back to the model.
+        /// </summary>
+        protected XYZ RecalculateZeroPointOnFace(FrameDatumPlane frameDatumPlane, XYZ zeroPoint, bool isStud, FaceAndTransfom face, Curve hostCurve, XYZ placingVector)
+        {
+            Transform toFace = face.T.Inverse;
+            return face.T.OfPoint(RecalculateZeroPoint(frameDatumPlane, toFace.OfPoint(zeroPoint), isStud, face.Face as PlanarFace,
+                hostCurve.CreateTransformed(toFace), toFace.OfVector(placingVector)));
         }
 
         /// <summary>
