@@ -382,12 +382,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Openings
                 foreach (var header in _headerSillBoxes.FindAll(x => x.StudType.IsHeaderLikeStud()).SelectMany(x => x.Beams).Where(x => x.IsValidObject))
                 {
                     var fil = new ElementIntersectsElementFilter(header);
-                    foreach (var x in topSupports.Where(topSupportElement => fil.PassesFilter(topSupportElement)))
-                    {
-                        //no need for BBox check better be sure element doesn't intersect at all
+                    //no need for BBox check better be sure element doesn't intersect at all
+                    if (topSupports.Any(topSupportElement => fil.PassesFilter(topSupportElement)))
                         header.DeleteElement();
-                        break;
-                    }
                 }
             }
         }
