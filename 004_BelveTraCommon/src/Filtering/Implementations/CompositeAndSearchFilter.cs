@@ -21,12 +21,11 @@ namespace BelveTra.Common.Filtering.Implementations
 
     public bool Belongs(object item, object criteria)
     {
-      var result = true;
       // Stops at the first failing filter, so later filters are not evaluated.
       foreach (var filter in _searchFilters)
         if (!filter.Belongs(item, criteria))
           return false;
-      return result;
+      return true;
     }
   }
 }

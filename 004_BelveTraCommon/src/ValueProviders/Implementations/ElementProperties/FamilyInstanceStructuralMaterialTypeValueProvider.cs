@@ -37,8 +37,7 @@ namespace BelveTra.Common.ValueProviders.Implementations.ElementProperties
                     if (item is FamilyInstance)
                     {
                         // With no parameter found, only family instances give a value.
-                        string val = (item as FamilyInstance).StructuralMaterialType.ToString();
-                        return val;
+                        return (item as FamilyInstance).StructuralMaterialType.ToString();
                     }
                 }
             }
