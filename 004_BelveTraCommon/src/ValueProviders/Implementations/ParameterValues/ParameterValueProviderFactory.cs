@@ -53,7 +53,7 @@ public class ParameterValueProviderFactory
                         _parameterValueProvider =
                             new CategoryIdByParamValueProvider();
                     }
-                    else if (bip == (BuiltInParameter)(-1002100))
+                    else if (bip == BuiltInParameter.ID_PARAM)
                     {
                         // For this built-in value the raw parameter value is returned, not the
                         // element it refers to.
