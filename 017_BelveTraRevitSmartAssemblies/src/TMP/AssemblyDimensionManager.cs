@@ -56,11 +56,11 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 var cache = new SmartAssmebliesMostDistantPointsInViewCache(elements, view, _cp);
 
                 var mfr = new List<FaceAndReference>();
-                var dimIdb = new List<DimensionInfo>();
-                // dim collects the top width dimensions and dimIdb the bottom ones; the
+                var bottomDimensions = new List<DimensionInfo>();
+                // dim collects the top width dimensions and bottomDimensions the bottom ones; the
                 // placeholder references and cache produced here feed the side and rebar stages
                 // below.
-                var dim = CreateDetailSectionDimensionsWidth(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, out dimIdb, pv, out mfr, out var mrp, out var mrpb, cache, topview);
+                var dim = CreateDetailSectionDimensionsWidth(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, out bottomDimensions, pv, out mfr, out var topLine, out var bottomLine, cache, topview);
 
                 Line rebarPlaceholderLineTop = null;
                 Line rebarPlaceholderLineBottom = null;
@@ -84,13 +84,13 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                     // placement read next.
                     dp = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, dim, pv, 0, out rebarPlaceholderLineTop, out sr, mfr, cache);
 
-                    dpb = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, dimIdb, pv, 1, out rebarPlaceholderLineBottom, out srb, mfr, cache);
+                    dpb = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, bottomDimensions, pv, 1, out rebarPlaceholderLineBottom, out srb, mfr, cache);
 
                     // dp1 stays null if this call throws, which is why the split stage later saves
                     // through dp1 with a null check.
-                    smh.PlaceSmartDimensionsInPlaceholders(view, dim, dimIdb, dp, dpb, mrp, mrpb, rebarPlaceholderLineTop, rebarPlaceholderLineBottom, mainElement, _settings, out dp1);
+                    smh.PlaceSmartDimensionsInPlaceholders(view, dim, bottomDimensions, dp, dpb, topLine, bottomLine, rebarPlaceholderLineTop, rebarPlaceholderLineBottom, mainElement, _settings, out dp1);
                     
-                    AddSmartDimensionTagsToCreatedCollection(createdTags, dimIdb, dim, dp, dpb);
+                    AddSmartDimensionTagsToCreatedCollection(createdTags, bottomDimensions, dim, dp, dpb);
                     
                     ret.AddRange(dp.TopOrLeftDimensions.Select(x=>x.Dimension));
                     ret.AddRange(dp.BottomOrRightDimensions.Select(x => x.Dimension));
@@ -108,7 +108,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 // switched off for rebars, so the two placements never both run.
                 if (!_config.Settings.RebarSettings.UseSmartDimensionCofiguration)
                 {
-                    PlaceRebarDimensionsInPlaceholders(view, dim, dimIdb, dp, dpb, mrp, mrpb, rebarPlaceholderLineTop, rebarPlaceholderLineBottom, mfr, sr, rebarDimensionType, createdTags, ret);
+                    PlaceRebarDimensionsInPlaceholders(view, dim, bottomDimensions, dp, dpb, topLine, bottomLine, rebarPlaceholderLineTop, rebarPlaceholderLineBottom, mfr, sr, rebarDimensionType, createdTags, ret);
                 }
 
                 try
@@ -116,7 +116,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                     // Removing entries with no dimension comes before the shifts and the Id
                     // lookups below, because those read x.Dimension without a null check.
                     dim.RemoveAll(x => x.Dimension == null);
-                    dimIdb.RemoveAll(x => x.Dimension == null);
+                    bottomDimensions.RemoveAll(x => x.Dimension == null);
                     dp.BottomOrRightDimensions.RemoveAll(x => x.Dimension == null);
                     dp.TopOrLeftDimensions.RemoveAll(x => x.Dimension == null);
                     dpb.BottomOrRightDimensions.RemoveAll(x => x.Dimension == null);
@@ -135,9 +135,9 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                         ShiftDimensionsInPlace(dim, view.UpDirection, view);
                     }
 
-                    if (dimIdb.Count > 0)
+                    if (bottomDimensions.Count > 0)
                     {
-                        ShiftDimensionsInPlace(dimIdb, view.UpDirection.Negate(), view);
+                        ShiftDimensionsInPlace(bottomDimensions, view.UpDirection.Negate(), view);
                     }
 
                     if (dp.BottomOrRightDimensions.Count > 0)
@@ -168,7 +168,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 {
                     var rebarDimensions = new List<DimensionInfo>();
                     rebarDimensions.AddRange(dim);
-                    rebarDimensions.AddRange(dimIdb);
+                    rebarDimensions.AddRange(bottomDimensions);
 
                     var mainElementDimensions = new List<DimensionInfo>();
                     mainElementDimensions.AddRange(dp.BottomOrRightDimensions);
@@ -198,8 +198,8 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                         }
 
                         var dann = new DimensionsAnnotater(_settings,
-                            GetElementPlanes(el, dim, dimIdb, new DimensionsPair(dp, dpb), view).ToFourBoundingPlanes(), 
-                            GetlastDimensionPlanes(el, dim, dimIdb, new DimensionsPair(dp, dpb)).ToFourBoundingPlanes(), 
+                            GetElementPlanes(el, dim, bottomDimensions, new DimensionsPair(dp, dpb), view).ToFourBoundingPlanes(), 
+                            GetlastDimensionPlanes(el, dim, bottomDimensions, new DimensionsPair(dp, dpb)).ToFourBoundingPlanes(), 
                             view, _detailLineStyleSetter, _documentParameterProvider);
 
                         createdTags.AddRange(dann.CreateTextNotesJoinCornersAndTexNoteLines(mainElement, allDimensions, rebarDimensions, mainElementDimensions));
@@ -253,9 +253,9 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                                 // Indexes are looked up before the split because the split may
                                 // replace the source dimension, after which its Id can no longer
                                 // be matched.
-                                var sw = allDimensions.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
-                                var tf = dim.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
-                                var tr = dimIdb.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
+                                var allIndex = allDimensions.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
+                                var topIndex = dim.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
+                                var bottomIndex = bottomDimensions.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
                                 
                                 var changedAfterMove = SplitDimensionOnEqualitySettings.SplitByEquality(new List<Dimension>() { sd.Dimension }, view, smartDimensionInfo.SplitSettings);
 
@@ -263,12 +263,12 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                                 // an empty result leaves the original dimension in every list.
                                 if (changedAfterMove.Any())
                                 {
-                                    if (sw != -1)
-                                        allDimensions.RemoveAt(sw);
-                                    if (tf != -1)
-                                        dim.RemoveAt(tf);
-                                    if (tr != -1)
-                                        dimIdb.RemoveAt(tr);
+                                    if (allIndex != -1)
+                                        allDimensions.RemoveAt(allIndex);
+                                    if (topIndex != -1)
+                                        dim.RemoveAt(topIndex);
+                                    if (bottomIndex != -1)
+                                        bottomDimensions.RemoveAt(bottomIndex);
 
                                     // New pieces receive the source dimension's stored settings
                                     // and are saved through dp1, so they stay linked as smart
@@ -309,7 +309,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 // Top and bottom dimensions are added only here, after splitting has removed any
                 // source dimensions that were replaced, so those are not returned twice.
                 ret.AddRange(dim.Select(x =>x.Dimension).ToList());
-                ret.AddRange(dimIdb.Select(x => x.Dimension).ToList());
+                ret.AddRange(bottomDimensions.Select(x => x.Dimension).ToList());
                 ret.AddRange(smh.GetByMeasureDimensions().Select(x => x.Dimension));
             }
             catch
