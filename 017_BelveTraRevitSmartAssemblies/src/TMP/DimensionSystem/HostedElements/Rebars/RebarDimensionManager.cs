@@ -296,7 +296,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
             List<RebarPredimensionInfo> overlaping = new List<RebarPredimensionInfo>();
 
             RebarPredimensionInfoByRepresentingLineDirectionComparer rpID = new RebarPredimensionInfoByRepresentingLineDirectionComparer(sortDirection, v.Document);
-            XYZ_ByDirectionComparer xYZ_ = new XYZ_ByDirectionComparer(controlDirection);
+            XYZ_ByDirectionComparer pointComparer = new XYZ_ByDirectionComparer(controlDirection);
             horizontalInSamePlane.Sort(rpID);
 
             foreach (var rInfo in horizontalInSamePlane)
@@ -307,7 +307,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                     {
                         leftMost = ProjectionUtils.GetPointProjected(controlLine, CurveUtils.GetEndPoint(rInfo.OverlapInfo.LineRepresentingForPriority, 0));
                         rightMost = ProjectionUtils.GetPointProjected(controlLine, CurveUtils.GetEndPoint(rInfo.OverlapInfo.LineRepresentingForPriority, 1));
-                        if (xYZ_.Compare(leftMost, rightMost) == 1)
+                        if (pointComparer.Compare(leftMost, rightMost) == 1)
                         {
                             var temp = leftMost;
                             leftMost = rightMost;
@@ -372,7 +372,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                 XYZ rightMost = null;
 
                 RebarPredimensionInfoByRepresentingLineDirectionComparer rpID = new RebarPredimensionInfoByRepresentingLineDirectionComparer(sortDirection, v.Document);
-                XYZ_ByDirectionComparer xYZ_ = new XYZ_ByDirectionComparer(controlDirection);
+                XYZ_ByDirectionComparer pointComparer = new XYZ_ByDirectionComparer(controlDirection);
                 horizontalInSamePlane.Sort(rpID);
 
                 // Length in internal units. A trimmed remainder shorter than this does not count
@@ -392,7 +392,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                     {
                         // Orders the projected ends along controlDirection so the first end is
                         // always the lower one. The trimming branches below rely on that order.
-                        if (xYZ_.Compare(lmp, rmp) == 1)
+                        if (pointComparer.Compare(lmp, rmp) == 1)
                         {
                             var temp = lmp;
                             lmp = rmp;
@@ -436,7 +436,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                                 }
                                 else
                                 {
-                                    if (xYZ_.Compare(lmp2, lmp) == 1)
+                                    if (pointComparer.Compare(lmp2, lmp) == 1)
                                     {
                                         lineRepresenting = LineUtils.NewLineBound(lmp, lmp2);
                                     }
@@ -465,14 +465,14 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                                     rmp = CurveUtils.GetEndPoint(lineRepresenting, 1);
                                     // The new span lies strictly inside the stored one, so it is
                                     // fully covered and the bar is dropped.
-                                    if (xYZ_.Compare(lmp, CurveUtils.GetEndPoint(l, 0)) == 1 &&
-                                        xYZ_.Compare(rmp, CurveUtils.GetEndPoint(l, 1)) == -1)
+                                    if (pointComparer.Compare(lmp, CurveUtils.GetEndPoint(l, 0)) == 1 &&
+                                        pointComparer.Compare(rmp, CurveUtils.GetEndPoint(l, 1)) == -1)
                                     {
                                         lineRepresenting = null;
                                         break;
                                     }
-                                    else if (xYZ_.Compare(lmp, CurveUtils.GetEndPoint(l, 0)) == -1 &&
-                                        xYZ_.Compare(rmp, CurveUtils.GetEndPoint(l, 1)) == 1)
+                                    else if (pointComparer.Compare(lmp, CurveUtils.GetEndPoint(l, 0)) == -1 &&
+                                        pointComparer.Compare(rmp, CurveUtils.GetEndPoint(l, 1)) == 1)
                                     {
                                         continue;
                                     }
@@ -486,7 +486,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                                     }
                                     else
                                     {
-                                        if (xYZ_.Compare(p1, lmp) == 1)
+                                        if (pointComparer.Compare(p1, lmp) == 1)
                                         {
                                             lineRepresenting = LineUtils.NewLineBound(lmp, p1);
                                         }
@@ -1199,39 +1199,39 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                 double angl = AngleUtils.GetRealAngle(rInfo.V.RightDirection, vecOfCurve);
                 // The note is rotated by the negative of the segment's angle from the view right
                 // direction, so it reads along the bar.
-                var ttt = TextNoteUtils.NewTextNote(rInfo.V.Document, rInfo.V, midP, TextAlignFlags.TEF_ALIGN_CENTER, toInsert, dimensionTextNoteType, -angl);
+                var textNote = TextNoteUtils.NewTextNote(rInfo.V.Document, rInfo.V, midP, TextAlignFlags.TEF_ALIGN_CENTER, toInsert, dimensionTextNoteType, -angl);
 
                 double textWidthToFeetFactor = 1.0 / 864;
-                if (ttt != null)
+                if (textNote != null)
                 {
                     if (dimensionTextNoteType != null)
                     {
-                        Element ele = ttt;
+                        Element ele = textNote;
                         ele.ChangeTypeId(dimensionTextNoteType.Id);
                     }
 
                     // Regenerates so the note reflects its new type before its height is read
                     // below.
                     DocumentRefreshUtils.RegenerateDocument(rInfo.RebarOrRebarInSystem.Document);
-                    CreatedTextNotes.Add(ttt);
+                    CreatedTextNotes.Add(textNote);
 
-                    System.Drawing.Font font = TextNoteUtils.GetFont(ttt.TextNoteType);
-                    var text = TextNoteUtils.GetTextWidth(font, ttt.Text);
+                    System.Drawing.Font font = TextNoteUtils.GetFont(textNote.TextNoteType);
+                    var text = TextNoteUtils.GetTextWidth(font, textNote.Text);
                     // Measured text width is converted by 1/864, and then by the view scale when
                     // it is applied, so the note fits the number on one line.
                     double newWidth = text.Width * textWidthToFeetFactor;
                     // The width is set explicitly only when the 2016 insertion methods are off.
                     if (!(BelveTra.ElementUtils.TextNoteUtils.InsertTextNotesBy2016Methods))
                     {
-                        ttt.Width = newWidth * rInfo.V.Scale;
+                        textNote.Width = newWidth * rInfo.V.Scale;
                     }
 
-                    var newHeight = ttt.Height;
+                    var newHeight = textNote.Height;
                     // Moves the note off the bar centerline by 0.6 times its scaled height times
                     // the distance factor, on the side opposite crossVec.
-                    XYZ asf = -crossVec * distanceFactor * (newHeight * rInfo.V.Scale * 0.6);
+                    XYZ offset = -crossVec * distanceFactor * (newHeight * rInfo.V.Scale * 0.6);
 
-                    ttt.MoveElement(asf);
+                    textNote.MoveElement(offset);
                 }
             }
 
