@@ -179,12 +179,10 @@ namespace BelveTra.Revit.SmartAssemblies.SmartDimensions
                                 .IsDefaultSmartAssemblies() == false)
                             {
 
-                                var tuple = new TexNotePositionStrategyPicker(v,
+                                return new TexNotePositionStrategyPicker(v,
                                     smartAssembliesDimensionSettings,
                                     b,
                                     b1).GetStrategy();
-
-                                return tuple;
                             }
 
                             return new CounterclockwiseStrategy(v, b, b1);

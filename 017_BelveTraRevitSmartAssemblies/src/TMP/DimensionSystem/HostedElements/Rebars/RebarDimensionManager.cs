@@ -1592,9 +1592,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
 
                 sortedList.Sort(lcomparer);
 
-                List<Line> sortedList2 = sortedList;
-
-                return sortedList2;
+                return sortedList;
             }
         }
 
@@ -1609,8 +1607,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
             {
                 if (geLines2.Count > 1)
                 {
-                    XYZ nc = VectorUtils.GetVectorOfCurve(geLines2[0]).CrossProduct(VectorUtils.GetVectorOfCurve(geLines2[1]));
-                    return nc;
+                    return VectorUtils.GetVectorOfCurve(geLines2[0]).CrossProduct(VectorUtils.GetVectorOfCurve(geLines2[1]));
                 }
             }
             catch { }
