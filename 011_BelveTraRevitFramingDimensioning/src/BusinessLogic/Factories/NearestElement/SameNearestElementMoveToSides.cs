@@ -45,7 +45,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
                         nearestResult.ForEach(x => x.Nearest.MoveToSideManager = commonMoveManager);
                     }
             
-                    nearestSameDirection.Sort(nr);
+                    nearestSameDirection.Sort(CompareByDistanceToNearElement);
                     // Removing and then appending moves the sorted nearest measurements to the end
                     // of the list, after all the others.
                     measurementsInfosOfRule.RemoveAll(x => nearestSameDirection.Contains(x));
@@ -62,7 +62,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
         /// first near element's center, shorter first. Returns 0 when any of the four points is
         /// missing.
         /// </summary>
-        private int nr(MeasurementInfo first, MeasurementInfo second)
+        private int CompareByDistanceToNearElement(MeasurementInfo first, MeasurementInfo second)
         {
 
             var pointFirst = first.Measurables?.FirstOrDefault()?.Center;
