@@ -79,7 +79,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
         public void AddToCache(ElementWithFaceMeasure element) {
             var uniqueId = element?.Element?.Instance?.UniqueId;
             if (uniqueId != null && !_cache.ContainsKey(uniqueId)) {
-                _cache.Add(uniqueId, new Tuple<ElementWithFaceMeasure, OrientedOutlineBox> (element, GetBoxxx(element)));
+                _cache.Add(uniqueId, new Tuple<ElementWithFaceMeasure, OrientedOutlineBox> (element, BuildBox(element)));
             }
         }
 
@@ -87,7 +87,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
         /// Builds a box from the length and width curve end points; with only a center, a 0.02-wide
         /// square box is made around it; otherwise null.
         /// </summary>
-        public OrientedOutlineBox GetBoxxx(ElementWithFaceMeasure element) {
+        public OrientedOutlineBox BuildBox(ElementWithFaceMeasure element) {
             if (element?.LengthCurve != null && element?.WidthCurve != null) {
                 return new OrientedOutlineBox(
                     new List<XYZ>() {
