@@ -37,13 +37,13 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
     {
         private readonly SystemMeasurementInfoFactoryByConfiguration _hellper;
         private readonly Document _doc;
-        private readonly NearElementsCacheManager _nearElementsCacheMngrMngr;
+        private readonly NearElementsCacheManager _nearElementsCacheMngr;
 
         public MeasureNearestElement(SystemMeasurementInfoFactoryByConfiguration hellper, NearElementsCacheManager nearElementsCacheMngr)
         {
             _hellper = hellper;
             _doc = _hellper._docProvider.Provide();
-            _nearElementsCacheMngrMngr = nearElementsCacheMngr;
+            _nearElementsCacheMngr = nearElementsCacheMngr;
 
         }
 
@@ -84,7 +84,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
             OutlineBoxSearchDirectionsTransforms sDT = new OutlineBoxSearchDirectionsTransforms(view.RightDirection, view.UpDirection,
               GetSearchDistanceDirection(view, measureInfo.IsVertical, settings),
               GetDirectionToMeasureIn(view, measureInfo.IsVertical, settings));
-            var measures = _nearElementsCacheMngrMngr.GetByCategories(elementWithFaceMeasure, settings, sDT);
+            var measures = _nearElementsCacheMngr.GetByCategories(elementWithFaceMeasure, settings, sDT);
             Dictionary<ElementViewType, IEnumerable<IGrouping<XYZ, ElementWithFaceMeasure>>> elementsByPosition = _hellper.GroupElementsByLocDir(measures);
             // Keeps only near elements lying in the configured view type, and leaves none when
             // that type is absent.
