@@ -39,22 +39,22 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
         /// </summary>
         public bool Allowed(Element element)
         {
-            bool asd = StyleFilterAllows(element);
+            bool styleAllows = StyleFilterAllows(element);
             // All skips the kind checks but still applies the style filter.
             if (All)
             {
-                return asd;
+                return styleAllows;
             }
             if (element is RebarInSystem rbs)
             {
                 RebarSystemType rebarSystem = RebarPredimensionInfo.GetRebarSystemType(rbs);
                 if (rebarSystem == RebarSystemType.RebarInSystemArea && AreaReinforcement)
                 {
-                    return asd;
+                    return styleAllows;
                 }
                 if (rebarSystem == RebarSystemType.RebarInSystemPath && PathReinforcement)
                 {
-                    return asd;
+                    return styleAllows;
                 }
                 return false;
             }
@@ -65,11 +65,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
             }
             if (SingleBars && RebarUtils.IsSingleBar(element))
             {
-                return asd;
+                return styleAllows;
             }
             if (RebarSets && RebarUtils.IsRebarSet(element))
             {
-                return asd;
+                return styleAllows;
             }
             return false;
         }
