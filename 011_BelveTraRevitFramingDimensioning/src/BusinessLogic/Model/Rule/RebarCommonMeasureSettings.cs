@@ -49,23 +49,23 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
             IEnumerable<Rebar> rebars = elements.Where(x => x is Rebar && x.Category != null && x.Category.get_Visible(view)).Cast<Rebar>();
             IEnumerable<RebarInSystem> rebarInSystems = elements.Where(x => x is RebarInSystem && x.Category != null && x.Category.get_Visible(view)).Cast<RebarInSystem>();
             IEnumerable<RebarContainer> containers = elements.Where(x => x is RebarContainer && x.Category != null && x.Category.get_Visible(view)).Cast<RebarContainer>();
-            bool asxxd = false;
+            bool forMeasure = false;
 
             List<RebarPredimensionInfo> results = new List<RebarPredimensionInfo>();
             foreach (Rebar r in rebars)
             {
-                results.Add(new RebarPredimensionInfo(r, view, asxxd));
+                results.Add(new RebarPredimensionInfo(r, view, forMeasure));
             }
             foreach (RebarInSystem r in rebarInSystems)
             {
-                results.Add(new RebarPredimensionInfo(r, view, asxxd));
+                results.Add(new RebarPredimensionInfo(r, view, forMeasure));
             }
             foreach (RebarContainer d in containers)
             {
                 results.Add(new RebarPredimensionInfo(d));
                 foreach (RebarContainerItem item in d)
                 {
-                    results.Add(new RebarPredimensionInfo(d, item, view, asxxd));
+                    results.Add(new RebarPredimensionInfo(d, item, view, forMeasure));
                 }
             }
             return results;
