@@ -48,9 +48,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     // Section views keep only lines parallel to the driving curve, in either
                     // sense.
                     l.RemoveAll(x => !x.Direction.IsVectorsEqualAnySide(rInfo.RebarDrivingCurveVec));
-                    var hhh = RemoveOverlaped(l);
+                    var linesWithoutOverlaps = RemoveOverlaped(l);
 
-                    return GetReferenceArrayNotSingleLR(rInfo, hhh);
+                    return GetReferenceArrayNotSingleLR(rInfo, linesWithoutOverlaps);
                 }
 
 
@@ -75,23 +75,23 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                 withMeasuiredDir = RemoveOverlapedOnViewPlane(withMeasuiredDir, measureDirection.CrossProduct(_view.ViewDirection).Normalize());
 
 
-                bool urlic = false;
+                bool onlyOutermostLines = false;
            
                 if (positionToCut)
                 {
                     if (rInfo.Shape.RebarStyle == RebarStyle.Standard && rInfo.Shape.SimpleLine)
                     {
-                        urlic = true;
+                        onlyOutermostLines = true;
                     }
                     if (!correctDir)
                     {
-                        urlic = true;
+                        onlyOutermostLines = true;
                     }
                 }
 
                 // Sort across the view so the first and last entries are the outermost lines.
                 withMeasuiredDir.Sort(new LineByDirectionComparer(measureDirection.CrossProduct(_view.ViewDirection).Normalize()));//sort to take only first and last
-                if (urlic)
+                if (onlyOutermostLines)
                 {
                     rInfo.TakeEveryOtherLine = 1;
                     rInfo.StartTakingLinesFromIndex = 0;
