@@ -55,11 +55,11 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.Repositories
 
                 foreach (BuiltInCategory bic in GetSmartDimensionsSupportedCategories())
                 {
-                    var ce = true;
+                    var collectInstanceParameters = true;
                     // Keyed by the category's int value, the same negative ids that GetForCatagory
                     // receives.
                     _cachedParametersByCategory[(int)bic] = CollectFrameElementAvailableFilters(dh,
-                        new List<BuiltInCategory>() { bic }, ce);
+                        new List<BuiltInCategory>() { bic }, collectInstanceParameters);
                 }
             }
             catch { }
@@ -69,14 +69,14 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.Repositories
                 // The empty "no filter" entry is recognised by its name alone. It is removed from
                 // every category list so that callers adding their own empty entry do not show it
                 // twice.
-                var embn = new EmptyFilterBy<Element, Parameter>().Name;
+                var emptyFilterName = new EmptyFilterBy<Element, Parameter>().Name;
 
                 // Keys are copied first because assigning entries while enumerating Keys would
                 // invalidate the enumerator.
                 foreach (var k in _cachedParametersByCategory.Keys.ToList())
                 {
                     _cachedParametersByCategory[k] = _cachedParametersByCategory[k].OrderBy(x => x.Name).ToList();
-                    _cachedParametersByCategory[k].RemoveAll(x => x.Name == embn);
+                    _cachedParametersByCategory[k].RemoveAll(x => x.Name == emptyFilterName);
                 }
             }
             catch { }
