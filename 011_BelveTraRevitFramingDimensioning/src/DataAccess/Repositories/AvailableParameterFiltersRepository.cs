@@ -85,8 +85,8 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.Repositories
 
             // Flattened across categories, so a filter appears once for each category list that
             // holds it. The result is sorted by name after the built-ins.
-            var ssf = _cachedParametersByCategory.Values.SelectMany(x => x).ToList();
-            _allAvailableFilters.AddRange(ssf.OrderBy(x => x.Name));
+            var categoryFilters = _cachedParametersByCategory.Values.SelectMany(x => x).ToList();
+            _allAvailableFilters.AddRange(categoryFilters.OrderBy(x => x.Name));
         }
 
         public List<IFilterBy<Element, Parameter, object>> Get()
