@@ -90,11 +90,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     diagonalDirection.CrossProduct(upDir).Normalize());
 
                 all.ForEachExt(x => newMeasurement.Add(x.Key, x.Value));
-                Measurement tmp = new Measurement(newMeasurement.OrderDirection, newMeasurement.Direction);
+                Measurement totalMeasurement = new Measurement(newMeasurement.OrderDirection, newMeasurement.Direction);
                 // Only the first and last ordered points are kept, so intermediate references do
                 // not appear in the total.
-                tmp.Add(newMeasurement.FirstMeasure, newMeasurement[newMeasurement.FirstMeasure]);
-                tmp.Add(newMeasurement.LastMeasure, newMeasurement[newMeasurement.LastMeasure]);
+                totalMeasurement.Add(newMeasurement.FirstMeasure, newMeasurement[newMeasurement.FirstMeasure]);
+                totalMeasurement.Add(newMeasurement.LastMeasure, newMeasurement[newMeasurement.LastMeasure]);
 
                 // The last point is flattened onto the plane through the first point with normal
                 // upDir, so both ends lie in one plane before the line is built.
@@ -103,13 +103,13 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     newMeasurement.FirstMeasureNonProjected), newMeasurement.LastMeasureNonProjected);
 
                 // The unbound line passes through the first point toward the flattened last point.
-                tmp.MeasureLine = LineUtils.NewLineUnbound(newMeasurement.FirstMeasureNonProjected, 
+                totalMeasurement.MeasureLine = LineUtils.NewLineUnbound(newMeasurement.FirstMeasureNonProjected, 
                     VectorUtils.GetVector(newMeasurement.FirstMeasureNonProjected, newMeasurement.LastMeasureNonProjected));               
 
-                tmp.Tag = "DiagonalTotalInTab";
-                tmp.SimplifiedDimensionPositionOnSide = BelveTra.WorkshopDrawings.TextNote.PositionType.Outside;
+                totalMeasurement.Tag = "DiagonalTotalInTab";
+                totalMeasurement.SimplifiedDimensionPositionOnSide = BelveTra.WorkshopDrawings.TextNote.PositionType.Outside;
 
-                return tmp;
+                return totalMeasurement;
             }
             catch { }
 
