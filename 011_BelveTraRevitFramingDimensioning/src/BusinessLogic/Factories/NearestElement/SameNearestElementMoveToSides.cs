@@ -29,14 +29,12 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
                 // their relative order in the list.
                 var nearest = measurementsInfosOfRule.FindAll(x => x.ElementPositionInView == ElementViewType.NearestElement);
 
-                var nearestSameDirection = nearest;
-
                 // Each near element id is handled once, even when several measurements list it.
-                var nearestSameDirectionDistinct = nearestSameDirection.SelectMany(x => x.Nearest.Near).Select(x=> x.Measurable.Element.Instance.Id).Distinct().ToList();
+                var nearestSameDirectionDistinct = nearest.SelectMany(x => x.Nearest.Near).Select(x=> x.Measurable.Element.Instance.Id).Distinct().ToList();
 
                 foreach (var id in nearestSameDirectionDistinct)
                 {
-                    var nearestResult = nearestSameDirection.FindAll(x => x.Nearest.Near.Any(n => n.Measurable.Element.Instance.Id == id));
+                    var nearestResult = nearest.FindAll(x => x.Nearest.Near.Any(n => n.Measurable.Element.Instance.Id == id));
                     // A manager is shared only when two or more measurements point at the same
                     // near element. A lone measurement keeps its own.
                     if(nearestResult.Count  > 1)
@@ -45,11 +43,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
                         nearestResult.ForEach(x => x.Nearest.MoveToSideManager = commonMoveManager);
                     }
             
-                    nearestSameDirection.Sort(CompareByDistanceToNearElement);
+                    nearest.Sort(CompareByDistanceToNearElement);
                     // Removing and then appending moves the sorted nearest measurements to the end
                     // of the list, after all the others.
-                    measurementsInfosOfRule.RemoveAll(x => nearestSameDirection.Contains(x));
-                    measurementsInfosOfRule.AddRange(nearestSameDirection);
+                    measurementsInfosOfRule.RemoveAll(x => nearest.Contains(x));
+                    measurementsInfosOfRule.AddRange(nearest);
                 }
             }
             catch (System.Exception)
