@@ -30,9 +30,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
                 var nearest = measurementsInfosOfRule.FindAll(x => x.ElementPositionInView == ElementViewType.NearestElement);
 
                 // Each near element id is handled once, even when several measurements list it.
-                var nearestSameDirectionDistinct = nearest.SelectMany(x => x.Nearest.Near).Select(x=> x.Measurable.Element.Instance.Id).Distinct().ToList();
+                var nearElementIds = nearest.SelectMany(x => x.Nearest.Near).Select(x=> x.Measurable.Element.Instance.Id).Distinct().ToList();
 
-                foreach (var id in nearestSameDirectionDistinct)
+                foreach (var id in nearElementIds)
                 {
                     var nearestResult = nearest.FindAll(x => x.Nearest.Near.Any(n => n.Measurable.Element.Instance.Id == id));
                     // A manager is shared only when two or more measurements point at the same
