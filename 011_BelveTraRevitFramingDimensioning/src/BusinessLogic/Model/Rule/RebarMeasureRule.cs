@@ -43,8 +43,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
             {
             }
 
-            var asd = elements.ToList();
-            return asd;
+            return elements.ToList();
         }
 
         public List<ElementOrLinkedElement> ApplySettings(IEnumerable<ElementOrLinkedElement> elements,
@@ -60,8 +59,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
             {
             }
 
-            var asd = elements.ToList();
-            return asd;
+            return elements.ToList();
         }
     }
 }
