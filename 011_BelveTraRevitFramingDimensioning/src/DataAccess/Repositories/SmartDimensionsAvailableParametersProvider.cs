@@ -89,8 +89,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.Repositories
         }
         public static SmartDimensionsAvailableParametersProvider Create(Document doc, ISharedParameterProvider sharedParameterProvider)
         {
-            var x = new SmartDimensionsAvailableParametersProvider(doc, sharedParameterProvider);
-            return x;
+            return new SmartDimensionsAvailableParametersProvider(doc, sharedParameterProvider);
         }
 
         public List<IFilterBy<Element, Parameter, object>> Get()
