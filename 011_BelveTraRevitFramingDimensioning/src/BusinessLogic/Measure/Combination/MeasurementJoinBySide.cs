@@ -57,9 +57,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Combination
                     .AddRange(_joinRule.JoinMeasurements(groupedMeasures, wholeSystem));
             }
 
-            var res = joinedMeasurements;
-
-            return res;
+            return joinedMeasurements;
         }
 
         private int GetMeasurmentSide(
@@ -74,9 +72,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Combination
             // Unit vector from the centre to its foot on the measure line, i.e. which way the line
             // lies from the centre.
             var projectedDirection = (ProjectionUtils.GetPointProjected(projectedML, pointComparer) - pointComparer).Normalize();
-            var res = comparer.Compare(directionToCompare, projectedDirection);
-
-            return res;
+            return comparer.Compare(directionToCompare, projectedDirection);
         }
     }
 }
