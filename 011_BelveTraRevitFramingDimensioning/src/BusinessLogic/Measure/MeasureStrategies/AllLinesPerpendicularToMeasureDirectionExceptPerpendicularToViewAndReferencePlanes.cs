@@ -88,19 +88,19 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                                     elementTransform.Multiply(tp.Item2).OfVector(tp.Item1.Direction),
                                     _viewPlane)))
                     )
-                    .Where(x => ((Curve)x.Item1).Reference != null);
+                    .Where(x => x.Item1.Reference != null);
                 
                 var enumerable = lines.ToList();
                 // Keeps only model lines drawn in the family, excluding reference planes.
                 var perpendicularEnumerable = enumerable
-                    .Where(x => fi.GetReferenceType(((Curve)x.Item1).Reference).IsModelLineInFamilyAndNotReferencePlane());
+                    .Where(x => fi.GetReferenceType(x.Item1.Reference).IsModelLineInFamilyAndNotReferencePlane());
 
                 var perpendicularLines = perpendicularEnumerable.ToList();
 
                 var planes = new List<Tuple<Plane, Tuple<Line, Tuple<Transform, XYZ>>>>();
                 foreach (var tuple in perpendicularLines)
                 {
-                    var curve = (Line) ((Curve)tuple.Item1).CreateTransformed(tuple.Item2.Item1);
+                    var curve = (Line) tuple.Item1.CreateTransformed(tuple.Item2.Item1);
                     // A line parallel to the view direction is seen as a point; its cross product
                     // is zero and no plane can be built, so it is skipped.
                     var crossProduct = curve.Direction.CrossProduct(viewDirection);
@@ -113,20 +113,20 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
 
                 // Plan and elevation views prefer lines whose projected direction matches the
                 // measure direction and fall back to the view direction.
-                var findedPlanes = planes.FindAll(l => measureDirection.IsParallel(l.Item2.Item2.Item2) && ((Curve) l.Item2.Item1).Reference != null);
+                var findedPlanes = planes.FindAll(l => measureDirection.IsParallel(l.Item2.Item2.Item2) && l.Item2.Item1.Reference != null);
                 if (!findedPlanes.Any())
                 {
-                    findedPlanes = planes.FindAll(l => viewDirection.IsParallel(l.Item2.Item2.Item2) && ((Curve) l.Item2.Item1).Reference != null);
+                    findedPlanes = planes.FindAll(l => viewDirection.IsParallel(l.Item2.Item2.Item2) && l.Item2.Item1.Reference != null);
                 }
 
                 // Sections invert that priority, replacing the earlier result: view direction
                 // first, measure direction as fallback.
                 if (_isSectionMeasurement)
                 {
-                    findedPlanes = planes.FindAll(l => viewDirection.IsParallel(l.Item2.Item2.Item2) && ((Curve) l.Item2.Item1).Reference != null);
+                    findedPlanes = planes.FindAll(l => viewDirection.IsParallel(l.Item2.Item2.Item2) && l.Item2.Item1.Reference != null);
                     if (!findedPlanes.Any())
                     {
-                        findedPlanes = planes.FindAll(l => measureDirection.IsParallel(l.Item2.Item2.Item2) && ((Curve) l.Item2.Item1).Reference != null);
+                        findedPlanes = planes.FindAll(l => measureDirection.IsParallel(l.Item2.Item2.Item2) && l.Item2.Item1.Reference != null);
                     }
                 }
                 
@@ -137,7 +137,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     // the reference is converted so it is valid for a linked element.
                     var r = findedPlanes.Select(x =>
                             new Tuple<XYZ, Reference>((x.Item2.Item2.Item1).OfPoint(CurveUtils.GetMiddlePointOfCurve(x.Item2.Item1)),
-                                referenceConverter((((Curve) x.Item2.Item1).Reference)))
+                                referenceConverter((x.Item2.Item1.Reference)))
                         )
                         .ToList();
                     return r;

@@ -20,7 +20,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
             IEnumerable<Tuple<Line, Tuple<Transform, XYZ>>> lines, FamilyInstance fi)
         {
             var list = lines.Where(x =>
-                fi.GetReferenceType(((Curve)x.Item1).Reference).IsCenterReferencePlane()).ToList();
+                fi.GetReferenceType(x.Item1.Reference).IsCenterReferencePlane()).ToList();
             return list;
         }
     }

@@ -140,16 +140,16 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
           .ToList();
         // Lines parallel to the measure direction are preferred, and view-direction lines are the
         // fallback.
-        var cleanedLines = lines.Where(l => measureDirection.IsParallel(l.Item2.Item2) && ((Curve)l.Item1).Reference != null);
+        var cleanedLines = lines.Where(l => measureDirection.IsParallel(l.Item2.Item2) && l.Item1.Reference != null);
         if (!cleanedLines.Any()) 
-          cleanedLines = lines.Where(l => viewDirection.IsParallel(l.Item2.Item2) && ((Curve)l.Item1).Reference != null);
+          cleanedLines = lines.Where(l => viewDirection.IsParallel(l.Item2.Item2) && l.Item1.Reference != null);
         // A section measurement reverses the priority: view-direction lines first,
         // measure-direction lines as the fallback.
         if (_isSectionMeasurement)
         {
-          cleanedLines = lines.Where(l => viewDirection.IsParallel(l.Item2.Item2) && ((Curve)l.Item1).Reference != null);
+          cleanedLines = lines.Where(l => viewDirection.IsParallel(l.Item2.Item2) && l.Item1.Reference != null);
           if (!cleanedLines.Any())
-            cleanedLines = lines.Where(l => measureDirection.IsParallel(l.Item2.Item2) && ((Curve)l.Item1).Reference != null);
+            cleanedLines = lines.Where(l => measureDirection.IsParallel(l.Item2.Item2) && l.Item1.Reference != null);
         }
         if (!cleanedLines.Any()) 
           result = null;
@@ -178,8 +178,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
           result = new List<Tuple<XYZ, Reference>>
           {
             Tuple.Create(
-              curveTuple.Item2.Item1.OfPoint(((Curve)curveTuple.Item1).GetMiddlePointOfCurve()),
-              reverter(((Curve)curveTuple.Item1).Reference))
+              curveTuple.Item2.Item1.OfPoint(curveTuple.Item1.GetMiddlePointOfCurve()),
+              reverter(curveTuple.Item1.Reference))
           };
         }
       }
@@ -206,15 +206,15 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
               new Tuple<Transform, XYZ>(
                 linkedTransform.Multiply(tp.Item2), 
                 GetProjectedDirection(linkedTransform.Multiply(tp.Item2).OfVector(tp.Item1.Direction), _viewPlane))))
-          .Where(x => ((Curve)x.Item1).Reference != null)
+          .Where(x => x.Item1.Reference != null)
           .ToList()
-          .Where(x => fi.GetReferenceType(((Curve)x.Item1).Reference) != FamilyInstanceReferenceType.WeakReference)
+          .Where(x => fi.GetReferenceType(x.Item1.Reference) != FamilyInstanceReferenceType.WeakReference)
           .ToList();
         var planes = new List<Tuple<Plane, Tuple<Line, Tuple<Transform, XYZ>>>>();
         XYZ curveDirectionNormal;
         foreach (var line in lines)
         {
-          var curve = ((Curve)line.Item1).CreateTransformed(line.Item2.Item1) as Line;
+          var curve = line.Item1.CreateTransformed(line.Item2.Item1) as Line;
           curveDirectionNormal = curve.Direction.CrossProduct(viewDirection);
           // A line parallel to the view direction gives a zero cross product, so the measure
           // direction is used as the plane normal instead.
@@ -229,22 +229,22 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         foreach (var p in planes)
           if (locationMiddlePoint.IsPointOnPlane(p.Item1))
             planeIntersections.Add(p);
-        var curveTuple = planeIntersections.Find(l => measureDirection.IsParallel(l.Item2.Item2.Item2) && ((Curve) l.Item2.Item1).Reference != null);
+        var curveTuple = planeIntersections.Find(l => measureDirection.IsParallel(l.Item2.Item2.Item2) && l.Item2.Item1.Reference != null);
         if (curveTuple == null) 
-          curveTuple = planeIntersections.Find(l => viewDirection.IsParallel(l.Item2.Item2.Item2) && ((Curve) l.Item2.Item1).Reference != null);
+          curveTuple = planeIntersections.Find(l => viewDirection.IsParallel(l.Item2.Item2.Item2) && l.Item2.Item1.Reference != null);
         if (_isSectionMeasurement)
         {
-          curveTuple = planeIntersections.Find(l => viewDirection.IsParallel(l.Item2.Item2.Item2) && ((Curve)l.Item2.Item1).Reference != null);
+          curveTuple = planeIntersections.Find(l => viewDirection.IsParallel(l.Item2.Item2.Item2) && l.Item2.Item1.Reference != null);
           if (curveTuple == null) 
-            curveTuple = planeIntersections.Find(l => measureDirection.IsParallel(l.Item2.Item2.Item2) && ((Curve)l.Item2.Item1).Reference != null);
+            curveTuple = planeIntersections.Find(l => measureDirection.IsParallel(l.Item2.Item2.Item2) && l.Item2.Item1.Reference != null);
         }
         if (curveTuple != null)
         {
           var reverter = measurable.Element.GetReferenceConverter();
           result = new List<Tuple<XYZ, Reference>> {
             Tuple.Create(
-            curveTuple.Item2.Item2.Item1.OfPoint(((Curve)curveTuple.Item2.Item1).GetMiddlePointOfCurve()),
-            reverter(((Curve)curveTuple.Item2.Item1).Reference))
+            curveTuple.Item2.Item2.Item1.OfPoint(curveTuple.Item2.Item1.GetMiddlePointOfCurve()),
+            reverter(curveTuple.Item2.Item1.Reference))
           };
         }
         else result = null;
@@ -276,7 +276,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
       if (grid == null) 
         return null;
       var curve = grid.Curve as Line;
-      if (curve == null || ((Curve)curve).Reference == null) 
+      if (curve == null || curve.Reference == null) 
         return null;
       if (measurable.Element.LinkedInstance != null) curve = measurable.Element.LinkedInstance.TransformLineToModel(curve);
       var curveDir = curve.Direction;
@@ -302,11 +302,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
       }
       // The reference comes from the view's grid line, and the point is the grid curve's first
       // end.
-      var referenceModel = ((Curve)gridLine.L).Reference;
+      var referenceModel = gridLine.L.Reference;
       if (measurable.Element.LinkedInstance != null) referenceModel = measurable.Element.LinkedInstance.ConvertLinkedReferenceToModel(referenceModel);
       return referenceModel == null ? null : new List<Tuple<XYZ, Reference>>
       {
-        Tuple.Create(((Curve)curve).GetEndPoint(0), referenceModel)
+        Tuple.Create(curve.GetEndPoint(0), referenceModel)
       };
     }
 
@@ -322,7 +322,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         curve = measurable.Element.LinkedInstance.TransformLineToModel(curve);
       // A grid from a linked model carries on even when the curve has no reference, because the
       // reference is built from the grid itself below.
-      if (curve == null || ((Curve)curve).Reference == null)
+      if (curve == null || curve.Reference == null)
         if (measurable.Element.LinkedInstance == null) 
           return null;
       // This is the horizontal normal of the grid line, which is why the parallel and
@@ -342,7 +342,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
       if (measurable.Element.LinkedInstance != null) referenceModel = measurable.Element.LinkedInstance.ConvertLinkedReferenceToModel(referenceModel);
       return referenceModel == null ? null : new List<Tuple<XYZ, Reference>>
       {
-        Tuple.Create(((Curve)curve).GetEndPoint(0), referenceModel)
+        Tuple.Create(curve.GetEndPoint(0), referenceModel)
       };
     }
 

@@ -25,7 +25,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
             FamilyInstance fi)
         {
             var list = lines.Where(x =>
-                    fi.GetReferenceType(((Curve)x.Item1).Reference) == _familyInstanceReferenceType)
+                    fi.GetReferenceType(x.Item1.Reference) == _familyInstanceReferenceType)
                 .ToList();
             return list;
         }
