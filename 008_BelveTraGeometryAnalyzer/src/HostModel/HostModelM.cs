@@ -154,10 +154,10 @@ namespace BelveTra.GeometryAnalyzer.HostModel
 		public void InitFaceVectorsByNearestProfileCurveToPoint(XYZ point)
 		{
 			var curve = CurveUtils.GetNearestCurveToPoint(point, _hostFaceProfileByVectors.ContourLoop);
-			if(curve != null && ((object)curve) is Line)
+			if(curve != null && curve is Line)
 			{
 				var dir = VectorUtils.GetVectorOfCurveByToPositiveDirection(curve);
-				var line = LineUtils.MakeLineUnbound((object)curve as Line);
+				var line = LineUtils.MakeLineUnbound(curve as Line);
 				var projPoint = Geometry.ProjectionUtils.GetPointProjectedWith90Deg(line, point);
 				XYZ top = null;
 				// A point lying on the edge gives no direction to it. Instead a plane across the
@@ -165,7 +165,7 @@ namespace BelveTra.GeometryAnalyzer.HostModel
 				// the face gives the top direction.
 				if (DoubleUtilities.IsDoublesEqual(PointUtils.GetDistance(projPoint, point, 0d), 0d))
 				{
-					var line2 = (object)curve as Line;
+					var line2 = curve as Line;
 					var plane = PlaneUtils.NewPlane(line2.Direction, projPoint);
 					// The foreach casts every contour curve to Line, so a contour with arcs throws
 					// here.

@@ -217,7 +217,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RoundHoleCut
                                         cut.CutFaces[0].F as CylindricalFace);
                                     // The diameter is twice the face radius. For example, a radius
                                     // of 0.03 gives a diameter of 0.06, in Revit internal feet.
-                                    result.Diameter = (double)(result.Radius * 2);
+                                    result.Diameter = result.Radius * 2;
 
                                     return new List<ICut>() { result };
                                 }

@@ -121,20 +121,20 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
                                                 TopSideCenterFaceCurve = LineUtils.NewLineBound(p1OfplaneRight, p2OfplaneRight),
                                                 BottomSideCenterFaceCurve = LineUtils.NewLineBound(p1OfplaneLeft, p2OfplaneLeft)
                                             };
-                                            c.CenterFaceCenterWidthCurve = PointExtensions.NewLine(((Curve)c.BottomSideCenterFaceCurve).MiddlePoint(), ((Curve)c.TopSideCenterFaceCurve).MiddlePoint(), true);
+                                            c.CenterFaceCenterWidthCurve = PointExtensions.NewLine(c.BottomSideCenterFaceCurve.MiddlePoint(), c.TopSideCenterFaceCurve.MiddlePoint(), true);
                                             c.CenterFaceNormal = face.N;
-                                            c.InsertionPoint = ((Curve)c.BottomSideCenterFaceCurve).GetMiddlePointOfCurve();
-                                            c.DepthPoint = ((Curve)c.BottomSideCenterFaceCurve).GetMiddlePointOfCurve();
+                                            c.InsertionPoint = c.BottomSideCenterFaceCurve.GetMiddlePointOfCurve();
+                                            c.DepthPoint = c.BottomSideCenterFaceCurve.GetMiddlePointOfCurve();
                                             // Width is measured across the beam between the side
                                             // planes, and length runs along the bottom edge. Both
                                             // use approximate curve lengths.
                                             c.CutWidth = cl1.ApproximateLength;
-                                            c.CutLenght = ((Curve)c.BottomSideCenterFaceCurve).ApproximateLength;
+                                            c.CutLenght = c.BottomSideCenterFaceCurve.ApproximateLength;
                                             // The 10000-unit ray along the face normal has to be
                                             // long enough to reach the cut position plane. Depth
                                             // is the distance from the middle of the bottom curve
                                             // to that plane.
-                                            var cutDepthLine = (Line)LineUtils.NewLineBound(c.DepthPoint, c.DepthPoint + face.N * 10000d);
+                                            var cutDepthLine = LineUtils.NewLineBound(c.DepthPoint, c.DepthPoint + face.N * 10000d);
                                             var cutDepthCurvePoint = IntersectionUtils.CurvePlaneIntersection(cutDepthLine, cutPositionPlane);
                                             c.CutDepth = c.DepthPoint.DistanceTo(cutDepthCurvePoint);
 
@@ -282,13 +282,13 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
                     TopSideCenterFaceCurve = LineUtils.NewLineBound(p1OfplaneRight, p2OfplaneRight),
                     BottomSideCenterFaceCurve = LineUtils.NewLineBound(p1OfplaneLeft, p2OfplaneLeft)
                 };
-                c.CenterFaceCenterWidthCurve = PointExtensions.NewLine(((Curve)c.BottomSideCenterFaceCurve).MiddlePoint(), ((Curve)c.TopSideCenterFaceCurve).MiddlePoint(), true);
+                c.CenterFaceCenterWidthCurve = PointExtensions.NewLine(c.BottomSideCenterFaceCurve.MiddlePoint(), c.TopSideCenterFaceCurve.MiddlePoint(), true);
                 c.CenterFaceNormal = centerFace.N;
-                c.InsertionPoint = ((Curve)c.BottomSideCenterFaceCurve).GetMiddlePointOfCurve();
-                c.DepthPoint = ((Curve)c.BottomSideCenterFaceCurve).GetMiddlePointOfCurve();
+                c.InsertionPoint = c.BottomSideCenterFaceCurve.GetMiddlePointOfCurve();
+                c.DepthPoint = c.BottomSideCenterFaceCurve.GetMiddlePointOfCurve();
                 c.CutWidth = cl1.ApproximateLength;
-                c.CutLenght = ((Curve)c.BottomSideCenterFaceCurve).ApproximateLength;
-                var cutDepthLine = (Line)LineUtils.NewLineBound(c.DepthPoint, c.DepthPoint + centerFace.N * 10000d);
+                c.CutLenght = c.BottomSideCenterFaceCurve.ApproximateLength;
+                var cutDepthLine = LineUtils.NewLineBound(c.DepthPoint, c.DepthPoint + centerFace.N * 10000d);
                 var cutDepthCurvePoint = IntersectionUtils.CurvePlaneIntersection(cutDepthLine, cutPositionPlane);
                 c.CutDepth = c.DepthPoint.DistanceTo(cutDepthCurvePoint);
                 return c;
@@ -378,12 +378,12 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
                             c.TopSideCenterFaceCurve = LineUtils.NewLineBound(p1l, p4);
                             c.BottomSideCenterFaceCurve = LineUtils.NewLineBound(p1r, p3);
                         }
-                        c.CenterFaceCenterWidthCurve = PointExtensions.NewLine(((Curve)c.BottomSideCenterFaceCurve).MiddlePoint(), ((Curve)c.TopSideCenterFaceCurve).MiddlePoint(), true);
+                        c.CenterFaceCenterWidthCurve = PointExtensions.NewLine(c.BottomSideCenterFaceCurve.MiddlePoint(), c.TopSideCenterFaceCurve.MiddlePoint(), true);
                         c.CenterFaceNormal = c.CenterFace.N;
-                        c.InsertionPoint = ((Curve)c.BottomSideCenterFaceCurve).GetMiddlePointOfCurve();
-                        c.DepthPoint = ((Curve)c.BottomSideCenterFaceCurve).GetMiddlePointOfCurve();
+                        c.InsertionPoint = c.BottomSideCenterFaceCurve.GetMiddlePointOfCurve();
+                        c.DepthPoint = c.BottomSideCenterFaceCurve.GetMiddlePointOfCurve();
                         c.CutWidth = c.LeftSideCenterFaceCurve.ApproximateLength;
-                        c.CutLenght = ((Curve)c.BottomSideCenterFaceCurve).ApproximateLength;
+                        c.CutLenght = c.BottomSideCenterFaceCurve.ApproximateLength;
 
                         var cutDepthLine = LineUtils.NewLineBound(c.DepthPoint, c.DepthPoint + centerFace.N * 10000d);
                         var cutDepthCurvePoint = IntersectionUtils.CurvePlaneIntersection(cutDepthLine, cutPositionPlane);
