@@ -115,8 +115,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
         /// </summary>
         public static IList<ElementId> GetHostObjectInserts(HostObject hostObject, bool includeShadows = true)
         {
-            IList<ElementId> innerShadowsElementsIds = hostObject.FindInserts(true, includeShadows, true, true);
-            return innerShadowsElementsIds;
+            return hostObject.FindInserts(true, includeShadows, true, true);
         }
 
         public static CurveArray CalculateProfile(GeometryObject faceForAnalysis)
@@ -485,8 +484,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
         {
             XYZ vCurve = c.GetVectorOfCurve();
             XYZ vPrevCurve = previousCurve.GetVectorOfCurve();
-            bool result = vCurve != null && vPrevCurve != null && vCurve.IsAlmostEqualTo(vPrevCurve);
-            return result;
+            return vCurve != null && vPrevCurve != null && vCurve.IsAlmostEqualTo(vPrevCurve);
         }
 
         /// <summary>

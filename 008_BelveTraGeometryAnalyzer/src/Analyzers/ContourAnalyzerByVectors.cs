@@ -664,9 +664,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 
             // Success means only that the contour closes within the short curve tolerance; inner
             // loops are not checked.
-            bool validLoop = ContourLoop != null && ContourLoop.CheckIfLoopIsClosed(null, tol);
-
-            return validLoop;
+            return ContourLoop != null && ContourLoop.CheckIfLoopIsClosed(null, tol);
         }
 
         public bool CalculateProfileFromParts(bool byFullConnectedSides = true)
@@ -700,9 +698,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 
             // Unlike the curve-based variant, closure is tested with the fixed 0.0001 tolerance
             // rather than the document's short curve tolerance.
-            bool validLoop = ContourLoop != null && ContourLoop.CheckIfLoopIsClosed(null, 0.0001);
-
-            return validLoop;
+            return ContourLoop != null && ContourLoop.CheckIfLoopIsClosed(null, 0.0001);
         }
 
 

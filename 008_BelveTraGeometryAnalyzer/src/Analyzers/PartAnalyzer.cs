@@ -16,8 +16,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
         public static ProfileCurveModel GetPartProfileCurveModel(this Part part, FrameVectorBase fv)
         {
             PlanarFace pf = PartUtilities.GetPartFrontFace(fv.Normal, part);
-            ProfileCurveModel curveModel = ProfileCurveUtils.GetFaceProfileModel(pf, fv.LeftToRight, fv.BottomToTop, true);
-            return curveModel;
+            return ProfileCurveUtils.GetFaceProfileModel(pf, fv.LeftToRight, fv.BottomToTop, true);
         }
         public static List<Curve> GetPartProfile(Part part, FrameVectorBase fv)
         {

@@ -62,8 +62,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
         {
             // Matching ignores direction, so a reversed copy of a loop curve still counts as
             // protected.
-            bool result = _protectedSideCutOutCurves.Any(loop => loop.Any(loopCurve => CurveUtils.IsCurvesEqualAnyDirection(loopCurve, c)));
-            return result;
+            return _protectedSideCutOutCurves.Any(loop => loop.Any(loopCurve => CurveUtils.IsCurvesEqualAnyDirection(loopCurve, c)));
         }
     }
 }

@@ -246,9 +246,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers
 
                 FilteredElementCollector colector = new FilteredElementCollector(parsedElement.E.Document);
                 // The beam's own element is excluded so it never appears among its neighbours.
-                var Intersected = colector.WherePasses(bbfilter).Excluding(new List<ElementId>() { parsedElement.E.Id }).ToElements().ToList();
-
-                return Intersected;
+                return colector.WherePasses(bbfilter).Excluding(new List<ElementId>() { parsedElement.E.Id }).ToElements().ToList();
             }
             catch
             {

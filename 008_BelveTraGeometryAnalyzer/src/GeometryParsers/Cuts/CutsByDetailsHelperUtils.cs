@@ -117,8 +117,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             {
                 // A non-family-instance detail gives -1 but a null location, which is caught and
                 // reported as false.
-                var result = HostId(detail) == -1 && host.BP.IsPointInside(GetLocationPointByConnector(detail as FamilyInstance), true, 0.017);
-                return result;
+                return HostId(detail) == -1 && host.BP.IsPointInside(GetLocationPointByConnector(detail as FamilyInstance), true, 0.017);
             }
             catch  { }
 
@@ -157,8 +156,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
             {
                 var solidCuttingElementsIds = host.GetSolidCuttingElements().Any(x => detail.UniqueId == x.UniqueId);
                 var instanceVoidCuttingElementsIds = host.GetInstanceVoidCuttingElements().Any(x => detail.UniqueId == x.UniqueId);
-                var result = solidCuttingElementsIds || instanceVoidCuttingElementsIds;
-                return result;
+                return solidCuttingElementsIds || instanceVoidCuttingElementsIds;
             }
             catch { }
             return false;

@@ -37,9 +37,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers.PositionAnalyzers.RafterBeamsHostL
 
             // The returned provider applies the rafter filter to the framing beams of the given
             // document.
-            var provider = new ElementsProviderWithFiler(beamsProvider, filter);
-
-            return provider;
+            return new ElementsProviderWithFiler(beamsProvider, filter);
         }
     }
 }

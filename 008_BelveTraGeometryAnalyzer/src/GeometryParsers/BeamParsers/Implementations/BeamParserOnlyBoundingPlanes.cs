@@ -60,9 +60,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
                 var bp = BoundaryPlanesParser.Parse(beamPvs, facesData, t);
                 if (bp == null)
                     return null;
-                IParsedBeam pb = new ParsedBeam(beam) { PV = beamPvs, BP = bp, Faces = facesData };
-                
-                return pb;
+                return new ParsedBeam(beam) { PV = beamPvs, BP = bp, Faces = facesData };
             }
             catch (Exception ex)
             {

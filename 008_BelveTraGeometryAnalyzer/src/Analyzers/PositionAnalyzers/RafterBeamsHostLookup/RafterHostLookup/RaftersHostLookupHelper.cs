@@ -148,8 +148,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers.PositionAnalyzers.RafterBeamsHostL
             };
             // Each Construct call returns a new provider with its own roof cache, so roofs are
             // loaded again per provider.
-            var beamRoofProvider = new BeamRoofProvider(_docH, new Common.ValueProviders.Implementations.ElementValues.RoofProvider(), beamsParser, new RoofBelongsToBeamFilterFactory());
-            return beamRoofProvider;
+            return new BeamRoofProvider(_docH, new Common.ValueProviders.Implementations.ElementValues.RoofProvider(), beamsParser, new RoofBelongsToBeamFilterFactory());
         }
     }
 }

@@ -25,8 +25,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.
             providers.Add(new Tuple<Func<Element, bool>, IPositionVectorsCalculator>(e => e?.Category?.Id.IntegerValue == -2009030, new PositionVectorsCalculatorForDetailsInCncMachine()));
             providers.Add(new Tuple<Func<Element, bool>, IPositionVectorsCalculator>(e => e?.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_StructuralColumns, new PositionVectorsCalculatorStructuralColumns()));
 
-            var c = new PositionVectorsCalculatorsProvider(providers);
-            return c;
+            return new PositionVectorsCalculatorsProvider(providers);
         }
     }
 }

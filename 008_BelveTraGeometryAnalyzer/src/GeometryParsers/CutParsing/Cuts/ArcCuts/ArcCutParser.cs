@@ -82,8 +82,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.ArcCuts
                             var int_point = IntersectionUtils.GetCurvesIntersectionPoint(arc, line1);
                             if (int_point != null)
                             {
-                                var arc1 = CurveUtils.NewArc(points[0], points[1], int_point);
-                                return arc1;
+                                return CurveUtils.NewArc(points[0], points[1], int_point);
                             }
                         }
                     }

@@ -204,8 +204,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseCuts
                         {
                             // The sign of the offset follows the length-by-width order; swapping
                             // the two directions would put the point on the other side.
-                            XYZ pointOnOpositSide = locationPoint + normalForDepth * depth;
-                            return pointOnOpositSide;
+                            return locationPoint + normalForDepth * depth;
                         }
                     }
                 }

@@ -173,8 +173,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseShoul
         if (e != null)
         {
           var familyName = CutsByDetailsHelperUtils.GetDetailCommandName(e).ToLower();
-          bool result = familyName == "mortise shoulder";
-          return result;
+          return familyName == "mortise shoulder";
         }
       }
       catch { }

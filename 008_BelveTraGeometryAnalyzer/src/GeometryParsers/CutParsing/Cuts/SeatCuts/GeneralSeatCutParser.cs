@@ -576,9 +576,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
         /// </summary>
         public static Tuple<Curve, FaceInfo> CenterFaceByPerpendcularFace(List<Tuple<Curve, FaceInfo>> cutFacesProfile, Plane cutPositionPlane)
         {
-            var centerFaceProfile = cutFacesProfile.Find(x => VectorUtils.IsVectorsPerpendicular(VectorUtils.GetVectorOfCurve(x.Item1), cutPositionPlane.Normal));
-
-            return centerFaceProfile;
+            return cutFacesProfile.Find(x => VectorUtils.IsVectorsPerpendicular(VectorUtils.GetVectorOfCurve(x.Item1), cutPositionPlane.Normal));
         }
 
         /// <summary>
