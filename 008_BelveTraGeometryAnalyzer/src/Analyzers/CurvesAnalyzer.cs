@@ -289,11 +289,11 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                         }
                         else if (cP.IsTwoPointsEqualByDoubleComparison(connectionPoint, tolerance))
                         {
-                            List<XYZ> aaa = CurveUtils.GetPointsOfCurves(new List<Curve>() { curves[i] });
+                            List<XYZ> curvePoints = CurveUtils.GetPointsOfCurves(new List<Curve>() { curves[i] });
 
                             // The next connection point is the end of the added curve that differs
                             // from cP, so the walk moves along the chain rather than back.
-                            cP = aaa.Find(x => !x.IsTwoPointsEqualByDoubleComparison(cP, tolerance));
+                            cP = curvePoints.Find(x => !x.IsTwoPointsEqualByDoubleComparison(cP, tolerance));
 
                             loop.Add(curves[i]);
                             e = curves[i];
@@ -343,9 +343,9 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                         {
                             if (cP.IsTwoPointsEqualByDoubleComparison(connectionPoint, 0.0001))
                             {
-                                List<XYZ> ppp = CurveUtils.GetPointsOfCurves(new List<Curve>() { curves[i] });
+                                List<XYZ> curvePoints = CurveUtils.GetPointsOfCurves(new List<Curve>() { curves[i] });
 
-                                cP = ppp.Find(x => !x.IsTwoPointsEqualByDoubleComparison(cP, 0.0001));
+                                cP = curvePoints.Find(x => !x.IsTwoPointsEqualByDoubleComparison(cP, 0.0001));
                                 bool isClosestEndStart = false;
                                 // Each added curve is turned to run from the shared point onward,
                                 // so the returned loop is consistently oriented, and the caller's

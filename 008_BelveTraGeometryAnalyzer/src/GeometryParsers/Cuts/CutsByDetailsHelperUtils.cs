@@ -154,9 +154,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.Cuts
         {
             try
             {
-                var solidCuttingElementsIds = host.GetSolidCuttingElements().Any(x => detail.UniqueId == x.UniqueId);
-                var instanceVoidCuttingElementsIds = host.GetInstanceVoidCuttingElements().Any(x => detail.UniqueId == x.UniqueId);
-                return solidCuttingElementsIds || instanceVoidCuttingElementsIds;
+                var isSolidCuttingElement = host.GetSolidCuttingElements().Any(x => detail.UniqueId == x.UniqueId);
+                var isInstanceVoidCuttingElement = host.GetInstanceVoidCuttingElements().Any(x => detail.UniqueId == x.UniqueId);
+                return isSolidCuttingElement || isInstanceVoidCuttingElement;
             }
             catch { }
             return false;

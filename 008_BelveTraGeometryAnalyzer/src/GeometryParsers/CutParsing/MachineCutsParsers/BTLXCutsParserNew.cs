@@ -323,14 +323,14 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 
             // Links the rules in list order. After rule A and rule B are processed, A.Next is B
             // and the cursor moves to B. The last rule is never reassigned and keeps voidParser.
-            foreach (var tmp in parserRules)
+            foreach (var nextRule in parserRules)
             {
                 // This overwrites the voidParser set in the initializer, so the terminal parser is
                 // reached only after the final rule.
-                rule.Next = tmp;
+                rule.Next = nextRule;
                 // Advances the cursor so the next pass links onto the rule just appended, not onto
                 // the head.
-                rule = tmp;
+                rule = nextRule;
             }
 
             // Returned as the interface so callers depend only on IChainedCutsParser, not on the

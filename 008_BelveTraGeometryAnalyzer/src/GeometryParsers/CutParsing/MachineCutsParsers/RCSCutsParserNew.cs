@@ -183,7 +183,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
             // The first rule becomes the head of the chain. It is taken out of the list so that
             // the loop below does not link the head to itself.
             var ret = parsers[0];
-            var templ = ret;
+            var lastRule = ret;
             parsers.RemoveAt(0);
 
             var ret2 = new ChainedCutsParser();
@@ -193,8 +193,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
             // ender, so the chain always ends in the VoidParser.
             foreach (var item in parsers)
             {
-                templ.Next = item;
-                templ = item;
+                lastRule.Next = item;
+                lastRule = item;
             }
             return ret2;
         }

@@ -136,7 +136,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
             // The first rule becomes the head and is removed from the list, so the loop never
             // links it to itself.
             var ret = parsers[0];
-            var templ = ret;
+            var lastRule = ret;
             parsers.RemoveAt(0);
 
             var ret2 = new ChainedCutsParser();
@@ -146,8 +146,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
             // terminator.
             foreach (var item in parsers)
             {
-                templ.Next = item;
-                templ = item;
+                lastRule.Next = item;
+                lastRule = item;
             }
             return ret2;
         }
