@@ -275,8 +275,8 @@ namespace BelveTra.Revit.Extentions.VB
             ref Dictionary<int, Element> ComponentList, ref Dictionary<int, Element> TextList,
             ref Dictionary<int, Element> DetailItems)
         {
-            int componentCategoryId = (int)uiApp.ActiveUIDocument.Document.Settings.Categories[BuiltInCategory.OST_GenericAnnotation].Id.IntegerValue;
-            int DetailItemCategoryId = (int)uiApp.ActiveUIDocument.Document.Settings.Categories[BuiltInCategory.OST_DetailComponents].Id.IntegerValue;
+            int componentCategoryId = uiApp.ActiveUIDocument.Document.Settings.Categories[BuiltInCategory.OST_GenericAnnotation].Id.IntegerValue;
+            int DetailItemCategoryId = uiApp.ActiveUIDocument.Document.Settings.Categories[BuiltInCategory.OST_DetailComponents].Id.IntegerValue;
             foreach (Element oElement in oElementSet)
             {
                 bool findG = false;

@@ -451,11 +451,11 @@ namespace BelveTra.Revit.Extentions.VB
         public void InsetElementsLineFace_new(UIApplication uiApp, RuleParameterSet oRuleParameterSet, FamilySymbol oFamilySymbol, InsertedElementData oElementSet, bool top, bool rewriteParameters, RulesConfigurationItem rci)
         {
             var parameterChanger = new ParameterChanger(_relatedElements1, true);
-            double seOffset = (double)oRuleParameterSet.GetValueDouble("SEExtension", 0d);
-            string layoutStr = (string)oRuleParameterSet.GetValueString("LayoutRule");
-            string layoutValueStr = (string)oRuleParameterSet.GetValueString("LayoutRuleValue");
-            string justificationStr = (string)oRuleParameterSet.GetValueString("Justification");
-            double offset = (double)oRuleParameterSet.GetValueDouble("Offset", 0d);
+            double seOffset = oRuleParameterSet.GetValueDouble("SEExtension", 0d);
+            string layoutStr = oRuleParameterSet.GetValueString("LayoutRule");
+            string layoutValueStr = oRuleParameterSet.GetValueString("LayoutRuleValue");
+            string justificationStr = oRuleParameterSet.GetValueString("Justification");
+            double offset = oRuleParameterSet.GetValueDouble("Offset", 0d);
             double offsetInternal = offset.Document_Length_DUT_ToApi(uiApp.ActiveUIDocument.Document);
             // Layout and justification are stored as integer strings and cast straight to the
             // enums; a value that is not numeric throws before any element is handled.

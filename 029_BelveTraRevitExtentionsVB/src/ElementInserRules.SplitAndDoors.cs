@@ -43,7 +43,7 @@ namespace BelveTra.Revit.Extentions.VB
       bool bLayoutValue_Num = false;
       // Runs are split only when SEExtension is zero or within a tolerance of 0.0001 of it. Any
       // larger end extension makes the method return before a single element is processed.
-      if (dSEExtension > (double)0.0001)
+      if (dSEExtension > 0.0001)
         return;
       switch (oLayoutRule)
       {
@@ -366,7 +366,7 @@ namespace BelveTra.Revit.Extentions.VB
           // The element is placed on the side opposite the door's hand orientation. Its distance
           // from the door location point is half of the width read from the door plus Offset.
           normal2van = oFam.HandOrientation.Normalize() * -1.0d;
-          var oWindowBeamPoint = oDoorPoint + normal2van * ((double)dWindowWidth_Api / 2d + dOffset);
+          var oWindowBeamPoint = oDoorPoint + normal2van * (dWindowWidth_Api / 2d + dOffset);
           var pointProj = ProjectionUtils.GetPointProjected(baseLineOrig, oDoorPoint);
 
           var fh = HostUtils.GetFamilyHostingBehavior(oFamilySymbol);

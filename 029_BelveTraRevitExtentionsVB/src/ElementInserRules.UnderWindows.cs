@@ -376,7 +376,7 @@ namespace BelveTra.Revit.Extentions.VB
                         case HostType.WindowsOpenings:
                             InsetUnderWindow2SpatialElement(uiApp,
                                 (FamilyInstance) inserRadiatorData.RelatedElement,
-                                (FamilySymbol) inserRadiatorData.FamilySymbol, oElementSet,
+                                inserRadiatorData.FamilySymbol, oElementSet,
                                 oRuleParameterSet, ref radiatorInstance);
                             break;
                         case HostType.OneSide:
@@ -404,7 +404,7 @@ namespace BelveTra.Revit.Extentions.VB
 
                             Line line = null;
                             InsetElements2Wall4SpatialElement(uiApp, oElementSet,
-                                (FamilySymbol) inserRadiatorData.FamilySymbol,
+                                inserRadiatorData.FamilySymbol,
                                 extension2, elevation2, offset2, just, HostType.OneSide, layout,
                                 inserRadiatorData, ref radiatorInstance, ref line, linkedDocumentInformationData);
 

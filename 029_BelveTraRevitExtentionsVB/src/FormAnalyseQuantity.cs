@@ -1097,7 +1097,7 @@ namespace BelveTra.Revit.Extentions.VB
             var cellRows = dgData.SelectedCells.Cast<object>()
                 .Select(cell => (DataGridViewCell)cell)
                 .Where(cell => cell.OwningColumn.Visible)
-                .Select(cell => ((DataGridViewCell)cell).OwningRow)
+                .Select(cell => cell.OwningRow)
                 .Distinct();
 
             for (int i = 0; i <= cellRows.Count() - 1; i++)

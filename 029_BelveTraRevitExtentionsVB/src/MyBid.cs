@@ -65,7 +65,7 @@ namespace BelveTra.Revit.Extentions.VB
             {
                 if (enumerator.Current is Element)
                 {
-                    Element element = (Element)enumerator.Current;
+                    Element element = enumerator.Current;
                     dt.Rows.Add(new object[] { element.Id.IntegerValue, element.Name });
                 }
             }
@@ -1311,7 +1311,7 @@ namespace BelveTra.Revit.Extentions.VB
             var enumerator = new FilteredElementCollector(objView.Document).WherePasses(new ElementOwnerViewFilter(objView.Id)).GetEnumerator();
             while (enumerator.MoveNext())
             {
-                var element = (Element)enumerator.Current;
+                var element = enumerator.Current;
                 dt.Rows.Add(new object[] { element.UniqueId });
             }
             return dt;

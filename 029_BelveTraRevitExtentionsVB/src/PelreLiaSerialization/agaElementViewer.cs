@@ -511,7 +511,7 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
                             default:
                                 if (oElementInfo.Parameters.ContainsKey(dc.ColumnName))
                                 {
-                                    Autodesk.Revit.DB.Parameter p = (Autodesk.Revit.DB.Parameter)oElementInfo.Parameters[dc.ColumnName];
+                                    Autodesk.Revit.DB.Parameter p = oElementInfo.Parameters[dc.ColumnName];
                                     switch (p.StorageType)
                                     {
                                         case StorageType.Double:
@@ -573,7 +573,7 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
                                 }
                                 else if (oElementInfo.TypeParameters.ContainsKey(dc.ColumnName))
                                 {
-                                    Autodesk.Revit.DB.Parameter p = (Autodesk.Revit.DB.Parameter)oElementInfo.TypeParameters[dc.ColumnName];
+                                    Autodesk.Revit.DB.Parameter p = oElementInfo.TypeParameters[dc.ColumnName];
                                     switch (p.StorageType)
                                     {
                                         case StorageType.Double:
