@@ -250,8 +250,7 @@ namespace BelveTra.Revit.Extentions.VB
                 RuleParameter ruleSEParameter = _ruleParameterSet.GetRuleParameter("SEExtensionOption");
                 if (ruleSEParameter != null)
                 {
-                    SEExtensionOption seop = (SEExtensionOption)Convert.ToInt32(ruleSEParameter.ValueString);
-                    return seop;
+                    return (SEExtensionOption)Convert.ToInt32(ruleSEParameter.ValueString);
                 }
             }
             catch (Exception ex) { }

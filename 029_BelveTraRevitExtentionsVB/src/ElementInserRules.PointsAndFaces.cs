@@ -61,7 +61,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var ex2 = ex;
             ProjectData.ClearProjectError();
         }
 
@@ -98,7 +97,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var ex2 = ex;
             ProjectData.ClearProjectError();
         }
 
@@ -124,7 +122,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var ex2 = ex;
             ProjectData.ClearProjectError();
             return null;
         }
@@ -169,7 +166,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                 catch (Exception ex)
                 {
                     ProjectData.SetProjectError(ex);
-                    var ex2 = ex;
                     ProjectData.ClearProjectError();
                 }
 
@@ -254,7 +250,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
 
@@ -290,7 +285,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var ex2 = ex;
             ProjectData.ClearProjectError();
         }
 
@@ -327,7 +321,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var ex2 = ex;
             ProjectData.ClearProjectError();
         }
     }
@@ -555,7 +548,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var ex2 = ex;
             ProjectData.ClearProjectError();
             return null;
         }
@@ -607,7 +599,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
     }
@@ -640,7 +631,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var ex2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -700,7 +690,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var ex2 = ex;
             oSelectedFace = null;
             oSelectedPoint = null;
             ProjectData.ClearProjectError();

@@ -71,8 +71,7 @@ namespace BelveTra.Revit.Extentions.VB
         /// </summary>
         public System.Data.DataView GetRowElements(int index)
         {
-            System.Data.DataView oView = new System.Data.DataView(dtElements, "[LineNo]=" + index.ToString(), "x", System.Data.DataViewRowState.CurrentRows);
-            return oView;
+            return new System.Data.DataView(dtElements, "[LineNo]=" + index.ToString(), "x", System.Data.DataViewRowState.CurrentRows);
         }
 
     }

@@ -207,8 +207,7 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
             {
                 FieldNames.Add(GroupingField.FieldName);
             }
-            string[] retVal = FieldNames.ToArray();
-            return retVal;
+            return FieldNames.ToArray();
         }
         public void SetCaptions4GroupingFieldsField(DataGridView oDataGridView)
         {

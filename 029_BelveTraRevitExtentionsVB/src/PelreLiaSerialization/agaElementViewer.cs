@@ -698,8 +698,7 @@ namespace BelveTra.Revit.Extentions.VB.PelreLiaSerialization
         }
         public Version GetCurrentVersion()
         {
-            Version v = new Version(0, 0, 0, 8);
-            return v;
+            return new Version(0, 0, 0, 8);
         }
         public bool IsOldVersion()
         {
