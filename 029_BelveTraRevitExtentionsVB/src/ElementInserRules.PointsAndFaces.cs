@@ -132,9 +132,9 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
     private List<DataRow> GetRows()
     {
         var rows = new List<DataRow>();
-        // When the table has no rows, num is -1 and the loop does not run, so the list is empty.
-        var num = checked(_relatedElements1.Rows.Count - 1);
-        for (var i = 0; i <= num; i = checked(i + 1))
+        // When the table has no rows, lastIndex is -1 and the loop does not run, so the list is empty.
+        var lastIndex = checked(_relatedElements1.Rows.Count - 1);
+        for (var i = 0; i <= lastIndex; i = checked(i + 1))
             rows.Add(_relatedElements1.Rows[i]);
         return rows;
     }
@@ -143,9 +143,9 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
     {
         try
         {
-            XYZ xYZ;
+            XYZ locationPoint;
             if (oElement.Location is LocationPoint b && b != null)
-                xYZ = b.Point;
+                locationPoint = b.Point;
             else
                 return null;
 
@@ -154,11 +154,11 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             // The XY position comes from the element's location point, but Z is replaced with the
             // project elevation computed for the element.
             var elevation2 = calculateCoordinates.CalculateProjectElevation(oElement, null, CalculateCoordinates.ElevationPositionType.Bottom);
-            var xYZ2 = new XYZ(xYZ.X, xYZ.Y, elevation2);
+            var insertionPoint = new XYZ(locationPoint.X, locationPoint.Y, elevation2);
             var level = LevelUtils.Level(oElement);
             if (Operators.CompareString(HostType.Face.ToString(), oHostType, false) == 0)
             {
-                familyInstance = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, xYZ2, oFamilySymbol, oElement, level, StructuralType.NonStructural);
+                familyInstance = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, insertionPoint, oFamilySymbol, oElement, level, StructuralType.NonStructural);
                 try
                 {
                     uiApp.ActiveUIDocument.Document.Regenerate();
@@ -176,7 +176,7 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             }
             else
             {
-                familyInstance = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, xYZ2, oFamilySymbol, level, StructuralType.NonStructural);
+                familyInstance = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, insertionPoint, oFamilySymbol, level, StructuralType.NonStructural);
             }
 
             try
@@ -295,7 +295,7 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
     {
         try
         {
-            var num = 1;
+            var turn = 1;
             checked
             {
                 while (true)
@@ -306,15 +306,15 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                     // try.
                     if (Check4RotateZ1(oFamilyInstance, relatedElement))
                         return;
-                    if (num > 4)
+                    if (turn > 4)
                     {
                         break;
                     }
 
-                    var xYZ = oPlanarFace.FaceNormal.Normalize();
-                    var line = LineUtils.NewLineUnbound(point, xYZ);
+                    var normal = oPlanarFace.FaceNormal.Normalize();
+                    var line = LineUtils.NewLineUnbound(point, normal);
                     Rotate(uiApp, oFamilyInstance, point, 1.5707963267948966, line);
-                    num++;
+                    turn++;
                 }
             }
         }
@@ -338,9 +338,9 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             if (Math.Abs(parameterValueAsDoubleNotNullable) > 0.001)
             {
                 var angleWithHorizontalPlain = AngleUtils.GetAngleWithHorizontalPlain(relatedElement);
-                var num = familyInstance.FacingOrientation.AngleTo(new XYZ(0, 0, 1));
-                var num2 = Math.Abs(angleWithHorizontalPlain) + Math.Abs(parameterValueAsDoubleNotNullable);
-                if (Math.Abs(num) < num2)
+                var angleToZ = familyInstance.FacingOrientation.AngleTo(new XYZ(0, 0, 1));
+                var maxAngle = Math.Abs(angleWithHorizontalPlain) + Math.Abs(parameterValueAsDoubleNotNullable);
+                if (Math.Abs(angleToZ) < maxAngle)
                     return true;
             }
             else
@@ -415,16 +415,16 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             var endParameter = oCurve.GetEndParameter(1);
             // Extensions are added to the curve's raw end parameters, so they are in parameter
             // units and a negative start extension widens the range. If the extended end falls
-            // before the start, num3 is still positive, but the "S" loop runs no iterations.
-            var num = startParameter + startExtention;
-            var num2 = endParameter + endExtention;
-            var num3 = Math.Abs(num2 - num);
+            // before the start, length is still positive, but the "S" loop runs no iterations.
+            var start = startParameter + startExtention;
+            var end = endParameter + endExtention;
+            var length = Math.Abs(end - start);
             double offset = 0;
             var list = new List<XYZ>();
-            double num4;
+            double parameter;
             checked
             {
-                int num5;
+                int pointCount;
                 XYZ item;
                 if (fixNumber)
                 {
@@ -432,19 +432,19 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                     // ends included. Example: range 0 to 10 with number 3 gives offset 5 and
                     // points at 0, 5, 10. A number of 1 divides by zero, and the loop cap below
                     // then stops it.
-                    offset = num3 / (number - 1);
-                    num4 = num;
-                    num5 = 0;
+                    offset = length / (number - 1);
+                    parameter = start;
+                    pointCount = 0;
                     // The 0.001 tolerance keeps the last point when rounding leaves the running
                     // parameter just past the end. The count cap of 1000 points stops the loop
                     // when offset is zero or negative.
-                    while (num4 <= num2 + 0.001)
+                    while (parameter <= end + 0.001)
                     {
-                        item = oCurve.Evaluate(num4, false);
+                        item = oCurve.Evaluate(parameter, false);
                         list.Add(item);
-                        num4 += offset;
-                        num5++;
-                        if (num5 > 999)
+                        parameter += offset;
+                        pointCount++;
+                        if (pointCount > 999)
                             break;
                     }
 
@@ -455,87 +455,87 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                 var text = justification;
                 if (Operators.CompareString(text, "S", false) == 0)
                 {
-                    num4 = num;
-                    var num6 = 0;
-                    while (num4 <= num2 + 0.001)
+                    parameter = start;
+                    var startCount = 0;
+                    while (parameter <= end + 0.001)
                     {
-                        item = oCurve.Evaluate(num4, false);
+                        item = oCurve.Evaluate(parameter, false);
                         list.Add(item);
-                        num4 += offset;
-                        num6++;
-                        if (num6 > 999)
+                        parameter += offset;
+                        startCount++;
+                        if (startCount > 999)
                             break;
                     }
                 }
                 else if (Operators.CompareString(text, "E", false) == 0)
                 {
-                    num4 = num2;
-                    var num7 = 0;
-                    while (num4 >= num - 0.001)
+                    parameter = end;
+                    var endCount = 0;
+                    while (parameter >= start - 0.001)
                     {
-                        item = oCurve.Evaluate(num4, false);
+                        item = oCurve.Evaluate(parameter, false);
                         list.Add(item);
-                        num4 -= offset;
-                        num7++;
-                        if (num7 > 999)
+                        parameter -= offset;
+                        endCount++;
+                        if (endCount > 999)
                             break;
                     }
                 }
                 else if (Operators.CompareString(text, "SE", false) == 0)
                 {
-                    var num8 = num + num3 / 2.0;
-                    num4 = num;
-                    var num9 = 0;
+                    var middle = start + length / 2.0;
+                    parameter = start;
+                    var firstHalfCount = 0;
                     // The 0.001 margins on both sides of the midpoint make a point that falls
                     // exactly on the midpoint belong to neither half.
-                    while (num4 <= num8 - 0.001)
+                    while (parameter <= middle - 0.001)
                     {
-                        item = oCurve.Evaluate(num4, false);
+                        item = oCurve.Evaluate(parameter, false);
                         list.Add(item);
-                        num4 += offset;
-                        num9++;
-                        if (num9 > 999)
+                        parameter += offset;
+                        firstHalfCount++;
+                        if (firstHalfCount > 999)
                             break;
                     }
 
-                    num4 = num2;
-                    var num10 = 0;
-                    while (num4 >= num8 + 0.001)
+                    parameter = end;
+                    var secondHalfCount = 0;
+                    while (parameter >= middle + 0.001)
                     {
-                        item = oCurve.Evaluate(num4, false);
+                        item = oCurve.Evaluate(parameter, false);
                         list.Add(item);
-                        num4 -= offset;
-                        num10++;
-                        if (num10 > 999)
+                        parameter -= offset;
+                        secondHalfCount++;
+                        if (secondHalfCount > 999)
                             break;
                     }
                 }
                 else if (Operators.CompareString(text, "C", false) == 0)
                 {
-                    num5 = 0;
-                    var num11 = num + num3 / 2.0;
-                    num4 = num11;
-                    while (num4 <= num2 + 0.001)
+                    pointCount = 0;
+                    var middle = start + length / 2.0;
+                    parameter = middle;
+                    while (parameter <= end + 0.001)
                     {
-                        item = oCurve.Evaluate(num4, false);
+                        item = oCurve.Evaluate(parameter, false);
                         list.Add(item);
-                        num4 += offset;
-                        num5++;
-                        if (num5 > 999)
+                        parameter += offset;
+                        pointCount++;
+                        if (pointCount > 999)
                             break;
                     }
 
-                    num5 = 0;
+                    pointCount = 0;
                     // The second pass starts one step below the midpoint so the midpoint is not
                     // added twice.
-                    num4 = num11 - offset;
-                    while (num4 >= num - 0.001)
+                    parameter = middle - offset;
+                    while (parameter >= start - 0.001)
                     {
-                        item = oCurve.Evaluate(num4, false);
+                        item = oCurve.Evaluate(parameter, false);
                         list.Add(item);
-                        num4 -= offset;
-                        num5++;
-                        if (num5 > 999)
+                        parameter -= offset;
+                        pointCount++;
+                        if (pointCount > 999)
                             break;
                     }
                 }
@@ -565,24 +565,24 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                 // locations use the curve midpoint; other location types are skipped.
                 if (!DocumentUtils.IsActiveUIDocument(uiApp, relatedElement.Document)) continue;
                 if (relatedElement.Location == null) continue;
-                XYZ xYZ = null;
+                XYZ point = null;
                 var location = relatedElement.Location;
                 FamilyInstance familyInstance;
                 if (location is LocationPoint)
                 {
                     var locationPoint = (LocationPoint)relatedElement.Location;
-                    xYZ = locationPoint.Point;
+                    point = locationPoint.Point;
                 }
 
                 if (location is LocationCurve)
                 {
                     var locationCurve = (LocationCurve)location;
-                    xYZ = CurveUtils.GetMiddlePointOfCurve(locationCurve.Curve);
+                    point = CurveUtils.GetMiddlePointOfCurve(locationCurve.Curve);
                 }
 
-                if (xYZ == null) continue;
+                if (point == null) continue;
                 Face selectedFace = null;
-                familyInstance = InsetElementPointFace(uiApp, relatedElement, oFamilySymbol, xYZ, top, ref selectedFace, null);
+                familyInstance = InsetElementPointFace(uiApp, relatedElement, oFamilySymbol, point, top, ref selectedFace, null);
                 try
                 {
                     uiApp.ActiveUIDocument.Document.Regenerate();
@@ -655,12 +655,12 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             oSelectedPoint = null;
             // Starting values make the first point always win: MinValue when looking for the
             // highest point, MaxValue when looking for the lowest.
-            double num = double.MaxValue;
-            if (top) num = double.MinValue;
+            double selectedZ = double.MaxValue;
+            if (top) selectedZ = double.MinValue;
             checked
             {
-                var num2 = points.Count - 1;
-                for (var i = 0; i <= num2; i++)
+                var lastIndex = points.Count - 1;
+                for (var i = 0; i <= lastIndex; i++)
                 {
                     Face face = null;
                     // faces is indexed in step with points only for face geometry types. For other
@@ -671,17 +671,17 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                     {
                         // Because of the 0.001 tolerance, a later point level with the current
                         // best replaces it, so among equal heights the last one is chosen.
-                        if (z + 0.001 > num)
+                        if (z + 0.001 > selectedZ)
                         {
                             oSelectedFace = face;
-                            num = z;
+                            selectedZ = z;
                             oSelectedPoint = points[i];
                         }
                     }
-                    else if (z - 0.001 < num)
+                    else if (z - 0.001 < selectedZ)
                     {
                         oSelectedFace = face;
-                        num = z;
+                        selectedZ = z;
                         oSelectedPoint = points[i];
                     }
                 }
