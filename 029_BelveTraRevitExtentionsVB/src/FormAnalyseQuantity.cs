@@ -595,7 +595,7 @@ namespace BelveTra.Revit.Extentions.VB
         {
             FormClosed += fAnalyseData_FormClosed;
             FormClosing += FormAnalyseQuantity_FormClosing;
-            Load += fvz001_Load;
+            Load += FormAnalyseQuantity_Load;
             ExitCode = "";
             InsertComponents = null;
             _isLoaded = false;
@@ -1307,7 +1307,7 @@ namespace BelveTra.Revit.Extentions.VB
             FormSettingsManager.SaveFormData(this);
         }
 
-        private void fvz001_Load(object sender, EventArgs e)
+        private void FormAnalyseQuantity_Load(object sender, EventArgs e)
         {
             _mainNode.Expand();
             SetMultilanguage();
