@@ -243,7 +243,7 @@ namespace BelveTra.Revit.Extentions.VB
                                     case ElementInserRulesType.RoomBoundary:
                                     case ElementInserRulesType.RoomBoundaryCustom:
                                         {
-                                        InsetElementsUnderWindowsPower_new1(uiApp, insertElementData, familySymbol, _ruleParameterSet, Conversions.ToString(drComponent.Cells["HostType"].Value));
+                                        InsetElementsRoomBoundary_new(uiApp, insertElementData, familySymbol, _ruleParameterSet, Conversions.ToString(drComponent.Cells["HostType"].Value));
                                         break;
                                     }
 

@@ -260,7 +260,7 @@ namespace BelveTra.Revit.Extentions.VB
         /// The room boundary rules: from each related element hosted in a wall, elements are laid
         /// along the boundary of its room by the rule's distance, direction, elevation and offset.
         /// </summary>
-        private void InsetElementsUnderWindowsPower_new1(UIApplication uiApp, InsertedElementData oElementSet, FamilySymbol oFamilySymbol, RuleParameterSet oRuleParameterSet, string oHostType)
+        private void InsetElementsRoomBoundary_new(UIApplication uiApp, InsertedElementData oElementSet, FamilySymbol oFamilySymbol, RuleParameterSet oRuleParameterSet, string oHostType)
         {
             var document = uiApp.ActiveUIDocument.Document;
             var hostType = string.IsNullOrEmpty(oHostType) ? HostType.Global : TranslateHostTypeName(oHostType);
