@@ -173,7 +173,7 @@ namespace BelveTra.ElementUtils
         System.Collections.Generic.List<FamilyInstance> beams = BelveTra.ElementUtils.BeamSystemUtils.GetAllBeams(beamSystem);
         // Beams are unpinned first, before the joins are changed.
         beams.ForEach(x => x.Pinned = false);
-        beams.ForEach(x => BeamUtils.DisallowJoins(x as FamilyInstance));
+        beams.ForEach(x => BeamUtils.DisallowJoins(x));
         
         // Afterwards every beam is left pinned, whatever its earlier pin state; if an exception
         // occurs midway, some beams may stay unpinned.

@@ -132,9 +132,9 @@ namespace BelveTra.ElementUtils
         {
             try
             {
-                string profile = ParameterUtilsAc.GetParameterValueString((beam as FamilyInstance)?.Symbol, "Profile");
-                var tf = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable((beam as FamilyInstance).Symbol, "FM tf");
-                var tw = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable((beam as FamilyInstance).Symbol, "tw");
+                string profile = ParameterUtilsAc.GetParameterValueString(beam?.Symbol, "Profile");
+                var tf = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(beam.Symbol, "FM tf");
+                var tw = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(beam.Symbol, "tw");
                 return profile == "IBeam" && !DoubleUtilities.IsDoublesEqual(tf, 0) && !DoubleUtilities.IsDoublesEqual(tw, 0);
             }
             catch
@@ -147,7 +147,7 @@ namespace BelveTra.ElementUtils
         {
             try
             {
-                string profile = ParameterUtilsAc.GetParameterValueString((beam as FamilyInstance)?.Symbol, "Profile");
+                string profile = ParameterUtilsAc.GetParameterValueString(beam?.Symbol, "Profile");
                 return profile.ToLower() == "ibeam";
             }
             catch
@@ -1157,7 +1157,7 @@ namespace BelveTra.ElementUtils
 
                 Line newLine = LineUtils.NewLineBound(new XYZ(p1.X, p1.Y, p1.Z + invisible_movevalue), new XYZ(p2.X, p2.Y, p2.Z + invisible_movevalue));
 
-                double ang = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable((Element)beam, BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE);
+                double ang = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(beam, BuiltInParameter.STRUCTURAL_BEND_DIR_ANGLE);
 
                 // For a rotated section, the top is found geometrically: a vertical line is cast
                 // through the midpoint, and the line is moved by the distance to the nearest face

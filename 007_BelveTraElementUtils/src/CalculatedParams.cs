@@ -154,7 +154,7 @@ namespace BelveTra.ElementUtils
 
             if (point1 != null)
             {
-                r = e.Document.GetRoomAtPoint(point1) as Autodesk.Revit.DB.Architecture.Room;
+                r = e.Document.GetRoomAtPoint(point1);
             }
 
             if (r == null)
@@ -172,7 +172,7 @@ namespace BelveTra.ElementUtils
 
                 if (point1 != null)
                 {
-                    r = e.Document.GetRoomAtPoint(point1) as Autodesk.Revit.DB.Architecture.Room;
+                    r = e.Document.GetRoomAtPoint(point1);
                 }
             }
 

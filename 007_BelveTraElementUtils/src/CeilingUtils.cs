@@ -12,7 +12,7 @@ namespace BelveTra.ElementUtils
 		{
 			try
 			{
-				IList<Reference> topFaces = HostObjectUtils.GetTopFaces(ceiling as HostObject);
+				IList<Reference> topFaces = HostObjectUtils.GetTopFaces(ceiling);
 				if (topFaces != null && topFaces.Count > 0)
 				{
 					PlanarFace planarFace = null;
@@ -21,7 +21,7 @@ namespace BelveTra.ElementUtils
 					// skipped.
 					foreach (Reference item in topFaces)
 					{
-						GeometryObject geometryObjectFromReference = ((Element)ceiling).GetGeometryObjectFromReference(item);
+						GeometryObject geometryObjectFromReference = ceiling.GetGeometryObjectFromReference(item);
 						if (geometryObjectFromReference is PlanarFace && (geometryObjectFromReference as PlanarFace).Area > num)
 						{
 							planarFace = geometryObjectFromReference as PlanarFace;

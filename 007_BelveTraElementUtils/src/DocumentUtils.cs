@@ -575,7 +575,7 @@ namespace BelveTra.ElementUtils
             List<ElementId> ids = new List<ElementId>();
             foreach (T element in elements)
             {
-                Element myElement = element as Element;
+                Element myElement = element;
                 if (myElement != null)
                 {
                     ids.Add(myElement.Id);
@@ -600,7 +600,7 @@ namespace BelveTra.ElementUtils
             List<ElementId> ids = new List<ElementId>();
             foreach (var element in elements)
             {
-                Element myElement = element as Element;
+                Element myElement = element;
                 if (myElement != null)
                 {
                     ids.Add(myElement.Id);

@@ -784,7 +784,7 @@ namespace BelveTra.ElementUtils
                 {
                     foreach (var item in layers)
                     {
-                        var layer = item as CompoundStructureLayer;
+                        var layer = item;
                         // Layers with no material resolve to no Material element and are skipped.
                         Element e = CollectorUtils.GetElement(element.Document, layer.MaterialId.IntegerValue);
                         if (e is Material)

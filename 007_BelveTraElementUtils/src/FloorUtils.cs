@@ -483,7 +483,7 @@ namespace BelveTra.ElementUtils
                         else
                         {
                             List<PlanarFace> floorTopFaces = HostObjectUtilities.GetPlanarFaces(elm as HostObject, layerType);
-                            GeometryObject selectedGeometry = elm.GetGeometryObjectFromReference(r) as GeometryObject;
+                            GeometryObject selectedGeometry = elm.GetGeometryObjectFromReference(r);
                             // For host floors the picked face must be equal to one of the faces of
                             // the requested layer, otherwise null is returned even though floor is
                             // set.
@@ -517,7 +517,7 @@ namespace BelveTra.ElementUtils
                 }
                 foreach (var floorRef in topReferences)
                 {
-                    GeometryObject faceO = objfloor.GetGeometryObjectFromReference(floorRef) as GeometryObject;
+                    GeometryObject faceO = objfloor.GetGeometryObjectFromReference(floorRef);
                     if (faceO is Face)
                     {
                         Face fce = faceO as Face;

@@ -210,7 +210,7 @@ namespace BelveTra.ElementUtils
                 {
                     AssemblyInstance ass = element as AssemblyInstance;
                     ICollection<ElementId> ainds = new List<ElementId>();
-                    ainds = ass.GetMemberIds() as ICollection<ElementId>;
+                    ainds = ass.GetMemberIds();
                     ElementId namingId = ass.NamingCategoryId;
                     // The naming category id is cast to BuiltInCategory. This assumes the naming
                     // category is a built-in one.
@@ -260,7 +260,7 @@ namespace BelveTra.ElementUtils
                     .OfClass(typeof(Level))
                     .WherePasses(epf)
                     .ToElements()
-                    .ToList() as List<Element>;
+                    .ToList();
                 // Takes the first match only. With duplicate names the result depends on collector
                 // order.
                 foreach (Level lev in levs)
@@ -299,7 +299,7 @@ namespace BelveTra.ElementUtils
                     {
                         if (element1 is Level level1)
                         {
-                            level = level1 as Level;
+                            level = level1;
                             return;
                         }
                     }
@@ -318,7 +318,7 @@ namespace BelveTra.ElementUtils
                         {
                             if (element31 is Level level31)
                             {
-                                level = level31 as Level;
+                                level = level31;
                                 return;
                             }
                         }
@@ -333,7 +333,7 @@ namespace BelveTra.ElementUtils
                     {
                         if (element11 is Level level11)
                         {
-                            level = level11 as Level;
+                            level = level11;
                             return;
                         }
                     }
@@ -365,7 +365,7 @@ namespace BelveTra.ElementUtils
                     {
                         if (element2 is Level level2)
                         {
-                            level = level2 as Level;
+                            level = level2;
                             return;
                         }
                     }
@@ -419,7 +419,7 @@ namespace BelveTra.ElementUtils
                         {
                             if (element4 is Level level4)
                             {
-                                level = level4 as Level;
+                                level = level4;
                                 return;
                             }
                         }
@@ -458,7 +458,7 @@ namespace BelveTra.ElementUtils
                 {
                     AssemblyInstance ass = element as AssemblyInstance;
                     ICollection<ElementId> ainds = new List<ElementId>();
-                    ainds = ass.GetMemberIds() as ICollection<ElementId>;
+                    ainds = ass.GetMemberIds();
                     ElementId namingId = ass.NamingCategoryId;
                     Category cat = element.Document.Settings.Categories[(BuiltInCategory)namingId.IntegerValue];
                     foreach (ElementId aindId in ainds)

@@ -238,7 +238,7 @@ namespace BelveTra.ElementUtils
       {
         // Resolves through the Element overload, so the active view's VIEW_PHASE parameter decides
         // the result; a null active view gives null.
-        phase = PhaseUtils.GetPhase( doc.ActiveView ) as Phase;
+        phase = PhaseUtils.GetPhase( doc.ActiveView );
       }
       catch { }
 

@@ -353,7 +353,7 @@ namespace BelveTra.ElementUtils.PartUtilities
         public static double GetPartArea(Part part)
         {
             return
-                ParameterUtilsAc.GetParameterValueAsDoubleNotNullable((Element)part,
+                ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(part,
                     BuiltInParameter.DPART_AREA_COMPUTED);
         }
 
