@@ -897,9 +897,7 @@ namespace BelveTra.ElementUtils
                 dir = b;
             }
 
-            XYZ shiftedPoint = onCenterPoint + vectorY * (dir / 2);
-
-            return shiftedPoint;
+            return onCenterPoint + vectorY * (dir / 2);
         }
 
         public static XYZ RecalculateBeamPointToBottomFace(Element element, XYZ point)
@@ -967,9 +965,8 @@ namespace BelveTra.ElementUtils
             vectorY = vectorY.Normalize();
 
             XYZ internalPoint = point + vectorX * rx;
-            XYZ resultPoint = internalPoint + vectorY * ry;
 
-            return resultPoint;
+            return internalPoint + vectorY * ry;
         }
 
         /// <summary>
@@ -1701,9 +1698,7 @@ namespace BelveTra.ElementUtils
             XYZ beamPoint = new XYZ(lp.Point.X, lp.Point.Y, lp.Point.Z + Height + GetBeamH(optimalBeam) - lev.Elevation);
 
 
-            FamilyInstance beam = CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, beamPoint, optimalBeam, lev, StructuralType.Beam);
-
-            return beam;
+            return CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, beamPoint, optimalBeam, lev, StructuralType.Beam);
         }
 
         /// <summary>
@@ -1725,9 +1720,8 @@ namespace BelveTra.ElementUtils
             var wallmiddle = LineUtils.GetLineMiddle(wallcurve);
             var wallLevel = LevelUtils.Level(curtainWall);
             wallmiddle = new XYZ(wallmiddle.X, wallmiddle.Y, wallmiddle.Z + Height + GetBeamH(optimalCurtainBeam) + baseoffset - wallLevel.Elevation);
-            FamilyInstance beam = CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, wallmiddle, optimalCurtainBeam, wallLevel, StructuralType.Beam);
 
-            return beam;
+            return CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, wallmiddle, optimalCurtainBeam, wallLevel, StructuralType.Beam);
         }
 
         /// <summary>

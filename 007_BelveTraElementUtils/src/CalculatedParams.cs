@@ -258,9 +258,7 @@ namespace BelveTra.ElementUtils
 
                 if (fi.HasSpatialElementCalculationPoint)
                 {
-                    var sep = fi.GetSpatialElementCalculationPoint();
-
-                    return sep;
+                    return fi.GetSpatialElementCalculationPoint();
                 }
             }
             return null;

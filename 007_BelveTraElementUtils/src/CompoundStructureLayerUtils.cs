@@ -50,8 +50,7 @@ namespace BelveTra.ElementUtils
                     {
                         // The layers are copied into a new List, so changing this list does not
                         // change the type's structure.
-                        List<CompoundStructureLayer> layers = s.GetLayers().ToList();
-                        return layers;
+                        return s.GetLayers().ToList();
                     }
                 }
             }

@@ -219,8 +219,7 @@ namespace BelveTra.ElementUtils
                 // Returns null when there is no document or no default linear type is set.
                 if (defaultDimensionTypeId != ElementId.InvalidElementId)
                 {
-                    DimensionType dt = CollectorUtils.GetElement(doc, defaultDimensionTypeId) as DimensionType;
-                    return dt;
+                    return CollectorUtils.GetElement(doc, defaultDimensionTypeId) as DimensionType;
                 }
             }
             return null;

@@ -132,8 +132,7 @@ namespace BelveTra.ElementUtils
         public static ElementFilter GetCategoriesFilter(ICollection<int> categoryIds)
         {
             List<ElementFilter> allFilters = GetCategoriesFilters(categoryIds);
-            LogicalOrFilter filter = new LogicalOrFilter(allFilters);
-            return filter;
+            return new LogicalOrFilter(allFilters);
         }
 
         /// <summary>

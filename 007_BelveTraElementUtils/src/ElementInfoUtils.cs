@@ -364,9 +364,7 @@ namespace BelveTra.ElementUtils
             // Null when the element has no category, in which case it adds nothing to the key.
             string strCategory = element.Category?.Id?.IntegerValue.ToString();
 
-            string strElUniqueId = strFamilyName + strCategory + element.AssemblyInstanceId.IntegerValue + GroupUtils.GetGroupID(element).IntegerValue;
-
-            return strElUniqueId;
+            return strFamilyName + strCategory + element.AssemblyInstanceId.IntegerValue + GroupUtils.GetGroupID(element).IntegerValue;
         }
 
         public static string GetElementUniqueSpecificIdByFamilyNameAndCategory(Element element)
@@ -503,9 +501,7 @@ namespace BelveTra.ElementUtils
 
         public static ElementType GetObjectTypeAsElementType(this Element element)
         {
-            ElementType type = GetObjectTypeAsElement(element) as ElementType;
-
-            return type;
+            return GetObjectTypeAsElement(element) as ElementType;
         }
 
         public static ElementType GetElementType(this Element element)

@@ -358,8 +358,7 @@ namespace BelveTra.ElementUtils
 				}
 			}
 
-			var multiCatFilter = new ElementMulticategoryFilter(model_cate_list);
-			return multiCatFilter;
+			return new ElementMulticategoryFilter(model_cate_list);
 		}
 	}
 }

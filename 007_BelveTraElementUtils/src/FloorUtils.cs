@@ -375,8 +375,7 @@ namespace BelveTra.ElementUtils
                 footprint.Append(l4);
                 if (footprint.Size == 4)
                 {
-                    Floor floor = doc.Create.NewFloor(footprint, true);
-                    return floor;
+                    return doc.Create.NewFloor(footprint, true);
                 }
             }
             catch { }

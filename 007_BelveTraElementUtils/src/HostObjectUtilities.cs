@@ -342,9 +342,7 @@ namespace BelveTra.ElementUtils
                 {
                     // Anything not matched above is treated as a Floor; for other types the cast
                     // gives null, the call throws, and the catch returns null.
-                    var directionVector = (frameHost as Floor).GetFloorStartToEndDirection();
-
-                    return directionVector;
+                    return (frameHost as Floor).GetFloorStartToEndDirection();
                 }
             }
             catch
@@ -372,21 +370,15 @@ namespace BelveTra.ElementUtils
                 {
                     RoofBase roofBase = frameHost as RoofBase;
 
-                    var planarFacesOrigin = RoofUtilities.GetStartToEndDirection(roofBase);
-
-                    return planarFacesOrigin;
+                    return RoofUtilities.GetStartToEndDirection(roofBase);
                 }
                 else if (frameHost is Floor)
                 {
-                    var directionVector = (frameHost as Floor).GetFloorStartToEndDirection();
-
-                    return directionVector;
+                    return (frameHost as Floor).GetFloorStartToEndDirection();
                 }
                 else if (frameHost is Ceiling)
                 {
-                    var planarFacesOrigin = (frameHost as Ceiling).GetStartToEndDirection();
-
-                    return planarFacesOrigin;
+                    return (frameHost as Ceiling).GetStartToEndDirection();
                 }
             }
             catch

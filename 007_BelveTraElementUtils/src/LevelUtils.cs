@@ -606,8 +606,7 @@ namespace BelveTra.ElementUtils
             bool takeBotom = false)
         {
             List<Level> levels = GetAllLevels(document);
-            Level lev_ = GetLevelByElevation(elevation, lookForNearest, takeBotom, ref levels);
-            return lev_;
+            return GetLevelByElevation(elevation, lookForNearest, takeBotom, ref levels);
         }
 
         /// <summary>

@@ -297,8 +297,7 @@ namespace BelveTra.ElementUtils
 
         public static Parameter GetParameter(this Element element, string parameterName)
         {
-            Parameter p = element?.LookupParameter(parameterName);
-            return p;
+            return element?.LookupParameter(parameterName);
         }
 
         public static Parameter GetParameterProjectOrShared(Element element, string parameterName, bool isShared)
@@ -502,9 +501,7 @@ namespace BelveTra.ElementUtils
                             return p.AsString();
 
                         case StorageType.ElementId:
-                            ElementId ido = p.AsElementId();
-
-                            return ido;
+                            return p.AsElementId();
 
                         case StorageType.Integer:
                             // Yes/No parameters are stored as integers, but they are returned as
@@ -557,8 +554,7 @@ namespace BelveTra.ElementUtils
                 ElementId oElementId = oValue as ElementId;
                 if ((oElementId != null) && (oElementId != ElementId.InvalidElementId))
                 {
-                    Element oElement = CollectorUtils.GetElement(doc, oElementId);
-                    return oElement;
+                    return CollectorUtils.GetElement(doc, oElementId);
                 }
             }
 
@@ -638,8 +634,7 @@ namespace BelveTra.ElementUtils
                 Parameter p = GetParameter(element, parameterName);
                 // An unboxing cast: a null value, a Yes/No bool, or a missing parameter throws,
                 // and the caller gets defaultValue.
-                int oValue = (int)(GetParameterValue(p));
-                return oValue;
+                return (int)(GetParameterValue(p));
             }
             catch
             { }
@@ -660,8 +655,7 @@ namespace BelveTra.ElementUtils
                     }
                     else
                     {
-                        int oValue = (int)(GetParameterValue(p));
-                        return oValue;
+                        return (int)(GetParameterValue(p));
                     }
                 }
             }
@@ -719,8 +713,7 @@ namespace BelveTra.ElementUtils
                 {
                     // The cast needs an exact boxed double. Integer or string storage throws, and
                     // the method returns defaultValue.
-                    double oValue = (double)(GetParameterValue(p));
-                    return oValue;
+                    return (double)(GetParameterValue(p));
                 }
             }
             catch
@@ -733,8 +726,7 @@ namespace BelveTra.ElementUtils
             try
             {
                 Parameter p = GetParameter(element, parameterName);
-                double oValue = (double)(GetParameterValue(p));
-                return oValue;
+                return (double)(GetParameterValue(p));
             }
             catch
             { }
@@ -750,8 +742,7 @@ namespace BelveTra.ElementUtils
                 {
                     return 0;
                 }
-                double xOut = Convert.ToDouble(oValue);
-                return xOut;
+                return Convert.ToDouble(oValue);
             }
             catch (Exception)
             {
@@ -764,8 +755,7 @@ namespace BelveTra.ElementUtils
             try
             {
                 Parameter p = element.get_Parameter(builtInParameter);
-                int oValue = (int)(GetParameterValue(p));
-                return oValue;
+                return (int)(GetParameterValue(p));
             }
             catch
             { }
@@ -862,8 +852,7 @@ namespace BelveTra.ElementUtils
                 {
                     return null;
                 }
-                bool xOut = Convert.ToBoolean(oValue);
-                return xOut;
+                return Convert.ToBoolean(oValue);
             }
             catch (Exception)
             {
@@ -889,8 +878,7 @@ namespace BelveTra.ElementUtils
                     }
                     return null;
                 }
-                bool xOut = Convert.ToBoolean(oValue);
-                return xOut;
+                return Convert.ToBoolean(oValue);
             }
             catch (Exception)
             {
@@ -907,8 +895,7 @@ namespace BelveTra.ElementUtils
                 {
                     return null;
                 }
-                bool xOut = Convert.ToBoolean(oValue);
-                return xOut;
+                return Convert.ToBoolean(oValue);
             }
             catch (Exception)
             {
@@ -970,8 +957,7 @@ namespace BelveTra.ElementUtils
                 {
                     return null;
                 }
-                double xOut = Convert.ToDouble(oValue);
-                return xOut;
+                return Convert.ToDouble(oValue);
             }
             catch (Exception)
             {
@@ -989,8 +975,7 @@ namespace BelveTra.ElementUtils
                 {
                     return null;
                 }
-                double xOut = Convert.ToDouble(oValue);
-                return xOut;
+                return Convert.ToDouble(oValue);
             }
             catch (Exception)
             {
@@ -1008,8 +993,7 @@ namespace BelveTra.ElementUtils
                 {
                     return null;
                 }
-                double xOut = Convert.ToDouble(oValue);
-                return xOut;
+                return Convert.ToDouble(oValue);
             }
             catch (Exception)
             {
@@ -1104,8 +1088,7 @@ namespace BelveTra.ElementUtils
             {
                 Parameter p = GetMultiLanguageParameter(oElement, parameterTranslations);
                 // A missing translation gives a null parameter, which reads as 0.
-                double output = GetParameterValueAsDoubleNotNullable(p);
-                return output;
+                return GetParameterValueAsDoubleNotNullable(p);
             }
             catch (Exception)
             {
@@ -2229,8 +2212,7 @@ namespace BelveTra.ElementUtils
                 {
                     return 0;
                 }
-                double xOut = Convert.ToDouble(oValue);
-                return xOut;
+                return Convert.ToDouble(oValue);
             }
             catch (Exception)
             {

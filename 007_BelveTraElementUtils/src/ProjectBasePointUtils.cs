@@ -50,9 +50,8 @@ namespace BelveTra.ElementUtils
         public static XYZ GetProjectSurveyPoint(Document document)
         {
             ProjectLocation curLocation = document.ActiveProjectLocation;
-            XYZ siteTotalTrnslt = curLocation.GetTotalTransform().OfPoint(XYZ.Zero);
 
-            return siteTotalTrnslt;
+            return curLocation.GetTotalTransform().OfPoint(XYZ.Zero);
         }
 
         /// <summary>
@@ -93,9 +92,8 @@ namespace BelveTra.ElementUtils
         public static XYZ GetTransformedByProjectSurveyPoint(Document document, XYZ point)
         {
             ProjectLocation curLocation = document.ActiveProjectLocation;
-            XYZ siteTotalTrnslt = curLocation.GetTotalTransform().OfPoint(point);
 
-            return siteTotalTrnslt;
+            return curLocation.GetTotalTransform().OfPoint(point);
         }
 
         /// <summary>

@@ -2034,9 +2034,8 @@ el.Category.Id != ElementId.InvalidElementId
             ClearSelection(uiDoc);
             var filter = new SelectionFilter.PlanarFaceSelectionFilter(uiDoc.Document);
             var reference = PromptUserToSelectInModelReference(uiDoc, ObjectType.Face, filter, statusPrompt);
-            var resultFace = filter.GetFaceFromReference(reference);
 
-            return resultFace;
+            return filter.GetFaceFromReference(reference);
         }
     }
 }

@@ -1471,8 +1471,7 @@ namespace BelveTra.ElementUtils
                 double minZ = new List<double>() { minZ1, minZ2 }.Min();
                 double maxZ = new List<double>() { maxZ1, maxZ2 }.Max();
 
-                double height = maxZ - minZ;
-                return height;
+                return maxZ - minZ;
             }
             catch (Exception) { }
             return -1;

@@ -142,9 +142,7 @@ namespace BelveTra.ElementUtils
         public static SizeF GetTextWidth(Font font, string text)
         {
             // The size is in pixels as rendered by GDI, not in model units.
-            SizeF proportionedSize = TextRenderer.MeasureText(text, font);
-
-            return proportionedSize;
+            return TextRenderer.MeasureText(text, font);
         }
 
 

@@ -250,8 +250,7 @@ namespace BelveTra.ElementUtils
         {
             try
             {
-                List<Element> newElementSet = ArrayWithoutAssociate(elements, document, view, moveToLast, moveVec, number);
-                return newElementSet;
+                return ArrayWithoutAssociate(elements, document, view, moveToLast, moveVec, number);
             }
             catch (Exception) { }
             return null;
@@ -261,8 +260,7 @@ namespace BelveTra.ElementUtils
         {
             try
             {
-                List<Element> newElementSet = ArrayWithoutAssociate(elements, view.Document, view, moveToLast, moveVec, number);
-                return newElementSet;
+                return ArrayWithoutAssociate(elements, view.Document, view, moveToLast, moveVec, number);
             }
             catch (Exception) { }
             return null;

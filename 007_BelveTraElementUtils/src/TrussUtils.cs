@@ -383,8 +383,7 @@ namespace BelveTra.ElementUtils
 		public static Autodesk.Revit.DB.Structure.Truss NewTruss(Document document, ElementId trussTypeId, ElementId trussSkechPlaneId, Curve trussCurve)
 		{
 			// Must run inside an open transaction on the document.
-			Autodesk.Revit.DB.Structure.Truss truss = Autodesk.Revit.DB.Structure.Truss.Create(document, trussTypeId, trussSkechPlaneId, trussCurve);
-			return truss;
+			return Autodesk.Revit.DB.Structure.Truss.Create(document, trussTypeId, trussSkechPlaneId, trussCurve);
 		}
 
 		public static List<Element> GetOrPromptToSelectWoodTruss(UIDocument uiDoc)
@@ -421,8 +420,7 @@ namespace BelveTra.ElementUtils
 			Line trussLocationLine = truss.GetLocationCurveLine();
 			// The plane passes through the start point of the location line, with a normal
 			// perpendicular to the line computed by the helper.
-			Plane trussLocationLinePlane = PlaneUtils.NewPlane(VectorUtils.GetPerpendicularVectorToCurveUp(trussLocationLine), trussLocationLine.GetEndPoint(0));
-			return trussLocationLinePlane;
+			return PlaneUtils.NewPlane(VectorUtils.GetPerpendicularVectorToCurveUp(trussLocationLine), trussLocationLine.GetEndPoint(0));
 		}
 
 		

@@ -294,9 +294,7 @@ namespace BelveTra.ElementUtils
 
 	            Line line = curve as Line;
 
-                Line newLine = LineUtils.MakeLineUnbound(line);
-
-                return newLine;
+                return LineUtils.MakeLineUnbound(line);
             }
             else
             {
@@ -470,9 +468,8 @@ namespace BelveTra.ElementUtils
                     XYZ vector = locationCurve.GetVectorOfCurve();
                     XYZ crossProduct = HostObjectUtilities.GetHostObjectNormal(ho).GetCrossProduct(vector).Normalize();
                     locationCurve = locationCurve.CreateOffset((ho.WallType.Width / 2), crossProduct);
-                    Curve arcInWallBounds = GetArcInWallSideBounds(ho, locationCurve);
 
-                    return arcInWallBounds;
+                    return GetArcInWallSideBounds(ho, locationCurve);
                 }
 
                 return locationCurve;
@@ -500,9 +497,8 @@ namespace BelveTra.ElementUtils
                     XYZ vector = locationCurve.GetVectorOfCurve();
                     XYZ crossProduct = HostObjectUtilities.GetHostObjectNormal(ho).Negate().GetCrossProduct(vector).Normalize();
                     locationCurve = locationCurve.CreateOffset((ho.WallType.Width / 2), crossProduct);
-                    Curve arcInWallBounds = GetArcInWallSideBounds(ho, locationCurve);
 
-                    return arcInWallBounds;
+                    return GetArcInWallSideBounds(ho, locationCurve);
                 }
 
                 return locationCurve;

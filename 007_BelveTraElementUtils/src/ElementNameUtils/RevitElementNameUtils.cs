@@ -9,8 +9,7 @@ namespace BelveTra.ElementUtils.ElementNameUtils
         /// </summary>
         public static bool IsContainingInvalidRevitNameCharacters(this string name)
         {
-            bool isIncluded = name?.IndexOfAny(InvalidRevitElementNameCharacters) >= 0;
-            return isIncluded;
+            return name?.IndexOfAny(InvalidRevitElementNameCharacters) >= 0;
         }
     }
 }

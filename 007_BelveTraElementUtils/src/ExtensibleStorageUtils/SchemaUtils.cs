@@ -18,8 +18,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
 
         public static Schema GetSchema(Guid guid)
         {
-            Schema schema = Schema.Lookup(guid);
-            return schema;
+            return Schema.Lookup(guid);
         }
 
         /// <summary>
@@ -44,8 +43,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
             schemaBuilder.SetVendorId(VendorId);
             FieldBuilder fieldBuilder = schemaBuilder.AddSimpleField(schemaField, typeof(string));
             schemaBuilder.SetSchemaName(SchemaName);
-            Schema schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
 
         /// <summary>
@@ -68,8 +66,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
             {
                 var fieldBuilder = schemaBuilder.AddSimpleField(fieldName, typeof(string));
             }
-            var schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
 
         /// <summary>
@@ -103,8 +100,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
                     fieldBuilder.SetSpec(unitType);
                 }
             }
-            var schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
 
         public static Schema CreateSchemaAccessLevelVendor(string schemaName, Guid schemaGuid, ForgeTypeId unitType = null, string fieldName = null, string documentation = null, Type type = null)
@@ -134,8 +130,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
                     fieldBuilder.SetSpec(unitType);
                 }
             }
-            var schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
 
         /// <summary>
@@ -482,8 +477,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
                 schemaBuilder.SetVendorId(VendorId);
                 FieldBuilder fieldBuilder = schemaBuilder.AddSimpleField(schemaField, typeof(string));
                 schemaBuilder.SetSchemaName(SchemaName);
-                var schema = schemaBuilder.Finish();
-                return schema;
+                return schemaBuilder.Finish();
             }
             catch (Exception)
             {
@@ -504,8 +498,7 @@ namespace BelveTra.ElementUtils.ExtensibleStorageUtils
                     FieldBuilder fieldBuilder = schemaBuilder.AddSimpleField(schemaField, typeof(string));
                 }
                 schemaBuilder.SetSchemaName(SchemaName);
-                var schema = schemaBuilder.Finish();
-                return schema;
+                return schemaBuilder.Finish();
             }
             catch (Exception)
             {

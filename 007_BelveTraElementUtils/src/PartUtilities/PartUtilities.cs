@@ -415,9 +415,7 @@ namespace BelveTra.ElementUtils.PartUtilities
             Transform tr;
             List<Face> partFaces = FaceUtils.GetFacesAll(layerPart, out tr, true, false);
 
-            var pf = GetPartFrontFace(partFaces, tr, normal);
-
-            return pf;
+            return GetPartFrontFace(partFaces, tr, normal);
         }
 
         /// <summary>
@@ -450,9 +448,7 @@ namespace BelveTra.ElementUtils.PartUtilities
 
             // The face furthest along the front vector wins, and the larger area breaks a tie. If
             // no face matches the direction, the result is null.
-            PlanarFace resultPlanarFace = planarSelectedFace.LastOrDefault();
-
-            return resultPlanarFace;
+            return planarSelectedFace.LastOrDefault();
         }
 
         public static PlanarFace GetPartFrontFace(List<Face> partFaces, XYZ frontVector)

@@ -52,8 +52,7 @@ namespace BelveTra.ElementUtils.PersistanceUtils
                 fieldBuilder.SetDocumentation(Documentation);
             }
 
-            Schema schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
 
         /// <summary>
@@ -64,8 +63,7 @@ namespace BelveTra.ElementUtils.PersistanceUtils
         {
             try
             {
-                Schema schema = Schema.Lookup(SchemaGuid);
-                return schema;
+                return Schema.Lookup(SchemaGuid);
             }
             catch(Exception ex) { }
 

@@ -51,8 +51,7 @@ namespace BelveTra.ElementUtils.StorageClasses
         public HermiteSpline GetHermiteSpline(UIApplication uiApp)
         {
             IList<XYZ> xyzArray = this.GetXYZArray();
-            HermiteSpline hs1 = HermiteSpline.Create(xyzArray, this.IsPeriodic);
-            return hs1;
+            return HermiteSpline.Create(xyzArray, this.IsPeriodic);
         }
     }
 }
