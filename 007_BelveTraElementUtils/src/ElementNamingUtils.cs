@@ -38,7 +38,7 @@ namespace BelveTra.ElementUtils
 		public static List<string> findFamilyTypesHavingSeparator(string separator, Family _family)
 		{
 			var Symbols = new List<string>();
-			var tmp = "";
+			var symbolAfterSeparator = "";
 
 			var fam_types = ElementInfoUtils.Symbols(_family);
 
@@ -46,10 +46,10 @@ namespace BelveTra.ElementUtils
 			{
 				foreach (var fam_type in fam_types)
 				{
-					tmp = StringUtils.getSymbolsAfterSeparator(fam_type.Name, separator);
-					if (tmp != string.Empty)
-						Symbols.Add(tmp);
-					tmp = string.Empty;
+					symbolAfterSeparator = StringUtils.getSymbolsAfterSeparator(fam_type.Name, separator);
+					if (symbolAfterSeparator != string.Empty)
+						Symbols.Add(symbolAfterSeparator);
+					symbolAfterSeparator = string.Empty;
 				}
 			}
 			return Symbols;
@@ -66,7 +66,7 @@ namespace BelveTra.ElementUtils
 
 			if (separator != "")
 			{
-				var tmp = "";
+				var symbolAfterSeparator = "";
 
 				var fam_types = ElementInfoUtils.Symbols(_family);
 
@@ -74,10 +74,10 @@ namespace BelveTra.ElementUtils
 				{
 					foreach (var fam_type in fam_types)
 					{
-						tmp = StringUtils.getSymbolsAfterSeparator(fam_type.Name, separator);
-						if (tmp != string.Empty)
-							Symbols.Add(tmp);
-						tmp = string.Empty;
+						symbolAfterSeparator = StringUtils.getSymbolsAfterSeparator(fam_type.Name, separator);
+						if (symbolAfterSeparator != string.Empty)
+							Symbols.Add(symbolAfterSeparator);
+						symbolAfterSeparator = string.Empty;
 					}
 				}
 

@@ -82,16 +82,16 @@ namespace BelveTra.ElementUtils
 
                     if (param != null && param.Size > 0)
                     {
-                        foreach (Parameter xxx in param)
+                        foreach (Parameter orderedParameter in param)
                         {
                             // A parameter counts as visible when the element's ordered parameter
                             // list holds one that matches on name, data type, group and storage
                             // type. The ordered list is used as the set of parameters shown to the
                             // user.
-                            if (p.Definition.Name == xxx.Definition.Name
-                                && p.Definition.GetDataType() == xxx.Definition.GetDataType()
-                                && GetParameterGroupForgeId(p.Definition) == GetParameterGroupForgeId(xxx.Definition)
-                                && p.StorageType == xxx.StorageType)
+                            if (p.Definition.Name == orderedParameter.Definition.Name
+                                && p.Definition.GetDataType() == orderedParameter.Definition.GetDataType()
+                                && GetParameterGroupForgeId(p.Definition) == GetParameterGroupForgeId(orderedParameter.Definition)
+                                && p.StorageType == orderedParameter.StorageType)
                             {
                                 return true;
                             }
