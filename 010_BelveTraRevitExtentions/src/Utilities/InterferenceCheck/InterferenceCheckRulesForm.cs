@@ -8,7 +8,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck
     /// <summary>
     /// The sprinkler clash check: its rule grid (ConfigureRulesControl, run by the
     /// InterferenceCheckController), Save, which keeps the rules in the application data, and Run,
-    /// which checks the picked sprinklers with the saved rules (the controller's vzTmpRun).
+    /// which checks the picked sprinklers with the saved rules (the controller's RunInterferenceCheck).
     /// </summary>
     public class InterferenceCheckRulesForm : Form
     {
@@ -23,7 +23,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck
             var buttonSave = new Button { Name = "buttonSave", Text = Ac.Mui.Localization.GetString("buttonSave", "Save") };
             buttonSave.Click += (s, e) => Controller.Serialize(ucConfigureRules.dgData);
             var buttonRun = new Button { Name = "buttonRun", Text = Ac.Mui.Localization.GetString("buttonRun", "Run") };
-            buttonRun.Click += Controller.vzTmpRun;
+            buttonRun.Click += Controller.RunInterferenceCheck;
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true };
             buttons.Controls.AddRange(new Control[] { buttonSave, buttonRun });
             Controls.AddRange(new Control[] { ucConfigureRules, buttons });

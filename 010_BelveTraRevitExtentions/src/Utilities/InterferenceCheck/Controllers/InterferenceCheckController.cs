@@ -435,7 +435,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck.Controllers
             return null;
         }
 
-        public void vzTmpRun(object sender, EventArgs e)
+        public void RunInterferenceCheck(object sender, EventArgs e)
         {
             try
             {
