@@ -714,7 +714,7 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                             // assigned to the field for later calls.
                             if (_getCustomGroupingField2FromTypeName == null)
                             {
-                                _getCustomGroupingField2FromTypeName = TMP;
+                                _getCustomGroupingField2FromTypeName = GetTypeCommentsOrEmpty;
                             }
 
                             foreach (var gg2 in gg)
@@ -901,16 +901,16 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
         /// Returns the type comments, or "-Empty-" when they are blank or cannot be read. It serves
         /// as the default for the second grouping level.
         /// </summary>
-        public string TMP(FamilySymbol fs)
+        public string GetTypeCommentsOrEmpty(FamilySymbol fs)
         {
             try
             {
                 if (fs != null)
                 {
-                    string fff = ParameterUtilsAc.GetParameterValueString(fs, BuiltInParameter.ALL_MODEL_TYPE_COMMENTS);
-                    if (!string.IsNullOrWhiteSpace(fff))
+                    string typeComments = ParameterUtilsAc.GetParameterValueString(fs, BuiltInParameter.ALL_MODEL_TYPE_COMMENTS);
+                    if (!string.IsNullOrWhiteSpace(typeComments))
                     {
-                        return fff;
+                        return typeComments;
                     }
                 }
             }
