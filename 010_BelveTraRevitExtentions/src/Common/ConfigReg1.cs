@@ -32,9 +32,7 @@ namespace BelveTra.Revit.Extentions.Common
                 }
                 // A missing value, or one that is not a string, yields defaultValue, as does
                 // a failure in registry access.
-                string texto = softwareKey.GetValue(name) as string ?? defaultValue;
-
-                return texto;
+                return softwareKey.GetValue(name) as string ?? defaultValue;
             }
 
             catch

@@ -171,8 +171,7 @@ namespace BelveTra.Revit.Extentions.Common {
                 if (value != null) {
                     // The cast works only for a boxed DateTime; any other stored type falls to the
                     // catch.
-                    DateTime dt = (DateTime)value;
-                    return dt;
+                    return (DateTime)value;
                 }
             } catch (System.Exception ex) { }
 

@@ -183,8 +183,7 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
             List<string> res = new List<string>();
             foreach (agaChoosedCategoryGroupingField item in this.GroupingFields)
                 res.Add(item.FieldName);
-            string[] result = res.ToArray();
-            return result;
+            return res.ToArray();
         }
         /// <summary>
         /// Only fields with a matching grid column get a caption, and the others keep their current

@@ -198,8 +198,7 @@ namespace BelveTra.Revit.Extentions.ElementsFilter
                         {
                             // The exception filters run first, and then the id must also be in the
                             // cached model category dictionary.
-                            var res = (GetModelCategories(ref categories).Keys.Contains(element.Category.Id.IntegerValue));
-                            return res;
+                            return (GetModelCategories(ref categories).Keys.Contains(element.Category.Id.IntegerValue));
                         }
                     }
                 }

@@ -158,8 +158,7 @@ namespace BelveTra.Revit.Extentions.Migrate2014
             fromCollector.WhereElementIsViewIndependent();
             // The collector is lazy, so each Count or enumeration runs the query again on the
             // source document.
-            IEnumerable<ViewSchedule> fromViews = fromCollector.OfType<ViewSchedule>();
-            return fromViews;
+            return fromCollector.OfType<ViewSchedule>();
         }
 
         public static void DuplicateSchedules(Document fromDocument, IEnumerable<ViewSchedule> views, Document toDocument)

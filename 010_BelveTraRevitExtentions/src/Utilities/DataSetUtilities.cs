@@ -206,8 +206,7 @@ namespace BelveTra.Revit.Extentions.Utilities
 
         public static DataView GetDataView(DataTable dataTable, string fieldName, string fieldValue)
         {
-            DataView dataView = new DataView(dataTable, "[" + fieldName + "]='" + SqlEncode(fieldValue) + "'", "", DataViewRowState.CurrentRows);
-            return dataView;
+            return new DataView(dataTable, "[" + fieldName + "]='" + SqlEncode(fieldValue) + "'", "", DataViewRowState.CurrentRows);
         }
 
         public static object GetValueObject(DataTable dataTable, string fieldName, string fieldValue, string valueField)
@@ -244,9 +243,7 @@ namespace BelveTra.Revit.Extentions.Utilities
             // With no field names, Substring(5) on "" throws; this method has no catch.
             filter = filter.Substring(5);
 
-            DataView dataView = new DataView(dataTable, filter, "", DataViewRowState.CurrentRows);
-
-            return dataView;
+            return new DataView(dataTable, filter, "", DataViewRowState.CurrentRows);
         }
 
         public static bool GetValueBool(this DataRow dataRow, string fieldName)

@@ -601,8 +601,7 @@ namespace BelveTra.Revit.Extentions.Utilities
 			{
 				var refList = ReferenceArrayToList(references);
 				refList.Reverse();
-				var res = ToRefreneceArray(refList);
-				return res;
+				return ToRefreneceArray(refList);
 			}
 			return references;
 		}

@@ -21,8 +21,7 @@ public class FormWrapper : IWin32Window
     public IntPtr GetRevitHandle()
     {
         Process p = Process.GetCurrentProcess();
-        IntPtr h = p.MainWindowHandle;
-        return h;
+        return p.MainWindowHandle;
     }
     public IntPtr Handle
     { get { return _hwnd; } }

@@ -599,8 +599,7 @@ namespace BelveTra.Revit.Extentions.Utilities
             }
             if (EdgeStableReferences != null && EdgeStableReferences.Any())
             {
-                var uidBuilder = EdgeStableReferences.OrderBy(x => x).Aggregate((x, y) => x + "||" + y);
-                return uidBuilder;
+                return EdgeStableReferences.OrderBy(x => x).Aggregate((x, y) => x + "||" + y);
             }
             // The fallback is new on every call, so an outline without references gets a different
             // uid each time.

@@ -68,15 +68,13 @@ namespace BelveTra.Revit.Extentions.Utilities
         public static string GetFullPath(Assembly assembly, Document document, string FileName)
         {
             string path = GetPath(assembly, document);
-            string fullPath = Path.Combine(path, FileName);
-            return fullPath;
+            return Path.Combine(path, FileName);
         }
 
         public static string GetFullPath(string FileName)
         {
             string path = GetPath();
-            string fullPath = Path.Combine(path, FileName);
-            return fullPath;
+            return Path.Combine(path, FileName);
         }
 
         /// <summary>

@@ -401,8 +401,7 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins
                         XYZ orientation = (lc0.Curve as Line).Direction;
                         if (v.IsAlmostEqualTo(orientation) || v.IsAlmostEqualTo(orientation.Negate()))
                         {
-                            double dif1 = GetGapDistanceBetweenWalls(wall, wall1, endType, idWallEndType.EndType, uiApp);
-                            return dif1;
+                            return GetGapDistanceBetweenWalls(wall, wall1, endType, idWallEndType.EndType, uiApp);
                         }
                         else
                         {
@@ -421,8 +420,7 @@ namespace BelveTra.Revit.Extentions.BID.WallJoins
                                             orientation = (lc0.Curve as Line).Direction;
                                             if (v.IsAlmostEqualTo(orientation) || v.IsAlmostEqualTo(orientation.Negate()))
                                             {
-                                                double dif1 = GetGapDistanceBetweenWalls(wall, wall1, endType, idWallEndType.EndType, uiApp);
-                                                return dif1;
+                                                return GetGapDistanceBetweenWalls(wall, wall1, endType, idWallEndType.EndType, uiApp);
                                             }
                                         }
                                     }

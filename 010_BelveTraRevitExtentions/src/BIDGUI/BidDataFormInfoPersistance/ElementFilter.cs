@@ -74,8 +74,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormInfoPersistance
         {
             try
             {
-                ElementFilterSelected elementFilterSelected = (ElementFilterSelected)AppDomainUtils.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), SerializationName);
-                return elementFilterSelected;
+                return (ElementFilterSelected)AppDomainUtils.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), SerializationName);
             }
             catch (Exception)
             {
@@ -88,8 +87,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormInfoPersistance
         /// </summary>
         public ElementFilterSelected DeserializeAllFields()
         {
-            ElementFilterSelected elementFilterSelected = (ElementFilterSelected)AppDomainUtils.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), "all_" + SerializationName);
-            return elementFilterSelected;
+            return (ElementFilterSelected)AppDomainUtils.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), "all_" + SerializationName);
         }
         /// <summary>
         /// Stores checked items in list order; Indexes holds each checked item's position, in step

@@ -525,8 +525,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 {
                     var rows = dt.AsEnumerable() // DataTable
                         .Where(myRow => myRow.Field<string>("UNIQUE_ID") == drRel["JoinsToElementID"].ToString());// UNIQUE_ID
-                    List<DataRow> dataRows = rows.ToList();
-                    return dataRows;
+                    return rows.ToList();
                 }
             }
             return retValue;
@@ -708,8 +707,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 if (founds == null || (founds != null && founds.Count() == 0))
                     return null;
 
-                Autodesk.Revit.DB.SpatialElement retVal = ElementUtils.CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, (int)founds[0]["SpatialElementId"]) as Autodesk.Revit.DB.SpatialElement;
-                return retVal;
+                return ElementUtils.CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, (int)founds[0]["SpatialElementId"]) as Autodesk.Revit.DB.SpatialElement;
             }
             catch
             {
@@ -721,8 +719,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         {
             try
             {
-                Autodesk.Revit.DB.SpatialElement retVal = ElementUtils.CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, spatialId) as Autodesk.Revit.DB.SpatialElement;
-                return retVal;
+                return ElementUtils.CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, spatialId) as Autodesk.Revit.DB.SpatialElement;
             }
             catch
             {
@@ -2083,8 +2080,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             ElementFilterSelected filterSelected;
             DataSerializations.ElementFilter filter;
             _controler.GetFilter(out filter, out filterSelected);
-            BelveTra.Global.ElementFieldGroups groups = GetNewlyAddedGroups(filterSelected.Groups);
-            return groups;
+            return GetNewlyAddedGroups(filterSelected.Groups);
         }
 
         public BelveTra.Global.ElementFieldGroups GetSelectedGroups()
@@ -2092,8 +2088,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             ElementFilterSelected filterSelected;
             DataSerializations.ElementFilter filter;
             _controler.GetFilter(out filter, out filterSelected);
-            BelveTra.Global.ElementFieldGroups groups = GetAllGroups(filterSelected.Groups);
-            return groups;
+            return GetAllGroups(filterSelected.Groups);
         }
 
         /// <summary>

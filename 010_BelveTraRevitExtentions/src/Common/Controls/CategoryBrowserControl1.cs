@@ -1120,8 +1120,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         public bool isPrefixInStartOfFamilyName(string name, string prefix)
         {
-            bool result = name.Contains(prefix);
-            return result;
+            return name.Contains(prefix);
         }
 
         /// <summary>

@@ -683,8 +683,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
         public List<DataGridViewColumn> GetVisibleColumns()
         {
-            var result = bidBrowser.dataGridView.GetVisibleColumns();
-            return result;
+            return bidBrowser.dataGridView.GetVisibleColumns();
         }
 
         public List<string> GetVisibleColumnsNames()

@@ -282,8 +282,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         private bool SetMenuItemCalculateValue()
         {
             // The Calculate Value item is never disabled by this check.
-            bool retValue = true;
-            return retValue;
+            return true;
         }
 
         #region Revit Parameter Creation

@@ -31,8 +31,7 @@ namespace BelveTra.Revit.Extentions.Common.Normatives
         {
             try
             {
-                string path = Path.Combine(libraryPath, _subFolder);
-                return path;
+                return Path.Combine(libraryPath, _subFolder);
             }
             catch (System.Exception)
             {

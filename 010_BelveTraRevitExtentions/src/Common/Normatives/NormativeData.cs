@@ -466,9 +466,7 @@ namespace BelveTra.Revit.Extentions.Common.Normatives
                 }
 
                 string dirNormative = Path.Combine(libraryPathNormatives, dirNorm);
-                string fileName = DataReaderData.FileNameInfoData.GetFileNameByCalculationParameterName(dirNormative, "*.txt", fileGroupPrefix, parameterName);
-
-                return fileName;
+                return DataReaderData.FileNameInfoData.GetFileNameByCalculationParameterName(dirNormative, "*.txt", fileGroupPrefix, parameterName);
             }
             catch (System.Exception)
             {
@@ -516,8 +514,7 @@ namespace BelveTra.Revit.Extentions.Common.Normatives
         public double GetMonthValue(int month)
         {
             string parName = _PV_A_ParameterName + string.Format("{0:00}", month);
-            double value = (double)_dt_PV_A.Rows[0][parName];
-            return value;
+            return (double)_dt_PV_A.Rows[0][parName];
         }
 
 

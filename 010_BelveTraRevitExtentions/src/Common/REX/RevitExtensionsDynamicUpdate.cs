@@ -67,9 +67,7 @@ namespace BelveTra.Revit.Extentions.Common.REX
 
 		public static Schema GetRevitExtensionsDynamicUpdateSchema()
 		{
-			Schema s = Schema.Lookup(new Guid(ExtensionsDynamicUpdateSchemaGUID));
-
-			return s;
+			return Schema.Lookup(new Guid(ExtensionsDynamicUpdateSchemaGUID));
 		}
 	}
 

@@ -454,8 +454,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
 
         public override string GetCategorySelectedParameterXmlFile(HashSet<ElementId> categories, List<Element> elements, ref string selectedCategoriesName, ref string message, UIApplication uiApp = null, HashSet<int> categoryIds = null)
         {
-            string file = _selectedParameters_FileName;
-            return file;
+            return _selectedParameters_FileName;
 
         }
 

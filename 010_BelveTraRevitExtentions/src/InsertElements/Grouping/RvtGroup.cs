@@ -58,8 +58,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.Grouping
                 Entity entityE1 = el.GetEntity(schema);
                 if (entityE1.IsValid())
                 {
-                    string group1 = entityE1.Get<string>(schema.GetField("GroupName"));
-                    return group1;
+                    return entityE1.Get<string>(schema.GetField("GroupName"));
                 }
             }
             return invalidGroup;
@@ -563,8 +562,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.Grouping
         public static Schema GetSchema()
         {
             Guid schemaGuid = new Guid("AC2D1A6E-012E-487D-A751-B81D63F92ADC");
-            Schema schema = SchemaUtils.GetSchema(schemaGuid);
-            return schema;
+            return SchemaUtils.GetSchema(schemaGuid);
         }
         #endregion
 

@@ -358,9 +358,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements {
                 if (!CurveUtils.IsHorizontal(curve)) {
                     var localHostLineVector = VectorUtils.GetVectorOfCurve(curve);
                     var recrossVector = VectorUtils.GetCrossProduct(localHostLineVector, XYZ.BasisZ);
-                    var correctedCrossVector = VectorUtils.GetCrossProduct(localHostLineVector, recrossVector);
-
-                    return correctedCrossVector;
+                    return VectorUtils.GetCrossProduct(localHostLineVector, recrossVector);
                 }
             } catch (Exception) {
             }
@@ -442,9 +440,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements {
                 if (element != null && element is MEPCurve) {
                     MEPCurve mepCurve = element as MEPCurve;
                     if (mepCurve != null && IfToGetWHFromConnectors(mepCurve)) {
-                        var vectors = MepCurveWidthHeightVectors.GetMepCurveWHVectorsByPositiveDirection(mepCurve);
-
-                        return vectors;
+                        return MepCurveWidthHeightVectors.GetMepCurveWHVectorsByPositiveDirection(mepCurve);
                     }
                 }
             }
@@ -521,9 +517,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.InsertElements {
                     ratio = -1 * ratio;
                 }
 
-                var value = Math.Round(ratio, 3);
-
-                return value;
+                return Math.Round(ratio, 3);
 
             } catch {
             }

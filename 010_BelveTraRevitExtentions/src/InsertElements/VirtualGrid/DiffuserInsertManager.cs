@@ -439,8 +439,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid
                         }
                         if (famIns != null)
                         {
-                            InsertedElement ins_e = new InsertedElement(famIns, LocationUtils.GetLocationPointPoint(famIns), x, y);
-                            return ins_e;
+                            return new InsertedElement(famIns, LocationUtils.GetLocationPointPoint(famIns), x, y);
                         }
                     }
                 }

@@ -74,8 +74,7 @@ namespace BelveTra.Revit.Extentions.MEP.Common
         /// </summary>
         public string GetCategoryListAsString()
         {
-            string ret = "Roofs, Floors, Structural Foundations, Structural Framing, RefrecePlane";
-            return ret;
+            return "Roofs, Floors, Structural Foundations, Structural Framing, RefrecePlane";
         }
     }
 }

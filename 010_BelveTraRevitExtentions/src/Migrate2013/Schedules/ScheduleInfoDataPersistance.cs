@@ -79,8 +79,7 @@ namespace BelveTra.Revit.Extentions.Migrate2013.Schedules
         {
             try
             {
-                Schema sch = Schema.Lookup(_schemaGuid);
-                return sch;
+                return Schema.Lookup(_schemaGuid);
             }
             catch (Exception)
             {

@@ -560,9 +560,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck
                 var loops = CurveArrayUtils.GetCircle(element.Document.Application, origin, radius, xAxis, yAxis);
                 // Extruded from the start point along the line's direction, so the tube covers
                 // exactly the pipe's length.
-                var solid = GeometryCreationUtilities.CreateExtrusionGeometry(loops, zAxis, line.Length);
-
-                return solid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(loops, zAxis, line.Length);
             }
             catch (Exception e)
             {
@@ -634,9 +632,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck
                     familyInstance.HandOrientation);
                 // Extruding along the negated connector Z puts the volume on the side opposite the
                 // connector's Z direction.
-                var solid = GeometryCreationUtilities.CreateExtrusionGeometry(loops, zAxis * -1, vertRadius);
-
-                return solid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(loops, zAxis * -1, vertRadius);
             }
             catch (Exception e)
             {
@@ -730,9 +726,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck
                     angle = Math.PI;
                 }
 
-                var solid = GeometryCreationUtilities.CreateRevolvedGeometry(frame, loops, 0, angle);
-
-                return solid;
+                return GeometryCreationUtilities.CreateRevolvedGeometry(frame, loops, 0, angle);
             }
             catch (Exception e)
             {

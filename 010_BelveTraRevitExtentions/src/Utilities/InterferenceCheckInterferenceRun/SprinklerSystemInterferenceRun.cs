@@ -324,8 +324,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
 
             List<CurveLoop> curveLoop = CurveArrayUtils.GetCircle(element.Document.Application, curveMinPoint, radius, vecNormalX, vecNormalY);
 
-            Solid proximitySolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoop, normalCurveVector, curve.Length);
-            return proximitySolid;
+            return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoop, normalCurveVector, curve.Length);
         }
 
         /// <summary>
@@ -359,8 +358,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
 
             List<CurveLoop> curveLoop = CurveArrayUtils.GetCircle(familyInstance.Document.Application, location, actualRadius, instanceTransform.BasisX, instanceTransform.BasisY);
 
-            Solid proximitySolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoop, instanceTransform.BasisZ, actualHeight);
-            return proximitySolid;
+            return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoop, instanceTransform.BasisZ, actualHeight);
         }
 
         /// <summary>

@@ -59,8 +59,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.DataSerializations
         {
             try
             {
-                var filterSelected = (ElementFilterSelected)BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), this.SerializationName);
-                return filterSelected;
+                return (ElementFilterSelected)BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), this.SerializationName);
             }
             catch
             {
@@ -73,8 +72,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.DataSerializations
         /// </summary>
         public ElementFilterSelected DeserializeAllFields()
         {
-            var filterSelected = (ElementFilterSelected)BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), "all_" + this.SerializationName);
-            return filterSelected;
+            return (ElementFilterSelected)BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(ElementFilterSelected), "all_" + this.SerializationName);
         }
 
         /// <summary>

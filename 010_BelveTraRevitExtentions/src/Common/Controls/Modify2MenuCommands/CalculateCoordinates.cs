@@ -127,8 +127,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                     case ElevationPositionType.Bottom:
                         {
                             double baseElevation = element.GetParameterValueAsDoubleNotNullable(BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM);
-                            double z = baseLevel.Elevation + baseElevation;
-                            return z;
+                            return baseLevel.Elevation + baseElevation;
                         }
                     case ElevationPositionType.Center:
                         {
@@ -136,15 +135,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                             double baseElevation = element.GetParameterValueAsDoubleNotNullable(BuiltInParameter.FAMILY_BASE_LEVEL_OFFSET_PARAM);
                             // This is the average of the bottom and top heights. For example,
                             // levels at 0 and 10 with offsets 1 and −1 give 5 + 0 = 5.
-                            double z = (baseLevel.Elevation + topLevel.Elevation) / 2 + (topElevation + baseElevation) / 2;
-                            return z;
+                            return (baseLevel.Elevation + topLevel.Elevation) / 2 + (topElevation + baseElevation) / 2;
 
                         }
                     case ElevationPositionType.Top:
                         {
                             double topElevation = element.GetParameterValueAsDoubleNotNullable(BuiltInParameter.FAMILY_TOP_LEVEL_OFFSET_PARAM);
-                            double z = topLevel.Elevation + topElevation;
-                            return z;
+                            return topLevel.Elevation + topElevation;
                         }
                     default:
                         break;

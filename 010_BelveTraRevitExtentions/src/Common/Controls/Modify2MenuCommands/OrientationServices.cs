@@ -277,9 +277,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
         _num = 1;
 
       // cast value to enum
-      var _orientation = (Orientation) _num;
-
-      return _orientation;
+      return (Orientation) _num;
     }
 
     /// <summary>

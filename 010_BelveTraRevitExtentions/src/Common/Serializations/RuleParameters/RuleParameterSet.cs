@@ -1043,9 +1043,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.RuleParameters
                 object objectRuleParameterSet = BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXml(typeof(RuleParameterSet), fileName);
 
 
-                RuleParameterSet rps = objectRuleParameterSet as RuleParameterSet;
-
-                return rps;
+                return objectRuleParameterSet as RuleParameterSet;
 
             }
             catch (Exception ex)

@@ -137,8 +137,7 @@ namespace BelveTra.Revit.Extentions.Common.Serializations.RuleParameters
 		{
 			try
 			{
-				var ps = Serializer.DeserializeXml(s, typeof(RuleParameterSetSet), true) as RuleParameterSetSet;
-				return ps;
+				return Serializer.DeserializeXml(s, typeof(RuleParameterSetSet), true) as RuleParameterSetSet;
 			}
 			catch (Exception)
 			{

@@ -61,9 +61,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid.Schemas
             schemaBuilder.SetSchemaName(SchemaName);
 
             // the schema is built 
-            Schema schema = schemaBuilder.Finish();
-
-            return schema;
+            return schemaBuilder.Finish();
         }
         /// <summary>
         /// Reuses the schema already loaded for this GUID and builds it only if absent.
@@ -151,8 +149,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid.Schemas
 
         public static Schema GetSchema()
         {
-            Schema schema = SchemaUtils.GetSchema(new System.Guid("AC2D1A6E-012E-487D-A751-B81D63F92ADC"));    
-            return schema;
+            return SchemaUtils.GetSchema(new System.Guid("AC2D1A6E-012E-487D-A751-B81D63F92ADC"));
         }
     }
 }

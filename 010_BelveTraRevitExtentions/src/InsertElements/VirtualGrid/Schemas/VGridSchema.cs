@@ -58,9 +58,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid.Schemas
             schemaBuilder.SetSchemaName(SchemaName);
 
             // the schema is built 
-            Schema schema = schemaBuilder.Finish();
-
-            return schema;
+            return schemaBuilder.Finish();
         }
         public static Schema CreateAccesSchema(string SchemaName, System.Guid guid)
         {
@@ -140,8 +138,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.VirtualGrid.Schemas
 
         public static Schema GetSchema()
         {
-            Schema schema = SchemaUtils.GetSchema(new System.Guid("580F22B8-8B8D-4C39-B7D4-88547D14CA57"));
-            return schema;
+            return SchemaUtils.GetSchema(new System.Guid("580F22B8-8B8D-4C39-B7D4-88547D14CA57"));
         }
     }
 }

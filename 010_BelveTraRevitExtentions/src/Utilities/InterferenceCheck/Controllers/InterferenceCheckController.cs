@@ -425,8 +425,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheck.Controllers
             {
                 if (fieldName == InterferenceCheckConstants.RuleParameterSet_FieldName)
                 {
-                    var rp = Serializer.DeserializeXml(value, typeof(RuleParameterSet), true) as RuleParameterSet;
-                    return rp;
+                    return Serializer.DeserializeXml(value, typeof(RuleParameterSet), true) as RuleParameterSet;
                 }
             }
             catch (Exception)

@@ -81,9 +81,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMark.Controllers
                 // ignored
             }
 
-            ICompositionFilter<Element> compositionFilter = ConstructCompositionFilter(config.ElementsFilter, config.ExcludeVoidElements);
-
-            return compositionFilter;
+            return ConstructCompositionFilter(config.ElementsFilter, config.ExcludeVoidElements);
         }
 
         public static ICompositionFilter<Element> ConstructCompositionFilter(List<SMFilter> elementsFilter, bool excludeVoidElements)

@@ -498,8 +498,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
             // The lowest letter has offset zero here, so number == startNr gives "A" and startNr +
             // 26 gives "BA", not "AA": the recursive call uses the 1-based overload while this
             // digit is 0-based.
-            string s = NumberToLetter(adividentTarget / 26) + Strings.Chr(65 + (adividentTarget) % 26);
-            return s;
+            return NumberToLetter(adividentTarget / 26) + Strings.Chr(65 + (adividentTarget) % 26);
         }
 
         public static void NumberTableRows(DataTable table, string groupByColumn, string numberByColumn, string resultColumn,
