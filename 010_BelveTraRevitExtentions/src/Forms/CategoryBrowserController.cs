@@ -4009,8 +4009,8 @@ namespace BelveTra.Revit.Extentions.Forms
 			double width = (double)ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_WIDTH).AsDouble();
 			double height = (double)ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_HEIGHT).AsDouble();
 			GetDimensions(el, ref width, ref height, doc);
-			string nameLength = (string)ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_WIDTH).AsValueString();
-			string nameHeigth = (string)ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_HEIGHT).AsValueString();
+			string nameLength = ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_WIDTH).AsValueString();
+			string nameHeigth = ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_HEIGHT).AsValueString();
 			ElementNamingUtils.GetNameDimensions(el, ref nameLength, ref nameHeigth);
 			GetWithoutEmptyDecimals(width, height, ref nameLength, ref nameHeigth);
 			FindUnitNameAddin(elementFs.Name, ref first, ref second, ref separatorX);
@@ -4078,8 +4078,8 @@ namespace BelveTra.Revit.Extentions.Forms
 			}
 
 
-			string nameLength = (string)ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_WIDTH).AsValueString();
-			string nameHeigth = (string)ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_HEIGHT).AsValueString();
+			string nameLength = ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_WIDTH).AsValueString();
+			string nameHeigth = ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.WINDOW_HEIGHT).AsValueString();
 			ElementNamingUtils.GetNameDimensions(el, ref nameLength, ref nameHeigth);
 			GetWithoutEmptyDecimals(width, height, ref nameLength, ref nameHeigth);
 			FindUnitNameAddin(elementFs.Name, ref first, ref second, ref separatorX);

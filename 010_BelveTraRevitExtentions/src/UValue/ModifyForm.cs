@@ -83,7 +83,7 @@ namespace BelveTra.Revit.Extentions.UValue
 
             // When the browser cannot be initialised the dialog is never shown and the caller gets
             // Cancel.
-            if (!this.elementBrowser2.Init(uiApp, allDocuments, elements, selectedElements, (SelectCategoryModify2)predefinedCategory, valueElementInfoControler, showConfigure, showCustomizableColumn, sortTreeView))
+            if (!this.elementBrowser2.Init(uiApp, allDocuments, elements, selectedElements, predefinedCategory, valueElementInfoControler, showConfigure, showCustomizableColumn, sortTreeView))
                 return DialogResult.Cancel;
 
             return base.ShowDialog();
@@ -196,7 +196,7 @@ namespace BelveTra.Revit.Extentions.UValue
 
             for (int i = 0; i < elementBrowser2.BidBrowser.DataTable.Rows.Count; i++)
             {
-                DataRow drRevitValues = ((DataTable)elementBrowser2.BidBrowser.DataTable).Rows[i];
+                DataRow drRevitValues = elementBrowser2.BidBrowser.DataTable.Rows[i];
 
                 ElementInfoCS elemInfo = drRevitValues["AGAElementHid"] as ElementInfoCS;
 

@@ -295,17 +295,17 @@ namespace BelveTra.Revit.Extentions.BIDGUI.Forms
                     modifyModlessTriger.SetModifyForm(ref formBidData);
                     if (formBidData != null && formBidData.bidData.BidDataHolder.Categories != null && formBidData.bidData.BidDataHolder.Categories.Count>0)
                     {
-                        modifyModlessTriger.RegisterUpdater((BelveTra.Revit.Extentions.BIDGUI.UpdateTriggers.BidDataFormModlessTriger)modifyModlessTriger, formBidData.bidData.BidDataHolder.Categories
+                        modifyModlessTriger.RegisterUpdater(modifyModlessTriger, formBidData.bidData.BidDataHolder.Categories
                             , null);
                     }
                     else if (formBidData != null)
                     {
-                        modifyModlessTriger.RegisterUpdater((BelveTra.Revit.Extentions.BIDGUI.UpdateTriggers.BidDataFormModlessTriger)modifyModlessTriger, null
+                        modifyModlessTriger.RegisterUpdater(modifyModlessTriger, null
                             , formBidData.bidData.BidDataHolder.PredefinedCategories);
                     }
                     else
                     {
-                        modifyModlessTriger.RegisterUpdater((BelveTra.Revit.Extentions.BIDGUI.UpdateTriggers.BidDataFormModlessTriger)modifyModlessTriger, null, null);
+                        modifyModlessTriger.RegisterUpdater(modifyModlessTriger, null, null);
                     }
                 }
                 catch

@@ -71,7 +71,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls {
                             if (!CollectionUtils.IsEmpty(parametersInfoForCalculateValue))
                             {
                                 List<KeyValuePair<string, Autodesk.Revit.DB.Parameter>> parametersInfo = parametersInfoForCalculateValue
-                                                                                                                .Select(p => new KeyValuePair<string, Autodesk.Revit.DB.Parameter>(((BelveTra.ElementExtentions.ParameterInfoBase)p.Value).Name, p.Value.P)).ToList();
+                                                                                                                .Select(p => new KeyValuePair<string, Autodesk.Revit.DB.Parameter>(p.Value.Name, p.Value.P)).ToList();
                                 DataTable dt = BidDataUtils.PrepareDataTable(parametersInfo);                         
                                 string valueText = Ac.Mui.Localization.GetString("globalCaptionParameter");
                                 string formMessage = Ac.Mui.Localization.GetString("globalCaptionSelectToWhatToCopy");
@@ -230,7 +230,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls {
                             if (!CollectionUtils.IsEmpty(parametersInfoForCalculateValue))
                             {
                                 List<KeyValuePair<string, Autodesk.Revit.DB.Parameter>> parametersInfo = parametersInfoForCalculateValue
-                                                                                                                .Select(p => new KeyValuePair<string, Autodesk.Revit.DB.Parameter>(((BelveTra.ElementExtentions.ParameterInfoBase)p.Value).Name, p.Value.P)).ToList();
+                                                                                                                .Select(p => new KeyValuePair<string, Autodesk.Revit.DB.Parameter>(p.Value.Name, p.Value.P)).ToList();
                                 DataTable dt = BidDataUtils.PrepareDataTable(parametersInfo);
                                 string valueText = Ac.Mui.Localization.GetString("globalCaptionParameter");
                                 string formMessage = Ac.Mui.Localization.GetString("globalCaptionSelectToWhatToCopy");
@@ -367,7 +367,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls {
                             if (!CollectionUtils.IsEmpty(parametersInfoForCalculateValue))
                             {
                                 List<KeyValuePair<string, Autodesk.Revit.DB.Parameter>> parametersInfo = parametersInfoForCalculateValue
-                                                                                                                .Select(p => new KeyValuePair<string, Autodesk.Revit.DB.Parameter>(((BelveTra.ElementExtentions.ParameterInfoBase)p.Value).Name, p.Value.P)).ToList();
+                                                                                                                .Select(p => new KeyValuePair<string, Autodesk.Revit.DB.Parameter>(p.Value.Name, p.Value.P)).ToList();
                                 DataTable dt = BidDataUtils.PrepareDataTable(parametersInfo);
                                 string valueText = Ac.Mui.Localization.GetString("globalCaptionParameter");
                                 string formMessage = Ac.Mui.Localization.GetString("globalCaptionSelectToWhatToCopy");

@@ -913,7 +913,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                         if (spatialElem != null)
                         {
-                            int spatilId = ((Element)spatialElem).Id.IntegerValue;
+                            int spatilId = spatialElem.Id.IntegerValue;
 
                             foreach (Element e in dat.Value)
                             {
@@ -1038,7 +1038,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                             int spatilId = this.emptySpatialElementId;
                             if (spatialElem != null)
-                                spatilId = ((Element)spatialElem).Id.IntegerValue;
+                                spatilId = spatialElem.Id.IntegerValue;
 
                             // An entry in elementSpaceDictionary wins over the spatial element
                             // found from the element.

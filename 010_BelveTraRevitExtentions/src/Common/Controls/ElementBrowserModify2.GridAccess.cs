@@ -144,7 +144,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             _dataTable = new ElementsToDataTable(false).BuildTable(_allElements, hiddenColumns, ref allParameters, ref commonParameters, _allDocuments, false, true, ref groupingParameters);
             if (!removeAdditionalColumns)
                 AddAdditionalSpectialColumnsForTable();
-            bidBrowser.Init(uiApp, _dataTable, selectedParameters, (BidBrowserControler)controler, _allElements, _allDocuments);
+            bidBrowser.Init(uiApp, _dataTable, selectedParameters, controler, _allElements, _allDocuments);
         }
 
         /// <summary>

@@ -152,7 +152,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 			{
 				return false;
 			}
-			bidBrowser.Init(uiApp, _dataTable, selectedParameters, (BidBrowserControler)controler);
+			bidBrowser.Init(uiApp, _dataTable, selectedParameters, controler);
 
 			return true;
 		}
@@ -182,7 +182,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 					this.selectedParameters.AddRange(modifyList);
 				}
 			}
-			bidBrowser.Init(uiApp, _dataTable, selectedParameters, (BidBrowserControler)controler);
+			bidBrowser.Init(uiApp, _dataTable, selectedParameters, controler);
 
 			return true;
 		}
@@ -242,7 +242,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 				return false;
 			}
 
-			bidBrowser.Init(uiApp, _dataTable, selectedParameters, (BidBrowserControler)controler);
+			bidBrowser.Init(uiApp, _dataTable, selectedParameters, controler);
 
 			return true;
 		}

@@ -575,7 +575,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 // narrowed to them again.
                 var selectedElementsFromCurrentGridView = GetCurrentGridViewRows();
 
-                this.bidBrowser.Init(uiApp, dataTable, this.selectedParameters, (BidBrowserControler)this.controler, _allElements, _allDocuments);
+                this.bidBrowser.Init(uiApp, dataTable, this.selectedParameters, this.controler, _allElements, _allDocuments);
                 this.bidBrowser.RowCountChanged += SetRowsCountCallBack;
 
                 this.bidBrowser.AfterConfigure += bidBrowser.FillMoreElementInfoIfNeeded;

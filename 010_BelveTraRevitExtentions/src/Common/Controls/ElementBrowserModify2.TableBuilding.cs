@@ -361,7 +361,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         public void InitBidBrowser(List<Document> allDocuments, List<ElementInfoCS> elements, bool useModlessBem = false)
         {
-            bidBrowser.Init(uiApp, _dataTable, selectedParameters, (BidBrowserControler)this.controler, elements, allDocuments);
+            bidBrowser.Init(uiApp, _dataTable, selectedParameters, this.controler, elements, allDocuments);
             // The handler is added on every call, so repeated calls make it run several times per
             // configure.
             bidBrowser.AfterConfigure += new EventHandler(bidBrowser.FillMoreElementInfoIfNeeded);
@@ -526,7 +526,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
             // The browser here takes the element map, the space map and the run manager alongside
             // the table.
-            bidBrowser.Init(uiApp, _dataTable, selectedParameters, (BidBrowserControler)this.controler, elements, elementsDictionary, allDocuments, elementSpaceDictionary, InterferenceRunManager);
+            bidBrowser.Init(uiApp, _dataTable, selectedParameters, this.controler, elements, elementsDictionary, allDocuments, elementSpaceDictionary, InterferenceRunManager);
             bidBrowser.AfterConfigure += new EventHandler(bidBrowser.FillMoreElementInfoIfNeeded);
 
             if (_bem == null)

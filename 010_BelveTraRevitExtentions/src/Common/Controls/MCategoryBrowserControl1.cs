@@ -141,7 +141,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             if (ent != null && ent is FamilyInstance)
             {
-              initialSelectedElements.Add(ent as Element);
+              initialSelectedElements.Add(ent);
             }
           }          
         }
@@ -361,11 +361,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             DataRow dataRow = DataTable.NewRow();
             dataRow["CategoryID"] = fs.Category.Id;
-            dataRow["CategoryName"] = (object)fs.Category.Name;
+            dataRow["CategoryName"] = fs.Category.Name;
             dataRow["FamilyID"] = fs.Family.Id;
-            dataRow["FamilyName"] = (object)fs.Family.Name;
+            dataRow["FamilyName"] = fs.Family.Name;
             dataRow["TypeID"] = fs.Id;
-            dataRow["TypeName"] = (object)fs.Name;
+            dataRow["TypeName"] = fs.Name;
             _dataTable.Rows.Add(dataRow);
           }
         }
@@ -374,11 +374,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           var fs = elzElement as FamilySymbol;
           DataRow dataRow = DataTable.NewRow();
           dataRow["CategoryID"] = fs.Category.Id;
-          dataRow["CategoryName"] = (object)fs.Category.Name;
+          dataRow["CategoryName"] = fs.Category.Name;
           dataRow["FamilyID"] = fs.Family.Id;
-          dataRow["FamilyName"] = (object)fs.Family.Name;
+          dataRow["FamilyName"] = fs.Family.Name;
           dataRow["TypeID"] = fs.Id;
-          dataRow["TypeName"] = (object)fs.Name;
+          dataRow["TypeName"] = fs.Name;
           _dataTable.Rows.Add(dataRow);
         }
       }
@@ -467,12 +467,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             }
             else
             {
-              tag = new TreeNodeTagInfo(catId, (ElementId)elementRow["TypeId"], ((ElementType)fs).GetPreviewImage(new Size(128, 128)));
+              tag = new TreeNodeTagInfo(catId, (ElementId)elementRow["TypeId"], fs.GetPreviewImage(new Size(128, 128)));
             }
           }
           else
           {
-            tag = new TreeNodeTagInfo(catId, (ElementId)elementRow["TypeId"], ((ElementType)fs).GetPreviewImage(new Size(128, 128)));
+            tag = new TreeNodeTagInfo(catId, (ElementId)elementRow["TypeId"], fs.GetPreviewImage(new Size(128, 128)));
           }
           
           childNode.Tag = tag;
@@ -501,8 +501,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
       if (window is FamilyInstance)
       {
         var winInst = window as FamilyInstance;
-        assemblyIdInst = (ElementId) ElementUtils.ParameterUtilsAc.GetParameterValue((Element)winInst, WindowsAssemblyName.AssemblyParameterName);
-        assemblyId = (ElementId) ElementUtils.ParameterUtilsAc.GetParameterValue((Element)winInst.Symbol, WindowsAssemblyName.AssemblyParameterName);
+        assemblyIdInst = (ElementId) ElementUtils.ParameterUtilsAc.GetParameterValue(winInst, WindowsAssemblyName.AssemblyParameterName);
+        assemblyId = (ElementId) ElementUtils.ParameterUtilsAc.GetParameterValue(winInst.Symbol, WindowsAssemblyName.AssemblyParameterName);
       }
       else if (window is FamilySymbol)
       {
@@ -633,12 +633,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     }
                     else
                     {
-                      tag = new TreeNodeTagInfo(f, fs.Id, ((ElementType)fs).GetPreviewImage(new Size(128, 128)));
+                      tag = new TreeNodeTagInfo(f, fs.Id, fs.GetPreviewImage(new Size(128, 128)));
                     }
                   }
                   else
                   {
-                    tag = new TreeNodeTagInfo(f, fs.Id, ((ElementType)fs).GetPreviewImage(new Size(128, 128)));
+                    tag = new TreeNodeTagInfo(f, fs.Id, fs.GetPreviewImage(new Size(128, 128)));
                   }
                   childNode.Tag = tag;
                   fnode.Nodes.Add(childNode);                  
@@ -696,12 +696,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                       }
                       else
                       {
-                        tag = new TreeNodeTagInfo(fSym.Category.Id, fSym.Id, ((ElementType) fSym).GetPreviewImage(new Size(128, 128)));
+                        tag = new TreeNodeTagInfo(fSym.Category.Id, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));
                       }
                     }
                     else
                     {
-                      tag = new TreeNodeTagInfo(fSym.Category.Id, fSym.Id, ((ElementType) fSym).GetPreviewImage(new Size(128, 128)));
+                      tag = new TreeNodeTagInfo(fSym.Category.Id, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));
                     }
                     childNode.Tag = tag;
                     ffNode.Nodes.Add(childNode);
@@ -798,12 +798,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
               }
               else
               {
-                tag = new TreeNodeTagInfo(familyId, fSym.Id, ((ElementType) fSym).GetPreviewImage(new Size(128, 128)));
+                tag = new TreeNodeTagInfo(familyId, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));
               }
             }
             else
             {
-              tag = new TreeNodeTagInfo(familyId, fSym.Id, ((ElementType) fSym).GetPreviewImage(new Size(128, 128)));
+              tag = new TreeNodeTagInfo(familyId, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));
             }            
             
             childNode.Tag = tag;
@@ -831,11 +831,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           var fs = (FamilySymbol)elz;
           DataRow dataRow = DataTable.NewRow();
           dataRow["CategoryID"] = fs.Category.Id;
-          dataRow["CategoryName"] = (object)fs.Category.Name;
+          dataRow["CategoryName"] = fs.Category.Name;
           dataRow["FamilyID"] = fs.Family.Id;
-          dataRow["FamilyName"] = (object)fs.Family.Name;
+          dataRow["FamilyName"] = fs.Family.Name;
           dataRow["TypeID"] = fs.Id;
-          dataRow["TypeName"] = (object)fs.Name;
+          dataRow["TypeName"] = fs.Name;
           _dataTable.Rows.Add(dataRow);
         }                
       }
@@ -871,11 +871,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             DataRow dataRow = DataTable.NewRow();
             dataRow["CategoryID"] = fs.Category.Id;
-            dataRow["CategoryName"] = (object)fs.Category.Name;
+            dataRow["CategoryName"] = fs.Category.Name;
             dataRow["FamilyID"] = kvp.Key.Id;
-            dataRow["FamilyName"] = (object)kvp.Key.Name;
+            dataRow["FamilyName"] = kvp.Key.Name;
             dataRow["TypeID"] = fs.Id;
-            dataRow["TypeName"] = (object)fs.Name;
+            dataRow["TypeName"] = fs.Name;
             dataRow["InstanceID"] = instance.Id;
             _dataTable.Rows.Add(dataRow);
             break;
@@ -941,15 +941,15 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         {
           DataRow dataRow = _dataTableAssemblies.NewRow();
           dataRow["CategoryID"] = fs.Category.Id;
-          dataRow["CategoryName"] = (object)fs.Category.Name;
+          dataRow["CategoryName"] = fs.Category.Name;
           dataRow["FamilyID"] = kvp.Key;
-          dataRow["FamilyName"] = (object)kvp.Value.Name;
+          dataRow["FamilyName"] = kvp.Value.Name;
           dataRow["TypeID"] = fs.Id;
-          dataRow["TypeName"] = (object)fs.Name;
+          dataRow["TypeName"] = fs.Name;
           _dataTableAssemblies.Rows.Add(dataRow);
 
           ListViewItem item = new ListViewItem();
-          Bitmap preview = ((ElementType)fs).GetPreviewImage(new Size(128, 128));
+          Bitmap preview = fs.GetPreviewImage(new Size(128, 128));
           // A missing preview is replaced by a blank 128 by 128 bitmap, so the item's ImageKey
           // always finds an image.
           if (preview == null)
@@ -959,7 +959,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           imageListAssemblies.Images.Add(fs.Id.IntegerValue.ToString(), preview);
           var gg = CollectorUtils.GetElement(_document, fs.Id);
           var ff = gg as FamilySymbol;
-          item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)ff, BuiltInParameter.ALL_MODEL_TYPE_NAME);
+          item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(ff, BuiltInParameter.ALL_MODEL_TYPE_NAME);
           item.ImageKey = fs.Id.IntegerValue.ToString();
           item.Tag = fs.Id;          
           assemblyListView.Items.Add(item);
@@ -993,21 +993,21 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             DataRow dataRow = _dataTableAssemblies.NewRow();
             dataRow["CategoryID"] = fs.Category.Id;
-            dataRow["CategoryName"] = (object)fs.Category.Name;
+            dataRow["CategoryName"] = fs.Category.Name;
             dataRow["FamilyID"] = fam.Id;
-            dataRow["FamilyName"] = (object)fam.Name;
+            dataRow["FamilyName"] = fam.Name;
             dataRow["TypeID"] = fs.Id;
-            dataRow["TypeName"] = (object)fs.Name;
+            dataRow["TypeName"] = fs.Name;
             _dataTableAssemblies.Rows.Add(dataRow);
 
             ListViewItem item = new ListViewItem();
-            Bitmap preview = ((ElementType)fs).GetPreviewImage(new Size(128, 128));
+            Bitmap preview = fs.GetPreviewImage(new Size(128, 128));
             if (preview == null)
             {
               preview = new Bitmap(128, 128);
             }
             imageListAssemblies.Images.Add(fs.Id.IntegerValue.ToString(), preview);
-            item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
+            item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
             item.ImageKey = fs.Id.IntegerValue.ToString();
             item.Tag = fs.Id;
             assemblyListView.Items.Add(item);
@@ -1018,21 +1018,21 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
           DataRow dataRow = _dataTableAssemblies.NewRow();
           dataRow["CategoryID"] = fs.Category.Id;
-          dataRow["CategoryName"] = (object)fs.Category.Name;
+          dataRow["CategoryName"] = fs.Category.Name;
           dataRow["FamilyID"] = fs.Family.Id;
-          dataRow["FamilyName"] = (object)fs.Family.Name;
+          dataRow["FamilyName"] = fs.Family.Name;
           dataRow["TypeID"] = fs.Id;
-          dataRow["TypeName"] = (object)fs.Name;
+          dataRow["TypeName"] = fs.Name;
           _dataTableAssemblies.Rows.Add(dataRow);
 
           ListViewItem item = new ListViewItem();
-          Bitmap preview = ((ElementType)fs).GetPreviewImage(new Size(128, 128));
+          Bitmap preview = fs.GetPreviewImage(new Size(128, 128));
           if (preview == null)
           {
             preview = new Bitmap(128, 128);
           }
           imageListAssemblies.Images.Add(fs.Id.IntegerValue.ToString(), preview);
-          item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
+          item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
           item.ImageKey = fs.Id.IntegerValue.ToString();
           item.Tag = fs.Id;
           assemblyListView.Items.Add(item);          
@@ -1082,7 +1082,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             TreeNode childNode = new TreeNode(fSym.Name);
             fs = fSym;
-            TreeNodeTagInfo tag = new TreeNodeTagInfo(familyId, fSym.Id, ((ElementType)fSym).GetPreviewImage(new Size(128, 128)));
+            TreeNodeTagInfo tag = new TreeNodeTagInfo(familyId, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));
             childNode.Tag = tag;
             fnode.Nodes.Add(childNode);
           }
@@ -1101,11 +1101,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           var fs = (FamilySymbol)element;
           DataRow dataRow = DataTable.NewRow();
           dataRow["CategoryID"] = fs.Category.Id;
-          dataRow["CategoryName"] = (object)fs.Category.Name;
+          dataRow["CategoryName"] = fs.Category.Name;
           dataRow["FamilyID"] = fs.Family.Id;
-          dataRow["FamilyName"] = (object)fs.Family.Name;
+          dataRow["FamilyName"] = fs.Family.Name;
           dataRow["TypeID"] = fs.Id;
-          dataRow["TypeName"] = (object)fs.Name;
+          dataRow["TypeName"] = fs.Name;
           _dataTable.Rows.Add(dataRow);          
         }
       }
@@ -1190,7 +1190,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         switch (st)
         {
           case StorageType.Double:
-            double dParamValue = (double)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)f, parameter);
+            double dParamValue = (double)ElementUtils.ParameterUtilsAc.GetParameterValue(f, parameter);
             if (dParamValue == (double)parameterValue)
             {
               removeFamilyFormDataTable(f);
@@ -1199,14 +1199,14 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           case StorageType.ElementId:
             break;
           case StorageType.Integer:
-            int iParamValue = (int)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)f, parameter);
+            int iParamValue = (int)ElementUtils.ParameterUtilsAc.GetParameterValue(f, parameter);
             if (iParamValue == (int) parameterValue)
             {
               removeFamilyFormDataTable(f);
             }
             break;
           case StorageType.String:
-            string sParamValue = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)f, parameter);
+            string sParamValue = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(f, parameter);
             if (sParamValue == (string)parameterValue)
             {
               removeFamilyFormDataTable(f);
@@ -1247,7 +1247,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           switch (st)
           {
             case StorageType.Double:
-              double dParamValue = (double)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)f, parameter);
+              double dParamValue = (double)ElementUtils.ParameterUtilsAc.GetParameterValue(f, parameter);
               if (dParamValue != (double)parameterValue)
               {
                 removeFamilyFormDataTable(f);
@@ -1256,14 +1256,14 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             case StorageType.ElementId:
               break;
             case StorageType.Integer:
-              int iParamValue = (int)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)f, parameter);
+              int iParamValue = (int)ElementUtils.ParameterUtilsAc.GetParameterValue(f, parameter);
               if (iParamValue != (int)parameterValue)
               {
                 removeFamilyFormDataTable(f);
               }
               break;
             case StorageType.String:
-              string sParamValue = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)f, parameter);
+              string sParamValue = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(f, parameter);
               if (sParamValue != (string)parameterValue)
               {
                 removeFamilyFormDataTable(f);
@@ -1374,7 +1374,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             if (ent != null && ent is FamilyInstance)
             {
-              initialSelectedElements.Add(ent as Element);
+              initialSelectedElements.Add(ent);
             }
           }
         }
@@ -1427,7 +1427,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         {
           // The cast requires the frame type parameter to come back as an int. Each family is
           // added once, at its first symbol.
-          int i = (int)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fSym.Family, BuiltInParameter.FRAME_TYPE_PARAM);
+          int i = (int)ElementUtils.ParameterUtilsAc.GetParameterValue(fSym.Family, BuiltInParameter.FRAME_TYPE_PARAM);
           if (i == 4)
           {
             families.Add(fSym.Family);
@@ -1458,7 +1458,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
       {
         foreach (FamilySymbol fSym in s)
         {
-          int i = (int)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fSym.Family, BuiltInParameter.FRAME_TYPE_PARAM);
+          int i = (int)ElementUtils.ParameterUtilsAc.GetParameterValue(fSym.Family, BuiltInParameter.FRAME_TYPE_PARAM);
           if (i == 4)
           {
             families.Add(fSym.Family);
@@ -1479,7 +1479,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         foreach (FamilySymbol fSym in ElementInfoUtils.Symbols(f))
         {
           TreeNode childNode = new TreeNode(fSym.Name);
-          TreeNodeTagInfo tag = new TreeNodeTagInfo(f.Id, fSym.Id, ((ElementType)fSym).GetPreviewImage(new Size(128, 128)));
+          TreeNodeTagInfo tag = new TreeNodeTagInfo(f.Id, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));
           childNode.Tag = tag;
           fnode.Nodes.Add(childNode);
         }
@@ -1515,7 +1515,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           // The value is read from the family, not the symbol, so every symbol of a family gives
           // the same answer. A matching family is dropped at its first symbol, before any child
           // node is kept.
-          int i = (int)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fSym.Family, BuiltInParameter.FRAME_TYPE_PARAM);
+          int i = (int)ElementUtils.ParameterUtilsAc.GetParameterValue(fSym.Family, BuiltInParameter.FRAME_TYPE_PARAM);
           if (i == 4)
           {
             skip = true;
@@ -1524,7 +1524,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
           TreeNode childNode = new TreeNode(fSym.Name);
           fs = fSym;
-          TreeNodeTagInfo tag = new TreeNodeTagInfo(categoryId, fSym.Id, ((ElementType)fSym).GetPreviewImage(new Size(128, 128)));          
+          TreeNodeTagInfo tag = new TreeNodeTagInfo(categoryId, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));          
           childNode.Tag = tag;
           fnode.Nodes.Add(childNode);          
         }
@@ -1574,7 +1574,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             {
               TreeNode childNode = new TreeNode(fSym.Name);
               fs = fSym;
-              TreeNodeTagInfo tag = new TreeNodeTagInfo(elementId, fSym.Id, ((ElementType)fSym).GetPreviewImage(new Size(128, 128)));
+              TreeNodeTagInfo tag = new TreeNodeTagInfo(elementId, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));
               childNode.Tag = tag;
               fnode.Nodes.Add(childNode);
             }
@@ -1608,7 +1608,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             TreeNode childNode = new TreeNode(fSym.Name);
             fs = fSym;
-            TreeNodeTagInfo tag = new TreeNodeTagInfo(categoryId, fSym.Id, ((ElementType)fSym).GetPreviewImage(new Size(128, 128)));
+            TreeNodeTagInfo tag = new TreeNodeTagInfo(categoryId, fSym.Id, fSym.GetPreviewImage(new Size(128, 128)));
             childNode.Tag = tag;
             fnode.Nodes.Add(childNode);
           }
@@ -1691,7 +1691,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 // key, so an image added earlier for the same type is the one shown.
                 ImageListImagesLarge.Images.Add(tag.TypeId.IntegerValue.ToString(), tag.PreviewImage);
                 var t2 = fs;
-                item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)t2, BuiltInParameter.ALL_MODEL_TYPE_NAME);
+                item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(t2, BuiltInParameter.ALL_MODEL_TYPE_NAME);
                 
                 if (assemblys)
                 {
@@ -1818,7 +1818,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                   ListViewItem item = new ListViewItem();
                   ImageListImagesLarge.Images.Add(tag.TypeId.IntegerValue.ToString(), tag.PreviewImage);
 
-                  item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
+                  item.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
                   
                   if (assemblys)
                   {
@@ -1927,7 +1927,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             if (fs.Name == oneElementName)
             {
-              var fsPrew = ((ElementType)fs).GetPreviewImage(new Size(128, 128));
+              var fsPrew = fs.GetPreviewImage(new Size(128, 128));
               if (fsPrew == null)
               {
                 fsPrew = new Bitmap(128, 128);
@@ -1935,7 +1935,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
               ImageListImagesLarge.Images.Add(fs.Id.IntegerValue.ToString(), fsPrew);
               ListViewItem listViewItem = new ListViewItem();
               listViewItem.Name = fs.Name;
-              listViewItem.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
+              listViewItem.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
               listViewItem.ImageKey = fs.Id.IntegerValue.ToString();
               if (fsTag)
               {                
@@ -1946,7 +1946,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           }
           else
           {            
-            var fsPrew = ((ElementType)fs).GetPreviewImage(new Size(128, 128));
+            var fsPrew = fs.GetPreviewImage(new Size(128, 128));
             if (fsPrew == null)
             {
               fsPrew = new Bitmap(128, 128);
@@ -1954,7 +1954,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             ImageListImagesLarge.Images.Add(fs.Id.IntegerValue.ToString(), fsPrew);
             ListViewItem listViewItem = new ListViewItem();
             listViewItem.Name = fs.Name;
-            listViewItem.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
+            listViewItem.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
             listViewItem.ImageKey = fs.Id.IntegerValue.ToString();
             listViewItem.Tag = fs.Id;
             ListViewImages.Items.Add(listViewItem);
@@ -1988,7 +1988,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
           {
             try
             {
-              var fsPrew = ((ElementType)fs).GetPreviewImage(new Size(128, 128));
+              var fsPrew = fs.GetPreviewImage(new Size(128, 128));
               if (fsPrew == null)
               {
                 fsPrew = new Bitmap(128, 128);
@@ -1998,7 +1998,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
               ImageListImagesLarge.Images.Add(fs.Id.IntegerValue.ToString(), fsPrew);
               ListViewItem listViewItem = new ListViewItem();
               listViewItem.Name = fs.Name;
-              listViewItem.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
+              listViewItem.Text = (string)ElementUtils.ParameterUtilsAc.GetParameterValue(fs, BuiltInParameter.ALL_MODEL_TYPE_NAME);
 
               if (assemblys)
               {
@@ -2207,10 +2207,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls
       string second = string.Empty;
       string separatorX = string.Empty;
 
-      var double1 = ElementUtils.ParameterUtilsAc.GetParameter((Element)elementFs, BuiltInParameter.FAMILY_WIDTH_PARAM).AsDouble();
-      var double2 = ElementUtils.ParameterUtilsAc.GetParameter((Element)elementFs, BuiltInParameter.FAMILY_HEIGHT_PARAM).AsDouble();
-      var string1 = ElementUtils.ParameterUtilsAc.GetParameter((Element)elementFs, BuiltInParameter.FAMILY_WIDTH_PARAM).AsValueString();
-      var string2 = ElementUtils.ParameterUtilsAc.GetParameter((Element)elementFs, BuiltInParameter.FAMILY_HEIGHT_PARAM).AsValueString();
+      var double1 = ElementUtils.ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.FAMILY_WIDTH_PARAM).AsDouble();
+      var double2 = ElementUtils.ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.FAMILY_HEIGHT_PARAM).AsDouble();
+      var string1 = ElementUtils.ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.FAMILY_WIDTH_PARAM).AsValueString();
+      var string2 = ElementUtils.ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.FAMILY_HEIGHT_PARAM).AsValueString();
 
       getWithoutEmptyDecimals(double1, double2, ref string1, ref string2);
 
@@ -2329,8 +2329,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
       }
       double width1 = (double)ElementUtils.ParameterUtilsAc.GetParameterValue(windowElement, BuiltInParameter.FAMILY_WIDTH_PARAM);
       double height1 = (double)ElementUtils.ParameterUtilsAc.GetParameterValue(windowElement, BuiltInParameter.FAMILY_HEIGHT_PARAM);
-      double width2 = (double)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)elementFs, BuiltInParameter.FAMILY_WIDTH_PARAM);
-      double height2 = (double)ElementUtils.ParameterUtilsAc.GetParameterValue((Element)elementFs, BuiltInParameter.FAMILY_HEIGHT_PARAM);
+      double width2 = (double)ElementUtils.ParameterUtilsAc.GetParameterValue(elementFs, BuiltInParameter.FAMILY_WIDTH_PARAM);
+      double height2 = (double)ElementUtils.ParameterUtilsAc.GetParameterValue(elementFs, BuiltInParameter.FAMILY_HEIGHT_PARAM);
       double useWidth;
       double useHeight;
       if (width1 == 0 && height1 == 0)
@@ -2346,8 +2346,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
       string rawWidth1String = ElementUtils.ParameterUtilsAc.GetParameter(windowElement, BuiltInParameter.FAMILY_WIDTH_PARAM).AsValueString();
       string rawHeight1String = ElementUtils.ParameterUtilsAc.GetParameter(windowElement, BuiltInParameter.FAMILY_HEIGHT_PARAM).AsValueString();
-      string rawWidth2String = ElementUtils.ParameterUtilsAc.GetParameter((Element)elementFs, BuiltInParameter.FAMILY_WIDTH_PARAM).AsValueString();
-      string rawHeight2String = ElementUtils.ParameterUtilsAc.GetParameter((Element)elementFs, BuiltInParameter.FAMILY_HEIGHT_PARAM).AsValueString();
+      string rawWidth2String = ElementUtils.ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.FAMILY_WIDTH_PARAM).AsValueString();
+      string rawHeight2String = ElementUtils.ParameterUtilsAc.GetParameter(elementFs, BuiltInParameter.FAMILY_HEIGHT_PARAM).AsValueString();
       string width1String;
       string height1String;
       string width2String;

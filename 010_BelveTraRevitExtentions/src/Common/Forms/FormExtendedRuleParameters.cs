@@ -348,7 +348,7 @@ namespace BelveTra.Revit.Extentions.Common.Forms
             if (ExternalFormValidator != null)
             {
                 var c = new System.ComponentModel.CancelEventArgs(false);
-                ExternalFormValidator((RuleParameterSet)this.ParameterSet, c);
+                ExternalFormValidator(this.ParameterSet, c);
                 if (c.Cancel)
                 {
                     return;

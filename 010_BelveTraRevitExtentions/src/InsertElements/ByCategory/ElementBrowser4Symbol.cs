@@ -244,7 +244,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
             _dataTable = elementsConverter.BuildTable(elements, hiddenColumns, ref allParameters, ref commonParameters, allDocuments, false, true, ref groupingParameters);
             // A null table returns false before bidBrowser and the element manager are set up.
             if (_dataTable == null) return false;
-            bidBrowser.Init(uiApp, _dataTable, selectedParameters, (BidBrowserControler)controler, elements, allDocuments);
+            bidBrowser.Init(uiApp, _dataTable, selectedParameters, controler, elements, allDocuments);
             bidBrowser.AfterConfigure += bidBrowser.FillMoreElementInfoIfNeeded;
             // Selecting the first tree node fills the grid; the tree must have at least one node.
             TreeViewEventArgs arg1 = new TreeViewEventArgs(bidBrowser.treeView.Nodes[0]);

@@ -64,7 +64,7 @@ namespace BelveTra.Revit.Extentions.Utilities.InterferenceCheckInterferenceRun
                         {
                             // The instance transform's Z axis sets the extrusion direction, so the
                             // cylinder follows the sprinkler's own up direction.
-                            Transform instanceTransform = ((Instance)familyInstance).GetTransform();
+                            Transform instanceTransform = familyInstance.GetTransform();
                             if (instanceTransform != null && instanceTransform.BasisZ != null)
                             {
                                 // The instance must be keyed in elementSpaceDictionary and its

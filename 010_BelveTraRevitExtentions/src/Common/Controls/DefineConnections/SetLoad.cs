@@ -57,7 +57,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.DefineConnections
             foreach (ElementInfoCS pole in elementsInfo)
             {
                 {
-                    Element elementStructuralFraming = (pole as ElementInfoCS).Element;
+                    Element elementStructuralFraming = pole.Element;
 
                     try
                     {
@@ -69,7 +69,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.DefineConnections
                         string flmElem = ParameterUtilsAc.GetParameterValueString(elementStructuralFraming, FramingLocationMark);
                         string flmStartElem = ParameterUtilsAc.GetParameterValueString(elementStructuralFraming, FramingStartLocationMark);
                         string flmEndElem = ParameterUtilsAc.GetParameterValueString(elementStructuralFraming, FramingEndLocationMark);
-                        string levelElem = (pole as ElementInfoCS).Level;
+                        string levelElem = pole.Level;
 
                         Curve locationCurveCurveFraming = LocationUtils.GetLocationCurveCurve(elementStructuralFraming);
                         // Arcs and other non-line beams are skipped before anything is written, so

@@ -593,7 +593,7 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                 // The parameter value is cast to ElementId, so the parameter must store an element
                 // id. Another value type throws InvalidCastException to the caller.
                 assyFi = (ElementId)ParameterUtilsAc.GetParameterValue(fi, WindowsAssemblyName.AssemblyParameterName);
-                assyFs = (ElementId)ParameterUtilsAc.GetParameterValue((Element)fi.Symbol, WindowsAssemblyName.AssemblyParameterName);
+                assyFs = (ElementId)ParameterUtilsAc.GetParameterValue(fi.Symbol, WindowsAssemblyName.AssemblyParameterName);
 
             }
             else if (window is FamilySymbol)

@@ -607,7 +607,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                     {
                         string parameterNameTo = null;
                         List<Element> elementsToSelect = null;
-                        System.Windows.Forms.DataGridView eleemntInormationGrid = (System.Windows.Forms.DataGridView)_elementBrowser.bidBrowser.DataGridView;
+                        System.Windows.Forms.DataGridView eleemntInormationGrid = _elementBrowser.bidBrowser.DataGridView;
 
                         bool existsSharedParameterGUID = false;
 

@@ -542,7 +542,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                             // one is applied. The check also skips the parameter save and restore
                             // for elements already on the target type.
                             if (oElement.IsValidType(fcb.SelectedElementId) &&
-                                ((FamilySymbol)((FamilyInstance)oElement).Symbol).Id != fcb.SelectedElementId)
+                                ((FamilyInstance)oElement).Symbol.Id != fcb.SelectedElementId)
                             {
                                 // The values of the columns shown in the grid are captured before
                                 // the type change, because ChangeTypeId can reset instance values
@@ -624,7 +624,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                     Wall wall = el as Wall;
                     if (wall != null)
                     {
-                        walls.Add(wall as Wall);
+                        walls.Add(wall);
                     }
                 }
             }

@@ -186,7 +186,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.SortMarkClasses.Controllers
                                 scdList.Add(
                                     new SortCurvesData(
                                         modelCurveList.Find(
-                                            mc => ((CurveElement)mc).GeometryCurve.AreEqual(curve, true, 0.0001)),
+                                            mc => mc.GeometryCurve.AreEqual(curve, true, 0.0001)),
                                     curve));
                             }
                         }

@@ -150,7 +150,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers.ModifyMo
             }
 
             OnlySelected = onlySelected;
-            Result res = ModifyElementsModless((MultiConfigurationController2)controllerMC, menuController, libraryPath, categoryIds);
+            Result res = ModifyElementsModless(controllerMC, menuController, libraryPath, categoryIds);
             return res;
         }
 
@@ -390,7 +390,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers.ModifyMo
             }
 
             OnlySelected = onlySelected;
-            Result res = ModifyElementsModal((MultiConfigurationController2)controllerMC, menuController, libraryPath, categoryIds);
+            Result res = ModifyElementsModal(controllerMC, menuController, libraryPath, categoryIds);
             return res;
         }
 
