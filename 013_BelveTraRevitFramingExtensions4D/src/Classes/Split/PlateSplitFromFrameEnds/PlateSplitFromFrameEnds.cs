@@ -1,152 +1,32 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using BelveTra.Geometry;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
+using BelveTra.Utilities.Comparers;
+
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Autodesk.Revit.DB;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate.Segments;
-using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing;
-using BelveTra.Revit.FramingExtensions4D.Classes.Framing.CustomJoins;
-using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
-using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
-using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
-using BelveTra.Revit.FramingExtensions4D.FramingJoins.JoinTypes;
-using BelveTra.Geometry;
-using BelveTra.Utilities;
+using BelveTra.Revit.FramingExtensions4D.Frame;
+using BelveTra.Geometry.Extensions;
 
 namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEnds
 {
     /// <summary>
-    /// Settings for one plate row at a framed wall end: whether it is shortened back to a stud or
-    /// split there, and how far its end is lengthened.
+    /// Builds plate split definitions at the chosen studs counted in from each end of the frame,
+    /// for top and bottom plates only.
     /// </summary>
-    public class FrameJoinSplitData
-    {
-        public double LengthenDistance { get; set; }
-
-        /// <summary>
-        /// One-based position of the stud in the ordered verticals; zero means no stud is chosen,
-        /// and the Has...ValidStudNumber checks then return false.
-        /// </summary>
-        public int SplitAtStudPossition { get; set; }
-         
-        public bool BuildInPlace { get; set; }
-        
-        public bool ConnectToLinkedWall { get; set; }
-
-        private bool _cutEndByConnectionAngle = true;
-        public bool CutEndByConnectionAngle 
-        { 
-            get
-            {
-                // The getter ignores the stored field, so assigning false has no effect on reads.
-                return true; // has to be always true
-            }
-            set
-            {
-                _cutEndByConnectionAngle = value;
-            }
-        }
-
-        public LengthenShortenByConnectedLayerWidth LengthenShortenByConnectedLayer{ get; set; }
-
-
-        public SplitMode SplitType { get; set; } = SplitMode.Shorten;
-
-        public FrameJoinSplitData()
-        {
-        }
-
-        /// <summary>
-        /// Writes the lengthen distance to the end opposite the split: a split at the beam start
-        /// sets the end parameter, and the other way round. Any failure is swallowed and leaves the
-        /// beam partly updated.
-        /// </summary>
-        public void SetToElement(Element beam, bool beamStartIsSplit)
-        {
-            try
-            {
-                BeamCreator.SetBuildInPlace(beam, BuildInPlace);
-                BeamCreator.SetLinkToConnectedWall(beam, ConnectToLinkedWall);
-
-                if (beamStartIsSplit)
-                {
-                    FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.GetBeamLenghthenEndParameterName(), LengthenDistance);
-                }
-                else
-                {
-                    FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.GetBeamLenghthenStartParameterName(), LengthenDistance);
-                }
-            }
-            catch
-            {
-            }
-        }
-
-        /// <summary>
-        /// Values saved on the segment override the defaults per end; a missing segment or missing
-        /// settings leaves both ends at the default distance.
-        /// </summary>
-        public static void SetDefaultValues(Element beam, ProfileSegment segment)
-        {
-            FrameJoinSplitData d = new FrameJoinSplitData();
-
-            BeamCreator.SetBuildInPlace(beam, d.BuildInPlace);
-            BeamCreator.SetLinkToConnectedWall(beam, d.ConnectToLinkedWall);
-
-            double valueEnd = d.LengthenDistance;
-            double valueStart = d.LengthenDistance;
-
-            if (segment != null && segment.AdditionalSettings != null)
-            {
-                if (segment.GetSetting(GLOBAL_PARAMETERS.GetBeamLenghthenStartParameterName(), out double v1))
-                {
-                    valueStart = v1;
-                }
-                if (segment.GetSetting(GLOBAL_PARAMETERS.GetBeamLenghthenEndParameterName(), out double v2))
-                {
-                    valueEnd = v2;
-                }
-            }
-
-            FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.GetBeamLenghthenEndParameterName(), valueEnd);
-            FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.GetBeamLenghthenStartParameterName(), valueStart);
-        }
-
-        public bool HasSplitAndValidStudNumber()
-        {
-            return SplitAtStudPossition != 0 && SplitType == SplitMode.Split;
-        }
-
-        public bool HasShortenAndValidStudNumber()
-        {
-            return SplitAtStudPossition != 0 && SplitType == SplitMode.Shorten;
-        }
-
-        public bool LengthenIsZero()
-        {
-            return DoubleUtilities.IsZero(LengthenDistance);
-        }
-    }
-
-    /// <summary>
-    /// Sets the lengthen parameters of top and bottom plates, top cover and bottom pad at one end
-    /// of the frame, either shortening back to a chosen stud or lengthening by a set distance.
-    /// </summary>
-    public class PlateShortenFromFrameEnds
+    public class PlateSplitFromFrameEnds
     {
         private readonly WallFramingManager _frameManager;
         private readonly TotalFrame _frame;
         private readonly Document _doc;
-
-        /// <summary>
-        /// Created only when some shorten is active, and read only on that path, so the frame width
-        /// is computed at most once per end and not at all when nothing is shortened.
-        /// </summary>
         private Lazy<double> _frameWidth;
 
-        public PlateShortenFromFrameEnds(WallFramingManager frameManager)
+        public PlateSplitFromFrameEnds (WallFramingManager frameManager)
         {
             _frameManager = frameManager;
             _frame = _frameManager.Frame;
@@ -154,338 +34,187 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.PlateSplitFromFrameEn
         }
 
         /// <summary>
-        /// Shorten runs first; the lengthen pass then skips every row that has a valid shorten, so
-        /// the two passes write to different rows.
+        /// Returns an empty list when frame end splits are disabled, and any exception yields the
+        /// splits gathered so far, so callers never see a failure.
         /// </summary>
-        public void UpdatePlateShortenParameterOrLengthenFromWallEnd(EndFrameSegment frameEnd)
+        internal List<SegmentSplitInfo> ApplyFrameEndsSplitSettings ()
         {
-            UpdatePlateShortenParameterFromWallEnd(frameEnd);
+            var splits = new List<SegmentSplitInfo>();
 
-            UpdatePlateLengthenDistanceParameterFromWallEnd(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.TopPlate, StudType.TopStud);
-            UpdatePlateLengthenDistanceParameterFromWallEnd(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.BottomPlate, StudType.BottomStud);
-
-            UpdatePlateLengthenDistanceParameterFromWallEnd(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.TopCover, StudType.TopCover);
-            UpdatePlateLengthenDistanceParameterFromWallEnd(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.BottomPad, StudType.BottomPad);
-        }
-
-        private void UpdatePlateShortenParameterFromWallEnd(EndFrameSegment frameEnd)
-        {
             try
             {
-                if (frameEnd.ConnectionConfig.PlatesSplitInfo.HasAnyActiveShorten())
+                if (GLOBAL_SETTINGS.IsFrameEndSplitsEnabled(_frame.GetConfigurationType(), _doc))
                 {
+                    // The frame width is computed only when a split actually needs its distance
+                    // check, and it is computed once per run.
                     _frameWidth = new Lazy<double>(() => TotalFrameUtils.GetFrameWidth(_doc, _frameManager.Frame.SideSegments, _frameManager.FrameHostProfile, _frameManager.Frame));
+                    var verticals = _frameManager.Frame.GetFrameVerticalsForSplitPurposes(_doc);
+                    var leftFrameEnd = _frameManager.Frame.GetLeftEndFrameSegment();
+                    var rightFrameEnd = _frameManager.Frame.GetRightEndFrameSegment();
 
-                    List<LineBeamAndSegmentUID> frameVerticals = TotalFrameUtils.GetFrameVerticalsForSplitPurposes(_frameManager.Frame, _doc);
-
-                    // Verticals are ordered from the wall end inwards, so on the right end the
-                    // direction is reversed and stud position 1 is always the one nearest that
-                    // end.
-                    XYZ direction = _frameManager.DatumPlane.LeftToRight;
-
-                    if (frameEnd.Side == Frame.FrameSide.Right)
+                    if (leftFrameEnd.ConnectionConfig.PlatesSplitInfo.TopPlate.HasActiveSplits() || leftFrameEnd.ConnectionConfig.PlatesSplitInfo.BottomPlate.HasActiveSplits())
                     {
-                        direction = _frameManager.DatumPlane.LeftToRight.Negate();
+                        var orderedVerticalsForLeftFrameEnd = OrderVerticals(verticals, leftFrameEnd.ProfileCurve.GetStartPoint(), _frameManager.DatumPlane.LeftToRight);
+                        splits.AddRange(GetFrameEndSplits(leftFrameEnd, orderedVerticalsForLeftFrameEnd));
                     }
 
-                    // The left end drives the beam start, point 0; the right end drives the beam
-                    // end, point 1.
-                    string parameterName = GLOBAL_PARAMETERS.GetBeamLenghthenStartParameterName();
-                    int endPoint = 0;
-                    XYZ shortenFromVector = _frame.CommonWallFrameInfo.FrameV.LeftToRight;
-                    bool setStartData = true;
-
-                    if (frameEnd.Side == Frame.FrameSide.Right)
+                    if (rightFrameEnd.ConnectionConfig.PlatesSplitInfo.TopPlate.HasActiveSplits() || rightFrameEnd.ConnectionConfig.PlatesSplitInfo.BottomPlate.HasActiveSplits())
                     {
-                        parameterName = GLOBAL_PARAMETERS.GetBeamLenghthenEndParameterName();
-                        endPoint = 1;
-
-                        shortenFromVector = _frame.CommonWallFrameInfo.FrameV.LeftToRight.Negate();
-                        setStartData = false;
-                    }
-
-                    List<LineBeamAndSegmentUID> map = PlateSplitFromFrameEnds.OrderVerticals(frameVerticals, frameEnd.ProfileCurve.GetStartPoint(), direction);
-
-                    Plane endSidePlane = PlaneUtils.NewPlane(shortenFromVector, frameEnd.ProfileCurve.GetStartPoint());
-
-                    if (frameEnd.ConnectionConfig.PlatesSplitInfo.TopPlate.HasActiveShorten())
-                    {
-                        UpdatePlateShortenParameterFromWallEnd(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.TopPlate, StudType.TopStud, map, endSidePlane, parameterName, endPoint, setStartData);
-                    }
-                    if (frameEnd.ConnectionConfig.PlatesSplitInfo.BottomPlate.HasActiveShorten())
-                    {
-                        UpdatePlateShortenParameterFromWallEnd(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.BottomPlate, StudType.BottomStud, map, endSidePlane, parameterName, endPoint, setStartData);
-                    }
-
-                    if (frameEnd.ConnectionConfig.PlatesSplitInfo.TopCover.HasActiveShorten())
-                    {
-                        UpdatePlateShortenParameterFromWallEnd(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.TopCover, StudType.TopCover, map, endSidePlane, parameterName, endPoint, setStartData);
-                    }
-                    if (frameEnd.ConnectionConfig.PlatesSplitInfo.BottomPad.HasActiveShorten())
-                    {
-                        UpdatePlateShortenParameterFromWallEnd(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.BottomPad, StudType.BottomPad, map, endSidePlane, parameterName, endPoint, setStartData);
+                        // The right end orders studs with the vector negated, so stud number 1 is
+                        // the one nearest that end, mirroring the left end.
+                        var orderedVerticalsForRightFrameEnd = OrderVerticals(verticals, rightFrameEnd.ProfileCurve.GetStartPoint(), _frameManager.DatumPlane.LeftToRight.Negate());
+                        splits.AddRange(GetFrameEndSplits(rightFrameEnd, orderedVerticalsForRightFrameEnd));
                     }
                 }
             }
-            catch 
-            {
-            }
+            catch { }
+
+            return splits;
         }
 
-        private void UpdatePlateShortenParameterFromWallEnd(EndFrameSegment frameEnd, PlateSplitShortenSettings plateSettings, StudType plateType,
-            List<LineBeamAndSegmentUID> map, Plane sidePlane, string parameterName, int endPoint, bool setStartData)
+        /// <summary>
+        /// Top plate splits come first, then bottom plate splits, over the same ordered studs.
+        /// </summary>
+        private List<SegmentSplitInfo> GetFrameEndSplits(EndFrameSegment frameEnd, List<LineBeamAndSegmentUID> map)
         {
+            var splits = new List<SegmentSplitInfo>();
+
             try
             {
-                // An empty parameter name makes the offset write target no parameter at a
-                // non-mitred V join, while the start or end data below is still set.
-                if (frameEnd.VJoinData?.IsVJoinAndNonMittered() == true)
-                {
-                    parameterName = string.Empty;
-                }
+                splits.AddRange(GetFrameEndSplits(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.TopPlate, false, map));
+                splits.AddRange(GetFrameEndSplits(frameEnd, frameEnd.ConnectionConfig.PlatesSplitInfo.BottomPlate, true, map));
+            }
+            catch { }
 
-                // Rows of the custom connection grid are matched to settings by index, so the
-                // order of PlateSplitData must follow the grid's plate numbers.
-                List<PlateNumberAndItem<List<FramingBeam>>> customGridBeams = GetClosestSegmentCustomConnectionDataGridRowToFramingBeams(plateType, sidePlane);
+            return splits;
+        }
 
-                if (customGridBeams?.Any() == true)
+        /// <summary>
+        /// Walks the split rows in order. Each row matches a plate block item, so index selects the
+        /// item and plateNumber counts the physical plates.
+        /// </summary>
+        private List<SegmentSplitInfo> GetFrameEndSplits(EndFrameSegment frameEnd, PlateSplitShortenSettings plateSettings, bool isBottomPlate, List<LineBeamAndSegmentUID> map)
+        {
+            var splits = new List<SegmentSplitInfo>();
+
+            try
+            {
+                int index = 0;
+                int plateNumber = 0;
+
+                foreach (var plateSplitInfo in plateSettings.PlateSplitData)
                 {
-                    int plateItemNumber = 0;
-                    foreach (FrameJoinSplitData splitPlateData in plateSettings.PlateSplitData)
+                    var firstPlateNumber = plateNumber;
+                    // A block item that joins several plates covers that many plate numbers;
+                    // items that are missing or fail to resolve count as a single plate.
+                    var joinedPlateCount = GetJoinedPlateCount(index, isBottomPlate);
+
+                    if (plateSplitInfo.HasSplitAndValidStudNumber())
                     {
-                        if (splitPlateData.HasShortenAndValidStudNumber())
-                        {
-                            // Guards the one-based lookup; a stud number past the count of
-                            // verticals leaves that row unchanged.
-                            if (map.Count() > splitPlateData.SplitAtStudPossition - 1)
+                        // SplitAtStudPossition is 1-based. A row whose stud number is beyond the
+                        // studs found is skipped without error.
+                        if (map.Count() > plateSplitInfo.SplitAtStudPossition - 1)
+                        {                            
+                            var lineOfStudSplitting = map[plateSplitInfo.SplitAtStudPossition - 1].SegmentLine;
+                            var studSplittingUid = map[plateSplitInfo.SplitAtStudPossition - 1].SegmentBeam.UniqueId;
+
+                            // A stud past the middle of the frame belongs to the other end, so it
+                            // is rejected, which stops both ends from splitting the same stretch.
+                            if (IsValidSplitAtStudDistance(frameEnd, lineOfStudSplitting, _frameWidth.Value, _frameManager.DatumPlane.LeftToRight))
                             {
-                                Line studSplittingLine = map[splitPlateData.SplitAtStudPossition - 1].SegmentLine;
-                                FamilyInstance splittingStud = map[splitPlateData.SplitAtStudPossition - 1].SegmentBeam;
+                                var splitIsFromLeftFrameEnd = frameEnd.Side == FrameSide.Left;
+                                var split = CreateSplitFromFrameEndSplitSettings(lineOfStudSplitting, studSplittingUid, plateSplitInfo, splitIsFromLeftFrameEnd, isBottomPlate, plateNumber);                                
+                                splits.Add(split);
 
-                                if (PlateSplitFromFrameEnds.IsValidSplitAtStudDistance(frameEnd, studSplittingLine, _frameWidth.Value, _frameManager.DatumPlane.LeftToRight))
+                                try
                                 {
-                                    PlateNumberAndItem<List<FramingBeam>> custonRow = customGridBeams.Find(x => x.PlateNumber == plateItemNumber);
-
-                                    if (custonRow != null)
+                                    // A block item that joins several plates gets one split per
+                                    // plate. Example: a count of 3 adds two more splits, giving
+                                    // plate numbers n, n+1 and n+2, all at the same stud.
+                                    for (int i = 0; i < joinedPlateCount - 1; i++)
                                     {
-                                        List<Element> closestBeams = ProfileSegmentUtils.GetBeamsClosestToPlaneAndRemaining(sidePlane, custonRow.Item, _doc);
-
-                                        // Final value is the negated distance to the stud, plus
-                                        // the row's lengthen, plus the connected layer width. For
-                                        // example, a stud 0.5 in from the plate end with lengthen
-                                        // 0.1 and no layer gives -0.5 + 0.1 = -0.4.
-                                        closestBeams.ForEach(x => FramingParameterUtils.SetParameterValue(x, parameterName, CalculateShortenOffset(x, studSplittingLine, endPoint) +
-                                        splitPlateData.LengthenDistance + GetAdditionalConnectedLayerLengthen(frameEnd, splitPlateData)));
-
-                                        if (setStartData)
-                                        {
-                                            closestBeams.ForEach(x => BeamCreator.SetStartData(x, splittingStud, true, false, false, false, false, true));
-                                        }
-                                        else
-                                        {
-                                            closestBeams.ForEach(x => BeamCreator.SetEndData(x, splittingStud, true, false, false, false, false));
-                                        }
+                                        plateNumber++;
+                                        splits.Add(CreateSplitFromFrameEndSplitSettings(lineOfStudSplitting, studSplittingUid, plateSplitInfo, splitIsFromLeftFrameEnd, isBottomPlate, plateNumber));
                                     }
                                 }
+                                catch { }
                             }
                         }
-                        // Increments for every row, including skipped ones, to keep the index
-                        // aligned with the grid's plate numbers.
-                        plateItemNumber++;
                     }
+
+                    // This advances past all of the item's plates even when no split was made, so
+                    // numbering stays aligned with the block items.
+                    plateNumber = Math.Max(plateNumber, firstPlateNumber + joinedPlateCount - 1);
+                    index++;
+                    plateNumber++;
                 }
             }
-            catch
-            {
-            }
+            catch { }
+
+            return splits;
         }
 
-        private void UpdatePlateLengthenDistanceParameterFromWallEnd(EndFrameSegment frameEnd, PlateSplitShortenSettings plateSettings, StudType plateType)
+        private int GetJoinedPlateCount(int index, bool isBottomPlate)
         {
             try
             {
-                // At a non-mitred V join the lengthen pass changes nothing.
-                if (frameEnd.VJoinData?.IsVJoinAndNonMittered() == true)
-                {
-                    return;
-                }
+                if (isBottomPlate)
+                    return _frameManager.Frame.DefaultFrameInfo.BottomPlateSettings.Block.Definition.Items[index].JoinItemDefinition.Count;
 
-                var parameterName = GLOBAL_PARAMETERS.GetBeamLenghthenStartParameterName();
-
-                XYZ lenghtenVector = _frame.CommonWallFrameInfo.FrameV.LeftToRight;
-
-                if (frameEnd.Side == Frame.FrameSide.Right)
-                {
-                    lenghtenVector = _frame.CommonWallFrameInfo.FrameV.LeftToRight.Negate();
-                    parameterName = GLOBAL_PARAMETERS.GetBeamLenghthenEndParameterName();
-                }
-
-                Plane lengthenPlane = PlaneUtils.NewPlane(lenghtenVector, frameEnd.ProfileCurve.GetStartPoint());
-
-                List<PlateNumberAndItem<List<FramingBeam>>> customGridBeams = 
-                    GetClosestSegmentCustomConnectionDataGridRowToFramingBeams(plateType, lengthenPlane);
-
-                if (customGridBeams?.Any() == true)
-                {
-                    int plateItemNumber = 0;
-                    foreach (FrameJoinSplitData splitPlateData in plateSettings.PlateSplitData)
-                    {
-                        // Rows with a valid shorten are handled by the shorten pass; every other
-                        // row, including a Split row, is only lengthened here.
-                        if (!splitPlateData.HasShortenAndValidStudNumber())
-                        {
-                            PlateNumberAndItem<List<FramingBeam>> custonRow = customGridBeams.Find(x => x.PlateNumber == plateItemNumber);
-                            
-                            if (custonRow != null)
-                            {
-                                List<Element> closestBeams = ProfileSegmentUtils.GetBeamsClosestToPlaneAndRemaining(lengthenPlane, custonRow.Item, _doc);
-
-                                closestBeams.ForEach(x => FramingParameterUtils.SetParameterValue(x, parameterName, 
-                                    splitPlateData.LengthenDistance + GetAdditionalConnectedLayerLengthen(frameEnd, splitPlateData)));
-                            }
-                        }
-                        plateItemNumber++;
-                    }
-                }
+                return _frameManager.Frame.DefaultFrameInfo.TopPlateSettings.Block.Definition.Items[index].JoinItemDefinition.Count;
             }
             catch
             {
+                return 1;
             }
         }
 
         /// <summary>
-        /// Returns the width of the current layer in the wall connected at this end, negated for
-        /// Shorten. Returns 0 when the host is not a wall, the option is off, no wall is found, or
-        /// any call throws.
+        /// The distance is measured along leftToRight from the end's profile start to the stud's
+        /// midpoint. Example: with a width of 6, a stud at 2.9 passes and one at 3.0 fails.
         /// </summary>
-        private double GetAdditionalConnectedLayerLengthen(EndFrameSegment frameEnd, FrameJoinSplitData splitPlateData)
+        public static bool IsValidSplitAtStudDistance(EndFrameSegment leftEnd, Line studSplittingLine, double frameWidth, XYZ leftToRight)
         {
-            double add = 0;
-            try
-            {
-                if (_frameManager.FrameHost.ParentHost is Wall && splitPlateData.LengthenShortenByConnectedLayer != 0)
-                {
-                    Wall wall = _frameManager.FrameHost.ParentHost as Wall;
+            var startToMiddleDistance = leftEnd.ProfileCurve.GetStartPoint().GetDistance(studSplittingLine.GetMiddlePointOfCurve(), leftToRight);
 
-                    var wallEnd = frameEnd.GetWallEnd(wall);
-
-                    // 0.03 is the tolerance passed for finding the connecting wall.
-                    WallConnectionUtilities.GetVectorOfConnectingWall(wall, wallEnd,
-                        0.03, out var outputWall);
-
-                    if (outputWall != null)
-                    {
-                        _frameManager.FrameHostProfile.GetCurrentLayerCurve(outputWall, out add);
-
-                        if (splitPlateData.LengthenShortenByConnectedLayer == LengthenShortenByConnectedLayerWidth.Shorten)
-                        {
-                            add = -add; // reversed Shorten by descision 14.07.22 multi layer problem
-                        }
-                    }
-                }
-            }
-            catch
-            { 
-            }
-
-            return add;
+            return startToMiddleDistance < (frameWidth / 2);
         }
 
-        /// <summary>
-        /// Combines beams of the closest segment with beams of its uncut segment, merging lists
-        /// that share a plate number, so shortening also reaches plates not yet cut.
-        /// </summary>
-        private List<PlateNumberAndItem<List<FramingBeam>>> GetClosestSegmentCustomConnectionDataGridRowToFramingBeams(StudType plateType, Plane sidePlane)
+        private SegmentSplitInfo CreateSplitFromFrameEndSplitSettings(Line studSplittingLine, string studSplittingUid, FrameJoinSplitData frameEndSplitData, bool splitIsFromLeftFrameEnd, bool splitBottom, int plateNumber)
         {
-            List<PlateNumberAndItem<List<FramingBeam>>> result = new List<PlateNumberAndItem<List<FramingBeam>>>();
+            var result = new SegmentSplitInfo();
 
-            try
+            // A null line yields an empty split with default settings, not null.
+            if (studSplittingLine != null)
             {
-                ProfileSegment segment = GetClosestSegment(plateType, sidePlane);
-
-                CustomConnectionBase customConnection = segment != null ? PlateSegmentSeparateBlock.GetSegmentPlateSetting(segment, _frame, plateType)?.Block : null;
-
-                if (customConnection != null)
-                {
-                    result = CustomJoinToBeamsBinder.BindDataGridRowsToFramingBeams(segment.ProfileCurve?.FramingBeamsMngr?.FramingBeams, customConnection, _doc);
-
-                    List<PlateNumberAndItem<List<FramingBeam>>> segmentUncutPlateNumberAndFramingBeams =
-                        CustomJoinToBeamsBinder.BindDataGridRowsToFramingBeams(segment.UnCutSegment?.ProfileCurve?.FramingBeamsMngr?.FramingBeams, customConnection, _doc);
-
-                    foreach (PlateNumberAndItem<List<FramingBeam>> uncut in segmentUncutPlateNumberAndFramingBeams)
-                    {
-                        PlateNumberAndItem<List<FramingBeam>> nt = result.Find(x => x.PlateNumber == uncut.PlateNumber);
-
-                        if (nt != null)
-                        {
-                            nt.Item.AddRange(uncut.Item);
-                        }
-                        else
-                        {
-                            result.Add(uncut);
-                        }
-                    }
-                }
-            }
-            catch
-            {
+                result.SplitPlateType = SplitPlateTypes.OneWithNumber;
+                result.SplitReason = SplitReasons.TopBottomPlateSplit;
+                // The split plane is normal to the wall direction and passes through the stud
+                // line's first end point.
+                result.SplitPlane = new FrameDatumPlane(_frameManager.FrameHost, PlaneUtils.NewPlane(_frameManager.DatumPlane.LeftToRight, CurveUtils.GetEndPoint(studSplittingLine, 0)));
+                result.Settings.Add(SettingsConstants.SplitingStudUID, studSplittingUid);
+                result.Settings.Add(SettingsConstants.PlateNumber, plateNumber);
+                result.Settings.Add(splitBottom ? SettingsConstants.SplitBottom : SettingsConstants.SplitTop, true);
+                result.Settings.Add(SettingsConstants.SplitIsFromLeftWallEnd, splitIsFromLeftFrameEnd);
+                result.SetSerializedSetting(SettingsConstants.SplitFromFrameEndSettings, frameEndSplitData);                
             }
 
             return result;
         }
 
         /// <summary>
-        /// Any other stud type yields null, and the callers then find no rows and change nothing.
+        /// Studs whose signed distances compare equal under DoubleEqualityComparer collapse into
+        /// one, keeping the first. So stacked or duplicate verticals take a single position in the
+        /// count. The sort is ascending by signed distance along the vector, so studs behind the
+        /// start point come first.
         /// </summary>
-        private ProfileSegment GetClosestSegment(StudType plateType, Plane sidePlane)
+        public static List<LineBeamAndSegmentUID> OrderVerticals(List<LineBeamAndSegmentUID> frameVerticals, XYZ startPoint, XYZ vector)
         {
-            ProfileSegment segment = null;
-
-            if (plateType == StudType.BottomStud)
-            {
-                LeftProfileSegmentGroup<BottomProfileSegment> bottomLeft = _frame.BottomLeftProfileSegmentGroup;
-                RightProfileSegmentGroup<BottomProfileSegment> bottomRight = _frame.BottomRightProfileSegmentGroup;
-
-                segment = ProfileSegmentUtils.GetSegmentClosestToPlane(sidePlane, bottomLeft.Segments, bottomRight.Segments);
-            }
-            else if (plateType == StudType.TopStud)
-            {
-                LeftProfileSegmentGroup<TopProfileSegment> topLeft = _frame.TopLeftProfileSegmentGroup;
-                RightProfileSegmentGroup<TopProfileSegment> topRight = _frame.TopRightProfileSegmentGroup;
-
-                segment = ProfileSegmentUtils.GetSegmentClosestToPlane(sidePlane, topLeft.Segments, topRight.Segments);
-            }
-            else if (plateType == StudType.TopCover)
-            {
-                segment = ProfileSegmentUtils.GetSegmentClosestToPlane(sidePlane, _frame.TopCover.LeftSegmentGroup.Segments, _frame.TopCover.RightSegmentGroup.Segments);
-            }
-            else if (plateType == StudType.BottomPad)
-            {
-                segment = ProfileSegmentUtils.GetSegmentClosestToPlane(sidePlane, _frame.BottomPad.LeftSegmentGroup.Segments, _frame.BottomPad.RightSegmentGroup.Segments);
-            }
-
-            return segment;
-        }
-
-        /// <summary>
-        /// Signed distance, measured along the frame's left-to-right axis, from the chosen beam end
-        /// to the stud line start. It is negated so that a stud lying inwards shortens the beam.
-        /// Returns 0 on failure.
-        /// </summary>
-        private double CalculateShortenOffset(Element x, Line studSplittingLine, int endPoint)
-        {
-            double offset = 0;
-
-            try
-            {
-                offset = CurveUtils.GetEndPoint(LocationUtils.GetLocationCurveCurve(x), endPoint).GetDistance(CurveUtils.GetEndPoint(studSplittingLine, 0), _frame.CommonWallFrameInfo.FrameV.LeftToRight, 0);
-                offset = -offset;
-            }
-            catch
-            {
-            }
-
-            return offset;
+            var verticalsMap = frameVerticals.GroupBy(vertical => startPoint.GetDistanceInVerctorWithSign(vertical.SegmentLine.GetMiddlePointOfCurve(), vector), new DoubleEqualityComparer())
+                                               .OrderBy(x => x.Key)
+                                               .Select(group => group.FirstOrDefault())
+                                               .ToList();
+            return verticalsMap;
         }
     }
 }
