@@ -134,11 +134,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             tJoinInfo.CreateRuleParameters(tJoinInfooo, doc, frame, beamCache, TotalFrameExtensionMethods.GetConfigurationType(frame));
 
             string tAssemblyDisplayName = "T Connection";
-            var tmp0 = new ObservableCollectionEx<IRuleParameterExtendedProvider>
+            var tabs = new ObservableCollectionEx<IRuleParameterExtendedProvider>
             {
                 tJoinInfo
             };
-            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tmp0) { ImageResourceName = @"pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component/Forms/Resources/Images/Tree/T_Connections.png" };
+            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tabs) { ImageResourceName = @"pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component/Forms/Resources/Images/Tree/T_Connections.png" };
 
             treeTabs.Add(tJoinInfoTab);
 
@@ -178,11 +178,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             
 
             string tAssemblyDisplayName = treeInfo.HorAdditionalElements.DisplayName;
-            var tmp0 = new ObservableCollectionEx<IRuleParameterExtendedProvider>
+            var tabs = new ObservableCollectionEx<IRuleParameterExtendedProvider>
             {
                 _horAdditionalElementInfoVM
             };
-            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tmp0, "HorAdditionalElements") { ImageResourceName = treeInfo.HorAdditionalElements.ResourceImage };
+            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tabs, "HorAdditionalElements") { ImageResourceName = treeInfo.HorAdditionalElements.ResourceImage };
             
             treeTabs.Add(tJoinInfoTab);
 
@@ -224,13 +224,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             splitStudSettingsVm.DisplayName = tabCaption;
 
             string tAssemblyDisplayName = splitStudSettingsVm.DisplayName;
-            var tmp0 = new ObservableCollectionEx<IRuleParameterExtendedProvider>
+            var tabs = new ObservableCollectionEx<IRuleParameterExtendedProvider>
             {
                 splitStudSettingsVm
             };
             // Uses the tag "XX" and the horizontal additional elements icon, the same as the
             // vertical block dialog.
-            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tmp0, "XX") { ImageResourceName = treeInfo.HorAdditionalElements.ResourceImage };
+            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tabs, "XX") { ImageResourceName = treeInfo.HorAdditionalElements.ResourceImage };
 
             treeTabs.Add(tJoinInfoTab);
         }
@@ -268,11 +268,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             settingsVm.DisplayName = tabCaption;
 
             string tAssemblyDisplayName = settingsVm.DisplayName;
-            var tmp0 = new ObservableCollectionEx<IRuleParameterExtendedProvider>
+            var tabs = new ObservableCollectionEx<IRuleParameterExtendedProvider>
             {
                 settingsVm
             };
-            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tmp0, "XX") { ImageResourceName = treeInfo.HorAdditionalElements.ResourceImage };
+            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tabs, "XX") { ImageResourceName = treeInfo.HorAdditionalElements.ResourceImage };
 
             treeTabs.Add(tJoinInfoTab);
         }
@@ -296,11 +296,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             _bracingGroupInfoVM.CreateRuleParameters(doc, "", beamCache, _defaultsFrameInfo.DefaultCommonFramingSettings.ConfigType);
             
             string tAssemblyDisplayName = treeInfo.Brace.DisplayName;
-            var tmp0 = new ObservableCollectionEx<IRuleParameterExtendedProvider>
+            var tabs = new ObservableCollectionEx<IRuleParameterExtendedProvider>
             {
                 _bracingGroupInfoVM
             };
-            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tmp0, "Brace") { ImageResourceName = treeInfo.Brace.ResourceImage };
+            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tabs, "Brace") { ImageResourceName = treeInfo.Brace.ResourceImage };
             treeTabs.Add(tJoinInfoTab);
 
             //Triggers
@@ -329,11 +329,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             _bracingInfoVM = new BracingInfoVM(bracingInfo, _typesFilter, TotalFrameExtensionMethods.GetConfigurationType(frame), frame.CommonWallFrameInfo.ToolsSettings.EnableFormulasForWoodElements);
             _bracingInfoVM.CreateRuleParameters(doc, beamCache, TotalFrameExtensionMethods.GetConfigurationType(frame));
             string tAssemblyDisplayName = treeInfo.Brace.DisplayName;
-            var tmp0 = new ObservableCollectionEx<IRuleParameterExtendedProvider>
+            var tabs = new ObservableCollectionEx<IRuleParameterExtendedProvider>
             {
                 _bracingInfoVM
             };
-            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tmp0, "Brace") { ImageResourceName = treeInfo.Brace.ResourceImage };
+            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tabs, "Brace") { ImageResourceName = treeInfo.Brace.ResourceImage };
             treeTabs.Add(tJoinInfoTab);
             //Triggers
             ReTriggerBeamType(_bracingInfoVM.RuleParameters);
@@ -375,11 +375,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
                 additionalElementType, _eventAggregator, isModify, showSelectStartOffsetElementButton && additionalElementType == AdditionalElementType.SupportStudVertical);
 
             string tAssemblyDisplayName = treeInfo.HorAdditionalElements.DisplayName;
-            var tmp0 = new ObservableCollectionEx<IRuleParameterExtendedProvider>
+            var tabs = new ObservableCollectionEx<IRuleParameterExtendedProvider>
             {
                 _verAdditionalElementInfoVM
             };
-            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tmp0, "VerAdditionalElements") { ImageResourceName = treeInfo.VerAdditionalElements.ResourceImage };
+            NameIRuleParameterProviderExtended tJoinInfoTab = new NameIRuleParameterProviderExtended(tAssemblyDisplayName, tabs, "VerAdditionalElements") { ImageResourceName = treeInfo.VerAdditionalElements.ResourceImage };
             treeTabs.Add(tJoinInfoTab);
 
             //Triggers

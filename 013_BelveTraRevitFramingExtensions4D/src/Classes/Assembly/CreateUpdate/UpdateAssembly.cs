@@ -1584,27 +1584,27 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
 
                         if (minStdTemplate != null)
                         {
-                            var xxx = GetStdMIN(newSheet, neededViewOnSheet, teplateScale);
-                            var dsda = minStdTemplate - xxx;
+                            var min = GetStdMIN(newSheet, neededViewOnSheet, teplateScale);
+                            var final = minStdTemplate - min;
 
                             if (!rowMode)
                             {
-                                dsda = new XYZ(
-                                    dsda.X,
+                                final = new XYZ(
+                                    final.X,
                                     0,
                                     0);
                             }
                             else
                             {
-                                dsda = new XYZ(
+                                final = new XYZ(
                                     0,
-                                    dsda.Y,
+                                    final.Y,
                                     0);
                             }
 
                             ElementTransformUtils.MoveElement(newSheet.Document,
                                     needed.Id,
-                                    dsda);
+                                    final);
                         }
                     }
                 }

@@ -337,25 +337,25 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
 
                 FamilyInstance flexVerticalSidingInFrameToAllignTo = null;
 
-                var tmp1 = WallStudSelectionManager.GetSelectedStudsWithFramePairs(uiDoc, new OnlyVerticalSidingSelectionFilter(), "Select Vertical Siding to Align with");
-                if (tmp1 != null)
+                var sidingToAlignWith = WallStudSelectionManager.GetSelectedStudsWithFramePairs(uiDoc, new OnlyVerticalSidingSelectionFilter(), "Select Vertical Siding to Align with");
+                if (sidingToAlignWith != null)
                 {
-                    var tmp2 = WallStudSelectionManager.GetSelectedStudsWithFramePairs(uiDoc, 
+                    var sidingToAlign = WallStudSelectionManager.GetSelectedStudsWithFramePairs(uiDoc, 
                         new OnlyVerticalSidingSelectionFilter((frame, element) =>
-                        OnlyVerticalSidingSelectionFilter.ExistInFrame.Invoke(frame, element) && !OnlyVerticalSidingSelectionFilter.ExistInFrame.Invoke(tmp1[0].StudsInFrames[0].Item2, element)), 
+                        OnlyVerticalSidingSelectionFilter.ExistInFrame.Invoke(frame, element) && !OnlyVerticalSidingSelectionFilter.ExistInFrame.Invoke(sidingToAlignWith[0].StudsInFrames[0].Item2, element)), 
                         "Select Vertical Siding to Align");
-                    if (tmp2 != null)
+                    if (sidingToAlign != null)
                     {
                         // Siding can only be aligned between frames whose left-to-right directions
                         // are parallel, within a tolerance of 0.0001.
-                        if (VectorUtils.IsParallel(tmp1[0].FrameHost.Fv.LeftToRight, tmp2[0].FrameHost.Fv.LeftToRight, 0.0001))
+                        if (VectorUtils.IsParallel(sidingToAlignWith[0].FrameHost.Fv.LeftToRight, sidingToAlign[0].FrameHost.Fv.LeftToRight, 0.0001))
                         {
-                            VerticalSidingAllignerBetweenTwoFrames verticalSidingAllignerBetweenTwoFrames = new VerticalSidingAllignerBetweenTwoFrames(tmp1[0].StudsInFrames[0].Item1[0], tmp1[0].StudsInFrames[0].Item2, tmp2[0].StudsInFrames[0].Item1[0], tmp2[0].StudsInFrames[0].Item2);
+                            VerticalSidingAllignerBetweenTwoFrames verticalSidingAllignerBetweenTwoFrames = new VerticalSidingAllignerBetweenTwoFrames(sidingToAlignWith[0].StudsInFrames[0].Item1[0], sidingToAlignWith[0].StudsInFrames[0].Item2, sidingToAlign[0].StudsInFrames[0].Item1[0], sidingToAlign[0].StudsInFrames[0].Item2);
                             if (verticalSidingAllignerBetweenTwoFrames.Allign())
                             {
                                 // Only the second frame, which holds the siding that was moved, is
                                 // rebuilt.
-                                FramingUpdater.GetUpdaterForFrame(tmp2[0].FrameHost, tmp2[0].StudsInFrames[0].Item2).UpdateFrame(tmp2[0].StudsInFrames[0].Item2, true);
+                                FramingUpdater.GetUpdaterForFrame(sidingToAlign[0].FrameHost, sidingToAlign[0].StudsInFrames[0].Item2).UpdateFrame(sidingToAlign[0].StudsInFrames[0].Item2, true);
                                 return Result.Succeeded;
                             }
                         }

@@ -1298,19 +1298,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                 {
                     XYZ startPoint = c.OriginalCurve.GetEndPoint(0);
                     XYZ endPoint = c.OriginalCurve.GetEndPoint(1);
-                    bool aa = bounds.Any(x => (startPoint.IsPointOnPlane(x.Plane1) || endPoint.IsPointOnPlane(x.Plane1)) &&
+                    bool onBothPlanes = bounds.Any(x => (startPoint.IsPointOnPlane(x.Plane1) || endPoint.IsPointOnPlane(x.Plane1)) &&
                                               (startPoint.IsPointOnPlane(x.Plane2) || endPoint.IsPointOnPlane(x.Plane2)));
-                    if (aa)
+                    if (onBothPlanes)
                     {
                         return true;
                     }
                     else
                     {
                         bool intersectsBothPlanes = false;
-                        var bla = bounds.Where(x => x.IsLineBetweenBounds(c.OriginalCurve as Line, ref intersectsBothPlanes, true));
-                        if (bla.Any())
+                        var boundsAroundLine = bounds.Where(x => x.IsLineBetweenBounds(c.OriginalCurve as Line, ref intersectsBothPlanes, true));
+                        if (boundsAroundLine.Any())
                         {
-                            return bla.Any(x => (startPoint.IsPointOnPlane(x.Plane1, boundOffset) || endPoint.IsPointOnPlane(x.Plane1, boundOffset)) &&
+                            return boundsAroundLine.Any(x => (startPoint.IsPointOnPlane(x.Plane1, boundOffset) || endPoint.IsPointOnPlane(x.Plane1, boundOffset)) &&
                                                 (startPoint.IsPointOnPlane(x.Plane2, boundOffset) || endPoint.IsPointOnPlane(x.Plane2, boundOffset)));
                         }
 

@@ -183,11 +183,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
             toRemove.AddRange(assemblyMembers.FindAll(element =>
                 element.GetParameterValueAsBooleanNotNullableInstanceOrType(GLOBAL_PARAMETERS.EXCLUDE_FROM_ASSEMBLY_IF_PARAMETER_TRUE)));
 
-            var aaa = new List<Element>();
-            aaa = AssemblyMembersManager.GetAdditonalElementsForFrameAssembly(framingHosts, aaa, correctMembers);
+            var additionalElements = new List<Element>();
+            additionalElements = AssemblyMembersManager.GetAdditonalElementsForFrameAssembly(framingHosts, additionalElements, correctMembers);
             // An out parameter cannot be captured in a lambda, so it is copied to a local first.
             var assemblyMembersOutParameterInLambdaHack = assemblyMembers;
-            membersToAdd.AddRange(aaa.FindAll(hostedByFrameH => assemblyMembersOutParameterInLambdaHack.All(assMember => assMember.Id != hostedByFrameH.Id)));
+            membersToAdd.AddRange(additionalElements.FindAll(hostedByFrameH => assemblyMembersOutParameterInLambdaHack.All(assMember => assMember.Id != hostedByFrameH.Id)));
 
             // Members are added before they are removed. The document is then regenerated so the
             // later steps see the updated membership.
