@@ -1776,13 +1776,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 
                 try
                 {
-                    List<cl<double, CurveAndSegmentInfo>> masCutHeight = oneHeightLevelSegments
-                        .Select(intersecting => new cw<CurveAndSegmentInfo, double>(intersecting, intersecting.Point.DistanceTo(intersection.Point)))
+                    List<DistanceAndSegment<double, CurveAndSegmentInfo>> masCutHeight = oneHeightLevelSegments
+                        .Select(intersecting => new IntersectingAndDistance<CurveAndSegmentInfo, double>(intersecting, intersecting.Point.DistanceTo(intersection.Point)))
                         .OrderBy(a => a.distance)
-                        .Select(a => new cl<double, CurveAndSegmentInfo>(a.distance, a.intersecting))
+                        .Select(a => new DistanceAndSegment<double, CurveAndSegmentInfo>(a.distance, a.intersecting))
                         .ToList();
 
-                    cl<double, CurveAndSegmentInfo> intersectingSegment = masCutHeight.First();
+                    DistanceAndSegment<double, CurveAndSegmentInfo> intersectingSegment = masCutHeight.First();
 
                     Curve noggingCutLine = intersectingSegment.Segment.C;
 
@@ -1803,7 +1803,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
                         {
                             if (masCutHeight.Count > 1)
                             {
-                                List<cl<double, CurveAndSegmentInfo>> sameDistanceSlopes = masCutHeight.FindAll(x => DoubleUtilities.IsDoublesEqual(x.Distance, intersectingSegment.Distance));
+                                List<DistanceAndSegment<double, CurveAndSegmentInfo>> sameDistanceSlopes = masCutHeight.FindAll(x => DoubleUtilities.IsDoublesEqual(x.Distance, intersectingSegment.Distance));
 
                                 if (sameDistanceSlopes.Count > 1)
                                 {
@@ -2097,18 +2097,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update
 
         // Pair types of the nogging cut-height search (a crossing and its distance to the nogging
         // intersection, before and after ordering by distance).
-        private sealed class cw<TSegment, TDistance>
+        private sealed class IntersectingAndDistance<TSegment, TDistance>
         {
             public readonly TSegment intersecting;
             public readonly TDistance distance;
-            public cw(TSegment intersecting, TDistance distance) { this.intersecting = intersecting; this.distance = distance; }
+            public IntersectingAndDistance(TSegment intersecting, TDistance distance) { this.intersecting = intersecting; this.distance = distance; }
         }
 
-        private sealed class cl<TDistance, TSegment>
+        private sealed class DistanceAndSegment<TDistance, TSegment>
         {
             public readonly TDistance Distance;
             public readonly TSegment Segment;
-            public cl(TDistance distance, TSegment segment) { Distance = distance; Segment = segment; }
+            public DistanceAndSegment(TDistance distance, TSegment segment) { Distance = distance; Segment = segment; }
         }
     }
 }
