@@ -64,13 +64,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark
 			{
 				if (!empty)
 				{
-					string tmp = ConfigAppDomain.GetComponentLibaryPath();
+					string path = ConfigAppDomain.GetComponentLibaryPath();
 					string metricName = "Metric";
-					tmp = Path.Combine(tmp, metricName);
-					tmp = Path.Combine(tmp, GetFileName(ct));
+					path = Path.Combine(path, metricName);
+					path = Path.Combine(path, GetFileName(ct));
 					// Any failure here, including a missing file, is swallowed so that the
 					// defaults below take over.
-					fromXml = ApplicationData.DeserializeXmlFromPath(typeof(MarkConfig), tmp, false) as MarkConfig;
+					fromXml = ApplicationData.DeserializeXmlFromPath(typeof(MarkConfig), path, false) as MarkConfig;
 				}
 			}
 			catch

@@ -201,9 +201,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
             {
                
    
-                // tmp is still null here, so the check below is always true and the suggested name
+                // newName is still null here, so the check below is always true and the suggested name
                 // is always "<current> 2".
-                string tmp = null;
+                string newName = null;
 
                 DefaultWorkShopmanager config = _form.cbConfigsA.SelectedItem as DefaultWorkShopmanager;
 
@@ -230,7 +230,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
                         };
 
 
-                        if (tmp != "Select Configuration")
+                        if (newName != "Select Configuration")
                         {
                             dlg.tbValue.Text = config.ConfigurationName + " 2";
                         }
@@ -245,18 +245,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
                         bool? val = dlg.ShowDialog();
                         if (val.HasValue && val.Value)
                         {
-                            tmp = dlg.tbValue.Text;
+                            newName = dlg.tbValue.Text;
 
 
-                            if (FileNameUtils.IsFileNameValid(tmp, true))
+                            if (FileNameUtils.IsFileNameValid(newName, true))
                             {
-                                if (tmp != "Select Configuration")
+                                if (newName != "Select Configuration")
                                 {
-                                    if (this._repository.GetConfiguration(tmp) != null)
+                                    if (this._repository.GetConfiguration(newName) != null)
                                     {
                                         // An existing name asks for confirmation first. Declining
                                         // aborts before anything is written or the flag is set.
-                                        if (!MessageBoxAgaUtils.PickIfToAllowToOverwriteFile(tmp))
+                                        if (!MessageBoxAgaUtils.PickIfToAllowToOverwriteFile(newName))
                                         {
                                             return;
                                         }
@@ -267,19 +267,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
                                     // copy is then loaded back, marked user-defined and given a
                                     // fresh GUID, so it does not share an identity with the
                                     // source.
-                                    config.Persist(tmp);
+                                    config.Persist(newName);
 
-                                    DefaultWorkShopmanager wrk = WorkShopmanagerBase.Get(tmp);
+                                    DefaultWorkShopmanager wrk = WorkShopmanagerBase.Get(newName);
 
                                     if (wrk != null)
                                     {
-                                        wrk.ConfigurationName = tmp;
+                                        wrk.ConfigurationName = newName;
                                         wrk.IsPedefinedConfig = false;
                                         wrk.GUID = Guid.NewGuid().ToString();
                                         wrk.Persist("");
                                     }
                                     // Makes Reload select the newly saved name.
-                                    _defaultConfigName = tmp;
+                                    _defaultConfigName = newName;
 
                                     Reload();
                                 }
@@ -333,7 +333,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
                 return;
             }
 
-            string tmp = null;
+            string newName = null;
 
             GetValue dlg = new GetValue(false);
             dlg.Title = _form.RenameMenuItem.Header.ToString();
@@ -348,21 +348,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
             bool? val = dlg.ShowDialog();
             if (val.HasValue && val.Value)
             {
-                tmp = dlg.tbValue.Text;
+                newName = dlg.tbValue.Text;
 
 
-                if (FileNameUtils.IsFileNameValid(tmp, true))
+                if (FileNameUtils.IsFileNameValid(newName, true))
                 {
                     IsAnySavedChangesInSession = true;
                     // The new file is written before the old one is deleted. If Persist fails, the
                     // old file stays in place.
                     string oldName = config.ConfigurationName;
-                    config.ConfigurationName = tmp;
-                    if (config.Persist("") && !string.Equals(oldName, tmp, StringComparison.OrdinalIgnoreCase))
+                    config.ConfigurationName = newName;
+                    if (config.Persist("") && !string.Equals(oldName, newName, StringComparison.OrdinalIgnoreCase))
                     {
                         DeleteFile(oldName);
                     }
-                    _defaultConfigName = tmp;
+                    _defaultConfigName = newName;
                     Reload();
                 }
             }
