@@ -124,8 +124,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly
         private bool AskForToPickConfiguration()
         {
             // True only when there are at least two configurations to choose from.
-            var result = ConfigurationsRepository.Configurations.Count() > 1;
-            return result;
+            return ConfigurationsRepository.Configurations.Count() > 1;
         }
 
         public IWorkShopmanager GetAssemblyConfigFramingTools(Autodesk.Revit.DB.AssemblyInstance assemblie)

@@ -71,13 +71,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             // Zero Start_Slope with zero Slope gives 0. Zero Start_Slope alone gives _90 -
             // |Slope|. Start_Slope equal to _90 gives _90 - |Slope|. Any other Start_Slope gives
             // |Slope|.
-            var result = Iif(IsZero(Start_Slope), Iif(IsZero(Slope), 0, _90 - abs(Slope)), Iif(Is90(Start_Slope), _90 - abs(Slope), abs(Slope)));
-            return result;
+            return Iif(IsZero(Start_Slope), Iif(IsZero(Slope), 0, _90 - abs(Slope)), Iif(Is90(Start_Slope), _90 - abs(Slope), abs(Slope)));
         }
         public double A_End()
         {
-            var result = Iif(IsZero(End_Slope), Iif(IsZero(Slope), 0, _90 - abs(Slope)), Iif(Is90(End_Slope), _90 - abs(Slope), abs(Slope)));
-            return result;
+            return Iif(IsZero(End_Slope), Iif(IsZero(Slope), 0, _90 - abs(Slope)), Iif(Is90(End_Slope), _90 - abs(Slope), abs(Slope)));
         }
         public double CalculateAdd_Sh_Start()
         {
@@ -166,13 +164,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
         public double Stud_B_End()
         {
             var A_End = Stud_A_End();
-            var result = Iif(End_Extension,0,
+            return Iif(End_Extension,0,
                 (Iif(Butt_Connection, End_Cut_Offset , -End__Extension) + GetEndGap(false)) / cos(A_End))
                 -
                 Iif(
                 ((Left && End_Slope > 0) || (Right && End_Slope < 0)) ,
                 Iif(Butt_Connection, End_Flange, End_tf) * tan(abs(End_Slope)) * 0 * sin(abs(End_Slope)),0);
-            return result;
         }
         public double Stud_Sh_Start()
         {
@@ -203,17 +200,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             // A length is returned only for an End_Extension without a butt connection. The
             // on-slope length is used when Slope is neither 0 nor _90, or when Start_Slope is
             // nonzero.
-            var result = Iif(
+            return Iif(
              !End_Extension || Butt_Connection, 0, Iif(((!DoubleUtilities.IsDoublesEqual(Slope, 0))
              && !DoubleUtilities.IsDoublesEqual(Slope, _90)) || !DoubleUtilities.IsDoublesEqual(Start_Slope, 0), Length_Extension_on_Slope, Length_Extension));
-            return result;
         }
         public double Stud_Lengthen_End()
         {
-            var result = Iif(
+            return Iif(
               !End_Extension || Butt_Connection, 0, Iif(((!DoubleUtilities.IsDoublesEqual(Slope, 0))
               && !DoubleUtilities.IsDoublesEqual(Slope, _90)) || !DoubleUtilities.IsDoublesEqual(End_Slope, 0), Length_Extension_on_Slope, Length_Extension));
-            return result;
         }
         public double Stud_LB_Start()
         {
@@ -234,10 +229,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
         {
             // A Slope of zero counts as negative for the sign of Start_Slope, because the test is
             // Slope > 0. A Start_Slope equal to _90 is folded through _180 - |…|.
-            var result = Iif(DoubleUtilities.IsDoublesEqual(Start_Slope, _90),
+            return Iif(DoubleUtilities.IsDoublesEqual(Start_Slope, _90),
                 _180 - abs(Iif(!DoubleUtilities.IsDoublesEqual(Slope, 0), _90, -_90) - abs(Slope) + Iif((Slope > 0), 1, -1) * Start_Slope),
                 Iif(!DoubleUtilities.IsDoublesEqual(Slope, 0), _90, 0) - abs(Slope) + Iif((Slope > 0), 1, -1) * Start_Slope);
-            return result;
         }
         public double Stud_A_End()
         {
@@ -256,50 +250,44 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             // LengthenStart are each divided by cos(Slope). Other plate ends add only the
             // extension, or the negated cut offset when butted. Non-plates use the extension
             // length or the gap-adjusted cut geometry.
-            var result = Iif(TopAndBottomPlate, Iif(Left, Iif(IsEqual(Slope_Angle_Start , Slope), Iif(Start_Flange > 10 * dhq  ,Start_Flange / 2, Start_Offset - Iif(Header || Sill , GetEndGap(true),0)) / cos(Slope) + LengthenStart / cos(Slope), 0),
+            return Iif(TopAndBottomPlate, Iif(Left, Iif(IsEqual(Slope_Angle_Start , Slope), Iif(Start_Flange > 10 * dhq  ,Start_Flange / 2, Start_Offset - Iif(Header || Sill , GetEndGap(true),0)) / cos(Slope) + LengthenStart / cos(Slope), 0),
                 Iif(IsEqual(Slope_Angle_Start, Slope), Iif(Butt_Connection, -Start_Cut_Offset, Start__Extension) / cos(Slope), 0)), Iif(End_Extension, Iif(!IsZero(Slope) || !IsZero(Slope_Angle_Start), Length_Extension_on_Slope, Length_Extension),
                 (Iif(Butt_Connection, Iif(IsZero(Slope_Angle_Start), -Start_Cut_Offset, 0), Iif(IsZero(Slope_Angle_Start), Start__Extension, 0)) - GetEndGap(true)) / Iif(IsZero(A_Start_Value), 1,
                 sin(abs(A_Start_Value))) - Iif(IsZero(A_Start_Value), 0, dhq / 2 / tan(abs(A_Start_Value))))) + B_Start_Value;
-            return result;
         }
         public virtual double Lengthen_End()
         {
             var B_End_Value = CalculateEe_End();
             var A_End_Value = A_End();
-            var result = Iif(TopAndBottomPlate, Iif(Right, Iif(IsEqual(Slope_Angle_End, Slope), Iif(End_Flange > 10 * dhq, End_Flange / 2, End_Offset - Iif(Header || Sill, GetEndGap(false), 0)) / cos(Slope) + LengthenEnd / cos(Slope), 0),
+            return Iif(TopAndBottomPlate, Iif(Right, Iif(IsEqual(Slope_Angle_End, Slope), Iif(End_Flange > 10 * dhq, End_Flange / 2, End_Offset - Iif(Header || Sill, GetEndGap(false), 0)) / cos(Slope) + LengthenEnd / cos(Slope), 0),
                 Iif(IsEqual(Slope_Angle_End, Slope), Iif(Butt_Connection, -End_Cut_Offset, End__Extension) / cos(Slope), 0)), Iif(End_Extension, Iif(!IsZero(Slope) || !IsZero(Slope_Angle_End), Length_Extension_on_Slope, Length_Extension),
                 (Iif(Butt_Connection, Iif(IsZero(Slope_Angle_End), -End_Cut_Offset, 0), Iif(IsZero(Slope_Angle_End), End__Extension, 0)) - GetEndGap(false)) / Iif(IsZero(A_End_Value), 1,
                 sin(abs(A_End_Value))) - Iif(IsZero(A_End_Value), 0, dhq / 2 / tan(abs(A_End_Value))))) + B_End_Value;
-            return result;
         }
         public double CalculateEe_Start()
         {
             var Sh_Start_Value = Sh_Start();
             // Iif(End_Extension, 1, 0) works as a switch. Without End_Extension this returns 0
             // even when Sh_Start is large.
-            var result = Iif(TopAndBottomPlate && !Butt_Connection && !Left, Iif(End_Extension, 1, 0) * (Sh_Start_Value + Length_Extension_on_Slope), 0);
-            return result;
+            return Iif(TopAndBottomPlate && !Butt_Connection && !Left, Iif(End_Extension, 1, 0) * (Sh_Start_Value + Length_Extension_on_Slope), 0);
         }
         public double CalculateEe_End()
         {
             var Sh_End_Value = Sh_End();
-            var result = Iif(TopAndBottomPlate && !Butt_Connection && !Right, Iif(End_Extension, 1, 0) * (Sh_End_Value + Length_Extension_on_Slope), 0);
-            return result;
+            return Iif(TopAndBottomPlate && !Butt_Connection && !Right, Iif(End_Extension, 1, 0) * (Sh_End_Value + Length_Extension_on_Slope), 0);
         }
         public virtual double B_Start()
         {
             // When Slope is zero or ±_90 the divisor is 1, which avoids sin(0) for a vertical
             // member. Butt-connected headers, sills and top headers also add (Cut Offset + Offset)
             // / cos(Slope).
-            var result = Analytical_Start / Iif(!IsZero(Slope) && !Is90(abs(Slope)), sin(_90 - Slope), 1) +
+            return Analytical_Start / Iif(!IsZero(Slope) && !Is90(abs(Slope)), sin(_90 - Slope), 1) +
                 Iif(Butt_Connection && (Header || Sill || Top_Header), (Start_Cut_Offset + Start_Offset) / cos(Slope), 0);
-            return result;
         }
         public virtual double B_End()
         {
-            var result = Analytical_End / Iif(!IsZero(Slope) && !Is90(abs(Slope)), sin(_90 - Slope), 1) +
+            return Analytical_End / Iif(!IsZero(Slope) && !Is90(abs(Slope)), sin(_90 - Slope), 1) +
                  Iif(Butt_Connection && (Header || Sill || Top_Header), (End_Cut_Offset + End_Offset) / cos(Slope), 0);
-            return result;
         }
         public virtual double Sh_Start()
         {
@@ -309,16 +297,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             // The left plate end with its angle equal to Slope uses its own tangent shift. Every
             // other end uses the sloped addition plus an FM-signed Side_Offset term. The plate
             // correction from CalculateAdd_Sh_Start is added in both cases.
-            var result = Iif(Left && IsEqual(Slope, Slope_Angle_Start), (dhq / 2 + Iif(Slope > 0, 1, 1) * Side_Offset) * tan(abs(Slope_Angle_Start)) , Add_Sloped_Start_Value + Iif(Slope_Angle_Start > 0, FM_Value * 1, FM_Value * -1) * Side_Offset * tan(abs(Slope_Angle_Start))) + 1 * CalculateAdd_Sh_Start_Value;
-            return result;
+            return Iif(Left && IsEqual(Slope, Slope_Angle_Start), (dhq / 2 + Iif(Slope > 0, 1, 1) * Side_Offset) * tan(abs(Slope_Angle_Start)) , Add_Sloped_Start_Value + Iif(Slope_Angle_Start > 0, FM_Value * 1, FM_Value * -1) * Side_Offset * tan(abs(Slope_Angle_Start))) + 1 * CalculateAdd_Sh_Start_Value;
         }
         public virtual double Sh_End()
         {
             var CalculateAdd_Sh_End_Value = CalculateAdd_Sh_End();
             var FM_Value = FM();
             var Add_Sloped_End_Value = Add_Sloped_End();
-            var result = Iif(Right && IsEqual(Slope, Slope_Angle_End), (dhq / 2 + Iif(Slope > 0, 1, 1) * Side_Offset) * tan(abs(Slope_Angle_End)) , Add_Sloped_End_Value + Iif(Slope_Angle_End > 0, FM_Value * -1, FM_Value * 1) * Side_Offset * tan(abs(Slope_Angle_End))) + 1 * CalculateAdd_Sh_End_Value;
-            return result;
+            return Iif(Right && IsEqual(Slope, Slope_Angle_End), (dhq / 2 + Iif(Slope > 0, 1, 1) * Side_Offset) * tan(abs(Slope_Angle_End)) , Add_Sloped_End_Value + Iif(Slope_Angle_End > 0, FM_Value * -1, FM_Value * 1) * Side_Offset * tan(abs(Slope_Angle_End))) + 1 * CalculateAdd_Sh_End_Value;
         }
         protected bool Header = false;
         protected bool Sill = false;
@@ -329,8 +315,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
         {
             // FM_End takes precedence, so 1 is returned when both flags are set. Neither flag set
             // gives 0, which zeroes every FM-weighted Side_Offset term.
-            var result = Iif(FM_End, 1, Iif(FM_Start, -1, 0));
-            return result;
+            return Iif(FM_End, 1, Iif(FM_Start, -1, 0));
         }
 
         public double LB_Start()
@@ -338,8 +323,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
             var Sh_Start_Value = Sh_Start();
             var Lengthen_Start_Value = Lengthen_Start();
             var B_Start_Value = B_Start();
-            var result = H_D - Sh_Start_Value + Lengthen_Start_Value - B_Start_Value;
-            return result;
+            return H_D - Sh_Start_Value + Lengthen_Start_Value - B_Start_Value;
         }
 
         public double LB_End()
@@ -358,8 +342,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
         {
             // With integer division this is true for even counts. For 4: 2 - 1 = 1 > 0, so true.
             // For 5: 2 - 2 = 0, so false.
-            var result = rounddown(FM_Number / 2) - rounddown((FM_Number - 1) / 2) > 0;
-            return result;
+            return rounddown(FM_Number / 2) - rounddown((FM_Number - 1) / 2) > 0;
         }
 
         internal void CalculatePlate(Element beam, CalculateFormulasForEnds calculateEnds = CalculateFormulasForEnds.Both)

@@ -276,8 +276,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
         /// </summary>
         public DimensionTypeConfigItem GetCopy()
         {
-            var result = (DimensionTypeConfigItem)this.MemberwiseClone();
-            return result;
+            return (DimensionTypeConfigItem)this.MemberwiseClone();
         }
     }
 }

@@ -60,8 +60,7 @@ namespace BelveTra.Revit.FramingExtensions4D.ViewModels.SmartWalls
             {
                 // Null when the schema is not yet registered in this session, and also on any
                 // error.
-                var result = Schema.Lookup(_schemaGuid);
-                return result;
+                return Schema.Lookup(_schemaGuid);
             }
             catch (Exception)
             { }

@@ -244,10 +244,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig
 
         public static SidingNailingConfig InitNew()
         {
-            var res = new SidingNailingConfig
+            return new SidingNailingConfig
             {
             };
-            return res;
         }
 
         /// <summary>

@@ -100,8 +100,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Configuration.Configuration
             if (!IsEnabled)
                 return FrameConfigurationsFilter.GetDefault();
 
-            var res = Cache.GlobalCache.CacheManager.Get<FrameConfigurationsFilter>("FrameConfigurationsFilter", Get);
-            return res;
+            return Cache.GlobalCache.CacheManager.Get<FrameConfigurationsFilter>("FrameConfigurationsFilter", Get);
         }
 
         /// <summary>

@@ -278,8 +278,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                 if (group.Count > 1)
                 {
                     int minNumber = group.Min(x => x.NumberInGroup);
-                    var res = group.Find(x => x.NumberInGroup == minNumber);
-                    return res;
+                    return group.Find(x => x.NumberInGroup == minNumber);
                 }
                 // Support studs are searched only when Vertical has fewer than two members of the
                 // group.
@@ -288,8 +287,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                 if (groupStuds.Count > 1)
                 {
                     int minNumber = groupStuds.Min(x => x.NumberInGroup);
-                    var res = groupStuds.Find(x => x.NumberInGroup == minNumber);
-                    return res;
+                    return groupStuds.Find(x => x.NumberInGroup == minNumber);
                 }
             }
             return vert;

@@ -98,8 +98,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 				}
 				// Each distance is converted from the frame vector into the line direction; on a
 				// line that is not level with that vector the trim differs from the stored value.
-				var x = GeometryLineUtils.LengthenLine(l, -GeometryPointUtils.ConvertDistanceInSrcVectorToDistanceInDestVector(LeftLengthened, fv.LeftToRight, dir), -GeometryPointUtils.ConvertDistanceInSrcVectorToDistanceInDestVector(RightLengthened, fv.LeftToRight, dir));
-				return x;
+				return GeometryLineUtils.LengthenLine(l, -GeometryPointUtils.ConvertDistanceInSrcVectorToDistanceInDestVector(LeftLengthened, fv.LeftToRight, dir), -GeometryPointUtils.ConvertDistanceInSrcVectorToDistanceInDestVector(RightLengthened, fv.LeftToRight, dir));
 			}
 			catch { }
 			return null;
@@ -149,8 +148,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
 
 		private Line GetLine()
 		{
-			var l = SharedSegment.Segment.ProfileCurve.GetLine();
-			return l;
+			return SharedSegment.Segment.ProfileCurve.GetLine();
 		}
 	}
 }

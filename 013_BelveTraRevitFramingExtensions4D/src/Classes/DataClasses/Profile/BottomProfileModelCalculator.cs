@@ -613,8 +613,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
             catch
             {
             }
-            var r = FilterOut90DegreeNodes(result, bottomLeftSegmentGroup, bottomRightSegmentGroup, frameBottomToTopDirection);
-            return r;
+            return FilterOut90DegreeNodes(result, bottomLeftSegmentGroup, bottomRightSegmentGroup, frameBottomToTopDirection);
         }
 
         private static List<BottomProfileNode> FilterOut90DegreeNodes(List<BottomProfileNode> topProfileNodes, LeftProfileSegmentGroup<BottomProfileSegment> topLeftSegmentGroup, RightProfileSegmentGroup<BottomProfileSegment> topRightSegmentGroup, XYZ frameBottomToTopDirection)

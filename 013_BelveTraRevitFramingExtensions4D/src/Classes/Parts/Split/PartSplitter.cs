@@ -1051,8 +1051,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
         /// </summary>
         public static List<Curve> GetDivisionCurves(List<SplittingCurve> verticalDivisionCurvesBelongingToBounds)
         {
-            var result = verticalDivisionCurvesBelongingToBounds.Select(x => x.SplitCurve).DistinctByExt(x => x, new CurveComparer()).ToList();
-            return result;
+            return verticalDivisionCurvesBelongingToBounds.Select(x => x.SplitCurve).DistinctByExt(x => x, new CurveComparer()).ToList();
         }
 
         /// <summary>

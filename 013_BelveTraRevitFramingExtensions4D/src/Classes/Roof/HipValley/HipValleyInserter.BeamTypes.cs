@@ -59,8 +59,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley
 			else
 			{
 				var filter = GetFamilyNameFilter(beamRoofbeamType);
-				var result = ElementFilterUtils.FilterOutFamilySymbols(beamTypes, filter, null, StructuralMaterialType.Wood);
-				return result;
+				return ElementFilterUtils.FilterOutFamilySymbols(beamTypes, filter, null, StructuralMaterialType.Wood);
 			}
 		}
 

@@ -28,8 +28,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
         {
             if (studUid == null)
                 return null;
-            var result = frame.FindVerticalSegmentByBeamUid(studUid, out var tmp);
-            return result;
+            return frame.FindVerticalSegmentByBeamUid(studUid, out var tmp);
         }
         /// <summary>
         /// Поиск segmentа фрейма по UID балки
@@ -38,8 +37,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
         /// <returns>null - если stud не пренадлежит текущему фрейму</returns>
         public static VerticalFrameSegment FindVerticalSegmentByBeamUid(this TotalFrame frame, string studUid, out StudType studType) 
         {
-            var s = frame.FindVerticalSegmentByBeamUid(studUid, out studType, out var tmp);
-            return s;
+            return frame.FindVerticalSegmentByBeamUid(studUid, out studType, out var tmp);
         }
         /// <summary>
         /// Tries each kind of vertical part in a fixed order and stops at the first match, so a
@@ -855,8 +853,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
         {
             // Matches by segment UID through ProfileSegmentUtils, not by the beam held on the
             // profile curve.
-            var result = ProfileSegmentUtils.Find(frame.TopLeftProfileSegmentGroup, frame.TopRightProfileSegmentGroup, uid);
-            return result;
+            return ProfileSegmentUtils.Find(frame.TopLeftProfileSegmentGroup, frame.TopRightProfileSegmentGroup, uid);
         }
 
         /// <summary>

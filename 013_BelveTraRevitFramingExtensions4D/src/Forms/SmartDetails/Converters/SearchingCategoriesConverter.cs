@@ -53,8 +53,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                 // Convert always filters with the Bottom direction, so the LT-only MEP removals
                 // never apply here.
                 var categoriesToRemove = GetCategoriesToRemove(connectionType, ConnectionDirection.Bottom, bic);
-                var result = allCategories.Where(c => categoriesToRemove.All(val => (int)val != c.ElementID.IntegerValue)).OrderBy(v => v.Name);
-                return result;
+                return allCategories.Where(c => categoriesToRemove.All(val => (int)val != c.ElementID.IntegerValue)).OrderBy(v => v.Name);
             }
             catch { }
             // After any exception the input list is returned unchanged and unsorted.

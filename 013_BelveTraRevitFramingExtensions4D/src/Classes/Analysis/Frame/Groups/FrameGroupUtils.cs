@@ -73,8 +73,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
         public static List<Element> GetHostObjectsInGroup(Group group)
         {
             var hostFilter = FramedHostObjectSelectionManager.GetHostObjectSelectionFilter(false);
-            var result = GroupUtils.GetAllGroupElements(group).Where(x => hostFilter.AllowElement(x)).ToList();
-            return result;
+            return GroupUtils.GetAllGroupElements(group).Where(x => hostFilter.AllowElement(x)).ToList();
         }
 
         public static bool AddDetails = false;

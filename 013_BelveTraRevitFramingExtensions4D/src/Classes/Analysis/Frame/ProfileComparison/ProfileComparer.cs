@@ -168,8 +168,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.ProfileCompa
             });
 
             fromProfilePoints.Sort(new XYZ_ByMultipleDirectionComparer(from.ProfilePlane.LeftToRight, from.ProfilePlane.BottomToTop));
-            var result = fromProfilePoints.FirstOrDefault();
-            return result;
+            return fromProfilePoints.FirstOrDefault();
         }
 
         public static bool IsOpeningEdgeLoopsEqual(
@@ -195,9 +194,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.ProfileCompa
                 // not pair curves one to one.
                 if (openingProfilesProfile0.Count == openingProfilesProfile1.Count)
                 {
-                    var res = openingProfilesProfile0.All(
+                    return openingProfilesProfile0.All(
                         profile0Curve => openingProfilesProfile1.Any(profile1Curve => profile0Curve.CreateTransformed(finalTransformToProfile0).IsCurvesEqual(profile1Curve.CreateTransformed(finalTransformToProfile1), 0.0001)));
-                    return res;
                 }
             }
             catch { }
@@ -374,8 +372,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.ProfileCompa
 
                     // This is a one-way match: each T-point of host0 needs some coincident T-point
                     // of host1, and duplicates are not paired off.
-                    var result = tJoinPoints.All(tp0 => tJoinPoints1.Any(tp1 => finalTransformToProfile0.OfPoint(tp0).IsTwoPointsEqual(finalTransformToProfile1.OfPoint(tp1))));
-                    return result;
+                    return tJoinPoints.All(tp0 => tJoinPoints1.Any(tp1 => finalTransformToProfile0.OfPoint(tp0).IsTwoPointsEqual(finalTransformToProfile1.OfPoint(tp1))));
                 }
                 else
                 {

@@ -174,11 +174,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.ProfileCompa
             {
                 var openingProfilesProfile0 = this.OpeningEdgeArray.GetEdgesAsCurves();
                 var openingProfilesProfile1 = destOpeningData.OpeningEdgeArray.GetEdgesAsCurves();
-                var result = openingProfilesProfile0.All(
+                return openingProfilesProfile0.All(
                     profile0Curve => openingProfilesProfile1.Any(
                         profile1Curve =>
                         profile0Curve.CreateTransformed(finalTransformToProfile0).IsCurvesEqual(profile1Curve.CreateTransformed(finalTransformToProfile1), 0.0001)));
-                return result;
             }
             catch { }
             return false;

@@ -41,8 +41,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views.Tag
         public List<Element> GetFilteredElements(List<Element> allFrameBeams)
         {
             // Zero-volume elements are dropped before the layer test.
-            var ret = allFrameBeams.FindAll(x => x.IsNonZeroVolume()).Where(x => _isCurrentLayerStrFraming(x)).Cast<Element>().ToList();
-            return ret;
+            return allFrameBeams.FindAll(x => x.IsNonZeroVolume()).Where(x => _isCurrentLayerStrFraming(x)).Cast<Element>().ToList();
         }
         public void CreateTagsByViewConfig<T>(View v, List<T> allFrameBeams, List<Element> assemblyMembers) where T : Element
         {

@@ -169,14 +169,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
 
             try
             {
-                var res = BelveTra.Utilities.AppDomainUtils.ApplicationData
+                return BelveTra.Utilities.AppDomainUtils.ApplicationData
                         .DeserializeXmlFromPath(typeof(FrameInfoOpeningConfig)
                                                 , Path.Combine(
                                                     GetPath(confData, createDirecotryIfNotExists)
                                                     , openingConfigurationName + ".xml")
                                                 , false
                                                 ) as FrameInfoOpeningConfig;
-                return res;
             }
             catch
             { }

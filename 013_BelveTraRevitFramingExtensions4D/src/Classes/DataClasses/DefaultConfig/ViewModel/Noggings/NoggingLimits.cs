@@ -59,10 +59,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
     /// </summary>
     public bool IsJoinOpeningsEnabled()
     {
-      var b = (PlacementLimits == NoggingPlacementLimits.SkipOpenings ||
+      return (PlacementLimits == NoggingPlacementLimits.SkipOpenings ||
                PlacementLimits == NoggingPlacementLimits.OnlyOpenings) &&
               DoubleUtilities.IsMoreThenZero(JoinOpeningsIfDistanceLessThan);
-      return b;
     }
   }
 }

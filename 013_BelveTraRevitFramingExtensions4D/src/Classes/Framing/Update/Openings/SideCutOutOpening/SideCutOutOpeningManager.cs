@@ -953,8 +953,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Sid
             TotalFrame frame)
         {
             // Returns null when the opening or its settings are null, but frame must not be null.
-            var s = fOpening?.OpeningSettings?.GetTopTrimmerSymbol(doc, frame.GetCurrentLayerWidth());
-            return s;
+            return fOpening?.OpeningSettings?.GetTopTrimmerSymbol(doc, frame.GetCurrentLayerWidth());
         }
     }
 }

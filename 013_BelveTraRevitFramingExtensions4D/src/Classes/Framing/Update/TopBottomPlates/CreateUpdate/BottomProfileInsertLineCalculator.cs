@@ -113,8 +113,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
             {
                 var customJoint = PlateSegmentSeparateBlock.GetSegmentPlateSetting(blockSegment, frame, StudType.BottomStud)?.Block;
                 var customJointData = new CustomJoinDimensionAnalyzer(customJoint, frame.GetCurrentLayerWidth(), doc);
-                var result = customJointData.GetCustomDimension(XYZ.BasisX, XYZ.BasisY, false);
-                return result;
+                return customJointData.GetCustomDimension(XYZ.BasisX, XYZ.BasisY, false);
             }
             catch
             {

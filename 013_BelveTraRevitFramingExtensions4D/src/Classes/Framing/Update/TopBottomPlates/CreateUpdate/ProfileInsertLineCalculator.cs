@@ -198,8 +198,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
             {
                 var customJointData = new CustomJoinDimensionAnalyzer(block, frame.GetCurrentLayerWidth(), doc);
                 // The distance is measured in the joint's own X/Y basis, not in model coordinates.
-                var result = customJointData.GetPassThroughFromJoinEnd(XYZ.BasisX, XYZ.BasisY, out flangeOfElementThatStopsPassThrough, out flangeElementIndex);
-                return result;
+                return customJointData.GetPassThroughFromJoinEnd(XYZ.BasisX, XYZ.BasisY, out flangeOfElementThatStopsPassThrough, out flangeElementIndex);
             }
             catch
             {

@@ -57,7 +57,6 @@ public class SinglePartSplitter : IPartSplitter
     {
         // Duplicate curves are removed with CurveComparer, the first one kept, so overlapping
         // curves from different sources reach DivideParts only once.
-        var result = verticalDivisionCurvesBelongingToBounds.Select(x => x.SplitCurve).DistinctByExt(x => x, new CurveComparer()).ToList();
-        return result;
+        return verticalDivisionCurvesBelongingToBounds.Select(x => x.SplitCurve).DistinctByExt(x => x, new CurveComparer()).ToList();
     }
 }

@@ -56,8 +56,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Ope
             // The list runs from the opening outward, so the last entry is the outermost remaining
             // member; the stud type does not change the choice. Null here makes the reconnect
             // below fail silently.
-            var res = beamsFromOpeningToOutside.LastOrDefault();
-            return res;
+            return beamsFromOpeningToOutside.LastOrDefault();
         }
 
         protected virtual List<FamilyInstance> GetBeamsFromOpeningToOutsideOnSide(FrameSide side)
