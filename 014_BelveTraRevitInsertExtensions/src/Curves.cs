@@ -41,7 +41,6 @@ namespace BelveTra.Revit.InsertExtensions
 		{
 			try
 			{
-				Curve res = null;
 				XYZ oCenterLineVector = LocationUtils.GetVectorOfElementLocationLine(e);
 				Curve oCurve = LocationExtensionUtils.GetLocationCurveCurveRecalculated(e);
 				double h = BeamUtils.GetH(e) / 2;
@@ -54,15 +53,11 @@ namespace BelveTra.Revit.InsertExtensions
 				// plus the direction times the original length.
 				XYZ ptMove = pt + vz * h;
 				XYZ ptMove2 = ptMove + direction * l;
-				Line newLine = LineUtils.NewLineBound(ptMove, ptMove2);
-				Curve hh = newLine;
-				res = hh;
-				return res;
+				return LineUtils.NewLineBound(ptMove, ptMove2);
 			}
 			catch
 			{
-				Curve gg = null;
-				return gg;
+				return null;
 			}
 		}
 
@@ -556,8 +551,7 @@ namespace BelveTra.Revit.InsertExtensions
 					var lineEl = elCurve as Line;
 					if (!lineEl.Direction.IsAlmostEqualTo((lineCenterLi.Direction)))
 					{
-						Line newLineBound = LineUtils.NewLineBound(lineCenterLi.GetEndPoint(1), lineCenterLi.GetEndPoint(0));
-						return newLineBound;
+						return LineUtils.NewLineBound(lineCenterLi.GetEndPoint(1), lineCenterLi.GetEndPoint(0));
 					}
 				}
 			}
@@ -871,8 +865,7 @@ namespace BelveTra.Revit.InsertExtensions
 			// The result is the input point moved first along vectorX by xl, then along vectorY by
 			// yl.
 			XYZ pointX = point + vectorX * xl;
-			XYZ pointY = pointX + vectorY * yl;
-			return pointY;
+			return pointX + vectorY * yl;
 		}
 
 		/// <summary>
@@ -893,8 +886,7 @@ namespace BelveTra.Revit.InsertExtensions
 						double offset = element.GetParameterValueAsDoubleNotNullable(HostOffsetParameter);
 						XYZ p1 = CurveUtils.GetEndPoint(oCurve, 0);
 						XYZ p2 = CurveUtils.GetEndPoint(oCurve, 1);
-						Line l = LineUtils.NewLineBound(p1.GetXYZWithZ(p1.Z + offset), p2.GetXYZWithZ(p2.Z + offset));
-						return l;
+						return LineUtils.NewLineBound(p1.GetXYZWithZ(p1.Z + offset), p2.GetXYZWithZ(p2.Z + offset));
 					}
 					catch
 					{
@@ -929,8 +921,7 @@ namespace BelveTra.Revit.InsertExtensions
 						double offset = element.GetParameterValueAsDoubleNotNullable(HostOffsetParameter);
 						XYZ p1 = CurveUtils.GetEndPoint(oCurve, 0);
 						XYZ p2 = CurveUtils.GetEndPoint(oCurve, 1);
-						Line l = LineUtils.NewLineBound(p1.GetXYZWithZ(p1.Z + offset), p2.GetXYZWithZ(p2.Z + offset));
-						return l;
+						return LineUtils.NewLineBound(p1.GetXYZWithZ(p1.Z + offset), p2.GetXYZWithZ(p2.Z + offset));
 					}
 					catch
 					{

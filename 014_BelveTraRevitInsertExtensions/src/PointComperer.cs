@@ -17,9 +17,7 @@ namespace BelveTra.Revit.InsertExtensions
         /// </summary>
         public bool Equals(PointElementAndCurve x, PointElementAndCurve y)
         {
-            var a = x.Point.IsAlmostEqualTo(y.Point, 0.0001);
-
-            return a;
+            return x.Point.IsAlmostEqualTo(y.Point, 0.0001);
         }
         public int GetHashCode(PointElementAndCurve obj)
         {
@@ -27,9 +25,7 @@ namespace BelveTra.Revit.InsertExtensions
             // points straddling a rounding boundary can still hash differently.
             var b = string.Format("{0:#.####}{1:#.####}{2:#.####}", obj.Point.X, obj.Point.Y, obj.Point.Z);
 
-            var a = b.GetHashCode();
-
-            return a;
+            return b.GetHashCode();
         }
     }
 }

@@ -708,9 +708,7 @@ namespace BelveTra.Revit.InsertExtensions
                     {
                         if (IfToGetWHFromConnectors(mep))
                         {
-                            var retVal = MepCurveWidthHeightVectors.GetMepCurveWHVectorsByPositiveDirection(mep);
-
-                            return retVal;
+                            return MepCurveWidthHeightVectors.GetMepCurveWHVectorsByPositiveDirection(mep);
                         }
                     }
                 }
@@ -762,9 +760,7 @@ namespace BelveTra.Revit.InsertExtensions
                     XYZ lineVector = curve.GetVectorOfCurve();
                     XYZ crossLineBasisZ = lineVector.GetCrossProduct(XYZ.BasisZ);
 
-                    XYZ projectedLineVectorTop = lineVector.GetCrossProduct(crossLineBasisZ);
-
-                    return projectedLineVectorTop;
+                    return lineVector.GetCrossProduct(crossLineBasisZ);
                 }
             }
             catch (Exception)
@@ -870,9 +866,7 @@ namespace BelveTra.Revit.InsertExtensions
             {
             }
 
-            XYZ newPoint = point + lineVector.Negate() * distance;
-
-            return newPoint;
+            return point + lineVector.Negate() * distance;
         }
 
 

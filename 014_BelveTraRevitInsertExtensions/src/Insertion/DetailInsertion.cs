@@ -489,7 +489,6 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
         {
             try
             {
-                var result = false;
                 // Facing × Hand gives the normal of the instance's work plane, which is compared
                 // against the search direction below.
                 var detailFamilyInstanceWorkPlaneNormal = detail.FacingOrientation.CrossProduct(detail.HandOrientation);
@@ -525,8 +524,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                         isWorkPlaneFlipped = !isWorkPlaneFlipped;
                     }
                 }
-                result = isWorkPlaneFlipped;
-                return result;
+                return isWorkPlaneFlipped;
             }
             catch
             {

@@ -913,8 +913,7 @@ namespace BelveTra.Revit.InsertExtensions.Model
             }
             // Example: a host 0.5 wide with Right placement gives a vector from centre to the
             // right end of 0.25, so the plane moves 0.25.
-            double length = moveVector != null ? moveVector.GetLength() : 0.0;
-            return length;
+            return moveVector != null ? moveVector.GetLength() : 0.0;
         }
 
         private XYZ GetProjectionsWithPointBasedElements(SixBoundingPlanes hostBoundingPlanes, Line mainElementLine,

@@ -84,8 +84,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Validators
         /// </summary>
         public bool IsValidInsertion(InsertInfo insertInfo)
         {
-            bool isParallel = insertInfo.InsertFace.GetNormal().IsParallel(insertInfo.FaceSearchingLine.Direction, 0.0001);
-            return isParallel;
+            return insertInfo.InsertFace.GetNormal().IsParallel(insertInfo.FaceSearchingLine.Direction, 0.0001);
         }
     }
 

@@ -88,8 +88,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Base
 			var farestPoint = GetFarestPoint(searchingLine.GetEndPoint(0), allIntersections.Select(x => x.Item1));
 			intersectionPoint = farestPoint;
 			var indexOfFarestPoint = allIntersections.FindIndex(x => x.Item1.IsTwoPointsEqual(farestPoint));
-			var farestFace = indexOfFarestPoint < 0 ? null : allIntersections.ElementAt(indexOfFarestPoint).Item2;
-			return farestFace;
+			return indexOfFarestPoint < 0 ? null : allIntersections.ElementAt(indexOfFarestPoint).Item2;
 		}
 
 		/// <summary>

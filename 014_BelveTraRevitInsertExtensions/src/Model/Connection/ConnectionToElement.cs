@@ -374,8 +374,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Connection
         {
             if (host is MepHost hostMep && hostMep.IsVertical() && insertion?.PlaceOnHostSideValidator != null)
             {
-                var result = insertion.PlaceOnHostSideValidator.GetVectorToConnectedElement();
-                return result;
+                return insertion.PlaceOnHostSideValidator.GetVectorToConnectedElement();
             }
 
             return GetStandardConnectionDirection(host, connectionType);

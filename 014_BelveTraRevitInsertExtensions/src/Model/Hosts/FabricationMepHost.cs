@@ -147,8 +147,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
             var testPlane = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(FamilyPlacementDatumModel.GetVerticalMepHand(), testP);
             var closest = anyFaceOfConnectedElement.GetFaceEdges().Select(edge => ProjectionUtils.PointProjectionOnPlane(testPlane,
                 ProjectionUtils.GetPointProjected(edge.CreateTransformed(linkedFileTransform), testP))).OrderBy(projected => projected.DistanceTo(testP)).FirstOrDefault();
-            var vectorToHost = VectorUtils.GetVectorOnPlane(testP, closest, testPlane);
-            return vectorToHost;
+            return VectorUtils.GetVectorOnPlane(testP, closest, testPlane);
         }
 
     }

@@ -18,8 +18,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         {
             // The normal is -(facing × hand). For example, facing X and hand Y give X×Y = Z, so
             // the normal is -Z.
-            XYZ faceNormal = predefinedFacingOrientation.CrossProduct(predefinedHandOrientation).Negate().Normalize();
-            return faceNormal;
+            return predefinedFacingOrientation.CrossProduct(predefinedHandOrientation).Negate().Normalize();
         }
     }
     /// <summary>
@@ -50,9 +49,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         public XYZ GetNeededFaceNormal(XYZ predefinedFacingOrientation, XYZ predefinedHandOrientation)
         {
             XYZ familyFacingOrientation = GetFamilyFacingOrientationFromStandartNorthPointingFacingOrientation(predefinedFacingOrientation, predefinedHandOrientation);
-            XYZ faceNormal = familyFacingOrientation.CrossProduct(predefinedHandOrientation).Negate().Normalize();
-            
-            return faceNormal;
+            return familyFacingOrientation.CrossProduct(predefinedHandOrientation).Negate().Normalize();
         }
 
         private XYZ GetFamilyFacingOrientationFromStandartNorthPointingFacingOrientation(XYZ predefinedFacingOrientation, XYZ predefinedHandOrientation)
@@ -61,8 +58,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
             // −π/2, because C# % keeps the sign, while an angle of π/2 leaves the facing
             // unchanged.
             Transform rotTr = Transform.CreateRotation(predefinedHandOrientation, (_connectionRotatedAngle - Math.PI / 2) % (Math.PI * 2));
-            XYZ familyFacingOrientation = rotTr.OfVector(predefinedFacingOrientation);
-            return familyFacingOrientation;
+            return rotTr.OfVector(predefinedFacingOrientation);
         }
     }
 }

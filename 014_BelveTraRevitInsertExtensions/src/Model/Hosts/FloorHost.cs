@@ -29,8 +29,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
 
         public override XYZ GetFacingOrientation()
         {            
-            XYZ facingToLeft = Floor.GetHostObjectStartToEndDirection();
-            return facingToLeft;
+            return Floor.GetHostObjectStartToEndDirection();
         }        
 
         public override Line GetLocationLine()

@@ -131,8 +131,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
                     edge.CreateTransformed(linkedFileTransform)).Select(edge => edge.GetPointProjected(testP))
                     .Select(edge => testPlane.PointProjectionOnPlane(edge)).OrderBy(projected => projected.DistanceTo(testP))
                     .FirstOrDefault();
-            XYZ directionToConnectedElement = testP.GetVectorOnPlane(topMostPointOnConnectedElement, testPlane);
-            return directionToConnectedElement;
+            return testP.GetVectorOnPlane(topMostPointOnConnectedElement, testPlane);
         }
     }
 }

@@ -130,8 +130,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
             {
                 min = partHostLocLine.MakeUnbound().GetPointProjected(min);
                 max = partHostLocLine.MakeUnbound().GetPointProjected(max);
-                Line resLoc = LineUtils.NewLineBound(min, max);
-                return resLoc;
+                return LineUtils.NewLineBound(min, max);
             }
             return partHostLocLine;
         }

@@ -25,9 +25,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
 
         public override XYZ GetFacingOrientation()
         {            
-            XYZ facingToLeft = Roof.GetHostObjectStartToEndDirection();           
-
-            return facingToLeft;
+            return Roof.GetHostObjectStartToEndDirection();
         }
 
         public override Line GetLocationLine()
