@@ -1205,8 +1205,8 @@ namespace BelveTra.Revit.InsertExtensions
 
                         if (boundigBox != null)
                         {
-                            var maximalDistance = (double)config.ConnTypeSettings.MaximalSearchingDistance;
-                            var minimalSearchingDistance = (double)config.ConnTypeSettings.MinimalSearchingDistance;
+                            var maximalDistance = config.ConnTypeSettings.MaximalSearchingDistance;
+                            var minimalSearchingDistance = config.ConnTypeSettings.MinimalSearchingDistance;
 
                             // The search box is the related element's box, with its floor raised
                             // by the minimal and its top raised by the maximal searching distance.
@@ -1286,7 +1286,7 @@ namespace BelveTra.Revit.InsertExtensions
 
                     if (boundigBox != null)
                     {
-                        var maximalDistance = (double)config.ConnTypeSettings.MaximalSearchingDistance;
+                        var maximalDistance = config.ConnTypeSettings.MaximalSearchingDistance;
 
                         // searchOffset is half the height of the bounding box. Example: a box 2
                         // high gives 1.
