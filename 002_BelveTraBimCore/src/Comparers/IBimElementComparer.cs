@@ -16,8 +16,7 @@ namespace BelveTra.BimCore.Comparers
 
         public int GetHashCode(IBimElement obj)
         {
-            string _ugid = obj?.UGUID ?? "-1";
-            return _ugid.GetHashCode();
+            return (obj?.UGUID ?? "-1").GetHashCode();
         }
     }
 }

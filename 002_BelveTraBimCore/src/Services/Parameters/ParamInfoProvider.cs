@@ -193,8 +193,7 @@ namespace BelveTra.BimCore.Services.Parameters
       }
       // Non-shared parameters have no GUID, so "-1" keeps the key shape fixed.
       string shGuid = p.IsShared ? p.GUID.ToString() : "-1";
-      string guid = $"{c}-{parameterSource.ToString()}-{shGuid}-{(int)bip}";
-      return guid;
+      return $"{c}-{parameterSource.ToString()}-{shGuid}-{(int)bip}";
     }
 
     /// <summary>
