@@ -47,7 +47,7 @@ namespace BelveTra.BimCore.Services.ElementProviders {
                     if (parameters.Any()) {
                         // Parameters are matched to schedule fields by parameter id, so fields
                         // with no matching parameter are dropped from the ordering.
-                        var sortGroupParameters = parameters.Where(x => sortFiledsExtended.Any(f => f.Field.ParameterId.IntegerValue == x.P.Id.IntegerValue)).Select(x => x)?.ToList();
+                        var sortGroupParameters = parameters.Where(x => sortFiledsExtended.Any(f => f.Field.ParameterId.IntegerValue == x.P.Id.IntegerValue))?.ToList();
                         if (!CollectionUtils.IsNullOrEmptyIList(sortGroupParameters)) {
                             // Keeps the schedule's field order so the first sort field stays the
                             // primary key.

@@ -45,7 +45,7 @@ namespace BelveTra.BimCore.Services.GroupingKeys {
                 // value; otherwise the formatted value is returned unchanged.
                 if(!string.IsNullOrWhiteSpace(SplitValueCharacter) && TakeSplitMember > 0 && !string.IsNullOrWhiteSpace(k?.ToString())) {
                     string s = string.Empty;
-                    List<string> l = new List<string>() { SplitValueCharacter }.ToArray().ToList();
+                    List<string> l = new List<string>() { SplitValueCharacter };
 
                     var keySplited = k.ToString().Split(l.ToArray(), StringSplitOptions.None).ToList();
                     if(keySplited.Count > TakeSplitMember - 1) {
