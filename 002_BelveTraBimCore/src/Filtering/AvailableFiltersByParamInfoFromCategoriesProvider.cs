@@ -34,9 +34,9 @@ namespace BelveTra.BimCore.Filtering
 			try
 			{
 				// The last three arguments are passed as null, null and false.
-				var pifp = new ParamInfosByCategoriesProvider(_docH, _collectorFilterProvider, _multiElementsFilter, null, null, false);
-				var dffp = new AvailableFiltersByParamInfoProvider(_docH);
-				innerFilters = dffp.Provide(pifp.Provide(categories)).ToList();
+				var paramInfosProvider = new ParamInfosByCategoriesProvider(_docH, _collectorFilterProvider, _multiElementsFilter, null, null, false);
+				var filtersProvider = new AvailableFiltersByParamInfoProvider(_docH);
+				innerFilters = filtersProvider.Provide(paramInfosProvider.Provide(categories)).ToList();
 			}
 			catch
 			{

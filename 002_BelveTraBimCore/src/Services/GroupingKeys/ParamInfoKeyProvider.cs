@@ -45,9 +45,9 @@ namespace BelveTra.BimCore.Services.GroupingKeys {
                 // value; otherwise the formatted value is returned unchanged.
                 if(!string.IsNullOrWhiteSpace(SplitValueCharacter) && TakeSplitMember > 0 && !string.IsNullOrWhiteSpace(k?.ToString())) {
                     string s = string.Empty;
-                    List<string> l = new List<string>() { SplitValueCharacter };
+                    List<string> separators = new List<string>() { SplitValueCharacter };
 
-                    var keySplited = k.ToString().Split(l.ToArray(), StringSplitOptions.None).ToList();
+                    var keySplited = k.ToString().Split(separators.ToArray(), StringSplitOptions.None).ToList();
                     if(keySplited.Count > TakeSplitMember - 1) {
                         s = keySplited[TakeSplitMember - 1];
                     }

@@ -186,14 +186,14 @@ namespace BelveTra.BimCore.Services.Parameters
     {
       // Built-in parameters are keyed by enum name so the key does not depend on the display
       // language; user parameters fall back to their definition name.
-      string c = bip != BuiltInParameter.INVALID ? bip.ToString() : p.Definition.Name;
+      string name = bip != BuiltInParameter.INVALID ? bip.ToString() : p.Definition.Name;
       if (bip == BuiltInParameter.ALL_MODEL_MARK)
       {
-        c = "ALL_MODEL_MARK";
+        name = "ALL_MODEL_MARK";
       }
       // Non-shared parameters have no GUID, so "-1" keeps the key shape fixed.
       string shGuid = p.IsShared ? p.GUID.ToString() : "-1";
-      return $"{c}-{parameterSource.ToString()}-{shGuid}-{(int)bip}";
+      return $"{name}-{parameterSource.ToString()}-{shGuid}-{(int)bip}";
     }
 
     /// <summary>

@@ -71,11 +71,11 @@ namespace BelveTra.BimCore.Services.Parameters
           , false
           , _separateSharedParametersFromInstance);
 
-        IEnumerable<ParamInfo> h = pInfoProvider.Provide(elements);
+        IEnumerable<ParamInfo> paramInfos = pInfoProvider.Provide(elements);
         // Same parameter seen on several elements collapses to its first description by key.
-        IEnumerable<ParamInfo> pls = h.DistinctByExt(x => x.Guid);
+        IEnumerable<ParamInfo> distinctParamInfos = paramInfos.DistinctByExt(x => x.Guid);
         // Alphanumeric order puts "Level 2" before "Level 10".
-        return pls.OrderBy(x => x.Name, new AlphanumComparatorIvariantCultureInfo<string>())?.ToList();
+        return distinctParamInfos.OrderBy(x => x.Name, new AlphanumComparatorIvariantCultureInfo<string>())?.ToList();
       }
       return null;
     }
