@@ -33,7 +33,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
     public abstract class DetailInserterBase : IDetailInserter
     {
         protected ElementHostBase _elementHostBase;
-        protected SDRule fx;
+        protected SDRule _detailRule;
         protected FamilySymbol _familySymbol;
         protected Document _doc;
         protected IDetailsLayouter _layouter;
@@ -136,7 +136,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
 
         public IEnumerable<PointDetailInsertion> InsertDetail(IEnumerable<PointDetailInsertion> detailInsertions)
         {
-            return InsertDetail(detailInsertions, fx.XAxis.Location);
+            return InsertDetail(detailInsertions, _detailRule.XAxis.Location);
         }
 
         /// <summary>
@@ -154,16 +154,16 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
             // Split rules cut the MEP curve at the laid-out points and insert union fittings
             // there. Face search and validation are skipped. The cast requires the host to be an
             // ElementHost holding an MEPCurve.
-            if (fx.IsSplitRule)
+            if (_detailRule.IsSplitRule)
             {
                 var insertedUnions = new BelveTra.Revit.InsertExtensions.Spliting.MepSplitter(_doc, _familySymbol)
                     .SplitAndInsertUnionFittingsBetween((_elementHostBase as ElementHost).Element as MEPCurve,
                         detailInsertions.Select(x=>x.LayoutLocation).ToList());
                 foreach (var insertedUnion in insertedUnions)
                 {
-                    var insertedPointDetail = new PointDetailInsertion(insertedUnion.GetLocationPointPoint(), fx.ConnTypeSettings.DoNotPlaceDetailInPointIfAnotherDetailExists);
+                    var insertedPointDetail = new PointDetailInsertion(insertedUnion.GetLocationPointPoint(), _detailRule.ConnTypeSettings.DoNotPlaceDetailInPointIfAnotherDetailExists);
                     insertedPointDetail.SetInsertedDetail(insertedUnion,
-                                _elementHostBase as ElementHost, fx,
+                                _elementHostBase as ElementHost, _detailRule,
                                 insertedUnion.GetLocationPointPoint(), null,
                                LineUtils.NewLineBound(XYZ.Zero, XYZ.Zero + XYZ.BasisZ * 1));
                     if (insertedPointDetail != null)
@@ -181,7 +181,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
             foreach (var point in detailInsertions)
             {
                 // ReverseBeam forces the top-by-project direction for every point.
-                bool topByProject = fx.DetailSettings.ReverseBeam || point.TopByProject;
+                bool topByProject = _detailRule.DetailSettings.ReverseBeam || point.TopByProject;
 
                 IEnumerable<XYZ> faceSearchinhDirections = _elementHostBase.GetFaceSearchingDirections(searchingDirection, topByProject).ToList();
                 IEnumerable<XYZ> tempFaceSearchinhDirections = faceSearchinhDirections;
@@ -191,11 +191,11 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                 // the direction already points to.
                 if (point.ConnectedElementDirectionFromConnection != null
                     && _elementHostBase is StructuralFramingHost
-                    && (fx.IsSideRule() || fx.IsHeightRule()))
+                    && (_detailRule.IsSideRule() || _detailRule.IsHeightRule()))
                 {
                     if (point.SearchingDirection.HasValue)
                     {
-                        tempFaceSearchinhDirections = _elementHostBase.GetFaceSearchingDirections(point.SearchingDirection.Value, fx).ToList();
+                        tempFaceSearchinhDirections = _elementHostBase.GetFaceSearchingDirections(point.SearchingDirection.Value, _detailRule).ToList();
                     }
 
                     List<XYZ> searchDirectionsByConnectedElementDirection = new List<XYZ>();
@@ -226,7 +226,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                 }
                 else if (point.SearchingDirection.HasValue)
                 {
-                    tempFaceSearchinhDirections = _elementHostBase.GetFaceSearchingDirections(point.SearchingDirection.Value, fx).ToList();
+                    tempFaceSearchinhDirections = _elementHostBase.GetFaceSearchingDirections(point.SearchingDirection.Value, _detailRule).ToList();
                 }
 
                 foreach (var faceSearchingDirection in tempFaceSearchinhDirections)
@@ -247,7 +247,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                         // face's candidates together.
                         if (!hostInsertInfos.ContainsKey(faceSearchingDirection))
                         {
-                            hostInsertInfos.Add(faceSearchingDirection, new HostInsertInfo(_elementHostBase, fx, faceSearchingDirection));
+                            hostInsertInfos.Add(faceSearchingDirection, new HostInsertInfo(_elementHostBase, _detailRule, faceSearchingDirection));
                         }
                         hostInsertInfos[faceSearchingDirection].InsertInfos.Add(insertInfo);
                     }
@@ -286,7 +286,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
 
                 try
                 {
-                    insertion.ConnectToElements(elementHost, fx.ConnTypeSettings, fx.DetailSettings.CutGeometry, fx);
+                    insertion.ConnectToElements(elementHost, _detailRule.ConnTypeSettings, _detailRule.DetailSettings.CutGeometry, _detailRule);
                 }
                 catch
                 {
@@ -301,7 +301,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
         {
             var res = new List<LineDetailInsertion>();
 
-            var faceSearchingDirections = _elementHostBase.GetFaceSearchingDirections(fx.XAxis.Location, fx);
+            var faceSearchingDirections = _elementHostBase.GetFaceSearchingDirections(_detailRule.XAxis.Location, _detailRule);
 
             foreach (Line line in lines)
             {
@@ -318,22 +318,22 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                 throw new ArgumentNullException(nameof(rule), $"{nameof(rule)} cannot be null");
             }
 
-            fx = rule;
+            _detailRule = rule;
 
             // The cast gives null if the id is not a FamilySymbol.
-            _familySymbol = _doc.GetElement(fx.DetailSettings.FamilySymbolId) as FamilySymbol;
+            _familySymbol = _doc.GetElement(_detailRule.DetailSettings.FamilySymbolId) as FamilySymbol;
             CreateFamilyInstanceUtils.ActivateSymbolIfNeeded(_familySymbol);
         }
 
         public Line GetLayoutLine()
         {
-            if (fx.IsSidePointRule() || fx.IsHeightPointRule()
-                || fx.IsHorizontalSideLineRule() || fx.IsHeightLineRule() 
-                || fx.IsHeightLineRuleCopy())
+            if (_detailRule.IsSidePointRule() || _detailRule.IsHeightPointRule()
+                || _detailRule.IsHorizontalSideLineRule() || _detailRule.IsHeightLineRule() 
+                || _detailRule.IsHeightLineRuleCopy())
             {
                 return _elementHostBase.LengthCurve;
             }
-            else if (fx.IsEndPointRule() || fx.IsVerticalSideLineRule() || fx.IsEndLineRule())
+            else if (_detailRule.IsEndPointRule() || _detailRule.IsVerticalSideLineRule() || _detailRule.IsEndLineRule())
             {
                 return _elementHostBase.HeightCurve;
             }
@@ -347,23 +347,23 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
             // With ReverseBeam, the host's defining line along the by-project direction is
             // preferred. The code falls back to the plain curves when there is no such direction
             // or no matching line.
-            if (fx.DetailSettings.ReverseBeam)
+            if (_detailRule.DetailSettings.ReverseBeam)
             {
                 XYZ tempDirection = null;
 
-                if (fx.IsSidePointRule() || fx.IsHorizontalSideLineRule())
+                if (_detailRule.IsSidePointRule() || _detailRule.IsHorizontalSideLineRule())
                 {
                     tempDirection = _elementHostBase.GetDirectionByProject(Location.LeftByProject);
                 }
 
-                if (fx.IsEndPointRule() || fx.IsHeightPointRule()
-                    || fx.IsHeightLineRule() || fx.IsHeightLineRuleCopy() 
-                    || fx.IsEndLineRule())
+                if (_detailRule.IsEndPointRule() || _detailRule.IsHeightPointRule()
+                    || _detailRule.IsHeightLineRule() || _detailRule.IsHeightLineRuleCopy() 
+                    || _detailRule.IsEndLineRule())
                 {
                     tempDirection = _elementHostBase.GetDirectionByProject(Location.RightByProject);
                 }
 
-                if (fx.IsVerticalSideLineRule())
+                if (_detailRule.IsVerticalSideLineRule())
                 {
                     tempDirection = _elementHostBase.GetDirectionByProject(Location.TopByProject);
                 }
@@ -379,17 +379,17 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                 }
             }
 
-            if (fx.IsSidePointRule() || fx.IsHorizontalSideLineRule())
+            if (_detailRule.IsSidePointRule() || _detailRule.IsHorizontalSideLineRule())
             {
                 return _elementHostBase.HeightCurve;
             }
-            else if (fx.IsEndPointRule() || fx.IsHeightPointRule()
-                    || fx.IsHeightLineRule() || fx.IsHeightLineRuleCopy() 
-                    || fx.IsEndLineRule())
+            else if (_detailRule.IsEndPointRule() || _detailRule.IsHeightPointRule()
+                    || _detailRule.IsHeightLineRule() || _detailRule.IsHeightLineRuleCopy() 
+                    || _detailRule.IsEndLineRule())
             {
                 return _elementHostBase.WidthCurve;
             }
-            else if (fx.IsVerticalSideLineRule())
+            else if (_detailRule.IsVerticalSideLineRule())
             {
                 return _elementHostBase.LengthCurve;
             }
@@ -441,7 +441,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
             var tempFaceSearchingLine = faceSearchingLine;
             // With ReverseBeam, the search line is rebuilt from the hit point, along the normal of
             // the side plane found from the outer half of the original line.
-            if (fx.DetailSettings.ReverseBeam)
+            if (_detailRule.DetailSettings.ReverseBeam)
             {
                 var tempPlane = _elementHostBase.GetSidePlane(Line.CreateBound(faceSearchingLine.GetCenter(), faceSearchingLine.GetEndPoint(1)));
                 tempFaceSearchingLine = _elementHostBase.GetFaceSearchingLine(insertionLocation, tempPlane.Normal);
@@ -486,10 +486,10 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
             FamilyInstance insertedDetail = null;
 
             XYZ referenceDirection = elementHost.GetReferenceDirection(insertInfo.FaceSearchingLine.Direction,
-                fx.XAxis.Location, insertInfo.Insertion.PlaceOnHostSideValidator, fx.DetailSettings.ReverseBeam);
+                _detailRule.XAxis.Location, insertInfo.Insertion.PlaceOnHostSideValidator, _detailRule.DetailSettings.ReverseBeam);
 
             // ReverseBeam flips the reference direction that the host computed.
-            if (fx.DetailSettings.ReverseBeam)
+            if (_detailRule.DetailSettings.ReverseBeam)
             {
                 referenceDirection = -referenceDirection;
             }
@@ -532,7 +532,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
 
             if (insertedDetail is not null)
             {
-                new AdditionalFliperOnLTAndButtAndOtherConnections().FlipRotateIfNeeded(fx, insertedDetail, insertInfo, elementHost);
+                new AdditionalFliperOnLTAndButtAndOtherConnections().FlipRotateIfNeeded(_detailRule, insertedDetail, insertInfo, elementHost);
 
                 bool insertDetailReferenceDirectionIsBuged = insertInfo.InsertDetailReferenceDirectionIsBuged();
                 if (insertDetailReferenceDirectionIsBuged)
@@ -562,7 +562,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                 // A copy is returned, so the layout insertion object itself is not changed.
                 res = insertInfo.Insertion.GetCopy() as PointDetailInsertion;
 
-                res.SetInsertedDetail(insertedDetail, elementHost, fx,
+                res.SetInsertedDetail(insertedDetail, elementHost, _detailRule,
                     insertInfo.InsertLocation,
                     insertInfo.InsertFace?.Face,
                     insertInfo.FaceSearchingLine, null, insertInfo.LocationDeterminedFromSearchDirection);
@@ -616,7 +616,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                 
                 var res = new LineDetailInsertion(insertionLine);
 
-                res.SetInsertedDetail(insertedDetail, elementHost, fx,
+                res.SetInsertedDetail(insertedDetail, elementHost, _detailRule,
                     insertionLine,
                     insertFace?.Face,
                     faceSearchingLine);

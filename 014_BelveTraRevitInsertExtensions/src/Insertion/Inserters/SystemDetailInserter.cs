@@ -26,7 +26,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
         public override IEnumerable<LineDetailInsertion> InsertDetail(Line line, FamilySymbol familySymbol, IEnumerable<XYZ> faceSearchingDirections)
         {
             var inserter = new DetailInserter(GetElementHost(line.Evaluate(0.5, true)) ?? _elementHostSystem.ElementHosts.First(), _layouter);
-            inserter.SetRule(fx);
+            inserter.SetRule(_detailRule);
             return inserter.InsertDetail(line, familySymbol, faceSearchingDirections);
         }
 

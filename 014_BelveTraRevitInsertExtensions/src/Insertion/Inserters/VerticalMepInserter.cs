@@ -70,7 +70,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                     {
                         if (!hostInsertInfos.ContainsKey(faceSearchingDirection))
                         {
-                            hostInsertInfos.Add(faceSearchingDirection, new HostInsertInfo(_elementHostBase, fx, faceSearchingDirection));
+                            hostInsertInfos.Add(faceSearchingDirection, new HostInsertInfo(_elementHostBase, _detailRule, faceSearchingDirection));
                         }
 
                         hostInsertInfos[faceSearchingDirection].InsertInfos.Add(insertInfo);
