@@ -27,7 +27,7 @@ namespace BelveTra.Revit.InsertExtensions
         /// <summary>
         /// The facing orientation, read once when the host is built.
         /// </summary>
-        protected XYZ fr;
+        protected XYZ _facingOrientation;
 
         protected ElementHost(Element element) : this(element, false, false) { }
 
@@ -72,7 +72,7 @@ namespace BelveTra.Revit.InsertExtensions
 
         protected virtual Transform _transform => Transform.Identity;
 
-        public override XYZ FacingToLeft => -fr;
+        public override XYZ FacingToLeft => -_facingOrientation;
 
         public abstract XYZ GetFacingOrientation();
 
@@ -97,7 +97,7 @@ namespace BelveTra.Revit.InsertExtensions
         protected virtual void Initialize(Element element)
         {
             _element = element;
-            fr = GetFacingOrientation();
+            _facingOrientation = GetFacingOrientation();
             SetDimensionLines();
         }
 
@@ -117,7 +117,7 @@ namespace BelveTra.Revit.InsertExtensions
             if (!HasMeasures) return;
 
             XYZ hand = GetLocationLineDirection().Normalize();
-            XYZ facing = (fr - hand * fr.DotProduct(hand)).Normalize();
+            XYZ facing = (_facingOrientation - hand * _facingOrientation.DotProduct(hand)).Normalize();
             XYZ height = hand.CrossProduct(-facing);
             XYZ origin = XYZ.Zero;
 

@@ -17,7 +17,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
     public class FabricationMepHost : ElementHost
     {
         private FabricationPart _fabricationPart;
-        public override XYZ FacingToLeft { get { return -fr; } }
+        public override XYZ FacingToLeft { get { return -_facingOrientation; } }
         public FabricationMepHost(FabricationPart mepCurve) : base(mepCurve)
         {
             _fabricationPart = mepCurve;

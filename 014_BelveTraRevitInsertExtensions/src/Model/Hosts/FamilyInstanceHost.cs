@@ -19,7 +19,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         /// </summary>
         public FamilyInstanceHost(FamilyInstance element, bool topByProject = false) : base(element, topByProject, false) {}
 
-        public override XYZ FacingToLeft { get { return -fr; } }
+        public override XYZ FacingToLeft { get { return -_facingOrientation; } }
         public override bool IsFacingFlipped()
         {
             return _element.IsFacingFliped();
@@ -85,7 +85,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         /// <summary>
         /// Unlike the base class, the sign here depends on the facing flip.
         /// </summary>
-        public override XYZ FacingToLeft => IsFacingFlipped() ? fr : -fr;
+        public override XYZ FacingToLeft => IsFacingFlipped() ? _facingOrientation : -_facingOrientation;
 
         public override bool IsFacingFlipped()
         {
@@ -197,8 +197,8 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
             }
 
             // Length and height curves are projected onto the plane through the beam center with
-            // normal fr, which puts both in the beam's mid plane.
-            Plane planeByFacingOrientation = PlaneUtils.NewPlane(fr, structLine.GetCenter());
+            // the facing as normal, which puts both in the beam's mid plane.
+            Plane planeByFacingOrientation = PlaneUtils.NewPlane(_facingOrientation, structLine.GetCenter());
             _lengthCurve = planeByFacingOrientation.LineProjectationOnPlane(_lengthCurve);
             _heightCurve = planeByFacingOrientation.LineProjectationOnPlane(_heightCurve);
         }

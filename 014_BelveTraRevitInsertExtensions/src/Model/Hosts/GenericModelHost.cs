@@ -37,7 +37,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         {
             Line line = base.GetLocationLine();
 
-            if (XYZ.BasisZ.IsAlmostEqualTo(fr.CrossProduct(line.Direction)))
+            if (XYZ.BasisZ.IsAlmostEqualTo(_facingOrientation.CrossProduct(line.Direction)))
             {
                 return line;
             }

@@ -20,7 +20,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
     /// </summary>
     public class MepHost : ElementHost
     {
-        public override XYZ FacingToLeft { get { return -fr; } }
+        public override XYZ FacingToLeft { get { return -_facingOrientation; } }
 
         public MepHost(Element mepCurve) : base(mepCurve, false, false){}
 

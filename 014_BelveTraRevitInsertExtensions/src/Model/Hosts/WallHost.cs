@@ -19,7 +19,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
     {
         public WallHost(Wall wall) : base(wall, false, false) {}
 
-        public override XYZ FacingToLeft => -fr;
+        public override XYZ FacingToLeft => -_facingOrientation;
 
         public override bool IsFacingFlipped()
         {
@@ -40,9 +40,9 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         public override Line GetLocationLine()
         {
             Line line = SelectAsLineOrCreate((_element.Location as LocationCurve).Curve);
-            // The line is kept only when fr × direction is +Z, and reversed otherwise. For
-            // example, fr = Y and a line along X give Y×X = −Z, so the line is reversed to −X.
-            if (XYZ.BasisZ.IsAlmostEqualTo(fr.CrossProduct(line.Direction)))
+            // The line is kept only when facing × direction is +Z, and reversed otherwise. For
+            // example, a facing of Y and a line along X give Y×X = −Z, so the line is reversed to −X.
+            if (XYZ.BasisZ.IsAlmostEqualTo(_facingOrientation.CrossProduct(line.Direction)))
             {
                 return line;
             }
