@@ -455,22 +455,22 @@ namespace BelveTra.Revit.InsertExtensions.Model
                     var elementFaces = BelveTra.Geometry.FaceUtils.GetFacesAll(foundElementTuple.Item1);
                     // Face distance is measured in the found element's local coordinates, hence
                     // the inverse transform of the projected line.
-                    var q = SmallestDistanceToFaces(elementFaces, foundElementTuple.Item2.Inverse.OfLine(projLine));
+                    var closestFace = SmallestDistanceToFaces(elementFaces, foundElementTuple.Item2.Inverse.OfLine(projLine));
 
                     // A null face means the element had no faces, since any finite distance, even
                     // infinity, picks a face otherwise.
-                    if (q.Item2 == null)
+                    if (closestFace.Item2 == null)
                     {
                         continue;
                     }
 
 
-                    if (!(q.Item1.IsBetween(_connectionSettings.MinimalSearchingDistance, _connectionSettings.MaximalSearchingDistance)))
+                    if (!(closestFace.Item1.IsBetween(_connectionSettings.MinimalSearchingDistance, _connectionSettings.MaximalSearchingDistance)))
                     {
                         continue;
                     }
 
-                    var edges = q.Item2.GetFaceEdges();
+                    var edges = closestFace.Item2.GetFaceEdges();
                     var shortLine = edges.FirstOrDefault();
 
                     if (shortLine == null)
@@ -487,27 +487,27 @@ namespace BelveTra.Revit.InsertExtensions.Model
                         continue;
                     }
 
-                    XYZ conntype = null;
+                    XYZ directionToConnectedElement = null;
                     // Only MEP hosts supply a connection direction; for other hosts the validator
                     // gets null.
                     if (this._elementHost is MepHost)
                     {
-                        conntype = (this._elementHost as MepHost).CalculateDirectionToConnectedElement(foundElementTuple.Item1,
-                            q.Item2, foundElementTuple.Item2);
+                        directionToConnectedElement = (this._elementHost as MepHost).CalculateDirectionToConnectedElement(foundElementTuple.Item1,
+                            closestFace.Item2, foundElementTuple.Item2);
                     }
 
-                    lengths.Add(new Tuple<double, Tuple<Element, Transform>, XYZ, XYZ>(q.Item1,
-                        foundElementTuple, conntype, searchPlane.Normal));
+                    lengths.Add(new Tuple<double, Tuple<Element, Transform>, XYZ, XYZ>(closestFace.Item1,
+                        foundElementTuple, directionToConnectedElement, searchPlane.Normal));
                 }
             }
 
             // The nearest candidate over all planes wins; ties keep the first added.
-            var q2 = lengths.OrderBy(x => x.Item1).FirstOrDefault();
-            if (q2 != null)
+            var nearest = lengths.OrderBy(x => x.Item1).FirstOrDefault();
+            if (nearest != null)
             {
-                var q3 = q2.Item2;
-                return new Tuple<Element, Transform, IPlaceOnHostSideValidator>(q3.Item1, q3.Item2,
-                    new ConnectedElementToSideInsertFaceValidator(q2.Item4, _rule, q2.Item3));
+                var nearestElement = nearest.Item2;
+                return new Tuple<Element, Transform, IPlaceOnHostSideValidator>(nearestElement.Item1, nearestElement.Item2,
+                    new ConnectedElementToSideInsertFaceValidator(nearest.Item4, _rule, nearest.Item3));
             }
 
             return null;
@@ -541,19 +541,19 @@ namespace BelveTra.Revit.InsertExtensions.Model
                         foundElementTuple.Item2.Inverse.OfVector(plane.Normal));
                     faces = faces.Where(x => ConnectionToElement.IntersectionsWithElementFacesByFaceSearchingLine(x.OfOneExt(), testLine)?.Count > 0).ToList();
 
-                    var q = SmallestDistanceToFaces(faces, foundElementTuple.Item2.Inverse.OfLine(projLine));
+                    var closestFace = SmallestDistanceToFaces(faces, foundElementTuple.Item2.Inverse.OfLine(projLine));
 
-                    if (q.Item2 == null)
+                    if (closestFace.Item2 == null)
                     {
                         continue;
                     }
 
-                    if (!(q.Item1.IsBetween(_connectionSettings.MinimalSearchingDistance, _connectionSettings.MaximalSearchingDistance)))
+                    if (!(closestFace.Item1.IsBetween(_connectionSettings.MinimalSearchingDistance, _connectionSettings.MaximalSearchingDistance)))
                     {
                         continue;
                     }
 
-                    var edges = q.Item2.GetFaceEdges();
+                    var edges = closestFace.Item2.GetFaceEdges();
                     var shortLine = edges.FirstOrDefault();
 
                     if (shortLine == null)
@@ -569,7 +569,7 @@ namespace BelveTra.Revit.InsertExtensions.Model
                     // correct side.
                     if (side == -1)
                     {
-                        XYZ ptint = IntersectionUtils.GetIntersections(testLine, q.Item2).FirstOrDefault();
+                        XYZ ptint = IntersectionUtils.GetIntersections(testLine, closestFace.Item2).FirstOrDefault();
                         if (ptint is not null)
                         {
                             point = foundElementTuple.Item2.OfPoint(ptint);
@@ -582,24 +582,24 @@ namespace BelveTra.Revit.InsertExtensions.Model
                         continue;
                     }
 
-                    XYZ conntype = null;
+                    XYZ directionToConnectedElement = null;
                     if (this._elementHost is MepHost)
                     {
-                        conntype = (this._elementHost as MepHost).CalculateDirectionToConnectedElement(foundElementTuple.Item1,
-                            q.Item2, foundElementTuple.Item2);
+                        directionToConnectedElement = (this._elementHost as MepHost).CalculateDirectionToConnectedElement(foundElementTuple.Item1,
+                            closestFace.Item2, foundElementTuple.Item2);
                     }
 
-                    lengths.Add(new Tuple<double, Tuple<Element, Transform>, XYZ, XYZ>(q.Item1,
-                        foundElementTuple, conntype, searchPlane.Normal));
+                    lengths.Add(new Tuple<double, Tuple<Element, Transform>, XYZ, XYZ>(closestFace.Item1,
+                        foundElementTuple, directionToConnectedElement, searchPlane.Normal));
                 }
             }
 
-            var q2 = lengths.OrderBy(x => x.Item1).FirstOrDefault();
-            if (q2 != null)
+            var nearest = lengths.OrderBy(x => x.Item1).FirstOrDefault();
+            if (nearest != null)
             {
-                Tuple<Element, Transform> q3 = q2.Item2;
-                return new Tuple<Element, Transform, IPlaceOnHostSideValidator>(q3.Item1, q3.Item2,
-                    new ConnectedElementToSideInsertFaceValidator(q2.Item4, _rule, q2.Item3));
+                Tuple<Element, Transform> nearestElement = nearest.Item2;
+                return new Tuple<Element, Transform, IPlaceOnHostSideValidator>(nearestElement.Item1, nearestElement.Item2,
+                    new ConnectedElementToSideInsertFaceValidator(nearest.Item4, _rule, nearest.Item3));
             }
 
             return null;
@@ -1178,17 +1178,17 @@ namespace BelveTra.Revit.InsertExtensions.Model
             {
                 // When neither end projects onto the face, the nearest edge distance is used; a
                 // face without edges returns infinity.
-                double q = double.PositiveInfinity;
+                double nearestEdgeDistance = double.PositiveInfinity;
                 foreach (var edgeLine in face.GetFaceEdges())
                 {
                     var dist = GetDistance(edgeLine, line);
-                    if (dist < q)
+                    if (dist < nearestEdgeDistance)
                     {
-                        q = dist;
+                        nearestEdgeDistance = dist;
                     }
                 }
 
-                return q;
+                return nearestEdgeDistance;
             }
         }
 
