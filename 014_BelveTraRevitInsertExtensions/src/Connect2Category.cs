@@ -134,23 +134,23 @@ namespace BelveTra.Revit.InsertExtensions
                             if (element.Id != mainElement.Id)
                             {
                                 //fastExit
-                                bool tt = false;
-                                List<Element> hS = null;
+                                bool isNestedInInstance = false;
+                                List<Element> superComponents = null;
                              
                                 // Skips elements nested in the inserted instance itself, so the
                                 // fitting never attaches to its own sub-components.
-                                SubComponentsUtils.GetAllSuperComponents(element, ref hS);
+                                SubComponentsUtils.GetAllSuperComponents(element, ref superComponents);
                                 
-                                if (hS != null)
+                                if (superComponents != null)
                                 {
-                                    if (hS.Count > 1)
+                                    if (superComponents.Count > 1)
                                     {
                                         
-                                        foreach (var item in hS)
+                                        foreach (var item in superComponents)
                                         {
                                             if (item.UniqueId == id)
                                             {
-                                                tt = true;
+                                                isNestedInInstance = true;
 
                                                 break;
                                             }
@@ -158,7 +158,7 @@ namespace BelveTra.Revit.InsertExtensions
                                     }
                                 }
                                 
-                                if (tt) continue;
+                                if (isNestedInInstance) continue;
                                 List<PointAndElement> intersecePoints = null;
 
                                 PointAndElement.FindIntersectionsMethod(line, element, ref intersecePoints, true);//true as default
@@ -219,9 +219,9 @@ namespace BelveTra.Revit.InsertExtensions
                         // If the element carried in pEC was not found by the search, it is
                         // intersected directly along a vertical line through its own point as a
                         // fallback.
-                        var allre = pointsAndIntersectionIElements.Any(x => x.Element.UniqueId == pEC.Element.UniqueId);
+                        var alreadyHit = pointsAndIntersectionIElements.Any(x => x.Element.UniqueId == pEC.Element.UniqueId);
 
-                        if (allre == false)
+                        if (alreadyHit == false)
                         {
                             var line = LineUtils.NewLineUnbound(pEC.Point, direction);
 
@@ -270,7 +270,7 @@ namespace BelveTra.Revit.InsertExtensions
 
                 if (projIE.Count > 1)
                 {
-                    var ttt = pointsAndIntersectionIElements;
+                    var nonParallelHits = pointsAndIntersectionIElements;
 
                     var lineMain = mainElement.GetLocationCurveLine();
 
@@ -282,11 +282,11 @@ namespace BelveTra.Revit.InsertExtensions
                         {
                             // Hits on each element parallel to the main element are removed; all
                             // other hits are kept.
-                            ttt = ttt.FindAll(x => x.Element.Id != iElement.Element.Id);
+                            nonParallelHits = nonParallelHits.FindAll(x => x.Element.Id != iElement.Element.Id);
                         }
                     }
 
-                    pointsAndIntersectionIElements = ttt;
+                    pointsAndIntersectionIElements = nonParallelHits;
                 }
 
                 if (pointsAndIntersectionIElements.Count > 0)
