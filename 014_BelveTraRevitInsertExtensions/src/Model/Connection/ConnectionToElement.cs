@@ -268,9 +268,9 @@ namespace BelveTra.Revit.InsertExtensions.Model.Connection
             double closest = -1;
 
             bool hasFaces;
-            foreach (var intersa in GetIntersectionsWithElementFaces(point, searchDirection, element, transform, out hasFaces))
+            foreach (var intersection in GetIntersectionsWithElementFaces(point, searchDirection, element, transform, out hasFaces))
             {
-                var distance = (intersa.XYZPoint - pointInFamilyInstanceSpace).GetLength();
+                var distance = (intersection.XYZPoint - pointInFamilyInstanceSpace).GetLength();
                 // The first hit seeds closest, because -1 is the not-found marker.
                 if (closest < 0 || distance < closest) { closest = distance; }
             }
