@@ -23,9 +23,9 @@ namespace BelveTra.Revit.InsertExtensions
         {
             // Rounds each coordinate to four decimals so nearly equal points usually hash alike;
             // points straddling a rounding boundary can still hash differently.
-            var b = string.Format("{0:#.####}{1:#.####}{2:#.####}", obj.Point.X, obj.Point.Y, obj.Point.Z);
+            var pointKey = string.Format("{0:#.####}{1:#.####}{2:#.####}", obj.Point.X, obj.Point.Y, obj.Point.Z);
 
-            return b.GetHashCode();
+            return pointKey.GetHashCode();
         }
     }
 }
