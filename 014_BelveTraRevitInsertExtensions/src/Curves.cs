@@ -176,7 +176,7 @@ namespace BelveTra.Revit.InsertExtensions
 				if (IsEquals90Degrees(e))
 				{
 					// Elements of this category always get the centre line, whatever the branch.
-					if (e.Category.Id.IntegerValue == -2001320)
+					if (e.Category.Id.IntegerValue == Convert.ToInt32(BuiltInCategory.OST_StructuralFraming))
 					{
 						resCurve = GetCenterline(e);
 					}
@@ -187,7 +187,7 @@ namespace BelveTra.Revit.InsertExtensions
 				}
 				else
 				{
-					if (e.Category.Id.IntegerValue == -2001320)
+					if (e.Category.Id.IntegerValue == Convert.ToInt32(BuiltInCategory.OST_StructuralFraming))
 					{
 						resCurve = GetCenterline(e);
 					}
@@ -221,7 +221,7 @@ namespace BelveTra.Revit.InsertExtensions
 
 				// Runs after the branch above, so this category's centre line overrides any curve
 				// chosen for it.
-				if (e.Category.Id.IntegerValue == -2001320)
+				if (e.Category.Id.IntegerValue == Convert.ToInt32(BuiltInCategory.OST_StructuralFraming))
 				{
 					resCurve = GetCenterline(e);
 				}
@@ -234,7 +234,7 @@ namespace BelveTra.Revit.InsertExtensions
 				{
 					if (IsEquals90Degrees(e))
 					{
-						if (e.Category.Id.IntegerValue == -2001320)
+						if (e.Category.Id.IntegerValue == Convert.ToInt32(BuiltInCategory.OST_StructuralFraming))
 						{
 							resCurve = GetCenterline(e);
 						}
@@ -249,7 +249,7 @@ namespace BelveTra.Revit.InsertExtensions
 					}
 					else
 					{
-						if (e.Category.Id.IntegerValue == -2001320)
+						if (e.Category.Id.IntegerValue == Convert.ToInt32(BuiltInCategory.OST_StructuralFraming))
 						{
 							resCurve = GetCenterline(e);
 						}
@@ -265,7 +265,7 @@ namespace BelveTra.Revit.InsertExtensions
 				}
 				else
 				{
-					if (!(e.Category.Id.IntegerValue == -2001320))
+					if (!(e.Category.Id.IntegerValue == Convert.ToInt32(BuiltInCategory.OST_StructuralFraming)))
 					{
 						if (IsEquals90Degrees(e))
 						{
@@ -312,7 +312,7 @@ namespace BelveTra.Revit.InsertExtensions
 			else
 			{
 				resCurve = LocationExtensionUtils.GetLocationCurveCurveRecalculatedToBottom(e);
-				if (e.Category.Id.IntegerValue == -2001320)
+				if (e.Category.Id.IntegerValue == Convert.ToInt32(BuiltInCategory.OST_StructuralFraming))
 				{
 					resCurve = GetCenterline(e);
 				}

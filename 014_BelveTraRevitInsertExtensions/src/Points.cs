@@ -1149,7 +1149,7 @@ namespace BelveTra.Revit.InsertExtensions
         /// </summary>
         private static void AddPlanarFacesByZ(Element oElement, bool top, ref List<PlanarFace> planarFaces, PlanarFace pf, double zNormal)
         {
-            if (oElement.Category.Id.IntegerValue == -2000151)   //generic models
+            if (oElement.Category.Id.IntegerValue == (int)BuiltInCategory.OST_GenericModel)   //generic models
             {
                 if (zNormal > 0 || zNormal < 0)
                 {

@@ -501,7 +501,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                     try
                     {
                         // A normal that already matches the target toggles the flip state. On a
-                        // bottom face of a host whose category id is -2000151, it is toggled back,
+                        // bottom face of a generic model host, it is toggled back,
                         // so the state stays as it was.
                         if (detailFamilyInstanceWorkPlaneNormal.IsAlmostEqualTo(targetDirection))
                         {
@@ -510,7 +510,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                                 isWorkPlaneFlipped = !isWorkPlaneFlipped;
                                 if (_isBottomFace)
                                 {
-                                    if (_hostCategory == -2000151)
+                                    if (_hostCategory == (int)BuiltInCategory.OST_GenericModel)
                                     {
                                         isWorkPlaneFlipped = !isWorkPlaneFlipped;
                                     }
