@@ -292,11 +292,11 @@ namespace BelveTra.SplitExtentions.Models
                 }
                 else
                 {
-                    XYZ zr = fvb.LeftToRight.GetVectorOnPlane(hostFaceM.FaceI.P);
+                    XYZ lr = fvb.LeftToRight.GetVectorOnPlane(hostFaceM.FaceI.P);
                     XYZ bt = fvb.BottomToTop.GetVectorOnPlane(hostFaceM.FaceI.P);
-                    if (zr != null && !zr.IsTwoPointsEqualByDoubleComparison(XYZ.Zero) && bt != null && !bt.IsTwoPointsEqualByDoubleComparison(XYZ.Zero) && DoubleUtilities.IsDoublesEqual(zr.AngleOnPlaneTo(bt, hostFaceM.FaceI.N), Math.PI / 2))
+                    if (lr != null && !lr.IsTwoPointsEqualByDoubleComparison(XYZ.Zero) && bt != null && !bt.IsTwoPointsEqualByDoubleComparison(XYZ.Zero) && DoubleUtilities.IsDoublesEqual(lr.AngleOnPlaneTo(bt, hostFaceM.FaceI.N), Math.PI / 2))
                     {
-                        hostFaceM.FaceVectors.LeftToRight = zr;
+                        hostFaceM.FaceVectors.LeftToRight = lr;
                         hostFaceM.FaceVectors.BottomToTop = bt;
                         hostFaceM.InitFaceProfile();
                     }
@@ -1922,8 +1922,8 @@ namespace BelveTra.SplitExtentions.Models
                 {
                     foreach (SidePanel sp in hSides)
                     {
-                        var icT = DocumentUtils.DeleteElement(_docH.Doc, sp.CreatedElementGUID);
-                        if (icT != null && icT.Count > 0)
+                        var deletedIds = DocumentUtils.DeleteElement(_docH.Doc, sp.CreatedElementGUID);
+                        if (deletedIds != null && deletedIds.Count > 0)
                         {
                             sp.CreatedElementGUID = "";
                             result = true;
@@ -2169,8 +2169,8 @@ namespace BelveTra.SplitExtentions.Models
                                 bool containsAny = false;
                                 foreach (SidePanel sp in hs.SidePanels)
                                 {
-                                    var icT = DocumentUtils.DeleteElement(docH.Doc, sp.CreatedElementGUID);
-                                    if (icT != null && icT.Count > 0)
+                                    var deletedIds = DocumentUtils.DeleteElement(docH.Doc, sp.CreatedElementGUID);
+                                    if (deletedIds != null && deletedIds.Count > 0)
                                     {
                                         sp.CreatedElementGUID = "";
                                         containsAny = true;
