@@ -174,9 +174,9 @@ namespace BelveTra.SplitExtentions.Utilities
                     HostInfo roofInfo = hostInfos.Find(hI => hI.HostSides.Any(hs => hs.SidePanels.Any(sp => sp.CreatedElementGUID == r.Host.UniqueId)));
                     if (roofInfo != null)
                     {
-                        Transform tT = null;
-                        panelingHost = docH.GetElement(roofInfo.HostGuid, ref tT) as HostObject;
-                        t = tT;
+                        Transform originalHostTransform = null;
+                        panelingHost = docH.GetElement(roofInfo.HostGuid, ref originalHostTransform) as HostObject;
+                        t = originalHostTransform;
                     }
                 }
                 // When the message is not requested, a missing original host silently yields null
