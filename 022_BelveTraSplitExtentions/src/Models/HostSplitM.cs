@@ -244,8 +244,7 @@ namespace BelveTra.SplitExtentions.Models
             {
             }
             // Any exception during creation leaves the result null. Callers must check for null.
-            HostSplitM hs = hostSplitModel;
-            return hs;
+            return hostSplitModel;
         }
 
         /// <summary>

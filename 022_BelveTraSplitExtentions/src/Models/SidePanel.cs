@@ -38,8 +38,7 @@ namespace BelveTra.SplitExtentions.Models
         {
             // True only when a GUID is recorded and that element still exists in the document, so
             // a deleted element counts as no panel.
-            var result = !string.IsNullOrWhiteSpace(CreatedElementGUID) && CollectorUtils.GetElement(doc, CreatedElementGUID) != null;
-            return result;
+            return !string.IsNullOrWhiteSpace(CreatedElementGUID) && CollectorUtils.GetElement(doc, CreatedElementGUID) != null;
         }
 
         internal static SidePanel CreateFromProfileAndMainPanel(Document doc, FaceInfo faceI, string hostGuid, string faceGuid, MainPanel mp, GeometryAnalyzer.ValueObjects.ProfileByVectors panelProfile)

@@ -35,10 +35,9 @@ namespace BelveTra.SplitExtentions.Providers
 
         public List<Element> Provide(Document doc)
         {
-            var elements = new FilteredElementCollector(doc)
+            return new FilteredElementCollector(doc)
                 .WherePasses(_filter)
                 .WhereElementIsNotElementType()?.ToList();
-            return elements;
         }
     }
 }

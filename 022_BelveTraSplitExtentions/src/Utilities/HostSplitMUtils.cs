@@ -114,10 +114,9 @@ namespace BelveTra.SplitExtentions.Utilities
         }
         public static List<HostSplitM> GetSelectedRoofs(DocumentContainer docH, bool storeOriginalSelectionData = false, bool showMessageIfOriginalRoofNotFound = false)
         {
-            List<HostSplitM> ss = GetMainHostOrPromptToSelectIncludindLinkedStoreOriginalSelectionData(docH,
+            return GetMainHostOrPromptToSelectIncludindLinkedStoreOriginalSelectionData(docH,
                 HostInfoPersistanceSchema.CreateRoofSplitHostDataSchema(), LayoutCurvePersistanceSchema.CreatePanelingLayoutCurveDataSchema(),
                 LayerType.Top, BuiltInCategory.OST_Roofs, Localization.GetString("messageSelectRoof", "Please select roof."), storeOriginalSelectionData, showMessageIfOriginalRoofNotFound);
-            return ss;
         }
 
         public static List<HostSplitM> GetMainHostOrPromptToSelectIncludindLinkedStoreOriginalSelectionData(DocumentContainer docH, HostInfoPersistanceSchema infoPersistance, LayoutCurvePersistanceSchema curvePersistanceSchema, LayerType layerType,

@@ -51,8 +51,7 @@ namespace BelveTra.SplitExtentions.Persistance.Schemas
         {
             try
             {
-                Schema schema = Schema.Lookup(_schemaGuid);
-                return schema;
+                return Schema.Lookup(_schemaGuid);
             }
             catch (Exception ex)
             {

@@ -29,8 +29,7 @@ namespace BelveTra.SplitExtentions.Persistance.Schemas
         #region "Methods"
         public Schema GetOrCreateSchema()
         {
-            var r = SchemaUtils.GetOrCreateSchema(this.SchemaName, this.SchemaGuid, this.FieldName, this.Documentation);
-            return r;
+            return SchemaUtils.GetOrCreateSchema(this.SchemaName, this.SchemaGuid, this.FieldName, this.Documentation);
         }
         /// <summary>
         /// Deletes earlier records for the same HostGuid first, so each host keeps only one

@@ -58,8 +58,7 @@ namespace BelveTra.SplitExtentions.Persistance.Schemas
         {
             try
             {
-                Schema schema = Schema.Lookup(SchemaGuid);
-                return schema;
+                return Schema.Lookup(SchemaGuid);
             }
             catch (Exception ex)
             {
