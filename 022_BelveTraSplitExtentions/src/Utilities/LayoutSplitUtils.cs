@@ -1077,7 +1077,7 @@ namespace BelveTra.SplitExtentions.Utilities
 
                 foreach (var item in openingProfiles)
                 {
-                    if ((object)item != null && !CollectionUtils.IsNullOrEmptyIList(item.Profile))
+                    if (item != null && !CollectionUtils.IsNullOrEmptyIList(item.Profile))
                     {
                         var openingCPoints = item.Profile.GetPointsOfCurves(true, false, false, false);
 
