@@ -21,7 +21,7 @@ public class HasHostInfoOrSidePanePersistance : ISelectionFilter
     /// Minus one matches neither roof nor floor, so with this default AllowReference finds no host
     /// and rejects every reference.
     /// </summary>
-    private BuiltInCategory _category = (BuiltInCategory)(-1);
+    private BuiltInCategory _category = BuiltInCategory.INVALID;
     public LayerType SelectionLayer = LayerType.Exterior;
     private List<Document> _docs;
 
@@ -68,7 +68,7 @@ public class HasHostInfoOrSidePanePersistance : ISelectionFilter
             }
 
             // This category is accepted whatever _category is set to.
-            if (element.Category.Id.IntegerValue == -2001352)
+            if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_RvtLinks)
             {
                 return true;
             }
@@ -98,14 +98,14 @@ public class HasHostInfoOrSidePanePersistance : ISelectionFilter
 
                 PlanarFace f = null;
 
-                if ((int)_category == -2000035)
+                if ((int)_category == (int)BuiltInCategory.OST_Roofs)
                 {
                     // Fills rb and t with the host and transform found for the reference. f is the
                     // face on the chosen layer.
                     f = RoofUtilities.GetFaceAndRoofByReference(
                         _docs, r, SelectionLayer, out rb, out t);
                 }
-                else if((int)_category == -2000032)
+                else if((int)_category == (int)BuiltInCategory.OST_Floors)
                 {
                     f = FloorUtils.GetFaceAndFloorByReference(
                         _docs, r, SelectionLayer, out rb, out t);
