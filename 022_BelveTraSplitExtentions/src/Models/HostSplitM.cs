@@ -494,17 +494,17 @@ namespace BelveTra.SplitExtentions.Models
                                 connectedPanelsAllContourCurves.AddRange(connectedPanels[1].AllContourLayoutCurves.Select(x => x).ToList());
                                 connectedPanelsAllContourCurves.RemoveAll(x => commonCurves.Any(cC => x.UID == cC.UID));
 
-                                List<LayoutCurve> oo = connectedPanels[0].AllPanelLayoutCurves.Select(x => x).ToList();
-                                oo.AddRange(connectedPanels[1].AllPanelLayoutCurves.Select(x => x).ToList());
-                                oo.RemoveAll(x => commonCurves.Any(cC => x.UID == cC.UID));
-                                oo = oo.GroupBy(x => x.UID).Select(x => x.First()).ToList();
+                                List<LayoutCurve> connectedPanelsAllPanelCurves = connectedPanels[0].AllPanelLayoutCurves.Select(x => x).ToList();
+                                connectedPanelsAllPanelCurves.AddRange(connectedPanels[1].AllPanelLayoutCurves.Select(x => x).ToList());
+                                connectedPanelsAllPanelCurves.RemoveAll(x => commonCurves.Any(cC => x.UID == cC.UID));
+                                connectedPanelsAllPanelCurves = connectedPanelsAllPanelCurves.GroupBy(x => x.UID).Select(x => x.First()).ToList();
                                 // Collinear leftovers, such as two halves of an outer edge, are
                                 // merged before single-panel curves are pruned. The merged UIDs
                                 // are returned so the pruning below keeps them.
-                                List<string> connectedCurvesGuids = ConnectLayoutCurvesIfColinear(hostSide, hostFaceM, connectedPanels, connectedMainPanels, oo);
+                                List<string> connectedCurvesGuids = ConnectLayoutCurvesIfColinear(hostSide, hostFaceM, connectedPanels, connectedMainPanels, connectedPanelsAllPanelCurves);
 
 
-                                List<LayoutCurve> singleSidePanelCurves = oo.FindAll(x => x.CurveType == Enums.LayoutCurveType.Panel && x.SidePanelGuids.Count == 1 && x.SidePanelGuids.All(g => g == connectedPanels[0].GUID || g == connectedPanels[1].GUID));
+                                List<LayoutCurve> singleSidePanelCurves = connectedPanelsAllPanelCurves.FindAll(x => x.CurveType == Enums.LayoutCurveType.Panel && x.SidePanelGuids.Count == 1 && x.SidePanelGuids.All(g => g == connectedPanels[0].GUID || g == connectedPanels[1].GUID));
                                 if (!CollectionUtils.IsNullOrEmptyIList(singleSidePanelCurves))
                                 {
                                     // Contour curves and freshly merged curves are kept. Only
@@ -820,7 +820,7 @@ namespace BelveTra.SplitExtentions.Models
                                         /// max stud spacing are also as min stud spacing for split by
                                         tempStudSpacing = splitSettings.PanelSplit.MaxStudSpacing;
                                     }
-                                    double tempS = splitSettings.PanelSplit.Spacing;
+                                    double tempSpacing = splitSettings.PanelSplit.Spacing;
                                     if (splitType == SplitBy.MaximalSpacing)
                                     {
                                         Line curve = splitSettings.PanelSplit.SplitOrientation == SplitDirection.Horizontal ? panelProfile.LeftToRightLine : panelProfile.BottomToTopLine;
@@ -845,7 +845,7 @@ namespace BelveTra.SplitExtentions.Models
                                             }
                                             break;
                                         default:
-                                            newSidePanels = HostFaceSplitUtils.SplitPanelToPanelsBySegments(hostFaceM, mainPanel, panelProfile, AdditionalInnerSplitCurves, spacingType, splitSettings.PanelSplit.SplitOrientation, ref tempStudSpacing, ref tempS, out dgl1, out dgr1, splitOptions);
+                                            newSidePanels = HostFaceSplitUtils.SplitPanelToPanelsBySegments(hostFaceM, mainPanel, panelProfile, AdditionalInnerSplitCurves, spacingType, splitSettings.PanelSplit.SplitOrientation, ref tempStudSpacing, ref tempSpacing, out dgl1, out dgr1, splitOptions);
                                             break;
                                     }
                                     if (!CollectionUtils.IsNullOrEmptyIList(newSidePanels) && newSidePanels.Count > 1)
@@ -869,7 +869,7 @@ namespace BelveTra.SplitExtentions.Models
                                             mainPanel.AppliedSettings.PanelSplit.DGL1 = dgl1;
                                             mainPanel.AppliedSettings.PanelSplit.DGR1 = dgr1;
                                             mainPanel.AppliedSettings.PanelSplit.StudSpacing = tempStudSpacing;
-                                            mainPanel.AppliedSettings.PanelSplit.Spacing = tempS;
+                                            mainPanel.AppliedSettings.PanelSplit.Spacing = tempSpacing;
                                         }
                                         mainPanel.SidePanels.AddRange(newSidePanels);
                                         List<string> invalidHost = new List<string>();
