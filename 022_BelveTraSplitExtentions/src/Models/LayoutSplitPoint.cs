@@ -54,23 +54,23 @@ namespace BelveTra.SplitExtentions.Models
 		/// </summary>
 		public static List<LayoutSplitPoint> ExtractDistinctPointsByPriority( List<LayoutSplitPoint> layoutPoints )
 		{
-			var tmp = new Dictionary<XYZ, List<LayoutSplitPoint>>();
+			var pointGroups = new Dictionary<XYZ, List<LayoutSplitPoint>>();
 			foreach( LayoutSplitPoint lsp in layoutPoints )
 			{
 				// A linear scan with tolerance is used because XYZ keys would only match by
 				// reference; the first stored point of a group becomes its key.
-				var res = tmp.FirstOrDefault( x => PointUtils.IsTwoPointsEqualByDoubleComparison( x.Key, lsp.P, 0.0001 ) );
+				var res = pointGroups.FirstOrDefault( x => PointUtils.IsTwoPointsEqualByDoubleComparison( x.Key, lsp.P, 0.0001 ) );
 				// KeyValuePair is a struct, so a miss yields a default pair with a null key rather
 				// than null.
 				if( res.Equals( default( KeyValuePair<XYZ, List<LayoutSplitPoint>> ) ) )
 				{
-					tmp.Add( lsp.P, new List<LayoutSplitPoint>() { lsp } );
+					pointGroups.Add( lsp.P, new List<LayoutSplitPoint>() { lsp } );
 				}
 				else { res.Value.Add( lsp ); }
 			}
 
 			layoutPoints.Clear();
-			foreach( var item in tmp )
+			foreach( var item in pointGroups )
 			{
 				if( item.Value.Any( x => x.SplitBy == SplitBy.Opening ) )
 				{
