@@ -157,7 +157,7 @@ namespace BelveTra.SplitExtentions.Utilities
                 HostObject panelingHost = r.Host;
                 // originalRootf keeps the element the user actually picked, even after
                 // panelingHost is swapped for the original host; it is used to build the selection
-                // model at line 190.
+                // model below.
                 HostObject originalRootf = r.Host;
 
 
