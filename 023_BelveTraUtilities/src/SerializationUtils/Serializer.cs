@@ -370,7 +370,7 @@ namespace BelveTra.Utilities.SerializationUtils
             return oDeserializedObject;
         }
 
-        public static object DeserializeXml1(string s, Type oSerializationClass)
+        public static object DeserializeXmlWithoutCheck(string s, Type oSerializationClass)
         {
             try
             {
