@@ -51,10 +51,10 @@ namespace BelveTra.Utilities.AppDomainUtils
         public static string GetApplicationDataAndToolFolder()
         {
             string AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            var key1 = Properties.Resources.ApplicationData_ProductD47;
-            var key2 = Properties.Resources.ApplicationData_SubProductD47;
-            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", key1);
-            string SubProductFOlder = ConfigAppDomain.GetValue("ApplicationData_SubProductD47", key2);
+            var defaultProductFolder = Properties.Resources.ApplicationData_ProductD47;
+            var defaultSubProductFolder = Properties.Resources.ApplicationData_SubProductD47;
+            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", defaultProductFolder);
+            string SubProductFOlder = ConfigAppDomain.GetValue("ApplicationData_SubProductD47", defaultSubProductFolder);
             // A value stored under the _HACK key overrides the sub product folder, so every caller
             // of this method follows it.
             SubProductFOlder = ConfigAppDomain.GetValue("ApplicationData_SubProductD47_HACK", SubProductFOlder);
@@ -89,8 +89,8 @@ namespace BelveTra.Utilities.AppDomainUtils
         public static string GetApplicationDataAndToolFolder(string toolName, bool createIfNotExists = false)
         {
             string AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            var key1 = Properties.Resources.ApplicationData_ProductD47;
-            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", key1);
+            var defaultProductFolder = Properties.Resources.ApplicationData_ProductD47;
+            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", defaultProductFolder);
 
             string SubProductFOlder = toolName;
             string FolderToCreateD47 = Path.Combine(ProductFolder, SubProductFOlder);
@@ -117,8 +117,8 @@ namespace BelveTra.Utilities.AppDomainUtils
         public static string GetApplicationData()
         {
             string AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            var key1 = Properties.Resources.ApplicationData_ProductD47;
-            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", key1);
+            var defaultProductFolder = Properties.Resources.ApplicationData_ProductD47;
+            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", defaultProductFolder);
             // A single-argument Path.Combine returns its argument, so this is just the product
             // folder.
             string FolderToCreateD47 = Path.Combine(ProductFolder);
@@ -141,18 +141,18 @@ namespace BelveTra.Utilities.AppDomainUtils
 
 
             string AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string key1 = Properties.Resources.ApplicationData_ProductD47;
+            string defaultProductFolder = Properties.Resources.ApplicationData_ProductD47;
 
-            string key2 = Properties.Resources.ApplicationData_SubProductD47;
+            string defaultSubProductFolder = Properties.Resources.ApplicationData_SubProductD47;
 
-            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", key1);
-            string SubProductFOlder = ConfigAppDomain.GetValue("ApplicationData_SubProductD47", key2);
+            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", defaultProductFolder);
+            string SubProductFOlder = ConfigAppDomain.GetValue("ApplicationData_SubProductD47", defaultSubProductFolder);
 
             // CLT and documentation setups read the sub product folder from the static-folder key,
             // which still falls back to the resource default.
             if (ConfigAppDomain.IsWoodFramingCltOrSmartDocumentation())
             {
-                SubProductFOlder = ConfigAppDomain.GetValue("ApplicationData_SubProductD47StaticFolder", key2);
+                SubProductFOlder = ConfigAppDomain.GetValue("ApplicationData_SubProductD47StaticFolder", defaultSubProductFolder);
             }
 
             //specialHack for D47 to force using T4R folder whiloe it ised to be D47 folders
@@ -163,9 +163,9 @@ namespace BelveTra.Utilities.AppDomainUtils
             // FileName into FolderToCreateD47, so they are created too. For example, product A,
             // sub B and file "x\y.xml" give folder A\B\x and file y.xml.
             string FolderToCreateD47 = Path.Combine(ProductFolder, SubProductFOlder);
-            string fileD471 = Path.Combine(FolderToCreateD47, FileName);
-            var fileD47 = Path.GetFileName(fileD471);
-            FolderToCreateD47 = Path.GetDirectoryName(fileD471);
+            string filePathD47 = Path.Combine(FolderToCreateD47, FileName);
+            var fileD47 = Path.GetFileName(filePathD47);
+            FolderToCreateD47 = Path.GetDirectoryName(filePathD47);
             string finalPath = Path.Combine(AppData, FolderToCreateD47);
 
             if (!Directory.Exists(finalPath))
@@ -355,8 +355,8 @@ namespace BelveTra.Utilities.AppDomainUtils
 
         public static string GetToolNameFolderName()
         {
-            var key1 = Properties.Resources.ApplicationData_ProductD47;
-            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", key1);
+            var defaultProductFolder = Properties.Resources.ApplicationData_ProductD47;
+            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", defaultProductFolder);
             return ProductFolder;
         }
 
@@ -392,8 +392,8 @@ namespace BelveTra.Utilities.AppDomainUtils
         public static string GetFileNameInToolsFolder(string FileName, FileExistsAction fileExistsAction)
         {
             string AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            var key1 = Properties.Resources.ApplicationData_ProductD47;
-            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", key1);
+            var defaultProductFolder = Properties.Resources.ApplicationData_ProductD47;
+            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", defaultProductFolder);
             string FolderToCreateD47 = ProductFolder;
             string finalPath = Path.Combine(AppData, FolderToCreateD47);
 
@@ -904,14 +904,14 @@ namespace BelveTra.Utilities.AppDomainUtils
             RemoveFromLibraryPath(application, displayName);
 
             //Get all the library path for the currect app domain
-            IDictionary<string, string> dicTemp = application.ControlledApplication.GetLibraryPaths();
+            IDictionary<string, string> currentLibraryPaths = application.ControlledApplication.GetLibraryPaths();
 
             // The prefix is applied after the removal call, which adds its own prefixes to the
             // unprefixed name.
             displayName = "T4B " + displayName;
 
             //Check if any of the currect library path keys is equals to the on myself and set the library path accordingly
-            foreach (KeyValuePair<string, string> item in dicTemp)
+            foreach (KeyValuePair<string, string> item in currentLibraryPaths)
             {
                 if (item.Key.Equals(displayName))
                 {
@@ -919,13 +919,13 @@ namespace BelveTra.Utilities.AppDomainUtils
                     if (!item.Value.Equals(libraryPath))
                     {
 
-                        // Removing from dicTemp inside the foreach is only safe because the method
+                        // Removing from currentLibraryPaths inside the foreach is only safe because the method
                         // returns right after, before the loop advances.
-                        dicTemp.Remove(item);
+                        currentLibraryPaths.Remove(item);
 
-                        dicTemp.Add(displayName, libraryPath);
+                        currentLibraryPaths.Add(displayName, libraryPath);
 
-                        application.ControlledApplication.SetLibraryPaths(dicTemp);
+                        application.ControlledApplication.SetLibraryPaths(currentLibraryPaths);
 
                     }
 
@@ -935,9 +935,9 @@ namespace BelveTra.Utilities.AppDomainUtils
             }
 
             //If all fails then set a new library path item on the current library paths
-            dicTemp.Add(displayName, libraryPath);
+            currentLibraryPaths.Add(displayName, libraryPath);
 
-            application.ControlledApplication.SetLibraryPaths(dicTemp);
+            application.ControlledApplication.SetLibraryPaths(currentLibraryPaths);
         }
 
         /// <summary>
@@ -960,29 +960,29 @@ namespace BelveTra.Utilities.AppDomainUtils
             try
             {
                 //Get all the library path for the currect app domain
-                IDictionary<string, string> dicTemp = application.ControlledApplication.GetLibraryPaths();
+                IDictionary<string, string> currentLibraryPaths = application.ControlledApplication.GetLibraryPaths();
 
                 //Check if any of the library path keys contains the same name 
                 string searchName = "T4B " + displayName;
 
                 bool wasRemoved = false;
-                if (dicTemp.ContainsKey(displayName))
+                if (currentLibraryPaths.ContainsKey(displayName))
                 {
-                    dicTemp.Remove(displayName);
+                    currentLibraryPaths.Remove(displayName);
                     wasRemoved = true;
                 }
 
-                if (dicTemp.ContainsKey(searchName))
+                if (currentLibraryPaths.ContainsKey(searchName))
                 {
-                    dicTemp.Remove(searchName);
+                    currentLibraryPaths.Remove(searchName);
                     wasRemoved = true;
                 }
 
                 searchName = "T4R " + displayName;
 
-                if (dicTemp.ContainsKey(searchName))
+                if (currentLibraryPaths.ContainsKey(searchName))
                 {
-                    dicTemp.Remove(searchName);
+                    currentLibraryPaths.Remove(searchName);
                     wasRemoved = true;
                 }
 
@@ -990,7 +990,7 @@ namespace BelveTra.Utilities.AppDomainUtils
                 // The host is only updated when at least one entry was removed.
                 if (wasRemoved)
                 {
-                    application.ControlledApplication.SetLibraryPaths(dicTemp);
+                    application.ControlledApplication.SetLibraryPaths(currentLibraryPaths);
                 }
             }
             catch
