@@ -60,8 +60,7 @@ namespace BelveTra.Utilities.AppDomainUtils
             SubProductFOlder = ConfigAppDomain.GetValue("ApplicationData_SubProductD47_HACK", SubProductFOlder);
 
             string FolderToCreateD47 = Path.Combine(ProductFolder, SubProductFOlder);
-            string finalPath = Path.Combine(AppData, FolderToCreateD47);
-            return finalPath;
+            return Path.Combine(AppData, FolderToCreateD47);
         }
 
 
@@ -109,8 +108,7 @@ namespace BelveTra.Utilities.AppDomainUtils
         public static string GetApplicationDataAndToolFolder(string t4rName, string toolWithVersionName)
         {
             string AppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string finalPath = Path.Combine(AppData, t4rName, toolWithVersionName);
-            return finalPath;
+            return Path.Combine(AppData, t4rName, toolWithVersionName);
         }
 
 
@@ -122,8 +120,7 @@ namespace BelveTra.Utilities.AppDomainUtils
             // A single-argument Path.Combine returns its argument, so this is just the product
             // folder.
             string FolderToCreateD47 = Path.Combine(ProductFolder);
-            string finalPath = Path.Combine(AppData, FolderToCreateD47);
-            return finalPath;
+            return Path.Combine(AppData, FolderToCreateD47);
         }
 
 
@@ -356,8 +353,7 @@ namespace BelveTra.Utilities.AppDomainUtils
         public static string GetToolNameFolderName()
         {
             var defaultProductFolder = Properties.Resources.ApplicationData_ProductD47;
-            string ProductFolder = ConfigAppDomain.GetValue("ApplicationData_ProductD47", defaultProductFolder);
-            return ProductFolder;
+            return ConfigAppDomain.GetValue("ApplicationData_ProductD47", defaultProductFolder);
         }
 
         /// <summary>
@@ -821,8 +817,7 @@ namespace BelveTra.Utilities.AppDomainUtils
 
         public static string GetFilePath(string sFileName)
         {
-            string FullPath = GetFileName(sFileName, false);
-            return FullPath;
+            return GetFileName(sFileName, false);
         }
 
         /// <summary>
@@ -856,17 +851,14 @@ namespace BelveTra.Utilities.AppDomainUtils
         {
             string mainFolder = Path.Combine(productFolder, subProductFolder);
             string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            string folderPathWhereIsSaved = Path.Combine(appData, mainFolder);
-            return folderPathWhereIsSaved;
+            return Path.Combine(appData, mainFolder);
         }
 
         public static void DeleteFileByFullPath(string fullPath)
         {
             try
             {
-                var fullPath2 = fullPath;
-
-                File.Delete(fullPath2);
+                File.Delete(fullPath);
 
             }
             catch (Exception)
