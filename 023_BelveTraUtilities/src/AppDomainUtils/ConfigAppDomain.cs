@@ -328,8 +328,7 @@ namespace BelveTra.Utilities.AppDomainUtils
 
         public static string GetHelpUrl(string defaultValue="")
         {
-            var hlpUrl = GetValue("PelreLiaRevitBidExtentionsD47.HelpURL", defaultValue);
-            return hlpUrl;
+            return GetValue("PelreLiaRevitBidExtentionsD47.HelpURL", defaultValue);
         }
 
         public static void SetComponentLibraryUnitType(string unitType)
@@ -404,21 +403,18 @@ namespace BelveTra.Utilities.AppDomainUtils
 
         public static string GetDesiredLanguage(string defaultValue = "en")
         {
-            var result = GetValue(DesiredLanguageDomainKey, defaultValue);
-            return result;
+            return GetValue(DesiredLanguageDomainKey, defaultValue);
         }
 
         public static string GetDockVendorDomainValue(string defaultValue)
         {
-            var result = GetValue(SmartDockVendorDomainKey, defaultValue);
-            return result;
+            return GetValue(SmartDockVendorDomainKey, defaultValue);
         }
 
         public static string GetPanelNameBySmartDock()
         {
             // "TOOLS 4 BIM" is returned when no vendor panel name has been set.
-            var result = GetValue(SmartDockVendorPanelNameDomainKey,"TOOLS 4 BIM");
-            return result;
+            return GetValue(SmartDockVendorPanelNameDomainKey,"TOOLS 4 BIM");
         }
         #endregion
     }
