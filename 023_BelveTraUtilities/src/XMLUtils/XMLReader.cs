@@ -91,8 +91,7 @@ namespace BelveTra.Utilities.XMLUtils
                 // A negative index passes this check, so only the upper bound is tested here.
                 if (this.oXmlReader.AttributeCount > i)
                 {
-                    string oResult = this.oXmlReader.GetAttribute(i);
-                    return oResult;
+                    return this.oXmlReader.GetAttribute(i);
                 }
                 else
                 {
@@ -143,8 +142,7 @@ namespace BelveTra.Utilities.XMLUtils
                     // The reader is left on the attribute after this call, so NodeType-based
                     // methods will throw until it moves back to an element.
                     this.oXmlReader.MoveToAttribute(i);
-                    string oResult = this.oXmlReader.Name;
-                    return oResult;
+                    return this.oXmlReader.Name;
                 }
                 else
                 {
@@ -183,9 +181,7 @@ namespace BelveTra.Utilities.XMLUtils
         {
             if (this.oXmlReader.NodeType == XmlNodeType.Element)
             {
-                int oResult = this.oXmlReader.AttributeCount;
-                
-                return oResult;
+                return this.oXmlReader.AttributeCount;
             }
             else
             {
