@@ -378,7 +378,6 @@ namespace BelveTra.Utilities.SerializationUtils
                 if (!string.IsNullOrWhiteSpace(s))
                 {
                     XmlSerializer serializer = new XmlSerializer(oSerializationClass);
-                    var sb = new StringBuilder(s);
 
                     object deserializedObject = null;
                     using (var reader = new StringReader(s))
