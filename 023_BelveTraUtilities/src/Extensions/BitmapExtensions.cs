@@ -20,10 +20,8 @@ namespace BelveTra.Utilities.Extensions
             System.IntPtr ip = image.GetHbitmap();
             try
             {
-                BitmapSource bs =
-                    Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, Int32Rect.Empty,
-                        BitmapSizeOptions.FromEmptyOptions());
-                return bs;
+                return Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, Int32Rect.Empty,
+                    BitmapSizeOptions.FromEmptyOptions());
             }
             finally
             {

@@ -43,9 +43,7 @@ namespace BelveTra.Utilities.FileUtils
             {
                 if (InputOutputUtilities.FileExists(filePath))
                 {
-                    DateTime lastWriteTime = File.GetLastWriteTime(filePath);
-
-                    return lastWriteTime;
+                    return File.GetLastWriteTime(filePath);
                 }
             }
             catch

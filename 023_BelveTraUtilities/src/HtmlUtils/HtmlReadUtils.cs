@@ -46,8 +46,7 @@ namespace BelveTra.Utilities.HtmlUtils
                         {
                         }
 
-                        HtmlDocument document = wb.Document;
-                        return document;
+                        return wb.Document;
                     }
                 }
             }

@@ -11,8 +11,7 @@ namespace BelveTra.Utilities.NumericalUtils
         {
             // Returns only the root with +sqrt. a = 0 divides by zero, and a negative discriminant
             // gives NaN.
-            double xs = (-b + Math.Sqrt(b * b - 4 * a * c)) / (2 * a);
-            return xs;
+            return (-b + Math.Sqrt(b * b - 4 * a * c)) / (2 * a);
         }
     }
 }
