@@ -57,11 +57,11 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                     List<Element> listSelectedElements = SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
                     // Only FamilyInstance elements are kept, so other selected elements do not
                     // count toward the single-beam rule below.
-                    foreach (var pair in listSelectedElements)
+                    foreach (var element in listSelectedElements)
                     {
-                        if (pair is Autodesk.Revit.DB.FamilyInstance)
+                        if (element is Autodesk.Revit.DB.FamilyInstance)
                         {
-                            selectedBeams.Add(pair as FamilyInstance);
+                            selectedBeams.Add(element as FamilyInstance);
                         }
                     }
 
@@ -186,23 +186,23 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
             // The foreach casts each element to FamilyInstance. An element that cannot be cast
             // throws outside the try block and ends the whole method.
-            foreach (FamilyInstance wall in allelems)
+            foreach (FamilyInstance otherBeam in allelems)
             {
                 try
                 {
-                    if (!Core.Core.isBeam(wall))
+                    if (!Core.Core.isBeam(otherBeam))
                         continue;
                     // The main beam lies inside its own box, so it is skipped by id to avoid
                     // coping it against itself.
-                    if (oMainBeam.Id.IntegerValue == wall.Id.IntegerValue)
+                    if (oMainBeam.Id.IntegerValue == otherBeam.Id.IntegerValue)
                         continue;
                     // One crossing edge is enough. The break keeps a neighbour from being added
                     // once per edge it crosses.
                     foreach (Autodesk.Revit.DB.Line line in lines)
                     {
-                        if (BeamUtils.FindIntersection(_uiApp.Application.Create, line, wall))
+                        if (BeamUtils.FindIntersection(_uiApp.Application.Create, line, otherBeam))
                         {
-                            listBeams.Add(wall);
+                            listBeams.Add(otherBeam);
                             break;
                         }
                     }
@@ -280,17 +280,17 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             List<Autodesk.Revit.DB.Line> lines = BeamUtils.GetBeamEdges(_uiApp.Application.Create, oMainBeam);
             List<FamilyInstance> listBeams = new List<FamilyInstance>();
 
-            foreach (FamilyInstance wall in otherBeams)
+            foreach (FamilyInstance otherBeam in otherBeams)
             {
                 try
                 {
-                    if (oMainBeam.Id.IntegerValue == wall.Id.IntegerValue)
+                    if (oMainBeam.Id.IntegerValue == otherBeam.Id.IntegerValue)
                         continue;
                     foreach (Autodesk.Revit.DB.Line line in lines)
                     {
-                        if (BeamUtils.FindIntersection(_uiApp.Application.Create, line, wall))
+                        if (BeamUtils.FindIntersection(_uiApp.Application.Create, line, otherBeam))
                         {
-                            listBeams.Add(wall);
+                            listBeams.Add(otherBeam);
                             break;
                         }
                     }
@@ -363,17 +363,17 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             List<Autodesk.Revit.DB.Line> lines = BeamUtils.GetBeamEdges(_uiApp.Application.Create, oMainBeam);
             List<FamilyInstance> listBeams = new List<FamilyInstance>();
 
-            foreach (FamilyInstance wall in otherBeams)
+            foreach (FamilyInstance otherBeam in otherBeams)
             {
                 try
                 {
-                    if (oMainBeam.Id.IntegerValue == wall.Id.IntegerValue)
+                    if (oMainBeam.Id.IntegerValue == otherBeam.Id.IntegerValue)
                         continue;
                     foreach (Autodesk.Revit.DB.Line line in lines)
                     {
-                        if (BeamUtils.FindIntersection(_uiApp.Application.Create, line, wall))
+                        if (BeamUtils.FindIntersection(_uiApp.Application.Create, line, otherBeam))
                         {
-                            listBeams.Add(wall);
+                            listBeams.Add(otherBeam);
                             break;
                         }
                     }
@@ -541,19 +541,19 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
             ICollection<Element> allelems = collector.ToElements();
 
-            foreach (FamilyInstance wall in allelems)
+            foreach (FamilyInstance otherBeam in allelems)
             {
                 try
                 {
-                    if (!Core.Core.isBeam(wall))
+                    if (!Core.Core.isBeam(otherBeam))
                         continue;
-                    if (oMainBeam.Id.IntegerValue == wall.Id.IntegerValue)
+                    if (oMainBeam.Id.IntegerValue == otherBeam.Id.IntegerValue)
                         continue;
                     foreach (Autodesk.Revit.DB.Line line in lines)
                     {
-                        if (BeamUtils.FindIntersection(doc.Application.Create, line, wall))
+                        if (BeamUtils.FindIntersection(doc.Application.Create, line, otherBeam))
                         {
-                            listBeams.Add(wall);
+                            listBeams.Add(otherBeam);
                             break;
                         }
                     }
@@ -621,19 +621,19 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             List<Autodesk.Revit.DB.Line> lines = BeamUtils.GetBeamEdges(doc.Application.Create, oMainBeam);
             List<FamilyInstance> listBeams = new List<FamilyInstance>();
 
-            foreach (FamilyInstance wall in itersectingElements)
+            foreach (FamilyInstance otherBeam in itersectingElements)
             {
                 try
                 {
-                    if (!Core.Core.isBeam(wall))
+                    if (!Core.Core.isBeam(otherBeam))
                         continue;
-                    if (oMainBeam.Id.IntegerValue == wall.Id.IntegerValue)
+                    if (oMainBeam.Id.IntegerValue == otherBeam.Id.IntegerValue)
                         continue;
                     foreach (Autodesk.Revit.DB.Line line in lines)
                     {
-                        if (BeamUtils.FindIntersection(doc.Application.Create, line, wall))
+                        if (BeamUtils.FindIntersection(doc.Application.Create, line, otherBeam))
                         {
-                            listBeams.Add(wall);
+                            listBeams.Add(otherBeam);
                             break;
                         }
                     }
@@ -757,8 +757,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 }
                 else
                 {
-                    // Set whenever a crossing is found. It is not a true angle test.
-                    bool isAlmostPerpendicular = false;
+                    // Set whenever a crossing is found.
+                    bool intersects = false;
 
                     if (checkForIntersection)
                     {
@@ -766,17 +766,17 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         {
                             if (BeamUtils.FindIntersection(doc.Application.Create, line, beam))
                             {
-                                isAlmostPerpendicular = true;
+                                intersects = true;
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        isAlmostPerpendicular = true;
+                        intersects = true;
                     }
 
-                    if (isAlmostPerpendicular)
+                    if (intersects)
                     {
                         if (!useCut)
                         {
