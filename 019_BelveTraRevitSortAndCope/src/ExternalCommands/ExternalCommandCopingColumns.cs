@@ -52,7 +52,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
             Dictionary<string, Object> eprams = new Dictionary<string, Object>();
             List<FamilyInstance> SelectedColumns = new List<FamilyInstance>();
-            int dbl = ((int)BuiltInCategory.OST_StructuralColumns);
+            int columnCategoryId = ((int)BuiltInCategory.OST_StructuralColumns);
 
             List<Element> selek = BelveTra.ElementUtils.SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
 
@@ -65,7 +65,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
                 if (e is FamilyInstance)
                 {
-                    if (e.Category.Id.IntegerValue == dbl)
+                    if (e.Category.Id.IntegerValue == columnCategoryId)
                     {
                         SelectedColumns.Add(e as FamilyInstance);
                         SelOK = true;
@@ -124,7 +124,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             Result res = Result.Succeeded;
             if (_uiApp != null)
             {
-                Transaction TransGroupID = new Transaction(_uiApp.ActiveUIDocument.Document, Ac.Mui.Localization.GetString("commandCope2Columns"));
+                Transaction transaction = new Transaction(_uiApp.ActiveUIDocument.Document, Ac.Mui.Localization.GetString("commandCope2Columns"));
 
                 try
                 {
@@ -132,7 +132,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                     useCut = false;
                     Dictionary<string, object> eprams = new Dictionary<string, object>();
                     List<FamilyInstance> SelectedBeams = new List<FamilyInstance>();
-                    int dbl = ((int)BuiltInCategory.OST_StructuralFraming);
+                    int framingCategoryId = ((int)BuiltInCategory.OST_StructuralFraming);
 
                     List<Element> selek = BelveTra.ElementUtils.SelectionUtils.GetSelectionElements(_uiApp.ActiveUIDocument);
 
@@ -143,7 +143,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
                         if (e is FamilyInstance)
                         {
-                            if (e.Category.Id.IntegerValue == dbl)
+                            if (e.Category.Id.IntegerValue == framingCategoryId)
                             {
                                 SelectedBeams.Add(e as FamilyInstance);
                                 SelOK = true;
@@ -164,7 +164,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         // below then skip commit and rollback.
                         try
                         {
-                            TransGroupID.Start();
+                            transaction.Start();
                         }
                         catch
                         {
@@ -185,9 +185,9 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                             {
                                 // Cancelling the dialog rolls back so nothing from this command
                                 // stays in the document.
-                                if (TransGroupID != null && TransGroupID.GetStatus() == TransactionStatus.Started)
+                                if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
                                 {
-                                    TransGroupID.RollBack();
+                                    transaction.RollBack();
                                 }
                                 return Result.Cancelled;
                             }
@@ -207,9 +207,9 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
                         try
                         {
-                            if (TransGroupID != null && TransGroupID.GetStatus() == TransactionStatus.Started)
+                            if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
                             {
-                                TransGroupID.Commit();
+                                transaction.Commit();
                             }
                         }
                         catch
@@ -226,9 +226,9 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 }
                 catch
                 {
-                    if (TransGroupID != null && TransGroupID.GetStatus() == TransactionStatus.Started)
+                    if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
                     {
-                        TransGroupID.RollBack();
+                        transaction.RollBack();
                     }
                 }
             }
@@ -276,7 +276,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                                     OfCategory(BuiltInCategory.OST_StructuralFraming);
             }
 
-            IList<Element> ilInstndoors = collector.ToElements();
+            IList<Element> nearbyBeams = collector.ToElements();
 
 
             /************************************/
@@ -313,7 +313,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
             lcolStart = lColumn.GetEndPoint(0);
             lcolEnd = lColumn.GetEndPoint(1);
-            foreach (FamilyInstance myBm in ilInstndoors)
+            foreach (FamilyInstance myBm in nearbyBeams)
             {
                 try
                 {
@@ -432,8 +432,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                                     OfCategory(BuiltInCategory.OST_StructuralColumns);
             }
 
-            IList<Element> ilInstndoors = collector.ToElements();
-            foreach (FamilyInstance myColumn in ilInstndoors)
+            IList<Element> nearbyColumns = collector.ToElements();
+            foreach (FamilyInstance myColumn in nearbyColumns)
             {
                 try
                 {
