@@ -181,18 +181,18 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         {
                             double oBeamWithWidthDouble = (double)oBeamWithWidth / 2;
                             double distIntersect = 0;
-                            double playerAngle = BeamUtils.Angle(beamWith, beamTo);
+                            double angle = BeamUtils.Angle(beamWith, beamTo);
 
                             // For a skewed joint the extension grows by 1/sin of the angle plus
                             // the other half-width over the tangent. Example: half-width 0.25 at
                             // 60° gives 0.25/0.866 ≈ 0.289, before the tangent term.
-                            if (Math.Abs(playerAngle - Math.PI / 2) > 0.001)
+                            if (Math.Abs(angle - Math.PI / 2) > 0.001)
                             {
                                 // Angles above 90° are folded into the range 0 to 90°, so sin and
                                 // tan stay positive whichever way the beams point.
-                                if (playerAngle > (Math.PI / 2)) playerAngle = Math.PI - playerAngle;
+                                if (angle > (Math.PI / 2)) angle = Math.PI - angle;
 
-                                distIntersect = oBeamWithWidthDouble / Math.Sin(playerAngle) + (double)ParameterUtilsAc.GetValue(beamTo.Symbol, "b", "bf") / 2 / Core.Core.Tangent(playerAngle);
+                                distIntersect = oBeamWithWidthDouble / Math.Sin(angle) + (double)ParameterUtilsAc.GetValue(beamTo.Symbol, "b", "bf") / 2 / Core.Core.Tangent(angle);
                             }
                             else
                             {
