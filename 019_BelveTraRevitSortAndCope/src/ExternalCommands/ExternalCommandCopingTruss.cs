@@ -361,8 +361,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                     {
                         // The stored extension value is not reused; each recorded entry is reset
                         // using the element's height.
-                        double OH = BeamUtils.GetBeamH(parameterInfo.Element);
-                        SortCopeUtilities.SetValue(parameterInfo, OH);
+                        double beamH = BeamUtils.GetBeamH(parameterInfo.Element);
+                        SortCopeUtilities.SetValue(parameterInfo, beamH);
                     }
                 }
             }
@@ -412,14 +412,14 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                             var intersectResult = line.Intersect(line2);
                             if (intersectResult == SetComparisonResult.Overlap)
                             {
-                                string sStartWay = null;
+                                string sStartName = null;
                                 double sStartVal = 0;
                                 // The current extensions are read before they are changed, so a
                                 // chord's originals can be recorded.
-                                SortCopeUtilities.GetStartExtension(beam, ref sStartWay, ref sStartVal);
-                                string sEndWay = null;
+                                SortCopeUtilities.GetStartExtension(beam, ref sStartName, ref sStartVal);
+                                string sEndName = null;
                                 double sEndVal = 0;
-                                SortCopeUtilities.GetEndExtension(beam, ref sEndWay, ref sEndVal);
+                                SortCopeUtilities.GetEndExtension(beam, ref sEndName, ref sEndVal);
 
                                 double copingLength = 0;
 
@@ -470,8 +470,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                                 {
                                     copings2Remove.Add(new CopingInfo(beam, oMainBeam));
 
-                                    removeParameterInfoList.AddParameter(beam, sStartWay, sStartVal);
-                                    removeParameterInfoList.AddParameter(beam, sEndWay, sEndVal);
+                                    removeParameterInfoList.AddParameter(beam, sStartName, sStartVal);
+                                    removeParameterInfoList.AddParameter(beam, sEndName, sEndVal);
                                 }
 
                                 var copingDistanceParameter = ParameterUtilsAc.GetParameter(beam, BuiltInParameter.STRUCTURAL_BEAM_COPING_DISTANCE);
