@@ -207,19 +207,19 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                     // in the second.
                     var beamsThatWereCuttedOrCoped = new Dictionary<int, List<int>>();
 
-                    var planeTmp = selectedTrusses[i].GetTrussLocationLinePlane();
+                    var trussLocationLinePlane = selectedTrusses[i].GetTrussLocationLinePlane();
 
                     // The order of the passes decides which member cuts the other, because the
                     // pair recorded first is skipped later.
                     if (cutWebsFirst)
                     {
-                        MakeCopingMembers(ref beamsThatWereCuttedOrCoped, webs, cordsIds, copingDistance, planeTmp, cutTrussMembers, copeTrussMembers);
+                        MakeCopingMembers(ref beamsThatWereCuttedOrCoped, webs, cordsIds, copingDistance, trussLocationLinePlane, cutTrussMembers, copeTrussMembers);
                         MakeCopingCords(ref beamsThatWereCuttedOrCoped, selectedTrusses[i], cords, cordsIds, members, copingDistance, cutTrussMembers, copeTrussMembers, true);
                     }
                     else
                     {
                         MakeCopingCords(ref beamsThatWereCuttedOrCoped, selectedTrusses[i], cords, cordsIds, members, copingDistance, cutTrussMembers, copeTrussMembers, true);
-                        MakeCopingMembers(ref beamsThatWereCuttedOrCoped, webs, cordsIds, copingDistance, planeTmp, cutTrussMembers, copeTrussMembers);
+                        MakeCopingMembers(ref beamsThatWereCuttedOrCoped, webs, cordsIds, copingDistance, trussLocationLinePlane, cutTrussMembers, copeTrussMembers);
                     }
                 }
             }
@@ -257,9 +257,9 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
                 var beamsThatWereCuttedOrCoped = new Dictionary<int, List<int>>();
 
-                var planeTmp = selectedTrusses[i].GetTrussLocationLinePlane();
+                var trussLocationLinePlane = selectedTrusses[i].GetTrussLocationLinePlane();
 
-                CopeWebEndsByParametersWithGrouping(isMetalTruss, selectedTrusses[i], members, cordsIds, ref beamsThatWereCuttedOrCoped, verticalWebConnection, planeTmp);
+                CopeWebEndsByParametersWithGrouping(isMetalTruss, selectedTrusses[i], members, cordsIds, ref beamsThatWereCuttedOrCoped, verticalWebConnection, trussLocationLinePlane);
 
                 if (!isMetalTruss)
                 {
@@ -274,7 +274,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
         /// Sets every end-cut flag to false and every depth and angle to zero on each member. A
         /// member that fails is skipped and does not stop the others.
         /// </summary>
-        private void ResetParameters(List<FamilyInstance> membersTmp)
+        private void ResetParameters(List<FamilyInstance> members)
         {
             try
             {
@@ -293,7 +293,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 parDic["B_Right_Start"] = 0.0;
                 parDic["B_Right_End"] = 0.0;
 
-                foreach (var member in membersTmp)
+                foreach (var member in members)
                 {
                     try
                     {
@@ -578,10 +578,10 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                                         angleIntersection = Math.PI - angleIntersection;
                                     }
 
-                                    var angleBeamHHalf = oBeam.GetBeamBTransformed();
+                                    var beamWidth = oBeam.GetBeamBTransformed();
 
                                     shift = beamMainHalfWidth / Math.Sin(angleIntersection) +
-                                        angleBeamHHalf / 2 / Math.Tan(angleIntersection);
+                                        beamWidth / 2 / Math.Tan(angleIntersection);
                                 }
                                 else
                                 {
@@ -900,10 +900,10 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                                         angleIntersection = Math.PI - angleIntersection;
                                     }
 
-                                    var angleBeamHHalf = beam.GetBeamBTransformed();                                 
+                                    var beamWidth = beam.GetBeamBTransformed();                                 
                                     
                                     shift = beamMainHalfWidth / Math.Sin(angleIntersection) + 
-                                        angleBeamHHalf / 2 / Math.Tan(angleIntersection);
+                                        beamWidth / 2 / Math.Tan(angleIntersection);
                                 }
                                 else
                                 {
@@ -1445,16 +1445,16 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             {
                 if (item is FamilyInstance)
                 {
-                    var fm = item as FamilyInstance;
-                    if (fm.isBeam())
+                    var member = item as FamilyInstance;
+                    if (member.isBeam())
                     {
-                        if (chordsIds.Contains(fm.Id.IntegerValue))
+                        if (chordsIds.Contains(member.Id.IntegerValue))
                         {
-                            chords.Add(fm);
+                            chords.Add(member);
                         }
                         else
                         {
-                            webs.Add(fm);
+                            webs.Add(member);
                         }
                     }
                 }
@@ -2281,7 +2281,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
         /// </summary>
         private void CutBeams(FamilyInstance oMainBeam, FamilyInstance oBeam)
         {
-            bool cutWasMadeByPerpendicularFilter = false;            
+            bool voidCutNotMade = false;            
              
             try
             {
@@ -2291,15 +2291,15 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 }
                 else
                 {
-                    cutWasMadeByPerpendicularFilter = true;
+                    voidCutNotMade = true;
                 }
             }
             catch
             {
-                cutWasMadeByPerpendicularFilter = true;
+                voidCutNotMade = true;
             }
 
-            if (cutWasMadeByPerpendicularFilter)
+            if (voidCutNotMade)
             {
                 try
                 {
