@@ -154,11 +154,11 @@ namespace BelveTra.Revit.SortAndCope.Classes
                 neighbourBeamInfo.Beam = neighbourBeam;
                 neighbourBeamInfo.isChord = otherBeamsAreChords;
 
-                var gotvectorFromHub = GetVectorFromHub(ref neighbourBeamInfo, hubPoint, memeberIdCurveDic[neighbourBeam.Id.IntegerValue]);
+                var passesThroughHub = GetVectorFromHub(ref neighbourBeamInfo, hubPoint, memeberIdCurveDic[neighbourBeam.Id.IntegerValue]);
 
                 // A false result means the neighbour starts or ends at the hub, so one vector is
                 // enough.
-                if (!gotvectorFromHub)
+                if (!passesThroughHub)
                 {
                     neighbourBeamInfo.Perpendicular = VectorUtils.IsVectorsPerpendicular(mainBeamInfo.VectorFromHubNormalized,
                         neighbourBeamInfo.VectorFromHubNormalized);
