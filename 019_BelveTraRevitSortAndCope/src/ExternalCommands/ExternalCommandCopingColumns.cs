@@ -402,9 +402,9 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
             /* filter columns that intersect beam */
             Line lbeam = null;
-            if (((Element)beam).Location is LocationCurve)
+            if (beam.Location is LocationCurve)
             {
-                LocationCurve lcb = (((Element)beam).Location as LocationCurve);
+                LocationCurve lcb = (beam.Location as LocationCurve);
                 if (lcb.Curve is Line)
                 {
                     lbeam = lcb.Curve as Line;
@@ -416,7 +416,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             {
                 return;
             }
-            BoundingBoxXYZ boundingBeam = ((Element)beam).get_BoundingBox(null);
+            BoundingBoxXYZ boundingBeam = beam.get_BoundingBox(null);
             Outline beamoutline = null;
             if (boundingBeam != null)
             {
@@ -447,7 +447,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         continue;
 
 
-                    SetComparisonResult res = ((Curve)lColumn).Intersect((Curve)lbeam);
+                    SetComparisonResult res = lColumn.Intersect(lbeam);
                     if (res == SetComparisonResult.Overlap)
                     {
                         if (!useCut)

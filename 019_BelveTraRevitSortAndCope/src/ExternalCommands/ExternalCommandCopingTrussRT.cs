@@ -508,8 +508,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             if (location.Curve is Line)
             {
                 oMainLine = location.Curve as Line;
-                startPoint = (oMainLine as Curve).GetEndPoint(0);
-                endPoint = (oMainLine as Curve).GetEndPoint(1);
+                startPoint = oMainLine.GetEndPoint(0);
+                endPoint = oMainLine.GetEndPoint(1);
             }
 
             foreach (var beam in lstBeams)
@@ -644,10 +644,10 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 {
                     if (oLine.IsLinesPerpendicular(oMainLine))
                     {
-                        if ((oMainLine as Curve).IsCurveVertical())
+                        if (oMainLine.IsCurveVertical())
                         {
-                            if (intersectionPoint.DistanceTo((oMainLine as Curve).GetEndPoint(0)) < 0.0001 ||
-                                intersectionPoint.DistanceTo((oMainLine as Curve).GetEndPoint(1)) < 0.0001)
+                            if (intersectionPoint.DistanceTo(oMainLine.GetEndPoint(0)) < 0.0001 ||
+                                intersectionPoint.DistanceTo(oMainLine.GetEndPoint(1)) < 0.0001)
                             {
                                 makeReversCope = true;
                             }
@@ -694,7 +694,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                     // parameter is set to the beam height instead.
                     foreach (ParameterInfo parInfo in removeParameterInfoList.Parameters)
                     {
-                        var height = (parInfo.Element as Element).GetBeamH();                        
+                        var height = parInfo.Element.GetBeamH();                        
 
                         var result = parInfo.Element.SetParameterValue(parInfo.ParameterName, height);                        
                     }
@@ -736,8 +736,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             if (location.Curve is Line)
             {
                 oMainLine = location.Curve as Line;
-                startPoint = (oMainLine as Curve).GetEndPoint(0);
-                endPoint = (oMainLine as Curve).GetEndPoint(1);
+                startPoint = oMainLine.GetEndPoint(0);
+                endPoint = oMainLine.GetEndPoint(1);
             }
 
             bool mainIsChord = false;
@@ -913,11 +913,11 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                                 // The extension goes to whichever end of the beam lies on the main
                                 // line, within 0.001. If neither end lies on it, the beam is
                                 // skipped unless cutTrussMembers is set.
-                                if (System.Math.Abs(oMainLine.Project((oLine as Curve).GetEndPoint(0)).Distance) < 0.001)
+                                if (System.Math.Abs(oMainLine.Project(oLine.GetEndPoint(0)).Distance) < 0.001)
                                 {
                                     SortCopeUtilities.SetStartExtension(beam, shift);
                                 }
-                                else if (System.Math.Abs(oMainLine.Project((oLine as Curve).GetEndPoint(1)).Distance) < 0.001)
+                                else if (System.Math.Abs(oMainLine.Project(oLine.GetEndPoint(1)).Distance) < 0.001)
                                 {
                                     SortCopeUtilities.SetEndExtension(beam, shift);
                                 }
