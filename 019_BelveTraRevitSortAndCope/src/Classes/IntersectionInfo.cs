@@ -235,10 +235,9 @@ namespace BelveTra.Revit.SortAndCope.Classes
         public static XYZ GetVectorFromHubIfConnects(XYZ hubP, Curve lC)
         {
             XYZ vector = null;
-            var l = lC;
 
-            var start = l.GetEndPoint(0);
-            var end = l.GetEndPoint(1);
+            var start = lC.GetEndPoint(0);
+            var end = lC.GetEndPoint(1);
             // The hub must lie within 0.001 of an end; the vector points away from the hub.
             if (start.DistanceTo(hubP) < 0.001)
             {

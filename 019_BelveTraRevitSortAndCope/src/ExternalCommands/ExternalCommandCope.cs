@@ -224,7 +224,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             {
                 oTransaction = new Transaction(doc);
                 oTransaction.Start("Adding Coping");
-                bool res = beamTo.AddCoping(beamWith);
+                beamTo.AddCoping(beamWith);
 
                 Parameter oParameter = ParameterUtilsAc.GetParameter(beamTo, BuiltInParameter.STRUCTURAL_COPING_DISTANCE);
                 // A fixed 0.1 is set here; CopeSelected later overwrites it with the user's

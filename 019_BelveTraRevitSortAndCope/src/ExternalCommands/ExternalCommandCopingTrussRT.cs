@@ -696,7 +696,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                     {
                         var height = parInfo.Element.GetBeamH();                        
 
-                        var result = parInfo.Element.SetParameterValue(parInfo.ParameterName, height);                        
+                        parInfo.Element.SetParameterValue(parInfo.ParameterName, height);                        
                     }
                 }
             }

@@ -114,7 +114,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities
                 t1 = new Transaction(doc);
 
                 t1.Start("Adding Coping");
-                bool result = beamTo.AddCoping(beamWith);
+                beamTo.AddCoping(beamWith);
 
                 // The coping distance is set only if the family exposes that parameter.
                 Parameter coping = beamTo.GetParameter(BuiltInParameter.STRUCTURAL_COPING_DISTANCE);

@@ -155,8 +155,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 
 			List<CurveLoop> loops = new List<CurveLoop>();
 			loops.Add(loop);
-			Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, height);
-			return solid;
+			return GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, height);
 		}
 
 		/// <summary>
@@ -183,8 +182,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 
 			List<CurveLoop> loops = new List<CurveLoop>();
 			loops.Add(loop);
-			Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, height);
-			return solid;
+			return GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisZ, height);
 		}
 
 		/// <summary>

@@ -12,7 +12,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 		/// not checked.
 		/// </summary>
 		public static void SetValue(Classes.ParameterInfo pi, double h) {
-			bool setPar = ElementUtils.ParameterUtilsAc.SetParameterValue(pi.Element, pi.ParameterName, -h);
+			ElementUtils.ParameterUtilsAc.SetParameterValue(pi.Element, pi.ParameterName, -h);
 		}
 
 		/// <summary>
