@@ -2785,10 +2785,10 @@ namespace BelveTra.ElementUtils
         }
 
         /// <summary>
-        /// Returns true when a cut is possible, despite the name. Both elements must be non-null
+        /// Returns true when a cut is possible. Both elements must be non-null
         /// and pass the solid-cut checks. Exceptions give false.
         /// </summary>
-        public static bool CantCutSolids(this Element elementToBeCut, Element cuttingElement)
+        public static bool CanCutSolids(this Element elementToBeCut, Element cuttingElement)
         {
             CutFailureReason cutFailureReason;
             bool result;
@@ -2809,7 +2809,7 @@ namespace BelveTra.ElementUtils
         /// <summary>
         /// Also returns true when a void cut is possible.
         /// </summary>
-        public static bool CantCutVoids(this Element elementToBeCut, Element cuttingElement)
+        public static bool CanCutVoids(this Element elementToBeCut, Element cuttingElement)
         {
             bool result;
             try

@@ -278,13 +278,13 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                     {
                         foreach (var component in components)
                         {
-                            if (host.Element.CantCutSolids(component))
+                            if (host.Element.CanCutSolids(component))
                             {
                                 SolidSolidCutUtils.AddCutBetweenSolids(host.Element.Document, host.Element, component);
                             }
                             if (ConnectToElement.ConnectTo != null)
                             {
-                                if (ConnectToElement.ConnectTo.CantCutSolids(component))
+                                if (ConnectToElement.ConnectTo.CanCutSolids(component))
                                 {
                                     SolidSolidCutUtils.AddCutBetweenSolids(host.Element.Document, ConnectToElement.ConnectTo, component);
                                 }
@@ -320,11 +320,11 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
             {
                 if (cutElement != null && cutingElement != null)
                 {
-                    if (cutElement.CantCutVoids(cutingElement))
+                    if (cutElement.CanCutVoids(cutingElement))
                     {
                         InstanceVoidCutUtils.AddInstanceVoidCut(host.Element.Document, cutElement, cutingElement);
                     }
-                    else if (allowCutWithSolid && cutElement.CantCutSolids(cutingElement))
+                    else if (allowCutWithSolid && cutElement.CanCutSolids(cutingElement))
                     {
                         SolidSolidCutUtils.AddCutBetweenSolids(host.Element.Document, cutElement, cutingElement);
                     }

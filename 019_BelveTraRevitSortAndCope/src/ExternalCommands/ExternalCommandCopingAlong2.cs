@@ -727,7 +727,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                             // AddInstanceVoidCut can throw when the pair cannot be joined by a
                             // void. The failure is ignored so the remaining beams are still
                             // processed.
-                            if (oMainBeam.CantCutVoids(beam))
+                            if (oMainBeam.CanCutVoids(beam))
                             {
                                 try
                                 {
@@ -738,7 +738,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         }
                         else
                         {
-                            if (oMainBeam.CantCutVoids(beam))
+                            if (oMainBeam.CanCutVoids(beam))
                             {
                                 try
                                 {
@@ -748,7 +748,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                             }
                             // Outside void-only mode, a solid cut is tried after the void cut for
                             // the same pair. Either cut, or both, may apply.
-                            if (oMainBeam.CantCutSolids(beam))
+                            if (oMainBeam.CanCutSolids(beam))
                             {
                                 SolidSolidCutUtils.AddCutBetweenSolids(doc, oMainBeam, beam, CutUtils.CUT_SPLIT_FACES);
                             }
@@ -790,7 +790,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                             CutFailureReason cfr = default(CutFailureReason);
                             if (onlyCutWithVoid)
                             {
-                                if (beam.CantCutVoids(oMainBeam))
+                                if (beam.CanCutVoids(oMainBeam))
                                 {
                                     try
                                     {
@@ -801,7 +801,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                             }
                             else
                             {
-                                if (beam.CantCutVoids(oMainBeam))
+                                if (beam.CanCutVoids(oMainBeam))
                                 {
                                     try
                                     {
@@ -809,7 +809,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                                     }
                                     catch { }
                                 }
-                                if (beam.CantCutSolids(oMainBeam))
+                                if (beam.CanCutSolids(oMainBeam))
                                 {
                                     SolidSolidCutUtils.AddCutBetweenSolids(doc, beam, oMainBeam, CutUtils.CUT_SPLIT_FACES);
                                 }

@@ -2285,7 +2285,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
              
             try
             {
-                if (oBeam.CantCutVoids(oMainBeam))
+                if (oBeam.CanCutVoids(oMainBeam))
                 {
                     InstanceVoidCutUtils.AddInstanceVoidCut(_document, oBeam, oMainBeam);
                 }

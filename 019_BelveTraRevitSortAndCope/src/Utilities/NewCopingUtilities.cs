@@ -272,7 +272,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 							else {
 								if (!inverseCut) {
 									if (cutWithVoidOnly) {
-										if (ElementUtils.BeamUtils.CantCutVoids(oBeam, oOtherBeam)) {
+										if (ElementUtils.BeamUtils.CanCutVoids(oBeam, oOtherBeam)) {
 											try {
 												InstanceVoidCutUtils.AddInstanceVoidCut(doc, oBeam, oOtherBeam);
 											}
@@ -280,14 +280,14 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 										}
 									}
 									else {
-										if (ElementUtils.BeamUtils.CantCutVoids(oBeam, oOtherBeam)) {
+										if (ElementUtils.BeamUtils.CanCutVoids(oBeam, oOtherBeam)) {
 											try {
 												InstanceVoidCutUtils.AddInstanceVoidCut(doc, oBeam, oOtherBeam);
 											}
 											catch { }
 										}
 
-										if (ElementUtils.BeamUtils.CantCutSolids(oBeam, oOtherBeam)) {
+										if (ElementUtils.BeamUtils.CanCutSolids(oBeam, oOtherBeam)) {
 											try {
 												SolidSolidCutUtils.AddCutBetweenSolids(doc, oBeam, oOtherBeam, ElementUtils.CutUtils.CutUtils.CUT_SPLIT_FACES);
 											}
@@ -297,7 +297,7 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 								}
 								else {
 									if (cutWithVoidOnly) {
-										if (ElementUtils.BeamUtils.CantCutVoids(oOtherBeam, oBeam)) {
+										if (ElementUtils.BeamUtils.CanCutVoids(oOtherBeam, oBeam)) {
 											try {
 												InstanceVoidCutUtils.AddInstanceVoidCut(doc, oOtherBeam, oBeam);
 											}
@@ -305,14 +305,14 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 										}
 									}
 									else {
-										if (ElementUtils.BeamUtils.CantCutVoids(oOtherBeam, oBeam)) {
+										if (ElementUtils.BeamUtils.CanCutVoids(oOtherBeam, oBeam)) {
 											try {
 												InstanceVoidCutUtils.AddInstanceVoidCut(doc, oOtherBeam, oBeam);
 											}
 											catch { }
 										}
 
-										if (ElementUtils.BeamUtils.CantCutSolids(oOtherBeam, oBeam)) {
+										if (ElementUtils.BeamUtils.CanCutSolids(oOtherBeam, oBeam)) {
 											try {
 												SolidSolidCutUtils.AddCutBetweenSolids(doc, oOtherBeam, oBeam, ElementUtils.CutUtils.CutUtils.CUT_SPLIT_FACES);
 											}
