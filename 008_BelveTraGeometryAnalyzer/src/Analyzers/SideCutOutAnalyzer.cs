@@ -1,4 +1,4 @@
-using BelveTra.Geometry;
+﻿using BelveTra.Geometry;
 using BelveTra.Geometry.Comparers;
 using BelveTra.Utilities.GenericUtils;
 using Autodesk.Revit.DB;
@@ -121,10 +121,10 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                     result2.Add(allCurves[i]);
                 }
 
-                // Despite the name, this is true when result1 is shorter; the shorter path is
-                // taken as the inner cut-out, e.g. 4 m against 20 m picks the 4 m path.
-                bool result1IsGreater = result1.Sum(x => x.ApproximateLength) < result2.Sum(x => x.ApproximateLength);
-                if (result1IsGreater)
+                // The shorter path is taken as the inner cut-out, e.g. 4 m against 20 m picks the
+                // 4 m path.
+                bool result1IsShorter = result1.Sum(x => x.ApproximateLength) < result2.Sum(x => x.ApproximateLength);
+                if (result1IsShorter)
                 {
                     result = result1;
                 }

@@ -127,13 +127,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.CleanCuts
                             vec = vec.Negate();
                         }
 
-                        // Despite the names, depth is measured to the Front plane and width to the
-                        // Bottom plane.
-                        XYZ insertionPointToTop = ProjectionUtils.PointProjectionOnPlane(beamM.BP.Front, mo.InsertionPoint);
-                        XYZ insertionPointToOpSIde = ProjectionUtils.PointProjectionOnPlane(beamM.BP.Bottom, mo.InsertionPoint);
+                        XYZ insertionPointToFront = ProjectionUtils.PointProjectionOnPlane(beamM.BP.Front, mo.InsertionPoint);
+                        XYZ insertionPointToBottom = ProjectionUtils.PointProjectionOnPlane(beamM.BP.Bottom, mo.InsertionPoint);
 
-                        mo.CutDepth = mo.InsertionPoint.DistanceTo(insertionPointToTop);
-                        mo.CutWidth = mo.InsertionPoint.DistanceTo(insertionPointToOpSIde);
+                        mo.CutDepth = mo.InsertionPoint.DistanceTo(insertionPointToFront);
+                        mo.CutWidth = mo.InsertionPoint.DistanceTo(insertionPointToBottom);
                     }
                     else
                     {
