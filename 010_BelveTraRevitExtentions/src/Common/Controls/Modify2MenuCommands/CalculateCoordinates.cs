@@ -376,11 +376,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
         }
 
         /// <summary>
-        /// Despite the name, this returns the raw internal point. Point-based elements ignore
+        /// Returns the raw internal point of the element's location. Point-based elements ignore
         /// pointType. For curves, the normalized parameters 0, 0.5 and 1 give the start, middle and
         /// end, and Undefined yields null.
         /// </summary>
-        private XYZ GetPointAtProject(Element element, CurveCalculationtype pointType)
+        private XYZ GetLocationPoint(Element element, CurveCalculationtype pointType)
         {
             XYZ point = null;
             if (element.Location != null)
@@ -481,7 +481,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
         {
             try
             {
-                XYZ point = GetPointAtProject(element, pointType);
+                XYZ point = GetLocationPoint(element, pointType);
 
                 if (point != null)
                 {

@@ -174,11 +174,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
             var allDocuments = DocumentUtils.GetAllDocuments(_uiApp.ActiveUIDocument.Document);
             foreach (var document in allDocuments)
             {
-                // Despite its name, this collector is filtered to walls, and element types are
-                // excluded.
-                FilteredElementCollector allCurtainPanels = new FilteredElementCollector(document);
+                FilteredElementCollector allWalls = new FilteredElementCollector(document);
 
-                foreach (var element in allCurtainPanels.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType())
+                foreach (var element in allWalls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType())
                 {
                     ElementInfoCS elementInfo = new ElementInfoCS(element, true);
                     // Walls from any document whose path differs from the active document's path
