@@ -989,18 +989,17 @@ namespace BelveTra.MepUtils
                 {
                     var connectorManager = (element as MEPCurve).ConnectorManager;
 
-                    // Despite its name, this holds the smallest distance found so far. Ties keep
-                    // the earlier connector.
-                    double distanceMax = double.MaxValue;
+                    // Ties keep the earlier connector.
+                    double smallestDistance = double.MaxValue;
 
                     if (connectorManager != null)
                     {
                         foreach (Connector connector in connectorManager.Connectors)
                         {
                             double d = connector.Origin.DistanceTo(point);
-                            if (d < distanceMax)
+                            if (d < smallestDistance)
                             {
-                                distanceMax = d;
+                                smallestDistance = d;
                                 mepNearestCon = connector;
                             }
                         }

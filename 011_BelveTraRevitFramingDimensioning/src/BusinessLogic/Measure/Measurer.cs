@@ -253,17 +253,16 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure
                 && !element.GetVectorOfElementLocationCurve().IsVertical()) //это раскос
             {
                 XYZ main = element.GetVectorOfElementLocationCurve();
-                // Despite its name, this is the view direction, since RightDirection × UpDirection
-                // = ViewDirection.
-                XYZ right = RightDirection.CrossProduct(UpDirection);
+                // RightDirection × UpDirection = ViewDirection.
+                XYZ viewDirection = RightDirection.CrossProduct(UpDirection);
                 // perpendicular lies in the view plane at right angles to the brace axis; the
                 // negation fixes which side it points to.
-                XYZ perpendicular = main.CrossProduct(right).Negate();
+                XYZ perpendicular = main.CrossProduct(viewDirection).Negate();
 
                 // A zero vector, for example a brace axis parallel to the view direction, would
                 // give a degenerate cross product, so the default measurement is used instead.
                 if(!main.IsVectorsEqualAnySideByPointCompare(XYZ.Zero, 0.0001) &&
-                    !right.IsVectorsEqualAnySideByPointCompare(XYZ.Zero, 0.0001) &&
+                    !viewDirection.IsVectorsEqualAnySideByPointCompare(XYZ.Zero, 0.0001) &&
                     !perpendicular.IsVectorsEqualAnySideByPointCompare(XYZ.Zero, 0.0001))
                 {
                     faceMeasure = new FaceSystemMeasureWithInvisibleLinesForSloped(element, faces, main, perpendicular, _view);
