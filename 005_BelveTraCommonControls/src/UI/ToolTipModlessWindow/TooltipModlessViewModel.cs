@@ -53,7 +53,7 @@ namespace BelveTra.CommonControls.UI.ToolTipModlessWindow
             // Offline mode counts as available only once a sync has recorded a date.
             IsOfflineModeEnabled = OfflineItemsList.LastSyncDate != null;
             // A null key yields the default page.
-            _pageSource = IheplPageContent(null);
+            _pageSource = GetHelpPageContent(null);
             OnPropertyChanged(nameof(PageSource));
         }
         public Visibility DefaultPageVisibility
@@ -154,7 +154,7 @@ namespace BelveTra.CommonControls.UI.ToolTipModlessWindow
             // An empty key keeps the page that is already shown.
             if (!string.IsNullOrEmpty(payload.HelpKey))
             {
-                _pageSource = IheplPageContent(payload.HelpKey);
+                _pageSource = GetHelpPageContent(payload.HelpKey);
                 OnPropertyChanged(nameof(PageSource));
             }
         }
@@ -171,7 +171,7 @@ namespace BelveTra.CommonControls.UI.ToolTipModlessWindow
             SyncOfflineContentCommandExecute(null);
         }
 
-        private string IheplPageContent(string key)
+        private string GetHelpPageContent(string key)
         {
             var provider = new HelpProvider();
             // The mode is chosen by the flag stored in the list, not by IsOfflineModeEnabled.
