@@ -76,8 +76,8 @@ namespace BelveTra.CommonControls.UI.TreeConfiguration.Configuration
             // The handler is attached before ItemsSource and SelectedItem are set, so the initial
             // selection already binds the form.
             cbConfigs.SelectionChanged += ComboBox_SelectionChanged;
-            var config = GetConfigsFromrepository();
-            cbConfigs.ItemsSource = config;
+            var configs = GetConfigsFromrepository();
+            cbConfigs.ItemsSource = configs;
             cbConfigs.DisplayMemberPath = "ConfigurationName";
 
             var def = _repository.GetDefaultConfig();
@@ -151,20 +151,20 @@ namespace BelveTra.CommonControls.UI.TreeConfiguration.Configuration
         {
             try
             {
-                var config = GetConfigsFromrepository();
+                var configs = GetConfigsFromrepository();
                 // While _refresh is false, the SelectionChanged events raised by swapping
                 // ItemsSource do not rebind the form. It is reset to true afterwards so that user
                 // picks rebind again.
                 _refresh = refreshForm;
                 cbConfigs.ItemsSource = null;
-                cbConfigs.ItemsSource = config;
+                cbConfigs.ItemsSource = configs;
                 _refresh = true;
                 cbConfigs.DisplayMemberPath = "ConfigurationName";
                 try
                 {
                     if (!string.IsNullOrWhiteSpace(_defaultConfigName))
                     {
-                        var configItem = config.Find(bc => DynamicPropUtils.StringCompare(bc.ConfigurationName, _defaultConfigName));
+                        var configItem = configs.Find(bc => DynamicPropUtils.StringCompare(bc.ConfigurationName, _defaultConfigName));
                         if (configItem != null)
                         {
                             _refresh = refreshForm;
@@ -224,8 +224,8 @@ namespace BelveTra.CommonControls.UI.TreeConfiguration.Configuration
             {
                 // A selected item that is not a T makes the cast throw. This is caught, and a
                 // blank T is returned.
-                T var = (T)cbConfigs.SelectedItem;
-                if (var != null) return var;
+                T selectedConfig = (T)cbConfigs.SelectedItem;
+                if (selectedConfig != null) return selectedConfig;
             }
             catch { }
 
