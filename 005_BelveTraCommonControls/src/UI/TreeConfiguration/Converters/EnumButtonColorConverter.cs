@@ -30,10 +30,10 @@ namespace BelveTra.CommonControls.UI.TreeConfiguration.Converters
                     // Parses by name, so an enum of another type converts only if its member name
                     // matches a CustomTabControlHeaderColor name; otherwise the catch returns the
                     // default.
-                    CustomTabControlHeaderColor temp = (CustomTabControlHeaderColor)Enum.Parse(
+                    CustomTabControlHeaderColor state = (CustomTabControlHeaderColor)Enum.Parse(
                         typeof(CustomTabControlHeaderColor), value.ToString());
 
-                    switch (temp)
+                    switch (state)
                     {
                         case CustomTabControlHeaderColor.Ready:
 

@@ -30,10 +30,10 @@ namespace BelveTra.CommonControls.UI.TreeConfiguration.Converters
                 {
                     // The value is matched by member name, so any enum whose name matches a state
                     // converts the same way.
-                    CustomTabControlHeaderColor temp = (CustomTabControlHeaderColor)Enum.Parse(
+                    CustomTabControlHeaderColor state = (CustomTabControlHeaderColor)Enum.Parse(
                         typeof(CustomTabControlHeaderColor), value.ToString());
 
-                    switch (temp)
+                    switch (state)
                     {
                         case CustomTabControlHeaderColor.Ready:
 

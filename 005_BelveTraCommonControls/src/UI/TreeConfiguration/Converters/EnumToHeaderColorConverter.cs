@@ -28,10 +28,10 @@ namespace BelveTra.CommonControls.UI.TreeConfiguration.Converters
                 {
                     // Parsing by the value's name lets any enum with a matching member name pick a
                     // colour.
-                    CustomTabControlHeaderColor temp = (CustomTabControlHeaderColor)Enum.Parse(
+                    CustomTabControlHeaderColor state = (CustomTabControlHeaderColor)Enum.Parse(
                         typeof(CustomTabControlHeaderColor), value.ToString());
 
-                    switch (temp)
+                    switch (state)
                     {
                         case CustomTabControlHeaderColor.Ready:
                             headerTextColor = new SolidColorBrush(Colors.ForestGreen);
