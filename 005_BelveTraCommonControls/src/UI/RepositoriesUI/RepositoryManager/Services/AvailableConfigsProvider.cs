@@ -134,10 +134,10 @@ namespace BelveTra.CommonControls.UI.RepositoriesUI.RepositoryManager.Services
 
                         if (config != null)
                         {
-                            var tmp = new DeserializedObjectFromFile<T>(config, fileName);
+                            var configFromFile = new DeserializedObjectFromFile<T>(config, fileName);
                             // With no factory the entry is still added, with a null FileRep.
-                            tmp.FileRep = _fileRepFactory?.Construct(fileName);
-                            result.Add(tmp);
+                            configFromFile.FileRep = _fileRepFactory?.Construct(fileName);
+                            result.Add(configFromFile);
                         }
                     }
                     catch { }
