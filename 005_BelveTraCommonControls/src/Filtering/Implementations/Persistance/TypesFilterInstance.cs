@@ -43,18 +43,18 @@ namespace BelveTra.CommonControls.Filtering.Implementations.Persistance
                     // When there is no exact match, a filter whose GUID starts with the saved GUID
                     // followed by "-" is used. Rules with no match are dropped, which can change
                     // Filters.Count.
-                    var som = availableFilters.Find(x => x.Guid == filter.FilterByGuid);
+                    var filterBy = availableFilters.Find(x => x.Guid == filter.FilterByGuid);
 
-                    if (som == null) som = availableFilters.FirstOrDefault(x => x.Guid.StartsWith(filter.FilterByGuid + "-"));
+                    if (filterBy == null) filterBy = availableFilters.FirstOrDefault(x => x.Guid.StartsWith(filter.FilterByGuid + "-"));
 
-                    if (som != null)
+                    if (filterBy != null)
                     {
                         var filterInst = new FilterInstance(filter)
                         {
-                            ValueProvider = som.ValueProvider,
-                            CriteriaComparer = som.Criterias.Find(x => x.Guid == filter.FilterCriteriaGuid),
-                            CriteriaValueConverterToApi = som.CriteriaValueConverterToApi,
-                            CriteriaValueConverterFromApi = som.CriteriaValueConverterFromApi
+                            ValueProvider = filterBy.ValueProvider,
+                            CriteriaComparer = filterBy.Criterias.Find(x => x.Guid == filter.FilterCriteriaGuid),
+                            CriteriaValueConverterToApi = filterBy.CriteriaValueConverterToApi,
+                            CriteriaValueConverterFromApi = filterBy.CriteriaValueConverterFromApi
                         };
                         Filters.Add(filterInst);
                     }
