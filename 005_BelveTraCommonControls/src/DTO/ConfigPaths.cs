@@ -18,8 +18,7 @@ namespace BelveTra.CommonControls.DTO
             // The factory is used when the file is missing, so a new store starts with one
             // personal and one company entry. Neither entry is selected and neither has a path.
             var factory = new DefaultDockSettingsFactory();
-            IRepository<ConfigPaths> repository = new XmlFileRepository<ConfigPaths>(path, reader, factory);
-            return repository;
+            return new XmlFileRepository<ConfigPaths>(path, reader, factory);
         }
         public ConfigPath GetSelected()
         {

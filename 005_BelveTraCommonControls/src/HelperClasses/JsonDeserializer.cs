@@ -20,8 +20,7 @@ namespace BelveTra.CommonControls.HelperClasses
 				string strJson = System.Text.Encoding.UTF8.GetString(json);
 				try
 				{
-					T obj = JsonConvert.DeserializeObject<T>(strJson);
-					return obj;
+					return JsonConvert.DeserializeObject<T>(strJson);
 				}
 				catch (Exception)
 				{
@@ -36,13 +35,11 @@ namespace BelveTra.CommonControls.HelperClasses
 		/// </summary>
 		public static List<T> DeserializeJsonFromPathList(string path)
 		{
-			var myJsonResponse = JsonConvert.DeserializeObject<List<T>>(File.ReadAllText(path));
-			return myJsonResponse;
+			return JsonConvert.DeserializeObject<List<T>>(File.ReadAllText(path));
 		}
 		public static T DeserializeJsonFromPath(string path)
 		{
-			var myJsonResponse = JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
-			return myJsonResponse;
+			return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
 		}
 		
 		/// <summary>
@@ -52,8 +49,7 @@ namespace BelveTra.CommonControls.HelperClasses
 		{
 			try
 			{
-				var myJsonResponse = JsonConvert.DeserializeObject<T>(json);
-				return myJsonResponse;
+				return JsonConvert.DeserializeObject<T>(json);
 			}
 			catch
 			{

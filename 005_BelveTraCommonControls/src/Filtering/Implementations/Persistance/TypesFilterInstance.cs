@@ -24,8 +24,7 @@ namespace BelveTra.CommonControls.Filtering.Implementations.Persistance
 
         public static TypesFilterInstance GetTypesFilterInstance(TypesFilter typesFilter, Document doc, List<IFilterBy<Element, Parameter, object>> availableFilters)
         {
-            var typesFilterInstace = new TypesFilterInstance(typesFilter, availableFilters);
-            return typesFilterInstace;
+            return new TypesFilterInstance(typesFilter, availableFilters);
         }
 
         public TypesFilterInstance(TypesFilter typesFilter, List<IFilterBy<Element, Parameter, object>> availableFilters)
