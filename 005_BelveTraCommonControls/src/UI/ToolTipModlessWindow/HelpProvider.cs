@@ -54,7 +54,6 @@ namespace BelveTra.CommonControls.UI.ToolTipModlessWindow
             try
             {
                 if (string.IsNullOrEmpty(key)) return GetDefaultPageContent(imagePath);
-                var helpItems = itemsList.Items;
                 // A list without Items, such as one that was never synced, falls back to the
                 // default page.
                 var itemFromHelp = itemsList.Items?.FirstOrDefault(x => x.Key.ToUpper() == key.ToUpper());
