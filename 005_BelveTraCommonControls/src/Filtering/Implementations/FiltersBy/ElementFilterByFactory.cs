@@ -33,13 +33,13 @@ namespace BelveTra.CommonControls.Filtering.Implementations.FiltersBy
         /// A null spec type is replaced by an empty ForgeTypeId, so GetCriterias can compare
         /// against YesNo without a null check.
         /// </summary>
-        public static ElementFilterBy<Element, Parameter> GetBuiltinParameterFilter(BuiltInParameter bic, Document doc, StorageType storageType, ForgeTypeId pt = null, bool isTypeParameter = false)
+        public static ElementFilterBy<Element, Parameter> GetBuiltinParameterFilter(BuiltInParameter bip, Document doc, StorageType storageType, ForgeTypeId pt = null, bool isTypeParameter = false)
         {
             if (pt == null)
             {
                 pt = new ForgeTypeId();
             }
-            return GetElementFilterByBuiltinParameter(doc, bic, storageType, pt, isTypeParameter);
+            return GetElementFilterByBuiltinParameter(doc, bip, storageType, pt, isTypeParameter);
         }
 
         #region
@@ -66,17 +66,17 @@ namespace BelveTra.CommonControls.Filtering.Implementations.FiltersBy
         /// Guid is the numeric value of the built-in parameter, which keeps saved rules independent
         /// of the display label that LabelUtils returns.
         /// </summary>
-        private static ElementFilterBy<Element, Parameter> GetElementFilterByBuiltinParameter(Document doc, BuiltInParameter bic, StorageType storageType, ForgeTypeId pt, bool isTypeParameter = false)
+        private static ElementFilterBy<Element, Parameter> GetElementFilterByBuiltinParameter(Document doc, BuiltInParameter bip, StorageType storageType, ForgeTypeId pt, bool isTypeParameter = false)
         {
             return new ElementFilterBy<Element, Parameter>()
             {
-                Name = LabelUtils.GetLabelFor(bic),
-                Guid = ((int)bic).ToString(),
+                Name = LabelUtils.GetLabelFor(bip),
+                Guid = ((int)bip).ToString(),
                 Criterias = GetCriterias(storageType, pt),
-                ValueProvider = GetValueProvider(bic, storageType, isTypeParameter),
-                CriteriaValueChecker = GetValueChecker(doc, bic, storageType),
-                CriteriaValueConverterToApi = GetValueConverterToApi(doc, bic, storageType),
-                CriteriaValueConverterFromApi = GetValueConverterFromApi(doc, bic, storageType),
+                ValueProvider = GetValueProvider(bip, storageType, isTypeParameter),
+                CriteriaValueChecker = GetValueChecker(doc, bip, storageType),
+                CriteriaValueConverterToApi = GetValueConverterToApi(doc, bip, storageType),
+                CriteriaValueConverterFromApi = GetValueConverterFromApi(doc, bip, storageType),
             };
         }
 
@@ -152,30 +152,30 @@ namespace BelveTra.CommonControls.Filtering.Implementations.FiltersBy
         #endregion
         #region Builtin Parameter
 
-        public static IValueGeterAndSetter<Element, Parameter, object> GetValueProvider(BuiltInParameter bic, StorageType storageType, bool isTypeParameter = false)
+        public static IValueGeterAndSetter<Element, Parameter, object> GetValueProvider(BuiltInParameter bip, StorageType storageType, bool isTypeParameter = false)
         {
             
 
             if (storageType == StorageType.Double)
-                return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Double.DoubleByParamValueProvider(GetParameterProvider(bic, isTypeParameter));
+                return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Double.DoubleByParamValueProvider(GetParameterProvider(bip, isTypeParameter));
             else if (storageType == StorageType.Integer)
-                return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer.IntegerByParamValueProvider(GetParameterProvider(bic, isTypeParameter));
+                return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer.IntegerByParamValueProvider(GetParameterProvider(bip, isTypeParameter));
             else if (storageType == StorageType.String)
-                return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.String.StringByParamValueProvider(GetParameterProvider(bic, isTypeParameter));
+                return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.String.StringByParamValueProvider(GetParameterProvider(bip, isTypeParameter));
             else if (storageType == StorageType.ElementId)
             {
                 // Category and Id get their own providers; any other id-valued built-in parameter
                 // is resolved to the element it points to.
-                if (bic == BuiltInParameter.ELEM_CATEGORY_PARAM)
+                if (bip == BuiltInParameter.ELEM_CATEGORY_PARAM)
                 {
-                    return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer.CategoryIdByParamValueProvider(GetParameterProvider(bic, isTypeParameter));
+                    return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer.CategoryIdByParamValueProvider(GetParameterProvider(bip, isTypeParameter));
                 }
-                else if (bic == BuiltInParameter.ID_PARAM)
+                else if (bip == BuiltInParameter.ID_PARAM)
                 {
-                    return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer.ElementIdByParamValueProvider(GetParameterProvider(bic, isTypeParameter));
+                    return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer.ElementIdByParamValueProvider(GetParameterProvider(bip, isTypeParameter));
                 }
 
-                return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer.ElementIdAsElementByParamValueProvider(GetParameterProvider(bic, isTypeParameter));
+                return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.Integer.ElementIdAsElementByParamValueProvider(GetParameterProvider(bip, isTypeParameter));
             }
             else
                 return new BelveTra.Common.ValueProviders.Implementations.ParameterValues.EmptyValueProvider<Element, Parameter, object>();
@@ -211,7 +211,7 @@ namespace BelveTra.CommonControls.Filtering.Implementations.FiltersBy
         /// <summary>
         /// Built-in doubles go to the empty checker here, so no unit check is applied to them.
         /// </summary>
-        private static IValueCheckForObject GetValueChecker(Document doc, BuiltInParameter bic, StorageType storageType)
+        private static IValueCheckForObject GetValueChecker(Document doc, BuiltInParameter bip, StorageType storageType)
         {
             if (storageType == StorageType.Integer)
                 return new BelveTra.Common.ValueChecking.Implementations.IntegerValueChecker();
@@ -235,7 +235,7 @@ namespace BelveTra.CommonControls.Filtering.Implementations.FiltersBy
                 return new BelveTra.Common.ValueConverter.Implementations.EmptyValueConverter();
         }
 
-        public static IValueConverter<object, object> GetValueConverterToApi(Document doc, BuiltInParameter bic, StorageType storageType)
+        public static IValueConverter<object, object> GetValueConverterToApi(Document doc, BuiltInParameter bip, StorageType storageType)
         {
                 return new BelveTra.Common.ValueConverter.Implementations.EmptyValueConverter();
        }
@@ -256,7 +256,7 @@ namespace BelveTra.CommonControls.Filtering.Implementations.FiltersBy
                 return new BelveTra.Common.ValueConverter.Implementations.EmptyValueConverter();
         }
 
-        public static IValueConverter<object, object> GetValueConverterFromApi(Document doc, BuiltInParameter bic, StorageType storageType)
+        public static IValueConverter<object, object> GetValueConverterFromApi(Document doc, BuiltInParameter bip, StorageType storageType)
         {
             return new BelveTra.Common.ValueConverter.Implementations.EmptyValueConverter();
         }
