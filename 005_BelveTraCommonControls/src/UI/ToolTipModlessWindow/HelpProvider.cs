@@ -128,29 +128,29 @@ font-family:""Segoe UI""/, Arial, sans-serif;
         /// </summary>
         public string ChangeToOfflineImages(string fullPageContent, string folderPath)
         {
-            var startcell = "src=\"";
-            var endcell = "\" ";
+            var srcOpen = "src=\"";
+            var srcClose = "\" ";
             var replaced = fullPageContent;
             int startIndex = 0;
 
             while (true)
             {
-                int titleStart = fullPageContent.IndexOf(startcell, startIndex);
-                if (titleStart < 0)
+                int srcStart = fullPageContent.IndexOf(srcOpen, startIndex);
+                if (srcStart < 0)
                     break;
 
-                startIndex = titleStart + endcell.Length;
+                startIndex = srcStart + srcClose.Length;
 
-                int titleEnd = fullPageContent.IndexOf(endcell, startIndex);
-                if (titleEnd < 0)
+                int srcEnd = fullPageContent.IndexOf(srcClose, startIndex);
+                if (srcEnd < 0)
                     break;
 
-                startIndex = titleEnd + endcell.Length;
+                startIndex = srcEnd + srcClose.Length;
 
                 // The length spans from src=" up to and including the closing quote and space.
-                int length = (titleEnd - titleStart + endcell.Length);
+                int length = (srcEnd - srcStart + srcClose.Length);
 
-                var textToBeReplaced = fullPageContent.Substring(titleStart, length);
+                var textToBeReplaced = fullPageContent.Substring(srcStart, length);
 
                 // 5 is the length of the src=" prefix, so the link starts right after it.
                 var n = 5;
