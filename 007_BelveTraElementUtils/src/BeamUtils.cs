@@ -626,8 +626,8 @@ namespace BelveTra.ElementUtils
         }
 
         /// <summary>
-        /// Despite the name, "tw" is checked before "t" and "tf", type before instance. The first
-        /// one found is returned.
+        /// "tw" is checked before "t" and "tf", type before instance. The first one found is
+        /// returned.
         /// </summary>
         public static double GetBeamTF(Element oBeam, out Parameter bParameter)
         {

@@ -10,8 +10,8 @@ namespace BelveTra.ElementUtils
     public class ElementFilterUtils
     {
         /// <summary>
-        /// Despite the name, this keeps every family symbol in the categories whose hosting
-        /// behaviour is anything but Wall. System types that are not FamilySymbol are dropped.
+        /// Keeps every family symbol in the categories whose hosting behaviour is anything but
+        /// Wall. System types that are not FamilySymbol are dropped.
         /// </summary>
         public static HashSet<ElementId> FilterOutByFamilyHostingBehaviour(HashSet<ElementId> categoryHash, Document doc)
         {

@@ -1482,7 +1482,7 @@ el.Category.Id != ElementId.InvalidElementId
         }
 
         /// <summary>
-        /// Despite the name, keeps the elements whose category id is in categoryIds.
+        /// Keeps the selected elements whose category id is in categoryIds.
         /// </summary>
         public static List<Element> FilterOutElementsFromSelection(UIApplication uiApp, ICollection<int> categoryIds)
         {

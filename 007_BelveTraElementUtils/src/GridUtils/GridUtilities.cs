@@ -169,10 +169,10 @@ namespace BelveTra.ElementUtils.GridUtils
             return result;
         }
         /// <summary>
-        /// Despite the name, this wraps every Grid in the element's document; nothing here filters
-        /// by distance to the element.
+        /// Wraps every Grid in the element's document; nothing here filters by distance to the
+        /// element.
         /// </summary>
-        public static List<GridPlane> CollectGridPlanesNearElement(Element element)
+        public static List<GridPlane> CollectGridPlanesInElementDocument(Element element)
         {
             var result = new List<GridPlane>();
             try

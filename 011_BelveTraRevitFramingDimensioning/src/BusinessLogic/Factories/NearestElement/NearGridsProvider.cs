@@ -33,7 +33,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
         public List<Grid> GetGrids(ElementWithFaceMeasure mainElement)
         {
             List<Grid> gridsToMeasureIn = new List<Grid>();
-            var lines = GridUtilities.CollectGridPlanesNearElement(mainElement.Element.Instance);
+            var lines = GridUtilities.CollectGridPlanesInElementDocument(mainElement.Element.Instance);
             List<DistanceAndGrid> distanceAndElements = new List<DistanceAndGrid>();
             foreach (XYZ dir in this.GetDirectionToMeasureIn())
             {

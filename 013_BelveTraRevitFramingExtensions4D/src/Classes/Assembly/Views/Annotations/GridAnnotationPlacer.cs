@@ -222,7 +222,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views.Annotations
         /// </summary>
         public static List<GridPlane> GetGridPlanesIntersectingElement(Element directFrameHost)
         {
-            var gridPlaneNearElement = GridUtilities.CollectGridPlanesNearElement(directFrameHost);
+            var gridPlaneNearElement = GridUtilities.CollectGridPlanesInElementDocument(directFrameHost);
             gridPlaneNearElement = GridUtilities.GetIntersectingGridPlanes(directFrameHost, gridPlaneNearElement);
             gridPlaneNearElement = gridPlaneNearElement.DistinctByExt(x => x.Grid.Id).ToList();
             return gridPlaneNearElement;
