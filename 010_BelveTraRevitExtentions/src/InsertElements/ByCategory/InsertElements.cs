@@ -411,7 +411,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
         }
 
         /// <summary>
-        /// Despite its name, this overload never displays the form. It prepares the browser from
+        /// This overload never displays the form. It prepares the browser from
         /// the dictionary and returns, so the caller must show the form itself.
         /// </summary>
         public void ShowDialog(Autodesk.Revit.UI.UIApplication uiApp,
