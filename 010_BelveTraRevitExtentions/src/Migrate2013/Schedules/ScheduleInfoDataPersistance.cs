@@ -126,12 +126,11 @@ namespace BelveTra.Revit.Extentions.Migrate2013.Schedules
                 Schema schema = GetSchema();
                 if (schema != null)
                 {
-                    // Despite the collector's name, only ViewSchedule elements pass this filter.
                     ElementClassFilter filter = new ElementClassFilter(typeof(ViewSchedule));
-                    FilteredElementCollector sheets = new FilteredElementCollector(document);
-                    sheets.WherePasses(filter);
+                    FilteredElementCollector schedules = new FilteredElementCollector(document);
+                    schedules.WherePasses(filter);
 
-                    foreach (Element element in sheets)
+                    foreach (Element element in schedules)
                     {
                         if (element != null)
                         {

@@ -137,10 +137,9 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         private XYZ GetDownCenterPoint(XYZ center, Line locationLine)
         {
             Plane clipPlaneByFacingOrientation = PlaneUtils.NewPlane(locationLine.Direction, center);
-            // This reads the base offset, despite the variable name.
-            double heightParameterValue = (double)_element.GetParameterValue(BuiltInParameter.WALL_BASE_OFFSET);
+            double baseOffset = (double)_element.GetParameterValue(BuiltInParameter.WALL_BASE_OFFSET);
             XYZ downCenterPoint =
-                clipPlaneByFacingOrientation.PointProjectionOnPlane(locationLine.GetEndPoint(0)) + _heightCurve.Direction * heightParameterValue;
+                clipPlaneByFacingOrientation.PointProjectionOnPlane(locationLine.GetEndPoint(0)) + _heightCurve.Direction * baseOffset;
             return downCenterPoint;
         }
 

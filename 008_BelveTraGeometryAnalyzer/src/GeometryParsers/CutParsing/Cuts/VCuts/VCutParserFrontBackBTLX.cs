@@ -120,14 +120,13 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.VCuts
                                     var conVector = VectorUtils.GetVector(EPoint1, EPoint2);
                                     var angle = AngleUtils.GetAngleOnPlane(beamM.BP.Left.Normal, conVector, rightReferencePlane.Normal, false, false, false);
                                     // Angle1 and Angle2 are supplementary: with angle = 60° (π/3),
-                                    // Angle1 = 120° (2π/3). Both values are in radians even though
-                                    // the name says degrees.
-                                    var angleInDegree = System.Math.PI - angle;
+                                    // Angle1 = 120° (2π/3). Both values are in radians.
+                                    var supplementaryAngle = System.Math.PI - angle;
 
                                     var operation = new VCutOperation(cut);
                                     operation.DistanceFromStart1 = distanceFromStart1;
                                     operation.DistanceFromStart2 = distanceFromStart2;
-                                    operation.Angle1 = angleInDegree;
+                                    operation.Angle1 = supplementaryAngle;
                                     operation.Angle2 = angle;
                                     operation.Bevel1 = bevel1;
                                     operation.Bevel2 = bevel2;

@@ -623,7 +623,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
             try
             {
                 ElementId id = new ElementId(BuiltInCategory.OST_GenericModel);
-                HashSet<ElementId> hostedByFace = new HashSet<ElementId>();
+                HashSet<ElementId> pointBasedSymbols = new HashSet<ElementId>();
                 FilteredElementCollector collector = new FilteredElementCollector(_uiApp.ActiveUIDocument.Document);
                 IList<Element> familySymbols = collector.OfCategoryId(id).WhereElementIsElementType().ToElements();
                 foreach (Element item in familySymbols)
@@ -631,17 +631,17 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                     if (item is FamilySymbol)
                     {
                         FamilySymbol fSymbol = (FamilySymbol)item;
-                        // Only symbols with no hosting behavior are offered. Despite the set's
-                        // name, it holds non-hosted point-based generic model types.
+                        // Only symbols with no hosting behavior are offered: non-hosted
+                        // point-based generic model types.
                         if (BelveTra.ElementUtils.HostUtils.GetFamilyHostingBehavior(fSymbol) == FamilyHostingBehavior.None)
                         {
-                            hostedByFace.Add(fSymbol.Id);
+                            pointBasedSymbols.Add(fSymbol.Id);
                         }
                     }
                 }
                 // With no usable generic model type in the active document, nothing is collected
                 // from the selection and the task stops early.
-                if (hostedByFace == null || (hostedByFace != null && hostedByFace.Count == 0))
+                if (pointBasedSymbols == null || (pointBasedSymbols != null && pointBasedSymbols.Count == 0))
                 {
                     MessageBox.Show(Localization.GetString("messageNoPointBasedGenericSymbols"), Localization.GetString("menuItemInsertGravityPoint"), MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
@@ -668,7 +668,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                     browserForm.buttonEditFamilySetVisible(false);
                     browserForm.buttonCloseVisible(true);
                     browserForm.buttonOkVisible(true);
-                    browserForm.InitializeForSpecifiedFamilies(_uiApp, hostedByFace, null);
+                    browserForm.InitializeForSpecifiedFamilies(_uiApp, pointBasedSymbols, null);
                     browserForm.Text = Localization.GetString("menuItemInsertGravityPoint");
 
                     bool isShowing = true;
