@@ -489,7 +489,7 @@ namespace BelveTra.Geometry {
             }
         }
 
-        public static void aa( Outline outline, XYZ expandVector, double lengthenDistance ) {
+        public static void Expand( Outline outline, XYZ expandVector, double lengthenDistance ) {
             var center = ( outline.MinimumPoint + outline.MaximumPoint ) / 2;
             var dest = center + ( expandVector * 10 );
             var d1 = outline.MinimumPoint.DistanceTo( dest );
