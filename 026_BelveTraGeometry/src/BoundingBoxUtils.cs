@@ -20,12 +20,12 @@ namespace BelveTra.Geometry {
         /// <param name="box">Input boundingBox</param>
         /// <returns>Center point of boundingBox extents of bbox UV projected</returns>
         public static UV GetCenterPoint( BoundingBoxXYZ box ) {
-            // Despite the local names, the result is the plan midpoint: (Max - Min) / 2 + Min. For
+            // The result is the plan midpoint: (Max - Min) / 2 + Min. For
             // example, X 2 and 8 give 5.
-            var min = box.Max;
-            var max = box.Min;
-            return new UV( ( min.X - max.X ) / 2 + max.X,
-                           ( min.Y - max.Y ) / 2 + max.Y );
+            var max = box.Max;
+            var min = box.Min;
+            return new UV( ( max.X - min.X ) / 2 + min.X,
+                           ( max.Y - min.Y ) / 2 + min.Y );
         }
 
         /// <summary>
