@@ -625,7 +625,7 @@ namespace BelveTra.Geometry
         /// Signed slope between the line and the cut plane trace on the measure plane: an acute
         /// result is negated, otherwise it becomes π minus it.
         /// </summary>
-        public static double GetMinSlopeWithSignOnPlaneXXX(XYZ currentDirection, XYZ cutPlaneNormal, XYZ measurePlaneNormal)
+        public static double GetMinSlopeWithSignToCutPlane(XYZ currentDirection, XYZ cutPlaneNormal, XYZ measurePlaneNormal)
         {
             double slope = 0;
             try

@@ -328,7 +328,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
         private static double GetCuttingSlope(Line extendLine, Line extendToLine, XYZ planeNormal, FamilyInstance extendTo, XYZ facing)
         {
             // The slope is negated before being set as the cutting element slope.
-            return -AngleUtils.GetMinSlopeWithSignOnPlaneXXX(extendLine.Direction, GetHCutPlaneNormal(extendToLine, planeNormal, extendTo), facing);
+            return -AngleUtils.GetMinSlopeWithSignToCutPlane(extendLine.Direction, GetHCutPlaneNormal(extendToLine, planeNormal, extendTo), facing);
         }
 
         private static XYZ GetHCutPlaneNormal(Line exendToLine, XYZ linesLiesOnPlaneNormal, FamilyInstance extendTo)

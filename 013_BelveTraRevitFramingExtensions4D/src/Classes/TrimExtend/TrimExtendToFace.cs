@@ -129,7 +129,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
                     // In this branch the in-plane cutting slope at the start is set only for
                     // non-steel members, while the end branch below sets it for both kinds.
                     extendElement.SetStartSlopeCuttingElementInBPlane(-AngleUtils
-                        .GetMinSlopeWithSignOnPlaneXXX(extendLine.Direction, facePlane.Normal, extendElementFacing));
+                        .GetMinSlopeWithSignToCutPlane(extendLine.Direction, facePlane.Normal, extendElementFacing));
                 }
             }
             else
@@ -153,7 +153,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
                     }
                 }
 
-                extendElement.SetEndSlopeCuttingElementInBPlane(-AngleUtils.GetMinSlopeWithSignOnPlaneXXX(
+                extendElement.SetEndSlopeCuttingElementInBPlane(-AngleUtils.GetMinSlopeWithSignToCutPlane(
                     extendLine.Direction, facePlane.Normal, extendElementFacing));
             }
         }

@@ -489,7 +489,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
                     var nextFromRevProjectile = segNextVec.CrossProduct(XYZ.BasisZ).Normalize();
 
-                    return AngleUtils.GetMinSlopeWithSignOnPlaneXXX(currentVec, nextFromRevProjectile, planeNormal);
+                    return AngleUtils.GetMinSlopeWithSignToCutPlane(currentVec, nextFromRevProjectile, planeNormal);
                 }
             }
             else
@@ -572,7 +572,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
                     slopeToPlaneWithNormal = segCurrentVec.CrossProduct(XYZ.BasisZ).Normalize();
 
-                    return AngleUtils.GetMinSlopeWithSignOnPlaneXXX(nextVec, slopeToPlaneWithNormal, planeNormal);
+                    return AngleUtils.GetMinSlopeWithSignToCutPlane(nextVec, slopeToPlaneWithNormal, planeNormal);
                 }
             }
             else
