@@ -761,7 +761,7 @@ namespace BelveTra.Geometry
             return angle.IsDoublesEqual(0) || angle.IsDoublesEqual(2 * Math.PI);
         }
 
-        public static bool Is0Angle90(double angle)
+        public static bool Is0Or90(double angle)
         {
             return angle.IsDoublesEqual(0) || angle.IsDoublesEqual(Math.PI / 2);
         }

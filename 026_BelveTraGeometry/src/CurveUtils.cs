@@ -2749,7 +2749,7 @@ namespace BelveTra.Geometry
         {
             try
             {
-                return curves.All(c => curves.All(c1 => AngleUtils.Is0Angle90(AngleUtils.GetMinAngle(c.Direction(), c1.Direction()))));
+                return curves.All(c => curves.All(c1 => AngleUtils.Is0Or90(AngleUtils.GetMinAngle(c.Direction(), c1.Direction()))));
             }
             catch (Exception)
             {

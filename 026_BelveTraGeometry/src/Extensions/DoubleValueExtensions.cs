@@ -27,7 +27,7 @@ namespace BelveTra.Geometry.Extensions
             => AngleUtils.IsAngle90(d);
 
         public static bool IsAngle0or90(this double d)
-            => AngleUtils.Is0Angle90(d);
+            => AngleUtils.Is0Or90(d);
 
         public static bool IsAngle180(this double d)
             => AngleUtils.IsAngle180(d);
