@@ -1970,7 +1970,7 @@ namespace BelveTra.Geometry
         /// shortCurveTolerance from both of its ends. Returns an empty list when there is no such
         /// point or the input fails.
         /// </summary>
-        public static List<Curve> SplitCurveByLyingCurve(Curve curve, List<Curve> curvesOnCurve, bool includeMidle = true, double shortCurveTolerance = 0.0025602645572916664)
+        public static List<Curve> SplitCurveByLyingCurve(Curve curve, List<Curve> curvesOnCurve, bool includeMidle = true, double shortCurveTolerance = Constants.DefaultShortCurveTolerance)
         {
             var resultSplittedCurves = new List<Curve>();
             try
@@ -2035,7 +2035,7 @@ namespace BelveTra.Geometry
         /// leave a piece shorter than shortCurveTolerance. With returnSameCurveIfPointIsOnAnyEnd,
         /// an end point gives a one-item list holding a copy.
         /// </summary>
-        public static List<Curve> SplitCurve(Curve c, XYZ p, double shortCurveTolerance = 0.0025602645572916664, bool preserveDirection = true, bool returnSameCurveIfPointIsOnAnyEnd = false)
+        public static List<Curve> SplitCurve(Curve c, XYZ p, double shortCurveTolerance = Constants.DefaultShortCurveTolerance, bool preserveDirection = true, bool returnSameCurveIfPointIsOnAnyEnd = false)
         {
             if (c != null && p != null && IsPointOnCurve(c, p))
             {

@@ -179,7 +179,7 @@ namespace BelveTra.Geometry.Extensions
         public static Curve LenthenCurve(this Curve c, double start, double end = 0)
             => CurveUtils.LenthenCurve(c, start, end);
 
-        public static List<Curve> SplitCurve(this Curve c, XYZ p, double shortCurveTolerance = 0.0025602645572916664, bool preserveDirection = true, bool returnSameCurveIfPointIsOnAnyEnd = false)
+        public static List<Curve> SplitCurve(this Curve c, XYZ p, double shortCurveTolerance = Constants.DefaultShortCurveTolerance, bool preserveDirection = true, bool returnSameCurveIfPointIsOnAnyEnd = false)
             => CurveUtils.SplitCurve(c, p, shortCurveTolerance, preserveDirection, returnSameCurveIfPointIsOnAnyEnd);
 
         public static XYZ GetConnectionPoint(this Curve c, Curve connectedCurve)
