@@ -53,7 +53,7 @@ namespace BelveTra.Geometry
 
         /// <summary>The faces the point lies on (within 1e-6), each face taken with its transform.</summary>
         public static List<FaceAndTransfom> GetFacesOnPoint(List<FaceAndTransfom> faces, XYZ point) =>
-            faces.Where(f => f.Face.Project(f.T == null ? point : f.T.Inverse.OfPoint(point))?.Distance < 1e-6).ToList();
+            faces.Where(f => f.Face.Project(f.T == null ? point : f.T.Inverse.OfPoint(point))?.Distance < Tolerance).ToList();
 
         public static List<Face> GetFacesAll(this Solid solid) => solid?.Faces.Cast<Face>().ToList() ?? new List<Face>();
 
