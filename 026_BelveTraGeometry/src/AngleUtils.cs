@@ -128,9 +128,8 @@ namespace BelveTra.Geometry
             try
             {
                 // Rejects any tangent that is infinite or NaN, as happens for a vertical slope.
-                bool isValid = !(double.IsInfinity(angleTan) || double.IsNaN(angleTan)
+                return !(double.IsInfinity(angleTan) || double.IsNaN(angleTan)
                     || double.IsNegativeInfinity(angleTan) || double.IsPositiveInfinity(angleTan));
-                return isValid;
             }
             catch
             {
@@ -317,8 +316,7 @@ namespace BelveTra.Geometry
             {
                 if (vector1 != null && vector2 != null)
                 {
-                    double angle = vector1.AngleTo(vector2);
-                    return angle;
+                    return vector1.AngleTo(vector2);
                 }
             }
             catch (Exception)
@@ -331,8 +329,7 @@ namespace BelveTra.Geometry
         {
             try
             {
-                var angle = vector1.AngleTo(vector2);
-                return angle;
+                return vector1.AngleTo(vector2);
             }
             catch (Exception)
             {
@@ -355,8 +352,7 @@ namespace BelveTra.Geometry
             else
             {
                 flat = flat.Normalize();
-                double angle = normDirection.AngleTo(flat);
-                return angle;
+                return normDirection.AngleTo(flat);
             }
         }
 

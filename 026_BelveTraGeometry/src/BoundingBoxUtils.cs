@@ -207,8 +207,7 @@ namespace BelveTra.Geometry {
             try {
                 var bb = element.get_BoundingBox( view );
                 // Min.X with Max.Y gives the upper-left corner in plan, kept at the bottom Z.
-                var upperLeftPoint = new XYZ( bb.Min.X, bb.Max.Y, bb.Min.Z );
-                return upperLeftPoint;
+                return new XYZ( bb.Min.X, bb.Max.Y, bb.Min.Z );
             }
             catch {
             }
@@ -423,8 +422,7 @@ namespace BelveTra.Geometry {
                 ArrangePoints4Outline( document.Application, point0, point1, ref p0, ref p1 );
                 var minPoint = p0;
                 var maxPoint = p1;
-                var orderedOutline = new Outline( minPoint, maxPoint );
-                return orderedOutline;
+                return new Outline( minPoint, maxPoint );
             }
             catch {
             }

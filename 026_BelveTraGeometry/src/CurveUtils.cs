@@ -73,8 +73,7 @@ namespace BelveTra.Geometry
         {
             var pi = 3.14159265358979;
             var angle = offset / (arc.Radius + arcRadiusOffset);
-            var distance = 2 * pi * arc.Radius * (angle / (2 * pi));
-            return distance;
+            return 2 * pi * arc.Radius * (angle / (2 * pi));
         }
 
 
@@ -115,12 +114,10 @@ namespace BelveTra.Geometry
             while (middleDegrees > 2 * pi) middleDegrees -= 2 * pi;
             while (middleDegrees < -2 * pi) middleDegrees += 2 * pi;
 
-            XYZ midPoint = new XYZ(
+            return new XYZ(
               arc.Center.X + arc.Radius * Math.Cos(middleDegrees),
               arc.Center.Y + arc.Radius * Math.Sin(middleDegrees),
               0);
-
-            return midPoint;
         }
 
         /// <summary>
@@ -230,8 +227,7 @@ namespace BelveTra.Geometry
             try
             {
                 var arcAngleOffset = CurveUtils.GetArcAngleOfOffset(linearLength, arc);
-                var arcLength = 2 * Math.PI * arc.Radius * (arcAngleOffset / (2 * Math.PI));
-                return arcLength;
+                return 2 * Math.PI * arc.Radius * (arcAngleOffset / (2 * Math.PI));
             }
             catch { }
             return linearLength;
@@ -291,8 +287,7 @@ namespace BelveTra.Geometry
                 if (curve is Arc)
                 {
                     var rotateTransform = GetArcRotateTransform(curve, linerVector, offset);
-                    var result = rotateTransform.OfPoint(point);
-                    return result;
+                    return rotateTransform.OfPoint(point);
                 }
 
             }
@@ -319,9 +314,7 @@ namespace BelveTra.Geometry
                 arcAngle = -arcAngle;
 
             // Set up a rotation about the arc
-            var rotate = Transform.CreateRotationAtPoint(arc.Normal, arcAngle, arc.Center);
-
-            return rotate;
+            return Transform.CreateRotationAtPoint(arc.Normal, arcAngle, arc.Center);
         }
 
         /// <summary>
@@ -370,9 +363,7 @@ namespace BelveTra.Geometry
                     var rotate = Transform.CreateRotationAtPoint(arc.Normal, arcAngle, arc.Center);
 
                     // offset point with above arc transform
-                    var result = rotate.OfPoint(point);
-
-                    return result;
+                    return rotate.OfPoint(point);
                 }
             }
             catch { }
@@ -2440,12 +2431,11 @@ namespace BelveTra.Geometry
         {
             try
             {
-                var curve = curves.Select(item => new { item, pp = ProjectionUtils.GetPointProjected(item, point) })
+                return curves.Select(item => new { item, pp = ProjectionUtils.GetPointProjected(item, point) })
                   .Select(a => new { a, dist = point.DistanceTo(a.pp) })
                   .OrderBy(a => a.dist)
                   .Select(a => new { P = a.a.item, D = a.dist })
                   .FirstOrDefault().P;
-                return curve;
             }
             catch (Exception)
             {
@@ -2644,14 +2634,13 @@ namespace BelveTra.Geometry
         {
             try
             {
-                var distantPoint =
+                return
                   allPoints.Where(item => ProjectionUtils.GetPointProjected(wCurve, item) != null)
                   .Select(item => new { item, pp = ProjectionUtils.GetPointProjected(wCurve, item) })
                   .Select(a => new { a, dist = a.item.DistanceTo(a.pp) })
                   .OrderByDescending(a => a.dist)
                   .Select(a => a.a.item)
                   .FirstOrDefault();
-                return distantPoint;
             }
             catch (Exception)
             {
@@ -2682,14 +2671,13 @@ namespace BelveTra.Geometry
         {
             try
             {
-                var distantPoint =
+                return
                   allPoints.Where(item => ProjectionUtils.GetPointProjected(wCurve, item) != null && !PointUtils.IsTwoPointsEqualByDoubleComparison(dir, VectorUtils.GetVector(ProjectionUtils.GetPointProjected(wCurve, item), item)))
                   .Select(item => new { item, pp = ProjectionUtils.GetPointProjected(wCurve, item) })
                   .Select(a => new { a, dist = a.item.DistanceTo(a.pp) })
                   .OrderByDescending(a => a.dist)
                   .Select(a => a.a.item)
                   .FirstOrDefault();
-                return distantPoint;
             }
             catch (Exception)
             {
@@ -2913,15 +2901,13 @@ namespace BelveTra.Geometry
         {
             var scndPnt = PointUtils.OffsetPoint(midPoint, curveLength / 2, curveDirection);
             var insertCurve = LineUtils.NewLine(midPoint, scndPnt, true);
-            var lengthenCurve = LenthenCurve(insertCurve, curveLength / 2, 0);
-            return lengthenCurve;
+            return LenthenCurve(insertCurve, curveLength / 2, 0);
         }
 
         public static Curve GetCurveFromPointByDirection(XYZ startPoint, double curveLength, XYZ curveDirection)
         {
             var scndPnt = PointUtils.OffsetPoint(startPoint, curveLength, curveDirection);
-            var insertCurve = LineUtils.NewLine(startPoint, scndPnt, true);
-            return insertCurve;
+            return LineUtils.NewLine(startPoint, scndPnt, true);
         }
 
         /// <summary>

@@ -125,9 +125,7 @@ namespace BelveTra.Geometry
             Transform transformSecond = Transform.CreateRotationAtPoint(axis2, tempAngle, XYZ.Zero);
 
             // The order matters: transformFirst is applied to a point before transformSecond.
-            Transform transform = transformSecond * transformFirst;
-
-            return transform;
+            return transformSecond * transformFirst;
         }
 
 

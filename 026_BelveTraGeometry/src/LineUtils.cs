@@ -182,8 +182,7 @@ namespace BelveTra.Geometry
         {
             XYZ pStart = CurveUtils.GetEndPoint(sourceline, 0) + dv;
             XYZ pEnd = CurveUtils.GetEndPoint(sourceline, 1) + dv;
-            Line l = NewLine(pStart, pEnd, true);
-            return l;
+            return NewLine(pStart, pEnd, true);
         }
 
         public static Line MoveLine(Line sourceline, double dx, double dy, double dz)
@@ -247,9 +246,7 @@ namespace BelveTra.Geometry
             var p1 = new XYZ(ep1.X, ep1.Y, ep1.Z);
             var p2 = new XYZ(ep2.X, ep2.Y, ep1.Z);
 
-            var toReturn = LineUtils.NewLineBound(p1, p2);
-
-            return toReturn;
+            return LineUtils.NewLineBound(p1, p2);
         }
         #endregion
 
@@ -614,15 +611,13 @@ namespace BelveTra.Geometry
         public static List<Tuple<Line, Transform>> GetLinesAntTransformsAll(this Element oElement, out Transform t, bool includeNotVisible = false, View view = null)
         {
             var oGeometry = GeometryObjectUtils.GetGeometryElement(oElement, null, true, includeNotVisible, ViewDetailLevel.Fine, view);
-            var result = LineUtils.GetLinesAntTransformsAll(oGeometry, out t);
-            return result;
+            return LineUtils.GetLinesAntTransformsAll(oGeometry, out t);
         }
 
         public static List<Tuple<Line, Transform>> GetLinesAntTransformsAll(Element oElement, View view, out Transform t, bool includeNotVisible = false)
         {
             var oGeometry = GeometryObjectUtils.GetGeometryElement(oElement, null, true, includeNotVisible, ViewDetailLevel.Fine, view);
-            var result = LineUtils.GetLinesAntTransformsAll(oGeometry, out t);
-            return result;
+            return LineUtils.GetLinesAntTransformsAll(oGeometry, out t);
         }
 
         /// <summary>
@@ -769,8 +764,7 @@ namespace BelveTra.Geometry
             }
             else
             {
-                double shortest_distance = Math.Abs(n.DotProduct(q1 - q0) / denom);
-                return shortest_distance;
+                return Math.Abs(n.DotProduct(q1 - q0) / denom);
             }
         }
 
@@ -783,8 +777,7 @@ namespace BelveTra.Geometry
         {
             var Ax = line.GetEndPoint(0);
             var Bx = line.GetEndPoint(1);
-            double side = (Bx.X - Ax.X) * (point2D.Y - Ax.Y) - (Bx.Y - Ax.Y) * (point2D.X - Ax.X);
-            return side;
+            return (Bx.X - Ax.X) * (point2D.Y - Ax.Y) - (Bx.Y - Ax.Y) * (point2D.X - Ax.X);
         }
 
         /// <summary>
@@ -1036,8 +1029,7 @@ namespace BelveTra.Geometry
                             // resultLiesOnPlaneNormal, measured from point1 to point3.
                             var p3 = point1 + (resultLiesOnPlaneNormal * (PointUtils.GetDistance(point1, point3, resultLiesOnPlaneNormal) / 2));
                             var plane2 = PlaneUtils.NewPlane(resultLiesOnPlaneNormal, p3);
-                            var finalLine = NewLineBound(ProjectionUtils.PointProjectionOnPlane(plane2, newPoint1), ProjectionUtils.PointProjectionOnPlane(plane2, newPoint2));
-                            return finalLine;
+                            return NewLineBound(ProjectionUtils.PointProjectionOnPlane(plane2, newPoint1), ProjectionUtils.PointProjectionOnPlane(plane2, newPoint2));
                         }
                     }
                 }
@@ -1090,8 +1082,7 @@ namespace BelveTra.Geometry
                     {
                         var p3 = point1 + (resultLiesOnPlaneNormal * (PointUtils.GetDistance(point1, point3, resultLiesOnPlaneNormal) / 2));
                         var plane2 = PlaneUtils.NewPlane(resultLiesOnPlaneNormal, p3);
-                        var finalLine = NewLineBound(ProjectionUtils.PointProjectionOnPlane(plane2, newPoint1), ProjectionUtils.PointProjectionOnPlane(plane2, newPoint2));
-                        return finalLine;
+                        return NewLineBound(ProjectionUtils.PointProjectionOnPlane(plane2, newPoint1), ProjectionUtils.PointProjectionOnPlane(plane2, newPoint2));
                     }
                 }
             }

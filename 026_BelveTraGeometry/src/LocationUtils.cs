@@ -98,8 +98,7 @@ namespace BelveTra.Geometry
                 }
                 if (location is LocationPoint)
                 {
-                    LocationPoint locationPoint = location as LocationPoint;
-                    return locationPoint;
+                    return location as LocationPoint;
                 }
             }
             catch (Exception)
@@ -291,8 +290,7 @@ namespace BelveTra.Geometry
                 Curve curve = LocationUtils.GetLocationCurveCurve(element);
                 // If the element has no location curve, Clone throws on null. That exception is
                 // swallowed and null is returned.
-                Curve clone = curve.Clone();
-                return clone;
+                return curve.Clone();
             }
             catch
             {

@@ -828,8 +828,7 @@ namespace BelveTra.Geometry
                 {
                     vectorOfCurve = vectorOfCurve.Negate();
                 }
-                Plane pl = PlaneUtils.NewPlane(vectorOfCurve, p);
-                return pl;
+                return PlaneUtils.NewPlane(vectorOfCurve, p);
             }
             catch
             {

@@ -115,8 +115,7 @@ namespace BelveTra.Geometry
 				// When the points coincide, Normalize has no direction to give; the catch then
 				// returns null.
 				var dir = (point2 - point1).Normalize();
-				var middlePoint = point1 + dir * dist / 2;
-				return middlePoint;
+				return point1 + dir * dist / 2;
 			}
 			catch (Exception)
 			{
@@ -1106,8 +1105,7 @@ namespace BelveTra.Geometry
 			// Ordering happens on the key-value sequence before it is copied into a new
 			// list; the result list is taken from the values of that copy.
 			retValue = retValue.OrderBy(kv => kv.Key).ToList();
-			var resList = retValue.Select(kv => kv.Value).ToList();
-			return resList;
+			return retValue.Select(kv => kv.Value).ToList();
 		}
 
 		/// <summary>

@@ -15,8 +15,7 @@ public static class ProjectionUtils
         // along the normal, and its hit on the plane given by n and p is the perpendicular foot.
         var centerPoint = new XYZ(tp.X + n.X, tp.Y + n.Y, tp.Z + n.Z);
 
-        var projected = IntersectionUtils.LinePlaneIntersection(n, p, tp, centerPoint);
-        return projected;
+        return IntersectionUtils.LinePlaneIntersection(n, p, tp, centerPoint);
     }
 
     public static XYZ? GetPointProjectedPerpendicular(this Curve line, XYZ point)
@@ -413,9 +412,8 @@ public static class ProjectionUtils
             // The vector is scaled by 10 and placed at the origin. The helper then carries its
             // ends along planeNormal onto the plane through the origin.
             Line line = LineUtils.NewLineBound(XYZ.Zero, XYZ.Zero + vector * 10);
-            var projectedVector = ProjectionUtils.LineVectorProjectionOnPlaneVerticallyByEndPoints(
+            return ProjectionUtils.LineVectorProjectionOnPlaneVerticallyByEndPoints(
                 Plane.CreateByNormalAndOrigin(planeNormal, XYZ.Zero), line, planeNormal);
-            return projectedVector;
         }
         catch { }
         return null;

@@ -321,9 +321,7 @@ namespace BelveTra.Geometry
 
                 // Get solid from CurveLoops: CurveLoop has to be parallel with each other and A translated copy of the first CurveLoop along extrusionDirection must create a physically valid solid.
 
-                var ss = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, directionVector != null ? directionVector : XYZ.BasisZ, height);
-
-                return ss;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, directionVector != null ? directionVector : XYZ.BasisZ, height);
             }
             catch (Exception)
             {
@@ -411,8 +409,7 @@ namespace BelveTra.Geometry
             List<CurveLoop> curveLoops = new List<CurveLoop>();
             curveLoops.Add(curveLoop);
 
-            var ss = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, XYZ.BasisZ, height);
-            return ss;
+            return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, XYZ.BasisZ, height);
         }
 
         public static Solid CreateSphereAt(XYZ centre, double radius)
@@ -445,10 +442,8 @@ namespace BelveTra.Geometry
             curvesBoxList.Add(curvesBox);
 
             // revolve that into a sphere
-            Solid sphere = GeometryCreationUtilities
+            return GeometryCreationUtilities
               .CreateRevolvedGeometry(frame, curvesBoxList, 0, 2 * Math.PI);
-
-            return sphere;
         }
 
         public static List<Element> GetSolidCuttingElements(this Element e)
@@ -501,8 +496,7 @@ namespace BelveTra.Geometry
                 listLines.ForEach(c => faceLoop.Append(c));
                 var curveLoops = new List<CurveLoop>() { faceLoop };
 
-                Solid boundSolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, extrusionDir, depth);
-                return boundSolid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, extrusionDir, depth);
             }
             catch { }
 
@@ -532,8 +526,7 @@ namespace BelveTra.Geometry
                     curveLoops.Add(faceLoop);
                 }
 
-                Solid boundSolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, extrusionDir, depth);
-                return boundSolid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, extrusionDir, depth);
             }
             catch (Exception)
             {
@@ -561,8 +554,7 @@ namespace BelveTra.Geometry
 
                 var curveLoops = new List<CurveLoop>() { cl1 };
 
-                Solid boundSolid = GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, extrusionDir, depth*2);
-                return boundSolid;
+                return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, extrusionDir, depth*2);
             }
             catch { }
 

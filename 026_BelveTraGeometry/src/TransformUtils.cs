@@ -44,8 +44,7 @@ namespace BelveTra.Geometry
             xO = xNew * BasisX.X + yNew * BasisY.X + zNew * BasisZ.X + translation.X;
             yO = xNew * BasisX.Y + yNew * BasisY.Y + zNew * BasisZ.Y + translation.Y;
             zO = xNew * BasisX.Z + yNew * BasisY.Z + zNew * BasisZ.Z + translation.Z;
-            XYZ result = new XYZ(xO, yO, zO);
-            return result;
+            return new XYZ(xO, yO, zO);
         }
         public static Line GetLineTransformed(this Transform transform, Line line)
         {
@@ -55,8 +54,7 @@ namespace BelveTra.Geometry
                 XYZ end = LineUtils.GetEndPoint(line, 1);
                 XYZ startTemp = transform.OfPoint(start);
                 XYZ endTemp = transform.OfPoint(end);
-                Line lineTemp = LineUtils.NewLineBound(startTemp, endTemp);
-                return lineTemp;
+                return LineUtils.NewLineBound(startTemp, endTemp);
             }
             catch (Exception)
             {
@@ -73,8 +71,7 @@ namespace BelveTra.Geometry
                 // NewLineBound can fail, and the method then returns null.
                 XYZ startTemp = PointUtils.GetXYZWithZ(transform.OfPoint(start), 0);
                 XYZ endTemp = PointUtils.GetXYZWithZ(transform.OfPoint(end), 0);
-                Line lineTemp = LineUtils.NewLineBound(startTemp, endTemp);
-                return lineTemp;
+                return LineUtils.NewLineBound(startTemp, endTemp);
             }
             catch (Exception)
             {
@@ -239,8 +236,7 @@ namespace BelveTra.Geometry
             Transform t2 = Transform.CreateRotationAtPoint(axis_Y, angle, origin);
             // t2 * t1 applies t1 first, so the second rotation works on vectors that are already
             // aligned with X.
-            Transform t3 = t2 * t1;
-            return t3;
+            return t2 * t1;
         }
         public static Transform GetTransformToXYZPlane(XYZ xVector, XYZ yVector, XYZ zVector)
         {
@@ -294,8 +290,7 @@ namespace BelveTra.Geometry
             }
             double angle = zVector.AngleOnPlaneTo(XYZ.BasisZ, axis_Z);
             Transform t2 = Transform.CreateRotationAtPoint(axis_Z, angle, origin);
-            Transform t3 = t2 * t1;
-            return t3;
+            return t2 * t1;
         }
         /// <summary>
         /// Rotates the element itself inside the document, so it needs an open transaction. Errors
@@ -402,8 +397,7 @@ namespace BelveTra.Geometry
             }
             angle = yVector.AngleOnPlaneTo(yVectorOfModel, axis_Y);
             Transform t2 = Transform.CreateRotationAtPoint(axis_Y, angle, origin);
-            Transform t3 = t2 * t1;
-            return t3;
+            return t2 * t1;
         }
         /// <summary>
         /// The normal is mapped with OfVector, so translation does not affect it; only the origin

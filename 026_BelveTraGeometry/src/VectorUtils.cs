@@ -49,8 +49,7 @@ namespace BelveTra.Geometry
                         }
                         var p0 = CurveUtils.GetEndPoint(curve, 0);
                         var p1 = CurveUtils.GetEndPoint(curve, 1);
-                        var result = (p1 - p0).Normalize();
-                        return result;
+                        return (p1 - p0).Normalize();
                     }
                     else if (curve is HermiteSpline)
                     {
@@ -289,8 +288,7 @@ namespace BelveTra.Geometry
         {
             try
             {
-                var crossProduct = familyInstance.FacingOrientation.CrossProduct(familyInstance.HandOrientation);
-                return crossProduct;
+                return familyInstance.FacingOrientation.CrossProduct(familyInstance.HandOrientation);
             }
             catch (Exception)
             {
@@ -512,8 +510,7 @@ namespace BelveTra.Geometry
         {
             try
             {
-                XYZ result = ((FamilyInstance)element).FacingOrientation;
-                return result;
+                return ((FamilyInstance)element).FacingOrientation;
             }
             catch (Exception)
             {
@@ -525,8 +522,7 @@ namespace BelveTra.Geometry
         {
             try
             {
-                XYZ result = ((FamilyInstance)element).HandOrientation;
-                return result;
+                return ((FamilyInstance)element).HandOrientation;
             }
             catch (Exception)
             {
@@ -556,10 +552,9 @@ namespace BelveTra.Geometry
         {
             try
             {
-                var result = new XYZ(Math.Abs(vector.X),
+                return new XYZ(Math.Abs(vector.X),
                         Math.Abs(vector.Y),
                         Math.Abs(vector.Z));
-                return result;
             }
             catch (Exception)
             {
@@ -666,8 +661,7 @@ namespace BelveTra.Geometry
             {
                 var newP0 = ProjectionUtils.PointProjectionOnPlane(tspPlane, p0);
                 var newP1 = ProjectionUtils.PointProjectionOnPlane(tspPlane, p1);
-                var vec = GetVector(newP0, newP1);
-                return vec;
+                return GetVector(newP0, newP1);
             }
             catch
             {
@@ -686,8 +680,7 @@ namespace BelveTra.Geometry
             {
                 var newP0 = ProjectionUtils.PointProjectionOnPlane(tspPlane, XYZ.Zero);
                 var newP1 = ProjectionUtils.PointProjectionOnPlane(tspPlane, XYZ.Zero + vec * 10);
-                var newVec = GetVector(newP0, newP1);
-                return newVec;
+                return GetVector(newP0, newP1);
             }
             catch
             {
@@ -705,8 +698,7 @@ namespace BelveTra.Geometry
         {
             var tempPlane = PlaneUtils.NewPlane(faceNormal, XYZ.Zero);
             var projectedPoint = ProjectionUtils.PointProjectionOnPlane(tempPlane, point + PointUtils.GetXYZWithZ(faceNormal, 0) * 10);
-            var vectorOfSlopeGideLine = GetVector(projectedPoint, ProjectionUtils.PointProjectionOnPlane(tempPlane, point));
-            return vectorOfSlopeGideLine;
+            return GetVector(projectedPoint, ProjectionUtils.PointProjectionOnPlane(tempPlane, point));
         }
 
         /// <summary>
@@ -836,8 +828,7 @@ namespace BelveTra.Geometry
                 // sloped floor the normal comes from that spot.
                 var pr = floor.GetVerticalProjectionPoint(origin, FloorFace.Bottom);
                 var norm = floor.GetNormalAtVerticalProjectionPoint(pr, FloorFace.Bottom);
-                var normal = RoundOffMicroValues(norm);
-                return normal;
+                return RoundOffMicroValues(norm);
             }
             catch
             {
@@ -1033,8 +1024,7 @@ namespace BelveTra.Geometry
         /// </summary>
         public static XYZ GetPerpendicularVectorToVectorInPlane(this XYZ vector, XYZ planeNormal)
         {
-            var perpendicularVector = vector.CrossProduct(planeNormal);
-            return perpendicularVector;
+            return vector.CrossProduct(planeNormal);
         }
 
         public static bool IsVectorOnZPlane(this XYZ vector)

@@ -67,8 +67,7 @@ namespace BelveTra.Geometry.DataClasses
             {
                 // A small negative tolerance is passed, so boxes that only touch may not count as
                 // intersecting.
-                var result = Outline.Intersects(other.Outline, -0.00001);
-                return result;
+                return Outline.Intersects(other.Outline, -0.00001);
             }
             return false;
         }

@@ -155,13 +155,11 @@ namespace BelveTra.Geometry.Extensions
                         {
                             // With no intersection, the larger of the two directed angles is
                             // taken.
-                            var max = new List<double>() 
+                            return new List<double>() 
                             {
                                 vectf.GetAngleOnPlane(vecto, plane),
                                 vecto.GetAngleOnPlane(vectf, plane)
                             }.Max();
-
-                            return max;
                         }
                     }
                 }
@@ -197,8 +195,7 @@ namespace BelveTra.Geometry.Extensions
         {
             var rad = f.get_Radius(0);
             // Measures the length of the radius vector at parameter 0, giving a scalar radius.
-            double crvDist = f.Origin.DistanceTo(f.Origin + rad);
-            return crvDist;
+            return f.Origin.DistanceTo(f.Origin + rad);
         }
 
         /// <summary>

@@ -349,8 +349,7 @@ namespace BelveTra.Geometry.Extensions
 				.OrderBy(kv => kv.Key)
 				.ToDictionary(k => k.Key, k => k.Value);
 
-			var orderedValues = angles.Values.ToList();
-			return orderedValues;
+			return angles.Values.ToList();
 		}
 	}
 }
