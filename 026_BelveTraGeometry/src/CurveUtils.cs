@@ -2868,7 +2868,7 @@ namespace BelveTra.Geometry
                 if (c is Arc)
                 {
                     var arc = c.Clone() as Arc;
-                    (arc as Curve).MakeUnbound();
+                    arc.MakeUnbound();
                     var intp = IntersectionUtils.ArcPlaneIntersection(arc, plane);
                     if (!CollectionUtils.IsNullOrEmptyIList(intp))
                     {
