@@ -14,7 +14,7 @@ namespace BelveTra.WorkshopDrawings.TextNote
     public class TextNoteTypesRepository : IGetRepositoryWithMaybe<DisplayModel>, IGetRepositoryWithId<DisplayModel>
     {
         private readonly Document _doc;
-        private IDictionary<string, DisplayModel> _dimensionTypeModels;
+        private IDictionary<string, DisplayModel> _textNoteTypeModels;
 
         public TextNoteTypesRepository(Document doc)
         {
@@ -23,14 +23,14 @@ namespace BelveTra.WorkshopDrawings.TextNote
 
         public List<DisplayModel> Get()
         {
-            return GetDimensionTypes().Values.ToList();
+            return GetTextNoteTypes().Values.ToList();
         }
 
         public Maybe<DisplayModel> Get(string id)
         {
-            if (GetDimensionTypes().ContainsKey(id))
+            if (GetTextNoteTypes().ContainsKey(id))
             {
-                return Maybe<DisplayModel>.Some(GetDimensionTypes()[id]);
+                return Maybe<DisplayModel>.Some(GetTextNoteTypes()[id]);
             }
             return Maybe<DisplayModel>.None();
         }
@@ -39,15 +39,15 @@ namespace BelveTra.WorkshopDrawings.TextNote
         /// Built once on first use and then cached. Types added to the document later are not seen
         /// by this instance.
         /// </summary>
-        private IDictionary<string, DisplayModel> GetDimensionTypes()
+        private IDictionary<string, DisplayModel> GetTextNoteTypes()
         {
-            if (_dimensionTypeModels == null)
+            if (_textNoteTypeModels == null)
             {
-                _dimensionTypeModels = TextNoteUtils.GetAllTextNoteTypes(_doc)
+                _textNoteTypeModels = TextNoteUtils.GetAllTextNoteTypes(_doc)
                     .Select(d => new DisplayModel(d.UniqueId, d.Name))
                     .ToDictionary(d => d.Id, d => d);
             }
-            return _dimensionTypeModels;
+            return _textNoteTypeModels;
         }
 
 
