@@ -142,21 +142,21 @@ namespace BelveTra.WorkshopDrawings.Tag.TagAsTextNote
 
 						// The underline gap is in model units and is divided by view scale so the
 						// recorded width stays in paper units, like tagLength.
-						double kl = creationData.Possition.DistanceTo(creationData.TextNodeUnderlineStartPossition);
-						CreatedTextNotes.Add(new TextNoteExtendedInfo(null, creationData.TextNodeUnderlineStartPossition, creationData.TextNodeUnderlineDirection, tagLength + creationData.Offset + (kl / _view.Scale), creationData.SimplifiedPosition, dim?.DimensionType?.Name, null));
+						double underlineGap = creationData.Possition.DistanceTo(creationData.TextNodeUnderlineStartPossition);
+						CreatedTextNotes.Add(new TextNoteExtendedInfo(null, creationData.TextNodeUnderlineStartPossition, creationData.TextNodeUnderlineDirection, tagLength + creationData.Offset + (underlineGap / _view.Scale), creationData.SimplifiedPosition, dim?.DimensionType?.Name, null));
 
 						// The smaller extent is the text height. Moving half of it sets the text's
 						// bottom edge on the dimension line instead of its centre.
 						if (_settings.TextNotePositionType == TextNotePosition.AboveLine)
 						{
-							double oh = DoubleUtilities.GetMin(new double[] { PointUtils.GetDistance(boundingBox.Min, boundingBox.Max, currentView.UpDirection), PointUtils.GetDistance(boundingBox.Min, boundingBox.Max, currentView.RightDirection) });
+							double textHeight = DoubleUtilities.GetMin(new double[] { PointUtils.GetDistance(boundingBox.Min, boundingBox.Max, currentView.UpDirection), PointUtils.GetDistance(boundingBox.Min, boundingBox.Max, currentView.RightDirection) });
 
-							XYZ direction2 = currentView.RightDirection.Negate();
+							XYZ textUpDirection = currentView.RightDirection.Negate();
 							if (tagOrientation == TagOrientation.Horizontal)
 							{
-								direction2 = currentView.UpDirection;
+								textUpDirection = currentView.UpDirection;
 							}
-							TransformationUtils.MoveElement(tag, direction2 * (oh / 2), true);
+							TransformationUtils.MoveElement(tag, textUpDirection * (textHeight / 2), true);
 						}
 					}
 				}
