@@ -30,18 +30,18 @@ namespace BelveTra.WorkshopDrawings.TextNote.TextNoteFormula
 		{
 			if (SelectedItems.Count == 0)
 			{
-				var s = new TrulyObservableCollection<DimensionMarkMajorItemBase>();
-				s.Add(new DimensionMarkMajorItemBase { Parameter = DimensionMarkMajorItemType.DimensionName });
-				SelectedItems = s;
+				var defaultSelected = new TrulyObservableCollection<DimensionMarkMajorItemBase>();
+				defaultSelected.Add(new DimensionMarkMajorItemBase { Parameter = DimensionMarkMajorItemType.DimensionName });
+				SelectedItems = defaultSelected;
 			}
 			else
 			{
-				var tmp = SelectedItems.ToList().DistinctByExt(x => x.Parameter).ToList();
+				var distinctSelected = SelectedItems.ToList().DistinctByExt(x => x.Parameter).ToList();
 				// The collection is replaced only when duplicates were found, so bindings to
 				// SelectedItems are not reset needlessly.
-				if (tmp.Count != SelectedItems.Count)
+				if (distinctSelected.Count != SelectedItems.Count)
 				{
-					SelectedItems = new TrulyObservableCollection<DimensionMarkMajorItemBase>(tmp);
+					SelectedItems = new TrulyObservableCollection<DimensionMarkMajorItemBase>(distinctSelected);
 				}
 			}
 			foreach (var selected in SelectedItems)
