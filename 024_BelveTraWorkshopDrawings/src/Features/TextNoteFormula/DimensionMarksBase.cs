@@ -243,13 +243,13 @@ namespace BelveTra.WorkshopDrawings.Features.TextNoteFormula
                     var p = SelectedItems[index];
                     SelectedItems[index] = SelectedItems[j];
                     SelectedItems[j] = p;
-                    var p2 = new TrulyObservableCollection<T>();
+                    var reorderedItems = new TrulyObservableCollection<T>();
                     foreach (var item in SelectedItems)
                     {
-                        p2.Add(item);
+                        reorderedItems.Add(item);
                     }
                     SelectedItems = null;
-                    SelectedItems = p2;
+                    SelectedItems = reorderedItems;
                 }
             }
             catch { }
@@ -273,13 +273,13 @@ namespace BelveTra.WorkshopDrawings.Features.TextNoteFormula
                     var p = SelectedItems[index];
                     SelectedItems[index] = SelectedItems[j];
                     SelectedItems[j] = p;
-                    var p2 = new TrulyObservableCollection<T>();
+                    var reorderedItems = new TrulyObservableCollection<T>();
                     foreach (var item in SelectedItems)
                     {
-                        p2.Add(item);
+                        reorderedItems.Add(item);
                     }
                     SelectedItems = null;
-                    SelectedItems = p2;
+                    SelectedItems = reorderedItems;
                 }
             }
             catch { }
