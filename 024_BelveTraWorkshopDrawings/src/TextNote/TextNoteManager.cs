@@ -101,8 +101,7 @@ namespace BelveTra.WorkshopDrawings.TextNote
             };
 
 
-            Autodesk.Revit.DB.TextNote tn = CreateTextNote(textNoteCreationData, _view, _tnType, verticalDirectionForTextOriginal, dimension);
-            return tn;
+            return CreateTextNote(textNoteCreationData, _view, _tnType, verticalDirectionForTextOriginal, dimension);
         }
 
 
@@ -113,8 +112,7 @@ namespace BelveTra.WorkshopDrawings.TextNote
         /// </summary>
         private bool IsHorizontal(Dimension dimension)
         {
-            bool isDimHorizontal = !VectorUtils.IsVectorsEqualAnySide(_view.UpDirection, (dimension.Curve as Autodesk.Revit.DB.Line).Direction);
-            return isDimHorizontal;
+            return !VectorUtils.IsVectorsEqualAnySide(_view.UpDirection, (dimension.Curve as Autodesk.Revit.DB.Line).Direction);
         }
 
         /// <summary>
@@ -257,9 +255,8 @@ namespace BelveTra.WorkshopDrawings.TextNote
                 }
             }
 
-            var list2 = list.DistinctByExt(x => x.Id)
+            return list.DistinctByExt(x => x.Id)
                 .ToList();
-            return list2;
         }
 
     }
