@@ -100,9 +100,7 @@ namespace BelveTra.WorkshopDrawings.Tag.TagAsTextNote
 				tagOrientation = TagOrientation.Horizontal;
 			}
 
-			IndependentTag tagAsTextNote = CreateTag(view.Document, view, TagMode.TM_ADDBY_CATEGORY, false, tagOrientation, tagType, GetElementToEvaluate(dim, _ruleCategory, _ruleGroupId), creationData.Possition, dim, creationData);
-
-			return tagAsTextNote;
+			return CreateTag(view.Document, view, TagMode.TM_ADDBY_CATEGORY, false, tagOrientation, tagType, GetElementToEvaluate(dim, _ruleCategory, _ruleGroupId), creationData.Possition, dim, creationData);
 		}
 
 
@@ -133,9 +131,8 @@ namespace BelveTra.WorkshopDrawings.Tag.TagAsTextNote
 						var boundingBox = tag.get_BoundingBox(currentView);
 						// The larger of the box's up and right extents is taken as the tag length
 						// along its line, whatever the tag's rotation.
-						double wh = DoubleUtilities.GetMax(new double[] { PointUtils.GetDistance(boundingBox.Min, boundingBox.Max, currentView.UpDirection), PointUtils.GetDistance(boundingBox.Min, boundingBox.Max, currentView.RightDirection) });
+						double tagLength = DoubleUtilities.GetMax(new double[] { PointUtils.GetDistance(boundingBox.Min, boundingBox.Max, currentView.UpDirection), PointUtils.GetDistance(boundingBox.Min, boundingBox.Max, currentView.RightDirection) });
 						XYZ direction = _tagPositionStrategy.GetTextNoteLineDirection(creationData.SimplifiedPosition);
-						double tagLength = wh;
 						// Tag creation centres the tag on the point, so moving half its length
 						// makes it start at the origin and run along the line direction.
 						TransformationUtils.MoveElement(tag, direction * (tagLength / 2), true);
@@ -299,8 +296,7 @@ namespace BelveTra.WorkshopDrawings.Tag.TagAsTextNote
 					elementsInDimension.RemoveAt(elementsInDimension.Count - 1);
 				}
 			}
-			var tmp2 = elementsInDimension.DistinctByExt(x => x.Id).ToList();
-			return tmp2;
+			return elementsInDimension.DistinctByExt(x => x.Id).ToList();
 		}
 	}
 }
