@@ -39,8 +39,7 @@ namespace BelveTra.WorkshopDrawings.TextNote.Persistance
 		{
 			try
 			{
-				var x = PointUtils.GetClossetPointTo(dimensionOrigin, BelveTra.ElementUtils.DimensionUtils.GetDimensionEndpoints(new List<Dimension>() { dim }).ToArray());
-				return x;
+				return PointUtils.GetClossetPointTo(dimensionOrigin, BelveTra.ElementUtils.DimensionUtils.GetDimensionEndpoints(new List<Dimension>() { dim }).ToArray());
 			}
 			catch { }
 			return null;
