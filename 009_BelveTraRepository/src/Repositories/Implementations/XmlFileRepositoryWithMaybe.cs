@@ -33,10 +33,9 @@ namespace BelveTra.Repository.Repositories.Implementations
 
         public void Delete(T configuration)
         {
-            string configurationPath = RepositoryFullPath;
-            if (File.Exists(configurationPath))
+            if (File.Exists(RepositoryFullPath))
             {
-                File.Delete(configurationPath);
+                File.Delete(RepositoryFullPath);
             }
         }
 

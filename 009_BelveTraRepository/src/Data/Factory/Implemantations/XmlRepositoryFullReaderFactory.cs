@@ -17,8 +17,7 @@ namespace BelveTra.Repository.Data.Factory.Implemantations
         public IRepository<T> Construct(string filePath)
         {
             IXmlReader<T> reader = new XmlFullReader<T>(filePath);
-            IRepository<T> res = new XmlFileRepository<T>(filePath, reader, null);
-            return res;
+            return new XmlFileRepository<T>(filePath, reader, null);
         }
         #endregion
     }

@@ -37,9 +37,7 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
 
         public Maybe<T> DeserializeItem(String fullPath)
         {
-            var xmlFilePath = fullPath;
-
-            if (!File.Exists(xmlFilePath))
+            if (!File.Exists(fullPath))
             {
                 return Maybe<T>.None();
             }
@@ -58,14 +56,12 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
 
         public void SerializeItem(T item, String fullPath)
         {
-            var xmlFilePath = fullPath;
-
             // Creates the parent folder of RepositoryPath, not of fullPath, so a fullPath in
             // another folder can fail; that failure is swallowed.
             CreateDirectoryIfNotExist(RepositoryPath);
             try
             {
-                SerializationUtils.Serializer.SerializeXml(item, xmlFilePath);
+                SerializationUtils.Serializer.SerializeXml(item, fullPath);
             }
             catch { }
         }

@@ -140,8 +140,7 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
 
         public T Deserialize(string xmlText)
         {
-            T result = SerializationUtils.Serializer.DeserializeXml(xmlText, typeof(T), true) as T;
-            return result;
+            return SerializationUtils.Serializer.DeserializeXml(xmlText, typeof(T), true) as T;
         }
 
         public string Serialize(T item)
