@@ -1649,7 +1649,7 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
                         {
                             // Splits the curve at the intersection point; only an exact two-piece
                             // split is used, so a hit at an end of the curve leaves it untouched.
-                            var cut = curve.SplitCurve(intersection, shortCurveTolerance: 0.0025602645572916664);
+                            var cut = curve.SplitCurve(intersection, shortCurveTolerance: Constants.DefaultShortCurveTolerance);
                             if (!cut.IsNullOrEmptyIList() && cut.Count == 2)
                             {
                                 foreach (var item1 in cut)

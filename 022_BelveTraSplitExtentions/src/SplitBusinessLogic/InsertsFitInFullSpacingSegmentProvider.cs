@@ -156,7 +156,7 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
                                 // Splitting at the insert start makes the piece before the insert
                                 // a finished segment. The remainder replaces the hit segment in
                                 // place so respacing starts from it.
-                                List<Curve> splitRes = segments.FirstOrDefault().SplitCurve(insertSp, 0.0025602645572916664, true, true);
+                                List<Curve> splitRes = segments.FirstOrDefault().SplitCurve(insertSp, Constants.DefaultShortCurveTolerance, true, true);
 
                                 if (splitRes != null)
                                 {
@@ -195,7 +195,7 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
                                     args.ElementInfo.Spacing,
                                     args.ElementInfo.SplitGap,                                    
                                     true,
-                                    0.0025602645572916664);
+                                    Constants.DefaultShortCurveTolerance);
 
                                 if (args.Curves.Any(c => c.IsOnCurve(insertEp)))
                                 {
@@ -222,7 +222,7 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
                                         // All respaced pieces up to the one holding the insert end
                                         // are merged with the part cut off at insert end. This
                                         // gives one segment that spans the whole insert.
-                                        List<Curve> lastSplit = lastSplitCurves.LastOrDefault().SplitCurve(insertEp, 0.0025602645572916664, true, false);
+                                        List<Curve> lastSplit = lastSplitCurves.LastOrDefault().SplitCurve(insertEp, Constants.DefaultShortCurveTolerance, true, false);
 
                                         if (lastSplit != null)
                                         {
@@ -267,7 +267,7 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
                                                     args.ElementInfo.Spacing,
                                                     args.ElementInfo.SplitGap,                                                    
                                                     true,
-                                                    0.0025602645572916664);
+                                                    Constants.DefaultShortCurveTolerance);
 
                                             }
                                             else

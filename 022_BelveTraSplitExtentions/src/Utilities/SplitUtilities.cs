@@ -412,7 +412,7 @@ namespace BelveTra.SplitExtentions.Utilities
 		/// Tails under the tolerance are dropped. When starting from the end, the pieces run from
 		/// the curve's end and are reversed curves.
 		/// </summary>
-		public static List<Curve> SplitBySpacing (this Curve c, double spacing, double gap, bool fromStart = true, double shortCurveTollerance = 0.0025602645572916664)
+		public static List<Curve> SplitBySpacing (this Curve c, double spacing, double gap, bool fromStart = true, double shortCurveTollerance = Constants.DefaultShortCurveTolerance)
 		{
 			List<Curve> result = new List<Curve>();   
 			try

@@ -839,11 +839,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
             {
                 if (DoubleUtilities.IsDoublesEqual(minDist, 0))
                 {
-                    // The angle 1.55334303 rad is just under 90 degrees, so any face that is not
+                    // Degres89 is just under 90 degrees, so any face that is not
                     // nearly perpendicular to the wall direction qualifies. The face must also
                     // touch a part end, with a distance of 0.
-                    if (AngleUtils.GetAngle(faceNormal, startToEndDirection) < 1.55334303 ||
-                        AngleUtils.GetAngle(faceNormal, -startToEndDirection) < 1.55334303)
+                    if (AngleUtils.GetAngle(faceNormal, startToEndDirection) < AngleUtils.Degres89 ||
+                        AngleUtils.GetAngle(faceNormal, -startToEndDirection) < AngleUtils.Degres89)
                     {
                         return true;
                     }

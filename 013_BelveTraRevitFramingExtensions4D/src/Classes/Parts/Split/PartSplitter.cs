@@ -872,7 +872,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                     foreach (Curve spListCurve in splitCurves)
                     {
                         // Split the curve at the current point
-                        splittedCurves = spListCurve.SplitCurve(point, 0.0025602645572916664, true, false) ?? new List<Curve>();
+                        splittedCurves = spListCurve.SplitCurve(point, Constants.DefaultShortCurveTolerance, true, false) ?? new List<Curve>();
 
                         // Check if any split curves were generated
                         if (splittedCurves.Any())
