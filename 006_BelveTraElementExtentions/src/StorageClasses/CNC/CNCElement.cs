@@ -444,8 +444,8 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             {
                 // All ends read 0 when a parameter is absent, so missing parameters neither
                 // lengthen nor shorten the member.
-                bStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable((Element)InstanceElement, "B_Start");
-                bEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable((Element)InstanceElement, "B_End");
+                bStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "B_Start");
+                bEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "B_End");
                 bool flag = false;
                 // The presence of the _True parameter, not its value, selects it. Only for
                 // wall/floor BEAM_L exports is that value then used directly as the end length.
@@ -1327,8 +1327,8 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // in the plane where the two members actually cross.
                 XYZ cross = vecMember.CrossProduct(vecConnectedMember).Normalize();
                 Plane plane = PlaneUtils.NewPlane(cross, midMember);
-                Line projectedMemberCurve = ProjectionUtils.LineProjectationOnPlane(plane, memberCurveOfInstance) as Line;
-                Line projectedConnectedMemberCurveOfInstance = ProjectionUtils.LineProjectationOnPlane(plane, connectedMemberCurveOfInstance) as Line;
+                Line projectedMemberCurve = ProjectionUtils.LineProjectationOnPlane(plane, memberCurveOfInstance);
+                Line projectedConnectedMemberCurveOfInstance = ProjectionUtils.LineProjectationOnPlane(plane, connectedMemberCurveOfInstance);
                 projectedConnectedMemberCurveOfInstance = projectedConnectedMemberCurveOfInstance.MakeLineUnbound();
                 Line unboundLine = projectedMemberCurve.MakeLineUnbound();
                 // This member's offset is the face offset when its facing ray hits the connected
@@ -1494,7 +1494,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // the test plane, it either hits the connected line, giving the face offset, or
                 // misses, giving the cut offset.
                 Line mLine = LineUtils.NewLineBound(midMember, member.InstanceElement.FacingOrientation * 9999);
-                mLine = ProjectionUtils.LineProjectationOnPlane(testPlane, mLine) as Line;
+                mLine = ProjectionUtils.LineProjectationOnPlane(testPlane, mLine);
                 Line unboundLine = connectedMemberLine.MakeLineUnbound();
                 XYZ interPoint = IntersectionUtils.GetCurvesIntersectionPoint(unboundLine, mLine, null);
                 // A null intersection is the only case that selects the cut offset. Any exception
