@@ -1427,8 +1427,7 @@ namespace BelveTra.ElementExtentions
 			ElementInfoCS ei = new ElementInfoCS(element, false);
 			ei.Space = ElementInfoCS.GetSpace(element, null, false);
 			ei.Room = ElementUtils.SpatialElementUtils.GetRoom(element);
-			SpatialElement spatialE = ElementInfoCS.GetSpatialElement(ei, roomFirst);
-			return spatialE;
+			return ElementInfoCS.GetSpatialElement(ei, roomFirst);
 		}
 
 		/// <summary>

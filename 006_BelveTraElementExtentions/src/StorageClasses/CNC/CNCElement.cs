@@ -1474,8 +1474,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             XYZ defineCentr = (intersectionPoint + directionVector * front);
             // The sample point is projected back onto the connected line so it is a point of that
             // member.
-            XYZ outputPoint = ProjectionUtils.GetPointProjected(connectedMemberLine, defineCentr);
-            return outputPoint;
+            return ProjectionUtils.GetPointProjected(connectedMemberLine, defineCentr);
         }
         /// <summary>
         /// Gets the member offset value for pointing toward the minimum slope.
@@ -1650,8 +1649,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
             }
             // The angle is measured about the plane normal built from LeftDirection × upDirection,
             // so its range is one full turn, which the caller splits at π.
-            double slope = member.InstanceElement.FacingOrientation.AngleOnPlaneTo(vector, norm);
-            return slope;
+            return member.InstanceElement.FacingOrientation.AngleOnPlaneTo(vector, norm);
         }
         #endregion
         /// <summary>
