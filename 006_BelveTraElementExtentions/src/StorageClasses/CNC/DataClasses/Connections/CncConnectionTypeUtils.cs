@@ -25,69 +25,69 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                 {
                     case CncConnectionType.PE_PE:
                         {
-                            List<Tuple<double, int>> list2 = new List<Tuple<double, int>>();
-                            list2.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(0).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(0)), 0));
-                            list2.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(0).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(1)), 0));
-                            list2.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(1).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(0)), 1));
-                            list2.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(1).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(1)), 1));
+                            List<Tuple<double, int>> memberEndDistances = new List<Tuple<double, int>>();
+                            memberEndDistances.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(0).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(0)), 0));
+                            memberEndDistances.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(0).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(1)), 0));
+                            memberEndDistances.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(1).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(0)), 1));
+                            memberEndDistances.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(1).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(1)), 1));
                             // Index of the member's end that lies nearest to either end of the
                             // connected member. Each distance is tagged with the member's own end
                             // index. For example, with distances 3, 5, 0.1 and 4, the third entry
-                            // wins and item becomes 1. Ties go to the first entry in the list.
-                            int item = list2.OrderBy((Tuple<double, int> x) => x.Item1).First().Item2;
+                            // wins and jointEnd becomes 1. Ties go to the first entry in the list.
+                            int jointEnd = memberEndDistances.OrderBy((Tuple<double, int> x) => x.Item1).First().Item2;
                             XYZ vectorOfCurve = member.CurveOfInstance.GetVectorOfCurve();
-                            // Points from the joint end of the member toward its far end. The flag
+                            // Points from the joint end of the member toward its far end. isJointAtStart
                             // is set when this matches the curve direction, which means the joint
                             // sits at end 0.
-                            XYZ vector = member.CurveOfInstance.GetEndPoint(item).GetVector(member.CurveOfInstance.GetEndPoint((item + 1) % 2));
-                            bool flag = false;
+                            XYZ vector = member.CurveOfInstance.GetEndPoint(jointEnd).GetVector(member.CurveOfInstance.GetEndPoint((jointEnd + 1) % 2));
+                            bool isJointAtStart = false;
                             if (vectorOfCurve.IsVectorsEqual(vector))
                             {
-                                flag = true;
+                                isJointAtStart = true;
                             }
 
                             Plane plane = PlaneUtils.NewPlane(leftDirection.CrossProduct(upDirection), XYZ.Zero);
-                            List<Tuple<double, int>> list3 = new List<Tuple<double, int>>();
+                            List<Tuple<double, int>> connectedEndDistances = new List<Tuple<double, int>>();
                             // Here each distance is tagged with the connected member's end index,
                             // not the member's. This finds which end of the connected member
                             // touches the joint.
-                            list3.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(0).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(0)), 0));
-                            list3.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(0).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(1)), 1));
-                            list3.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(1).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(0)), 0));
-                            list3.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(1).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(1)), 1));
-                            item = list3.OrderBy((Tuple<double, int> x) => x.Item1).First().Item2;
-                            XYZ xYZ = connectedMember.CurveOfInstance.GetVectorOfCurve();
+                            connectedEndDistances.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(0).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(0)), 0));
+                            connectedEndDistances.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(0).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(1)), 1));
+                            connectedEndDistances.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(1).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(0)), 0));
+                            connectedEndDistances.Add(new Tuple<double, int>(member.CurveOfInstance.GetEndPoint(1).DistanceTo(connectedMember.CurveOfInstance.GetEndPoint(1)), 1));
+                            jointEnd = connectedEndDistances.OrderBy((Tuple<double, int> x) => x.Item1).First().Item2;
+                            XYZ connectedVectorOfCurve = connectedMember.CurveOfInstance.GetVectorOfCurve();
                             // Points from the connected member's joint end toward its far end.
-                            XYZ xYZ2 = connectedMember.CurveOfInstance.GetEndPoint(item).GetVector(connectedMember.CurveOfInstance.GetEndPoint((item + 1) % 2));
-                            // After this, xYZ points toward the joint whichever end of the
+                            XYZ connectedVector = connectedMember.CurveOfInstance.GetEndPoint(jointEnd).GetVector(connectedMember.CurveOfInstance.GetEndPoint((jointEnd + 1) % 2));
+                            // After this, connectedVectorOfCurve points toward the joint whichever end of the
                             // connected member touches it.
-                            if (xYZ.IsVectorsEqual(xYZ2))
+                            if (connectedVectorOfCurve.IsVectorsEqual(connectedVector))
                             {
-                                xYZ = xYZ.Negate();
+                                connectedVectorOfCurve = connectedVectorOfCurve.Negate();
                             }
 
                             double minAngle = AngleUtils.GetMinAngle(vectorOfCurve, leftDirection);
-                            XYZ normalized = vectorOfCurve.CrossProduct(xYZ).Normalize();
-                            normalized = vector.CrossProduct(xYZ2).Negate().Normalize();
-                            double num = 0.0;
-                            num = ((!flag) ? xYZ2.AngleOnPlaneTo(vector, normalized) : vector.AngleOnPlaneTo(xYZ2, normalized));
+                            XYZ normalized = vectorOfCurve.CrossProduct(connectedVectorOfCurve).Normalize();
+                            normalized = vector.CrossProduct(connectedVector).Negate().Normalize();
+                            double jointAngle = 0.0;
+                            jointAngle = ((!isJointAtStart) ? connectedVector.AngleOnPlaneTo(vector, normalized) : vector.AngleOnPlaneTo(connectedVector, normalized));
                             // The angle is measured in the plane whose normal is left × up. The
                             // operand order is swapped according to the side of leftDirection the
                             // member points to, so the result stays on one consistent scale from 0
                             // to 2π.
                             if (leftDirection.DotProduct(vector) > 0.0)
                             {
-                                num = vector.AngleOnPlaneTo(xYZ2, plane.Normal);
+                                jointAngle = vector.AngleOnPlaneTo(connectedVector, plane.Normal);
                             }
                             else
                             {
-                                num = xYZ2.AngleOnPlaneTo(vector, plane.Normal);
+                                jointAngle = connectedVector.AngleOnPlaneTo(vector, plane.Normal);
                             }
 
-                            double minAngle2 = AngleUtils.GetMinAngle(xYZ, leftDirection);
+                            double connectedMinAngle = AngleUtils.GetMinAngle(connectedVectorOfCurve, leftDirection);
                             // True when the measured angle between the two members is below π.
-                            bool flag2 = num < Math.PI;
-                            bool flag3 = false;
+                            bool isAngleBelowPi = jointAngle < Math.PI;
+                            bool hasNearbyEndToEndStud = false;
                             // Checks for another stud meeting this member at nearly the same point
                             // through an end-to-end joint. The points must be closer than 0.06 in
                             // model units. When such a stud exists, the member always gets a lip
@@ -95,13 +95,13 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                             if (member.ConnectedElements.Count > 1)
                             {
                                 // Only studs count here. Other connected elements are ignored.
-                                List<CNCElement> list4 = member.ConnectedElements.FindAll((CNCElement x) => CNCElementTypeUtils.IsStud(x.MemberType));
-                                if (list4.Count > 0)
+                                List<CNCElement> connectedStuds = member.ConnectedElements.FindAll((CNCElement x) => CNCElementTypeUtils.IsStud(x.MemberType));
+                                if (connectedStuds.Count > 0)
                                 {
-                                    list4 = (from x in list4
+                                    connectedStuds = (from x in connectedStuds
                                              where x.PointOfInstance.DistanceTo(connectedMember.PointOfInstance) < 0.06
                                              select x).ToList();
-                                    flag3 = (from x in list4
+                                    hasNearbyEndToEndStud = (from x in connectedStuds
                                              where IsEndToEndConnection(x.TypeOfConnection)
                                              select x).Any();
                                 }
@@ -109,14 +109,14 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
 
                             // Every PE_PE joint is dimpled.
                             list.Add(CncCommand.Dimple);
-                            if (flag2)
+                            if (isAngleBelowPi)
                             {
-                                if (!flag3)
+                                if (!hasNearbyEndToEndStud)
                                 {
                                     // The member whose direction is closer to leftDirection than
                                     // the connected member's is lip cut. Otherwise the member is
                                     // swaged. With equal angles it is swaged.
-                                    if (minAngle < minAngle2)
+                                    if (minAngle < connectedMinAngle)
                                     {
                                         list.Add(CncCommand.Lip_Cut);
                                     }
@@ -130,9 +130,9 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
                                     list.Add(CncCommand.Lip_Cut);
                                 }
                             }
-                            else if (!flag3)
+                            else if (!hasNearbyEndToEndStud)
                             {
-                                if (minAngle < minAngle2)
+                                if (minAngle < connectedMinAngle)
                                 {
                                     list.Add(CncCommand.Lip_Cut);
                                 }
@@ -148,7 +148,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC.DataClasses.Connections
 
                             // End_Truss is added only when the members meet at an angle. Collinear
                             // or folded-back members, at an angle of 0 or π, get no end cut.
-                            if (!AngleUtils.Is0Or180(num))
+                            if (!AngleUtils.Is0Or180(jointAngle))
                             {
                                 list.Add(CncCommand.End_Truss);
                             }
