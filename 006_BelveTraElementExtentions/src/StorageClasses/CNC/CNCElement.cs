@@ -446,22 +446,22 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // lengthen nor shorten the member.
                 bStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "B_Start");
                 bEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "B_End");
-                bool flag = false;
+                bool hasLengthenStartTrue = false;
                 // The presence of the _True parameter, not its value, selects it. Only for
                 // wall/floor BEAM_L exports is that value then used directly as the end length.
                 if (ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement, "Lengthen_Start_True") is not null)
                 {
-                    flag = true;
+                    hasLengthenStartTrue = true;
                     lengthenStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_Start_True");
                 }
                 else
                 {
                     lengthenStart = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_Start");
                 }
-                bool flag2 = false;
+                bool hasLengthenEndTrue = false;
                 if (ElementUtils.ParameterUtilsAc.GetParameter(InstanceElement, "Lengthen_End_True") is not null)
                 {
-                    flag2 = true;
+                    hasLengthenEndTrue = true;
                     lengthenEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Lengthen_End_True");
                 }
                 else
@@ -480,7 +480,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 shEnd = ElementUtils.ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(InstanceElement, "Sh_End");
                 if (isWallFloorExport && MemberType == CNCElementType.BEAM_L)
                 {
-                    if (flag)
+                    if (hasLengthenStartTrue)
                     {
                         startLenght = lengthenStart;
                     }
@@ -488,7 +488,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     {
                         startLenght = lengthenStart - shStart - bStart - (flangeStart * 0);
                     }
-                    if (flag2)
+                    if (hasLengthenEndTrue)
                     {
                         endLenght = lengthenEnd;
                     }
