@@ -276,10 +276,10 @@ namespace BelveTra.ElementExtentions
                             YRot += Math.PI;
                         }
 
-                        XYZ otherP = XYZ.BasisY.Normalize();
+                        XYZ yAxisDirection = XYZ.BasisY.Normalize();
                         // The axis line is 2 units long, which only has to be nonzero to define a
                         // bound line.
-                        XYZ newP = origin + 2 * otherP;
+                        XYZ newP = origin + 2 * yAxisDirection;
 
                         Line axis = LineUtils.NewLineBound(origin, newP);
                         ElementTransformUtils.RotateElement(document, fittingInstance.Id, axis, YRot);
@@ -301,15 +301,15 @@ namespace BelveTra.ElementExtentions
                         // For a horizontal connector the fitting hand is turned onto the connector
                         // direction around Z. A round connector adds π so the fitting faces the
                         // opposite way.
-                        double Yrot = fittingInstance.HandOrientation.AngleOnPlaneTo(insertionDirectionVector, XYZ.BasisZ);
-                        XYZ XYZP4 = new XYZ(0, 0, 1).Normalize();
-                        XYZ XYZP5 = origin + 2 * XYZP4;
-                        Line Axis = LineUtils.NewLineBound(origin, XYZP5);
+                        double handRotation = fittingInstance.HandOrientation.AngleOnPlaneTo(insertionDirectionVector, XYZ.BasisZ);
+                        XYZ zAxisDirection = new XYZ(0, 0, 1).Normalize();
+                        XYZ axisEnd = origin + 2 * zAxisDirection;
+                        Line Axis = LineUtils.NewLineBound(origin, axisEnd);
                         if (connectionType == FormExitCodes.CONNECTOR_TYPE_ROUND)
                         {
-                            Yrot += Math.PI;
+                            handRotation += Math.PI;
                         }
-                        ElementTransformUtils.RotateElement(document, fittingInstance.Id, Axis, Yrot);
+                        ElementTransformUtils.RotateElement(document, fittingInstance.Id, Axis, handRotation);
                     }
                 }
             }
