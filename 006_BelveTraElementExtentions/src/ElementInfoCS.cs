@@ -1326,11 +1326,11 @@ namespace BelveTra.ElementExtentions
 				}
 				Autodesk.Revit.DB.Mechanical.Space spaceTemp=null;
 				Autodesk.Revit.DB.Mechanical.Space space2Temp=null;
-				XYZ vector11 = fi.FacingOrientation;
-				XYZ vector21 = point1 + vector11 * distanceFromPoint;
-				SetSpace(ref spaceTemp, element1, vector21, insertDocument);
-				XYZ vector22 = point1 + vector11 * -1.0 * distanceFromPoint;
-				SetSpace(ref space2Temp, element1, vector22, insertDocument);
+				XYZ facingDirection = fi.FacingOrientation;
+				XYZ facingPoint = point1 + facingDirection * distanceFromPoint;
+				SetSpace(ref spaceTemp, element1, facingPoint, insertDocument);
+				XYZ backPoint = point1 + facingDirection * -1.0 * distanceFromPoint;
+				SetSpace(ref space2Temp, element1, backPoint, insertDocument);
 				// When only one side finds a space, that side wins.
 				if (space2Temp == null && spaceTemp != null)
 					space = spaceTemp;
@@ -2661,10 +2661,10 @@ namespace BelveTra.ElementExtentions
 					// This is a shared integer parameter, not a built-in one. Zero and negative
 					// ids are ignored. HostID is set even when the element is missing from the
 					// document.
-					var abp = ParameterUtilsAc.GetParameter(Element, "HostID");
-					if(abp != null)
+					var hostIdParameter = ParameterUtilsAc.GetParameter(Element, "HostID");
+					if(hostIdParameter != null)
                     {
-						int hostId = abp.AsInteger();
+						int hostId = hostIdParameter.AsInteger();
 						if(hostId>0)
                         {
 							HostID = hostId.ToString();
@@ -3209,11 +3209,11 @@ namespace BelveTra.ElementExtentions
 				{
 					string fam = null;
 					string typ = null;
-					string whol = null;
+					string familyTypeName = null;
 					Autodesk.Revit.DB.Mechanical.Space tempspace = null;
-					ElementInfoUtils.GetFamilyAndTypeInfo(element, ref fam, ref typ, ref whol,
+					ElementInfoUtils.GetFamilyAndTypeInfo(element, ref fam, ref typ, ref familyTypeName,
 						ref tempspace);
-					dt.Rows.Add((index).ToString(), element, fam, typ, whol);
+					dt.Rows.Add((index).ToString(), element, fam, typ, familyTypeName);
 				}
 			}
 			return dt;
