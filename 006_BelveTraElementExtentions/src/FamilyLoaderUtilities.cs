@@ -314,9 +314,9 @@ namespace BelveTra.ElementExtentions
                             // the warning shows only if neither kind of file is found.
                             if(additionalCheckForRvtIfNonFound)
                             {
-                                FileListProvider flp2 = new FileListProvider(folderToLoadFrom, searchOption, "*.rvt");
-                                List<string> FileList2 = flp2.GetObjectsFromPath();
-                                showMessage = FileList2.Count == 0;
+                                FileListProvider rvtFileListProvider = new FileListProvider(folderToLoadFrom, searchOption, "*.rvt");
+                                List<string> rvtFileList = rvtFileListProvider.GetObjectsFromPath();
+                                showMessage = rvtFileList.Count == 0;
                             }
                             if (showMessage)
                             {
