@@ -1593,13 +1593,13 @@ namespace BelveTra.ElementExtentions
                 {
                     if (initCounterForProgressIfVisible && Progress.IsShown)
                         Progress.ProgressInit(elements.Count);
-                    int cnt2 = 1;
+                    int elementNumber = 1;
                     foreach (var element in elements)
                     {
                         if (initCounterForProgressIfVisible && Progress.IsShown)
                         {
-                            Progress.SetComment($"{cnt2}/{elements.Count}");
-                            cnt2++;
+                            Progress.SetComment($"{elementNumber}/{elements.Count}");
+                            elementNumber++;
                         }
                         if (element != null)
                         {
