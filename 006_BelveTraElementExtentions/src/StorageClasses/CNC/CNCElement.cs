@@ -1090,8 +1090,8 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     norm = norm.Negate();
                 }
                 else { }
-                XYZ cross4 = norm.CrossProduct(orientation).Normalize();
-                double radsToLeft = member.InstanceElement.FacingOrientation.AngleOnPlaneTo(norm, cross4);
+                XYZ angleNormal = norm.CrossProduct(orientation).Normalize();
+                double radsToLeft = member.InstanceElement.FacingOrientation.AngleOnPlaneTo(norm, angleNormal);
                 bool isFacingVectorFromStud = false;
                 // The facing direction is classed by quadrant. Angles between π/2 and 3π/2 point
                 // back toward the connected member, and the rest point away. The boundary values
