@@ -1344,8 +1344,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // lines. With a = b = 1 and θ = 90°, "other" is atan(1 / 1) = 45°, so the result
                 // is 1 / tan 45° = 1.
                 other = Math.Atan(memberOffsetPointingToMinSlope * Utilities.DoubleUtilities.SafeSin(memberOffsetPointingToMinSlopeAngle) / (memberOffsetOtherPointingToMinSlope + memberOffsetPointingToMinSlope * Utilities.DoubleUtilities.SafeCos(memberOffsetPointingToMinSlopeAngle)));
-                double added7 = memberOffsetPointingToMinSlope / Utilities.DoubleUtilities.SafeTan(other);
-                distanceFromConnection = added7;
+                distanceFromConnection = memberOffsetPointingToMinSlope / Utilities.DoubleUtilities.SafeTan(other);
             }
             catch
             {
