@@ -68,7 +68,7 @@ namespace BelveTra.Revit.UnitUtilities
         public static double Parameter_Dut_To_DUT_WATTS(this double val, Parameter p)
         {
             try {
-                var resultVal = MyUnit.CovertFromAPI(UnitTypeId.Watts, val.Parameter_DUT_ToApi(p)); return resultVal;
+                return MyUnit.CovertFromAPI(UnitTypeId.Watts, val.Parameter_DUT_ToApi(p));
             } catch { return 0; }
         }
 
@@ -82,8 +82,7 @@ namespace BelveTra.Revit.UnitUtilities
         public static double Parameter_Dut_To_DUT_LITERS_PER_SECOND(this double val, Parameter p)
         {
             try {
-                var resultVal = MyUnit.CovertFromAPI(UnitTypeId.LitersPerSecond, val.Parameter_DUT_ToApi(p));
-                return resultVal;
+                return MyUnit.CovertFromAPI(UnitTypeId.LitersPerSecond, val.Parameter_DUT_ToApi(p));
             } catch { return 0; }
         }
 
@@ -97,7 +96,7 @@ namespace BelveTra.Revit.UnitUtilities
         public static double Parameter_Dut_To_DUT_MILLIMETERS(this double val, Parameter p)
         {
             try {
-                var resultVal = MyUnit.CovertFromAPI(UnitTypeId.Millimeters, val.Parameter_DUT_ToApi(p)); return resultVal;
+                return MyUnit.CovertFromAPI(UnitTypeId.Millimeters, val.Parameter_DUT_ToApi(p));
             } catch { return 0; }
         }
 
@@ -112,8 +111,7 @@ namespace BelveTra.Revit.UnitUtilities
         public static double DUT_PASCALS_To_Parameter_Dut(this double val, Parameter p)
         {
             try {
-                var resultVal = val.DUT_PASCALS_ToApi().To_Parameter_Dut(p);
-                return resultVal;
+                return val.DUT_PASCALS_ToApi().To_Parameter_Dut(p);
             } catch { return 0; }
         }
 
@@ -124,8 +122,7 @@ namespace BelveTra.Revit.UnitUtilities
         public static double DUT_LITERS_PER_SECOND_To_Parameter_Dut(this double val, Parameter p)
         {
             try {
-                var resultVal = val.DUT_LITERS_PER_SECOND_ToApi().To_Parameter_Dut(p);
-                return resultVal;
+                return val.DUT_LITERS_PER_SECOND_ToApi().To_Parameter_Dut(p);
             } catch { return 0; }
         }
 
