@@ -220,7 +220,7 @@ namespace BelveTra.Revit.SmartTags
 
                 viewTags = CreateSTags(v.Document, v, vType, config, TagMode.TM_ADDBY_CATEGORY, elements, tr ?? GlobalTransaction.Transaction, viewTags);
                 // Stores the updated tag record on the view under the same key it was read from.
-                var isPersisted = viewTags.Persist(v, "SmartViewTags");
+                viewTags.Persist(v, "SmartViewTags");
             }
 
             // After all views, commits once more to restore the view that was active before and to
@@ -717,9 +717,7 @@ namespace BelveTra.Revit.SmartTags
                 }
                 else
                 {
-                    var rightYok = TagOverlapFixer.SearchForEmptyNoElmentPst(tag, view, view.RightDirection, elementToTag, true, null, tagOutlineDelta, true, null);
-
-                    return rightYok;
+                    return TagOverlapFixer.SearchForEmptyNoElmentPst(tag, view, view.RightDirection, elementToTag, true, null, tagOutlineDelta, true, null);
                 }
             }
             if (td.PreferredPosition.TagginRulePositionVertical == TagginRulePositionVertical.ToTheRightPartOfTheFace && HostUtils.GetHost(elementToTag) != null)
@@ -733,9 +731,7 @@ namespace BelveTra.Revit.SmartTags
                 }
                 else
                 {
-                    var upYok = TagOverlapFixer.SearchForEmptyNoElmentPst(tag, view, view.UpDirection, elementToTag, true, null, tagOutlineDelta, true, null);
-
-                    return upYok;
+                    return TagOverlapFixer.SearchForEmptyNoElmentPst(tag, view, view.UpDirection, elementToTag, true, null, tagOutlineDelta, true, null);
                 }
             }
 

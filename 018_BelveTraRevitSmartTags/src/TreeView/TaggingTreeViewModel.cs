@@ -171,14 +171,12 @@ namespace BelveTra.Revit.SmartTags.TreeView
 
             var tabsProvider = new ObservableCollectionEx<ITreeViewTabProvider>(treeViewTabProviders);
 
-            var node = new TreeViewNodeProvider(rules.FirstOrDefault().Name, tabsProvider, "")
+            return new TreeViewNodeProvider(rules.FirstOrDefault().Name, tabsProvider, "")
                 {
                     Data = new TaggingRuleWrapper(rules.ToList()),
                     ShowNotificationCircle = false,
                     ImageResourceName = _imagePathProvider.Provide(firstRule)
                 };
-
-            return node;
         }
 
         public void ReorderTabProviders()

@@ -69,8 +69,6 @@ namespace BelveTra.Revit.SmartTags.TreeView
             // built.
             if (availableFilterParameters != null)
             {
-                var availableFilterParametersFilters = availableFilterParameters;
-
                 // if the list of filter is empty, set ids (recover compability)
                 // ids saved in filter are used to get actual filter (parameters) for RevitAPI
                 if (rule.CommonSettings.Filter1 is null)
@@ -81,7 +79,7 @@ namespace BelveTra.Revit.SmartTags.TreeView
                     // neither word, or with no match, is left as it is.
                     foreach (var fi in rule.CommonSettings.Filters.Filters)
                     {
-                        if (!availableFilterParametersFilters.Any(x => x.Guid == fi.FilterByGuid))
+                        if (!availableFilterParameters.Any(x => x.Guid == fi.FilterByGuid))
                         {
                             string by = "Instance";
                             if (fi.FilterByGuid.Contains("Type")) by = "Type";
@@ -89,7 +87,7 @@ namespace BelveTra.Revit.SmartTags.TreeView
                             if (indexOfBy != -1)
                             {
                                 string valAfterType = fi.FilterByGuid.Substring(indexOfBy);
-                                var ei = availableFilterParametersFilters.FirstOrDefault(x => x.Guid.EndsWith(valAfterType));
+                                var ei = availableFilterParameters.FirstOrDefault(x => x.Guid.EndsWith(valAfterType));
                                 if (ei != null)
                                 {
                                     fi.FilterByGuid = ei.Guid;
@@ -102,9 +100,9 @@ namespace BelveTra.Revit.SmartTags.TreeView
                 }
 
                 // All three filters are re-initialised with the current parameters on every build.
-                rule.CommonSettings.Filter1.Init(availableFilterParametersFilters);
-                rule.CommonSettings.Filter2.Init(availableFilterParametersFilters);
-                rule.CommonSettings.Filter3.Init(availableFilterParametersFilters);
+                rule.CommonSettings.Filter1.Init(availableFilterParameters);
+                rule.CommonSettings.Filter2.Init(availableFilterParameters);
+                rule.CommonSettings.Filter3.Init(availableFilterParameters);
             }
 
             var nodePropertyVM = new TaggingTreeViewTabViewModel(rule.CommonSettings, Localization.GetString("globalCaptionCommonSettings"))
