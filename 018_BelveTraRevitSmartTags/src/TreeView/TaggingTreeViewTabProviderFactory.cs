@@ -4,6 +4,7 @@ using Autodesk.Revit.DB;
 using Ac.Mui;
 using BelveTra.CommonControls.UI.TreeConfiguration;
 using BelveTra.CommonControls.UI.TreeConfiguration.Classes.Interfaces;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule.Enumerations;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Providers;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.SmartTags;
 using BelveTra.Revit.FramingExtensions4D.Forms.FramingDimensioning.UI.Factories.TreeViewFactories;
@@ -53,13 +54,13 @@ namespace BelveTra.Revit.SmartTags.TreeView
             int category = rule.Category;
             // Applies only when the category is -1. Groups 1–3 map to structural connections, 4 to
             // structural columns and 6 to structural framing. Any other group keeps -1.
-            if (!(category != -1 || rule.GroupId != 1 && rule.GroupId != 3 && rule.GroupId != 2)) category = (int) BuiltInCategory.OST_StructConnections;
-            else if (!(category != -1 || rule.GroupId != 4)) category = (int)BuiltInCategory.OST_StructuralColumns;
-            else if (!(category != -1 || rule.GroupId != 6)) category = (int)BuiltInCategory.OST_StructuralFraming;
+            if (!(category != -1 || rule.GroupId != (int)ElementGroupType.FaceBasedDetails && rule.GroupId != (int)ElementGroupType.PointBasedDetails && rule.GroupId != (int)ElementGroupType.PointBased)) category = (int) BuiltInCategory.OST_StructConnections;
+            else if (!(category != -1 || rule.GroupId != (int)ElementGroupType.PointAndHosted)) category = (int)BuiltInCategory.OST_StructuralColumns;
+            else if (!(category != -1 || rule.GroupId != (int)ElementGroupType.LinesAndCurvesBased)) category = (int)BuiltInCategory.OST_StructuralFraming;
 
             // Group 1 looks up parameters by rule and overwrites category through the out
             // argument. That category then feeds InitFilters.
-            var availableFilterParameters = rule.GroupId == 1 ?
+            var availableFilterParameters = rule.GroupId == (int)ElementGroupType.FaceBasedDetails ?
                 SmartTagsConfigManager.TaggingAvailableFilterParametersProviderByRule(rule, out category) :
                 SmartTagsConfigManager.TaggingAvailableFilterParametersProviderByCategory(category);
 
