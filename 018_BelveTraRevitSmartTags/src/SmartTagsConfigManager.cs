@@ -99,18 +99,18 @@ namespace BelveTra.Revit.SmartTags
             SetTaggingConfigPath(doc);
             ViewTags viewTags = new ViewTags();
 
-            List<TaggingConfiguration> confign = GetTaggingConfigs(false);
+            List<TaggingConfiguration> configs = GetTaggingConfigs(false);
             View activeView = null;
-            IList<UIView> openUIUWs = null;
+            IList<UIView> openUIViews = null;
             if (uiApp != null)
                 uiDoc = uiApp.ActiveUIDocument;
             if (uiDoc != null)
             {
                activeView = uiDoc.ActiveView;
-               openUIUWs = uiDoc.GetOpenUIViews();
+               openUIViews = uiDoc.GetOpenUIViews();
             }
 
-            TaggingConfiguration config = confign.FirstOrDefault();
+            TaggingConfiguration config = configs.FirstOrDefault();
             foreach (View v in allViewsOfHost)
             {
                 // Checked before each view so a user cancel stops further views; views already
@@ -128,7 +128,7 @@ namespace BelveTra.Revit.SmartTags
                     if (sviewItem == null || sviewItem == null || !IsViewTypeForTagging(sviewItem))
                         continue;
                     vType = sviewItem.AssemblieViewType;
-                    config = confign.FirstOrDefault(x => x.ID.ToString() == sviewItem.TaggingTemplate.TaggingGUID.GUID);
+                    config = configs.FirstOrDefault(x => x.ID.ToString() == sviewItem.TaggingTemplate.TaggingGUID.GUID);
                     if (config == null)
                         continue;
                 }
@@ -136,10 +136,10 @@ namespace BelveTra.Revit.SmartTags
                 {
                     // With no view config and several configurations, the user picks one; the
                     // dialog is shown again for every view in the loop.
-                    if (confign.Count > 1)
+                    if (configs.Count > 1)
                     {
                         // The dialog is a method of its own, so that tagging by one configuration needs no WPF.
-                        config = ChooseTaggingConfiguration(confign);
+                        config = ChooseTaggingConfiguration(configs);
                         // Cancelling the dialog returns at once, so views after this one are not
                         // tagged and the final commit and view restore are skipped.
                         if (config == null)
@@ -151,7 +151,7 @@ namespace BelveTra.Revit.SmartTags
 
                 doBeforeTagsCreation?.Invoke();
 
-                FilteredElementCollector sms_col = new FilteredElementCollector(v.Document, v.Id);
+                FilteredElementCollector viewCollector = new FilteredElementCollector(v.Document, v.Id);
 
                 var configCategories = new List<BuiltInCategory>();
                 // Only rules with at least one detail that names a tag template (GUID other than
@@ -186,7 +186,7 @@ namespace BelveTra.Revit.SmartTags
 
                 // Elements are tagged in rule-category order, which decides which tags are placed
                 // first and therefore which ones later tags must avoid.
-                var elements = sms_col.WherePasses(categoryFilter).OrderBy(x => configCategories.IndexOf((BuiltInCategory)x.Category.Id.IntegerValue)).ToList();
+                var elements = viewCollector.WherePasses(categoryFilter).OrderBy(x => configCategories.IndexOf((BuiltInCategory)x.Category.Id.IntegerValue)).ToList();
                 viewTags = ViewTags.GetViewTags(v, "SmartViewTags");
 
                 // Drops records of tags that no longer exist in the document before new ones are
@@ -212,10 +212,10 @@ namespace BelveTra.Revit.SmartTags
                 }
 
                 // The view's underlay parameter is set before tags are created.
-                var dwg = v.get_Parameter(BuiltInParameter.VIEW_UNDERLAY_ID);
-                if (dwg != null)
+                var underlay = v.get_Parameter(BuiltInParameter.VIEW_UNDERLAY_ID);
+                if (underlay != null)
                 {
-                    dwg.SetParameterValue(true);
+                    underlay.SetParameterValue(true);
                 }
 
                 viewTags = CreateSTags(v.Document, v, vType, config, TagMode.TM_ADDBY_CATEGORY, elements, tr ?? GlobalTransaction.Transaction, viewTags);
@@ -237,7 +237,7 @@ namespace BelveTra.Revit.SmartTags
                     foreach(UIView ov in uiDoc.GetOpenUIViews())
                     {
                         // Only views that were not open when the method started are closed.
-                        if(!openUIUWs.Any(x => x.ViewId == ov.ViewId))
+                        if(!openUIViews.Any(x => x.ViewId == ov.ViewId))
                         {
                             ov.Close();
                         }
@@ -252,13 +252,13 @@ namespace BelveTra.Revit.SmartTags
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static TaggingConfiguration ChooseTaggingConfiguration(List<TaggingConfiguration> confign)
+        private static TaggingConfiguration ChooseTaggingConfiguration(List<TaggingConfiguration> configs)
         {
             TaggingConfiguration config = null;
             ConfigSelectionMainView cs = new ConfigSelectionMainView();
             {
                 var csVm = new ConfigSelectionMainVM<DeserializedObjectFromFile<TaggingConfiguration>>(cs);
-                csVm.AvailableConfigurations = confign.Select(e => new DeserializedObjectFromFile<TaggingConfiguration>(e, null)).ToList();
+                csVm.AvailableConfigurations = configs.Select(e => new DeserializedObjectFromFile<TaggingConfiguration>(e, null)).ToList();
                 // Preselects the configuration chosen last time in this session by
                 // name, otherwise the first one.
                 csVm.CurrentConfig = csVm.AvailableConfigurations.FirstOrDefault(x => x.Item.ConfigurationName == LastSelectedTaggingConfigName) ??
@@ -490,7 +490,7 @@ namespace BelveTra.Revit.SmartTags
                         var elementViewDir = GetElementViewType(new ElementOrLinkedElement(e, doc), _viewPlane, _elementViewTypeDirection);
                         var tgd = GetTaggingDetails(e.Category.Id.IntegerValue, elementViewDir, e, taggingConfiguration);
 
-                        PlacePointInPrefferedElementEdgePosition ppp = null;
+                        PlacePointInPrefferedElementEdgePosition placePoint = null;
 
                         foreach (TaggingDetails tagD in tgd)
                         {
@@ -503,12 +503,12 @@ namespace BelveTra.Revit.SmartTags
                             }
                             ElementId tagFamilyElId = null;
 
-                            int pomId = -1;
+                            int tagTypeId = -1;
                             // The template GUID is first read as a tag type element id; when that
                             // id is not among the matching tag types, the type is found by its
                             // "Family : Type" name, and the detail is skipped if neither matches.
-                            if (int.TryParse(tagD.TaggingTemplate.TaggingGUID.GUID, out pomId))
-                                tagFamilyElId = new ElementId(pomId);
+                            if (int.TryParse(tagD.TaggingTemplate.TaggingGUID.GUID, out tagTypeId))
+                                tagFamilyElId = new ElementId(tagTypeId);
                             if (tagFamilyElId == null || !tagCategory.Any(x => x.Id.IntegerValue == tagFamilyElId.IntegerValue))
                             {
                                 if(!tagCategory.Any(x => (x.FamilyName + " : " + x.Name) == tagD.TaggingTemplate.TaggingGUID.Name))
@@ -518,11 +518,11 @@ namespace BelveTra.Revit.SmartTags
                             }
                             // One position helper is shared by all details of the same element and
                             // reset after the element's details are done.
-                            if (ppp == null)
-                                ppp = new PlacePointInPrefferedElementEdgePosition(e, view);
+                            if (placePoint == null)
+                                placePoint = new PlacePointInPrefferedElementEdgePosition(e, view);
                             tagWithLeader = tagD.LeaderConfig.TagWithLeader;
                             tagOrientation = tagD.TagOrientation;
-                            TagHeadPosition = ppp.GetPoint(tagD);
+                            TagHeadPosition = placePoint.GetPoint(tagD);
 
                             // Shifts the tag head along the instance's facing direction; this
                             // applies only to family instances.
@@ -534,70 +534,70 @@ namespace BelveTra.Revit.SmartTags
                             }
 
 
-                            ITagElement tag2 = null;
+                            ITagElement tag = null;
                             if (e is Room r)
                             {
                                 var pos = new UV(TagHeadPosition.X, TagHeadPosition.Y);
-                                tag2 = new TagRoom(doc.Create.NewRoomTag(new LinkElementId(r.Id), pos, view.Id));
+                                tag = new TagRoom(doc.Create.NewRoomTag(new LinkElementId(r.Id), pos, view.Id));
                             }
                             else
                             {
-                                tag2 = new TagIndependent(IndependentTagUtils.CreateTag(doc, view, e, tagWithLeader, tagMode, tagOrientation, TagHeadPosition));
+                                tag = new TagIndependent(IndependentTagUtils.CreateTag(doc, view, e, tagWithLeader, tagMode, tagOrientation, TagHeadPosition));
                             }
 
-                            if (tag2 == null || tag2.GetElement() == null)
+                            if (tag == null || tag.GetElement() == null)
                                 continue;
                             // A tag with no bounding box in the view is deleted, since it cannot
                             // be positioned or checked for overlap.
-                            if (tag2.get_BoundingBox(view) == null)
+                            if (tag.get_BoundingBox(view) == null)
                             {
-                                doc.Delete(tag2.GetElement().Id);
+                                doc.Delete(tag.GetElement().Id);
                                 continue;
                             }
 
-                            if (tag2 != null && tagFamilyElId != null)
+                            if (tag != null && tagFamilyElId != null)
                             {
-                                tag2.ChangeTypeId(tagFamilyElId);
+                                tag.ChangeTypeId(tagFamilyElId);
                             }
 
                             // The leader is turned off while the tag is positioned so the bounding
                             // boxes cover only the tag head; it is turned back on at the end.
                             if (tagWithLeader)
                             {
-                                if(tag2 != null)
-                                tag2.HasLeader = false;
+                                if(tag != null)
+                                tag.HasLeader = false;
                             }
-                            var box = tag2.get_BoundingBox(view);
+                            var box = tag.get_BoundingBox(view);
                             // Moves the head by the offset between its position and the box
                             // center. For example, a head at (0,0) with a box centered at (1,0)
                             // moves by (-1,0).
-                            XYZ delta1 = tag2.TagHeadPosition - (box.Min + box.Max) / 2.0;
+                            XYZ centerOffset = tag.TagHeadPosition - (box.Min + box.Max) / 2.0;
 
-                            tag2.TagHeadPosition += delta1;
+                            tag.TagHeadPosition += centerOffset;
 
-                            XYZ pttoPush = PrefferedPositionPushOutOfElement(tag2.GetElement(), view, tagD, ppp.GetElementForGeometryMeasure());
+                            XYZ pttoPush = PrefferedPositionPushOutOfElement(tag.GetElement(), view, tagD, placePoint.GetElementForGeometryMeasure());
                             // Only half of the computed push away from the element is applied.
                             pttoPush *= 0.5;
                             if (e is Room)
                             {
-                                (tag2.GetElement() as RoomTag).Location.Move(pttoPush);
+                                (tag.GetElement() as RoomTag).Location.Move(pttoPush);
                             }
                             else
                             {
-                                tag2.TagHeadPosition += pttoPush;
+                                tag.TagHeadPosition += pttoPush;
                             }
-                            var box1 = tag2.get_BoundingBox(view);
+                            var box1 = tag.get_BoundingBox(view);
 
                             // This outline is shifted by the push without reading the box again
                             // after the move.
-                            Outline oo = box1.GetOutline();
-                            oo.MinimumPoint += pttoPush;
-                            oo.MaximumPoint += pttoPush;
+                            Outline tagOutline = box1.GetOutline();
+                            tagOutline.MinimumPoint += pttoPush;
+                            tagOutline.MaximumPoint += pttoPush;
 
                             XYZ fixingVector = TagOverlapFixer.AvoidOverlapForTags(
-                                doc, view, alreadyPlaced, e, tagD, tag2, oo
+                                doc, view, alreadyPlaced, e, tagD, tag, tagOutline
                                 );
-                            TagOverlapFixer.ApplyMoveAfterOverlap(e, tag2.GetElement(), fixingVector, oo);
+                            TagOverlapFixer.ApplyMoveAfterOverlap(e, tag.GetElement(), fixingVector, tagOutline);
 
                             var offsetVectorResult = XYZ.Zero;
 
@@ -623,7 +623,7 @@ namespace BelveTra.Revit.SmartTags
                                     offsetVectorResult += view.UpDirection * tagD.PreferredPosition.VerticalOffset;
                             }
 
-                            var box2 = tag2.get_BoundingBox(view);
+                            var box2 = tag.get_BoundingBox(view);
                             var nextObb = box2.GetOutline();
                             nextObb.MinimumPoint += pttoPush; nextObb.MaximumPoint += pttoPush;
                             //apply vector for avoiding overlap
@@ -638,7 +638,7 @@ namespace BelveTra.Revit.SmartTags
                                 // fully centered position skips the element check.
                                 var willIntersect = (tagD.PreferredPosition.TagginRulePositionHorizontal != TagginRulePositionHorizontal.Centered ||
                                     tagD.PreferredPosition.TagginRulePositionVertical != TagginRulePositionVertical.Center) &&
-                                    TagOverlapFixer.CheckIfTagAndElementIntersects(nextObb, e, view, ppp);
+                                    TagOverlapFixer.CheckIfTagAndElementIntersects(nextObb, e, view, placePoint);
                                 if (tagD.PreferredPosition.AvoidTagOverlap)
                                 {
                                     willIntersect = willIntersect ||  TagOverlapFixer.CheckIfThereAreIntersectingTags(alreadyPlaced, nextObb, view,e);
@@ -646,25 +646,25 @@ namespace BelveTra.Revit.SmartTags
 
                                 if (!willIntersect)
                                 {
-                                    oo = nextObb;
-                                    tag2.TagHeadPosition = tag2.TagHeadPosition + offsetVectorResult;
+                                    tagOutline = nextObb;
+                                    tag.TagHeadPosition = tag.TagHeadPosition + offsetVectorResult;
                                 }
                             }
                             // The recorded outline always includes the push, the overlap fix and
                             // the offset, even when the offset itself was rejected.
-                            oo = nextObb;
-                            alreadyPlaced.Add(oo);
-                            viewTags.TagInstances.Add(new ViewTagInstance(tag2.GetElement()));
+                            tagOutline = nextObb;
+                            alreadyPlaced.Add(tagOutline);
+                            viewTags.TagInstances.Add(new ViewTagInstance(tag.GetElement()));
                             
-                            tag2.LeaderEndCondition = tagD.LeaderConfig.LeaderEndCondition;
+                            tag.LeaderEndCondition = tagD.LeaderConfig.LeaderEndCondition;
                             if (tagWithLeader == true)
                             {
-                                tag2.HasLeader = true;
+                                tag.HasLeader = true;
                             }
                         }
                         // A failure on one element is swallowed so the rest are still tagged; the
                         // user cancel is checked after each element.
-                        ppp = null;
+                        placePoint = null;
                     }
                     catch
                     {
@@ -744,9 +744,9 @@ namespace BelveTra.Revit.SmartTags
                 }
                 else
                 {
-                    var searchingFOrEmptyNoElementSpa
+                    var freeSpaceMove
                         = TagOverlapFixer.SearchForEmptyNoElmentPst(tag, view, first, elementToTag, true, null, tagOutlineDelta, false, null);
-                    pushMove += searchingFOrEmptyNoElementSpa;
+                    pushMove += freeSpaceMove;
                 }
             }
 
@@ -759,8 +759,8 @@ namespace BelveTra.Revit.SmartTags
                 }
                 else
                 {
-                    var searchingFOrEmptyNoElementSpa = TagOverlapFixer.SearchForEmptyNoElmentPst(tag, view, second, elementToTag, true, null, tagOutlineDelta, false, null);
-                    pushMove += searchingFOrEmptyNoElementSpa;
+                    var freeSpaceMove = TagOverlapFixer.SearchForEmptyNoElmentPst(tag, view, second, elementToTag, true, null, tagOutlineDelta, false, null);
+                    pushMove += freeSpaceMove;
                 }
             }
 
@@ -790,10 +790,10 @@ namespace BelveTra.Revit.SmartTags
             string duName = du.ToString().ToLower();
             duName = duName.FirstLetterToUpper();
 
-            string subPath2 = Path.Combine(appBaseDir, duName);
-            Directory.CreateDirectory(subPath2);
+            string unitSystemPath = Path.Combine(appBaseDir, duName);
+            Directory.CreateDirectory(unitSystemPath);
 
-            SaveTaggingConfigPath(subPath2);
+            SaveTaggingConfigPath(unitSystemPath);
         }
 
         /// <summary>
@@ -900,8 +900,8 @@ namespace BelveTra.Revit.SmartTags
             else
             {
                 var quick = new QuickProvider<Document>(doc);
-                var shpsp = new DocumentSharedParameterProvider(quick);
-                TaggingAvailableFilterParametersProvider = new SmartDimensionsAvailableParametersProvider(uiApp.ActiveUIDocument.Document, shpsp);
+                var sharedParameterProvider = new DocumentSharedParameterProvider(quick);
+                TaggingAvailableFilterParametersProvider = new SmartDimensionsAvailableParametersProvider(uiApp.ActiveUIDocument.Document, sharedParameterProvider);
             }
             var category = ElementFilterByFactory.GetBuiltinParameterFilter(BuiltInParameter.ELEM_FAMILY_PARAM, doc, StorageType.String);
             category.ValueProvider = new FamilyNameProvider();
@@ -943,9 +943,9 @@ namespace BelveTra.Revit.SmartTags
             TaggingTreeViewModel editorTreeViewModel = new TaggingTreeViewModel(tvc, eventAggregator, uiApp);
             var selectedTreeViewModel = new TaggingTreeConfigurationSelectionViewModel(tvc, editorTreeViewModel, taggingRepository, eventAggregator);
 
-            var sedcVm = new TaggingMainTreeViewModel(tvc, eventAggregator, editorTreeViewModel, selectedTreeViewModel);
+            var mainTreeViewModel = new TaggingMainTreeViewModel(tvc, eventAggregator, editorTreeViewModel, selectedTreeViewModel);
             ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(tvc, "SmartTagsConfigView.xml");
-            return sedcVm.ShowView();
+            return mainTreeViewModel.ShowView();
         }
     }
 
