@@ -33,9 +33,9 @@ namespace BelveTra.Revit.SmartTags
                 var firstViewModel = new SmartTagsAsyncMainViewVM(_titleImg, false, UiApp);
                 // The view model is passed on as IMovableMenuViewMainVM, so the cast fails if it
                 // does not implement that interface.
-                OpenAsyncView args = new OpenAsyncView(false, _titleImg, (IMovableMenuViewMainVM)firstViewModel);
+                OpenAsyncView openAsyncView = new OpenAsyncView(false, _titleImg, (IMovableMenuViewMainVM)firstViewModel);
 
-                return args.Start(UiApp);
+                return openAsyncView.Start(UiApp);
             }
             // An already open panel is reported as Cancelled.
             return Autodesk.Revit.UI.Result.Cancelled;
