@@ -148,9 +148,9 @@ namespace BelveTra.Revit.SmartTags.TreeView
             // "123". Groups keep the order in which they first appear.
             var rulesByCategory = configuration.TaggingRules.GroupBy(x => x.Category.ToString() + x.GroupId.ToString());
 
-            foreach (var filter in rulesByCategory)
+            foreach (var ruleGroup in rulesByCategory)
             {
-                var node = CreateTabProvider(filter);
+                var node = CreateTabProvider(ruleGroup);
                 treeNodes.Add(node);
             }
 
