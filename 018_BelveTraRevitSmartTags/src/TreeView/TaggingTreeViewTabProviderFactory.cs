@@ -88,10 +88,10 @@ namespace BelveTra.Revit.SmartTags.TreeView
                             if (indexOfBy != -1)
                             {
                                 string valAfterType = fi.FilterByGuid.Substring(indexOfBy);
-                                var ei = availableFilterParameters.FirstOrDefault(x => x.Guid.EndsWith(valAfterType));
-                                if (ei != null)
+                                var matchingFilter = availableFilterParameters.FirstOrDefault(x => x.Guid.EndsWith(valAfterType));
+                                if (matchingFilter != null)
                                 {
-                                    fi.FilterByGuid = ei.Guid;
+                                    fi.FilterByGuid = matchingFilter.Guid;
                                 }
                             };
                         }
