@@ -55,13 +55,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
                     bool endIs90Degree = _framingManager.WallConnectionInfo.CoreEndInfo._wall0JoinType == WallJoinType.FLE;
                     bool startIsCorner = startIs90Degree || startIsL;
                     bool endIsCorner = endIs90Degree || endIsL;
-                    // Despite the name, this is true when either end is a corner.
-                    bool startIsCornerAny = startIs90Degree || endIs90Degree || startIsL || endIsL;
+                    bool eitherEndIsCorner = startIs90Degree || endIs90Degree || startIsL || endIsL;
                     bool bothCorner = startIsCorner && endIsCorner;
                     // Each end gets its own first spacing (FreeBoth) in three cases: both ends are
                     // corners, the frame already uses FreeBoth, or it uses Both with at least one
                     // corner. Otherwise only the single corner end adjusts the common spacing.
-                    bool proccedWithCornerLogic = (startIsCornerAny && _frame.CommonWallFrameInfo.StudSpacingType == Config.SpacingType.Both) || bothCorner || _frame.CommonWallFrameInfo.StudSpacingType == Config.SpacingType.FreeBoth;
+                    bool proccedWithCornerLogic = (eitherEndIsCorner && _frame.CommonWallFrameInfo.StudSpacingType == Config.SpacingType.Both) || bothCorner || _frame.CommonWallFrameInfo.StudSpacingType == Config.SpacingType.FreeBoth;
 
                     double startOffset = 0;
                     double endOffset = 0;
@@ -87,7 +86,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FrameEnds
 
                     // Walk outward from the framed layer toward lower indices until the first
                     // sheathing layer. Its configuration gives the part extension at the corner.
-                    if (startIsCornerAny)
+                    if (eitherEndIsCorner)
                     {
                         //find all hostobject links. Find first sheathing after connection layer to fill
                         bool atLeastOneLayer = true;
