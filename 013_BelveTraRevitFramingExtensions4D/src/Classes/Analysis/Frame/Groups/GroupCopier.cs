@@ -59,7 +59,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
                             int copyStep = 1;
                             int groupWithFramesCount = 0;
                             int groupsWithErrorsCount = 0;
-                            int totalCopiedFramesCount = 0;
+                            int totalCopiedHostsCount = 0;
 
                             foreach (Group targetGroup in group.GroupType.Groups)
                             {
@@ -119,8 +119,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
                                             }
 
                                             // This counts hosts copied, not individual frame
-                                            // members, despite the name.
-                                            totalCopiedFramesCount++;
+                                            // members.
+                                            totalCopiedHostsCount++;
                                             copiedInThisGroup = true;
                                         }
                                         catch
@@ -142,7 +142,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
                                 }
                             }
 
-                            ShowReport(group, groupWithFramesCount, groupsWithErrorsCount, totalCopiedFramesCount, progressCaption);
+                            ShowReport(group, groupWithFramesCount, groupsWithErrorsCount, totalCopiedHostsCount, progressCaption);
                         }
                     }
                 }
@@ -163,14 +163,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
             return result;
         }
 
-        private void ShowReport(Group sourceGroup, int copiedToGroupCount, int skipedGroupCount, int totalCopiedFramesCount, string title)
+        private void ShowReport(Group sourceGroup, int copiedToGroupCount, int skipedGroupCount, int totalCopiedHostsCount, string title)
         {
             SmartAssembliesMessageData messageD = new SmartAssembliesMessageData();
             messageD.Zero = sourceGroup.GroupType.Name;
             messageD.One = sourceGroup.GroupType.Groups.Size.ToString();
             messageD.Two = copiedToGroupCount.ToString();
             messageD.Three = skipedGroupCount.ToString();
-            messageD.Four = totalCopiedFramesCount.ToString();
+            messageD.Four = totalCopiedHostsCount.ToString();
             messageD.Tag = "FramingCopyGroupReport";
 
             // The progress bar is hidden without closing so the report dialog is not covered;
@@ -284,7 +284,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
                         int copyStep = 1;
                         int groupWithFramesCount = 0;
                         int groupsWithErrorsCount = 0;
-                        int totalCopiedFramesCount = 0;
+                        int totalCopiedHostsCount = 0;
 
                         foreach (Group targetGroup in sourceGroup.GroupType.Groups)
                         {
@@ -324,7 +324,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
                                         return result;
                                     }
 
-                                    totalCopiedFramesCount++;
+                                    totalCopiedHostsCount++;
                                     copiedInThisGroup = true;
                                 }
                                 catch
@@ -342,7 +342,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
                             }
                         }
 
-                        ShowReport(sourceGroup, groupWithFramesCount, groupsWithErrorsCount, totalCopiedFramesCount, progressCaption);
+                        ShowReport(sourceGroup, groupWithFramesCount, groupsWithErrorsCount, totalCopiedHostsCount, progressCaption);
                     }
                 }
             }
