@@ -61,7 +61,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
                             int copyStep = 1;
                             int groupWithFramesCount = 0;
                             int groupsWithErrorsCount = 0;
-                            int totalCopiedFramesCount = 0;
+                            int totalClearedHostsCount = 0;
 
                             GroupSet groupSetToIterate = group.GroupType.Groups;
                             // When group instances affect frame host identity, only the selected
@@ -118,7 +118,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
 
                                         // Counts hosts cleared rather than frame members, though
                                         // the report shows it as the frame total.
-                                        totalCopiedFramesCount++;
+                                        totalClearedHostsCount++;
                                         copiedInThisGroup = true;
                                     }
                                     catch
@@ -137,7 +137,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
                                 }
                             }
 
-                            ShowReport(group, groupWithFramesCount, groupsWithErrorsCount, totalCopiedFramesCount, progressCaption);
+                            ShowReport(group, groupWithFramesCount, groupsWithErrorsCount, totalClearedHostsCount, progressCaption);
                         }
                     }
                 }
@@ -157,14 +157,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
             return result;
         }
 
-        private void ShowReport(Group sourceGroup, int copiedToGroupCount, int skipedGroupCount, int totalCopiedFramesCount, string title)
+        private void ShowReport(Group sourceGroup, int copiedToGroupCount, int skipedGroupCount, int totalClearedHostsCount, string title)
         {
             SmartAssembliesMessageData messageD = new SmartAssembliesMessageData();
             messageD.Zero = sourceGroup.GroupType.Name;
             messageD.One = sourceGroup.GroupType.Groups.Size.ToString();
             messageD.Two = copiedToGroupCount.ToString();
             messageD.Three = skipedGroupCount.ToString();
-            messageD.Four = totalCopiedFramesCount.ToString();
+            messageD.Four = totalClearedHostsCount.ToString();
             messageD.Tag = "FramingDeleteGroupReport";
 
             bool progressBarIsVisible = false;
