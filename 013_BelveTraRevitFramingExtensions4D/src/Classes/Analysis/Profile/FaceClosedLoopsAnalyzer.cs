@@ -427,16 +427,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Profile
                 points.Sort(comparer);
                 var first = points.First();
                 var last = points.Last();
-                // Despite the names, leftToRight is the bottom edge line and rightToLeft the top
-                // edge line, both running in the LeftToRight direction.
-                var leftToRight = LineUtils.NewLineUnbound(first, Vectors.LeftToRight);
-                var rightToLeft = LineUtils.NewLineUnbound(last, Vectors.LeftToRight);
+                // The bottom and top edge lines both run in the LeftToRight direction.
+                var bottomLine = LineUtils.NewLineUnbound(first, Vectors.LeftToRight);
+                var topLine = LineUtils.NewLineUnbound(last, Vectors.LeftToRight);
                 var comparer_2 = new XYZ_ByDirectionComparer(Vectors.LeftToRight);
                 points.Sort(comparer_2);
-                var first_1 = leftToRight.GetPointProjected(points.First());
-                var first_2 = leftToRight.GetPointProjected(points.Last());
-                var last_1 = rightToLeft.GetPointProjected(points.First());
-                var last_2 = rightToLeft.GetPointProjected(points.Last());
+                var first_1 = bottomLine.GetPointProjected(points.First());
+                var first_2 = bottomLine.GetPointProjected(points.Last());
+                var last_1 = topLine.GetPointProjected(points.First());
+                var last_2 = topLine.GetPointProjected(points.Last());
 
                 // Corners go bottom-left, top-left, top-right, bottom-right so the outline does
                 // not cross itself.
