@@ -469,11 +469,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
         private static XYZ ProjectSplitPoint(Curve unboundInsertCurve, Line splitLine, int splitLineEndPoint, FrameVectorBase fv)
         {
             var insertVector = unboundInsertCurve.GetVectorOfCurve();
-            // Despite the name, this is true when the insert direction is not parallel to
-            // LeftToRight. Then the point is first carried along BottomToTop into the frame plane
-            // before projection.
-            var insertAndFrameVectorTheSame = !insertVector.IsVectorsEqualAnySide(fv.LeftToRight);
-            if (insertAndFrameVectorTheSame)
+            // When the insert direction is not parallel to LeftToRight, the point is first
+            // carried along BottomToTop into the frame plane before projection.
+            var insertNotParallelToLeftToRight = !insertVector.IsVectorsEqualAnySide(fv.LeftToRight);
+            if (insertNotParallelToLeftToRight)
                 return unboundInsertCurve.GetPointProjected(
                     IntersectionUtils.GetCurvesIntersectionPointOnPlane(
                         Plane.CreateByNormalAndOrigin(fv.Normal, splitLine.GetEndPoint(0)),
