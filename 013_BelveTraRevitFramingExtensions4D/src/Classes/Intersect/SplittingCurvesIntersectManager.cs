@@ -169,13 +169,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Intersect
                         toRemove.Add(exlusionCurves.IndexOf(exlusionCurve));
                     else
                     {
-                        // Despite its name, this filter holds non-parallel edges that overlap the
-                        // piece and are connected to it.
-                        var paralelProfileLinesConnectedToExlusionCurve = 
+                        // This filter holds non-parallel edges that overlap the piece and are
+                        // connected to it.
+                        var notParalelProfileLinesConnectedToExlusionCurve = 
                             allNotParalelProfileLines.Where(x => exlusionCurve.Intersect(x) == SetComparisonResult.Overlap && exlusionCurve.AreConnected(x)).ToList();
 
-                        var count5 = paralelProfileLinesConnectedToExlusionCurve.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 0)));
-                        var count6 = paralelProfileLinesConnectedToExlusionCurve.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 1)));
+                        var count5 = notParalelProfileLinesConnectedToExlusionCurve.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 0)));
+                        var count6 = notParalelProfileLinesConnectedToExlusionCurve.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 1)));
 
                         if (count5 >= 2 || count6 >= 2)
                             toRemove.Add(exlusionCurves.IndexOf(exlusionCurve));
