@@ -118,7 +118,7 @@ using BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes;
             {
                 try
                 {
-                    int timesLoadedFamilies = 0;
+                    int timesLoadedTypes = 0;
 
                     foreach (var item in items)
                     {
@@ -135,12 +135,11 @@ using BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes;
 
                             if (this.Load(currentFamilyName, type))
                             {
-                                // The counter counts loaded types, not families, despite its name.
-                                timesLoadedFamilies++;
+                                timesLoadedTypes++;
                             }
                         }
                     }
-                    MessageBoxUtilities.ShowMessage1(String.Format(GetString("globalCaptionLoadedMissingFamilyTypesCount"), timesLoadedFamilies), MessageBoxIcon.Asterisk, true, false);
+                    MessageBoxUtilities.ShowMessage1(String.Format(GetString("globalCaptionLoadedMissingFamilyTypesCount"), timesLoadedTypes), MessageBoxIcon.Asterisk, true, false);
                 }
                 catch
                 {
