@@ -344,26 +344,25 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     var currentLayer = layers[i];
                     var isMatchesCurrentLayer = Frame.Layers.LayerComparer.IsEqual(doc, currentLayer, currentWallsLayer);
                     var currentHostObjectLayerConfig = currentWallTypeConfig.FindInConfig(doc, currentLayer);
-                    // Despite the name, this is true when the layer is NOT sheathing, paneling,
-                    // siding or OtherMaterial.
-                    var isTypeOfSheathingOrPaneling = !currentHostObjectLayerConfig.FramingLayerType.IsSheathingOrPaneling() &&
+                    // True when the layer is NOT sheathing, paneling, siding or OtherMaterial.
+                    var isNotTypeOfSheathingOrPaneling = !currentHostObjectLayerConfig.FramingLayerType.IsSheathingOrPaneling() &&
                                                       !currentHostObjectLayerConfig.FramingLayerType.IsSiding() &&
                                                       currentHostObjectLayerConfig.FramingLayerType != Frame.Layers.FrameLayerType.OtherMaterial;
 
                     isGapsBreak = currentHostObjectLayerConfig.IsInCoreBoundary && IsTJoinAllowedWithoutSplits(currentHostObjectLayerConfig.FramingLayerType);
                     // && binds tighter than ||, so this stops at the first non-matching layer that
                     // is a Frame/WoodLog core layer or a non-sheathing-like layer.
-                    if (isGapsBreak && !isMatchesCurrentLayer || isTypeOfSheathingOrPaneling && !isMatchesCurrentLayer)
+                    if (isGapsBreak && !isMatchesCurrentLayer || isNotTypeOfSheathingOrPaneling && !isMatchesCurrentLayer)
                     {
                         break;
                     }
 
-                    if (isMatchesCurrentLayer && !isTypeOfSheathingOrPaneling)
+                    if (isMatchesCurrentLayer && !isNotTypeOfSheathingOrPaneling)
                     {
                         return false;
                     }
 
-                    // Only reachable when isTypeOfSheathingOrPaneling is false, which already
+                    // Only reachable when isNotTypeOfSheathingOrPaneling is false, which already
                     // returned above, so this branch is never taken.
                     if (isMatchesCurrentLayer &&
                         !IsTJoinAllowedWithoutSplits(currentHostObjectLayerConfig.FramingLayerType) &&
@@ -373,7 +372,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                         return false;
                     }
 
-                    if (isMatchesCurrentLayer & isTypeOfSheathingOrPaneling)
+                    if (isMatchesCurrentLayer & isNotTypeOfSheathingOrPaneling)
                     {
                         return true;
                     }
