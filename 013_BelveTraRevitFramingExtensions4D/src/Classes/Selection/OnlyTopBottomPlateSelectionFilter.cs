@@ -32,7 +32,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
             {
                 // The comparison with true turns a null result from the null-conditional call into
                 // false.
-                return _neededFrames?.Any(frame => frame.SearchAnyHorizontalStud(elem.UniqueId)) == true;
+                return _neededFrames?.Any(frame => frame.IsAnyPlateStud(elem.UniqueId)) == true;
             }
             catch
             {

@@ -222,10 +222,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
         /// <summary>
         /// Поиск segmentа фрейма по UID балки
         /// </summary>
-        public static bool SearchAnyHorizontalStud(this TotalFrame frame, string studUid)
+        public static bool IsAnyPlateStud(this TotalFrame frame, string studUid)
         {
             // True only when the beam lies on a plate or pad. Noggings, openings and bracing are
-            // not counted here, despite the name.
+            // not counted here.
             var innerSearchResult = frame.SearchAnyPlateSegment(studUid);
             return innerSearchResult != null;
         }
