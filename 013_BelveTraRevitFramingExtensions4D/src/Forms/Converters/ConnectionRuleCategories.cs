@@ -32,17 +32,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 					string ProfileCategory = values.Length <= 5 ? null : values[5]?.ToString();
 					MultilangEnumerationExtensionOrdered.EnumerationMember[] members = values[0] as MultilangEnumerationExtensionOrdered.EnumerationMember[];
 					List<MultilangEnumerationExtensionOrdered.EnumerationMember> rules = members.ToList();
-					List<MultilangEnumerationExtensionOrdered.EnumerationMember> removed_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
+					List<MultilangEnumerationExtensionOrdered.EnumerationMember> kept_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
 					foreach (MultilangEnumerationExtensionOrdered.EnumerationMember rule in rules)
 					{
 						// Matching members are kept in input order.
 						if (ConnectionEnumUtils.IsConnectionRuleAllowed((ConnectionDirection)rule.Value, values[2] as SDRule, ProfileCategory))
 						{
-							removed_rules.Add(rule);
+							kept_rules.Add(rule);
 						}
 					}
 
-					return removed_rules.ToArray();
+					return kept_rules.ToArray();
 				}
 			}
 			catch

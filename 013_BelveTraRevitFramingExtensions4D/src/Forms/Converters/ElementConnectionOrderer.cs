@@ -12,7 +12,7 @@ using System.Windows.Markup;
 namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 {
 	/// <summary>
-	/// Despite the name, this keeps only the end connection members allowed for the rule in
+	/// Keeps only the end connection members allowed for the rule in
 	/// values[1]; order is preserved from the input.
 	/// </summary>
 	public class ElementConnectionOrderer : MarkupExtension, IMultiValueConverter
@@ -30,18 +30,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 				{
 					MultilangEnumerationExtensionOrdered.EnumerationMember[] members = values[0] as MultilangEnumerationExtensionOrdered.EnumerationMember[];
 					List<MultilangEnumerationExtensionOrdered.EnumerationMember> rules = members.ToList();
-					List<MultilangEnumerationExtensionOrdered.EnumerationMember> removed_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
+					List<MultilangEnumerationExtensionOrdered.EnumerationMember> kept_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
 					foreach (MultilangEnumerationExtensionOrdered.EnumerationMember rule in rules)
 					{
-						// Matching members are kept, not removed, even though the list is named
-						// removed_rules.
+						// Matching members are kept.
 						if (ElementConnectionEnumUtils.IsConnectionAllowed((EndConnections)rule.Value, values[1] as SDRule))
 						{
-							removed_rules.Add(rule);
+							kept_rules.Add(rule);
 						}
 					}
 
-					return removed_rules.ToArray();
+					return kept_rules.ToArray();
 				}
 			}
 			catch

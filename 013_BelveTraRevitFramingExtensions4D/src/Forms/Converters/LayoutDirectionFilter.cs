@@ -38,31 +38,31 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 					{
 						MultilangEnumerationExtension.EnumerationMember[] members = values[0] as MultilangEnumerationExtension.EnumerationMember[];
 						List<MultilangEnumerationExtension.EnumerationMember> rules = members.ToList();
-						List<MultilangEnumerationExtension.EnumerationMember> removed_rules = new List<MultilangEnumerationExtension.EnumerationMember>();
+						List<MultilangEnumerationExtension.EnumerationMember> kept_rules = new List<MultilangEnumerationExtension.EnumerationMember>();
 						foreach (MultilangEnumerationExtension.EnumerationMember rule in rules)
 						{
 							if (LayoutDirectionEnumUtils.IsLayoutDirectionAllowed((LayoutDirection)rule.Value, values[1] as SDRule, CategoryIsMech))
 							{
-								removed_rules.Add(rule);
+								kept_rules.Add(rule);
 							}
 						}
 
-						return removed_rules.ToArray();
+						return kept_rules.ToArray();
 					}
 					else if (values[0] is MultilangEnumerationExtensionOrdered.EnumerationMember[])
 					{
 						MultilangEnumerationExtensionOrdered.EnumerationMember[] members = values[0] as MultilangEnumerationExtensionOrdered.EnumerationMember[];
 						List<MultilangEnumerationExtensionOrdered.EnumerationMember> rules = members.ToList();
-						List<MultilangEnumerationExtensionOrdered.EnumerationMember> removed_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
+						List<MultilangEnumerationExtensionOrdered.EnumerationMember> kept_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
 						foreach (MultilangEnumerationExtensionOrdered.EnumerationMember rule in rules)
 						{
 							if (LayoutDirectionEnumUtils.IsLayoutDirectionAllowed((LayoutDirection)rule.Value, values[1] as SDRule, CategoryIsMech))
 							{
-								removed_rules.Add(rule);
+								kept_rules.Add(rule);
 							}
 						}
 
-						return removed_rules.ToArray();
+						return kept_rules.ToArray();
 					}
 				}
 			}
@@ -100,7 +100,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 					bool.TryParse(parameter.ToString(), out CategoryIsMech);
 					MultilangEnumerationExtensionOrdered.EnumerationMember[] members = values[0] as MultilangEnumerationExtensionOrdered.EnumerationMember[];
 					List<MultilangEnumerationExtensionOrdered.EnumerationMember> rules = members.ToList();
-					List<MultilangEnumerationExtensionOrdered.EnumerationMember> removed_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
+					List<MultilangEnumerationExtensionOrdered.EnumerationMember> kept_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
 					foreach (MultilangEnumerationExtensionOrdered.EnumerationMember rule in rules)
 					{
 						// A member whose value is not a LayoutDirection is skipped rather than
@@ -114,7 +114,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 								case LayoutDirection.Center:
 								case LayoutDirection.Start:
 								case LayoutDirection.End:
-									removed_rules.Add(rule);
+									kept_rules.Add(rule);
 									break;
 							}
 						}
@@ -123,7 +123,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 						}
 					}
 
-					return removed_rules.ToArray();
+					return kept_rules.ToArray();
 				}
 			}
 			catch

@@ -29,18 +29,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 				{
 					MultilangEnumerationExtensionOrdered.EnumerationMember[] members = values[0] as MultilangEnumerationExtensionOrdered.EnumerationMember[];
 					List<MultilangEnumerationExtensionOrdered.EnumerationMember> rules = members.ToList();
-					List<MultilangEnumerationExtensionOrdered.EnumerationMember> removed_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
+					List<MultilangEnumerationExtensionOrdered.EnumerationMember> kept_rules = new List<MultilangEnumerationExtensionOrdered.EnumerationMember>();
 					foreach (MultilangEnumerationExtensionOrdered.EnumerationMember rule in rules)
 					{
 						// A missing values[2] passes a null rule; a two-value binding throws and
 						// returns the unfiltered list.
 						if (LayoutDirectionEnumUtils.IsLayoutDirectionAllowed((LayoutDirection)rule.Value, values[2] as SDRule, true))
 						{
-							removed_rules.Add(rule);
+							kept_rules.Add(rule);
 						}
 					}
 
-					return removed_rules.ToArray();
+					return kept_rules.ToArray();
 				}
 			}
 			catch
