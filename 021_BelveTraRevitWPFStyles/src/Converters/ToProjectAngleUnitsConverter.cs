@@ -69,8 +69,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
                         // ConvertBack parses with this remembered document.
                         Document = doc;
-                        string s = MyUnit.ConvertAngleFromApiToVisibleStringValue(val, doc, false, null, -1d);
-                        return s;
+                        return MyUnit.ConvertAngleFromApiToVisibleStringValue(val, doc, false, null, -1d);
                     }
 
 

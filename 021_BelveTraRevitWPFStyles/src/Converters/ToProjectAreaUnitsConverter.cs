@@ -70,8 +70,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
                         // Saved because ConvertBack only sees the text.
                         Document = doc;
                         // The area overload takes no formatting flags, unlike length and angle.
-                        string s = MyUnit.ConvertAreaFromApiToVisibleStringValue(val,doc ); 
-                        return s;
+                        return MyUnit.ConvertAreaFromApiToVisibleStringValue(val,doc );
                     }
 
 

@@ -72,8 +72,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
                         // Stored for ConvertBack, which has no access to the bound document.
                         Document = doc;
-                        string s = MyUnit.ConvertLengthFromApiToVisibleStringValue(val, doc, true, null, -1d);
-                        return s;
+                        return MyUnit.ConvertLengthFromApiToVisibleStringValue(val, doc, true, null, -1d);
                     }
 
 

@@ -36,8 +36,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
                     if (doc != null)
                     {
 
-                        string s = MyUnit.ConvertLengthFromApiToVisibleStringValue(val, doc, true, null, -1d);
-                        return s;
+                        return MyUnit.ConvertLengthFromApiToVisibleStringValue(val, doc, true, null, -1d);
                     }
 
 

@@ -53,8 +53,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
                     if (Doc != null)
                     {
 
-                        string s = MyUnit.ConvertLengthFromApiToVisibleStringValue(val, Doc, true, null, -1d);
-                        return s;
+                        return MyUnit.ConvertLengthFromApiToVisibleStringValue(val, Doc, true, null, -1d);
                     }
 
 

@@ -37,8 +37,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
                         // The document is remembered so ConvertBack, which receives no document,
                         // can parse in the same units.
                         Document = doc;
-                        string s = MyUnit.ConvertLengthFromApiToVisibleStringValue(val, doc, false, null, -1d);
-                        return s;
+                        return MyUnit.ConvertLengthFromApiToVisibleStringValue(val, doc, false, null, -1d);
                     }
 
 
