@@ -93,7 +93,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
             {
                 string v = value.ToString();
 
-                bool provideUnitsInInches = false;
+                bool converted = false;
 
                 if (targetTypes != null)
                 {
@@ -115,7 +115,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
                         }
                         else
                         {
-                            provideUnitsInInches = false;
+                            converted = false;
                         }
                     }
                 }
@@ -125,9 +125,9 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
 
                // The flag is passed by reference, so the unit helper may change it.
-               double r =  MyUnit.ConvertAngleToApiFromVisibleStringValue(v, Document, ref provideUnitsInInches);
+               double r =  MyUnit.ConvertAngleToApiFromVisibleStringValue(v, Document, ref converted);
                // The flag tells whether the text parsed; if not, nothing is written back.
-               if (!provideUnitsInInches) return new object[] { System.Windows.Data.Binding.DoNothing };
+               if (!converted) return new object[] { System.Windows.Data.Binding.DoNothing };
 
 
                 return new object[] { r };

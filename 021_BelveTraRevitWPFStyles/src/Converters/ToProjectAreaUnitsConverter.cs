@@ -94,7 +94,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
             {
                 string v = value.ToString();
                  
-                bool provideUnitsInInches = false;
+                bool converted = false;
 
                 if (targetTypes != null)
                 {
@@ -116,7 +116,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
                         }
                         else
                         {
-                            provideUnitsInInches = false;
+                            converted = false;
                         }
                     }
                 }
@@ -126,9 +126,9 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
 
                 // Parses with the document captured in Convert; null if Convert never succeeded.
-                double r= MyUnit.ConvertAreaToApiFromVisibleStringValue(v, Document, ref provideUnitsInInches);
+                double r= MyUnit.ConvertAreaToApiFromVisibleStringValue(v, Document, ref converted);
                 // The flag tells whether the text parsed; if not, nothing is written back.
-                if (!provideUnitsInInches) return new object[] { System.Windows.Data.Binding.DoNothing };
+                if (!converted) return new object[] { System.Windows.Data.Binding.DoNothing };
 
               
                   return new object[] { r };

@@ -96,7 +96,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
             {
                 string v = value.ToString();
 
-                bool provideUnitsInInches = false;
+                bool converted = false;
 
                 if (targetTypes != null)
                 {
@@ -119,7 +119,7 @@ namespace BelveTra.Revit.WPFStyles.Converters
                         }
                         else
                         {
-                            provideUnitsInInches = false;
+                            converted = false;
                         }
                     }
                 }
@@ -129,9 +129,9 @@ namespace BelveTra.Revit.WPFStyles.Converters
 
 
                 // Uses the document captured by the last successful Convert.
-                double r = MyUnit.ConvertLengthToApiFromVisibleStringValue(v, Document, ref provideUnitsInInches);
+                double r = MyUnit.ConvertLengthToApiFromVisibleStringValue(v, Document, ref converted);
                 // The flag tells whether the text parsed; if not, nothing is written back.
-                if (!provideUnitsInInches) return new object[] { System.Windows.Data.Binding.DoNothing };
+                if (!converted) return new object[] { System.Windows.Data.Binding.DoNothing };
 
 
                 return new object[] { r };
