@@ -22,7 +22,7 @@ namespace BelveTra.Revit.WPFStyles.Controls
         /// The callback runs only when the value actually changes, whether set in code, by binding
         /// or by style.
         /// </summary>
-        public static readonly DependencyProperty CheckboxIsCheckedProperty = DependencyProperty.Register("CheckboxIsChecked", typeof(bool), typeof(CheckableGroupItem), new PropertyMetadata(InlineChanged));
+        public static readonly DependencyProperty CheckboxIsCheckedProperty = DependencyProperty.Register("CheckboxIsChecked", typeof(bool), typeof(CheckableGroupItem), new PropertyMetadata(CheckboxIsCheckedChanged));
 
         public bool CheckboxIsChecked
         {
@@ -34,7 +34,7 @@ namespace BelveTra.Revit.WPFStyles.Controls
         /// <summary>
         /// Static because dependency-property callbacks are static; the instance comes from sender.
         /// </summary>
-        private static void InlineChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void CheckboxIsCheckedChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             CheckableGroupItem checkableGroupItem = (CheckableGroupItem)sender;
             checkableGroupItem.OnCheckboxClicked(Convert.ToString(e.NewValue));
