@@ -367,8 +367,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
         {
             try
             {
-                // Only layers whose config asks to hide parts are hidden. Despite the method name,
-                // this applies to sheathing and non-sheathing layers alike.
+                // Only layers whose config asks to hide parts are hidden, sheathing and
+                // non-sheathing layers alike.
                 SheathingLayersAndParts
                     .Where(x => x.HidePart)
                     .SelectMany(x => x.Parts)

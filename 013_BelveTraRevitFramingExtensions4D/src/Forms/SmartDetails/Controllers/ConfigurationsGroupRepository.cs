@@ -111,12 +111,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
         }
 
         /// <summary>
-        /// Despite the parameter name, lookup is by Name, not Id; the first group with that name
-        /// wins.
+        /// Lookup is by Name, not Id; the first group with that name wins.
         /// </summary>
-        public Maybe<ConfigurationGroupItem> Get(string id)
+        public Maybe<ConfigurationGroupItem> Get(string name)
         {
-            var group = _availabelGroups.Groups.Find(x => x.Name == id);
+            var group = _availabelGroups.Groups.Find(x => x.Name == name);
             return (@group != null) ? Maybe<ConfigurationGroupItem>.Some(@group) : Maybe<ConfigurationGroupItem>.None();
         }
 
