@@ -114,7 +114,7 @@ namespace BelveTra.Tests.Repository
             Assert.Equal(2, simple.Configurations.Count());
             Assert.Equal("second", simple.GetDefaultConfig().Item.ConfigurationName);
             var generic = new FolderRepository(_dir);
-            Assert.Equal("second", generic.GetDefaultConfiggg().ConfigurationName);
+            Assert.Equal("second", generic.GetDefaultConfigItem().ConfigurationName);
             Assert.Null(generic.GetConfiguration("none"));
         }
 

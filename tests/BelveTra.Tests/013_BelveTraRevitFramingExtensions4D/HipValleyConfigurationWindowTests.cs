@@ -19,14 +19,14 @@ namespace BelveTra.Tests.FramingExtensions4D
             {
                 var ridge = new FamilySymbol(model.Stud.Family, "45x245 ridge");
                 ridge.AddParameter(new Parameter("Usage", StorageType.String, "Ridge Joist"));
-                var window = new HipValleyVmTreeWindowVM(HipValleyConfigRepository.GetRepository(model.Doc, FrameLayerType.Frame).GetDefaultConfiggg(), HipValleyMarkRepository.GetRepository());
+                var window = new HipValleyVmTreeWindowVM(HipValleyConfigRepository.GetRepository(model.Doc, FrameLayerType.Frame).GetDefaultConfigItem(), HipValleyMarkRepository.GetRepository());
 
                 var offered = Assert.Single(window.SAS.AvailableRidgeTypes);
                 Assert.Equal(ridge.UniqueId, offered.TypeUID);
                 window.SAS.RidgeType = offered;
                 Assert.True(window.SAS.Persist());
 
-                Assert.Equal(ridge.UniqueId, HipValleyConfigRepository.GetRepository(model.Doc, FrameLayerType.Frame).GetDefaultConfiggg().RidgeType.TypeUID);
+                Assert.Equal(ridge.UniqueId, HipValleyConfigRepository.GetRepository(model.Doc, FrameLayerType.Frame).GetDefaultConfigItem().RidgeType.TypeUID);
             }
         }
     }

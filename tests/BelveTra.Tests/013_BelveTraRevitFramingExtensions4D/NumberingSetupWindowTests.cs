@@ -25,7 +25,7 @@ namespace BelveTra.Tests.FramingExtensions4D
                 NumberingSetupTests.SetUp(model);
                 new MultiHostFramingService(new UIDocument(model.Doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
 
-                var window = new NumberingSetupTreeWindowVm(NumberingSetupRepository.GetRepository(model.Doc).GetDefaultConfiggg(), model.Doc);
+                var window = new NumberingSetupTreeWindowVm(NumberingSetupRepository.GetRepository(model.Doc).GetDefaultConfigItem(), model.Doc);
 
                 Assert.Equal(3, window.TreeNodes.Single().TabsProvider.Count);
                 var framing = window.SAS.SortStrFamings;

@@ -114,7 +114,7 @@ namespace BelveTra.Repository.Repositories.Implementations
         }
 
 
-        public T GetDefaultConfiggg()
+        public T GetDefaultConfigItem()
         {
             try
             {

@@ -115,7 +115,7 @@ namespace BelveTra.Repository.Repositories.Implementations
             return Configurations?.FirstOrDefault(x => x != null && x.Item != null && x.Item.ConfigurationName != "-1");
         }
 
-        public T GetDefaultConfiggg()
+        public T GetDefaultConfigItem()
         {
             try
             {

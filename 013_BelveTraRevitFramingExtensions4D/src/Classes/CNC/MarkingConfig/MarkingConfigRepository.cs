@@ -91,7 +91,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig
             return GetDefaultConfig();
         }
 
-        public MarkingConfigVM GetDefaultConfiggg()
+        public MarkingConfigVM GetDefaultConfigItem()
         {
             try
             {
@@ -185,11 +185,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig
             string path = MarkingConfigVM.GetPath(parentConfigDirectory);
             MarkingConfigRepository repo = new MarkingConfigRepository(path);
 
-            return repo.GetDefaultConfiggg();
+            return repo.GetDefaultConfigItem();
         }
 
         /// <summary>
-        /// Unlike GetDefaultConfiggg, this returns null when nothing is loaded or no name matches;
+        /// Unlike GetDefaultConfigItem, this returns null when nothing is loaded or no name matches;
         /// it never falls back to the first entry.
         /// </summary>
         public MarkingConfigVM GetCurrentConfig()

@@ -28,7 +28,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
         private readonly NumberingSetupConfiguration _numberingSetupConfiguration;
         private readonly string _progressCaption;
 
-        public FrameHostSorter(Document doc) : this(doc, NumberingSetupRepository.GetRepository(doc).GetDefaultConfiggg())
+        public FrameHostSorter(Document doc) : this(doc, NumberingSetupRepository.GetRepository(doc).GetDefaultConfigItem())
         {
         }
 

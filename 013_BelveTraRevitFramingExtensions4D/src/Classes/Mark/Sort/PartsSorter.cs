@@ -34,7 +34,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
         /// returns Succeeded.
         /// </summary>
         public PartsSorter(Document doc)
-            : this(doc, NumberingSetupRepository.GetRepository(doc).GetDefaultConfiggg())
+            : this(doc, NumberingSetupRepository.GetRepository(doc).GetDefaultConfigItem())
         {
            
         }

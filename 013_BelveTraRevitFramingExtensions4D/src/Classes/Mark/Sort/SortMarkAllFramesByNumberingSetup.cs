@@ -17,7 +17,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
         {
             _libraryPath = libraryPath;
             _doc = doc;
-            _config = NumberingSetupRepository.GetRepository(doc).GetDefaultConfiggg();
+            _config = NumberingSetupRepository.GetRepository(doc).GetDefaultConfigItem();
         }
 
         public Result SortMark(string progressCaption)

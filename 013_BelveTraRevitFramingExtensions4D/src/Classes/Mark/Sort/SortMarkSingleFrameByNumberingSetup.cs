@@ -27,7 +27,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
         private SortMarkSingleFrameByNumberingSetup(WallFramingManager frameManager)
         {
             _frameManager = frameManager;
-            _config = NumberingSetupRepository.GetRepository(frameManager.FrameHost.Document).GetDefaultConfiggg();
+            _config = NumberingSetupRepository.GetRepository(frameManager.FrameHost.Document).GetDefaultConfigItem();
         }
 
         private Result SortMark(string progressCaption)

@@ -46,7 +46,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.ConfigsSelection
                 {
                     Items = _hipValleyConfigRepository.Configurations
                         .Select(x => new DisplayModel(x.Item.GUID, x.Item.ConfigurationName)).ToList(),
-                    SelectedId = _hipValleyConfigRepository.GetDefaultConfiggg().GUID,
+                    SelectedId = _hipValleyConfigRepository.GetDefaultConfigItem().GUID,
                 };
                 
                 var form = new SelectValueWithCombobox

@@ -48,7 +48,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.ConfigsSelection
                         Items = new SelectItemVm()
                         {
                             Items = _hipValleyConfigRepository.Configurations.Select(x => new DisplayModel(x.Item.GUID, x.Item.ConfigurationName)).ToList(),
-                            SelectedId = _hipValleyConfigRepository.GetDefaultConfiggg().GUID,
+                            SelectedId = _hipValleyConfigRepository.GetDefaultConfigItem().GUID,
                         }
                 };
 

@@ -33,7 +33,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley
             {
                 Items = _hipValleyConfigRepository.Configurations
                     .Select(x => new DisplayModel(x.Item.GUID, x.Item.ConfigurationName)).ToList(),
-                SelectedId = _hipValleyConfigRepository.GetDefaultConfiggg().GUID,
+                SelectedId = _hipValleyConfigRepository.GetDefaultConfigItem().GUID,
             };
 
             var form = new SelectValueWithCombobox

@@ -309,7 +309,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley
 			var conf = _insertionConfig?.Config;
 			if (conf == null)
 			{
-				conf = _hipValleyConfigRepository.GetDefaultConfiggg();
+				conf = _hipValleyConfigRepository.GetDefaultConfigItem();
 			}
 			if (conf != null)
 			{

@@ -18,7 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.CncNaili
         /// </summary>
         public static CncNailingConfigurationVM GetDefaultConfigStatic()
         {
-            var config = new CncNailingSettingsConfigurationRepository().GetDefaultConfiggg() ?? CncNailingConfigurationVM.GetConfig();
+            var config = new CncNailingSettingsConfigurationRepository().GetDefaultConfigItem() ?? CncNailingConfigurationVM.GetConfig();
             config.AddMissingConfigItems();
             return config;
         }

@@ -21,7 +21,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Providers.Conf
 		public RafterInsertionConfig Provide() {
 			try {
 				HipValleyConfigRepository hipValleyConfigRepository = HipValleyConfigRepository.GetRepository(_docH.Doc, FrameLayerType.Frame);
-				HipValleyConfigVm hipValleyConfigVm = hipValleyConfigRepository.GetDefaultConfiggg();
+				HipValleyConfigVm hipValleyConfigVm = hipValleyConfigRepository.GetDefaultConfigItem();
 				// Without a default config there is nothing to insert with, so null is returned
 				// rather than a config with an empty Config.
 				if (hipValleyConfigVm != null) {
