@@ -165,7 +165,7 @@ namespace Ac.ProgressBar
         private static void CreateFormAsync(System.Windows.Forms.IWin32Window parentWindowHandl)
         {
             _instance = new ProgressView(_progressVM);
-            _instance.EventTerminatedByUser += ImporterEventStarted;
+            _instance.EventTerminatedByUser += ProgressTerminatedByUser;
             // Closing ends the dispatcher loop below, letting the thread exit.
             _instance.Closed += (s, e) => _instance.Dispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
             _instance.Loaded += (s, e) => ProgressLoaded();
@@ -198,7 +198,7 @@ namespace Ac.ProgressBar
             _isShown = true;
         }
 
-        private static void ImporterEventStarted()
+        private static void ProgressTerminatedByUser()
         {
             Progress._terminatedByUser = true;
         }
