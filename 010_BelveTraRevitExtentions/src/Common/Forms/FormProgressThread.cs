@@ -22,7 +22,7 @@ namespace BelveTra.Revit.Extentions.Common.Forms
         /// <summary>
         /// Метод обработки события прерывания работы пользователем.
         /// </summary>
-        private static void ImporterEventStarted()
+        private static void ProgressTerminatedByUser()
         {
             TerminatedByUser = true;
         }
@@ -34,7 +34,7 @@ namespace BelveTra.Revit.Extentions.Common.Forms
         {
             //Form class CodeBehind;
             m_instance = new FormProgress(m_Title);
-            m_instance.EventTerminatedByUser += ImporterEventStarted;
+            m_instance.EventTerminatedByUser += ProgressTerminatedByUser;
             // Reading Handle forces the window handle to be created before ShowDialog. Start waits
             // for it, because Invoke needs a handle.
             IntPtr newIntPtr1 = m_instance.Handle;
