@@ -70,7 +70,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin
             // Each request builds a new view model that shares this single ItemsProvider and so
             // its document and view.
             FramingAssemblyDimensionConfigurationsShower.GetDimensioningViewModel =
-                () => new MainTreeViewModelProvider(itemsProvider, elementConverter: null, provideAll: true, forceDefaultConfig :true);
+                () => new MainTreeViewModelProvider(itemsProvider, viewInitializer: null, provideAll: true, forceDefaultConfig :true);
         }
 
         public static ItemsProvider InitSmartDimensionsForSmartAssemblies(UIApplication uiApp, string smartDimensionsConfigurationsPath, 
@@ -103,7 +103,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin
             }
 
             FramingAssemblyDimensionConfigurationsShower.GetDimensioningViewModel =
-                () => new MainTreeViewModelProvider(itemsProvider, elementConverter: null, ruleMeasureFactory: new OnlyPointBasedRulesMeasureConfigurationFactory(), displayTextNoteSettings, false);
+                () => new MainTreeViewModelProvider(itemsProvider, viewInitializer: null, ruleMeasureFactory: new OnlyPointBasedRulesMeasureConfigurationFactory(), displayTextNoteSettings, false);
 
             return itemsProvider;
         }

@@ -26,15 +26,15 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers
         private readonly bool _provideAll;
         private readonly bool _forceDefaultConfig;
 
-        /// <param name="elementConverter">places the window when it opens</param>
+        /// <param name="viewInitializer">places the window when it opens</param>
         /// <param name="ruleMeasureFactory">makes new configurations; the default rules when null</param>
         /// <param name="provideAll">shows all text note settings of the rules</param>
         /// <param name="forceDefaultConfig">stores the default configuration first when none is stored</param>
-        public MainTreeViewModelProvider(ItemsProvider itemsProvider, IViewInitializer elementConverter = null,
+        public MainTreeViewModelProvider(ItemsProvider itemsProvider, IViewInitializer viewInitializer = null,
             IFactory<MeasureConfiguration, string> ruleMeasureFactory = null, bool provideAll = true, bool forceDefaultConfig = false)
         {
             _itemsProvider = itemsProvider;
-            _viewInitializer = elementConverter ?? new EmptyViewInitializer();
+            _viewInitializer = viewInitializer ?? new EmptyViewInitializer();
             _ruleMeasureFactory = ruleMeasureFactory ?? new DefaultMeasureConfigurationFactory();
             _provideAll = provideAll;
             _forceDefaultConfig = forceDefaultConfig;
