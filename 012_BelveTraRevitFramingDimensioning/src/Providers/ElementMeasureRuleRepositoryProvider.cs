@@ -27,12 +27,12 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers
         public IGetRepositoryWithMaybe<ElementMeasureRule> Provide()
         {
             string appdataLocation = AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder();
-            string _configurationLocation = Path.Combine(AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "Configurations");
+            string configurationLocation = Path.Combine(AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "Configurations");
 
             // The cached wrapper keeps the path config from being rebuilt when the location
             // provider asks for it more than once.
             var configurationPathsProvider =
-                new CachedProvider<ConfigurationPathConfig>(new ConfigurationPathConfigProvider(_configurationLocation, appdataLocation));
+                new CachedProvider<ConfigurationPathConfig>(new ConfigurationPathConfigProvider(configurationLocation, appdataLocation));
 
             // Reads ActiveUIDocument when Provide is called, so a document must be open then; the
             // unit system of that document picks the configuration location.
