@@ -43,9 +43,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers {
 
         public AsyncMainViewModel Provide(UIApplication uiApp) {
             AsyncExecutor executor = new AsyncExecutor(uiApp);
-            AsyncMainViewModel viewModel = ProvideViewModel(executor);
-
-            return viewModel;
+            return ProvideViewModel(executor);
         }
 
         private AsyncMainViewModel ProvideViewModel(IExecutor executor) {

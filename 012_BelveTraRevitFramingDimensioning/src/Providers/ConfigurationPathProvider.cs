@@ -37,8 +37,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Providers {
             Sf.ConfigurationPathConfig config = _pathConfigProvider.Provide();
             string path = config.GetPath();
 
-            path = TryCreateUnitDirectoryIfNotExists(path);
-            return path;
+            return TryCreateUnitDirectoryIfNotExists(path);
         }
 
         /// <summary>

@@ -170,7 +170,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
                     // Groups are saved with an empty Guid and the name "none", with no link to a
                     // configuration.
                     var persiter = new Revit.FramingDimensioning.BusinessLogic.Manager.DimensionPersister(System.Guid.Empty, "none", new DimensionGroupEntityRepositoryProvider(uiApp).Provide());
-                    var id = persiter.SaveDimensions(dims);
+                    persiter.SaveDimensions(dims);
                     
                 }
                 transaction.Commit();
@@ -220,7 +220,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
                         null);
 
                 var persiter = new Revit.FramingDimensioning.BusinessLogic.Manager.DimensionPersister(System.Guid.Empty, "none", itemsProvider.DimensionGroupRepository);
-                var id = persiter.SaveDimensions(dims);
+                persiter.SaveDimensions(dims);
                 transaction.Commit();
             }
             return Result.Succeeded;

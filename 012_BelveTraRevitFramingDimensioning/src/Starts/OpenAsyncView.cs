@@ -54,7 +54,7 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
          _view.Closed += ViewClosed;
          // The helper is tied to the view and the application; only its construction is needed
          // here.
-         ModlessWindowDocumentChangingHelper documentChanged = new ModlessWindowDocumentChangingHelper(_view, uiApp);
+         new ModlessWindowDocumentChangingHelper(_view, uiApp);
          RevitOwnerWindowHandler.SetOwner(_view);
          if (_icon != null)
          {
