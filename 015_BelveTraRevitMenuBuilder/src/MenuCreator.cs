@@ -251,12 +251,12 @@ namespace BelveTra.Revit.MenuBuilder
         /// </summary>
         private static System.Drawing.Bitmap ResizeImage(System.Drawing.Bitmap image, int width, int height)
         {
-            System.Drawing.Bitmap croppedImage = new System.Drawing.Bitmap(width, height);
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(croppedImage);
+            System.Drawing.Bitmap resizedImage = new System.Drawing.Bitmap(width, height);
+            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(resizedImage);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.Bicubic;
             g.DrawImage(image, 0, 0, width, height);
             g.Dispose();
-            return croppedImage;
+            return resizedImage;
         }
 
         /// <summary>
