@@ -386,8 +386,8 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             // item with a ClassType gets a second lookup under the class name.
             if (string.IsNullOrEmpty(pushMenuItem.Title) && result.Title.Contains("$") & isItemNameEnteredManualy && pushMenuItem.ClassType != null)
             {
-                var xName = pushMenuItem.ClassType.Name;
-                result.Title = _menuBuilder.GetLocalizedString(xName);
+                var classTypeName = pushMenuItem.ClassType.Name;
+                result.Title = _menuBuilder.GetLocalizedString(classTypeName);
             }
 
             if (!string.IsNullOrEmpty(pushMenuItem.ClassName))
@@ -414,8 +414,8 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
 
             if (tooltip.Contains("$") & isItemNameEnteredManualy && pushMenuItem.ClassType != null)
             {
-                string xName = pushMenuItem.ClassType.Name;
-                tooltip = _menuBuilder.GetLocalizedString(xName + "Tooltip");
+                string classTypeName = pushMenuItem.ClassType.Name;
+                tooltip = _menuBuilder.GetLocalizedString(classTypeName + "Tooltip");
             }
 
             // An unresolved resource becomes an empty tooltip, so a placeholder string is never
@@ -431,8 +431,8 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
 
             if (longDescription.Contains("$") & isItemNameEnteredManualy && pushMenuItem.ClassType != null)
             {
-                string xName = pushMenuItem.ClassType.Name;
-                longDescription = _menuBuilder.GetLocalizedString(xName + "TooltipLong");
+                string classTypeName = pushMenuItem.ClassType.Name;
+                longDescription = _menuBuilder.GetLocalizedString(classTypeName + "TooltipLong");
             }
 
             if (longDescription.Contains("$")) longDescription = string.Empty;
@@ -440,7 +440,7 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             return longDescription;
         }
 
-        private string GetTooltip(PulldownMenuItem result, PulldownMenuItem pushMenuItem)
+        private string GetTooltip(PulldownMenuItem result, PulldownMenuItem pulldownMenuItem)
         {
             string tooltip = _menuBuilder.GetLocalizedString(result.Name + "Tooltip");
 
@@ -449,7 +449,7 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             return tooltip;
         }
 
-        private string GetLongDescription(PulldownMenuItem result, PulldownMenuItem pushMenuItem)
+        private string GetLongDescription(PulldownMenuItem result, PulldownMenuItem pulldownMenuItem)
         {
             string longDescription = _menuBuilder.GetLocalizedString(result.Name + "TooltipLong");
 
