@@ -198,7 +198,7 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             {
                 button.Visible = menuItem.IsVisible;
             }
-            GetPulldownButtonBitmapsAndTooptips(menu, button);
+            SetPulldownButtonBitmapsAndTooptips(menu, button);
         }
         private void MakeSplitButton(IMenuItem menuItem, RibbonPanel ribbonPanel)
         {
@@ -255,7 +255,7 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             {
                 pushButton.Visible = menuItem.IsVisible;
             }            
-            GetPushButtonBitmapsAndTooptips(menu, pushButton);
+            SetPushButtonBitmapsAndTooptips(menu, pushButton);
         }
         private void MakeStack(IMenuItem menuItem, RibbonPanel ribbonPanel)
         {
@@ -351,11 +351,11 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
         }
         public IList<IMenuItem> GetStackMenuItemsList(IEnumerable<IMenuItem> menuItemsList)
         {
-            var ribbonMenuList = menuItemsList.Where(x => x.GetType().ToString().Contains("StackMenuItem"));
+            var stackMenuItems = menuItemsList.Where(x => x.GetType().ToString().Contains("StackMenuItem"));
             IList<IMenuItem> stackMenuList = new List<IMenuItem>();
             // An empty result is returned as a new list so that Except can always be called on it.
-            if (!ribbonMenuList.Any()) return stackMenuList;
-            foreach (var menuItem in ribbonMenuList)
+            if (!stackMenuItems.Any()) return stackMenuList;
+            foreach (var menuItem in stackMenuItems)
             {
                 var menu = menuItem as StackMenuItem;
                 if (!string.IsNullOrEmpty(menu.Item1) && !string.IsNullOrEmpty(menu.Item2))
@@ -377,10 +377,10 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
         }
         public IList<IMenuItem> GetSplitMenuListItems(IEnumerable<IMenuItem> menuItemsList)
         {
-            var ribbonMenuList = menuItemsList.Where(x => x.GetType().ToString().Contains("SplitMenuItem"));
+            var splitMenuItems = menuItemsList.Where(x => x.GetType().ToString().Contains("SplitMenuItem"));
             IList<IMenuItem> splitMenuList = new List<IMenuItem>();
-            if (!ribbonMenuList.Any()) return splitMenuList;
-            foreach (var menuItem in ribbonMenuList)
+            if (!splitMenuItems.Any()) return splitMenuList;
+            foreach (var menuItem in splitMenuItems)
             {
                 foreach (var item in menuItem.Items)
                 {
@@ -435,7 +435,7 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             }
             return null;
         }
-        private PulldownButton GetPulldownButtonBitmapsAndTooptips(PulldownMenuItem menuItem, PulldownButton button)
+        private PulldownButton SetPulldownButtonBitmapsAndTooptips(PulldownMenuItem menuItem, PulldownButton button)
         {
             var ribbonImages = GetRibbonImages(menuItem.SmallImage, menuItem.LargeImage);
             button.Image = ribbonImages.SmallImageOutput;
@@ -444,7 +444,7 @@ namespace BelveTra.Revit.MenuBuilder.Ribbon
             button.LongDescription = menuItem.LongDescription;
             return button;
         }
-        private PushButton GetPushButtonBitmapsAndTooptips(PushMenuItem menuItem, PushButton button)
+        private PushButton SetPushButtonBitmapsAndTooptips(PushMenuItem menuItem, PushButton button)
         {
             var ribbonImages = GetRibbonImages(menuItem.SmallImage, menuItem.LargeImage);
             button.Image = ribbonImages.SmallImageOutput;
