@@ -23,9 +23,9 @@ namespace BelveTra.MepUtils
                 List<Connector> res = new List<Connector>();
                 // The search runs over the whole document at the connector origin, so the result
                 // also includes connectors that are merely coincident and not logically connected.
-                List<Connector> conessectorsAtOriginPoint = ConnectorUtils.GetConnectorsAtPoint(connector.Owner.Document, connector.Origin);
+                List<Connector> connectorsAtOriginPoint = ConnectorUtils.GetConnectorsAtPoint(connector.Owner.Document, connector.Origin);
 
-                foreach (Connector item in conessectorsAtOriginPoint)
+                foreach (Connector item in connectorsAtOriginPoint)
                 {
                     // Compares owners by UniqueId, so every connector of the same element is
                     // excluded, not only the passed-in connector itself.
@@ -315,10 +315,10 @@ namespace BelveTra.MepUtils
                 // connectors (which throw), return null.
                 if (fittingInstance.Location is LocationPoint)
                 {
-                    Autodesk.Revit.DB.XYZ curveSton = (fittingInstance.Location as LocationPoint).Point;
+                    Autodesk.Revit.DB.XYZ insertionPoint = (fittingInstance.Location as LocationPoint).Point;
 
-                    double distance1 = fittingConnectors[0].Origin.DistanceTo(curveSton);
-                    double distance2 = fittingConnectors[1].Origin.DistanceTo(curveSton);
+                    double distance1 = fittingConnectors[0].Origin.DistanceTo(insertionPoint);
+                    double distance2 = fittingConnectors[1].Origin.DistanceTo(insertionPoint);
 
                     Autodesk.Revit.DB.XYZ vector = null;
                     Autodesk.Revit.DB.XYZ vector2 = null;
@@ -326,9 +326,9 @@ namespace BelveTra.MepUtils
                     // A connector sitting within 0.0001 of the insertion point gives no usable
                     // direction, so it is not used to decide the order.
                     if (distance1 > 0.0001)
-                        vector = (curveSton - fittingConnectors[0].Origin).Normalize();
+                        vector = (insertionPoint - fittingConnectors[0].Origin).Normalize();
                     if (distance2 > 0.0001)
-                        vector2 = (curveSton - fittingConnectors[1].Origin).Normalize();
+                        vector2 = (insertionPoint - fittingConnectors[1].Origin).Normalize();
 
                     if (vector != null) // фитинг на коннекторе 1
                     {
@@ -530,8 +530,8 @@ namespace BelveTra.MepUtils
                 var collector = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointCubic(_document, point, 0.01);
                 // Every element in the box is kept here. Elements without connectors are skipped
                 // by the List<Element> overload.
-                var mepCurvesInOut = collector.WhereElementIsNotElementType().ToList();
-                var connectorsAtPoint = GetConnectorsAtPoint(mepCurvesInOut, point);
+                var elementsInBox = collector.WhereElementIsNotElementType().ToList();
+                var connectorsAtPoint = GetConnectorsAtPoint(elementsInBox, point);
                 return connectorsAtPoint;
             }
             catch (Exception ex)
@@ -1917,10 +1917,10 @@ namespace BelveTra.MepUtils
                 if (connector != null && connectorToCheckWith != null)
                 {
                     double area = ConnectorUtils.GetConnectorArea(connector);
-                    double areZeroConnector = ConnectorUtils.GetConnectorArea(connectorToCheckWith);
+                    double areaToCheckWith = ConnectorUtils.GetConnectorArea(connectorToCheckWith);
                     // Unreadable sizes count as area 0, so such a connector never wins against a
                     // readable one.
-                    if (area > areZeroConnector)
+                    if (area > areaToCheckWith)
                     {
                         isBigger = true;
                     }
