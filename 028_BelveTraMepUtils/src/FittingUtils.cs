@@ -361,21 +361,21 @@ namespace BelveTra.MepUtils
                     }
                     else if (cs.Count == 2)
                     {
-                        List<FamilyInstance> confitti = new List<FamilyInstance>();
-                        List<Pipe> conpipi = new List<Pipe>();
-                        MepCurveUtils.QualifyElement(cs[0].Owner, ref confitti, ref conpipi);
-                        MepCurveUtils.QualifyElement(cs[1].Owner, ref confitti, ref conpipi);
+                        List<FamilyInstance> connectedFittings = new List<FamilyInstance>();
+                        List<Pipe> connectedPipes = new List<Pipe>();
+                        MepCurveUtils.QualifyElement(cs[0].Owner, ref connectedFittings, ref connectedPipes);
+                        MepCurveUtils.QualifyElement(cs[1].Owner, ref connectedFittings, ref connectedPipes);
 
                         // One fitting plus one pipe gives a transition between them.
-                        if (confitti.Count == 1 && conpipi.Count == 1)
+                        if (connectedFittings.Count == 1 && connectedPipes.Count == 1)
                         {
                             fi = FittingUtils.NewTransitionFitting(_document, cs[0], cs[1]);
                             DocumentRefreshUtils.RegenerateDocument(_document);
                         }
-                        else if (conpipi.Count == 2)
+                        else if (connectedPipes.Count == 2)
                         {
-                            var cvA = LocationUtils.GetLocationCurveCurve(conpipi[0]);
-                            var cvB = LocationUtils.GetLocationCurveCurve(conpipi[1]);
+                            var cvA = LocationUtils.GetLocationCurveCurve(connectedPipes[0]);
+                            var cvB = LocationUtils.GetLocationCurveCurve(connectedPipes[1]);
                             var vcA = VectorUtils.GetVectorOfCurve(cvA);
                             var vcB = VectorUtils.GetVectorOfCurve(cvB);
                             var ang = vcA.AngleTo(vcB);
@@ -389,8 +389,8 @@ namespace BelveTra.MepUtils
                             }
                             else
                             {
-                                double pDia = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(conpipi[0], BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
-                                double pDia2 = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(conpipi[1], BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
+                                double pDia = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(connectedPipes[0], BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
+                                double pDia2 = ParameterUtilsAc.GetParameterValueAsDoubleNotNullable(connectedPipes[1], BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
                                 // Parallel pipes, with an angle within 0.001 of 0 or pi, get a transition only
                                 // when their diameters differ by more than 0.001; other angles
                                 // place nothing.
