@@ -258,8 +258,8 @@ namespace BelveTra.MepUtils
                             // The original is shortened before copying so the copy is placed from
                             // the shortened pipe; the copy is then given the remaining half as its
                             // own line.
-                            Line line001 = LineUtils.NewLineBound(p0, pointProjected);
-                            locationCurve.Curve = line001;
+                            Line shortenedLine = LineUtils.NewLineBound(p0, pointProjected);
+                            locationCurve.Curve = shortenedLine;
                             // Regeneration after shortening makes the new location take effect
                             // before the element is copied.
                             doc.RegenerateWithRefreshActiveView();
@@ -268,7 +268,7 @@ namespace BelveTra.MepUtils
                             // explicitly. If the copy fails, the original gets its whole line back.
                             try
                             {
-                                XYZ pointAdd = CurveUtils.GetEndPoint(line001, 1) - CurveUtils.GetEndPoint(line001, 0);
+                                XYZ pointAdd = CurveUtils.GetEndPoint(shortenedLine, 1) - CurveUtils.GetEndPoint(shortenedLine, 0);
                                 newPipe = ElementUtils.TransformationUtils.CopyElement(pipe, pointAdd) as Pipe;
                                 if (newPipe != null)
                                 {
@@ -591,13 +591,12 @@ namespace BelveTra.MepUtils
 
         /// <summary>
         /// Returns true only when every connector reports a bidirectional flow direction, also when
-        /// there are none; the local name is the opposite of what it holds. Any exception gives
-        /// false.
+        /// there are none. Any exception gives false.
         /// </summary>
         public static bool IsBidirectional(
         MEPCurve mepCurve)
         {
-            bool unidirectional = true; // hope for the best...
+            bool bidirectional = true; // hope for the best...
             try
             {
 
@@ -610,12 +609,12 @@ namespace BelveTra.MepUtils
                     {
                         if (FlowDirectionType.Bidirectional != cnn.Direction)
                         {
-                            unidirectional = false;
+                            bidirectional = false;
                             break;
                         }
                     }
                 }
-                return unidirectional;
+                return bidirectional;
             }
             catch
             {
@@ -863,7 +862,7 @@ namespace BelveTra.MepUtils
                 var doc = pipe.Document;
                 var curve0 = LocationUtils.GetLocationCurveCurve(pipe) as Line;
                 XYZ point0 = CurveUtils.GetEndPoint(curve0, 0);
-                var connectors = sortedPipes.Select(item => new { item, curve = LocationUtils.GetLocationCurveCurve(item) as Line })
+                var pipesAtPoint0 = sortedPipes.Select(item => new { item, curve = LocationUtils.GetLocationCurveCurve(item) as Line })
                     .Select(c => new { c, p0 = CurveUtils.GetEndPoint(c.curve, 0) })
                     .Select(c => new { c, p1 = CurveUtils.GetEndPoint(c.c.curve, 1) })
                     .Select(c => new { c, dist0 = point0.DistanceTo(c.c.p0) })
@@ -874,7 +873,7 @@ namespace BelveTra.MepUtils
 
                 // All three must have an end within 0.001 of pipe1's start; otherwise pipe1's
                 // other end is tried.
-                if (connectors.Count() == 3)
+                if (pipesAtPoint0.Count() == 3)
                 {
                     var connectorsCollinear = ConnectorUtils.GetConnectorsAtPoint(sortedPipes, point0);
                     var result = PlumbingUtils.ConnectPipePlaceholdersAtTee(
@@ -887,7 +886,7 @@ namespace BelveTra.MepUtils
                 else
                 {
                     XYZ point1 = CurveUtils.GetEndPoint(curve0, 1);
-                    var connectors1 = sortedPipes.Select(item => new { item, curve = LocationUtils.GetLocationCurveCurve(item) as Line })
+                    var pipesAtPoint1 = sortedPipes.Select(item => new { item, curve = LocationUtils.GetLocationCurveCurve(item) as Line })
                     .Select(c => new { c, p0 = CurveUtils.GetEndPoint(c.curve, 0) })
                     .Select(c => new { c, p1 = CurveUtils.GetEndPoint(c.c.curve, 1) })
                     .Select(c => new { c, dist0 = point1.DistanceTo(c.c.p0) })
@@ -895,7 +894,7 @@ namespace BelveTra.MepUtils
                     .Select(c => new { c, dist = (c.c.dist0 <= c.dist1) ? c.c.dist0 : c.dist1 })
                     .Where(c => c.dist < 0.001)
                     .Select(c => c.c.c.c.c.c.item);
-                    if (connectors1.Count() == 3)
+                    if (pipesAtPoint1.Count() == 3)
                     {
                         var connectorsCollinear = ConnectorUtils.GetConnectorsAtPoint(sortedPipes, point1);
                         var result = PlumbingUtils.ConnectPipePlaceholdersAtTee(
@@ -1196,7 +1195,7 @@ namespace BelveTra.MepUtils
         public static List<ConnectorConnectedToElementConnector> GetMepCurvesSideElementsWithInCurveConnectorType(
             this MEPCurve mepCurve)
         {
-            List<ConnectorConnectedToElementConnector> cToC1 = new List<ConnectorConnectedToElementConnector>();
+            List<ConnectorConnectedToElementConnector> connectedSideElements = new List<ConnectorConnectedToElementConnector>();
             try
             {
 
@@ -1215,7 +1214,7 @@ namespace BelveTra.MepUtils
                             {
                                 XYZ pointProjected = ProjectionUtils.GetPointProjected(mepLocationCurveCurve, connector.Origin);
 
-                                cToC1.Add(new ConnectorConnectedToElementConnector()
+                                connectedSideElements.Add(new ConnectorConnectedToElementConnector()
                                 {
                                     Child = childConn,
                                     ChildElement = connectedElement,
@@ -1233,7 +1232,7 @@ namespace BelveTra.MepUtils
             {
             }
 
-            return cToC1;
+            return connectedSideElements;
         }
 
         /// <summary>
@@ -1249,7 +1248,7 @@ namespace BelveTra.MepUtils
             {
                 conenctors_FI.RemoveAll(c => c.Id == enterinfFittingToConnector.Id);
 
-                List<Tuple<Connector, Element>> cT1 = new List<Tuple<Connector, Element>>();
+                List<Tuple<Connector, Element>> nonCurveConnections = new List<Tuple<Connector, Element>>();
                 foreach (Connector c in conenctors_FI)
                 {
                     Connector childConn = null;
@@ -1263,7 +1262,7 @@ namespace BelveTra.MepUtils
                         }
                         else
                         {
-                            cT1.Add(new Tuple<Connector, Element>(childConn, connectedElement));
+                            nonCurveConnections.Add(new Tuple<Connector, Element>(childConn, connectedElement));
                         }
                     }
                 }
