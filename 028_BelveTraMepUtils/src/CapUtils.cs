@@ -17,8 +17,8 @@ namespace BelveTra.MepUtils
             {
                 // The family's part type is read as an integer with -1 as the fallback, so a
                 // family without the parameter is never counted as a cap.
-                var category = ParameterUtilsAc.GetParameterValueAsInteger(fi.Symbol.Family, BuiltInParameter.FAMILY_CONTENT_PART_TYPE, -1);
-                if (category == 9)
+                var partType = ParameterUtilsAc.GetParameterValueAsInteger(fi.Symbol.Family, BuiltInParameter.FAMILY_CONTENT_PART_TYPE, -1);
+                if (partType == 9)
                     return true;
             }
             catch (Exception) { }

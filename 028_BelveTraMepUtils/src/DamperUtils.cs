@@ -124,12 +124,12 @@ namespace BelveTra.MepUtils
                             // tees and other multi-connector fittings are ignored.
                             if (connectors != null && connectors.Count == 2)
                             {
-                                List<Element> connectedFiConnectors = ConnectorUtils.GetConnectedElements(e);
-                                if (!CollectionUtils.IsNullOrEmptyIList(connectedFiConnectors))
+                                List<Element> fiConnectedElements = ConnectorUtils.GetConnectedElements(e);
+                                if (!CollectionUtils.IsNullOrEmptyIList(fiConnectedElements))
                                 {
                                     // Takes the first curve found, which may be on either side of
                                     // the fitting, including back toward the start element.
-                                    Element curveElement = connectedFiConnectors.Find(x => x != null && x is MEPCurve);
+                                    Element curveElement = fiConnectedElements.Find(x => x != null && x is MEPCurve);
                                     if (curveElement != null && curveElement is MEPCurve)
                                     {
                                         result.Add(curveElement as MEPCurve);

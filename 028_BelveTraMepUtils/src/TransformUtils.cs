@@ -33,12 +33,12 @@ namespace BelveTra.MepUtils
                         var connectorList = familyInstance.GetConnectorsCollinear();
                         // Takes the largest group of collinear connectors, since its axis best
                         // represents the fitting's run direction.
-                        var largestConnectorList = connectorList.Select(item => new { item, count = item.Count }).OrderByDescending(c => c.count).Select(c => c.item);
-                        var firstConnectorList = largestConnectorList.FirstOrDefault();
-                        if (firstConnectorList != null && firstConnectorList.Count > 0)
+                        var connectorListsBySize = connectorList.Select(item => new { item, count = item.Count }).OrderByDescending(c => c.count).Select(c => c.item);
+                        var largestConnectorList = connectorListsBySize.FirstOrDefault();
+                        if (largestConnectorList != null && largestConnectorList.Count > 0)
                         {
                             newAngleChecked = true;
-                            angle = horLineVect.AngleOnPlaneTo(firstConnectorList[0].CoordinateSystem.BasisZ, crossProductFI);
+                            angle = horLineVect.AngleOnPlaneTo(largestConnectorList[0].CoordinateSystem.BasisZ, crossProductFI);
                         }
                     }
                     catch { }

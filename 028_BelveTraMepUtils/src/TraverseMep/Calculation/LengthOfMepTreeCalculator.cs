@@ -133,9 +133,9 @@ namespace BelveTra.MepUtils.TraverseMep.Calculation
             return null;
         }
 
-        private bool IsNodeElementMepCurve(MepTreeNode nextNode)
+        private bool IsNodeElementMepCurve(MepTreeNode node)
         {
-            return IsNodeElementMepCurve(nextNode.GetNodeElement(_doc));
+            return IsNodeElementMepCurve(node.GetNodeElement(_doc));
         }
 
         private static bool IsNodeElementMepCurve(Element nodeElement)
