@@ -87,7 +87,7 @@ namespace BelveTra.MepUtils
             {
                 try
                 {
-                    FamilyInstance fitting = element as FamilyInstance;
+                    FamilyInstance fitting = element;
                     if (fitting != null)
                     {
                         if (fitting.MEPModel != null)
@@ -125,7 +125,7 @@ namespace BelveTra.MepUtils
             {
                 if (element != null)
                 {
-                    MEPCurve mepCurve = element as MEPCurve;
+                    MEPCurve mepCurve = element;
                     if (mepCurve != null)
                     {
                         if (mepCurve.ConnectorManager != null &&

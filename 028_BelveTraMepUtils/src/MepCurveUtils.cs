@@ -632,7 +632,7 @@ namespace BelveTra.MepUtils
             {
                 isRound = false;
 
-                var connectors = ConnectorUtils.GetConnectors((Element)pipe);
+                var connectors = ConnectorUtils.GetConnectors(pipe);
                 foreach (Connector connectorPipe in connectors)
                 {
                     if (connectorPipe.Shape != ConnectorProfileType.Round)
