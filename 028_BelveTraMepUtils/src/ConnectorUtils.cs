@@ -531,8 +531,7 @@ namespace BelveTra.MepUtils
                 // Every element in the box is kept here. Elements without connectors are skipped
                 // by the List<Element> overload.
                 var elementsInBox = collector.WhereElementIsNotElementType().ToList();
-                var connectorsAtPoint = GetConnectorsAtPoint(elementsInBox, point);
-                return connectorsAtPoint;
+                return GetConnectorsAtPoint(elementsInBox, point);
             }
             catch (Exception ex)
             {

@@ -93,8 +93,7 @@ namespace BelveTra.MepUtils
                 {
                     c = connector2; tc = connector3; to = connector1;
                 }
-                FamilyInstance fi = document.Create.NewTeeFitting(c, tc, to);
-                return fi;
+                return document.Create.NewTeeFitting(c, tc, to);
             }
             catch (Exception) { }
             return null;
@@ -119,8 +118,7 @@ namespace BelveTra.MepUtils
                     c = connector2;
                     to = connector1;
                 }
-                FamilyInstance fi = document.Create.NewTransitionFitting(c, to);
-                return fi;
+                return document.Create.NewTransitionFitting(c, to);
             }
             catch (Exception) { }
             return null;
@@ -144,8 +142,7 @@ namespace BelveTra.MepUtils
                     c = connector2;
                     to = connector1;
                 }
-                FamilyInstance fi = document.Create.NewUnionFitting(c, to);
-                return fi;
+                return document.Create.NewUnionFitting(c, to);
             }
             catch (Exception) { }
             return null;
@@ -154,8 +151,7 @@ namespace BelveTra.MepUtils
         {
             try
             {
-                FamilyInstance fi = document.Create.NewElbowFitting(connector1, connector2);
-                return fi;
+                return document.Create.NewElbowFitting(connector1, connector2);
             }
             catch (Exception) { }
             return null;
@@ -188,8 +184,7 @@ namespace BelveTra.MepUtils
                 {
                     c = connector1; tc = connector4; to = connector2; f = connector3;
                 }
-                FamilyInstance fi = document.Create.NewCrossFitting(c, tc, to, f);
-                return fi;
+                return document.Create.NewCrossFitting(c, tc, to, f);
             }
             catch (Exception) { }
             return null;
@@ -291,8 +286,7 @@ namespace BelveTra.MepUtils
                 }
 
 
-                FamilyInstance fi = document.Create.NewCrossFitting(mainC, mainTC, secondC, secondTc);
-                return fi;
+                return document.Create.NewCrossFitting(mainC, mainTC, secondC, secondTc);
             }
             catch (Exception) { }
             return null;

@@ -181,8 +181,7 @@ namespace BelveTra.MepUtils
                     systemTypeId = LookupDefaultDuctSystemType(doc);
                 if (systemTypeId != ElementId.InvalidElementId)
                 {
-                    Duct duct = Duct.Create(doc, systemTypeId, typeId, levelId, point0, point1);
-                    return duct;
+                    return Duct.Create(doc, systemTypeId, typeId, levelId, point0, point1);
                 }
             }
             catch
@@ -311,8 +310,7 @@ namespace BelveTra.MepUtils
                 {
                     ConnectorUtils.DisconnectElement(pipe, ref points);
                 }
-                Pipe newPipe = SplitPipe(pipe, point);
-                return newPipe;
+                return SplitPipe(pipe, point);
             }
             catch (Exception)
             {
@@ -335,8 +333,7 @@ namespace BelveTra.MepUtils
                         systemTypeId = LookupDefaultPipingSystemType(doc);
                     if (systemTypeId != ElementId.InvalidElementId)
                     {
-                        Pipe pipe = Pipe.Create(doc, systemTypeId, pipeType.Id, levelId, point0, point1);
-                        return pipe;
+                        return Pipe.Create(doc, systemTypeId, pipeType.Id, levelId, point0, point1);
                     }
                 }
             }
@@ -421,8 +418,7 @@ namespace BelveTra.MepUtils
                         {
                             if (elementHost is MEPCurve)
                             {
-                                MEPCurve hostCurve = elementHost as MEPCurve;
-                                return hostCurve;
+                                return elementHost as MEPCurve;
                             }
                             else return null;
                         }
@@ -652,9 +648,7 @@ namespace BelveTra.MepUtils
                 double pipeDiameter = pipe.GetParameterValueAsDoubleNotNullable(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
                 routingConditions.AppendCondition(new RoutingCondition(pipeDiameter));
                 ElementId eltypeId = routeManager.GetMEPPartId(RoutingPreferenceRuleGroupType.Transitions, routingConditions);
-                Element et = CollectorUtils.GetElement(pipeType.Document, eltypeId);
-
-                return et;
+                return CollectorUtils.GetElement(pipeType.Document, eltypeId);
             }
             catch (Exception)
             {
@@ -771,8 +765,7 @@ namespace BelveTra.MepUtils
             try
             {
                 var connectors = ConnectorUtils.GetConnectors(damper);
-                var pipesMepCurves = GetPipesOnConnectorsOFMepInstanceEnds(damper, connectors);
-                return pipesMepCurves;
+                return GetPipesOnConnectorsOFMepInstanceEnds(damper, connectors);
             }
             catch
             {
@@ -876,12 +869,11 @@ namespace BelveTra.MepUtils
                 if (pipesAtPoint0.Count() == 3)
                 {
                     var connectorsCollinear = ConnectorUtils.GetConnectorsAtPoint(sortedPipes, point0);
-                    var result = PlumbingUtils.ConnectPipePlaceholdersAtTee(
+                    return PlumbingUtils.ConnectPipePlaceholdersAtTee(
                         doc,
                         connectorsCollinear[0],
                         connectorsCollinear[1],
                         connectorsCollinear[2]);
-                    return result;
                 }
                 else
                 {
@@ -897,12 +889,11 @@ namespace BelveTra.MepUtils
                     if (pipesAtPoint1.Count() == 3)
                     {
                         var connectorsCollinear = ConnectorUtils.GetConnectorsAtPoint(sortedPipes, point1);
-                        var result = PlumbingUtils.ConnectPipePlaceholdersAtTee(
+                        return PlumbingUtils.ConnectPipePlaceholdersAtTee(
                             doc,
                             connectorsCollinear[0],
                             connectorsCollinear[1],
                             connectorsCollinear[2]);
-                        return result;
                     }
                 }
             }
@@ -940,12 +931,11 @@ namespace BelveTra.MepUtils
                     sortedPipes.Add(pipe2);
                     sortedPipes.Add(pipe3);
                 }
-                var result = PlumbingUtils.ConnectPipePlaceholdersAtCross(
+                return PlumbingUtils.ConnectPipePlaceholdersAtCross(
                     doc,
                     sortedPipes[0].Id,
                     sortedPipes[1].Id,
                     sortedPipes[2].Id);
-                return result;
             }
             catch (Exception)
             {
@@ -958,8 +948,7 @@ namespace BelveTra.MepUtils
             try
             {
                 var doc = pipe1.Document;
-                var result = PlumbingUtils.ConnectPipePlaceholdersAtCross(doc, pipe1.Id, pipe2.Id);
-                return result;
+                return PlumbingUtils.ConnectPipePlaceholdersAtCross(doc, pipe1.Id, pipe2.Id);
             }
             catch (Exception)
             {
@@ -1008,8 +997,7 @@ namespace BelveTra.MepUtils
                 var connectors1 = ConnectorUtils.GetConnectorsAtPoint(sortedPipes1, P);
 
                 var doc = pipe1.Document;
-                var result = PlumbingUtils.ConnectPipePlaceholdersAtCross(doc, connectors[0], connectors[1], connectors1[0], connectors1[1]);
-                return result;
+                return PlumbingUtils.ConnectPipePlaceholdersAtCross(doc, connectors[0], connectors[1], connectors1[0], connectors1[1]);
             }
             catch (Exception)
             {
@@ -1368,8 +1356,7 @@ namespace BelveTra.MepUtils
         /// </summary>
         public static double GetInsullationThickness(Element element)
         {
-            double insullationThickness = element.GetParameterValueAsDoubleNotNullable(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS);
-            return insullationThickness;
+            return element.GetParameterValueAsDoubleNotNullable(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS);
         }
     }
 

@@ -92,8 +92,7 @@ namespace BelveTra.MepUtils.SelectionFilters
                 {
                     if (pipe == null)
                         return false;
-                    var isRange = ParameterUtilsAc.GetParameterValueAsBooleanNotNullable(pipe, "Range Pipe");
-                    return isRange;
+                    return ParameterUtilsAc.GetParameterValueAsBooleanNotNullable(pipe, "Range Pipe");
                 }
                 catch (Exception ex)
                 { }

@@ -140,8 +140,7 @@ namespace BelveTra.MepUtils.TraverseMep.Calculation
 
         private static bool IsNodeElementMepCurve(Element nodeElement)
         {
-            var isMepCurve = nodeElement is MEPCurve;
-            return isMepCurve;
+            return nodeElement is MEPCurve;
         }
 
         private static MepTreeNode GetNextNode(IMepTreeNode node)
