@@ -727,7 +727,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 						FormGetValue getter = new FormGetValue(Localization.GetString("messageEnterNewZoneName"), typeof(string));
 						if (getter.ShowDialog() == DialogResult.OK)
 						{
-							string categoryName = getter.ReturnValue as string;
+							string categoryName = getter.ReturnValue;
 							// An empty name cancels creating the zone without any message.
 							if (!string.IsNullOrEmpty(categoryName))
 							{

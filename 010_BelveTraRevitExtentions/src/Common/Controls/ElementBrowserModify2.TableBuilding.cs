@@ -714,7 +714,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 if (temp != null && temp.Count > 0)
                 {
                     dictionary.Clear();
-                    dictionary = temp as Dictionary<string, Category>;
+                    dictionary = temp;
                 }
                 else
                 {
