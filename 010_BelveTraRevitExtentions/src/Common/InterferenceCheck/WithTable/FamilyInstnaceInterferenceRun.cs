@@ -35,25 +35,25 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
             {
                 if (element != null && element is FamilyInstance)
                 {
-                    var element2 = element as FamilyInstance;
+                    var familyInstance = element as FamilyInstance;
 
-                    if (element2 != null)
+                    if (familyInstance != null)
                     {
                         // A missing key in either dictionary throws, and the outer catch ends the
                         // call with no results.
-                        int spaceId = elementSpaceDictionary[element2.Id.IntegerValue];
+                        int spaceId = elementSpaceDictionary[familyInstance.Id.IntegerValue];
                         var elementIds = spaceElementsDictionary[spaceId];
 
                         if (elementIds != null && elementIds.Count > 0)
                         {
-                            List<Solid> solids = SolidUtilities.GetSolids(element2, false);
+                            List<Solid> solids = SolidUtilities.GetSolids(familyInstance, false);
 
                             if (solids != null && solids.Count > 0)
                             {
                                 ElementInfoCS host = null;
                                 try
                                 {
-                                    host = ElementInfoCS.GetHostData(element2);
+                                    host = ElementInfoCS.GetHostData(familyInstance);
                                 }
                                 catch
                                 {
@@ -66,7 +66,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                         // A fresh collector is built for each solid, so the
                                         // exclusions and the solid filter apply to that solid
                                         // alone.
-                                        var col = new FilteredElementCollector(element2.Document, elementIds);
+                                        var col = new FilteredElementCollector(familyInstance.Document, elementIds);
 
                                         List<ElementId> ids = new List<ElementId>();
 
@@ -83,7 +83,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                             }
                                         }
 
-                                        ids.Add(element2.Id);
+                                        ids.Add(familyInstance.Id);
 
                                         col.Excluding(ids);
 
@@ -158,24 +158,24 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 
                     if (box != null)
                     {
-                        var element2 = element as FamilyInstance;
+                        var familyInstance = element as FamilyInstance;
 
-                        if (element2 != null)
+                        if (familyInstance != null)
                         {
-                            var transform = element2.GetTransform();
+                            var transform = familyInstance.GetTransform();
 
                             if (transform != null)
                             {
 
                                 if (transform.BasisZ != null)
                                 {
-                                    int spaceId = elementSpaceDictionary[element2.Id.IntegerValue];
+                                    int spaceId = elementSpaceDictionary[familyInstance.Id.IntegerValue];
                                     var elementIds = spaceElementsDictionary[spaceId];
 
                                     if (elementIds != null && elementIds.Count > 0)
                                     {
                                         //Создаем цилиндр вокруг и ищем элементы внутри
-                                        XYZ centerPoint = (element2.Location as LocationPoint).Point;
+                                        XYZ centerPoint = (familyInstance.Location as LocationPoint).Point;
 
                                         XYZ min = box.Min;
                                         XYZ max = box.Max;
@@ -207,7 +207,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 
                                         XYZ center = centerPoint;
 
-                                        Application app = element2.Document.Application;
+                                        Application app = familyInstance.Document.Application;
 
                                         // Two half arcs, 0 to π and π to 2π, make the closed
                                         // circle, because one arc cannot form a closed loop.
@@ -226,13 +226,13 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                         // location point.
                                         Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(loopArray, transform.BasisZ, a2);
 
-                                        var col = new FilteredElementCollector(element2.Document, elementIds);
+                                        var col = new FilteredElementCollector(familyInstance.Document, elementIds);
 
                                         List<ElementId> ids = new List<ElementId>();
 
                                         try
                                         {
-                                            ElementInfoCS hostData = ElementInfoCS.GetHostData(element2);
+                                            ElementInfoCS hostData = ElementInfoCS.GetHostData(familyInstance);
 
                                             if (hostData != null)
                                             {
@@ -249,7 +249,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                         {
                                         }
 
-                                        ids.Add(element2.Id);
+                                        ids.Add(familyInstance.Id);
 
                                         col.Excluding(ids);
 

@@ -41,11 +41,11 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 
                     if (box != null)
                     {
-                        var element2 = element as FamilyInstance;
+                        var familyInstance = element as FamilyInstance;
 
-                        if (element2 != null)
+                        if (familyInstance != null)
                         {
-                            var transform = element2.GetTransform();
+                            var transform = familyInstance.GetTransform();
 
                             if (transform != null)
                             {
@@ -54,13 +54,13 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                 {
                                     // A missing space entry throws, and the outer catch ends the
                                     // call with no results.
-                                    int spaceId = elementSpaceDictionary[element2.Id.IntegerValue];
+                                    int spaceId = elementSpaceDictionary[familyInstance.Id.IntegerValue];
                                     var elementIds = spaceElementsDictionary[spaceId];
 
                                     if (elementIds != null && elementIds.Count > 0)
                                     {
                                         //Создаем цилиндр вокруг и ищем элементы внутри
-                                        XYZ centerPoint = (element2.Location as LocationPoint).Point;
+                                        XYZ centerPoint = (familyInstance.Location as LocationPoint).Point;
 
                                         XYZ min = box.Min;
                                         XYZ max = box.Max;
@@ -89,7 +89,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 
                                         XYZ center = centerPoint;
 
-                                        Application app = element2.Document.Application;
+                                        Application app = familyInstance.Document.Application;
 
                                         // The circle is built from two half arcs, because a single
                                         // full arc cannot be appended as a closed loop.
@@ -108,13 +108,13 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                         // location point.
                                         Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(loopArray, transform.BasisZ, a2);
 
-                                        var col = new FilteredElementCollector(element2.Document, elementIds);
+                                        var col = new FilteredElementCollector(familyInstance.Document, elementIds);
 
                                         List<ElementId> ids = new List<ElementId>();
 
                                         try
                                         {
-                                            ElementInfoCS hostData = ElementInfoCS.GetHostData(element2);
+                                            ElementInfoCS hostData = ElementInfoCS.GetHostData(familyInstance);
 
                                             if (hostData != null)
                                             {
@@ -131,7 +131,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                         {
                                         }
 
-                                        ids.Add(element2.Id);
+                                        ids.Add(familyInstance.Id);
 
                                         col.Excluding(ids);
 
@@ -187,23 +187,23 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
             {
                 if (element != null && element is FamilyInstance)
                 {
-                    var element2 = element as FamilyInstance;
+                    var familyInstance = element as FamilyInstance;
 
-                    if (element2 != null)
+                    if (familyInstance != null)
                     {
-                        int spaceId = elementSpaceDictionary[element2.Id.IntegerValue];
+                        int spaceId = elementSpaceDictionary[familyInstance.Id.IntegerValue];
                         var elementIds = spaceElementsDictionary[spaceId];
 
                         if (elementIds != null && elementIds.Count > 0)
                         {
-                            List<Solid> solids = SolidUtilities.GetSolids(element2, false);
+                            List<Solid> solids = SolidUtilities.GetSolids(familyInstance, false);
 
                             if (solids != null && solids.Count > 0)
                             {
                                 ElementInfoCS host = null;
                                 try
                                 {
-                                    host = ElementInfoCS.GetHostData(element2);
+                                    host = ElementInfoCS.GetHostData(familyInstance);
                                 }
                                 catch
                                 {
@@ -226,7 +226,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 
                                 // Leaves out the host and the fixture itself, which would
                                 // otherwise always report a collision.
-                                ids.Add(element2.Id);
+                                ids.Add(familyInstance.Id);
 
                                 foreach (Solid solid in solids)
                                 {
@@ -236,7 +236,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                                     {
                                         ElementIntersectsSolidFilter solidFilter = new ElementIntersectsSolidFilter(solid);
 
-                                        var solidCol = new FilteredElementCollector(element2.Document, elementIds).Excluding(ids);
+                                        var solidCol = new FilteredElementCollector(familyInstance.Document, elementIds).Excluding(ids);
 
                                         var elements = solidCol.WherePasses(solidFilter).ToElements();
 

@@ -70,22 +70,22 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 				{
 
 
-					string text = dataRow["JoinsToElementID"].ToString();
+					string uniqueId = dataRow["JoinsToElementID"].ToString();
 
 					
 					// Each JoinsToElementID value is placed only once; later relation rows with
 					// the same id add no second branch.
-					if (!dictionaryElem.Contains(text))
-						dictionaryElem.Add(text);
+					if (!dictionaryElem.Contains(uniqueId))
+						dictionaryElem.Add(uniqueId);
 					else
 						continue;
-					DataRow dataRowUniqueID = this.bidBrowser.GetDataRowUniqueID(this.bidBrowser._dataTable, text);
+					DataRow dataRowUniqueID = this.bidBrowser.GetDataRowUniqueID(this.bidBrowser._dataTable, uniqueId);
 						treeNode2 = treeNode;
-						List<DataRow> relatedRowsInterferenceReverse = this.bidBrowser.GetRelatedRowsInterferenceReverse(text, ref this.bidBrowser._dataTable);
+						List<DataRow> relatedRowsInterferenceReverse = this.bidBrowser.GetRelatedRowsInterferenceReverse(uniqueId, ref this.bidBrowser._dataTable);
 						// addToTreeRows is false, so the group node is registered in _treeRows
 						// with an empty list, and the element row is attached to the instance node
 						// below it instead.
-						treeNode2 = this.CreateNode(groupFields, treeNode2, dataRowUniqueID, false, text);
+						treeNode2 = this.CreateNode(groupFields, treeNode2, dataRowUniqueID, false, uniqueId);
 						treeNode2 = this.CreateInsatnceNode(treeNode2, dataRowUniqueID);
                         if (relatedRowsInterferenceReverse!=null && relatedRowsInterferenceReverse.Count > 0)
 						{
@@ -97,14 +97,14 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 								// unique id as the node text.
 								if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
 								{
-									string text2 = "";
-									string text3 = "";
-									string text4 = "";
+									string family = "";
+									string type = "";
+									string familyAndType = "";
 									Space space = null;
-									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref text2, ref text3, ref text4, ref space, false);
+									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
 									treeNode3 = treeNode2.Nodes.Add(string.Concat(new string[]
 									{
-										text4,
+										familyAndType,
 										";  ID : ",
 										((ElementInfoCS)dataRow2["AGAElementHid"]).Element.Id.IntegerValue.ToString()
 									}));
@@ -172,14 +172,14 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 											TreeViewTag tag;
 											if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
 											{
-												string text2 = "";
-												string text3 = "";
-												string text4 = "";
+												string family = "";
+												string type = "";
+												string familyAndType = "";
 												Space space = null;
-												ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref text2, ref text3, ref text4, ref space, false);
+												ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
 												treeNode3 = treeNode2.Nodes.Add(string.Concat(new string[]
 												{
-												text4,
+												familyAndType,
 												";  ID : ",
 												((ElementInfoCS)dataRow2["AGAElementHid"]).Element.Id.IntegerValue.ToString()
 												}));
@@ -245,21 +245,21 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 		{
 			if (dr != null)
 			{
-				foreach (string text in groupingFields)
+				foreach (string fieldName in groupingFields)
 				{
 					// Fields that are not columns of the data table are skipped, so they add no
 					// level.
-					if (this.bidBrowser._dataTable.Columns.Contains(text))
+					if (this.bidBrowser._dataTable.Columns.Contains(fieldName))
 					{
-						object                    obj = dr[text];
+						object                    fieldValue = dr[fieldName];
 						
 						// With a uid given, spatial fields take the name of the spatial element
 						// found from the relations, which can differ from the value in the row.
-						if (!string.IsNullOrEmpty(uid) && (text.Equals("Space Name") || text.Equals("Space Number") || text.Equals("Room Name") || text.Equals("Room Number")))
+						if (!string.IsNullOrEmpty(uid) && (fieldName.Equals("Space Name") || fieldName.Equals("Space Number") || fieldName.Equals("Room Name") || fieldName.Equals("Room Number")))
 						{
 							SpatialElement spatialeElementFromReletions = this.bidBrowser.GetSpatialElementFromReletions(uid);
 							if (spatialeElementFromReletions != null)
-								obj = spatialeElementFromReletions.Name;
+								fieldValue = spatialeElementFromReletions.Name;
 						}
 						TreeNode       treeNode = null;
 						foreach (TreeNode treeNode2 in parent.Nodes)
@@ -269,8 +269,8 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 							{
 								// Matching uses object.Equals on the stored field value, so equal
 								// values of different types (such as 5 and "5") land in separate
-								// nodes. A null obj here throws.
-								if (obj.Equals(treeViewTag.FieldValue))
+								// nodes. A null fieldValue here throws.
+								if (fieldValue.Equals(treeViewTag.FieldValue))
 								{
 									treeNode = treeNode2;
 									break;
@@ -280,24 +280,24 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 						if (treeNode == null)
 						{
 							TreeViewTag treeViewTag = null;
-							string      text2       = "";
+							string      caption     = "";
 							System.Drawing.Color foreColor = System.Drawing.Color.Black;
 							// Null or empty values are grouped under one localized "empty"
 							// caption, but the tag still holds the raw value used for matching.
-							if (obj == null || string.IsNullOrEmpty(obj.ToString()))
+							if (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString()))
 							{
 								treeNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
-								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
-							else if (text2 != "")
+							else if (caption != "")
 							{
-								treeNode = parent.Nodes.Add(text2);
-								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+								treeNode = parent.Nodes.Add(caption);
+								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
 							else
 							{
-								treeNode = parent.Nodes.Add(obj.ToString());
-								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+								treeNode = parent.Nodes.Add(fieldValue.ToString());
+								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
 							treeNode.Tag = treeViewTag;
 							treeNode.ForeColor = foreColor;
@@ -324,17 +324,17 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 		{
             if (dr != null)
             {
-                foreach (string text in groupingFields)
+                foreach (string fieldName in groupingFields)
                 {
-                    if (this.bidBrowser._dataTable.Columns.Contains(text))
+                    if (this.bidBrowser._dataTable.Columns.Contains(fieldName))
                     {
-                        object obj = dr[text];
+                        object fieldValue = dr[fieldName];
                         
-						if (text.Equals("Space Name") || text.Equals("Space Number") || text.Equals("Room Name") || text.Equals("Room Number"))
+						if (fieldName.Equals("Space Name") || fieldName.Equals("Space Number") || fieldName.Equals("Room Name") || fieldName.Equals("Room Number"))
                         {
 							SpatialElement spatialeElementFromReletions = this.bidBrowser.GetSpatialElement(spatialID);
                             if (spatialeElementFromReletions != null)
-                                obj = spatialeElementFromReletions.Name;
+                                fieldValue = spatialeElementFromReletions.Name;
                         }
                         TreeNode treeNode = null;
                         foreach (TreeNode treeNode2 in parent.Nodes)
@@ -342,7 +342,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                             TreeViewTag treeViewTag;
                             if ((treeViewTag = (treeNode2.Tag as TreeViewTag)) != null)
                             {
-                                if (obj.Equals(treeViewTag.FieldValue))
+                                if (fieldValue.Equals(treeViewTag.FieldValue))
                                 {
                                     treeNode = treeNode2;
                                     break;
@@ -352,22 +352,22 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                         if (treeNode == null)
                         {
                             TreeViewTag treeViewTag = null;
-                            string text2 = "";
+                            string caption = "";
                             System.Drawing.Color foreColor = System.Drawing.Color.Black;
-                            if (obj == null || string.IsNullOrEmpty(obj.ToString()))
+                            if (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString()))
                             {
                                 treeNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
-                                treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+                                treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
                             }
-                            else if (text2 != "")
+                            else if (caption != "")
                             {
-                                treeNode = parent.Nodes.Add(text2);
-                                treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+                                treeNode = parent.Nodes.Add(caption);
+                                treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
                             }
                             else
                             {
-                                treeNode = parent.Nodes.Add(obj.ToString());
-                                treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+                                treeNode = parent.Nodes.Add(fieldValue.ToString());
+                                treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
                             }
                             treeNode.Tag = treeViewTag;
                             treeNode.ForeColor = foreColor;
@@ -397,14 +397,14 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
             {
                 if (dr["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dr["AGAElementHid"]).Element != null)
                 {
-                    string text = "";
-                    string text2 = "";
-                    string text3 = "";
+                    string family = "";
+                    string type = "";
+                    string familyAndType = "";
                     Space space = null;
-                    ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dr["AGAElementHid"]).Element, ref text, ref text2, ref text3, ref space, false);
+                    ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dr["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
                     parent = parent.Nodes.Add(string.Concat(new string[]
                     {
-                                text3,
+                                familyAndType,
                                 ";  ID : ",
                                 ((ElementInfoCS)dr["AGAElementHid"]).Element.Id.IntegerValue.ToString()
                     }));

@@ -44,20 +44,20 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 				{
 					
 
-					string text = dataRow["JoinsToElementID"].ToString();
+					string uniqueId = dataRow["JoinsToElementID"].ToString();
 
 					
 					// One branch per JoinsToElementID; repeated relation rows are skipped.
-					if (!dictionaryElem.Contains(text))
-						dictionaryElem.Add(text);
+					if (!dictionaryElem.Contains(uniqueId))
+						dictionaryElem.Add(uniqueId);
 					else
 						continue;
-					DataRow dataRowUniqueID = this.bidBrowser.GetDataRowUniqueID(this.bidBrowser._dataTable, text);
+					DataRow dataRowUniqueID = this.bidBrowser.GetDataRowUniqueID(this.bidBrowser._dataTable, uniqueId);
 						treeNode2 = treeNode;
-						List<DataRow> relatedRowsInterferenceReverse = this.bidBrowser.GetRelatedRowsInterferenceReverse(text, ref this.bidBrowser._dataTable);
+						List<DataRow> relatedRowsInterferenceReverse = this.bidBrowser.GetRelatedRowsInterferenceReverse(uniqueId, ref this.bidBrowser._dataTable);
 						// Spatial fields take the room found from relations for this uid; the row
 						// is attached to the instance node, not the group node.
-						treeNode2 = this.CreateNode(groupFields, treeNode2, dataRowUniqueID, false, text);
+						treeNode2 = this.CreateNode(groupFields, treeNode2, dataRowUniqueID, false, uniqueId);
 						treeNode2 = this.CreateInsatnceNode(treeNode2, dataRowUniqueID);
                         if (relatedRowsInterferenceReverse!=null && relatedRowsInterferenceReverse.Count > 0)
 						{
@@ -68,14 +68,14 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 								// Without an ElementInfoCS, the unique id itself is the label.
 								if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
 								{
-									string text2 = "";
-									string text3 = "";
-									string text4 = "";
+									string family = "";
+									string type = "";
+									string familyAndType = "";
 									Space space = null;
-									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref text2, ref text3, ref text4, ref space, false);
+									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
 									treeNode3 = treeNode2.Nodes.Add(string.Concat(new string[]
 									{
-										text4,
+										familyAndType,
 										";  ID : ",
 										((ElementInfoCS)dataRow2["AGAElementHid"]).Element.Id.IntegerValue.ToString()
 									}));
@@ -121,17 +121,17 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 		{
 			if (dr != null)
 			{
-				foreach (string text in groupingFields)
+				foreach (string fieldName in groupingFields)
 				{
-					if (this.bidBrowser._dataTable.Columns.Contains(text))
+					if (this.bidBrowser._dataTable.Columns.Contains(fieldName))
 					{
-						object                    obj = dr[text];
+						object                    fieldValue = dr[fieldName];
 						
-						if (!string.IsNullOrEmpty(uid) && (text.Equals("Space Name") || text.Equals("Space Number") || text.Equals("Room Name") || text.Equals("Room Number")))
+						if (!string.IsNullOrEmpty(uid) && (fieldName.Equals("Space Name") || fieldName.Equals("Space Number") || fieldName.Equals("Room Name") || fieldName.Equals("Room Number")))
 						{
 							Autodesk.Revit.DB.SpatialElement spatialeElementFromReletions = this.bidBrowser.GetSpatialElementFromReletions(uid);
 							if (spatialeElementFromReletions != null)
-								obj = spatialeElementFromReletions.Name;
+								fieldValue = spatialeElementFromReletions.Name;
 						}
 						TreeNode       treeNode = null;
 						foreach (TreeNode treeNode2 in parent.Nodes)
@@ -141,7 +141,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 							{
 								// Values are compared with object.Equals on the tag's stored
 								// value, not on the displayed text.
-								if (obj.Equals(treeViewTag.FieldValue))
+								if (fieldValue.Equals(treeViewTag.FieldValue))
 								{
 									treeNode = treeNode2;
 									break;
@@ -151,23 +151,23 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 						if (treeNode == null)
 						{
 							TreeViewTag treeViewTag = null;
-							string      text2       = "";
+							string      caption     = "";
 							Color       foreColor   = Color.Black;
 							// Empty values share one localized "empty" node.
-							if (obj == null || string.IsNullOrEmpty(obj.ToString()))
+							if (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString()))
 							{
 								treeNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
-								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
-							else if (text2 != "")
+							else if (caption != "")
 							{
-								treeNode = parent.Nodes.Add(text2);
-								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+								treeNode = parent.Nodes.Add(caption);
+								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
 							else
 							{
-								treeNode = parent.Nodes.Add(obj.ToString());
-								treeViewTag = new TreeViewTag(text, obj, text2, foreColor);
+								treeNode = parent.Nodes.Add(fieldValue.ToString());
+								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
 							treeNode.Tag = treeViewTag;
 							treeNode.ForeColor = foreColor;
@@ -197,14 +197,14 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
             {
                 if (dr["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dr["AGAElementHid"]).Element != null)
                 {
-                    string text = "";
-                    string text2 = "";
-                    string text3 = "";
+                    string family = "";
+                    string type = "";
+                    string familyAndType = "";
                     Space space = null;
-                    ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dr["AGAElementHid"]).Element, ref text, ref text2, ref text3, ref space, false);
+                    ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dr["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
                     parent = parent.Nodes.Add(string.Concat(new string[]
                     {
-                                text3,
+                                familyAndType,
                                 ";  ID : ",
                                 ((ElementInfoCS)dr["AGAElementHid"]).Element.Id.IntegerValue.ToString()
                     }));
