@@ -724,29 +724,29 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             DataTable tmp = GetTmpTable();
             // One flag per column index, reset for each row. A flag turns true when any selected
             // cell of that column matches.
-            Dictionary<int, bool> bb = new Dictionary<int, bool>(cells.Count);
+            Dictionary<int, bool> matches = new Dictionary<int, bool>(cells.Count);
 
             foreach (DataGridViewRow row in dataGridView.Rows)
             {
-                bb.Clear();
+                matches.Clear();
                 foreach (DataGridViewCell cell in cells)
                 {
-                    if (!bb.ContainsKey(cell.ColumnIndex))
+                    if (!matches.ContainsKey(cell.ColumnIndex))
                     {
-                        bb.Add(cell.ColumnIndex, false);
+                        matches.Add(cell.ColumnIndex, false);
                     }
 
                     if (row.Cells[cell.ColumnIndex].Value.Equals(cell.Value))
                     {
-                        bb[cell.ColumnIndex] = true;
+                        matches[cell.ColumnIndex] = true;
                     }
                 }
 
                 bool show = true;
 
-                foreach (bool iBound in bb.Values)
+                foreach (bool match in matches.Values)
                 {
-                    if (!iBound)
+                    if (!match)
                     {
                         show = false;
                         break;
@@ -795,31 +795,31 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         public void FilterByCells(List<KeyValue> filterData)
         {
             DataTable tmp = GetTmpTable();
-            Dictionary<int, bool> bb = new Dictionary<int, bool>(filterData.Count);
+            Dictionary<int, bool> matches = new Dictionary<int, bool>(filterData.Count);
 
             foreach (DataGridViewRow row in dataGridView.Rows)
             {
-                bb.Clear();
+                matches.Clear();
                 foreach (KeyValue item in filterData)
                 {
                     // Every key must name a column of the current grid.
                     DataGridViewColumn column = dataGridView.Columns[item.Key];
-                    if (!bb.ContainsKey(column.Index))
+                    if (!matches.ContainsKey(column.Index))
                     {
-                        bb.Add(column.Index, false);
+                        matches.Add(column.Index, false);
                     }
 
                     if (row.Cells[column.Index].Value.ToString() == item.Value)
                     {
-                        bb[column.Index] = true;
+                        matches[column.Index] = true;
                     }
                 }
 
                 bool show = true;
 
-                foreach (bool iBound in bb.Values)
+                foreach (bool match in matches.Values)
                 {
-                    if (!iBound)
+                    if (!match)
                     {
                         show = false;
                         break;
@@ -1981,12 +1981,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                         if (currentDataTable != null)
                         {
                             DataTable tmp = GetTmpTable();
-                            BidBrowserSortDataEventArgs eve = new BidBrowserSortDataEventArgs(currentDataTable, tmp, Sort, _newOldRows);
+                            BidBrowserSortDataEventArgs sortArgs = new BidBrowserSortDataEventArgs(currentDataTable, tmp, Sort, _newOldRows);
 
 
-                            SortDataEvent(this, eve);
+                            SortDataEvent(this, sortArgs);
 
-                            ShowTmpTable(eve.Temporary);
+                            ShowTmpTable(sortArgs.Temporary);
                         }
                     }
 

@@ -984,15 +984,15 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                                         if (!ElementsDictionaryCategory[spatialId].ContainsKey(catId))
                                             ElementsDictionaryCategory[spatialId].Add(catId, new Dictionary<Element, List<Element>>());
 
-                                        List<Element> ee = new List<Element>();
+                                        List<Element> relatedElements = new List<Element>();
                                         foreach (int e in elemelement.Value)
                                         {
-                                            ee.Add(idElementDict[e]);
+                                            relatedElements.Add(idElementDict[e]);
                                         }
                                         if (!ElementsDictionaryCategory[spatialId][catId].ContainsKey(idElementDict[elemelement.Key]))
-                                            ElementsDictionaryCategory[spatialId][catId].Add(idElementDict[elemelement.Key], ee);
+                                            ElementsDictionaryCategory[spatialId][catId].Add(idElementDict[elemelement.Key], relatedElements);
                                         else
-                                            ElementsDictionaryCategory[spatialId][catId][idElementDict[elemelement.Key]].AddRange(ee);
+                                            ElementsDictionaryCategory[spatialId][catId][idElementDict[elemelement.Key]].AddRange(relatedElements);
                                     }
                                 }
                                 catch
@@ -1297,9 +1297,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                         dat.Expand();
                         if (dat.Nodes != null && dat.Nodes.Count > 0)
                         {
-                            foreach (TreeNode ee in dat.Nodes)
+                            foreach (TreeNode childNode in dat.Nodes)
                             {
-                                ee.Expand();
+                                childNode.Expand();
                             }
                         }
                     }
@@ -2691,12 +2691,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                                 // ElementInfoCS, and both end up in the same set.
                                 if (dgvr.Cells["AGAElementHid"].Value is Element)
                                 {
-                                    Element ee = dgvr.Cells["AGAElementHid"].Value as Element;
+                                    Element element = dgvr.Cells["AGAElementHid"].Value as Element;
                                     if (e != null)
                                     {
                                         try
                                         {
-                                            elementSetForDelete.Insert(ee);
+                                            elementSetForDelete.Insert(element);
                                         }
                                         catch
                                         { }
@@ -2705,12 +2705,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                                 if (dgvr.Cells["AGAElementHid"].Value is ElementInfoCS)
                                 {
-                                    ElementInfoCS ee = dgvr.Cells["AGAElementHid"].Value as ElementInfoCS;
-                                    if (ee != null && ee.Element != null)
+                                    ElementInfoCS elementInfo = dgvr.Cells["AGAElementHid"].Value as ElementInfoCS;
+                                    if (elementInfo != null && elementInfo.Element != null)
                                     {
                                         try
                                         {
-                                            elementSetForDelete.Insert(ee.Element);
+                                            elementSetForDelete.Insert(elementInfo.Element);
                                         }
                                         catch
                                         { }
@@ -3094,9 +3094,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                         if (dt != null)
                         {
                             System.Data.DataTable tmp = GetTmpTable();
-                            BidBrowserSortDataEventArgs ee = new BidBrowserSortDataEventArgs(dt, tmp, Sort, _newOldRows);
-                            SortDataEvent(this, ee);
-                            ShowTmpTable(ee.Temporary);
+                            BidBrowserSortDataEventArgs sortArgs = new BidBrowserSortDataEventArgs(dt, tmp, Sort, _newOldRows);
+                            SortDataEvent(this, sortArgs);
+                            ShowTmpTable(sortArgs.Temporary);
                         }
                     }
 
