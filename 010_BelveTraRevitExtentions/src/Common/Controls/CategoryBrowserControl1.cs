@@ -292,17 +292,17 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                                 if (node.Parent != null)
                                 {
                                     // Expand upper nodes
-                                    bool flag = true;
+                                    bool parentsLeft = true;
                                     TreeNode parentNode = node.Parent;
                                     // Walks up to the root so the match is visible. Expanding an
                                     // already expanded node changes nothing.
-                                    while (flag)
+                                    while (parentsLeft)
                                     {
                                         parentNode.Expand();
                                         parentNode = parentNode.Parent;
                                         if (parentNode == null)
                                         {
-                                            flag = false;
+                                            parentsLeft = false;
                                         }
                                     }
                                 }
@@ -681,8 +681,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                                         // Create assembly tag info
                                         if (assemblyId != null)
                                         {
-                                            Element element2 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
-                                            FamilySymbol fsAsm = element2 as FamilySymbol;
+                                            Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
+                                            FamilySymbol fsAsm = assemblyElement as FamilySymbol;
                                             tag = new TreeNodeTagInfo(categoryId, fs.Id, fsAsm.GetPreviewImage(new Size(128, 128)));
                                         }
                                         else
@@ -744,8 +744,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                                             // Create assembly tag info
                                             if (assemblyId != null)
                                             {
-                                                Element element2 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
-                                                FamilySymbol fsAsm = element2 as FamilySymbol;
+                                                Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
+                                                FamilySymbol fsAsm = assemblyElement as FamilySymbol;
                                                 tag = new TreeNodeTagInfo(categoryId, fs.Id, fsAsm.GetPreviewImage(new Size(128, 128)));
                                             }
                                             else
@@ -1045,7 +1045,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         /// </summary>
         public void FillDataTableAssembliesForReplaceFiltered(HashSet<ElementId> filteredFamilies)
         {
-            List<Document> cc = _uiApp.ActiveUIDocument.Document.GetAllDocuments();
+            List<Document> allDocuments = _uiApp.ActiveUIDocument.Document.GetAllDocuments();
             FilteredElementCollector elements = new FilteredElementCollector(_uiApp.ActiveUIDocument.Document);
 
             IList<Element> elementIdList = elements.OfCategory(BuiltInCategory.OST_Windows).ToElements();
@@ -1909,8 +1909,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                         ElementId assemblyId = GetAssemblyId(fs);
                         if (assemblyId != null)
                         {
-                            Element element2 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
-                            FamilySymbol fsAsm = element2 as FamilySymbol;
+                            Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
+                            FamilySymbol fsAsm = assemblyElement as FamilySymbol;
                             item.Text += "\n" + fsAsm.Family.Name + " : " + getWxH(fsAsm);
                         }
                     }
@@ -1949,11 +1949,11 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             ElementId assemblyId = GetAssemblyId(fs);
             if (assemblyId != null)
             {
-                ElementId asas = GetAssemblyId(fs);
-                Element element2 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, asas);
-                if (element2 is FamilySymbol)
+                ElementId assemblyElementId = GetAssemblyId(fs);
+                Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyElementId);
+                if (assemblyElement is FamilySymbol)
                 {
-                    FamilySymbol fsAsm = element2 as FamilySymbol;
+                    FamilySymbol fsAsm = assemblyElement as FamilySymbol;
                     string result = FormatDefaultName(fsAsm);
                     getAssemblysWidthHeightAsString = " / " + result;
                 }
@@ -1992,8 +1992,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     ElementId assemblyId = GetAssemblyId(fs);
                     if (assemblyId != null)
                     {
-                        Element element2 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
-                        FamilySymbol fsAsm = element2 as FamilySymbol;
+                        Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
+                        FamilySymbol fsAsm = assemblyElement as FamilySymbol;
                         item.Text += "\n" + fsAsm.Family.Name + " : " + getWxH(fsAsm);
                     }
                 }
@@ -2105,8 +2105,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 ElementId assemblyId = GetAssemblyId(fs);
                 if (assemblyId != null)
                 {
-                    Element element2 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
-                    FamilySymbol fsAsm = element2 as FamilySymbol;
+                    Element assemblyElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
+                    FamilySymbol fsAsm = assemblyElement as FamilySymbol;
                     item.Text += "\n" + fsAsm.Family.Name + " : " + getWxH(fsAsm);
                 }
             }

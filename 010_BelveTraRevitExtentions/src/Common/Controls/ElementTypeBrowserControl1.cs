@@ -613,7 +613,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             Dictionary<Family, string> em = new Dictionary<Family, string>();
             Dictionary<string, FamilyInstance> emi = new Dictionary<string, FamilyInstance>();
             List<Family> f = new List<Family>();
-            List<string> ss = new List<string>();
+            List<string> symbolNames = new List<string>();
             List<FamilyInstance> fi = new List<FamilyInstance>();
 
             foreach (var eId in selectedElementsIds)
@@ -622,7 +622,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 // Each id must name a family instance, or the cast throws.
                 FamilyInstance fxi = (FamilyInstance)el;
                 fi.Add(fxi);
-                ss.Add(fxi.Symbol.Name);
+                symbolNames.Add(fxi.Symbol.Name);
                 f.Add(fxi.Symbol.Family);
                 
                 // Each selected instance must come from a different family. A second instance of
@@ -1162,7 +1162,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
             var gr = sorted.GroupBy(a => a.fs.Family.Name, a => a.fs).OrderBy(g => g.Key);
             
-            List<Family> fl = new List<Family>();
+            List<Family> families = new List<Family>();
             int iValue;
             foreach (var cgroup in gr)
             {
@@ -1174,13 +1174,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     iValue = (int)ParameterUtilsAc.GetParameterValue(row.Family, BuiltInParameter.WINDOW_TYPE_ID);
                     if (iValue == 4)
                     {
-                        fl.Add(row.Family);
+                        families.Add(row.Family);
                       
                         break;
                     }
                 }
             }
-            return fl;            
+            return families;            
         }
 
         private void FillWithOneFamily(ElementId familyId)
@@ -1203,7 +1203,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             TreeNode fNode = new TreeNode(elements[0].Category.Name);
             fNode.Tag = new TreeNodeTagInfo(familyId, null, null);
             int iValue;
-            List<Family> fl = new List<Family>();
+            List<Family> families = new List<Family>();
             foreach (var cgroup in gr)
             {
                 foreach (FamilySymbol row in cgroup)
@@ -1211,15 +1211,15 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     iValue = (int)ParameterUtilsAc.GetParameterValue(row.Family, BuiltInParameter.WINDOW_TYPE_ID);
                     if (iValue == 4)
                     {
-                        fl.Add(row.Family);
+                        families.Add(row.Family);
 
                         break;
                     }                   
                 }
             }
-            if (fl.Count != 0)
+            if (families.Count != 0)
             {
-                foreach (Family f in fl)
+                foreach (Family f in families)
                 {                   
                     TreeNode famNode = new TreeNode(f.Name);
                     // Lists every type of each matching family, and the category node is added
