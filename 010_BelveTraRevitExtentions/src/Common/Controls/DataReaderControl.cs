@@ -490,13 +490,13 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 foreach (DataRow item in dataTable.Rows)
                 {
                     string rowString = string.Empty;
-                    foreach (DataColumn item2 in dataTable.Columns)
+                    foreach (DataColumn column in dataTable.Columns)
                     {
                         // The column name is lowercased before comparing, so "Guid" and "GUID" are
                         // both left out of the key.
-                        if (!item2.ColumnName.ToLower().Equals("guid"))
+                        if (!column.ColumnName.ToLower().Equals("guid"))
                         {
-                            rowString += item[item2].ToString() + " ";
+                            rowString += item[column].ToString() + " ";
                         }
                     }
                     if (!allStr.Contains(rowString))

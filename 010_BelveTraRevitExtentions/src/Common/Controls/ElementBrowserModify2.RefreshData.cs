@@ -139,8 +139,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                             // from the cache gives null, and removing null changes nothing. Because the
                             // cache refills itself when empty, this lookup can trigger a new
                             // query.
-                            Zone bb = Zones.Where(zn => zn.Id.IntegerValue == localZ.Id.IntegerValue).FirstOrDefault();
-                            Zones.Remove(bb);
+                            Zone cachedZone = Zones.Where(zn => zn.Id.IntegerValue == localZ.Id.IntegerValue).FirstOrDefault();
+                            Zones.Remove(cachedZone);
                             DocumentUtils.DeleteElement(uiApp.ActiveUIDocument.Document, z);
                         }
                     }

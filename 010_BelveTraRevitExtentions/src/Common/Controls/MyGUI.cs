@@ -299,26 +299,26 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             System.Drawing.Font font = dataGridView.Font;
             foreach (DataGridViewColumn dataGridViewColumn in dataGridView.Columns)
             {
-                int num = 3;
+                int cellPadding = 3;
                 // Starts from the header width plus 3 px so the column is never narrower than its
                 // title, even with no rows.
-                float num2 = (float)graphics.MeasureString(dataGridViewColumn.HeaderText, font).Width + 3f;
+                float width = (float)graphics.MeasureString(dataGridViewColumn.HeaderText, font).Width + 3f;
                 if (dataGridViewColumn is DataGridViewComboBoxColumn)
-                    num = 21;
+                    cellPadding = 21;
 
                 foreach (DataGridViewRow dataGridViewRow in dataGridView.Rows)
                 {
                     // FormattedValue can be null for some cells, and ToString on it would then
                     // throw.
                     string text = dataGridViewRow.Cells[dataGridViewColumn.Name].FormattedValue.ToString();
-                    float num3 = (float)graphics.MeasureString(text, font).Width + num;
-                    if (num3 > num2)
-                        num2 = num3;
+                    float textWidth = (float)graphics.MeasureString(text, font).Width + cellPadding;
+                    if (textWidth > width)
+                        width = textWidth;
                 }
 
                 // Adds another 3 px on top of the widest text, so a 100 px header gives a 106 px
                 // column.
-                dataGridViewColumn.Width = Convert.ToInt32(num2 + 3f);
+                dataGridViewColumn.Width = Convert.ToInt32(width + 3f);
             }
         }
     }

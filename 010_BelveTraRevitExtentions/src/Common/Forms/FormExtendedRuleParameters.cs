@@ -462,9 +462,9 @@ namespace BelveTra.Revit.Extentions.Common.Forms
 
                     if (this.ParameterSet.RuleParameters[i].DataType.Equals(typeof(bool)))
                     {
-                        var cc = new DataGridViewDisabledCheckBoxCell();
-                        cc.Tag = this.ParameterSet.RuleParameters[i].Name;
-                        this.dgData.Rows[i].Cells["Value"] = cc;
+                        var checkBoxCell = new DataGridViewDisabledCheckBoxCell();
+                        checkBoxCell.Tag = this.ParameterSet.RuleParameters[i].Name;
+                        this.dgData.Rows[i].Cells["Value"] = checkBoxCell;
                     }
                     else if (this.ParameterSet.RuleParameters[i].KeyValues != null)
                     {
@@ -705,7 +705,7 @@ namespace BelveTra.Revit.Extentions.Common.Forms
                                 VirtualGridInfo info = new VirtualGridInfo();
                                 info.GridType = this.gridType;
                                 info.UpdateFromRuleParameters(_doc, ParameterSet);
-                                bool cc = info.Calculate_Array_Distance;
+                                bool calculateArrayDistance = info.Calculate_Array_Distance;
                                 info.Use_Predefined_Number = false;
                                 info.Origin = vgManager.GridInfo.Origin;
                                 info.XVec = vgManager.GridInfo.XVec;
@@ -721,7 +721,7 @@ namespace BelveTra.Revit.Extentions.Common.Forms
                                 vgManager.GridInfo.Number_Y = vgManager.VGrid.GridInfo.Y_Number_True;
                                 // Restores the flag as read from the edited parameters before the
                                 // rebuild.
-                                vgManager.GridInfo.Calculate_Array_Distance = cc;
+                                vgManager.GridInfo.Calculate_Array_Distance = calculateArrayDistance;
 
                                 RuleParameterSet parSet = vgManager.GridInfo.CreateRuleParameterSet(_doc, vgManager.Space, vgManager);
                                 BindData(parSet);

@@ -144,7 +144,7 @@ namespace BelveTra.Revit.Extentions.Common.FormulaCalculator
             List<object> calculatedValues;
 
             Dictionary<string, object> dictionaryNormativeDataItem;
-            List<List<object>> list1;
+            List<List<object>> values;
 
             templateFormulaData = GetFormulaDataSingle(columnName);
             if (templateFormulaData == null)
@@ -169,14 +169,14 @@ namespace BelveTra.Revit.Extentions.Common.FormulaCalculator
                     if (currentElementFormulaData != null)
                     {
                         dictionaryNormativeDataItem = new Dictionary<string, object>();
-                        list1 = new List<List<object>>();
+                        values = new List<List<object>>();
                         foreach (var item in currentElementFormulaData.NormativeData.NormativeDataItems)
                         {
                             // Dictionary.Add throws on a repeated key, so item names must be
                             // unique within one FormulaData. Values are passed by position in
-                            // list1, in the same order as these keys.
+                            // values, in the same order as these keys.
                             dictionaryNormativeDataItem.Add(item.Name, null);
-                            List<object> list2 = new List<object>();
+                            List<object> itemValues = new List<object>();
 
                             double dVal = 0;
                             if ((item.Source == NormativeDataItemSource.Element) ||
@@ -197,11 +197,11 @@ namespace BelveTra.Revit.Extentions.Common.FormulaCalculator
                                 dVal = (double)item.Value;
                             }
 
-                            list2.Add(dVal);
-                            list1.Add(list2);
+                            itemValues.Add(dVal);
+                            values.Add(itemValues);
                         }
                         BelveTra.Revit.Extentions.CalculateValue.CalculateValue calculateValue;
-                        calculateValue = new BelveTra.Revit.Extentions.CalculateValue.CalculateValue(dictionaryNormativeDataItem, list1, Autodesk.Revit.DB.StorageType.Double);
+                        calculateValue = new BelveTra.Revit.Extentions.CalculateValue.CalculateValue(dictionaryNormativeDataItem, values, Autodesk.Revit.DB.StorageType.Double);
                         calculateValue.TextBoxParametersCalculateFormula.Text = currentElementFormulaData.Formula;
                         calculateValue.Calculate();
                         calculatedValues = calculateValue.SelectedCalculatedValues;

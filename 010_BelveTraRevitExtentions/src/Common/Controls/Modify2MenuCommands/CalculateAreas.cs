@@ -28,7 +28,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
         /// </summary>
         public static bool SetCalculateAreasMenu(List<Element> elements, UIApplication uiApp)
 		{
-			int num = 0;
+			int matchingCount = 0;
             foreach(Element element in elements)
             {
                 if (!DocumentUtils.IsActiveUIDocument(uiApp, element.Document))
@@ -41,10 +41,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 				}
 				if (element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows || element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors || element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_GenericModel)
 				{
-					num++;
+					matchingCount++;
 				}
 			}
-			if (num == elements.Count && num != 0)
+			if (matchingCount == elements.Count && matchingCount != 0)
 			{
 				return true;
 			}

@@ -60,20 +60,20 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 				{
 					// NaN means no height could be worked out (no location point, host, host curve
 					// or host level), and the parameter is then left untouched.
-					double num = CalculateElevation(el);
-					if (!double.IsNaN(num))
+					double elevation = CalculateElevation(el);
+					if (!double.IsNaN(elevation))
 					{
 						if (st == StorageType.String)
 						{
 							// For text fields the internal value is converted to the document's
 							// length units with rounding before being written, so the text matches
 							// what the user sees.
-							num = UnitsFromApiConversionExtensionMethods.Document_Length_DUT_FromApiWithRounding(num, el.Document);
-							ParameterUtilsAc.SetParameterValue(el, parameterName, num.ToString());
+							elevation = UnitsFromApiConversionExtensionMethods.Document_Length_DUT_FromApiWithRounding(elevation, el.Document);
+							ParameterUtilsAc.SetParameterValue(el, parameterName, elevation.ToString());
 							return;
 						}
 						// Non-text fields receive the raw internal value with no unit conversion.
-						ParameterUtilsAc.SetParameterValue(el, parameterName, num);
+						ParameterUtilsAc.SetParameterValue(el, parameterName, elevation);
 					}
 				}
 			}
@@ -83,7 +83,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 		}
 		public static double CalculateElevation(Element el)
 		{
-			double num = double.NaN;
+			double elevation = double.NaN;
 			try
 			{
 				if (el != null)
@@ -105,7 +105,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 									// own Z; e.g. projected Z 12.5 on a level at 10.0 gives 2.5 in
 									// internal units.
 									XYZ pointProjected = ProjectionUtils.GetPointProjected(locationCurveCurveRecalculated, locationPointPoint);
-									num = pointProjected.Z - level.Elevation;
+									elevation = pointProjected.Z - level.Elevation;
 								}
 							}
 						}
@@ -115,7 +115,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 			catch
 			{
 			}
-			return num;
+			return elevation;
 		}
        
 		public static void CreateSharedParameters(Document doc, List<Category> categories, string fullFileName, string oriShared, ForgeTypeId pg = null, bool isTypeParameters = false)
@@ -155,16 +155,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 							}
 						}
                         
-						string text2 = string.Empty;
+						string createdParameters = string.Empty;
 						if (elementsCategories != null && elementsCategories.Size > 0)
 						{
 							foreach (KeyValuePair<string, Dictionary<string, SharedParameters.Definition>> keyValuePair in dictionary)
 							{
 								SharedParameters.CreateSharedParametersNew(doc, fullFileName, keyValuePair.Key, keyValuePair.Value, false, false, true, false, false, false);
 							}
-							// The list of created parameters is read into text2 but never used
+							// The list of created parameters is read into createdParameters but never used
 							// afterwards.
-							text2 = SharedParameters.CreatedParameters;
+							createdParameters = SharedParameters.CreatedParameters;
 						}
 						doc.Application.SharedParametersFilename = oriShared;
 					}
