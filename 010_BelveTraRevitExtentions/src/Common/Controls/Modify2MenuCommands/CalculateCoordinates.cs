@@ -528,8 +528,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                             string y = tmpLength.AsValueString();
                             // The output is "x;y" with each half in display units, for example
                             // "12.50;3.00".
-                            string result = $"{x};{y}";
-                            return result;
+                            return $"{x};{y}";
                         }
                     }
                 }

@@ -150,8 +150,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers.ModifyMo
             }
 
             OnlySelected = onlySelected;
-            Result res = ModifyElementsModless(controllerMC, menuController, libraryPath, categoryIds);
-            return res;
+            return ModifyElementsModless(controllerMC, menuController, libraryPath, categoryIds);
         }
 
         public MODIFY2_TEST modifyFormBimTreeModless;
@@ -390,8 +389,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers.ModifyMo
             }
 
             OnlySelected = onlySelected;
-            Result res = ModifyElementsModal(controllerMC, menuController, libraryPath, categoryIds);
-            return res;
+            return ModifyElementsModal(controllerMC, menuController, libraryPath, categoryIds);
         }
 
         /// <summary>
