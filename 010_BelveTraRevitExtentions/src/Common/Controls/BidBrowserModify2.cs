@@ -944,8 +944,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             // the tree as it is.
             if (ElementsDictionaryDependence != null && ElementsDictionaryDependence.Count > 0)
             {
-                Dictionary<int, Dictionary<int, Dictionary<Element, List<Element>>>> ElementsDictionaryCategory = FillElementsDictionaryWithSpatialeCategoryDependence(ElementsDictionaryDependence, idElementDict);
-                return ElementsDictionaryCategory;
+                return FillElementsDictionaryWithSpatialeCategoryDependence(ElementsDictionaryDependence, idElementDict);
             }
             else
                 return null;
