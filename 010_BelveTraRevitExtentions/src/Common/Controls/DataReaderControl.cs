@@ -25,7 +25,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
         public DataTable dataTable;
         private DataTable InitialDataTable = new DataTable();
-        private DataReaderData fd;
+        private DataReaderData readerData;
         private DataReaderFormControler controler;
 
         private List<string> selectedParameters;
@@ -350,14 +350,14 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     }
                     else
                     {
-                        fd = new DataReaderData(FileNames[i]);
-                        GoodFormat = fd.GoodFormat;
+                        readerData = new DataReaderData(FileNames[i]);
+                        GoodFormat = readerData.GoodFormat;
                         // A file with a bad format is skipped without a message.
-                        if (fd.GoodFormat)
+                        if (readerData.GoodFormat)
                         {
                             // Needs an active Revit document.
-                            DataTable dt = fd.ToDataTable(UiApp.ActiveUIDocument.Document);
-                            columnsToolTipsDictionary = fd.ColumnsToolTipsDictionary;
+                            DataTable dt = readerData.ToDataTable(UiApp.ActiveUIDocument.Document);
+                            columnsToolTipsDictionary = readerData.ColumnsToolTipsDictionary;
                             bool SameType = true;
                             foreach (DataColumn dc in dt.Columns)
                             {
@@ -417,7 +417,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 try
                 {
                     // Saves the whole table, whatever the current view shows.
-                    fd.SaveToFile(dataTable, sfd.FileName);
+                    readerData.SaveToFile(dataTable, sfd.FileName);
                 }
                 catch (Exception ex)
                 {
@@ -467,7 +467,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
                 try
                 {
-                    fd.SaveToFile(resultdt, sfd.FileName);
+                    readerData.SaveToFile(resultdt, sfd.FileName);
                 }
                 catch (Exception ex)
                 {
@@ -531,7 +531,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     return;
                 }
                 // Writes every row back over the first opened file.
-                fd.SaveToFile(dataTable, _openFiles[0]);
+                readerData.SaveToFile(dataTable, _openFiles[0]);
             }
             catch (Exception ex)
             {
@@ -625,20 +625,20 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             // every later file must have.
             if (UseProjectInfoFilter)
             {
-                fd = new DataReaderData(UiApp.ActiveUIDocument.Document, FileNames[0]);
+                readerData = new DataReaderData(UiApp.ActiveUIDocument.Document, FileNames[0]);
             }
             else
             {
-                fd = new DataReaderData(FileNames[0]);
+                readerData = new DataReaderData(FileNames[0]);
             }
             
 
-            if (fd.GoodFormat)
+            if (readerData.GoodFormat)
             {
-                _dataReaderParameterInfo = fd.DataReaderParameterInfo;
-                dataTable = fd.ToDataTable(UiApp.ActiveUIDocument.Document); //Основной метод
-                columnsToolTipsDictionary = fd.ColumnsToolTipsDictionary;
-                _controlerFields = fd.ControlerFields;
+                _dataReaderParameterInfo = readerData.DataReaderParameterInfo;
+                dataTable = readerData.ToDataTable(UiApp.ActiveUIDocument.Document); //Основной метод
+                columnsToolTipsDictionary = readerData.ColumnsToolTipsDictionary;
+                _controlerFields = readerData.ControlerFields;
                 // A zero PN_NumberInt, the field's default, selects the controller without
                 // numbering. InsertOnlyYellowFieldsToConfigure is passed on only when a number is
                 // set.
@@ -657,8 +657,8 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 _openFiles.Add(FileNames[0]);
                 for (int i = 1; i < FileNames.Count; i++)
                 {
-                    fd = new DataReaderData(FileNames[i]);
-                    DataTable dt = fd.ToDataTable(UiApp.ActiveUIDocument.Document);
+                    readerData = new DataReaderData(FileNames[i]);
+                    DataTable dt = readerData.ToDataTable(UiApp.ActiveUIDocument.Document);
                     bool SameType = true;
                     // A later file is merged only when each of its columns exists in the first
                     // table. Values are copied by the first table's column names.
