@@ -153,18 +153,18 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 System.Collections.Generic.List<DataRow> rows = new System.Collections.Generic.List<DataRow>();
                 foreach (var row in selectedRows)
                 {
-                    DataRow rr = null;
+                    DataRow dataRow = null;
                     // The grid row can be bound either straight to a DataRow or through a
                     // DataRowView, depending on how the DataSource was set.
                     if (row.DataBoundItem is DataRow)
                     {
-                        rr = row.DataBoundItem as DataRow;
+                        dataRow = row.DataBoundItem as DataRow;
                     }
                     else
                     {
-                        rr = (row.DataBoundItem as DataRowView).Row;
+                        dataRow = (row.DataBoundItem as DataRowView).Row;
                     }
-                    rows.Add(rr);
+                    rows.Add(dataRow);
                 }
 
                 var changedZonName = false;

@@ -701,20 +701,20 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             Dictionary<string, Category> dictionary = CategoryUtils.ChooseCategory(uiApp, null);
             if (dictionary != null && dictionary.Count > 0 && categoryIds != null && categoryIds.Count > 0)
             {
-                var temp = new Dictionary<string, Category>();
+                var foundCategories = new Dictionary<string, Category>();
                 foreach (KeyValuePair<string, Category> keyValue in dictionary)
                 {
                     if (keyValue.Value != null && keyValue.Value.Id != null && categoryIds.Contains(keyValue.Value.Id.IntegerValue))
                     {
-                        temp.Add(keyValue.Key, keyValue.Value);
+                        foundCategories.Add(keyValue.Key, keyValue.Value);
                     }
                 }
                 // When none of the wanted ids appear in the document, the message names each
                 // BuiltInCategory and the list is emptied so that no dialog opens.
-                if (temp != null && temp.Count > 0)
+                if (foundCategories != null && foundCategories.Count > 0)
                 {
                     dictionary.Clear();
-                    dictionary = temp;
+                    dictionary = foundCategories;
                 }
                 else
                 {

@@ -1072,18 +1072,18 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 					{
 						foreach (var item1 in listViewFields.Items)
 						{
-							bool flag = true;
+							bool fromSelectedParameters = true;
 							ListViewItem lvi_1 = (ListViewItem)item1;
 							foreach (var field in _filter.Fields)
 							{
 								if (lvi_1.Tag as string == field.Name)
 								{
-									flag = field.GroupCollection.Any(x => x == "Selected Parameters");
+									fromSelectedParameters = field.GroupCollection.Any(x => x == "Selected Parameters");
 									break;
 								}
 							}
 
-							if (flag)
+							if (fromSelectedParameters)
 							{
 								listViewFields.Items.Remove(lvi_1);
 							}
@@ -1239,9 +1239,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 				{
 					// The row is removed before it is re-inserted, so newIndex counts positions in
 					// the list without that row.
-					ListViewItem tmp = listViewFields.Items[oldIndex];
+					ListViewItem movedItem = listViewFields.Items[oldIndex];
 					listViewFields.Items.RemoveAt(oldIndex);
-					listViewFields.Items.Insert(newIndex, tmp);
+					listViewFields.Items.Insert(newIndex, movedItem);
 				}
 			}
 		}
@@ -1451,20 +1451,20 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                             {
                                 if (field.Name == lvi1.Tag.ToString())
                                 {
-                                    bool flag = false;
+                                    bool inGroup = false;
                                     if (field.GroupCollection.Count > 0)
                                     {
                                         for (int i = 0; i < field.GroupCollection.Count; i++)
                                         {
                                             if (field.GroupCollection[i] == group)
                                             {
-                                                flag = true;
+                                                inGroup = true;
                                                 break;//âûéòè
                                             }
                                         }
                                     }
 
-                                    if (!flag)
+                                    if (!inGroup)
                                     {
                                         listViewFields.Items.Remove(lvi1);
                                     }

@@ -610,7 +610,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 
         private void FillDataTableAssemblies(ElementId categoryId, List<int> selectedElementsIds)
         {
-            Dictionary<Family, string> em = new Dictionary<Family, string>();
+            Dictionary<Family, string> symbolNameByFamily = new Dictionary<Family, string>();
             Dictionary<string, FamilyInstance> emi = new Dictionary<string, FamilyInstance>();
             List<Family> f = new List<Family>();
             List<string> symbolNames = new List<string>();
@@ -627,15 +627,15 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 
                 // Each selected instance must come from a different family. A second instance of
                 // an already added family makes Add throw, and nothing in this method catches it.
-                em.Add(fxi.Symbol.Family, fxi.Symbol.Name);
+                symbolNameByFamily.Add(fxi.Symbol.Family, fxi.Symbol.Name);
             }
             int count = 0;
-            foreach (var key in em)
+            foreach (var key in symbolNameByFamily)
             {
                 // Pairs the n-th dictionary entry with the n-th selected instance. This relies on
                 // entries coming back in insertion order, which holds while entries are only
                 // added, as here.
-                FamilyInstance fff = fi[count];
+                FamilyInstance instance = fi[count];
                 count += 1;
                 foreach (FamilySymbol fs in key.Key.Symbols())
                 {
@@ -651,7 +651,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                         dr["FamilyName"] = key.Key.Name;
                         dr["TypeID"] = fs.Id;
                         dr["TypeName"] = fs.Name;
-                        dr["InstanceID"] = fff.Id;
+                        dr["InstanceID"] = instance.Id;
                         _dataTable.Rows.Add(dr);
                         break;
                     }
@@ -679,7 +679,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
             // both instances and types come back, and both lead to their family.
             IList<Element> elements = col.OfCategory(BuiltInCategory.OST_Windows).ToElements();
 
-            Dictionary<ElementId, Family> em = new Dictionary<ElementId, Family>();
+            Dictionary<ElementId, Family> familiesById = new Dictionary<ElementId, Family>();
             foreach (Element el in elements)
             {
                 if (el is FamilyInstance)
@@ -689,9 +689,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     {
                         
                         // Deduplicates families, so every type of each family is listed once.
-                        if (!em.Keys.Contains(fs.Symbol.Family.Id))
+                        if (!familiesById.Keys.Contains(fs.Symbol.Family.Id))
                         {
-                            em.Add(fs.Symbol.Family.Id, fs.Symbol.Family);
+                            familiesById.Add(fs.Symbol.Family.Id, fs.Symbol.Family);
                         }
                     }
                 }
@@ -700,15 +700,15 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                     FamilySymbol fs = (FamilySymbol)el;
                     if (isPrefixInStartOfFamilyName(fs.Family.Name, dnamePrefix))
                     {
-                        if (!em.Keys.Contains(fs.Family.Id))
+                        if (!familiesById.Keys.Contains(fs.Family.Id))
                         {
-                            em.Add(fs.Family.Id, fs.Family);                           
+                            familiesById.Add(fs.Family.Id, fs.Family);                           
                         }
                     }
                 }                
             }
 
-            foreach (KeyValuePair<ElementId, Family> currentFamily in em)
+            foreach (KeyValuePair<ElementId, Family> currentFamily in familiesById)
             {
                 foreach (FamilySymbol fs in currentFamily.Value.Symbols())
                 {

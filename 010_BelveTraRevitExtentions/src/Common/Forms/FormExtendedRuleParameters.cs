@@ -401,8 +401,8 @@ namespace BelveTra.Revit.Extentions.Common.Forms
                 int v_width = this.dgData.Bounds.Width - this.dgData.ClientSize.Width;
                 // The width is the grid width plus its border and scrollbar allowance (Bounds
                 // minus ClientSize) plus 33 px. For example, 373 + 2 + 33 gives 408.
-                int ww = this.dgData.Width + v_width + 33;
-                this.Width = ww;
+                int formWidth = this.dgData.Width + v_width + 33;
+                this.Width = formWidth;
                 this.SetPosition();
             }
 

@@ -65,7 +65,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 			{
                 if (dg.SelectedCells.Count == 1)
 				{
-					bool flag = false;
+					bool pickAreaParameter = false;
 					Element element = null;
 					elements = new List<Element>();
 					parameterName = dg.Columns[dg.SelectedCells[0].ColumnIndex].Name;
@@ -81,7 +81,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 					}
 					// storageType is reset for every element, so the storage-type mismatch test
 					// never fires; in practice only the area data-type check and the read-only
-					// check set flag.
+					// check set pickAreaParameter.
 					StorageType storageType = StorageType.None;
 					if (element != null)
 					{
@@ -90,7 +90,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 						{
                             if (parameter.Definition.GetDataType() != SpecTypeId.Area)
 							{
-								flag = true;
+								pickAreaParameter = true;
 							}
 							if (storageType == StorageType.None)
 							{
@@ -98,7 +98,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 							}
 							if (parameter.StorageType != storageType)
 							{
-								flag = true;
+								pickAreaParameter = true;
 							}
 							if (!parameter.IsReadOnly)
 							{
@@ -110,7 +110,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 								// A read-only parameter still adds the element, but it forces a
 								// different area parameter to be picked further down.
 								elements.Add(element);
-								flag = true;
+								pickAreaParameter = true;
 							}
 						}
 					}
@@ -118,12 +118,12 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 					{
 						if (elements.Count == 0)
 						{
-							flag = true;
+							pickAreaParameter = true;
 						}
-						// Both branches return true; when flag is set, parameterName is replaced
+						// Both branches return true; when pickAreaParameter is set, parameterName is replaced
 						// with an instance area parameter of the category chosen by
 						// InstaceTextParametersGetter.
-						if (flag)
+						if (pickAreaParameter)
 						{
 							parameterName = InstaceTextParametersGetter.GetParameter(doc, category, ns, SpecTypeId.Area, "", 0, 0, false, false);
 							return true;
@@ -157,7 +157,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
                 else if (DgvUtils.IsSelectedCellsOnSameColumn(dg.SelectedCells))
                 {
 					Element element = null;
-					bool flag = false;
+					bool pickAreaParameter = false;
 					elements = new List<Element>();
 					parameterName = dg.Columns[dg.SelectedCells[0].ColumnIndex].Name;
 					List<DataGridViewRow> selectedRows = DgvUtils.GetSelectedRows(dg);
@@ -187,7 +187,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 								{
 									if (parameter.Definition.GetDataType() != SpecTypeId.Area)
 									{
-										flag = true;
+										pickAreaParameter = true;
 									}
 									if (storageType == StorageType.None)
 									{
@@ -195,7 +195,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 									}
 									if (parameter.StorageType != storageType)
 									{
-										flag = true;
+										pickAreaParameter = true;
 									}
 									if (!parameter.IsReadOnly)
 									{
@@ -207,7 +207,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 									else
 									{
 										elements.Add(element);
-										flag = true;
+										pickAreaParameter = true;
 									}
 								}
 							}
@@ -217,9 +217,9 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 					{
 						if (elements.Count == 0)
 						{
-							flag = true;
+							pickAreaParameter = true;
 						}
-						if (flag)
+						if (pickAreaParameter)
 						{
 							parameterName = InstaceTextParametersGetter.GetParameter(doc, category, ns, SpecTypeId.Area, "", 0, 0, false, false);
 							return true;
@@ -230,7 +230,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2MenuCommands
 				}
                 else if (dg.SelectedRows.Count > 1 || !DgvUtils.IsSelectedCellsOnSameRow(dg.SelectedCells))
                 {
-                    bool flag = false;
+                    bool pickAreaParameter = false;
 					Element element = null;
 					elements = new List<Element>();
 					List<DataGridViewRow> selectedRows = DgvUtils.GetSelectedRows(dg);
