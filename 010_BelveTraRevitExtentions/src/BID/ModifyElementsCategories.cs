@@ -692,7 +692,7 @@ namespace BelveTra.Revit.Extentions.BID
                         SavedConfiguration.Name = "comboBoxSavedConfiguration";
                         SavedConfiguration.Size = new System.Drawing.Size(300, 23);
                         SavedConfiguration.TabIndex = 0;
-                        SavedConfiguration.Anchor = (AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Left)); ;
+                        SavedConfiguration.Anchor = (AnchorStyles.Bottom | AnchorStyles.Left); ;
                         SavedConfiguration.DropDownStyle = ComboBoxStyle.DropDownList;
 
                         f.tableLayoutPanelContainer.Controls.Add(SavedConfiguration, 1, 0);
@@ -943,7 +943,7 @@ namespace BelveTra.Revit.Extentions.BID
                     SavedConfiguration.Name = "comboBoxSavedConfiguration";
                     SavedConfiguration.Size = new System.Drawing.Size(300, 23);
                     SavedConfiguration.TabIndex = 0;
-                    SavedConfiguration.Anchor = (AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Left)); ;
+                    SavedConfiguration.Anchor = (AnchorStyles.Bottom | AnchorStyles.Left); ;
                     SavedConfiguration.DropDownStyle = ComboBoxStyle.DropDownList;
                     
                     f.tableLayoutPanelContainer.Controls.Add(SavedConfiguration, 1, 0);

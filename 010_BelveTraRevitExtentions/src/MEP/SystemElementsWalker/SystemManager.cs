@@ -1316,7 +1316,7 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
                         {
 
                             MEPCurve mepCurve = (MEPCurve)e.Element;
-                            Curve curveC = ((mepCurve.Location as LocationCurve).Curve) as Curve;
+                            Curve curveC = (mepCurve.Location as LocationCurve).Curve;
                             double l = curveC.Length;
 
                             Dictionary<XYZ, double> distanceToOrigin = new Dictionary<XYZ, double>();
