@@ -1807,13 +1807,13 @@ namespace BelveTra.Revit.Extentions.Forms
 
 			if (separator != "")
 			{
-				string temp = "";
+				string symbolSuffix = "";
 				foreach (FamilySymbol e in ElementInfoUtils.Symbols(_family))
 				{
-					temp = StringUtils.getSymbolsAfterSeparator(e.Name, separator);
-					if (temp != string.Empty)
-						allSymbols.Add(temp);
-					temp = string.Empty;
+					symbolSuffix = StringUtils.getSymbolsAfterSeparator(e.Name, separator);
+					if (symbolSuffix != string.Empty)
+						allSymbols.Add(symbolSuffix);
+					symbolSuffix = string.Empty;
 				}
 
 				int maxIterator = 0;
@@ -2420,11 +2420,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			width = unFormatedWidth.Document_Length_DUT_FromApi(doc);
 			height = unFormatedHeight.Document_Length_DUT_FromApi(doc);
 
-			double temp1 = Math.Round(width, 2);
-			double temp2 = Math.Round(height, 2);
+			double roundedWidth = Math.Round(width, 2);
+			double roundedHeight = Math.Round(height, 2);
 
-			width = MyUnit.FloorValueIfMillimeters(doc, temp1);
-			height = MyUnit.FloorValueIfMillimeters(doc, temp2);
+			width = MyUnit.FloorValueIfMillimeters(doc, roundedWidth);
+			height = MyUnit.FloorValueIfMillimeters(doc, roundedHeight);
 		}
 
 		private static void GetWidthAndHeightAsProjectUnits(Element el, out double width, out double height, Document doc)
@@ -2435,11 +2435,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			width = unFormatedWidth.Document_Length_DUT_FromApi(doc);
 			height = unFormatedHeight.Document_Length_DUT_FromApi(doc);
 
-			double temp1 = Math.Round(width, 2);
-			double temp2 = Math.Round(height, 2);
+			double roundedWidth = Math.Round(width, 2);
+			double roundedHeight = Math.Round(height, 2);
 
-			width = MyUnit.FloorValueIfMillimeters(doc, temp1);
-			height = MyUnit.FloorValueIfMillimeters(doc, temp2);
+			width = MyUnit.FloorValueIfMillimeters(doc, roundedWidth);
+			height = MyUnit.FloorValueIfMillimeters(doc, roundedHeight);
 		}
 
 		/// <summary>
@@ -2457,11 +2457,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			width = unFormatedWidth.Document_Length_DUT_FromApi(doc);
 			height = unFormatedHeight.Document_Length_DUT_FromApi(doc);
 
-			double temp1 = Math.Round(width, 2);
-			double temp2 = Math.Round(height, 2);
+			double roundedWidth = Math.Round(width, 2);
+			double roundedHeight = Math.Round(height, 2);
 
-			width = MyUnit.FloorValueIfMillimeters(doc, temp1);
-			height = MyUnit.FloorValueIfMillimeters(doc, temp2);
+			width = MyUnit.FloorValueIfMillimeters(doc, roundedWidth);
+			height = MyUnit.FloorValueIfMillimeters(doc, roundedHeight);
 		}
 
 		/// <summary>
@@ -2470,20 +2470,20 @@ namespace BelveTra.Revit.Extentions.Forms
 		/// </summary>
 		public static void GetWithoutEmptyDecimals(double number1, double number2, ref string stringNumber1, ref string stringNumber2)
 		{
-			string num1 = number1.ToString();
-			string num2 = number2.ToString();
-			int numIndex1 = num1.Length;
-			int numIndex2 = num2.Length;
-			int lastIndex1 = num1.Length;
-			int lastIndex2 = num2.Length;
+			string numberText1 = number1.ToString();
+			string numberText2 = number2.ToString();
+			int numIndex1 = numberText1.Length;
+			int numIndex2 = numberText2.Length;
+			int lastIndex1 = numberText1.Length;
+			int lastIndex2 = numberText2.Length;
 
-			numIndex1 = num1.LastIndexOf(",");
-			numIndex2 = num2.LastIndexOf(",");
-			lastIndex1 = num1.LastIndexOf(".");
-			lastIndex2 = num2.LastIndexOf(".");
+			numIndex1 = numberText1.LastIndexOf(",");
+			numIndex2 = numberText2.LastIndexOf(",");
+			lastIndex1 = numberText1.LastIndexOf(".");
+			lastIndex2 = numberText2.LastIndexOf(".");
 
-			stringNumber1 = num1;
-			stringNumber2 = num2;
+			stringNumber1 = numberText1;
+			stringNumber2 = numberText2;
 
 			if (!(numIndex1 == -1) && !(numIndex2 == -1))
 			{
@@ -2699,17 +2699,17 @@ namespace BelveTra.Revit.Extentions.Forms
 		{
 			if (_selectedAssemblyId != null)
 			{
-				Element ele2 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, _selectedAssemblyId);
-				FamilySymbol ass = (FamilySymbol)ele2;
+				Element selectedAssembly = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, _selectedAssemblyId);
+				FamilySymbol ass = (FamilySymbol)selectedAssembly;
 				Family assFamily = ass.Family;
 
 				Document doc = _uiApp.ActiveUIDocument.Document;
 				NewTypeNaming ntn = null;
-				if (ele2.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+				if (selectedAssembly.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)AppDomainUtils.ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (ele2.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
+				else if (selectedAssembly.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)AppDomainUtils.ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -2737,7 +2737,7 @@ namespace BelveTra.Revit.Extentions.Forms
 					if (IsWindowAndAssemblyEqual(new ElementId(item), _selectedAssemblyId, doc))
 					{
 						Element ele = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, item);
-						FamilyInstance ele3 = (FamilyInstance)ele;
+						FamilyInstance familyInstance = (FamilyInstance)ele;
 
 						Transaction dif = new Transaction(_uiApp.ActiveUIDocument.Document, "name");
 						try
@@ -2745,7 +2745,7 @@ namespace BelveTra.Revit.Extentions.Forms
 							dif.Start();
 						}
 						catch { }
-						SetAssemblyParameter(ele3, ass.Id);
+						SetAssemblyParameter(familyInstance, ass.Id);
 
 						try
 						{
@@ -2764,8 +2764,8 @@ namespace BelveTra.Revit.Extentions.Forms
 						}
 						else if (ele is FamilyInstance)
 						{
-							FamilyInstance ele3 = (FamilyInstance)ele;
-							familySymbol = ele3.Symbol;
+							FamilyInstance familyInstance = (FamilyInstance)ele;
+							familySymbol = familyInstance.Symbol;
 						}
 
 						string str = "";
@@ -2785,7 +2785,7 @@ namespace BelveTra.Revit.Extentions.Forms
 							// Создаем новый тип с нужным семейством, названием и необходимыми размерами.
 							if (ntn == null)
 							{
-								newTypeName = FormatDefaultName(ass, ele2, familySymbol.Family, doc);
+								newTypeName = FormatDefaultName(ass, selectedAssembly, familySymbol.Family, doc);
 							}
 							else
 							{
@@ -2886,16 +2886,16 @@ namespace BelveTra.Revit.Extentions.Forms
 		{
 			if (_selectedAssemblyId != null)
 			{
-				Element ele2 = CollectorUtils.GetElement(doc, _selectedAssemblyId);
-				FamilySymbol ass = (FamilySymbol)ele2;
+				Element selectedAssembly = CollectorUtils.GetElement(doc, _selectedAssemblyId);
+				FamilySymbol ass = (FamilySymbol)selectedAssembly;
 				Family assFamily = ass.Family;
 
 				NewTypeNaming ntn = null;
-				if (ele2.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+				if (selectedAssembly.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)AppDomainUtils.ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (ele2.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
+				else if (selectedAssembly.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)AppDomainUtils.ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -2920,7 +2920,7 @@ namespace BelveTra.Revit.Extentions.Forms
 				if (IsWindowAndAssemblyEqual(new ElementId(selectedWindowId), _selectedAssemblyId, doc))
 				{
 					Element ele = CollectorUtils.GetElement(doc, selectedWindowId);
-					FamilyInstance ele3 = (FamilyInstance)ele;
+					FamilyInstance familyInstance = (FamilyInstance)ele;
 
 					Transaction dif = new Transaction(doc, "name");
 					try
@@ -2928,7 +2928,7 @@ namespace BelveTra.Revit.Extentions.Forms
 						dif.Start();
 					}
 					catch { }
-					SetAssemblyParameter(ele3, ass.Id);
+					SetAssemblyParameter(familyInstance, ass.Id);
 
 					try
 					{
@@ -2947,8 +2947,8 @@ namespace BelveTra.Revit.Extentions.Forms
 					}
 					else if (ele is FamilyInstance)
 					{
-						FamilyInstance ele3 = (FamilyInstance)ele;
-						familySymbol = ele3.Symbol;
+						FamilyInstance familyInstance = (FamilyInstance)ele;
+						familySymbol = familyInstance.Symbol;
 					}
 
 					string str = "";
@@ -2966,7 +2966,7 @@ namespace BelveTra.Revit.Extentions.Forms
 						// Создаем новый тип с нужным семейством, названием и необходимыми размерами.
 						if (ntn == null)
 						{
-							newTypeName = FormatDefaultName(ass, ele2, familySymbol.Family, doc);
+							newTypeName = FormatDefaultName(ass, selectedAssembly, familySymbol.Family, doc);
 						}
 						else
 						{
@@ -3054,16 +3054,16 @@ namespace BelveTra.Revit.Extentions.Forms
 		{
 			if (_selectedAssemblyId != null)
 			{
-				Element ele2 = CollectorUtils.GetElement(doc, _selectedAssemblyId);
-				FamilySymbol ass = (FamilySymbol)ele2;
+				Element selectedAssembly = CollectorUtils.GetElement(doc, _selectedAssemblyId);
+				FamilySymbol ass = (FamilySymbol)selectedAssembly;
 				Family assFamily = ass.Family;
 
 				NewTypeNaming ntn = null;
-				if (ele2.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+				if (selectedAssembly.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)AppDomainUtils.ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (ele2.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
+				else if (selectedAssembly.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)AppDomainUtils.ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -3088,12 +3088,12 @@ namespace BelveTra.Revit.Extentions.Forms
 				if (IsWindowAndAssemblyEqual(new ElementId(selectedWindowId), _selectedAssemblyId, doc))
 				{
 					Element ele = CollectorUtils.GetElement(doc, selectedWindowId);
-					FamilyInstance ele3 = (FamilyInstance)ele;
+					FamilyInstance familyInstance = (FamilyInstance)ele;
 
 					SubTransaction dif = new SubTransaction(doc);
 
 					dif.Start();
-					SetAssemblyParameter(ele3, ass.Id);
+					SetAssemblyParameter(familyInstance, ass.Id);
 
 					dif.Commit();
 				}
@@ -3108,8 +3108,8 @@ namespace BelveTra.Revit.Extentions.Forms
 					}
 					else if (ele is FamilyInstance)
 					{
-						FamilyInstance ele3 = (FamilyInstance)ele;
-						familySymbol = ele3.Symbol;
+						FamilyInstance familyInstance = (FamilyInstance)ele;
+						familySymbol = familyInstance.Symbol;
 					}
 
 					string str = "";
@@ -3127,7 +3127,7 @@ namespace BelveTra.Revit.Extentions.Forms
 						// Создаем новый тип с нужным семейством, названием и необходимыми размерами.
 						if (ntn == null)
 						{
-							newTypeName = FormatDefaultName(ass, ele2, familySymbol.Family, doc);
+							newTypeName = FormatDefaultName(ass, selectedAssembly, familySymbol.Family, doc);
 						}
 						else
 						{
@@ -3195,17 +3195,17 @@ namespace BelveTra.Revit.Extentions.Forms
 		{
 			if (_selectedAssemblyId != null)
 			{
-				Element ele2 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, _selectedAssemblyId);
-				FamilySymbol ass = (FamilySymbol)ele2;
+				Element selectedAssembly = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, _selectedAssemblyId);
+				FamilySymbol ass = (FamilySymbol)selectedAssembly;
 				Family assFamily = ass.Family;
 
 				Document doc = _uiApp.ActiveUIDocument.Document;
 				NewTypeNaming ntn = null;
-				if (ele2.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
+				if (selectedAssembly.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 				{
 					ntn = (NewTypeNaming)AppDomainUtils.ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.WindowsTypeNamingFile);
 				}
-				else if (ele2.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
+				else if (selectedAssembly.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Doors)
 				{
 					ntn = (NewTypeNaming)AppDomainUtils.ApplicationData.DeserializeXml(typeof(NewTypeNaming), TypeNamingXML.DoorsTypeNamingFile);
 				}
@@ -3228,9 +3228,9 @@ namespace BelveTra.Revit.Extentions.Forms
 				if (IsWindowAndAssemblyEqual(new ElementId(selectedWindowId), _selectedAssemblyId, doc))
 				{
 					Element ele = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, selectedWindowId);
-					FamilyInstance ele3 = (FamilyInstance)ele;
+					FamilyInstance familyInstance = (FamilyInstance)ele;
 
-					SetAssemblyParameter(ele3, ass.Id);
+					SetAssemblyParameter(familyInstance, ass.Id);
 				}
 				else
 				{
@@ -3243,8 +3243,8 @@ namespace BelveTra.Revit.Extentions.Forms
 					}
 					else if (ele is FamilyInstance)
 					{
-						FamilyInstance ele3 = (FamilyInstance)ele;
-						familySymbol = ele3.Symbol;
+						FamilyInstance familyInstance = (FamilyInstance)ele;
+						familySymbol = familyInstance.Symbol;
 					}
 
 					string str = "";
@@ -3262,7 +3262,7 @@ namespace BelveTra.Revit.Extentions.Forms
 						// Создаем новый тип с нужным семейством, названием и необходимыми размерами.
 						if (ntn == null)
 						{
-							newTypeName = FormatDefaultName(ass, ele2, familySymbol.Family, doc);
+							newTypeName = FormatDefaultName(ass, selectedAssembly, familySymbol.Family, doc);
 						}
 						else
 						{
@@ -3400,9 +3400,9 @@ namespace BelveTra.Revit.Extentions.Forms
 				foreach (int item in _selectedElementsIds)
 				{
 					ElementId eleId = new ElementId(item);
-					Element ele5 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
-					FamilyInstance ele6 = (FamilyInstance)ele5;
-					FamilySymbol fSymbol = ele6.Symbol;
+					Element selectedElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
+					FamilyInstance selectedInstance = (FamilyInstance)selectedElement;
+					FamilySymbol fSymbol = selectedInstance.Symbol;
 
 					// A locked assembly is linked as is. An editable one is replaced by a
 					// same-size type, found or newly made.
@@ -3418,7 +3418,7 @@ namespace BelveTra.Revit.Extentions.Forms
 							}
 							catch { }
 
-							CreateFromExistingAssembly(ele6, ass, doc);
+							CreateFromExistingAssembly(selectedInstance, ass, doc);
 							try
 							{
 								tr50.Commit();
@@ -3431,7 +3431,7 @@ namespace BelveTra.Revit.Extentions.Forms
 							double tempWidth = 0;
 							double tempHeight = 0;
 
-							GetDimensions(ele5, ref tempWidth, ref tempHeight, doc);
+							GetDimensions(selectedElement, ref tempWidth, ref tempHeight, doc);
 
 							FamilySymbol foundFamilySymbol = FindFamilySymbolInFamily(ass.Family, tempWidth, tempHeight, doc);
 
@@ -3446,13 +3446,13 @@ namespace BelveTra.Revit.Extentions.Forms
 							if (foundFamilySymbol == null)
 							{
 								// Создаем.
-								CreateNewAssembly(ele5, ele, doc);
+								CreateNewAssembly(selectedElement, ele, doc);
 
 							}
 							else
 							{
 								// Используем имеющуюся.
-								CreateFromExistingAssembly(ele6, foundFamilySymbol, doc);
+								CreateFromExistingAssembly(selectedInstance, foundFamilySymbol, doc);
 							}
 
 							try
@@ -3472,7 +3472,7 @@ namespace BelveTra.Revit.Extentions.Forms
 						}
 						catch { }
 
-						CreateFromExistingAssembly(ele6, ass, doc);
+						CreateFromExistingAssembly(selectedInstance, ass, doc);
 
 						try
 						{
@@ -3495,19 +3495,19 @@ namespace BelveTra.Revit.Extentions.Forms
 		{
 			Element ass = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, assemblyId);
 
-			FamilySymbol ass5 = null;
+			FamilySymbol assemblySymbol = null;
 			if (ass is FamilyInstance)
 			{
-				FamilyInstance ele6 = (FamilyInstance)ass;
-				ass5 = ele6.Symbol;
+				FamilyInstance assemblyInstance = (FamilyInstance)ass;
+				assemblySymbol = assemblyInstance.Symbol;
 			}
 			else
 			{
-				ass5 = (FamilySymbol)ass;
+				assemblySymbol = (FamilySymbol)ass;
 			}
 
-			Parameter wParam = ParameterUtilsAc.GetParameter(ass5, BuiltInParameter.WINDOW_WIDTH);
-			Parameter hParam = ParameterUtilsAc.GetParameter(ass5, BuiltInParameter.WINDOW_HEIGHT);
+			Parameter wParam = ParameterUtilsAc.GetParameter(assemblySymbol, BuiltInParameter.WINDOW_WIDTH);
+			Parameter hParam = ParameterUtilsAc.GetParameter(assemblySymbol, BuiltInParameter.WINDOW_HEIGHT);
 
 			if (wParam.IsReadOnly || hParam.IsReadOnly)
 			{
@@ -3539,19 +3539,19 @@ namespace BelveTra.Revit.Extentions.Forms
 		{
 			Element ass = CollectorUtils.GetElement(doc, assemblyId);
 
-			FamilySymbol ass5 = null;
+			FamilySymbol assemblySymbol = null;
 			if (ass is FamilyInstance)
 			{
-				FamilyInstance ele6 = (FamilyInstance)ass;
-				ass5 = ele6.Symbol;
+				FamilyInstance assemblyInstance = (FamilyInstance)ass;
+				assemblySymbol = assemblyInstance.Symbol;
 			}
 			else
 			{
-				ass5 = (FamilySymbol)ass;
+				assemblySymbol = (FamilySymbol)ass;
 			}
 
-			Parameter wParam = ParameterUtilsAc.GetParameter(ass5, BuiltInParameter.WINDOW_WIDTH);
-			Parameter hParam = ParameterUtilsAc.GetParameter(ass5, BuiltInParameter.WINDOW_HEIGHT);
+			Parameter wParam = ParameterUtilsAc.GetParameter(assemblySymbol, BuiltInParameter.WINDOW_WIDTH);
+			Parameter hParam = ParameterUtilsAc.GetParameter(assemblySymbol, BuiltInParameter.WINDOW_HEIGHT);
 
 			if (wParam.IsReadOnly || hParam.IsReadOnly)
 			{
@@ -3573,11 +3573,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			foreach (int item in id)
 			{
 				ElementId eleId = new ElementId(item);
-				Element ele5 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
-				FamilyInstance ele6 = (FamilyInstance)ele5;
-				FamilySymbol fSymbol = ele6.Symbol;
+				Element selectedElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
+				FamilyInstance selectedInstance = (FamilyInstance)selectedElement;
+				FamilySymbol fSymbol = selectedInstance.Symbol;
 
-				ElementId assemblyId = GetAssemblyId(ele6);
+				ElementId assemblyId = GetAssemblyId(selectedInstance);
 
 				if (assemblyId == null)
 				{
@@ -3593,7 +3593,7 @@ namespace BelveTra.Revit.Extentions.Forms
 					double tempWidth = 0;
 					double tempHeight = 0;
 
-					GetDimensions(ele5, ref tempWidth, ref tempHeight, doc);
+					GetDimensions(selectedElement, ref tempWidth, ref tempHeight, doc);
 
 					FamilySymbol foundFamilySymbol = FindFamilySymbolInFamily(assemblyFS.Family, tempWidth, tempHeight, doc);
 					Transaction tr = new Transaction(_uiApp.ActiveUIDocument.Document, "name");
@@ -3607,13 +3607,13 @@ namespace BelveTra.Revit.Extentions.Forms
 					if (foundFamilySymbol == null)
 					{
 						// Создаем.
-						CreateNewAssembly(ele5, oldAssembly, doc);
+						CreateNewAssembly(selectedElement, oldAssembly, doc);
 
 					}
 					else
 					{
 						// Используем имеющуюся.
-						CreateFromExistingAssembly(ele6, foundFamilySymbol, doc);
+						CreateFromExistingAssembly(selectedInstance, foundFamilySymbol, doc);
 					}
 
 					try
@@ -3635,11 +3635,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			foreach (int item in _selectedElementsIds)
 			{
 				ElementId eleId = new ElementId(item);
-				Element ele5 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
-				FamilyInstance ele6 = (FamilyInstance)ele5;
-				FamilySymbol fSymbol = ele6.Symbol;
+				Element selectedElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
+				FamilyInstance selectedInstance = (FamilyInstance)selectedElement;
+				FamilySymbol fSymbol = selectedInstance.Symbol;
 
-				ElementId assemblyId = GetAssemblyId(ele6);
+				ElementId assemblyId = GetAssemblyId(selectedInstance);
 
 				if (assemblyId == null)
 				{
@@ -3657,7 +3657,7 @@ namespace BelveTra.Revit.Extentions.Forms
 						double tempWidth = 0;
 						double tempHeight = 0;
 
-						GetDimensions(ele5, ref tempWidth, ref tempHeight, doc);
+						GetDimensions(selectedElement, ref tempWidth, ref tempHeight, doc);
 
 						FamilySymbol foundFamilySymbol = FindFamilySymbolInFamily(assemblyFS.Family, tempWidth, tempHeight, doc);
 
@@ -3672,12 +3672,12 @@ namespace BelveTra.Revit.Extentions.Forms
 						if (foundFamilySymbol == null)
 						{
 							// Создаем.
-							CreateNewAssembly(ele5, oldAssembly, doc);
+							CreateNewAssembly(selectedElement, oldAssembly, doc);
 						}
 						else
 						{
 							// Используем имеющуюся.
-							CreateFromExistingAssembly(ele6, foundFamilySymbol, doc);
+							CreateFromExistingAssembly(selectedInstance, foundFamilySymbol, doc);
 						}
 
 						try
@@ -3701,11 +3701,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			foreach (int item in selectedWindowsIds)
 			{
 				ElementId eleId = new ElementId(item);
-				Element ele5 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
-				FamilyInstance ele6 = (FamilyInstance)ele5;
-				FamilySymbol fSymbol = ele6.Symbol;
+				Element selectedElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
+				FamilyInstance selectedInstance = (FamilyInstance)selectedElement;
+				FamilySymbol fSymbol = selectedInstance.Symbol;
 
-				ElementId assemblyId = GetAssemblyId(ele6);
+				ElementId assemblyId = GetAssemblyId(selectedInstance);
 
 				if (assemblyId == null)
 				{
@@ -3733,11 +3733,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			foreach (int item in selectedWindowsIds)
 			{
 				ElementId eleId = new ElementId(item);
-				Element ele5 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
-				FamilyInstance ele6 = (FamilyInstance)ele5;
-				FamilySymbol fSymbol = ele6.Symbol;
+				Element selectedElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
+				FamilyInstance selectedInstance = (FamilyInstance)selectedElement;
+				FamilySymbol fSymbol = selectedInstance.Symbol;
 
-				ElementId assemblyId = GetAssemblyId(ele6);
+				ElementId assemblyId = GetAssemblyId(selectedInstance);
 
 				if (assemblyId == null)
 				{
@@ -3765,11 +3765,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			foreach (int item in selectedWindowsIds)
 			{
 				ElementId eleId = new ElementId(item);
-				Element ele5 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
-				FamilyInstance ele6 = (FamilyInstance)ele5;
-				FamilySymbol fSymbol = ele6.Symbol;
+				Element selectedElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
+				FamilyInstance selectedInstance = (FamilyInstance)selectedElement;
+				FamilySymbol fSymbol = selectedInstance.Symbol;
 
-				ElementId assemblyId = GetAssemblyId(ele6);
+				ElementId assemblyId = GetAssemblyId(selectedInstance);
 
 				if (assemblyId == null)
 				{
@@ -3787,7 +3787,7 @@ namespace BelveTra.Revit.Extentions.Forms
 						double tempWidth = 0;
 						double tempHeight = 0;
 
-						GetDimensions(ele5, ref tempWidth, ref tempHeight, doc);
+						GetDimensions(selectedElement, ref tempWidth, ref tempHeight, doc);
 
 						FamilySymbol foundFamilySymbol = FindFamilySymbolInFamily(assemblyFS.Family, tempWidth, tempHeight, doc);
 
@@ -3802,13 +3802,13 @@ namespace BelveTra.Revit.Extentions.Forms
 						if (foundFamilySymbol == null)
 						{
 							// Создаем.
-							CreateNewAssembly(ele5, oldAssembly, doc);
+							CreateNewAssembly(selectedElement, oldAssembly, doc);
 
 						}
 						else
 						{
 							// Используем имеющуюся.
-							CreateFromExistingAssembly(ele6, foundFamilySymbol, doc);
+							CreateFromExistingAssembly(selectedInstance, foundFamilySymbol, doc);
 						}
 
 						try
@@ -3835,11 +3835,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			foreach (int item in selectedWindowsIds)
 			{
 				ElementId eleId = new ElementId(item);
-				Element ele5 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
-				FamilyInstance ele6 = (FamilyInstance)ele5;
-				FamilySymbol fSymbol = ele6.Symbol;
+				Element selectedElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
+				FamilyInstance selectedInstance = (FamilyInstance)selectedElement;
+				FamilySymbol fSymbol = selectedInstance.Symbol;
 
-				ElementId assemblyId = GetAssemblyId(ele6);
+				ElementId assemblyId = GetAssemblyId(selectedInstance);
 
 				if (assemblyId == null)
 				{
@@ -3857,20 +3857,20 @@ namespace BelveTra.Revit.Extentions.Forms
 						double tempWidth = 0;
 						double tempHeight = 0;
 
-						GetDimensions(ele5, ref tempWidth, ref tempHeight, doc);
+						GetDimensions(selectedElement, ref tempWidth, ref tempHeight, doc);
 
 						FamilySymbol foundFamilySymbol = FindFamilySymbolInFamily(assemblyFS.Family, tempWidth, tempHeight, doc);
 
 						if (foundFamilySymbol == null)
 						{
 							// Создаем.
-							CreateNewAssembly(ele5, oldAssembly, doc);
+							CreateNewAssembly(selectedElement, oldAssembly, doc);
 
 						}
 						else
 						{
 							// Используем имеющуюся.
-							CreateFromExistingAssembly(ele6, foundFamilySymbol, doc);
+							CreateFromExistingAssembly(selectedInstance, foundFamilySymbol, doc);
 						}
 					}
 					else
@@ -3898,11 +3898,11 @@ namespace BelveTra.Revit.Extentions.Forms
 			foreach (int item in selectedWindowsIds)
 			{
 				ElementId eleId = new ElementId(item);
-				Element ele5 = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
-				FamilyInstance ele6 = (FamilyInstance)ele5;
-				FamilySymbol fSymbol = ele6.Symbol;
+				Element selectedElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eleId);
+				FamilyInstance selectedInstance = (FamilyInstance)selectedElement;
+				FamilySymbol fSymbol = selectedInstance.Symbol;
 
-				ElementId assemblyId = GetAssemblyId(ele6);
+				ElementId assemblyId = GetAssemblyId(selectedInstance);
 
 				if (assemblyId == null)
 				{
@@ -3920,7 +3920,7 @@ namespace BelveTra.Revit.Extentions.Forms
 						double tempWidth = 0;
 						double tempHeight = 0;
 
-						GetDimensions(ele5, ref tempWidth, ref tempHeight, doc);
+						GetDimensions(selectedElement, ref tempWidth, ref tempHeight, doc);
 
 						FamilySymbol foundFamilySymbol = FindFamilySymbolInFamily(assemblyFS.Family, tempWidth, tempHeight, doc);
 
@@ -3935,12 +3935,12 @@ namespace BelveTra.Revit.Extentions.Forms
 						if (foundFamilySymbol == null)
 						{
 							// Создаем.
-							CreateNewAssembly(ele5, oldAssembly, doc);
+							CreateNewAssembly(selectedElement, oldAssembly, doc);
 						}
 						else
 						{
 							// Используем имеющуюся.
-							CreateFromExistingAssembly(ele6, foundFamilySymbol, doc);
+							CreateFromExistingAssembly(selectedInstance, foundFamilySymbol, doc);
 						}
 
 						try
