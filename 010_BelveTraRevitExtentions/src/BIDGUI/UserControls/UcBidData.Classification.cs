@@ -71,7 +71,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 
                     if (form != null)
                     {
-                        Transaction transaction_2 = null;
+                        Transaction transaction = null;
 
                         // A transaction is opened here only when the MODIFY2_TEST form is
                         // modeless. When that form is modal, none is started here, and the
@@ -79,15 +79,15 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                         // as Revit requires.
                         if (!form.Modal)
                         {
-                            transaction_2 = new Transaction(BidDataHolder.DocumentHolder.CurrentProjectDocument);
+                            transaction = new Transaction(BidDataHolder.DocumentHolder.CurrentProjectDocument);
 
-                            transaction_2.Start(ConfigAppDomain.GetComponentDisplayName());
+                            transaction.Start(ConfigAppDomain.GetComponentDisplayName());
                         }
 
                         // The sub-transaction wraps the parameter creation so that a Cancel or an
                         // exception can undo just this step.
-                        SubTransaction subTransaction_2 = new SubTransaction(BidDataHolder.DocumentHolder.CurrentProjectDocument);
-                        subTransaction_2.Start();
+                        SubTransaction subTransaction = new SubTransaction(BidDataHolder.DocumentHolder.CurrentProjectDocument);
+                        subTransaction.Start();
 
                         try
                         {
@@ -96,22 +96,22 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                             // Columns are read from the table of the first row, so all rows are
                             // expected to share one DataTable. The GUID and ID columns are never
                             // treated as parameters.
-                            foreach (DataColumn dataColumn_2 in elementDataRowList[0].dataRow.Table.Columns)
+                            foreach (DataColumn dataColumn in elementDataRowList[0].dataRow.Table.Columns)
                             {
-                                if (!dataColumn_2.ColumnName.Equals(GlobalParameters.column_GUID) &&
-                                    !dataColumn_2.ColumnName.Equals(GlobalParameters.column_ID))
+                                if (!dataColumn.ColumnName.Equals(GlobalParameters.column_GUID) &&
+                                    !dataColumn.ColumnName.Equals(GlobalParameters.column_ID))
                                 {
-                                    if (dataColumn_2.ColumnName.Equals(GlobalParameters.column_CCSClassCodeAndDescription) ||
-                                        dataColumn_2.ColumnName.Equals(GlobalParameters.column_CCSSubClassCodeAndDescription) ||
-                                        dataColumn_2.ColumnName.Equals(GlobalParameters.column_CCSSpaceMainClassDescription))
+                                    if (dataColumn.ColumnName.Equals(GlobalParameters.column_CCSClassCodeAndDescription) ||
+                                        dataColumn.ColumnName.Equals(GlobalParameters.column_CCSSubClassCodeAndDescription) ||
+                                        dataColumn.ColumnName.Equals(GlobalParameters.column_CCSSpaceMainClassDescription))
                                     {
-                                        dictionary[dataColumn_2.ColumnName] =
-                                            new SharedParameters.Definition(dataColumn_2.ColumnName, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, false, false);
+                                        dictionary[dataColumn.ColumnName] =
+                                            new SharedParameters.Definition(dataColumn.ColumnName, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, false, false);
                                     }
                                     else
                                     {
-                                        dictionary[dataColumn_2.ColumnName] =
-                                            new SharedParameters.Definition(dataColumn_2.ColumnName, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, true, false);
+                                        dictionary[dataColumn.ColumnName] =
+                                            new SharedParameters.Definition(dataColumn.ColumnName, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, true, false);
                                     }
                                 }
                             }
@@ -158,13 +158,13 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 
                             if (!interalResult)
                             {
-                                subTransaction_2.RollBack();
+                                subTransaction.RollBack();
 
                                 if (!form.Modal)
                                 {
-                                    if (transaction_2 != null && transaction_2.GetStatus() == TransactionStatus.Started)
+                                    if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
                                     {
-                                        transaction_2.RollBack();
+                                        transaction.RollBack();
                                     }
                                 }
 
@@ -173,38 +173,38 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 
                             List<string> list = new List<string>();
 
-                            foreach (ElementDataRow elementDataRow_2 in elementDataRowList)
+                            foreach (ElementDataRow elementDataRow in elementDataRowList)
                             {
-                                foreach (DataColumn dataColumn_3 in elementDataRow_2.dataRow.Table.Columns)
+                                foreach (DataColumn dataColumn in elementDataRow.dataRow.Table.Columns)
                                 {
-                                    if (!dataColumn_3.ColumnName.Equals(GlobalParameters.column_GUID) &&
-                                    !dataColumn_3.ColumnName.Equals(GlobalParameters.column_ID))
+                                    if (!dataColumn.ColumnName.Equals(GlobalParameters.column_GUID) &&
+                                    !dataColumn.ColumnName.Equals(GlobalParameters.column_ID))
                                     {
                                         try
                                         {
 
                                             // Each column name is collected once so the refresh
                                             // can be limited to the columns that were written.
-                                            if (!list.Contains(dataColumn_3.ColumnName))
+                                            if (!list.Contains(dataColumn.ColumnName))
                                             {
-                                                list.Add(dataColumn_3.ColumnName);
+                                                list.Add(dataColumn.ColumnName);
                                             }
 
-                                            Parameter parameter_3 = ParameterUtilsAc.GetParameter(elementDataRow_2.element, dataColumn_3.ColumnName);
+                                            Parameter parameter = ParameterUtilsAc.GetParameter(elementDataRow.element, dataColumn.ColumnName);
 
-                                            if (parameter_3 != null &&
-                                                parameter_3.StorageType == StorageType.String)
+                                            if (parameter != null &&
+                                                parameter.StorageType == StorageType.String)
                                             {
                                                 // Only string-storage parameters are written. An
                                                 // empty cell writes "" so the element's old value is
                                                 // cleared.
-                                                if (!string.IsNullOrEmpty(elementDataRow_2.dataRow[dataColumn_3].ToString()))
+                                                if (!string.IsNullOrEmpty(elementDataRow.dataRow[dataColumn].ToString()))
                                                 {
-                                                    parameter_3.Set(elementDataRow_2.dataRow[dataColumn_3].ToString());
+                                                    parameter.Set(elementDataRow.dataRow[dataColumn].ToString());
                                                 }
                                                 else
                                                 {
-                                                    parameter_3.Set("");
+                                                    parameter.Set("");
                                                 }
                                             }
                                         }
@@ -215,39 +215,39 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                                 }
                             }
 
-                            subTransaction_2.Commit();
+                            subTransaction.Commit();
 
                             if (!form.Modal)
                             {
-                                if (transaction_2 != null && transaction_2.GetStatus() == TransactionStatus.Started)
+                                if (transaction != null && transaction.GetStatus() == TransactionStatus.Started)
                                 {
-                                    transaction_2.Commit();
+                                    transaction.Commit();
                                 }
                             }
 
                             // Null rows and rows without an element are left out, so the grid
                             // updates only cover real elements.
-                            List<Element> list2 = new List<Element>();
+                            List<Element> rowElements = new List<Element>();
 
-                            foreach (ElementDataRow elementDataRow_2 in elementDataRowList)
+                            foreach (ElementDataRow elementDataRow in elementDataRowList)
                             {
-                                if (elementDataRow_2 != null &&
-                                    elementDataRow_2.element != null)
+                                if (elementDataRow != null &&
+                                    elementDataRow.element != null)
                                 {
-                                    list2.Add(elementDataRow_2.element);
+                                    rowElements.Add(elementDataRow.element);
                                 }
                             }
 
 
 
-                            foreach (DataColumn dataColumn_3 in elementDataRowList[0].dataRow.Table.Columns)
+                            foreach (DataColumn dataColumn in elementDataRowList[0].dataRow.Table.Columns)
                             {
-                                if (!dataColumn_3.ColumnName.Equals(GlobalParameters.column_GUID) &&
-                                    !dataColumn_3.ColumnName.Equals(GlobalParameters.column_ID))
+                                if (!dataColumn.ColumnName.Equals(GlobalParameters.column_GUID) &&
+                                    !dataColumn.ColumnName.Equals(GlobalParameters.column_ID))
                                 {
                                     try
                                     {
-                                        AddToSelectedAndAllParametersIfNotExist(dataColumn_3.ColumnName, list2);
+                                        AddToSelectedAndAllParametersIfNotExist(dataColumn.ColumnName, rowElements);
                                     }
                                     catch (Exception)
                                     {
@@ -257,7 +257,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 
                             try
                             {
-                                RefreshDataLIGHT(list2, list, false);
+                                RefreshDataLIGHT(rowElements, list, false);
                             }
                             catch (Exception)
                             {
@@ -268,21 +268,21 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                             // On any exception, each scope is rolled back only if it is still
                             // Started. Rolling back a scope that is already committed or ended
                             // would throw inside this handler.
-                            if (subTransaction_2 != null)
+                            if (subTransaction != null)
                             {
-                                if (subTransaction_2.GetStatus() == TransactionStatus.Started)
+                                if (subTransaction.GetStatus() == TransactionStatus.Started)
                                 {
-                                    subTransaction_2.RollBack();
+                                    subTransaction.RollBack();
                                 }
                             }
 
                             if (!form.Modal)
                             {
-                                if (transaction_2 != null)
+                                if (transaction != null)
                                 {
-                                    if (transaction_2.GetStatus() == TransactionStatus.Started)
+                                    if (transaction.GetStatus() == TransactionStatus.Started)
                                     {
-                                        transaction_2.RollBack();
+                                        transaction.RollBack();
                                     }
                                 }
                             }
@@ -344,25 +344,25 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                     {
                         Dictionary<string, SharedParameters.Definition> dictionary = new Dictionary<string, SharedParameters.Definition>();
 
-                        foreach (DataGridViewCell dataGridViewCell_2 in dataGridViewRow.Cells)
+                        foreach (DataGridViewCell dataGridViewCell in dataGridViewRow.Cells)
                         {
                             // Only visible grid columns other than ID become parameters. The three
                             // CCS class columns differ from the others only in the fifth
                             // Definition argument.
-                            if (dataGridViewCell_2.OwningColumn.Visible &&
-                                !dataGridViewCell_2.OwningColumn.Name.Equals(GlobalParameters.column_ID))
+                            if (dataGridViewCell.OwningColumn.Visible &&
+                                !dataGridViewCell.OwningColumn.Name.Equals(GlobalParameters.column_ID))
                             {
-                                if (dataGridViewCell_2.OwningColumn.Name.Equals(GlobalParameters.column_CCSClassCodeAndDescription) ||
-                                    dataGridViewCell_2.OwningColumn.Name.Equals(GlobalParameters.column_CCSSubClassCodeAndDescription) ||
-                                    dataGridViewCell_2.OwningColumn.Name.Equals(GlobalParameters.column_CCSSpaceMainClassDescription))
+                                if (dataGridViewCell.OwningColumn.Name.Equals(GlobalParameters.column_CCSClassCodeAndDescription) ||
+                                    dataGridViewCell.OwningColumn.Name.Equals(GlobalParameters.column_CCSSubClassCodeAndDescription) ||
+                                    dataGridViewCell.OwningColumn.Name.Equals(GlobalParameters.column_CCSSpaceMainClassDescription))
                                 {
-                                    dictionary[dataGridViewCell_2.OwningColumn.Name] =
-                                        new SharedParameters.Definition(dataGridViewCell_2.OwningColumn.Name, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, false, false);
+                                    dictionary[dataGridViewCell.OwningColumn.Name] =
+                                        new SharedParameters.Definition(dataGridViewCell.OwningColumn.Name, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, false, false);
                                 }
                                 else
                                 {
-                                    dictionary[dataGridViewCell_2.OwningColumn.Name] =
-                                        new SharedParameters.Definition(dataGridViewCell_2.OwningColumn.Name, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, true, false);
+                                    dictionary[dataGridViewCell.OwningColumn.Name] =
+                                        new SharedParameters.Definition(dataGridViewCell.OwningColumn.Name, SpecTypeId.String.Text, categorySet, GroupTypeId.Data, true, false);
                                 }
                             }
                         }
@@ -416,35 +416,35 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 
                         List<string> columnsList = new List<string>();
 
-                        foreach (Element element_1 in list)
+                        foreach (Element element in list)
                         {
-                            foreach (DataGridViewCell dataGridViewCell_3 in dataGridViewRow.Cells)
+                            foreach (DataGridViewCell dataGridViewCell in dataGridViewRow.Cells)
                             {
-                                if (dataGridViewCell_3.OwningColumn.Visible &&
-                                !dataGridViewCell_3.OwningColumn.Name.Equals(GlobalParameters.column_ID))
+                                if (dataGridViewCell.OwningColumn.Visible &&
+                                !dataGridViewCell.OwningColumn.Name.Equals(GlobalParameters.column_ID))
                                 {
                                     try
                                     {
-                                        if (!columnsList.Contains(dataGridViewCell_3.OwningColumn.Name))
+                                        if (!columnsList.Contains(dataGridViewCell.OwningColumn.Name))
                                         {
-                                            columnsList.Add(dataGridViewCell_3.OwningColumn.Name);
+                                            columnsList.Add(dataGridViewCell.OwningColumn.Name);
                                         }
 
-                                        Parameter parameter_3 = ParameterUtilsAc.GetParameter(element_1, dataGridViewCell_3.OwningColumn.Name);
+                                        Parameter parameter = ParameterUtilsAc.GetParameter(element, dataGridViewCell.OwningColumn.Name);
 
-                                        if (parameter_3 != null &&
-                                            parameter_3.StorageType == StorageType.String)
+                                        if (parameter != null &&
+                                            parameter.StorageType == StorageType.String)
                                         {
                                             // A cell whose Value is null throws at ToString(). The
                                             // catch below then skips that cell and moves on to the
                                             // rest of the row.
-                                            if (!string.IsNullOrEmpty(dataGridViewCell_3.Value.ToString()))
+                                            if (!string.IsNullOrEmpty(dataGridViewCell.Value.ToString()))
                                             {
-                                                parameter_3.Set(dataGridViewCell_3.Value.ToString());
+                                                parameter.Set(dataGridViewCell.Value.ToString());
                                             }
                                             else
                                             {
-                                                parameter_3.Set("");
+                                                parameter.Set("");
                                             }
                                         }
                                     }
@@ -464,14 +464,14 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 
                         // The grid columns and rows are updated only after the transaction has
                         // ended, so the refresh reads values that are already committed.
-                        foreach (DataGridViewCell dataGridViewCell_3 in dataGridViewRow.Cells)
+                        foreach (DataGridViewCell dataGridViewCell in dataGridViewRow.Cells)
                         {
-                            if (dataGridViewCell_3.OwningColumn.Visible &&
-                                        !dataGridViewCell_3.OwningColumn.Name.Equals(GlobalParameters.column_ID))
+                            if (dataGridViewCell.OwningColumn.Visible &&
+                                        !dataGridViewCell.OwningColumn.Name.Equals(GlobalParameters.column_ID))
                             {
                                 try
                                 {
-                                    AddToSelectedAndAllParametersIfNotExist(dataGridViewCell_3.OwningColumn.Name, list);
+                                    AddToSelectedAndAllParametersIfNotExist(dataGridViewCell.OwningColumn.Name, list);
                                 }
                                 catch (Exception)
                                 {
@@ -848,7 +848,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
 
                                     List<string> columnsList = new List<string>();
 
-                                    foreach (Element element_1 in list)
+                                    foreach (Element element in list)
                                     {
                                         foreach (KeyValuePair<string, string> keyValuePair in form.SelectedRowCodes)
                                         {
@@ -860,21 +860,21 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                                                     columnsList.Add(keyValuePair.Key);
                                                 }
 
-                                                Parameter parameter_3 = ParameterUtilsAc.GetParameter(element_1, keyValuePair.Key);
+                                                Parameter parameter = ParameterUtilsAc.GetParameter(element, keyValuePair.Key);
 
-                                                if (parameter_3 != null &&
-                                                    parameter_3.StorageType == StorageType.String)
+                                                if (parameter != null &&
+                                                    parameter.StorageType == StorageType.String)
                                                 {
                                                     // An empty code writes "" so that any earlier value
                                                     // on the element is cleared rather than left in
                                                     // place.
                                                     if (!string.IsNullOrEmpty(keyValuePair.Value))
                                                     {
-                                                        parameter_3.Set(keyValuePair.Value);
+                                                        parameter.Set(keyValuePair.Value);
                                                     }
                                                     else
                                                     {
-                                                        parameter_3.Set("");
+                                                        parameter.Set("");
                                                     }
                                                 }
                                             }
