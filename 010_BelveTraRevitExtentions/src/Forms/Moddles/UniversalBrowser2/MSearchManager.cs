@@ -55,11 +55,11 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
           // to use the same Localization key and culture.
           if (SearchSettings.SearchType == Localization.GetString("comboBoxItemSearchControlSearchFamilyName"))
           {
-            Element element22 = CollectorUtils.GetElement(doc, elementId);
-            if (element22 != null && element22 is Family)
+            Element element = CollectorUtils.GetElement(doc, elementId);
+            if (element != null && element is Family)
             {
-              Family family_ = element22 as Family;
-              if (CompareType(SearchSettings.SearchText, family_.Name, false, SearchSettings.SearchCondition))
+              Family family = element as Family;
+              if (CompareType(SearchSettings.SearchText, family.Name, false, SearchSettings.SearchCondition))
               {
                 FoundFamilies.Add(elementId);
               }

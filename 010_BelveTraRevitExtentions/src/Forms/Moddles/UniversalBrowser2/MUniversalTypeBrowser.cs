@@ -2062,34 +2062,34 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                                         FamilySymbol fs = (FamilySymbol)elem;
                                         if (fs != null)
                                         {
-                                            ListViewItem item2 = new ListViewItem();
+                                            ListViewItem listViewItem = new ListViewItem();
                                             ImageListImagesLarge.Images.Add(catNodeTagInfo.TypeId.IntegerValue.ToString(), catNodeTagInfo.PreviewImage);
-                                            item2.Text = (string)fs.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
+                                            listViewItem.Text = (string)fs.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
                                             // In assembly mode the item text becomes "family /
                                             // WxH", with the assembly family and its size on a
                                             // second line when an assembly is linked.
                                             if (assemblys)
                                             {
                                                 string type = " / " + getWxH(fs);
-                                                item2.Text = item2.Text + type;
+                                                listViewItem.Text = listViewItem.Text + type;
                                                 var instanceId = GetAssemblyId(fs);
                                                 if (instanceId != null)
                                                 {
                                                     var x = CollectorUtils.GetElement(_document, instanceId);
                                                     var assemblyFs = (FamilySymbol)x;
-                                                    item2.Text = item2.Text + "\n" + assemblyFs.Family.Name + " : " + getWxH(assemblyFs);
+                                                    listViewItem.Text = listViewItem.Text + "\n" + assemblyFs.Family.Name + " : " + getWxH(assemblyFs);
                                                 }
                                             }
-                                            item2.ImageKey = catNodeTagInfo.TypeId.IntegerValue.ToString();
+                                            listViewItem.ImageKey = catNodeTagInfo.TypeId.IntegerValue.ToString();
                                             if (fsTag == true)
                                             {
-                                                item2.Tag = catNodeTagInfo.TypeId;
+                                                listViewItem.Tag = catNodeTagInfo.TypeId;
                                             }
                                             else
                                             {
-                                                item2.Tag = elem.Id;
+                                                listViewItem.Tag = elem.Id;
                                             }
-                                            lists.Add(item2);
+                                            lists.Add(listViewItem);
                                         }
                                     }
                                 }
@@ -2149,31 +2149,31 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                                     FamilySymbol fs = (FamilySymbol)elem;
                                     if (fs != null)
                                     {
-                                        ListViewItem item2 = new ListViewItem();
+                                        ListViewItem listViewItem = new ListViewItem();
                                         ImageListImagesLarge.Images.Add(catNodeTagInfo.TypeId.IntegerValue.ToString(), catNodeTagInfo.PreviewImage);
-                                        item2.Text = (string)fs.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
+                                        listViewItem.Text = (string)fs.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
                                         if (assemblys)
                                         {
                                             string type = " / " + getWxH(fs);
-                                            item2.Text = item2.Text + type;
+                                            listViewItem.Text = listViewItem.Text + type;
                                             var instanceId = GetAssemblyId(fs);
                                             if (instanceId != null)
                                             {
                                                 var x = CollectorUtils.GetElement(_document, instanceId);
                                                 var assemblyFs = (FamilySymbol)x;
-                                                item2.Text = item2.Text + "\n" + assemblyFs.Family.Name + " : " + getWxH(assemblyFs);
+                                                listViewItem.Text = listViewItem.Text + "\n" + assemblyFs.Family.Name + " : " + getWxH(assemblyFs);
                                             }
                                         }
-                                        item2.ImageKey = catNodeTagInfo.TypeId.IntegerValue.ToString();
+                                        listViewItem.ImageKey = catNodeTagInfo.TypeId.IntegerValue.ToString();
                                         if (fsTag == true)
                                         {
-                                            item2.Tag = catNodeTagInfo.TypeId;
+                                            listViewItem.Tag = catNodeTagInfo.TypeId;
                                         }
                                         else
                                         {
-                                            item2.Tag = elem.Id;
+                                            listViewItem.Tag = elem.Id;
                                         }
-                                        lists.Add(item2);
+                                        lists.Add(listViewItem);
                                     }
                                 }
                             }
@@ -2269,31 +2269,31 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                                     {
                                         tagInfo.PreviewImage = new Bitmap(128, 128);
                                     }
-                                    ListViewItem item2 = new ListViewItem();
+                                    ListViewItem listViewItem = new ListViewItem();
                                     ImageListImagesLarge.Images.Add(tagInfo.TypeId.IntegerValue.ToString(), tagInfo.PreviewImage);
-                                    item2.Text = (string)fs.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
+                                    listViewItem.Text = (string)fs.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
                                     if (assemblys)
                                     {
                                         string type = " / " + getWxH(fs);
-                                        item2.Text = item2.Text + type;
+                                        listViewItem.Text = listViewItem.Text + type;
                                         var instanceId = GetAssemblyId(fs);
                                         if (instanceId != null)
                                         {
                                             var x = CollectorUtils.GetElement(_document, instanceId);
                                             var assemblyFs = (FamilySymbol)x;
-                                            item2.Text = item2.Text + "\n" + assemblyFs.Family.Name + " : " + getWxH(assemblyFs);
+                                            listViewItem.Text = listViewItem.Text + "\n" + assemblyFs.Family.Name + " : " + getWxH(assemblyFs);
                                         }
                                     }
-                                    item2.ImageKey = tagInfo.TypeId.IntegerValue.ToString();
+                                    listViewItem.ImageKey = tagInfo.TypeId.IntegerValue.ToString();
                                     if (fsTag == true)
                                     {
-                                        item2.Tag = tagInfo.TypeId;
+                                        listViewItem.Tag = tagInfo.TypeId;
                                     }
                                     else
                                     {
-                                        item2.Tag = elem.Id;
+                                        listViewItem.Tag = elem.Id;
                                     }
-                                    lists.Add(item2);
+                                    lists.Add(listViewItem);
                                 }
                             }
                         }
@@ -2332,13 +2332,13 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
 
             foreach (TreeNode item in rootNode.Nodes)
             {
-                foreach (TreeNode item2 in item.Nodes)
+                foreach (TreeNode childNode in item.Nodes)
                 {
                     try
                     {
-                        if (item2 != null)
+                        if (childNode != null)
                         {
-                            TreeNodeTagInfo tagInfo = (TreeNodeTagInfo)item2.Tag;
+                            TreeNodeTagInfo tagInfo = (TreeNodeTagInfo)childNode.Tag;
                             if (tagInfo != null && tagInfo.TypeId != null)
                             {
                                 Element elem = CollectorUtils.GetElement(_document, tagInfo.TypeId);
@@ -2351,31 +2351,31 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                                         {
                                             tagInfo.PreviewImage = new Bitmap(128, 128);
                                         }
-                                        ListViewItem item3 = new ListViewItem();
+                                        ListViewItem listViewItem = new ListViewItem();
                                         ImageListImagesLarge.Images.Add(tagInfo.TypeId.IntegerValue.ToString(), tagInfo.PreviewImage);
-                                        item3.Text = (string)fs.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
+                                        listViewItem.Text = (string)fs.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
                                         if (assemblys)
                                         {
                                             string type = " / " + getWxH(fs);
-                                            item3.Text = item3.Text + type;
+                                            listViewItem.Text = listViewItem.Text + type;
                                             var instanceId = GetAssemblyId(fs);
                                             if (instanceId != null)
                                             {
                                                 var x = CollectorUtils.GetElement(_document, instanceId);
                                                 var assemblyFs = (FamilySymbol)x;
-                                                item3.Text = item3.Text + "\n" + assemblyFs.Family.Name + " : " + getWxH(assemblyFs);
+                                                listViewItem.Text = listViewItem.Text + "\n" + assemblyFs.Family.Name + " : " + getWxH(assemblyFs);
                                             }
                                         }
-                                        item3.ImageKey = tagInfo.TypeId.IntegerValue.ToString();
+                                        listViewItem.ImageKey = tagInfo.TypeId.IntegerValue.ToString();
                                         if (fsTag == true)
                                         {
-                                            item3.Tag = tagInfo.TypeId;
+                                            listViewItem.Tag = tagInfo.TypeId;
                                         }
                                         else
                                         {
-                                            item3.Tag = elem.Id;
+                                            listViewItem.Tag = elem.Id;
                                         }
-                                        lists.Add(item3);
+                                        lists.Add(listViewItem);
                                     }
                                 }
                             }
@@ -2450,15 +2450,15 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                                             img = new Bitmap(128, 128);
                                         }
                                         ImageListImagesLarge.Images.Add(item.Id.IntegerValue.ToString(), img);
-                                        ListViewItem item2 = new ListViewItem();
-                                        item2.Name = item.Name;
-                                        item2.Text = (string)item.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
-                                        item2.ImageKey = item.Id.IntegerValue.ToString();
+                                        ListViewItem listViewItem = new ListViewItem();
+                                        listViewItem.Name = item.Name;
+                                        listViewItem.Text = (string)item.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
+                                        listViewItem.ImageKey = item.Id.IntegerValue.ToString();
                                         if (fsTag == true)
                                         {
-                                            item2.Tag = item.Id;
+                                            listViewItem.Tag = item.Id;
                                         }
-                                        ListViewImages.Items.Add(item2);
+                                        ListViewImages.Items.Add(listViewItem);
                                     }
                                 }
                                 else
@@ -2469,12 +2469,12 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                                         img = new Bitmap(128, 128);
                                     }
                                     ImageListImagesLarge.Images.Add(item.Id.IntegerValue.ToString(), img);
-                                    ListViewItem item2 = new ListViewItem();
-                                    item2.Name = item.Name;
-                                    item2.Text = (string)item.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
-                                    item2.ImageKey = item.Id.IntegerValue.ToString();
-                                    item2.Tag = item.Id;
-                                    ListViewImages.Items.Add(item2);
+                                    ListViewItem listViewItem = new ListViewItem();
+                                    listViewItem.Name = item.Name;
+                                    listViewItem.Text = (string)item.GetParameterValue(BuiltInParameter.ALL_MODEL_FAMILY_NAME);
+                                    listViewItem.ImageKey = item.Id.IntegerValue.ToString();
+                                    listViewItem.Tag = item.Id;
+                                    ListViewImages.Items.Add(listViewItem);
                                 }
                             }
                         }
