@@ -106,14 +106,14 @@ namespace BelveTra.Revit.Extentions
             [MethodImpl(MethodImplOptions.Synchronized)]
             set
             {
-                EventHandler value1 = new EventHandler(btApplyFilter_Click);
+                EventHandler clickHandler = new EventHandler(btApplyFilter_Click);
                 Button button = _btApplyFilter;
                 if (button != null)
-                    button.Click -= value1;
+                    button.Click -= clickHandler;
                 _btApplyFilter = value;
                 button = _btApplyFilter;
                 if (button != null)
-                    button.Click += value1;
+                    button.Click += clickHandler;
             }
         }
 

@@ -131,25 +131,25 @@ namespace BelveTra.Revit.Extentions.Utilities
         {
             // Only the first child with a matching text is restored because of the break, and
             // later duplicates are skipped.
-            foreach (TreeState item1 in childs)
+            foreach (TreeState childState in childs)
             {
-                foreach (TreeNode node2 in node.Nodes)
+                foreach (TreeNode childNode in node.Nodes)
                 {
-                    if (node2 != null && node2.Text.Equals(item1.name))
+                    if (childNode != null && childNode.Text.Equals(childState.name))
                     {
-                        if (item1.isExpanded)
+                        if (childState.isExpanded)
                         {
-                            node2.Expand();
+                            childNode.Expand();
                         }
 
-                        if (item1.isSelected)
+                        if (childState.isSelected)
                         {
-                            tree.SelectedNode = node2;
+                            tree.SelectedNode = childNode;
                         }
 
-                        if (node2.Nodes != null && item1.childs != null)
+                        if (childNode.Nodes != null && childState.childs != null)
                         {
-                            SetChildNodeStates(node2, item1.childs, tree);
+                            SetChildNodeStates(childNode, childState.childs, tree);
                         }
 
                         break;

@@ -447,9 +447,9 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
                                     if (element != null && element.Category != null && element.Category.Id != null)
                                     {
                                         categories.Add(element.Category.Id);
-                                        ElementInfoCS element2 = new ElementInfoCS(element);
-                                        selectedElements.Add(element2);
-                                        elements.Add(element2);
+                                        ElementInfoCS selectedElementInfo = new ElementInfoCS(element);
+                                        selectedElements.Add(selectedElementInfo);
+                                        elements.Add(selectedElementInfo);
                                     }
                                 }
                                 catch { }
