@@ -1145,11 +1145,11 @@ namespace BelveTra.Revit.Extentions.Forms
         // Setting the name raises customNameTextbox_TextChanged, which can write a separator back
         // into this box and re-enter this handler.
         this.customNameTextbox.Text = format;
-        string tempCurrent = customSufixTextbox.Text;
+        string currentSuffix = customSufixTextbox.Text;
         bool isNumber = false;
         try
         {
-          int numb = Convert.ToInt32(tempCurrent);
+          int numb = Convert.ToInt32(currentSuffix);
           isNumber = true;
         }
         catch (System.Exception ex)
@@ -1167,9 +1167,9 @@ namespace BelveTra.Revit.Extentions.Forms
         }
         else
         {
-          if (IsUpper(tempCurrent))
+          if (IsUpper(currentSuffix))
           {
-            if (tempCurrent != "")
+            if (currentSuffix != "")
             {
               this.customSufixTextbox.Text = "A";
               suffix = "A";
@@ -1248,11 +1248,11 @@ namespace BelveTra.Revit.Extentions.Forms
       if (!noFamilies)
       {
         TextBox textBox = sender as TextBox;
-        string tempCurrent = textBox.Text;
+        string currentSuffix = textBox.Text;
 
         // isValidSymbol compares the all-lower and all-upper forms, so "b" is rejected when "B"
         // exists. The box stays red and OK stays disabled until the suffix is free.
-        if (!isValidSymbol(customSeparatorTextbox.Text, tempCurrent, _family))
+        if (!isValidSymbol(customSeparatorTextbox.Text, currentSuffix, _family))
         {
           textBox.BackColor = System.Drawing.Color.Red;
           textBox.ForeColor = System.Drawing.Color.Black;

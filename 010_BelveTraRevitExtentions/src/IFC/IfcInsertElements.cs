@@ -484,13 +484,13 @@ namespace BelveTra.Revit.Extentions.IFC
                     {
                         return Result.Cancelled;
                     }
-                    string tmp = Extentions.Utilities.Utilities.GetLabelFor(this._document, category);
-                    string output = Localization.GetString("messageElementsOfCategoryProceeded", cbProceeded.ToString(), tmp);
+                    string categoryLabel = Extentions.Utilities.Utilities.GetLabelFor(this._document, category);
+                    string output = Localization.GetString("messageElementsOfCategoryProceeded", cbProceeded.ToString(), categoryLabel);
                     if (totalBad > 0)
                     {
                         // The success count excludes failures: with 10 proceeded and 3 bad, the
                         // message reports 7 done and 3 failed.
-                        output = Localization.GetString("messageElementsOfCategoryProceeded", cbProceeded - totalBad, tmp);
+                        output = Localization.GetString("messageElementsOfCategoryProceeded", cbProceeded - totalBad, categoryLabel);
                         output += Environment.NewLine + string.Format(Localization.GetString("messageElementsOfCategoryFailedToProceed"), totalBad);
                     }
 

@@ -49,11 +49,11 @@ namespace BelveTra.Revit.Extentions.Migrate2014
                         {
                             try
                             {                                
-                                Document tmp = projectDoc.Document.Application.OpenDocumentFile(filePath);
-                                isDuplicated = DuplicateAllSchedules(tmp, projectDoc.Document);
+                                Document schedulesDocument = projectDoc.Document.Application.OpenDocumentFile(filePath);
+                                isDuplicated = DuplicateAllSchedules(schedulesDocument, projectDoc.Document);
                                 // The library is closed without saving; a failure on one file is
                                 // skipped and the next file is tried.
-                                tmp.Close(false);
+                                schedulesDocument.Close(false);
                             }
                             catch { }
                         }

@@ -302,7 +302,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
             List< ElementInfoCS> elements = new List<ElementInfoCS>();
             HashSet<int> categoryIds = null;
             // Starts with an empty element list; rows are added later through SetRowData.
-            bool temp = Init(uiApp, allDocuments, elements, selectedElements, categoryIds, true, ref category, false);
+            bool initialized = Init(uiApp, allDocuments, elements, selectedElements, categoryIds, true, ref category, false);
         }
 
         /// <summary>

@@ -140,7 +140,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
             {
                 // The category text arrives as the event sender. Any failure, such as a sender
                 // that is not a string, leaves the caption unchanged.
-                string temp = (string)sender;
+                string categoryName = (string)sender;
 
                 // The first separator marks where the category part starts. For example, "Insert
                 // Elements - Walls" with "Doors" becomes "Insert Elements - Doors", and with a
@@ -148,9 +148,9 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
                 int indexOfSeparator = this.Text.IndexOf(formCaptionSeparator);
                 if (indexOfSeparator != -1)
                 {
-                    if (!string.IsNullOrWhiteSpace(temp))
+                    if (!string.IsNullOrWhiteSpace(categoryName))
                     {
-                        this.Text = this.Text.Substring(0, indexOfSeparator) + formCaptionSeparator + temp;
+                        this.Text = this.Text.Substring(0, indexOfSeparator) + formCaptionSeparator + categoryName;
                     }
                     else
                     {
@@ -159,7 +159,7 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
                 }
                 else
                 {
-                    this.Text = this.Text + formCaptionSeparator + temp;
+                    this.Text = this.Text + formCaptionSeparator + categoryName;
                 }
             }
             catch { }

@@ -576,14 +576,14 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         /// </summary>
         public void UpdateTotalLineDrop(SystemTreeElement te, bool stop)
         {
-            SystemTreeElement temp = te;
+            SystemTreeElement current = te;
             double partialLineDrop = 0.0;
-            while (temp.Childs.Count > 0)
+            while (current.Childs.Count > 0)
             {
-                temp = temp.Childs[0];
-                if (stop && (temp.Element != null) && (ParameterUtilsAc.GetParameter(temp.Element, SystemGlobalParameters.PressureDropB_ParameterName) != null))
+                current = current.Childs[0];
+                if (stop && (current.Element != null) && (ParameterUtilsAc.GetParameter(current.Element, SystemGlobalParameters.PressureDropB_ParameterName) != null))
                     break;
-                partialLineDrop = partialLineDrop + temp.PressureDrop;
+                partialLineDrop = partialLineDrop + current.PressureDrop;
             }
             te.TotalLineDrop = partialLineDrop;
         }

@@ -496,8 +496,8 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
         						{
                                     try
                                     {
-        							    Parameter tmpTrueOrfalseParameter = ParameterUtilsAc.GetParameter(te.Element, SystemGlobalParameters.DesignPoint_ParameterName);
-        							    if (tmpTrueOrfalseParameter != null)
+        							    Parameter designPointParameter = ParameterUtilsAc.GetParameter(te.Element, SystemGlobalParameters.DesignPoint_ParameterName);
+        							    if (designPointParameter != null)
         							    {
         							    	showDesignPointParameterMissing = false;
         							    }
