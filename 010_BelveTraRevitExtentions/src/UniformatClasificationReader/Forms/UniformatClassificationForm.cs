@@ -43,7 +43,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
         /// <summary>
         /// A read cursor into lines shared by all ReadLines recursion levels.
         /// </summary>
-        private int i = 1;
+        private int lineIndex = 1;
         public Dictionary<int, string> LevelNameDic = new Dictionary<int, string>();
 
         private static int height;
@@ -109,7 +109,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
 
         private void ReadKeyNotes(string path)
         {
-            i = 1;
+            lineIndex = 1;
             // Lines are read from disk only once per form. A second call rebuilds the table from
             // the cached lines.
             if (lines is null || (!(lines is null) && lines.Count == 0))
@@ -323,20 +323,20 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
         }
 
         /// <summary>
-        /// Builds the tree from the shared cursor i, not from j. Deeper lines become children of
+        /// Builds the tree from the shared cursor lineIndex, not from j. Deeper lines become children of
         /// entry and recurse. A level-1 line at level 1 starts a new root. Any other line at the
-        /// same or a shallower level returns without advancing i, so a caller higher up reads that
+        /// same or a shallower level returns without advancing lineIndex, so a caller higher up reads that
         /// line again. For example, levels 1,2,3,2,1 give A{B{C},D} and then a second root E.
         /// </summary>
         private void ReadLines(UniformatEntry entry, int level)
         {
-            for (int j = i; j < lines.Count; j++)
+            for (int j = lineIndex; j < lines.Count; j++)
             {
-                // A recursive call has moved i past every line it consumed, so j jumps to i and
+                // A recursive call has moved lineIndex past every line it consumed, so j jumps to lineIndex and
                 // those lines are not read twice.
-                if (!(i == j))
+                if (!(lineIndex == j))
                 {
-                    j = i;
+                    j = lineIndex;
                 }
 
                 if (j < lines.Count)
@@ -364,7 +364,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
                         _dt.Rows.Add(row);
 
                         entry.Childs.Add(newEntry);
-                        i++;
+                        lineIndex++;
 
                         ReadLines(newEntry, l);
                     }
@@ -390,7 +390,7 @@ namespace BelveTra.Revit.Extentions.UniformatClasificationReader.Forms
                             }
                             _dt.Rows.Add(row);
 
-                            i++;
+                            lineIndex++;
 
                             ReadLines(newEntry, l);
                         }
