@@ -67,8 +67,7 @@ namespace BelveTra.Revit.Extentions.Migrate2013.Schedules
             fieldBuilder.SetDocumentation(_documentation); // set the documentation string
             // Finish registers the schema for the session, so a second CreateSchema with the same
             // GUID is avoided by the Lookup in GetOrCreateSchema.
-            Schema schema = sb.Finish(); // register and return the Schema
-            return schema;
+            return sb.Finish(); // register and return the Schema
         }
 
         /// <summary>
