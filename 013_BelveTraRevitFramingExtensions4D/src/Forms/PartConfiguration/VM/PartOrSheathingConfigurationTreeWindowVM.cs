@@ -217,28 +217,28 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
             divisionPrTreeProvider.Data = sas.SheatingLayoutSettings;
             TreeNodes.Add(divisionPrTreeProvider);
 
-            var Layout_Tab2 = new GenericMouseMoveChangeImageTabProviderBase("SheatingMarkTabSingleLayer",
+            var markTab = new GenericMouseMoveChangeImageTabProviderBase("SheatingMarkTabSingleLayer",
                     FramingLocalizationUtils.GetString("globalCaptionSheathingMark"),
                     "pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component\\Forms\\PartConfiguration\\Resources\\NonSheathingParts\\Images\\Tabs\\Mark\\",
                      "Sheathing_MarkTree_Tab1");
-            Layout_Tab2.Data = sas.SheatingMarkSettings;
+            markTab.Data = sas.SheatingMarkSettings;
             string SheatingMarkTreeProviderText = Ac.Mui.Localization.GetString("globalCaptionSheathingMark");
             TreeViewTabProviders SheatingMarkTreeProviderTabs = new TreeViewTabProviders();
-            SheatingMarkTreeProviderTabs.Add(Layout_Tab2);
+            SheatingMarkTreeProviderTabs.Add(markTab);
             TreeViewNodeProvider SheatingMarkTreeProvider = new TreeViewNodeProvider(SheatingMarkTreeProviderText, SheatingMarkTreeProviderTabs, "SheathingMark");
             SheatingMarkTreeProvider.ImageResourceName = TreeImagesBasePathPartConf + "SheathingLayoutTree.png";
             SheatingMarkTreeProvider.Data = sas.SheatingMarkSettings;
             TreeNodes.Add(SheatingMarkTreeProvider);
 
 
-            var Layout_Tab3 = new GenericMouseMoveChangeImageTabProviderBase("AdditionalOpeningOffsetTabTabSingleLayer",
+            var openingOffsetTab = new GenericMouseMoveChangeImageTabProviderBase("AdditionalOpeningOffsetTabTabSingleLayer",
                     FramingLocalizationUtils.GetString("globalCaptionOpening"),
                     "pack://application:,,,/BelveTra.Revit.FramingExtensions4D;component\\Forms\\PartConfiguration\\Resources\\NonSheathingParts\\Images\\Tabs\\Opening\\",
                      "Sheathing_OpeningTree_Tab1");
-            Layout_Tab3.Data = sas.AdditionalOpeningOffsets;
+            openingOffsetTab.Data = sas.AdditionalOpeningOffsets;
             string AdditionalOpeningOffestTreeProviderText = Ac.Mui.Localization.GetString("globalCaptionOpening");
             TreeViewTabProviders AdditionalOpeningOffestTreeProviderTabs = new TreeViewTabProviders();
-            AdditionalOpeningOffestTreeProviderTabs.Add(Layout_Tab3);
+            AdditionalOpeningOffestTreeProviderTabs.Add(openingOffsetTab);
             TreeViewNodeProvider AdditionalOpeningOffestTreeProvider = new TreeViewNodeProvider(AdditionalOpeningOffestTreeProviderText, AdditionalOpeningOffestTreeProviderTabs, "Opening");
             AdditionalOpeningOffestTreeProvider.ImageResourceName = TreeImagesBasePathPartConf + "OpeningTree.png";
             AdditionalOpeningOffestTreeProvider.Data = sas.AdditionalOpeningOffsets;
@@ -451,11 +451,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
             var SheatingMarkOuterTab = new SheatingMarkOuterTabProvider();
             SheatingMarkOuterTab.Data = sas.SheatingMarkSettings.OuterSheathing;
 
-            string Layout_TabProviderText = Ac.Mui.Localization.GetString("globalCaptionSheathingMark");
+            string SheatingMarkTreeProviderText = Ac.Mui.Localization.GetString("globalCaptionSheathingMark");
             TreeViewTabProviders SheatingMarkTreeProviderTabs = new TreeViewTabProviders();
             SheatingMarkTreeProviderTabs.Add(SheatingMarkInnerTab);
             SheatingMarkTreeProviderTabs.Add(SheatingMarkOuterTab);
-            TreeViewNodeProvider SheatingMarkTreeProvider = new TreeViewNodeProvider(Layout_TabProviderText, SheatingMarkTreeProviderTabs, "SheathingMark");
+            TreeViewNodeProvider SheatingMarkTreeProvider = new TreeViewNodeProvider(SheatingMarkTreeProviderText, SheatingMarkTreeProviderTabs, "SheathingMark");
             SheatingMarkTreeProvider.ImageResourceName = TreeImagesBasePathSheathingConf + "SheathingLayoutTree.png";
             SheatingMarkTreeProvider.Data = sas.SheatingMarkSettings;
             TreeNodes.Add(SheatingMarkTreeProvider);
@@ -492,8 +492,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
              
             // This tab edits TConnectionSettings.Settings and is placed under the T node further
             // down, not under the L node being built here.
-            var connLSettings = new ConnectionTabProvider();
-            connLSettings.Data = sas.TConnectionSettings.Settings;
+            var connTSettings = new ConnectionTabProvider();
+            connTSettings.Data = sas.TConnectionSettings.Settings;
 
             string L_TreeProviderText = Ac.Mui.Localization.GetString("globalCaptionLConnection");
             TreeViewTabProviders L_TreeProviderTabs = new TreeViewTabProviders();
@@ -595,7 +595,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
 
             string T_TreeProviderText = Ac.Mui.Localization.GetString("globalCaptionTConnection");
             TreeViewTabProviders T_TreeProviderTabs = new TreeViewTabProviders();
-            T_TreeProviderTabs.Add(connLSettings);
+            T_TreeProviderTabs.Add(connTSettings);
             TreeViewNodeProvider T_TreeProvider = new TreeViewNodeProvider(T_TreeProviderText, T_TreeProviderTabs, "TConnection");
             T_TreeProvider.ImageResourceName = TreeImagesBasePathSheathingConf + "TConnectionTree.png";
             T_TreeProvider.Data = sas.TConnectionSettings;
