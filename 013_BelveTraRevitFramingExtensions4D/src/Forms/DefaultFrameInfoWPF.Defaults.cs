@@ -109,8 +109,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             // The shared ToolSettings takes the instance parameter fields of this frame's settings
             // before both tool-settings view models are built on it.
             ToolSettings conf = ToolSettings.GetConfig();
-            ToolSettings tmpSettigs = _defaultsFrameInfo.DefaultWallFrame.ToolsSettings;
-            conf.SetInstanceParameterFields(tmpSettigs);
+            ToolSettings toolsSettings = _defaultsFrameInfo.DefaultWallFrame.ToolsSettings;
+            conf.SetInstanceParameterFields(toolsSettings);
 
             instanceToolSettingsVM = new Classes.DataClasses.DefaultConfig.ViewModel.InstanceToolSettingsVM(conf, ct);
 
@@ -150,9 +150,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             tab1.ImageResourceName = treeInfo.CommonSettings.ResourceImage;
             treeTabs.Add(tab1);
 
-            // Plates get their formula flag from tmpSettigs, the same ToolsSettings object read on
+            // Plates get their formula flag from toolsSettings, the same ToolsSettings object read on
             // entry.
-            _plateVmsManager = new PlateVmsManager(doc, _defaultsFrameInfo, _eventAggregator, tmpSettigs.EnableFormulasForWoodElements);
+            _plateVmsManager = new PlateVmsManager(doc, _defaultsFrameInfo, _eventAggregator, toolsSettings.EnableFormulasForWoodElements);
             _plateVmsManager.Create(beamCache, ct, st, _typesFilter);
 
             ObservableCollectionEx<IRuleParameterExtendedProvider> provList2 = new ObservableCollectionEx<IRuleParameterExtendedProvider>();

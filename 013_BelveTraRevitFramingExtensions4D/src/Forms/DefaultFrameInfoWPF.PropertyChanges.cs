@@ -333,12 +333,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
                             // First throws when no SPACING parameter exists, so the null check
                             // below never fires; the throw is swallowed by the outer catch and the
                             // spacing-type switch is then skipped.
-                            var ror = _defaultsFrameInfo.DefaultVerticalStudsInfo.RuleParameters.First(x => x.Name == "SPACING");
+                            var spacingParameter = _defaultsFrameInfo.DefaultVerticalStudsInfo.RuleParameters.First(x => x.Name == "SPACING");
 
-                            if (ror != null)
+                            if (spacingParameter != null)
                             {
-                                ror.IsVisible = true;
-                                ror.ReadOnly = false;
+                                spacingParameter.IsVisible = true;
+                                spacingParameter.ReadOnly = false;
                             }
 
                             var vm = rp.ValueObject as VerticalSpacingVM;
@@ -361,10 +361,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
                                 // visible, editable state set above for every other spacing type.
                                 case SpacingType.FreeBoth:
 
-                                    if (ror != null)
+                                    if (spacingParameter != null)
                                     {
-                                        ror.IsVisible = false;
-                                        ror.ReadOnly = true;
+                                        spacingParameter.IsVisible = false;
+                                        spacingParameter.ReadOnly = true;
                                     }
                                     break;
                             }
@@ -397,9 +397,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             {
                 if (ruleParameters != null)
                 {
-                    var ror = ruleParameters.FindParameter("ruleParG");
+                    var previewParameter = ruleParameters.FindParameter("ruleParG");
 
-                    if (ror != null && ror.IsVisible)
+                    if (previewParameter != null && previewParameter.IsVisible)
                     {
                         // Matches by Contains, so the first parameter whose name includes
                         // ruleBeamType supplies the element id.

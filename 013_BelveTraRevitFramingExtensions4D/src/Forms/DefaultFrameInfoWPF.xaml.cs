@@ -270,7 +270,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
                 // The right spacing is computed from what remains after the left offset, right
                 // offset and first spacing are taken from the width. For example, with width 5000,
                 // offsets 50 and 50 and newDGL1 600, the function gets 4300.
-                var tmp_1 = CommonFrameInfo.RecalculateDglrFromSpacing(
+                var remainderSpacing = CommonFrameInfo.RecalculateDglrFromSpacing(
                     l - leftOffset - rightOffset - newDGL1,
                     newSPLM,
                     true,
@@ -278,13 +278,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
 
                 // A zero result from the remainder calculation is replaced by the stud size, so
                 // the right spacing is never written as zero by this branch.
-                if (DoubleUtilities.IsDoublesEqual(tmp_1, 0))
+                if (DoubleUtilities.IsDoublesEqual(remainderSpacing, 0))
                 {
                     newDGR1 = newSPLM;
                 }
                 else
                 {
-                    newDGR1 = tmp_1;
+                    newDGR1 = remainderSpacing;
                 }
 
 
