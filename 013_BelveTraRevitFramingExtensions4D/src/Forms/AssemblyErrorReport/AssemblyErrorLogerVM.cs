@@ -59,8 +59,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.AssemblyErrorReport {
                     if(AssemblyErrorLoger.SDCNames.Count > 1) { SDCName = "-Various-"; }
                 }
 
-                AssemblyErrorLogItem temp = LogItems.FirstOrDefault(x => !string.IsNullOrWhiteSpace(x.GetProjectName()));
-                if (temp != null) { ProjectName = Localization.GetString("labelCurrentProject", "Current Project") + " - " +  temp.GetProjectName(); }
+                AssemblyErrorLogItem itemWithProjectName = LogItems.FirstOrDefault(x => !string.IsNullOrWhiteSpace(x.GetProjectName()));
+                if (itemWithProjectName != null) { ProjectName = Localization.GetString("labelCurrentProject", "Current Project") + " - " +  itemWithProjectName.GetProjectName(); }
 
                 CreatedUpdatedCount = LogItems.Count(x => x.TypeOfLogItem == ReportItemType.AssemblyCreated);
 

@@ -428,18 +428,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.RP
         /// <returns></returns>
         public bool GetValueBoolean()
         {
-            bool boo = false;
+            bool valueBoolean = false;
 
             try
             {
                 // Only "true" or "false" in any letter case parse, so "1" or "yes" give false.
                 // This matches the "True" and "False" that Convert.ToString writes in
                 // CreateBooleanParameter.
-                boo = Convert.ToBoolean(ValueString);
+                valueBoolean = Convert.ToBoolean(ValueString);
             }
             catch (Exception) { }
 
-            return boo;
+            return valueBoolean;
         }
 
         /// <summary>

@@ -233,8 +233,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model
             {
                 if (this._splitVerticalyNearOpeningType == SplitVerticalyNearOpeningType.Invalid)
                 {
-                    bool flag = this.VerticalSplitOnOpeningSide || this.SplitOnOpeningSide;
-                    if (flag)
+                    bool splitOnOpeningSide = this.VerticalSplitOnOpeningSide || this.SplitOnOpeningSide;
+                    if (splitOnOpeningSide)
                         this._splitVerticalyNearOpeningType = SplitVerticalyNearOpeningType.OnOpeningSide;
                     else
                         this._splitVerticalyNearOpeningType = SplitVerticalyNearOpeningType.None;

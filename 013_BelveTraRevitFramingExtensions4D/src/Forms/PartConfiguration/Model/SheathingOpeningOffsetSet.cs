@@ -65,8 +65,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model
         {
             if (this.Offset != null)
             {
-                var retB = DoubleUtilities.IsDoublesEqual(Offset.LeftOffset, 0) && DoubleUtilities.IsDoublesEqual(Offset.RightOffset, 0);
-                return !retB;
+                var bothOffsetsZero = DoubleUtilities.IsDoublesEqual(Offset.LeftOffset, 0) && DoubleUtilities.IsDoublesEqual(Offset.RightOffset, 0);
+                return !bothOffsetsZero;
             }
 
             return false;
