@@ -325,10 +325,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Rules {
         /// for a literal underscore in access-key text. Example: "Plate_A", "T1" gives "\"Plate__A
         /// : T1\"".
         /// </summary>
-        private string PutIntoQuotes(string value, string value2) {
-            string rustedValue = "\"" + value + " : " + value2 + "\"";
-            rustedValue = rustedValue.Replace("_", "__");
-            return rustedValue;
+        private string PutIntoQuotes(string familyName, string typeName) {
+            string quotedValue = "\"" + familyName + " : " + typeName + "\"";
+            quotedValue = quotedValue.Replace("_", "__");
+            return quotedValue;
         }
         /// <summary>
         /// On Property changed
