@@ -275,22 +275,22 @@ namespace BelveTra.Revit.FramingExtensions4D
             }
             else if (AppDomainUtils.ConfigAppDomain.GetValue("ApplicationData_SubProductD47", "") == "SmartViews")
             {
-                string path1 = Path.Combine(AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "View Configurations");
-                string path2 = Path.Combine(AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "Views", "View Configurations");
+                string oldConfigPath = Path.Combine(AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "View Configurations");
+                string newConfigPath = Path.Combine(AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "Views", "View Configurations");
 
                 // Moves the old "View Configurations" folder under "Views" only when the new
                 // location does not exist yet, so existing configurations there are never
                 // overwritten. This step is outside any try block, so an IO failure here reaches
                 // the caller.
-                if (Directory.Exists(path1) && !Directory.Exists(path2))
+                if (Directory.Exists(oldConfigPath) && !Directory.Exists(newConfigPath))
                 {
                     //create dir
                     Directory.CreateDirectory(Path.Combine(AppDomainUtils.ApplicationData.GetApplicationDataAndToolFolder(), "Views"));
                     //move it to new place:
-                    Directory.Move(path1, path2);
+                    Directory.Move(oldConfigPath, newConfigPath);
                 }
 
-                return path2;
+                return newConfigPath;
             }
 
             // Every other product uses the view configuration folder under the

@@ -23,12 +23,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions
         FieldInfo field = enumValue.GetType().GetField(enumValue.ToString());
         if (field != null)
         {
-          LocalizationKeyAttribute[] attributes1 = (LocalizationKeyAttribute[]) field.GetCustomAttributes(typeof (LocalizationKeyAttribute), false);
-          if (attributes1.Any<LocalizationKeyAttribute>())
-            return attributes1[0].GetLocalizedString((Func<string, string, string>) ((key, defaultValue) => FramingLocalizationUtils.GetString(key, defaultValue)));
-          LocalizedAttribute[] attributes2 = (LocalizedAttribute[]) field.GetCustomAttributes(typeof (LocalizedAttribute), false);
-          if (attributes2.Length != 0 && !string.IsNullOrEmpty(attributes2[0].Description))
-            return attributes2[0].Description;
+          LocalizationKeyAttribute[] keyAttributes = (LocalizationKeyAttribute[]) field.GetCustomAttributes(typeof (LocalizationKeyAttribute), false);
+          if (keyAttributes.Any<LocalizationKeyAttribute>())
+            return keyAttributes[0].GetLocalizedString((Func<string, string, string>) ((key, defaultValue) => FramingLocalizationUtils.GetString(key, defaultValue)));
+          LocalizedAttribute[] localizedAttributes = (LocalizedAttribute[]) field.GetCustomAttributes(typeof (LocalizedAttribute), false);
+          if (localizedAttributes.Length != 0 && !string.IsNullOrEmpty(localizedAttributes[0].Description))
+            return localizedAttributes[0].Description;
         }
       }
       // Empty means no text found; callers such as EnumerationExtension treat it as a signal to
