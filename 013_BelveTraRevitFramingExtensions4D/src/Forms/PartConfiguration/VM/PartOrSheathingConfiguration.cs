@@ -123,7 +123,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM
                     config.ConfigurationName = (config.ConfigurationName.Replace("Instance of - ", ""));
                 }
 
-                config.ConfigurationName = ((string)(config.ConfigurationName + (" (" + (edited + ")"))));
+                config.ConfigurationName = (config.ConfigurationName + (" (" + (edited + ")")));
                 // A fresh GUID gives the edited copy its own identity, separate from the template
                 // it came from.
                 config.GUID = (Guid.NewGuid().ToString());

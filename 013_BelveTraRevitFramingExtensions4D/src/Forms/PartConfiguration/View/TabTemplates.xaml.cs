@@ -42,7 +42,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View
                         {
                             // ToList copies the list so RemoveAll does not change the bound source
                             // collection.
-                            List<ElementAndIdAndName> items = ((List<ElementAndIdAndName>)((List<ElementAndIdAndName>)values[0])).ToList();
+                            List<ElementAndIdAndName> items = ((List<ElementAndIdAndName>)values[0]).ToList();
                             ElementId FilterCatId = (ElementId)values[1];
 
                             if (FilterCatId != ElementId.InvalidElementId)
@@ -62,7 +62,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.View
                         }
                         else if (values[2] is ElementId)
                         {
-                            List<ElementAndIdAndName> items = ((List<ElementAndIdAndName>)((List<ElementAndIdAndName>)values[0])).ToList();
+                            List<ElementAndIdAndName> items = ((List<ElementAndIdAndName>)values[0]).ToList();
 
                             ElementId FilterCatId = (ElementId)values[2];
                             if (FilterCatId != ElementId.InvalidElementId)
