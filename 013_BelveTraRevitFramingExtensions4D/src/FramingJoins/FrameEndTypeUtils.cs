@@ -373,8 +373,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins
                 foreach (System.Text.RegularExpressions.Match match in m)
                 {
                     var ycount = match.Groups["YCount"].Value;
-                    int n = int.Parse(ycount);
-                    return n;
+                    return int.Parse(ycount);
                 }
             }
             catch { }
@@ -393,8 +392,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins
                 foreach (System.Text.RegularExpressions.Match match in m)
                 {
                     var ycount = match.Groups["YCount"].Value;
-                    int n = int.Parse(ycount);
-                    return n;
+                    return int.Parse(ycount);
                 }
             }
             catch { }

@@ -65,8 +65,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins
                 foreach (System.Text.RegularExpressions.Match match in m)
                 {
                     var ycount = match.Groups["YCount"].Value;
-                    int n = int.Parse(ycount);
-                    return n;
+                    return int.Parse(ycount);
                 }
             }
             catch { }
@@ -85,8 +84,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins
                 foreach (System.Text.RegularExpressions.Match match in m)
                 {
                     var ycount = match.Groups["YCount"].Value;
-                    int n = int.Parse(ycount);
-                    return n;
+                    return int.Parse(ycount);
                 }
             }
             catch { }
@@ -102,8 +100,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins
                 foreach (System.Text.RegularExpressions.Match match in m)
                 {
                     var ycount = match.Groups["YCount"].Value;
-                    int n = int.Parse(ycount);
-                    return n;
+                    return int.Parse(ycount);
                 }
             }
             catch { }
@@ -120,8 +117,7 @@ namespace BelveTra.Revit.FramingExtensions4D.FramingJoins
                 foreach (System.Text.RegularExpressions.Match match in m)
                 {
                     var xcount = match.Groups["XCount"].Value;
-                    int n = int.Parse(xcount);
-                    return n;
+                    return int.Parse(xcount);
                 }
             }
             catch { }

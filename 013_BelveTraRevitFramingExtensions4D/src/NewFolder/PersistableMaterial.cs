@@ -73,8 +73,7 @@ namespace BelveTra.Revit.FramingExtensions4D.NewFolder
             get
             {
                 // Id -1 gives the invalid element id.
-                var el = new ElementId(Id);
-                return el;
+                return new ElementId(Id);
             }
             set
             {

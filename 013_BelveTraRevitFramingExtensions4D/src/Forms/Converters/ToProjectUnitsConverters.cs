@@ -34,8 +34,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                         // document of its own. ConvertBack therefore needs Convert to have run
                         // first.
                         Document = document;
-                        string result = MyUnit.ConvertLengthFromApiToVisibleStringValue(value, document, false, null, -1);
-                        return result;
+                        return MyUnit.ConvertLengthFromApiToVisibleStringValue(value, document, false, null, -1);
                     }
                 }
             }
@@ -83,8 +82,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                     if (document != null)
                     {
                         Document = document;
-                        string result = MyUnit.ConvertLengthFromApiToVisibleStringValue(value, document, false, null, -1);
-                        return result;
+                        return MyUnit.ConvertLengthFromApiToVisibleStringValue(value, document, false, null, -1);
                     }
                 }
             }
@@ -131,8 +129,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                                 case StorageEnum.Boolean:
                                     // Boolean storage is 1 for true. The result returned is a
                                     // bool, not a string.
-                                    bool result = int.Parse(values[0].ToString()) == 1 ? true : false;
-                                    return result;
+                                    return int.Parse(values[0].ToString()) == 1 ? true : false;
                             }
                         }
 
@@ -145,8 +142,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                     if (document != null)
                     {
                         Document = document;
-                        string result = MyUnit.ConvertLengthFromApiToVisibleStringValue(value, document, true, null, -1);
-                        return result;
+                        return MyUnit.ConvertLengthFromApiToVisibleStringValue(value, document, true, null, -1);
                     }
                 }
             }
@@ -233,8 +229,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                     if (document != null)
                     {
                         Document = document;
-                        string result = MyUnit.ConvertAngleFromApiToVisibleStringValue(value, document, false, null, -1);
-                        return result;
+                        return MyUnit.ConvertAngleFromApiToVisibleStringValue(value, document, false, null, -1);
                     }
                 }
             }

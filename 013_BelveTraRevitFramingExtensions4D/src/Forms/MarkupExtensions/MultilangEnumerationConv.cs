@@ -32,8 +32,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.MarkupExtensions
         public object ConvertBack(object value, Type targetType, object parameter,
             System.Globalization.CultureInfo culture)
         {
-            var str = "AA";
-            return str;
+            return "AA";
         }
         /// <summary>
         /// Order: a LocalizedAttribute Description, then a LocalizationKeyAttribute resolved

@@ -50,8 +50,7 @@ namespace BelveTra.Revit.FramingExtensions4D.ViewModels.SmartWalls
             FieldBuilder fieldBuilder = schemaBuilder.AddMapField(_fieldName, typeof(string), typeof(string));
             fieldBuilder.SetDocumentation(_documentation);
 
-            Schema schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
 
         public static Schema GetSchema()

@@ -93,8 +93,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.CncExporter.DataClasses
             {
                 // First throws when no command matches; that is caught, so a missing command
                 // returns null, and per the comment above such a command is not exported.
-                CncCommandInfo com = CncCommands.First(x => x.Command == command);
-                return com;
+                return CncCommands.First(x => x.Command == command);
             }
             catch
             {

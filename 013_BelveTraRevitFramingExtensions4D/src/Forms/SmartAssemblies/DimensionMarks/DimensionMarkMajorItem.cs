@@ -28,8 +28,7 @@ public class DimensionMarkMajorItem : DimensionMarkMajorItemBase
     /// </summary>
     public DimensionMarkMajorItem GetCopy()
     {
-        var copy = (DimensionMarkMajorItem)MemberwiseClone();
-        return copy;
+        return (DimensionMarkMajorItem)MemberwiseClone();
     }
 }
 
@@ -70,7 +69,6 @@ public class DimensionMarksVm : DimensionMarksBase<DimensionMarkMajorItem>
 
     public DimensionMarksVm GetCopy()
     {
-        var copy = ObjectCopier.CloneXML<DimensionMarksVm>(this);
-        return copy;
+        return ObjectCopier.CloneXML<DimensionMarksVm>(this);
     }
 }

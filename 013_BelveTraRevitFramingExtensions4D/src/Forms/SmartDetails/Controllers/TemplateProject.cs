@@ -20,8 +20,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
 
         public IRepository<ConfigurationPathConfig> GetConfigureTemplateProjectRepository()
         {
-            var repository = ConfigurationPathConfig.ConstructRepository(BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName(@"TemplateProjectPathSettings.xml", false), new DefaultSettingsFactory());
-            return repository;
+            return ConfigurationPathConfig.ConstructRepository(BelveTra.Utilities.AppDomainUtils.ApplicationData.GetFileName(@"TemplateProjectPathSettings.xml", false), new DefaultSettingsFactory());
         }
 
         /// <summary>

@@ -63,12 +63,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                     {
                         if (!allowComparison.Value)
                         {
-                            var collection = newList.Where(x => !IsRelativeDistance(x.Value)).ToArray();
-                            return collection;
+                            return newList.Where(x => !IsRelativeDistance(x.Value)).ToArray();
                         }
 
-                        var collection1 = newList.Where(x => IsFixedNumberOrRelativeDistance(x.Value)).ToArray();
-                        return collection1;
+                        return newList.Where(x => IsFixedNumberOrRelativeDistance(x.Value)).ToArray();
                     }
                 }
             }catch { }
