@@ -172,9 +172,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure
             var groupedFacesByNormal = facesToMeasure.GroupBy(f => (f.T ?? Transform.Identity).OfVector(f.Face.ComputeNormal(UV.Zero)), _pointEqualityComparer);
 
 
-            var result = new Model.DTOs.FacesMeasurement(MeasureFaces(groupedFacesByNormal), 
+            return new Model.DTOs.FacesMeasurement(MeasureFaces(groupedFacesByNormal), 
                 faceSize?.Horizontal, faceSize?.Vertical);
-            return result;
         }
 
         /// <summary>
@@ -204,11 +203,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure
 
             // This overload yields only face lengths; both size measurements are placeholders
             // built from zero vectors.
-            FacesMeasurement result = new FacesMeasurement(faces.Select(f => f.GetLengthMeasurement()),
+            return new FacesMeasurement(faces.Select(f => f.GetLengthMeasurement()),
                 new Measurement(XYZ.Zero, XYZ.Zero),
                 new Measurement(XYZ.Zero, XYZ.Zero));
-
-            return result;
         }
 
         private IEnumerable<Measurement> MeasureFaces(IEnumerable<IGrouping<XYZ, FaceAndTransfom>> groupedFacesByNormal)

@@ -27,12 +27,10 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure
 
         public TextNoteFormulaEvaluator Create()
         {
-            TextNoteFormulaEvaluator textNoteFormulaEvaluator = new TextNoteFormulaEvaluator(
+            return new TextNoteFormulaEvaluator(
                         new SmartDimensionTextNoteParameterEvaluator(_doc, _documentParameterProvider).Evaluate,
                         GetSmartDimensionsMeasuredElementCountWithoutTotal,
                         element => ElementGroupingByMeasureConfig.GetGroupId(element));
-
-            return textNoteFormulaEvaluator;
         }
 
         /// <summary>

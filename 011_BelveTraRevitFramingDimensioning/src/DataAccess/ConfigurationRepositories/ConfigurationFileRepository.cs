@@ -35,9 +35,7 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.ConfigurationRepositorie
 
             // Full paths are reduced to bare names here, because DeserializeConfiguration rebuilds
             // the path and appends ".xml".
-            var configs = DeserializeConfigurations(fileNames.Select(n => Path.GetFileNameWithoutExtension(n)));
-
-            return configs;
+            return DeserializeConfigurations(fileNames.Select(n => Path.GetFileNameWithoutExtension(n)));
         }
 
         public Maybe<T> Get(string name)

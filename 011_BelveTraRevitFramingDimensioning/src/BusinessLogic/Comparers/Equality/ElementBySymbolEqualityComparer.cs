@@ -24,8 +24,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality
             var parameter = element.get_Parameter(BuiltInParameter.ELEM_TYPE_PARAM);
             if (parameter != null)
             {
-                var symbolId = parameter.AsElementId().IntegerValue;
-                return symbolId;
+                return parameter.AsElementId().IntegerValue;
             }
 
             // -1 when there is no type parameter, so all such elements share one value.

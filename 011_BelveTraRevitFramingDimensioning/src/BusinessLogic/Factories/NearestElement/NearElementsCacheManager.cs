@@ -33,9 +33,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
             // treats unknown elements as having no box.
             _intersectionCache.AddToCache(all_near);
 
-            var intersected = _intersectionCache.GetIntersected(mainElement, transforms, settings.SearchingDistance,all_near);
-
-            return intersected;
+            return _intersectionCache.GetIntersected(mainElement, transforms, settings.SearchingDistance,all_near);
         }
     }
     /// <summary>

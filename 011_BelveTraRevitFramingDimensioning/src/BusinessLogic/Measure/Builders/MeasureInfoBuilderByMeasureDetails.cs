@@ -130,8 +130,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Builders
             {
                 strategies.Add(new ElementEmptyEqualityComparer());
             }
-            var strategy = new AndCompositeEqualityComparer<Element>(strategies);
-            return strategy;
+            return new AndCompositeEqualityComparer<Element>(strategies);
         }
 
         private IEqualityComparer<Element> GetElementGroup(IGetRepositoryWithCategoryAndId<DisplayModel<ElementComparerModel>> repository, string id, string name)

@@ -84,7 +84,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Builders
             // Info-level joining is left empty here; the cross-tab merge is done elsewhere.
             IMeasurementJoinStrategy joinStrategy = new EmptyMeasurementJoinStrategy();
 
-            var measureInfo = new MeasureInfo(details,
+            return new MeasureInfo(details,
                 factory.Create(elementPositionInView, details, details.MeasurementsSide),
                 joinStrategy,
                 GetElementGroupingStrategy(groupingModels, _elementGroupRepository),
@@ -92,8 +92,6 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Builders
             {
                 NearestElementMeasurementStrategyFactory = nearestElementFactory
             };
-
-            return measureInfo;
         }
         #endregion
         #region Private Methods
@@ -117,9 +115,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Builders
             {
                 eqC.Add(new ElementEmptyEqualityComparer());
             }
-            var comparer = new AndCompositeEqualityComparer<Element>(eqC);
-
-            return comparer;
+            return new AndCompositeEqualityComparer<Element>(eqC);
         }
         /// <summary>
         /// Looks the group up by id first, then falls back to a case-insensitive name match.

@@ -90,9 +90,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Combination
                 _view.Document,
                 _view);
 
-            var hostMeasurable = new ElementMeasureFactory().Create(helperBase);
-
-            return hostMeasurable;
+            return new ElementMeasureFactory().Create(helperBase);
         }
 
     }

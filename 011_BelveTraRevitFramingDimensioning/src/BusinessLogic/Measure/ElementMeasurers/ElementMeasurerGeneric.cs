@@ -150,9 +150,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
                 out createdTags,
                 createTextNotes, createTags, splitDimensions, positionStrategyProvider, moveOutIntersectedDimensionText);
 
-            var retVal = createdDimensionsAndSettings.Select(x => x.Item1).ToList();
-
-            return retVal;
+            return createdDimensionsAndSettings.Select(x => x.Item1).ToList();
         }
 
 
@@ -606,12 +604,10 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
                 manager.Add(faceMeasurement.TotalHorizontal);
             }
 
-            var retVal = manager.UniqueMeasurements
+            return manager.UniqueMeasurements
                 .SelectMany(m => _dimensioner.CreateDimension(view, m))
                 .Where(d => d != null)
                 .ToList(); 
-
-            return retVal;
         }
 
         /// <summary>

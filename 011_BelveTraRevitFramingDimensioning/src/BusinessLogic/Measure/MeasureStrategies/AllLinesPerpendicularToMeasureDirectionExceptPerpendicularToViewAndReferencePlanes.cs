@@ -135,12 +135,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     var referenceConverter = element.GetReferenceConverter();
                     // Each reference is paired with the curve midpoint in model coordinates, and
                     // the reference is converted so it is valid for a linked element.
-                    var r = findedPlanes.Select(x =>
+                    return findedPlanes.Select(x =>
                             new Tuple<XYZ, Reference>((x.Item2.Item2.Item1).OfPoint(CurveUtils.GetMiddlePointOfCurve(x.Item2.Item1)),
                                 referenceConverter((x.Item2.Item1.Reference)))
                         )
                         .ToList();
-                    return r;
                 }
             }
             catch

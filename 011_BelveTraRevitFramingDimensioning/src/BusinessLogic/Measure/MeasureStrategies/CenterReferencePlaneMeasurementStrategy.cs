@@ -19,9 +19,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         protected override List<Tuple<Line, Tuple<Transform, XYZ>>> GetReferencePlaneLines(
             IEnumerable<Tuple<Line, Tuple<Transform, XYZ>>> lines, FamilyInstance fi)
         {
-            var list = lines.Where(x =>
+            return lines.Where(x =>
                 fi.GetReferenceType(x.Item1.Reference).IsCenterReferencePlane()).ToList();
-            return list;
         }
     }
 }

@@ -193,11 +193,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         /// </summary>
         protected virtual List<Tuple<Line, Tuple<Transform, XYZ>>> GetReferencePlaneLines(IEnumerable<Tuple<Line, Tuple<Transform, XYZ>>> lines, FamilyInstance fi)
         {
-            var refLines =
+            return 
                 lines.Where(x => fi.GetReferenceType(x.Item1.Reference).IsNamedReferencePlane())
                            .ToList();
-
-            return refLines;
         }
 
         #endregion

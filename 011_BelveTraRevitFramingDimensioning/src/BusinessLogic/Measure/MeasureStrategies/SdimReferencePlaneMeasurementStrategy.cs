@@ -31,8 +31,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         {
             Predicate<string> isNameValid = name => name != null && _validRefPlaneNames.Any(nameFilter => name.Contains(nameFilter));
             // A reference with no name yields null, which the predicate rejects.
-            var list = lines.Where(x => isNameValid(fi.GetReferenceName(x.Item1.Reference)?.ToLower())).ToList();
-            return list;
+            return lines.Where(x => isNameValid(fi.GetReferenceName(x.Item1.Reference)?.ToLower())).ToList();
         }
 
         /// <summary>

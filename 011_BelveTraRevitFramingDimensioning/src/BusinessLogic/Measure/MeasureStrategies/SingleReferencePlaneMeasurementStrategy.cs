@@ -24,10 +24,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
             IEnumerable<Tuple<Line, Tuple<Transform, XYZ>>> lines,
             FamilyInstance fi)
         {
-            var list = lines.Where(x =>
+            return lines.Where(x =>
                     fi.GetReferenceType(x.Item1.Reference) == _familyInstanceReferenceType)
                 .ToList();
-            return list;
         }
     }
 }

@@ -55,9 +55,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
             if (cropBounds != null)
             {
                 var cropPlane = isVerticalMeasurement ? cropBounds.Height.GetMidPlane() : cropBounds.Width.GetMidPlane();
-                var cropAdjustedCenter = ProjectionUtils.PointProjectionOnPlane(cropPlane, center);
-
-                return cropAdjustedCenter;
+                return ProjectionUtils.PointProjectionOnPlane(cropPlane, center);
             }
 
             return center;
