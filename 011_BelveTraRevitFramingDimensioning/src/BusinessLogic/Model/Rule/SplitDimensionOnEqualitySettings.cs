@@ -51,29 +51,29 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                         SubTransaction trans = SubTransactionUtilities.Start(v.Document);
                         try
                         {
-                            var refss = GetEqualSegments(dim);
+                            var equalRuns = GetEqualSegments(dim);
                             // A run of N references spans N-1 segments: with minimum 2, a run of
                             // three references qualifies. If no run qualifies, the original
                             // dimension stays as it is.
-                            if (!refss.Any(x => x.Size - 1 >= settings.MinimumNumberOfEqualSegmentsToSplit)) continue;
+                            if (!equalRuns.Any(x => x.Size - 1 >= settings.MinimumNumberOfEqualSegmentsToSplit)) continue;
                             var failedByOpenings = false;
-                            var l3 = dim.Curve as Line;
-                            ReferenceArray tempRefs = new ReferenceArray();
+                            var dimensionLine = dim.Curve as Line;
+                            ReferenceArray heldBackRefs = new ReferenceArray();
                             List<Reference> usedreferences = new List<Reference>();
 
-                            foreach (var refsx in refss)
+                            foreach (var equalRun in equalRuns)
                             {
                                 // References from a short run are held back and joined into one
                                 // combined dimension. Adjacent runs share a boundary reference, so
                                 // duplicates are dropped by stable representation.
-                                if (refsx.Size - 1 < settings.MinimumNumberOfEqualSegmentsToSplit)
+                                if (equalRun.Size - 1 < settings.MinimumNumberOfEqualSegmentsToSplit)
                                 {
-                                    foreach (var element in refsx)
+                                    foreach (var element in equalRun)
                                     {
                                         var r = (Reference)element;
                                         if (!usedreferences.Any(x => x.ConvertToStableRepresentation(v.Document) == r.ConvertToStableRepresentation(v.Document)))
                                         {
-                                            tempRefs.Append(r);
+                                            heldBackRefs.Append(r);
                                             usedreferences.Add(r);
                                         }
                                     }
@@ -81,7 +81,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                                 }
                                 if (dimT != null)
                                 {
-                                    var d = v.Document.Create.NewDimension(v, l3, refsx, dimT);
+                                    var d = v.Document.Create.NewDimension(v, dimensionLine, equalRun, dimT);
                                     // One new dimension with minus segments aborts the whole split
                                     // and leaves the original dimension in place.
                                     if (d.HasMinusSegments())
@@ -102,7 +102,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                                 }
                                 else
                                 {
-                                    var d = v.Document.Create.NewDimension(v, l3, refsx);
+                                    var d = v.Document.Create.NewDimension(v, dimensionLine, equalRun);
                                     if (d.HasMinusSegments())
                                     {
                                         failedByOpenings = true;
@@ -120,13 +120,13 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                                 // Held-back references are dimensioned once a qualifying run ends
                                 // them, but only if at least two exist. A failure here is ignored.
                                 // The buffer restarts empty either way.
-                                if (tempRefs.Size > 1)
+                                if (heldBackRefs.Size > 1)
                                 {
                                     try
                                     {
                                         if (dimT != null)
                                         {
-                                            var dd = v.Document.Create.NewDimension(v, l3, tempRefs, dimT);
+                                            var dd = v.Document.Create.NewDimension(v, dimensionLine, heldBackRefs, dimT);
                                             if (dd.HasMinusSegments())
                                             {
                                                 failedByOpenings = true;
@@ -136,7 +136,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                                         }
                                         else
                                         {
-                                            var dd = v.Document.Create.NewDimension(v, l3, tempRefs);
+                                            var dd = v.Document.Create.NewDimension(v, dimensionLine, heldBackRefs);
                                             if (dd.HasMinusSegments())
                                             {
                                                 failedByOpenings = true;
@@ -146,7 +146,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
                                         }
                                     }
                                     catch { }
-                                    tempRefs = new ReferenceArray();
+                                    heldBackRefs = new ReferenceArray();
                                     usedreferences = new List<Reference>();
                                 }
                             }
@@ -160,15 +160,15 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
 
                             // References left over after the last qualifying run still get their
                             // own dimension.
-                            if (tempRefs.Size > 1)
+                            if (heldBackRefs.Size > 1)
                             {
                                 Dimension dx = null;
                                 try
                                 {
                                     if (dimT == null)
-                                        dx = v.Document.Create.NewDimension(v, l3, tempRefs);
+                                        dx = v.Document.Create.NewDimension(v, dimensionLine, heldBackRefs);
                                     else
-                                        dx = v.Document.Create.NewDimension(v, l3, tempRefs, dimT);
+                                        dx = v.Document.Create.NewDimension(v, dimensionLine, heldBackRefs, dimT);
                                 }
                                 catch
                                 {
@@ -220,33 +220,33 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule
         {
             var resultsReferences = new List<ReferenceArray>();
             // -1 means no non-zero segment value has been seen yet.
-            double tolerance = -1;
-            ReferenceArray tempRefs = new ReferenceArray();
+            double runValue = -1;
+            ReferenceArray runRefs = new ReferenceArray();
             // The run is closed at the last non-zero segment by adding its end reference (i+1), so
             // trailing zero segments add nothing.
             int lastNotZero = DimensionUtilities.GetLastIndexOfNonZeroSegment(dim);
             for (int i = 0; i < dim.Segments.Size; i++)
             {
                 var segment = dim.Segments[i];
-                if (tolerance == -1)
+                if (runValue == -1)
                 {
-                    if (!segment.Value.Value.IsDoublesEqual(0.0)) { tolerance = segment.Value.Value; }
-                    tempRefs.Append(dim.References[i]);
+                    if (!segment.Value.Value.IsDoublesEqual(0.0)) { runValue = segment.Value.Value; }
+                    runRefs.Append(dim.References[i]);
                 }
                 else
                 {
-                    if (!segment.Value.Value.IsDoublesEqual(0.0)) { tempRefs.Append(dim.References[i]); }
-                    if (!segment.Value.Value.IsDoublesEqual(tolerance))
+                    if (!segment.Value.Value.IsDoublesEqual(0.0)) { runRefs.Append(dim.References[i]); }
+                    if (!segment.Value.Value.IsDoublesEqual(runValue))
                     {
-                        tolerance = segment.Value.Value;
-                        resultsReferences.Add(tempRefs);
-                        tempRefs = new ReferenceArray();
-                        if (!segment.Value.Value.IsDoublesEqual(0.0)) { tempRefs.Append(dim.References[i]); }
+                        runValue = segment.Value.Value;
+                        resultsReferences.Add(runRefs);
+                        runRefs = new ReferenceArray();
+                        if (!segment.Value.Value.IsDoublesEqual(0.0)) { runRefs.Append(dim.References[i]); }
                     }
                     if (i == lastNotZero)
                     {
-                        tempRefs.Append(dim.References[i + 1]);
-                        if (!segment.Value.Value.IsDoublesEqual(0.0)) { resultsReferences.Add(tempRefs); }
+                        runRefs.Append(dim.References[i + 1]);
+                        if (!segment.Value.Value.IsDoublesEqual(0.0)) { resultsReferences.Add(runRefs); }
                     }
                 }
             }
