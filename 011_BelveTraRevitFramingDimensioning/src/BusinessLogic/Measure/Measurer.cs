@@ -140,10 +140,10 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure
                             // Only lines with a reference are used, and each is moved by its own
                             // transform and the link transform, so the points are in host
                             // coordinates.
-                            List<Tuple<Line, Transform>> lines2 = LineUtils.GetLinesAntTransformsAll(linked.Instance, out Transform transform, true, _view).Where(l => l.Item1.Reference != null).ToList();
-                            List<XYZ> points2 = LineUtils.GetPointsOfCurves(lines2.Select(x => x.Item1.CreateTransformed(linked.GetLinkedTransform().Multiply(x.Item2))).ToList());
-                            MostDistantPointsInView boundary2 = ElementGeometryBoundaryUtils.GetMostDistantPoints(points2, _view.RightDirection, _view.UpDirection);
-                            mainMesaurement.Gabarit = new GabaritOfMeasuredObject(boundary2);
+                            List<Tuple<Line, Transform>> referencedLines = LineUtils.GetLinesAntTransformsAll(linked.Instance, out Transform transform, true, _view).Where(l => l.Item1.Reference != null).ToList();
+                            List<XYZ> points = LineUtils.GetPointsOfCurves(referencedLines.Select(x => x.Item1.CreateTransformed(linked.GetLinkedTransform().Multiply(x.Item2))).ToList());
+                            MostDistantPointsInView boundary = ElementGeometryBoundaryUtils.GetMostDistantPoints(points, _view.RightDirection, _view.UpDirection);
+                            mainMesaurement.Gabarit = new GabaritOfMeasuredObject(boundary);
                         }
                     }
                     catch
