@@ -147,7 +147,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         /// </summary>
         private static List<Element> GetIntersectingElements(Element element)
         {
-            List<Element> temp = new List<Element>();
+            List<Element> intersectingElements = new List<Element>();
             List<Element> intersectingByBoundingBox = element.GetElementsByBoundingBoxXYZ(true);
             Curve elementCurve = element.GetLocationCurveCurve();
             if (elementCurve != null)
@@ -164,12 +164,12 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     if (elementCurve.IsOnCurve(intersectingCurve.GetEndPoint(0), 0.001) ||
                         elementCurve.IsOnCurve(intersectingCurve.GetEndPoint(1), 0.001))
                     {
-                        temp.Add(intersecting);
+                        intersectingElements.Add(intersecting);
                     }
                 }
             }
 
-            return temp;
+            return intersectingElements;
         }
 
         /// <summary>
