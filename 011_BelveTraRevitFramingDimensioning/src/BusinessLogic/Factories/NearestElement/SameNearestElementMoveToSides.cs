@@ -77,9 +77,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.NearestElem
                 tPointFirst = ProjectionUtils.PointProjectionOnPlane(_viewPlane, tPointFirst);
                 pointSecond = ProjectionUtils.PointProjectionOnPlane(_viewPlane, pointSecond);
                 tPointSecond = ProjectionUtils.PointProjectionOnPlane(_viewPlane, tPointSecond);
-                var val = pointFirst.DistanceTo(pointSecond);
-                var val2 = tPointFirst.DistanceTo(tPointSecond);
-                if (val > val2)
+                var firstDistance = pointFirst.DistanceTo(pointSecond);
+                var secondDistance = tPointFirst.DistanceTo(tPointSecond);
+                if (firstDistance > secondDistance)
                 {
                     return 1;
                 }
