@@ -104,18 +104,18 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.Builders
         {
 
 
-            var eqC = models
+            var comparers = models
                        .Where(m => m.Id != "0")
                        .Select(m => GetElementGroup(repository, m.Id, m.Name))
                        .Where(v => v != null)
                        .ToList();
             // With no comparers left, the empty comparer keeps the AND composite from being built
             // with an empty list.
-            if (eqC.Count == 0)
+            if (comparers.Count == 0)
             {
-                eqC.Add(new ElementEmptyEqualityComparer());
+                comparers.Add(new ElementEmptyEqualityComparer());
             }
-            return new AndCompositeEqualityComparer<Element>(eqC);
+            return new AndCompositeEqualityComparer<Element>(comparers);
         }
         /// <summary>
         /// Looks the group up by id first, then falls back to a case-insensitive name match.
