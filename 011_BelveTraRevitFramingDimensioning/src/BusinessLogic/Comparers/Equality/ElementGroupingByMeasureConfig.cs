@@ -45,9 +45,9 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Comparers.Equality
 
         public bool Equals(ElementGroupingModel groupingModel1, ElementGroupingModel groupingModel2)
         {
-            var x1 = GetAvailableCategory(groupingModel1);
-            var x2 = GetAvailableCategory(groupingModel2);
-            return x1 == x2;
+            var category1 = GetAvailableCategory(groupingModel1);
+            var category2 = GetAvailableCategory(groupingModel2);
+            return category1 == category2;
         }
 
         public int GetHashCode(ElementGroupingModel element)
