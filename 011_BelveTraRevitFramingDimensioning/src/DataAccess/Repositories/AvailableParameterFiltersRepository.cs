@@ -58,20 +58,20 @@ namespace BelveTra.Revit.FramingDimensioning.DataAccess.Repositories
 
         private void InitBuiltin()
         {
-            var fn = ElementFilterByFactory.GetBuiltinParameterFilter(BuiltInParameter.ELEM_FAMILY_PARAM, _doc,
+            var familyNameFilter = ElementFilterByFactory.GetBuiltinParameterFilter(BuiltInParameter.ELEM_FAMILY_PARAM, _doc,
                 StorageType.String, null, false);
             // The value provider is replaced so that family and type names come from these
             // providers.
-            fn.ValueProvider = new FamilyNameProvider();
-            var tn = ElementFilterByFactory.GetBuiltinParameterFilter(BuiltInParameter.ELEM_TYPE_PARAM, _doc,
+            familyNameFilter.ValueProvider = new FamilyNameProvider();
+            var typeNameFilter = ElementFilterByFactory.GetBuiltinParameterFilter(BuiltInParameter.ELEM_TYPE_PARAM, _doc,
                 StorageType.String, null, false);
-            tn.ValueProvider = new TypeNameProvider();
+            typeNameFilter.ValueProvider = new TypeNameProvider();
 
             // This order is what both AllAvailableFilters and GetForCatagory present ahead of the
             // category filters.
             _builtInFilters.Add(new EmptyFilterBy<Element, Parameter>());
-            _builtInFilters.Add(fn);
-            _builtInFilters.Add(tn);
+            _builtInFilters.Add(familyNameFilter);
+            _builtInFilters.Add(typeNameFilter);
         }
 
         private void InitAllAvailable()
