@@ -44,11 +44,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                     rInfo.TakeEveryOtherLine = 1;
                     rInfo.StartTakingLinesFromIndex = 0;
 
-                    var l = GetLinesFromGeometry(rInfo);
+                    var sectionLines = GetLinesFromGeometry(rInfo);
                     // Section views keep only lines parallel to the driving curve, in either
                     // sense.
-                    l.RemoveAll(x => !x.Direction.IsVectorsEqualAnySide(rInfo.RebarDrivingCurveVec));
-                    var linesWithoutOverlaps = RemoveOverlaped(l);
+                    sectionLines.RemoveAll(x => !x.Direction.IsVectorsEqualAnySide(rInfo.RebarDrivingCurveVec));
+                    var linesWithoutOverlaps = RemoveOverlaped(sectionLines);
 
                     return GetReferenceArrayNotSingleLR(rInfo, linesWithoutOverlaps);
                 }
