@@ -168,8 +168,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
                 // The location point is taken into current-model coordinates so it can be compared
                 // with the transformed lines.
                 if (element.LinkedInstance != null) locP = element.LinkedInstance.TransformPointToCurrentModel(locP);
-                var lin = cleanedLines.Select(cl => new { _orig = cl, line = cl.Item1.CreateTransformed(cl.Item2.Item1) as Line }).Select(b => new { b._orig, unboundInProject = (b.line).MakeLineUnbound() }).Select(b => new { b, dist = b.unboundInProject.GetPointProjected(locP).DistanceTo(locP) }).OrderBy(b => b.dist).Select(b => b.b._orig).FirstOrDefault();
-                if (lin != null) curveTuple = lin;
+                var nearestToLocation = cleanedLines.Select(cl => new { _orig = cl, line = cl.Item1.CreateTransformed(cl.Item2.Item1) as Line }).Select(b => new { b._orig, unboundInProject = (b.line).MakeLineUnbound() }).Select(b => new { b, dist = b.unboundInProject.GetPointProjected(locP).DistanceTo(locP) }).OrderBy(b => b.dist).Select(b => b.b._orig).FirstOrDefault();
+                if (nearestToLocation != null) curveTuple = nearestToLocation;
               }
             }
             catch { }
