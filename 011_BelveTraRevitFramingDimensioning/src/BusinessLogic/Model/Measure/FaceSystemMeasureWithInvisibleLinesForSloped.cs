@@ -75,11 +75,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure
             // still matches.
             var upDir = RightDirection.CrossProduct(UpDirection);
 
-            var l =
+            var lineInGeometry =
                 orderedLines.Find(
                     x => x.Item1.IsPointInLine(point) || x.Item1.GetPointProjected(point).GetVector(point).IsVectorsEqualAnySide(upDir)
                 )?.Item2;
-            return l?.Reference;
+            return lineInGeometry?.Reference;
         }
 
         /// <summary>
