@@ -70,11 +70,11 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
                 // At least two distinct projected positions are needed to make a measurable span.
                 // With one group the result stays empty.
                 if(!CollectionUtils.IsEmpty(_cachedProjectedByDir[distanceDir]) && _cachedProjectedByDir[distanceDir].Count > 1) {
-                    var pr1 = FindReferenceByDirAndPrioriry(perpendicularDir, _cachedProjectedByDir[distanceDir].FirstOrDefault().Value);
-                    if(pr1 != null) result.Add(pr1);
+                    var firstReference = FindReferenceByDirAndPrioriry(perpendicularDir, _cachedProjectedByDir[distanceDir].FirstOrDefault().Value);
+                    if(firstReference != null) result.Add(firstReference);
 
-                    var pr2 = FindReferenceByDirAndPrioriry(perpendicularDir, _cachedProjectedByDir[distanceDir].LastOrDefault().Value);
-                    if(pr2 != null) result.Add(pr2);
+                    var lastReference = FindReferenceByDirAndPrioriry(perpendicularDir, _cachedProjectedByDir[distanceDir].LastOrDefault().Value);
+                    if(lastReference != null) result.Add(lastReference);
                 }
             } catch(Exception) {
             }
@@ -88,31 +88,31 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
         /// perpendicularDir. Returns null if the chosen item has no point or reference.
         /// </summary>
         PointAndReference FindReferenceByDirAndPrioriry(XYZ perpendicularDir, List<PointAndReferenceEdgeFaceInfo> references) {
-            XYZ p1 = null;
-            Reference r1 = null;
+            XYZ point = null;
+            Reference reference = null;
 
-            var pr1 = references.Find(x => x.ReferenceType == ReferenceLocation.Point && x.Dir.AreEqualInAnyDirection(perpendicularDir, 0.0001));
-            if(pr1 == null) {
+            var chosen = references.Find(x => x.ReferenceType == ReferenceLocation.Point && x.Dir.AreEqualInAnyDirection(perpendicularDir, 0.0001));
+            if(chosen == null) {
                 var edgesByDir = references.FindAll(x => x.E != null && x.E.AsCurve() is Line && x.Dir.AreEqualInAnyDirection(perpendicularDir, 0.0001));
                 if(!CollectionUtils.IsNullOrEmptyIList(edgesByDir)) {
-                    pr1 = edgesByDir.OrderBy(x => x.E.AsCurve().GetMiddlePointOfCurve(), new XYZ_ByDirectionComparer(perpendicularDir)).LastOrDefault();
-                    if(pr1 != null) {
-                        p1 = pr1.PointReference.Point;
-                        r1 = pr1.R;
+                    chosen = edgesByDir.OrderBy(x => x.E.AsCurve().GetMiddlePointOfCurve(), new XYZ_ByDirectionComparer(perpendicularDir)).LastOrDefault();
+                    if(chosen != null) {
+                        point = chosen.PointReference.Point;
+                        reference = chosen.R;
                     }
                 }
-                if(pr1 == null) {
+                if(chosen == null) {
                     // This fallback returns the stored PointReference as it is, without building a
                     // new pair from the point and reference.
                     return references.OrderBy(x => x.PointReference.Point, new XYZ_ByDirectionComparer(perpendicularDir)).LastOrDefault()?.PointReference;
                 }
             } else {
-                p1 = pr1.PointReference.Point;
-                r1 = pr1.R;
+                point = chosen.PointReference.Point;
+                reference = chosen.R;
             }
 
-            if(r1 != null && p1 != null) {
-                return new PointAndReference(p1, r1);
+            if(reference != null && point != null) {
+                return new PointAndReference(point, reference);
             }
             return null;
         }
@@ -181,15 +181,15 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
                         // when there is a single group, one reference is taken from every group in
                         // order along distanceDir.
                         if(onlyFarest && projectedPas.Count > 1) {
-                            var pr1 = FindReferenceByDirAndPrioriry(perpendicularDir, projectedPas.FirstOrDefault().Value);
-                            if(pr1 != null) result.Add(pr1);
+                            var firstReference = FindReferenceByDirAndPrioriry(perpendicularDir, projectedPas.FirstOrDefault().Value);
+                            if(firstReference != null) result.Add(firstReference);
 
-                            var pr2 = FindReferenceByDirAndPrioriry(perpendicularDir, projectedPas.LastOrDefault().Value);
-                            if(pr2 != null) result.Add(pr2);
+                            var lastReference = FindReferenceByDirAndPrioriry(perpendicularDir, projectedPas.LastOrDefault().Value);
+                            if(lastReference != null) result.Add(lastReference);
                         } else {
                             foreach(var kvp in projectedPas) {
-                                var pr1 = FindReferenceByDirAndPrioriry(perpendicularDir, kvp.Value);
-                                if(pr1 != null) result.Add(pr1);
+                                var groupReference = FindReferenceByDirAndPrioriry(perpendicularDir, kvp.Value);
+                                if(groupReference != null) result.Add(groupReference);
                             }
                         }
                     }
