@@ -25,7 +25,7 @@ namespace BelveTra.ElementUtils
             t = null;
             try
             {
-                bool flag = false;
+                bool isLinkedRoof = false;
                 RevitLinkInstance revitLinkInstance = null;
 
                 Element element = CollectorUtils.GetElement(allDocs, r);
@@ -42,7 +42,7 @@ namespace BelveTra.ElementUtils
                         {
                             // This marks that the roof lives in a linked document, so the face
                             // must be matched by point and not taken from the reference.
-                            flag = true;
+                            isLinkedRoof = true;
                         }
                     }
                 }
@@ -66,7 +66,7 @@ namespace BelveTra.ElementUtils
                     // even though roof and t are already set.
                     if (newLayerType != 0)
                     {
-                        if (flag)
+                        if (isLinkedRoof)
                         {
                             try
                             {
@@ -126,7 +126,7 @@ namespace BelveTra.ElementUtils
                 {
                     list = HostObjectUtils.GetTopFaces(objRoof);
                 }
-                List<Face> list2 = new List<Face>();
+                List<Face> faces = new List<Face>();
                 foreach (Reference item in list)
                 {
                     GeometryObject geometryObjectFromReference = objRoof.GetGeometryObjectFromReference(item);
@@ -136,16 +136,16 @@ namespace BelveTra.ElementUtils
                         // Faces with zero area are dropped so they never reach the result.
                         if (face != null && face.Area > 0.0)
                         {
-                            list2.Add(face);
+                            faces.Add(face);
                         }
                     }
                 }
                 // Faces are appended largest area first, so index 0 is the biggest face.
-                foreach (Face item2 in from x in list2
+                foreach (Face face in from x in faces
                                        orderby x.Area descending
                                        select x)
                 {
-                    faceArray.Append(item2);
+                    faceArray.Append(face);
                 }
                 return faceArray;
             }
@@ -195,11 +195,11 @@ namespace BelveTra.ElementUtils
         public static List<HostAndTransform> GetSelectedOrPromptIncludingLinked(UIDocument uiDoc)
         {
             List<HostAndTransform> list = new List<HostAndTransform>();
-            List<Element> list2 = SelectionUtils.GetElementsFromSelection(uiDoc, new List<int>
+            List<Element> selectedRoofs = SelectionUtils.GetElementsFromSelection(uiDoc, new List<int>
             {
                 -2000035
             });
-            if (list2.Count == 0)
+            if (selectedRoofs.Count == 0)
             {
                 List<Document> allDocuments = DocumentUtils.GetAllDocuments(uiDoc.Document);
                 ISelectionFilter selectionFilter = new RoofFaceSelectionFilter(allDocuments);
@@ -219,7 +219,7 @@ namespace BelveTra.ElementUtils
             }
             else
             {
-                list2.ForEach(delegate (Element r)
+                selectedRoofs.ForEach(delegate (Element r)
                 {
                     // Roofs taken from the current selection are always in the host document, so
                     // they get no transform.
@@ -250,28 +250,28 @@ namespace BelveTra.ElementUtils
             try
             {
                 double precision = 0.008;
-                XYZ xYZ = leftToRightDir.GetXYZWithZ();
+                XYZ flatLeftToRightDir = leftToRightDir.GetXYZWithZ();
                 // This is the angle between the left-to-right vector and the same vector with its
                 // Z replaced.
-                double rotateAngle = leftToRightDir.AngleTo(xYZ);
+                double rotateAngle = leftToRightDir.AngleTo(flatLeftToRightDir);
                 Transform transform = Transform.CreateRotationAtPoint(bottomToTopDir, rotateAngle, XYZ.Zero);
                 // The rotation direction is not known in advance, so the first rotation is tried
                 // and, if the vectors do not match within 0.008, the opposite sign is used.
-                if (!transform.Inverse.OfVector(leftToRightDir).Normalize().IsVectorsEqual(xYZ, precision))
+                if (!transform.Inverse.OfVector(leftToRightDir).Normalize().IsVectorsEqual(flatLeftToRightDir, precision))
                 {
                     transform = Transform.CreateRotationAtPoint(bottomToTopDir, 0.0 - rotateAngle, XYZ.Zero);
                 }
-                XYZ xYZ2 = transform.Inverse.OfVector(bottomToTopDir).Normalize();
-                double num = bottomToTopDir.AngleTo(XYZ.BasisZ);
+                XYZ rotatedBottomToTopDir = transform.Inverse.OfVector(bottomToTopDir).Normalize();
+                double tiltAngle = bottomToTopDir.AngleTo(XYZ.BasisZ);
                 XYZ direction = transform.Inverse.OfVector(leftToRightDir).Normalize();
-                Transform transform2 = Transform.CreateRotationAtPoint(direction, num, XYZ.Zero);
+                Transform transform2 = Transform.CreateRotationAtPoint(direction, tiltAngle, XYZ.Zero);
                 // As with the first rotation, the sign of the tilt is checked and flipped if it
                 // does not bring bottom-to-top onto the Z axis within 0.008.
-                if (!transform2.Inverse.OfVector(xYZ2).Normalize().IsVectorsEqual(XYZ.BasisZ, precision))
+                if (!transform2.Inverse.OfVector(rotatedBottomToTopDir).Normalize().IsVectorsEqual(XYZ.BasisZ, precision))
                 {
                     // The flipped rotation uses the same rotated direction as its axis as the
                     // first attempt.
-                    transform2 = Transform.CreateRotationAtPoint(direction, 0.0 - num, XYZ.Zero);
+                    transform2 = Transform.CreateRotationAtPoint(direction, 0.0 - tiltAngle, XYZ.Zero);
                 }
                 // The result combines the in-plane rotation with the tilt; the identity transform
                 // is returned if any step throws.
@@ -359,12 +359,12 @@ namespace BelveTra.ElementUtils
                             select x;
                     if (v != null && v.Count() > 0)
                     {
-                        List<ModelCurve> list2 = host.GetProfiles().ToList();
+                        List<ModelCurve> profiles = host.GetProfiles().ToList();
                         foreach (ModelCurve item in v)
                         {
                             XYZ sP = CurveUtils.GetEndPoint(item.GeometryCurve, 0);
                             XYZ eP = CurveUtils.GetEndPoint(item.GeometryCurve, 1);
-                            if (list2.Any((ModelCurve x) => x.GeometryCurve.IsPointOnCurve(sP) || x.GeometryCurve.IsPointOnCurve(eP)))
+                            if (profiles.Any((ModelCurve x) => x.GeometryCurve.IsPointOnCurve(sP) || x.GeometryCurve.IsPointOnCurve(eP)))
                             {
                                 list.Add(item);
                             }
@@ -407,14 +407,14 @@ namespace BelveTra.ElementUtils
                 {
                     // The normal comes from the planar face with the largest area; non-planar
                     // faces are skipped, and null is returned if there is no planar face.
-                    double num = double.MinValue;
+                    double biggestArea = double.MinValue;
                     foreach (Reference item in topFaces)
                     {
                         GeometryObject geometryObjectFromReference = roof.GetGeometryObjectFromReference(item);
-                        if (geometryObjectFromReference != null && geometryObjectFromReference is PlanarFace && (geometryObjectFromReference as PlanarFace).Area > num)
+                        if (geometryObjectFromReference != null && geometryObjectFromReference is PlanarFace && (geometryObjectFromReference as PlanarFace).Area > biggestArea)
                         {
                             planarFace = (geometryObjectFromReference as PlanarFace);
-                            num = planarFace.Area;
+                            biggestArea = planarFace.Area;
                         }
                     }
                     if (planarFace != null)
@@ -479,33 +479,33 @@ namespace BelveTra.ElementUtils
         {
             // The slope arrow direction is used first; otherwise it falls back to the Y vector of
             // the largest top face.
-            XYZ xYZ = GetSlopeArrowDirection(roof);
-            if (xYZ == null)
+            XYZ bottomToTop = GetSlopeArrowDirection(roof);
+            if (bottomToTop == null)
             {
                 PlanarFace biggestFace = GetBiggestFace(roof);
                 if (biggestFace != null)
                 {
-                    xYZ = biggestFace.YVector;
+                    bottomToTop = biggestFace.YVector;
                 }
             }
             if (SearchForHostedLineBasedSpanDirectionElement)
             {
                 // If no hosted "Roof Span Direction" instance is found, FirstOrDefault gives null
                 // and the direction lookup must cope with a null element.
-                XYZ tempRes = roof.GetHostedFamilyInstanceElementsSimple().FirstOrDefault(x => x.Symbol.FamilyName == "Roof Span Direction").GetVectorOfElementLocationCurve();
-                if (tempRes != null)
+                XYZ spanDirection = roof.GetHostedFamilyInstanceElementsSimple().FirstOrDefault(x => x.Symbol.FamilyName == "Roof Span Direction").GetVectorOfElementLocationCurve();
+                if (spanDirection != null)
                 {
-                    tempRes = tempRes.VectorProjectionOnPlane(GetRoofNormal(roof));
-                    if (tempRes != null)
+                    spanDirection = spanDirection.VectorProjectionOnPlane(GetRoofNormal(roof));
+                    if (spanDirection != null)
                     {
                         // The span element's direction is flipped as needed to point to the same
                         // side as the slope or face direction, so only its axis, not its sense, is
                         // taken.
-                        if (!tempRes.IsVectorPointingToSide(xYZ))
+                        if (!spanDirection.IsVectorPointingToSide(bottomToTop))
                         {
-                            tempRes = tempRes.Negate();
+                            spanDirection = spanDirection.Negate();
                         }
-                        xYZ = tempRes;
+                        bottomToTop = spanDirection;
                     }
                 }
             }
@@ -513,9 +513,9 @@ namespace BelveTra.ElementUtils
             {
                 // The rotation of minus pi/2 around the roof normal turns the span direction 90
                 // degrees clockwise when seen from the normal's side.
-                xYZ = Transform.CreateRotation(GetRoofNormal(roof), -1.5707963267948966).OfVector(xYZ);
+                bottomToTop = Transform.CreateRotation(GetRoofNormal(roof), -1.5707963267948966).OfVector(bottomToTop);
             }
-            return xYZ;
+            return bottomToTop;
         }
 
         public static bool IsRoofSlabShapeEdited(RoofBase roof)
@@ -543,14 +543,14 @@ namespace BelveTra.ElementUtils
                 if (topFaces != null && topFaces.Count > 0)
                 {
                     PlanarFace result = null;
-                    double num = double.MinValue;
+                    double biggestArea = double.MinValue;
                     foreach (Reference item in topFaces)
                     {
                         GeometryObject geometryObjectFromReference = roof.GetGeometryObjectFromReference(item);
-                        if (geometryObjectFromReference != null && geometryObjectFromReference is PlanarFace && (geometryObjectFromReference as PlanarFace).Area > num)
+                        if (geometryObjectFromReference != null && geometryObjectFromReference is PlanarFace && (geometryObjectFromReference as PlanarFace).Area > biggestArea)
                         {
                             result = (geometryObjectFromReference as PlanarFace);
-                            num = result.Area;
+                            biggestArea = result.Area;
                         }
                     }
                     return result;
