@@ -521,7 +521,7 @@ namespace BelveTra.ElementUtils
 		{
 			FilteredElementCollector filteredElementCollector = new FilteredElementCollector(document);
 			IList<Element> list = filteredElementCollector.OfCategory(BuiltInCategory.OST_Views).OfClass(typeof(ViewPlan)).ToElements();
-			List<ViewPlan> list2 = new List<ViewPlan>();
+			List<ViewPlan> floorPlans = new List<ViewPlan>();
 			if (list != null && list.Count > 0)
 			{
 				var floorPlanType = ViewType.FloorPlan;
@@ -534,7 +534,7 @@ namespace BelveTra.ElementUtils
 						{
 							try
 							{
-								list2.Add(viewPlan);
+								floorPlans.Add(viewPlan);
 							}
 							catch (Exception ex)
 							{
@@ -543,7 +543,7 @@ namespace BelveTra.ElementUtils
 					}
 				}
 			}
-			return list2;
+			return floorPlans;
 		}
 
 		/// <summary>
@@ -668,10 +668,10 @@ namespace BelveTra.ElementUtils
 			List<ViewFamilyType> list = new List<ViewFamilyType>();
 			try
 			{
-				List<ViewFamilyType> list2 = CollectorUtils.GetElementTypesOfClass(doc, typeof(ViewFamilyType)).Cast<ViewFamilyType>().ToList<ViewFamilyType>();
-				if (list2.Any <ViewFamilyType>())
+				List<ViewFamilyType> viewFamilyTypes = CollectorUtils.GetElementTypesOfClass(doc, typeof(ViewFamilyType)).Cast<ViewFamilyType>().ToList<ViewFamilyType>();
+				if (viewFamilyTypes.Any <ViewFamilyType>())
 				{
-					foreach (ViewFamilyType viewFamilyType in list2)
+					foreach (ViewFamilyType viewFamilyType in viewFamilyTypes)
 					{
 						if (!viewFamilyType.ViewSpecific && (viewFamilyType.ViewFamily == ViewFamily.Detail || viewFamilyType.ViewFamily == ViewFamily.Section))
 						{
@@ -695,10 +695,10 @@ namespace BelveTra.ElementUtils
 			List<LineAndTextAttrSymbol> list = new List<LineAndTextAttrSymbol>();
 			try
 			{
-				List<LineAndTextAttrSymbol> list2 = CollectorUtils.GetElementTypesOfClass(doc, typeof(LineAndTextAttrSymbol)).Cast<LineAndTextAttrSymbol>().ToList<LineAndTextAttrSymbol>();
-				if (list2.Any<LineAndTextAttrSymbol>())
+				List<LineAndTextAttrSymbol> lineAndTextAttrSymbols = CollectorUtils.GetElementTypesOfClass(doc, typeof(LineAndTextAttrSymbol)).Cast<LineAndTextAttrSymbol>().ToList<LineAndTextAttrSymbol>();
+				if (lineAndTextAttrSymbols.Any<LineAndTextAttrSymbol>())
 				{
-					foreach (LineAndTextAttrSymbol lineAndTextAttrSymbol in list2)
+					foreach (LineAndTextAttrSymbol lineAndTextAttrSymbol in lineAndTextAttrSymbols)
 					{
 						if (lineAndTextAttrSymbol.GetType() == typeof(LineAndTextAttrSymbol))
 						{
@@ -721,10 +721,10 @@ namespace BelveTra.ElementUtils
 			List<ViewDrafting> list = new List<ViewDrafting>();
 			try
 			{
-				List<ViewDrafting> list2 = CollectorUtils.GetElementsOfClass(doc, typeof(ViewDrafting)).Cast<ViewDrafting>().ToList<ViewDrafting>();
-				if (list2.Any <ViewDrafting>())
+				List<ViewDrafting> draftingViews = CollectorUtils.GetElementsOfClass(doc, typeof(ViewDrafting)).Cast<ViewDrafting>().ToList<ViewDrafting>();
+				if (draftingViews.Any <ViewDrafting>())
 				{
-					foreach (ViewDrafting viewDrafting in list2)
+					foreach (ViewDrafting viewDrafting in draftingViews)
 					{
 						if (!viewDrafting.IsTemplate)
 						{
