@@ -16,16 +16,16 @@ namespace BelveTra.ElementUtils
 				if (topFaces != null && topFaces.Count > 0)
 				{
 					PlanarFace planarFace = null;
-					double num = double.MinValue;
+					double biggestArea = double.MinValue;
 					// Of several top faces, the largest planar one is kept; non-planar faces are
 					// skipped.
 					foreach (Reference item in topFaces)
 					{
 						GeometryObject geometryObjectFromReference = ceiling.GetGeometryObjectFromReference(item);
-						if (geometryObjectFromReference is PlanarFace && (geometryObjectFromReference as PlanarFace).Area > num)
+						if (geometryObjectFromReference is PlanarFace && (geometryObjectFromReference as PlanarFace).Area > biggestArea)
 						{
 							planarFace = geometryObjectFromReference as PlanarFace;
-							num = planarFace.Area;
+							biggestArea = planarFace.Area;
 						}
 					}
 					if (planarFace != null)
