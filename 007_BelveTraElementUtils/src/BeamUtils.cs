@@ -2662,24 +2662,24 @@ namespace BelveTra.ElementUtils
                     }
                     foreach (var el in collector.WherePasses(filter).WhereElementIsElementType())
                     {
-                        var tt = el as FamilySymbol;
-                        if (tt != null)
+                        var familySymbol = el as FamilySymbol;
+                        if (familySymbol != null)
                         {
-                            var valref = tt.Family.FamilyPlacementType;
+                            var valref = familySymbol.Family.FamilyPlacementType;
                             if (onlyLineBased)
                             {
                                 if (valref == FamilyPlacementType.CurveBased ||
                                     valref == FamilyPlacementType.CurveBasedDetail ||
                                     valref == FamilyPlacementType.CurveDrivenStructural)
                                 {
-                                    validBeamTypes.Add(tt);
+                                    validBeamTypes.Add(familySymbol);
                                 }
                             }
                             else
                             {
                                 if (valref == FamilyPlacementType.WorkPlaneBased)
                                 {
-                                    validBeamTypes.Add(tt);
+                                    validBeamTypes.Add(familySymbol);
                                 }
                             }
                         }
@@ -2690,24 +2690,24 @@ namespace BelveTra.ElementUtils
                         collector = new FilteredElementCollector(doc);
                         foreach (var el in collector.OfCategory(BuiltInCategory.OST_GenericModel).WhereElementIsElementType())
                         {
-                            var tt = el as FamilySymbol;
-                            if (tt != null)
+                            var familySymbol = el as FamilySymbol;
+                            if (familySymbol != null)
                             {
-                                var valref = tt.Family.FamilyPlacementType;
+                                var valref = familySymbol.Family.FamilyPlacementType;
                                 if (onlyLineBased)
                                 {
                                     if (valref == FamilyPlacementType.CurveBased ||
                                         valref == FamilyPlacementType.CurveBasedDetail ||
                                         valref == FamilyPlacementType.CurveDrivenStructural)
                                     {
-                                        validBeamTypes.Add(tt);
+                                        validBeamTypes.Add(familySymbol);
                                     }
                                 }
                                 else
                                 {
                                     if (valref == FamilyPlacementType.WorkPlaneBased)
                                     {
-                                        validBeamTypes.Add(tt);
+                                        validBeamTypes.Add(familySymbol);
                                     }
                                 }
                             }
