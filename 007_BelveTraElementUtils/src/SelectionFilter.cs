@@ -697,15 +697,15 @@ namespace BelveTra.ElementUtils
         {
             public bool AllowElement(Element e)
             {
-                bool flag = false;
+                bool isValidHost = false;
                 var hostData = RebarHostData.GetRebarHostData(e);
 
                 if (hostData != null && hostData.IsValidHost())
                 {
-                    flag = true;
+                    isValidHost = true;
                 }
 
-                return flag;
+                return isValidHost;
             }
 
             public bool AllowReference(Reference r, XYZ p)
