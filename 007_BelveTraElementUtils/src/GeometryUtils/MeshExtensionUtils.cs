@@ -69,11 +69,11 @@ namespace BelveTra.ElementUtils.GeometryUtils
 
                                 if (ge != null)
                                 {
-                                    foreach (var item2 in ge)
+                                    foreach (var symbolObject in ge)
                                     {
-                                        if (item2 is Mesh)
+                                        if (symbolObject is Mesh)
                                         {
-                                            var mesh = (Mesh)item2;
+                                            var mesh = (Mesh)symbolObject;
                                             meshesAndTransform.Add(new Tuple<Transform, Mesh>(gi.Transform, mesh));
                                         }
                                     }
