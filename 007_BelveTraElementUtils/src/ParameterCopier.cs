@@ -75,9 +75,9 @@ namespace BelveTra.ElementUtils
         {
             // Only ducts, cable trays, conduits and pipes are in the map. Other categories give an
             // empty string.
-            bool res2 = CategoryToEnParameterNameToBuiltInParameter.ContainsKey(connectTo.Category.GetBuiltInCategory());
+            bool isMepHostCategory = CategoryToEnParameterNameToBuiltInParameter.ContainsKey(connectTo.Category.GetBuiltInCategory());
 
-            if (res2)
+            if (isMepHostCategory)
             {
                 var bc = connectTo.Category.GetBuiltInCategory();
 
@@ -105,9 +105,9 @@ namespace BelveTra.ElementUtils
         /// <param name="copyTypeParametersAlso">Indicates whether to also copy type parameters.</param>
         public static void CopyMepHostBuiltinParametersToEnglishDetail(Element connectTo, Autodesk.Revit.DB.Parameter parameterInDetail, bool copyTypeParametersAlso)
         {
-            bool res2 = CategoryToEnParameterNameToBuiltInParameter.ContainsKey(connectTo.Category.GetBuiltInCategory());
+            bool isMepHostCategory = CategoryToEnParameterNameToBuiltInParameter.ContainsKey(connectTo.Category.GetBuiltInCategory());
 
-            if (res2)
+            if (isMepHostCategory)
             {
                 var bc = connectTo.Category.GetBuiltInCategory();
 
