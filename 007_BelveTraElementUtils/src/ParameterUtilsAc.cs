@@ -1594,13 +1594,13 @@ namespace BelveTra.ElementUtils
                 else if (parameterTo.StorageType == StorageType.ElementId)
                 {
                     // The ElementId branch does not check the source's storage type.
-                    ElementId ido = parameterFrom.AsElementId();
+                    ElementId elementId = parameterFrom.AsElementId();
 
                     try
                     {
                         if (!parameterTo.IsReadOnly)
                         {
-                            parameterTo.Set(ido);
+                            parameterTo.Set(elementId);
                         }
                     }
                     catch
@@ -2309,8 +2309,8 @@ namespace BelveTra.ElementUtils
                 if (!canBeAConvertedVisibleValue)
                 {
                     //Validates a value to double. Can return a double which is not converted to the Revit Unit!!!!!!!!
-                    double dd = 0;
-                    if (!double.TryParse(value, out dd))
+                    double parsedValue = 0;
+                    if (!double.TryParse(value, out parsedValue))
                     {
                         return false;
                     }
@@ -2338,8 +2338,8 @@ namespace BelveTra.ElementUtils
                             }
                             else
                             {
-                                int ii = 0;
-                                if (int.TryParse(value, out ii) == false)
+                                int parsedValue = 0;
+                                if (int.TryParse(value, out parsedValue) == false)
                                 {
                                     return false;
                                 }
