@@ -74,14 +74,14 @@ namespace BelveTra.ElementUtils.ReflectionUtils
                     field.SetValue(derivedClass, field.GetValue(baseClass));
                 }
 
-                var ttt = typeof(TBase).BaseType;
-                while (ttt != null)
+                var baseType = typeof(TBase).BaseType;
+                while (baseType != null)
                 {
-                    foreach (FieldInfo field in ttt.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                    foreach (FieldInfo field in baseType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
                     {
                         field.SetValue(derivedClass, field.GetValue(baseClass));
                     }
-                    ttt = ttt.BaseType;
+                    baseType = baseType.BaseType;
                 }
 
             }
