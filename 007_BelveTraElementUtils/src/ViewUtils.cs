@@ -772,9 +772,8 @@ namespace BelveTra.ElementUtils
 			{
 				foreach (Element element in new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_Viewports).WhereElementIsNotElementType())
 				{
-					Element element2 = element;
-					ElementId typeId = element2.GetTypeId();
-					list.AddRange(element2.GetValidTypes());
+					ElementId typeId = element.GetTypeId();
+					list.AddRange(element.GetValidTypes());
 					if (typeId != ElementId.InvalidElementId)
 					{
 						list.Add(typeId);
