@@ -1446,24 +1446,24 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
                         // template view itself.
                         if (OLD_WAY | template)
                         {
-                            XYZ trraaannssssfaaaat = XYZ.Zero;
+                            XYZ translation = XYZ.Zero;
 
                             // A shared X from the template view keeps every view in a column on
                             // the same horizontal alignment. Vertical placement still follows each
                             // view's own target.
                             if (templateX != null)
                             {
-                                double xtx = (templateX - newViewPortAllignPoint).U;
-                                trraaannssssfaaaat = new XYZ(xtx, (finalLocNew - newViewPortAllignPoint).V, 0);
+                                double offsetU = (templateX - newViewPortAllignPoint).U;
+                                translation = new XYZ(offsetU, (finalLocNew - newViewPortAllignPoint).V, 0);
                             }
                             else
                             {
-                                trraaannssssfaaaat = new XYZ(templateAllignU, (templateViewPortAllignPoint - newViewPortAllignPoint).V, 0);
+                                translation = new XYZ(templateAllignU, (templateViewPortAllignPoint - newViewPortAllignPoint).V, 0);
                             }
 
                             ElementTransformUtils.MoveElement(newSheet.Document,
                                 viewPortOnNewSheet.Id,
-                                trraaannssssfaaaat);
+                                translation);
                         }
                         else
                         {
@@ -1524,13 +1524,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
 
                 // Shifting both points by the negated centre makes the centre the origin. The
                 // resulting delta is then just the corner-to-centre offset.
-                UV reAlll = new UV(0 - newViewPortAllignPointA.U, 0 - newViewPortAllignPointA.V);
+                UV shiftToOrigin = new UV(0 - newViewPortAllignPointA.U, 0 - newViewPortAllignPointA.V);
 
                 var newViewPortAllignPointB = SheetUtilities.GetCenterPoint(boundingBox);
-                newViewPortAllignPointB += reAlll;
+                newViewPortAllignPointB += shiftToOrigin;
 
                 var topLeftBB = SheetViewAlignmentUtils.GetBoundingBoxTopLeft(boundingBox);
-                topLeftBB += reAlll;
+                topLeftBB += shiftToOrigin;
                 UV delt = SheetViewAlignmentUtils.GetDelta(newViewPortAllignPointB, topLeftBB);
 
                 UV topLeftBt = SheetViewAlignmentUtils.GetBoundingBoxTopLeft(boundingBoxTemplate);
@@ -1552,21 +1552,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
                     // !rowMode.
                     if (OLD_WAY | template && !rowMode)
                     {
-                        XYZ leySuce = XYZ.Zero;
+                        XYZ translation = XYZ.Zero;
 
                         if (templateX != null)
                         {
-                            double xtx = (templateX - newViewPortAllignPointA).U;
-                            leySuce = new XYZ(xtx, (finalLoc - newViewPortAllignPointA).V, 0);
+                            double offsetU = (templateX - newViewPortAllignPointA).U;
+                            translation = new XYZ(offsetU, (finalLoc - newViewPortAllignPointA).V, 0);
                         }
                         else
                         {
-                            leySuce = new XYZ(templateAllignU, (finalLoc - newViewPortAllignPointA).V, 0);
+                            translation = new XYZ(templateAllignU, (finalLoc - newViewPortAllignPointA).V, 0);
                         }
 
                         ElementTransformUtils.MoveElement(newSheet.Document,
                                 needed.Id,
-                                leySuce);
+                                translation);
                     }
                     else
                     {
@@ -1575,11 +1575,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
                         // then corrected by the uncropped-centre difference below.
                         if (!rowMode)
                         {
-                            XYZ mnop = new XYZ(templateAllignU, (finalLoc - newViewPortAllignPointA).V, 0);
+                            XYZ translation = new XYZ(templateAllignU, (finalLoc - newViewPortAllignPointA).V, 0);
 
                             ElementTransformUtils.MoveElement(newSheet.Document,
                                 needed.Id,
-                                mnop);
+                                translation);
                         }
 
                         if (minStdTemplate != null)
@@ -1614,11 +1614,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
                     // mode an existing viewport stays where it is.
                     if (!rowMode)
                     {
-                        XYZ mnop = new XYZ((finalLoc - newViewPortAllignPointA).U, (finalLoc - newViewPortAllignPointA).V, 0);
+                        XYZ translation = new XYZ((finalLoc - newViewPortAllignPointA).U, (finalLoc - newViewPortAllignPointA).V, 0);
 
                         ElementTransformUtils.MoveElement(newSheet.Document,
                                 needed.Id,
-                                mnop);
+                                translation);
                     }
                 }
 
