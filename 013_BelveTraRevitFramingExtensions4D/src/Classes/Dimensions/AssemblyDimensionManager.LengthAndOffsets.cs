@@ -524,8 +524,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                     // distance. The nearest and the farthest then give the overall outer extent.
                     // Example: references at distances 500, 520 and 1300 from that point keep only
                     // 500 and 1300.
-                    var tstP = hostPlacementOrigin + view.RightDirection.Negate() * 500;
-                    pointAndReferences = pointAndReferences.OrderBy(x => tstP.DistanceTo(x.Point)).ToList();
+                    var sortOrigin = hostPlacementOrigin + view.RightDirection.Negate() * 500;
+                    pointAndReferences = pointAndReferences.OrderBy(x => sortOrigin.DistanceTo(x.Point)).ToList();
                     var sortedPointAndRefereces = new List<PointAndReference>()
           {
             pointAndReferences.First(),

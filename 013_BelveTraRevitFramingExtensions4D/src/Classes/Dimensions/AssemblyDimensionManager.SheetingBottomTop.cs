@@ -45,7 +45,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                     // The reference point sits 500 units behind the midpoint, against vector, so
                     // it lies outside the wall on the -vector side. Sorting by distance to it
                     // orders the hits from the -vector face to the +vector face.
-                    XYZ tstP =
+                    XYZ sortOrigin =
                         CurveUtils.GetMiddlePointOfCurve(LocationUtils.GetLocationCurveCurve(wall)) +
                         vector.Negate() * 500;
 
@@ -91,7 +91,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         // Sorted on the reference points, so First and Last are the faces
                         // nearest to and farthest from the -vector side. Each point keeps the
                         // face it was found on.
-                        wallReferencesPoint = wallReferencesPoint.OrderBy(x => tstP.DistanceTo(x.Point)).ToList();
+                        wallReferencesPoint = wallReferencesPoint.OrderBy(x => sortOrigin.DistanceTo(x.Point)).ToList();
 
                         // Only the two extremes are kept. Any inner faces crossed by the line are
                         // dropped.

@@ -164,9 +164,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                     // start, against vector, so points further along vector sort later. Points at
                     // 0, 1 and 2 along the line give 500, 501 and 502. Ties fall back to the
                     // distance from a point in front of the view.
-                    XYZ tstP = beamBottom.GetLocationCurveCurve().GetEndPoint(0) + vector.Negate() * 500;
-                    XYZ tstP2 = view.Origin + view.ViewDirection * 100;
-                    allPointAndReference = allPointAndReference.OrderBy(x => tstP.DistanceTo(x.Point)).ThenBy(y => tstP2.DistanceTo(y.Point)).ToList();
+                    XYZ sortOrigin = beamBottom.GetLocationCurveCurve().GetEndPoint(0) + vector.Negate() * 500;
+                    XYZ viewSortOrigin = view.Origin + view.ViewDirection * 100;
+                    allPointAndReference = allPointAndReference.OrderBy(x => sortOrigin.DistanceTo(x.Point)).ThenBy(y => viewSortOrigin.DistanceTo(y.Point)).ToList();
 
                     // The first and last points are always kept as the two outer stations. First()
                     // throws on an empty list, which the outer catch turns into a null result.

@@ -25,7 +25,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
             List<PointAndReference> result = new List<PointAndReference>();
             try
             {
-                Transform tstT = null;
+                Transform instanceTransform = null;
                 // The ray starts at beam1's start point, lifted by INTERSECTION_OFFSET along the
                 // bottom-to-top direction so it passes through the member body rather than along
                 // its location line, and is unbound so it reaches both beams.
@@ -41,10 +41,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                     // to symbol geometry and cannot be used as an instance reference, so the
                     // intersection is redone through FindIntersectionsMethodEPP, which also
                     // returns the instance transform.
-                    var tst = doc.GetElement(faces[0].Reference);
-                    if (tst is FamilySymbol)
+                    var faceElement = doc.GetElement(faces[0].Reference);
+                    if (faceElement is FamilySymbol)
                     {
-                        intersections = FindIntersectionsMethodEPP(rayVector, beam1, ref faces, beam1.Document.Application, out tstT);
+                        intersections = FindIntersectionsMethodEPP(rayVector, beam1, ref faces, beam1.Document.Application, out instanceTransform);
                     }
                     #endregion
                 }
@@ -64,12 +64,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         else
                         {
 
-                            // Non-planar faces are replaced by their most distant edge, and tstT
+                            // Non-planar faces are replaced by their most distant edge, and instanceTransform
                             // maps symbol geometry back to model coordinates when the EPP path was
                             // taken.
-                            if (!IsPlanar(faces[0], vector, tstT))
+                            if (!IsPlanar(faces[0], vector, instanceTransform))
                             {
-                                result.Add(new PointAndReference(intersections[0], GetMostDistantEdge(faces[0], vector, tstT)));
+                                result.Add(new PointAndReference(intersections[0], GetMostDistantEdge(faces[0], vector, instanceTransform)));
                             }
                             else
                             {
@@ -86,9 +86,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         }
                         else
                         {
-                            if (!IsPlanar(faces[1], vector, tstT))
+                            if (!IsPlanar(faces[1], vector, instanceTransform))
                             {
-                                result.Add(new PointAndReference(intersections[1], GetMostDistantEdge(faces[1], vector.Negate(), tstT)));
+                                result.Add(new PointAndReference(intersections[1], GetMostDistantEdge(faces[1], vector.Negate(), instanceTransform)));
                             }
                             else
                             {
@@ -110,12 +110,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                 if (intersections != null && intersections.Count > 1)
                 {
                     #region Must be FamilyInstance to work correctly
-                    var tst = doc.GetElement(faces[0].Reference);
-                    if (tst is FamilySymbol)
+                    var faceElement = doc.GetElement(faces[0].Reference);
+                    if (faceElement is FamilySymbol)
                     {
-                        // tstT is overwritten here; if beam2 needs no EPP lookup it keeps beam1's
+                        // instanceTransform is overwritten here; if beam2 needs no EPP lookup it keeps beam1's
                         // transform or null.
-                        intersections = FindIntersectionsMethodEPP(rayVector, beam2, ref faces, beam2.Document.Application, out tstT);
+                        intersections = FindIntersectionsMethodEPP(rayVector, beam2, ref faces, beam2.Document.Application, out instanceTransform);
                     }
                     #endregion
                 }
@@ -134,9 +134,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         }
                         else
                         {
-                            if (!IsPlanar(faces[1], vector, tstT))
+                            if (!IsPlanar(faces[1], vector, instanceTransform))
                             {
-                                result.Add(new PointAndReference(intersections[1], GetMostDistantEdge(faces[1], vector, tstT)));
+                                result.Add(new PointAndReference(intersections[1], GetMostDistantEdge(faces[1], vector, instanceTransform)));
                             }
                             else
                             {
@@ -152,9 +152,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         }
                         else
                         {
-                            if (!IsPlanar(faces[0], vector, tstT))
+                            if (!IsPlanar(faces[0], vector, instanceTransform))
                             {
-                                result.Add(new PointAndReference(intersections[0], GetMostDistantEdge(faces[0], vector, tstT)));
+                                result.Add(new PointAndReference(intersections[0], GetMostDistantEdge(faces[0], vector, instanceTransform)));
                             }
                             else
                             {
@@ -376,9 +376,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
 
                 // A reference point 500 units behind beam1 against vector gives a stable order by
                 // distance: the first and last sorted entries are the two outer wall ends.
-                XYZ tstP = CurveUtils.GetEndPoint(LocationUtils.GetLocationCurveCurve(beam1), 0) + vector.Negate() * 500;
+                XYZ sortOrigin = CurveUtils.GetEndPoint(LocationUtils.GetLocationCurveCurve(beam1), 0) + vector.Negate() * 500;
 
-                raWallsSorted = raWallsSorted.OrderBy(x => tstP.DistanceTo(x.Point)).ToList();
+                raWallsSorted = raWallsSorted.OrderBy(x => sortOrigin.DistanceTo(x.Point)).ToList();
                 // raWalls must hold at least one entry, since First and Last throw on an empty
                 // list; that exception is caught and yields null.
                 List<PointAndReference> raWallsSorted2 = new List<PointAndReference>() { raWallsSorted.First(), raWallsSorted.Last() };
@@ -403,7 +403,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                 }
                 // Sorted again so the references run in order along the line and the added sides
                 // fall between the two ends.
-                raWallsSorted2 = raWallsSorted2.OrderBy(x => tstP.DistanceTo(x.Point)).ToList();
+                raWallsSorted2 = raWallsSorted2.OrderBy(x => sortOrigin.DistanceTo(x.Point)).ToList();
                 #endregion
                 ReferenceArray raAPI = new ReferenceArray();
                 raWallsSorted2.ForEach(x => raAPI.Append(x.ReferenceAPI));

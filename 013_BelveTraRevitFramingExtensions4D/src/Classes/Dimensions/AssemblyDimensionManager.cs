@@ -541,13 +541,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                         // edge lying in the plane normal to vec is preferred, because it is
                         // perpendicular to the dimension direction and can serve as an edge
                         // reference.
-                        var tsta = eps.FindAll(x => mdp00.Point.IsAlmostEqualTo(x.Point));
-                        if (tsta.Count > 1)
+                        var edgesAtPoint = eps.FindAll(x => mdp00.Point.IsAlmostEqualTo(x.Point));
+                        if (edgesAtPoint.Count > 1)
                         {
                             var tstPlane = PlaneUtils.NewPlane(vec, XYZ.Zero);
                             try
                             {
-                                mdp00 = tsta.Where(x => x.C is Line).FirstOrDefault(x => VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
+                                mdp00 = edgesAtPoint.Where(x => x.C is Line).FirstOrDefault(x => VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
                             }
                             catch { }
 
@@ -564,13 +564,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                     try
                     {
                         var mdp00 = eps.Last();
-                        var tsta = eps.FindAll(x => mdp00.Point.IsAlmostEqualTo(x.Point));
-                        if (tsta.Count > 1)
+                        var edgesAtPoint = eps.FindAll(x => mdp00.Point.IsAlmostEqualTo(x.Point));
+                        if (edgesAtPoint.Count > 1)
                         {
                             var tstPlane = PlaneUtils.NewPlane(vec, XYZ.Zero);
                             try
                             {
-                                mdp00 = tsta.Where(x => x.C is Line).FirstOrDefault(x => VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
+                                mdp00 = edgesAtPoint.Where(x => x.C is Line).FirstOrDefault(x => VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
                             }
                             catch { }
                             if (mdp00 != null)
