@@ -80,7 +80,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                 List<HostObject> selectedHostObjects = GetHostObjectsFromSelection(uiDoc);
 
                 List<HostObject> hostObjectsToProcess = new List<HostObject>();
-                FramingHost tmpWall = null;
+                FramingHost framingHost = null;
                 if (selectedHostObjects != null && selectedHostObjects.Count > 0)
                 {
                     foreach (HostObject wall in selectedHostObjects)
@@ -153,36 +153,36 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                                     // Studs with no framed host, no frame, or an empty frame list
                                     // all end up in invalidStuds.
                                     var all = true;
-                                    tmpWall = ExtractFrameRelatedDataFromElement.GetFramedHostObjectFromStud(stud);
-                                    if (tmpWall != null)
+                                    framingHost = ExtractFrameRelatedDataFromElement.GetFramedHostObjectFromStud(stud);
+                                    if (framingHost != null)
                                     {
                                         if (!takeAllFrames)
                                         {
-                                            var res1 = ExtractFrameRelatedDataFromElement.GetFrameFromStud(stud);
-                                            if (res1 != null)
+                                            var studFrame = ExtractFrameRelatedDataFromElement.GetFrameFromStud(stud);
+                                            if (studFrame != null)
                                             {
                                                 // One WallAndFrames per direct frame host: the entry
                                                 // is created on first sight and later studs of the
                                                 // same host only add their frame to it.
-                                                if (!res.Any(x => x != null && x.FrameHost.DirectFrameHost.Id == tmpWall.DirectFrameHost.Id))
+                                                if (!res.Any(x => x != null && x.FrameHost.DirectFrameHost.Id == framingHost.DirectFrameHost.Id))
                                                 {
-                                                    res.Add(new WallAndFrames(tmpWall));
+                                                    res.Add(new WallAndFrames(framingHost));
                                                 }
                                                 // First is safe here because the lines above add a
                                                 // matching entry whenever none exists.
-                                                res.First(x => x.FrameHost.DirectFrameHost.Id == tmpWall.DirectFrameHost.Id).AddFrame(res1);
+                                                res.First(x => x.FrameHost.DirectFrameHost.Id == framingHost.DirectFrameHost.Id).AddFrame(studFrame);
                                                 all = false;
                                             }
                                         }
                                         else
                                         {
-                                            var elem = TotalFrameUtils.GetTotalFramesFromElement(tmpWall);
+                                            var elem = TotalFrameUtils.GetTotalFramesFromElement(framingHost);
                                             if (elem.Any())
                                             {
-                                                var wall1 = res.FirstOrDefault(x => x != null && x.FrameHost.DirectFrameHost.Id == tmpWall.DirectFrameHost.Id);
+                                                var wall1 = res.FirstOrDefault(x => x != null && x.FrameHost.DirectFrameHost.Id == framingHost.DirectFrameHost.Id);
                                                 if (wall1 == null)
                                                 {
-                                                    wall1 = new WallAndFrames(tmpWall);
+                                                    wall1 = new WallAndFrames(framingHost);
                                                     res.Add(wall1);
                                                 }
                                                 // With takeAllFrames the host's full frame list
@@ -228,30 +228,30 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                             if (takeAllFrames)
                             {
                                 Element partParent = PartUtilities.GetPartParent(part);
-                                tmpWall = new FramingHost(partParent);
-                                if (tmpWall != null)
+                                framingHost = new FramingHost(partParent);
+                                if (framingHost != null)
                                 {
                                     // In take-all mode a part stands for its parent element, so
                                     // several parts of one parent merge into a single entry whose
                                     // frames are reloaded from that parent.
-                                    if (!res.Any(x => x != null && x.FrameHost.DirectFrameHost.Id == tmpWall.DirectFrameHost.Id))
+                                    if (!res.Any(x => x != null && x.FrameHost.DirectFrameHost.Id == framingHost.DirectFrameHost.Id))
                                     {
-                                        res.Add(new WallAndFrames(tmpWall));
+                                        res.Add(new WallAndFrames(framingHost));
                                     }
-                                    res.First(x => x.FrameHost.DirectFrameHost.Id == tmpWall.DirectFrameHost.Id).Frames = TotalFrameUtils.GetTotalFramesFromElement(tmpWall);
+                                    res.First(x => x.FrameHost.DirectFrameHost.Id == framingHost.DirectFrameHost.Id).Frames = TotalFrameUtils.GetTotalFramesFromElement(framingHost);
                                 }
                             }
                             else
                             {
                                 // Without takeAllFrames the part itself is the frame host. A
                                 // duplicate is dropped, which keeps the entry that came first.
-                                tmpWall = new FramingHost(part);
-                                if (tmpWall != null)
+                                framingHost = new FramingHost(part);
+                                if (framingHost != null)
                                 {
-                                    WallAndFrames wallFrame = new WallAndFrames(tmpWall);
-                                    wallFrame.Frames = TotalFrameUtils.GetTotalFramesFromElement(tmpWall);
+                                    WallAndFrames wallFrame = new WallAndFrames(framingHost);
+                                    wallFrame.Frames = TotalFrameUtils.GetTotalFramesFromElement(framingHost);
                                     wallFrame.IsAllFramesFromHost = true;
-                                    if (!res.Any(x => x != null && x.FrameHost.DirectFrameHost.Id == tmpWall.DirectFrameHost.Id))
+                                    if (!res.Any(x => x != null && x.FrameHost.DirectFrameHost.Id == framingHost.DirectFrameHost.Id))
                                     {
                                         res.Add(wallFrame);
                                     }
@@ -277,10 +277,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                     }
                     else
                     {
-                        var res1 = new WallAndFrames(wall);
-                        res1.Frames = TotalFrameUtils.GetTotalFramesFromElement(wall);
-                        res1.IsAllFramesFromHost = true;
-                        res.Add(res1);
+                        var hostAndFrames = new WallAndFrames(wall);
+                        hostAndFrames.Frames = TotalFrameUtils.GetTotalFramesFromElement(wall);
+                        hostAndFrames.IsAllFramesFromHost = true;
+                        res.Add(hostAndFrames);
                     }
                 }
 
@@ -301,38 +301,38 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 
                     if (filterHost.AllowElement(selectedElement))
                     {
-                        tmpWall = new FramingHost(selectedElement);
+                        framingHost = new FramingHost(selectedElement);
                     }
                     else if (filterStud.AllowElement(selectedElement))
                     {
-                        tmpWall = ExtractFrameRelatedDataFromElement.GetFramedHostObjectFromStud(selectedElement);
-                        if (tmpWall != null)
+                        framingHost = ExtractFrameRelatedDataFromElement.GetFramedHostObjectFromStud(selectedElement);
+                        if (framingHost != null)
                         {
-                            WallAndFrames wallFrame = new WallAndFrames(tmpWall);
+                            WallAndFrames wallFrame = new WallAndFrames(framingHost);
 
                             if (!takeAllFrames)
                             {
-                                TotalFrame res1 = ExtractFrameRelatedDataFromElement.GetFrameFromStud(selectedElement);
-                                if (res1 != null)
+                                TotalFrame studFrame = ExtractFrameRelatedDataFromElement.GetFrameFromStud(selectedElement);
+                                if (studFrame != null)
                                 {
-                                    wallFrame.AddFrame(res1);
+                                    wallFrame.AddFrame(studFrame);
                                     res.Add(wallFrame);
                                 }
                                 else
                                 {
-                                    // if frame res1 == null then stud not from this wall
+                                    // if studFrame == null then stud not from this wall
                                     invalidStuds.Add(StudInfo.GetStudInfoFromElement(selectedElement));
                                 }
                             }
                             else
                             {
-                                var elem = TotalFrameUtils.GetTotalFramesFromElement(tmpWall);
+                                var elem = TotalFrameUtils.GetTotalFramesFromElement(framingHost);
                                 if (elem.Any())
                                 {
                                     // The frames are read again instead of reusing elem, so the
                                     // list is fetched twice. The stored result is the same list
                                     // content.
-                                    wallFrame.Frames = TotalFrameUtils.GetTotalFramesFromElement(tmpWall);
+                                    wallFrame.Frames = TotalFrameUtils.GetTotalFramesFromElement(framingHost);
                                     res.Add(wallFrame);
                                 }
                             }
@@ -343,31 +343,31 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
                         }
 
                         // The stud branch adds its own result or reports the stud. Clearing
-                        // tmpWall keeps the shared block below from adding the same host a second
+                        // framingHost keeps the shared block below from adding the same host a second
                         // time with all its frames.
-                        tmpWall = null;
+                        framingHost = null;
                     }
                     else if (filterOpening.AllowElement(selectedElement))
                     {
                         Element framedHostObjectFromStud = WallStudSelectionManager.GetFramedHostObjectFromOpening(doc, selectedElement);
                         if (framedHostObjectFromStud is HostObject)
                         {
-                            tmpWall = new FramingHost(framedHostObjectFromStud as HostObject);
+                            framingHost = new FramingHost(framedHostObjectFromStud as HostObject);
                         }
                     }
                     else if (filterPart.AllowElement(selectedElement))
                     {
-                        tmpWall = new FramingHost(selectedElement);
+                        framingHost = new FramingHost(selectedElement);
                     }
                     else if (filterInHostObjectPart.AllowElement(selectedElement))
                     {
-                        tmpWall = new FramingHost(PartUtilities.GetPartParent(selectedElement as Part));
+                        framingHost = new FramingHost(PartUtilities.GetPartParent(selectedElement as Part));
                     }
 
-                    if (tmpWall != null)
+                    if (framingHost != null)
                     {
-                        WallAndFrames wallFrame = new WallAndFrames(tmpWall);
-                        wallFrame.Frames = TotalFrameUtils.GetTotalFramesFromElement(tmpWall);
+                        WallAndFrames wallFrame = new WallAndFrames(framingHost);
+                        wallFrame.Frames = TotalFrameUtils.GetTotalFramesFromElement(framingHost);
                         wallFrame.IsAllFramesFromHost = true;
                         res.Add(wallFrame);
                     }
@@ -736,10 +736,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 
             foreach (AssemblyInstance ass in assemblies)
             {
-                var asss = genericStackAssemblyHelper?.MakeFramingAssemblyFromGenericAssembly(ass);
-                if (asss != null)
+                var framingAssemblyInfo = genericStackAssemblyHelper?.MakeFramingAssemblyFromGenericAssembly(ass);
+                if (framingAssemblyInfo != null)
                 {
-                    assemblyInstanceInfos.Add(asss);
+                    assemblyInstanceInfos.Add(framingAssemblyInfo);
                 }
                 else
                 {
