@@ -1345,12 +1345,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             var connectsToBeamOnBottom = TrimmerConnectionAnalyzer.GetConnectsToElement(doc, joinsToBottomTmp, endPoint);
             if (connectsToBeamOnBottom == null && joinsToBottomTmp is BottomProfileSegment)
             {
-                var tmp = joinsToBottomTmp as BottomProfileSegment;
+                var bottomSegment = joinsToBottomTmp as BottomProfileSegment;
 
-                if (tmp.PlaceUncutSegment && tmp.UnCutSegment != null)
+                if (bottomSegment.PlaceUncutSegment && bottomSegment.UnCutSegment != null)
                 {
-                    joinsToBottomTmp = tmp.UnCutSegment;
-                    connectsToBeamOnBottom = tmp.UnCutSegment.GetAllBeams(doc).FirstOrDefault();
+                    joinsToBottomTmp = bottomSegment.UnCutSegment;
+                    connectsToBeamOnBottom = bottomSegment.UnCutSegment.GetAllBeams(doc).FirstOrDefault();
                 }
                 else
                 {

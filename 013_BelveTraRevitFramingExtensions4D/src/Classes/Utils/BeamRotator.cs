@@ -361,20 +361,20 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
 
             if (curOrNextIsPerpendicular)
             {
-                var temp = fv.BottomToTop;
+                var locationLineVector = fv.BottomToTop;
                 if (currentPitchIsPerpendicularTobottomToTop)
                 {
-                    temp = leftSegment.ProfileCurve.GetVector();
+                    locationLineVector = leftSegment.ProfileCurve.GetVector();
                 }
                 // When both segments are perpendicular, the right segment's vector wins because it
                 // is assigned last.
                 if (nextPitchIsPerpendicularTobottomToTop)
                 {
-                    temp = rightSegment.ProfileCurve.GetVector();
+                    locationLineVector = rightSegment.ProfileCurve.GetVector();
                 }
 
                 CommonTypeInfoBase.RotateStudLikeElementToFaceOutsideOfFrame(
-                  beam, !isBottom, temp, fv, settings);
+                  beam, !isBottom, locationLineVector, fv, settings);
                 rotated = true;
             }
             return rotated;

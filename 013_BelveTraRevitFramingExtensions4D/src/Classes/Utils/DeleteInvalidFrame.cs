@@ -64,10 +64,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                             }
                             else
                             {
-                                StudInfo_Info xx = new StudInfo_Info();
-                                xx.FrameGUID = si.FrameUID;
-                                xx.Studs.Add(s);
-                                allStudInfo_Info.Add(xx);
+                                StudInfo_Info newStudInfo = new StudInfo_Info();
+                                newStudInfo.FrameGUID = si.FrameUID;
+                                newStudInfo.Studs.Add(s);
+                                allStudInfo_Info.Add(newStudInfo);
                             }
                         }
                     }

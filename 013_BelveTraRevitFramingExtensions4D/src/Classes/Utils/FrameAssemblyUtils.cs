@@ -20,16 +20,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                 {
                     try
                     {
-                        var xx = lf.GetAllSideSegmentsBeams(doc).Where(x => !BeamCreator.IsLinkToConnectedWall(x)).ToList();
-                        if (xx.Count == 0)
+                        var beams = lf.GetAllSideSegmentsBeams(doc).Where(x => !BeamCreator.IsLinkToConnectedWall(x)).ToList();
+                        if (beams.Count == 0)
                         {
-                            xx = lf.GetAllFrameBeams(doc, true, false);
+                            beams = lf.GetAllFrameBeams(doc, true, false);
                         } 
-                        if (xx != null && xx.Count > 0)
+                        if (beams != null && beams.Count > 0)
                         {
                             // First throws when no beam qualifies. The catch moves on to the next
                             // frame, so the null check after this is never reached with null.
-                            var beam = xx.First(x => x.AssemblyInstanceId != ElementId.InvalidElementId && !BeamCreator.IsLinkToConnectedWall(x));
+                            var beam = beams.First(x => x.AssemblyInstanceId != ElementId.InvalidElementId && !BeamCreator.IsLinkToConnectedWall(x));
                             if (beam != null)
                             {
                                 layerAssembly = BelveTra.ElementUtils.CollectorUtils.GetElement(doc, beam.AssemblyInstanceId) as AssemblyInstance;
