@@ -186,8 +186,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
             var allPartsWithLinkInfo = AssemblyPartsByConfigUtilities.GetAllPartsWithLinkInfo(frameHost);
             // AllowToSplitParts is read with .Value, so a layer with no value set throws here.
             var nonSplitableParts = allPartsWithLinkInfo.Where(x => x.LayerWithLinkInfo.LayerWithLinkInfo.AllowToSplitParts.Value && x.Parts.All(part => part.Id != frameHost.DirectFrameHost.Id)).ToList();
-            var ppp = nonSplitableParts.SelectMany(x => x.Parts);
-            if (ppp.Any())
+            var partsOfNonSplitableLayers = nonSplitableParts.SelectMany(x => x.Parts);
+            if (partsOfNonSplitableLayers.Any())
             {
                 var curves = PartAnalyzer.GetPartProfile(frameHost.DirectFrameHost as Part, frameHost.Fv);
                 // The host profile is extruded 10 units to both sides of its normal, so parts in
@@ -200,10 +200,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
                     // the normal-only solid is kept.
                     if (frameHost.Fv.Normal.IsSlopedButNotVertical())
                     {
-                        var part = curves.GetInflatedSolidBothSidesOfExtrusionDir(XYZ.BasisZ, 10d);
+                        var verticalSolid = curves.GetInflatedSolidBothSidesOfExtrusionDir(XYZ.BasisZ, 10d);
                         if (BooleanOperationsUtils.ExecuteBooleanOperation(
                             frameHostShape,
-                            part,
+                            verticalSolid,
                             BooleanOperationsType.Union) is Solid tempSolid)
                         {
                             frameHostShape = tempSolid;
@@ -211,7 +211,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Parts
                     }
                 }
                 catch { }
-                foreach (var partX in ppp)
+                foreach (var partX in partsOfNonSplitableLayers)
                 {
                     // Only the first solid of each part is tested.
                     var part = partX.GetSolids().FirstOrDefault();
