@@ -121,7 +121,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
 
         public static void UpdateCopies(AssemblyInstance main)
         {
-            var flag = ALLOW_TO_EXECUTE;
+            var previousAllowToExecute = ALLOW_TO_EXECUTE;
             try
             {
                 ALLOW_TO_EXECUTE = false;
@@ -130,7 +130,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
             catch { }
             finally
             {
-                ALLOW_TO_EXECUTE = flag;
+                ALLOW_TO_EXECUTE = previousAllowToExecute;
             }
         }
     }

@@ -343,7 +343,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
                 }
                 // The flag value saved on entry is restored afterwards, so a guard that was
                 // already off stays off; a failing task is swallowed.
-                var flag = ALLOW_TO_EXECUTE;
+                var previousAllowToExecute = ALLOW_TO_EXECUTE;
                 try
                 {
                     ALLOW_TO_EXECUTE = false;
@@ -359,7 +359,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Dynam
                 catch { }
                 finally
                 {
-                    if (flag)
+                    if (previousAllowToExecute)
                     {
                         ALLOW_TO_EXECUTE = true;
                     }
