@@ -111,9 +111,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Configuration.Configuration
         {
             try
             {
-                var tmp = BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXmlFromPath(typeof(FrameConfigurationsFilter), GetPath(), false) as FrameConfigurationsFilter;
-                if (tmp != null)
-                    return tmp;
+                var filter = BelveTra.Utilities.AppDomainUtils.ApplicationData.DeserializeXmlFromPath(typeof(FrameConfigurationsFilter), GetPath(), false) as FrameConfigurationsFilter;
+                if (filter != null)
+                    return filter;
             }
             catch
             {

@@ -519,10 +519,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
             var fvfloor = new FrameVectorBase();
             // Y is passed first and X second, which matches FloorUtils' parameter order for the up
             // and along directions.
-            var tt = FloorUtils.GetTransformToWallPossiton(fvTransform.BasisY, fvTransform.BasisX).Inverse;
-            fvTransform.set_Basis(0, tt.OfVector(fvTransform.get_Basis(0)));
-            fvTransform.set_Basis(1, tt.OfVector(fvTransform.get_Basis(1)));
-            fvTransform.set_Basis(2, tt.OfVector(fvTransform.get_Basis(2)));
+            var fromWallTransform = FloorUtils.GetTransformToWallPossiton(fvTransform.BasisY, fvTransform.BasisX).Inverse;
+            fvTransform.set_Basis(0, fromWallTransform.OfVector(fvTransform.get_Basis(0)));
+            fvTransform.set_Basis(1, fromWallTransform.OfVector(fvTransform.get_Basis(1)));
+            fvTransform.set_Basis(2, fromWallTransform.OfVector(fvTransform.get_Basis(2)));
             fvfloor = new FrameVectorBase();
             fvfloor.LeftToRight = fvTransform.BasisX;
             fvfloor.BottomToTop = fvTransform.BasisY;

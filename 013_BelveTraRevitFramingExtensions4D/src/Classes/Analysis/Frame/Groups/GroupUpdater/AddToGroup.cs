@@ -60,8 +60,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups.Group
          {
 
             // Only hosts outside any group can be picked, so each picked host can join this group.
-            var temp = FramedHostObjectSelectionManager.GetSelectedOrPromtWithMultiSelect(_uiDoc, FramingLocalizationUtils.GetString("globalMessageMultiSelectElementsForGroup", ""), new HostObjectNotInGroup());
-            var wallsWithFrames = temp.Select(x => WallAndFrames.Get(x)).ToList();
+            var selectedHosts = FramedHostObjectSelectionManager.GetSelectedOrPromtWithMultiSelect(_uiDoc, FramingLocalizationUtils.GetString("globalMessageMultiSelectElementsForGroup", ""), new HostObjectNotInGroup());
+            var wallsWithFrames = selectedHosts.Select(x => WallAndFrames.Get(x)).ToList();
 
 
             if(wallsWithFrames.Any())
