@@ -88,8 +88,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CurtainWall
         private static CurtainGridObject GetCurtainWallAnalyzed(HostObject hostObject)
         {
             CurtainWallAnalyzer curtainWallAnalyzer = new CurtainWallAnalyzer(new Autodesk.Revit.UI.UIApplication(hostObject.Document.Application));
-            CurtainGridObject curtainGridObject = curtainWallAnalyzer.AnalizeCurtainWall(hostObject as Wall);
-            return curtainGridObject;
+            return curtainWallAnalyzer.AnalizeCurtainWall(hostObject as Wall);
         }
 
         internal void GetVerticalSegmentGroups (out VerticalFrameSegmentGroup leftVerticalSegmentGroup, out VerticalFrameSegmentGroup rightVerticalSegmentGroup)

@@ -447,8 +447,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
             try
             {
                 var viewOrigin = view.Origin + view.RightDirection.Negate() * 500;
-                var returnBeam = GetTopBottomBeamClosestToPoint(new List<FamilyInstance>() { frameStartBeam, frameEndBeam }, viewOrigin);
-                return returnBeam;
+                return GetTopBottomBeamClosestToPoint(new List<FamilyInstance>() { frameStartBeam, frameEndBeam }, viewOrigin);
             }
             catch
             {

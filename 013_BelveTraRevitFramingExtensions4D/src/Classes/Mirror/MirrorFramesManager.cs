@@ -57,8 +57,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mirror
         #region Private Functions
         private Plane GetMirrorPlane(WallAndFrames hostAndFrames)
         {
-            var p = Plane.CreateByNormalAndOrigin(hostAndFrames.FrameHost.Fv.Normal, XYZ.Zero);
-            return p;
+            return Plane.CreateByNormalAndOrigin(hostAndFrames.FrameHost.Fv.Normal, XYZ.Zero);
         }
 
         /// <summary>

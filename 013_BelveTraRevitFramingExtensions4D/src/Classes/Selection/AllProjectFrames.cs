@@ -200,8 +200,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection
 														HostObjectUtilities.GetBuiltInCategoriesFromHostObjectType(
 															ValidFrameHostTypes.GetValidFrameHostTypes()));
 			FilteredElementCollector collector = new FilteredElementCollector(doc);
-			FilteredElementCollector res = collector.WherePasses(CategoryFilter).WhereElementIsNotElementType();
-			return res;
+			return collector.WherePasses(CategoryFilter).WhereElementIsNotElementType();
 		}
 
 		/// <summary>

@@ -150,8 +150,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                     ElementAndIdAndName result = Templates.Find(x => x.Name == this.Name);
                     if (result != null)
                     {
-                        var foundedElement = CollectorUtils.GetElement(doc, result.ElementID) as T;
-                        return foundedElement;
+                        return CollectorUtils.GetElement(doc, result.ElementID) as T;
                     }
                 }
 
@@ -198,8 +197,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                     ElementAndIdAndName result = Templates.Find(x => x.Name == this.Name);
                     if (result != null)
                     {
-                        var foundedElement = CollectorUtils.GetElement(doc, result.ElementID) as Autodesk.Revit.DB.DimensionType;
-                        return foundedElement;
+                        return CollectorUtils.GetElement(doc, result.ElementID) as Autodesk.Revit.DB.DimensionType;
                     }
                 }
 

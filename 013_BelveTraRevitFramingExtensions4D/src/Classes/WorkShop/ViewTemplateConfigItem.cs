@@ -278,8 +278,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop
                     ElementAndIdAndName result = AllViewTemplates.Find(x => x.Name == this.ViewTemplateName);
                     if (result != null)
                     {
-                        var foundedElement = CollectorUtils.GetElement(doc, result.ElementID);
-                        return foundedElement;
+                        return CollectorUtils.GetElement(doc, result.ElementID);
                     }
                 }
             }

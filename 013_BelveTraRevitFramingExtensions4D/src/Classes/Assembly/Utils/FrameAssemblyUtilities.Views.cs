@@ -300,8 +300,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
                 ViewSchedule schViw = itemConfig.ViewTemplate.GetViewTemplate(doc, null, itemConfig) as ViewSchedule;
                 if (schViw != null && schViw.Definition.CategoryId != ElementId.InvalidElementId)
                 {
-                    ViewSchedule smt = AssemblyViewUtils.CreateSingleCategorySchedule(doc, assID, schViw.Definition.CategoryId);
-                    return smt;
+                    return AssemblyViewUtils.CreateSingleCategorySchedule(doc, assID, schViw.Definition.CategoryId);
                 }
             }
             catch

@@ -93,8 +93,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
             HostObjectAttrbutesAndLayerInfo hostObjetTypeAndCoreLayerInfo = HostObjectAttrbutesAndLayerInfo.GetHostObjectLinkInfoUpdatedLightweightVersion(selectedHostObjetType);
             List<HostObjectLayerConfigVM> sheetingLayers = new List<HostObjectLayerConfigVM>();
             // The out list is discarded. Only the compound layers are needed here.
-            List<CompoundStructureLayerInfo> layersToAddToAssembly = GetLayersToAddToAssembly(hostObjetTypeAndCoreLayerInfo, selectedHostObjetType, out sheetingLayers);
-            return layersToAddToAssembly;
+            return GetLayersToAddToAssembly(hostObjetTypeAndCoreLayerInfo, selectedHostObjetType, out sheetingLayers);
         }
 
         /// <summary>

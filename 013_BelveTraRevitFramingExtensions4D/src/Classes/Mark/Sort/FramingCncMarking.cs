@@ -47,8 +47,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
         /// </summary>
         public static FramingCncMarking GetCncMarker(UIDocument uiDoc)
         {
-            FramingCncMarking framingCncMarking = new Providers.FramingCncMarkingProviders.FramingCNCMarkingProviderV2(new DocumentContainer(uiDoc.Application)).Provide();
-            return framingCncMarking;
+            return new Providers.FramingCncMarkingProviders.FramingCNCMarkingProviderV2(new DocumentContainer(uiDoc.Application)).Provide();
         }
 
         public FramingCncMarking(

@@ -142,8 +142,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort
             if (hosts.Any() && !groupOfSortMarkConfigurations.Items.Any(x => x.IsSelected))
                 SortByConfigurationInLibrary(hosts);
 
-            Result result = Result.Succeeded;
-            return result;
+            return Result.Succeeded;
         }
 
         private void SortMark(List<Element> hosts, SMConfig smConfig)

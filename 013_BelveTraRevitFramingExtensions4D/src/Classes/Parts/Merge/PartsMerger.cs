@@ -126,8 +126,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Merge
             }
 
             // Runs even when gathering failed, merging whatever pairs were collected.
-            bool b = p.MergePartsRevit(parentPart.Document);
-            return b;
+            return p.MergePartsRevit(parentPart.Document);
         }
 
         public void MergePartsLeftToRightNRounds(Part parentPart, SheetDimensions sheetDimensions, FrameVectors frameVectors)

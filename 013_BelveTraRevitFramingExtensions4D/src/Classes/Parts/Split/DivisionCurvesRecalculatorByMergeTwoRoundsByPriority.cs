@@ -45,8 +45,7 @@ public class DivisionCurvesRecalculatorByMergeTwoRoundsByPriority
             List<ProfileCurveModel> profileModels = GetProfileModelsFromDivisionCurves(part);
 
             SplitCurvesAfterMergerProvider provider = new(part, _doc, _frameHost, _sheathingConfig, _sheathingLayout);
-            List<SplittingCurve> result = provider.DrawSplitCurves(divisionCurves, profileModels);
-            return result;
+            return provider.DrawSplitCurves(divisionCurves, profileModels);
         }
         catch
         {
@@ -64,8 +63,7 @@ public class DivisionCurvesRecalculatorByMergeTwoRoundsByPriority
         try
         {
             ProfileCurveModelsProvider provider = new(part, _doc, _frameHost, _splitParts);
-            List<ProfileCurveModel> result = provider.Provide();
-            return result;
+            return provider.Provide();
         }
         catch
         {

@@ -49,8 +49,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                 if (divisionCurve.OriginalCurve != null)
                 {
                     List<TwoBoundingPlanes> intersectedBounds = bounds.FindAll(x => x.IsLineIntersectingBoundsOrIsEqualToBounds(divisionCurve.OriginalCurve as Autodesk.Revit.DB.Line));
-                    IntersectedBoundsWithCurve result = new IntersectedBoundsWithCurve(divisionCurve.OriginalCurve, intersectedBounds);
-                    return result;
+                    return new IntersectedBoundsWithCurve(divisionCurve.OriginalCurve, intersectedBounds);
                 }
             }
             catch { }
@@ -82,8 +81,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                 if (splitPriority == PartSplitter.SplitPriorityMode.HorizontalFirst)
                 {
                     IEnumerable<LineBeamAndSegmentUID> filteredBeams = beamsWithSplitParameter.Where(x => bp.IsLineIntersectingBoundsOrIsEqualToBounds(x.SegmentLine));
-                    List<LineBeamAndSegmentUID> result = filteredBeams.ToList();
-                    return result;
+                    return filteredBeams.ToList();
                 }
             }
             catch { }

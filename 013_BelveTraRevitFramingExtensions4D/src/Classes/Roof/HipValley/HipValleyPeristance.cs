@@ -96,8 +96,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.HipValley
                 var inf = entity.Get<IDictionary<string, string>>(FieldName);
                 try
                 {
-                    T retVal = (T)Serializer.DeserializeXml(inf[FieldName], typeof(T), true);
-                    return retVal;
+                    return (T)Serializer.DeserializeXml(inf[FieldName], typeof(T), true);
                 }
                 catch { }
             }

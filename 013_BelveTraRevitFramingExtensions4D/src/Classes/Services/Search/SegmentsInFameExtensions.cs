@@ -440,8 +440,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
 
         public static BraceGroupItem SearchBracingGroupBeams(this TotalFrame frame, string studUid)
         {
-            var braceGroup = frame.SearchBracingGroupBeams(studUid, out var tmp);
-            return braceGroup;
+            return frame.SearchBracingGroupBeams(studUid, out var tmp);
         }
 
         /// <summary>
@@ -659,8 +658,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
 
         public static VerticalFrameSegment FindAnySegmentByBeamUid(this TotalFrame frame, string studUid)
         {
-            var tversion = frame.FindAnySegmentByBeamUid(studUid, out var studType);
-            return tversion;
+            return frame.FindAnySegmentByBeamUid(studUid, out var studType);
         }
 
         /// <summary>
@@ -827,8 +825,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Services.Search
                                 joinedOpenings = joinedOpenings.OrderByDescending(x => x.OpeningInfo.Width).ToList();
                                 // First() throws when no frame opening matches the join. The outer
                                 // catch then turns that into null.
-                                var opening = joinedOpenings.First();
-                                return opening;
+                                return joinedOpenings.First();
                             }
                         }
                     }

@@ -667,8 +667,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
 
         public static string CalloutName(string sectionName)
         {
-            string calloutName = sectionName + " - " + FramingLocalizationUtils.GetString("globalCaptionParent", "");
-            return calloutName;
+            return sectionName + " - " + FramingLocalizationUtils.GetString("globalCaptionParent", "");
         }
 
         public static void RotateViewCrobbox(Document doc, View view, ViewSectionRotation ViewSectionRotationType, XYZ rotateAxisPoint)

@@ -18,8 +18,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
     {
         public static List<WallAndFrames> GetFrameHosts(UIDocument uiDoc) 
         {
-            List<WallAndFrames> all = FramedHostObjectSelectionManager.GetHostsAndFramesFromStudOrHost(uiDoc.Document, uiDoc, out List<StudInfo> studs, "", true, true, false, false, false);
-            return all;
+            return FramedHostObjectSelectionManager.GetHostsAndFramesFromStudOrHost(uiDoc.Document, uiDoc, out List<StudInfo> studs, "", true, true, false, false, false);
         }
 
         /// <summary>

@@ -547,8 +547,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                 // collinear with the host line even if the part is offset from it.
                 a = ProjectionUtils.GetPointProjected(CurveUtils.MakeUnbound(partHostLocLine), a);
                 b = ProjectionUtils.GetPointProjected(CurveUtils.MakeUnbound(partHostLocLine), b);
-                var tempLine = LineUtils.NewLineBound(a, b);
-                return tempLine;
+                return LineUtils.NewLineBound(a, b);
             }
 
             return partHostLocLine;
@@ -840,8 +839,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                 negate = -1;
             }
 
-            var movePointAround = goodOnA + -negate * mainVector * distancePointAtoB;
-            return movePointAround;
+            return goodOnA + -negate * mainVector * distancePointAtoB;
         }
 
         /// <summary>

@@ -71,8 +71,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
             fieldBuilder.SetDocumentation(_documentation);
 
             // finish
-            var schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
         /// <summary>
         ///     Gets schema
@@ -84,8 +83,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
             {
                 // Returns null when no element has registered the schema in this session, so
                 // readers treat that as "no data" rather than creating it.
-                var schema = Schema.Lookup(_schemaGuid);
-                return schema;
+                return Schema.Lookup(_schemaGuid);
             }
             catch (Exception)
             {

@@ -266,8 +266,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
             fieldBuilder.SetDocumentation(_documentation);
 
             // finish
-            var schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
         /// <summary>
         /// Get schema
@@ -277,8 +276,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ExtendedData
         {
             try
             {
-                var schema = Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup(_schemaGuid);
-                return schema;
+                return Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup(_schemaGuid);
             }
             catch (Exception)
             {

@@ -44,8 +44,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.Groups
             // Only groups that FrameGroupInfoProvider recognises as framing groups can be picked;
             // any other element is refused by the filter.
             PredicateSelectionFilter selectionFilter = new PredicateSelectionFilter((e) => e is Group && new FrameGroupInfoProvider().Provide(e) != null);
-            Group result = SelectionUtils.PromptUserToSelectInModel(uiDoc, Autodesk.Revit.UI.Selection.ObjectType.Element, selectionFilter, "Select Group") as Group;
-            return result;
+            return SelectionUtils.PromptUserToSelectInModel(uiDoc, Autodesk.Revit.UI.Selection.ObjectType.Element, selectionFilter, "Select Group") as Group;
         }
 
         /// <summary>

@@ -232,8 +232,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Frame
 		{
 			//selecting element
 			var filter = new HostObjectSelectionFilter();
-			var selected = _uiDoc.GetSelectedElementsOrPrompt(filter, FramingLocalizationUtils.GetString("messageSelectFrameHost"));
-			return selected;
+			return _uiDoc.GetSelectedElementsOrPrompt(filter, FramingLocalizationUtils.GetString("messageSelectFrameHost"));
 		}
 	}
 }

@@ -875,15 +875,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.TemplateProject.Co
                     .Where(a => a.categoryName.EndsWith("Tags") || a.categoryName.EndsWith("Tag"))
                     .Select(a => a.cat);
 
-            List<Element> allTagTypes = ElementUtils.CollectorUtils.GetElementsOfCategoriesWhereIsElementType(doc, guessTagCategories.ToList());
-            return allTagTypes;
+            return ElementUtils.CollectorUtils.GetElementsOfCategoriesWhereIsElementType(doc, guessTagCategories.ToList());
         }
 
         public List<Element> GetAllTypesOfCategory(Document doc, BuiltInCategory bic)
         {
 
-            List<Element> allTagTypes = ElementUtils.CollectorUtils.GetElementsOfCategoriesWhereIsElementType(doc, bic);
-            return allTagTypes;
+            return ElementUtils.CollectorUtils.GetElementsOfCategoriesWhereIsElementType(doc, bic);
         }
     }
 }

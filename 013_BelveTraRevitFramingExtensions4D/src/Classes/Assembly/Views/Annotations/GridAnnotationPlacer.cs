@@ -242,8 +242,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Views.Annotations
                     resourceFileLocation = Path.Combine(FramingStartupUtils.GetWorkshopGridAndGravityPointMainLibraryFilesLocation(), gridFileName);
                 }
                 var result = LoadFamilyResult.Failed;
-                var symbol = FamilyLoaderUtilities.LoadFamilySymbol(doc, resourceFileLocation, "Grid", true, ref result, ConfigAppDomain.GetComponentDisplayName());
-                return symbol;
+                return FamilyLoaderUtilities.LoadFamilySymbol(doc, resourceFileLocation, "Grid", true, ref result, ConfigAppDomain.GetComponentDisplayName());
             }
             catch (Exception ex)
             {

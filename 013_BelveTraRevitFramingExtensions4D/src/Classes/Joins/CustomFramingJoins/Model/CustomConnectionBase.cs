@@ -87,8 +87,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Mo
             // IsLastItemRotate90.
             if (firstitem?.JoinItemDefinition?.Count > 0)
             {
-                double spacing = firstitem.JoinItemDefinition.Spacing;
-                return spacing;
+                return firstitem.JoinItemDefinition.Spacing;
             }
             return 0;
         }

@@ -570,8 +570,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
         /// <returns></returns>
         public static CurrentCncNailingConfiguration GetCncNailingConfig(CncNailingConfiguration cncConfig, int layerIndexFromCoreToOutside)
         {
-            CurrentCncNailingConfiguration config = new CurrentCncNailingConfiguration(cncConfig, layerIndexFromCoreToOutside);
-            return config;
+            return new CurrentCncNailingConfiguration(cncConfig, layerIndexFromCoreToOutside);
         }
         
         #endregion

@@ -118,8 +118,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
             }
             // Sorting runs even if the outer block failed, so a partial result is still returned
             // in order.
-            var result2 = SortByPartBottomLeftPoint(frameHost, result);
-            return result2;
+            return SortByPartBottomLeftPoint(frameHost, result);
         }
 
         public static List<PartNailingInfo> SortByPartBottomLeftPoint(FramingHost frameHost, List<PartNailingInfo> partNailingInfos)
@@ -709,8 +708,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
             {
                 return distance;
             }
-            var calculated = sidePlane.DistanceTo(curve.MiddlePoint()) / 2;
-            return calculated;
+            return sidePlane.DistanceTo(curve.MiddlePoint()) / 2;
         }
         public static double GetAppropriateSideOffset(FramingHost frameHost, Curve curve, double horizontalOffset, double verticalOffset)
         {
@@ -775,8 +773,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
             // The width is the extent of the beam outline along measureVector, taken between its
             // two farthest points in that direction.
             ElementGeometryBoundaryUtils.GetMostDistantPointsOfCurves(doc, allCurves, measureVector, ref p1, ref p2);
-            var beamWidth = PointUtils.GetDistance(p1, p2, measureVector, 0);
-            return beamWidth;
+            return PointUtils.GetDistance(p1, p2, measureVector, 0);
         }
 
         public static XYZ VectorFrompartEdgeToInsidePart(PartProfileModel profileModel, PartEdgeInfo partEdge, Face profileFace, Document doc = null)

@@ -90,8 +90,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Selection.Filters.Openings
 
             if (frame != null)
             {
-                WallAndFrames wallAndFrames = new WallAndFrames(frame.CommonWallFrameInfo.GetFrameHost(selectedElement.Document)) { Frames = new List<TotalFrame>() { frame } };
-                return wallAndFrames;
+                return new WallAndFrames(frame.CommonWallFrameInfo.GetFrameHost(selectedElement.Document)) { Frames = new List<TotalFrame>() { frame } };
             }
             return null;
         }

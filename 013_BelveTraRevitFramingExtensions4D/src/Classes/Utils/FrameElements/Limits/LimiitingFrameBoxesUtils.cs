@@ -17,8 +17,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils.FrameElements.Limits
     {
         public static List<OrientedBoundingBoxFromElements> GetProtectionBoxesCantOverlapPlates(TotalFrame frame, FramingHost frameHost)
         {
-            List<OrientedBoundingBoxFromElements> curveLoops = new List<OrientedBoundingBoxFromElements>();
-            return curveLoops;
+            return new List<OrientedBoundingBoxFromElements>();
         }
 
         /// <summary>

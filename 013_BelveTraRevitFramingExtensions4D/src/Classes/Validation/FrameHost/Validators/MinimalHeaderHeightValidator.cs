@@ -85,8 +85,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.Valida
 
                 if (point != null)
                 {
-                    var distance = pointOnHeader.GetDistance(point, _fv.BottomToTop);
-                    return distance;
+                    return pointOnHeader.GetDistance(point, _fv.BottomToTop);
                 }
             }
             catch

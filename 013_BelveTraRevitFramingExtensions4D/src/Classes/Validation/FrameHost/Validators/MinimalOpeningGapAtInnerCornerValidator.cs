@@ -185,8 +185,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.Valida
                 if (allLayersWithParts.Any())
                 {
                     var partsOnOneLayer = allLayersWithParts.FirstOrDefault().Item2;
-                    var planes = GetBoundingPlanesByDirection(partsOnOneLayer, frameHost.Fv.LeftToRight);
-                    return planes;
+                    return GetBoundingPlanesByDirection(partsOnOneLayer, frameHost.Fv.LeftToRight);
                 }
             }
             catch

@@ -62,8 +62,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.Othe
             fetchSettings.OpeningSettings.King = true;
             fetchSettings.OpeningSettings.None = false;
 
-            var allSegments = frame.GetVerticalLinesAndBeams(doc, null, fetchSettings, true);
-            return allSegments;
+            return frame.GetVerticalLinesAndBeams(doc, null, fetchSettings, true);
         }
     }
 }

@@ -150,8 +150,7 @@ public class SmartWallsIntegration
             new DivideProvider(new UIDocument(_doc))
                 .GetSplitPoints(elementInfo, new UIDocument(_doc), Settings.SplitSpacingTypeOption.Value, default, Settings);
 
-        List<XYZ> frameSplitPoints = splitPoints.Select(PushSplitPointOnPartFrontPlane).ToList();
-        return frameSplitPoints;
+        return splitPoints.Select(PushSplitPointOnPartFrontPlane).ToList();
     }
 
     private (List<XYZ> point, List<FrameSide> sides) GetSplitPointsWithSideNames(Part part, out ElementInfo elementInfo)

@@ -79,8 +79,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Providers.Boun
 										  PlaneUtils.NewPlane(XYZ.BasisZ, XYZ.Zero)),
 						fv.BottomToTop, fv.LeftToRight, false, false, false);
 
-					PlaneDatum planeDatum = new PlaneDatum() { P = p3, FV = fv, SlopeAngle = g1SlopeAngle };
-					return planeDatum;
+					return new PlaneDatum() { P = p3, FV = fv, SlopeAngle = g1SlopeAngle };
 				} else {
 					MessageBoxUtilities.ShowMessage1(Localization.GetString("messageCannotComputeCommonPlane"), MessageBoxIcon.Exclamation, true, false);
 				}
