@@ -39,11 +39,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
       out VerticalFrameSegmentGroup leftVerticalSegmentGroup,
       out VerticalFrameSegmentGroup rightVerticalSegmentGroup)
     {
-      bool flag = false;
+      bool singleStudPlaceFromRight = false;
       // The L-corner recalculation runs before the studs are counted; when it reports true, a lone
       // left stud is dropped and left to the right side.
       if (RecalculateLCorners.IsRecalculateLCornersEnabled(this.djs.Frame) && new RecalculateLCorners(this.djs).RecalculateLExternalJoinFreeSpacing())
-        flag = true;
+        singleStudPlaceFromRight = true;
       if (!this.djs.Frame.DefaultFrameInfo.DefaultVerticalStudsInfo.AddStuds)
       {
         leftVerticalSegmentGroup = new VerticalFrameSegmentGroup(Frame.FrameSide.Left);
@@ -66,7 +66,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         double leftOver;
         // The left run is computed first because its leftover distance is an input to the right
         // run.
-        leftVerticalSegmentGroup = this.GetLeftStudsInsertPoints(this.djs.Frame.CommonWallFrameInfo.DGL1 + this.djs.Frame.GetSideOffset(Frame.FrameSide.Left), out leftOver, flag);
+        leftVerticalSegmentGroup = this.GetLeftStudsInsertPoints(this.djs.Frame.CommonWallFrameInfo.DGL1 + this.djs.Frame.GetSideOffset(Frame.FrameSide.Left), out leftOver, singleStudPlaceFromRight);
         rightVerticalSegmentGroup = this.GetRightStudsInsertPoints(this.djs.Frame.CommonWallFrameInfo.DGR1 + this.djs.Frame.GetSideOffset(Frame.FrameSide.Right), leftOver);
       }
     }
@@ -101,21 +101,21 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
           distanceOnArc = this.djs.DatumPlane.CurrentArc.GetDistanceOnArc(distanceOnArc, WallFramingManager.GetDistanceFromCurentLayerCenterToExternalArcLastSheating(this.djs.FrameHostProfile));
           linearDistanceFromArDistance = this.djs.DatumPlane.CurrentArc.GetLinearDistanceFromArDistance(distanceOnArc);
         }
-        double distanceOnSurface1 = this.djs.DatumPlane.GetDistanceOnSurface(point1, point2, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
-        bool addStudOnCenter = this.djs.IsStudInCenterNeeded(distanceOnArc, this._frame, distanceOnSurface1);
+        double startToEndDistance = this.djs.DatumPlane.GetDistanceOnSurface(point1, point2, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
+        bool addStudOnCenter = this.djs.IsStudInCenterNeeded(distanceOnArc, this._frame, startToEndDistance);
         Curve unboundCurveOnSurface = this.djs.DatumPlane.GetUnboundCurveOnSurface(point1, leftToRight);
         Line lineUnbound = LineUtils.NewLineUnbound(this.djs.GetProfileTopCenterRecalculated(point1, leftToRight), bottomToTop);
         List<XYZ> intersectPointsReal = IntersectionUtils.GetIntersectPointsReal((Curve) lineUnbound, unboundCurveOnSurface);
         // Takes the first real intersection of the vertical through the profile top centre; an
         // empty list throws, and the catch below then returns whatever group has been built.
-        XYZ point2_1 = intersectPointsReal.First<XYZ>();
-        double leftToCenter = this.djs.DatumPlane.GetDistanceOnSurface(point1, point2_1, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
+        XYZ centerPoint = intersectPointsReal.First<XYZ>();
+        double leftToCenter = this.djs.DatumPlane.GetDistanceOnSurface(point1, centerPoint, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
         int firstStudNumber = BySpacingStudCalculator.CalculateNumberOfStudsLeft(distanceOnArc, this.djs.DatumPlane.GetDistanceOnSurface(offsetFromStart), this._frame, ref leftOver, addStudOnCenter, leftToCenter);
         CurveArray profileForStuds = TopBottomProfileDetector.GetFrameFrameHostProfileForStuds(this.djs);
         Classes.Intersect.IntersectManager intersectManager = new Classes.Intersect.IntersectManager(profileForStuds, this.djs.DatumPlane);
         // No stud fits before the centre, yet the wall is longer than one spacing and no centre
         // stud is wanted, so one stud is forced at the offset.
-        if (firstStudNumber == 0 && (double) leftToCenter < (double) distanceOnArc && !addStudOnCenter && (double) distanceOnSurface1 > (double) distanceOnArc)
+        if (firstStudNumber == 0 && (double) leftToCenter < (double) distanceOnArc && !addStudOnCenter && (double) startToEndDistance > (double) distanceOnArc)
         {
           if (firstStudNumber == 0 & ifSingleStudPlaceFromRight)
           {
@@ -135,7 +135,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         this.AddSegments(segmentGroup, intersectPoints, xyzDirComparer, distance, Frame.FrameSide.Left);
         if (addStudOnCenter)
         {
-          intersectPoints = intersectManager.Intersect(1.0, linearDistanceFromArDistance, point2_1, leftToRight, this.djs.FrameHostProfile.ProfilePlane, bottomToTop);
+          intersectPoints = intersectManager.Intersect(1.0, linearDistanceFromArDistance, centerPoint, leftToRight, this.djs.FrameHostProfile.ProfilePlane, bottomToTop);
           this.AddSegments(segmentGroup, intersectPoints, xyzDirComparer, distance, Frame.FrameSide.Left);
         }
       }
@@ -178,9 +178,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         // Intersects against the full host profile, where the left side uses the stud profile from
         // TopBottomProfileDetector.
         Classes.Intersect.IntersectManager intersectManager = new Classes.Intersect.IntersectManager(this.djs.FrameHostProfile.Profile, this.djs.DatumPlane);
-        XYZ point1_1 = this.djs.DatumPlane.OffsetPointOnLayerSurface(point2, rightToLeft, offsetFromStart, false);
-        double distance = this.GetLengthenIntersectionDistance(point2, point1_1);
-        List<List<XYZ>> intersectPoints = intersectManager.Intersect((double) studNumber, linearDistanceFromArDistance, point1_1, rightToLeft, this.djs.FrameHostProfile.ProfilePlane, bottomToTop, distance);
+        XYZ firstStudPoint = this.djs.DatumPlane.OffsetPointOnLayerSurface(point2, rightToLeft, offsetFromStart, false);
+        double distance = this.GetLengthenIntersectionDistance(point2, firstStudPoint);
+        List<List<XYZ>> intersectPoints = intersectManager.Intersect((double) studNumber, linearDistanceFromArDistance, firstStudPoint, rightToLeft, this.djs.FrameHostProfile.ProfilePlane, bottomToTop, distance);
         this.AddSegments(segmentGroup, intersectPoints, xyzDirComparer, distance, Frame.FrameSide.Right);
       }
       catch
@@ -202,7 +202,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
       bool addStudOnCenter,
       double leftToCenter)
     {
-      int num1 = (int) Math.Floor((leftToCenter - offsetFromStart) / distanceBetween + 1.0);
+      int studCount = (int) Math.Floor((leftToCenter - offsetFromStart) / distanceBetween + 1.0);
       leftOver = (leftToCenter - offsetFromStart) % distanceBetween;
       // When the offset lies past the centre, the whole distance to the centre is passed on as
       // leftover.
@@ -210,8 +210,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         leftOver = leftToCenter;
       // A stud falling exactly on the centre is dropped when a dedicated centre stud is added
       // separately.
-      if ((offsetFromStart + (double) (num1 - 1) * distanceBetween).IsDoublesEqual(leftToCenter) & addStudOnCenter)
-        --num1;
+      if ((offsetFromStart + (double) (studCount - 1) * distanceBetween).IsDoublesEqual(leftToCenter) & addStudOnCenter)
+        --studCount;
       if ((leftOver - distanceBetween).IsDoublesEqual(0.0) || leftOver.IsDoublesEqual(0.0))
         leftOver = 0.0;
       if (totalWallFrame.CommonWallFrameInfo.StudSpacingType == DataClasses.DefaultConfig.Config.SpacingType.Both || totalWallFrame.CommonWallFrameInfo.StudSpacingType == DataClasses.DefaultConfig.Config.SpacingType.FreeBoth)
@@ -225,19 +225,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         {
           if (leftOver > distanceBetween / 2.0)
           {
-            ++num1;
+            ++studCount;
             leftOver -= distanceBetween;
           }
-          else if (Math.Ceiling((leftToCenter - offsetFromStart) / distanceBetween + 1.0).IsDoublesEqual((leftToCenter - offsetFromStart) / distanceBetween + 1.0) && num1 != (int) Math.Ceiling((leftToCenter - offsetFromStart) / distanceBetween + 1.0))
-            ++num1;
+          else if (Math.Ceiling((leftToCenter - offsetFromStart) / distanceBetween + 1.0).IsDoublesEqual((leftToCenter - offsetFromStart) / distanceBetween + 1.0) && studCount != (int) Math.Ceiling((leftToCenter - offsetFromStart) / distanceBetween + 1.0))
+            ++studCount;
         }
       }
-      else if (Math.Ceiling((leftToCenter - offsetFromStart) / distanceBetween + 1.0).IsDoublesEqual((leftToCenter - offsetFromStart) / distanceBetween + 1.0) && num1 != (int) Math.Ceiling((leftToCenter - offsetFromStart) / distanceBetween + 1.0))
-        ++num1;
+      else if (Math.Ceiling((leftToCenter - offsetFromStart) / distanceBetween + 1.0).IsDoublesEqual((leftToCenter - offsetFromStart) / distanceBetween + 1.0) && studCount != (int) Math.Ceiling((leftToCenter - offsetFromStart) / distanceBetween + 1.0))
+        ++studCount;
       // A spacing near int.MaxValue means no spacing at all, so no studs are placed.
       if (int.MaxValue - distanceBetween < 100.0)
-        num1 = 0;
-      return num1;
+        studCount = 0;
+      return studCount;
     }
 
     /// <summary>
@@ -251,27 +251,27 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
       double leftLeftover,
       ref double rightToCenter)
     {
-      int num = (int) Math.Floor((rightToCenter - offsetFromStart) / distanceBetween + 1.0);
+      int studCount = (int) Math.Floor((rightToCenter - offsetFromStart) / distanceBetween + 1.0);
       rightToCenter += leftLeftover;
       if (distanceBetween == 2147483647.0)
-        num = 0;
-      if (((double) (num - 1) * distanceBetween + offsetFromStart).IsDoublesEqual(rightToCenter))
+        studCount = 0;
+      if (((double) (studCount - 1) * distanceBetween + offsetFromStart).IsDoublesEqual(rightToCenter))
       {
-        --num;
+        --studCount;
         // For Both and FreeBoth with a positive left leftover, the stud exactly at the centre is
         // kept.
         if ((totalWallFrame.CommonWallFrameInfo.StudSpacingType == DataClasses.DefaultConfig.Config.SpacingType.Both || totalWallFrame.CommonWallFrameInfo.StudSpacingType == DataClasses.DefaultConfig.Config.SpacingType.FreeBoth) && Math.Round(leftLeftover, 3) > 0.0)
-          ++num;
+          ++studCount;
       }
       // When the left side rounded up, its extra stud sits beyond the centre, so a matching right
       // stud is removed.
-      if (leftLeftover > distanceBetween / 2.0 && ((double) (num - 1) * distanceBetween + offsetFromStart).IsDoublesEqual(rightToCenter - (distanceBetween - leftLeftover)))
-        --num;
+      if (leftLeftover > distanceBetween / 2.0 && ((double) (studCount - 1) * distanceBetween + offsetFromStart).IsDoublesEqual(rightToCenter - (distanceBetween - leftLeftover)))
+        --studCount;
       if (int.MaxValue - distanceBetween < 100.0)
-        num = 0;
+        studCount = 0;
       if (rightToCenter + leftLeftover - offsetFromStart < 0.0)
-        num = 0;
-      return num;
+        studCount = 0;
+      return studCount;
     }
 
     private double GetLengthenIntersectionDistance(XYZ rightP, XYZ firstPoint)
@@ -291,7 +291,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
       double lengthenDist,
       Frame.FrameSide side)
     {
-      int num = 0;
+      int number = 0;
       // The connection tolerance follows the lengthening, since the ends can sit that far from the
       // profile.
       this._connectedSegmentsHelper.SetTolerance(lengthenDist);
@@ -301,7 +301,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         {
           xyzList.Sort((IComparer<XYZ>) xyzDirComparer);
           Classes.Intersect.IntersectManager.FixMoreThenTwoPointsInStud(xyzList);
-          VerticalFrameSegment verticalFrameSegment = new VerticalFrameSegment(LineUtils.NewLineBound(xyzList.First<XYZ>(), xyzList.Last<XYZ>()), num++, side)
+          VerticalFrameSegment verticalFrameSegment = new VerticalFrameSegment(LineUtils.NewLineBound(xyzList.First<XYZ>(), xyzList.Last<XYZ>()), number++, side)
           {
             TopUID = this._connectedSegmentsHelper.GetConnectedTopSegmentUid(xyzList.Last<XYZ>()),
             BottomUID = this._connectedSegmentsHelper.GetConnectedBottomSegmentUid(xyzList.First<XYZ>())
@@ -309,7 +309,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
           result.Segments.Add(verticalFrameSegment);
         }
       }
-      return num;
+      return number;
     }
   }
 }

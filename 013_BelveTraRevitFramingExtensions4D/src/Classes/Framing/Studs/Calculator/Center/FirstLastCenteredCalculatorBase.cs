@@ -26,11 +26,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
     /// </summary>
     protected double GetFrameEndBeamOffset(Frame.FrameSide side)
     {
-      double num1 = 0.0;
+      double beamOffset = 0.0;
       EndFrameSegment sideSegment = this.djs.Frame.GetSideSegment(side);
       if (sideSegment.ConnectionConfig.CustomConnection.HasDefinedBeams())
       {
-        num1 = sideSegment.ConnectionConfig.CustomConnection.Definition.GetFirstItemSideWidth(this.djs.FrameHost.Document, this.djs.Frame.GetCurrentLayerWidth()) / 2.0;
+        beamOffset = sideSegment.ConnectionConfig.CustomConnection.Definition.GetFirstItemSideWidth(this.djs.FrameHost.Document, this.djs.Frame.GetCurrentLayerWidth()) / 2.0;
       }
       else
       {
@@ -38,10 +38,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
         if (frameOpening != null)
         {
           FamilySymbol sideCutOutProperties = SideCutOutOpeningManager.GetFamilySymbolOnFrameSide(frameOpening, this.djs.FrameHost.Document, this.djs.Frame);
-          num1 = FramingBeamUtils.GetB(sideCutOutProperties) / 2.0;
+          beamOffset = FramingBeamUtils.GetB(sideCutOutProperties) / 2.0;
         }
       }
-      return num1;
+      return beamOffset;
     }
 
     /// <summary>
@@ -49,16 +49,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
     /// </summary>
     protected static int GetNumber(VerticalFrameSegmentGroup rightVerticalSegmentGroup)
     {
-      int num = 0;
+      int number = 0;
       try
       {
         if (rightVerticalSegmentGroup.Segments.Any<VerticalFrameSegment>())
-          num = rightVerticalSegmentGroup.Segments.Max<VerticalFrameSegment>((Func<VerticalFrameSegment, int>) (x => x.Number)) + 1;
+          number = rightVerticalSegmentGroup.Segments.Max<VerticalFrameSegment>((Func<VerticalFrameSegment, int>) (x => x.Number)) + 1;
       }
       catch
       {
       }
-      return num;
+      return number;
     }
 
     /// <summary>

@@ -36,40 +36,40 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
         return;
       XYZ leftToRight = this.djs.FrameHost.Fv.LeftToRight;
       verticalFrameSegmentList.Sort((IComparer<VerticalFrameSegment>) new VerticalFrameSegmentByDirectionComparer(leftToRight, this.djs.FrameHost.Document));
-      VerticalFrameSegment verticalFrameSegment1 = verticalFrameSegmentList[verticalFrameSegmentList.Count - 1];
+      VerticalFrameSegment lastSegment = verticalFrameSegmentList[verticalFrameSegmentList.Count - 1];
       XYZ originPoint = TotalFrameUtils.GetLeftRightOrigin(this.djs, Frame.FrameSide.Right);
-      double num1 = PointUtils.GetDistance(verticalFrameSegment1.ProfileCurve.GetStartPoint(), originPoint, leftToRight);
+      double totalDistance = PointUtils.GetDistance(lastSegment.ProfileCurve.GetStartPoint(), originPoint, leftToRight);
       double frameEndBeamOffset = this.GetFrameEndBeamOffset(Frame.FrameSide.Right);
-      VerticalFrameSegment verticalFrameSegment2 = verticalFrameSegmentList[verticalFrameSegmentList.Count - 2];
+      VerticalFrameSegment prevSegment = verticalFrameSegmentList[verticalFrameSegmentList.Count - 2];
       // Half of the distance from the second-last stud to the right origin.
-      double num2 = PointUtils.GetDistance(verticalFrameSegment2.ProfileCurve.GetStartPoint(), originPoint, leftToRight) / 2.0;
+      double prevSegmentDistance = PointUtils.GetDistance(prevSegment.ProfileCurve.GetStartPoint(), originPoint, leftToRight) / 2.0;
       double spacing = this.djs.Frame.CommonWallFrameInfo.Spacing;
-      XYZ xyz1 = (XYZ) null;
+      XYZ startPoint = (XYZ) null;
       // A last gap wider than one spacing gets an extra stud at its middle, allowing for half the
       // end beam.
-      bool flag = num1.IsMoreAndNotEqual(spacing);
-      if (flag)
+      bool createSegment = totalDistance.IsMoreAndNotEqual(spacing);
+      if (createSegment)
       {
-        xyz1 = originPoint + (leftToRight.Negate() * ((num1 + frameEndBeamOffset) / 2.0));
+        startPoint = originPoint + (leftToRight.Negate() * ((totalDistance + frameEndBeamOffset) / 2.0));
       }
-      else if (num2.IsMoreOrEqual(spacing))
+      else if (prevSegmentDistance.IsMoreOrEqual(spacing))
       {
         // Otherwise, if half of the two-stud gap still holds a spacing, the last stud goes exactly
         // one spacing from the origin.
-        xyz1 = originPoint + (leftToRight.Negate() * spacing);
+        startPoint = originPoint + (leftToRight.Negate() * spacing);
       }
       else
       {
-        double num3 = PointUtils.GetDistance(verticalFrameSegment2.ProfileCurve.GetStartPoint(), originPoint, leftToRight);
+        double prevSegmentDistance2 = PointUtils.GetDistance(prevSegment.ProfileCurve.GetStartPoint(), originPoint, leftToRight);
         // Otherwise the last stud is moved to the middle between the second-last stud and the end
         // beam.
-        xyz1 = originPoint + (leftToRight.Negate() * ((num3 + frameEndBeamOffset) / 2.0));
+        startPoint = originPoint + (leftToRight.Negate() * ((prevSegmentDistance2 + frameEndBeamOffset) / 2.0));
       }
-      if (xyz1 == (XYZ) null)
+      if (startPoint == (XYZ) null)
         return;
-      double signedDistanceTo = PointUtils.GetDistanceWithSign(verticalFrameSegment1.ProfileCurve.GetStartPoint(), xyz1, leftToRight);
-      Line line = LineUtils.MoveLine(verticalFrameSegment1.ProfileCurve.Curve.GetLine(), leftToRight * signedDistanceTo);
-      if (flag)
+      double signedDistanceTo = PointUtils.GetDistanceWithSign(lastSegment.ProfileCurve.GetStartPoint(), startPoint, leftToRight);
+      Line line = LineUtils.MoveLine(lastSegment.ProfileCurve.Curve.GetLine(), leftToRight * signedDistanceTo);
+      if (createSegment)
       {
         int number = GetNumber(rightVerticalSegmentGroup);
         VerticalFrameSegment segment = new VerticalFrameSegment((Curve) line, number, Frame.FrameSide.Right);
@@ -78,8 +78,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
       }
       else
       {
-        verticalFrameSegment1.ProfileCurve.SetCurve((Curve) line);
-        this.Reconnect(verticalFrameSegment1);
+        lastSegment.ProfileCurve.SetCurve((Curve) line);
+        this.Reconnect(lastSegment);
       }
     }
   }
