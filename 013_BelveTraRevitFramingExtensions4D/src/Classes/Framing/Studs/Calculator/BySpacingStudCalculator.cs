@@ -20,14 +20,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
   /// </summary>
   public class BySpacingStudCalculator : IStudsCalculator
     {
-        protected readonly WallFramingManager djs;
+        protected readonly WallFramingManager _wallFramingManager;
         protected readonly ConnectsToTopBottomProfileHelper _connectedSegmentsHelper;
         private readonly TotalFrame _frame;
 
         public BySpacingStudCalculator(WallFramingManager frameManager)
     {
-      this.djs = frameManager;
-      this._frame = this.djs.Frame;
+      this._wallFramingManager = frameManager;
+      this._frame = this._wallFramingManager.Frame;
       this._connectedSegmentsHelper = ConnectsToTopBottomProfileHelper.GetFromFrame(frameManager.Frame);
     }
 
@@ -42,17 +42,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
       bool singleStudPlaceFromRight = false;
       // The L-corner recalculation runs before the studs are counted; when it reports true, a lone
       // left stud is dropped and left to the right side.
-      if (RecalculateLCorners.IsRecalculateLCornersEnabled(this.djs.Frame) && new RecalculateLCorners(this.djs).RecalculateLExternalJoinFreeSpacing())
+      if (RecalculateLCorners.IsRecalculateLCornersEnabled(this._wallFramingManager.Frame) && new RecalculateLCorners(this._wallFramingManager).RecalculateLExternalJoinFreeSpacing())
         singleStudPlaceFromRight = true;
-      if (!this.djs.Frame.DefaultFrameInfo.DefaultVerticalStudsInfo.AddStuds)
+      if (!this._wallFramingManager.Frame.DefaultFrameInfo.DefaultVerticalStudsInfo.AddStuds)
       {
         leftVerticalSegmentGroup = new VerticalFrameSegmentGroup(Frame.FrameSide.Left);
         rightVerticalSegmentGroup = new VerticalFrameSegmentGroup(Frame.FrameSide.Right);
       }
-      else if (CurtainWallAnalyzer.IsCurtainWall(this.djs.FrameHost))
+      else if (CurtainWallAnalyzer.IsCurtainWall(this._wallFramingManager.FrameHost))
       {
-        this.djs.CurtainWallModel.GetVerticalSegmentGroups(out leftVerticalSegmentGroup, out rightVerticalSegmentGroup);
-        ConnectsToTopBottomProfileHelper fromFrame = ConnectsToTopBottomProfileHelper.GetFromFrame(this.djs.Frame);
+        this._wallFramingManager.CurtainWallModel.GetVerticalSegmentGroups(out leftVerticalSegmentGroup, out rightVerticalSegmentGroup);
+        ConnectsToTopBottomProfileHelper fromFrame = ConnectsToTopBottomProfileHelper.GetFromFrame(this._wallFramingManager.Frame);
         foreach (VerticalFrameSegment segment in leftVerticalSegmentGroup.Segments)
         {
           // Curtain wall segments come without top and bottom links, so they are linked here by
@@ -66,8 +66,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         double leftOver;
         // The left run is computed first because its leftover distance is an input to the right
         // run.
-        leftVerticalSegmentGroup = this.GetLeftStudsInsertPoints(this.djs.Frame.CommonWallFrameInfo.DGL1 + this.djs.Frame.GetSideOffset(Frame.FrameSide.Left), out leftOver, singleStudPlaceFromRight);
-        rightVerticalSegmentGroup = this.GetRightStudsInsertPoints(this.djs.Frame.CommonWallFrameInfo.DGR1 + this.djs.Frame.GetSideOffset(Frame.FrameSide.Right), leftOver);
+        leftVerticalSegmentGroup = this.GetLeftStudsInsertPoints(this._wallFramingManager.Frame.CommonWallFrameInfo.DGL1 + this._wallFramingManager.Frame.GetSideOffset(Frame.FrameSide.Left), out leftOver, singleStudPlaceFromRight);
+        rightVerticalSegmentGroup = this.GetRightStudsInsertPoints(this._wallFramingManager.Frame.CommonWallFrameInfo.DGR1 + this._wallFramingManager.Frame.GetSideOffset(Frame.FrameSide.Right), leftOver);
       }
     }
 
@@ -82,37 +82,37 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
     {
       leftOver = 0.0;
       VerticalFrameSegmentGroup segmentGroup = new VerticalFrameSegmentGroup(Frame.FrameSide.Left);
-      XYZ bottomToTop = this.djs.DatumPlane.BottomToTop;
+      XYZ bottomToTop = this._wallFramingManager.DatumPlane.BottomToTop;
       // Called for its side effects only; its out directions are discarded.
-      this.djs.Init(out XYZ _, out XYZ _);
+      this._wallFramingManager.Init(out XYZ _, out XYZ _);
       XYZ leftToRight = this._frame.CommonWallFrameInfo.StartToEndDirection.GetXYZ();
       XYZ point1 = (XYZ) null;
       XYZ point2 = (XYZ) null;
       XYZ_ByDirectionComparer xyzDirComparer = new XYZ_ByDirectionComparer(bottomToTop);
-      this.djs.GetStartEndPointsForVerticalStudPlacement(this._frame, leftToRight, ref point1, ref point2);
+      this._wallFramingManager.GetStartEndPointsForVerticalStudPlacement(this._frame, leftToRight, ref point1, ref point2);
       try
       {
-        double distanceOnArc = this.djs.Frame.CommonWallFrameInfo.SPLM;
+        double distanceOnArc = this._wallFramingManager.Frame.CommonWallFrameInfo.SPLM;
         double linearDistanceFromArDistance = distanceOnArc;
-        if (this.djs.DatumPlane.CurrentArc != null)
+        if (this._wallFramingManager.DatumPlane.CurrentArc != null)
         {
           // On an arced wall the spacing is measured along the arc at the sheathing radius, and a
           // linear equivalent is kept for the straight-line intersection.
-          distanceOnArc = this.djs.DatumPlane.CurrentArc.GetDistanceOnArc(distanceOnArc, WallFramingManager.GetDistanceFromCurentLayerCenterToExternalArcLastSheating(this.djs.FrameHostProfile));
-          linearDistanceFromArDistance = this.djs.DatumPlane.CurrentArc.GetLinearDistanceFromArDistance(distanceOnArc);
+          distanceOnArc = this._wallFramingManager.DatumPlane.CurrentArc.GetDistanceOnArc(distanceOnArc, WallFramingManager.GetDistanceFromCurentLayerCenterToExternalArcLastSheating(this._wallFramingManager.FrameHostProfile));
+          linearDistanceFromArDistance = this._wallFramingManager.DatumPlane.CurrentArc.GetLinearDistanceFromArDistance(distanceOnArc);
         }
-        double startToEndDistance = this.djs.DatumPlane.GetDistanceOnSurface(point1, point2, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
-        bool addStudOnCenter = this.djs.IsStudInCenterNeeded(distanceOnArc, this._frame, startToEndDistance);
-        Curve unboundCurveOnSurface = this.djs.DatumPlane.GetUnboundCurveOnSurface(point1, leftToRight);
-        Line lineUnbound = LineUtils.NewLineUnbound(this.djs.GetProfileTopCenterRecalculated(point1, leftToRight), bottomToTop);
+        double startToEndDistance = this._wallFramingManager.DatumPlane.GetDistanceOnSurface(point1, point2, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
+        bool addStudOnCenter = this._wallFramingManager.IsStudInCenterNeeded(distanceOnArc, this._frame, startToEndDistance);
+        Curve unboundCurveOnSurface = this._wallFramingManager.DatumPlane.GetUnboundCurveOnSurface(point1, leftToRight);
+        Line lineUnbound = LineUtils.NewLineUnbound(this._wallFramingManager.GetProfileTopCenterRecalculated(point1, leftToRight), bottomToTop);
         List<XYZ> intersectPointsReal = IntersectionUtils.GetIntersectPointsReal((Curve) lineUnbound, unboundCurveOnSurface);
         // Takes the first real intersection of the vertical through the profile top centre; an
         // empty list throws, and the catch below then returns whatever group has been built.
         XYZ centerPoint = intersectPointsReal.First<XYZ>();
-        double leftToCenter = this.djs.DatumPlane.GetDistanceOnSurface(point1, centerPoint, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
-        int firstStudNumber = BySpacingStudCalculator.CalculateNumberOfStudsLeft(distanceOnArc, this.djs.DatumPlane.GetDistanceOnSurface(offsetFromStart), this._frame, ref leftOver, addStudOnCenter, leftToCenter);
-        CurveArray profileForStuds = TopBottomProfileDetector.GetFrameFrameHostProfileForStuds(this.djs);
-        Classes.Intersect.IntersectManager intersectManager = new Classes.Intersect.IntersectManager(profileForStuds, this.djs.DatumPlane);
+        double leftToCenter = this._wallFramingManager.DatumPlane.GetDistanceOnSurface(point1, centerPoint, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
+        int firstStudNumber = BySpacingStudCalculator.CalculateNumberOfStudsLeft(distanceOnArc, this._wallFramingManager.DatumPlane.GetDistanceOnSurface(offsetFromStart), this._frame, ref leftOver, addStudOnCenter, leftToCenter);
+        CurveArray profileForStuds = TopBottomProfileDetector.GetFrameFrameHostProfileForStuds(this._wallFramingManager);
+        Classes.Intersect.IntersectManager intersectManager = new Classes.Intersect.IntersectManager(profileForStuds, this._wallFramingManager.DatumPlane);
         // No stud fits before the centre, yet the wall is longer than one spacing and no centre
         // stud is wanted, so one stud is forced at the offset.
         if (firstStudNumber == 0 && (double) leftToCenter < (double) distanceOnArc && !addStudOnCenter && (double) startToEndDistance > (double) distanceOnArc)
@@ -127,15 +127,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
           firstStudNumber = 1;
           leftOver -= offsetFromStart;
         }
-        XYZ point = this.djs.DatumPlane.OffsetPointOnLayerSurface(point1, leftToRight, offsetFromStart, false);
+        XYZ point = this._wallFramingManager.DatumPlane.OffsetPointOnLayerSurface(point1, leftToRight, offsetFromStart, false);
         // Intersection lines are lengthened by the distance from the profile to the first stud
         // point, so studs near the end still reach the profile.
         double distance = this.GetLengthenIntersectionDistance(point1, point);
-        List<List<XYZ>> intersectPoints = intersectManager.Intersect((double) firstStudNumber, linearDistanceFromArDistance, point, leftToRight, this.djs.FrameHostProfile.ProfilePlane, bottomToTop, distance);
+        List<List<XYZ>> intersectPoints = intersectManager.Intersect((double) firstStudNumber, linearDistanceFromArDistance, point, leftToRight, this._wallFramingManager.FrameHostProfile.ProfilePlane, bottomToTop, distance);
         this.AddSegments(segmentGroup, intersectPoints, xyzDirComparer, distance, Frame.FrameSide.Left);
         if (addStudOnCenter)
         {
-          intersectPoints = intersectManager.Intersect(1.0, linearDistanceFromArDistance, centerPoint, leftToRight, this.djs.FrameHostProfile.ProfilePlane, bottomToTop);
+          intersectPoints = intersectManager.Intersect(1.0, linearDistanceFromArDistance, centerPoint, leftToRight, this._wallFramingManager.FrameHostProfile.ProfilePlane, bottomToTop);
           this.AddSegments(segmentGroup, intersectPoints, xyzDirComparer, distance, Frame.FrameSide.Left);
         }
       }
@@ -156,31 +156,31 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
       VerticalFrameSegmentGroup segmentGroup = new VerticalFrameSegmentGroup(Frame.FrameSide.Right);
       try
       {
-        double distanceOnArc = this.djs.Frame.CommonWallFrameInfo.SPLM;
-        XYZ bottomToTop = this.djs.DatumPlane.BottomToTop;
-        this.djs.Init(out XYZ leftToRight, out XYZ rightToLeft);
+        double distanceOnArc = this._wallFramingManager.Frame.CommonWallFrameInfo.SPLM;
+        XYZ bottomToTop = this._wallFramingManager.DatumPlane.BottomToTop;
+        this._wallFramingManager.Init(out XYZ leftToRight, out XYZ rightToLeft);
         XYZ point1 = (XYZ) null;
         XYZ point2 = (XYZ) null;
         XYZ_ByDirectionComparer xyzDirComparer = new XYZ_ByDirectionComparer(bottomToTop);
-        this.djs.GetStartEndPointsForVerticalStudPlacement(this._frame, leftToRight, ref point1, ref point2);
-        Curve unboundCurveOnSurface = this.djs.DatumPlane.GetUnboundCurveOnSurface(point2, rightToLeft);
-        Line lineUnbound = LineUtils.NewLineUnbound(this.djs.GetProfileTopCenterRecalculated(point1, leftToRight), bottomToTop);
+        this._wallFramingManager.GetStartEndPointsForVerticalStudPlacement(this._frame, leftToRight, ref point1, ref point2);
+        Curve unboundCurveOnSurface = this._wallFramingManager.DatumPlane.GetUnboundCurveOnSurface(point2, rightToLeft);
+        Line lineUnbound = LineUtils.NewLineUnbound(this._wallFramingManager.GetProfileTopCenterRecalculated(point1, leftToRight), bottomToTop);
         List<XYZ> intersectPointsReal = IntersectionUtils.GetIntersectPointsReal((Curve) lineUnbound, unboundCurveOnSurface);
         XYZ point = intersectPointsReal.First<XYZ>();
-        double rightToCenter = this.djs.DatumPlane.GetDistanceOnSurface(point2, point, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
+        double rightToCenter = this._wallFramingManager.DatumPlane.GetDistanceOnSurface(point2, point, this._frame.CommonWallFrameInfo.FrameV.LeftToRight);
         double linearDistanceFromArDistance = distanceOnArc;
-        if (this.djs.DatumPlane.CurrentArc != null)
+        if (this._wallFramingManager.DatumPlane.CurrentArc != null)
         {
-          distanceOnArc = this.djs.DatumPlane.CurrentArc.GetDistanceOnArc(distanceOnArc, WallFramingManager.GetDistanceFromCurentLayerCenterToExternalArcLastSheating(this.djs.FrameHostProfile));
-          linearDistanceFromArDistance = this.djs.DatumPlane.CurrentArc.GetLinearDistanceFromArDistance(distanceOnArc);
+          distanceOnArc = this._wallFramingManager.DatumPlane.CurrentArc.GetDistanceOnArc(distanceOnArc, WallFramingManager.GetDistanceFromCurentLayerCenterToExternalArcLastSheating(this._wallFramingManager.FrameHostProfile));
+          linearDistanceFromArDistance = this._wallFramingManager.DatumPlane.CurrentArc.GetLinearDistanceFromArDistance(distanceOnArc);
         }
-        int studNumber = BySpacingStudCalculator.CalculateNumberOfStudsRight(distanceOnArc, this.djs.DatumPlane.GetDistanceOnSurface(offsetFromStart), this._frame, leftLeftover, ref rightToCenter);
+        int studNumber = BySpacingStudCalculator.CalculateNumberOfStudsRight(distanceOnArc, this._wallFramingManager.DatumPlane.GetDistanceOnSurface(offsetFromStart), this._frame, leftLeftover, ref rightToCenter);
         // Intersects against the full host profile, where the left side uses the stud profile from
         // TopBottomProfileDetector.
-        Classes.Intersect.IntersectManager intersectManager = new Classes.Intersect.IntersectManager(this.djs.FrameHostProfile.Profile, this.djs.DatumPlane);
-        XYZ firstStudPoint = this.djs.DatumPlane.OffsetPointOnLayerSurface(point2, rightToLeft, offsetFromStart, false);
+        Classes.Intersect.IntersectManager intersectManager = new Classes.Intersect.IntersectManager(this._wallFramingManager.FrameHostProfile.Profile, this._wallFramingManager.DatumPlane);
+        XYZ firstStudPoint = this._wallFramingManager.DatumPlane.OffsetPointOnLayerSurface(point2, rightToLeft, offsetFromStart, false);
         double distance = this.GetLengthenIntersectionDistance(point2, firstStudPoint);
-        List<List<XYZ>> intersectPoints = intersectManager.Intersect((double) studNumber, linearDistanceFromArDistance, firstStudPoint, rightToLeft, this.djs.FrameHostProfile.ProfilePlane, bottomToTop, distance);
+        List<List<XYZ>> intersectPoints = intersectManager.Intersect((double) studNumber, linearDistanceFromArDistance, firstStudPoint, rightToLeft, this._wallFramingManager.FrameHostProfile.ProfilePlane, bottomToTop, distance);
         this.AddSegments(segmentGroup, intersectPoints, xyzDirComparer, distance, Frame.FrameSide.Right);
       }
       catch
@@ -277,7 +277,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
     private double GetLengthenIntersectionDistance(XYZ rightP, XYZ firstPoint)
     {
       // The extra 0.01 makes sure the lengthened line fully crosses the profile edge.
-      return PointUtils.Get2DDistance(ProfileUtilities.GetClosestPoint(this.djs.FrameHostProfile.Profile, rightP, true), firstPoint) + 0.01;
+      return PointUtils.Get2DDistance(ProfileUtilities.GetClosestPoint(this._wallFramingManager.FrameHostProfile.Profile, rightP, true), firstPoint) + 0.01;
     }
 
     /// <summary>

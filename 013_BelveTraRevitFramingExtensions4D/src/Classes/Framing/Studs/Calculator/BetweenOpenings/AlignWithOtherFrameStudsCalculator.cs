@@ -30,7 +30,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Be
             getting.FrameEnds = true;
             getting.OpeningSettings.None = false;
             getting.OpeningSettings.TopCripple = true;
-            var verticalsToAlign = frameToAlignWith.GetVerticalLinesAndBeams(djs.FrameHost.Document, null, getting, true);
+            var verticalsToAlign = frameToAlignWith.GetVerticalLinesAndBeams(_wallFramingManager.FrameHost.Document, null, getting, true);
             _alignWith = new QuickProvider<List<LineBeamAndSegmentUID>>(verticalsToAlign);
         }
 
@@ -44,7 +44,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Be
             var spacing = 1;
             List<List<XYZ>> framingStudPoints = GetStudPoints(Filter(_alignWith.Provide()), spacing);
             // Every aligned stud goes into the left group; the right group stays empty.
-            AddSegments(leftVerticalSegmentGroup, framingStudPoints, new Geometry.Comparers.XYZ_ByDirectionComparer(djs.Frame.CommonWallFrameInfo.FrameV.BottomToTop), spacing, FrameSide.Left);
+            AddSegments(leftVerticalSegmentGroup, framingStudPoints, new Geometry.Comparers.XYZ_ByDirectionComparer(_wallFramingManager.Frame.CommonWallFrameInfo.FrameV.BottomToTop), spacing, FrameSide.Left);
         }
 
 
@@ -52,7 +52,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Be
         {
             // Keeps members whose beam faces along this frame's left-to-right axis in either
             // sense; a null beam gives a null vector to the check.
-            return alignWith.Where(x => (x.SegmentBeam?.FacingOrientation).IsVectorsEqualAnySide(djs.FrameHost.Fv.LeftToRight)).ToList();
+            return alignWith.Where(x => (x.SegmentBeam?.FacingOrientation).IsVectorsEqualAnySide(_wallFramingManager.FrameHost.Fv.LeftToRight)).ToList();
         }
 
         public List<List<XYZ>> GetStudPoints(List<LineBeamAndSegmentUID> verticals, double lengthenDist)
@@ -61,10 +61,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Be
 
             try
             {
-                FrameDatumPlane frameDatumPlane = djs.FrameHostProfile.ProfilePlane;
-                XYZ direction = djs.Frame.CommonWallFrameInfo.FrameV.BottomToTop;
+                FrameDatumPlane frameDatumPlane = _wallFramingManager.FrameHostProfile.ProfilePlane;
+                XYZ direction = _wallFramingManager.Frame.CommonWallFrameInfo.FrameV.BottomToTop;
 
-                IntersectManager intersect = new IntersectManager(djs.FrameHostProfile.Profile, djs.DatumPlane);
+                IntersectManager intersect = new IntersectManager(_wallFramingManager.FrameHostProfile.Profile, _wallFramingManager.DatumPlane);
 
                 foreach (LineBeamAndSegmentUID line in verticals)
                 {

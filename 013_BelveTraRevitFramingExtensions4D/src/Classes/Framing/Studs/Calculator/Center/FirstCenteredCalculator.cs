@@ -29,18 +29,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
             {
                 // Sorting against right-to-left puts the stud nearest the left profile origin at
                 // the end of the list.
-                var direction = djs.FrameHost.Fv.LeftToRight.Negate();
-                studs.Sort(new Utils.Comparers.VerticalFrameSegmentByDirectionComparer(direction, djs.FrameHost.Document));
+                var direction = _wallFramingManager.FrameHost.Fv.LeftToRight.Negate();
+                studs.Sort(new Utils.Comparers.VerticalFrameSegmentByDirectionComparer(direction, _wallFramingManager.FrameHost.Document));
                 VerticalFrameSegment lastSegment = studs[studs.Count - 1];
 
-                var leftProfilePoint = TotalFrameUtils.GetLeftRightOrigin(djs, FrameSide.Left);
+                var leftProfilePoint = TotalFrameUtils.GetLeftRightOrigin(_wallFramingManager, FrameSide.Left);
                 var totalDistance = lastSegment.ProfileCurve.GetStartPoint().GetDistance(leftProfilePoint, direction);
                 var endBeamOffset = GetFrameEndBeamOffset(FrameSide.Left);
                 VerticalFrameSegment prevSegment = studs[studs.Count - 2];
                 // Half the distance to the second stud from the left, so the middle branch runs
                 // only when that gap is at least twice the spacing.
                 double prevSegmentDistance = prevSegment.ProfileCurve.GetStartPoint().GetDistance(leftProfilePoint, direction) / 2.0;
-                var spacing = djs.Frame.CommonWallFrameInfo.Spacing;
+                var spacing = _wallFramingManager.Frame.CommonWallFrameInfo.Spacing;
                 XYZ startPoint = null;
                 // A gap to the outermost stud wider than the spacing gets a new stud halfway
                 // between the left end (plus the end beam offset) and that stud; otherwise the
@@ -96,7 +96,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
         /// Shifts the centre by half of SPLM to the left, so the spacing, not a stud, sits on the
         /// centre: with SPLM 600 the point moves 300 along right-to-left.
         /// </summary>
-        protected override XYZ GetCenterPoint() => base.GetCenterPoint() + (djs.FrameHost.Fv.LeftToRight.Negate() * djs.Frame.CommonWallFrameInfo.SPLM / 2.0);
+        protected override XYZ GetCenterPoint() => base.GetCenterPoint() + (_wallFramingManager.FrameHost.Fv.LeftToRight.Negate() * _wallFramingManager.Frame.CommonWallFrameInfo.SPLM / 2.0);
 
         protected override DataClasses.DefaultConfig.Config.SpacingType GetExplicitSpacingType() => DataClasses.DefaultConfig.Config.SpacingType.SpacingInCenter;
     }
@@ -112,17 +112,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
             leftVerticalSegmentGroup = new VerticalFrameSegmentGroup(FrameSide.Left);
             rightVerticalSegmentGroup = new VerticalFrameSegmentGroup(FrameSide.Right);
 
-            if(djs.Frame.DefaultFrameInfo.DefaultVerticalStudsInfo.AddStuds == false)
+            if(_wallFramingManager.Frame.DefaultFrameInfo.DefaultVerticalStudsInfo.AddStuds == false)
             {
                 return;
             }
 
             // The setting is forced off only while the start spacing is worked out, then put back
             // before the base lays out studs.
-            var allowFirstLastSpacingBiggerThenStudSpacing = djs.Frame.CommonWallFrameInfo.ToolsSettings.AllowFirstLastSpacingBiggerThenStudSpacing;
-            djs.Frame.CommonWallFrameInfo.ToolsSettings.AllowFirstLastSpacingBiggerThenStudSpacing = false;
+            var allowFirstLastSpacingBiggerThenStudSpacing = _wallFramingManager.Frame.CommonWallFrameInfo.ToolsSettings.AllowFirstLastSpacingBiggerThenStudSpacing;
+            _wallFramingManager.Frame.CommonWallFrameInfo.ToolsSettings.AllowFirstLastSpacingBiggerThenStudSpacing = false;
             SetStartSpacingSuchThatStudWouldBePlacedInCenter();
-            djs.Frame.CommonWallFrameInfo.ToolsSettings.AllowFirstLastSpacingBiggerThenStudSpacing = allowFirstLastSpacingBiggerThenStudSpacing;
+            _wallFramingManager.Frame.CommonWallFrameInfo.ToolsSettings.AllowFirstLastSpacingBiggerThenStudSpacing = allowFirstLastSpacingBiggerThenStudSpacing;
 
             base.GetLeftRightStudGroups(out leftVerticalSegmentGroup, out rightVerticalSegmentGroup);
         }
@@ -136,7 +136,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
                 var midPoint = GetCenterPoint();
                 // A short segment along the frame normal through the centre point marks where the
                 // alignment should place a stud or a spacing.
-                var linePerp = LineUtils.NewLineBound(midPoint, midPoint + djs.FramesVectors.Normal * 10);
+                var linePerp = LineUtils.NewLineBound(midPoint, midPoint + _wallFramingManager.FramesVectors.Normal * 10);
 
                 bool cancel = false;
                 bool singleStudOnSegmentToAlign = false;
@@ -144,12 +144,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
 
                 Allign.FrameAllignUtils.UpdateStudAllignement(
                     null,
-                    djs.FrameHost.Document,
-                    djs.Frame,
+                    _wallFramingManager.FrameHost.Document,
+                    _wallFramingManager.Frame,
                     null,
                     "",
-                    djs,
-                    djs.FrameHostProfile.ProfilePlane,
+                    _wallFramingManager,
+                    _wallFramingManager.FrameHostProfile.ProfilePlane,
                     linePerp,
                     null,
                     studsSpacingType,
@@ -162,7 +162,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
             return;
         }
 
-        protected virtual XYZ GetCenterPoint() => djs.GetFrameCenter();
+        protected virtual XYZ GetCenterPoint() => _wallFramingManager.GetFrameCenter();
 
         protected virtual DataClasses.DefaultConfig.Config.SpacingType GetExplicitSpacingType() => DataClasses.DefaultConfig.Config.SpacingType.ElementInCenter;
     }

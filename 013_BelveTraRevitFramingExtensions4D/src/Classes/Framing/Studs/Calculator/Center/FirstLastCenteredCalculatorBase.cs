@@ -27,17 +27,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
     protected double GetFrameEndBeamOffset(Frame.FrameSide side)
     {
       double beamOffset = 0.0;
-      EndFrameSegment sideSegment = this.djs.Frame.GetSideSegment(side);
+      EndFrameSegment sideSegment = this._wallFramingManager.Frame.GetSideSegment(side);
       if (sideSegment.ConnectionConfig.CustomConnection.HasDefinedBeams())
       {
-        beamOffset = sideSegment.ConnectionConfig.CustomConnection.Definition.GetFirstItemSideWidth(this.djs.FrameHost.Document, this.djs.Frame.GetCurrentLayerWidth()) / 2.0;
+        beamOffset = sideSegment.ConnectionConfig.CustomConnection.Definition.GetFirstItemSideWidth(this._wallFramingManager.FrameHost.Document, this._wallFramingManager.Frame.GetCurrentLayerWidth()) / 2.0;
       }
       else
       {
-        BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening frameOpening = this.djs.Frame.FrameOpenings.FirstOrDefault<BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening>((Func<BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening, bool>) (x => x.OpeningInfo.IsSideCutOutOpening(side, false)));
+        BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening frameOpening = this._wallFramingManager.Frame.FrameOpenings.FirstOrDefault<BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening>((Func<BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.FrameOpening, bool>) (x => x.OpeningInfo.IsSideCutOutOpening(side, false)));
         if (frameOpening != null)
         {
-          FamilySymbol sideCutOutProperties = SideCutOutOpeningManager.GetFamilySymbolOnFrameSide(frameOpening, this.djs.FrameHost.Document, this.djs.Frame);
+          FamilySymbol sideCutOutProperties = SideCutOutOpeningManager.GetFamilySymbolOnFrameSide(frameOpening, this._wallFramingManager.FrameHost.Document, this._wallFramingManager.Frame);
           beamOffset = FramingBeamUtils.GetB(sideCutOutProperties) / 2.0;
         }
       }
@@ -69,11 +69,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
     {
       try
       {
-        CurveArray profileForStuds = TopBottomProfileDetector.GetFrameFrameHostProfileForStuds(this.djs);
-        IntersectManager intersectManager = new IntersectManager(profileForStuds, this.djs.DatumPlane);
+        CurveArray profileForStuds = TopBottomProfileDetector.GetFrameFrameHostProfileForStuds(this._wallFramingManager);
+        IntersectManager intersectManager = new IntersectManager(profileForStuds, this._wallFramingManager.DatumPlane);
         Line line = segment.ProfileCurve.GetLine();
         double oppositeDir = 0.0;
-        List<XYZ> unboundLine = intersectManager.GetIntersectionsFromUnboundLine(line, this.djs.Frame.CommonWallFrameInfo.FrameV.BottomToTop, oppositeDir);
+        List<XYZ> unboundLine = intersectManager.GetIntersectionsFromUnboundLine(line, this._wallFramingManager.Frame.CommonWallFrameInfo.FrameV.BottomToTop, oppositeDir);
         if (unboundLine.Count < 2)
           return;
         Line line1 = LineUtils.NewLineBound(unboundLine.First<XYZ>(), unboundLine.Last<XYZ>());

@@ -34,16 +34,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
       // One stud or none leaves nothing to adjust.
       if (verticalFrameSegmentList.Count <= 1)
         return;
-      XYZ leftToRight = this.djs.FrameHost.Fv.LeftToRight;
-      verticalFrameSegmentList.Sort((IComparer<VerticalFrameSegment>) new VerticalFrameSegmentByDirectionComparer(leftToRight, this.djs.FrameHost.Document));
+      XYZ leftToRight = this._wallFramingManager.FrameHost.Fv.LeftToRight;
+      verticalFrameSegmentList.Sort((IComparer<VerticalFrameSegment>) new VerticalFrameSegmentByDirectionComparer(leftToRight, this._wallFramingManager.FrameHost.Document));
       VerticalFrameSegment lastSegment = verticalFrameSegmentList[verticalFrameSegmentList.Count - 1];
-      XYZ originPoint = TotalFrameUtils.GetLeftRightOrigin(this.djs, Frame.FrameSide.Right);
+      XYZ originPoint = TotalFrameUtils.GetLeftRightOrigin(this._wallFramingManager, Frame.FrameSide.Right);
       double totalDistance = PointUtils.GetDistance(lastSegment.ProfileCurve.GetStartPoint(), originPoint, leftToRight);
       double frameEndBeamOffset = this.GetFrameEndBeamOffset(Frame.FrameSide.Right);
       VerticalFrameSegment prevSegment = verticalFrameSegmentList[verticalFrameSegmentList.Count - 2];
       // Half of the distance from the second-last stud to the right origin.
       double prevSegmentDistance = PointUtils.GetDistance(prevSegment.ProfileCurve.GetStartPoint(), originPoint, leftToRight) / 2.0;
-      double spacing = this.djs.Frame.CommonWallFrameInfo.Spacing;
+      double spacing = this._wallFramingManager.Frame.CommonWallFrameInfo.Spacing;
       XYZ startPoint = (XYZ) null;
       // A last gap wider than one spacing gets an extra stud at its middle, allowing for half the
       // end beam.
