@@ -180,15 +180,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                                 // the external reference line.
                                 Line lcExternalLine = LineUtils.NewLineBound(faceToAlignTo.GetOrigin(), faceToAlignTo.GetOrigin() + faceToAlignTo.GetXVector() * 10);
                                 {
-                                    XYZ l1 = directionOfStudToAlign;
-                                    XYZ l2 = directionOfStudToAlign;
+                                    XYZ originalDirection = directionOfStudToAlign;
+                                    XYZ pointingDirection = directionOfStudToAlign;
                                     // The direction is flipped when needed so that it points from
                                     // the chosen stud face toward the start point of the stud
                                     // location curve.
-                                    if (!VectorUtils.IsVectorPointingToSide(VectorUtils.GetVector(faceOfStudToAlign.GetOrigin(), LocationUtils.GetLocationCurvesStartPoint(studToAllign)), l2))
-                                        l2 = l1.Negate();
+                                    if (!VectorUtils.IsVectorPointingToSide(VectorUtils.GetVector(faceOfStudToAlign.GetOrigin(), LocationUtils.GetLocationCurvesStartPoint(studToAllign)), pointingDirection))
+                                        pointingDirection = originalDirection.Negate();
 
-                                    directionOfStudToAlign = l2;
+                                    directionOfStudToAlign = pointingDirection;
                                 }
                                 FramingUpdater framingUpdater = new FramingUpdater(wallAndFramesStud.FrameHost, wallAndFramesStud.Frames[0]);
                                 bool ok = framingUpdater.AlignStudsBySelectedStudFaceAndExternalFace(uiDoc.Document, wallAndFramesStud, null, 
@@ -453,10 +453,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                         else
                         {
                             AdditionalElementType type;
-                            object tmp = frameDest.FindAdditionalElementByStud(noggingToAllign.UniqueId, out type);
-                            if (tmp is AdditionalElementCreateData)
+                            object additionalElement = frameDest.FindAdditionalElementByStud(noggingToAllign.UniqueId, out type);
+                            if (additionalElement is AdditionalElementCreateData)
                             {
-                                AdditionalElementCreateData additionalElementCreateData = tmp as AdditionalElementCreateData;
+                                AdditionalElementCreateData additionalElementCreateData = additionalElement as AdditionalElementCreateData;
                                 additionalElementCreateData = AdditionalHorizontalGroupUpdater.GetMainGroupElementAdditionHorizontal(additionalElementCreateData, frameDest);
                                 if (additionalElementCreateData != null)
                                     AlignHorAdditional(additionalElementCreateData, frameDest, wallAndFrames.FrameHost, noggingToAllign.GetLocationCurveCurve(), noggingToAllignTo.GetLocationCurveCurve());
@@ -528,10 +528,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                         else
                         {
                             AdditionalElementType type;
-                            object tmp = frameDest.FindAdditionalElementByStud(noggingToAllign.UniqueId, out type);
-                            if (tmp is AdditionalElementCreateData)
+                            object additionalElement = frameDest.FindAdditionalElementByStud(noggingToAllign.UniqueId, out type);
+                            if (additionalElement is AdditionalElementCreateData)
                             {
-                                AdditionalElementCreateData additionalElementCreateData = tmp as AdditionalElementCreateData;
+                                AdditionalElementCreateData additionalElementCreateData = additionalElement as AdditionalElementCreateData;
                                 additionalElementCreateData = AdditionalHorizontalGroupUpdater.GetMainGroupElementAdditionHorizontal(additionalElementCreateData, frameDest);
                                 if (additionalElementCreateData != null)
                                     AlignHorAdditional(additionalElementCreateData, frameDest, wallAndFrames.FrameHost, noggingToAllign.GetLocationCurveCurve(), lineTmp);
@@ -644,10 +644,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                                 else
                                 {
                                     AdditionalElementType type;
-                                    object tmp = frameDest.FindAdditionalElementByStud(studToAllign.UniqueId, out type);
-                                    if (tmp is AdditionalElementCreateData)
+                                    object additionalElement = frameDest.FindAdditionalElementByStud(studToAllign.UniqueId, out type);
+                                    if (additionalElement is AdditionalElementCreateData)
                                     {
-                                        AdditionalElementCreateData additionalElementCreateData = tmp as AdditionalElementCreateData;
+                                        AdditionalElementCreateData additionalElementCreateData = additionalElement as AdditionalElementCreateData;
                                         additionalElementCreateData = AdditionalHorizontalGroupUpdater.GetMainGroupElementAdditionHorizontal(additionalElementCreateData, frameDest);
                                         if (additionalElementCreateData != null)
                                             AlignHorAdditional(additionalElementCreateData, frameDest, wallAndFramesStud.FrameHost, studToAllign.GetLocationCurveCurve(), lineTmp);

@@ -130,7 +130,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
                     }
                     else
                     {
-                        var l2 = TotalFrame.GetVerticalAndOpeningSegmentLineForNogingsNoBeams(out var el, v.Item1, doc,
+                        var segmentLine = TotalFrame.GetVerticalAndOpeningSegmentLineForNogingsNoBeams(out var el, v.Item1, doc,
                             frame, profilePlane);
 
                         // Unlike ProjectCurveOnCenterPlane, this keeps whatever PushCurveOnPlane
@@ -138,10 +138,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
                         // intersection loops.
                         if (profilePlane != null)
                         {
-                            l2 = profilePlane.PushCurveOnPlane(l2);
+                            segmentLine = profilePlane.PushCurveOnPlane(segmentLine);
                         }
 
-                        VerticalAndOpenings.Add(new CurveAndVerticalSegment(l2, v.Item1, el, v.Item2, v.Item3));
+                        VerticalAndOpenings.Add(new CurveAndVerticalSegment(segmentLine, v.Item1, el, v.Item2, v.Item3));
                     }
                 }
 
@@ -169,10 +169,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
                 // nearest, and so change the final corners.
                 try
                 {
-                    var temp = new List<CurveAndVerticalSegment>(_side);
-                    temp.Reverse();
+                    var reversedSide = new List<CurveAndVerticalSegment>(_side);
+                    reversedSide.Reverse();
 
-                    foreach (var curve in temp)
+                    foreach (var curve in reversedSide)
                     {
                         // The top is snapped before the bottom. The bottom snap is then measured
                         // from the start point of the line already cut at the top.
@@ -791,13 +791,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
         /// non-header reach.
         /// </summary>
         private void GetHeaderIntersections(bool getMostTopBeam, FamilyInstance headerBeam,
-            List<Tuple<FamilyInstance, List<Tuple<XYZ, CurveAndVerticalSegment>>>> tmp,
+            List<Tuple<FamilyInstance, List<Tuple<XYZ, CurveAndVerticalSegment>>>> headerIntersections,
             TupleXYZVerticalCurveAndSegmentInfoByDirectionComparer xyzDirComparer,
             bool lengthenBiggerDistance = false)
         {
             var itp = new Tuple<FamilyInstance, List<Tuple<XYZ, CurveAndVerticalSegment>>>(headerBeam,
                 new List<Tuple<XYZ, CurveAndVerticalSegment>>());
-            tmp.Add(itp);
+            headerIntersections.Add(itp);
 
 
             Curve line = headerBeam.GetLocationCurveCurve();
@@ -1040,11 +1040,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
                     var c1 = CurveUtils.MakeUnbound(list[i].C);
                     var c2 = CurveUtils.MakeUnbound(list[i + 1].C);
 
-                    var c3 = IntersectionUtils.GetCurvesIntersectionPoint(c1, c2);
-                    if (c3 != null)
+                    var intersectionPoint = IntersectionUtils.GetCurvesIntersectionPoint(c1, c2);
+                    if (intersectionPoint != null)
                     {
-                        list[i].C = LineUtils.NewLineBound(CurveUtils.GetEndPoint(list[i].C, 0), c3);
-                        list[i + 1].C = LineUtils.NewLineBound(c3, CurveUtils.GetEndPoint(list[i + 1].C, 1));
+                        list[i].C = LineUtils.NewLineBound(CurveUtils.GetEndPoint(list[i].C, 0), intersectionPoint);
+                        list[i + 1].C = LineUtils.NewLineBound(intersectionPoint, CurveUtils.GetEndPoint(list[i + 1].C, 1));
                     }
                 }
             }

@@ -140,14 +140,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
             {
                 if (node != null)
                 {
-                    TopProfileSegment left11 = _frame.SearchTopProfileSegment(node.LeftSegmentUID);
-                    TopProfileSegment right11 = _frame.SearchTopProfileSegment(node.RightSegmentUID);
-                    if (left11 != null && right11 != null)
+                    TopProfileSegment leftSegment = _frame.SearchTopProfileSegment(node.LeftSegmentUID);
+                    TopProfileSegment rightSegment = _frame.SearchTopProfileSegment(node.RightSegmentUID);
+                    if (leftSegment != null && rightSegment != null)
                     {
-                        XYZ A = left11.ProfileCurve.GetStartPoint();
-                        XYZ Ae = left11.ProfileCurve.GetEndPoint();
-                        XYZ B = right11.ProfileCurve.GetStartPoint();
-                        XYZ Be = right11.ProfileCurve.GetEndPoint();
+                        XYZ A = leftSegment.ProfileCurve.GetStartPoint();
+                        XYZ Ae = leftSegment.ProfileCurve.GetEndPoint();
+                        XYZ B = rightSegment.ProfileCurve.GetStartPoint();
+                        XYZ Be = rightSegment.ProfileCurve.GetEndPoint();
 
                         double d_A_B = A.DistanceTo(B);
                         double d_A_Be = A.DistanceTo(Be);
@@ -202,10 +202,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
                     // Only one neighbour exists from here on, at a profile end.
                     try
                     {
-                        TopProfileSegment seg = left11;
+                        TopProfileSegment seg = leftSegment;
                         if (seg == null)
                         {
-                            seg = right11;
+                            seg = rightSegment;
                         }
 
                         if (seg != null)
@@ -314,15 +314,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
             {
                 if (node != null)
                 {
-                    ProfileSegment left11 = _frame.SearchBottomProfileSegment(node.LeftSegmentUID);
-                    ProfileSegment right11 = _frame.SearchBottomProfileSegment(node.RightSegmentUID);
+                    ProfileSegment leftSegment = _frame.SearchBottomProfileSegment(node.LeftSegmentUID);
+                    ProfileSegment rightSegment = _frame.SearchBottomProfileSegment(node.RightSegmentUID);
 
-                    if (left11 != null && right11 != null)
+                    if (leftSegment != null && rightSegment != null)
                     {
-                        XYZ A = left11.ProfileCurve.GetStartPoint();
-                        XYZ Ae = left11.ProfileCurve.GetEndPoint();
-                        XYZ B = right11.ProfileCurve.GetStartPoint();
-                        XYZ Be = right11.ProfileCurve.GetEndPoint();
+                        XYZ A = leftSegment.ProfileCurve.GetStartPoint();
+                        XYZ Ae = leftSegment.ProfileCurve.GetEndPoint();
+                        XYZ B = rightSegment.ProfileCurve.GetStartPoint();
+                        XYZ Be = rightSegment.ProfileCurve.GetEndPoint();
 
                         double d_A_B = A.DistanceTo(B);
                         double d_A_Be = A.DistanceTo(Be);
@@ -371,10 +371,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges
 
                     try
                     {
-                        ProfileSegment seg = left11;
+                        ProfileSegment seg = leftSegment;
                         if (seg == null)
                         {
-                            seg = right11;
+                            seg = rightSegment;
                         }
 
                         if (seg != null)

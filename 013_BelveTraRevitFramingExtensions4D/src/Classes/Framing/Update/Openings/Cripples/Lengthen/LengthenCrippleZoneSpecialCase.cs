@@ -93,10 +93,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
 
             // Uses the first stud block item that has join items. If none exists, the stud half is
             // left out and only the trimmer part counts.
-            var l2 = _frame.GetStudBlock().Definition.Items.FirstOrDefault(x => x?.JoinItemDefinition?.Count > 0)?.GetItemSideWidth(_doc, _currentLayerWidth);
-            if (l2 != null)
+            var studWidth = _frame.GetStudBlock().Definition.Items.FirstOrDefault(x => x?.JoinItemDefinition?.Count > 0)?.GetItemSideWidth(_doc, _currentLayerWidth);
+            if (studWidth != null)
             {
-                l += (double)l2 / 2;
+                l += (double)studWidth / 2;
             }
 
             return l;
@@ -148,10 +148,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
             {
             }
 
-            var l2 = _frame.GetStudBlock().Definition.Items.FirstOrDefault(x => x?.JoinItemDefinition?.Count > 0)?.GetItemSideWidth(_doc, _currentLayerWidth);
-            if (l2 != null)
+            var studWidth = _frame.GetStudBlock().Definition.Items.FirstOrDefault(x => x?.JoinItemDefinition?.Count > 0)?.GetItemSideWidth(_doc, _currentLayerWidth);
+            if (studWidth != null)
             {
-                l += (double)l2 / 2;
+                l += (double)studWidth / 2;
             }
 
             return l;
