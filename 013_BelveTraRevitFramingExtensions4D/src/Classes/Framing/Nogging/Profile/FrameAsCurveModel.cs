@@ -489,7 +489,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
         {
             try
             {
-                AddBoxesFromOpeningForPlacementLimitsJoinOpenings222(allVerticalOpeningBounds);
+                AddVerticalOpeningBoundsToOuterVerticals(allVerticalOpeningBounds);
 
                 _frame.FrameOpenings.ForEach((FrameOpening fOpening) => AddMiddleProtectionBoxes(fOpening));
 
@@ -533,13 +533,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
             }
         }
 
-        private void AddBoxesFromOpeningForPlacementLimitsJoinOpenings222(List<VerticalOpeningNoggingBounds> allVerticalOpeningBounds)
+        private void AddVerticalOpeningBoundsToOuterVerticals(List<VerticalOpeningNoggingBounds> allVerticalOpeningBounds)
         {
             try
             {
-                var leftRightBoundsVertical2 = new NoggingsThroughOpeningsVertical(_noggingInfo).GetBounds(allVerticalOpeningBounds, _frame.CommonWallFrameInfo.FrameV);
+                var leftRightBoundsVertical = new NoggingsThroughOpeningsVertical(_noggingInfo).GetBounds(allVerticalOpeningBounds, _frame.CommonWallFrameInfo.FrameV);
 
-                foreach (var item in leftRightBoundsVertical2)
+                foreach (var item in leftRightBoundsVertical)
                 {
                     if (item?.Left != null)
                     {
