@@ -1669,8 +1669,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                             DataClasses.LeftProfileSegmentGroup<DataClasses.Plate.Segments.TopProfileSegment> leftSegmentGroup = neededTop.LeftSegmentGroup;
                             DataClasses.RightProfileSegmentGroup<DataClasses.Plate.Segments.TopProfileSegment> rightSegmentGroup = neededTop.RightSegmentGroup;
                             DataClasses.Plate.Segments.TopProfileSegment profileSegment = Utils.ProfileSegmentUtils.GetSegmentClosestToPlane
-                                <DataClasses.Plate.Segments.TopProfileSegment>(startPlane, leftSegmentGroup.Segments, rightSegmentGroup.Segments)
-                                        as DataClasses.Plate.Segments.TopProfileSegment;
+                                <DataClasses.Plate.Segments.TopProfileSegment>(startPlane, leftSegmentGroup.Segments, rightSegmentGroup.Segments);
 
                             if (profileSegment != null)
                             {
@@ -1719,8 +1718,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                             DataClasses.LeftProfileSegmentGroup<DataClasses.Plate.Segments.TopProfileSegment> leftSegmentGroup = neededTop.LeftSegmentGroup;
                             DataClasses.RightProfileSegmentGroup<DataClasses.Plate.Segments.TopProfileSegment> rightSegmentGroup = neededTop.RightSegmentGroup;
                             DataClasses.Plate.Segments.TopProfileSegment profileSegment = Utils.ProfileSegmentUtils.GetSegmentClosestToPlane
-                                <DataClasses.Plate.Segments.TopProfileSegment>(startPlane, leftSegmentGroup.Segments, rightSegmentGroup.Segments)
-                                        as DataClasses.Plate.Segments.TopProfileSegment;
+                                <DataClasses.Plate.Segments.TopProfileSegment>(startPlane, leftSegmentGroup.Segments, rightSegmentGroup.Segments);
 
                             if (profileSegment != null)
                             {
@@ -1775,8 +1773,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                 DataClasses.Plate.Segments.TopProfileSegment profileSegment = Utils.ProfileSegmentUtils.
                     GetSegmentClosestToPlane<DataClasses.Plate.Segments.TopProfileSegment>(curvePlane,
                                                                                                 leftSegmentGroup.Segments,
-                                                                                                rightSegmentGroup.Segments) as
-                                                                                                    DataClasses.Plate.Segments.TopProfileSegment;
+                                                                                                rightSegmentGroup.Segments);
 
                 if (profileSegment != null)
                 {
@@ -1785,7 +1782,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
 
                     return Utils.ProfileSegmentUtils.GetSegmentClosestToPlane<DataClasses.Plate.Segments.BottomProfileSegment>(curvePlane,
                        leftSegmentGroupB.Segments,
-                       rightSegmentGroupB.Segments) as DataClasses.Plate.Segments.BottomProfileSegment;
+                       rightSegmentGroupB.Segments);
                 }
             }
 
@@ -1812,8 +1809,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                 DataClasses.LeftProfileSegmentGroup<DataClasses.Plate.Segments.TopProfileSegment> leftSegmentGroup = neededTop.LeftSegmentGroup;
                 DataClasses.RightProfileSegmentGroup<DataClasses.Plate.Segments.TopProfileSegment> rightSegmentGroup = neededTop.RightSegmentGroup;
                 DataClasses.Plate.Segments.TopProfileSegment topSegment = Utils.ProfileSegmentUtils.
-                    GetSegmentClosestToPlane<DataClasses.Plate.Segments.TopProfileSegment>(curvePlane,leftSegmentGroup.Segments, rightSegmentGroup.Segments)
-                    as DataClasses.Plate.Segments.TopProfileSegment;
+                    GetSegmentClosestToPlane<DataClasses.Plate.Segments.TopProfileSegment>(curvePlane,leftSegmentGroup.Segments, rightSegmentGroup.Segments);
 
                 if (topSegment != null)
                 {
@@ -2080,8 +2076,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                 DataClasses.Plate.Segments.BottomProfileSegment bottomSegment = Utils.ProfileSegmentUtils.
                     GetSegmentClosestToPlane<DataClasses.Plate.Segments.BottomProfileSegment>(curvePlane,
                                                                                                 leftSegmentGroup.Segments,
-                                                                                                rightSegmentGroup.Segments)
-                                                                                                as DataClasses.Plate.Segments.BottomProfileSegment;
+                                                                                                rightSegmentGroup.Segments);
 
                 if (bottomSegment != null)
                 {
@@ -2111,8 +2106,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                 DataClasses.Plate.Segments.BottomProfileSegment bottomSegment = Utils.ProfileSegmentUtils.
                     GetSegmentClosestToPlane<DataClasses.Plate.Segments.BottomProfileSegment>(curvePlane,
                                                                                                 leftSegmentGroup.Segments,
-                                                                                                rightSegmentGroup.Segments)
-                                                                                                as DataClasses.Plate.Segments.BottomProfileSegment;
+                                                                                                rightSegmentGroup.Segments);
 
                 if (bottomSegment != null)
                 {
@@ -2120,7 +2114,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                     DataClasses.RightProfileSegmentGroup<DataClasses.Plate.Segments.TopProfileSegment> rightSegmentGroupT = neededTop.RightSegmentGroup;
                     return Utils.ProfileSegmentUtils.GetSegmentClosestToPlane<DataClasses.Plate.Segments.TopProfileSegment>(curvePlane,
                        leftSegmentGroupT.Segments,
-                       rightSegmentGroupT.Segments) as DataClasses.Plate.Segments.TopProfileSegment;
+                       rightSegmentGroupT.Segments);
                 }
             }
 
@@ -2219,8 +2213,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                             DataClasses.LeftProfileSegmentGroup<DataClasses.Plate.Segments.BottomProfileSegment> leftSegmentGroup = neededBottom.LeftSegmentGroup;
                             DataClasses.RightProfileSegmentGroup<DataClasses.Plate.Segments.BottomProfileSegment> rightSegmentGroup = neededBottom.RightSegmentGroup;
                             DataClasses.Plate.Segments.BottomProfileSegment profileSegment = Utils.ProfileSegmentUtils.GetSegmentClosestToPlane
-                                <DataClasses.Plate.Segments.BottomProfileSegment>(startPlane, leftSegmentGroup.Segments, rightSegmentGroup.Segments)
-                                        as DataClasses.Plate.Segments.BottomProfileSegment;
+                                <DataClasses.Plate.Segments.BottomProfileSegment>(startPlane, leftSegmentGroup.Segments, rightSegmentGroup.Segments);
 
                             if (profileSegment != null)
                             {
@@ -2283,8 +2276,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                             DataClasses.LeftProfileSegmentGroup<DataClasses.Plate.Segments.BottomProfileSegment> leftSegmentGroup = neededBottom.LeftSegmentGroup;
                             DataClasses.RightProfileSegmentGroup<DataClasses.Plate.Segments.BottomProfileSegment> rightSegmentGroup = neededBottom.RightSegmentGroup;
                             DataClasses.Plate.Segments.BottomProfileSegment profileSegment = Utils.ProfileSegmentUtils.GetSegmentClosestToPlane
-                                <DataClasses.Plate.Segments.BottomProfileSegment>(startPlane, leftSegmentGroup.Segments, rightSegmentGroup.Segments)
-                                        as DataClasses.Plate.Segments.BottomProfileSegment;
+                                <DataClasses.Plate.Segments.BottomProfileSegment>(startPlane, leftSegmentGroup.Segments, rightSegmentGroup.Segments);
 
                             if (profileSegment != null)
                             {

@@ -115,7 +115,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
         Classes.Intersect.IntersectManager intersectManager = new Classes.Intersect.IntersectManager(profileForStuds, this._wallFramingManager.DatumPlane);
         // No stud fits before the centre, yet the wall is longer than one spacing and no centre
         // stud is wanted, so one stud is forced at the offset.
-        if (firstStudNumber == 0 && (double) leftToCenter < (double) distanceOnArc && !addStudOnCenter && (double) startToEndDistance > (double) distanceOnArc)
+        if (firstStudNumber == 0 && leftToCenter < distanceOnArc && !addStudOnCenter && startToEndDistance > distanceOnArc)
         {
           if (firstStudNumber == 0 & ifSingleStudPlaceFromRight)
           {

@@ -134,7 +134,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Be
 					{
 						double offsetDistance = (FramingBeamUtils.GetB(stud) / 2);
 
-						if (!BeamCreator.IsConnectingToBSide(stud as FamilyInstance, _frame.CommonWallFrameInfo.FrameV.LeftToRight))
+						if (!BeamCreator.IsConnectingToBSide(stud, _frame.CommonWallFrameInfo.FrameV.LeftToRight))
 							offsetDistance = (FramingBeamUtils.GetH(stud) / 2);
 
 						if (side == FrameSide.Left)

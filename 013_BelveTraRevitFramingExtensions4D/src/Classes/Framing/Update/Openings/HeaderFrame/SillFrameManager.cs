@@ -213,7 +213,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Hea
 
             // Working copy of the sill curve. After each crossing it is cut back to start at that
             // point, so later crossings are measured on the part still left.
-            var sillCurve = (Curve)fOpening.OpeningSill.BottomSegment.ProfileCurve.GetCurve().Clone();
+            var sillCurve = fOpening.OpeningSill.BottomSegment.ProfileCurve.GetCurve().Clone();
 
             var sillVector = sillCurve.GetVectorOfCurve();
 

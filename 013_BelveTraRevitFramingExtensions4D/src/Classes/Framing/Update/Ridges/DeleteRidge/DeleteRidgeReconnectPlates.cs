@@ -67,12 +67,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.Delet
                             // is null and the reconnection fails silently inside ReconnectPlates.
                             if (intersectedElements.Count > 1) {
                                 boxDeletingRidge = intersectedElements
-                                    .Select(box => new { box, dist = cornerProfilePoint.GetDistanceInVerctorWithSign(((Element)_doc.GetElement(box.members.FirstOrDefault()?.ElemenUid)).GetLocationCurvesStartPoint(), connectedPlatesInfo.VectorToLowerSide.Negate()) })
+                                    .Select(box => new { box, dist = cornerProfilePoint.GetDistanceInVerctorWithSign(_doc.GetElement(box.members.FirstOrDefault()?.ElemenUid).GetLocationCurvesStartPoint(), connectedPlatesInfo.VectorToLowerSide.Negate()) })
                                     .Where(a => a.dist.IsMoreThenZero())
                                     .OrderBy(a => a.dist)
                                     .Select(a => a.box).FirstOrDefault();
                             } else {
-                                var distanceInVector = cornerProfilePoint.GetDistanceInVerctorWithSign(((Element)_doc.GetElement(boxDeletingRidge.members.FirstOrDefault()?.ElemenUid)).GetLocationCurvesStartPoint(), connectedPlatesInfo.VectorToLowerSide.Negate());
+                                var distanceInVector = cornerProfilePoint.GetDistanceInVerctorWithSign(_doc.GetElement(boxDeletingRidge.members.FirstOrDefault()?.ElemenUid).GetLocationCurvesStartPoint(), connectedPlatesInfo.VectorToLowerSide.Negate());
 
                                 // A single box lying on the lower side makes the plates join the
                                 // lower member instead of the higher one.
@@ -111,7 +111,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Ridges.Delet
                     var boxDeletingRidge = intersectedElements.FirstOrDefault();
                     if (intersectedElements.Count > 1) {
                         boxDeletingRidge = intersectedElements
-                            .Select(box => new { box, dist = cornerProfileLine.GetDistanceInVerctorWithSign(((Element)_doc.GetElement(box.members.FirstOrDefault()?.ElemenUid)).GetLocationCurvesStartPoint(), connectedPlatesInfo.VectorToLowerSide.Negate()) })
+                            .Select(box => new { box, dist = cornerProfileLine.GetDistanceInVerctorWithSign(_doc.GetElement(box.members.FirstOrDefault()?.ElemenUid).GetLocationCurvesStartPoint(), connectedPlatesInfo.VectorToLowerSide.Negate()) })
                             .Where(a => a.dist.IsMoreThenZero())
                             .OrderBy(a => a.dist)
                             .Select(a => a.box).FirstOrDefault();

@@ -199,7 +199,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                 {
                     var planeLeft = PlaneUtils.NewPlane(frame.CommonWallFrameInfo.FrameV.LeftToRight, start);
                     var leftSegment = ProfileSegmentUtils.GetSegmentClosestToPlane(planeLeft, leftSegmentGroup.Segments,
-                            rightSegmentGroup.Segments) as BottomProfileSegment;
+                            rightSegmentGroup.Segments);
                     // A segment cut by a corner opening keeps its end, since the opening already
                     // sets that end.
                     if (leftSegment != null && !CornerCutOutOpeningManager.IsMostLeftTopBottomProfileCutByCornerOpening(leftSegment))
@@ -232,7 +232,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                         var planeRight = PlaneUtils.NewPlane(frame.CommonWallFrameInfo.FrameV.LeftToRight, end);
                         var rightSegment =
                             ProfileSegmentUtils.GetSegmentClosestToPlane(planeRight, leftSegmentGroup.Segments,
-                                rightSegmentGroup.Segments) as BottomProfileSegment;
+                                rightSegmentGroup.Segments);
                         if (rightSegment != null && !CornerCutOutOpeningManager.IsMostRightTopBottomProfileCutByCornerOpening(rightSegment))
                         {
                             CommonPlateUtils.ApplyFrameEndsOffset(rightSegment, rightSegment.ProfileCurve.GetCurve(), FrameSide.Right,

@@ -152,7 +152,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
             try
             {
                 var plane = PlaneUtils.NewPlane(frame.CommonWallFrameInfo.FrameV.LeftToRight, point);
-                var segment = ProfileSegmentUtils.GetSegmentClosestToPlane(plane, leftSegmentGroup.Segments, rightSegmentGroup.Segments) as TopProfileSegment;
+                var segment = ProfileSegmentUtils.GetSegmentClosestToPlane(plane, leftSegmentGroup.Segments, rightSegmentGroup.Segments);
                 bool cutByCorner = side == FrameSide.Left
                     ? CornerCutOutOpeningManager.IsMostLeftTopBottomProfileCutByCornerOpening(segment)
                     : CornerCutOutOpeningManager.IsMostRightTopBottomProfileCutByCornerOpening(segment);
