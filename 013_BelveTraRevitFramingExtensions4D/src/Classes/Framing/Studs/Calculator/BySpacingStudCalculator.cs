@@ -253,7 +253,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator
     {
       int studCount = (int) Math.Floor((rightToCenter - offsetFromStart) / distanceBetween + 1.0);
       rightToCenter += leftLeftover;
-      if (distanceBetween == 2147483647.0)
+      if (distanceBetween == int.MaxValue)
         studCount = 0;
       if (((double) (studCount - 1) * distanceBetween + offsetFromStart).IsDoublesEqual(rightToCenter))
       {
