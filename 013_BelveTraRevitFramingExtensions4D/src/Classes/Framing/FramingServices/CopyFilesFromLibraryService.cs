@@ -29,14 +29,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                 if (InputOutputUtilities.DirectoryExists(fileDirectory))
                 {
                     var filesInLibrary = Directory.GetFiles(fileDirectory, "*.xml").ToList();
-                    var frd = WallPlusConfigRepository.GetConfigurationsRepositoryPath(false);
+                    var userConfigDirectory = WallPlusConfigRepository.GetConfigurationsRepositoryPath(false);
 
                     // Framing configurations are seeded only when the user folder does not exist
                     // yet. A folder that exists but is empty receives nothing.
-                    if (!Directory.Exists(frd))
+                    if (!Directory.Exists(userConfigDirectory))
                     {
-                        Directory.CreateDirectory(frd);
-                        CopyFramingConfigurationFiles(frd, fileDirectory, filesInLibrary);
+                        Directory.CreateDirectory(userConfigDirectory);
+                        CopyFramingConfigurationFiles(userConfigDirectory, fileDirectory, filesInLibrary);
                     }
                 }
             }
@@ -85,7 +85,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
             }
         }
 
-        private static void CopyAssemblyViewConfigs(List<string> aas,string ll)
+        private static void CopyAssemblyViewConfigs(List<string> assemblyViewConfigNames,string libraryDirectory)
         {
             try
             {
@@ -97,7 +97,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     pathToDefaultAssemblyViewConfig = Path.Combine(pathToDefaultAssemblyViewConfig, "Workshop Configurations");
                 }
 
-                foreach (var asmConfName in aas)
+                foreach (var asmConfName in assemblyViewConfigNames)
                 {
                     var assemblyViewConfigurationValidPath = Path.Combine(pathToDefaultAssemblyViewConfig, asmConfName);
                     if (AssemblyViewConfig.ASSEMBLY_VIEW_CONFIGS_SPARATE_FOR_METRIC_IMPERIAL)
@@ -117,7 +117,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     // reinstall.
                     if (!File.Exists(assemblyViewConfigurationValidPath))
                     {
-                        var sourceFileToBeCopied = Path.Combine(ll, asmConfName);
+                        var sourceFileToBeCopied = Path.Combine(libraryDirectory, asmConfName);
 
                         try
                         {
@@ -149,18 +149,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                 if (Directory.Exists(fileDirectory))
                 {
                     var filesInLibrary = Directory.GetFiles(fileDirectory, "*.xml").ToList();
-                    var frd = GLOBAL_PARAMETERS.GetSplitSheathingPartsConfigPath();
+                    var userConfigDirectory = GLOBAL_PARAMETERS.GetSplitSheathingPartsConfigPath();
 
-                    if (!Directory.Exists(frd))
+                    if (!Directory.Exists(userConfigDirectory))
                     {
-                        Directory.CreateDirectory(frd);
+                        Directory.CreateDirectory(userConfigDirectory);
                     }
 
                     // These folders are seeded only while they hold no files. A single existing
                     // file blocks the whole copy.
-                    if (!Directory.GetFiles(frd).Any())
+                    if (!Directory.GetFiles(userConfigDirectory).Any())
                     {
-                        CopyFramingConfigurationFiles(frd, fileDirectory, filesInLibrary);
+                        CopyFramingConfigurationFiles(userConfigDirectory, fileDirectory, filesInLibrary);
                     }
                 }
             }
@@ -180,16 +180,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                 if (Directory.Exists(fileDirectory))
                 {
                     var filesInLibrary = Directory.GetFiles(fileDirectory, "*.xml").ToList();
-                    var frd = GLOBAL_PARAMETERS.GetSplitPartsConfigPath();
+                    var userConfigDirectory = GLOBAL_PARAMETERS.GetSplitPartsConfigPath();
 
-                    if (!Directory.Exists(frd))
+                    if (!Directory.Exists(userConfigDirectory))
                     {
-                        Directory.CreateDirectory(frd);
+                        Directory.CreateDirectory(userConfigDirectory);
                     }
 
-                    if (!Directory.GetFiles(frd).Any())
+                    if (!Directory.GetFiles(userConfigDirectory).Any())
                     {
-                        CopyFramingConfigurationFiles(frd, fileDirectory, filesInLibrary);
+                        CopyFramingConfigurationFiles(userConfigDirectory, fileDirectory, filesInLibrary);
                     }
                 }
             }
@@ -209,16 +209,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                 if (Directory.Exists(fileDirectory))
                 {
                     var filesInLibrary = Directory.GetFiles(fileDirectory, "*.xml").ToList();
-                    var frd = HipValleyConfigRepository.GetPathToConfigs();
+                    var userConfigDirectory = HipValleyConfigRepository.GetPathToConfigs();
 
-                    if (!Directory.Exists(frd))
+                    if (!Directory.Exists(userConfigDirectory))
                     {
-                        Directory.CreateDirectory(frd);
+                        Directory.CreateDirectory(userConfigDirectory);
                     }
 
-                    if (!Directory.GetFiles(frd).Any())
+                    if (!Directory.GetFiles(userConfigDirectory).Any())
                     {
-                        CopyFramingConfigurationFiles(frd, fileDirectory, filesInLibrary);
+                        CopyFramingConfigurationFiles(userConfigDirectory, fileDirectory, filesInLibrary);
                     }
                 }
             }
@@ -239,16 +239,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                 if (Directory.Exists(fileDirectory))
                 {
                     var filesInLibrary = Directory.GetFiles(fileDirectory, "*.xml").ToList();
-                    var frd = HipValleyMarkRepository.GetPathToConfigs();
+                    var userConfigDirectory = HipValleyMarkRepository.GetPathToConfigs();
 
-                    if (!Directory.Exists(frd))
+                    if (!Directory.Exists(userConfigDirectory))
                     {
-                        Directory.CreateDirectory(frd);
+                        Directory.CreateDirectory(userConfigDirectory);
                     }
 
-                    if (!Directory.GetFiles(frd).Any())
+                    if (!Directory.GetFiles(userConfigDirectory).Any())
                     {
-                        CopyFramingConfigurationFiles(frd, fileDirectory, filesInLibrary);
+                        CopyFramingConfigurationFiles(userConfigDirectory, fileDirectory, filesInLibrary);
                     }
                 }
             }
@@ -264,12 +264,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
         /// matching opening configurations are copied even when the main file already exists, so
         /// they get added later on.
         /// </summary>
-        private static void CopyFramingConfigurationFiles(string dest, string ll, List<string> toCopy)
+        private static void CopyFramingConfigurationFiles(string dest, string libraryDirectory, List<string> toCopy)
         {
             foreach (var filename in toCopy)
             {
                 var fileInUserFolderValidPath = Path.Combine(dest, Path.GetFileName(filename));
-                var fileInLibrray = Path.Combine(ll, filename);
+                var fileInLibrray = Path.Combine(libraryDirectory, filename);
 
                 if (!File.Exists(fileInUserFolderValidPath))
                 {
@@ -277,27 +277,27 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices
                     {
                         File.Copy(fileInLibrray, fileInUserFolderValidPath, true);
                         // try copy opening configs in to user folder;
-                        CopyOpeningConfigs(dest, ll, Path.GetFileNameWithoutExtension(filename));
+                        CopyOpeningConfigs(dest, libraryDirectory, Path.GetFileNameWithoutExtension(filename));
                     }
                 }
                 else
                 {
                     if (File.Exists(fileInLibrray))
                     {
-                        CopyOpeningConfigs(dest, ll, Path.GetFileNameWithoutExtension(filename));
+                        CopyOpeningConfigs(dest, libraryDirectory, Path.GetFileNameWithoutExtension(filename));
                     }
                 }
             }
         }
 
-        private static void CopyOpeningConfigs(string dest, string ll, string framingConfigNameWithoutExtension)
+        private static void CopyOpeningConfigs(string dest, string libraryDirectory, string framingConfigNameWithoutExtension)
         {
             // Copy the opening configurations corresponding to the framing configuration.
             try
             {
                 // Opening configurations live in a folder named after the framing configuration
                 // file, without its extension.
-                var dir = Path.Combine(ll, framingConfigNameWithoutExtension);
+                var dir = Path.Combine(libraryDirectory, framingConfigNameWithoutExtension);
                 if (Directory.Exists(dir))
                 {
                     var destDir = Path.Combine(dest, framingConfigNameWithoutExtension);
