@@ -37,7 +37,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
             {
                 if (selectedFrame != null && selectedFrame.Frames != null && selectedFrame.Frames.Count > 0 && selectedFrame.Frames[0].CommonWallFrameInfo != null)
                 {
-                    string text = Ac.Mui.Localization.GetString("cChageAdditionalElements");
+                    string title = Ac.Mui.Localization.GetString("cChageAdditionalElements");
                     Document doc = selectedStud.Document;
                     string uniqueId = selectedStud.UniqueId;
                     AdditionalElementType additionalElementType;
@@ -45,68 +45,68 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                     AdditionalVerticalCreateData additionalVerticalCreateData = null;
                     // The stud is looked up by UniqueId among the frame's additional elements; the
                     // out type is later handed to the vertical form.
-                    object obj = selectedFrame.Frames[0].FindAdditionalElementByStud(uniqueId, out additionalElementType);
-                    if (obj is AdditionalElementCreateData)
+                    object additionalElement = selectedFrame.Frames[0].FindAdditionalElementByStud(uniqueId, out additionalElementType);
+                    if (additionalElement is AdditionalElementCreateData)
                     {
-                        hor = (obj as AdditionalElementCreateData);
+                        hor = (additionalElement as AdditionalElementCreateData);
                         // Editing always works on the main element of the horizontal group, not on
                         // the member that was picked.
                         hor = AdditionalHorizontalGroupUpdater.GetMainGroupElementAdditionHorizontal(hor, selectedFrame.Frames[0]);
-                        text = captions.ModifyAdditionalHorizontal;
+                        title = captions.ModifyAdditionalHorizontal;
                     }
-                    else if (obj is AdditionalVerticalCreateData)
+                    else if (additionalElement is AdditionalVerticalCreateData)
                     {
-                        additionalVerticalCreateData = (obj as AdditionalVerticalCreateData);
-                        text = captions.ModifyAdditionalStud;
+                        additionalVerticalCreateData = (additionalElement as AdditionalVerticalCreateData);
+                        title = captions.ModifyAdditionalStud;
                         // A vertical element with no group id is edited as picked.
-                        bool flag = !string.IsNullOrWhiteSpace(additionalVerticalCreateData.GroupUid);
-                        if (flag)
+                        bool hasGroupUid = !string.IsNullOrWhiteSpace(additionalVerticalCreateData.GroupUid);
+                        if (hasGroupUid)
                         {
                             // A group with more than one vertical member is edited through its
                             // member with the smallest NumberInGroup.
-                            List<AdditionalVerticalCreateData> list = selectedFrame.Frames[0].AdditionalElementsManager.Vertical.FindAll((AdditionalVerticalCreateData x) => x.GroupUid == additionalVerticalCreateData.GroupUid);
-                            bool flag2 = list.Count > 1;
-                            if (flag2)
+                            List<AdditionalVerticalCreateData> groupVerticals = selectedFrame.Frames[0].AdditionalElementsManager.Vertical.FindAll((AdditionalVerticalCreateData x) => x.GroupUid == additionalVerticalCreateData.GroupUid);
+                            bool severalVerticalsInGroup = groupVerticals.Count > 1;
+                            if (severalVerticalsInGroup)
                             {
-                                int minNumber = list.Min((AdditionalVerticalCreateData x) => x.NumberInGroup);
-                                additionalVerticalCreateData = list.Find((AdditionalVerticalCreateData x) => x.NumberInGroup == minNumber);
+                                int minNumber = groupVerticals.Min((AdditionalVerticalCreateData x) => x.NumberInGroup);
+                                additionalVerticalCreateData = groupVerticals.Find((AdditionalVerticalCreateData x) => x.NumberInGroup == minNumber);
                             }
                             else
                             {
                                 // A single vertical member may still head a group of support
                                 // studs; then the support stud with the smallest NumberInGroup is
                                 // edited and the support-stud caption is used.
-                                List<AdditionalVerticalAdditionalStudCreateData> list2 = selectedFrame.Frames[0].AdditionalElementsManager.VerticalSupportStuds.FindAll((AdditionalVerticalAdditionalStudCreateData x) => x.GroupUid == additionalVerticalCreateData.GroupUid);
-                                bool flag3 = list2.Count > 1;
-                                if (flag3)
+                                List<AdditionalVerticalAdditionalStudCreateData> groupSupportStuds = selectedFrame.Frames[0].AdditionalElementsManager.VerticalSupportStuds.FindAll((AdditionalVerticalAdditionalStudCreateData x) => x.GroupUid == additionalVerticalCreateData.GroupUid);
+                                bool severalSupportStudsInGroup = groupSupportStuds.Count > 1;
+                                if (severalSupportStudsInGroup)
                                 {
-                                    int minNumber = list2.Min((AdditionalVerticalAdditionalStudCreateData x) => x.NumberInGroup);
-                                    additionalVerticalCreateData = list2.Find((AdditionalVerticalAdditionalStudCreateData x) => x.NumberInGroup == minNumber);
+                                    int minNumber = groupSupportStuds.Min((AdditionalVerticalAdditionalStudCreateData x) => x.NumberInGroup);
+                                    additionalVerticalCreateData = groupSupportStuds.Find((AdditionalVerticalAdditionalStudCreateData x) => x.NumberInGroup == minNumber);
                                 }
                                 // The caption changes whenever any support stud shares the group
                                 // id, even if there is only one.
-                                bool flag4 = list2.Any<AdditionalVerticalAdditionalStudCreateData>();
-                                if (flag4)
+                                bool anySupportStudInGroup = groupSupportStuds.Any<AdditionalVerticalAdditionalStudCreateData>();
+                                if (anySupportStudInGroup)
                                 {
-                                    text = captions.ModifyAdditionalSupportStud;
+                                    title = captions.ModifyAdditionalSupportStud;
                                 }
                             }
                         }
                     }
-                    else if (obj is AdditionalVerticalBlock.AdditionalVerticalBlock)
+                    else if (additionalElement is AdditionalVerticalBlock.AdditionalVerticalBlock)
                     {
                         // Vertical blocks have their own modify flow, which returns only Succeeded
                         // or Cancelled and never reaches the shared dialog below.
-                        bool flag7 = AdditionalVerticalBlock.AdditionalVerticalBlockServices.Modify(obj as AdditionalVerticalBlock.AdditionalVerticalBlock, selectedFrame, beamCache, doc, Ac.Mui.Localization.GetString("cChageVerticalBlockElements"));
-                        if (flag7)
+                        bool blockModified = AdditionalVerticalBlock.AdditionalVerticalBlockServices.Modify(additionalElement as AdditionalVerticalBlock.AdditionalVerticalBlock, selectedFrame, beamCache, doc, Ac.Mui.Localization.GetString("cChageVerticalBlockElements"));
+                        if (blockModified)
                         {
                             return Result.Succeeded;
                         }
                         return Result.Cancelled;
                     }
-                    if (obj != null)
+                    if (additionalElement != null)
                     {
-                        bool flag6 = false;
+                        bool succeeded = false;
                         FramingUpdater updaterForFrame = FramingUpdater.GetUpdaterForFrame(selectedFrame.FrameHost, selectedFrame.Frames[0]);
                         MainWindow mainWindow = new MainWindow(frameHostType);
                         if (hor != null)
@@ -117,15 +117,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                         {
                             mainWindow.Init(additionalVerticalCreateData, selectedFrame.Frames[0], doc, 999, beamCache, true, additionalElementType, true);
                         }
-                        mainWindow.SetTitle(text, doc, selectedFrame.Frames[0], null);
+                        mainWindow.SetTitle(title, doc, selectedFrame.Frames[0], null);
                         // True when any horizontal splits vertical free noggings or the frame
                         // holds any stud split.
-                        bool flag9 = VerticalFreeNoggingsFromHorSplitter.HasSplitingHorizontals(selectedFrame.Frames[0]) || selectedFrame.Frames[0].SplitsOfFrame.StudSplits.Splits.Any<StudSplitInstance>();
+                        bool anyStudSplit = VerticalFreeNoggingsFromHorSplitter.HasSplitingHorizontals(selectedFrame.Frames[0]) || selectedFrame.Frames[0].SplitsOfFrame.StudSplits.Splits.Any<StudSplitInstance>();
                         // Captured before the dialog opens, because the edit may change
                         // SplitCrossedStuds; if studs were split by this group or any other
                         // splitter beforehand, the short update cannot undo those splits and a
                         // full rebuild is needed.
-                        bool horAdditionalIsSplittingStudsPriorToModify = hor != null && hor.SplitCrossedStuds || flag9;
+                        bool horAdditionalIsSplittingStudsPriorToModify = hor != null && hor.SplitCrossedStuds || anyStudSplit;
                         if (hor != null)
                         {
                             // The delegate re-runs Init with the same arguments, so the form can
@@ -156,7 +156,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                                     UpdateSingleHorAdditionalGroup(updaterForFrame, hor, selectedFrame.Frames[0], selectedFrame.FrameHost, horAdditionalIsSplittingStudsPriorToModify);
                                     // Same rule as the vertical short path: only a shown progress
                                     // bar that the user terminated gives Succeeded.
-                                    flag6 = (Progress.IsShown && Progress.WasTerminatedByUser);
+                                    succeeded = (Progress.IsShown && Progress.WasTerminatedByUser);
                                 }
                                 finally
                                 {
@@ -181,8 +181,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                                         // Support studs and plain additional studs are rebuilt by
                                         // different updaters; the type check picks the one that
                                         // fits.
-                                        bool flag14 = additionalVerticalCreateData is AdditionalVerticalAdditionalStudCreateData;
-                                        if (flag14)
+                                        bool isSupportStud = additionalVerticalCreateData is AdditionalVerticalAdditionalStudCreateData;
+                                        if (isSupportStud)
                                         {
                                             new AdditionalVerticalSupportStudGroupUpdater(updaterForFrame).UpdateSingleAdditionalVerticalSupportStudAdditionalElement(additionalVerticalCreateData as AdditionalVerticalAdditionalStudCreateData, FrameBoxes.GetOpeningBoxesNoHeightWidth(updaterForFrame._frameManager), updaterForFrame.GetOpeningBoxesFromElements(true));
                                         }
@@ -202,11 +202,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                                         // The short path reports success only when a progress bar
                                         // is shown and was terminated by the user; in any other
                                         // case the method returns Cancelled after the update.
-                                        flag6 = (Progress.IsShown && Progress.WasTerminatedByUser);
+                                        succeeded = (Progress.IsShown && Progress.WasTerminatedByUser);
                                     }
                                     else
                                     {
-                                        flag6 = updaterForFrame.UpdateFrame(selectedFrame.Frames[0], true, null, false, null, false);
+                                        succeeded = updaterForFrame.UpdateFrame(selectedFrame.Frames[0], true, null, false, null, false);
                                     }
                                 }
                                 finally
@@ -219,9 +219,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                             }
                             else
                             {
-                                flag6 = updaterForFrame.UpdateFrame(selectedFrame.Frames[0], true, null, false, null, false);
+                                succeeded = updaterForFrame.UpdateFrame(selectedFrame.Frames[0], true, null, false, null, false);
                             }
-                            if (flag6)
+                            if (succeeded)
                             {
                                 return Result.Succeeded;
                             }
@@ -238,10 +238,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                     // Only reached when the stud is not an additional element; the end segment
                     // search is the last fallback.
                     EndFrameSegment endFrameSegment = selectedFrame.Frames[0].FindEndSegmentByStud(uniqueId, out intRes);
-                    bool flag16 = endFrameSegment != null;
-                    if (flag16)
+                    bool isEndSegmentStud = endFrameSegment != null;
+                    if (isEndSegmentStud)
                     {
-                        bool flag17 = false;
+                        bool endSegmentSucceeded = false;
                         FramingUpdater updaterForFrame2 = FramingUpdater.GetUpdaterForFrame(selectedFrame.FrameHost, selectedFrame.Frames[0]);
                         MainWindow mainWindow2 = new MainWindow(frameHostType);
                         mainWindow2.Init(endFrameSegment, selectedFrame.Frames[0], doc, 4, beamCache);
@@ -255,8 +255,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
                         if (dialogResult2)
                         {
                             selectedFrame.Frames[0].PersistOn(selectedFrame.FrameHost, updaterForFrame2.MainLayer);
-                            flag17 = updaterForFrame2.UpdateFrame(selectedFrame.Frames[0], true, null, false, null, false);
-                            if (flag17)
+                            endSegmentSucceeded = updaterForFrame2.UpdateFrame(selectedFrame.Frames[0], true, null, false, null, false);
+                            if (endSegmentSucceeded)
                             {
                                 return Result.Succeeded;
                             }
@@ -290,8 +290,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
         {
             // The short path runs only when nothing was splitting studs before the edit and the
             // global setting allows it; otherwise the whole frame is rebuilt.
-            bool flag = !horAdditionalIsSplittingStudsPriorToModify && GLOBAL_SETTINGS.UseShortUpdateWerePossible;
-            if (flag)
+            bool useShortUpdate = !horAdditionalIsSplittingStudsPriorToModify && GLOBAL_SETTINGS.UseShortUpdateWerePossible;
+            if (useShortUpdate)
             {
                 UpdateSingleHorAdditionalGroup(framingUpdater, hor, frame, frameHost);
                 hor.GetAllBeams(frameHost.Document, true).ForEach(delegate (FamilyInstance x)
