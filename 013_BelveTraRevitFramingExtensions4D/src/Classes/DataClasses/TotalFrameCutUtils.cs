@@ -31,11 +31,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             {
                 if (SolidSolidCutUtils.GetCuttingSolids(beam) is List<ElementId> cuts)
                 {
-                    foreach (var d in cuts)
+                    foreach (var cutId in cuts)
                     {
                         try
                         {
-                            SolidSolidCutUtils.RemoveCutBetweenSolids(beam.Document, beam, ElementUtils.CollectorUtils.GetElement(beam.Document, d));
+                            SolidSolidCutUtils.RemoveCutBetweenSolids(beam.Document, beam, ElementUtils.CollectorUtils.GetElement(beam.Document, cutId));
 
                         }
                         catch { }
@@ -73,36 +73,36 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             try
             {
                 var bemsIntersectingEnds = NewCopingUtilities.GetBeamsIntersectingBemsEnds(doc, bracing, allFrameBeams, topPlateB, bracing.GetH());
-                var bb = ElementUtils.CollectorUtils.GetFamilyInstancesByBoundingBoxXYZ(bracing);
-                var pp = new List<FamilyInstance>();
+                var boxBeams = ElementUtils.CollectorUtils.GetFamilyInstancesByBoundingBoxXYZ(bracing);
+                var sameFrameBoxBeams = new List<FamilyInstance>();
                 if (cutOnlyWithSameFrameBeams)
                 {
-                    bb = FilterOutNotSameFrameBeams(bb, frame);
+                    boxBeams = FilterOutNotSameFrameBeams(boxBeams, frame);
                     bemsIntersectingEnds = FilterOutNotSameFrameBeams(bemsIntersectingEnds, frame);
 
                 }
-                // pp keeps the bounding-box hits after the same-frame filter but before the list,
+                // sameFrameBoxBeams keeps the bounding-box hits after the same-frame filter but before the list,
                 // host-frame, exclusion and collinear filters, so the opening coping below can
-                // reach elements those later filters remove from bb.
-                pp.AddRange(bb);
+                // reach elements those later filters remove from boxBeams.
+                sameFrameBoxBeams.AddRange(boxBeams);
                 if (boundingBoxOnlyFromPassedAllBeams)
-                    bb = FilterOutBeamsNotPresentInList(
-                        bb, allFrameBeams);
+                    boxBeams = FilterOutBeamsNotPresentInList(
+                        boxBeams, allFrameBeams);
 
                 // Keeps only beams whose stud info has the same FrameUID as the bracing; if the
                 // bracing has no stud info, or lookup throws, the list is returned unchanged.
-                bb = FilterOutNotSameFrameHostBeams(bb, StudInfo.GetStudInfoFromElement(bracing));
+                boxBeams = FilterOutNotSameFrameHostBeams(boxBeams, StudInfo.GetStudInfoFromElement(bracing));
 
-                // The three exclusion lists are applied in turn; a null or empty list leaves bb as
+                // The three exclusion lists are applied in turn; a null or empty list leaves boxBeams as
                 // it is.
-                bb = FilterOutBeamsToExclude(
-                    bb, beamsToExclude);
-                bb = FilterOutBeamsToExclude(
-                    bb, beamsToExcludeTotaly);
-                bb = FilterOutBeamsToExclude(
-                    bb, openingElements);
+                boxBeams = FilterOutBeamsToExclude(
+                    boxBeams, beamsToExclude);
+                boxBeams = FilterOutBeamsToExclude(
+                    boxBeams, beamsToExcludeTotaly);
+                boxBeams = FilterOutBeamsToExclude(
+                    boxBeams, openingElements);
                 if (filterOutColinear)
-                    bb = FilterOutColinearBeams(bb, bracing).ToList();
+                    boxBeams = FilterOutColinearBeams(boxBeams, bracing).ToList();
                 if (onlyBeamsInBBox)
                 {
                     if (!cutPassedElementWithBbox)
@@ -117,7 +117,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                             // A fresh GUID is written to CopeBeamingName before each call, so each
                             // coping run gets its own name in the shared setting.
                             ExternalCommandCopingAlong2.MakeCoping2EPP3(
-                                doc, bracing, FindCommonBetweenList(openingElements, pp)
+                                doc, bracing, FindCommonBetweenList(openingElements, sameFrameBoxBeams)
                                 ,
                                 isSteel,
                                 copingDistance,
@@ -126,13 +126,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                                 false
                                 );
                         }
-                        // End-intersecting beams are taken out of bb first and coped in their own
+                        // End-intersecting beams are taken out of boxBeams first and coped in their own
                         // pass, so no beam is coped twice with different end settings.
                         if (removeFromBoundingBoxBeamsIntersectingAtEnds)
                         {
                             // Matching is by element Id, not by reference, because the two lists
                             // come from separate queries.
-                            bb.RemoveAll(x => bemsIntersectingEnds.Any(y => y.Id == x.Id));
+                            boxBeams.RemoveAll(x => bemsIntersectingEnds.Any(y => y.Id == x.Id));
                             // bemsIntersectingEnds is passed by ref, so after this call it may not
                             // hold what it held before.
                             NewCopingUtilities.MakeCoping4SelectedAutomatic(doc, bracing,
@@ -147,7 +147,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                         NewCopingUtilities.MakeCoping4SelectedAutomatic(doc, bracing,
                            isSteel,
                             copingDistance,
-                            ref bb,
+                            ref boxBeams,
                             useCut,
                             true,
                             false,
@@ -162,7 +162,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                         // With cutPassedElementWithBbox set, the whole filtered box set is coped
                         // in one call and the end-intersecting split is skipped.
                         ExternalCommandCopingAlong2.MakeCoping2EPP3(
-                            doc, bracing, bb
+                            doc, bracing, boxBeams
                             ,
                             isSteel,
                             copingDistance,
@@ -181,7 +181,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                         try
                         {
 
-                            bb.RemoveAll(x => bemsIntersectingEnds.Any(y => y.Id == x.Id));
+                            boxBeams.RemoveAll(x => bemsIntersectingEnds.Any(y => y.Id == x.Id));
 
                             // The bracing can be returned among the beams at its own ends; it is
                             // dropped so it is never coped against itself.
@@ -197,9 +197,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                                 inverseEndCutting
                                 );
                             // Point-located instances are dropped only when end coping ran, so
-                            // they stay in bb and reach the next call when no beams touch the
+                            // they stay in boxBeams and reach the next call when no beams touch the
                             // ends.
-                            bb.RemoveAll(x => x.Location is LocationPoint);
+                            boxBeams.RemoveAll(x => x.Location is LocationPoint);
                         }
                         catch
                         {
@@ -211,7 +211,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                         try
                         {
                             ExternalCommandCopingAlong2.MakeCoping2EPP3(
-                                doc, bracing, bb
+                                doc, bracing, boxBeams
                                 ,
                                 isSteel,
                                 copingDistance,
@@ -241,14 +241,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
             try
             {
-                var pp = new List<FamilyInstance>();
-                var cc = mainBeam.GetLocationCurveCurve();
+                var kept = new List<FamilyInstance>();
+                var mainCurve = mainBeam.GetLocationCurveCurve();
                 foreach (var b in beams)
                 {
-                    if (!b.GetLocationCurveCurve().IsCollinearCurves(cc))
-                        pp.Add(b);
+                    if (!b.GetLocationCurveCurve().IsCollinearCurves(mainCurve))
+                        kept.Add(b);
                 }
-                return pp;
+                return kept;
 
             }
             catch { }
@@ -262,18 +262,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             try
             {
-                var pp = new List<FamilyInstance>();
+                var kept = new List<FamilyInstance>();
                 if (studInfo != null)
                 {
                     foreach (var b in beams)
                     {
-                        var d = StudInfo.GetStudInfoFromElement(b);
-                        if (d != null && d.FrameUID == studInfo.FrameUID)
+                        var beamStudInfo = StudInfo.GetStudInfoFromElement(b);
+                        if (beamStudInfo != null && beamStudInfo.FrameUID == studInfo.FrameUID)
                         {
-                            pp.Add(b);
+                            kept.Add(b);
                         }
                     }
-                    return pp;
+                    return kept;
                 }
 
             }
@@ -291,17 +291,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             try
             {
-                var pp = new List<FamilyInstance>();
+                var kept = new List<FamilyInstance>();
                 if (frame != null)
                 {
                     foreach (var b in beams)
                     {
                         if (SegmentsInFameExtensions.FindAnySegmentByBeamUid(frame, b.UniqueId, out _) != null)
                         {
-                            pp.Add(b);
+                            kept.Add(b);
                         }
                     }
-                    return pp;
+                    return kept;
                 }
 
             }
@@ -319,17 +319,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             try
             {
-                var pp = new List<FamilyInstance>();
+                var kept = new List<FamilyInstance>();
                 if (beamsToExclude != null && beamsToExclude.Count > 0)
                 {
                     foreach (var b in beams)
                     {
                         if (!beamsToExclude.Any(x => x.Id == b.Id))
                         {
-                            pp.Add(b);
+                            kept.Add(b);
                         }
                     }
-                    return pp;
+                    return kept;
 
                 }
             }
@@ -366,17 +366,17 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             try
             {
-                var pp = new List<FamilyInstance>();
+                var kept = new List<FamilyInstance>();
                 if (validBeams != null)
                 {
                     foreach (var b in beams)
                     {
                         if (validBeams.Any(x => x.Id == b.Id))
                         {
-                            pp.Add(b);
+                            kept.Add(b);
                         }
                     }
-                    return pp;
+                    return kept;
 
                 }
             }
@@ -397,10 +397,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             double topPlateB, bool useCut, bool cutElementsAtEnds, bool isSteel)
         {
             var bemsIntersectingEnds = NewCopingUtilities.GetBeamsIntersectingBemsEnds(doc, bracing, topPlateB);
-            var bb = ElementUtils.CollectorUtils.GetFamilyInstancesByBoundingBoxXYZ(bracing);
+            var boxBeams = ElementUtils.CollectorUtils.GetFamilyInstancesByBoundingBoxXYZ(bracing);
             if (bemsIntersectingEnds.Count > 0)
             {
-                bb.RemoveAll(x => bemsIntersectingEnds.Any(y => y.Id == x.Id));
+                boxBeams.RemoveAll(x => bemsIntersectingEnds.Any(y => y.Id == x.Id));
                 // cutElementsAtEnds picks the coping routine for the end beams; the remaining
                 // bounding-box beams are always coped afterwards.
                 if (!cutElementsAtEnds)
@@ -429,7 +429,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             }
 
             ExternalCommandCopingAlong2.MakeCoping2EPP3(
-                doc, bracing, bb
+                doc, bracing, boxBeams
                 ,
                 isSteel,
                 copingDistance,
@@ -448,24 +448,24 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             // geometry.
             UnCutBrace(bracing);
             var bemsIntersectingEnds = NewCopingUtilities.GetBeamsIntersectingBemsEnds(doc, bracing, topPlateB);
-            var bb = ElementUtils.CollectorUtils.GetFamilyInstancesByBoundingBoxXYZ(bracing);
-            bb = FilterOutBeamsToExclude(bb, beamsToExclude);
+            var boxBeams = ElementUtils.CollectorUtils.GetFamilyInstancesByBoundingBoxXYZ(bracing);
+            boxBeams = FilterOutBeamsToExclude(boxBeams, beamsToExclude);
             // The second exclusion list only removes beams that are also at the bracing ends;
             // excluded beams elsewhere in the box stay.
             beamsToExclude2 = bemsIntersectingEnds.FindAll(x => beamsToExclude2.Any(y => y.Id == x.Id));
-            bb = FilterOutBeamsToExclude(bb, beamsToExclude2);
+            boxBeams = FilterOutBeamsToExclude(boxBeams, beamsToExclude2);
 
             // Beams with a vertical segment in the frame use CutType; every other box beam counts
             // as a nogging and uses CutTypeNogging.
-            var vertical = bb.FindAll(x => frame.FindVerticalSegmentByBeamUid(x.UniqueId) != null)
+            var vertical = boxBeams.FindAll(x => frame.FindVerticalSegmentByBeamUid(x.UniqueId) != null)
                 ;
-            var d = bb.FindAll(x => vertical.All(y => y.UniqueId != x.UniqueId));
+            var noggings = boxBeams.FindAll(x => vertical.All(y => y.UniqueId != x.UniqueId));
             // CutType None clears the vertical set, so no coping branch below runs for it.
             if (bracingSettings.CutType == BridgingCutType.None)
                 vertical.Clear();
 
             if (bracingSettings.CutTypeNogging == BridgingCutType.None)
-                d.Clear();
+                noggings.Clear();
 
             if (bracingSettings.CutType == BridgingCutType.BridgingElementCutsOtherElements)
             {
@@ -485,14 +485,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
             if (bracingSettings.CutTypeNogging == BridgingCutType.BridgingElementCutsOtherElements)
             {
-                ExternalCommandCopingAlong2.MakeCoping2EPP3(doc, bracing, d,
+                ExternalCommandCopingAlong2.MakeCoping2EPP3(doc, bracing, noggings,
                                     isSteel,
                                     copingDistance, false, cutUncutBeams, false);
 
             }
             else if (bracingSettings.CutTypeNogging == BridgingCutType.OtherElementsCutsBridgingElement)
             {
-                ExternalCommandCopingAlong2.MakeCoping2EPP3(doc, bracing, d,
+                ExternalCommandCopingAlong2.MakeCoping2EPP3(doc, bracing, noggings,
                                   isSteel,
                                     copingDistance, true, cutUncutBeams, false);
 
