@@ -1364,11 +1364,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             try
             {
-                var vc = GetTotalFramesFromElement(element);
+                var frames = GetTotalFramesFromElement(element);
 
-                if (vc != null)
+                if (frames != null)
                 {
-                    return vc.FirstOrDefault(x => LayerComparer.IsEqual(element.Document, x.LayerInfo, layer));
+                    return frames.FirstOrDefault(x => LayerComparer.IsEqual(element.Document, x.LayerInfo, layer));
                 }
             }
             catch { }
@@ -1380,11 +1380,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
         {
             try
             {
-                var vc = GetAllTotalFramesFromElement(element.ParentHost);
+                var frames = GetAllTotalFramesFromElement(element.ParentHost);
 
-                if (vc != null)
+                if (frames != null)
                 {
-                    return vc.FindAll(x => LayerComparer.IsEqual(element.Document, x.LayerInfo, layer));
+                    return frames.FindAll(x => LayerComparer.IsEqual(element.Document, x.LayerInfo, layer));
                 }
             }
             catch { }
@@ -1405,10 +1405,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                 // material inside the core boundary wins. Otherwise the first one is used.
                 if (frames.Count > 1)
                 {
-                    var nif = frames.Find(x => x.LayerInfo?.MainLayer?.IsStructuralMaterialIndexInCoreBoundary == true);
-                    if (nif != null)
+                    var coreFrame = frames.Find(x => x.LayerInfo?.MainLayer?.IsStructuralMaterialIndexInCoreBoundary == true);
+                    if (coreFrame != null)
                     {
-                        resultFrame = nif;
+                        resultFrame = coreFrame;
                     }
                 }
             }
@@ -1428,10 +1428,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
                 if (frames.Count > 1)
                 {
-                    var nif = frames.Find(x => x.LayerInfo?.MainLayer?.IsStructuralMaterialIndexInCoreBoundary == true);
-                    if (nif != null)
+                    var coreFrame = frames.Find(x => x.LayerInfo?.MainLayer?.IsStructuralMaterialIndexInCoreBoundary == true);
+                    if (coreFrame != null)
                     {
-                        resultFrame = nif;
+                        resultFrame = coreFrame;
                     }
                 }
             }
@@ -1593,13 +1593,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                     LayerFrames layerFramed = GetLayerFramesInfo(stringMap);
                     layerFramed.RefreshLayers(host.ParentHost.GetHostObjectType());
 
-                    var vc = HostObjectAttrbutesAndLayerInfo.GetHostObjectLinkInfoUpdatedLightweightVersion(host.ParentHost.GetHostObjectType());
+                    var linkInfo = HostObjectAttrbutesAndLayerInfo.GetHostObjectLinkInfoUpdatedLightweightVersion(host.ParentHost.GetHostObjectType());
 
-                    if (vc != null)
+                    if (linkInfo != null)
                     {
                         foreach (var l in layerFramed.FramedLayers)
                         {
-                            var fnd = vc.FindInConfig(host.ParentHost.Document, l.MainLayer);
+                            var fnd = linkInfo.FindInConfig(host.ParentHost.Document, l.MainLayer);
                             if(fnd != null)
                             {
                                 resultFrame.Add(fnd.FramingLayerType);
@@ -1844,11 +1844,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                             {
                                 if (stringMap.Keys.Contains(l.DicNames.DefaultFrameInfo))
                                 {
-                                    var va2 = BelveTra.Utilities.SerializationUtils.Serializer.DeserializeXml(stringMap[l.DicNames.DefaultFrameInfo],
+                                    var deserializedFrameInfo = BelveTra.Utilities.SerializationUtils.Serializer.DeserializeXml(stringMap[l.DicNames.DefaultFrameInfo],
                                         typeof(FrameConfigurationInfo), true);
-                                    if (va2 != null)
+                                    if (deserializedFrameInfo != null)
                                     {
-                                        result.DefaultFrameInfo = va2 as FrameConfigurationInfo;
+                                        result.DefaultFrameInfo = deserializedFrameInfo as FrameConfigurationInfo;
                                     }
                                 }
                             }
@@ -1862,11 +1862,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                     {
                         if (stringMap.Keys.Contains(l.DicNames.DefaultFrameInfo))
                         {
-                            var va2 = BelveTra.Utilities.SerializationUtils.Serializer.DeserializeXml(stringMap[l.DicNames.DefaultFrameInfo],
+                            var deserializedFrameInfo = BelveTra.Utilities.SerializationUtils.Serializer.DeserializeXml(stringMap[l.DicNames.DefaultFrameInfo],
                                 typeof(FrameConfigurationInfo), true);
-                            if (va2 != null)
+                            if (deserializedFrameInfo != null)
                             {
-                                result.DefaultFrameInfo = va2 as FrameConfigurationInfo;
+                                result.DefaultFrameInfo = deserializedFrameInfo as FrameConfigurationInfo;
                             }
                         }
                     }
@@ -3033,11 +3033,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
                     List<Part> parts = frameHost.ParentHost.GetAllParts();
 
-                    var vc = AssemblyPartsByConfigUtilities.GetLayerParts(frameHost,
+                    var layerParts = AssemblyPartsByConfigUtilities.GetLayerParts(frameHost,
                         new List<CompoundStructureLayerInfo>() { layer },
                         parts, frameHost.Fv.BottomToTop);
 
-                    vc.ForEach(x => frames.AddRange(   TotalFrameUtils.GetTotalFramesFromElement(new FramingHost( x))));
+                    layerParts.ForEach(x => frames.AddRange(   TotalFrameUtils.GetTotalFramesFromElement(new FramingHost( x))));
                 }
                 else
                 {
