@@ -295,10 +295,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
             // trimmer pass, and lengthen is set by the block where the pass ends.
             if (left)
             {
-                var dsm = 0d;
-                success = GetPassThroughDistanceBottom(LeftCustom, doc, coreLayerWidth, out dsm, out lastElementsB, left,
+                var nearPassDistance = 0d;
+                success = GetPassThroughDistanceBottom(LeftCustom, doc, coreLayerWidth, out nearPassDistance, out lastElementsB, left,
                     inBetween.IsFromRightReversable, fv);
-                distanceToStop += dsm;
+                distanceToStop += nearPassDistance;
                 if (success)
                 {
                     // Both branches of this ternary call the same method, so the result does not
@@ -313,10 +313,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                     // instead.
                     if (allowsToPassCenter && (inBetween.InBetween.AllowsToPassCenterOnBottom(CenterCustom, zneZrcadlena)))
                     {
-                        var dsm2 = 0d;
+                        var centerPassDistance = 0d;
                         // This overwrites lastElementsB with the centre block's value, so later
                         // halving uses the centre elements' width, not the left block's.
-                        var centerPassThrough = GetPassThroughDistanceBottom(CenterCustom, doc, coreLayerWidth, out dsm2,
+                        var centerPassThrough = GetPassThroughDistanceBottom(CenterCustom, doc, coreLayerWidth, out centerPassDistance,
                             out lastElementsB, left, inBetween.IsFromRightReversable, fv);
                         success = centerPassThrough;
 
@@ -327,8 +327,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                              (!RightCustom.HasTrimmers() && !CenterCustom.HasTrimmers() && !LeftCustom.HasTrimmers())))
                         {
                             var lastElementsRight = 0d;
-                            var d3 = 0d;
-                            var rightPassThrough = GetPassThroughDistanceBottom(RightCustom, doc, coreLayerWidth, out d3,
+                            var farPassDistance = 0d;
+                            var rightPassThrough = GetPassThroughDistanceBottom(RightCustom, doc, coreLayerWidth, out farPassDistance,
                                 out lastElementsRight, left, inBetween.IsFromRightReversable, fv);
                             // From here lastElementsB refers to the far block's last elements.
                             lastElementsB = lastElementsRight;
@@ -343,7 +343,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                                 // half of the last element, so it ends at the middle of that
                                 // element.
                                 if (inBetween.InBetween.AllowsToPassRighBottom(RightCustom, zneZrcadlena))
-                                { distanceToStop += d3;
+                                { distanceToStop += farPassDistance;
                                     lengthen = 0d;
                                 }
                                 else
@@ -367,7 +367,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         else
                         {
                             if (CenterCustom.HasTrimmers())
-                                CalculateIfCantPassCenter(fv, inBetween, LeftCustom, doc, coreLayerWidth, lastElementsB, centerPassThrough, dsm2,
+                                CalculateIfCantPassCenter(fv, inBetween, LeftCustom, doc, coreLayerWidth, lastElementsB, centerPassThrough, centerPassDistance,
                                         ref distanceToStop, ref lengthen);
                         }
                     }
@@ -379,10 +379,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         var mustMove = inBetween.InBetween.Right.GetAdditionalOffset(GLOBAL_SETTINGS.StandartHeaderStudType);
                         if (DoubleUtilities.IsDoublesEqual(mustMove, 0))
                         {
-                            // The test uses dsm, the left block's own distance. The mirrored
-                            // branch below tests the accumulated distanceToStop, which equals dsm
+                            // The test uses nearPassDistance, the left block's own distance. The mirrored
+                            // branch below tests the accumulated distanceToStop, which equals nearPassDistance
                             // at that point.
-                            if (dsm > 0)
+                            if (nearPassDistance > 0)
                             {
                                 // A negative lengthen shortens the trimmer by half the last
                                 // element, for example 0.05 for an element 0.1 wide, making an L
@@ -424,11 +424,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
             else
             {
                 // Mirror of the left branch: the right block is first and the left block is last.
-                var dsm = 0d;
+                var nearPassDistance = 0d;
                 var lastElementsRight = 0d;
-                success = GetPassThroughDistanceBottom(RightCustom, doc, coreLayerWidth, out dsm, out lastElementsRight,
+                success = GetPassThroughDistanceBottom(RightCustom, doc, coreLayerWidth, out nearPassDistance, out lastElementsRight,
                     left, inBetween.IsFromRightReversable, fv);
-                distanceToStop += dsm;
+                distanceToStop += nearPassDistance;
                 lastElementsB = lastElementsRight;
                 if (success)
                 {
@@ -438,8 +438,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                             : inBetween.InBetween.Common.AllowsToPass();
                     if (allowsToPassCenter && (inBetween.InBetween.AllowsToPassCenterOnBottom(CenterCustom, zneZrcadlena)))
                     {
-                        var dsm2 = 0d;
-                        var centerPassThrough = GetPassThroughDistanceBottom(CenterCustom, doc, coreLayerWidth, out dsm2,
+                        var centerPassDistance = 0d;
+                        var centerPassThrough = GetPassThroughDistanceBottom(CenterCustom, doc, coreLayerWidth, out centerPassDistance,
                             out lastElementsB, left, inBetween.IsFromRightReversable, fv);
                         success = centerPassThrough;
 
@@ -449,8 +449,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         {
                             
                             var lastElementsLeftSide = 0d;
-                            var d3 = 0d;
-                            var rightPassThrough = GetPassThroughDistanceBottom(LeftCustom, doc, coreLayerWidth, out d3,
+                            var farPassDistance = 0d;
+                            var rightPassThrough = GetPassThroughDistanceBottom(LeftCustom, doc, coreLayerWidth, out farPassDistance,
                                 out lastElementsLeftSide, left, inBetween.IsFromRightReversable, fv);
                             lastElementsB = lastElementsLeftSide;
                             distanceToStop += CalculateCenterGap(inBetween, doc, coreLayerWidth, fv);
@@ -462,7 +462,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                                 // the left branch.
                                 if (inBetween.InBetween.AllowsToPassLeftBottom(LeftCustom, zneZrcadlena))
                                 {
-                                    distanceToStop += d3;
+                                    distanceToStop += farPassDistance;
                                     lengthen = 0d;
                                 }
                                 else
@@ -484,7 +484,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         else
                         {
                             if (CenterCustom.HasTrimmers())
-                                CalculateIfCantPassCenter(fv, inBetween, RightCustom, doc, coreLayerWidth, lastElementsB, centerPassThrough, dsm2,
+                                CalculateIfCantPassCenter(fv, inBetween, RightCustom, doc, coreLayerWidth, lastElementsB, centerPassThrough, centerPassDistance,
                                         ref distanceToStop, ref lengthen);
                         }
                     }
@@ -493,8 +493,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         var mustMove = inBetween.InBetween.Left.GetAdditionalOffset(GLOBAL_SETTINGS.StandartHeaderStudType);
                         if (DoubleUtilities.IsDoublesEqual(mustMove, 0))
                         {
-                            // At this point distanceToStop holds only dsm, so this matches the
-                            // left branch's dsm > 0 test.
+                            // At this point distanceToStop holds only nearPassDistance, so this matches the
+                            // left branch's nearPassDistance > 0 test.
                             if (distanceToStop > 0)
                             {
                                 lengthen = -lastElementsB / 2d;
@@ -602,10 +602,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
 
             if (left)
             {
-                var dsm = 0d;
-                success = GetPassThroughDistanceTop(fv, LeftCustom, doc, coreLayerWidth, out dsm, out lastElementsB, left,
+                var nearPassDistance = 0d;
+                success = GetPassThroughDistanceTop(fv, LeftCustom, doc, coreLayerWidth, out nearPassDistance, out lastElementsB, left,
                     inBetween.IsFromRightReversable, headerStudType);
-                distanceToStop += dsm;
+                distanceToStop += nearPassDistance;
                 if (success)
                 {
                     // Both branches are identical; the reversal does not change this check.
@@ -617,8 +617,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         (inBetween.InBetween.AllowsToPassCenterOnTop(CenterCustom, zneZrcadlena,
                             headerStudType)))
                     {
-                        var dsm2 = 0d;
-                        var centerPassThrough = GetPassThroughDistanceTop(fv, CenterCustom, doc, coreLayerWidth, out dsm2,
+                        var centerPassDistance = 0d;
+                        var centerPassThrough = GetPassThroughDistanceTop(fv, CenterCustom, doc, coreLayerWidth, out centerPassDistance,
                             out lastElementsB, left, inBetween.IsFromRightReversable, headerStudType);
                         success = centerPassThrough;
 
@@ -630,8 +630,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                              (!RightCustom.HasTrimmers() && !CenterCustom.HasTrimmers() && !LeftCustom.HasTrimmers())))
                         {
                             var lastElementsRight = 0d;
-                            var d3 = 0d;
-                            var rightPassThrough = GetPassThroughDistanceTop(fv, RightCustom, doc, coreLayerWidth, out d3,
+                            var farPassDistance = 0d;
+                            var rightPassThrough = GetPassThroughDistanceTop(fv, RightCustom, doc, coreLayerWidth, out farPassDistance,
                                 out lastElementsRight, left, inBetween.IsFromRightReversable, headerStudType);
                             lastElementsB = lastElementsRight;
                             distanceToStop += CalculateCenterGap(inBetween, doc, coreLayerWidth, fv);
@@ -640,7 +640,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                             {
                                 if (inBetween.InBetween.AllowsToPassRighTop(RightCustom, zneZrcadlena, headerStudType))
                                 { 
-                                    distanceToStop += d3;
+                                    distanceToStop += farPassDistance;
                                     lengthen = 0d;
                                 }
                                 else
@@ -661,7 +661,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         else
                         {
                             if (CenterCustom.HasTrimmers())
-                                CalculateIfCantPassCenter(fv, inBetween, LeftCustom, doc, coreLayerWidth, lastElementsB, centerPassThrough, dsm2,
+                                CalculateIfCantPassCenter(fv, inBetween, LeftCustom, doc, coreLayerWidth, lastElementsB, centerPassThrough, centerPassDistance,
                                         ref distanceToStop, ref lengthen);
                         }
                     }
@@ -670,7 +670,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         var mustMove = inBetween.InBetween.Right.GetAdditionalOffset(headerStudType);
                         if (DoubleUtilities.IsDoublesEqual(mustMove, 0))
                         {
-                            if (dsm > 0)
+                            if (nearPassDistance > 0)
                             {
                                 lengthen = -lastElementsB / 2d;
                                 connection = TwoElementsConnectionType.L;
@@ -700,11 +700,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
             }
             else
             {
-                var dsm = 0d;
+                var nearPassDistance = 0d;
                 var lastElementsRight = 0d;
-                success = GetPassThroughDistanceTop(fv, RightCustom, doc, coreLayerWidth, out dsm, out lastElementsRight,
+                success = GetPassThroughDistanceTop(fv, RightCustom, doc, coreLayerWidth, out nearPassDistance, out lastElementsRight,
                     left, inBetween.IsFromRightReversable, headerStudType);
-                distanceToStop += dsm;
+                distanceToStop += nearPassDistance;
                 lastElementsB = lastElementsRight;
                 if (success)
                 {
@@ -716,8 +716,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         (inBetween.InBetween.AllowsToPassCenterOnTop(CenterCustom, zneZrcadlena,
                             headerStudType)))
                     {
-                        var dsm2 = 0d;
-                        var centerPassThrough = GetPassThroughDistanceTop(fv, CenterCustom, doc, coreLayerWidth, out dsm2,
+                        var centerPassDistance = 0d;
+                        var centerPassThrough = GetPassThroughDistanceTop(fv, CenterCustom, doc, coreLayerWidth, out centerPassDistance,
                             out lastElementsB, left, inBetween.IsFromRightReversable, headerStudType);
                         success = centerPassThrough;
                         
@@ -727,8 +727,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         {
                             
                             var lastElementsLeftSide = 0d;
-                            var d3 = 0d;
-                            var rightPassThrough = GetPassThroughDistanceTop(fv, LeftCustom, doc, coreLayerWidth, out d3,
+                            var farPassDistance = 0d;
+                            var rightPassThrough = GetPassThroughDistanceTop(fv, LeftCustom, doc, coreLayerWidth, out farPassDistance,
                                 out lastElementsLeftSide, left, inBetween.IsFromRightReversable, headerStudType);
 
                             lastElementsB = lastElementsLeftSide;
@@ -741,7 +741,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                                 // Like the bottom method, this check is given the left block.
                                 if (inBetween.InBetween.AllowsToPassLeftTop(LeftCustom, zneZrcadlena, headerStudType))
                                 {
-                                    distanceToStop += d3;
+                                    distanceToStop += farPassDistance;
                                     lengthen = 0d;
                                 }
                                 else
@@ -764,7 +764,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         else
                         {
                             if (CenterCustom.HasTrimmers())
-                                CalculateIfCantPassCenter(fv, inBetween, RightCustom, doc, coreLayerWidth, lastElementsB, centerPassThrough, dsm2,
+                                CalculateIfCantPassCenter(fv, inBetween, RightCustom, doc, coreLayerWidth, lastElementsB, centerPassThrough, centerPassDistance,
                                         ref distanceToStop, ref lengthen);
                         }
                     }
