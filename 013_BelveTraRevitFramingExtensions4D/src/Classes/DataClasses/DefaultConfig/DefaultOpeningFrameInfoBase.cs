@@ -289,13 +289,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 {
                     // Reading HeaderLayeredTypes here may itself trigger that list's lazy fill
                     // from the flat fields, so the two lists are built in one chain.
-                    var ht = HeaderLayeredTypes.Types;
+                    var headerRows = HeaderLayeredTypes.Types;
 
-                    var fr = new SerializedTypeByDepth(ht[0].TypeFamilyName, ht[0].TypeName, ht[0].TypeUID, ht[0].Width, ht[0].Depth, ht[0].Rotate180, UseCoreDataHeader);
-                    var s = new SerializedTypeByDepth(ht[1].TypeFamilyName, ht[1].TypeName, ht[1].TypeUID, ht[1].Width, ht[1].Depth, ht[1].Rotate180, UseCoreDataHeader);
-                    var tr = new SerializedTypeByDepth(ht[2].TypeFamilyName, ht[2].TypeName, ht[2].TypeUID, ht[2].Width, ht[2].Depth, ht[2].Rotate180, UseCoreDataHeader);
+                    var firstRow = new SerializedTypeByDepth(headerRows[0].TypeFamilyName, headerRows[0].TypeName, headerRows[0].TypeUID, headerRows[0].Width, headerRows[0].Depth, headerRows[0].Rotate180, UseCoreDataHeader);
+                    var secondRow = new SerializedTypeByDepth(headerRows[1].TypeFamilyName, headerRows[1].TypeName, headerRows[1].TypeUID, headerRows[1].Width, headerRows[1].Depth, headerRows[1].Rotate180, UseCoreDataHeader);
+                    var thirdRow = new SerializedTypeByDepth(headerRows[2].TypeFamilyName, headerRows[2].TypeName, headerRows[2].TypeUID, headerRows[2].Width, headerRows[2].Depth, headerRows[2].Rotate180, UseCoreDataHeader);
 
-                    _headerTypes.Types = new List<SerializedTypeByDepth>() { fr, s, tr };
+                    _headerTypes.Types = new List<SerializedTypeByDepth>() { firstRow, secondRow, thirdRow };
                 }
 
                 return _headerTypes;
@@ -314,13 +314,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 // entries in place.
                 if (_topSupportHeaderTypes.Types.Count == 0)
                 {
-                    var ht = HeaderTypes.Types;
+                    var headerRows = HeaderTypes.Types;
 
-                    var fr = new SerializedTypeByDepth(ht[0]);
-                    var s = new SerializedTypeByDepth(ht[1]);
-                    var tr = new SerializedTypeByDepth(ht[2]);
+                    var firstRow = new SerializedTypeByDepth(headerRows[0]);
+                    var secondRow = new SerializedTypeByDepth(headerRows[1]);
+                    var thirdRow = new SerializedTypeByDepth(headerRows[2]);
 
-                    _topSupportHeaderTypes.Types = new List<SerializedTypeByDepth>() { fr, s, tr };
+                    _topSupportHeaderTypes.Types = new List<SerializedTypeByDepth>() { firstRow, secondRow, thirdRow };
                 }
 
                 return _topSupportHeaderTypes;
@@ -341,14 +341,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 // With a value of 1 or less, only the first item is added.
                 if (_trimmerLayeredTypes.Types.Count == 0)
                 {
-                    var str = new SerializedTrimmerItem(TrimmerTypeFamilyName, TrimmerTypeName, TrimmerStudTypeUID, WidthTrimmer, DepthTrimmer, Rotate180Trimmer, TrimmerType, TrimmerStudCount, TrimmerRowCount, UseCoreDataTrimmer);
+                    var firstTrimmerItem = new SerializedTrimmerItem(TrimmerTypeFamilyName, TrimmerTypeName, TrimmerStudTypeUID, WidthTrimmer, DepthTrimmer, Rotate180Trimmer, TrimmerType, TrimmerStudCount, TrimmerRowCount, UseCoreDataTrimmer);
                     _trimmerLayeredTypes.Types = new List<SerializedTrimmerItem>();
 
-                    _trimmerLayeredTypes.Types.Add(str);
+                    _trimmerLayeredTypes.Types.Add(firstTrimmerItem);
 
                     for (int i = 1; i < MainTrimmerStudManager.CountOfTrimmerManagers; i++) // first is added
                     {
-                        _trimmerLayeredTypes.Types.Add(new SerializedTrimmerItem(str.TypeFamilyName, str.TypeName, str.TypeUID, str.Width, str.Depth, str.Rotate180, str.TrimmerPosition, 0, 0, str.IsDepthDefinedByExternalSources));
+                        _trimmerLayeredTypes.Types.Add(new SerializedTrimmerItem(firstTrimmerItem.TypeFamilyName, firstTrimmerItem.TypeName, firstTrimmerItem.TypeUID, firstTrimmerItem.Width, firstTrimmerItem.Depth, firstTrimmerItem.Rotate180, firstTrimmerItem.TrimmerPosition, 0, 0, firstTrimmerItem.IsDepthDefinedByExternalSources));
                     }
                 }
 
@@ -670,13 +670,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 {
                     _custommHeaderType = new CustomConnectionBase();
 
-                    var fr = TopSupportHeaderTypes.Types.FirstOrDefault();
+                    var firstType = TopSupportHeaderTypes.Types.FirstOrDefault();
 
-                    if (fr != null)
+                    if (firstType != null)
                     {
                         _custommHeaderType.Definition.ConfigurationName = CustomConnectionBase.EmptyConfigurationName;
 
-                        _custommHeaderType.Definition.Items.Add(new CustomJoinItemWithType() { TypeDefinition = new SerializedTypeByDepth(fr), JoinItemDefinition = new BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel.ItemInJoinVm() { Count = 1, Position = JoinItemPossition.Standart, DepthByLayer = true, TypeDefinition = new SerializedTypeByDepth(fr) } });
+                        _custommHeaderType.Definition.Items.Add(new CustomJoinItemWithType() { TypeDefinition = new SerializedTypeByDepth(firstType), JoinItemDefinition = new BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel.ItemInJoinVm() { Count = 1, Position = JoinItemPossition.Standart, DepthByLayer = true, TypeDefinition = new SerializedTypeByDepth(firstType) } });
                     }
                 }
 
@@ -709,14 +709,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 {
                     _custommTopSupportHeaderType = new CustomConnectionBase();
 
-                    var fr = TopSupportHeaderTypes.Types.FirstOrDefault();
+                    var firstType = TopSupportHeaderTypes.Types.FirstOrDefault();
 
                
-                    if (fr != null)
+                    if (firstType != null)
                     {
                         _custommTopSupportHeaderType.Definition.ConfigurationName = CustomConnectionBase.EmptyConfigurationName;
 
-                        _custommTopSupportHeaderType.Definition.Items.Add(new CustomJoinItemWithType() { TypeDefinition = new SerializedTypeByDepth(fr), JoinItemDefinition = new BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel.ItemInJoinVm() { Count = 1, Position = JoinItemPossition.Standart, DepthByLayer = true, TypeDefinition = new SerializedTypeByDepth(fr) } });
+                        _custommTopSupportHeaderType.Definition.Items.Add(new CustomJoinItemWithType() { TypeDefinition = new SerializedTypeByDepth(firstType), JoinItemDefinition = new BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel.ItemInJoinVm() { Count = 1, Position = JoinItemPossition.Standart, DepthByLayer = true, TypeDefinition = new SerializedTypeByDepth(firstType) } });
                     }
                 }
                             
@@ -744,13 +744,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
                 {
                     _customSillType = new CustomConnectionBase();
 
-                    var fr = SillLayeredTypes.Types.FirstOrDefault();
+                    var firstType = SillLayeredTypes.Types.FirstOrDefault();
 
-                    if (fr != null)
+                    if (firstType != null)
                     {
                         _customSillType.Definition.ConfigurationName = CustomConnectionBase.EmptyConfigurationName;
 
-                        _customSillType.Definition.Items.Add(new CustomJoinItemWithType() { TypeDefinition = new SerializedTypeByDepth(fr), JoinItemDefinition = new BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel.ItemInJoinVm() { Count = 1, Position = JoinItemPossition.Standart, DepthByLayer = true, TypeDefinition = new SerializedTypeByDepth(fr) } });
+                        _customSillType.Definition.Items.Add(new CustomJoinItemWithType() { TypeDefinition = new SerializedTypeByDepth(firstType), JoinItemDefinition = new BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.ViewModel.ItemInJoinVm() { Count = 1, Position = JoinItemPossition.Standart, DepthByLayer = true, TypeDefinition = new SerializedTypeByDepth(firstType) } });
                     }
                 }
 
