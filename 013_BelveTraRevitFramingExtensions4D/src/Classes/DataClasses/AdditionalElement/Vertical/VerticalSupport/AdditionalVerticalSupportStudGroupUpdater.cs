@@ -236,23 +236,23 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
 							{
 								newSeg.EndSegment = new LineBeamAndSegmentUID();
 							}
-							Autodesk.Revit.DB.Line line = newSeg.StartSegment.SegmentLine;
-							Autodesk.Revit.DB.Line line2 = newSeg.EndSegment.SegmentLine;
+							Autodesk.Revit.DB.Line startLine = newSeg.StartSegment.SegmentLine;
+							Autodesk.Revit.DB.Line endLine = newSeg.EndSegment.SegmentLine;
 							// A missing line is taken from the main stud's start beam in the
 							// document, along with that beam and its id.
-							if (line == null && CollectorUtils.GetElement(_frameManager.FrameHost.Document, mainGroupSegment.StartSegment.SegmentBeamUID) is Autodesk.Revit.DB.FamilyInstance fi)
+							if (startLine == null && CollectorUtils.GetElement(_frameManager.FrameHost.Document, mainGroupSegment.StartSegment.SegmentBeamUID) is Autodesk.Revit.DB.FamilyInstance startBeam)
 							{
-								line = fi.GetLocationCurveLineAsCopy();
-								newSeg.StartSegment.SegmentLine = line;
-								newSeg.StartSegment.SegmentBeam = fi;
-								newSeg.StartSegment.SegmentBeamUID = fi.UniqueId;
+								startLine = startBeam.GetLocationCurveLineAsCopy();
+								newSeg.StartSegment.SegmentLine = startLine;
+								newSeg.StartSegment.SegmentBeam = startBeam;
+								newSeg.StartSegment.SegmentBeamUID = startBeam.UniqueId;
 							}
-							if (line2 == null && CollectorUtils.GetElement(_frameManager.FrameHost.Document, mainGroupSegment.EndSegment.SegmentBeamUID) is Autodesk.Revit.DB.FamilyInstance fi2)
+							if (endLine == null && CollectorUtils.GetElement(_frameManager.FrameHost.Document, mainGroupSegment.EndSegment.SegmentBeamUID) is Autodesk.Revit.DB.FamilyInstance endBeam)
 							{
-								line2 = fi2.GetLocationCurveLineAsCopy();
-								newSeg.EndSegment.SegmentLine = line2;
-								newSeg.EndSegment.SegmentBeam = fi2;
-								newSeg.EndSegment.SegmentBeamUID = fi2.UniqueId;
+								endLine = endBeam.GetLocationCurveLineAsCopy();
+								newSeg.EndSegment.SegmentLine = endLine;
+								newSeg.EndSegment.SegmentBeam = endBeam;
+								newSeg.EndSegment.SegmentBeamUID = endBeam.UniqueId;
 							}
 							updater.CreateUpdateSupportStud(newSeg, mainGroupSegment);
 							newCreatedSegs.Add(newSeg);
