@@ -61,9 +61,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
             try
             {
                 var famsOnVerticalFace = new List<FamilyInstance>();
-                XYZ pp;
+                XYZ pickedPoint;
 
-                var element = SelectStudOrPlate(out pp, form.uiDoc);
+                var element = SelectStudOrPlate(out pickedPoint, form.uiDoc);
              
                 // Refreshes the default stud sides from the settings once, before the first
                 // placement, so every pass in the loop uses the same sides.
@@ -76,10 +76,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
                     famsOnVerticalFace = new List<FamilyInstance>();
                     famsOnVerticalFace.Add(element);
 
-                    var heac = new AdditionalDetailsCreatorSimple(form.uiDoc.Document, form.C);
-                    heac.Create(famsOnVerticalFace);
+                    var detailsCreator = new AdditionalDetailsCreatorSimple(form.uiDoc.Document, form.C);
+                    detailsCreator.Create(famsOnVerticalFace);
 
-                    element = SelectStudOrPlate(out pp, form.uiDoc);
+                    element = SelectStudOrPlate(out pickedPoint, form.uiDoc);
                 }                
             }
             catch { }
