@@ -138,15 +138,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.L
 
             // The stored default preset is preselected unless activateConfiguration names another
             // preset that exists.
-            var bc = Repository.GetDefaultConfig();
+            var defaultConfig = Repository.GetDefaultConfig();
 
-            T bb = default(T);
+            T selectedConfig = default(T);
 
-            if (bc != null)
+            if (defaultConfig != null)
 
             {
 
-                bb = bc.Item;
+                selectedConfig = defaultConfig.Item;
 
             }
 
@@ -162,13 +162,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.L
 
                     // First throws when no name matches; the catch keeps the default preset
                     // selected.
-                    var bbc = configs.First(x => x.ConfigurationName == activateConfiguration);
+                    var namedConfig = configs.First(x => x.ConfigurationName == activateConfiguration);
 
-                    if (bbc != null)
+                    if (namedConfig != null)
 
                     {
 
-                        bb = bbc;
+                        selectedConfig = namedConfig;
 
                     }
 
@@ -184,11 +184,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.L
 
 
 
-            if (bb != null)
+            if (selectedConfig != null)
 
             {
 
-                cbConfigs.SelectedItem = bb;
+                cbConfigs.SelectedItem = selectedConfig;
 
             }
 
