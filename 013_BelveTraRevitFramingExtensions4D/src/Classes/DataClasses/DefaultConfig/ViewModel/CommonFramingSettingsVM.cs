@@ -635,8 +635,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 {
                     foreach (RuleParameterExtended rp in ruleParameters.FindParameterStartingWith("customJoinRuleParameter"))
                     {
-                        CustomConnectionBase cc = rp?.ValueObject as CustomConnectionBase;
-                        if (cc != null)
+                        CustomConnectionBase customConnection = rp?.ValueObject as CustomConnectionBase;
+                        if (customConnection != null)
                         {
                             if (name.Contains("ruleDepthByCore"))
                             {
@@ -645,7 +645,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                                 // step.
                                 bool depthByCore = rpSource.GetValueBoolean();
                                 //DepthByCore
-                                cc?.Definition?.Items?.ForEachExt(item =>
+                                customConnection?.Definition?.Items?.ForEachExt(item =>
                                 {
                                     if (item != null)
                                     {
@@ -665,7 +665,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                             if (name.Contains("ruleBeamType"))
                             {
                                 //Type selection
-                                cc?.Definition?.Items?.ForEachExt(item =>
+                                customConnection?.Definition?.Items?.ForEachExt(item =>
                                 {
                                     if (item != null)
                                     {
@@ -686,7 +686,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                             if (setReadOnly != null)
                             {
                                 //Readonly
-                                cc?.Definition?.Items?.ForEachExt(item =>
+                                customConnection?.Definition?.Items?.ForEachExt(item =>
                                 {
                                     if (item?.JoinItemDefinition != null)
                                     {
@@ -717,12 +717,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             {
                 foreach (RuleParameterExtended rp in ruleParameters.FindParameterStartingWith("customJoinRuleParameter"))
                 {
-                    CustomConnectionBase cc = rp?.ValueObject as CustomConnectionBase;
-                    if (cc != null)
+                    CustomConnectionBase customConnection = rp?.ValueObject as CustomConnectionBase;
+                    if (customConnection != null)
                     {
 
                         //CustomConnection
-                        cc?.Definition?.Items?.ForEachExt(item =>
+                        customConnection?.Definition?.Items?.ForEachExt(item =>
                         {
                             if (item?.JoinItemDefinition != null)
                             {
