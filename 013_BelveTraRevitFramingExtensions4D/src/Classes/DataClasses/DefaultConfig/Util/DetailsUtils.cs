@@ -49,29 +49,29 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.U
         /// </summary>
         private List<MaterialClassAndTypes> InitMaterialClassTypes(Document doc, bool onlyLineBased)
         {
-            var tmpList = BeamUtils.GetValidBeamTypes(doc, GLOBAL_SETTINGS.ALLOW_GENERIC_MODEL, onlyLineBased);
+            var validBeamTypes = BeamUtils.GetValidBeamTypes(doc, GLOBAL_SETTINGS.ALLOW_GENERIC_MODEL, onlyLineBased);
 
             var typesSteel = new List<FamilySymbol>();
             var typesWood = new List<FamilySymbol>();
             var typesConcrete = new List<FamilySymbol>();
             var typesMetal = new List<FamilySymbol>();
 
-            for (int i = 0; i < tmpList.Count; i++)
+            for (int i = 0; i < validBeamTypes.Count; i++)
             {
                 // A type whose family or material cannot be read is skipped rather than failing
                 // the whole list.
                 try
                 {
-                    var tmp = tmpList[i];
-                    var mt = tmp.Family.StructuralMaterialType;
+                    var beamType = validBeamTypes[i];
+                    var mt = beamType.Family.StructuralMaterialType;
                     if (mt == StructuralMaterialType.Steel)
-                        typesSteel.Add(tmp);
+                        typesSteel.Add(beamType);
                     else if (mt == StructuralMaterialType.Wood)
-                        typesWood.Add(tmp);
+                        typesWood.Add(beamType);
                     else if (mt == StructuralMaterialType.PrecastConcrete)
-                        typesConcrete.Add(tmp);
+                        typesConcrete.Add(beamType);
                     else
-                        typesMetal.Add(tmp);
+                        typesMetal.Add(beamType);
                 }
                 catch
                 {
