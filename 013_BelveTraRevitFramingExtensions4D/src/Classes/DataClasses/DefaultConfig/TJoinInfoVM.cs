@@ -94,16 +94,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
         public string Validate(RuleParameterExtended rp)
         {
-            string tmp = null;
+            string errorMessage = null;
             // A value of zero is reported as an error, so zero is rejected along with anything the
             // validator flags.
-            double prm1 = Validator.ValidateDouble(dma, rp, out tmp);
+            double prm1 = Validator.ValidateDouble(dma, rp, out errorMessage);
             if (prm1 == 0)
             {
-                tmp = Localization.GetString("messageEnterPossitiveNumericValue");
+                errorMessage = Localization.GetString("messageEnterPossitiveNumericValue");
             }
 
-            return tmp;
+            return errorMessage;
         }
 
         /// <summary>
