@@ -464,13 +464,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
             foreach (var key in endJoinsKeys)
             {
-                var cc = EndFrameSegment.PickConnectionConfigFromDefaultConfiguration(DefaultWallFrame, key);
-                if (cc != null)
+                var connectionConfig = EndFrameSegment.PickConnectionConfigFromDefaultConfiguration(DefaultWallFrame, key);
+                if (connectionConfig != null)
                 {
                     // A connection config is only checked when its join type is custom; standard
                     // joins have no item types to verify.
                     if (DefaultWallFrame.GetFrameEndType(key).IsCustomJoin())
-                        connectionConfigs.Add(cc);
+                        connectionConfigs.Add(connectionConfig);
                 }
             }
             if (!GLOBAL_STATE.IsFloorRoof())
