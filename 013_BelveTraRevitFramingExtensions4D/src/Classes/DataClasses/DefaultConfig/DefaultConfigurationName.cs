@@ -153,9 +153,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 			FrameConfigurationInfo config = null;
 			
 			
-			var kk = cachedRepo?.GetConfiguration(configurationName.ConfigurationName);
-			if (kk !=null)
-				return kk;
+			var cachedConfig = cachedRepo?.GetConfiguration(configurationName.ConfigurationName);
+			if (cachedConfig !=null)
+				return cachedConfig;
 
 
 
