@@ -1049,8 +1049,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
 
                 if (rp.Name == "ruleTJoinType")
                 {
-                    TJoinType tt = (TJoinType) Enum.Parse(typeof(TJoinType), value);
-                    return tt.IsCustomJoin();
+                    TJoinType tJoinType = (TJoinType) Enum.Parse(typeof(TJoinType), value);
+                    return tJoinType.IsCustomJoin();
                 }
 
                 FrameEndType frameEndType = (FrameEndType) Enum.Parse(typeof(FrameEndType), value);
