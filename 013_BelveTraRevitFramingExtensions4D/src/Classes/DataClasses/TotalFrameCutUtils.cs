@@ -349,8 +349,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
 
             try
             {
-                var pp = beams2.FindAll(x => beams.Any(y => y.Id == x.Id));
-                return pp;
+                return beams2.FindAll(x => beams.Any(y => y.Id == x.Id));
             }
             catch
             {

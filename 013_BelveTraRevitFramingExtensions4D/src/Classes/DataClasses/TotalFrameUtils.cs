@@ -3010,9 +3010,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             // Split purposes include build-in-place beams, unlike the opening default.
             fso.OpeningSettings.DontTakeBuildInPlace = false;
 
-            List<LineBeamAndSegmentUID> res2 = GetVerticalLinesAndBeams(totalWallFrame, doc, null, fso);
-
-            return res2;
+            return GetVerticalLinesAndBeams(totalWallFrame, doc, null, fso);
         }
 
 

@@ -46,9 +46,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
                 }
             }
 
-            bool result = allItems.All(x => x.IsTypeFoundInCurrentProject);
-
-            return result;
+            return allItems.All(x => x.IsTypeFoundInCurrentProject);
         }
 
         private static void FindAndSetType(FrameDetailsConfiguration configuration, BeamTypesCahce beamCache,

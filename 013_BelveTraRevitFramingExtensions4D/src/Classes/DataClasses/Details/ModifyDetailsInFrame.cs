@@ -48,8 +48,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details
                     {
                         if (newConfiguration != null && newConfiguration.IsValid)
                         {
-                            Result res = new AddDetailsInFrame(_doc, new List<WallAndFrames>() { _hostAndFrames }, newConfiguration).AddUpdateDetails(true);
-                            return res;
+                            return new AddDetailsInFrame(_doc, new List<WallAndFrames>() { _hostAndFrames }, newConfiguration).AddUpdateDetails(true);
                         }
                     }
                 }

@@ -218,8 +218,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
 
         private XYZ GetMoveTransform(double pushUpDownDistance)
         {
-            XYZ result = new XYZ(0, 0, pushUpDownDistance);
-            return result;
+            return new XYZ(0, 0, pushUpDownDistance);
         }
 
         private bool WallExtriorPointsToIncrasingRoofSlopeSide(PlanarFace neededPlanarFace, XYZ normal)

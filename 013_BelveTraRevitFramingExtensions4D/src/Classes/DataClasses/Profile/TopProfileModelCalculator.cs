@@ -840,9 +840,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Profile
 
 
 
-            var result1 = FilterOut90DegreeNodes(result, topLeftSegmentGroup, topRightSegmentGroup, frameBottomToTopDirection);
-
-            return result1;
+            return FilterOut90DegreeNodes(result, topLeftSegmentGroup, topRightSegmentGroup, frameBottomToTopDirection);
         }
 
         /// <summary>

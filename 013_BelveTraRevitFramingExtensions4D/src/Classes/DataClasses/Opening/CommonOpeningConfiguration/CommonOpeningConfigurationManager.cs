@@ -33,9 +33,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening.CommonO
         public static FrameConfigurationData GetFrameConfigurationData(FrameConfigurationInfo framingConfig,string configurationGUID, string confName, ConfigurationType ct, BearingType bearingType, WallOpeningType openingsType=WallOpeningType.Window, OpeningOpeningJoinType openingToOpeningJoinType = OpeningOpeningJoinType.Invalid) {
             if(EnableCommonOpeningConfigurations && framingConfig?.CommonOpeningConfiguration != null) return new FrameConfigurationData(framingConfig.CommonOpeningConfiguration.GUID, framingConfig.CommonOpeningConfiguration.ConfigurationName, ct, bearingType, openingsType, OpeningOpeningJoinType.Invalid);
 
-            FrameConfigurationData rv = new FrameConfigurationData(configurationGUID, confName, ct, bearingType, openingsType, OpeningOpeningJoinType.Invalid);
-
-            return rv;
+            return new FrameConfigurationData(configurationGUID, confName, ct, bearingType, openingsType, OpeningOpeningJoinType.Invalid);
         }
 
     }

@@ -73,9 +73,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
             }
             catch { }
 
-            string res = GetPath(tfConfName, confData.BearingTypeOf, createDirectoryIfNotExists);
-
-            return res;
+            return GetPath(tfConfName, confData.BearingTypeOf, createDirectoryIfNotExists);
         }
 
         /// <summary>
@@ -133,9 +131,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
             if (!Directory.Exists(fp))
                 Directory.CreateDirectory(fp);
 
-            string res = GetFullPath(fp, name);
-
-            return res;
+            return GetFullPath(fp, name);
         }
 
         /// <summary>
