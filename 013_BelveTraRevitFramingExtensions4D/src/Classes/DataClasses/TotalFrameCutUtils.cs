@@ -112,7 +112,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                         // touched.
                         if (openingElements != null)
                         {
-                            ((Setting_3v2)(Setting)Settings.Setting_3)
+                            ((Setting_3v2)Settings.Setting_3)
                                 .CopeBeamingName = Guid.NewGuid().ToString();
                             // A fresh GUID is written to CopeBeamingName before each call, so each
                             // coping run gets its own name in the shared setting.
@@ -157,7 +157,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
                     }
                     else
                     {
-                        ((Setting_3v2)(Setting)Settings.Setting_3)
+                        ((Setting_3v2)Settings.Setting_3)
                                 .CopeBeamingName = Guid.NewGuid().ToString();
                         // With cutPassedElementWithBbox set, the whole filtered box set is coped
                         // in one call and the end-intersecting split is skipped.

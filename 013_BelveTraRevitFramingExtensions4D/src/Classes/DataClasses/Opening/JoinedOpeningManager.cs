@@ -427,7 +427,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening {
 						Entity entity = element.ParentHost.GetEntity(schema);
 
 						if (entity != null && entity.IsValid()) {
-							IDictionary<String, String> fieldMap = (IDictionary<String, String>)entity.Get<IDictionary<String, String>>(FrameHostJoinedOpeningsExtendedData.FieldName);
+							IDictionary<String, String> fieldMap = entity.Get<IDictionary<String, String>>(FrameHostJoinedOpeningsExtendedData.FieldName);
 
 							try {
 								// Unreadable stored XML is ignored, and the method then returns an

@@ -116,7 +116,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
                     var elementTemp = WallStudSelectionManager.GetSingleStudOrInstance(uiDoc, out pickedPoint, Localization.GetString("messageSelectStudOrPlate"), selectionFilter3);
                     while (elementTemp != null)
                     {
-                        AdditionalDetailsDeleter.DeleteOnVertical(uiDoc, elementTemp as FamilyInstance);
+                        AdditionalDetailsDeleter.DeleteOnVertical(uiDoc, elementTemp);
                         elementTemp = WallStudSelectionManager.GetSingleStudOrInstance(uiDoc, out pickedPoint, Localization.GetString("messageSelectStudOrPlate"), selectionFilter3);
                     }
                 }

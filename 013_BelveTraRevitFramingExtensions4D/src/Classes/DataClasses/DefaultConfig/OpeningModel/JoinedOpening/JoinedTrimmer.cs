@@ -177,7 +177,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.O
                         
                     }
                 }
-                return _mainTrimmerType as SerizlizedMainTrimmerType;
+                return _mainTrimmerType;
             }
             set => _mainTrimmerType = value;
         }

@@ -240,7 +240,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
             this.UpdateSideStudOffsetRuleParameters();
             // UpdateEnum gets the current end type as its fallback value.
             endSegment.EndType = 
-                (FrameEndType)this._ruleParameters.UpdateEnum<FrameEndType>("ruleLeftWallEndType",
+                this._ruleParameters.UpdateEnum<FrameEndType>("ruleLeftWallEndType",
                     endSegment.EndType);
             // The rotate row is looked up by the group name with "ruleRotate180";
             // endSegment.Rotate180 is passed in as the fallback value.

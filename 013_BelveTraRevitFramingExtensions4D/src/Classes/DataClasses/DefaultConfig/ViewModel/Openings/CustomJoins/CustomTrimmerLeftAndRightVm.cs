@@ -124,8 +124,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 if (!isPreview)
                 {
                     _customTrimmerType.CustomTypeRight =
-                        ((CustomTrimmerConnection)
-                            ObjectCopier.CloneXML(_customTrimmerType.CustomTypeLeft));
+                        ObjectCopier.CloneXML(_customTrimmerType.CustomTypeLeft);
                 }
                 else
                 {
