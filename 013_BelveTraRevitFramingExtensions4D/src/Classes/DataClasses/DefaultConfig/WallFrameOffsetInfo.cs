@@ -85,13 +85,13 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
       // sloped are shown as stored. For example, a stored LeftOffset of 0.5 is shown as -0.5, and
       // UpdateFromRuleParameters negates it back to 0.5. The signs here and there must stay
       // paired.
-      RuleParameterExtended ruleParameterExtended1 = RuleParameterExtended.CreateLength(doc, "LeftOffset", groupIdent + Localization.GetString("globalCaptionWallEndOffsetL"), -this.Offsets.LeftOffset, lengthFormat, true, false, "");
-      RuleParameterExtended ruleParameterExtended2 = RuleParameterExtended.CreateLength(doc, "RightOffset", groupIdent + Localization.GetString("globalCaptionWallEndOffsetR"), -this.Offsets.RightOffset, lengthFormat, true, false, "");
-      ruleParameterExtended1.ReadOnly = true;
-      ruleParameterExtended2.ReadOnly = true;
-      this._ruleParameters.Add(ruleParameterExtended1);
-      this._ruleParameters.Add(ruleParameterExtended2);
-      RuleParameterExtended ruleParameterExtended3 = new RuleParameterExtended()
+      RuleParameterExtended rpLeftOffset = RuleParameterExtended.CreateLength(doc, "LeftOffset", groupIdent + Localization.GetString("globalCaptionWallEndOffsetL"), -this.Offsets.LeftOffset, lengthFormat, true, false, "");
+      RuleParameterExtended rpRightOffset = RuleParameterExtended.CreateLength(doc, "RightOffset", groupIdent + Localization.GetString("globalCaptionWallEndOffsetR"), -this.Offsets.RightOffset, lengthFormat, true, false, "");
+      rpLeftOffset.ReadOnly = true;
+      rpRightOffset.ReadOnly = true;
+      this._ruleParameters.Add(rpLeftOffset);
+      this._ruleParameters.Add(rpRightOffset);
+      RuleParameterExtended rpBottomOffsetIsHorizontal = new RuleParameterExtended()
       {
         IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None,
         Group = this.GroupName,
@@ -99,11 +99,11 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
         Caption = groupIdent + Localization.GetString("globalCaptionApplyHorizontaly"),
         ValueString = this.Offsets.BottomOffsetIsNotOnFramePlane.ToString()
       };
-      ruleParameterExtended3.SetDataType(typeof (bool));
-      this._ruleParameters.Add(ruleParameterExtended3);
-      RuleParameterExtended ruleParameterExtended4 = RuleParameterExtended.CreateLength(doc, "BottomOffset", groupIdent + Localization.GetString("globalCaptionBottomOffset"), this.Offsets.BottomOffset, lengthFormat, true, false, "");
-      this._ruleParameters.Add(ruleParameterExtended4);
-      RuleParameterExtended ruleParameterExtended5 = new RuleParameterExtended()
+      rpBottomOffsetIsHorizontal.SetDataType(typeof (bool));
+      this._ruleParameters.Add(rpBottomOffsetIsHorizontal);
+      RuleParameterExtended rpBottomOffset = RuleParameterExtended.CreateLength(doc, "BottomOffset", groupIdent + Localization.GetString("globalCaptionBottomOffset"), this.Offsets.BottomOffset, lengthFormat, true, false, "");
+      this._ruleParameters.Add(rpBottomOffset);
+      RuleParameterExtended rpTopSlopedOffsetIsHorizontal = new RuleParameterExtended()
       {
         IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None,
         Group = this.GroupName,
@@ -111,9 +111,9 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
         Caption = groupIdent + Localization.GetString("globalCaptionApplyHorizontaly"),
         ValueString = this.Offsets.TopSlopedOffsetIsNotOnFramePlane.ToString()
       };
-      ruleParameterExtended5.SetDataType(typeof (bool));
-      RuleParameterExtended ruleParameterExtended6 = RuleParameterExtended.CreateLength(doc, "TopSlopedOffset", groupIdent + Localization.GetString("globalCaptionTopSlopedOffset"), -this.Offsets.TopSlopedOffset, lengthFormat, true, false, "");
-      RuleParameterExtended ruleParameterExtended7 = new RuleParameterExtended()
+      rpTopSlopedOffsetIsHorizontal.SetDataType(typeof (bool));
+      RuleParameterExtended rpTopSlopedOffset = RuleParameterExtended.CreateLength(doc, "TopSlopedOffset", groupIdent + Localization.GetString("globalCaptionTopSlopedOffset"), -this.Offsets.TopSlopedOffset, lengthFormat, true, false, "");
+      RuleParameterExtended rpBottomSlopedOffsetIsHorizontal = new RuleParameterExtended()
       {
         IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None,
         Group = this.GroupName,
@@ -121,19 +121,19 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
         Caption = groupIdent + Localization.GetString("globalCaptionApplyHorizontaly"),
         ValueString = this.Offsets.BottomSlopedOffsetIsNotOnFramePlane.ToString()
       };
-      ruleParameterExtended7.SetDataType(typeof (bool));
-      this._ruleParameters.Add(ruleParameterExtended7);
-      RuleParameterExtended ruleParameterExtended8 = RuleParameterExtended.CreateLength(doc, "BottomSlopedOffset", groupIdent + Localization.GetString("globalCaptionBottomSlopedOffset"), this.Offsets.BottomSlopedOffset, lengthFormat, true, false, "");
+      rpBottomSlopedOffsetIsHorizontal.SetDataType(typeof (bool));
+      this._ruleParameters.Add(rpBottomSlopedOffsetIsHorizontal);
+      RuleParameterExtended rpBottomSlopedOffset = RuleParameterExtended.CreateLength(doc, "BottomSlopedOffset", groupIdent + Localization.GetString("globalCaptionBottomSlopedOffset"), this.Offsets.BottomSlopedOffset, lengthFormat, true, false, "");
       // Both sloped length rows follow the top sloped setting; there is no separate flag for the
       // bottom sloped one.
-      ruleParameterExtended6.IsVisible = toolSettings.EnableTopSlopedOffset;
-      ruleParameterExtended8.IsVisible = toolSettings.EnableTopSlopedOffset;
+      rpTopSlopedOffset.IsVisible = toolSettings.EnableTopSlopedOffset;
+      rpBottomSlopedOffset.IsVisible = toolSettings.EnableTopSlopedOffset;
       // This overrides the initializer. Each sloped toggle shows only when its length row shows
       // and the host type is not NONE.
-      ruleParameterExtended5.IsVisible = ruleParameterExtended6.IsVisible && GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None;
-      ruleParameterExtended7.IsVisible = ruleParameterExtended8.IsVisible && GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None;
-      this._ruleParameters.Add(ruleParameterExtended8);
-      RuleParameterExtended ruleParameterExtended9 = new RuleParameterExtended()
+      rpTopSlopedOffsetIsHorizontal.IsVisible = rpTopSlopedOffset.IsVisible && GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None;
+      rpBottomSlopedOffsetIsHorizontal.IsVisible = rpBottomSlopedOffset.IsVisible && GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None;
+      this._ruleParameters.Add(rpBottomSlopedOffset);
+      RuleParameterExtended rpTopOffsetIsHorizontal = new RuleParameterExtended()
       {
         IsVisible = GLOBAL_STATE.FRAME_HOST_TYPE != FrameHostType.None,
         Group = this.GroupName,
@@ -141,37 +141,37 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
         Caption = groupIdent + Localization.GetString("globalCaptionApplyHorizontaly"),
         ValueString = this.Offsets.TopOffsetIsNotOnFramePlane.ToString()
       };
-      ruleParameterExtended9.SetDataType(typeof (bool));
-      this._ruleParameters.Add(ruleParameterExtended9);
-      RuleParameterExtended ruleParameterExtended10 = RuleParameterExtended.CreateLength(doc, "TopOffset", groupIdent + Localization.GetString("globalCaptionFramingTopOffset"), -this.Offsets.TopOffset, lengthFormat, true, false, "");
-      this._ruleParameters.Add(ruleParameterExtended10);
+      rpTopOffsetIsHorizontal.SetDataType(typeof (bool));
+      this._ruleParameters.Add(rpTopOffsetIsHorizontal);
+      RuleParameterExtended rpTopOffset = RuleParameterExtended.CreateLength(doc, "TopOffset", groupIdent + Localization.GetString("globalCaptionFramingTopOffset"), -this.Offsets.TopOffset, lengthFormat, true, false, "");
+      this._ruleParameters.Add(rpTopOffset);
       // These are added after the top rows, so the top sloped pair ends the list.
-      this._ruleParameters.Add(ruleParameterExtended5);
-      this._ruleParameters.Add(ruleParameterExtended6);
+      this._ruleParameters.Add(rpTopSlopedOffsetIsHorizontal);
+      this._ruleParameters.Add(rpTopSlopedOffset);
       // Uses a ToList snapshot. The callback is set on the row objects themselves, so the same
       // rows copied into _ruleParametersB keep it.
       this._ruleParameters.ToList<RuleParameterExtended>().ForEach((Action<RuleParameterExtended>) (x => x.ValidationCallback = new WeakFunc<Document, RuleParameterExtended, string>(new Func<Document, RuleParameterExtended, string>(Validator.ValidateDouble), false)));
       WallFrameOffsetInfoVm wallFrameOffsetInfoVm = new WallFrameOffsetInfoVm()
       {
-        RpLeftOffset = ruleParameterExtended1,
-        RpRightOffset = ruleParameterExtended2,
-        RpBottomOffset = ruleParameterExtended4,
-        RpBottomSlopedOffset = ruleParameterExtended8,
-        RpBottomOffsetIsHorizontal = ruleParameterExtended3,
-        RpBottomSlopedOffsetIsHorizontal = ruleParameterExtended7,
-        RpTopOffset = ruleParameterExtended10,
-        RpTopSlopedOffset = ruleParameterExtended6,
-        RpTopOffsetIsHorizontal = ruleParameterExtended9,
-        RpTopSlopedOffsetIsHorizontal = ruleParameterExtended5
+        RpLeftOffset = rpLeftOffset,
+        RpRightOffset = rpRightOffset,
+        RpBottomOffset = rpBottomOffset,
+        RpBottomSlopedOffset = rpBottomSlopedOffset,
+        RpBottomOffsetIsHorizontal = rpBottomOffsetIsHorizontal,
+        RpBottomSlopedOffsetIsHorizontal = rpBottomSlopedOffsetIsHorizontal,
+        RpTopOffset = rpTopOffset,
+        RpTopSlopedOffset = rpTopSlopedOffset,
+        RpTopOffsetIsHorizontal = rpTopOffsetIsHorizontal,
+        RpTopSlopedOffsetIsHorizontal = rpTopSlopedOffsetIsHorizontal
       };
       // The copy must happen before Clear, or _ruleParametersB would be empty. Rows are later
       // found by Name, so those strings must match exactly.
       this._ruleParametersB = new ObservableCollection<RuleParameterExtended>((IEnumerable<RuleParameterExtended>) this.RuleParameters);
       this._ruleParameters.Clear();
-      RuleParameterExtended ruleParameterExtended11 = new RuleParameterExtended();
-      ruleParameterExtended11.DataType = typeof (WallFrameOffsetInfoVm);
-      ruleParameterExtended11.ValueObject = (object) wallFrameOffsetInfoVm;
-      this._ruleParameters.Add(ruleParameterExtended11);
+      RuleParameterExtended rpOffsetsVm = new RuleParameterExtended();
+      rpOffsetsVm.DataType = typeof (WallFrameOffsetInfoVm);
+      rpOffsetsVm.ValueObject = (object) wallFrameOffsetInfoVm;
+      this._ruleParameters.Add(rpOffsetsVm);
     }
     catch
     {
@@ -217,10 +217,10 @@ public class WallFrameOffsetInfo : IRuleParameterExtendedProvider, INotifyProper
   {
     try
     {
-      if (!(sender is RuleParameterExtended ruleParameterExtended) || !(ruleParameterExtended.Name == "enableTopSlopedOffset"))
+      if (!(sender is RuleParameterExtended changedParameter) || !(changedParameter.Name == "enableTopSlopedOffset"))
         return;
-      this._ruleParametersB.FirstOrDefault<RuleParameterExtended>((Func<RuleParameterExtended, bool>) (x => x.Name == "TopSlopedOffset")).IsVisible = ruleParameterExtended.GetValueBoolean();
-      this._ruleParametersB.FirstOrDefault<RuleParameterExtended>((Func<RuleParameterExtended, bool>) (x => x.Name == "BottomSlopedOffset")).IsVisible = ruleParameterExtended.GetValueBoolean();
+      this._ruleParametersB.FirstOrDefault<RuleParameterExtended>((Func<RuleParameterExtended, bool>) (x => x.Name == "TopSlopedOffset")).IsVisible = changedParameter.GetValueBoolean();
+      this._ruleParametersB.FirstOrDefault<RuleParameterExtended>((Func<RuleParameterExtended, bool>) (x => x.Name == "BottomSlopedOffset")).IsVisible = changedParameter.GetValueBoolean();
     }
     catch
     {
