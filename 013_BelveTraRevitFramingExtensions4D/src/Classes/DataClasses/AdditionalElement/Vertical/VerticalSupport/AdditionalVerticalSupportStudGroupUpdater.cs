@@ -309,8 +309,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.AdditionalEleme
 
 		private static void InitEmptyVerticalSupportStudsGroupValues(TotalFrame totalWallFrame)
 		{
-			List<AdditionalVerticalAdditionalStudCreateData> list = totalWallFrame.AdditionalElementsManager.VerticalSupportStuds.FindAll((AdditionalVerticalAdditionalStudCreateData x) => string.IsNullOrWhiteSpace(x.GroupUid));
-			foreach (AdditionalVerticalAdditionalStudCreateData item in list)
+			List<AdditionalVerticalAdditionalStudCreateData> ungroupedStuds = totalWallFrame.AdditionalElementsManager.VerticalSupportStuds.FindAll((AdditionalVerticalAdditionalStudCreateData x) => string.IsNullOrWhiteSpace(x.GroupUid));
+			foreach (AdditionalVerticalAdditionalStudCreateData item in ungroupedStuds)
 			{
 				item.Number = 1;
 				item.NumberInGroup = 1;
