@@ -652,15 +652,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             {
                 // A UID found in the left top group maps to the last segment of the right group,
                 // and the reverse. This gives the segment across the other side of the plate.
-                TopProfileSegment ret1 = ProfileSegmentUtils.FindLeft(TopLeftProfileSegmentGroup, uid);
-                if (ret1 != null)
+                TopProfileSegment leftSegment = ProfileSegmentUtils.FindLeft(TopLeftProfileSegmentGroup, uid);
+                if (leftSegment != null)
                 {
                     // Any exception here, for example from Last() on an empty group, is swallowed,
                     // and the method returns null.
                     return (TopRightProfileSegmentGroup.Segments).Last().UID;
                 }
-                TopProfileSegment ret2 = ProfileSegmentUtils.FindRight(TopRightProfileSegmentGroup, uid);
-                if (ret2 != null)
+                TopProfileSegment rightSegment = ProfileSegmentUtils.FindRight(TopRightProfileSegmentGroup, uid);
+                if (rightSegment != null)
                 {
                     return (TopLeftProfileSegmentGroup.Segments).Last().UID;
                 }
@@ -676,13 +676,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses
             {
                 // Same left/right mapping as for the top plate, applied to the bottom profile
                 // groups.
-                BottomProfileSegment ret1 = ProfileSegmentUtils.FindLeft(BottomLeftProfileSegmentGroup, uid);
-                if (ret1 != null)
+                BottomProfileSegment leftSegment = ProfileSegmentUtils.FindLeft(BottomLeftProfileSegmentGroup, uid);
+                if (leftSegment != null)
                 {
                     return (BottomRightProfileSegmentGroup.Segments).Last().UID;
                 }
-                BottomProfileSegment ret2 = ProfileSegmentUtils.FindRight(BottomRightProfileSegmentGroup, uid);
-                if (ret2 != null)
+                BottomProfileSegment rightSegment = ProfileSegmentUtils.FindRight(BottomRightProfileSegmentGroup, uid);
+                if (rightSegment != null)
                 {
                     return (BottomLeftProfileSegmentGroup.Segments).Last().UID;
                 }
