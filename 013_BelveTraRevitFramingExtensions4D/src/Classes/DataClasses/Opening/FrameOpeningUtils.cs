@@ -391,7 +391,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
             try
             {
                 // The host thickness is read lazily at most once. -1 marks it as not yet read.
-                var d0 = -1.0d;
+                var hostThickness = -1.0d;
                 foreach (FrameOpening frameOpening in allWallOpenings)
                 {
                     // offsetRatio 0.4 moves the test point off the exact centre before a
@@ -409,11 +409,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                             // farthest hits are one host thickness apart, the hole passes right
                             // through and the opening is kept.
                             ints = ints.OrderBy(x => Geometry.PointUtils.GetDistance(x.Item1, hostProfile.ProfilePlane.PointProjectionOnPlane(x.Item1), frameHost.Fv.Normal)).ToList();
-                            if (d0 == -1.0d)
+                            if (hostThickness == -1.0d)
                             {
-                                d0 = frameHost.DirectFrameHost.GetElementDimensionFromGeometry(frameHost.Fv.Normal);
+                                hostThickness = frameHost.DirectFrameHost.GetElementDimensionFromGeometry(frameHost.Fv.Normal);
                             }
-                            if (Utilities.DoubleUtilities.IsDoublesEqual(d0, Geometry.PointUtils.GetDistance(ints.FirstOrDefault().Item1, ints.LastOrDefault().Item1, frameHost.Fv.Normal)))
+                            if (Utilities.DoubleUtilities.IsDoublesEqual(hostThickness, Geometry.PointUtils.GetDistance(ints.FirstOrDefault().Item1, ints.LastOrDefault().Item1, frameHost.Fv.Normal)))
                             {
                                 framingOpenings.Add(frameOpening);
                                 continue;
@@ -1100,10 +1100,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Opening
                     vectorB = wallProfile.ProfilePlane.FramePlane.Normal;
                 }
 
-                var bb1 = IntersectionUtils.CurvePlaneIntersection(LineUtils.NewLineUnbound(openingOutlineOutLine.MinimumPoint, vectorB), wallProfile.ProfilePlane.FramePlane);
-                var bb2 = IntersectionUtils.CurvePlaneIntersection(LineUtils.NewLineUnbound(openingOutlineOutLine.MaximumPoint, vectorB), wallProfile.ProfilePlane.FramePlane);
-                BoundingBoxUtils.FixBBoxMinMax(ref bb1, ref bb2);
-                var planeOutline = new Outline(bb1, bb2);
+                var boxMin = IntersectionUtils.CurvePlaneIntersection(LineUtils.NewLineUnbound(openingOutlineOutLine.MinimumPoint, vectorB), wallProfile.ProfilePlane.FramePlane);
+                var boxMax = IntersectionUtils.CurvePlaneIntersection(LineUtils.NewLineUnbound(openingOutlineOutLine.MaximumPoint, vectorB), wallProfile.ProfilePlane.FramePlane);
+                BoundingBoxUtils.FixBBoxMinMax(ref boxMin, ref boxMax);
+                var planeOutline = new Outline(boxMin, boxMax);
                 return planeOutline.Contains(testPoint, 0.2) || openingOutlineOutLine.Contains(testPoint, 0.2);
             }
             catch { }
