@@ -23,10 +23,10 @@ namespace BelveTra.Common.ValueProviders.Implementations.Parameters
             try
             {
                 // Exceptions from the host lookup are swallowed and give null.
-                var res = ElementInfoCS.GetHostData(item);
-                if (res?.HostElement != null)
+                var hostData = ElementInfoCS.GetHostData(item);
+                if (hostData?.HostElement != null)
                 {
-                    hostEl = res?.HostElement;
+                    hostEl = hostData?.HostElement;
                 }
             }
             catch

@@ -24,10 +24,10 @@ namespace BelveTra.Common.ValueProviders.Implementations.Parameters
             try
             {
                 // Any exception from the host lookup or the parameter search gives null.
-                var res = ElementInfoCS.GetHostData(item);
-                if(res?.HostElement != null)
+                var hostData = ElementInfoCS.GetHostData(item);
+                if(hostData?.HostElement != null)
                 {
-                    return res?.HostElement?.GetParameters(_parameterName)?.FirstOrDefault(x => x.IsShared == _isShared);
+                    return hostData?.HostElement?.GetParameters(_parameterName)?.FirstOrDefault(x => x.IsShared == _isShared);
                 }
             }
             catch { }

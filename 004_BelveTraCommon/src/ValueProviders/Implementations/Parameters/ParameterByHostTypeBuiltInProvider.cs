@@ -23,10 +23,10 @@ namespace BelveTra.Common.ValueProviders.Implementations.Parameters
             try
             {
                 // A failing host lookup is swallowed, so the result is null, the same as no host.
-                var res = ElementInfoCS.GetHostData(item);
-                if (res?.HostElement != null)
+                var hostData = ElementInfoCS.GetHostData(item);
+                if (hostData?.HostElement != null)
                 {
-                    elementType = res.HostElement.GetObjectTypeAsElement();
+                    elementType = hostData.HostElement.GetObjectTypeAsElement();
                 }
             }
             catch

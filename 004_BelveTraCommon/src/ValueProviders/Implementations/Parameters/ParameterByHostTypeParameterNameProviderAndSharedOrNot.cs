@@ -25,10 +25,10 @@ namespace BelveTra.Common.ValueProviders.Implementations.Parameters
             {
                 // Null when there is no host, no host type or no match, and also when anything
                 // throws.
-                var res = ElementInfoCS.GetHostData(item);
-                if (res?.HostElement != null)
+                var hostData = ElementInfoCS.GetHostData(item);
+                if (hostData?.HostElement != null)
                 {
-                    Element elementType = res?.HostElement.GetObjectTypeAsElement();
+                    Element elementType = hostData?.HostElement.GetObjectTypeAsElement();
                     if(elementType != null)
                     {
                         return elementType?.GetParameters(_parameterName)?.FirstOrDefault(x => x.IsShared == _isShared);
