@@ -24,7 +24,7 @@ public class ParameterValueProviderFactory
     {
         // Starts as the do-nothing provider so that a null parameter or an unhandled storage kind
         // still yields a usable object.
-        IValueGeterAndSetter<Element, Parameter, object> _parameterValueProvider =
+        IValueGeterAndSetter<Element, Parameter, object> parameterValueProvider =
             new EmptyValueProvider<Element, Parameter, object>();
 
         if (p != null)
@@ -34,11 +34,11 @@ public class ParameterValueProviderFactory
             switch (p.StorageType)
             {
                 case StorageType.Double:
-                    _parameterValueProvider = new DoubleByParamValueProvider();
+                    parameterValueProvider = new DoubleByParamValueProvider();
                     break;
 
                 case StorageType.Integer:
-                    _parameterValueProvider = new IntegerByParamValueProvider();
+                    parameterValueProvider = new IntegerByParamValueProvider();
                     break;
 
                 case StorageType.ElementId:
@@ -50,28 +50,28 @@ public class ParameterValueProviderFactory
                     // The category parameter returns a Category object rather than an element.
                     if (bip == BuiltInParameter.ELEM_CATEGORY_PARAM)
                     {
-                        _parameterValueProvider =
+                        parameterValueProvider =
                             new CategoryIdByParamValueProvider();
                     }
                     else if (bip == BuiltInParameter.ID_PARAM)
                     {
                         // For this built-in value the raw parameter value is returned, not the
                         // element it refers to.
-                        _parameterValueProvider =
+                        parameterValueProvider =
                             new ElementIdByParamValueProvider();
                     }
                     else
                     {
                         // Any other element id parameter, including non built-in ones, resolves to
                         // the referenced element.
-                        _parameterValueProvider =
+                        parameterValueProvider =
                             new ElementIdAsElementByParamValueProvider();
                     }
 
                     break;
 
                 case StorageType.String:
-                    _parameterValueProvider =
+                    parameterValueProvider =
                         new StringByParamValueProvider();
                     break;
 
@@ -81,6 +81,6 @@ public class ParameterValueProviderFactory
             }
         }
 
-        return _parameterValueProvider;
+        return parameterValueProvider;
     }
 }
