@@ -19,11 +19,11 @@ namespace BelveTra.Common.ValueProviders.Implementations.ElementUniqueIds
             {
                 // The element's own name is the last fallback, used when no type is found and the
                 // item is neither a type nor a family.
-                Element et = item?.Document.GetElement(item?.GetTypeId());
+                Element elementType = item?.Document.GetElement(item?.GetTypeId());
                 key = item?.Name ?? "";
-                if (et != null)
+                if (elementType != null)
                 {
-                    key = et.GetParameter(BuiltInParameter.ALL_MODEL_TYPE_NAME)?.GetParameterValueAsStringNotNullable("") ?? "";
+                    key = elementType.GetParameter(BuiltInParameter.ALL_MODEL_TYPE_NAME)?.GetParameterValueAsStringNotNullable("") ?? "";
                 }
                 else
                 {
