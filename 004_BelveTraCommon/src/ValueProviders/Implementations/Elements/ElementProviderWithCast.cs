@@ -19,11 +19,11 @@ namespace BelveTra.Common.ValueProviders.Implementations.Elements
 
         public List<T> Provide(Document doc)
         {
-            var res = Provider.Provide(doc);
-            if (!res.IsNullOrEmptyIList())
+            var elements = Provider.Provide(doc);
+            if (!elements.IsNullOrEmptyIList())
             {
                 // Cast throws if any element is not a T, and nothing here catches that.
-                return res.Cast<T>().ToList();
+                return elements.Cast<T>().ToList();
             }
             // Gives an empty list for a null or empty result, never null.
             return new List<T>();
