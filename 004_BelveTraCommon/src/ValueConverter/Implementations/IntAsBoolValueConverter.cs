@@ -14,10 +14,10 @@ namespace BelveTra.Common.ValueConverter.Implementations
             {
                 if (!string.IsNullOrWhiteSpace(val?.ToString()))
                 {
-                    int res = 0;
-                    if ((int.TryParse(val.ToString(), out res)))
+                    int number = 0;
+                    if ((int.TryParse(val.ToString(), out number)))
                     {
-                        return res == 1? true : false;
+                        return number == 1? true : false;
                     }
                 }
             }
