@@ -899,18 +899,18 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     value = Math.PI - value;
                 }
                 else { }
-                double added2;
+                double ownOffsetTerm;
                 // A notch uses this member's face offset over tan of the angle, while other
                 // commands use the cut offset. For example, an offset of 0.1 at 45° adds 0.1.
                 if (commandConfig.Command == CncCommand.Notch)
                 {
-                    added2 = (member.GetFaceOffset() / Utilities.DoubleUtilities.SafeTan(value));
+                    ownOffsetTerm = (member.GetFaceOffset() / Utilities.DoubleUtilities.SafeTan(value));
                 }
                 else
                 {
-                    added2 = (member.GetCutOffset() / Utilities.DoubleUtilities.SafeTan(value));
+                    ownOffsetTerm = (member.GetCutOffset() / Utilities.DoubleUtilities.SafeTan(value));
                 }
-                double added1; 
+                double connectedOffsetTerm; 
                 // The sin term uses the connected member's cut offset when its connection vector
                 // points against its facing, and its face offset otherwise. Without a connection
                 // vector, this member's direction takes the place of that vector.
@@ -920,22 +920,22 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     {
                         if (connectedMember.VectorFromConnection.DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
                         {
-                            added1 = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
+                            connectedOffsetTerm = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
                         }
                         else
                         {
-                            added1 = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
+                            connectedOffsetTerm = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
                         }
                     }
                     else
                     {
                         if (connectedMember.VectorFromConnection.DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
                         {
-                            added1 = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
+                            connectedOffsetTerm = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
                         }
                         else
                         {
-                            added1 = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
+                            connectedOffsetTerm = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
                         }
                     }
                 }
@@ -943,11 +943,11 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     if (member.InstanceElement.GetVectorOfElementLocationLine().DotProduct(connectedMember.InstanceElement.FacingOrientation) < 0)
                     {
-                        added1 = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
+                        connectedOffsetTerm = (connectedMember.GetCutOffset() / Utilities.DoubleUtilities.SafeSin(value));
                     }
                     else
                     {
-                        added1 = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
+                        connectedOffsetTerm = (connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value));
                     }
                 }
                 double added;
@@ -959,22 +959,22 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     if (commandConfig.Command == CncCommand.Notch)
                     {
-                        added = added1 - added2 + (member.GetTf() / Utilities.DoubleUtilities.SafeTan(value));
+                        added = connectedOffsetTerm - ownOffsetTerm + (member.GetTf() / Utilities.DoubleUtilities.SafeTan(value));
                     }
                     else
                     {
-                        added = added1 + added2;
+                        added = connectedOffsetTerm + ownOffsetTerm;
                     }
                 }
                 else
                 {
                     if (commandConfig.Command == CncCommand.Notch)
                     {
-                        added = added1 + added2;
+                        added = connectedOffsetTerm + ownOffsetTerm;
                     }
                     else
                     {
-                        added = added1 - added2 + (member.GetTf() / Utilities.DoubleUtilities.SafeTan(value));
+                        added = connectedOffsetTerm - ownOffsetTerm + (member.GetTf() / Utilities.DoubleUtilities.SafeTan(value));
                     }
                 }
                 double calculated = 0;
@@ -1194,7 +1194,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     Line memberCurveOfInstance = member.CurveOfInstance as Line;
                     Line connectedMemberCurveOfInstance = connectedMember.CurveOfInstance as Line;
-                    double added3 = CalculateDistanceFromConnection(connectedMember, member, memberCurveOfInstance, connectedMemberCurveOfInstance);
+                    double slopedReach = CalculateDistanceFromConnection(connectedMember, member, memberCurveOfInstance, connectedMemberCurveOfInstance);
                     try
                     {
                         if (connectedMember.TypeOfConnection.IsEndToEndConnection())
@@ -1221,7 +1221,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                             bool isAligned = memberMemberToConnectedMemberVector.IsVectorPointingToSideOrZero(connectedMemberToMemberVector);
                             if (!isAligned)
                             {
-                                added3 = 0;
+                                slopedReach = 0;
                             }
                             else { }
                         }
@@ -1232,7 +1232,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     double calculated = 0;
                     if (connectionOnStartPoint)
                     {
-                        calculated = distanceFromStartAPI + added3;
+                        calculated = distanceFromStartAPI + slopedReach;
                         // This uses the same half-tool-length pull-back and tolerance rule as
                         // AddAndIfNeededRecalulateAtEnd, but the reach comes from
                         // CalculateDistanceFromConnection.
@@ -1242,7 +1242,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     }
                     else
                     {
-                        calculated = distanceFromStartAPI - added3;
+                        calculated = distanceFromStartAPI - slopedReach;
                         double inverse = lenthenedLength - calculated;
                         doubleCommand = inverse > commandConfig.CommandLength;
                         if (doubleCommand)
@@ -1373,38 +1373,38 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     Line memberCurveOfInstance = LineUtils.NewLineBound(mid, connectedMember.PointOfInstance);
                     XYZ midConnected = CurveUtils.GetEndPoint(connectedMember.CurveOfInstance, 0);
                     Line connectedMemberCurveOfInstance = LineUtils.NewLineBound(connectedMember.PointOfInstance, midConnected);
-                    double added3 = CalculateDistanceFromConnection(connectedMember, member, memberCurveOfInstance, connectedMemberCurveOfInstance);
+                    double reachTowardStart = CalculateDistanceFromConnection(connectedMember, member, memberCurveOfInstance, connectedMemberCurveOfInstance);
                     bool doubleCommand = false;
                     mid = CurveUtils.GetEndPoint(member.CurveOfInstance, 1);
                     memberCurveOfInstance = LineUtils.NewLineBound(mid, connectedMember.PointOfInstance);
                     midConnected = CurveUtils.GetEndPoint(connectedMember.CurveOfInstance, 1);
                     connectedMemberCurveOfInstance = LineUtils.NewLineBound(connectedMember.PointOfInstance, midConnected);
-                    double added4;
+                    double reachTowardEnd;
                     if (!(connectedMemberCurveOfInstance is null))
                     {
-                        added4 = CalculateDistanceFromConnection(connectedMember, member, memberCurveOfInstance, connectedMemberCurveOfInstance);
+                        reachTowardEnd = CalculateDistanceFromConnection(connectedMember, member, memberCurveOfInstance, connectedMemberCurveOfInstance);
                     }
                     else
                     {
                         // If the second connected segment cannot be built, half a tool length is
                         // assumed for that side.
-                        added4 = commandConfig.CommandLength/2;
+                        reachTowardEnd = commandConfig.CommandLength/2;
                     }
                     // When the two reaches together exceed one tool length, one swage is needed on
                     // each side. With reaches 2 and 2, CommandLength 3 and tolerance 0, the first
                     // swage sits at distance − 2 + 1.5 = distance − 0.5 and the second at distance
                     // + 0.5.
-                    doubleCommand = (added3 + added4) > commandConfig.CommandLength;
+                    doubleCommand = (reachTowardStart + reachTowardEnd) > commandConfig.CommandLength;
                     if (doubleCommand)
                     {
-                        double first = distanceFromStartAPI - added3 - commandConfig.CommandTolerance + commandConfig.CommandLength / 2;
-                        double second = distanceFromStartAPI + added4 + commandConfig.CommandTolerance - commandConfig.CommandLength / 2;
+                        double first = distanceFromStartAPI - reachTowardStart - commandConfig.CommandTolerance + commandConfig.CommandLength / 2;
+                        double second = distanceFromStartAPI + reachTowardEnd + commandConfig.CommandTolerance - commandConfig.CommandLength / 2;
                         result.Add(new Tuple<double, string>(first, commandConfig.CommandCode));
                         result.Add(new Tuple<double, string>(second, commandConfig.CommandCode));
                         // This repeats the test above and is always true here. The extra swages
                         // are spread between first and second with the same even spacing as at
                         // member ends.
-                        if (Math.Abs(added3 + added4) > commandConfig.CommandLength)
+                        if (Math.Abs(reachTowardStart + reachTowardEnd) > commandConfig.CommandLength)
                         {
                             double length = Math.Abs(first - second) - commandConfig.CommandLength;
                             int additionalCutsCount = (int)Math.Ceiling(length / commandConfig.CommandLength);
@@ -1528,8 +1528,8 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 // decides which side of the crossing also needs the flange-thickness addition.
                 var slopeFromTFAddition = GetSlopeFromTFAddition(connectedMember, member, leftDirection, upDirection);
                 double value = Math.Abs(connectedMember.Slope);
-                double added1 = member.GetTf() / Utilities.DoubleUtilities.SafeTan(value);
-                added1 = Math.Abs(added1);
+                double tfAddition = member.GetTf() / Utilities.DoubleUtilities.SafeTan(value);
+                tfAddition = Math.Abs(tfAddition);
                 bool firstPlusCommand = false;
                 bool secondPlusCommand = false;
                 // Above π the facing lies on the far half-turn, so the addition goes on the first
@@ -1573,26 +1573,28 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                     second = connectedMember.GetFaceOffset() / Utilities.DoubleUtilities.SafeSin(value) - commandConfig.CommandLength / 2;
                 }
                 if (firstPlusCommand)
-                    first += added1;
+                    first += tfAddition;
                 if (secondPlusCommand)
-                    second += added1;
-                double added = distanceFromStartAPI + lipCutOffset - first - commandConfig.CommandTolerance;
-                double added2 = distanceFromStartAPI + lipCutOffset + second + commandConfig.CommandTolerance;
-                // This simplifies to added2 > added, meaning the two half-stroke positions have
-                // not crossed. Otherwise a single command at their midpoint covers the crossing.
-                if (added2 + commandConfig.CommandLength / 2 - (added - commandConfig.CommandLength / 2) > commandConfig.CommandLength)
+                    second += tfAddition;
+                double firstCommandDistance = distanceFromStartAPI + lipCutOffset - first - commandConfig.CommandTolerance;
+                double secondCommandDistance = distanceFromStartAPI + lipCutOffset + second + commandConfig.CommandTolerance;
+                // This simplifies to secondCommandDistance > firstCommandDistance, meaning the two
+                // half-stroke positions have not crossed. Otherwise a single command at their midpoint
+                // covers the crossing.
+                if (secondCommandDistance + commandConfig.CommandLength / 2 - (firstCommandDistance - commandConfig.CommandLength / 2) > commandConfig.CommandLength)
                 {
-                    result.Add(new Tuple<double, string>(added, commandConfig.CommandCode));
-                    result.Add(new Tuple<double, string>(added2, commandConfig.CommandCode));
+                    result.Add(new Tuple<double, string>(firstCommandDistance, commandConfig.CommandCode));
+                    result.Add(new Tuple<double, string>(secondCommandDistance, commandConfig.CommandCode));
                     // Gaps wider than one tool stroke are filled with evenly spaced extra commands
-                    // counted up from "added", using the same arithmetic as the end variants.
-                    if (Math.Abs(added - added2) > commandConfig.CommandLength)
+                    // counted up from firstCommandDistance, using the same arithmetic as the end
+                    // variants.
+                    if (Math.Abs(firstCommandDistance - secondCommandDistance) > commandConfig.CommandLength)
                     {
-                        double length = Math.Abs(added - added2) - commandConfig.CommandLength;
+                        double length = Math.Abs(firstCommandDistance - secondCommandDistance) - commandConfig.CommandLength;
                         int additionalCutsCount = (int)Math.Ceiling(length / commandConfig.CommandLength);
-                        double availableSpace = Math.Abs(added - added2);
+                        double availableSpace = Math.Abs(firstCommandDistance - secondCommandDistance);
                         double spacingsLenght = availableSpace / (additionalCutsCount + 1);
-                        double cummulativeSpacing = added;
+                        double cummulativeSpacing = firstCommandDistance;
                         for (int i = 0; i < additionalCutsCount; i++)
                         {
                             cummulativeSpacing += spacingsLenght;
@@ -1603,7 +1605,7 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 }
                 else
                 {
-                    result.Add(new Tuple<double, string>((added + added2) / 2, commandConfig.CommandCode));
+                    result.Add(new Tuple<double, string>((firstCommandDistance + secondCommandDistance) / 2, commandConfig.CommandCode));
                 }
             }
             else
