@@ -649,9 +649,9 @@ namespace BelveTra.ElementExtentions
             var value = ParameterUtilsAc.GetParameterValue(_Element, "BID_Phase");
             if (value != null)
                 BID_Phase = Convert.ToString(value);
-            var value2 = ParameterUtilsAc.GetParameterValue(_Element, "BID_Keynote");
-            if (value2 != null)
-                BID_Keynote = Convert.ToString(value2);
+            var keynoteValue = ParameterUtilsAc.GetParameterValue(_Element, "BID_Keynote");
+            if (keynoteValue != null)
+                BID_Keynote = Convert.ToString(keynoteValue);
         }
 
         public void InitializeEnergyFields()
@@ -1300,43 +1300,43 @@ namespace BelveTra.ElementExtentions
 		/// along its facing direction and against it. Non-family-instances and instances without a
 		/// location point leave the space untouched.
 		/// </summary>
-		private static void SetSpaceByVector(ref Autodesk.Revit.DB.Mechanical.Space space, Element element1,
+		private static void SetSpaceByVector(ref Autodesk.Revit.DB.Mechanical.Space space, Element element,
 			List<DocumentInfo> linkedDocuments = null)
 		{
 			// Probe distance in internal units. For a location point (10,0,0) facing (0,1,0), the
 			// probes are (10,2,0) and (10,-2,0).
 			double distanceFromPoint = 2.0;
-			FamilyInstance fi = element1 as FamilyInstance;
+			FamilyInstance fi = element as FamilyInstance;
 			if (fi != null)
 			{
-				XYZ point1 = LocationUtils.GetLocationPointPoint(element1);
-				if (point1 == null)
+				XYZ locationPoint = LocationUtils.GetLocationPointPoint(element);
+				if (locationPoint == null)
 					return;
 				Document insertDocument = null;
 				DocumentInfo di = DocumentInfo.GetLinkedDocument(linkedDocuments, fi.Document);
 				// For an element from a linked model, its point is moved into host coordinates and
-				// the host document is searched. element1 is cleared so that SetSpace uses only
+				// the host document is searched. element is cleared so that SetSpace uses only
 				// the document branch and never the linked element's own document.
 				if (di != null)
 				{
-					var t1 = di.LinkDocInst.GetTransform();
-					point1 = t1.OfPoint(point1);
+					var linkTransform = di.LinkDocInst.GetTransform();
+					locationPoint = linkTransform.OfPoint(locationPoint);
 					insertDocument = di.LinkDocInst.Document;
-					element1 = null;
+					element = null;
 				}
-				Autodesk.Revit.DB.Mechanical.Space spaceTemp=null;
-				Autodesk.Revit.DB.Mechanical.Space space2Temp=null;
+				Autodesk.Revit.DB.Mechanical.Space facingSpace=null;
+				Autodesk.Revit.DB.Mechanical.Space backSpace=null;
 				XYZ facingDirection = fi.FacingOrientation;
-				XYZ facingPoint = point1 + facingDirection * distanceFromPoint;
-				SetSpace(ref spaceTemp, element1, facingPoint, insertDocument);
-				XYZ backPoint = point1 + facingDirection * -1.0 * distanceFromPoint;
-				SetSpace(ref space2Temp, element1, backPoint, insertDocument);
+				XYZ facingPoint = locationPoint + facingDirection * distanceFromPoint;
+				SetSpace(ref facingSpace, element, facingPoint, insertDocument);
+				XYZ backPoint = locationPoint + facingDirection * -1.0 * distanceFromPoint;
+				SetSpace(ref backSpace, element, backPoint, insertDocument);
 				// When only one side finds a space, that side wins.
-				if (space2Temp == null && spaceTemp != null)
-					space = spaceTemp;
-				else if (spaceTemp == null && space2Temp != null)
-					space = space2Temp;
-				else if (spaceTemp != null && space2Temp != null)
+				if (backSpace == null && facingSpace != null)
+					space = facingSpace;
+				else if (facingSpace == null && backSpace != null)
+					space = backSpace;
+				else if (facingSpace != null && backSpace != null)
 				{
 					if (fi != null)
 					{
@@ -1344,11 +1344,11 @@ namespace BelveTra.ElementExtentions
 						// direction and every other category takes the facing side.
 						if (fi.Category != null && fi.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows)
 						{
-							space = space2Temp;
+							space = backSpace;
 							return;
 						}
 					}
-					space = spaceTemp;
+					space = facingSpace;
 				}
 				else
 				{
@@ -3072,18 +3072,18 @@ namespace BelveTra.ElementExtentions
 								{
 									Line line = ml.GeometryCurve as Line;
 									XYZ vector = VectorUtils.GetVectorOfCurve(line);
-									XYZ vector2 = new XYZ(0, 0, 1);
+									XYZ zAxis = new XYZ(0, 0, 1);
 									// The line direction crossed with the Z axis gives a
 									// horizontal normal. For a line along (1,0,0), the result is
 									// (0,-1,0). The rooms are probed 1 unit out on each side of
 									// the midpoint.
-									XYZ vector3 = vector.CrossProduct(vector2);
+									XYZ horizontalNormal = vector.CrossProduct(zAxis);
 									XYZ linePoint = CurveUtils.GetMiddlePointOfCurve(line);
-									XYZ pointFromLine = linePoint + vector3 * 1;
+									XYZ pointFromLine = linePoint + horizontalNormal * 1;
 									Autodesk.Revit.DB.Architecture.Room room1 = null;
 									Autodesk.Revit.DB.Architecture.Room room2 = null;
 									room1 = ml.Document.GetRoomAtPoint(pointFromLine);
-									pointFromLine = linePoint + vector3 * (-1);
+									pointFromLine = linePoint + horizontalNormal * (-1);
 									room2 = ml.Document.GetRoomAtPoint(pointFromLine);
 									// A missing room on either side marks the line as a boundary
 									// to the outside. This branch returns localized labels, unlike
