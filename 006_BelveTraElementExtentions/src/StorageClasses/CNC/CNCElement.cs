@@ -1369,16 +1369,16 @@ namespace BelveTra.ElementExtentions.StorageClasses.CNC
                 {
                     // The reach is computed twice, once toward each end of both curves, giving how
                     // far the sloped crossing extends before and after the connection point.
-                    XYZ mid = CurveUtils.GetEndPoint(member.CurveOfInstance, 0);
-                    Line memberCurveOfInstance = LineUtils.NewLineBound(mid, connectedMember.PointOfInstance);
-                    XYZ midConnected = CurveUtils.GetEndPoint(connectedMember.CurveOfInstance, 0);
-                    Line connectedMemberCurveOfInstance = LineUtils.NewLineBound(connectedMember.PointOfInstance, midConnected);
+                    XYZ memberEnd = CurveUtils.GetEndPoint(member.CurveOfInstance, 0);
+                    Line memberCurveOfInstance = LineUtils.NewLineBound(memberEnd, connectedMember.PointOfInstance);
+                    XYZ connectedMemberEnd = CurveUtils.GetEndPoint(connectedMember.CurveOfInstance, 0);
+                    Line connectedMemberCurveOfInstance = LineUtils.NewLineBound(connectedMember.PointOfInstance, connectedMemberEnd);
                     double reachTowardStart = CalculateDistanceFromConnection(connectedMember, member, memberCurveOfInstance, connectedMemberCurveOfInstance);
                     bool doubleCommand = false;
-                    mid = CurveUtils.GetEndPoint(member.CurveOfInstance, 1);
-                    memberCurveOfInstance = LineUtils.NewLineBound(mid, connectedMember.PointOfInstance);
-                    midConnected = CurveUtils.GetEndPoint(connectedMember.CurveOfInstance, 1);
-                    connectedMemberCurveOfInstance = LineUtils.NewLineBound(connectedMember.PointOfInstance, midConnected);
+                    memberEnd = CurveUtils.GetEndPoint(member.CurveOfInstance, 1);
+                    memberCurveOfInstance = LineUtils.NewLineBound(memberEnd, connectedMember.PointOfInstance);
+                    connectedMemberEnd = CurveUtils.GetEndPoint(connectedMember.CurveOfInstance, 1);
+                    connectedMemberCurveOfInstance = LineUtils.NewLineBound(connectedMember.PointOfInstance, connectedMemberEnd);
                     double reachTowardEnd;
                     if (!(connectedMemberCurveOfInstance is null))
                     {
