@@ -23,7 +23,7 @@ namespace BelveTra.ElementExtentions
         /// </summary>
         /// <param name="connectorSymbol">Fitting family symbol</param>
         /// <param name="onlyHorizontalConnectors">If true, only connectors with normals parallel to XY plane will be used</param>
-        public static void InsertFittingConnectors(Connector mainConnector, FamilySymbol connectorSymbol, Document document, FlowDirectionType direction, FormExitCodes connectionType, bool onlyHorizontalConnectors, ref FamilyInstance fittingInstance, ref Connector connected2, bool check2SpaceElement = false)
+        public static void InsertFittingConnectors(Connector mainConnector, FamilySymbol connectorSymbol, Document document, FlowDirectionType direction, FormExitCodes connectionType, bool onlyHorizontalConnectors, ref FamilyInstance fittingInstance, ref Connector connectedConnector, bool check2SpaceElement = false)
         {
             // Each step after creation sits in its own try block, so a failed rotation or move
             // still lets the following steps run. The fitting can end up placed but unconnected.
@@ -60,9 +60,9 @@ namespace BelveTra.ElementExtentions
 
                                 fittingInstance = CreateFamilyInstanceUtils.NewFamilyInstance(document, origin, connectorSymbol);
 
-                                // connected2 is set before the fitting is rotated and connected,
+                                // connectedConnector is set before the fitting is rotated and connected,
                                 // so it holds the connector even when later steps fail.
-                                connected2 = conn;
+                                connectedConnector = conn;
 
                                 List<Connector> fittingConnectors = ConnectorUtils.GetElementsMepConnectors(fittingInstance);
                                 try
@@ -113,13 +113,13 @@ namespace BelveTra.ElementExtentions
             )
         {
             FamilyInstance fittingInstance = null;
-            Connector connected2 = null;
-            InsertFittingConnectorsWithDirectionVectorOfConnector(elements, connectorSymbol, document, direction, connectionType, onlyHorizontalConnectors, ref fittingInstance, ref connected2);
+            Connector connectedConnector = null;
+            InsertFittingConnectorsWithDirectionVectorOfConnector(elements, connectorSymbol, document, direction, connectionType, onlyHorizontalConnectors, ref fittingInstance, ref connectedConnector);
         }
 
         /// <summary>
         /// Inserts a fitting on every connector that matches direction on each element with a
-        /// level. fittingInstance and connected2 end up holding only the last fitting placed.
+        /// level. fittingInstance and connectedConnector end up holding only the last fitting placed.
         /// </summary>
         public static void InsertFittingConnectorsWithDirectionVectorOfConnector(
             List<Element> elements,
@@ -129,7 +129,7 @@ namespace BelveTra.ElementExtentions
             FormExitCodes connectionType,
             bool onlyHorizontalConnectors,
             ref FamilyInstance fittingInstance,
-            ref Connector connected2,
+            ref Connector connectedConnector,
             bool check2SpaceElement = false
             )
         {
@@ -174,7 +174,7 @@ namespace BelveTra.ElementExtentions
 
                                                             fittingInstance = CreateFamilyInstanceUtils.NewFamilyInstance(document, origin, connectorSymbol);
 
-                                                            connected2 = conn;
+                                                            connectedConnector = conn;
 
                                                             List<Connector> fittingConnectors = ConnectorUtils.GetElementsMepConnectors(fittingInstance);
                                                             try
