@@ -62,13 +62,13 @@ namespace BelveTra.SplitExtentions.Utilities
 			{
 				newC = curve.Clone();
 
-				var cc = curve.SplitCurve(startpoint);
-				if (cc != null)
-					newC = cc[1];
+				var parts = curve.SplitCurve(startpoint);
+				if (parts != null)
+					newC = parts[1];
 
-				cc = newC.SplitCurve(endpoint);
-				if (cc != null)
-					newC = cc[0];
+				parts = newC.SplitCurve(endpoint);
+				if (parts != null)
+					newC = parts[0];
 			}
 
 			return newC;
@@ -227,11 +227,11 @@ namespace BelveTra.SplitExtentions.Utilities
 			List<Curve> crvs = new List<Curve>();
 			// Each half is split from its outer end, so the leftover pieces meet at the middle and
 			// are balanced below.
-			List<Curve> ff = GetSplitedCurveBySpacingFromStart (GetNewCurve (curve, 0, 0.5), spacing, startEndSpacing);
-			List<Curve> fs = GetSplitedCurveBySpacingFromEnd (GetNewCurve (curve, 0.5, 1), spacing, startEndSpacing);
+			List<Curve> startHalfCurves = GetSplitedCurveBySpacingFromStart (GetNewCurve (curve, 0, 0.5), spacing, startEndSpacing);
+			List<Curve> endHalfCurves = GetSplitedCurveBySpacingFromEnd (GetNewCurve (curve, 0.5, 1), spacing, startEndSpacing);
 
-			Curve c1 = ff.Last();
-			Curve c2 = fs.First();
+			Curve c1 = startHalfCurves.Last();
+			Curve c2 = endHalfCurves.First();
 
 			// When the middle pieces are not a full spacing, they are either regrown so the left
 			// one is exactly spacing, or merged into one line when the combined length is too
@@ -242,19 +242,19 @@ namespace BelveTra.SplitExtentions.Utilities
 				if (((c1.Length + c2.Length) > spacing) && rest >= LineUtils.ShortCurveTolerance)
 				{
 					double dif = spacing - c1.Length;
-					ff[ff.Count - 1] = CurveUtils.LenthenCurve(c1, 0, dif);
-					fs[0] = CurveUtils.LenthenCurve(c2, -1 * dif, 0);
+					startHalfCurves[startHalfCurves.Count - 1] = CurveUtils.LenthenCurve(c1, 0, dif);
+					endHalfCurves[0] = CurveUtils.LenthenCurve(c2, -1 * dif, 0);
 				} else
 				{
 					// The merged piece is always a straight Line, even for an Arc source.
 					Line ln = Line.CreateBound(c1.GetEndPoint(0), c2.GetEndPoint(1));
-					ff[ff.Count - 1] = ln;
-					fs.Remove(c2);
+					startHalfCurves[startHalfCurves.Count - 1] = ln;
+					endHalfCurves.Remove(c2);
 				}
 			}
 
-			crvs.AddRange(ff);
-			crvs.AddRange (fs);
+			crvs.AddRange(startHalfCurves);
+			crvs.AddRange (endHalfCurves);
 			return crvs;
 
 		}
@@ -289,11 +289,11 @@ namespace BelveTra.SplitExtentions.Utilities
 			Curve endHole = GetNewCurve(curve, endholePara, 1);
 
 			List<Curve> centerSegs = GetSplitedCurveBySpacingFromEnd(centerHole, spacing);
-			Curve ccc = GetNewCurve(curve, startHole, endholePara);
+			Curve centerSegment = GetNewCurve(curve, startHole, endholePara);
 			List<Curve> endSegs = GetSplitedCurveBySpacingFromStart(endHole, spacing);
 
 			crvs.AddRange(centerSegs);
-			crvs.Add(ccc);
+			crvs.Add(centerSegment);
 			crvs.AddRange(endSegs);
 
 
@@ -355,7 +355,7 @@ namespace BelveTra.SplitExtentions.Utilities
 				// unchanged, and any exception returns null.
 				if (segments.IsNullOrEmptyIList() == false && segments.Count > 2)
 				{
-					Curve cc = c.Clone();
+					Curve remainingCurve = c.Clone();
 					XYZ vector = c.GetVectorOfCurve();
 
 					int gaps = segments.Count - 1;
@@ -368,29 +368,29 @@ namespace BelveTra.SplitExtentions.Utilities
 
 					// The first cut takes one piece plus half a gap. Middle cuts take a piece plus
 					// a full gap, and the tail keeps the remainder.
-					double point = (smallerSegL + (gap / 2)) / cc.ApproximateLength;
+					double point = (smallerSegL + (gap / 2)) / remainingCurve.ApproximateLength;
 
 					List<Curve> rslt = new List<Curve>();
 
 					
-					XYZ midpoint = cc.Evaluate(point, true);
-					var parts = cc.SplitCurve(midpoint);
+					XYZ midpoint = remainingCurve.Evaluate(point, true);
+					var parts = remainingCurve.SplitCurve(midpoint);
 					rslt.Add(parts[0]);
-					cc = parts[1];
+					remainingCurve = parts[1];
 
 					for (int i = 1; i < segments.Count - 1; i++)
 					{
-						point = (smallerSegL + gap) / cc.ApproximateLength;
-						midpoint = cc.Evaluate(point, true);
-						parts = cc.SplitCurve(midpoint);
+						point = (smallerSegL + gap) / remainingCurve.ApproximateLength;
+						midpoint = remainingCurve.Evaluate(point, true);
+						parts = remainingCurve.SplitCurve(midpoint);
 						if (parts != null)
 						{
 							rslt.Add(parts[0]);
-							cc = parts[1];
+							remainingCurve = parts[1];
 						}
 					}
 
-					rslt.Add(cc);
+					rslt.Add(remainingCurve);
 
 					return rslt;
 				} else if (segments.IsNullOrEmptyIList() == false)
