@@ -337,24 +337,24 @@ namespace BelveTra.SplitExtentions.Utilities
 
                 var isStudInCenterNeeded = IsStudInCenterNeeded(distanceBetween, spacingType, dist, offsetLeft, offsetRight, allowCenterForFreeBoth);
 
-                int nr = CalculateNumberOfStudsLeft(distanceBetween, offsetLeft, spacingType, out leftOver, isStudInCenterNeeded, distL);
+                int numberOfStuds = CalculateNumberOfStudsLeft(distanceBetween, offsetLeft, spacingType, out leftOver, isStudInCenterNeeded, distL);
 
                 // If the start-to-center distance is shorter than one spacing but the whole curve
                 // is longer, one stud is still placed so that the left side is not left empty.
-                if (nr == 0 && distL < distanceBetween && !isStudInCenterNeeded)
+                if (numberOfStuds == 0 && distL < distanceBetween && !isStudInCenterNeeded)
                 {
                     if (dist > distanceBetween)
                     {
                         // With ifSingleStudPlaceFromRight, the full left distance becomes the
                         // leftover so the right side can make up for it.
-                        if (nr == 0 & ifSingleStudPlaceFromRight)
+                        if (numberOfStuds == 0 & ifSingleStudPlaceFromRight)
                         {
                             leftOver = distL;
                         }
-                        nr = 1;
+                        numberOfStuds = 1;
                     }
                 }
-                var returnList = LayoutPoints(layoutC, nr, offsetLeft, linDistBetween, startPoint, leftDir);
+                var returnList = LayoutPoints(layoutC, numberOfStuds, offsetLeft, linDistBetween, startPoint, leftDir);
                 if (isStudInCenterNeeded)
                 {
                     returnList.Add(centerPoint);
@@ -510,11 +510,11 @@ namespace BelveTra.SplitExtentions.Utilities
                 var dist = layoutC.GetDistanceOnSurface(startPoint, endPoint);
                 var distL = layoutC.GetDistanceOnSurface(endPoint, centerPoint);
 
-                int nr = CalculateNumberOfStudsRight(distanceBetween, offsetRight, spacingType, leftLeftover, ref distL);
+                int numberOfStuds = CalculateNumberOfStudsRight(distanceBetween, offsetRight, spacingType, leftLeftover, ref distL);
 
-                if (nr > 0)
+                if (numberOfStuds > 0)
                 {
-                    return LayoutPoints(layoutC, nr, offsetRight, linDistBetween, endPoint, rightDir);
+                    return LayoutPoints(layoutC, numberOfStuds, offsetRight, linDistBetween, endPoint, rightDir);
                 }
             }
             return null;
@@ -577,16 +577,16 @@ namespace BelveTra.SplitExtentions.Utilities
         /// from that first point, not from the previous one. Any exception returns the points made
         /// so far.
         /// </summary>
-        private static List<XYZ> LayoutPoints(Curve layoutC, int nr, double offsetFromStart, double offset, XYZ startPoint, XYZ pushDir)
+        private static List<XYZ> LayoutPoints(Curve layoutC, int numberOfPoints, double offsetFromStart, double offset, XYZ startPoint, XYZ pushDir)
         {
             var listOfPoints = new List<XYZ>();
             try
             {
                 XYZ pointOnC = layoutC.OffsetPointOnCurve(startPoint, pushDir, offsetFromStart);
                 listOfPoints.Add(pointOnC);
-                if (nr > 1)
+                if (numberOfPoints > 1)
                 {
-                    for (int j = 1; j < nr; j++)
+                    for (int j = 1; j < numberOfPoints; j++)
                     {
                         listOfPoints.Add(layoutC.OffsetPointOnCurve(pointOnC, pushDir, j * offset));
                     }
