@@ -25,11 +25,11 @@ namespace BelveTra.SplitExtentions.Utilities
             , LayoutCurvePersistanceSchema curvePersistanceSchema, LayerType layerType)
         {
             // Select roof
-            List<HostAndTransform> ss = RoofUtilities.GetSelectedOrPromptIncludingLinked(docH.ActiveUiDocument);
-            if (!CollectionUtils.IsNullOrEmptyIList(ss))
+            List<HostAndTransform> selectedHosts = RoofUtilities.GetSelectedOrPromptIncludingLinked(docH.ActiveUiDocument);
+            if (!CollectionUtils.IsNullOrEmptyIList(selectedHosts))
             {
                 List<HostSplitM> roofs = new List<HostSplitM>();
-                foreach (HostAndTransform hostGt in ss)
+                foreach (HostAndTransform hostGt in selectedHosts)
                     if (hostGt.Host is FootPrintRoof)
                     {
                         HostSplitM r = RoofToPanelsSplit.CreateRoofHostSplitModel
@@ -93,11 +93,11 @@ namespace BelveTra.SplitExtentions.Utilities
             try
             {
                 DocumentContainer docH = new DocumentContainer(uiApp);
-                List<HostSplitM> ss = GetSelectedRoofs(docH, true, showMessageIfOriginalRoofNotFound);
-                if (!CollectionUtils.IsNullOrEmptyIList(ss))
+                List<HostSplitM> selectedRoofs = GetSelectedRoofs(docH, true, showMessageIfOriginalRoofNotFound);
+                if (!CollectionUtils.IsNullOrEmptyIList(selectedRoofs))
                 {
                     List<RoofAnalyzer> hostAnalyzers = new List<RoofAnalyzer>();
-                    foreach (HostSplitM hostModel in ss)
+                    foreach (HostSplitM hostModel in selectedRoofs)
                     {
                         // Analyzers always work on the top layer, whatever layer the model was
                         // built with.
@@ -125,21 +125,21 @@ namespace BelveTra.SplitExtentions.Utilities
             try
             {
                 List<HostInfo> hostInfos = infoPersistance.GetAll(docH.Doc);
-                List<HostSplitMSelectionData> ss = GetOrSelectHostObjectWithPersistance(docH, hostInfos, hostCategory, message
+                List<HostSplitMSelectionData> selectionData = GetOrSelectHostObjectWithPersistance(docH, hostInfos, hostCategory, message
                                                                                          , false, null);
-                if (!CollectionUtils.IsNullOrEmptyIList(ss))
+                if (!CollectionUtils.IsNullOrEmptyIList(selectionData))
                 {
-                    List<HostSplitM> hss = new List<HostSplitM>();
-                    foreach (HostSplitMSelectionData r in ss)
+                    List<HostSplitM> hostSplitModels = new List<HostSplitM>();
+                    foreach (HostSplitMSelectionData r in selectionData)
                     {
                         HostSplitM hs = ExtractOriginalHost(docH, r, layerType, hostInfos, infoPersistance, curvePersistanceSchema, storeOriginalSelectionData, showMessageIfOriginalRoofNotFound);
                         // One unresolved host aborts the whole batch and returns null, so callers
                         // never get a partial list.
                         if (hs == null)
                             return null;
-                        hss.Add(hs);
+                        hostSplitModels.Add(hs);
                     }
-                    return hss;
+                    return hostSplitModels;
                 }
             }
             catch
