@@ -183,13 +183,13 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
 
                                 List<Curve> insertLenToLC = new List<Curve>();
 
-                                var tempCurves = segments.FirstOrDefault()
+                                var partsAtInsertStart = segments.FirstOrDefault()
                                     .SplitCurve(insertSp);
 
-                                if (tempCurves != null)
+                                if (partsAtInsertStart != null)
                                 {
-                                    adjustedSplitCurves.Add(tempCurves.FirstOrDefault());
-                                    insertLenToLC.Add(tempCurves.Last());
+                                    adjustedSplitCurves.Add(partsAtInsertStart.FirstOrDefault());
+                                    insertLenToLC.Add(partsAtInsertStart.Last());
                                 }
 
                                 // Skips past the segment holding insertSp, whose far part is
@@ -219,18 +219,18 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
                                     insertLenToLC[0] = insertLenToLC[0].CreateReversed();
                                 }
 
-                                var tempCurves2 = insertLenToLC[0].SplitCurve(insertEp);
+                                var partsAtInsertEnd = insertLenToLC[0].SplitCurve(insertEp);
 
-                                if (tempCurves2 != null)
+                                if (partsAtInsertEnd != null)
                                 {
-                                    adjustedSplitCurves.Add(tempCurves2.FirstOrDefault());
+                                    adjustedSplitCurves.Add(partsAtInsertEnd.FirstOrDefault());
 
-                                    if (tempCurves2.Count > 1)
+                                    if (partsAtInsertEnd.Count > 1)
                                     {
                                         // What remains past insertEp goes back into the list right
                                         // after the last consumed segment, so the range taken next
                                         // starts with it.
-                                        args.Curves.Insert(index + 1, tempCurves2.LastOrDefault());
+                                        args.Curves.Insert(index + 1, partsAtInsertEnd.LastOrDefault());
                                     }
                                 }
 
