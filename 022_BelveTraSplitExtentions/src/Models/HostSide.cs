@@ -209,9 +209,9 @@ namespace BelveTra.SplitExtentions.Models
                 {
                     try
                     {
-                        var ar = SidePanels.FindAll(x => !string.IsNullOrWhiteSpace(x.CreatedElementGUID)).Select(x => x.CreatedElementGUID).ToList();
-                        if (!CollectionUtils.IsNullOrEmptyIList(ar))
-                            ret.AddRange(ar);
+                        var createdElementGuids = SidePanels.FindAll(x => !string.IsNullOrWhiteSpace(x.CreatedElementGUID)).Select(x => x.CreatedElementGUID).ToList();
+                        if (!CollectionUtils.IsNullOrEmptyIList(createdElementGuids))
+                            ret.AddRange(createdElementGuids);
                     }
                     catch
                     {
@@ -435,22 +435,22 @@ namespace BelveTra.SplitExtentions.Models
                 throw new ArgumentNullException("guid");
             try
             {
-                var com = new LineByDirectionComparer(GetActualLRV(mainPanel), null);
-                var sps = SidePanels.OrderBy(sp => (Autodesk.Revit.DB.Line)sp.LayoutProfile.LeftSideCurves.Select(c=>
+                var comparer = new LineByDirectionComparer(GetActualLRV(mainPanel), null);
+                var sortedSidePanels = SidePanels.OrderBy(sp => (Autodesk.Revit.DB.Line)sp.LayoutProfile.LeftSideCurves.Select(c=>
                 {
                     if (c.ModelCurveCurve is Autodesk.Revit.DB.Line ln)
                         return ln as Curve;
                     return LineUtils.NewLineBound(CurveUtils.GetEndPoint(c.ModelCurveCurve, 0), CurveUtils.GetEndPoint(c.ModelCurveCurve, 1));
                 }
-                ).FirstOrDefault(), com).ToList();
-                var meSp = sps.Find(sp => sp.GUID == guid);
-                if (meSp != null)
+                ).FirstOrDefault(), comparer).ToList();
+                var sidePanel = sortedSidePanels.Find(sp => sp.GUID == guid);
+                if (sidePanel != null)
                 {
-                    var index = sps.IndexOf(meSp);
-                    if (rightHand && index != sps.Count - 1)
-                        return sps[index + 1];
+                    var index = sortedSidePanels.IndexOf(sidePanel);
+                    if (rightHand && index != sortedSidePanels.Count - 1)
+                        return sortedSidePanels[index + 1];
                     else if (!rightHand && index != 0)
-                        return sps[index - 1];
+                        return sortedSidePanels[index - 1];
                 }
             }
             catch 

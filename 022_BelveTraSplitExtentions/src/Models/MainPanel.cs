@@ -67,13 +67,13 @@ namespace BelveTra.SplitExtentions.Models
                 {
                     try
                     {
-                        List<string> gs = SidePanels
+                        List<string> createdElementGuids = SidePanels
                                             .FindAll(x => !string.IsNullOrWhiteSpace(x.CreatedElementGUID))
                                             .Select(x => x.CreatedElementGUID)
                                             .ToList();
-                        if (!CollectionUtils.IsNullOrEmptyIList(gs))
+                        if (!CollectionUtils.IsNullOrEmptyIList(createdElementGuids))
                         {
-                            guids.AddRange(gs);
+                            guids.AddRange(createdElementGuids);
                         }
                     }
                     catch { }
