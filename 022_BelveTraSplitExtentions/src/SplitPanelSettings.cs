@@ -138,13 +138,13 @@ namespace BelveTra.SplitExtentions
         {
             // The as-cast also gives null when the stored object is another type. Either way
             // defaults are used, so Open never returns null.
-            var obj = AppDomainUtils.ApplicationData.DeserializeXml(typeof(SplitPanelSettings), FileName) as SplitPanelSettings;
-            if (obj == null)
+            var settings = AppDomainUtils.ApplicationData.DeserializeXml(typeof(SplitPanelSettings), FileName) as SplitPanelSettings;
+            if (settings == null)
             {
-                obj = new SplitPanelSettings();
+                settings = new SplitPanelSettings();
             }
 
-            return obj;
+            return settings;
         }
 
         public void Save()

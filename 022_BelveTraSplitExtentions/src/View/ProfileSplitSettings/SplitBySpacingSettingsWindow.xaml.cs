@@ -62,9 +62,9 @@ namespace BelveTra.SplitExtentions.View.ProfileSplitSettings
         {
             DialogResult = b;
 
-            var frm = this.DataContext as ViewModelBase;
-            if (frm != null)
-               { frm.Close -= CloseView; }
+            var viewModel = this.DataContext as ViewModelBase;
+            if (viewModel != null)
+               { viewModel.Close -= CloseView; }
             Closed -= OptionsMainView_Closed;
             Close();
         }
@@ -75,9 +75,9 @@ namespace BelveTra.SplitExtentions.View.ProfileSplitSettings
         /// </summary>
         private void OptionsMainView_Closed(object sender, EventArgs e)
         {
-            var frm = this.DataContext as ViewModelBase;
-            if (frm != null)
-                frm.Close -= CloseView;
+            var viewModel = this.DataContext as ViewModelBase;
+            if (viewModel != null)
+                viewModel.Close -= CloseView;
         }
 
 
