@@ -99,7 +99,7 @@ namespace BelveTra.SplitExtentions.Models
                                 double depth = double.MinValue;
                                 double height = double.MinValue;
                                 SystemOpeningUtilities.GetWidthAndHeight(insert as FamilyInstance, ref depth, ref height);
-                                XYZ location = (insert.GetLocationPoint() as LocationPoint).Point;
+                                XYZ location = insert.GetLocationPoint().Point;
                                 XYZ normal = hostObjectDirection;
                                 // On an arc wall the tangent changes along the curve, so the
                                 // normal is taken at the insert's projected point. If no plane is

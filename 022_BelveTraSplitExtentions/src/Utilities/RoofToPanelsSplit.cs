@@ -252,7 +252,7 @@ namespace BelveTra.SplitExtentions.Utilities
                                 {
                                     var curvesOfCreatedRoof = modelCurveArray.ToList();
 
-                                    var lp = ProjectionUtils.PointsProjectionOnPlane(p, curvesOfCreatedRoof.Select(x => (x as ModelCurve).GeometryCurve)
+                                    var lp = ProjectionUtils.PointsProjectionOnPlane(p, curvesOfCreatedRoof.Select(x => x.GeometryCurve)
                                         .ToList()
                                         .GetPointsOfCurves())
                                         .FindPoint(XYZ.BasisZ);
@@ -285,8 +285,8 @@ namespace BelveTra.SplitExtentions.Utilities
                                             // after projecting them onto the same horizontal plane
                                             // as the source edge, with a tolerance of 0.0001 in
                                             // either direction.
-                                            var curveOfCreatedRoof = curvesOfCreatedRoof.Find(x => (x as ModelCurve).GeometryCurve.IsCurvesEqualAnyDirection(curveForSlopeP, 0.0001) ||
-                                                ProjectionUtils.CurveProjectionOnPlane((x as ModelCurve).GeometryCurve, pForSlopePoint)
+                                            var curveOfCreatedRoof = curvesOfCreatedRoof.Find(x => x.GeometryCurve.IsCurvesEqualAnyDirection(curveForSlopeP, 0.0001) ||
+                                                ProjectionUtils.CurveProjectionOnPlane(x.GeometryCurve, pForSlopePoint)
                                                     .IsCurvesEqualAnyDirection(curveForSlopeP, 0.0001));
 
                                             if (curveOfCreatedRoof != null)
