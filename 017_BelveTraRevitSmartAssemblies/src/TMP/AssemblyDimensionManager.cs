@@ -166,22 +166,22 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
 
                 try
                 {
-                    var rebarDimensions = new List<DimensionInfo>();
-                    rebarDimensions.AddRange(dim);
-                    rebarDimensions.AddRange(bottomDimensions);
+                    var widthDimensions = new List<DimensionInfo>();
+                    widthDimensions.AddRange(dim);
+                    widthDimensions.AddRange(bottomDimensions);
 
-                    var mainElementDimensions = new List<DimensionInfo>();
-                    mainElementDimensions.AddRange(dp.BottomOrRightDimensions);
-                    mainElementDimensions.AddRange(dp.TopOrLeftDimensions);
-                    mainElementDimensions.AddRange(dpb.BottomOrRightDimensions);
-                    mainElementDimensions.AddRange(dpb.TopOrLeftDimensions);
+                    var heightDimensions = new List<DimensionInfo>();
+                    heightDimensions.AddRange(dp.BottomOrRightDimensions);
+                    heightDimensions.AddRange(dp.TopOrLeftDimensions);
+                    heightDimensions.AddRange(dpb.BottomOrRightDimensions);
+                    heightDimensions.AddRange(dpb.TopOrLeftDimensions);
 
                     var allDimensions = new List<DimensionInfo>();
-                    allDimensions.AddRange(rebarDimensions);
-                    allDimensions.AddRange(mainElementDimensions);
+                    allDimensions.AddRange(widthDimensions);
+                    allDimensions.AddRange(heightDimensions);
 
                     // The smart dimension entries are appended last, so the annotater and the
-                    // splits see rebar, main element and smart dimensions together.
+                    // splits see width, height and smart dimensions together.
                     allDimensions.AddRange(smh.GetByMeasureDimensions());
                     
                     try
@@ -202,7 +202,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                             GetlastDimensionPlanes(el, dim, bottomDimensions, new DimensionsPair(dp, dpb)).ToFourBoundingPlanes(), 
                             view, _detailLineStyleSetter, _documentParameterProvider);
 
-                        createdTags.AddRange(dann.CreateTextNotesJoinCornersAndTexNoteLines(mainElement, allDimensions, rebarDimensions, mainElementDimensions));
+                        createdTags.AddRange(dann.CreateTextNotesJoinCornersAndTexNoteLines(mainElement, allDimensions, widthDimensions, heightDimensions));
                     }
                     catch
                     {

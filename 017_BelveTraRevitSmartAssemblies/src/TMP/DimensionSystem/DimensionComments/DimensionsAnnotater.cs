@@ -34,10 +34,10 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.DimensionComments
         }
 
         /// <summary>
-        /// Returns the notes and lines made. Rebar and main element dimensions are annotated like
+        /// Returns the notes and lines made. Width and height dimensions are annotated like
         /// the others when they measure other elements; a dimension with no side is not.
         /// </summary>
-        public List<Element> CreateTextNotesJoinCornersAndTexNoteLines(Element mainElement, List<DimensionInfo> allDimensions, List<DimensionInfo> rebarDimensions, List<DimensionInfo> mainElementDimensions)
+        public List<Element> CreateTextNotesJoinCornersAndTexNoteLines(Element mainElement, List<DimensionInfo> allDimensions, List<DimensionInfo> widthDimensions, List<DimensionInfo> heightDimensions)
         {
             var created = new List<Element>();
             var doc = _view.Document;
