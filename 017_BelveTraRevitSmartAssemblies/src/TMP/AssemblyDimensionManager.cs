@@ -57,23 +57,23 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
 
                 var mfr = new List<FaceAndReference>();
                 var bottomDimensions = new List<DimensionInfo>();
-                // dim collects the top width dimensions and bottomDimensions the bottom ones; the
-                // placeholder references and cache produced here feed the side and rebar stages
-                // below.
-                var dim = CreateDetailSectionDimensionsWidth(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, out bottomDimensions, pv, out mfr, out var topLine, out var bottomLine, cache, topview);
+                // topDimensions collects the top width dimensions and bottomDimensions the bottom
+                // ones; the placeholder references and cache produced here feed the side and rebar
+                // stages below.
+                var topDimensions = CreateDetailSectionDimensionsWidth(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, out bottomDimensions, pv, out mfr, out var topLine, out var bottomLine, cache, topview);
 
-                Line rebarPlaceholderLineTop = null;
-                Line rebarPlaceholderLineBottom = null;
+                Line leftLine = null;
+                Line rightLine = null;
 
-                DimensionsPair dp = new DimensionsPair();
-                DimensionsPair dpb = new DimensionsPair();
+                DimensionsPair dimsLeft = new DimensionsPair();
+                DimensionsPair dimsRight = new DimensionsPair();
 
                 List<FaceAndReference> sr = new List<FaceAndReference>();
 
                 var sdSettingsPersister = new DimensionSettingsPersister();
                 SmartAssembliesToSmartDimensionsHellper smh = new SmartAssembliesToSmartDimensionsHellper(sdSettingsPersister, view, _documentParameterProvider);
 
-                DimensionPersister dp1 = null;
+                DimensionPersister persister = null;
 
                 try
                 {
@@ -82,20 +82,20 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                     // The literal 0 asks for the first side pass and 1 for the second; each fills
                     // its own placeholder line and reference list, which the smart and rebar
                     // placement read next.
-                    dp = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, dim, pv, 0, out rebarPlaceholderLineTop, out sr, mfr, cache);
+                    dimsLeft = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, topDimensions, pv, 0, out leftLine, out sr, mfr, cache);
 
-                    dpb = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, bottomDimensions, pv, 1, out rebarPlaceholderLineBottom, out srb, mfr, cache);
+                    dimsRight = CreateSIDEDimensions(c, view, elements, mainElement, _config.Settings.DistanceFromElementFactor, bottomDimensions, pv, 1, out rightLine, out srb, mfr, cache);
 
-                    // dp1 stays null if this call throws, which is why the split stage later saves
-                    // through dp1 with a null check.
-                    smh.PlaceSmartDimensionsInPlaceholders(view, dim, bottomDimensions, dp, dpb, topLine, bottomLine, rebarPlaceholderLineTop, rebarPlaceholderLineBottom, mainElement, _settings, out dp1);
+                    // persister stays null if this call throws, which is why the split stage later
+                    // saves through persister with a null check.
+                    smh.PlaceSmartDimensionsInPlaceholders(view, topDimensions, bottomDimensions, dimsLeft, dimsRight, topLine, bottomLine, leftLine, rightLine, mainElement, _settings, out persister);
                     
-                    AddSmartDimensionTagsToCreatedCollection(createdTags, bottomDimensions, dim, dp, dpb);
+                    AddSmartDimensionTagsToCreatedCollection(createdTags, bottomDimensions, topDimensions, dimsLeft, dimsRight);
                     
-                    ret.AddRange(dp.TopOrLeftDimensions.Select(x=>x.Dimension));
-                    ret.AddRange(dp.BottomOrRightDimensions.Select(x => x.Dimension));
-                    ret.AddRange(dpb.TopOrLeftDimensions.Select(x => x.Dimension));
-                    ret.AddRange(dpb.BottomOrRightDimensions.Select(x => x.Dimension));
+                    ret.AddRange(dimsLeft.TopOrLeftDimensions.Select(x=>x.Dimension));
+                    ret.AddRange(dimsLeft.BottomOrRightDimensions.Select(x => x.Dimension));
+                    ret.AddRange(dimsRight.TopOrLeftDimensions.Select(x => x.Dimension));
+                    ret.AddRange(dimsRight.BottomOrRightDimensions.Select(x => x.Dimension));
                 }
                 catch
                 {
@@ -108,19 +108,19 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 // switched off for rebars, so the two placements never both run.
                 if (!_config.Settings.RebarSettings.UseSmartDimensionCofiguration)
                 {
-                    PlaceRebarDimensionsInPlaceholders(view, dim, bottomDimensions, dp, dpb, topLine, bottomLine, rebarPlaceholderLineTop, rebarPlaceholderLineBottom, mfr, sr, rebarDimensionType, createdTags, ret);
+                    PlaceRebarDimensionsInPlaceholders(view, topDimensions, bottomDimensions, dimsLeft, dimsRight, topLine, bottomLine, leftLine, rightLine, mfr, sr, rebarDimensionType, createdTags, ret);
                 }
 
                 try
                 {
                     // Removing entries with no dimension comes before the shifts and the Id
                     // lookups below, because those read x.Dimension without a null check.
-                    dim.RemoveAll(x => x.Dimension == null);
+                    topDimensions.RemoveAll(x => x.Dimension == null);
                     bottomDimensions.RemoveAll(x => x.Dimension == null);
-                    dp.BottomOrRightDimensions.RemoveAll(x => x.Dimension == null);
-                    dp.TopOrLeftDimensions.RemoveAll(x => x.Dimension == null);
-                    dpb.BottomOrRightDimensions.RemoveAll(x => x.Dimension == null);
-                    dpb.TopOrLeftDimensions.RemoveAll(x => x.Dimension == null);
+                    dimsLeft.BottomOrRightDimensions.RemoveAll(x => x.Dimension == null);
+                    dimsLeft.TopOrLeftDimensions.RemoveAll(x => x.Dimension == null);
+                    dimsRight.BottomOrRightDimensions.RemoveAll(x => x.Dimension == null);
+                    dimsRight.TopOrLeftDimensions.RemoveAll(x => x.Dimension == null);
                 }
                 catch
                 {
@@ -130,9 +130,9 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 {
                     // Each group is pushed away from the element along its own side: top up,
                     // bottom down, and the side pairs right or left by which list they are in.
-                    if (dim.Count > 0)
+                    if (topDimensions.Count > 0)
                     {
-                        ShiftDimensionsInPlace(dim, view.UpDirection, view);
+                        ShiftDimensionsInPlace(topDimensions, view.UpDirection, view);
                     }
 
                     if (bottomDimensions.Count > 0)
@@ -140,24 +140,24 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                         ShiftDimensionsInPlace(bottomDimensions, view.UpDirection.Negate(), view);
                     }
 
-                    if (dp.BottomOrRightDimensions.Count > 0)
+                    if (dimsLeft.BottomOrRightDimensions.Count > 0)
                     {
-                        ShiftDimensionsInPlace(dp.BottomOrRightDimensions, view.RightDirection, view);
+                        ShiftDimensionsInPlace(dimsLeft.BottomOrRightDimensions, view.RightDirection, view);
                     }
 
-                    if (dp.TopOrLeftDimensions.Count > 0)
+                    if (dimsLeft.TopOrLeftDimensions.Count > 0)
                     {
-                        ShiftDimensionsInPlace(dp.TopOrLeftDimensions, view.RightDirection.Negate(), view);
+                        ShiftDimensionsInPlace(dimsLeft.TopOrLeftDimensions, view.RightDirection.Negate(), view);
                     }
 
-                    if (dpb.BottomOrRightDimensions.Count > 0)
+                    if (dimsRight.BottomOrRightDimensions.Count > 0)
                     {
-                        ShiftDimensionsInPlace(dpb.BottomOrRightDimensions, view.RightDirection, view);
+                        ShiftDimensionsInPlace(dimsRight.BottomOrRightDimensions, view.RightDirection, view);
                     }
 
-                    if (dpb.TopOrLeftDimensions.Count > 0)
+                    if (dimsRight.TopOrLeftDimensions.Count > 0)
                     {
-                        ShiftDimensionsInPlace(dpb.TopOrLeftDimensions, view.RightDirection.Negate(), view);
+                        ShiftDimensionsInPlace(dimsRight.TopOrLeftDimensions, view.RightDirection.Negate(), view);
                     }
                 }
                 catch
@@ -167,14 +167,14 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                 try
                 {
                     var widthDimensions = new List<DimensionInfo>();
-                    widthDimensions.AddRange(dim);
+                    widthDimensions.AddRange(topDimensions);
                     widthDimensions.AddRange(bottomDimensions);
 
                     var heightDimensions = new List<DimensionInfo>();
-                    heightDimensions.AddRange(dp.BottomOrRightDimensions);
-                    heightDimensions.AddRange(dp.TopOrLeftDimensions);
-                    heightDimensions.AddRange(dpb.BottomOrRightDimensions);
-                    heightDimensions.AddRange(dpb.TopOrLeftDimensions);
+                    heightDimensions.AddRange(dimsLeft.BottomOrRightDimensions);
+                    heightDimensions.AddRange(dimsLeft.TopOrLeftDimensions);
+                    heightDimensions.AddRange(dimsRight.BottomOrRightDimensions);
+                    heightDimensions.AddRange(dimsRight.TopOrLeftDimensions);
 
                     var allDimensions = new List<DimensionInfo>();
                     allDimensions.AddRange(widthDimensions);
@@ -198,8 +198,8 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                         }
 
                         var dann = new DimensionsAnnotater(_settings,
-                            GetElementPlanes(el, dim, bottomDimensions, new DimensionsPair(dp, dpb), view).ToFourBoundingPlanes(), 
-                            GetlastDimensionPlanes(el, dim, bottomDimensions, new DimensionsPair(dp, dpb)).ToFourBoundingPlanes(), 
+                            GetElementPlanes(el, topDimensions, bottomDimensions, new DimensionsPair(dimsLeft, dimsRight), view).ToFourBoundingPlanes(), 
+                            GetlastDimensionPlanes(el, topDimensions, bottomDimensions, new DimensionsPair(dimsLeft, dimsRight)).ToFourBoundingPlanes(), 
                             view, _detailLineStyleSetter, _documentParameterProvider);
 
                         createdTags.AddRange(dann.CreateTextNotesJoinCornersAndTexNoteLines(mainElement, allDimensions, widthDimensions, heightDimensions));
@@ -254,7 +254,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                                 // replace the source dimension, after which its Id can no longer
                                 // be matched.
                                 var allIndex = allDimensions.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
-                                var topIndex = dim.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
+                                var topIndex = topDimensions.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
                                 var bottomIndex = bottomDimensions.FindIndex(x => x.Dimension.Id == sd.Dimension.Id);
                                 
                                 var changedAfterMove = SplitDimensionOnEqualitySettings.SplitByEquality(new List<Dimension>() { sd.Dimension }, view, smartDimensionInfo.SplitSettings);
@@ -266,15 +266,15 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
                                     if (allIndex != -1)
                                         allDimensions.RemoveAt(allIndex);
                                     if (topIndex != -1)
-                                        dim.RemoveAt(topIndex);
+                                        topDimensions.RemoveAt(topIndex);
                                     if (bottomIndex != -1)
                                         bottomDimensions.RemoveAt(bottomIndex);
 
                                     // New pieces receive the source dimension's stored settings
-                                    // and are saved through dp1, so they stay linked as smart
+                                    // and are saved through persister, so they stay linked as smart
                                     // dimensions.
                                     changedAfterMove.ForEach(newDim => sdSettingsProvider.SetValue(newDim, smartDimensionInfo));
-                                    dp1?.SaveDimensions(changedAfterMove);
+                                    persister?.SaveDimensions(changedAfterMove);
 
                                     ret.AddRange(changedAfterMove);
                                 }
@@ -308,7 +308,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP
 
                 // Top and bottom dimensions are added only here, after splitting has removed any
                 // source dimensions that were replaced, so those are not returned twice.
-                ret.AddRange(dim.Select(x =>x.Dimension).ToList());
+                ret.AddRange(topDimensions.Select(x =>x.Dimension).ToList());
                 ret.AddRange(bottomDimensions.Select(x => x.Dimension).ToList());
                 ret.AddRange(smh.GetByMeasureDimensions().Select(x => x.Dimension));
             }
