@@ -829,8 +829,8 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                 {
                     Dimension dimS = null;
                     Document doc = rInfo.RebarOrRebarInSystem.Document;
-                    List<Curve> rLins = GetRebarCenterLines(rInfo);
-                    rLins = rLins.FindAll(x => x is Line).ToList();
+                    List<Curve> rebarCenterLines = GetRebarCenterLines(rInfo);
+                    rebarCenterLines = rebarCenterLines.FindAll(x => x is Line).ToList();
                     List<Line> geLinesAll = new List<Line>();
                     // Geometry is read in this view with references so that the lines can be used
                     // as dimension references. Lines that are not visible are included too.
@@ -845,7 +845,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                             geLinesAll = geElemSolid.OfType<Line>().ToList();
                         }
                         List<Line> geLines = new List<Line>();
-                        foreach (var rCurve in rLins)
+                        foreach (var rCurve in rebarCenterLines)
                         {
                             Line ll = rCurve as Line;
                             // Keeps only the geometry lines that match a straight centerline.
@@ -885,13 +885,13 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
         /// Single-bar entry: right-angled bars get real dimensions, and all others get length text
         /// notes, which return null.
         /// </summary>
-        private Dimension DimensionSingleRebar(RebarPredimensionInfo rInfo, DimensionsPair dp, DimensionsPair dpOposite, bool measureWidth, Document doc, ref List<Line> geLinesAll, ref List<Line> geLines2, XYZ vectTocross, List<RebarPredimensionInfo> allRebarsInDimension)
+        private Dimension DimensionSingleRebar(RebarPredimensionInfo rInfo, DimensionsPair dp, DimensionsPair dpOposite, bool measureWidth, Document doc, ref List<Line> geLinesAll, ref List<Line> geLines, XYZ vectTocross, List<RebarPredimensionInfo> allRebarsInDimension)
         {
             try
             {
-                if (IsAllLines90Degree(geLines2))
+                if (IsAllLines90Degree(geLines))
                 {
-                    return DimensionSingleRebar90Degree(rInfo, dp, dpOposite, measureWidth, doc, ref geLinesAll, ref geLines2, vectTocross, allRebarsInDimension);
+                    return DimensionSingleRebar90Degree(rInfo, dp, dpOposite, measureWidth, doc, ref geLinesAll, ref geLines, vectTocross, allRebarsInDimension);
                 }
                 else
                 {
@@ -906,17 +906,17 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
         /// True when each segment is perpendicular to the next one, and for a single segment. An
         /// exception returns false, which sends the bar to the text note path.
         /// </summary>
-        private bool IsAllLines90Degree(List<Line> geLines2)
+        private bool IsAllLines90Degree(List<Line> geLines)
         {
             try
             {
-                if (geLines2.Count == 1)
+                if (geLines.Count == 1)
                 {
                     return true;
                 }
-                for (int i = 1; i <= geLines2.Count - 1; i++)
+                for (int i = 1; i <= geLines.Count - 1; i++)
                 {
-                    if (!LineUtils.IsLinesPerpendicular(geLines2[i - 1], geLines2[i]))
+                    if (!LineUtils.IsLinesPerpendicular(geLines[i - 1], geLines[i]))
                     {
                         return false;
                     }
@@ -933,14 +933,14 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
         /// nearest perpendicular geometry line at their free end. A segment is dimensioned only
         /// when those two reference lines are collinear, as with the legs of a U.
         /// </summary>
-        private Dimension DimensionSingleRebar90Degree(RebarPredimensionInfo rInfo, DimensionsPair dp, DimensionsPair dpOposite, bool measureWidth, Document doc, ref List<Line> geLinesAll, ref List<Line> geLines2, XYZ vectTocross, List<RebarPredimensionInfo> allRebarsInDimension)
+        private Dimension DimensionSingleRebar90Degree(RebarPredimensionInfo rInfo, DimensionsPair dp, DimensionsPair dpOposite, bool measureWidth, Document doc, ref List<Line> geLinesAll, ref List<Line> geLines, XYZ vectTocross, List<RebarPredimensionInfo> allRebarsInDimension)
         {
-            int count = geLines2.Count;
+            int count = geLines.Count;
             for (int i = 0; i < count; i++)
             {
                 // The segment lists are read again on every pass, while count stays fixed from the
                 // list passed in.
-                geLines2 = GetLinesWithRefereneceEqualToRebarCenterlines(rInfo, measureWidth, rInfo.Position);
+                geLines = GetLinesWithRefereneceEqualToRebarCenterlines(rInfo, measureWidth, rInfo.Position);
                 geLinesAll = GetAlllinesInGeometry(rInfo);
                 Reference rRef1 = null;
                 Reference rRef2 = null;
@@ -948,35 +948,35 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                 Line wLine2 = null;
                 // A single straight bar has no neighbours, so both ends come from perpendicular
                 // lines in the bar geometry.
-                if (i == 0 && i == geLines2.Count - 1)
+                if (i == 0 && i == geLines.Count - 1)
                 {
-                    rRef1 = Get90DegreeIntersectons(doc, geLinesAll, geLines2[i], 0, out wLine);
-                    rRef2 = Get90DegreeIntersectons(doc, geLinesAll, geLines2[i], 1, out wLine2);
+                    rRef1 = Get90DegreeIntersectons(doc, geLinesAll, geLines[i], 0, out wLine);
+                    rRef2 = Get90DegreeIntersectons(doc, geLinesAll, geLines[i], 1, out wLine2);
                 }
                 else if (i == 0)
                 {
-                    rRef1 = Get90DegreeIntersectons(doc, geLinesAll, geLines2[i], 0, out wLine);
-                    rRef2 = geLines2[i + 1].Reference;
-                    wLine2 = geLines2[i + 1];
+                    rRef1 = Get90DegreeIntersectons(doc, geLinesAll, geLines[i], 0, out wLine);
+                    rRef2 = geLines[i + 1].Reference;
+                    wLine2 = geLines[i + 1];
                 }
-                else if (i == geLines2.Count - 1)
+                else if (i == geLines.Count - 1)
                 {
-                    rRef1 = geLines2[i - 1].Reference;
-                    wLine = geLines2[i - 1];
-                    rRef2 = Get90DegreeIntersectons(doc, geLinesAll, geLines2[i], 1, out wLine2);
+                    rRef1 = geLines[i - 1].Reference;
+                    wLine = geLines[i - 1];
+                    rRef2 = Get90DegreeIntersectons(doc, geLinesAll, geLines[i], 1, out wLine2);
                 }
                 else
                 {
-                    rRef1 = geLines2[i - 1].Reference;
-                    rRef2 = geLines2[i + 1].Reference;
-                    wLine = geLines2[i - 1];
-                    wLine2 = geLines2[i + 1];
+                    rRef1 = geLines[i - 1].Reference;
+                    rRef2 = geLines[i + 1].Reference;
+                    wLine = geLines[i - 1];
+                    wLine2 = geLines[i + 1];
                 }
                 if (rRef1 != null && rRef2 != null)
                 {
                     if (CurveUtils.IsCollinearCurves(wLine, wLine2))
                     {
-                        Line wLine3 = LineUtils.NewLineBound(CurveUtils.GetEndPoint(geLines2[i], 0), CurveUtils.GetEndPoint(geLines2[i], 1));
+                        Line wLine3 = LineUtils.NewLineBound(CurveUtils.GetEndPoint(geLines[i], 0), CurveUtils.GetEndPoint(geLines[i], 1));
 
                         // When the segment is not perpendicular to its references, the dimension
                         // line is rebuilt from a segment end, 10 units long, toward the second
@@ -997,22 +997,22 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                                 // the segment end closer to it marks the outer side of the bar.
                                 Line sllt = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(wLine3, 0) + crossedV * 99999, VectorUtils.GetVector(referenceProjected, anotherEnd));
 
-                                XYZ s1 = CurveUtils.GetEndPoint(geLines2[i], 0);
-                                XYZ e1 = CurveUtils.GetEndPoint(geLines2[i], 1);
+                                XYZ s1 = CurveUtils.GetEndPoint(geLines[i], 0);
+                                XYZ e1 = CurveUtils.GetEndPoint(geLines[i], 1);
 
                                 XYZ s1P = ProjectionUtils.GetPointProjected(sllt, s1);
                                 XYZ e1P = ProjectionUtils.GetPointProjected(sllt, e1);
 
                                 if (e1.DistanceTo(e1P) < s1.DistanceTo(s1P))
                                 {
-                                    wLine3 = LineUtils.NewLineBound(CurveUtils.GetEndPoint(geLines2[i], 1), CurveUtils.GetEndPoint(geLines2[i], 1) + VectorUtils.GetVector(referenceProjected, anotherEnd) * 10);
+                                    wLine3 = LineUtils.NewLineBound(CurveUtils.GetEndPoint(geLines[i], 1), CurveUtils.GetEndPoint(geLines[i], 1) + VectorUtils.GetVector(referenceProjected, anotherEnd) * 10);
                                 }
                             }
                             else
                             {
-                                rRef1 = Get90DegreeIntersectons(doc, geLinesAll, geLines2[i], 0, out wLine);
-                                rRef2 = Get90DegreeIntersectons(doc, geLinesAll, geLines2[i], 1, out wLine2);
-                                wLine3 = LineUtils.NewLineBound(CurveUtils.GetEndPoint(geLines2[i], 0), CurveUtils.GetEndPoint(geLines2[i], 1));
+                                rRef1 = Get90DegreeIntersectons(doc, geLinesAll, geLines[i], 0, out wLine);
+                                rRef2 = Get90DegreeIntersectons(doc, geLinesAll, geLines[i], 1, out wLine2);
+                                wLine3 = LineUtils.NewLineBound(CurveUtils.GetEndPoint(geLines[i], 0), CurveUtils.GetEndPoint(geLines[i], 1));
 
                                 if (CurveUtils.IsCollinearCurves(wLine, wLine2) && LineUtils.IsLinesPerpendicular(wLine3, wLine))
                                 {
@@ -1033,10 +1033,10 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                         XYZ crossVec = vecOfCurve.CrossProduct(vectTocross);
                         // Offsets the dimension line off the bar by the frame distance, on the
                         // side given by the bend-plane normal.
-                        XYZ vv = crossVec * GetDimensionDistanceFromFrame(doc, null, rInfo.V, wLine3, ra, allowSettings.SingleBarInView.DistanceFromElementFactor);
-                        wLine3 = LineUtils.MoveLine(wLine3, vv);
+                        XYZ offset = crossVec * GetDimensionDistanceFromFrame(doc, null, rInfo.V, wLine3, ra, allowSettings.SingleBarInView.DistanceFromElementFactor);
+                        wLine3 = LineUtils.MoveLine(wLine3, offset);
 
-                        bool isSingleRebarOrSingleBarset = geLines2.Count == 1;
+                        bool isSingleRebarOrSingleBarset = geLines.Count == 1;
                         if (isSingleRebarOrSingleBarset)
                         {
                             // A single straight bar can take host faces too, and then it is placed
@@ -1187,8 +1187,8 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                 { }
             }
 
-            List<Curve> rLins = GetRebarCenterLines(rInfo).FindAll(x => x is Line);
-            var rLinesRes = GetLineLengthsIntersected(doc, rLins);
+            List<Curve> rebarCenterLines = GetRebarCenterLines(rInfo).FindAll(x => x is Line);
+            var rLinesRes = GetLineLengthsIntersected(doc, rebarCenterLines);
             for (int i = 0; i < rLinesRes.Count; i++)
             {
                 XYZ midP = CurveUtils.GetMiddlePointOfCurve(rLinesRes[i].Item1);
@@ -1244,42 +1244,42 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
         /// missing intersection falls back to the segment's own endpoint. With a single line the
         /// first branch reads index 1, throws, and an empty list is returned.
         /// </summary>
-        private List<Tuple<Line, double>> GetLineLengthsIntersected(Document doc, List<Curve> geLines2)
+        private List<Tuple<Line, double>> GetLineLengthsIntersected(Document doc, List<Curve> geLines)
         {
             List<Tuple<Line, double>> linesMapped = new List<Tuple<Line, double>>();
             try
             {
-                for (int i = 0; i < geLines2.Count; i++)
+                for (int i = 0; i < geLines.Count; i++)
                 {
                     XYZ p = null;
                     if (i == 0)
                     {
-                        Line l1 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines2[i + 1], 0), VectorUtils.GetVectorOfCurve(geLines2[i + 1]));
-                        Line l2 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines2[i], 0), VectorUtils.GetVectorOfCurve(geLines2[i]));
+                        Line l1 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines[i + 1], 0), VectorUtils.GetVectorOfCurve(geLines[i + 1]));
+                        Line l2 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines[i], 0), VectorUtils.GetVectorOfCurve(geLines[i]));
                         p = IntersectionUtils.GetCurvesIntersectionPoint(l2, l1);
-                        if (p == null) { p = CurveUtils.GetEndPoint(geLines2[i], 1); }
-                        linesMapped.Add(new Tuple<Line, double>(geLines2[i] as Line, (CurveUtils.GetEndPoint(geLines2[i], 0).DistanceTo(p))));
+                        if (p == null) { p = CurveUtils.GetEndPoint(geLines[i], 1); }
+                        linesMapped.Add(new Tuple<Line, double>(geLines[i] as Line, (CurveUtils.GetEndPoint(geLines[i], 0).DistanceTo(p))));
                     }
-                    else if (i != geLines2.Count - 1)
+                    else if (i != geLines.Count - 1)
                     {
-                        Line l0 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines2[i + 1], 0), VectorUtils.GetVectorOfCurve(geLines2[i + 1]));
-                        Line l1 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines2[i], 0), VectorUtils.GetVectorOfCurve(geLines2[i]));
-                        Line l2 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines2[i - 1], 0), VectorUtils.GetVectorOfCurve(geLines2[i - 1]));
+                        Line l0 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines[i + 1], 0), VectorUtils.GetVectorOfCurve(geLines[i + 1]));
+                        Line l1 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines[i], 0), VectorUtils.GetVectorOfCurve(geLines[i]));
+                        Line l2 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines[i - 1], 0), VectorUtils.GetVectorOfCurve(geLines[i - 1]));
                         p = IntersectionUtils.GetCurvesIntersectionPoint(l1, l0);
                         XYZ p2 = IntersectionUtils.GetCurvesIntersectionPoint(l1, l2);
 
-                        if (p == null) { p = CurveUtils.GetEndPoint(geLines2[i], 1); }
-                        if (p2 == null) { p2 = CurveUtils.GetEndPoint(geLines2[i], 0); }
+                        if (p == null) { p = CurveUtils.GetEndPoint(geLines[i], 1); }
+                        if (p2 == null) { p2 = CurveUtils.GetEndPoint(geLines[i], 0); }
 
-                        linesMapped.Add(new Tuple<Line, double>(geLines2[i] as Line, p2.DistanceTo(p)));
+                        linesMapped.Add(new Tuple<Line, double>(geLines[i] as Line, p2.DistanceTo(p)));
                     }
-                    else if (i == geLines2.Count - 1 && i != 0)
+                    else if (i == geLines.Count - 1 && i != 0)
                     {
-                        Line l0 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines2[i - 1], 0), VectorUtils.GetVectorOfCurve(geLines2[i - 1]));
-                        Line l1 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines2[i], 0), VectorUtils.GetVectorOfCurve(geLines2[i]));
+                        Line l0 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines[i - 1], 0), VectorUtils.GetVectorOfCurve(geLines[i - 1]));
+                        Line l1 = LineUtils.NewLineUnbound(CurveUtils.GetEndPoint(geLines[i], 0), VectorUtils.GetVectorOfCurve(geLines[i]));
                         p = IntersectionUtils.GetCurvesIntersectionPoint(l1, l0);
-                        if (p == null) { p = CurveUtils.GetEndPoint(geLines2[i], 0); }
-                        linesMapped.Add(new Tuple<Line, double>(geLines2[i] as Line, (CurveUtils.GetEndPoint(geLines2[i], 1).DistanceTo(p))));
+                        if (p == null) { p = CurveUtils.GetEndPoint(geLines[i], 0); }
+                        linesMapped.Add(new Tuple<Line, double>(geLines[i] as Line, (CurveUtils.GetEndPoint(geLines[i], 1).DistanceTo(p))));
                     }
                 }
             }
@@ -1292,7 +1292,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
         /// line starts as a 10-unit line at the driving curve start, moved out by the frame
         /// distance. It is then swapped for the element's frame line on the bar's side.
         /// </summary>
-        private Dimension DimensionRebarGridBetweenRebars(RebarPredimensionInfo rInfo, DimensionsPair dp, bool measureWidth, Document doc, ref List<Line> geLinesAll, ref List<Line> geLines2, XYZ vectTocross)
+        private Dimension DimensionRebarGridBetweenRebars(RebarPredimensionInfo rInfo, DimensionsPair dp, bool measureWidth, Document doc, ref List<Line> geLinesAll, ref List<Line> geLines, XYZ vectTocross)
         {
             try
             {
@@ -1315,8 +1315,8 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                     }
 
                     Line outLine = LineUtils.NewLineBound(CurveUtils.GetEndPoint(rInfo.RebarDrivingCurve, 0), CurveUtils.GetEndPoint(rInfo.RebarDrivingCurve, 0) + controlDirection * 10);
-                    XYZ vv = controlDirection.CrossProduct(vectTocross) * GetDimensionDistanceFromFrame(doc, null, rInfo.V, outLine, range, allowSettings.SingleBarInView.DistanceFromElementFactor);
-                    outLine = LineUtils.MoveLine(outLine, vv);
+                    XYZ offset = controlDirection.CrossProduct(vectTocross) * GetDimensionDistanceFromFrame(doc, null, rInfo.V, outLine, range, allowSettings.SingleBarInView.DistanceFromElementFactor);
+                    outLine = LineUtils.MoveLine(outLine, offset);
 
                     if (VectorUtils.IsVectorsEqualAnySide(rInfo.V.RightDirection, outLine.Direction))
                     {
@@ -1600,14 +1600,14 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
         /// Returns the normal of the plane of the first two segments. With fewer than two segments
         /// the view direction is used.
         /// </summary>
-        private static XYZ GetVecToCross(View v, List<Line> geLines2)
+        private static XYZ GetVecToCross(View v, List<Line> geLines)
         {
             XYZ vectTocross = v.ViewDirection;
             try
             {
-                if (geLines2.Count > 1)
+                if (geLines.Count > 1)
                 {
-                    return VectorUtils.GetVectorOfCurve(geLines2[0]).CrossProduct(VectorUtils.GetVectorOfCurve(geLines2[1]));
+                    return VectorUtils.GetVectorOfCurve(geLines[0]).CrossProduct(VectorUtils.GetVectorOfCurve(geLines[1]));
                 }
             }
             catch { }
@@ -1665,10 +1665,10 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
             {
                 List<Line> geLinesAll = GetAlllinesInGeometry(rInfo, useView);
 
-                List<Curve> rLins = GetRebarCenterLines(rInfo);
-                rLins = rLins.FindAll(x => x is Line);
+                List<Curve> rebarCenterLines = GetRebarCenterLines(rInfo);
+                rebarCenterLines = rebarCenterLines.FindAll(x => x is Line);
 
-                foreach (var rCurve in rLins)
+                foreach (var rCurve in rebarCenterLines)
                 {
                     Line ll = rCurve as Line;
                     Line l = geLinesAll.Find(x => LineUtils.AreLinesEqual(ll, x));
