@@ -1206,8 +1206,7 @@ namespace BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.HostedElements.Reba
                 {
                     if (dimensionTextNoteType != null)
                     {
-                        Element ele = textNote;
-                        ele.ChangeTypeId(dimensionTextNoteType.Id);
+                        textNote.ChangeTypeId(dimensionTextNoteType.Id);
                     }
 
                     // Regenerates so the note reflects its new type before its height is read
