@@ -521,13 +521,13 @@ namespace BelveTra.Revit.SmartAssemblies.SmartDimensions
             {
                 // The tag is moved by the same vector as its dimension, so it keeps its offset
                 // from the dimension line.
-                var xyz = MoveDimensionToPosition(dim, positionLine, viewPlaneNormal);
+                var translation = MoveDimensionToPosition(dim, positionLine, viewPlaneNormal);
 
                 var tag = tags?.FirstOrDefault(x => x.Dimension.Id == dim.Id);
 
                 if (tag != null)
                 {
-                    ElementTransformUtils.MoveElement(dim.Document, tag.Tag.Id, xyz);
+                    ElementTransformUtils.MoveElement(dim.Document, tag.Tag.Id, translation);
                 }
             }
             catch
@@ -538,7 +538,7 @@ namespace BelveTra.Revit.SmartAssemblies.SmartDimensions
 
         public static XYZ MoveDimensionToPosition(Dimension dim, Line positionLine, XYZ viewPlaneNormal)
         {
-            XYZ xyz = XYZ.Zero;
+            XYZ translation = XYZ.Zero;
 
             try
             {
@@ -556,14 +556,14 @@ namespace BelveTra.Revit.SmartAssemblies.SmartDimensions
                 // the move should bring the dimension line 3 ft down onto it.
                 var direction = VectorUtils.GetVector(dimstPoint, ProjectionUtils.GetPointProjectedPerpendicular(positionLineUnBound, dimstPoint));
 
-                xyz = direction * distance;
+                translation = direction * distance;
 
-                ElementTransformUtils.MoveElement(dim.Document, dim.Id, xyz);
+                ElementTransformUtils.MoveElement(dim.Document, dim.Id, translation);
             }
             catch { }
 
             // If any step fails, the zero vector is returned, and the tag is then moved by zero.
-            return xyz;
+            return translation;
         }
 
         public IEnumerable<DimensionInfo> GetByMeasureDimensions()
