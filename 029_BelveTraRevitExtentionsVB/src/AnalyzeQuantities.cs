@@ -690,18 +690,18 @@ namespace BelveTra.Revit.Extentions.VB
                             }
 
                             ProgressUtilities.ShowProgressByMlCode("messageUpdatingLegend");
-                            List<Element> array = ArrayWithoutAssociate("H", direction, t.Columns.Count - numOfGFs);
+                            List<Element> arrayedFamily = ArrayWithoutAssociate("H", direction, t.Columns.Count - numOfGFs);
 
 
                             ProgressUtilities.Hide();
                             //*** 添加图例块族构件 
-                            oLegendBlock.Family.AddArrayed(array);
+                            oLegendBlock.Family.AddArrayed(arrayedFamily);
 
                             //*** 将数据表dtData的表头填写到图例块各文本构件中
-                            SetTextNoteFromDataTable(array, ref t, numOfGFs);
+                            SetTextNoteFromDataTable(arrayedFamily, ref t, numOfGFs);
 
                             //*** 将数据表dtData的明细行从对应的列的首行开始填写到图例块各构件构件中 
-                            List<Element> array2 = array;
+                            List<Element> array2 = arrayedFamily;
                             DataTable dtData = _dsData.Tables["Elements"];
                             SetLegendComponentsFromDataTable(array2, ref t, ref dtData, numOfGFs);
                         }
@@ -732,11 +732,11 @@ namespace BelveTra.Revit.Extentions.VB
                             }
                             int numOfGFs = myCategories.GroupingFields.Count;
                             ProgressUtilities.ShowProgressByMlCode("messageUpdatingLegend");
-                            List<Element> array = ArrayWithoutAssociate("H", direction, myCategories.GroupingFields.Count);
+                            List<Element> arrayedGrouping = ArrayWithoutAssociate("H", direction, myCategories.GroupingFields.Count);
                             ProgressUtilities.Hide();
-                            oLegendBlock.Grouping.AddArrayed(array);
+                            oLegendBlock.Grouping.AddArrayed(arrayedGrouping);
                             myCategories.SetCaptions4GroupingFieldsField(sd.dgData);
-                            SetTextNoteFromGroupingFields(array, myCategories);
+                            SetTextNoteFromGroupingFields(arrayedGrouping, myCategories);
                         }
                     }
                     else if (Operators.CompareString(formArrayForm.ExitCode, "Vertical", false) == 0)
@@ -828,7 +828,7 @@ namespace BelveTra.Revit.Extentions.VB
 
                             //*** 获取图例块构件Quantity的最小重复行数
                             int rowCount = t.Rows.Count + (dtLevels.Rows.Count * 5) + 5;
-                            List<Element> array = null;
+                            List<Element> arrayedQuantity = null;
                             // The row budget is checked before anything is arrayed. Hitting the
                             // limit rolls back the sub-transaction and returns without reopening
                             // the array dialog.
@@ -842,9 +842,9 @@ namespace BelveTra.Revit.Extentions.VB
                             try
                             {
                                 ProgressUtilities.ShowProgressByMlCode("messageUpdatingLegend");
-                                array = ArrayWithoutAssociate("V", dDistance, rowCount);
+                                arrayedQuantity = ArrayWithoutAssociate("V", dDistance, rowCount);
                                 ProgressUtilities.Hide();
-                                oLegendBlock.Quantity.AddArrayed(array);
+                                oLegendBlock.Quantity.AddArrayed(arrayedQuantity);
                             }
                             catch (Exception objException)
                             {
@@ -855,7 +855,7 @@ namespace BelveTra.Revit.Extentions.VB
                                 ProjectData.ClearProjectError();
                                 return;
                             }
-                            if (array != null)
+                            if (arrayedQuantity != null)
                             {
                                 string currentLevel;
                                 string oldLevel;
@@ -865,7 +865,7 @@ namespace BelveTra.Revit.Extentions.VB
                                 Dictionary<int, Element> DetailItems = new Dictionary<int, Element>();
 
 
-                                this.GetLegendElements(array, ref ComponentList, ref TextList, ref DetailItems);
+                                this.GetLegendElements(arrayedQuantity, ref ComponentList, ref TextList, ref DetailItems);
                                 // Text elements are bucketed into legend rows using half the
                                 // vertical spacing as the tolerance.
                                 agaElementsLocationPoints oLocationPoints = new agaElementsLocationPoints(TextList, (Math.Abs(dDistance) / 2.0));
@@ -1512,25 +1512,25 @@ namespace BelveTra.Revit.Extentions.VB
             oLegendBlock.Family.SelectSelected(_uiApp.ActiveUIDocument);
             double dDistance = GetDirectiondistance("H");
             int numOfGFs = oChoosedCategories.GroupingFields.Count;
-            List<Element> array = ArrayWithoutAssociate("H", dDistance, table2.Columns.Count - numOfGFs);
+            List<Element> arrayedFamily = ArrayWithoutAssociate("H", dDistance, table2.Columns.Count - numOfGFs);
             //*** 添加图例块族构件
-            oLegendBlock.Family.AddArrayed(array);
+            oLegendBlock.Family.AddArrayed(arrayedFamily);
 
             //*** 将数据表dtData的表头填写到图例块各文本构件中
-            SetTextNoteFromDataTable(array, ref t, numOfGFs);
+            SetTextNoteFromDataTable(arrayedFamily, ref t, numOfGFs);
 
             //*** 将数据表dtData的明细行从对应的列的首行开始填写到图例块各构件构件中 
-            List<Element> array2 = array;
+            List<Element> array2 = arrayedFamily;
             var t2 = _dsData.Tables["Elements"];
             SetLegendComponentsFromDataTable(array2, ref t, ref t2, numOfGFs);
 
             oLegendBlock.Grouping.SelectSelected(_uiApp.ActiveUIDocument);
-            double num = GetDirectiondistance("H") * -1.0;
-            List<Element> array3 = ArrayWithoutAssociate("H", num, oChoosedCategories.GroupingFields.Count);
-            oLegendBlock.Grouping.AddArrayed(array3);
+            double groupingDirection = GetDirectiondistance("H") * -1.0;
+            List<Element> arrayedGrouping = ArrayWithoutAssociate("H", groupingDirection, oChoosedCategories.GroupingFields.Count);
+            oLegendBlock.Grouping.AddArrayed(arrayedGrouping);
 
             oChoosedCategories.SetCaptions4GroupingFieldsField(oDataGridView);
-            SetTextNoteFromGroupingFields(array3, oChoosedCategories);
+            SetTextNoteFromGroupingFields(arrayedGrouping, oChoosedCategories);
         }
 
         /// <summary>

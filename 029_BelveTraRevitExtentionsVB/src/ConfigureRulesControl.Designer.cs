@@ -163,28 +163,28 @@ internal partial class ConfigureRulesControl : global::System.Windows.Forms.User
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         set
         {
-            global::System.Windows.Forms.DataGridViewCellEventHandler obj1 = dgData_CellValueChanged;
-            global::System.Windows.Forms.DataGridViewDataErrorEventHandler obj2 = dgData_DataError;
-            global::System.Windows.Forms.DataGridViewRowsAddedEventHandler obj3 = dgData_RowsAdded;
-            global::System.Windows.Forms.DataGridViewCellCancelEventHandler obj4 = dgData_RowValidating;
-            global::System.Windows.Forms.KeyEventHandler obj5 = dgData_KeyUp;
+            global::System.Windows.Forms.DataGridViewCellEventHandler cellValueChangedHandler = dgData_CellValueChanged;
+            global::System.Windows.Forms.DataGridViewDataErrorEventHandler dataErrorHandler = dgData_DataError;
+            global::System.Windows.Forms.DataGridViewRowsAddedEventHandler rowsAddedHandler = dgData_RowsAdded;
+            global::System.Windows.Forms.DataGridViewCellCancelEventHandler rowValidatingHandler = dgData_RowValidating;
+            global::System.Windows.Forms.KeyEventHandler keyUpHandler = dgData_KeyUp;
             if (_dgData is not null)
             {
-                _dgData.CellValueChanged -= obj1;
-                _dgData.DataError -= obj2;
-                _dgData.RowsAdded -= obj3;
-                _dgData.RowValidating -= obj4;
-                _dgData.KeyUp -= obj5;
+                _dgData.CellValueChanged -= cellValueChangedHandler;
+                _dgData.DataError -= dataErrorHandler;
+                _dgData.RowsAdded -= rowsAddedHandler;
+                _dgData.RowValidating -= rowValidatingHandler;
+                _dgData.KeyUp -= keyUpHandler;
             }
 
             _dgData = value;
             if (_dgData is not null)
             {
-                _dgData.CellValueChanged += obj1;
-                _dgData.DataError += obj2;
-                _dgData.RowsAdded += obj3;
-                _dgData.RowValidating += obj4;
-                _dgData.KeyUp += obj5;
+                _dgData.CellValueChanged += cellValueChangedHandler;
+                _dgData.DataError += dataErrorHandler;
+                _dgData.RowsAdded += rowsAddedHandler;
+                _dgData.RowValidating += rowValidatingHandler;
+                _dgData.KeyUp += keyUpHandler;
             }
         }
     }
@@ -202,19 +202,19 @@ internal partial class ConfigureRulesControl : global::System.Windows.Forms.User
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         set
         {
-            global::System.Windows.Forms.TreeViewEventHandler obj1 = tvFilterData_AfterSelect;
-            global::System.Windows.Forms.TreeViewCancelEventHandler obj2 = tvFilterData_BeforeExpand;
+            global::System.Windows.Forms.TreeViewEventHandler afterSelectHandler = tvFilterData_AfterSelect;
+            global::System.Windows.Forms.TreeViewCancelEventHandler beforeExpandHandler = tvFilterData_BeforeExpand;
             if (_tvFilterData is not null)
             {
-                _tvFilterData.AfterSelect -= obj1;
-                _tvFilterData.BeforeExpand -= obj2;
+                _tvFilterData.AfterSelect -= afterSelectHandler;
+                _tvFilterData.BeforeExpand -= beforeExpandHandler;
             }
 
             _tvFilterData = value;
             if (_tvFilterData is not null)
             {
-                _tvFilterData.AfterSelect += obj1;
-                _tvFilterData.BeforeExpand += obj2;
+                _tvFilterData.AfterSelect += afterSelectHandler;
+                _tvFilterData.BeforeExpand += beforeExpandHandler;
             }
         }
     }
@@ -232,16 +232,16 @@ internal partial class ConfigureRulesControl : global::System.Windows.Forms.User
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         set
         {
-            global::System.ComponentModel.CancelEventHandler obj = cmData_Opening;
+            global::System.ComponentModel.CancelEventHandler openingHandler = cmData_Opening;
             if (_cmData is not null)
             {
-                _cmData.Opening -= obj;
+                _cmData.Opening -= openingHandler;
             }
 
             _cmData = value;
             if (_cmData is not null)
             {
-                _cmData.Opening += obj;
+                _cmData.Opening += openingHandler;
             }
         }
     }
@@ -259,16 +259,16 @@ internal partial class ConfigureRulesControl : global::System.Windows.Forms.User
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         set
         {
-            global::System.EventHandler obj = miCopy_Click;
+            global::System.EventHandler clickHandler = miCopy_Click;
             if (_menuItemCopy is not null)
             {
-                _menuItemCopy.Click -= obj;
+                _menuItemCopy.Click -= clickHandler;
             }
 
             _menuItemCopy = value;
             if (_menuItemCopy is not null)
             {
-                _menuItemCopy.Click += obj;
+                _menuItemCopy.Click += clickHandler;
             }
         }
     }
@@ -286,16 +286,16 @@ internal partial class ConfigureRulesControl : global::System.Windows.Forms.User
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         set
         {
-            global::System.EventHandler obj = btConfigureGrouping_Click;
+            global::System.EventHandler clickHandler = btConfigureGrouping_Click;
             if (_buttonConfigureGrouping is not null)
             {
-                _buttonConfigureGrouping.Click -= obj;
+                _buttonConfigureGrouping.Click -= clickHandler;
             }
 
             _buttonConfigureGrouping = value;
             if (_buttonConfigureGrouping is not null)
             {
-                _buttonConfigureGrouping.Click += obj;
+                _buttonConfigureGrouping.Click += clickHandler;
             }
         }
     }
@@ -313,16 +313,16 @@ internal partial class ConfigureRulesControl : global::System.Windows.Forms.User
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         set
         {
-            global::System.EventHandler obj = miDelete_Click;
+            global::System.EventHandler clickHandler = miDelete_Click;
             if (_menuItemDelete is not null)
             {
-                _menuItemDelete.Click -= obj;
+                _menuItemDelete.Click -= clickHandler;
             }
 
             _menuItemDelete = value;
             if (_menuItemDelete is not null)
             {
-                _menuItemDelete.Click += obj;
+                _menuItemDelete.Click += clickHandler;
             }
         }
     }

@@ -122,8 +122,8 @@ namespace BelveTra.Revit.Extentions.VB
                     foreach (Line _boundaryLine in boundaryCurves)
                     {
                         var projectedPoint = BelveTra.Geometry.ProjectionUtils.GetPointProjected((Curve)_boundaryLine, famLocation.Point);
-                        double num3 = wallPoint1.DistanceTo(projectedPoint);
-                        if (num3 < wallHost.Width)
+                        double distanceToBoundary = wallPoint1.DistanceTo(projectedPoint);
+                        if (distanceToBoundary < wallHost.Width)
                         {
                             boundaryLine = _boundaryLine;
                             break;
@@ -379,8 +379,8 @@ namespace BelveTra.Revit.Extentions.VB
                     foreach (Line _boundaryLine in boundaryCurves)
                     {
                         var projectedPoint = BelveTra.Geometry.ProjectionUtils.GetPointProjected((Curve)_boundaryLine, familyInstancePoint);
-                        double num3 = wallPoint1.DistanceTo(projectedPoint);
-                        if (num3 < wallHost.Width)
+                        double distanceToBoundary = wallPoint1.DistanceTo(projectedPoint);
+                        if (distanceToBoundary < wallHost.Width)
                         {
                             boundaryLine = _boundaryLine;
                             break;
@@ -545,10 +545,10 @@ namespace BelveTra.Revit.Extentions.VB
             // the room side.
             for (int index3 = 0; index3 <= xyzList.Count - 1; index3++)
             {
-                double num2 = roomPoint.DistanceTo(xyzList[index3]);
-                if (num2 < distance)
+                double hitDistance = roomPoint.DistanceTo(xyzList[index3]);
+                if (hitDistance < distance)
                 {
-                    distance = num2;
+                    distance = hitDistance;
                     oInsertionPoint = xyzList[index3];
                     face1 = faceList1[index3];
                 }

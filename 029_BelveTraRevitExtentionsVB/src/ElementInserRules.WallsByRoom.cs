@@ -114,10 +114,10 @@ namespace BelveTra.Revit.Extentions.VB
 
                     {
                         var withBlock = roomCrvs;
-                        var loopTo1 = withBlock.GetEnumerator();
-                        while (loopTo1.MoveNext())
+                        var curveEnumerator = withBlock.GetEnumerator();
+                        while (curveEnumerator.MoveNext())
                         {
-                            var oLine = (Autodesk.Revit.DB.Line)loopTo1.Current;
+                            var oLine = (Autodesk.Revit.DB.Line)curveEnumerator.Current;
                             var ProjPnt = BelveTra.Geometry.ProjectionUtils.GetPointProjected(oLine, wallLocation);
                             double Distance = elLocPoint1.DistanceTo(ProjPnt);
                             // Takes the first boundary curve whose projection of the element point
@@ -139,7 +139,7 @@ namespace BelveTra.Revit.Extentions.VB
 
                     var iHorzJust = _justification;
                     var iAlign = _layoutRule;
-                    int num = number;
+                    int elementCount = number;
                     double elDepth = 0d;
                     double elHeight = 0d;
                     BelveTra.Revit.Extentions.Common.Controls.RoomData.HellperClasses.RoomWalls.GetWidthAndHeight(rEl, ref elDepth, ref elHeight);
@@ -164,7 +164,7 @@ namespace BelveTra.Revit.Extentions.VB
                     {
                         iHorzJust = BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification.Center;
                         iAlign = BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.LayoutRule.fixedSpacing;
-                        num = 1;
+                        elementCount = 1;
                     }
 
                     var Point = new Autodesk.Revit.DB.XYZ(fmPoint1A.X, fmPoint1A.Y, fmPoint1A.Z);
@@ -244,16 +244,16 @@ namespace BelveTra.Revit.Extentions.VB
                     {
                         if ((_layoutDirection == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.LayoutDirection.forward))
                         {
-                            PointsOnLine = GetPointsOnLine_new(mainLine, 0d, 0d, lastEmpt, num, distance, BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification.Even, ref startExtension, ref endExtension, ref extensionOption);
+                            PointsOnLine = GetPointsOnLine_new(mainLine, 0d, 0d, lastEmpt, elementCount, distance, BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification.Even, ref startExtension, ref endExtension, ref extensionOption);
                         }
                         else if ((_layoutDirection == BelveTra.Revit.Extentions.InsertElements.ByCategory.RulesConfiguration.LayoutDirection.backward))
                         {
-                            PointsOnLine = GetPointsOnLine_new(mainLine, 0d, 0d, lastEmpt, num, distance, BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification.Center, ref startExtension, ref endExtension, ref extensionOption);
+                            PointsOnLine = GetPointsOnLine_new(mainLine, 0d, 0d, lastEmpt, elementCount, distance, BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification.Center, ref startExtension, ref endExtension, ref extensionOption);
                         }
                     }
                     else
                     {
-                        PointsOnLine = GetPointsOnLine_new(mainLine, 0d, 0d, lastEmpt, num, distance, BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification.Left, ref startExtension, ref endExtension, ref extensionOption);
+                        PointsOnLine = GetPointsOnLine_new(mainLine, 0d, 0d, lastEmpt, elementCount, distance, BelveTra.Revit.Extentions.InsertElements.InsertElements.Justification.Left, ref startExtension, ref endExtension, ref extensionOption);
                     }
 
                     if (PointsOnLine is null)

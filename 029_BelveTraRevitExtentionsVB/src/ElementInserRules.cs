@@ -359,8 +359,8 @@ namespace BelveTra.Revit.Extentions.VB
 							double connectionTop = intersections[0].Z + h3.Value;
 							if (connectionTop > dblZzero)
 							{
-								string str = symbol.Name + " UP";
-								FamilySymbol upSymbol = ElementInfoUtils.GetSymbol(family, str);
+								string upSymbolName = symbol.Name + " UP";
+								FamilySymbol upSymbol = ElementInfoUtils.GetSymbol(family, upSymbolName);
 								if (upSymbol != null)
 								{
 									symbol = upSymbol;

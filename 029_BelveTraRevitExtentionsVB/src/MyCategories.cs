@@ -99,14 +99,14 @@ namespace BelveTra.Revit.Extentions.VB
                 return dTable1;
             }
 
-            bool flag1 = false;
+            bool fromCache = false;
             DataTable dTable;
             // SystemCategoriesCache is kept apart from the element-insert cache, so this method
             // always returns the full model category list.
             if (SystemCategoriesCache != null)
             {
                 dTable = MyCategories.SystemCategoriesCache;
-                flag1 = true;
+                fromCache = true;
             }
             else
             {
@@ -142,7 +142,7 @@ namespace BelveTra.Revit.Extentions.VB
             // This branch never stores the table in a cache, so the full list is rebuilt
             // into a new table on every call. The lookup itself is
             // cached in _modelCategoryIds.
-            if (!flag1)
+            if (!fromCache)
             {
                 Autodesk.Revit.DB.Categories categories = document.Settings.Categories;
 
@@ -215,13 +215,13 @@ namespace BelveTra.Revit.Extentions.VB
                 return dTable1;
             }
 
-            bool flag1 = false;
+            bool fromCache = false;
             DataTable dTable;
             // CategoriesCache is used only by this method and FillCategories.
             if (CategoriesCache != null)
             {
                 dTable = MyCategories.CategoriesCache;
-                flag1 = true;
+                fromCache = true;
             }
             else
             {
@@ -252,7 +252,7 @@ namespace BelveTra.Revit.Extentions.VB
             // Only FillCategories stores the table in CategoriesCache, so the fixed set below is
             // read from the document once. After that the cached table is reused and only its
             // "none" row changes.
-            if (!flag1) FillCategories(oDocument, ref dTable);
+            if (!fromCache) FillCategories(oDocument, ref dTable);
             return dTable.Copy();
         }
 
