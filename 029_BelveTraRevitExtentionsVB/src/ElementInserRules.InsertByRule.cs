@@ -159,10 +159,10 @@ namespace BelveTra.Revit.Extentions.VB
 
             // Get Family Symbol
             {
-                var withBlock1 = selectedComponets.Rows;
+                var componentRows = selectedComponets.Rows;
                 int i;
-                var loopTo = withBlock1.Count - 1;
-                for (i = 0; i <= loopTo; i++)
+                var lastRowIndex = componentRows.Count - 1;
+                for (i = 0; i <= lastRowIndex; i++)
                 {
                     var drComponent = selectedComponets.Rows[i];
                     int idSymbol = Conversions.ToInteger(drComponent.Cells["Id"].Value);
@@ -196,10 +196,10 @@ namespace BelveTra.Revit.Extentions.VB
             // Take each compoent
             int j = 0;
             {
-                var withBlock = selectedComponets.Rows;
+                var componentRows = selectedComponets.Rows;
                 int i;
-                var loopTo1 = withBlock.Count - 1;
-                for (i = 0; i <= loopTo1; i++)
+                var lastRowIndex = componentRows.Count - 1;
+                for (i = 0; i <= lastRowIndex; i++)
                 {
                     var drComponent = selectedComponets.Rows[i];
                     try

@@ -55,7 +55,7 @@ namespace BelveTra.Revit.Extentions.VB
             // Each row is one related element. A row is skipped when it lacks a family instance
             // with a location, a level, a host wall, a room, boundary curves or a matching curve.
             int UBound = checked(dtRows.Count - 1);
-            for (int rowcounter = 0, loopTo = UBound; rowcounter <= loopTo; rowcounter = checked(rowcounter + 1))
+            for (int rowcounter = 0, lastRowIndex = UBound; rowcounter <= lastRowIndex; rowcounter = checked(rowcounter + 1))
             {
                 try
                 {
@@ -262,7 +262,7 @@ namespace BelveTra.Revit.Extentions.VB
                     }
 
                     int UBound1 = checked(PointsOnLine.Count - 1);
-                    for (int j = 0, loopTo2 = UBound1; j <= loopTo2; j = checked(j + 1))
+                    for (int j = 0, lastPointIndex = UBound1; j <= lastPointIndex; j = checked(j + 1))
                     {
                         // A failure on one point is swallowed so the remaining points and rows are
                         // still placed.

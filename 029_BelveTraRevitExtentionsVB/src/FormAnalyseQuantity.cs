@@ -812,7 +812,7 @@ namespace BelveTra.Revit.Extentions.VB
             oComponentsData.AcceptChanges();
             // One entry per selected cell. A column that names a family type adds one row per
             // matching symbol. Any other column adds a row holding only the room filter.
-            for (int i = 0, loopTo = dgData.SelectedCells.Count - 1; i <= loopTo; i++)
+            for (int i = 0, lastSelectedCell = dgData.SelectedCells.Count - 1; i <= lastSelectedCell; i++)
             {
                 string roomFilter = GetRoomFilterWithoutId(dgData.SelectedCells[i]);
                 var componentsView = new DataView(oComponentsData, string.Format("FamilyAndType = '{0}'", BelveTra.Revit.Extentions.Utilities.DataSetUtilities.SqlEncode(dgData.Columns[dgData.SelectedCells[i].ColumnIndex].Name)), "", DataViewRowState.CurrentRows);
@@ -851,7 +851,7 @@ namespace BelveTra.Revit.Extentions.VB
             textObjectNum += 1;
             AnalyzeQuantities.SetLegendAnnotationParameters(ref TextList, ref textObjectNum, "");
             int cols1 = _choosedCategories.GroupingFields.Count;
-            for (int i = cols1, loopTo = _dataTable.Columns.Count - 1; i <= loopTo; i++)
+            for (int i = cols1, lastCol = _dataTable.Columns.Count - 1; i <= lastCol; i++)
             {
                 textObjectNum += 1;
                 string c = _dataTable.Columns[i].ColumnName;
@@ -881,7 +881,7 @@ namespace BelveTra.Revit.Extentions.VB
             if (subtotalView.Count == 1)
             {
                 int cols1 = _choosedCategories.GroupingFields.Count;
-                for (int i = cols1, loopTo = _dataTable.Columns.Count - 1; i <= loopTo; i++)
+                for (int i = cols1, lastCol = _dataTable.Columns.Count - 1; i <= lastCol; i++)
                 {
                     textObjectNum += 1;
                     string c = _dataTable.Columns[i].ColumnName;
@@ -906,7 +906,7 @@ namespace BelveTra.Revit.Extentions.VB
             }
 
             int cols1 = _choosedCategories.GroupingFields.Count;
-            for (int i = cols1, loopTo = _dataTable.Columns.Count - 1; i <= loopTo; i++)
+            for (int i = cols1, lastCol = _dataTable.Columns.Count - 1; i <= lastCol; i++)
             {
                 textObjectNum += 1;
                 AnalyzeQuantities.SetLegendAnnotationParameters(ref TextList, ref textObjectNum, "");
@@ -924,7 +924,7 @@ namespace BelveTra.Revit.Extentions.VB
             // Starts after the grouping columns, which are assumed to come first in the grid. The
             // whole grid is rescanned on every row add or remove.
             int firstCol = _choosedCategories.GroupingFields.Count;
-            for (int i = firstCol, loopTo = dgData.ColumnCount - 1; i <= loopTo; i++)
+            for (int i = firstCol, lastCol = dgData.ColumnCount - 1; i <= lastCol; i++)
             {
                 var col = dgData.Columns[i];
                 bool colHasValue = false;
@@ -1072,7 +1072,7 @@ namespace BelveTra.Revit.Extentions.VB
         internal IEnumerable<Autodesk.Revit.DB.Element> GetSelectedElements()
         {   
             var result = new List<Autodesk.Revit.DB.Element>();
-            for (int i = 0, loopTo = dgData.SelectedCells.Count - 1; i <= loopTo; i++)
+            for (int i = 0, lastSelectedCell = dgData.SelectedCells.Count - 1; i <= lastSelectedCell; i++)
             {
                 // Only integer cells, which hold counts, yield elements. An element counted by two
                 // selected cells is added twice.
@@ -1122,9 +1122,9 @@ namespace BelveTra.Revit.Extentions.VB
         public List<Autodesk.Revit.DB.Element> GetGridElements()
         {
             List<Autodesk.Revit.DB.Element> result = new List<Autodesk.Revit.DB.Element>();
-            for (int row = 0, loopTo = dgData.Rows.Count - 1; row <= loopTo; row++)
+            for (int row = 0, lastRow = dgData.Rows.Count - 1; row <= lastRow; row++)
             {
-                for (int col = 0, loopTo1 = dgData.Rows[row].Cells.Count - 1; col <= loopTo1; col++)
+                for (int col = 0, lastCol = dgData.Rows[row].Cells.Count - 1; col <= lastCol; col++)
                 {
                     if (dgData.Rows[row].Cells[col].Value is int)
                     {
@@ -1142,7 +1142,7 @@ namespace BelveTra.Revit.Extentions.VB
         private IEnumerable<int> GetSelectedElementIds()
         {   
             var result = new List<int>();
-            for (int i = 0, loopTo = dgData.SelectedCells.Count - 1; i <= loopTo; i++)
+            for (int i = 0, lastSelectedCell = dgData.SelectedCells.Count - 1; i <= lastSelectedCell; i++)
             {
                 if (dgData.SelectedCells[i].Value is int)
                 {
@@ -1507,7 +1507,7 @@ namespace BelveTra.Revit.Extentions.VB
             // with the same name and order.
             dataGridView.AutoGenerateColumns = false;
             dataGridView.DataSource = dataTable;
-            for (int i = 0, loopTo = dataTable.Columns.Count - 1; i <= loopTo; i++)
+            for (int i = 0, lastCol = dataTable.Columns.Count - 1; i <= lastCol; i++)
             {
                 var col = new DataGridViewTextBoxColumn();
                 col.Name = dataTable.Columns[i].ColumnName;
@@ -1648,7 +1648,7 @@ namespace BelveTra.Revit.Extentions.VB
                     }
 
                     int firstCol = _choosedCategories.GroupingFields.Count;
-                    for (int i = firstCol, loopTo = _dataTable.Columns.Count - 1; i <= loopTo; i++)
+                    for (int i = firstCol, lastCol = _dataTable.Columns.Count - 1; i <= lastCol; i++)
                     {
                         textObjectNum += 1;
                         // Cells are read by table column index. The grid's columns must be in the
@@ -1704,7 +1704,7 @@ namespace BelveTra.Revit.Extentions.VB
                     }
 
                     int firstCol = _choosedCategories.GroupingFields.Count;
-                    for (int i = firstCol, loopTo = _dataTable.Columns.Count - 1; i <= loopTo; i++)
+                    for (int i = firstCol, lastCol = _dataTable.Columns.Count - 1; i <= lastCol; i++)
                     {
                         textObjectNum += 1;
                         AnalyzeQuantities.SetLegendAnnotationParameters(ref FakeList, ref textObjectNum, BelveTra.Revit.Extentions.Utilities.DataSetUtilities.GetStringValue(row[i], ""));

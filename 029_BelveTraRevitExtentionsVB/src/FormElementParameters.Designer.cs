@@ -709,21 +709,21 @@ namespace BelveTra.Revit.Extentions.VB
         private void ForWorkToolStripMenuItem_Click(object sender, EventArgs e)
         {
             int k = dgAvailableParameters.SelectedRows.Count - 1;
-            for (int i = 0, loopTo = k; i <= loopTo; i++)
+            for (int i = 0, lastSelectedRow = k; i <= lastSelectedRow; i++)
                 dgAvailableParameters.SelectedRows[i].Cells["Selected"].Value = "ForWork";
         }
 
         private void ForInfoToolStripMenuItem_Click(object sender, EventArgs e)
         {
             int k = dgAvailableParameters.SelectedRows.Count - 1;
-            for (int i = 0, loopTo = k; i <= loopTo; i++)
+            for (int i = 0, lastSelectedRow = k; i <= lastSelectedRow; i++)
                 dgAvailableParameters.SelectedRows[i].Cells["Selected"].Value = "ForInfo";
         }
 
         private void NotSelectedToolStripMenuItem_Click(object sender, EventArgs e)
         {
             int k = dgAvailableParameters.SelectedRows.Count - 1;
-            for (int i = 0, loopTo = k; i <= loopTo; i++)
+            for (int i = 0, lastSelectedRow = k; i <= lastSelectedRow; i++)
                 dgAvailableParameters.SelectedRows[i].Cells["Selected"].Value = "NotSelected";
         }
 
@@ -839,7 +839,7 @@ namespace BelveTra.Revit.Extentions.VB
 
             int GoToRow = dgSelectedParameters.SelectedRows[0].Index;
             int k = dgSelectedParameters.SelectedRows.Count - 1;
-            for (int i = 0, loopTo = k; i <= loopTo; i++)
+            for (int i = 0, lastSelectedRow = k; i <= lastSelectedRow; i++)
             {
                 if (GoToRow > dgSelectedParameters.SelectedRows[i].Index)
                     GoToRow = dgSelectedParameters.SelectedRows[i].Index;
@@ -873,7 +873,7 @@ namespace BelveTra.Revit.Extentions.VB
 
             int GoToRow = dgSelectedParameters.SelectedRows[0].Index;
             int k = dgSelectedParameters.SelectedRows.Count - 1;
-            for (int i = 0, loopTo = k; i <= loopTo; i++)
+            for (int i = 0, lastSelectedRow = k; i <= lastSelectedRow; i++)
             {
                 if (GoToRow > dgSelectedParameters.SelectedRows[i].Index)
                     GoToRow = dgSelectedParameters.SelectedRows[i].Index;
