@@ -701,9 +701,8 @@ namespace BelveTra.Revit.Extentions.VB
                             SetTextNoteFromDataTable(arrayedFamily, ref t, numOfGFs);
 
                             //*** 将数据表dtData的明细行从对应的列的首行开始填写到图例块各构件构件中 
-                            List<Element> array2 = arrayedFamily;
                             DataTable dtData = _dsData.Tables["Elements"];
-                            SetLegendComponentsFromDataTable(array2, ref t, ref dtData, numOfGFs);
+                            SetLegendComponentsFromDataTable(arrayedFamily, ref t, ref dtData, numOfGFs);
                         }
                     }
                     else if (Operators.CompareString(formArrayForm.ExitCode, "HorizontalGrouping", false) == 0)
@@ -1520,9 +1519,8 @@ namespace BelveTra.Revit.Extentions.VB
             SetTextNoteFromDataTable(arrayedFamily, ref t, numOfGFs);
 
             //*** 将数据表dtData的明细行从对应的列的首行开始填写到图例块各构件构件中 
-            List<Element> array2 = arrayedFamily;
             var t2 = _dsData.Tables["Elements"];
-            SetLegendComponentsFromDataTable(array2, ref t, ref t2, numOfGFs);
+            SetLegendComponentsFromDataTable(arrayedFamily, ref t, ref t2, numOfGFs);
 
             oLegendBlock.Grouping.SelectSelected(_uiApp.ActiveUIDocument);
             double groupingDirection = GetDirectiondistance("H") * -1.0;

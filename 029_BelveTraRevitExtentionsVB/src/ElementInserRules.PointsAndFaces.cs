@@ -391,18 +391,17 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
     internal static HostType TranslateHostTypeName(string hostTypeString)
     {
         HostType result = default;
-        var text = hostTypeString;
-        if (Operators.CompareString(text, Localization.GetString("labelLocationPoint"), false) == 0)
+        if (Operators.CompareString(hostTypeString, Localization.GetString("labelLocationPoint"), false) == 0)
             result = HostType.LocationPoint;
-        else if (Operators.CompareString(text, Localization.GetString("labelLine"), false) == 0)
+        else if (Operators.CompareString(hostTypeString, Localization.GetString("labelLine"), false) == 0)
             result = HostType.Line;
-        else if (Operators.CompareString(text, Localization.GetString("labelCeiling"), false) == 0)
+        else if (Operators.CompareString(hostTypeString, Localization.GetString("labelCeiling"), false) == 0)
             result = HostType.Ceiling;
-        else if (Operators.CompareString(text, Localization.GetString("labelWall"), false) == 0)
+        else if (Operators.CompareString(hostTypeString, Localization.GetString("labelWall"), false) == 0)
             result = HostType.Wall;
-        else if (Operators.CompareString(text, Localization.GetString("labelFace"), false) == 0)
+        else if (Operators.CompareString(hostTypeString, Localization.GetString("labelFace"), false) == 0)
             result = HostType.Face;
-        else if (Operators.CompareString(text, Localization.GetString("labelAreaPlan"), false) == 0) result = HostType.AreaPlan;
+        else if (Operators.CompareString(hostTypeString, Localization.GetString("labelAreaPlan"), false) == 0) result = HostType.AreaPlan;
 
         return result;
     }
@@ -452,8 +451,7 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                 }
 
                 offset = distance;
-                var text = justification;
-                if (Operators.CompareString(text, "S", false) == 0)
+                if (Operators.CompareString(justification, "S", false) == 0)
                 {
                     parameter = start;
                     var startCount = 0;
@@ -467,7 +465,7 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                             break;
                     }
                 }
-                else if (Operators.CompareString(text, "E", false) == 0)
+                else if (Operators.CompareString(justification, "E", false) == 0)
                 {
                     parameter = end;
                     var endCount = 0;
@@ -481,7 +479,7 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                             break;
                     }
                 }
-                else if (Operators.CompareString(text, "SE", false) == 0)
+                else if (Operators.CompareString(justification, "SE", false) == 0)
                 {
                     var middle = start + length / 2.0;
                     parameter = start;
@@ -510,7 +508,7 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                             break;
                     }
                 }
-                else if (Operators.CompareString(text, "C", false) == 0)
+                else if (Operators.CompareString(justification, "C", false) == 0)
                 {
                     pointCount = 0;
                     var middle = start + length / 2.0;

@@ -113,8 +113,7 @@ namespace BelveTra.Revit.Extentions.VB
                     }
 
                     {
-                        var withBlock = roomCrvs;
-                        var curveEnumerator = withBlock.GetEnumerator();
+                        var curveEnumerator = roomCrvs.GetEnumerator();
                         while (curveEnumerator.MoveNext())
                         {
                             var oLine = (Autodesk.Revit.DB.Line)curveEnumerator.Current;
