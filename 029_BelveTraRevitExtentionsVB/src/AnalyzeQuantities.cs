@@ -1432,8 +1432,8 @@ namespace BelveTra.Revit.Extentions.VB
                     {
                         DataRow r = dataTable.NewRow();
                         r["ElementObject"] = tuple.element;
-                        string tmpName = tuple.elementName;
-                        r["Name"] = tmpName;
+                        string elementName = tuple.elementName;
+                        r["Name"] = elementName;
                         dataTable.Rows.Add(r);
                     }
                     catch (Exception ex)

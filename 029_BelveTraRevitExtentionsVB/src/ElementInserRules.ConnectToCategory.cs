@@ -446,9 +446,9 @@ namespace BelveTra.Revit.Extentions.VB
                                 {
                                     // Hits within 0.001 of one already found are dropped, so
                                     // overlapping crossing lines give one point.
-                                    var foo = foundIntPoints.Select(c => new { item = c, dist = c.DistanceTo(intersectionPoint) }).Where(c => c.dist < 0.001).Select(c => c.item);
+                                    var nearbyPoints = foundIntPoints.Select(c => new { item = c, dist = c.DistanceTo(intersectionPoint) }).Where(c => c.dist < 0.001).Select(c => c.item);
 
-                                    if (foo.Count() == 0)
+                                    if (nearbyPoints.Count() == 0)
                                         foundIntPoints.Add(intersectionPoint);
 
 
@@ -507,14 +507,14 @@ namespace BelveTra.Revit.Extentions.VB
 
                             if (intersectionFamilyType is object)
                             {
-                                var foo = intersectionFamilyType.ValueString;
+                                var familyTypeIdText = intersectionFamilyType.ValueString;
                                 // A non-numeric value throws and is caught, so even spacing
                                 // follows.
-                                int foo_int = Conversions.ToInteger(foo);
+                                int familyTypeId = Conversions.ToInteger(familyTypeIdText);
 
-                                var efoo = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, foo_int);
+                                var familyTypeElement = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, familyTypeId);
 
-                                if (efoo is object)
+                                if (familyTypeElement is object)
                                     return null;
                             }
                         }

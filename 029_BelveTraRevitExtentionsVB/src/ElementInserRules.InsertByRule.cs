@@ -344,10 +344,10 @@ namespace BelveTra.Revit.Extentions.VB
                             }
                             else if (element is GroupType)
                             {
-                                var gt = (GroupType)element;
+                                var groupType = (GroupType)element;
                                 try
                                 {
-                                    InsetElementsLocationPoint(uiApp, gt, insertElementData);
+                                    InsetElementsLocationPoint(uiApp, groupType, insertElementData);
                                 }
                                 catch (Exception ex)
                                 {

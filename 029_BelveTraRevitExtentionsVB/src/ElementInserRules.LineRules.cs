@@ -124,8 +124,8 @@ namespace BelveTra.Revit.Extentions.VB
 					if (StartPoint.Z > EndPoint.Z)
 						lineInsertion = LineUtils.NewLineBound(EndPoint, StartPoint);
 
-					double ee = Whole_Length_API;
-					double ee1 = Whole_Length_API1;
+					double startExtension = Whole_Length_API;
+					double endExtension = Whole_Length_API1;
 					bool ByLayoutCount1 = ByLayoutCount;
 					int intVal1 = intVal;
 					double LayoutDistance_API1 = LayoutDistance_API;
@@ -137,7 +137,7 @@ namespace BelveTra.Revit.Extentions.VB
 					// Both extension arguments get the same value, so start and end are extended
 					// equally. The trailing ref outputs are not read afterwards. A null result
 					// skips the run.
-					List<XYZ> PLclean = GetPointsOnLine_new(lineInsertion, ee, ee1, ByLayoutCount1, intVal1, LayoutDistance_API1, enumJustification, ref junkt, ref junkt2, ref junk);
+					List<XYZ> PLclean = GetPointsOnLine_new(lineInsertion, startExtension, endExtension, ByLayoutCount1, intVal1, LayoutDistance_API1, enumJustification, ref junkt, ref junkt2, ref junk);
 					if (PLclean == null)
 						continue;
 
@@ -286,12 +286,12 @@ namespace BelveTra.Revit.Extentions.VB
 					Level oLevel = oElementInfoComplete.LevelObject;
 					// The run's own elevation is read from the instance elevation, falling back to
 					// the start offset. If neither exists it stays 0.
-					object sss = ParameterUtilsAc.GetParameterValue(oElement, BuiltInParameter.INSTANCE_ELEVATION_PARAM);
-					if (sss == null)
-						sss = ParameterUtilsAc.GetParameterValue(oElement, BuiltInParameter.RBS_START_OFFSET_PARAM);
+					object elevationValue = ParameterUtilsAc.GetParameterValue(oElement, BuiltInParameter.INSTANCE_ELEVATION_PARAM);
+					if (elevationValue == null)
+						elevationValue = ParameterUtilsAc.GetParameterValue(oElement, BuiltInParameter.RBS_START_OFFSET_PARAM);
 					double levelPlus = 0;
-					if (sss != null)
-						levelPlus = Conversions.ToDouble(sss);
+					if (elevationValue != null)
+						levelPlus = Conversions.ToDouble(elevationValue);
 
 					//check if element is in model && element has location
 					if (DocumentUtils.IsActiveUIDocument(uiApp, oElement.Document) == false)
@@ -325,8 +325,8 @@ namespace BelveTra.Revit.Extentions.VB
 
 
 					Curve curvePipeOrigin = CurveG;
-					double ee = Whole_Length_API;
-					double ee1 = Whole_Length_API1;
+					double startExtension = Whole_Length_API;
+					double endExtension = Whole_Length_API1;
 					bool ByLayoutCount1 = ByLayoutCount;
 					int intVal1 = intVal;
 					double LayoutDistance_API1 = LayoutDistance_API;
@@ -335,7 +335,7 @@ namespace BelveTra.Revit.Extentions.VB
 					double junkt2 = 0;
 					BelveTra.Revit.Extentions.InsertElements.InsertElements.SEExtensionOption junk = BelveTra.Revit.Extentions.InsertElements.InsertElements.SEExtensionOption.Undefined;
 
-					List<XYZ> PLclean = GetPointsOnLine_new(curvePipeOrigin, ee, ee1, ByLayoutCount1, intVal1, LayoutDistance_API1, enumJustification, ref junkt, ref junkt2, ref junk);
+					List<XYZ> PLclean = GetPointsOnLine_new(curvePipeOrigin, startExtension, endExtension, ByLayoutCount1, intVal1, LayoutDistance_API1, enumJustification, ref junkt, ref junkt2, ref junk);
 					if (PLclean == null)
 						continue;
 

@@ -369,7 +369,7 @@ namespace BelveTra.Revit.Extentions.VB
           var oWindowBeamPoint = oDoorPoint + normal2van * (dWindowWidth_Api / 2d + dOffset);
           var pointProj = ProjectionUtils.GetPointProjected(baseLineOrig, oDoorPoint);
 
-          var fh = HostUtils.GetFamilyHostingBehavior(oFamilySymbol);
+          var hostingBehavior = HostUtils.GetFamilyHostingBehavior(oFamilySymbol);
           // When the door's projection onto the room boundary lies outside the room, no element is
           // created. The later block then finds oWindow null and does nothing.
           if (SpatialElementUtils.IsPointInSpatialElement(oSe, pointProj, true))
@@ -377,7 +377,7 @@ namespace BelveTra.Revit.Extentions.VB
             var pointToCheckInside = oWindowBeamPoint + normal2van * cMinMargin_Api;
             if (PointUtils.IsPointInBoundLimits(pointToCheckInside, baseLineOrig))
             {
-              if (fh == FamilyHostingBehavior.Face)
+              if (hostingBehavior == FamilyHostingBehavior.Face)
               {
                 double dElevation = oRuleParameterSet.GetValueDouble("Elevation", 0d);
                 dElevation = (UnitsToApiConversionExtensionMethods.Document_Length_DUT_ToApi(dElevation, uiApp.ActiveUIDocument.Document));
@@ -418,7 +418,7 @@ namespace BelveTra.Revit.Extentions.VB
 
             DocumentRefreshUtils.RegenerateDocument(uiApp);
             oElementSet.AddItem(oFam, oWindow);
-            if (fh != FamilyHostingBehavior.Face)
+            if (hostingBehavior != FamilyHostingBehavior.Face)
             {
               var windowLevelOffset = oWindow.get_Parameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM);
               if (windowLevelOffset is object)
@@ -434,7 +434,7 @@ namespace BelveTra.Revit.Extentions.VB
               }
             }
             DocumentRefreshUtils.RegenerateDocument(uiApp);
-            if (fh == FamilyHostingBehavior.Wall)
+            if (hostingBehavior == FamilyHostingBehavior.Wall)
             {
               // Only wall-hosted families are checked against the room side of the wall, using the
               // wall width.

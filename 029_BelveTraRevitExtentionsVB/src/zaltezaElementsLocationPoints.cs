@@ -31,12 +31,12 @@ namespace BelveTra.Revit.Extentions.VB
                 // Elements located by curves or with no location are left out of the table.
                 if (Element.Location != null)
                 {
-                    var _with1 = Element.Location;
-                    if ((_with1 is Autodesk.Revit.DB.LocationPoint))
+                    var location = Element.Location;
+                    if ((location is Autodesk.Revit.DB.LocationPoint))
                     {
 
-                        var _with2 = ((Autodesk.Revit.DB.LocationPoint)_with1);
-                        dtElements.Rows.Add(Element.Id.IntegerValue, _with2.Point.X, _with2.Point.Y);
+                        var locationPoint = ((Autodesk.Revit.DB.LocationPoint)location);
+                        dtElements.Rows.Add(Element.Id.IntegerValue, locationPoint.Point.X, locationPoint.Point.Y);
                     }
                 }
             }
