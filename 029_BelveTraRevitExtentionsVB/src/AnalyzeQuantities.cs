@@ -279,7 +279,7 @@ namespace BelveTra.Revit.Extentions.VB
             int DetailItemCategoryId = uiApp.ActiveUIDocument.Document.Settings.Categories[BuiltInCategory.OST_DetailComponents].Id.IntegerValue;
             foreach (Element oElement in oElementSet)
             {
-                bool findG = false;
+                bool isLegendComponent = false;
                 Parameter p = oElement.get_Parameter(BuiltInParameter.LEGEND_COMPONENT);
                 if (p != null)
                 {
@@ -289,21 +289,21 @@ namespace BelveTra.Revit.Extentions.VB
                         // Keys are 1-based insertion order, so ComponentList[1] is the first
                         // legend component found.
                         ComponentList.Add(ComponentList.Count + 1, oElement);
-                        findG = true;
+                        isLegendComponent = true;
                     }
                 }
 
                 // An element already taken as a legend component is not checked as annotation
                 // text. It can still be added as a detail item below.
-                if (!findG)
+                if (!isLegendComponent)
                     if (oElement.Category != null)
                         if (oElement.Category.Id.IntegerValue == componentCategoryId)
                             if (oElement is AnnotationSymbol)
                             {
-                                Parameter pp = oElement.get_Parameter(BuiltInParameter.SYMBOL_ID_PARAM);
-                                if (pp != null)
+                                Parameter symbolIdParameter = oElement.get_Parameter(BuiltInParameter.SYMBOL_ID_PARAM);
+                                if (symbolIdParameter != null)
                                 {
-                                    Element pe = CollectorUtils.GetElement(uiApp.ActiveUIDocument.Document, pp.AsElementId());
+                                    Element pe = CollectorUtils.GetElement(uiApp.ActiveUIDocument.Document, symbolIdParameter.AsElementId());
                                     Parameter peN = pe.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_NAME);
                                     if (peN != null)
                                     {
@@ -322,10 +322,10 @@ namespace BelveTra.Revit.Extentions.VB
                     if (oElement.Category.Id.IntegerValue == DetailItemCategoryId)
                         if (oElement is FamilyInstance)
                         {
-                            Parameter pp = oElement.get_Parameter(BuiltInParameter.SYMBOL_ID_PARAM);
-                            if (pp != null)
+                            Parameter symbolIdParameter = oElement.get_Parameter(BuiltInParameter.SYMBOL_ID_PARAM);
+                            if (symbolIdParameter != null)
                             {
-                                Element pe = CollectorUtils.GetElement(uiApp.ActiveUIDocument.Document, pp.AsElementId());
+                                Element pe = CollectorUtils.GetElement(uiApp.ActiveUIDocument.Document, symbolIdParameter.AsElementId());
                                 Parameter peN = pe.get_Parameter(BuiltInParameter.ALL_MODEL_TYPE_NAME);
                                 if (peN != null)
                                     if (peN.StorageType == StorageType.String)

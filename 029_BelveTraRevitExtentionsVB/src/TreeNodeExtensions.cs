@@ -45,7 +45,7 @@ namespace BelveTra.Revit.Extentions.VB
 		/// </summary>
 		public static System.Collections.Generic.IEnumerable<System.Windows.Forms.TreeNode> GetLeafNodes(ref System.Windows.Forms.TreeNode rootNode, bool selectedOnly, bool treatFullAsLeafs = false)
 		{
-			var ll = new System.Collections.Generic.List<System.Windows.Forms.TreeNode>();
+			var leafNodes = new System.Collections.Generic.List<System.Windows.Forms.TreeNode>();
 			if (!(selectedOnly) || rootNode.Checked)
 			{
 				if (rootNode.Nodes.Count > 0 && !(selectedOnly && treatFullAsLeafs == true && CountAllDescendantNodes(ref rootNode) == CountSelectedDescendantNodes(ref rootNode)))
@@ -53,15 +53,15 @@ namespace BelveTra.Revit.Extentions.VB
 					foreach (System.Windows.Forms.TreeNode item in rootNode.Nodes)
 					{
 						var node = item;
-						ll.AddRange(GetLeafNodes(ref node, selectedOnly));
+						leafNodes.AddRange(GetLeafNodes(ref node, selectedOnly));
 					}
 				}
 				else
 				{
-					ll.Add(rootNode);
+					leafNodes.Add(rootNode);
 				}
 			}
-			return ll;
+			return leafNodes;
 		}
 
 		/// <summary>
