@@ -1009,8 +1009,8 @@ namespace BelveTra.Geometry
             {
                 return false;
             }
-            var pp = v1.CrossProduct(v2);
-            return pp.GetLength() < precision;
+            var crossProduct = v1.CrossProduct(v2);
+            return crossProduct.GetLength() < precision;
         }
 
         public static bool IsSlopedButNotVertical(this XYZ hostLengthVector)
