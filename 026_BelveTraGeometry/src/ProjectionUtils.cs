@@ -36,9 +36,9 @@ public static class ProjectionUtils
             // the bounds. If the distances to the bound and unbound projections match within
             // 0.001, the foot lies on the segment. For example, a point 2 units beyond an end
             // gives two different distances, so the result is null.
-            var pp = point.DistanceTo(projected);
-            var upp = point.DistanceTo(unboundProjected);
-            if (Math.Abs(pp - upp) < 0.001) return projected;
+            var boundDistance = point.DistanceTo(projected);
+            var unboundDistance = point.DistanceTo(unboundProjected);
+            if (Math.Abs(boundDistance - unboundDistance) < 0.001) return projected;
         }
         catch (Exception) { }
         // Null also covers any exception thrown by Revit during the projection.
