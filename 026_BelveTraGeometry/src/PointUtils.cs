@@ -702,11 +702,11 @@ namespace BelveTra.Geometry
 					// With normalized set to true, t runs from 0 at the start to 1 at the end of
 					// the curve.
 					var p = curveMain.Evaluate(t, true);
-					var pp = ProjectionUtils.GetPointProjected(curveSecond, p);
+					var projected = ProjectionUtils.GetPointProjected(curveSecond, p);
 
 					// Only the first sample within 0.001 of curveSecond is returned, so the result
 					// depends on the sampling density and the curve direction.
-					if (p.DistanceTo(pp) < 0.001)
+					if (p.DistanceTo(projected) < 0.001)
 					{
 						return p;
 					}
