@@ -58,7 +58,7 @@ namespace BelveTra.Geometry
             var angle = arcDistance / arc.Radius;
             var pi = Math.PI;
             var perimeter = 2 * pi * arc.Radius;
-            var l2 = perimeter * (angle / (2 * pi));
+            var arcLength = perimeter * (angle / (2 * pi));
             var straightDistance = Math.Sin(angle / 2) * arc.Radius * 2; // also cord of arc
 
             return straightDistance;
@@ -521,8 +521,8 @@ namespace BelveTra.Geometry
 
             if (c != null)
             {
-                var t_dp = VectorUtils.GetVectorOfCurve(c).DotProduct(directionForCurve);
-                if (t_dp < 0)
+                var dotProduct = VectorUtils.GetVectorOfCurve(c).DotProduct(directionForCurve);
+                if (dotProduct < 0)
                 {
                     c = c.CreateReversed();
                     curveWasReversed = true;
@@ -566,8 +566,8 @@ namespace BelveTra.Geometry
                 {
                     if (!IsCurvesEqualAnyDirection(c1, c2))
                     {
-                        var t_p = GetConnectionPoint(c1, c2);
-                        if (t_p != null && PointUtils.IsTwoPointsEqualByDoubleComparison(t_p, point))
+                        var connectionPoint = GetConnectionPoint(c1, c2);
+                        if (connectionPoint != null && PointUtils.IsTwoPointsEqualByDoubleComparison(connectionPoint, point))
                             return true;
                     }
                 }
@@ -2056,15 +2056,15 @@ namespace BelveTra.Geometry
 
                         if (preserveDirection)
                         {
-                            var ss = new List<Curve> { nc1, nc2 }.OrderCurves(c, c0).ToList();
-                            if (!ss[0].GetEndPoint(1).AreEqual(p))
+                            var orderedHalves = new List<Curve> { nc1, nc2 }.OrderCurves(c, c0).ToList();
+                            if (!orderedHalves[0].GetEndPoint(1).AreEqual(p))
                             {
-                                ss[0] = ss[0].CreateReversed();
+                                orderedHalves[0] = orderedHalves[0].CreateReversed();
                             }
 
-                            if (!ss[1].GetEndPoint(0).AreEqual(p))
+                            if (!orderedHalves[1].GetEndPoint(0).AreEqual(p))
                             {
-                                ss[1] = ss[1].CreateReversed();
+                                orderedHalves[1] = orderedHalves[1].CreateReversed();
                             }
                         }
                     }
