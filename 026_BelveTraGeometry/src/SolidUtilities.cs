@@ -540,7 +540,7 @@ namespace BelveTra.Geometry
         {
             try
             {
-                CurveLoop cl1 = new CurveLoop();
+                CurveLoop profileLoop = new CurveLoop();
                 var listLines = CurveArrayUtils.GetContinuosLinesFromCurveList(profileCurves);
 
                 // The profile is first moved back by depth against extrusionDir, then extruded 2 ×
@@ -549,10 +549,10 @@ namespace BelveTra.Geometry
                 Autodesk.Revit.DB.Transform translation = Autodesk.Revit.DB.Transform.CreateTranslation(extrusionDir.Negate() * depth);
                 foreach (var c in listLines)
                 {
-                    cl1.Append(c.CreateTransformed(translation));
+                    profileLoop.Append(c.CreateTransformed(translation));
                 }
 
-                var curveLoops = new List<CurveLoop>() { cl1 };
+                var curveLoops = new List<CurveLoop>() { profileLoop };
 
                 return GeometryCreationUtilities.CreateExtrusionGeometry(curveLoops, extrusionDir, depth*2);
             }
