@@ -293,8 +293,8 @@ namespace BelveTra.Geometry
 
                     if (returnMinusValuesAlso)
                     {
-                        var test = lineVector.IsVectorPointingToSide(plane.Normal, 0);
-                        if (!test)
+                        var isPointingToNormalSide = lineVector.IsVectorPointingToSide(plane.Normal, 0);
+                        if (!isPointingToNormalSide)
                         {
                             angle *= -1;
                         }
@@ -539,8 +539,8 @@ namespace BelveTra.Geometry
         /// </summary>
         public static double GetRealAngle(this XYZ v1, XYZ v2)
         {
-            var test = v1.DotProduct(v2);
-            if (test > 0 || test.IsDoublesEqual(0))
+            var dotProduct = v1.DotProduct(v2);
+            if (dotProduct > 0 || dotProduct.IsDoublesEqual(0))
             {
                 return GetMinAngle(v1, v2);
             }
@@ -552,8 +552,8 @@ namespace BelveTra.Geometry
 
         public static double GetRealAngleOnPlane(XYZ v1, XYZ v2, XYZ planeNormal)
         {
-            var test = v1.DotProduct(v2);
-            if (test > 0 || test.IsDoublesEqual(0))
+            var dotProduct = v1.DotProduct(v2);
+            if (dotProduct > 0 || dotProduct.IsDoublesEqual(0))
             {
                 return GetMinAngleOnPlane(v1, v2,planeNormal);
             }
@@ -581,9 +581,9 @@ namespace BelveTra.Geometry
                 normal = current.CrossProduct(next.Negate()).Normalize();
             }
             
-            var test = current.AngleOnPlaneTo(next, normal);
+            var turnAngle = current.AngleOnPlaneTo(next, normal);
             // The right side compares radians with 270 × π / 180, i.e. 3π/2.
-            if (test > 0 && test > Math.PI / 2 || test > 270 * Math.PI / 180)
+            if (turnAngle > 0 && turnAngle > Math.PI / 2 || turnAngle > 270 * Math.PI / 180)
                 slope = -slope;
 
             return slope;
@@ -604,8 +604,8 @@ namespace BelveTra.Geometry
                         normal = current.CrossProduct(next.Negate()).Normalize();
                     }
 
-                    var test = current.AngleOnPlaneTo(next, normal);
-                    if (test > 0 && test > Math.PI / 2 || test > 270 * Math.PI / 180)
+                    var turnAngle = current.AngleOnPlaneTo(next, normal);
+                    if (turnAngle > 0 && turnAngle > Math.PI / 2 || turnAngle > 270 * Math.PI / 180)
                         slope = -slope;
                 }
 
