@@ -808,11 +808,11 @@ namespace BelveTra.Geometry
                 try
                 {
                     var tstMdp0 = ptCache.First();
-                    var tmpSearch = ptCache.FindAll(x => tstMdp0.Point.IsAlmostEqualTo(x.Point));
-                    if (tmpSearch.Count > 1)
+                    var samePositionPoints = ptCache.FindAll(x => tstMdp0.Point.IsAlmostEqualTo(x.Point));
+                    if (samePositionPoints.Count > 1)
                     {
                         var tstPlane = PlaneUtils.NewPlane(vec, XYZ.Zero);
-                        tstMdp0 = tmpSearch.Where(x => x.C is Line).FirstOrDefault(x => !VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
+                        tstMdp0 = samePositionPoints.Where(x => x.C is Line).FirstOrDefault(x => !VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
 
                         if (tstMdp0 != null)
                         {
@@ -829,11 +829,11 @@ namespace BelveTra.Geometry
                 try
                 {
                     var tstMdp0 = ptCache.Last();
-                    var tmpSearch = ptCache.FindAll(x => tstMdp0.Point.IsAlmostEqualTo(x.Point));
-                    if (tmpSearch.Count > 1)
+                    var samePositionPoints = ptCache.FindAll(x => tstMdp0.Point.IsAlmostEqualTo(x.Point));
+                    if (samePositionPoints.Count > 1)
                     {
                         var tstPlane = PlaneUtils.NewPlane(vec, XYZ.Zero);
-                        tstMdp0 = tmpSearch.Where(x => x.C is Line).FirstOrDefault(x => !VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
+                        tstMdp0 = samePositionPoints.Where(x => x.C is Line).FirstOrDefault(x => !VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
 
                         if (tstMdp0 != null)
                         {
@@ -884,13 +884,13 @@ namespace BelveTra.Geometry
                     try
                     {
                         var tstMdp0 = ptCache.First();
-                        var tmpSearch = ptCache.FindAll(x => tstMdp0.Point.IsAlmostEqualTo(x.Point));
-                        if (tmpSearch.Count > 1)
+                        var samePositionPoints = ptCache.FindAll(x => tstMdp0.Point.IsAlmostEqualTo(x.Point));
+                        if (samePositionPoints.Count > 1)
                         {
                             var tstPlane = PlaneUtils.NewPlane(vec, XYZ.Zero);
                             try
                             {
-                                tstMdp0 = tmpSearch.Where(x => x.C is Line).
+                                tstMdp0 = samePositionPoints.Where(x => x.C is Line).
                                     FirstOrDefault(x => !VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
                             }
                             catch
@@ -913,13 +913,13 @@ namespace BelveTra.Geometry
                     try
                     {
                         var tstMdp0 = ptCache.Last();
-                        var tmpSearch = ptCache.FindAll(x => tstMdp0.Point.IsAlmostEqualTo(x.Point));
-                        if (tmpSearch.Count > 1)
+                        var samePositionPoints = ptCache.FindAll(x => tstMdp0.Point.IsAlmostEqualTo(x.Point));
+                        if (samePositionPoints.Count > 1)
                         {
                             var tstPlane = PlaneUtils.NewPlane(vec, XYZ.Zero);
                             try
                             {
-                                tstMdp0 = tmpSearch.Where(x => x.C is Line).
+                                tstMdp0 = samePositionPoints.Where(x => x.C is Line).
                                FirstOrDefault(x => !VectorUtils.GetVectorOnPlane(VectorUtils.GetVectorOfCurve(x.C), tstPlane).IsAlmostEqualTo(VectorUtils.GetVectorOfCurve(x.C)));
 
                             }
@@ -1031,27 +1031,27 @@ namespace BelveTra.Geometry
                 {
                     sum += e.Evaluate(0);
                 }
-                var ret0 = sum / (double)(ea.Size);
+                var center = sum / (double)(ea.Size);
 
-                if (!PointUtils.IsPointOnFace(face, ret0, 0.0001))
+                if (!PointUtils.IsPointOnFace(face, center, 0.0001))
                 {
                     var notInside = new List<Tuple<double, Edge>>();
                     foreach (Edge e in ea)
                     {
-                        notInside.Add(new Tuple<double, Edge>(e.Evaluate(0.5).DistanceTo(ret0), e));
+                        notInside.Add(new Tuple<double, Edge>(e.Evaluate(0.5).DistanceTo(center), e));
                     }
 
                     notInside = notInside.OrderBy(x => x.Item1).ToList();
                     if (notInside.Count > 0)
                     {
-                        ret0 = notInside.First().Item2.Evaluate(0.5);
+                        center = notInside.First().Item2.Evaluate(0.5);
                     }
                 }
                 else
                 {
                     pointIsInMidleOfFace = true;
                 }
-                ret = ret0;
+                ret = center;
             }
             catch
             {
