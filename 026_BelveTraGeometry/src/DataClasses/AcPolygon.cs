@@ -310,17 +310,17 @@ namespace BelveTra.Geometry.DataClasses
                    )
                {
                   // This is the X where the edge meets the line y. For an edge from (0,0) to (4,2)
-                  // and y = 1, it gives xx = 0 + (1-0)/(2-0)*(4-0) = 2.
-                  double xx = _pointsInXyPlane[currentEdge].X +
+                  // and y = 1, it gives crossingX = 0 + (1-0)/(2-0)*(4-0) = 2.
+                  double crossingX = _pointsInXyPlane[currentEdge].X +
                      (y - _pointsInXyPlane[currentEdge].Y) /
                      (_pointsInXyPlane[previousEdge].Y - _pointsInXyPlane[currentEdge].Y) *
                      (_pointsInXyPlane[previousEdge].X - _pointsInXyPlane[currentEdge].X);
 
-                  // A zero-height edge divides by zero and yields a non-finite xx. Such edges are
+                  // A zero-height edge divides by zero and yields a non-finite crossingX. Such edges are
                   // skipped instead of flipping the parity.
-                  if (xx.IsValid())
+                  if (crossingX.IsValid())
                   {
-                     if (xx < x)
+                     if (crossingX < x)
                      {
                         oddNodes = !oddNodes;
                      }
