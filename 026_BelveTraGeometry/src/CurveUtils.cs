@@ -59,9 +59,7 @@ namespace BelveTra.Geometry
             var pi = Math.PI;
             var perimeter = 2 * pi * arc.Radius;
             var arcLength = perimeter * (angle / (2 * pi));
-            var straightDistance = Math.Sin(angle / 2) * arc.Radius * 2; // also cord of arc
-
-            return straightDistance;
+            return Math.Sin(angle / 2) * arc.Radius * 2; // also cord of arc
         }
 
         /// <summary>
