@@ -62,7 +62,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                         {
                             _closedLoopsOfFace.Add(
                                 new Tuple<SimpleProfileModel, AcPolygon>(
-                                    new BelveTra.Geometry.DataClasses.SimpleProfileModel(innerLoopCrvs, (string)null)
+                                    new BelveTra.Geometry.DataClasses.SimpleProfileModel(innerLoopCrvs, null)
                                     , new AcPolygon(innerLoopCrvs, _face.XVector, _face.YVector)));
                         }
 

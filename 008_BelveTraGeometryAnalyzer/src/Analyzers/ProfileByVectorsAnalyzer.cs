@@ -745,7 +745,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 			}
 			if (!curvesWithPoint.IsNullOrEmptyIList())
 			{
-				var vectorForComparision = (currentCurve as Curve).GetVectorFromPoint(analyzePoint);
+				var vectorForComparision = currentCurve.GetVectorFromPoint(analyzePoint);
 				Curve curveForAngleComprasion = null;
 				if (curvesWithPoint.Count > 1)
 				{
@@ -1025,7 +1025,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 							{
 								// An inner loop with no curve on the contour face is made into a
 								// separate profile of its own and removed from the inner loops.
-								if (!profileBVsForFace.InnerLoops[i].Any(c => (contPf as Face).IsOnFace(c)))
+								if (!profileBVsForFace.InnerLoops[i].Any(c => contPf.IsOnFace(c)))
 								{
 									var innerCurves = GetProfileByVectors(profileBVsForFace.InnerLoops[i], p, pv);
 									if (innerCurves != null)

@@ -56,14 +56,14 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.FrontSlotCut
           endSlotCut.CutDepth = startPlaneCenter.MiddlePoint().DistanceTo(slotCutBoundigIngoFront.SlotBoundigMainInfo.CPP, false);
 
           // Calculate angle
-          var directionToEnd = ((Curve)slotCutBoundigIngoFront.FacesPlanesInterectiosnInfo.LfcplToEnd).Direction();
+          var directionToEnd = slotCutBoundigIngoFront.FacesPlanesInterectiosnInfo.LfcplToEnd.Direction();
           // The end direction is flipped to face the beam's right side, so the angle sign is the
           // same whichever way the intersection line runs.
           if (!directionToEnd.IsVectorPointingToPlaneDirection(beamM.BP.Right))
             directionToEnd = directionToEnd.Negate();
 
           endSlotCut.Angle = directionToEnd.GetAngleOnPlane(slotCutBoundigIngoFront.SlotBoundigMainInfo.LSP.Normal, slotCutBoundigIngoFront.SlotBoundigMainInfo.CPP);
-          var directionToOppositeLocation = ((Curve)slotCutBoundigIngoFront.FacesPlanesInterectiosnInfo.LfcplToEnd).Direction();
+          var directionToOppositeLocation = slotCutBoundigIngoFront.FacesPlanesInterectiosnInfo.LfcplToEnd.Direction();
           if (!directionToOppositeLocation.IsVectorPointingToPlaneDirection(beamM.BP.Left))
             directionToOppositeLocation = directionToOppositeLocation.Negate();
 
@@ -85,7 +85,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.FrontSlotCut
             sideNormal = sideNormal.Negate();
 
           endSlotCut.Rotation = slotCutBoundigIngoFront.BottomLeft.Direction().Negate()
-            .GetAngleOnPlane(((Curve)slotCutBoundigIngoFront.FacesPlanesInterectiosnInfo.LfcplToEnd).Direction(), sideNormal);
+            .GetAngleOnPlane(slotCutBoundigIngoFront.FacesPlanesInterectiosnInfo.LfcplToEnd.Direction(), sideNormal);
 
           // Rotation is folded into -180 to 180 degrees the same way as bevel.
           if (endSlotCut.Rotation > Math.PI)

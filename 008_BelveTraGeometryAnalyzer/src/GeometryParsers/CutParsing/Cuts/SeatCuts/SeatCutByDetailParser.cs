@@ -64,7 +64,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts
                         // detail normal by that amount.
                         var cuttinDir = transform.OfVector(cutting.GetDetailLenghtDirection());
                         var cuttingWidthDir = transform.OfVector(cutting.GetDetailWidthDirection());
-                        var scaleTransform = ((Instance)cutting).GetTransform();
+                        var scaleTransform = cutting.GetTransform();
                         // The detail normal is the Z basis of the instance's own transform, mapped
                         // into the beam's frame.
                         var cuttingNormal = transform.OfVector(scaleTransform.BasisZ);
