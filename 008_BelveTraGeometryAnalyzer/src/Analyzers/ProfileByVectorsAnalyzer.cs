@@ -716,10 +716,10 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 					if (!allCurvesForAnlyze.IsNullOrEmptyIList())
 					{
 						//Clean up from unused curves in the list that are everywhere
-						var tmp = allCurvesForAnlyze.Select(c => c).ToList();
+						var curvesBeforeCleanUp = allCurvesForAnlyze.Select(c => c).ToList();
 						// Curves with zero or one neighbour at their ends can no longer close a
 						// loop, so they are removed before the next pass.
-						allCurvesForAnlyze.RemoveAll(x => CurveUtils.GetConnectedCurvesOnEndsOfCurve(tmp, x, Constants.DefaultShortCurveTolerance).IsNullOrEmptyIList() || CurveUtils.GetConnectedCurvesOnEndsOfCurve(tmp, x, Constants.DefaultShortCurveTolerance).Count == 1);
+						allCurvesForAnlyze.RemoveAll(x => CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBeforeCleanUp, x, Constants.DefaultShortCurveTolerance).IsNullOrEmptyIList() || CurveUtils.GetConnectedCurvesOnEndsOfCurve(curvesBeforeCleanUp, x, Constants.DefaultShortCurveTolerance).Count == 1);
 						FindAllPosibleProfilesByGoingToMaxAngleInJunctions(ref allCurvesForAnlyze, internalSplitLines, p, pV, ref newContours, doc);
 					}
 

@@ -177,8 +177,8 @@ namespace BelveTra.GeometryAnalyzer.HostModel
 							if(ip != null)
 							{
 								var ipLine = LineUtils.NewLineBound(projPoint, ip);
-								var set = FaceI.F.Intersect(ipLine);
-								if (set == SetComparisonResult.Subset)
+								var setComparison = FaceI.F.Intersect(ipLine);
+								if (setComparison == SetComparisonResult.Subset)
 								{
 									top = VectorUtils.GetVector(point, ip);
 									break;
@@ -517,12 +517,12 @@ namespace BelveTra.GeometryAnalyzer.HostModel
 				{
 					foreach (var item in hostInsertElements)
 					{
-						var io = HostOpening.CreateOpening(item);
-						if (io != null)
+						var opening = HostOpening.CreateOpening(item);
+						if (opening != null)
 						{
                             if (tLinked != null)
-                                io.ApplyTransform(tLinked);
-						    Openings.Add(io);
+                                opening.ApplyTransform(tLinked);
+						    Openings.Add(opening);
 						}
 
 					}

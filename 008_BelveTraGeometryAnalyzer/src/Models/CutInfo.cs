@@ -224,12 +224,12 @@ namespace BelveTra.GeometryAnalyzer.Models
                                             var connectedCurves = f.EdgesAll.GetEdgesAsCurves().GetConnectedCurveOnEndPoint(e.AsCurve(), endPoint);
                                             if(!connectedCurves.IsNullOrEmptyIList())
                                             {
-                                                foreach(var cc in connectedCurves)
+                                                foreach(var connectedCurve in connectedCurves)
                                                 {
-                                                    if(!PlaneUtils.IsCurveOnPlane(fiPlane, cc, 0.017))
+                                                    if(!PlaneUtils.IsCurveOnPlane(fiPlane, connectedCurve, 0.017))
                                                     {
-                                                        var ccPoints = cc.GetCurvePoints(true, false);
-                                                        if(ccPoints.Any(p => PlaneUtils.IsPointInFrontOfPlaneByNormal(p, fiPlane, true, 0.017)))
+                                                        var connectedCurvePoints = connectedCurve.GetCurvePoints(true, false);
+                                                        if(connectedCurvePoints.Any(p => PlaneUtils.IsPointInFrontOfPlaneByNormal(p, fiPlane, true, 0.017)))
                                                         {
                                                             isCleanCut = false;
                                                             break;

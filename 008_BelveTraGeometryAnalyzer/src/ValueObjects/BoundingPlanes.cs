@@ -1652,15 +1652,15 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
                             var cut = curve.SplitCurve(intersection, shortCurveTolerance: Constants.DefaultShortCurveTolerance);
                             if (!cut.IsNullOrEmptyIList() && cut.Count == 2)
                             {
-                                foreach (var item1 in cut)
+                                foreach (var piece in cut)
                                 {
                                     // The piece whose far end is not in front of this plane lies
                                     // inside the box and becomes the curve for the next plane, so
                                     // each plane trims the result of the previous one.
-                                    var p = item1.OppositeEndPoint(intersection);
+                                    var p = piece.OppositeEndPoint(intersection);
                                     if (p != null && !p.IsPointInFrontOfPlane(item))
                                     {
-                                        curve = item1;
+                                        curve = piece;
                                     }
                                 }
                             }

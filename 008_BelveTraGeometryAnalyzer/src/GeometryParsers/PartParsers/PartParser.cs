@@ -484,7 +484,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.PartParsers
                         continue;
                     }
                     used.Add(i);
-                    var tmpList = new List<CutInfo>() { initialCuts[i] };
+                    var cutGroup = new List<CutInfo>() { initialCuts[i] };
                     for (int j = 0; j < initialCuts.Count; j++)
                     {
                         if (used.Any(x => x == j))
@@ -502,11 +502,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.PartParsers
                         var overlaps = true;
                         foreach (var fi in initialCuts[i].CutFaces)
                         {
-                            var fy = initialCuts[j].CutFaces.Find(x => PlaneUtils.IsTheSamePlane(x.PlaneByCenter, fi.PlaneByCenter));
-                            if (fy != null)
+                            var matchingFace = initialCuts[j].CutFaces.Find(x => PlaneUtils.IsTheSamePlane(x.PlaneByCenter, fi.PlaneByCenter));
+                            if (matchingFace != null)
                             {
-                                var l = LineUtils.NewLineBound(fi.C, fy.C);
-                                overlaps = !CutParsingHelperUtils.IsIntersectingFaces(l, parsedSheat.Faces.FindAll(x => x.GUID != fi.GUID && x.GUID != fy.GUID));
+                                var l = LineUtils.NewLineBound(fi.C, matchingFace.C);
+                                overlaps = !CutParsingHelperUtils.IsIntersectingFaces(l, parsedSheat.Faces.FindAll(x => x.GUID != fi.GUID && x.GUID != matchingFace.GUID));
                             }
                             else
                             {
@@ -522,9 +522,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.PartParsers
                             continue;
                         }
                         used.Add(j);
-                        tmpList.Add(initialCuts[j]);
+                        cutGroup.Add(initialCuts[j]);
                     }
-                    initialCutGroups.Add(tmpList);
+                    initialCutGroups.Add(cutGroup);
                 }
 
                 var res = new List<CutInfo>();

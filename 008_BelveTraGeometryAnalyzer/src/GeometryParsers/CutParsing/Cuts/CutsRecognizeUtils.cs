@@ -124,8 +124,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                             if (cut.CutFaces.All(cf => IntersectingPlaneFromFaceCenter(cf, cf.N, beam.BP.Left))
                                 || cut.CutFaces.All(cf => IntersectingPlaneFromFaceCenter(cf, cf.N, beam.BP.Right)))
                             {
-                                Curve cc = connectionEdge.AsCurve();
-                                XYZ curveVector = cc.GetVectorOfCurve();
+                                Curve edgeCurve = connectionEdge.AsCurve();
+                                XYZ curveVector = edgeCurve.GetVectorOfCurve();
 
                                 // A line through each face centre, along the meeting edge, must
                                 // hit no beam face in either direction. This means the edge spans
@@ -180,8 +180,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                             if (cutFaces.All(cf => IntersectingPlaneFromFaceCenter(cf, cf.N, bp.Left))
                                 || cutFaces.All(cf => IntersectingPlaneFromFaceCenter(cf, cf.N, bp.Right)))
                             {
-                                Curve cc = connectionEdge.AsCurve();
-                                XYZ curveVector = cc.GetVectorOfCurve();
+                                Curve edgeCurve = connectionEdge.AsCurve();
+                                XYZ curveVector = edgeCurve.GetVectorOfCurve();
 
                                 if (!cutFaces[0].IsUnboundLineFromFaceCenterIntersecting(curveVector, allFaces, Transform.Identity)
                                     && !cutFaces[0].IsUnboundLineFromFaceCenterIntersecting(curveVector.Negate(), allFaces, Transform.Identity)

@@ -186,8 +186,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
             var lastRule = ret;
             parsers.RemoveAt(0);
 
-            var ret2 = new ChainedCutsParser();
-            ret2.ParserRules = ret;
+            var chainedCutsParser = new ChainedCutsParser();
+            chainedCutsParser.ParserRules = ret;
 
             // Each rule's Next is replaced by the rule after it. The final rule keeps Next =
             // ender, so the chain always ends in the VoidParser.
@@ -196,7 +196,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
                 lastRule.Next = item;
                 lastRule = item;
             }
-            return ret2;
+            return chainedCutsParser;
         }
     }
 }

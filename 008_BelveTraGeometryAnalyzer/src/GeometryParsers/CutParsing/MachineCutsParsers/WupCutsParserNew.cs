@@ -139,8 +139,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
             var lastRule = ret;
             parsers.RemoveAt(0);
 
-            var ret2 = new ChainedCutsParser();
-            ret2.ParserRules = ret;
+            var chainedCutsParser = new ChainedCutsParser();
+            chainedCutsParser.ParserRules = ret;
 
             // Links each rule to the next. The last one appended keeps Next = ender as its
             // terminator.
@@ -149,7 +149,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
                 lastRule.Next = item;
                 lastRule = item;
             }
-            return ret2;
+            return chainedCutsParser;
         }
     }
 }

@@ -211,9 +211,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.AlongSideCut
                                     // end of the list.
                                     analyzedBeam.Cuts.Remove(g.ElementAt(0));
                                     analyzedBeam.Cuts.Remove(g.ElementAt(1));
-                                    var mb = g.ElementAt(0);
-                                    mb.CombinedCut = g.ElementAt(1);
-                                    analyzedBeam.Cuts.Add(mb);
+                                    var mergedCut = g.ElementAt(0);
+                                    mergedCut.CombinedCut = g.ElementAt(1);
+                                    analyzedBeam.Cuts.Add(mergedCut);
                                 }
                             }
                         }

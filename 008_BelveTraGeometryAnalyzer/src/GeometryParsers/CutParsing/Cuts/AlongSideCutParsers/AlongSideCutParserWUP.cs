@@ -110,44 +110,44 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.AlongSideCut
                                         var pInsert = beamM.BP.Left.PointProjectionOnPlane(ptsSorted.First());
                                         var depthP = p.PointProjectionOnPlane(pInsert);
 
-                                        MachineOperation cc = new MachineOperation(cut);
-                                        cc.CutFaceSide = isLeft ? PositionSide.Left : PositionSide.Right;
+                                        MachineOperation operation = new MachineOperation(cut);
+                                        operation.CutFaceSide = isLeft ? PositionSide.Left : PositionSide.Right;
                                         // The depth is measured from the insertion point on the
                                         // left plane to the position plane.
-                                        cc.DepthV = pInsert.DistanceTo(depthP);
+                                        operation.DepthV = pInsert.DistanceTo(depthP);
                                         if (isCleanCutFace)
                                         {
-                                            cc.InsertionPoint = beamM.BP.Left.PointProjectionOnPlane(ptFirst);
-                                            cc.CrossMeas1 = ptFirst.DistanceTo(p2.PointProjectionOnPlane(ptFirst));
-                                            cc.CrossMeas2 = ptFirst.DistanceTo(rside.PointProjectionOnPlane(ptFirst));
+                                            operation.InsertionPoint = beamM.BP.Left.PointProjectionOnPlane(ptFirst);
+                                            operation.CrossMeas1 = ptFirst.DistanceTo(p2.PointProjectionOnPlane(ptFirst));
+                                            operation.CrossMeas2 = ptFirst.DistanceTo(rside.PointProjectionOnPlane(ptFirst));
 
 
                                         }
                                         else
                                         {
-                                            cc.InsertionPoint = beamM.BP.Left.PointProjectionOnPlane(ptsSorted.Last());
-                                            cc.CrossMeas1 = cc.InsertionPoint.DistanceTo(p2.PointProjectionOnPlane(cc.InsertionPoint));
-                                            cc.CrossMeas2 = cc.InsertionPoint.DistanceTo(rside.PointProjectionOnPlane(cc.InsertionPoint));
+                                            operation.InsertionPoint = beamM.BP.Left.PointProjectionOnPlane(ptsSorted.Last());
+                                            operation.CrossMeas1 = operation.InsertionPoint.DistanceTo(p2.PointProjectionOnPlane(operation.InsertionPoint));
+                                            operation.CrossMeas2 = operation.InsertionPoint.DistanceTo(rside.PointProjectionOnPlane(operation.InsertionPoint));
                                         }
 
                                         // Both branches give the same value: a right-side cut is
                                         // mirrored to pi minus the angle.
                                         if (isCleanCutFace)
-                                            cc.Angle = isLeft ? angl : Math.PI - angl;
+                                            operation.Angle = isLeft ? angl : Math.PI - angl;
                                         else
-                                            cc.Angle = isLeft ? angl : Math.PI - angl;
+                                            operation.Angle = isLeft ? angl : Math.PI - angl;
 
                                         // The order number swaps between clean and non-clean
                                         // faces, so left and right operations are sequenced in
                                         // opposite order for the two face kinds.
                                         if (isCleanCutFace)
-                                            cc.Order = isLeft ? 1 : 2;
+                                            operation.Order = isLeft ? 1 : 2;
                                         else
-                                            cc.Order = isLeft ? 2 : 1;
+                                            operation.Order = isLeft ? 2 : 1;
 
-                                        cc.DistanceFromEnd1 = cc.InsertionPoint.DistanceTo(beamM.BP.Right.PointProjectionOnPlane(ptFirst));
+                                        operation.DistanceFromEnd1 = operation.InsertionPoint.DistanceTo(beamM.BP.Right.PointProjectionOnPlane(ptFirst));
 
-                                        return new List<ICut>() { cc };
+                                        return new List<ICut>() { operation };
                                     }
                                 }
                             }

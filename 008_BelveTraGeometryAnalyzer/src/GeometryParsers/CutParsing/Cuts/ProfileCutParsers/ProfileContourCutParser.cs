@@ -32,10 +32,10 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.ProfileCutPa
             try
             {
                 var result = new List<ICut>();
-                var val = CreateProfileContour(beam, cut);
+                var profileContour = CreateProfileContour(beam, cut);
 
-                if (val != null)
-                    result.Add(val);
+                if (profileContour != null)
+                    result.Add(profileContour);
                 return result;
             }
             catch { }

@@ -39,10 +39,10 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.RectangularR
                             {
                                 // Length grows to the larger distance of either centre-line end
                                 // from the end plane, so the cutout reaches the beam end.
-                                var bb = endP.DistanceTo(ProjectionUtils.PointProjectionOnPlane(beamM.BP.GetBoundingPlaneByPosition(rectHoleCut.EndCutPosition), endP));
-                                if (bb > rectHoleCut.CutLenght)
+                                var distanceToEndPlane = endP.DistanceTo(ProjectionUtils.PointProjectionOnPlane(beamM.BP.GetBoundingPlaneByPosition(rectHoleCut.EndCutPosition), endP));
+                                if (distanceToEndPlane > rectHoleCut.CutLenght)
                                 {
-                                    rectHoleCut.CutLenght = bb;
+                                    rectHoleCut.CutLenght = distanceToEndPlane;
                                 }
                             }
                             result.Add(rectHoleCut);

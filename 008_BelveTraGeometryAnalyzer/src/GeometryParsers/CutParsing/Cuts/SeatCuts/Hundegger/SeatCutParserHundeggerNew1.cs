@@ -26,24 +26,24 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
                 {
                     if (cut.CutFaces.Count == 2)
                     {
-                        var cc = CalculateSeatCutFor2Faces(beam, cut);
+                        var seatCut = CalculateSeatCutFor2Faces(beam, cut);
                         // A null result means the plain two-face geometry did not match. The
                         // I-beam variant also accepts edges that do not lie on the side planes.
-                        if (cc==null)
+                        if (seatCut==null)
                         {
-                            cc = CalculateSeatCutFor2ForIBeam(beam, cut);
+                            seatCut = CalculateSeatCutFor2ForIBeam(beam, cut);
                         }
-                        if (cc != null)
+                        if (seatCut != null)
                         {
-                            return new List<ICut>() { cc };
+                            return new List<ICut>() { seatCut };
                         }
                     }
                     else if (cut.CutFaces.Count == 3)
                     {
-                        var cc = CalculateSeatCutFor3Faces(beam, cut);
-                        if(cc!=null)
+                        var seatCut = CalculateSeatCutFor3Faces(beam, cut);
+                        if(seatCut!=null)
                         {
-                            return new List<ICut>() { cc };
+                            return new List<ICut>() { seatCut };
                         }
                     }
                     var originalCutPosition = cut.Position;
@@ -62,22 +62,22 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
                             cut.Position = currentCutPosition;
                             if (cut.CutFaces.Count == 2)
                             {
-                                var cc = CalculateSeatCutFor2Faces(beam, cut);
-                                if (cc == null)
+                                var seatCut = CalculateSeatCutFor2Faces(beam, cut);
+                                if (seatCut == null)
                                 {
-                                    cc = CalculateSeatCutFor2ForIBeam(beam, cut);
+                                    seatCut = CalculateSeatCutFor2ForIBeam(beam, cut);
                                 }
-                                if (cc != null)
+                                if (seatCut != null)
                                 {
-                                    return new List<ICut>() { cc };
+                                    return new List<ICut>() { seatCut };
                                 }
                             }
                             else if (cut.CutFaces.Count == 3)
                             {
-                                var cc = CalculateSeatCutFor3Faces(beam, cut);
-                                if (cc != null)
+                                var seatCut = CalculateSeatCutFor3Faces(beam, cut);
+                                if (seatCut != null)
                                 {
-                                    return new List<ICut>() { cc };
+                                    return new List<ICut>() { seatCut };
                                 }
                             }
                             // The original position is restored so that a failed retry does not
@@ -700,19 +700,19 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
                                                                 if (!surface.Normal.IsAlmostEqualTo(orderededFaces[1].N))
                                                                 {
                                                                     var myProj1 = VectorUtils.GetVectorOnPlane(orderededFaces[1].N, BeamData.BP.Left).Normalize();
-                                                                    var nn = surface.Normal.AngleOnPlaneTo(myProj1, BeamData.BP.Left.Normal);
+                                                                    var bevel = surface.Normal.AngleOnPlaneTo(myProj1, BeamData.BP.Left.Normal);
 
                                                                     // Angles below 90° are kept. Angles in 270°..360°
                                                                     // are mapped to negative values, e.g. 350° becomes
                                                                     // −10°. Angles in between leave Bevel unset.
-                                                                    if (nn < AngleUtils.HalfPiAngle)
+                                                                    if (bevel < AngleUtils.HalfPiAngle)
                                                                     {
-                                                                        result1.Bevel = nn;
+                                                                        result1.Bevel = bevel;
                                                                     }
-                                                                    else if (nn.IsMoreOrEqual(1.5 * Math.PI) && nn.IsLessOrEqual(AngleUtils.FullCircle))
+                                                                    else if (bevel.IsMoreOrEqual(1.5 * Math.PI) && bevel.IsLessOrEqual(AngleUtils.FullCircle))
                                                                     {
-                                                                        nn = nn - AngleUtils.FullCircle;
-                                                                        result1.Bevel = nn;
+                                                                        bevel = bevel - AngleUtils.FullCircle;
+                                                                        result1.Bevel = bevel;
                                                                     }
 
                                                                     // The wall normal is projected into the section
@@ -721,16 +721,16 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.SeatCuts.Hun
                                                                     // same range mapping as Bevel.
                                                                     var q1 = VectorUtils.GetVectorOnPlane(orderededFaces[0].N, planeForDepthByCenterFacePlaneInstersetion).Normalize();
                                                                     var q2 = VectorUtils.GetVectorOnPlane(q1, surface).Normalize();
-                                                                    var bb = q1.AngleOnPlaneTo(q2, planeForDepthByCenterFacePlaneInstersetion.Normal);
+                                                                    var rotationAngle = q1.AngleOnPlaneTo(q2, planeForDepthByCenterFacePlaneInstersetion.Normal);
 
-                                                                    if (bb < AngleUtils.HalfPiAngle)
+                                                                    if (rotationAngle < AngleUtils.HalfPiAngle)
                                                                     {
-                                                                        result1.RotationAngle = bb;
+                                                                        result1.RotationAngle = rotationAngle;
                                                                     }
-                                                                    else if (bb.IsMoreOrEqual(1.5 * Math.PI) && bb.IsLessOrEqual(AngleUtils.FullCircle))
+                                                                    else if (rotationAngle.IsMoreOrEqual(1.5 * Math.PI) && rotationAngle.IsLessOrEqual(AngleUtils.FullCircle))
                                                                     {
-                                                                        bb = bb - AngleUtils.FullCircle;
-                                                                        result1.RotationAngle = bb;
+                                                                        rotationAngle = rotationAngle - AngleUtils.FullCircle;
+                                                                        result1.RotationAngle = rotationAngle;
                                                                     }
                                                                 }
 
