@@ -333,9 +333,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.PartParsers
                 // by ConnectCutsOnSamePlane all carry it.
                 initialCutsByGeometry.ForEach(x => x.HostSolidData = parsedSheat);
 
-                initialCutsByGeometry = ConnectCutsOnSamePlane(parsedSheat, initialCutsByGeometry);
-
-                return initialCutsByGeometry;
+                return ConnectCutsOnSamePlane(parsedSheat, initialCutsByGeometry);
             }
             catch (Exception)
             {

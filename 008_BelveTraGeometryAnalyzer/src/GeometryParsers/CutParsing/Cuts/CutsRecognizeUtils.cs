@@ -793,11 +793,9 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
         /// </summary>
         public static bool IsPosibleProfileForFullLength(IParsedElement beamM, CutInfo cut)
         {
-            bool result = false;
             CutPosition cutPosition = cut.Position;
             List<CutPosition> cutPoss = cut.HostSolidData.BF.FindCutPositions(cut.CutFaces);
-            result = CutInfo.CheckIfCutGoesThrough(cut, cutPoss, ref cutPosition, true);
-            return result;
+            return CutInfo.CheckIfCutGoesThrough(cut, cutPoss, ref cutPosition, true);
         }
     }
 }

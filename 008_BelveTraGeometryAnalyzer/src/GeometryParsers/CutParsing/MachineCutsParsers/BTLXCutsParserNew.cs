@@ -335,9 +335,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 
             // Returned as the interface so callers depend only on IChainedCutsParser, not on the
             // concrete chain type.
-            IChainedCutsParser iCutParser = cutParser;
-
-            return iCutParser;
+            return cutParser;
         }
 
         /// <summary>
