@@ -249,7 +249,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseShoul
         /// corner choice differs: both ends are ordered along the right normal, not the left side
         /// normal.
         /// </summary>
-        public List<ICut> Calculate1(IParsedElement element, CutInfo cutInfo)
+        public List<ICut> CalculateWithTiltedFacePocket(IParsedElement element, CutInfo cutInfo)
         {
             List<ICut> oCuts = new List<ICut>();
 
