@@ -46,7 +46,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 		{
 			// Rules are collected here first and linked together only at the end, so the order of
 			// Add calls is the chain order.
-			List<ChainedParser> list = new List<ChainedParser>();
+			List<ChainedParser> parsers = new List<ChainedParser>();
 			// One shared VoidParser is the provisional Next of every rule. After linking, only the
 			// last rule keeps it, so the chain always ends in this VoidParser.
 			VoidParser next = new VoidParser();
@@ -57,7 +57,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 				: ((ICutParser)new CleanCutParserBririnexClt());
 			// Start and end cuts are matched on CutType alone, so this rule stays at the head of
 			// the chain.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x.Type == CutType.StartCut || x.Type == CutType.EndCut,
 				CutParser = cutParser,
@@ -66,43 +66,43 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			// The CuttingElement null test runs first, and the cast passes null when the element
 			// is not a FamilyInstance. Each Is... check below therefore receives either a
 			// FamilyInstance or null.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && BraceShoulderByDetailHundeger.IsBraceShoulderByDetail(x?.CuttingElement as FamilyInstance),
 				CutParser = new BraceShoulderByDetailHundeger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && HousingCutByDetailParser.IsHousingElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new HousingCutByDetailParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && SeatCutByDetailParser.IsLapElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new SeatCutByDetailParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && ShoulderSeatCutByDetailParser.IsShoulderLapElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new ShoulderSeatCutByDetailParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && MortiseShoulderCutByDetailParser.IsMortiseShoulderElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new MortiseShoulderCutByDetailParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && ProfileContourByDetailCutParserHundeger.IsProfileContourByDetail(x?.CuttingElement as FamilyInstance),
 				CutParser = new ProfileContourByDetailCutParserHundeger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = ArcCutByDetailParser.IsPossibleArcCutByDetail,
 				CutParser = new ArcCutByDetailParser(),
@@ -110,13 +110,13 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// From here on, detail rules also require a specific CutType, so the same family
 			// instance can be claimed only under its intended cut type.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.DrillByDetail && DrillCutByDetailParser.IsDrillElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new DrillCutByDetailParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.SlotByDetail && SlotCutParserByDetail.IsSlotCutElement(x?.CuttingElement),
 				CutParser = new SlotCutParserByDetail(docH, true),
@@ -124,38 +124,38 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// Both this rule and the next match RoundedTenonMortise. They differ only by the
 			// detail test, and the tenon-detail test is reached first.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.RoundedTenonMortise && TenonByDetailCutParser.IsRoundedTenon(x?.CuttingElement as FamilyInstance),
 				CutParser = new MortiseByTenonDetailCutParser(new DrillCutByDetailParser()),
 				Next = next
 			});
 			// Like the tenon variant above, this takes its own DrillCutByDetailParser instance.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.RoundedTenonMortise && MortiseByMortiseDetailCutParser.IsMortiseElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new MortiseByMortiseDetailCutParser(new DrillCutByDetailParser()),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.DovetailRectangleMortise && DovtailRectangleMortiseByDetailCutParser.IsDovtailRectangleMortiseElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new DovtailRectangleMortiseByDetailCutParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.DovetailRectangleTenon && DovtailRectangleMortiseByDetailCutParser.IsDovtailRectangleMortiseElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new DovtailRectangleTenonByDetailCutParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.DovetailMortiseAlongSideByDetail && DovetailMortiseAlongSideByDetailCutParser.IsDovetailMortiseAlongSideCutElement(x?.CuttingElement),
 				CutParser = new DovetailMortiseAlongSideByDetailCutParser(docH),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.DovetailMortiseOnSideByDetail && DovetailMortiseOnSideByDetailCutParser.IsDovetailMortiseOnSideCutElement(x?.CuttingElement),
 				CutParser = new DovetailMortiseOnSideByDetailCutParser(docH),
@@ -163,7 +163,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// The CutType is RoundedTenonByTenonMortise, but the element is tested with the
 			// mortise-detail check, so a mortise detail produces the tenon here.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.RoundedTenonByTenonMortise && MortiseByMortiseDetailCutParser.IsMortiseElement(x?.CuttingElement as FamilyInstance),
 				CutParser = new TenonByMortiseDetailCutParser(new DrillCutByDetailParser()),
@@ -171,31 +171,31 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// The predicates from here to the along-side rule are static recognizer methods that
 			// take the parsed element and the cut together.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = TenonByDetailCutParser.IsPossibleRoundedTenonCuts,
 				CutParser = new TenonByDetailCutParser(new DrillCutByDetailParser()),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = DovtailTenonByDovtailDetailCutParser.IsPossibleDovtailTenonCuts,
 				CutParser = new DovtailTenonByDovtailDetailCutParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = TenonFromDovetailMortiseDetailParser.IsPossibleDovtailMortiseTenonCuts,
 				CutParser = new TenonFromDovetailMortiseDetailParser(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = DovtailMortiseByDetailCutParser.IsPossibleDovtailMortiseCuts,
 				CutParser = new DovtailMortiseByDetailCutParser(docH),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x.Type == CutType.AlongSideCut,
 				CutParser = new AlongSideCutParser(),
@@ -203,7 +203,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// This is the same one-face seat-cut parser used further down, but with tryProfileCut
 			// false. The later rule uses true.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x?.CuttingElement != null && x.Type == CutType.LongitudinalRipCut && LongitudinalRipCutBtlParser.IsLongitudinalRipCutElement(x?.CuttingElement),
 				CutParser = new LongitudinalRipCutHundegerParser(docH, new GeneralSeatCutHundeggerParser(new GeneralSeatCutByOneFaceParser(), tryProfileCut: false)),
@@ -211,7 +211,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// Round holes are matched by CutType before the face-based round opening test that
 			// follows.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x.Type == CutType.RoundHole,
 				CutParser = new DrillCutByCylindricalFacesInfoParser(),
@@ -219,55 +219,55 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// Face-based opening and housing tests follow. None of them check CuttingElement, so
 			// these rules also cover cuts without a detail family.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleRoundOpening,
 				CutParser = new RoundCutParserHundeggerWithLeftRight(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleRectangularOpening,
 				CutParser = new RectHoleCutParserHundeggerWithAngle(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleHousingCutTypeByFaces,
 				CutParser = new HousingCutParserHundegger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleRotatedAndBeveldFrontSlotOnEndCutTypeByFaces,
 				CutParser = new FrontSlotHundeggerParser(docH, new SlotBoundingProvider(docH)),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleMortise,
 				CutParser = new MortiseCutParserHundegger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPossibleVEndCut,
 				CutParser = new VCutParserFrontBackHundegger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPossibleOneSidedBirdMouthHipValleyCut,
 				CutParser = new HipValleyOneSideBirdMouthCutHundegger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = HipValleyBirdMouthCutHundegger.BirdMouthHipValleyPossible,
 				CutParser = new HipValleyBirdMouthCutHundegger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleRotatedSeatCut,
 				CutParser = new RotatedSeatCutParserHundegger(),
@@ -275,7 +275,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// The same predicate is used again later with RotatedSeatCutParserHundegger. That
 			// later rule sits after this bird-mouth rule in the chain.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleLapOrBirdCutTypeByFaces,
 				CutParser = new BirdMouthCutHundegger(),
@@ -283,7 +283,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// The edge bird mouth uses the same parser type, but with CorrectPosition set to
 			// false.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPossibleBirdMouthOnEdge,
 				CutParser = new BirdMouthCutHundegger
@@ -294,19 +294,19 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// This repeats the lap/bird predicate from above, pairing it with the rotated seat
 			// parser instead.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleLapOrBirdCutTypeByFaces,
 				CutParser = new RotatedSeatCutParserHundegger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPossibleTwoBirdCuts,
 				CutParser = new BirdMouthCutHundegger(),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPossibleSeveralBirdCuts,
 				CutParser = new BirdMouthCutHundegger(),
@@ -314,7 +314,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// A null CutFaces gives a null count, and null > 2 is false, so cuts without faces
 			// skip this rule. Exactly two faces also skip it, e.g. 2 > 2 is false.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = (IParsedElement _, CutInfo x) => x != null && x.CutFaces?.Count > 2,
 				CutParser = new GeneralSeatCutHundeggerParser(new GeneralSeveralSimpleSeatCutsParser(), tryProfileCut: false),
@@ -322,7 +322,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// This is the only seat rule with tryProfileCut true. It also carries a profile contour
 			// parser backed by an along-side parser.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = GeneralSeatCutByOneFaceParser.IsPossibleSeatCutsByOneFace,
 				CutParser = new GeneralSeatCutHundeggerParser(new GeneralSeatCutByOneFaceParser(), tryProfileCut: true)
@@ -331,7 +331,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 				},
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPossibleCombinedHousingByOneFace,
 				CutParser = new HousingCutByOneFaceParserHundeger(),
@@ -339,13 +339,13 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// The full-length profile test and the profile opening test close the chain, after
 			// every more specific rule.
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleProfileForFullLength,
 				CutParser = new ProfileContourCutParser(new AlongSideCutParser()),
 				Next = next
 			});
-			list.Add(new ChainedParser
+			parsers.Add(new ChainedParser
 			{
 				Predicate = CutsRecognizeUtils.IsPosibleProfileOpening,
 				CutParser = new ProfileOpeningCutParserHundeger(),
@@ -353,16 +353,16 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.MachineCutsParser
 			});
 			// The first rule, the start/end cut rule, becomes the head handed to
 			// ChainedCutsParser.
-			ChainedParser chainedParser = list[0];
+			ChainedParser chainedParser = parsers[0];
 			// The head is removed before linking. If it stayed, the first loop pass would set its
 			// Next to itself and form a cycle.
-			list.RemoveAt(0);
+			parsers.RemoveAt(0);
 			ChainedCutsParser chainedCutsParser = new ChainedCutsParser();
 			chainedCutsParser.ParserRules = chainedParser;
 			// Each rule's Next is overwritten to point at the following rule, replacing the shared
 			// VoidParser. For n remaining rules this makes n links, and the final rule keeps the
 			// VoidParser.
-			foreach (ChainedParser item in list)
+			foreach (ChainedParser item in parsers)
 			{
 				chainedParser.Next = item;
 				chainedParser = item;
