@@ -405,9 +405,9 @@ namespace BelveTra.GeometryAnalyzer.Models
                 {
                     // When x has no live reference, its stored stable string is used instead, as
                     // set by the model and annotation constructors.
-                    var xSRTR = x.F.Reference != null ? x.F.Reference.ConvertToStableRepresentation(doc) : x.StableReprezentationGuid;
+                    var otherStableRepresentation = x.F.Reference != null ? x.F.Reference.ConvertToStableRepresentation(doc) : x.StableReprezentationGuid;
 
-                    if (F.Reference != null && F.Reference.ConvertToStableRepresentation(doc) == xSRTR)
+                    if (F.Reference != null && F.Reference.ConvertToStableRepresentation(doc) == otherStableRepresentation)
                     {
                         return true;
                     }

@@ -38,8 +38,8 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
                         // The end point is tried only if the start did not match, and it filters only
                         // structural framing.
                         var fec1 = FilteredElementCollectorUtils.GetFilteredElementCollectorByPointContains(beamM.E.Document, epoint, 10.0.MillimetersToFeet(), new List<ElementId>() { beamM.E.Id });
-                        var columns1 = fec1.OfCategory(BuiltInCategory.OST_StructuralFraming).Cast<FamilyInstance>().ToList();
-                        if (!CollectionUtils.IsNullOrEmptyIList(columns1) && columns1.All(x => x.UniqueId == beamM.E.UniqueId))
+                        var framingAtEnd = fec1.OfCategory(BuiltInCategory.OST_StructuralFraming).Cast<FamilyInstance>().ToList();
+                        if (!CollectionUtils.IsNullOrEmptyIList(framingAtEnd) && framingAtEnd.All(x => x.UniqueId == beamM.E.UniqueId))
                         {
                             res.Add(new ConnectedParsedBeamInfo(otherBeam));
                         }

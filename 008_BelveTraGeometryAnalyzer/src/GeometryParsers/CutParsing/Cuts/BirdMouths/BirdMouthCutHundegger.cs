@@ -29,7 +29,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.BirdMouths
                 if (result.IsNullOrEmptyIList())
                     return new List<ICut>();
 
-                List<ICut> rr = new List<ICut>();
+                List<ICut> birdMouthCuts = new List<ICut>();
 
                 // Only BirdMouthSimple results are kept; any other cut kind is dropped.
                 foreach (ICut ig in result)
@@ -42,11 +42,11 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.BirdMouths
                         ibmc.Inclination2 = ibmc.EndFaceVectorFromCutPlane.AngleOnPlaneTo(beamM.BP.Right.Normal, ibmc.RightSidePlane.Normal);
                         ibmc.Type = Enums.CutType.BirdsMouth;
 
-                        rr.Add(ibmc);
+                        birdMouthCuts.Add(ibmc);
                     }
                 }
 
-                return rr;
+                return birdMouthCuts;
             }
             catch
             {

@@ -295,7 +295,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                                 // The candidate base face is a planar beam face outside the
                                 // bounding faces and joined to both of the first two side faces
                                 // found.
-                                var tenon1 = beamM.Faces.FindAll(
+                                var tenonFaces = beamM.Faces.FindAll(
                                     fi =>
                                     fi.F is PlanarFace &&
                                     !beamM.BF.Contains(fi) &&
@@ -303,21 +303,21 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.TenonCuts
                                     fi.JoinedFaces.Any(j => j.JoinedFace.GUID == sideFaces[1].GUID)
                                     );
 
-                                if (!CollectionUtils.IsNullOrEmptyIList(tenon1))
+                                if (!CollectionUtils.IsNullOrEmptyIList(tenonFaces))
                                 {
                                     // Faces that are the mortise top or bottom are dropped, since
                                     // those serve as side faces for cuts and not as the tenon
                                     // base. The null-conditional lets a missing top or bottom face
                                     // match nothing.
-                                    tenon1.RemoveAll(fi => fi.GUID == topF?.GUID || fi.GUID == bottomF?.GUID);
+                                    tenonFaces.RemoveAll(fi => fi.GUID == topF?.GUID || fi.GUID == bottomF?.GUID);
 
                                     // The candidates are ordered from the table plane toward the
                                     // fence normal, and the first is taken as the base face shared
                                     // by all four side cuts.
-                                    tenon1 = FaceInfo.OrderFacesByDirectionByFaceCenterCorrect(
-                                        tenon1, tablePlane.Origin, fencePlane.Normal, null);
+                                    tenonFaces = FaceInfo.OrderFacesByDirectionByFaceCenterCorrect(
+                                        tenonFaces, tablePlane.Origin, fencePlane.Normal, null);
 
-                                    var curTenon = tenon1.FirstOrDefault();
+                                    var curTenon = tenonFaces.FirstOrDefault();
 
                                     if (curTenon!= null)
                                     {
