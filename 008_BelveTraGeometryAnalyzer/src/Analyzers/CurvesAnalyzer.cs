@@ -219,17 +219,17 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                 // Side curves are ordered along the direction of the first side curve so
                 // consecutive items are neighbours; an empty sideCurves throws and an empty result
                 // is returned.
-                List<Curve> tempSCurves = sideCurves.OrderCurvesByDirection(curvesVector);
-                if (!tempSCurves.IsNullOrEmptyIList())
+                List<Curve> orderedSideCurves = sideCurves.OrderCurvesByDirection(curvesVector);
+                if (!orderedSideCurves.IsNullOrEmptyIList())
                 {
-                    for (int i = 0; i < tempSCurves.Count - 1; i++)
+                    for (int i = 0; i < orderedSideCurves.Count - 1; i++)
                     {
-                        if (!tempSCurves[i].AreConnected(tempSCurves[i + 1], curvesTolerance))
+                        if (!orderedSideCurves[i].AreConnected(orderedSideCurves[i + 1], curvesTolerance))
                         {
                             // The gap between two consecutive side curves is bounded by their end
                             // points; the second point sorted along the side direction is where a
                             // curve between them is looked for.
-                            List<XYZ> ps = new List<Curve>() { tempSCurves[i], tempSCurves[i + 1] }.GetEndPoints(true).SortPointsInDirection(curvesVector);
+                            List<XYZ> ps = new List<Curve>() { orderedSideCurves[i], orderedSideCurves[i + 1] }.GetEndPoints(true).SortPointsInDirection(curvesVector);
                             Curve curveA = curvesCopy.GetCurveByEndPointEqualToPoint(ps[1], curvesTolerance);
                             if (curveA != null)
                             {

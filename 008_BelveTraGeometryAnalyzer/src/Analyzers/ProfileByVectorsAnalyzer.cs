@@ -994,10 +994,10 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
 						var mainProfile = possibleProfiles[0];
 						for (int i = 1; i < possibleProfiles.Count; i++)
 						{
-							var tmpProfile = ProfileByVectorsAnalyzer.JoinProfilesByCommonLines(mainProfile, possibleProfiles[i], shortCurveTolerance);
-							if (tmpProfile != null)
+							var joinedProfile = ProfileByVectorsAnalyzer.JoinProfilesByCommonLines(mainProfile, possibleProfiles[i], shortCurveTolerance);
+							if (joinedProfile != null)
 							{
-								mainProfile = tmpProfile;
+								mainProfile = joinedProfile;
 							}
 						}
 					}

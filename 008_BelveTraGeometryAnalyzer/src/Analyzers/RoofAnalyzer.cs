@@ -442,7 +442,7 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
         {
             if (!CollectionUtils.IsNullOrEmptyIList(hostFaces))
             {
-                List<Curve> tempCurves = new List<Curve>();
+                List<Curve> profileCurves = new List<Curve>();
                 foreach (HostFaceM hfm in hostFaces)
                 {
                         // Если массив контуров не пуст.
@@ -453,25 +453,25 @@ namespace BelveTra.GeometryAnalyzer.Analyzers
                             foreach (Curve c in hfm.HostFaceProfileByVectors.ContourLoop)
                             {
                                 // Если существует хоть один контур, одинаковый с текущим, то ничего не делать, иначе добавить - одинаковых не будет.
-                                if (!tempCurves.Any(x => CurveUtils.IsCurvesEqualAnyDirection(x, c, 0.0001)))
+                                if (!profileCurves.Any(x => CurveUtils.IsCurvesEqualAnyDirection(x, c, 0.0001)))
                                 {
-                                    tempCurves.Add(c);
+                                    profileCurves.Add(c);
                                 }
                             }
                         }
                     
                 }
 
-                if (!CollectionUtils.IsNullOrEmptyIList(tempCurves))
+                if (!CollectionUtils.IsNullOrEmptyIList(profileCurves))
                 {
-                    if (!CollectionUtils.IsNullOrEmptyIList(tempCurves) && HostModel.TLinked != null)
+                    if (!CollectionUtils.IsNullOrEmptyIList(profileCurves) && HostModel.TLinked != null)
                     {
                         // Face contours are held in the linked-model transform. The inverse
                         // transform brings them back to host coordinates before the edge analysis.
-                        tempCurves = TransformUtils.GetCurvesTransformed(tempCurves, HostModel.TLinked.Inverse);
+                        profileCurves = TransformUtils.GetCurvesTransformed(profileCurves, HostModel.TLinked.Inverse);
                     }
                 }
-                return tempCurves;
+                return profileCurves;
             }
 
             // Null, not an empty list, is returned when no faces are given. Callers guard against

@@ -626,15 +626,15 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                         Line intersection = IntersectionUtils.PlanePlaneIntersection(item.P, rightSidePlane);
                         if (intersection != null)
                         {
-                            foreach (var itemTmp in cut.CutFaces)
+                            foreach (var otherFace in cut.CutFaces)
                             {
-                                if (item.GUID != itemTmp.GUID)
+                                if (item.GUID != otherFace.GUID)
                                 {
                                     // The cross product is zero for parallel faces. In that case
                                     // the right side plane itself is the reference. Otherwise the
                                     // reference is a plane normal to both faces, so the angle is
                                     // measured in their true cross-section.
-                                    XYZ planeNormal = item.N.GetCrossProduct(itemTmp.N)?.Normalize();
+                                    XYZ planeNormal = item.N.GetCrossProduct(otherFace.N)?.Normalize();
 
 
                                     Plane refPlane = rightSidePlane;
@@ -642,7 +642,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts
                                     {
                                         refPlane = PlaneUtils.NewPlane(planeNormal, refPlane.Origin);
                                     }
-                                    Line intersection1 = IntersectionUtils.PlanePlaneIntersection(itemTmp.P, refPlane);
+                                    Line intersection1 = IntersectionUtils.PlanePlaneIntersection(otherFace.P, refPlane);
                                     if (intersection1 != null)
                                     {
                                         double angle = AngleUtils.GetSmallestAngleOnPlane(intersection.Direction, intersection1.Direction, refPlane.Normal);
