@@ -1286,15 +1286,15 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                             {
                                 try
                                 {
-                                    var chords2 = new List<FamilyInstance>();
+                                    var hubChords = new List<FamilyInstance>();
 
-                                    var webs2 = new List<FamilyInstance>();
+                                    var hubWebs = new List<FamilyInstance>();
 
-                                    ExtractWebsAndChords(selectedTrusses[i], chordsIds, agaHub, ref webs2, ref chords2);
+                                    ExtractWebsAndChords(selectedTrusses[i], chordsIds, agaHub, ref hubWebs, ref hubChords);
 
-                                    if (webs2 != null && webs2.Count > 0 && chords2 != null && chords2.Count > 0)
+                                    if (hubWebs != null && hubWebs.Count > 0 && hubChords != null && hubChords.Count > 0)
                                     {
-                                        foreach (FamilyInstance beam in webs2)
+                                        foreach (FamilyInstance beam in hubWebs)
                                         {
                                             if (chords != null && chords.Count > 0)
                                             {
@@ -1309,19 +1309,19 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                                                     switch (endPointOfJunction)
                                                     {
                                                         case BelveTra.Geometry.LineConection.Start:
-                                                            SetWebEndPointSlope(beam, chords2, trussLcPlane, "Start Slope");
-                                                            SetWebEndPointFlange(beam, chords2, "Start Flange");
+                                                            SetWebEndPointSlope(beam, hubChords, trussLcPlane, "Start Slope");
+                                                            SetWebEndPointFlange(beam, hubChords, "Start Flange");
                                                             break;
                                                         case BelveTra.Geometry.LineConection.End:
-                                                            SetWebEndPointSlope(beam, chords2, trussLcPlane, "End Slope");
-                                                            SetWebEndPointFlange(beam, chords2, "End Flange");
+                                                            SetWebEndPointSlope(beam, hubChords, trussLcPlane, "End Slope");
+                                                            SetWebEndPointFlange(beam, hubChords, "End Flange");
                                                             break;
                                                         case BelveTra.Geometry.LineConection.None:
                                                             break;
                                                     }
                                                 }
 
-                                                SetWebEndPointSlope(selectedTrusses[i], beam, chords2);
+                                                SetWebEndPointSlope(selectedTrusses[i], beam, hubChords);
                                             }
                                         }
                                     }
