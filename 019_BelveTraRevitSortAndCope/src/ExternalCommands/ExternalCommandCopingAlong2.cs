@@ -480,15 +480,15 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 {
                     Autodesk.Revit.DB.Line beam1Line = (lc.Curve as Autodesk.Revit.DB.Line);
 
-                    XYZ lp1 = beam1Line.Direction;
-                    double angle2 = lp1.AngleTo(XYZ.BasisX);
-                    double degree = angle2 * 180.0 / Math.PI;
+                    XYZ beamDirection = beam1Line.Direction;
+                    double beamAngle = beamDirection.AngleTo(XYZ.BasisX);
+                    double degree = beamAngle * 180.0 / Math.PI;
                     // A direction and its reverse describe the same line, so angles above 90
                     // degrees are folded. For example, 135 degrees becomes 45 degrees.
                     if (degree > 90)
                     {
-                        angle2 = (-lp1).AngleTo(XYZ.BasisX);
-                        degree = angle2 * 180.0 / Math.PI;
+                        beamAngle = (-beamDirection).AngleTo(XYZ.BasisX);
+                        degree = beamAngle * 180.0 / Math.PI;
                     }
 
                     if (Math.Abs(degree - 180.0) < 0.0001)
@@ -498,7 +498,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
                     if (degree > 0.1 && degree < 90)
                     {
-                        angle = angle2;
+                        angle = beamAngle;
                     }
                 }
             }
