@@ -49,11 +49,11 @@ namespace BelveTra.Revit.SortAndCope.Utilities
                         // extension; any other result skips straight to coping.
                         case SetComparisonResult.Overlap:
                             {
-                                var htobj = beamWith.Symbol.GetValue("b", "bf");
-                                if (htobj != null)
+                                var widthValue = beamWith.Symbol.GetValue("b", "bf");
+                                if (widthValue != null)
                                 {
                                     // Half of beamWith's flange width, read from "b" or "bf".
-                                    var ht = (double)htobj / 2;
+                                    var halfWidth = (double)widthValue / 2;
                                     var extension = 0.0;
                                     var angle = beamWith.Angle(beamTo);
                                     // At a skewed joint, half-width over sin(angle) plus beamTo's
@@ -68,12 +68,12 @@ namespace BelveTra.Revit.SortAndCope.Utilities
                                             // keeps sin and tan positive.
                                             angle = Math.PI - angle;
                                         }
-                                        extension = ht / Math.Sin(angle) + (double)beamTo.Symbol.GetValue("b", "bf") / 2 /
+                                        extension = halfWidth / Math.Sin(angle) + (double)beamTo.Symbol.GetValue("b", "bf") / 2 /
                                                     Math.Tan(angle);
                                     }
                                     else
                                     {
-                                        extension = ht;
+                                        extension = halfWidth;
                                     }
                                 
                                     t1.Start("Adding Coping");
