@@ -66,10 +66,10 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 }
                 else
                 {
-                    var item1 = elt as Truss;
-                    if (item1 != null)
+                    var truss = elt as Truss;
+                    if (truss != null)
                     {
-                        refList.Add(item1);
+                        refList.Add(truss);
                     }
                 }
                     
@@ -136,17 +136,17 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 {
                     FilteredElementCollector oFEC1 = new FilteredElementCollector(uiApp.ActiveUIDocument.Document);
                     oFEC1 = oFEC1.OfClass(typeof(FamilyInstance)).OfCategory(BuiltInCategory.OST_StructuralFraming);
-                    System.Collections.Generic.IList<Element> elements1 = oFEC1.ToElements();
-                    foreach (var item in elements1)
+                    System.Collections.Generic.IList<Element> framingElements = oFEC1.ToElements();
+                    foreach (var item in framingElements)
                     {
-                        var item1 = item as FamilyInstance;
-                        if (item1 != null)
+                        var familyInstance = item as FamilyInstance;
+                        if (familyInstance != null)
                         {
                             // Framing hosted by a truss is skipped here, so when trusses are also
                             // collected their members are not changed twice.
-                            if (item1.Host != null && _copingDistanceTypes.Contains("Truss"))
+                            if (familyInstance.Host != null && _copingDistanceTypes.Contains("Truss"))
                             {
-                                if (item1.Host is Truss)
+                                if (familyInstance.Host is Truss)
                                     continue;
                             }
                         }
@@ -157,8 +157,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 {
                     FilteredElementCollector oFEC2 = new FilteredElementCollector(uiApp.ActiveUIDocument.Document);
                     oFEC2 = oFEC2.OfClass(typeof(Truss)).WhereElementIsNotElementType();
-                    System.Collections.Generic.IList<Element> elements2 = oFEC2.ToElements();
-                    foreach (var item in elements2)
+                    System.Collections.Generic.IList<Element> trussElements = oFEC2.ToElements();
+                    foreach (var item in trussElements)
                     {
                         allElements.Add(item);
                     }
@@ -194,10 +194,10 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                     }
                     else
                     {
-                        var item1 = element as Truss;
-                        if (item1 != null)
+                        var truss = element as Truss;
+                        if (truss != null)
                         {
-                            foreach (var idMember in item1.Members)
+                            foreach (var idMember in truss.Members)
                             {
                                 var beam = CollectorUtils.GetElement(uiApp.ActiveUIDocument.Document, idMember);
                                 ChangeDistance(beam, bAll, paramsDictionary);
