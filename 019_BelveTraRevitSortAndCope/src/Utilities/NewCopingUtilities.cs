@@ -142,12 +142,12 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 			CurveLoop loop = new CurveLoop();
 
 
-			var point1 = point + XYZ.BasisZ.Negate() * height/2;
+			var bottomCenter = point + XYZ.BasisZ.Negate() * height/2;
 
-			var arc1 = Geometry.CurveUtils.NewArc(point1, radius, startAngle: 0, endAngle: Math.PI,
+			var arc1 = Geometry.CurveUtils.NewArc(bottomCenter, radius, startAngle: 0, endAngle: Math.PI,
 				xDirection: XYZ.BasisX, yDirection: XYZ.BasisY);
 
-			var arc2 = Geometry.CurveUtils.NewArc(point1, radius, startAngle: Math.PI, endAngle: 2 * Math.PI,
+			var arc2 = Geometry.CurveUtils.NewArc(bottomCenter, radius, startAngle: Math.PI, endAngle: 2 * Math.PI,
 				xDirection: XYZ.BasisX, yDirection: XYZ.BasisY);
 
 			loop.Append(arc1);
