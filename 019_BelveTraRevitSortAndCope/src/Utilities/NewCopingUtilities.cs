@@ -169,12 +169,10 @@ namespace BelveTra.Revit.SortAndCope.Utilities {
 		public static Solid GetProximityCylinderPointOnBottom(Document doc, XYZ point, double radius = 0.1, double height = 0.2) {
 			CurveLoop loop = new CurveLoop();
 
-			var point1 = point;
-
-			var arc1 = Geometry.CurveUtils.NewArc(point1, radius, startAngle: 0, endAngle: Math.PI,
+			var arc1 = Geometry.CurveUtils.NewArc(point, radius, startAngle: 0, endAngle: Math.PI,
 				xDirection: XYZ.BasisX, yDirection: XYZ.BasisY);
 
-			var arc2 = Geometry.CurveUtils.NewArc(point1, radius, startAngle: Math.PI, endAngle: 2 * Math.PI,
+			var arc2 = Geometry.CurveUtils.NewArc(point, radius, startAngle: Math.PI, endAngle: 2 * Math.PI,
 				xDirection: XYZ.BasisX, yDirection: XYZ.BasisY);
 
 			loop.Append(arc1);
