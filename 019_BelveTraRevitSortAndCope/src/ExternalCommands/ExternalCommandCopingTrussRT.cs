@@ -528,7 +528,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
                     // A pair that is recorded in either direction is skipped, so two webs are
                     // joined only once.
-                    if (CheckIfNotAlreadyCopedCuted(memberCopingMembers, oBeam, beam))
+                    if (CheckIfAlreadyCopedCuted(memberCopingMembers, oBeam, beam))
                     {
                         continue;
                     }
@@ -764,7 +764,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         continue;
                     }                                      
 
-                    if (CheckIfNotAlreadyCopedCuted(memberCopingMembers, oMainBeam, beam))
+                    if (CheckIfAlreadyCopedCuted(memberCopingMembers, oMainBeam, beam))
                     {
                         continue;
                     }
@@ -1103,7 +1103,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
         /// <summary>
         /// Checks the record in both directions. Any exception is treated as not done yet.
         /// </summary>
-        private bool CheckIfNotAlreadyCopedCuted(Dictionary<int, List<int>> memberCopingMembers, FamilyInstance oMainBeam, FamilyInstance oBeam)
+        private bool CheckIfAlreadyCopedCuted(Dictionary<int, List<int>> memberCopingMembers, FamilyInstance oMainBeam, FamilyInstance oBeam)
         {
             bool alreadyCopedCuted = false;
 
