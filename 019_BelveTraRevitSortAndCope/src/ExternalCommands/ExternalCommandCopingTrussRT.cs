@@ -155,13 +155,13 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 
                     // Both branches below require this short-length condition. A long member with
                     // zero volume is therefore not reported.
-                    var lengthToCompare = length <= Length_Const * height;
+                    var isShortMember = length <= Length_Const * height;
 
-                    if (!volumeParameter.HasValue && lengthToCompare)
+                    if (!volumeParameter.HasValue && isShortMember)
                     {
                         isZero = true;
                     }
-                    else if (volumeParameter.AsDouble() == 0 && lengthToCompare)
+                    else if (volumeParameter.AsDouble() == 0 && isShortMember)
                     {
                         isZero = true;
                     }
