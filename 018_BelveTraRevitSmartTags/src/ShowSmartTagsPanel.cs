@@ -31,9 +31,8 @@ namespace BelveTra.Revit.SmartTags
             if (SmartTagsAsyncMainViewVM.Disposed)
             {
                 var firstViewModel = new SmartTagsAsyncMainViewVM(_titleImg, false, UiApp);
-                // The view model is passed on as IMovableMenuViewMainVM, so the cast fails if it
-                // does not implement that interface.
-                OpenAsyncView openAsyncView = new OpenAsyncView(false, _titleImg, (IMovableMenuViewMainVM)firstViewModel);
+                // The view model is passed on as IMovableMenuViewMainVM.
+                OpenAsyncView openAsyncView = new OpenAsyncView(false, _titleImg, firstViewModel);
 
                 return openAsyncView.Start(UiApp);
             }
