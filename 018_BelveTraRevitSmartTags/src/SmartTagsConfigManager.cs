@@ -488,11 +488,11 @@ namespace BelveTra.Revit.SmartTags
                         if (visibility != null && visibility.HasValue && visibility.AsInteger() == 0)
                             continue;
                         var elementViewDir = GetElementViewType(new ElementOrLinkedElement(e, doc), _viewPlane, _elementViewTypeDirection);
-                        var tgd = GetTaggingDetails(e.Category.Id.IntegerValue, elementViewDir, e, taggingConfiguration);
+                        var elementTaggingDetails = GetTaggingDetails(e.Category.Id.IntegerValue, elementViewDir, e, taggingConfiguration);
 
                         PlacePointInPrefferedElementEdgePosition placePoint = null;
 
-                        foreach (TaggingDetails tagD in tgd)
+                        foreach (TaggingDetails tagD in elementTaggingDetails)
                         {
                             BuiltInCategory[] categoryTagFamily = TaggingRule.GetCategoryTagFromCategory(e.Category.Id.IntegerValue);
 
@@ -513,8 +513,8 @@ namespace BelveTra.Revit.SmartTags
                             {
                                 if(!tagCategory.Any(x => (x.FamilyName + " : " + x.Name) == tagD.TaggingTemplate.TaggingGUID.Name))
                                     continue;
-                                var tagf = tagCategory.FirstOrDefault(x => (x.FamilyName + " : " + x.Name) == tagD.TaggingTemplate.TaggingGUID.Name);
-                                tagFamilyElId = new ElementId(tagf.Id.IntegerValue);
+                                var tagType = tagCategory.FirstOrDefault(x => (x.FamilyName + " : " + x.Name) == tagD.TaggingTemplate.TaggingGUID.Name);
+                                tagFamilyElId = new ElementId(tagType.Id.IntegerValue);
                             }
                             // One position helper is shared by all details of the same element and
                             // reset after the element's details are done.
@@ -586,11 +586,11 @@ namespace BelveTra.Revit.SmartTags
                             {
                                 tag.TagHeadPosition += pttoPush;
                             }
-                            var box1 = tag.get_BoundingBox(view);
+                            var pushedBox = tag.get_BoundingBox(view);
 
                             // This outline is shifted by the push without reading the box again
                             // after the move.
-                            Outline tagOutline = box1.GetOutline();
+                            Outline tagOutline = pushedBox.GetOutline();
                             tagOutline.MinimumPoint += pttoPush;
                             tagOutline.MaximumPoint += pttoPush;
 
@@ -623,8 +623,8 @@ namespace BelveTra.Revit.SmartTags
                                     offsetVectorResult += view.UpDirection * tagD.PreferredPosition.VerticalOffset;
                             }
 
-                            var box2 = tag.get_BoundingBox(view);
-                            var nextObb = box2.GetOutline();
+                            var movedBox = tag.get_BoundingBox(view);
+                            var nextObb = movedBox.GetOutline();
                             nextObb.MinimumPoint += pttoPush; nextObb.MaximumPoint += pttoPush;
                             //apply vector for avoiding overlap
                             nextObb.MinimumPoint += fixingVector; nextObb.MaximumPoint += fixingVector;
@@ -710,10 +710,10 @@ namespace BelveTra.Revit.SmartTags
                 elementToTag = HostUtils.GetHost(elementToTag);
                 if (elementToTag.Category.Id.IntegerValue == (int)BuiltInCategory.OST_GenericModel)
                 {
-                    var negY = TagOverlapFixer.MoveToDesiredDirectioByTagBoxSize(tag, view, -view.RightDirection);
-                    var plusY = TagOverlapFixer.MoveToDesiredDirectioByTagBoxSize(tag, view, view.RightDirection);
+                    var negX = TagOverlapFixer.MoveToDesiredDirectioByTagBoxSize(tag, view, -view.RightDirection);
+                    var plusX = TagOverlapFixer.MoveToDesiredDirectioByTagBoxSize(tag, view, view.RightDirection);
                     // Takes the shorter of the two opposite moves.
-                    return negY.GetLength() <= plusY.GetLength() ? negY : plusY;
+                    return negX.GetLength() <= plusX.GetLength() ? negX : plusX;
                 }
                 else
                 {
@@ -739,8 +739,8 @@ namespace BelveTra.Revit.SmartTags
             {
                 if (elementToTag.Category.Id.IntegerValue == (int)BuiltInCategory.OST_GenericModel)
                 {
-                    var negY = TagOverlapFixer.MoveToDesiredDirectioByTagBoxSize(tag, view, first);
-                    pushMove += negY;
+                    var tagBoxMove = TagOverlapFixer.MoveToDesiredDirectioByTagBoxSize(tag, view, first);
+                    pushMove += tagBoxMove;
                 }
                 else
                 {
@@ -754,8 +754,8 @@ namespace BelveTra.Revit.SmartTags
             {
                 if (elementToTag.Category.Id.IntegerValue == (int)BuiltInCategory.OST_GenericModel)
                 {
-                    var negY = TagOverlapFixer.MoveToDesiredDirectioByTagBoxSize(tag, view, second);
-                    pushMove += negY;
+                    var tagBoxMove = TagOverlapFixer.MoveToDesiredDirectioByTagBoxSize(tag, view, second);
+                    pushMove += tagBoxMove;
                 }
                 else
                 {
@@ -803,7 +803,7 @@ namespace BelveTra.Revit.SmartTags
         /// </summary>
         public static List<IFilterBy<Element, Parameter, object>> TaggingAvailableFilterParametersProviderByCategory(int category)
         {
-            var zeroFilters = new List<IFilterBy<Element, Parameter, object>>(_builtInFilters);
+            var builtInFiltersCopy = new List<IFilterBy<Element, Parameter, object>>(_builtInFilters);
             if (TaggingAvailableFilterParametersProvider.CachedParametersByCategory.ContainsKey(category) &&
                 TaggingAvailableFilterParametersProvider.CachedParametersByCategory[category].Count > 1)
             {
@@ -813,7 +813,7 @@ namespace BelveTra.Revit.SmartTags
                 }
                 return TaggingAvailableFilterParametersProvider.CachedParametersByCategory[category];
             }
-            return zeroFilters;
+            return builtInFiltersCopy;
         }
         /// <summary>
         /// Maps a group rule without a category to a typical category: connections for detail and
@@ -829,7 +829,7 @@ namespace BelveTra.Revit.SmartTags
 
 
 
-            var zeroFilters = new List<IFilterBy<Element, Parameter, object>>(_builtInFilters);
+            var builtInFiltersCopy = new List<IFilterBy<Element, Parameter, object>>(_builtInFilters);
             if (TaggingAvailableFilterParametersProvider.CachedParametersByCategory.ContainsKey(elCategoryId) &&
                 TaggingAvailableFilterParametersProvider.CachedParametersByCategory[elCategoryId].Count > 1)
             {
@@ -844,9 +844,9 @@ namespace BelveTra.Revit.SmartTags
                 elCategoryId = (int)BuiltInCategory.OST_GenericModel;
                 if (!(TaggingAvailableFilterParametersProvider.CachedParametersByCategory.ContainsKey(elCategoryId) &&
                 TaggingAvailableFilterParametersProvider.CachedParametersByCategory[elCategoryId].Count > 1))
-                    return zeroFilters;
+                    return builtInFiltersCopy;
             }
-            else return zeroFilters;
+            else return builtInFiltersCopy;
             if (!TaggingAvailableFilterParametersProvider.CachedParametersByCategory[elCategoryId].Any(x => x is EmptyFilterBy<Element, Parameter>))
             {
                 TaggingAvailableFilterParametersProvider.CachedParametersByCategory[elCategoryId].Insert(0, new EmptyFilterBy<Element, Parameter>());
@@ -941,9 +941,9 @@ namespace BelveTra.Revit.SmartTags
             ConfigurationFileRepository<TaggingConfiguration> taggingRepository = GetRepository(false);
             EventAggregator eventAggregator = new EventAggregator();
             TaggingTreeViewModel editorTreeViewModel = new TaggingTreeViewModel(tvc, eventAggregator, uiApp);
-            var selectedTreeViewModel = new TaggingTreeConfigurationSelectionViewModel(tvc, editorTreeViewModel, taggingRepository, eventAggregator);
+            var configurationSelectionViewModel = new TaggingTreeConfigurationSelectionViewModel(tvc, editorTreeViewModel, taggingRepository, eventAggregator);
 
-            var mainTreeViewModel = new TaggingMainTreeViewModel(tvc, eventAggregator, editorTreeViewModel, selectedTreeViewModel);
+            var mainTreeViewModel = new TaggingMainTreeViewModel(tvc, eventAggregator, editorTreeViewModel, configurationSelectionViewModel);
             ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(tvc, "SmartTagsConfigView.xml");
             return mainTreeViewModel.ShowView();
         }
