@@ -182,9 +182,9 @@ namespace BelveTra.Revit.SmartTags.TreeView
         {
             // Avoids a clash with existing names so that saving the new config cannot overwrite
             // one already stored.
-            string tempConfigName = TreeConfigurationSelectionViewModel.GetNonExestingName("New Config", TaggingConfigurations.Select(c => c.Name));
+            string newConfigName = TreeConfigurationSelectionViewModel.GetNonExestingName("New Config", TaggingConfigurations.Select(c => c.Name));
 
-            TaggingConfiguration configuration = TaggingConfiguration.CreateDefault(tempConfigName);
+            TaggingConfiguration configuration = TaggingConfiguration.CreateDefault(newConfigName);
 
             SaveConfigAsNew(configuration, configuration.Name);
 
