@@ -114,7 +114,7 @@ namespace BelveTra.Revit.SmartTags.TreeView
         /// The order matters: nodes are rebuilt before the events go out, so subscribers see the
         /// new tree. A failure while publishing the rule order is discarded.
         /// </summary>
-        void ChangeTaggingRule(TaggingConfigurationWrapper taggingConfiguration)
+        void ChangeTaggingConfiguration(TaggingConfigurationWrapper taggingConfiguration)
         {
             UpdateTreeNodes(taggingConfiguration.Model);
 
@@ -239,7 +239,7 @@ namespace BelveTra.Revit.SmartTags.TreeView
 
         private void SubscribeEvents()
         {
-            _eventAggregator.GetEvent<TaggingConfigurationChangeEvent>().Subscribe(ChangeTaggingRule);
+            _eventAggregator.GetEvent<TaggingConfigurationChangeEvent>().Subscribe(ChangeTaggingConfiguration);
             _eventAggregator.GetEvent<TaggingDetailsOrderChangeEvent>().Subscribe(ReorderTabProviders);
         }
 

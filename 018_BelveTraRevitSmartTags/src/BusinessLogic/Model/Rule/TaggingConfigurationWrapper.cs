@@ -6,7 +6,7 @@ using Prism.Events;
 namespace BelveTra.Revit.SmartTags.BusinessLogic.Model.Rule
 {
     /// <summary>
-    /// ChangeTaggingRule reads Name to remember the last selected configuration.
+    /// ChangeTaggingConfiguration reads Name to remember the last selected configuration.
     /// </summary>
     public class TaggingConfigurationWrapper : ModelWrapper<TaggingConfiguration>
     {
