@@ -29,18 +29,18 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 			
 			this.bidBrowser._treeRows.Clear();
 			this.bidBrowser.treeView.Nodes.Clear();
-			TreeNode treeNode;
+			TreeNode rootNode;
 			
 			// The root shows the project name when one is set, otherwise a localized caption.
 			if (this.bidBrowser._uidoc != null && this.bidBrowser._uidoc.Document != null && this.bidBrowser._uidoc.Document.ProjectInformation != null && !string.IsNullOrEmpty(this.bidBrowser._uidoc.Document.ProjectInformation.Name))
 			{
-				treeNode = this.bidBrowser.treeView.Nodes.Add(this.bidBrowser._uidoc.Document.ProjectInformation.Name);
+				rootNode = this.bidBrowser.treeView.Nodes.Add(this.bidBrowser._uidoc.Document.ProjectInformation.Name);
 			}
 			else
 			{
-				treeNode = this.bidBrowser.treeView.Nodes.Add   (Ac.Mui.Localization.GetString("globalCaptionDocument"));
+				rootNode = this.bidBrowser.treeView.Nodes.Add   (Ac.Mui.Localization.GetString("globalCaptionDocument"));
 			}
-			TreeNode       treeNode2 = treeNode;
+			TreeNode       elementNode = rootNode;
 			HashSet<string> dictionaryElem = new HashSet<string>();
 			// Any spatial grouping field switches to the spatial layout; the other fields still
 			// take part in grouping there.
@@ -80,49 +80,49 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 					else
 						continue;
 					DataRow dataRowUniqueID = this.bidBrowser.GetDataRowUniqueID(this.bidBrowser._dataTable, uniqueId);
-						treeNode2 = treeNode;
+						elementNode = rootNode;
 						List<DataRow> relatedRowsInterferenceReverse = this.bidBrowser.GetRelatedRowsInterferenceReverse(uniqueId, ref this.bidBrowser._dataTable);
 						// addToTreeRows is false, so the group node is registered in _treeRows
 						// with an empty list, and the element row is attached to the instance node
 						// below it instead.
-						treeNode2 = this.CreateNode(groupFields, treeNode2, dataRowUniqueID, false, uniqueId);
-						treeNode2 = this.CreateInsatnceNode(treeNode2, dataRowUniqueID);
+						elementNode = this.CreateNode(groupFields, elementNode, dataRowUniqueID, false, uniqueId);
+						elementNode = this.CreateInsatnceNode(elementNode, dataRowUniqueID);
                         if (relatedRowsInterferenceReverse!=null && relatedRowsInterferenceReverse.Count > 0)
 						{
-							foreach (DataRow dataRow2 in relatedRowsInterferenceReverse)
+							foreach (DataRow relatedRow in relatedRowsInterferenceReverse)
 							{
-								TreeNode treeNode3 = null;
+								TreeNode relatedNode = null;
 								TreeViewTag tag;
 								// Rows without an ElementInfoCS fall back to showing the raw
 								// unique id as the node text.
-								if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
+								if (relatedRow["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)relatedRow["AGAElementHid"]).Element != null)
 								{
 									string family = "";
 									string type = "";
 									string familyAndType = "";
 									Space space = null;
-									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
-									treeNode3 = treeNode2.Nodes.Add(string.Concat(new string[]
+									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)relatedRow["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
+									relatedNode = elementNode.Nodes.Add(string.Concat(new string[]
 									{
 										familyAndType,
 										";  ID : ",
-										((ElementInfoCS)dataRow2["AGAElementHid"]).Element.Id.IntegerValue.ToString()
+										((ElementInfoCS)relatedRow["AGAElementHid"]).Element.Id.IntegerValue.ToString()
 									}));
-									tag = new TreeViewTag(dataRow2["UNIQUE_ID"].ToString(), dataRow2["UNIQUE_ID"].ToString());
+									tag = new TreeViewTag(relatedRow["UNIQUE_ID"].ToString(), relatedRow["UNIQUE_ID"].ToString());
 								}
 								else
 								{
-									treeNode3 = treeNode2.Nodes.Add(dataRow2["UNIQUE_ID"].ToString());
-									tag = new TreeViewTag(dataRow2["UNIQUE_ID"].ToString(), dataRow2["UNIQUE_ID"].ToString());
+									relatedNode = elementNode.Nodes.Add(relatedRow["UNIQUE_ID"].ToString());
+									tag = new TreeViewTag(relatedRow["UNIQUE_ID"].ToString(), relatedRow["UNIQUE_ID"].ToString());
 								}
-								treeNode3.Tag = tag;
+								relatedNode.Tag = tag;
 								// Each TreeNode is a new object, so this key is normally absent;
 								// the check only guards against a repeat add throwing.
-								if (!this.bidBrowser._treeRows.ContainsKey(treeNode3))
+								if (!this.bidBrowser._treeRows.ContainsKey(relatedNode))
 								{
-									this.bidBrowser._treeRows.Add(treeNode3, new List<DataRow>());
+									this.bidBrowser._treeRows.Add(relatedNode, new List<DataRow>());
 								}
-								this.bidBrowser._treeRows[treeNode3].Add(dataRow2);
+								this.bidBrowser._treeRows[relatedNode].Add(relatedRow);
 							}
 						}
 				}
@@ -148,7 +148,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 								if (elem.Key != null && elem.Value.Count>0)
 								{
 									DataRow dataRowUniqueID = this.bidBrowser.GetDataRowUniqueID(this.bidBrowser._dataTable, elem.Key.UniqueId);
-									treeNode2 = treeNode;
+									elementNode = rootNode;
 									List<DataRow> relatedRows = new List<DataRow>();
 									foreach(Element e in elem.Value)
 									{
@@ -162,40 +162,40 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 									// The spatial id, not the element's own room column, decides
 									// the space and room group names, so one element can appear
 									// under several rooms.
-									treeNode2 = this.CreateNode(groupFields, treeNode2, dataRowUniqueID, elemById.Key, false);
-									treeNode2 = this.CreateInsatnceNode(treeNode2, dataRowUniqueID);
+									elementNode = this.CreateNode(groupFields, elementNode, dataRowUniqueID, elemById.Key, false);
+									elementNode = this.CreateInsatnceNode(elementNode, dataRowUniqueID);
 									if (relatedRows != null && relatedRows.Count > 0)
 									{
-										foreach (DataRow dataRow2 in relatedRows)
+										foreach (DataRow relatedRow in relatedRows)
 										{
-											TreeNode treeNode3 = null;
+											TreeNode relatedNode = null;
 											TreeViewTag tag;
-											if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
+											if (relatedRow["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)relatedRow["AGAElementHid"]).Element != null)
 											{
 												string family = "";
 												string type = "";
 												string familyAndType = "";
 												Space space = null;
-												ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
-												treeNode3 = treeNode2.Nodes.Add(string.Concat(new string[]
+												ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)relatedRow["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
+												relatedNode = elementNode.Nodes.Add(string.Concat(new string[]
 												{
 												familyAndType,
 												";  ID : ",
-												((ElementInfoCS)dataRow2["AGAElementHid"]).Element.Id.IntegerValue.ToString()
+												((ElementInfoCS)relatedRow["AGAElementHid"]).Element.Id.IntegerValue.ToString()
 												}));
-												tag = new TreeViewTag(dataRow2["UNIQUE_ID"].ToString(), dataRow2["UNIQUE_ID"].ToString());
+												tag = new TreeViewTag(relatedRow["UNIQUE_ID"].ToString(), relatedRow["UNIQUE_ID"].ToString());
 											}
 											else
 											{
-												treeNode3 = treeNode2.Nodes.Add(dataRow2["UNIQUE_ID"].ToString());
-												tag = new TreeViewTag(dataRow2["UNIQUE_ID"].ToString(), dataRow2["UNIQUE_ID"].ToString());
+												relatedNode = elementNode.Nodes.Add(relatedRow["UNIQUE_ID"].ToString());
+												tag = new TreeViewTag(relatedRow["UNIQUE_ID"].ToString(), relatedRow["UNIQUE_ID"].ToString());
 											}
-											treeNode3.Tag = tag;
-											if (!this.bidBrowser._treeRows.ContainsKey(treeNode3))
+											relatedNode.Tag = tag;
+											if (!this.bidBrowser._treeRows.ContainsKey(relatedNode))
 											{												
-												this.bidBrowser._treeRows.Add(treeNode3, new List<DataRow>());
+												this.bidBrowser._treeRows.Add(relatedNode, new List<DataRow>());
 											}
-											this.bidBrowser._treeRows[treeNode3].Add(dataRow2);
+											this.bidBrowser._treeRows[relatedNode].Add(relatedRow);
 										}
 									}
 
@@ -211,10 +211,10 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 
             // Expands the root and two levels below it so the first grouping levels are visible
             // without clicking.
-            if (this.bidBrowser.treeView.Nodes != null && treeNode.Nodes.Count > 0)
+            if (this.bidBrowser.treeView.Nodes != null && rootNode.Nodes.Count > 0)
 			{
 				this.bidBrowser.treeView.Nodes[0].Expand();
-                if (this.bidBrowser.treeView.Nodes[0].Nodes != null && treeNode.Nodes[0].Nodes.Count > 0)
+                if (this.bidBrowser.treeView.Nodes[0].Nodes != null && rootNode.Nodes[0].Nodes.Count > 0)
                 {
                     foreach (TreeNode tNode in this.bidBrowser.treeView.Nodes[0].Nodes)
                     {
@@ -231,7 +231,7 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 				this.bidBrowser.treeView.SelectedNode = this.bidBrowser.treeView.Nodes[0];
 			}
 			// Overrides the selection set above; the root ends up selected in both cases.
-			this.bidBrowser.treeView.SelectedNode = treeNode;
+			this.bidBrowser.treeView.SelectedNode = rootNode;
 			if (this.bidBrowser.SortTreeView)
 			{
 				this.bidBrowser._dataTable.DefaultView.Sort = "";
@@ -261,23 +261,23 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 							if (spatialeElementFromReletions != null)
 								fieldValue = spatialeElementFromReletions.Name;
 						}
-						TreeNode       treeNode = null;
-						foreach (TreeNode treeNode2 in parent.Nodes)
+						TreeNode       groupNode = null;
+						foreach (TreeNode childNode in parent.Nodes)
 						{
 							TreeViewTag treeViewTag;
-							if ((treeViewTag = (treeNode2.Tag as TreeViewTag)) != null)
+							if ((treeViewTag = (childNode.Tag as TreeViewTag)) != null)
 							{
 								// Matching uses object.Equals on the stored field value, so equal
 								// values of different types (such as 5 and "5") land in separate
 								// nodes. A null fieldValue here throws.
 								if (fieldValue.Equals(treeViewTag.FieldValue))
 								{
-									treeNode = treeNode2;
+									groupNode = childNode;
 									break;
 								}
 							}
 						}
-						if (treeNode == null)
+						if (groupNode == null)
 						{
 							TreeViewTag treeViewTag = null;
 							string      caption     = "";
@@ -286,23 +286,23 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 							// caption, but the tag still holds the raw value used for matching.
 							if (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString()))
 							{
-								treeNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
+								groupNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
 								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
 							else if (caption != "")
 							{
-								treeNode = parent.Nodes.Add(caption);
+								groupNode = parent.Nodes.Add(caption);
 								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
 							else
 							{
-								treeNode = parent.Nodes.Add(fieldValue.ToString());
+								groupNode = parent.Nodes.Add(fieldValue.ToString());
 								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
-							treeNode.Tag = treeViewTag;
-							treeNode.ForeColor = foreColor;
+							groupNode.Tag = treeViewTag;
+							groupNode.ForeColor = foreColor;
 						}
-						parent = treeNode;
+						parent = groupNode;
 					}
 				}
 				if (!this.bidBrowser._treeRows.ContainsKey(parent))
@@ -336,43 +336,43 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
                             if (spatialeElementFromReletions != null)
                                 fieldValue = spatialeElementFromReletions.Name;
                         }
-                        TreeNode treeNode = null;
-                        foreach (TreeNode treeNode2 in parent.Nodes)
+                        TreeNode groupNode = null;
+                        foreach (TreeNode childNode in parent.Nodes)
                         {
                             TreeViewTag treeViewTag;
-                            if ((treeViewTag = (treeNode2.Tag as TreeViewTag)) != null)
+                            if ((treeViewTag = (childNode.Tag as TreeViewTag)) != null)
                             {
                                 if (fieldValue.Equals(treeViewTag.FieldValue))
                                 {
-                                    treeNode = treeNode2;
+                                    groupNode = childNode;
                                     break;
                                 }
                             }
                         }
-                        if (treeNode == null)
+                        if (groupNode == null)
                         {
                             TreeViewTag treeViewTag = null;
                             string caption = "";
                             System.Drawing.Color foreColor = System.Drawing.Color.Black;
                             if (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString()))
                             {
-                                treeNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
+                                groupNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
                                 treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
                             }
                             else if (caption != "")
                             {
-                                treeNode = parent.Nodes.Add(caption);
+                                groupNode = parent.Nodes.Add(caption);
                                 treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
                             }
                             else
                             {
-                                treeNode = parent.Nodes.Add(fieldValue.ToString());
+                                groupNode = parent.Nodes.Add(fieldValue.ToString());
                                 treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
                             }
-                            treeNode.Tag = treeViewTag;
-                            treeNode.ForeColor = foreColor;
+                            groupNode.Tag = treeViewTag;
+                            groupNode.ForeColor = foreColor;
                         }
-                        parent = treeNode;
+                        parent = groupNode;
                     }
                 }
                 if (!this.bidBrowser._treeRows.ContainsKey(parent))
@@ -550,15 +550,15 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 									elements.Add(elemById[idEl]);
 								}
 							}
-							Element dependelements = null;
+							Element dependElement = null;
 							if (elemById.ContainsKey(dictPairSec.Key))
 							{
-								dependelements = elemById[dictPairSec.Key];
+								dependElement = elemById[dictPairSec.Key];
 							}
 							// Ids missing from the lookup are skipped, so only resolvable elements
 							// reach the result.
-							if(dependelements!= null)
-								result[dictPair.Key].Add(dependelements, elements);
+							if(dependElement!= null)
+								result[dictPair.Key].Add(dependElement, elements);
 						}
 					}
 				}

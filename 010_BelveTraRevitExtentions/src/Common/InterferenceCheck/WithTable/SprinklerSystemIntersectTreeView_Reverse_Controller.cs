@@ -27,17 +27,17 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 			
 			this.bidBrowser._treeRows.Clear();
 			this.bidBrowser.treeView.Nodes.Clear();
-			TreeNode treeNode;
+			TreeNode rootNode;
 			
 			if (this.bidBrowser._uidoc != null && this.bidBrowser._uidoc.Document != null && this.bidBrowser._uidoc.Document.ProjectInformation != null && !string.IsNullOrEmpty(this.bidBrowser._uidoc.Document.ProjectInformation.Name))
 			{
-				treeNode = this.bidBrowser.treeView.Nodes.Add(this.bidBrowser._uidoc.Document.ProjectInformation.Name);
+				rootNode = this.bidBrowser.treeView.Nodes.Add(this.bidBrowser._uidoc.Document.ProjectInformation.Name);
 			}
 			else
 			{
-				treeNode = this.bidBrowser.treeView.Nodes.Add   (Ac.Mui.Localization.GetString("globalCaptionDocument"));
+				rootNode = this.bidBrowser.treeView.Nodes.Add   (Ac.Mui.Localization.GetString("globalCaptionDocument"));
 			}
-			TreeNode       treeNode2 = treeNode;
+			TreeNode       elementNode = rootNode;
 			HashSet<string> dictionaryElem = new HashSet<string>();
 			
 			foreach (DataRow dataRow in this.bidBrowser.ElementRelations.Rows)
@@ -53,45 +53,45 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 					else
 						continue;
 					DataRow dataRowUniqueID = this.bidBrowser.GetDataRowUniqueID(this.bidBrowser._dataTable, uniqueId);
-						treeNode2 = treeNode;
+						elementNode = rootNode;
 						List<DataRow> relatedRowsInterferenceReverse = this.bidBrowser.GetRelatedRowsInterferenceReverse(uniqueId, ref this.bidBrowser._dataTable);
 						// Spatial fields take the room found from relations for this uid; the row
 						// is attached to the instance node, not the group node.
-						treeNode2 = this.CreateNode(groupFields, treeNode2, dataRowUniqueID, false, uniqueId);
-						treeNode2 = this.CreateInsatnceNode(treeNode2, dataRowUniqueID);
+						elementNode = this.CreateNode(groupFields, elementNode, dataRowUniqueID, false, uniqueId);
+						elementNode = this.CreateInsatnceNode(elementNode, dataRowUniqueID);
                         if (relatedRowsInterferenceReverse!=null && relatedRowsInterferenceReverse.Count > 0)
 						{
-							foreach (DataRow dataRow2 in relatedRowsInterferenceReverse)
+							foreach (DataRow relatedRow in relatedRowsInterferenceReverse)
 							{
-								TreeNode treeNode3 = null;
+								TreeNode relatedNode = null;
 								TreeViewTag tag;
 								// Without an ElementInfoCS, the unique id itself is the label.
-								if (dataRow2["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)dataRow2["AGAElementHid"]).Element != null)
+								if (relatedRow["AGAElementHid"] is ElementInfoCS && ((ElementInfoCS)relatedRow["AGAElementHid"]).Element != null)
 								{
 									string family = "";
 									string type = "";
 									string familyAndType = "";
 									Space space = null;
-									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)dataRow2["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
-									treeNode3 = treeNode2.Nodes.Add(string.Concat(new string[]
+									ElementInfoUtils.GetFamilyAndTypeInfo(((ElementInfoCS)relatedRow["AGAElementHid"]).Element, ref family, ref type, ref familyAndType, ref space, false);
+									relatedNode = elementNode.Nodes.Add(string.Concat(new string[]
 									{
 										familyAndType,
 										";  ID : ",
-										((ElementInfoCS)dataRow2["AGAElementHid"]).Element.Id.IntegerValue.ToString()
+										((ElementInfoCS)relatedRow["AGAElementHid"]).Element.Id.IntegerValue.ToString()
 									}));
-									tag = new TreeViewTag(dataRow2["UNIQUE_ID"].ToString(), dataRow2["UNIQUE_ID"].ToString());
+									tag = new TreeViewTag(relatedRow["UNIQUE_ID"].ToString(), relatedRow["UNIQUE_ID"].ToString());
 								}
 								else
 								{
-									treeNode3 = treeNode2.Nodes.Add(dataRow2["UNIQUE_ID"].ToString());
-									tag = new TreeViewTag(dataRow2["UNIQUE_ID"].ToString(), dataRow2["UNIQUE_ID"].ToString());
+									relatedNode = elementNode.Nodes.Add(relatedRow["UNIQUE_ID"].ToString());
+									tag = new TreeViewTag(relatedRow["UNIQUE_ID"].ToString(), relatedRow["UNIQUE_ID"].ToString());
 								}
-								treeNode3.Tag = tag;
-								if (!this.bidBrowser._treeRows.ContainsKey(treeNode3))
+								relatedNode.Tag = tag;
+								if (!this.bidBrowser._treeRows.ContainsKey(relatedNode))
 								{
-									this.bidBrowser._treeRows.Add(treeNode3, new List<DataRow>());
+									this.bidBrowser._treeRows.Add(relatedNode, new List<DataRow>());
 								}
-								this.bidBrowser._treeRows[treeNode3].Add(dataRow2);
+								this.bidBrowser._treeRows[relatedNode].Add(relatedRow);
 							}
 						}
 				}
@@ -99,14 +99,14 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 			
 
 			
-			treeNode.Expand();
+			rootNode.Expand();
             // Opens the single child only when there is exactly one, so large trees start
             // collapsed.
-            if (treeNode.Nodes.Count == 1)
+            if (rootNode.Nodes.Count == 1)
             {
-				treeNode.Nodes[0].Expand();
+				rootNode.Nodes[0].Expand();
             }
-			this.bidBrowser.treeView.SelectedNode = treeNode;
+			this.bidBrowser.treeView.SelectedNode = rootNode;
 			if (this.bidBrowser.SortTreeView)
 			{
 				this.bidBrowser._dataTable.DefaultView.Sort = "";
@@ -133,22 +133,22 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 							if (spatialeElementFromReletions != null)
 								fieldValue = spatialeElementFromReletions.Name;
 						}
-						TreeNode       treeNode = null;
-						foreach (TreeNode treeNode2 in parent.Nodes)
+						TreeNode       groupNode = null;
+						foreach (TreeNode childNode in parent.Nodes)
 						{
 							TreeViewTag treeViewTag;
-							if ((treeViewTag = (treeNode2.Tag as TreeViewTag)) != null)
+							if ((treeViewTag = (childNode.Tag as TreeViewTag)) != null)
 							{
 								// Values are compared with object.Equals on the tag's stored
 								// value, not on the displayed text.
 								if (fieldValue.Equals(treeViewTag.FieldValue))
 								{
-									treeNode = treeNode2;
+									groupNode = childNode;
 									break;
 								}
 							}
 						}
-						if (treeNode == null)
+						if (groupNode == null)
 						{
 							TreeViewTag treeViewTag = null;
 							string      caption     = "";
@@ -156,23 +156,23 @@ namespace BelveTra.Revit.Extentions.Common.InterferenceCheck.WithTable
 							// Empty values share one localized "empty" node.
 							if (fieldValue == null || string.IsNullOrEmpty(fieldValue.ToString()))
 							{
-								treeNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
+								groupNode = parent.Nodes.Add(TranslationUtilities.GetMessageText("globalCaptionEmptyPlus"));
 								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
 							else if (caption != "")
 							{
-								treeNode = parent.Nodes.Add(caption);
+								groupNode = parent.Nodes.Add(caption);
 								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
 							else
 							{
-								treeNode = parent.Nodes.Add(fieldValue.ToString());
+								groupNode = parent.Nodes.Add(fieldValue.ToString());
 								treeViewTag = new TreeViewTag(fieldName, fieldValue, caption, foreColor);
 							}
-							treeNode.Tag = treeViewTag;
-							treeNode.ForeColor = foreColor;
+							groupNode.Tag = treeViewTag;
+							groupNode.ForeColor = foreColor;
 						}
-						parent = treeNode;
+						parent = groupNode;
 					}
 				}
 				if (!this.bidBrowser._treeRows.ContainsKey(parent))
