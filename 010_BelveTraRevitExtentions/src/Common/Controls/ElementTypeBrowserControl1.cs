@@ -611,23 +611,23 @@ namespace BelveTra.Revit.Extentions.Common.Controls
         private void FillDataTableAssemblies(ElementId categoryId, List<int> selectedElementsIds)
         {
             Dictionary<Family, string> symbolNameByFamily = new Dictionary<Family, string>();
-            Dictionary<string, FamilyInstance> emi = new Dictionary<string, FamilyInstance>();
-            List<Family> f = new List<Family>();
+            Dictionary<string, FamilyInstance> elementSelected = new Dictionary<string, FamilyInstance>();
+            List<Family> families = new List<Family>();
             List<string> symbolNames = new List<string>();
-            List<FamilyInstance> fi = new List<FamilyInstance>();
+            List<FamilyInstance> selectedInstances = new List<FamilyInstance>();
 
             foreach (var eId in selectedElementsIds)
             {
                 Element el = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eId);
                 // Each id must name a family instance, or the cast throws.
-                FamilyInstance fxi = (FamilyInstance)el;
-                fi.Add(fxi);
-                symbolNames.Add(fxi.Symbol.Name);
-                f.Add(fxi.Symbol.Family);
+                FamilyInstance selectedInstance = (FamilyInstance)el;
+                selectedInstances.Add(selectedInstance);
+                symbolNames.Add(selectedInstance.Symbol.Name);
+                families.Add(selectedInstance.Symbol.Family);
                 
                 // Each selected instance must come from a different family. A second instance of
                 // an already added family makes Add throw, and nothing in this method catches it.
-                symbolNameByFamily.Add(fxi.Symbol.Family, fxi.Symbol.Name);
+                symbolNameByFamily.Add(selectedInstance.Symbol.Family, selectedInstance.Symbol.Name);
             }
             int count = 0;
             foreach (var key in symbolNameByFamily)
@@ -635,7 +635,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 // Pairs the n-th dictionary entry with the n-th selected instance. This relies on
                 // entries coming back in insertion order, which holds while entries are only
                 // added, as here.
-                FamilyInstance instance = fi[count];
+                FamilyInstance instance = selectedInstances[count];
                 count += 1;
                 foreach (FamilySymbol fs in key.Key.Symbols())
                 {
