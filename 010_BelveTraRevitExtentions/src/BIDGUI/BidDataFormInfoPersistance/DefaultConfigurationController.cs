@@ -162,14 +162,14 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataFormInfoPersistance
                     }
                     // Drops the 9-character "grouping_" prefix to find the paired parameter file,
                     // e.g. "grouping_X" pairs with "X".
-                    var query1 = files.Select(item1 => new { item1, fn = System.IO.Path.GetFileNameWithoutExtension(item1) }).Where(a => a.fn == item.fn.Substring(9)).Select(a => new { a.fn, FullName = a.item1 });
+                    var pairedFiles = files.Select(item1 => new { item1, fn = System.IO.Path.GetFileNameWithoutExtension(item1) }).Where(a => a.fn == item.fn.Substring(9)).Select(a => new { a.fn, FullName = a.item1 });
                     // A row is added only when exactly one paired file exists.
-                    if (query1.Count() == 1)
+                    if (pairedFiles.Count() == 1)
                     {
                         string itemFile = "";
-                        foreach (var item2 in query1)
+                        foreach (var pairedFile in pairedFiles)
                         {
-                            itemFile = item2.FullName.ToString();
+                            itemFile = pairedFile.FullName.ToString();
                         }
                         dt.Rows.Add(itemFile, filterSelected.ConfigurationName, null, true);
                     }

@@ -98,14 +98,14 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataTableBuilder
                     CreateTableColumns(allParameters, dt);
 
                     int rowCounter = 0;
-                    int ii = 1;
+                    int elementNumber = 1;
                     foreach (var e in elements)
                     {
                         try
                         {
                             if (ProgressUtilities.IsShown ())
                             {
-                                ProgressUtilities.SetComment (string.Format (Localization.GetString ("messageReadingElementParameters"), ii, elements.Count), false);
+                                ProgressUtilities.SetComment (string.Format (Localization.GetString ("messageReadingElementParameters"), elementNumber, elements.Count), false);
                             }
 
                             List<Tuple<Parameter, bool>> currentElementParams = null;
@@ -136,7 +136,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataTableBuilder
                         {
                         }
 
-                        ii++;
+                        elementNumber++;
                     }
                 }
                 catch
@@ -227,21 +227,21 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataTableBuilder
                         // element's visible name list and skip the full parameter scan. For
                         // example, 200 walls of one type outside any group or assembly, each with
                         // 40 parameters, are scanned once.
-                        string key2 = eI.FamilyAndTypeAndCategoryAndDocument + eI.Element.AssemblyInstanceId.IntegerValue.ToString () + GroupUtils.GetGroupID (eI.Element).IntegerValue.ToString ();
+                        string elementKey = eI.FamilyAndTypeAndCategoryAndDocument + eI.Element.AssemblyInstanceId.IntegerValue.ToString () + GroupUtils.GetGroupID (eI.Element).IntegerValue.ToString ();
 
                         try
                         {
                             // If the parameter count cannot be read, the key is used without it.
-                            key2 += ParameterUtilsAc.ParametersSet (eI.Element).Size.ToString ();
+                            elementKey += ParameterUtilsAc.ParametersSet (eI.Element).Size.ToString ();
                         }
                         catch
                         {
 
                         }
 
-                        if (!elementParametersByFamilyAndTypeAndCategoryAndDocument.ContainsKey (key2))
+                        if (!elementParametersByFamilyAndTypeAndCategoryAndDocument.ContainsKey (elementKey))
                         {
-                            elementParametersByFamilyAndTypeAndCategoryAndDocument.Add (key2, new List <string> ());
+                            elementParametersByFamilyAndTypeAndCategoryAndDocument.Add (elementKey, new List <string> ());
 
                             foreach (Parameter p in ParameterUtilsAc.ParametersSet (eI.Element))
                             {
@@ -259,7 +259,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataTableBuilder
                                 if (!ParameterUtilsAc.IsParameterHidden (p.Definition))
                                 {
                                     currentElementParameters.Add (p.Definition.Name);
-                                    elementParametersByFamilyAndTypeAndCategoryAndDocument[key2].Add (p.Definition.Name);
+                                    elementParametersByFamilyAndTypeAndCategoryAndDocument[elementKey].Add (p.Definition.Name);
                                 }
                             }
 
@@ -285,7 +285,7 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataTableBuilder
                                         if (!ParameterUtilsAc.IsParameterHidden (p.Definition))
                                         {
                                             currentElementParameters.Add (p.Definition.Name);
-                                            elementParametersByFamilyAndTypeAndCategoryAndDocument[key2].Add (p.Definition.Name);
+                                            elementParametersByFamilyAndTypeAndCategoryAndDocument[elementKey].Add (p.Definition.Name);
                                         }
                                     }
                                 }
@@ -293,9 +293,9 @@ namespace BelveTra.Revit.Extentions.BIDGUI.BidDataTableBuilder
                         }
                         else
                         {
-                            if (elementParametersByFamilyAndTypeAndCategoryAndDocument[key2] != null)
+                            if (elementParametersByFamilyAndTypeAndCategoryAndDocument[elementKey] != null)
                             {
-                                currentElementParameters.AddRange(elementParametersByFamilyAndTypeAndCategoryAndDocument[key2]);
+                                currentElementParameters.AddRange(elementParametersByFamilyAndTypeAndCategoryAndDocument[elementKey]);
                             }
                         }
                     }

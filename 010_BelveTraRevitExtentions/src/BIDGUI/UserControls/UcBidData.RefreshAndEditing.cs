@@ -541,10 +541,10 @@ namespace BelveTra.Revit.Extentions.BIDGUI.UserControls
                     // there too, so both rows stay the same.
                     if (_newOldRows.ContainsKey(row))
                     {
-                        DataRow row2 = _newOldRows[row];
-                        if (row2 != null)
+                        DataRow sourceRow = _newOldRows[row];
+                        if (sourceRow != null)
                         {
-                            row2[dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].OwningColumn.Name] = pI.Value;
+                            sourceRow[dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].OwningColumn.Name] = pI.Value;
                         }
                     }
                 }
