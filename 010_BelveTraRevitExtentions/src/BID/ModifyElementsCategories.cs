@@ -134,9 +134,9 @@ namespace BelveTra.Revit.Extentions.BID
 
                 System.GC.Collect();
 
-                string caption2 = Ac.Mui.Localization.GetString("globalCaptionSelectCategories");
+                string formCaption = Ac.Mui.Localization.GetString("globalCaptionSelectCategories");
                 if (caption != null)
-                    caption2 = caption;
+                    formCaption = caption;
 
                 string protocolCaption = Ac.Mui.Localization.GetString("globalCaptionCategory");
 
@@ -146,7 +146,7 @@ namespace BelveTra.Revit.Extentions.BID
                 Ac.ProgressBar.Progress.Hide();
 
                 BelveTra.Revit.Extentions.Common.Forms.FormShowData f = new BelveTra.Revit.Extentions.Common.Forms.FormShowData(
-                                                    tableCats.DefaultView, caption2, DataGridViewSelectionMode.FullRowSelect,
+                                                    tableCats.DefaultView, formCaption, DataGridViewSelectionMode.FullRowSelect,
                                                     new bool[] { false, true }, new int[] { 10, 300 },
                                                     new string[] { "CategoryElement", protocolCaption });
                 f.EnableDoubleClick();
@@ -354,8 +354,8 @@ namespace BelveTra.Revit.Extentions.BID
                         bool currentRowWasSelected = false;
                         // A click on a checkbox outside the earlier selection is treated as a
                         // plain single-row edit, so the group is left unchanged.
-                        foreach (DataGridViewRow dgvr2 in _selectedRows)
-                            if (dgvr2.Index == nowRowIndex)
+                        foreach (DataGridViewRow selectedRow in _selectedRows)
+                            if (selectedRow.Index == nowRowIndex)
                             {
                                 currentRowWasSelected = true;
                                 break;
@@ -366,8 +366,8 @@ namespace BelveTra.Revit.Extentions.BID
                             // check did value change
                             bool newValue = !((bool)dgv.Rows[nowRowIndex].Cells[Selection_FieldName].Value);
 
-                            foreach (DataGridViewRow dgvr2 in _selectedRows)
-                                dgvr2.Cells[Selection_FieldName].Value = newValue;
+                            foreach (DataGridViewRow selectedRow in _selectedRows)
+                                selectedRow.Cells[Selection_FieldName].Value = newValue;
 
                             // Clearing the saved rows makes the group toggle happen once per
                             // mouse-up. Otherwise a later single click would again spread its
@@ -443,12 +443,12 @@ namespace BelveTra.Revit.Extentions.BID
                                         SavedConfiguration.SelectedIndex = 0;
 
                                         // find unlimited configurations if exist in selected combobox
-                                        ElementFilterSelected f3 = ApplicationData.DeserializeXml(typeof(ElementFilterSelected),
+                                        ElementFilterSelected savedGrouping = ApplicationData.DeserializeXml(typeof(ElementFilterSelected),
                                             "grouping_" + FormMultiConfigurationController.FilePrefix + cat.Name + ".xml") as ElementFilterSelected;
                                         for (int index = 0; index < SavedConfiguration.Items.Count; index++)
                                         {
                                             DataRowView drw = SavedConfiguration.Items[index] as DataRowView;
-                                            if (drw[SavedConfiguration.DisplayMember].ToString() == f3.ConfigurationName)
+                                            if (drw[SavedConfiguration.DisplayMember].ToString() == savedGrouping.ConfigurationName)
                                             {
                                                 SavedConfiguration.SelectedIndex = index;
                                                 break;

@@ -126,11 +126,11 @@ namespace BelveTra.Revit.Extentions.BID.Controllers
                 if (result == Autodesk.Revit.UI.Result.Succeeded)
                 {
                     subTrans.Commit();
-                    MODIFY2_TEST frm1 = _elementBrowser.FindForm() as MODIFY2_TEST;
-                    if (frm1 != null)
+                    MODIFY2_TEST browserForm = _elementBrowser.FindForm() as MODIFY2_TEST;
+                    if (browserForm != null)
                     {
-                        frm1.DialogResult = DialogResult.OK;
-                        frm1.Close();
+                        browserForm.DialogResult = DialogResult.OK;
+                        browserForm.Close();
                     }
                     // Returns here so the rollback below is reached only on failure or exception.
                     return;
@@ -154,14 +154,14 @@ namespace BelveTra.Revit.Extentions.BID.Controllers
                 // throw on ToString.
                 setLoad.SetLoads(elementInfoCSs, frm.cbAccordingTo.SelectedValue.ToString(), frm.checkBoxGoodCooperation.Checked);
 
-                MODIFY2_TEST frm1 = this._elementBrowser.FindForm() as MODIFY2_TEST;
-                if (frm1 != null)
+                MODIFY2_TEST browserForm = this._elementBrowser.FindForm() as MODIFY2_TEST;
+                if (browserForm != null)
                 {
                     // The view is regenerated before closing so the property boxes refreshed by
                     // the exit code show the new loads.
                     DocumentRefreshUtils.RegenerateWithRefreshActiveView(this._uiApp.ActiveUIDocument);
-                    frm1.ExitCode = BelveTra.Global.FormExitCodes.refreshPropertyBoxes;
-                    frm1.Close();
+                    browserForm.ExitCode = BelveTra.Global.FormExitCodes.refreshPropertyBoxes;
+                    browserForm.Close();
                 }
             }
         }
