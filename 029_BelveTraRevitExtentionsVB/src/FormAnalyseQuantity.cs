@@ -1363,8 +1363,7 @@ namespace BelveTra.Revit.Extentions.VB
             if (hasVisibleColumn)
             {
                 var selectedCells = dgData.SelectedCells.Cast<object>().Select(cell => (DataGridViewCell)cell)
-                .Where(cell => _choosedCategories.GroupingFields.AsEnumerable().Count(f => string.Equals(f.FieldName, cell.OwningColumn.Name)) != 0)
-                .Select(cell => (DataGridViewCell)cell);
+                .Where(cell => _choosedCategories.GroupingFields.AsEnumerable().Count(f => string.Equals(f.FieldName, cell.OwningColumn.Name)) != 0);
 
                 // The filter items need at least one selected cell in a grouping column. Count
                 // cells alone leave them disabled.
