@@ -195,8 +195,8 @@ namespace BelveTra.Revit.Extentions.VB
                 {
                     // The selection table holds exactly one row, the room itself, so the wall
                     // tables that follow describe this room only.
-                    Element element1 = CollectorUtils.GetElement(oRoom.Document, oRoom.Id.IntegerValue);
-                    dtSelection.Rows.Add(new object[] { oRoom.Id.IntegerValue, element1 });
+                    Element roomElement = CollectorUtils.GetElement(oRoom.Document, oRoom.Id.IntegerValue);
+                    dtSelection.Rows.Add(new object[] { oRoom.Id.IntegerValue, roomElement });
                 }
                 {
                     // This call creates the Walls, HostedObjects, Doors, Windows and GenericModels
@@ -333,15 +333,15 @@ namespace BelveTra.Revit.Extentions.VB
 
                             Line rLine1 = LineUtils.NewLine(lp0, lp1, true);
 
-                            foreach (var hostedObject1 in hostedObjects)
+                            foreach (var hostedObject in hostedObjects)
                             {
-                                if (hostedObject1 is FamilyInstance)
+                                if (hostedObject is FamilyInstance)
                                 {
-                                    ProceedPlintus_FamilyInstance(ref dtTemp, (FamilyInstance)hostedObject1, plintusOffset, ref rLine1, ref lvn2, ref lp0, trim);
+                                    ProceedPlintus_FamilyInstance(ref dtTemp, (FamilyInstance)hostedObject, plintusOffset, ref rLine1, ref lvn2, ref lp0, trim);
                                 }
-                                else if (hostedObject1 is Line)
+                                else if (hostedObject is Line)
                                 {
-                                    Line tempLine = (Line)hostedObject1;
+                                    Line tempLine = (Line)hostedObject;
                                     ProceedPlintus_Line(ref tempLine, lp0, ref dtTemp, lvn2, trim);
                                 }
                             }
@@ -401,8 +401,8 @@ namespace BelveTra.Revit.Extentions.VB
                             // Without openings, the run is placed only if the board height lies
                             // within the wall's MinZ to MaxZ band, with a 0.1 tolerance. This uses
                             // the first row of the run.
-                            var __lp1 = lp0.Z + plintusOffset;
-                            if (__lp1 + 0.1 < Convert.ToDouble(r["MinZ"]) || __lp1 - 0.1 > Convert.ToDouble(r["MaxZ"]))
+                            var CalculatingPointZ = lp0.Z + plintusOffset;
+                            if (CalculatingPointZ + 0.1 < Convert.ToDouble(r["MinZ"]) || CalculatingPointZ - 0.1 > Convert.ToDouble(r["MaxZ"]))
                             {
                                 continue;
                             }
@@ -436,10 +436,10 @@ namespace BelveTra.Revit.Extentions.VB
         {
 
             DataView dtView1 = dtHostedObjects.DefaultView;
-            string s1 = "[agaId] = {agaId} AND [HostId]={HostId} AND [Qualified]=TRUE";
-            s1 = s1.Replace("{agaId}", Convert.ToString(agaId));
-            s1 = s1.Replace("{HostId}", iHostId.ToString());
-            dtView1.RowFilter = s1;
+            string query = "[agaId] = {agaId} AND [HostId]={HostId} AND [Qualified]=TRUE";
+            query = query.Replace("{agaId}", Convert.ToString(agaId));
+            query = query.Replace("{HostId}", iHostId.ToString());
+            dtView1.RowFilter = query;
             foreach (DataRowView rowView in dtView1)
                 hostedObjects.Add(rowView.Row["HostedElement"]);
             dtView1.RowFilter = "";
@@ -468,10 +468,10 @@ namespace BelveTra.Revit.Extentions.VB
                                 Wall oWallMain = null;
 
 
-                                Element Element1 = (Element)r_Wall["WallElement"];
-                                if ((Element1 is Wall) == true)
+                                Element wallElement = (Element)r_Wall["WallElement"];
+                                if ((wallElement is Wall) == true)
                                 {
-                                    oWallMain = ((Wall)Element1);
+                                    oWallMain = ((Wall)wallElement);
                                 }
                                 else
                                 {
@@ -491,12 +491,12 @@ namespace BelveTra.Revit.Extentions.VB
 
                                 foreach (DataRowView r in NotHostedDataview)
                                 {
-                                    var FamilyInstance1 = (Element)r["FamilyInstanceElement"];
+                                    var notHostedElement = (Element)r["FamilyInstanceElement"];
 
-                                    if ((FamilyInstance1 is Wall) == true)
+                                    if ((notHostedElement is Wall) == true)
                                     {
 
-                                        var oWallHosted = (Wall)FamilyInstance1;
+                                        var oWallHosted = (Wall)notHostedElement;
 
                                         if ((oWallHosted.Location is LocationCurve) == true)
                                         {
@@ -505,18 +505,18 @@ namespace BelveTra.Revit.Extentions.VB
                                             if ((lcWallHosted.Curve is Line) == true)
                                             {
                                                 var rLine = ((Line)lcWallHosted.Curve);
-                                                Element _FamilyInstance1 = oWallHosted;
-                                                Check4HostedObject(ref _FamilyInstance1, ref oWallMain, ref room, rLine, ref r_Wall, ref hostedObjects, CalculatingPointZ);
-                                                oWallHosted = (Wall)_FamilyInstance1;
+                                                Element hostedElement = oWallHosted;
+                                                Check4HostedObject(ref hostedElement, ref oWallMain, ref room, rLine, ref r_Wall, ref hostedObjects, CalculatingPointZ);
+                                                oWallHosted = (Wall)hostedElement;
                                             }
                                         }
                                     }
-                                    else if ((FamilyInstance1 is FamilyInstance) == true)
+                                    else if ((notHostedElement is FamilyInstance) == true)
                                     {
-                                        var oFamilyInstance = (FamilyInstance)FamilyInstance1;
+                                        var oFamilyInstance = (FamilyInstance)notHostedElement;
                                         if (oFamilyInstance.Location is Location && oFamilyInstance.HandOrientation is XYZ)
                                         {
-                                            var XYZ1 = oFamilyInstance.HandOrientation.Normalize();
+                                            var HandOrientation = oFamilyInstance.HandOrientation.Normalize();
 
                                             if (oFamilyInstance.Location is LocationPoint)
                                             {
@@ -531,16 +531,16 @@ namespace BelveTra.Revit.Extentions.VB
                                                     // centred on the insertion point along the hand
                                                     // direction. For example, a width of 3 gives points
                                                     // 1.5 to each side.
-                                                    XYZ pp0 = pp + XYZ1 * Width / 2;
-                                                    XYZ pp1 = pp + XYZ1 * Width / 2 * -1;
+                                                    XYZ pp0 = pp + HandOrientation * Width / 2;
+                                                    XYZ pp1 = pp + HandOrientation * Width / 2 * -1;
                                                     Line l1 = LineUtils.NewLineBound(pp0, pp1);
 
-                                                    Element _FamilyInstance1 = oFamilyInstance;
+                                                    Element hostedElement = oFamilyInstance;
                                                     // The extra 3 added to the wall width lets openings
                                                     // whose point sits further from the boundary line
                                                     // still count.
-                                                    Check4HostedObject(ref _FamilyInstance1, ref oWallMain, ref room, l1, ref r_Wall, ref hostedObjects, CalculatingPointZ, WallWidthAddition: 3);
-                                                    oFamilyInstance = (FamilyInstance)_FamilyInstance1;
+                                                    Check4HostedObject(ref hostedElement, ref oWallMain, ref room, l1, ref r_Wall, ref hostedObjects, CalculatingPointZ, WallWidthAddition: 3);
+                                                    oFamilyInstance = (FamilyInstance)hostedElement;
                                                 }
                                             }
                                         }
@@ -569,12 +569,12 @@ namespace BelveTra.Revit.Extentions.VB
         /// </summary>
         static void Check4HostedObject(ref Element oWallHosted, ref Wall oWallMain, ref SpatialElement room, Line oLine, ref DataRow dr, ref List<object> hostedObjects, double calculatingPointZ, double WallWidthAddition = 0)
         {
-            var r1 = oWallHosted.get_BoundingBox(null);
-            if (r1 != null)
+            var boundingBox = oWallHosted.get_BoundingBox(null);
+            if (boundingBox != null)
             {
                 // The element must straddle the calculation height, with a tolerance of 0.001 on
                 // both sides.
-                if (r1.Min.Z - 0.001 < calculatingPointZ & r1.Max.Z + 0.001 > calculatingPointZ)
+                if (boundingBox.Min.Z - 0.001 < calculatingPointZ & boundingBox.Max.Z + 0.001 > calculatingPointZ)
                 {
 
                     // The proximity limit is the main wall's thickness plus the addition; for
@@ -687,10 +687,10 @@ namespace BelveTra.Revit.Extentions.VB
 
                     Wall oWallMain = null;
 
-                    Element Element1 = (Element)r_Wall["WallElement"];
-                    if ((Element1 is Wall) == true)
+                    Element wallElement = (Element)r_Wall["WallElement"];
+                    if ((wallElement is Wall) == true)
                     {
-                        oWallMain = (Wall)Element1;
+                        oWallMain = (Wall)wallElement;
                     }
                     else
                     {
@@ -735,10 +735,10 @@ namespace BelveTra.Revit.Extentions.VB
             {
                 foreach (DataRowView dr1 in dv)
                 {
-                    var old = (Element)dr1.Row["ElementObject"];
-                    if (old is FamilyInstance)
+                    var element = (Element)dr1.Row["ElementObject"];
+                    if (element is FamilyInstance)
                     {
-                        var oFamilyInstance = (FamilyInstance)(object)old;
+                        var oFamilyInstance = (FamilyInstance)(object)element;
                         if (oFamilyInstance.Location is Location && oFamilyInstance.HandOrientation is XYZ)
                         {
                             var HandOrientation = oFamilyInstance.HandOrientation.Normalize();
@@ -776,10 +776,10 @@ namespace BelveTra.Revit.Extentions.VB
         /// </summary>
         public static void SetWallZ(UIApplication uiApp, ref DataTable dtWalls, Document linkedDocument = null)
         {
-            var dbColumn3 = new DataColumn("MinZ", typeof(double));
-            dtWalls.Columns.Add(dbColumn3);
-            var dbColumn5 = new DataColumn("MaxZ", typeof(double));
-            dtWalls.Columns.Add(dbColumn5);
+            var minZColumn = new DataColumn("MinZ", typeof(double));
+            dtWalls.Columns.Add(minZColumn);
+            var maxZColumn = new DataColumn("MaxZ", typeof(double));
+            dtWalls.Columns.Add(maxZColumn);
 
             // The bounding box is read once per distinct wall and then written to every boundary
             // row of that wall.
@@ -1358,8 +1358,8 @@ namespace BelveTra.Revit.Extentions.VB
                 else
                 {
                 var collector = new FilteredElementCollector(document);
-                var collector2 = collector.WhereElementIsNotElementType();
-                GetElements(document, collector2, ref result, linkedDocuments);
+                var elements = collector.WhereElementIsNotElementType();
+                GetElements(document, elements, ref result, linkedDocuments);
                 }
             }
 
@@ -1463,9 +1463,9 @@ namespace BelveTra.Revit.Extentions.VB
 
 
             // Every selection row must hold a Room; any other spatial element fails the cast.
-            foreach (DataRow dr0 in dtSelection.Rows)
+            foreach (DataRow selectionRow in dtSelection.Rows)
             {
-                room = (Room)dr0["ElementObject"];
+                room = (Room)selectionRow["ElementObject"];
                 List<List<BoundarySegment>> boundarySegmentList = RoomWalls.GetBoundarySegmentArrayArray(room);
 
 
