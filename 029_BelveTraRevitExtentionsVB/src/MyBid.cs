@@ -1068,14 +1068,12 @@ namespace BelveTra.Revit.Extentions.VB
         /// </summary>
         private static void ProceedPlintus_FamilyInstance(ref DataTable dt, FamilyInstance hostedObject, double plintusOffset, ref Line oLine, ref XYZ lvn, ref XYZ lp0, double trim)
         {
-            var oFamilyInstance = hostedObject;
-            var e = (Element)hostedObject;
 
             Parameter param = null;
 
-            if (oFamilyInstance != null)
+            if (hostedObject != null)
             {
-                param = ((Element)oFamilyInstance).get_Parameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM);
+                param = ((Element)hostedObject).get_Parameter(BuiltInParameter.INSTANCE_SILL_HEIGHT_PARAM);
                 if (param != null)
                 {
                     if (param.StorageType == StorageType.Double)
@@ -1086,7 +1084,7 @@ namespace BelveTra.Revit.Extentions.VB
                         var plintusOffsetMin = param.AsDouble() - 0.1;
                         double Width = 0;
                         double Height = 0;
-                        RoomWalls.GetWidthAndHeight(oFamilyInstance, ref Width, ref Height);
+                        RoomWalls.GetWidthAndHeight(hostedObject, ref Width, ref Height);
                         var plintusOffsetMax = plintusOffsetMin + Height + 0.1;
                         if (plintusOffset < plintusOffsetMax & plintusOffset > plintusOffsetMin)
                         {
@@ -1099,13 +1097,13 @@ namespace BelveTra.Revit.Extentions.VB
                 }
             }
 
-            if (e != null)
+            if (hostedObject != null)
             {
-                if (e.Location != null)
+                if (hostedObject.Location != null)
                 {
-                    if (e.Location is LocationPoint)
+                    if (hostedObject.Location is LocationPoint)
                     {
-                        var lp = (LocationPoint)e.Location;
+                        var lp = (LocationPoint)hostedObject.Location;
                         IntersectionResult pointProjected = oLine.Project(lp.Point);
                         if (pointProjected != null)
                         {
@@ -1114,7 +1112,7 @@ namespace BelveTra.Revit.Extentions.VB
                             {
                                 double Width = 0;
                                 double Height = 0;
-                                RoomWalls.GetWidthAndHeight(oFamilyInstance, ref Width, ref Height);
+                                RoomWalls.GetWidthAndHeight(hostedObject, ref Width, ref Height);
                                 double halfWidth = Width / 2;
 
                                 // The gap is the width minus trim on each side. For example, width
@@ -1496,17 +1494,16 @@ namespace BelveTra.Revit.Extentions.VB
                                 DataRow drWall = dtWalls.NewRow();
                                 drCruves["ElementType"] = boundaryWall.ToString();
 
-                                Element Wall = boundaryWall;
-                                drCruves["WallId"] = Wall.Id.IntegerValue;
-                                drWall["WallId"] = Wall.Id.IntegerValue;
-                                drWall["WallElement"] = Wall;
+                                drCruves["WallId"] = boundaryWall.Id.IntegerValue;
+                                drWall["WallId"] = boundaryWall.Id.IntegerValue;
+                                drWall["WallElement"] = boundaryWall;
 
                                 drCruves["agaId"] = rowCounter;
                                 drWall["agaId"] = rowCounter;
 
-                                if (Wall is Wall)
+                                if (boundaryWall is Wall)
                                 {
-                                    Parameter p = Wall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM);
+                                    Parameter p = boundaryWall.get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM);
                                     if (p != null)
                                     {
                                         if (p.StorageType == StorageType.Double)
