@@ -685,8 +685,8 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
 
                                         if (assemblyId != null)
                                         {
-                                            var x2 = CollectorUtils.GetElement(_document, assemblyId);
-                                            FamilySymbol newFs = (FamilySymbol)x2;
+                                            var assemblyElement = CollectorUtils.GetElement(_document, assemblyId);
+                                            FamilySymbol newFs = (FamilySymbol)assemblyElement;
                                             tagInfo = new TreeNodeTagInfo(key, fs.Id, newFs.GetPreviewImage(new Size(128, 128)));
                                         }
                                         else
@@ -792,8 +792,8 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                                             }
                                             if (assemblyId != null)
                                             {
-                                                var x2 = CollectorUtils.GetElement(_document, assemblyId);
-                                                FamilySymbol newFs = (FamilySymbol)x2;
+                                                var assemblyElement = CollectorUtils.GetElement(_document, assemblyId);
+                                                FamilySymbol newFs = (FamilySymbol)assemblyElement;
                                                 // When an assembly is found, the tag's category is
                                                 // the outer familyHash key. In the other branches it
                                                 // is the type's own category.
