@@ -51,7 +51,7 @@ namespace BelveTra.Revit.Extentions.VB
 
                 if (oLeadingElement == null || oLocationPoint == null) return;
 
-                bool fips = false;
+                bool inTwoRooms = false;
                 List<SpatialElement> oSpatialElements = null;
                 SpatialElement relatedSpatialElement = null;
 
@@ -61,7 +61,7 @@ namespace BelveTra.Revit.Extentions.VB
                 if (!HaveSingleSpatialElementOnLocationPoint(oWindows, oLeadingElement.Orientation.Normalize(), oLeadingElement.Width, ref relatedSpatialElement, ref oSpatialElements))
                 {
                     if (oSpatialElements.Count == 2)
-                        fips = true; // elements are in two rooms
+                        inTwoRooms = true; // elements are in two rooms
                     else
                     {
                         return;
@@ -126,7 +126,7 @@ namespace BelveTra.Revit.Extentions.VB
                 // For the two-room case both facing and hand are flipped unconditionally.
                 // Otherwise they are flipped only when NeedFlip4SpatialElement reports the facing
                 // points the wrong way across the wall width.
-                if (fips)
+                if (inTwoRooms)
                 {
                     familyInstance.flipFacing();
                     familyInstance.flipHand();
@@ -161,8 +161,8 @@ namespace BelveTra.Revit.Extentions.VB
         public void InsetElementsRoomLocationPoint_new(UIApplication uiApp, FamilySymbol oFamilySymbol, InsertedElementData oElementSet, string oHostType, RuleParameters.RuleParameterSet oRuleParameterSet)
         {
             ParameterChanger oParameterChanger = new ParameterChanger(_relatedElements1, true);
-            double converted = oRuleParameterSet.GetValueDouble("Elevation", 0);
-            double elevation = converted.Document_Length_DUT_ToApi(uiApp.ActiveUIDocument.Document);
+            double elevationValue = oRuleParameterSet.GetValueDouble("Elevation", 0);
+            double elevation = elevationValue.Document_Length_DUT_ToApi(uiApp.ActiveUIDocument.Document);
 
             foreach (DataRow relatedRow in _relatedElements1.Rows)
             {
@@ -198,9 +198,9 @@ namespace BelveTra.Revit.Extentions.VB
         /// </summary>
         public void InsetElementsLocationPointWithRelatedParameters_new(UIApplication uiApp, FamilySymbol oFamilySymbol, InsertedElementData oElementSet, string oHostType, RuleParameters.RuleParameterSet oRuleParameterSet)
         {
-            double converted = oRuleParameterSet.GetValueDouble("Elevation", 0);
+            double elevationValue = oRuleParameterSet.GetValueDouble("Elevation", 0);
 
-            double elevation = converted.Document_Length_DUT_ToApi(uiApp.ActiveUIDocument.Document);
+            double elevation = elevationValue.Document_Length_DUT_ToApi(uiApp.ActiveUIDocument.Document);
             ParameterChanger oParameterChanger = new ParameterChanger(_relatedElements1, true);
 
             foreach (DataRow relatedRow in _relatedElements1.Rows)
@@ -237,9 +237,9 @@ namespace BelveTra.Revit.Extentions.VB
         private void FlipIfNeeded(FamilyInstance familyInstance, SpatialElement room, double delta)
         {
             XYZ locationPoint = BelveTra.Geometry.LocationUtils.GetLocationPointPoint(familyInstance);
-            XYZ point2 = locationPoint + familyInstance.FacingOrientation * delta * -1.0;
+            XYZ pointBehind = locationPoint + familyInstance.FacingOrientation * delta * -1.0;
             Phase phase = BelveTra.ElementUtils.PhaseUtils.GetPhase(familyInstance);
-            SpatialElement element_inverted = SpatialElementUtils.GetSpatialElementAtPoint(familyInstance.Document, phase, point2, false);
+            SpatialElement element_inverted = SpatialElementUtils.GetSpatialElementAtPoint(familyInstance.Document, phase, pointBehind, false);
             if (element_inverted == null) return;
             if (element_inverted.UniqueId == room.UniqueId) familyInstance.flipFacing();
         }
@@ -253,11 +253,11 @@ namespace BelveTra.Revit.Extentions.VB
 
             if (oElementSetDouble != null && oElementSetDouble.Items != null && oElementSetDouble.Items.Count > 0)
             {
-                foreach (InsertedElementDataItem itmp in oElementSetDouble.Items)
+                foreach (InsertedElementDataItem item in oElementSetDouble.Items)
                 {
                     try
                     {
-                        oElementSet.AddItem(itmp.RelatedElement, itmp.InsertedElement);
+                        oElementSet.AddItem(item.RelatedElement, item.InsertedElement);
                     }
                     catch (Exception ex)
                     {
@@ -301,10 +301,10 @@ namespace BelveTra.Revit.Extentions.VB
                 try
                 {
                     DataRow row = rows[i];
-                    Element empty = GetElement(uiApp, row, false);
-                    if (empty == null) continue;
+                    Element rowElement = GetElement(uiApp, row, false);
+                    if (rowElement == null) continue;
 
-                    FamilyInstance ownerElement = (FamilyInstance)empty;
+                    FamilyInstance ownerElement = (FamilyInstance)rowElement;
                     XYZ locationPoint = BelveTra.Geometry.LocationUtils.GetLocationPointPoint(ownerElement);
                     if (locationPoint == null) continue;
 
@@ -351,13 +351,13 @@ namespace BelveTra.Revit.Extentions.VB
                     // gives 3,2,1,0,4.
                     for (int j = startIndex; j <= endIndex; j = checked(j + direction))
                     {
-                        int jj = checked(currentBoudarySegmentIndex + j * directionCC);
+                        int segmentIndex = checked(currentBoudarySegmentIndex + j * directionCC);
                         // Wraps past the end. For 5 segments and host 3, j = 2 gives 3 - 5 + 2 =
                         // 0. This branch is reached only when the walk goes forward.
-                        if (jj >= boundarySegmentCount) jj = checked(currentBoudarySegmentIndex - boundarySegmentCount + j);
-                        else if (jj < 0) jj = checked(boundarySegmentCount + currentBoudarySegmentIndex - j);
+                        if (segmentIndex >= boundarySegmentCount) segmentIndex = checked(currentBoudarySegmentIndex - boundarySegmentCount + j);
+                        else if (segmentIndex < 0) segmentIndex = checked(boundarySegmentCount + currentBoudarySegmentIndex - j);
 
-                        boundarySegmentsSelected.Add(boundarySegments[jj]);
+                        boundarySegmentsSelected.Add(boundarySegments[segmentIndex]);
                     }
 
                     if (boundarySegmentsSelected.Count == 0) continue;
@@ -382,18 +382,18 @@ namespace BelveTra.Revit.Extentions.VB
                     }
 
                     locationPoint = point;
-                    XYZ coord1 = BelveTra.Geometry.ProjectionUtils.GetPointProjected(curve, locationPoint);
+                    XYZ projectedPoint = BelveTra.Geometry.ProjectionUtils.GetPointProjected(curve, locationPoint);
                     // The start offset is the negated distance from curve end 0 to the owner point
                     // projected onto the host line. Clockwise placement therefore begins at the
                     // owner element, with right justification. Counter-clockwise swaps this to the
                     // end-1 distance with left justification.
-                    double offsetStart = BelveTra.Geometry.CurveUtils.GetEndPoint(curve, 0).DistanceTo(coord1) * -1;
+                    double offsetStart = BelveTra.Geometry.CurveUtils.GetEndPoint(curve, 0).DistanceTo(projectedPoint) * -1;
                     double offsetEnd = 0.0;
                     Justification _newjustification = Justification.Right;
                     if (_layoutDirection == LayoutDirection.CounterClockwise)
                     {
                         offsetStart = 0.0;
-                        offsetEnd = BelveTra.Geometry.CurveUtils.GetEndPoint(curve, 1).DistanceTo(coord1) * -1;
+                        offsetEnd = BelveTra.Geometry.CurveUtils.GetEndPoint(curve, 1).DistanceTo(projectedPoint) * -1;
                         _newjustification = Justification.Left;
                     }
                     // Lays out every selected segment in walk order, starting with the host
@@ -426,14 +426,14 @@ namespace BelveTra.Revit.Extentions.VB
                     if (_layoutDirection == LayoutDirection.Clockwise)
                     {
 
-                        offsetEnd = BelveTra.Geometry.CurveUtils.GetEndPoint(curve, 1).DistanceTo(coord1) * -1;
+                        offsetEnd = BelveTra.Geometry.CurveUtils.GetEndPoint(curve, 1).DistanceTo(projectedPoint) * -1;
 
                     }
                     else
                         if (_layoutDirection == LayoutDirection.CounterClockwise)
                     {
 
-                        offsetStart = BelveTra.Geometry.CurveUtils.GetEndPoint(curve, 0).DistanceTo(coord1) * -1;
+                        offsetStart = BelveTra.Geometry.CurveUtils.GetEndPoint(curve, 0).DistanceTo(projectedPoint) * -1;
 
                     }
 
