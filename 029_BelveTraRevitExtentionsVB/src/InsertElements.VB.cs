@@ -55,11 +55,11 @@ namespace BelveTra.Revit.Extentions.VB
         {
             try
             {
-                var sparsedRules = _ruleParameterSet.GetRuleParameter("SEExtensionOption");
+                var extensionOptionParameter = _ruleParameterSet.GetRuleParameter("SEExtensionOption");
 
-                if (sparsedRules != null)
+                if (extensionOptionParameter != null)
                 {
-                    var extensionOption = (SEExtensionOption)Conversions.ToInteger(sparsedRules.ValueString);
+                    var extensionOption = (SEExtensionOption)Conversions.ToInteger(extensionOptionParameter.ValueString);
                     // For ExtendToStart and ExtendToStartAndEnd this loop runs once and adds the
                     // start point only if no point already lies within tolerance. For None and
                     // ExtendToEnd it repeats until no point near the start remains.
@@ -160,8 +160,8 @@ namespace BelveTra.Revit.Extentions.VB
                 XYZ xyzSource = familyInstance.FacingOrientation.Normalize();
                 if (relatedElement is FamilyInstance)
                 {
-                    var tempFamilyInstance = (FamilyInstance)relatedElement;
-                    xyzCalculated = tempFamilyInstance.FacingOrientation.Normalize();
+                    var relatedFamilyInstance = (FamilyInstance)relatedElement;
+                    xyzCalculated = relatedFamilyInstance.FacingOrientation.Normalize();
                     needRotation = true;
                 }
                 else
@@ -288,12 +288,12 @@ namespace BelveTra.Revit.Extentions.VB
                 if ((oSelectedFace is null) | (oSelectedPoint is null))
                     return null;
                 var oSelectedPoint_DocumentCoordinate = new XYZ();
-                FamilyInstance tempFamilyInstance = null;
+                FamilyInstance newFamilyInstance = null;
                 switch (HostUtils.GetFamilyHostingBehavior(oFamilySymbol))
                 {
                     case FamilyHostingBehavior.Face:
                         {
-                            tempFamilyInstance = InsetElementFace(uiApp, oSelectedPoint, oSelectedPoint_DocumentCoordinate, oSelectedFace, oFamilySymbol);
+                            newFamilyInstance = InsetElementFace(uiApp, oSelectedPoint, oSelectedPoint_DocumentCoordinate, oSelectedFace, oFamilySymbol);
                         break;
                     }
 
@@ -301,7 +301,7 @@ namespace BelveTra.Revit.Extentions.VB
                         {
                             // Unhosted symbols are placed freely at the selected point, with no
                             // face reference.
-                            tempFamilyInstance = CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, oSelectedPoint, oFamilySymbol, StructuralType.NonStructural);
+                            newFamilyInstance = CreateFamilyInstanceUtils.NewFamilyInstance(uiApp.ActiveUIDocument.Document, oSelectedPoint, oFamilySymbol, StructuralType.NonStructural);
                         break;
                     }
                 }
@@ -314,7 +314,7 @@ namespace BelveTra.Revit.Extentions.VB
                 {
                 }
 
-                return tempFamilyInstance;
+                return newFamilyInstance;
             }
 
             catch (Exception ex)
