@@ -969,7 +969,6 @@ namespace BelveTra.Revit.Extentions.VB
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        Exception e = ex;
                         ProjectData.ClearProjectError();
                     }
 
@@ -986,7 +985,6 @@ namespace BelveTra.Revit.Extentions.VB
                     catch (Exception ex2)
                     {
                         ProjectData.SetProjectError(ex2);
-                        Exception e = ex2;
                         ProjectData.ClearProjectError();
                     }
 
@@ -1003,7 +1001,6 @@ namespace BelveTra.Revit.Extentions.VB
                     catch (Exception ex3)
                     {
                         ProjectData.SetProjectError(ex3);
-                        Exception e = ex3;
                         ProjectData.ClearProjectError();
                     }
                 }
@@ -1011,7 +1008,6 @@ namespace BelveTra.Revit.Extentions.VB
             catch (Exception ex4)
             {
                 ProjectData.SetProjectError(ex4);
-                Exception e = ex4;
                 ProjectData.ClearProjectError();
             }
         }
@@ -1042,7 +1038,6 @@ namespace BelveTra.Revit.Extentions.VB
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
                 ProjectData.ClearProjectError();
             }
 
@@ -1439,7 +1434,6 @@ namespace BelveTra.Revit.Extentions.VB
                     catch (Exception ex)
                     {
                         ProjectData.SetProjectError(ex);
-                        Exception e = ex;
                         ProjectData.ClearProjectError();
                     }
 
@@ -1448,7 +1442,6 @@ namespace BelveTra.Revit.Extentions.VB
             catch (Exception ex3)
             {
                 ProjectData.SetProjectError(ex3);
-                Exception e = ex3;
                 NullReference = null;
                 ProjectData.ClearProjectError();
             }

@@ -115,7 +115,6 @@ internal partial class ConfigureRulesControl : System.Windows.Forms.UserControl
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                var exception = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -151,7 +150,6 @@ internal partial class ConfigureRulesControl : System.Windows.Forms.UserControl
         catch (Exception ex)
         {
             ProjectData.SetProjectError(ex);
-            var exception = ex;
             ProjectData.ClearProjectError();
         }
     }
@@ -292,7 +290,6 @@ internal partial class ConfigureRulesControl : System.Windows.Forms.UserControl
                             catch (Exception ex)
                             {
                                 ProjectData.SetProjectError(ex);
-                                var exception = ex;
                                 ProjectData.ClearProjectError();
                             }
                         }

@@ -175,7 +175,6 @@ namespace BelveTra.Revit.Extentions.VB
 							}
 							catch (Exception exx)
 							{
-								var ex = exx;
 							}
 
 							try
@@ -184,7 +183,6 @@ namespace BelveTra.Revit.Extentions.VB
 							}
 							catch (Exception exx)
 							{
-								var ex = exx;
 							}
 
 							// The else below belongs to the inner category test, not to the face
@@ -218,7 +216,6 @@ namespace BelveTra.Revit.Extentions.VB
 				}
 				catch (Exception exx)
 				{
-					var ex = exx;
 					continue;
 				}
 			}
@@ -380,7 +377,6 @@ namespace BelveTra.Revit.Extentions.VB
 								}
 								catch (Exception exx)
 								{
-									var ex = exx;
 								}
 
 								// Regeneration happens before recording, so the stored data
@@ -397,7 +393,6 @@ namespace BelveTra.Revit.Extentions.VB
 				}
 				catch (Exception exx)
 				{
-					var ex = exx;
 					continue;
 				}
 			}

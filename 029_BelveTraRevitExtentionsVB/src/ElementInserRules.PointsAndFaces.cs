@@ -186,7 +186,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             catch (Exception ex3)
             {
                 ProjectData.SetProjectError(ex3);
-                var ex4 = ex3;
                 ProjectData.ClearProjectError();
             }
 
@@ -203,7 +202,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                 catch (Exception ex5)
                 {
                     ProjectData.SetProjectError(ex5);
-                    var ex6 = ex5;
                     ProjectData.ClearProjectError();
                 }
 
@@ -220,7 +218,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
             catch (Exception ex7)
             {
                 ProjectData.SetProjectError(ex7);
-                var ex8 = ex7;
                 ProjectData.ClearProjectError();
             }
 
@@ -229,7 +226,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex9)
         {
             ProjectData.SetProjectError(ex9);
-            var ex10 = ex9;
             ProjectData.ClearProjectError();
             return null;
         }
@@ -263,7 +259,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex3)
         {
             ProjectData.SetProjectError(ex3);
-            var ex4 = ex3;
             if (subTransaction.GetStatus() == TransactionStatus.Started)
                 subTransaction.RollBack();
             result = null;
@@ -588,7 +583,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
                 catch (Exception ex3)
                 {
                     ProjectData.SetProjectError(ex3);
-                    var ex4 = ex3;
                     ProjectData.ClearProjectError();
                 }
 
@@ -640,7 +634,6 @@ public partial class ElementInserRules:AcElementExtentions.InsertElements.Insert
         catch (Exception ex3)
         {
             ProjectData.SetProjectError(ex3);
-            var ex4 = ex3;
             ProjectData.ClearProjectError();
         }
     }

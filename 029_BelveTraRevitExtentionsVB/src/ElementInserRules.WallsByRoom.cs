@@ -47,7 +47,6 @@ namespace BelveTra.Revit.Extentions.VB
             catch (Exception ex)
             {
                 Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                var err = ex;
                 Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                 return;
             }
@@ -299,7 +298,6 @@ namespace BelveTra.Revit.Extentions.VB
                         catch (Exception ex1)
                         {
                             Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex1);
-                            var er = ex1;
                             Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                         }
                     }
@@ -307,7 +305,6 @@ namespace BelveTra.Revit.Extentions.VB
                 catch (Exception ex)
                 {
                     Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                    var err = ex;
                     Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                 }
             }
@@ -339,7 +336,6 @@ namespace BelveTra.Revit.Extentions.VB
                     catch (Exception ex)
                     {
                         Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                        var errdoc = ex;
                         Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                     }
 
@@ -361,7 +357,6 @@ namespace BelveTra.Revit.Extentions.VB
                     catch (Exception ex)
                     {
                         Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                        var errdoc = ex;
                         Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                     }
 
@@ -371,7 +366,6 @@ namespace BelveTra.Revit.Extentions.VB
             catch (Exception ex)
             {
                 Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                var errdoc = ex;
                 Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
             }
         }
@@ -399,7 +393,6 @@ namespace BelveTra.Revit.Extentions.VB
                     catch (Exception ex)
                     {
                         Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                        var errdoc = ex;
                         Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                     }
 
@@ -415,7 +408,6 @@ namespace BelveTra.Revit.Extentions.VB
                     catch (Exception ex)
                     {
                         Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                        var errdoc = ex;
                         Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
                     }
 
@@ -427,7 +419,6 @@ namespace BelveTra.Revit.Extentions.VB
             catch (Exception ex)
             {
                 Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
-                var errdoc = ex;
                 Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
             }
         }

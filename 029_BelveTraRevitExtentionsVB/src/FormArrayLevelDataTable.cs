@@ -571,7 +571,6 @@ namespace BelveTra.Revit.Extentions.VB
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e = ex;
                 ProjectData.ClearProjectError();
             }
         }
