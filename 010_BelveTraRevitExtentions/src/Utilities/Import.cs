@@ -40,7 +40,7 @@ namespace BelveTra.Revit.Extentions.Utilities
                             continue;
                         string text = sheetRow.Cell(i + 1).GetString();
                         DataColumn column = table.Columns[headers[i]];
-                        row[column] = string.IsNullOrEmpty(text) ? (object)DBNull.Value : Convert.ChangeType(text, column.DataType);
+                        row[column] = string.IsNullOrEmpty(text) ? DBNull.Value : Convert.ChangeType(text, column.DataType);
                     }
                     table.Rows.Add(row);
                 }

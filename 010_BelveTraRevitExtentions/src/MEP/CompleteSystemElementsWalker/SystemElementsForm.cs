@@ -1477,7 +1477,7 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
             // Clearing first means no stale content is left when no cells are selected.
             Clipboard.Clear();
             if (dataGridView.SelectedCells.Count > 0)
-                Clipboard.SetDataObject((object)(dataGridView.GetClipboardContent()));
+                Clipboard.SetDataObject(dataGridView.GetClipboardContent());
         }
 
         private void selectColumnToolStripMenuItem_Click(object sender, EventArgs e)

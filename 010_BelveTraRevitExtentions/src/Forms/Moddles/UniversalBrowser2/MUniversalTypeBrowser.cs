@@ -602,7 +602,7 @@ namespace BelveTra.Revit.Extentions.Forms.Moddles.UniversalBrowser2
                 // whenever both are set.
                 assyFi = (ElementId)ParameterUtilsAc.GetParameterValue(window, WindowsAssemblyName.AssemblyParameterName);
 
-                assyFs = (ElementId)ParameterUtilsAc.GetParameterValue((Element)(FamilySymbol)window, WindowsAssemblyName.AssemblyParameterName);
+                assyFs = (ElementId)ParameterUtilsAc.GetParameterValue((FamilySymbol)window, WindowsAssemblyName.AssemblyParameterName);
             }
             if (assyFs != null && assyFi == null)
             {
