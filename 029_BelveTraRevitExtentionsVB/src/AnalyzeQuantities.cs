@@ -85,11 +85,11 @@ namespace BelveTra.Revit.Extentions.VB
                     dtSelectedElementIds.TableName = "SelectedElementIds";
 
                     dtSelectedElementIdes.DefaultView.Sort = "CategoryName";
-                    DataTable t1 = dtSelectedElementIdes.DefaultView.ToTable(true, new[] { "CategoryName", "CategoryId" });
+                    DataTable categoriesTable = dtSelectedElementIdes.DefaultView.ToTable(true, new[] { "CategoryName", "CategoryId" });
                     categoriesAndGroups = new agaChoosedCategories();
-                    foreach (DataRow cc in t1.Rows)
-                        categoriesAndGroups.AddCategory(Conversions.ToInteger(cc["CategoryId"]),
-                            Conversions.ToString(cc["CategoryName"]));
+                    foreach (DataRow categoryRow in categoriesTable.Rows)
+                        categoriesAndGroups.AddCategory(Conversions.ToInteger(categoryRow["CategoryId"]),
+                            Conversions.ToString(categoryRow["CategoryName"]));
                     agaChoosedCategories t = agaChoosedCategories.init();
                     if (t == null)
                         SetDefault4AnalyzeQuantities();
@@ -604,7 +604,7 @@ namespace BelveTra.Revit.Extentions.VB
             DataTable t4DataTable = CreateDataTable4Array(ref dtElementCounts, ref dgData);
             sd.dgData = dgData;
             DataTable t = t4DataTable;
-            DataTable t2 = GetFamilySymbolsData();
+            DataTable symbolsTable = GetFamilySymbolsData();
             if (_dsData.Tables.Contains("ElementCountsFiltered"))
             {
                 if (_dsData.Relations.Contains("LevelsData"))
@@ -616,7 +616,7 @@ namespace BelveTra.Revit.Extentions.VB
             _dsData.Tables.Add(t);
             if (_dsData.Tables.Contains("Symbols"))
                 _dsData.Tables.Remove("Symbols");
-            _dsData.Tables.Add(t2);
+            _dsData.Tables.Add(symbolsTable);
             string legendUpdateButtonName = MuiLocalization.GetString("buttonUpdateLegend");
             var formArrayForm = new FormArrayLevelDataTable(this, legendUpdateButtonName,
                 ref oLegendBlock, myCategories.Categories.Count,
@@ -1512,8 +1512,8 @@ namespace BelveTra.Revit.Extentions.VB
             SetTextNoteFromDataTable(arrayedFamily, ref t, numOfGFs);
 
             //*** 将数据表dtData的明细行从对应的列的首行开始填写到图例块各构件构件中 
-            var t2 = _dsData.Tables["Elements"];
-            SetLegendComponentsFromDataTable(arrayedFamily, ref t, ref t2, numOfGFs);
+            var elementsTable = _dsData.Tables["Elements"];
+            SetLegendComponentsFromDataTable(arrayedFamily, ref t, ref elementsTable, numOfGFs);
 
             oLegendBlock.Grouping.SelectSelected(_uiApp.ActiveUIDocument);
             double groupingDirection = GetDirectiondistance("H") * -1.0;

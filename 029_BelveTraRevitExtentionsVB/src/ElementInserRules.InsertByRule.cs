@@ -131,13 +131,13 @@ namespace BelveTra.Revit.Extentions.VB
         /// </summary>
         internal InsertedElementData InsetElements_new(DataGridView selectedComponets, ref DataGridView relatedElements, UIApplication uiApp)
         {
-            var tmpDataSource = (DataTable)relatedElements.DataSource;
+            var relatedElementsTable = (DataTable)relatedElements.DataSource;
             // With a row filter in effect, only the visible rows are processed, copied into a new
             // table; without one the bound table is used directly.
-            if (!string.IsNullOrEmpty(tmpDataSource.DefaultView.RowFilter))
-                _relatedElements1 = tmpDataSource.DefaultView.ToTable();
+            if (!string.IsNullOrEmpty(relatedElementsTable.DefaultView.RowFilter))
+                _relatedElements1 = relatedElementsTable.DefaultView.ToTable();
             else
-                _relatedElements1 = tmpDataSource;
+                _relatedElements1 = relatedElementsTable;
 
             // REVIT ADDIN
 

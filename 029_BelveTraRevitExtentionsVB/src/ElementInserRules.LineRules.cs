@@ -164,9 +164,9 @@ namespace BelveTra.Revit.Extentions.VB
 							GetInsertionData(uiApp, oElement, lp0, normal1, ref PlacementPoint, ref hostSolidFace);
 
 							
-							XYZ h1 = new XYZ(0.0,0.0,0.0);
+							XYZ referenceDirection = new XYZ(0.0,0.0,0.0);
 							
-							FamilyInstance oInstance = InsetElementFace(uiApp, PlacementPoint, h1, hostSolidFace, oFamilySymbol);
+							FamilyInstance oInstance = InsetElementFace(uiApp, PlacementPoint, referenceDirection, hostSolidFace, oFamilySymbol);
 							// Regeneration failures are swallowed, so one failed refresh does not
 							// stop the remaining points.
 							try
