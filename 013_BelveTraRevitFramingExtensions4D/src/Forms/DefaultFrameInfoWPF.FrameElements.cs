@@ -111,7 +111,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
         /// <summary>
         /// Builds the dialog for a T-connection, with a single tab that wraps the TJoinInfoVM.
         /// </summary>
-        public DefaultFrameInfoWPF(TJoinInfo tJoinInfooo,
+        public DefaultFrameInfoWPF(TJoinInfo tJoinInfoModel,
             TotalFrame frame, 
             Document doc, 
             int mode, 
@@ -121,7 +121,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
         {
 
             _formWindow = mainWindow;
-            _tJoinInfooo = tJoinInfooo;
+            _tJoinInfoModel = tJoinInfoModel;
             _mode = mode;
             _frame = frame;
             _defaultsFrameInfo = _frame.GetDefaultFrameInfo();
@@ -131,7 +131,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
             // down.
             tJoinInfo = new TJoinInfoVM(_typesFilter, frame.CommonWallFrameInfo.ToolsSettings.EnableFormulasForWoodElements, _eventAggregator);
 
-            tJoinInfo.CreateRuleParameters(tJoinInfooo, doc, frame, beamCache, TotalFrameExtensionMethods.GetConfigurationType(frame));
+            tJoinInfo.CreateRuleParameters(tJoinInfoModel, doc, frame, beamCache, TotalFrameExtensionMethods.GetConfigurationType(frame));
 
             string tAssemblyDisplayName = "T Connection";
             var tabs = new ObservableCollectionEx<IRuleParameterExtendedProvider>

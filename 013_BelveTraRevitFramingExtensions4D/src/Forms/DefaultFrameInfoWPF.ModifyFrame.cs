@@ -283,15 +283,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms {
         /// others. Names are GroupName plus "ruleBeamType": with GroupName "Brace", the name is
         /// "BraceruleBeamType".
         /// </summary>
-        private void ReTriggerBeamTypes(DefaultFrameInfo defaultsFrameInfo2) {
+        private void ReTriggerBeamTypes(DefaultFrameInfo defaultsFrameInfo) {
             try {
-                RetriggerRuleParameter(defaultsFrameInfo2.DefaultWallOffsetsInfo.RuleParameters.FirstOrDefault(x => x.Name == defaultsFrameInfo2.DefaultWallOffsetsInfo.GroupName + "ruleBeamType"));
+                RetriggerRuleParameter(defaultsFrameInfo.DefaultWallOffsetsInfo.RuleParameters.FirstOrDefault(x => x.Name == defaultsFrameInfo.DefaultWallOffsetsInfo.GroupName + "ruleBeamType"));
             } catch { }
 
             try {
                 // The common list also holds the offset parameters added in the constructor, but
                 // the GroupName prefix matches only the common group's own beam type entry.
-                RetriggerRuleParameter(defaultsFrameInfo2.DefaultWallCommonInfo.RuleParameters.FirstOrDefault(x => x.Name == defaultsFrameInfo2.DefaultWallCommonInfo.GroupName + "ruleBeamType"));
+                RetriggerRuleParameter(defaultsFrameInfo.DefaultWallCommonInfo.RuleParameters.FirstOrDefault(x => x.Name == defaultsFrameInfo.DefaultWallCommonInfo.GroupName + "ruleBeamType"));
             } catch { }
 
             try {

@@ -160,7 +160,7 @@ public partial class DefaultFrameInfoWPF
     public InstanceToolSettingsVM instanceToolSettingsVM;
     public TypeToolSettingsVM typeToolSettingsVM;
 
-    TJoinInfo _tJoinInfooo;
+    TJoinInfo _tJoinInfoModel;
     FrameConfigurationsFilterVm _configurationsFilter;
     public FilterTypesVm _filterTypesVm;
 
@@ -300,13 +300,13 @@ public partial class DefaultFrameInfoWPF
         else if (rp.Name == "CommonTypeInfoBaseruleDepthByCore")
         {
             // from common tab
-            var u1 = CommonSettingsVm.RuleParameters.UpdateBoolean("UseForAllFramingElementsStud");
+            var useForStuds = CommonSettingsVm.RuleParameters.UpdateBoolean("UseForAllFramingElementsStud");
             // Each switch is read on its own because a depth-by-core change must reach studs and
             // plates separately; the shared read-only flag is set when at least one switch is on.
-            var u2 = CommonSettingsVm.RuleParameters.UpdateBoolean("UseForAllFramingElementsPlate");
-            var u = u1 || u2;
+            var useForPlates = CommonSettingsVm.RuleParameters.UpdateBoolean("UseForAllFramingElementsPlate");
+            var useForAny = useForStuds || useForPlates;
 
-            CopyValuesSetReadOnly(true, true, u, u1, u2);
+            CopyValuesSetReadOnly(true, true, useForAny, useForStuds, useForPlates);
         }
         else if (rp.Name == "CommonTypeInfoBaseruleMaterial")
         {
@@ -393,23 +393,23 @@ public partial class DefaultFrameInfoWPF
 
             // Configuration types without their own case keep the default tree info built from the
             // frame type and the current material.
-            TreeNodesInfoVM treeInfoo = new TreeNodesInfoVM(_frameType, mt);
+            TreeNodesInfoVM configurationTreeInfo = new TreeNodesInfoVM(_frameType, mt);
             switch (ct)
             {
                 case ConfigurationType.VerticalSiding:
-                    treeInfoo = TreeNodesInfoVM.GetVerticalSidingInfo(_frameType);
+                    configurationTreeInfo = TreeNodesInfoVM.GetVerticalSidingInfo(_frameType);
                     break;
                 case ConfigurationType.Siding:
-                    treeInfoo = TreeNodesInfoVM.GetSidingInfo(_frameType);
+                    configurationTreeInfo = TreeNodesInfoVM.GetSidingInfo(_frameType);
                     break;
                 case ConfigurationType.Batting:
-                    treeInfoo = TreeNodesInfoVM.GetBattenInfo(_frameType);
+                    configurationTreeInfo = TreeNodesInfoVM.GetBattenInfo(_frameType);
                     break;
                 case ConfigurationType.WoodNailer:
-                    treeInfoo = TreeNodesInfoVM.GetNailerInfo(_frameType, ct);
+                    configurationTreeInfo = TreeNodesInfoVM.GetNailerInfo(_frameType, ct);
                     break;
                 case ConfigurationType.WoodLog:
-                    treeInfoo = TreeNodesInfoVM.GetLogInfo(_frameType);
+                    configurationTreeInfo = TreeNodesInfoVM.GetLogInfo(_frameType);
                     break;
             }
 
@@ -426,22 +426,22 @@ public partial class DefaultFrameInfoWPF
                         if (_defaultsFrameInfo != null)
                         {
                             _defaultsFrameInfo.DefaultVerticalStudsInfo.IsVisible = true;
-                            treeInfoo.SetTo(TreeInfo);
+                            configurationTreeInfo.SetTo(TreeInfo);
                             TreeInfo.SetTo(TreeTabs);
 
                             try
                             {
                                 // First throws when no tab has the "Nogging" tag; the inner catch
                                 // keeps that from stopping the renaming of tabs.
-                                var a = TreeTabs.First(x => string.Equals(x.TAG, "Nogging"));
+                                var noggingTab = TreeTabs.First(x => string.Equals(x.TAG, "Nogging"));
 
-                                if (a != null)
+                                if (noggingTab != null)
                                 {
-                                    var z = a.RuleParamProvider.First(x => string.Equals(x.TAG, "Nogging"));
+                                    var noggingProvider = noggingTab.RuleParamProvider.First(x => string.Equals(x.TAG, "Nogging"));
 
-                                    if (z != null)
+                                    if (noggingProvider != null)
                                     {
-                                        z.GroupName = TreeInfo.Nogging.DisplayName;
+                                        noggingProvider.GroupName = TreeInfo.Nogging.DisplayName;
                                     }
                                 }
                             }
@@ -470,16 +470,16 @@ public partial class DefaultFrameInfoWPF
                             {
                             }
 
-                            treeInfoo.SetTo(TreeInfo);
+                            configurationTreeInfo.SetTo(TreeInfo);
                             TreeInfo.SetTo(TreeTabs);
 
                             try
                             {
-                                var a = TreeTabs.First(x => string.Equals(x.TAG, "Nogging"));
-                                var z = a?.RuleParamProvider.First(x => string.Equals(x.TAG, "Nogging"));
-                                if (z != null)
+                                var noggingTab = TreeTabs.First(x => string.Equals(x.TAG, "Nogging"));
+                                var noggingProvider = noggingTab?.RuleParamProvider.First(x => string.Equals(x.TAG, "Nogging"));
+                                if (noggingProvider != null)
                                 {
-                                    z.GroupName = TreeInfo.Nogging.DisplayName;
+                                    noggingProvider.GroupName = TreeInfo.Nogging.DisplayName;
                                 }
                             }
                             catch
