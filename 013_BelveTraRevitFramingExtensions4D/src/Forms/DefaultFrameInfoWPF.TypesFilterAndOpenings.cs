@@ -155,14 +155,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
                         // Truth table of the branches below. The cancel button stays enabled only
                         // when the stored and current values are both false. Any true current
                         // value disables it, and so does switching from true to false.
-                        bool cancelEnabled1 = initialValue != currentValue && !currentValue;
-                        bool cancelEnabled2 = initialValue != currentValue && currentValue;
-                        // cancelEnabled2 can only be true when currentValue is true, so this
+                        bool switchedOff = initialValue != currentValue && !currentValue;
+                        bool switchedOn = initialValue != currentValue && currentValue;
+                        // switchedOn can only be true when currentValue is true, so this
                         // branch runs exactly when currentValue is true.
-                        if (cancelEnabled2 || currentValue)
+                        if (switchedOn || currentValue)
                         {
                             _formWindow.buttonCancel.IsEnabled = !currentValue;
-                        }else if (cancelEnabled1)
+                        }else if (switchedOff)
                         {
                             _formWindow.buttonCancel.IsEnabled = false;
                         }
