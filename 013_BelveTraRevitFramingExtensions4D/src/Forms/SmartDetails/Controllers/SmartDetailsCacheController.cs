@@ -229,27 +229,27 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
         {
             ConstructCacheIfEmpty();
 
-            List<ElementAndIdAndName> fabs = new List<ElementAndIdAndName>();
+            List<ElementAndIdAndName> elementsOfCategories = new List<ElementAndIdAndName>();
 
 
             foreach (BuiltInCategory item in bics)
             {
-                List<ElementAndIdAndName> _res = new List<ElementAndIdAndName>();
-                // TryGetValue sets _res to null for a category that is absent, so the null check
+                List<ElementAndIdAndName> cachedElements = new List<ElementAndIdAndName>();
+                // TryGetValue sets cachedElements to null for a category that is absent, so the null check
                 // is what skips categories that were never cached.
-                _nonFilteredElementsByCategory.TryGetValue((int)item, out _res);
-                if (_res != null)
+                _nonFilteredElementsByCategory.TryGetValue((int)item, out cachedElements);
+                if (cachedElements != null)
                 {
                     if (onlyFromCurrentDocument)
-                        fabs.AddRange(_res.Where(s => DocumentUtils.IsDocumentsEqual(s?.Elem?.Document, doc)));
+                        elementsOfCategories.AddRange(cachedElements.Where(s => DocumentUtils.IsDocumentsEqual(s?.Elem?.Document, doc)));
                     else
-                        fabs.AddRange(_res);
+                        elementsOfCategories.AddRange(cachedElements);
                 }
             }
 
             // A single category keeps its cached order, which is already name-sorted when built.
             // Lists from several categories are merged and re-sorted by name.
-            var ordered = bics.Count == 1 ? fabs : fabs.OrderBy(x => x.Name, new AlphanumComparatorFast<string>(false)).ToList();
+            var ordered = bics.Count == 1 ? elementsOfCategories : elementsOfCategories.OrderBy(x => x.Name, new AlphanumComparatorFast<string>(false)).ToList();
 
             return ordered;
         }
