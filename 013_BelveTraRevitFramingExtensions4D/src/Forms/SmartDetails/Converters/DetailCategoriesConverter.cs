@@ -27,7 +27,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                     var selectedCat = values[1].ToString();
                     if (!string.IsNullOrWhiteSpace(selectedCat))
                     {
-                        List<string> hack = new List<string>();
+                        List<string> categoryValuesToRemove = new List<string>();
                         List<string> mepSystemsFittingsCategoriesToRemove = ConfigurationsGroupingByCategory.GetMepSystemsFittingsCategories(true);
                         var fittingCategory = SmartDetailSupportedCategories.GetFittingCategoryFromMepCategory(selectedCat);
                         if (fittingCategory != BuiltInCategory.INVALID)
@@ -42,7 +42,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                                 // Every host name except the fitting's own is removed, so the
                                 // fitting category stays selectable.
                                 mepSystemsFittingsCategoriesToRemove.RemoveAll(x => x == SmartDetailSupportedCategories.HostCategoryToNameMapFull[fittingCategory]);
-                                hack = new List<string>
+                                categoryValuesToRemove = new List<string>
                                 {
                                     SelectCategory.genericmodel.ToString(),
                                     SelectCategory.structuralconnections.ToString(),
@@ -58,11 +58,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                         // because the list is only used for Contains.
                         if (!SmartDetailSupportedCategories.GetBuiltInCategoryFromName(selectedCat).IsMep())
                         {
-                            hack.Add(SelectCategory.MechanicalEquipment.ToString());
-                            hack.Add(SelectCategory.ElectricalEquipment.ToString());
-                            hack.Add(SelectCategory.DuctAccesories.ToString());
-                            hack.Add(SelectCategory.PipeAccesories.ToString());
-                            hack.Add(SelectCategory.FabricationDuctwork.ToString());
+                            categoryValuesToRemove.Add(SelectCategory.MechanicalEquipment.ToString());
+                            categoryValuesToRemove.Add(SelectCategory.ElectricalEquipment.ToString());
+                            categoryValuesToRemove.Add(SelectCategory.DuctAccesories.ToString());
+                            categoryValuesToRemove.Add(SelectCategory.PipeAccesories.ToString());
+                            categoryValuesToRemove.Add(SelectCategory.FabricationDuctwork.ToString());
                         }
 
                         // Fabrication part hosts keep only FabricationDuctwork; every other enum
@@ -73,7 +73,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                             {
                                 if (item != SelectCategory.Invalid && item != SelectCategory.FabricationDuctwork)
                                 {
-                                    hack.Add(item.ToString());
+                                    categoryValuesToRemove.Add(item.ToString());
                                 }
                             }
                         }
@@ -82,7 +82,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                         // Removal by description matches display names, while the next removal
                         // matches enum value names, so both kinds of list apply.
                         filteredValues.RemoveAll(category => mepSystemsFittingsCategoriesToRemove.Contains(category.Description.ToString()));
-                        filteredValues.RemoveAll(x => hack.Contains(x.Value.ToString()));
+                        filteredValues.RemoveAll(x => categoryValuesToRemove.Contains(x.Value.ToString()));
                         // Sorted by localized description so the order follows the display text,
                         // not the enum order.
                         filteredValues = filteredValues.OrderBy(x => x.Description).ToList();
