@@ -27,8 +27,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                     var el = ((List<ElementAndIdAndName>)values[0]).ToList();
                     if (values[1] is RevitAssemblyViewType)
                     {
-                        var el2 = (RevitAssemblyViewType)values[1];
-                        if (AssemblyViewTypeUtiltes.IsSchedule(el2))
+                        var viewType = (RevitAssemblyViewType)values[1];
+                        if (AssemblyViewTypeUtiltes.IsSchedule(viewType))
                         {
                             // Entries with a null Elem are kept through every filter.
                             el.RemoveAll(x => x.Elem != null && !(x.Elem is Autodesk.Revit.DB.ViewSchedule));
@@ -55,7 +55,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
                                 el.RemoveAll(x => (x.Elem != null) && (x.Elem as Autodesk.Revit.DB.View)?.IsTemplate == false);
                             }
 
-                            if (el2 == RevitAssemblyViewType.SingleCategorySchedule)
+                            if (viewType == RevitAssemblyViewType.SingleCategorySchedule)
                             {
                                 // A schedule with an invalid CategoryId is multi-category, so
                                 // single-category lists drop those and other schedule types keep
@@ -69,12 +69,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.Converters
 
                             return el.ToArray();
                         }
-                        else if (el2 == RevitAssemblyViewType.Legend)
+                        else if (viewType == RevitAssemblyViewType.Legend)
                         {
                             el.RemoveAll(x => (x.Elem != null) && (x.Elem as Autodesk.Revit.DB.View).ViewType != Autodesk.Revit.DB.ViewType.Legend);
                             return el.ToArray();
                         }
-                        else if (el2 == RevitAssemblyViewType.Sheet)
+                        else if (viewType == RevitAssemblyViewType.Sheet)
                         {
                             el.RemoveAll(x => (x.Elem != null) && !(x.Elem is Autodesk.Revit.DB.ViewSheet));
                             // values[2] is read without a length check, so a Sheet binding must

@@ -110,8 +110,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes
             {
                 // Retrieve the clicked column's header from the Original source.
                 var headerClicked = e.OriginalSource as GridViewColumnHeader;
-                var bigdinkg = ((Binding) headerClicked.Column.DisplayMemberBinding);
-                var path = bigdinkg.Path.Path;
+                var binding = ((Binding) headerClicked.Column.DisplayMemberBinding);
+                var path = binding.Path.Path;
 
                 if (!string.IsNullOrWhiteSpace(path))
                 {

@@ -129,15 +129,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.CncExporter.DataClasses
 
         public string OverrideHostedDetailCncCommand(string cncCommand)
         {
-            CncCommandOverride coco;
+            CncCommandOverride commandOverride;
             try
             {
                 // The first override whose FromCommand matches exactly (case-sensitive) wins; with
                 // no list or no match the input command is returned unchanged.
-                coco = CncCommandOverrides?.Find(x => x.FromCommand == cncCommand);
-                if (coco != null)
+                commandOverride = CncCommandOverrides?.Find(x => x.FromCommand == cncCommand);
+                if (commandOverride != null)
                 {
-                    return coco.ToCommand;
+                    return commandOverride.ToCommand;
                 }
             }
             catch

@@ -57,8 +57,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             }
             else if (externalConfigFromElement != null && !_isUpdate)
             {
-                var onlyItemss = new System.Collections.Generic.List<SmartDetailsConfiguration> { externalConfigFromElement };
-                this._cbConfigs.ItemsSource = onlyItemss;
+                var onlyElementConfig = new System.Collections.Generic.List<SmartDetailsConfiguration> { externalConfigFromElement };
+                this._cbConfigs.ItemsSource = onlyElementConfig;
                 this._cbConfigs.SelectedIndex = 0;
             }
             else
