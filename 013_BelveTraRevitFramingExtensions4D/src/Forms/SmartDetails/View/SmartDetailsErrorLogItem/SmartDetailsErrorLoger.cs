@@ -58,7 +58,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetail
 		{
 			if (LogItems.Any(logItem => logItem.TypeOfLogItem == SDReportItemType.ErrorOnInstanceLevel || logItem.TypeOfLogItem == SDReportItemType.MassCalculatingError))
 			{
-				PrepareForReport2();
+				SortForReport();
 				var sdr = new SmartDetailsReport("");
 				sdr.Title = "Inserted Smart Details Report";
 				sdr.groupboxInfo.Visibility = System.Windows.Visibility.Visible;
@@ -86,7 +86,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetail
 		/// <summary>
 		/// Sorts by view name only and keeps duplicates; any failure leaves the list unsorted.
 		/// </summary>
-		private static void PrepareForReport2()
+		private static void SortForReport()
 		{
 			try
 			{
@@ -96,7 +96,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.View.SmartDetail
 		}
 		public static bool ShowReport()
 		{
-			PrepareForReport2();
+			SortForReport();
 			var sdr = new SmartDetailsReport("");
 			sdr.Title = "Inserted Smart Details Report";
 			sdr.BindWindowSettingsToFile( "ReportWindowSettings.xml");
