@@ -87,7 +87,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM
                             _currentTabControlIndex = modifyOneRule.SelectedTabIndex;
                             Shower(form);
                             form.Form.listBox.SelectionChanged += ListBox_Selectionchanged;
-                            form.Form.tc.SelectionChanged += Tc_SelectionChanged2;
+                            form.Form.tc.SelectionChanged += Tc_SelectionChanged;
 
                             // Assigning the index after both handlers are attached and the shower
                             // is stored makes ListBox_Selectionchanged fire at once. That loads
@@ -105,8 +105,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM
                         // In the multi-rule view, the handlers take their form from CurrentShower,
                         // so it must be set before any selection happens.
                         _currentShower = form;
-                        form.Form.tc.SelectionChanged += Tc_SelectionChanged2;
-                        form.Form.listBox.SelectionChanged += ListBox_SelectionChanged2;
+                        form.Form.tc.SelectionChanged += Tc_SelectionChanged;
+                        form.Form.listBox.SelectionChanged += ListBox_SelectionChangedMultiRule;
                     }
 
 
@@ -289,7 +289,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM
         /// Multi-rule variant of the list handler. It differs from ListBox_Selectionchanged only in
         /// resetting to the first tab.
         /// </summary>
-        private static void ListBox_SelectionChanged2(object sender, SelectionChangedEventArgs e)
+        private static void ListBox_SelectionChangedMultiRule(object sender, SelectionChangedEventArgs e)
         {
             try
             {
@@ -356,7 +356,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM
         /// Records the chosen tab on the current configuration and commits any pending TextBox
         /// edit. Exceptions are swallowed so the tab switch always goes through.
         /// </summary>
-        private static void Tc_SelectionChanged2(object sender, SelectionChangedEventArgs e)
+        private static void Tc_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             try
             {
