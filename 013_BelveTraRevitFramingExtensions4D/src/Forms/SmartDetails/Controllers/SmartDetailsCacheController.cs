@@ -249,9 +249,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
 
             // A single category keeps its cached order, which is already name-sorted when built.
             // Lists from several categories are merged and re-sorted by name.
-            var ordered = bics.Count == 1 ? elementsOfCategories : elementsOfCategories.OrderBy(x => x.Name, new AlphanumComparatorFast<string>(false)).ToList();
-
-            return ordered;
+            return bics.Count == 1 ? elementsOfCategories : elementsOfCategories.OrderBy(x => x.Name, new AlphanumComparatorFast<string>(false)).ToList();
         }
 
         public static List<Element> GetNonFilteredConnectionElements(Document doc)
@@ -287,14 +285,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             {
                 TemplateProject tbl = new TemplateProject();
 
-                Element _res = tbl.FindElementInTemplateDocumentAndLoadFamily(DetailSettings.doc,
+                res = tbl.FindElementInTemplateDocumentAndLoadFamily(DetailSettings.doc,
                                                                               detailSettings.FamilySymboUID,
                                                                               detailSettings.FamilyName,
                                                                               detailSettings.FamilyTypeName,
                                                                               detailSettings.SelectCategory.ToBuiltinCategories());
-
-
-                res = _res;
             }
 
             return res;
@@ -310,14 +305,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             {
                 TemplateProject tbl = new TemplateProject();
 
-                Element _res = tbl.FindElementInTemplateDocumentAndLoadFamily(DetailSettings.doc,
+                res = tbl.FindElementInTemplateDocumentAndLoadFamily(DetailSettings.doc,
                                                                               connTypeSettings.FamilySymboUID,
                                                                               connTypeSettings.FamilyName,
                                                                               connTypeSettings.FamilyTypeName,
                                                                               connTypeSettings.Category.OfOneExt());
-
-
-                res = _res;
             }
 
             return res;

@@ -57,8 +57,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Controllers
             }
             else if (externalConfigFromElement != null && !_isUpdate)
             {
-                var onlyElementConfig = new System.Collections.Generic.List<SmartDetailsConfiguration> { externalConfigFromElement };
-                this._cbConfigs.ItemsSource = onlyElementConfig;
+                this._cbConfigs.ItemsSource = new System.Collections.Generic.List<SmartDetailsConfiguration> { externalConfigFromElement };
                 this._cbConfigs.SelectedIndex = 0;
             }
             else

@@ -55,9 +55,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Fabrication
         {
             FabricationConfiguration config = FabricationConfiguration.GetFabricationConfiguration(doc);
 
-            List<FabricationServiceButton> result = config.GetAllLoadedServices().SelectMany(GetHangersInService).ToList();
-
-            return result;
+            return config.GetAllLoadedServices().SelectMany(GetHangersInService).ToList();
         }
 
         /// <summary>
