@@ -56,12 +56,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.Converters
                 // relative-to-length; any other parameter returns the list from the step above.
                 // For example, with Start direction and "true", only fixednumberAndfixeddistance
                 // survives.
-                var allowComparison = AllowRelativeDistance(parameter);
-                if (allowComparison != null)
+                var allowRelativeDistance = AllowRelativeDistance(parameter);
+                if (allowRelativeDistance != null)
                 {
                     if (newList != null)
                     {
-                        if (!allowComparison.Value)
+                        if (!allowRelativeDistance.Value)
                         {
                             return newList.Where(x => !IsRelativeDistance(x.Value)).ToArray();
                         }

@@ -181,22 +181,22 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM
 
             ObservableCollectionEx<ITreeViewTabProvider> LineHeightRules = new ObservableCollectionEx<ITreeViewTabProvider>();
 
-            int IsEnabledMaximalGapTabIndex = 0;
+            int LineHeightRulesTabIndex = 0;
 
             foreach (SDRule item in _sas.GetLineHeightRules())
             {
-                item.SelectedTabIndex = IsEnabledMaximalGapTabIndex;
+                item.SelectedTabIndex = LineHeightRulesTabIndex;
 
                 LineHeightRules.Add(
                     new LineTopBottomBasedTab()
                     {
                         Data = item,
-                        DisplayName = String.Format("{0} {1}", Localization.GetString("labelDetailPriority", "Detail Priority"), IsEnabledMaximalGapTabIndex + 1),
+                        DisplayName = String.Format("{0} {1}", Localization.GetString("labelDetailPriority", "Detail Priority"), LineHeightRulesTabIndex + 1),
                         IsVisible = !isFabPart
                     }
                     );
 
-                IsEnabledMaximalGapTabIndex++;
+                LineHeightRulesTabIndex++;
             }
 
             // These ternaries are the reverse of the line end node's. For categories that swap end
