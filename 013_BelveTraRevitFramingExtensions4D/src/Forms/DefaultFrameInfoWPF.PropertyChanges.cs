@@ -403,10 +403,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms
                     {
                         // Matches by Contains, so the first parameter whose name includes
                         // ruleBeamType supplies the element id.
-                        var rgp = ruleParameters.First(x => x.Name.Contains("ruleBeamType"));
-                        if (rgp != null)
+                        var beamTypeParameter = ruleParameters.First(x => x.Name.Contains("ruleBeamType"));
+                        if (beamTypeParameter != null)
                         {
-                            var type = _doc.GetElement(rgp.ValueString) as ElementType;
+                            var type = _doc.GetElement(beamTypeParameter.ValueString) as ElementType;
                             if (type != null)
                             {
                                 using (var img = type.GetPreviewImage(new System.Drawing.Size(128, 128)))

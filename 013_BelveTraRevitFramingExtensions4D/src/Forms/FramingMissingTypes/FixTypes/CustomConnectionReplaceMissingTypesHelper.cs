@@ -26,10 +26,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Forms.FramingMissingTypes.FixTypes
         public void PromptToRepair(List<AssemblyErrorLogItemFraming> items,
             ReplaceTypesInAllCustomConnectionConfigurations helper)
         {
-            var fixer = DefaultSettingsUtilities.InitMaterialClassTypes(_doc, true, true);
+            var cache = DefaultSettingsUtilities.InitMaterialClassTypes(_doc, true, true);
 
             // A null result from the type lookup is treated as no available types.
-            var compatibleSolutions = fixer.GetCurrentToolValidTypes(false) ?? new List<ElementAndKeyValue>();
+            var compatibleSolutions = cache.GetCurrentToolValidTypes(false) ?? new List<ElementAndKeyValue>();
 
             var distinctItems = items.GroupBy(missingItem => missingItem.TypeUID).ToList();
 

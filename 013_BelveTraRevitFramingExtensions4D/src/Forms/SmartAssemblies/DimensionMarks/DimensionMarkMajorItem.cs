@@ -17,9 +17,9 @@ public class DimensionMarkMajorItem : DimensionMarkMajorItemBase
     {
     }
 
-    public DimensionMarkMajorItem(DimensionMarkMajorItemType cBipp)
+    public DimensionMarkMajorItem(DimensionMarkMajorItemType parameter)
     {
-        Parameter = cBipp;
+        Parameter = parameter;
     }
 
     /// <summary>
