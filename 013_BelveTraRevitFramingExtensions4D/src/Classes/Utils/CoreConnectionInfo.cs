@@ -389,15 +389,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     var h2 = otherHalfH * 2;
                     var h1 = h / 2;
 
-                    double dum1;
+                    double angleBetweenTwoWallsOriginal;
                     double t;
-                    coreEndPointInfo.GetAngleBetweenWalls(out dum1, out t);
+                    coreEndPointInfo.GetAngleBetweenWalls(out angleBetweenTwoWallsOriginal, out t);
                     
                     double bStart = coreEndPointInfo.GetPushDistanceForVConnection
-                        (otherHalfH, bCoreEndPointNotNulified, bottomPlatePositiveOffset, h1, t, dum1, false);
+                        (otherHalfH, bCoreEndPointNotNulified, bottomPlatePositiveOffset, h1, t, angleBetweenTwoWallsOriginal, false);
 
                     double bEnd = coreEndPointInfo.GetPushDistanceForVConnection
-                        (otherHalfH, bCoreEndPointNotNulified, bottomPlatePositiveOffset, h1, t, dum1, true);
+                        (otherHalfH, bCoreEndPointNotNulified, bottomPlatePositiveOffset, h1, t, angleBetweenTwoWallsOriginal, true);
 
                     var alfa2 = coreEndPointInfo.AngleBetweenWalls / 2;
                     var newAngle = TopBottomVJoinExtender.RecalculateJoinAngleT(alfa2);
@@ -469,15 +469,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                     var h2 = otherHalfH * 2;
                     var h1 = h / 2;
 
-                    double dum1;
+                    double angleBetweenTwoWallsOriginal;
                     double t;
-                    coreEndPointInfo.GetAngleBetweenWalls(out dum1, out t);
+                    coreEndPointInfo.GetAngleBetweenWalls(out angleBetweenTwoWallsOriginal, out t);
                     
                     double bStart = coreEndPointInfo.GetPushDistanceForVConnection
-                        (otherHalfH, bCoreEndPointNotNulified, bottomPlatePositiveOffset, h1, t, dum1, false);
+                        (otherHalfH, bCoreEndPointNotNulified, bottomPlatePositiveOffset, h1, t, angleBetweenTwoWallsOriginal, false);
 
                     double bEnd = coreEndPointInfo.GetPushDistanceForVConnection
-                        (otherHalfH, bCoreEndPointNotNulified, bottomPlatePositiveOffset, h1, t, dum1, true);
+                        (otherHalfH, bCoreEndPointNotNulified, bottomPlatePositiveOffset, h1, t, angleBetweenTwoWallsOriginal, true);
 
                     var alfa2 = coreEndPointInfo.AngleBetweenWalls / 2;
                     var newAngle = TopBottomVJoinExtender.RecalculateJoinAngleT(alfa2);
