@@ -420,9 +420,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                         }
                         else
                         {
-                            var ystart4 = ystart2;
                             coreEndPointInfo.VJoinData.LengthenSolidV =
-                                Math.Sqrt(Math.Pow(ystart4, 2) - Math.Pow(h1, 2)) + bCoreEndPointNotNulified / 2;
+                                Math.Sqrt(Math.Pow(ystart2, 2) - Math.Pow(h1, 2)) + bCoreEndPointNotNulified / 2;
                             coreEndPointInfo.VJoinData.LengthenPlateVOpposite =
                                 bEnd - yend2;
                         }
@@ -499,9 +498,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                         }
                         else
                         {
-                            var ystart4 = ystart2;
                             coreEndPointInfo.VJoinData.LengthenSolidV =
-                                Math.Sqrt(Math.Pow(ystart4, 2) - Math.Pow(h1, 2)) +
+                                Math.Sqrt(Math.Pow(ystart2, 2) - Math.Pow(h1, 2)) +
                                 bCoreEndPointNotNulified / 2;
                             coreEndPointInfo.VJoinData.LengthenPlateVOpposite =
                                 bEnd + yend2;
