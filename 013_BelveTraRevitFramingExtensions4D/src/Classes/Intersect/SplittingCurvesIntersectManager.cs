@@ -157,15 +157,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Intersect
                     if (fullyCutCurves.Count() > 0)
                         continue;
 
-                    var count1 = allNotParalelProfileLines.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 0)));
-                    var count2 = allNotParalelProfileLines.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 1)));
-                    var count3 = allNotParalelProfileLines.Count(x => x.IsOnCurveAndNotEndPoint(CurveUtils.GetEndPoint(exlusionCurve, 0)));
-                    var count4 = allNotParalelProfileLines.Count(x => x.IsOnCurveAndNotEndPoint(CurveUtils.GetEndPoint(exlusionCurve, 1)));
+                    var edgesEndingAtStart = allNotParalelProfileLines.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 0)));
+                    var edgesEndingAtEnd = allNotParalelProfileLines.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 1)));
+                    var edgesThroughStart = allNotParalelProfileLines.Count(x => x.IsOnCurveAndNotEndPoint(CurveUtils.GetEndPoint(exlusionCurve, 0)));
+                    var edgesThroughEnd = allNotParalelProfileLines.Count(x => x.IsOnCurveAndNotEndPoint(CurveUtils.GetEndPoint(exlusionCurve, 1)));
 
                     // A piece is dropped when both of its ends meet at least two crossing edges at
                     // their end points, and neither end lands partway along an edge, so it is
                     // taken to be enclosed by members.
-                    if (count1 >= 2 && count2 >= 2 && count3 == 0 && count4 == 0)
+                    if (edgesEndingAtStart >= 2 && edgesEndingAtEnd >= 2 && edgesThroughStart == 0 && edgesThroughEnd == 0)
                         toRemove.Add(exlusionCurves.IndexOf(exlusionCurve));
                     else
                     {
@@ -174,10 +174,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Intersect
                         var notParalelProfileLinesConnectedToExlusionCurve = 
                             allNotParalelProfileLines.Where(x => exlusionCurve.Intersect(x) == SetComparisonResult.Overlap && exlusionCurve.AreConnected(x)).ToList();
 
-                        var count5 = notParalelProfileLinesConnectedToExlusionCurve.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 0)));
-                        var count6 = notParalelProfileLinesConnectedToExlusionCurve.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 1)));
+                        var connectedEdgesEndingAtStart = notParalelProfileLinesConnectedToExlusionCurve.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 0)));
+                        var connectedEdgesEndingAtEnd = notParalelProfileLinesConnectedToExlusionCurve.Count(x => x.AreConnectedInEndPoint(exlusionCurve, CurveUtils.GetEndPoint(exlusionCurve, 1)));
 
-                        if (count5 >= 2 || count6 >= 2)
+                        if (connectedEdgesEndingAtStart >= 2 || connectedEdgesEndingAtEnd >= 2)
                             toRemove.Add(exlusionCurves.IndexOf(exlusionCurve));
                     }
                 }
