@@ -28,7 +28,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHos
 
         public static Result PromptToDeleteIdenticalFrames(UIDocument uiDoc, Func<List<WallAndFrames>, List<StudInfo>, Result> deleteCallback, string progressCaption)
         {
-            Result fh = Result.Cancelled;
+            Result result = Result.Cancelled;
             try
             {
                 var selectedElements = FramedHostObjectSelectionManager.GetHostObjectsFromSelection(uiDoc, new Selection.FrameHost.FramedHostObjectSelectionFilter(false, null, false));
@@ -44,18 +44,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHos
                 if (inputStud != null)
                 {
                     SimilarHostDelter ih = new SimilarHostDelter(uiDoc, deleteCallback);
-                    fh = ih.Delete(inputStud, new List<StudInfo>(), progressCaption);
+                    result = ih.Delete(inputStud, new List<StudInfo>(), progressCaption);
                 }
             }
             catch
             {
             }
-            return fh;
+            return result;
         }
 
         public Result Delete(WallAndFrames selectedHost, List<StudInfo> invalidStuds, string progressCaption)
         {
-            var fh = Result.Cancelled;
+            var result = Result.Cancelled;
             try
             {
                 // An empty frame list still reports all-wood, but the Any check below stops that
@@ -69,10 +69,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHos
                         // deletion covers the complete wood set and not only the picked frames.
                         selectedHost = WallAndFrames.Get(selectedHost.FrameHost);
                     }
-                    fh = _delete(new List<WallAndFrames> { selectedHost }, invalidStuds);
+                    result = _delete(new List<WallAndFrames> { selectedHost }, invalidStuds);
                     // Identical hosts are handled only after the selected host's deletion
                     // succeeds; on failure that result is returned unchanged.
-                    if (fh == Result.Succeeded)
+                    if (result == Result.Succeeded)
                     {
                         if (UniqueFrameFilter.IsCommandAllowedToProceed(selectedHost))
                         {
@@ -106,7 +106,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHos
                                     }
                                 }
 
-                                fh = _delete(wfs, new List<StudInfo>());
+                                result = _delete(wfs, new List<StudInfo>());
                             }
                         }
                     }
@@ -115,7 +115,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame.IdenticalHos
             catch
             {
             }
-            return fh;
+            return result;
         }
     }
 }
