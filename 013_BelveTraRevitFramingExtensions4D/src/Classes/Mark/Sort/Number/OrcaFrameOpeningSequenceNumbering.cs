@@ -189,11 +189,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort.Number
             try
             {
                 // Members below the sill are ordered by their start point along LeftToRight.
-                var comparerRightToLeft = new XYZ_ByDirectionComparer(_fv.LeftToRight);
+                var comparerLeftToRight = new XYZ_ByDirectionComparer(_fv.LeftToRight);
 
                 var opening = _fOpening.GetBeamsBelowSillBeams(_doc)
                     .Select(x => new { Element = x, StartPoint = x.GetLocationCurveCurve().GetEndPoint(0) })
-                    .OrderBy(x => x.StartPoint, comparerRightToLeft)
+                    .OrderBy(x => x.StartPoint, comparerLeftToRight)
                     .Select(x => x.Element)
                     .ToList();
 
@@ -281,11 +281,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort.Number
             {
                 // This uses the same ordering and delayed-horizontal scheme as the members below
                 // the sill.
-                var comparerRightToLeft = new XYZ_ByDirectionComparer(_fv.LeftToRight);
+                var comparerLeftToRight = new XYZ_ByDirectionComparer(_fv.LeftToRight);
 
                 var opening = _fOpening.GetBeamsAboveHeaderBeams(_doc)
                     .Select(x => new { Element = x, StartPoint = x.GetLocationCurveCurve().GetEndPoint(0) })
-                    .OrderBy(x => x.StartPoint, comparerRightToLeft)
+                    .OrderBy(x => x.StartPoint, comparerLeftToRight)
                     .Select(x => x.Element)
                     .ToList();
 
@@ -337,7 +337,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort.Number
             {
                 // The direction is negated, so headers run top to bottom and the first one is the
                 // topmost.
-                var comparerBottomToTop = new XYZ_ByDirectionComparer(_fv.BottomToTop.Negate());
+                var comparerTopToBottom = new XYZ_ByDirectionComparer(_fv.BottomToTop.Negate());
 
                 var header = _fOpening.GetHeaderAndHeaderFrameBeams(_doc, false);
 
@@ -345,7 +345,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Mark.Sort.Number
 
                 header = header.Where(x => x.IsNonZeroVolume())
                     .Select(x => new { Element = x, StartPoint = x.GetLocationCurveCurve().GetEndPoint(0) })
-                    .OrderBy(x => x.StartPoint, comparerBottomToTop)
+                    .OrderBy(x => x.StartPoint, comparerTopToBottom)
                     .Select(x => x.Element)
                     .ToList();
 
