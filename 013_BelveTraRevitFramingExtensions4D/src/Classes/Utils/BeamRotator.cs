@@ -189,15 +189,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             {
                 // Wall mode passes the negated normal, while the other path negates it again and
                 // so uses the normal itself.
-                var negBottomToTop = frameManager.FrameHost.Fv.Normal.Negate();
+                var negatedNormal = frameManager.FrameHost.Fv.Normal.Negate();
 
                 if (GLOBAL_STATE.IsWall())
                 {
-                    UtilsWallPlus.RotateBeamY(frameManager.Frame.Get180(), null, beam, needFlipTemp, negBottomToTop);
+                    UtilsWallPlus.RotateBeamY(frameManager.Frame.Get180(), null, beam, needFlipTemp, negatedNormal);
                 }
                 else
                 {
-                    CommonTypeInfoBase.RotateBeamRevit(frameManager.Frame.GetCreateBeamData(), beam, negBottomToTop.Negate(), needFlipTemp);
+                    CommonTypeInfoBase.RotateBeamRevit(frameManager.Frame.GetCreateBeamData(), beam, negatedNormal.Negate(), needFlipTemp);
                 }
             }
             else
