@@ -279,11 +279,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
             {
                 // Start and end elevations are set separately, so sloped curves keep their end
                 // heights.
-                var rsp = ParameterUtilsAc.GetParameter(beam, BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION);
-                var rep = ParameterUtilsAc.GetParameter(beam, BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION);
+                var startElevation = ParameterUtilsAc.GetParameter(beam, BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION);
+                var endElevation = ParameterUtilsAc.GetParameter(beam, BuiltInParameter.STRUCTURAL_BEAM_END1_ELEVATION);
 
-                rsp.Set(curve.GetEndPoint(0).Z - beamLevel.ProjectElevation);
-                rep.Set(curve.GetEndPoint(1).Z - beamLevel.ProjectElevation);
+                startElevation.Set(curve.GetEndPoint(0).Z - beamLevel.ProjectElevation);
+                endElevation.Set(curve.GetEndPoint(1).Z - beamLevel.ProjectElevation);
             }
             catch
             {

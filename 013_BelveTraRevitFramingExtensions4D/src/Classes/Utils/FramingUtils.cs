@@ -97,31 +97,31 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         public override object GetCachedParameterValue(Element element, string parameterName,
             Func<object> factory, out bool parameterExists)
         {
-            var out1 = _defaultProvider.GetCachedParameterValue(element, parameterName, factory,
+            var parameterValue = _defaultProvider.GetCachedParameterValue(element, parameterName, factory,
                  out parameterExists);
-            if(out1 == null)
+            if(parameterValue == null)
             {
                 if (factory != null)
                 {
                     if (BelveTra.ElementUtils.ParameterUtilsAc.HasParameterInstanceOrType(element, parameterName))
                     {
-                        out1 = factory();
+                        parameterValue = factory();
                         // The factory result is not written back here, so the factory runs again
                         // on the next miss.
-                        parameterExists = out1 != null;
+                        parameterExists = parameterValue != null;
                     }
                 }
                 else
                 {
                     return null;
                 }
-                if (out1 == null)
+                if (parameterValue == null)
                 {
-                    out1 = _elementPersistedVirtualParametersProvider.GetCachedParameterValue(element, parameterName,
+                    parameterValue = _elementPersistedVirtualParametersProvider.GetCachedParameterValue(element, parameterName,
                             factory, out parameterExists);
                 }
             }
-            return out1;
+            return parameterValue;
         }
     }
 

@@ -224,11 +224,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Analysis.Frame
                         // Compares against StudUid, so this must run after RemapFramingBeams only
                         // if details are not beams; a detail whose stud uid was already rewritten
                         // will not match its old id.
-                        var existmatch2 = beamsAndStudInfo.Find(x => x.PersistedStudInfo?.StudUid == originalCopy);
+                        var detailMatch = beamsAndStudInfo.Find(x => x.PersistedStudInfo?.StudUid == originalCopy);
 
-                        if (existmatch2 != null)
+                        if (detailMatch != null)
                         {
-                            frame.AdditionalElementsManager.DetailsOnVericalFace[fi] = existmatch2.Beam.UniqueId;
+                            frame.AdditionalElementsManager.DetailsOnVericalFace[fi] = detailMatch.Beam.UniqueId;
                         }
                     }
                 }

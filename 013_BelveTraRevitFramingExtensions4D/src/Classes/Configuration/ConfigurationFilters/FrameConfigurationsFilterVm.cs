@@ -183,9 +183,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Configuration.Configuration
                 var res = Filter.FirstOrDefault(x => x.Item == ct);
                 if (res?.IsSelected == true)
                     return ct;
-                var vv = Filter.FirstOrDefault(x => x.IsSelected);
-                if (vv != null)
-                    return vv.Item;
+                var firstSelected = Filter.FirstOrDefault(x => x.IsSelected);
+                if (firstSelected != null)
+                    return firstSelected.Item;
             }
             catch
             {
