@@ -317,8 +317,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Intersect
         {
             var lineList = new List<Curve>();
 
-            divisionPoints.Add(((Curve)curve as Line).GetEndPoint(0));
-            divisionPoints.Add(((Curve)curve as Line).GetEndPoint(1));
+            divisionPoints.Add((curve as Line).GetEndPoint(0));
+            divisionPoints.Add((curve as Line).GetEndPoint(1));
 
             divisionPoints = divisionPoints.SortPointsInDirection((curve as Line).Direction);
 

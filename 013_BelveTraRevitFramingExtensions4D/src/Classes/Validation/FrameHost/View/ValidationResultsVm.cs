@@ -87,9 +87,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Validation.FrameHost.View
             set
             {
                 SetProperty(ref _selectedItem, value);
-                // A row whose Element is null or not an Element clears the command's element,
+                // A row with no Element clears the command's element,
                 // which disables it.
-                SelectElementInViewCommand.SelectedElement = value?.Element as Element;
+                SelectElementInViewCommand.SelectedElement = value?.Element;
             }
         }
 
