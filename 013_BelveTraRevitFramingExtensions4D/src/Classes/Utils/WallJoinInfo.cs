@@ -492,8 +492,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                         if (!HostObjectUtilities.IsCurtainWall(_wall0))
                         {
                             XYZ p2 = lc0Core.GetEndPoint(_wall0End);
-                            double corePlaneWidth = corePlaneLayerWidth;
-                            XYZ p = CoreToCore + lc0CoreVecBack * corePlaneWidth / 2d;
+                            XYZ p = CoreToCore + lc0CoreVecBack * corePlaneLayerWidth / 2d;
                             XYZ loa = VectorUtils.Get2DVector(p, p2);
                             // The projection is used when wall0's real end is behind the face of
                             // wall1's core; otherwise the point is pushed half of the core width.
@@ -503,7 +502,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                             }
                             else
                             {
-                                CoreToCore = CoreToCore + lc0CoreVecBack * corePlaneWidth / 2d;
+                                CoreToCore = CoreToCore + lc0CoreVecBack * corePlaneLayerWidth / 2d;
                             }
                         }
                         else

@@ -150,18 +150,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.ExportConfig
     /// </summary>
     static public string GetPath(string configurationsDirectory)
     {
-        string path = configurationsDirectory;
-
         try
         {
-            if (!Directory.Exists(path))
-                Directory.CreateDirectory(path);
+            if (!Directory.Exists(configurationsDirectory))
+                Directory.CreateDirectory(configurationsDirectory);
         }
         catch
         {
         }
 
-        return path;
+        return configurationsDirectory;
     }
 
     #endregion Persist

@@ -50,14 +50,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.CNC.MarkingConfig
         /// </summary>
         public static string GetPath(string configurationsDirectory)
         {
-            string path = configurationsDirectory;
             try
             {
-                Directory.CreateDirectory(path);
+                Directory.CreateDirectory(configurationsDirectory);
             }
             catch
             { }
-            return path;
+            return configurationsDirectory;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
