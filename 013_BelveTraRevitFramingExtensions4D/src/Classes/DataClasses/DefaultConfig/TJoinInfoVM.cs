@@ -128,14 +128,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
         /// <summary>
         /// Update TJoinInfo from rule parameters.
         /// </summary>
-        public void UpdateFromRuleParameters(TJoinInfo tJoinInfooo, Autodesk.Revit.DB.Document doc)
+        public void UpdateFromRuleParameters(TJoinInfo tJoinInfo, Autodesk.Revit.DB.Document doc)
         {
             UpdateLinkToWallRuleParameters();
             UpdateSideStudOffsetRuleParameters();
 
             try
             {
-                tJoinInfooo.JoinType = (TJoinType)Enum.Parse(typeof(TJoinType), _ruleParameters.First(x => x.Name == "ruleTJoinType").GetValueString());
+                tJoinInfo.JoinType = (TJoinType)Enum.Parse(typeof(TJoinType), _ruleParameters.First(x => x.Name == "ruleTJoinType").GetValueString());
             }
             catch { }
 
@@ -146,10 +146,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
         /// Same layout as the default-config overload, but reads from a single T join and takes the
         /// link-to-wall defaults from the frame.
         /// </summary>
-        internal void CreateRuleParameters(TJoinInfo tJoinInfooo, Autodesk.Revit.DB.Document doc2, TotalFrame frame, BeamTypesCahce beamCache2, ConfigurationType ct2)
+        internal void CreateRuleParameters(TJoinInfo tJoinInfo, Autodesk.Revit.DB.Document doc2, TotalFrame frame, BeamTypesCahce beamCache2, ConfigurationType ct2)
         {
             StructuralMaterialType material = GLOBAL_STATE.GetCurrentStructuralMaterialType();
-            Init(doc2, beamCache2, ct2, tJoinInfooo.ConnectionConfig, material, WallJoinType.T, true);
+            Init(doc2, beamCache2, ct2, tJoinInfo.ConnectionConfig, material, WallJoinType.T, true);
 
             var ruleParam1 = new RuleParameterExtended
             {
@@ -168,14 +168,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig
 
             try
             {
-                ruleParam1.ValueString = Enum.GetName(typeof(TJoinType), tJoinInfooo.JoinType);
+                ruleParam1.ValueString = Enum.GetName(typeof(TJoinType), tJoinInfo.JoinType);
             }
             catch { }
 
             ruleParam1.SetDataType(typeof(string));
             _ruleParameters.Add(ruleParam1);
 
-            JoinTypeInfo jti = TJoinConfigurationBase.IsBlockingAndDistance(tJoinInfooo.JoinType);
+            JoinTypeInfo jti = TJoinConfigurationBase.IsBlockingAndDistance(tJoinInfo.JoinType);
 
             CreateSideStudOffsetRuleParameters(Localization.GetString("globalCaptionSideStudOffset"), jti);
             CreateBlockRuleParameters(jti);
