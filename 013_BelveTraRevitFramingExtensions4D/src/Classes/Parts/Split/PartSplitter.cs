@@ -668,12 +668,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                 splitCurves = splitCurves.ConnectecConnectedParallelCurves();
                 List<Curve> horizontalCurves = splitCurves.Where(x => x.AreParallel(leftToRightDirection, 0.01)).ToList();
 
-                List<Curve> vertical2 = splitCurves.Where(x => !x.AreParallel(leftToRightDirection, 0.01)).ToList();
+                List<Curve> verticalSplitCurves = splitCurves.Where(x => !x.AreParallel(leftToRightDirection, 0.01)).ToList();
 
                 List<XYZ> points = new List<XYZ>();
                 // These intersection points are where the horizontal joints get cut into
                 // per-column segments.
-                horizontalCurves.ForEach(x => points.AddRange(vertical2.GetIntersectionsWithCurves(x)));
+                horizontalCurves.ForEach(x => points.AddRange(verticalSplitCurves.GetIntersectionsWithCurves(x)));
 
                 List<Curve> splittedHorizontalCurves = new List<Curve>();
                 horizontalCurves.ForEach(x => splittedHorizontalCurves.AddRange(this.SplitCurve(x, points)));
@@ -691,14 +691,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                     // instead of the same one again.
                     if (lastVert != null)
                     {
-                        int indx = vertical2.IndexOf(lastVert);
+                        int indx = verticalSplitCurves.IndexOf(lastVert);
                         if (indx != -1)
                         {
-                            vertical2.RemoveAt(indx);
+                            verticalSplitCurves.RemoveAt(indx);
                         }
                         lastVert = null;
                     }
-                    foreach (Curve v in vertical2)
+                    foreach (Curve v in verticalSplitCurves)
                     {
                         // Only the first vertical passing through the point is taken, so each
                         // point adds at most one vertical.
@@ -730,18 +730,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                     Line verticalC = verticalCurvesFromLeftToRigt[0] as Line;
                     Line verticalTMP = verticalC.MoveLine(leftToRightDirection * 0.05);
                     List<Curve> curves = splittedHorizontalCurves.Where(x => x.IsCurvesIntersectingInAnyWay(verticalTMP)).ToList();
-                    List<Curve> puleRest = splittedHorizontalCurves.Except(curves).ToList();
+                    List<Curve> otherCurves = splittedHorizontalCurves.Except(curves).ToList();
 
                     // If one side has no segments, there is nothing to stagger, and the original
                     // curves are returned untouched.
-                    if ((!puleRest.Any() || !curves.Any()))
+                    if ((!otherCurves.Any() || !curves.Any()))
                     {
                         return result;
                     }
 
                     // The rest goes in at index 0 and stays put. The touching side goes in at
                     // index 1 and is raised by the odd-index shift below.
-                    horizontalAndVerticalCombinations.Add(puleRest);
+                    horizontalAndVerticalCombinations.Add(otherCurves);
                     horizontalAndVerticalCombinations.Add(curves);
                 }
                 else
@@ -767,13 +767,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                     {
                         if (i == horizontalCurvesToGetProcessed.Count() - 1)
                         {
-                            // jel1 holds the last column's own segments. jel2 holds the ones it
-                            // shares with the previous column. jel2 is added first, so the two
+                            // ownSegments holds the last column's own segments. sharedSegments holds the ones it
+                            // shares with the previous column. sharedSegments is added first, so the two
                             // land on alternating indices.
-                            List<Curve> jel1 = horizontalCurvesToGetProcessed[i].Except(horizontalCurvesToGetProcessed[i - 1]).ToList();
-                            List<Curve> jel2 = horizontalCurvesToGetProcessed[i].Except(jel1).ToList();
-                            horizontalAndVerticalCombinations.Add(jel2);
-                            horizontalAndVerticalCombinations.Add(jel1);
+                            List<Curve> ownSegments = horizontalCurvesToGetProcessed[i].Except(horizontalCurvesToGetProcessed[i - 1]).ToList();
+                            List<Curve> sharedSegments = horizontalCurvesToGetProcessed[i].Except(ownSegments).ToList();
+                            horizontalAndVerticalCombinations.Add(sharedSegments);
+                            horizontalAndVerticalCombinations.Add(ownSegments);
                         }
                         else
                         {
@@ -789,29 +789,29 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split
                 {
                     if (i % 2 != 0)
                     {
-                        List<Curve> pule = new List<Curve>();
+                        List<Curve> raisedCurves = new List<Curve>();
                         foreach (Curve cv in horizontalAndVerticalCombinations[i])
                         {
-                            pule.Add((cv as Line).MoveLine(bottomToTopDirection * secondRowOverlapDistance));
+                            raisedCurves.Add((cv as Line).MoveLine(bottomToTopDirection * secondRowOverlapDistance));
                         }
-                        horizontalAndVerticalCombinations[i] = pule;
+                        horizontalAndVerticalCombinations[i] = raisedCurves;
                     }
                 }
 
-                List<Curve> vertical3 = new List<Curve>();
-                vertical.ForEach(x => vertical3.Add(x.SplitCurve));
-                List<Curve> vertical11 = new List<Curve>();
+                List<Curve> taggedVerticalCurves = new List<Curve>();
+                vertical.ForEach(x => taggedVerticalCurves.Add(x.SplitCurve));
+                List<Curve> verticalsEqualToTagged = new List<Curve>();
                 // Verticals equal, in either direction, to a tagged vertical are dropped here,
                 // because the tagged set is appended again below. Keeping both would feed the same
                 // cut twice.
-                foreach (Curve rr22 in verticalCurvesFromLeftToRigt)
+                foreach (Curve verticalCurve in verticalCurvesFromLeftToRigt)
                 {
-                    if (rr22.IsCurvesEqualAnyDirection(vertical3))
+                    if (verticalCurve.IsCurvesEqualAnyDirection(taggedVerticalCurves))
                     {
-                        vertical11.Add(rr22);
+                        verticalsEqualToTagged.Add(verticalCurve);
                     }
                 }
-                verticalCurvesFromLeftToRigt = verticalCurvesFromLeftToRigt.Except(vertical11).ToList();
+                verticalCurvesFromLeftToRigt = verticalCurvesFromLeftToRigt.Except(verticalsEqualToTagged).ToList();
                 splittedHorizontalCurves.AddRange(verticalCurvesFromLeftToRigt);
 
                 List<Curve> horizontalCurvesFinal = horizontalAndVerticalCombinations.SelectMany(x => x.ToList()).ToList();
