@@ -44,7 +44,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile {
                                 e.DeleteElement();
                             }
                         }
-                        ((HostObject)hostObject.ParentHost as Wall).RemoveSweepsAndReveals(false);
+                        (hostObject.ParentHost as Wall).RemoveSweepsAndReveals(false);
                         hostObject.Document.RegenerateDocument();
                         defaultCurveArray = BaseProfileManager.CalculateProfile(hostObject.GetFaceForOpeningAnalysis());
                         // Rollback happens only while the subtransaction is still started. On an
