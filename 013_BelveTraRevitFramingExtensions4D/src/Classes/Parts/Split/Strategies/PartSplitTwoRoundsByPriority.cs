@@ -46,11 +46,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
             var verticalSplitLines = divisionCurves.Where(x => x.Tag == "1" || x.Tag == "SplitOnOpeningSide").ToList();
             bool verticalExist = verticalSplitLines.Any();
 
-            var ndvijeSplitLines = divisionCurves.Where(x => x.Tag == "2").ToList();
-            bool ndvijeExist = ndvijeSplitLines.Any();
+            var tag2SplitLines = divisionCurves.Where(x => x.Tag == "2").ToList();
+            bool tag2Exist = tag2SplitLines.Any();
 
-            var trityeSplitLines = divisionCurves.Where(x => x.Tag == "3").ToList();
-            bool tritiExist = trityeSplitLines.Any();
+            var tag3SplitLines = divisionCurves.Where(x => x.Tag == "3").ToList();
+            bool tag3Exist = tag3SplitLines.Any();
 
             if (horizontalExist)
             {
@@ -81,12 +81,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
                 }
             }
 
-            if (ndvijeExist)
+            if (tag2Exist)
             {
                 var sheetingSplittedParts = this.FrameHost.ParentHost.GetAllParts().Where(x => x.GetPartsMostParentPart().Id == sheetingPart.Id);
                 foreach (var part in sheetingSplittedParts)
                 {
-                    var curves = this.GetValidCurvers(part, ndvijeSplitLines);
+                    var curves = this.GetValidCurvers(part, tag2SplitLines);
                     var partMaker = this.Split(part, curves);
 
                     PartSplitter.SetBuildInPlaceForSplitterPart(part, starToEndDirection, startConnectionSettings, endConnectionSettings, partJoinInfo);
@@ -104,12 +104,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
                 }
             }
 
-            if (tritiExist)
+            if (tag3Exist)
             {
                 var sheetingSplittedParts = this.FrameHost.ParentHost.GetAllParts().Where(x => x.GetPartsMostParentPart().Id == sheetingPart.Id);
                 foreach (var part in sheetingSplittedParts)
                 {
-                    var curves = this.GetValidCurvers(part, trityeSplitLines);
+                    var curves = this.GetValidCurvers(part, tag3SplitLines);
                     var partMaker = this.Split(part, curves);
 
                     PartSplitter.SetBuildInPlaceForSplitterPart(part, starToEndDirection, startConnectionSettings, endConnectionSettings, partJoinInfo);
