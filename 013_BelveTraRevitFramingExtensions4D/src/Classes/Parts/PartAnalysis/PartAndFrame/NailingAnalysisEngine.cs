@@ -176,12 +176,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                         nailingSource.ElementCurvesClipedToPart = inflatedPartSolid.IntersectWithCurve(LegthenCurve(nailingSource.ElementCurve, stickOutForPartIntersect, stickOutForPartIntersect), opt).ToList();
                     }
                 }
-                foreach (var ecpateas in nailingSource.ElementCurvesClipedToPart)
+                foreach (var elementCurve in nailingSource.ElementCurvesClipedToPart)
                 {
                     // Each part-clipped segment is intersected with the beam solid. This fills
                     // ElementCurvesClipedToPartAndElementSolid, which decides whether the source
                     // is kept.
-                    nailingSource.InitIntersectWithBeamSolid(ecpateas);
+                    nailingSource.InitIntersectWithBeamSolid(elementCurve);
                 }
                 // The side planes sit half a beam width either side of the axis midpoint, with
                 // normals pointing away from the beam. For a beam 0.15 wide they lie 0.075 from
@@ -785,7 +785,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
             {
                 vectorFrompartEdgeToInsidePart = vectorFrompartEdgeToInsidePart.Negate();
             }
-            var zz = false;
+            var inwardDirectionFound = false;
             try
             {
                 for (var i = 1; i < 4; i++)
@@ -801,7 +801,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                         var midPointOnStretchedEdgeInsideProfile = midPointOnEdge + vectorFrompartEdgeToInsidePart * 0.003;
                         if (profileFace.IsOnFace(midPointOnStretchedEdgeInsideProfile, 0.0001))
                         {
-                            zz = true;
+                            inwardDirectionFound = true;
                             break;
                         }
                     }
@@ -809,7 +809,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
             }
             catch
             { }
-            if (!zz)
+            if (!inwardDirectionFound)
             {
                 // If no probe lands on the face, including when evaluation throws, the opposite
                 // direction is taken as inward.

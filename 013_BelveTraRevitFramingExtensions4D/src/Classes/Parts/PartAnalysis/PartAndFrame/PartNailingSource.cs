@@ -128,12 +128,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
             {
                 // The curve is extended by 3 at each end so that pieces of the beam solid reaching
                 // past the curve ends are still captured.
-                Curve curveLenth3Foo2 = CurveUtils.LenthenCurve(curve, 3, 3);
+                Curve lengthenedCurve = CurveUtils.LenthenCurve(curve, 3, 3);
 
                 SolidCurveIntersectionOptions iso = new SolidCurveIntersectionOptions();
                 iso.ResultType = SolidCurveIntersectionMode.CurveSegmentsInside;
 
-                var intersection1 = InfatedBeamSolid.IntersectWithCurve(curveLenth3Foo2, iso);
+                var intersection1 = InfatedBeamSolid.IntersectWithCurve(lengthenedCurve, iso);
 
                 foreach (var item1 in intersection1)
                 {
@@ -161,12 +161,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
         {
             try
             {
-                Curve curveLenth3Foo2 = CurveUtils.LenthenCurve(ElementCurve, 3, 3);
+                Curve lengthenedCurve = CurveUtils.LenthenCurve(ElementCurve, 3, 3);
 
                 SolidCurveIntersectionOptions iso = new SolidCurveIntersectionOptions();
                 iso.ResultType = SolidCurveIntersectionMode.CurveSegmentsInside;
 
-                var intersection1 = InfatedBeamSolid.IntersectWithCurve(curveLenth3Foo2, iso);
+                var intersection1 = InfatedBeamSolid.IntersectWithCurve(lengthenedCurve, iso);
                 
                 foreach (var item1 in intersection1)
                 {
