@@ -64,15 +64,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Roof.Girders.Providers.Side
                 // half-filled pair.
                 if (rfs?.Count == 2)
                 {
-                    List<Element> cders1 = _inlineBeamsProvider.Provide(rfs[0]);
-                    List<Element> cders2 = _inlineBeamsProvider.Provide(rfs[1]);
+                    List<Element> fromBeams = _inlineBeamsProvider.Provide(rfs[0]);
+                    List<Element> toBeams = _inlineBeamsProvider.Provide(rfs[1]);
 
                     // The order here is the pick order; FromToBeamCorectionProvider can reorder
                     // it.
                     return new GirderSideBeams()
                     {
-                        FromBeam = new GirderSideBeam() { Beams = cders1 },
-                        ToBeam = new GirderSideBeam() { Beams = cders2 }
+                        FromBeam = new GirderSideBeam() { Beams = fromBeams },
+                        ToBeam = new GirderSideBeam() { Beams = toBeams }
                     };
                 }
 
