@@ -233,9 +233,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit
                                 // catch stops the loop, and only the groups handled so far are
                                 // kept.
                                 FramingBeam currentPlatInSegment = segment.ProfileCurve.FramingBeamsMngr.FramingBeams[spliGrp.PlateNumer];
-                                List<FramingBeam> traget = SplitSegment(doc, segment, spliGrp.Splits, currentPlatInSegment);
+                                List<FramingBeam> splitBeams = SplitSegment(doc, segment, spliGrp.Splits, currentPlatInSegment);
                                     
-                                neededSplits.Add(new Tuple<int, List<FramingBeam>>(spliGrp.PlateNumer, traget));
+                                neededSplits.Add(new Tuple<int, List<FramingBeam>>(spliGrp.PlateNumer, splitBeams));
                             }
                         }
                         catch { }
@@ -305,10 +305,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.NoggingSplit
                                 // A non-zero offset leaves a gap centred on the cut point. For
                                 // example, an offset of 0.5 ends this piece 0.25 before the point
                                 // and starts the next piece 0.25 after it.
-                                double sthn = pnt.Item2.SplitOffset / 2;
-                                XYZ startPnt = pnt.Item1 + (segmentLine.Direction.Negate() * sthn);
+                                double halfSplitOffset = pnt.Item2.SplitOffset / 2;
+                                XYZ startPnt = pnt.Item1 + (segmentLine.Direction.Negate() * halfSplitOffset);
                                 lineBound = LineUtils.NewLineBound(prevPoint, startPnt);
-                                prevPoint = pnt.Item1 + (segmentLine.Direction * sthn);
+                                prevPoint = pnt.Item1 + (segmentLine.Direction * halfSplitOffset);
                             }
 
                             FramingBeam fb = new FramingBeam();

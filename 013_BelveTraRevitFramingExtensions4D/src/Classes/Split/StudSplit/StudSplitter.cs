@@ -82,11 +82,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
 								_frame, out point, splitSettings.ArrayDirection);
 							try
 							{
-								HorizontalFrameSegment horegmOriginal = _frame.VerticalFreeNoggingManager.Noggings2.Find(x => x.UID == studSplitInstance.GetOriginalSegmentUid());
-								if (horegmOriginal != null)
+								HorizontalFrameSegment originalNoggingSegment = _frame.VerticalFreeNoggingManager.Noggings2.Find(x => x.UID == studSplitInstance.GetOriginalSegmentUid());
+								if (originalNoggingSegment != null)
 								{
 									string originalBeamNumberInOriginalSegment;
-									VerticalFrameSegment originalStudSegment1 = VerticalFreeNoggingsFromHorSplitter.GetVerticalOriginalSegmentFromSplitedStudSegemt(_frame, _doc, horegmOriginal, out originalBeamNumberInOriginalSegment);
+									VerticalFrameSegment originalStudSegment1 = VerticalFreeNoggingsFromHorSplitter.GetVerticalOriginalSegmentFromSplitedStudSegemt(_frame, _doc, originalNoggingSegment, out originalBeamNumberInOriginalSegment);
 									if (originalStudSegment1 != null)
 									{
 										FamilyInstance firstBeamInStudSegment2 =
