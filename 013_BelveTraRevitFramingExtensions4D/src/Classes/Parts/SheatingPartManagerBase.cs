@@ -1040,8 +1040,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
                         }
                     }
 
-                    bool toTheLeftA = toTheLeft1;
-
                     if (toTheLeft1)
                     {
                         // If no structural core layer was met up to the part's layer, the start
@@ -1065,7 +1063,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
                     }
 
 
-                    if (toTheLeftA)
+                    if (toTheLeft1)
                     {
                         for (int i = currentLayerIndex - 1; i >= 0; i--)
                         {
@@ -1165,8 +1163,6 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
                         }
                     }
 
-                    bool toTheLeftA = toTheLeft1;
-
                     if (toTheLeft1)
                     {
                         if (stopIfStructuralMaterialStartIsFound == false)
@@ -1187,7 +1183,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts
                     }
 
 
-                    if (toTheLeftA)
+                    if (toTheLeft1)
                     {
                         for (int i = currentLayerIndex - 1; i >= 0; i--)
                         {
