@@ -349,12 +349,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Sheathing
                 {
                     // Layers with no entry in the host config, or with no usable sheathing config,
                     // are skipped without setting marks.
-                    HostObjectLayerConfigVM configOzLayer = SelectedFrameHostLayersConfig.FindInConfig(Doc, item.Layer);
+                    HostObjectLayerConfigVM layerConfig = SelectedFrameHostLayersConfig.FindInConfig(Doc, item.Layer);
 
 
-                    if (configOzLayer != null)
+                    if (layerConfig != null)
                     {
-                        PartOrSheathingConfiguration sheathingConfig = GetSheathingConfiguration(configOzLayer, item);
+                        PartOrSheathingConfiguration sheathingConfig = GetSheathingConfiguration(layerConfig, item);
 
                         if (sheathingConfig != null)
                         {

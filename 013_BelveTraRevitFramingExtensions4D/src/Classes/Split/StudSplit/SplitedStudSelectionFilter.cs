@@ -105,12 +105,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Split.StudSplit
             {
                 // Resolves the split stud back to its original segment and the stud index inside
                 // it; a null segment means the element was not produced by a split.
-                var originalSegmentF5 = VerticalFreeNoggingsFromHorSplitter.GetVerticalOriginalSegmentFromSplitedStudInstaceUid(frame, elem.Document, elem.UniqueId,
+                var originalStudSegment = VerticalFreeNoggingsFromHorSplitter.GetVerticalOriginalSegmentFromSplitedStudInstaceUid(frame, elem.Document, elem.UniqueId,
                     out string origStudIndex);
 
-                if (originalSegmentF5 != null)
+                if (originalStudSegment != null)
                 {
-                    return frame.SplitsOfFrame.StudSplits.IsOriginalStudSplitBySplitStudCommand(StudSplitter.GetStudSegmentUid(originalSegmentF5), origStudIndex);
+                    return frame.SplitsOfFrame.StudSplits.IsOriginalStudSplitBySplitStudCommand(StudSplitter.GetStudSegmentUid(originalStudSegment), origStudIndex);
                 }
             }
             catch

@@ -243,12 +243,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.CurtainWallModel.Cl
                                                 // own grid.
                                                 ids.Add(wall.Id);
 
-                                                CurtainWallAnalyzer cta = new CurtainWallAnalyzer(_uiApp);
-                                                CurtainGridObject ao = cta.AnalizeCurtainWallFull(wall, false, ids);
+                                                CurtainWallAnalyzer curtainWallAnalyzer = new CurtainWallAnalyzer(_uiApp);
+                                                CurtainGridObject analyzedCurtainGrid = curtainWallAnalyzer.AnalizeCurtainWallFull(wall, false, ids);
 
-                                                if (ao != null)
+                                                if (analyzedCurtainGrid != null)
                                                 {
-                                                    PanelGeneratingCurtainGridObject = ao;
+                                                    PanelGeneratingCurtainGridObject = analyzedCurtainGrid;
                                                 }
 
                                             }
