@@ -1223,9 +1223,9 @@ namespace BelveTra.Revit.InsertExtensions
                             {
                                 try
                                 {
-                                    var la = item.GetLocationCurveCurve();
+                                    var locationCurve = item.GetLocationCurveCurve();
 
-                                    var line = la as Line;
+                                    var line = locationCurve as Line;
 
                                     if (line != null)
                                     {
@@ -1233,7 +1233,7 @@ namespace BelveTra.Revit.InsertExtensions
                                         // maximal distance above the host line's origin are kept.
                                         if (line.Origin.Z >= ml.Origin.Z + minimalSearchingDistance && line.Origin.Z <= ml.Origin.Z + maximalDistance)
                                         {
-                                            intersectionsCurvesLst.Add(new Tuple<Element, Curve>(item, la));
+                                            intersectionsCurvesLst.Add(new Tuple<Element, Curve>(item, locationCurve));
                                         }
                                     }
                                 }
@@ -1268,11 +1268,11 @@ namespace BelveTra.Revit.InsertExtensions
 
                                 foreach (var item in models)
                                 {
-                                    var la = item.GetLocationCurveCurve();
+                                    var locationCurve = item.GetLocationCurveCurve();
 
-                                    if (la != null)
+                                    if (locationCurve != null)
                                     {
-                                        intersectionsCurvesLst.Add(new Tuple<Element, Curve>(item, la));
+                                        intersectionsCurvesLst.Add(new Tuple<Element, Curve>(item, locationCurve));
                                     }
                                 }
                             }
@@ -1323,11 +1323,11 @@ namespace BelveTra.Revit.InsertExtensions
                             {
                                 if (intersectionPredicate(item))
                                 {
-                                    var la = item.GetLocationCurveCurve();
+                                    var locationCurve = item.GetLocationCurveCurve();
 
-                                    if (la != null)
+                                    if (locationCurve != null)
                                     {
-                                        intersectionsCurvesLst.Add(new Tuple<Element, Curve>(item, la));
+                                        intersectionsCurvesLst.Add(new Tuple<Element, Curve>(item, locationCurve));
                                     }
                                 }
                             }

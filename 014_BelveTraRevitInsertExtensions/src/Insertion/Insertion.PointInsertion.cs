@@ -30,7 +30,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
     public class PointDetailInsertion : DetailInsertion<XYZ>
     {
         private const string _distanceToName = "Distance To";
-        private double _searchMaximalSearch;
+        private double _maximalSearchingDistance;
         public DetailsHostEndPointConnectionData HostConnectionEndData;
         
         /// <summary>
@@ -153,7 +153,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
         private void InitializeDetail(ElementHost host, ConnTypeSettings connectionSettings)
         {
             // The maximal search distance is cached here on every call, before any early exit.
-            _searchMaximalSearch = connectionSettings.MaximalSearchingDistance;
+            _maximalSearchingDistance = connectionSettings.MaximalSearchingDistance;
 
             if (DetailAsFamilyInstance != null)
             {
@@ -259,8 +259,8 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                     {
                         // Cylinder around the connected element's location point; a curve-based
                         // element gives a null point and the error is swallowed.
-                        var obj = SolidUtilities.GetProximityCylinder(LocationUtils.GetLocationPointPoint(ConnectToElement.ConnectTo), 0.1, 0.2);
-                        var links = detail.Document.GetFilteredElementCollectorByElementFilter(new ElementIntersectsSolidFilter(obj)).ToElements();
+                        var proximityCylinder = SolidUtilities.GetProximityCylinder(LocationUtils.GetLocationPointPoint(ConnectToElement.ConnectTo), 0.1, 0.2);
+                        var links = detail.Document.GetFilteredElementCollectorByElementFilter(new ElementIntersectsSolidFilter(proximityCylinder)).ToElements();
                         foreach (var link in links)
                         {
                             Cut(host, link, detail);

@@ -701,9 +701,9 @@ namespace BelveTra.Revit.InsertExtensions.Model
                     // The span is divided into total - 1 gaps so that both ends carry a point.
                     // Length 9 with total 4 gives spacing 3. A total of 0 or 1 uses the full
                     // length, which avoids dividing by zero.
-                    var spacing1 = total <= 1 ? line.Length : line.Length / (total - 1);
+                    var fixedRuleSpacing = total <= 1 ? line.Length : line.Length / (total - 1);
                     details.Add(new DetailsLayout(_connectionSettings.DoNotPlaceDetailInPointIfAnotherDetailExists,
-                        startPoint, endPoint, total, spacing1, layoutMove, 0, 0,
+                        startPoint, endPoint, total, fixedRuleSpacing, layoutMove, 0, 0,
                         _layoutSettings.StartLayoutRotate,
                         _layoutSettings.EndLayoutRotate));
                     break;
@@ -728,9 +728,9 @@ namespace BelveTra.Revit.InsertExtensions.Model
                     // 2.5, which is 5 points. A spacing of zero makes the count overflow rather
                     // than fail.
                     var locationCount = (int)Math.Ceiling(line.Length / spacing);
-                    var spacing2 = line.Length / locationCount;
+                    var maximalDistanceSpacing = line.Length / locationCount;
                     details.Add(new DetailsLayout(_connectionSettings.DoNotPlaceDetailInPointIfAnotherDetailExists,
-                        startPoint, endPoint, locationCount + 1, spacing2, layoutMove, 0, 0,
+                        startPoint, endPoint, locationCount + 1, maximalDistanceSpacing, layoutMove, 0, 0,
                         _layoutSettings.StartLayoutRotate,
                         _layoutSettings.EndLayoutRotate));
                     break;
@@ -738,9 +738,9 @@ namespace BelveTra.Revit.InsertExtensions.Model
                     // The spacing is kept exactly and any leftover is left at the end. Length 10
                     // with spacing 3 gives floor(3.33) + 1 = 4 points, with the last one 1 short
                     // of the end point.
-                    var total2 = (int)Math.Floor(line.Length / spacing) + 1;
+                    var fixedSpacingTotal = (int)Math.Floor(line.Length / spacing) + 1;
                     details.Add(new DetailsLayout(_connectionSettings.DoNotPlaceDetailInPointIfAnotherDetailExists,
-                        startPoint, endPoint, total2, spacing, layoutMove, 0, 0,
+                        startPoint, endPoint, fixedSpacingTotal, spacing, layoutMove, 0, 0,
                         _layoutSettings.StartLayoutRotate,
                         _layoutSettings.EndLayoutRotate));
                     break;
@@ -760,16 +760,16 @@ namespace BelveTra.Revit.InsertExtensions.Model
 
             var points = GetDetailArrays(arrayLineMoved, layoutLine, _arraySettings.YLayoutDirection).ToList();
 
-            var points2 = DetailsLayout.LayoutPoints(points);
+            var arrayPoints = DetailsLayout.LayoutPoints(points);
 
             var arrayedLayout = new List<Line>();
 
-            foreach (var point2 in points2)
+            foreach (var arrayPoint in arrayPoints)
             {
                 // Each arrayed copy of the layout line is shifted only along the array direction,
                 // by the signed distance from the layout centre to the array point. Any offset
                 // across that direction is dropped.
-                arrayedLayout.Add(LineUtils.MoveLine(layoutLine, layoutLineCenter.GetDistanceInVerctorWithSign(point2.LayoutLocation, arrayLine.Direction) * arrayLine.Direction));
+                arrayedLayout.Add(LineUtils.MoveLine(layoutLine, layoutLineCenter.GetDistanceInVerctorWithSign(arrayPoint.LayoutLocation, arrayLine.Direction) * arrayLine.Direction));
             }
 
             return arrayedLayout;

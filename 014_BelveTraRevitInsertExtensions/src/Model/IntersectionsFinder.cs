@@ -345,9 +345,9 @@ namespace BelveTra.Revit.InsertExtensions.Model
                 // The found line must lie between the host's left and right planes, so
                 // side-by-side elements outside the host width are rejected.
                 SixBoundingPlanes hostBoundingPlanes = _elementHost.GetBoundingPlanes();
-                bool plus = false;
+                bool intersects = false;
                 bool isPointBetweenOpFoundLineBounds = new TwoBoundingPlanes(hostBoundingPlanes.Left, hostBoundingPlanes.Right)
-                    .IsLineBetweenBounds(transformedTuple.Item2, ref plus, false);
+                    .IsLineBetweenBounds(transformedTuple.Item2, ref intersects, false);
                 if (!isPointBetweenOpFoundLineBounds)
                 {
                     continue;

@@ -582,11 +582,11 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
             Outline div = new Outline(location + new XYZ(-extremelySmallOffset, -extremelySmallOffset, -extremelySmallOffset),
                 location + new XYZ(extremelySmallOffset, extremelySmallOffset, extremelySmallOffset));
 
-            var filter2 = new BoundingBoxIntersectsFilter(div);
+            var boundingBoxFilter = new BoundingBoxIntersectsFilter(div);
 
             bool hasDetails = new FilteredElementCollector(doc)
                 .WherePasses(new ElementMulticategoryFilter(SelectCategory.Detail.ToBuiltinCategories()))
-                .WherePasses(filter2)
+                .WherePasses(boundingBoxFilter)
                 .Any(x => location.IsTwoPointsEqualByDoubleComparison(x.GetLocationPointPoint(), 0.0001));
 
             return hasDetails;

@@ -146,14 +146,14 @@ namespace BelveTra.Revit.InsertExtensions.Intersections.Factories
                 // The walls count as connected when an end of the other wall lies on the host
                 // line; for butt connections the test is reversed and checks for a host end on the
                 // other wall's line.
-                var connected1 = CurveUtils.IsPointOnCurve(hostWallLocationCurve, connectedWallLocationCurve.GetEndPoint(0)) ||
+                var wallsConnected = CurveUtils.IsPointOnCurve(hostWallLocationCurve, connectedWallLocationCurve.GetEndPoint(0)) ||
                                  CurveUtils.IsPointOnCurve(hostWallLocationCurve, connectedWallLocationCurve.GetEndPoint(1));
 
                 if (_connection.IsButtConnection())
-                    connected1 = CurveUtils.IsPointOnCurve(connectedWallLocationCurve, hostWallLocationCurve.GetEndPoint(0)) ||
+                    wallsConnected = CurveUtils.IsPointOnCurve(connectedWallLocationCurve, hostWallLocationCurve.GetEndPoint(0)) ||
                                  CurveUtils.IsPointOnCurve(connectedWallLocationCurve, hostWallLocationCurve.GetEndPoint(1));
 
-                if (connected1)
+                if (wallsConnected)
                 {
                     var wall1 = connectedWall;
                     var wall2 = hostWall;

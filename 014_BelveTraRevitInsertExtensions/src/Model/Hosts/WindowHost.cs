@@ -56,11 +56,11 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         private Opening FindOpening(FamilyInstance window)
         {
             var wall = (Wall)window.Host;
-            var anouther = wall.FindInserts(true, false, false, false);
-            var add = new List<Element>();
-            foreach (var item in anouther)
+            var insertIds = wall.FindInserts(true, false, false, false);
+            var insertElements = new List<Element>();
+            foreach (var item in insertIds)
             {
-                add.Add(_element.Document.GetElement(item));
+                insertElements.Add(_element.Document.GetElement(item));
             }
 
             return null;
