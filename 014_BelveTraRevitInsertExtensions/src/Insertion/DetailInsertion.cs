@@ -296,10 +296,10 @@ namespace BelveTra.Revit.InsertExtensions.Insertion
                     yield return s;
                 }
             }
-            // When the changer gives no name list (null, not a List<string>, or empty), the
+            // When the changer gives no name list (null or empty), the
             // AdskModelProperties group is copied with the excluded names left out. Otherwise the
             // changer's own list is used.
-            var checkList = parameterChanger.GetParametersNames() as List<string>;
+            var checkList = parameterChanger.GetParametersNames();
             if (checkList is null || checkList.Count == 0)
             {
                 parameterChanger.Change(host, detail, GroupTypeId.AdskModelProperties, DetailParameters(), false);

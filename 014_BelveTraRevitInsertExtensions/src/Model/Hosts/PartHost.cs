@@ -100,7 +100,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
                     var part = data.Find(x => x.Item2.Any(y => y.Id == Element.Id));
                     if (part?.Item1?.CenterCurve is Line line)
                     {
-                        loc = line as Line;
+                        loc = line;
                     }
                 }
             }
