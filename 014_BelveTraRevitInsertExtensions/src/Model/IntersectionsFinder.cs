@@ -413,7 +413,7 @@ namespace BelveTra.Revit.InsertExtensions.Model
         private IEnumerable<Tuple<Element, Transform, Line, XYZ, Line>> GetIntesectingElements(Line intersectionLine, List<Plane> elementPlanes,
             List<XYZ> intersectionSearchDirections)
         {
-            var elements = _elementSearcher.GetIntersectingElements(
+            return _elementSearcher.GetIntersectingElements(
                 (e, t) => Tuple.Create(
                                 e,
                                 t,
@@ -423,7 +423,6 @@ namespace BelveTra.Revit.InsertExtensions.Model
                                 , ElementHost.GetObjectHost(e, false)?.HeightCurve
                                 )
                 );
-            return elements;
         }
 
         /// <summary>

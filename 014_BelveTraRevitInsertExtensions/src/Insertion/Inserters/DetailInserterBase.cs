@@ -447,13 +447,11 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Inserters
                 tempFaceSearchingLine = _elementHostBase.GetFaceSearchingLine(insertionLocation, tempPlane.Normal);
             }
 
-            var res = new InsertInfo(detailInsertion, insertFace, insertionLocation,
+            return new InsertInfo(detailInsertion, insertFace, insertionLocation,
                 tempFaceSearchingLine,
                 _elementHostBase.GetSingleLocationFormDoubleLocationAndSearchingDirection(faceSearchingDirection, topByProject,
                 detailInsertion.SearchingDirection),
                 () => _elementHostBase.GetFarestFace(faceSearchingLine, out insertionLocation));
-
-            return res;
         }
 
         private Line GetFaceSearchingLine(PointDetailInsertion detailInsertion, 

@@ -138,9 +138,7 @@ namespace BelveTra.Revit.InsertExtensions.Model.Hosts
         {
             Plane clipPlaneByFacingOrientation = PlaneUtils.NewPlane(locationLine.Direction, center);
             double baseOffset = (double)_element.GetParameterValue(BuiltInParameter.WALL_BASE_OFFSET);
-            XYZ downCenterPoint =
-                clipPlaneByFacingOrientation.PointProjectionOnPlane(locationLine.GetEndPoint(0)) + _heightCurve.Direction * baseOffset;
-            return downCenterPoint;
+            return clipPlaneByFacingOrientation.PointProjectionOnPlane(locationLine.GetEndPoint(0)) + _heightCurve.Direction * baseOffset;
         }
 
         private Line ProjectToCenterPlane(Line line, XYZ center)
