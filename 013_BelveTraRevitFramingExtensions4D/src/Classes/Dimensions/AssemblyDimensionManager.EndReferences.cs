@@ -669,7 +669,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                                 // direction, its end point 1 lies on the left, so that end is
                                 // used. The line is then pushed a further distance to the left.
                                 beam1 = GetTopBottomBeamClosestToPoint(bottomBeams, view.Origin + view.RightDirection.Negate() * 500);
-                                var c = LocationUtils.GetLocationCurveCurve(beam1) as Curve;
+                                var c = LocationUtils.GetLocationCurveCurve(beam1);
                                 if (!VectorUtils.Get2DVector(c).IsAlmostEqualTo(view.RightDirection))
                                 {
                                     dim1Poz = 1;
@@ -678,7 +678,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
                                 break;
                             case FrameDimensionPositionType.Right:
                                 beam1 = GetTopBottomBeamClosestToPoint(bottomBeams, view.Origin + view.RightDirection * 500);
-                                c = LocationUtils.GetLocationCurveCurve(beam1) as Curve;
+                                c = LocationUtils.GetLocationCurveCurve(beam1);
                                 // Right side: the end on the right is end 1 when the member runs
                                 // along the view's right direction.
                                 if (VectorUtils.Get2DVector(c).IsAlmostEqualTo(view.RightDirection))

@@ -190,7 +190,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions
 						{
 							// The plain overload is used when no dimension type is configured,
 							// leaving the type to the document default.
-							if ((object)dt == null)
+							if (dt == null)
 							{
 								result = doc.Create.NewDimension(view, verticalDimensionLine, raAPI);
 							}

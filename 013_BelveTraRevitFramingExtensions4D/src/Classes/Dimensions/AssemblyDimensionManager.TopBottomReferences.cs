@@ -33,7 +33,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions {
                     // The probe line is used only when it crosses the member's location curve at a
                     // right angle, unless edge mode forces it. Otherwise this pass adds nothing
                     // and falls through to the retry.
-                    if (LineUtils.IsLinesPerpendicular(line as Line, LocationUtils.GetLocationCurveCurve(beamBottom)) || USE_EDGE) {
+                    if (LineUtils.IsLinesPerpendicular(line, LocationUtils.GetLocationCurveCurve(beamBottom)) || USE_EDGE) {
                         intersectionPoinst = IntersectionUtils.FindIntersectionsMethod(line, beamBottom, ref frames);
                         Transform faceTransform = null;
                         // Some references resolve to the family symbol instead of the instance. In
@@ -157,7 +157,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions {
                         break;
                     }
                     Transform faceTransform = null;
-                    if (LineUtils.IsLinesPerpendicular(line as Line, LocationUtils.GetLocationCurveCurve(beam2)) || USE_EDGE) {
+                    if (LineUtils.IsLinesPerpendicular(line, LocationUtils.GetLocationCurveCurve(beam2)) || USE_EDGE) {
                         intersectionPoinst = IntersectionUtils.FindIntersectionsMethod(line, beam2, ref frames);
                         if (intersectionPoinst != null && intersectionPoinst.Count > 1) {
                             if (doc.GetElement(frames[0].Reference) is FamilySymbol) {

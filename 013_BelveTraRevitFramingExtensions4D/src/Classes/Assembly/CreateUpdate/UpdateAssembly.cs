@@ -1283,7 +1283,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
 
                     var viewPort = SheetUtilities.GetViewport(neededViewOnSheet, newSheet);
 
-                    var outln = (viewPort as Viewport).GetBoxOutline();
+                    var outln = viewPort.GetBoxOutline();
                     min = outln.MinimumPoint;
                     // This replaces the minimum point assigned above, so the result is the
                     // midpoint of the outline. For example, min (1,1) and max (3,2) give (2,1.5).

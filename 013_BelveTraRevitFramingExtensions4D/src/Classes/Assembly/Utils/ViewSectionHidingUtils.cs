@@ -71,7 +71,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils
 
 				foreach ( T v in assViews )
 				{
-					View assView = v as View;
+					View assView = v;
 					if ( assView != null )
 					{
 						// Only Detail views are considered; other view types are never hidden or

@@ -156,7 +156,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Dimensions.SmartDimensionsI
 
                 var measurementManagerFactory = new MeasurementManagerFactoryByConfig(meaurer.ViewProvider);
                 persister = new DimensionPersister(configuration, dimensionRepository);
-                var pairs = meaurer.MeasureElementsInner(elementsToDimension.Select(x => new ElementOrLinkedElement(x, (view as Element).Document)), systemMeasureInfoFactory, measurementManagerFactory.Create(configuration.Settings), parametersProvider, out textNotes, out tags,
+                var pairs = meaurer.MeasureElementsInner(elementsToDimension.Select(x => new ElementOrLinkedElement(x, view.Document)), systemMeasureInfoFactory, measurementManagerFactory.Create(configuration.Settings), parametersProvider, out textNotes, out tags,
                     _createSmartDimensionTextNotes, true, false, positionStrategyProvider, configuration.Settings.TotalMeasureDetails.MoveOutIntersectedDimensionText);
                 // Dimensions are saved first because their id is the key that text notes and tags
                 // are attached to.

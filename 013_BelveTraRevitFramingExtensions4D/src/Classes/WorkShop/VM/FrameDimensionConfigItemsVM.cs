@@ -85,7 +85,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM
             {
                 // Every item gets the same list instance. Exceptions, such as a null item list,
                 // are ignored.
-                _config.FrameDimensionsConfigItems.ForEach((Action<FrameDimensionConfigItem>)(x => x.SetDimensionTypes(AllDimensionTypes)));
+                _config.FrameDimensionsConfigItems.ForEach(x => x.SetDimensionTypes(AllDimensionTypes));
             }
             catch { }
         }

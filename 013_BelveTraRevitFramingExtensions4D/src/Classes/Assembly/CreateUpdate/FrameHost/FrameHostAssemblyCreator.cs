@@ -94,7 +94,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate.Frame
 				// three hosts sharing one type give one main and two with the flag false.
 				var grs = _createdAssemblies.GroupBy(x => x.Assembly.AssemblyTypeName);
 
-				var wshm = XmlConfigurations.AssemblyViewConfigRepository.GetDefaultConfig(_uiDoc.Document) as BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx.DefaultWorkShopmanager;
+				var wshm = XmlConfigurations.AssemblyViewConfigRepository.GetDefaultConfig(_uiDoc.Document);
 				var defultViewConfig = wshm.AssemblyViewsConfig;
 
 				foreach (var g in grs)
