@@ -45,10 +45,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Vie
                             // Setting the crop box can change the crop angle from north, so the
                             // old angle is read here and put back after the write.
                             double oldAngle = view.GetParameterValueAsDoubleNotNullable(BuiltInParameter.VIEWER_CROP_REGION_ANGLE_FROM_NORTH);
-                            XYZ maxInModel = cropBox.Max;
-                            XYZ minInModel = cropBox.Min;
-                            XYZ maxInViewPort = cropBox.Transform.OfPoint(maxInModel);
-                            XYZ minInViewPort = cropBox.Transform.OfPoint(minInModel);
+                            XYZ maxInViewPort = cropBox.Max;
+                            XYZ minInViewPort = cropBox.Min;
+                            XYZ maxInModel = cropBox.Transform.OfPoint(maxInViewPort);
+                            XYZ minInModel = cropBox.Transform.OfPoint(minInViewPort);
                             // -999 marks "no shrink found"; each shrink kept is the negative value
                             // closest to zero, so the smallest shrink over all other views wins.
                             int lack = -999;
@@ -64,14 +64,14 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Vie
                                     // Extensions are applied at once through the refs, while
                                     // shrinks are only collected and applied after every view is
                                     // seen.
-                                    XYZ maxBefore = maxInViewPort; XYZ minBefore = minInViewPort;
-                                    ApplyBoundaries(dimView, ref maxInViewPort, ref minInViewPort, view.UpDirection, out double minMinus, out double maxMinus, allowToShorthen);
-                                    topGrown |= !ReferenceEquals(maxBefore, maxInViewPort);
-                                    botGrown |= !ReferenceEquals(minBefore, minInViewPort);
-                                    maxBefore = maxInViewPort; minBefore = minInViewPort;
-                                    ApplyBoundaries(dimView, ref maxInViewPort, ref minInViewPort, view.RightDirection, out double maxMinusRightTmp, out double minMinusLeftTmp, allowToShorthen);
-                                    rightGrown |= !ReferenceEquals(maxBefore, maxInViewPort);
-                                    leftGrown |= !ReferenceEquals(minBefore, minInViewPort);
+                                    XYZ maxBefore = maxInModel; XYZ minBefore = minInModel;
+                                    ApplyBoundaries(dimView, ref maxInModel, ref minInModel, view.UpDirection, out double minMinus, out double maxMinus, allowToShorthen);
+                                    topGrown |= !ReferenceEquals(maxBefore, maxInModel);
+                                    botGrown |= !ReferenceEquals(minBefore, minInModel);
+                                    maxBefore = maxInModel; minBefore = minInModel;
+                                    ApplyBoundaries(dimView, ref maxInModel, ref minInModel, view.RightDirection, out double maxMinusRightTmp, out double minMinusLeftTmp, allowToShorthen);
+                                    rightGrown |= !ReferenceEquals(maxBefore, maxInModel);
+                                    leftGrown |= !ReferenceEquals(minBefore, minInModel);
                                     if (allowToShorthen)
                                     {
                                         if (minMinus < 0 && minMinus > minMinusTOp)
@@ -100,23 +100,23 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.ViewManagement.Vie
                                 {
                                     // The shrink values are negative, so moving along the
                                     // direction by them pulls the edge inward.
-                                    maxInViewPort += (view.UpDirection * minMinusTOp);
+                                    maxInModel += (view.UpDirection * minMinusTOp);
                                 }
                                 if (maxMinusBot != lack && !botGrown)
                                 {
-                                    minInViewPort += (view.UpDirection.Negate() * maxMinusBot);
+                                    minInModel += (view.UpDirection.Negate() * maxMinusBot);
                                 }
                                 if (maxMinusRight != lack && !rightGrown)
                                 {
-                                    maxInViewPort += (view.RightDirection * maxMinusRight);
+                                    maxInModel += (view.RightDirection * maxMinusRight);
                                 }
                                 if (minMinusLeft != lack && !leftGrown)
                                 {
-                                    minInViewPort += (view.RightDirection.Negate() * minMinusLeft);
+                                    minInModel += (view.RightDirection.Negate() * minMinusLeft);
                                 }
                             }
-                            cropBox.Max = cropBox.Transform.Inverse.OfPoint(maxInViewPort);
-                            cropBox.Min = cropBox.Transform.Inverse.OfPoint(minInViewPort);
+                            cropBox.Max = cropBox.Transform.Inverse.OfPoint(maxInModel);
+                            cropBox.Min = cropBox.Transform.Inverse.OfPoint(minInModel);
                             // Writes only when a corner moved, which avoids needless crop changes
                             // and angle resets.
                             if (!PointUtils.IsTwoPointsEqual(view.CropBox.Max, cropBox.Max) || !PointUtils.IsTwoPointsEqual(view.CropBox.Min, cropBox.Min))
