@@ -151,10 +151,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                 viewSectionBoundingBox.Enabled = true;
 
                 // Each offset adds one model unit of clearance around the element on each side.
-                // Note that lengthOffset is used for height and heightOffset for length below;
-                // both are 1, so the swap has no effect.
-                var lengthOffset = 1;
                 var heightOffset = 1;
+                var lengthOffset = 1;
                 var thicknesOffset = 1;
 
                 // Example: half depth 0.5 gives a box from -1.5 to 1.5 along the view direction.
@@ -215,17 +213,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     }
                 }
 
-                // The names are inverted: heigthMin holds the positive bound and heightMax the
-                // negative one. The same applies to lengthMin and lengthMax. Example: Height 6
-                // gives +4 and -4.
-                var heigthMin = assemblyGabaritsOfElement.Height / 2 + lengthOffset;
-                var heightMax = -heigthMin;
-                ModifyHeightByViewType(itemConfig.AssemblieViewType, ref heightMax, ref heigthMin, thicknes,
-                    lengthOffset);
-                var lengthMin = assemblyGabaritsOfElement.Length / 2 + heightOffset;
-                var lengthMax = -lengthMin;
-                ModifyLengthByViewType(itemConfig.AssemblieViewType, ref lengthMax, ref lengthMin, thicknes,
+                // heightMax holds the positive bound and heightMin the negative one. The same
+                // applies to lengthMax and lengthMin. Example: Height 6 gives +4 and -4.
+                var heightMax = assemblyGabaritsOfElement.Height / 2 + heightOffset;
+                var heightMin = -heightMax;
+                ModifyHeightByViewType(itemConfig.AssemblieViewType, ref heightMin, ref heightMax, thicknes,
                     heightOffset);
+                var lengthMax = assemblyGabaritsOfElement.Length / 2 + lengthOffset;
+                var lengthMin = -lengthMax;
+                ModifyLengthByViewType(itemConfig.AssemblieViewType, ref lengthMin, ref lengthMax, thicknes,
+                    lengthOffset);
                 // Floor-like hosts, and every non-3D view, put height on the box Y axis and depth
                 // on Z. Walls in the 3D view put depth on Y and height on Z.
                 if ((lastFh.DirectFrameHost is Floor || lastFh.DirectFrameHost is FootPrintRoof ||
@@ -233,13 +230,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     itemConfig.AssemblieViewType != RevitAssemblyViewType.TreeDOrtho)
                 {
 
-                    viewSectionBoundingBox.Max = new XYZ(lengthMin, heigthMin, thicknes1);
-                    viewSectionBoundingBox.Min = new XYZ(lengthMax, heightMax, thicknesMin);
+                    viewSectionBoundingBox.Max = new XYZ(lengthMax, heightMax, thicknes1);
+                    viewSectionBoundingBox.Min = new XYZ(lengthMin, heightMin, thicknesMin);
                 }
                 else
                 {
-                    viewSectionBoundingBox.Max = new XYZ(lengthMin, thicknes1, heigthMin);
-                    viewSectionBoundingBox.Min = new XYZ(lengthMax, thicknesMin, heightMax);
+                    viewSectionBoundingBox.Max = new XYZ(lengthMax, thicknes1, heightMax);
+                    viewSectionBoundingBox.Min = new XYZ(lengthMin, thicknesMin, heightMin);
                 }
 
                 // Top and bottom floor elevations rebuild the height bound from the Height value,
@@ -249,10 +246,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     if (itemConfig.AssemblieViewType == RevitAssemblyViewType.ElevationTop ||
                         itemConfig.AssemblieViewType == RevitAssemblyViewType.ElevationBottom)
                     {
-                        heigthMin = assemblyGabaritsOfElement.Height / 2 + lengthOffset;
-                        heightMax = -heigthMin;
-                        viewSectionBoundingBox.Max = new XYZ(lengthMin, thicknes1, heigthMin);
-                        viewSectionBoundingBox.Min = new XYZ(lengthMax, thicknesMin, heightMax);
+                        heightMax = assemblyGabaritsOfElement.Height / 2 + heightOffset;
+                        heightMin = -heightMax;
+                        viewSectionBoundingBox.Max = new XYZ(lengthMax, thicknes1, heightMax);
+                        viewSectionBoundingBox.Min = new XYZ(lengthMin, thicknesMin, heightMin);
                     }
                 }
 
@@ -266,11 +263,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     // size follows the slab's depth.
                     if (lastFh.DirectFrameHost is FootPrintRoof || lastFh.DirectFrameHost is Ceiling)
                     {
-                        SwapUtills.Swap(ref heigthMin, ref thicknes1);
-                        SwapUtills.Swap(ref heightMax, ref thicknesMin);
+                        SwapUtills.Swap(ref heightMax, ref thicknes1);
+                        SwapUtills.Swap(ref heightMin, ref thicknesMin);
                     }
 
-                    viewSectionBoundingBox.Max = new XYZ((lengthMin * 2), heigthMin * 2, 0);
+                    viewSectionBoundingBox.Max = new XYZ((lengthMax * 2), heightMax * 2, 0);
                     // When the section view type has cut the near side to 0, the full half depth
                     // is used as the far bound instead, so Z never collapses to zero width.
                     if (!DoubleUtilities.IsDoublesEqual(thicknesMin, 0))
@@ -288,8 +285,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     shiftedTransform.Origin -= assemblyFv.BottomToTop *
                                                                assemblyGabaritsOfElement.Height /
                                                                2; //add or subtract if peak direction is oposite
-                    shiftedTransform.Origin += assemblyFv.Normal * heigthMin / 2;
-                    shiftedTransform.Origin += assemblyFv.LeftToRight.Negate() * lengthMin / 2;
+                    shiftedTransform.Origin += assemblyFv.Normal * heightMax / 2;
+                    shiftedTransform.Origin += assemblyFv.LeftToRight.Negate() * lengthMax / 2;
                     viewSectionBoundingBox.Transform = shiftedTransform;
                 }
 
@@ -354,8 +351,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
 
                 viewSectionBoundingBox.Enabled = true;
 
-                var lengthOffset = 1;
                 var heightOffset = 1;
+                var lengthOffset = 1;
                 var thicknesOffset = 1;
 
                 var thicknes = assemblyGabaritsOfElement.Thickness + thicknesOffset;
@@ -373,18 +370,18 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     assemblyGabaritsOfElement.Height = tempHeight;
                 }
 
-                var heigthMin = assemblyGabaritsOfElement.Height / 2 + lengthOffset;
-                var heightMax = -heigthMin;
-                ModifyHeightByViewType(itemConfig.AssemblieViewType, ref heightMax, ref heigthMin, thicknesmain,
-                    lengthOffset);
-                var lengthMin = assemblyGabaritsOfElement.Length / 2 + heightOffset;
-                var lengthMax = -lengthMin;
-                ModifyLengthByViewType(itemConfig.AssemblieViewType, ref lengthMax, ref lengthMin, thicknesmain,
+                var heightMax = assemblyGabaritsOfElement.Height / 2 + heightOffset;
+                var heightMin = -heightMax;
+                ModifyHeightByViewType(itemConfig.AssemblieViewType, ref heightMin, ref heightMax, thicknesmain,
                     heightOffset);
+                var lengthMax = assemblyGabaritsOfElement.Length / 2 + lengthOffset;
+                var lengthMin = -lengthMax;
+                ModifyLengthByViewType(itemConfig.AssemblieViewType, ref lengthMin, ref lengthMax, thicknesmain,
+                    lengthOffset);
                 // Both bounds are centred on the gabarit origin: X is length, Y is height and Z is
                 // depth along the view direction.
-                viewSectionBoundingBox.Max = new XYZ(lengthMin, heigthMin, thicknes);
-                viewSectionBoundingBox.Min = new XYZ(lengthMax, heightMax, thicknesMin);
+                viewSectionBoundingBox.Max = new XYZ(lengthMax, heightMax, thicknes);
+                viewSectionBoundingBox.Min = new XYZ(lengthMin, heightMin, thicknesMin);
                 viewSectionBoundingBox.Transform = newSectionTransform;
                 if (updateOperation)
                 {
@@ -392,19 +389,19 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     // near side was cut to 0.
                     if (!DoubleUtilities.IsDoublesEqual(thicknesMin, 0))
                     {
-                        viewSectionBoundingBox.Max = new XYZ((lengthMin * 2), heigthMin * 2, 0);
+                        viewSectionBoundingBox.Max = new XYZ((lengthMax * 2), heightMax * 2, 0);
                         viewSectionBoundingBox.Min = new XYZ(0, 0, thicknesMin * 2);
                     }
                     else
                     {
-                        viewSectionBoundingBox.Max = new XYZ((lengthMin * 2), heigthMin * 2, 0);
+                        viewSectionBoundingBox.Max = new XYZ((lengthMax * 2), heightMax * 2, 0);
                         viewSectionBoundingBox.Min = new XYZ(0, 0, -thicknes);
                     }
 
                     newSectionTransform.Origin -=
                         fv.BottomToTop * assemblyGabaritsOfElement.Height / 2; //add or substract if peak direction is oposite
-                    newSectionTransform.Origin += fv.Normal * heigthMin / 2;
-                    newSectionTransform.Origin += fv.LeftToRight.Negate() * lengthMin / 2;
+                    newSectionTransform.Origin += fv.Normal * heightMax / 2;
+                    newSectionTransform.Origin += fv.LeftToRight.Negate() * lengthMax / 2;
                     viewSectionBoundingBox.Transform = newSectionTransform;
                 }
 
@@ -448,8 +445,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                 var viewSectionBoundingBox = new BoundingBoxXYZ();
                 viewSectionBoundingBox.Enabled = true;
 
-                var lengthOffset = 1;
                 var heightOffset = 1;
+                var lengthOffset = 1;
                 var thicknesOffset = 1;
 
                 var thicknes = assemblyGabaritsOfElement.Thickness + thicknesOffset;
@@ -467,36 +464,36 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
                     assemblyGabaritsOfElement.Height = tempHeight;
                 }
 
-                var heigthMin = assemblyGabaritsOfElement.Height / 2 + lengthOffset;
-                var heightMax = -heigthMin;
-                ModifyHeightByViewType(itemConfig.AssemblieViewType, ref heightMax, ref heigthMin, thicknesmain,
-                    lengthOffset);
-                var lengthMin = assemblyGabaritsOfElement.Length / 2 + heightOffset;
-                var lengthMax = -lengthMin;
-                ModifyLengthByViewType(itemConfig.AssemblieViewType, ref lengthMax, ref lengthMin, thicknesmain,
+                var heightMax = assemblyGabaritsOfElement.Height / 2 + heightOffset;
+                var heightMin = -heightMax;
+                ModifyHeightByViewType(itemConfig.AssemblieViewType, ref heightMin, ref heightMax, thicknesmain,
                     heightOffset);
+                var lengthMax = assemblyGabaritsOfElement.Length / 2 + lengthOffset;
+                var lengthMin = -lengthMax;
+                ModifyLengthByViewType(itemConfig.AssemblieViewType, ref lengthMin, ref lengthMax, thicknesmain,
+                    lengthOffset);
 
-                viewSectionBoundingBox.Max = new XYZ(lengthMin, heigthMin, thicknes);
-                viewSectionBoundingBox.Min = new XYZ(lengthMax, heightMax, thicknesMin);
+                viewSectionBoundingBox.Max = new XYZ(lengthMax, heightMax, thicknes);
+                viewSectionBoundingBox.Min = new XYZ(lengthMin, heightMin, thicknesMin);
                 viewSectionBoundingBox.Transform = newSectionTransform;
 
                 if (updateOperation)
                 {
                     if (!DoubleUtilities.IsDoublesEqual(thicknesMin, 0))
                     {
-                        viewSectionBoundingBox.Max = new XYZ(lengthMin * 2, heigthMin * 2, 0);
+                        viewSectionBoundingBox.Max = new XYZ(lengthMax * 2, heightMax * 2, 0);
                         viewSectionBoundingBox.Min = new XYZ(0, 0, thicknesMin * 2);
                     }
                     else
                     {
-                        viewSectionBoundingBox.Max = new XYZ((lengthMin * 2), heigthMin * 2, 0);
+                        viewSectionBoundingBox.Max = new XYZ((lengthMax * 2), heightMax * 2, 0);
                         viewSectionBoundingBox.Min = new XYZ(0, 0, -thicknes);
                     }
 
                     newSectionTransform.Origin -=
                         fv.BottomToTop * assemblyGabaritsOfElement.Height / 2; //add or subtract if peak direction is oposite
-                    newSectionTransform.Origin += fv.Normal * heigthMin / 2;
-                    newSectionTransform.Origin += fv.LeftToRight.Negate() * lengthMin / 2;
+                    newSectionTransform.Origin += fv.Normal * heightMax / 2;
+                    newSectionTransform.Origin += fv.LeftToRight.Negate() * lengthMax / 2;
                     viewSectionBoundingBox.Transform = newSectionTransform;
                 }
 
@@ -1076,8 +1073,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Views.MakeshiftAssembly
 
         /// <summary>
         /// For left-based views the length extent along X becomes the element depth, because the
-        /// view looks along the length. The parameter names are swapped relative to the values:
-        /// lengthMax ends up positive.
+        /// view looks along the length. lengthMax ends up positive.
         /// </summary>
         public static void ModifyLengthByViewType(RevitAssemblyViewType viewType, ref double lengthMin,
             ref double lengthMax, double thickness, double lengthOffset)
