@@ -411,8 +411,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Assembly.CreateUpdate
                         catch { }
                     }
 
-                    bool invalidTemplateNames = AssemblyViewConfig.CheckSheetTemplates(assembly.Document, newSheets);
-                    if (invalidTemplateNames)
+                    bool invalidSheetTemplates = AssemblyViewConfig.CheckSheetTemplates(assembly.Document, newSheets);
+                    if (invalidSheetTemplates)
                     {
                         if (Ac.ProgressBar.Progress.IsShown)
                         {
