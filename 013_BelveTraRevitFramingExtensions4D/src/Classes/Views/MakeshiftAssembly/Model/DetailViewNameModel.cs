@@ -193,11 +193,11 @@ public class DetailViewNameModel : INotifyPropertyChanged
             if (selected != null)
             {
                 int index = SelectedItems.IndexOf(selected);
-                // Postfix increment: nextIndex keeps the item's own position and index becomes the
-                // one below. E.g. an item at 2 gives nextIndex 2 and index 3, and the two swap.
-                int nextIndex = index++;
-                var replacedByNextIndexItem = SelectedItems[nextIndex];
-                SelectedItems[nextIndex] = SelectedItems[index];
+                // Postfix increment: selectedIndex keeps the item's own position and index becomes the
+                // one below. E.g. an item at 2 gives selectedIndex 2 and index 3, and the two swap.
+                int selectedIndex = index++;
+                var replacedByNextIndexItem = SelectedItems[selectedIndex];
+                SelectedItems[selectedIndex] = SelectedItems[index];
                 SelectedItems[index] = replacedByNextIndexItem;
                 var updatedCollection = new TrulyObservableCollection<DetailViewNameParameterItem>();
                 foreach (var item in SelectedItems)

@@ -758,12 +758,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
                 if (selectedItem != null)
                 {
                     int index = conf.AssemblyViewsConfig.AssemblyViewConfigItems.IndexOf(selectedItem);
-                    // Post-increment: newindex keeps the selected position and index becomes the
+                    // Post-increment: selectedIndex keeps the selected position and index becomes the
                     // slot below it, so the two entries swap. When the selected entry is last, the
                     // indexer throws and the catch leaves the list unchanged.
-                    int newindex = index++;
-                    AssemblyViewConfigItem item = conf.AssemblyViewsConfig.AssemblyViewConfigItems[newindex];
-                    conf.AssemblyViewsConfig.AssemblyViewConfigItems[newindex] = conf.AssemblyViewsConfig.AssemblyViewConfigItems[index];
+                    int selectedIndex = index++;
+                    AssemblyViewConfigItem item = conf.AssemblyViewsConfig.AssemblyViewConfigItems[selectedIndex];
+                    conf.AssemblyViewsConfig.AssemblyViewConfigItems[selectedIndex] = conf.AssemblyViewsConfig.AssemblyViewConfigItems[index];
                     conf.AssemblyViewsConfig.AssemblyViewConfigItems[index] = item;
                     RefreshAssemblyViews();
                 }
@@ -784,12 +784,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx
                 if (selectedItem != null)
                 {
                     int index = conf.AssemblyViewsConfig.AssemblyViewConfigItems.IndexOf(selectedItem);
-                    // Post-decrement: newindex keeps the selected position and index becomes the
+                    // Post-decrement: selectedIndex keeps the selected position and index becomes the
                     // slot above it. On the first entry index is -1, the indexer throws, and the
                     // catch leaves the list unchanged.
-                    int newindex = index--;
-                    AssemblyViewConfigItem item = conf.AssemblyViewsConfig.AssemblyViewConfigItems[newindex];
-                    conf.AssemblyViewsConfig.AssemblyViewConfigItems[newindex] = conf.AssemblyViewsConfig.AssemblyViewConfigItems[index];
+                    int selectedIndex = index--;
+                    AssemblyViewConfigItem item = conf.AssemblyViewsConfig.AssemblyViewConfigItems[selectedIndex];
+                    conf.AssemblyViewsConfig.AssemblyViewConfigItems[selectedIndex] = conf.AssemblyViewsConfig.AssemblyViewConfigItems[index];
                     conf.AssemblyViewsConfig.AssemblyViewConfigItems[index] = item;
                     RefreshAssemblyViews();
                 }
