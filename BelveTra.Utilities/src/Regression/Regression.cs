@@ -14,32 +14,32 @@ namespace BelveTra.Utilities.Regression
             double[] yt = { 4.8, 4.8, 4.5, 3.9, 4.4, 3.6, 3.6, 2.9, 3.5, 3.0, 2.5, 2.2, 2.6, 2.1, 2.2 };
 
 // В выборочных средних
-            double ytSrX = 0;
-            double ytSrY = 0;
+            double meanX = 0;
+            double meanY = 0;
 
             for (int i = 0; i < yt.Length; i++)
             {
-                ytSrX += i;
-                ytSrY += yt[i];
+                meanX += i;
+                meanY += yt[i];
             }
 
             // For 15 samples the indexes 0..14 give a mean x of 7.
-            ytSrX /= yt.Length;
-            ytSrY /= yt.Length;
+            meanX /= yt.Length;
+            meanY /= yt.Length;
 
 // Рассчитываем коэффициенты
-            double svsrch = 0;
-            double svznam = 0;
+            double numerator = 0;
+            double denominator = 0;
 
 
             for (int i = 0; i < yt.Length; i++)
             {
-                svsrch += (i - ytSrX) * (yt[i] - ytSrY);
-                svznam += Math.Pow(i - ytSrX, 2);
+                numerator += (i - meanX) * (yt[i] - meanY);
+                denominator += Math.Pow(i - meanX, 2);
             }
 
-            double slope = svsrch / svznam;
-            double intercept = ytSrY - slope * ytSrX;
+            double slope = numerator / denominator;
+            double intercept = meanY - slope * meanX;
         }
 
         /// <summary>
