@@ -207,8 +207,8 @@ namespace BelveTra.Utilities.AppDomainUtils
                                 // The index is added to the name as it was passed in, with no
                                 // subfolder part, and the result is combined with finalPath, so
                                 // any subfolder part of FileName still carries over.
-                                string n = Path.GetFileNameWithoutExtension(FileName) + index + Path.GetExtension(FileName);
-                                path = Path.Combine(finalPath, n);
+                                string indexedName = Path.GetFileNameWithoutExtension(FileName) + index + Path.GetExtension(FileName);
+                                path = Path.Combine(finalPath, indexedName);
                                 index++;
                             } while (File.Exists(path));
                         }
@@ -216,24 +216,24 @@ namespace BelveTra.Utilities.AppDomainUtils
                     // The existing file is never touched. The first free name from "name1.ext"
                     // upward is returned.
                     case FileExistsAction.AddIndex:
-                        int index3 = 1;
+                        int addedIndex = 1;
                         do
                         {
-                            string n = Path.GetFileNameWithoutExtension(FileName) + index3 + Path.GetExtension(FileName);
-                            path = Path.Combine(finalPath, n);
-                            index3++;
+                            string indexedName = Path.GetFileNameWithoutExtension(FileName) + addedIndex + Path.GetExtension(FileName);
+                            path = Path.Combine(finalPath, indexedName);
+                            addedIndex++;
                         } while (File.Exists(path));
                         break;
                     case FileExistsAction.CleanContent:
                         File.WriteAllText(path, string.Empty);
                         break;
                     case FileExistsAction.RenameWithSuffix:
-                        int index4 = 1;
+                        int renameIndex = 1;
                         string renamed;
                         do
                         {
-                            renamed = Path.Combine(finalPath, Path.GetFileNameWithoutExtension(FileName) + index4 + Path.GetExtension(FileName));
-                            index4++;
+                            renamed = Path.Combine(finalPath, Path.GetFileNameWithoutExtension(FileName) + renameIndex + Path.GetExtension(FileName));
+                            renameIndex++;
                         } while (File.Exists(renamed));
                         File.Move(path, renamed);
                         break;
@@ -328,19 +328,19 @@ namespace BelveTra.Utilities.AppDomainUtils
                             int index = 1;
                             do
                             {
-                                string n = Path.GetFileNameWithoutExtension(FileName) + index + Path.GetExtension(FileName);
-                                path = Path.Combine(finalPath, n);
+                                string indexedName = Path.GetFileNameWithoutExtension(FileName) + index + Path.GetExtension(FileName);
+                                path = Path.Combine(finalPath, indexedName);
                                 index++;
                             } while (File.Exists(path));
                         }
                         break;
                     case FileExistsAction.AddIndex:
-                        int index3 = 1;
+                        int addedIndex = 1;
                         do
                         {
-                            string n = Path.GetFileNameWithoutExtension(FileName) + index3 + Path.GetExtension(FileName);
-                            path = Path.Combine(finalPath, n);
-                            index3++;
+                            string indexedName = Path.GetFileNameWithoutExtension(FileName) + addedIndex + Path.GetExtension(FileName);
+                            path = Path.Combine(finalPath, indexedName);
+                            addedIndex++;
                         } while (File.Exists(path));
                         break;
                 }
@@ -427,19 +427,19 @@ namespace BelveTra.Utilities.AppDomainUtils
                             int index = 1;
                             do
                             {
-                                string n = Path.GetFileNameWithoutExtension(FileName) + index + Path.GetExtension(FileName);
-                                path = Path.Combine(finalPath, n);
+                                string indexedName = Path.GetFileNameWithoutExtension(FileName) + index + Path.GetExtension(FileName);
+                                path = Path.Combine(finalPath, indexedName);
                                 index++;
                             } while (File.Exists(path));
                         }
                         break;
                     case FileExistsAction.AddIndex:
-                        int index3 = 1;
+                        int addedIndex = 1;
                         do
                         {
-                            string n = Path.GetFileNameWithoutExtension(FileName) + index3 + Path.GetExtension(FileName);
-                            path = Path.Combine(finalPath, n);
-                            index3++;
+                            string indexedName = Path.GetFileNameWithoutExtension(FileName) + addedIndex + Path.GetExtension(FileName);
+                            path = Path.Combine(finalPath, indexedName);
+                            addedIndex++;
                         } while (File.Exists(path));
                         break;
                 }
@@ -596,19 +596,19 @@ namespace BelveTra.Utilities.AppDomainUtils
                             int index = 1;
                             do
                             {
-                                string n = Path.GetFileNameWithoutExtension(FileName) + index + Path.GetExtension(FileName);
-                                path = Path.Combine(folder, n);
+                                string indexedName = Path.GetFileNameWithoutExtension(FileName) + index + Path.GetExtension(FileName);
+                                path = Path.Combine(folder, indexedName);
                                 index++;
                             } while (File.Exists(path));
                         }
                         break;
                     case FileExistsAction.AddIndex:
-                        int index3 = 1;
+                        int addedIndex = 1;
                         do
                         {
-                            string n = Path.GetFileNameWithoutExtension(FileName) + index3 + Path.GetExtension(FileName);
-                            path = Path.Combine(folder, n);
-                            index3++;
+                            string indexedName = Path.GetFileNameWithoutExtension(FileName) + addedIndex + Path.GetExtension(FileName);
+                            path = Path.Combine(folder, indexedName);
+                            addedIndex++;
                         } while (File.Exists(path));
                         break;
                 }
