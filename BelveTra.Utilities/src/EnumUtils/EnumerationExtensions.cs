@@ -12,8 +12,8 @@ namespace BelveTra.Utilities.EnumUtils
         {
             if (typeof(T).IsDefined(typeof(FlagsAttribute), false))
             {
-                long o = Convert.ToInt64(other);
-                return (Convert.ToInt64(value) & o) == o;
+                long otherBits = Convert.ToInt64(other);
+                return (Convert.ToInt64(value) & otherBits) == otherBits;
             }
             return value.Equals(other);
         }

@@ -17,17 +17,17 @@ namespace BelveTra.Utilities.Extensions
         /// </summary>
         public static BitmapSource ToSource(this Bitmap image)
         {
-            System.IntPtr ip = image.GetHbitmap();
+            System.IntPtr hBitmap = image.GetHbitmap();
             try
             {
-                return Imaging.CreateBitmapSourceFromHBitmap(ip, System.IntPtr.Zero, Int32Rect.Empty,
+                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, Int32Rect.Empty,
                     BitmapSizeOptions.FromEmptyOptions());
             }
             finally
             {
                 // GetHbitmap creates a GDI handle that the garbage collector does not release, so
                 // it is deleted here even if the conversion throws.
-                DeleteObject(ip);
+                DeleteObject(hBitmap);
             }
         }
     }

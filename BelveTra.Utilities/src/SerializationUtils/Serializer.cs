@@ -217,14 +217,14 @@ namespace BelveTra.Utilities.SerializationUtils
         {
             try
             {
-                using (Stream r = new FileStream(path, FileMode.Open, FileAccess.Read))
+                using (Stream stream = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
-                    XmlReader reader = XmlReader.Create(r);
+                    XmlReader reader = XmlReader.Create(stream);
                     // Check that serializer can deserialize the document.
                     if (!serializer.CanDeserialize(reader))
                     {
                         reader.Close();
-                        r.Close();
+                        stream.Close();
                         return false;
                     }
                 }
@@ -243,14 +243,14 @@ namespace BelveTra.Utilities.SerializationUtils
         {
             try
             {
-                using (Stream r = GenerateStreamFromString(s))
+                using (Stream stream = GenerateStreamFromString(s))
                 {
-                    XmlReader reader = XmlReader.Create(r);
+                    XmlReader reader = XmlReader.Create(stream);
                     // Check that serializer can deserialize the document.
                     if (!serializer.CanDeserialize(reader))
                     {
                         reader.Close();
-                        r.Close();
+                        stream.Close();
                         return false;
                     }
                 }
@@ -313,21 +313,21 @@ namespace BelveTra.Utilities.SerializationUtils
                 throw new ArgumentNullException("type");
             }
 
-            Assembly serializer = null;
+            Assembly serializerAssembly = null;
             AssemblyName parent = type.Assembly.GetName(true);
             parent.Name = parent.Name + ".XmlSerializers";
             parent.CodeBase = null;
             parent.CultureInfo = System.Globalization.CultureInfo.InvariantCulture;
             try
             {
-                serializer = Assembly.Load(parent);
+                serializerAssembly = Assembly.Load(parent);
             }
             catch (Exception)
             {
                 return;
             }
 
-            object[] attrs = serializer.GetCustomAttributes(typeof(XmlSerializerVersionAttribute), false);
+            object[] attrs = serializerAssembly.GetCustomAttributes(typeof(XmlSerializerVersionAttribute), false);
 
             XmlSerializerVersionAttribute attr = ((XmlSerializerVersionAttribute)(attrs[0]));
 
