@@ -34,9 +34,9 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
 
                 if (result == null && !_additionalReaders.IsNullOrEmptyIList())
                 {
-                    foreach (var item in _additionalReaders)
+                    foreach (var additionalReader in _additionalReaders)
                     {
-                        result = item.DeserializeItem();
+                        result = additionalReader.DeserializeItem();
                         if (result != null)
                         {
                             if (_serializeOnResult)

@@ -203,16 +203,16 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
 
         public string GetNonExistingFile(string fullPath)
         {
-            StringBuilder temp = new StringBuilder(fullPath);
+            StringBuilder candidatePath = new StringBuilder(fullPath);
 
             // Appends the extension until no file of that name exists, so "a.xml" becomes
             // "a.xml.xml", then "a.xml.xml.xml".
-            while (File.Exists(temp.ToString()))
+            while (File.Exists(candidatePath.ToString()))
             {
-                temp.Append(".xml");
+                candidatePath.Append(".xml");
             }
 
-            return temp.ToString();
+            return candidatePath.ToString();
         }
 
         private static void WriteNode(XmlReader reader, XmlWriter writer)

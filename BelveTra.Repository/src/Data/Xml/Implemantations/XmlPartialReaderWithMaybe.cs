@@ -76,8 +76,8 @@ namespace BelveTra.Repository.Data.Xml.Implemantations
         public void SerializeItem(T item, string fullPath)
         {
             string tempFullPath = GetNonExistingFile(fullPath);
-            Maybe<string> maybe = Serialize(item);
-            maybe.Do(s =>
+            Maybe<string> serializedXml = Serialize(item);
+            serializedXml.Do(s =>
                         {
                             File.Move(fullPath, tempFullPath);
                             try
