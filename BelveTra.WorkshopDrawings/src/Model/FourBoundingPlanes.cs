@@ -43,14 +43,14 @@ namespace BelveTra.WorkshopDrawings.Model
 		/// </summary>
 		public static FourBoundingPlanes GetFourBoundingPlanes(XYZ upVector, XYZ rightVector, List<XYZ> allGeometryPoints)
 		{
-			SixBoundingPlanes.GetMostDistinctPoints(allGeometryPoints, upVector, out XYZ highest, out XYZ lowest);
+			SixBoundingPlanes.GetMostDistinctPoints(allGeometryPoints, upVector, out XYZ lowest, out XYZ highest);
 			SixBoundingPlanes.GetMostDistinctPoints(allGeometryPoints, rightVector, out XYZ leftmost, out XYZ rightmost);
 
-			// Normal signs come only from the given vectors. Top faces downward, Left faces
-			// -rightVector, and Bottom and Right face along the vectors.
+			// Normal signs come only from the given vectors. Bottom faces -upVector, Left faces
+			// -rightVector, and Top and Right face along the vectors.
 			return new FourBoundingPlanes(
-				Plane.CreateByNormalAndOrigin(upVector, lowest),
-				Plane.CreateByNormalAndOrigin(upVector.Negate(), highest),
+				Plane.CreateByNormalAndOrigin(upVector, highest),
+				Plane.CreateByNormalAndOrigin(upVector.Negate(), lowest),
 				Plane.CreateByNormalAndOrigin(rightVector.Negate(), leftmost),
 				Plane.CreateByNormalAndOrigin(rightVector, rightmost));
 		}

@@ -75,10 +75,10 @@ namespace BelveTra.WorkshopDrawings.Model
 		{
 			try
 			{
-				SixBoundingPlanes.GetMostDistinctPoints(points, heightDirection, out XYZ highest, out XYZ lowest);
+				SixBoundingPlanes.GetMostDistinctPoints(points, heightDirection, out XYZ lowest, out XYZ highest);
 				var heightBounds = new TwoBoundingPlanes(
-					Plane.CreateByNormalAndOrigin(heightDirection, highest),
-					Plane.CreateByNormalAndOrigin(heightDirection, lowest));
+					Plane.CreateByNormalAndOrigin(heightDirection, lowest),
+					Plane.CreateByNormalAndOrigin(heightDirection, highest));
 
 				SixBoundingPlanes.GetMostDistinctPoints(points, widthDirection, out XYZ leftmost, out XYZ rightmost);
 				var widthBounds = new TwoBoundingPlanes(
