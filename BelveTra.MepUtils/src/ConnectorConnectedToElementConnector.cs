@@ -34,8 +34,8 @@ namespace BelveTra.MepUtils
             {
                 foreach (var mepCurve in mepCurves)
                 {
-                    var mc = LocationUtils.GetLocationCurveCurve(mepCurve);
-                    if (CurveUtils.IsOnCurve(mc, OriginOnParentLocation, 0.001))
+                    var location = LocationUtils.GetLocationCurveCurve(mepCurve);
+                    if (CurveUtils.IsOnCurve(location, OriginOnParentLocation, 0.001))
                         return mepCurve;
                 }
             }
@@ -51,8 +51,8 @@ namespace BelveTra.MepUtils
         {
             if (!connectedSideElements.IsNullOrEmptyIList() && !splitedParts.IsNullOrEmptyIList())
             {
-                var acceptCheck = splitedParts.All(x => x is MEPCurve);
-                if (acceptCheck)
+                var allPartsAreMepCurves = splitedParts.All(x => x is MEPCurve);
+                if (allPartsAreMepCurves)
                 {
                     List<MEPCurve> mepCurves = new List<MEPCurve>();
                     splitedParts.ForEach(x => mepCurves.Add(x as MEPCurve));
@@ -60,8 +60,8 @@ namespace BelveTra.MepUtils
                     {
                         try
                         {
-                            var mc = item.Find(mepCurves);
-                            if (!(mc is null))
+                            var splitPart = item.Find(mepCurves);
+                            if (!(splitPart is null))
                             {
                                 // For a fitting child, the takeoff is made from the connector
                                 // found in the transition fitting rather than from Child, and
@@ -71,7 +71,7 @@ namespace BelveTra.MepUtils
                                     var connector = MepCurveUtils.FindConnectedMepCurveInTransitionFitting(fi, item.Child);
                                     if (!(connector is null))
                                     {
-                                        mc.Document.Create.NewTakeoffFitting(connector, mc);
+                                        splitPart.Document.Create.NewTakeoffFitting(connector, splitPart);
                                         // Deletion comes after NewTakeoffFitting, so the old child
                                         // is removed only once the new takeoff has been created.
                                         DocumentUtils.DeleteElement(item.ChildElement);
@@ -79,7 +79,7 @@ namespace BelveTra.MepUtils
                                 }
                                 else if (item.ChildElement is MEPCurve mepcurve)
                                 {
-                                    mc.Document.Create.NewTakeoffFitting(item.Child, mc);
+                                    splitPart.Document.Create.NewTakeoffFitting(item.Child, splitPart);
                                     DocumentUtils.DeleteElement(item.ChildElement);
                                 }
                             }

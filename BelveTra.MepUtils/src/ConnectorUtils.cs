@@ -927,14 +927,14 @@ namespace BelveTra.MepUtils
         public static ConnectorProfileType GetShape(FamilySymbol familySymbol)
         {
             var result = ConnectorProfileType.Invalid;
-            Autodesk.Revit.DB.Document doc_ = null;
+            Autodesk.Revit.DB.Document familyDocument = null;
             try
             {
                 // Opens the family document for editing. It must be closed afterwards, which the
                 // separate try block below does even if reading the shapes failed.
-                doc_ = familySymbol.Document.EditFamily(familySymbol.Family);
+                familyDocument = familySymbol.Document.EditFamily(familySymbol.Family);
 
-                var allConnectors = CollectorUtils.GetElementsOfCategory(doc_, BuiltInCategory.OST_ConnectorElem);
+                var allConnectors = CollectorUtils.GetElementsOfCategory(familyDocument, BuiltInCategory.OST_ConnectorElem);
                 if (allConnectors != null && allConnectors.Count > 0)
                 {
                     ConnectorProfileType? currentShape = null;
@@ -963,11 +963,11 @@ namespace BelveTra.MepUtils
             }
             try
             {
-                if (doc_ != null)
+                if (familyDocument != null)
                 {
                     // Closes without saving, so the family document is only read and never
                     // changed.
-                    doc_.Close(false);
+                    familyDocument.Close(false);
                 }
             }
             catch
@@ -1025,8 +1025,8 @@ namespace BelveTra.MepUtils
         /// <param name="points"></param>
         public static void DisconnectElement(Element element, ref List<XYZ> points)
         {
-            List<ConnectorsPair> c = new List<ConnectorsPair>();
-            ConnectorUtils.DisconnectElement(element, ref points, ref c);
+            List<ConnectorsPair> connectedConnectors = new List<ConnectorsPair>();
+            ConnectorUtils.DisconnectElement(element, ref points, ref connectedConnectors);
         }
 
         public static void DisconnectElement(Element element, ref List<XYZ> points, ref List<ConnectorsPair> conectedConnectors)
@@ -1059,10 +1059,10 @@ namespace BelveTra.MepUtils
                                 // returns. A failed disconnection therefore adds nothing to points
                                 // or conectedConnectors.
                                 connectors[0].DisconnectFrom(connectors[1]);
-                                XYZ tempXYZ = eConnector.Origin;
+                                XYZ connectorOrigin = eConnector.Origin;
                                 // Copies the coordinates into a new XYZ, so the stored point does
                                 // not depend on the connector object after the model changes.
-                                points.Add(new XYZ(tempXYZ.X, tempXYZ.Y, tempXYZ.Z));
+                                points.Add(new XYZ(connectorOrigin.X, connectorOrigin.Y, connectorOrigin.Z));
                                 conectedConnectors.Add(new ConnectorsPair(connectors[0], connectors[1]));
                             }
                             catch (Exception ex)
@@ -1108,7 +1108,7 @@ namespace BelveTra.MepUtils
                             // swallowed and skips only that pair, so the result lists only pairs
                             // that actually came apart.
                             eConnector.DisconnectFrom(connector);
-                            XYZ tempXYZ = eConnector.Origin;
+                            XYZ connectorOrigin = eConnector.Origin;
                             // Both ends of every successful disconnection are recorded, so the
                             // same connector can appear more than once when several neighbours
                             // shared its point.

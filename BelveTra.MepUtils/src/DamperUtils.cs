@@ -65,12 +65,12 @@ namespace BelveTra.MepUtils
                     {
                         if (e != null && e is FamilySymbol)
                         {
-                            ConnectorProfileType sh = ConnectorUtils.GetShape(e as FamilySymbol);
-                            if (!dictShapeDampers.ContainsKey(sh))
+                            ConnectorProfileType shape = ConnectorUtils.GetShape(e as FamilySymbol);
+                            if (!dictShapeDampers.ContainsKey(shape))
                             {
-                                dictShapeDampers.Add(sh, new List<Element>());
+                                dictShapeDampers.Add(shape, new List<Element>());
                             }
-                            dictShapeDampers[sh].Add(e);
+                            dictShapeDampers[shape].Add(e);
                         }
                     }
                 }
@@ -154,26 +154,26 @@ namespace BelveTra.MepUtils
             {
                 // The connector's own owner is excluded, so only elements on the far side are
                 // returned.
-                List<Element> ce = ConnectorUtils.GetConnectedElements(connector, new HashSet<string>() { connector.Owner.UniqueId });
+                List<Element> connectedElements = ConnectorUtils.GetConnectedElements(connector, new HashSet<string>() { connector.Owner.UniqueId });
                 // Exactly one neighbour is required; a branch with several connections yields an
                 // empty result.
-                if (!CollectionUtils.IsNullOrEmptyIList(ce) && ce.Count == 1)
+                if (!CollectionUtils.IsNullOrEmptyIList(connectedElements) && connectedElements.Count == 1)
                 {
-                    result.Add(ce[0]);
-                    if (ce[0] is FamilyInstance)
+                    result.Add(connectedElements[0]);
+                    if (connectedElements[0] is FamilyInstance)
                     {
-                        List<Connector> cs = ConnectorUtils.GetConnectors(ce[0]);
-                        if (cs != null && cs.Count == 2)
+                        List<Connector> fittingConnectors = ConnectorUtils.GetConnectors(connectedElements[0]);
+                        if (fittingConnectors != null && fittingConnectors.Count == 2)
                         {
-                            List<Element> cEl = ConnectorUtils.GetElementsByPointConnectorElement(ce[0]);
-                            if (!CollectionUtils.IsNullOrEmptyIList(cEl))
+                            List<Element> fittingConnectedElements = ConnectorUtils.GetElementsByPointConnectorElement(connectedElements[0]);
+                            if (!CollectionUtils.IsNullOrEmptyIList(fittingConnectedElements))
                             {
                                 // Any element other than the start owner qualifies, but it is
                                 // added only if it is an MEP curve.
-                                Element cMep = cEl.Find(x => x != null && x.UniqueId != connector.Owner.UniqueId);
-                                if (cMep != null && cMep is MEPCurve)
+                                Element farElement = fittingConnectedElements.Find(x => x != null && x.UniqueId != connector.Owner.UniqueId);
+                                if (farElement != null && farElement is MEPCurve)
                                 {
-                                    result.Add(cMep);
+                                    result.Add(farElement);
                                 }
                             }
                         }

@@ -406,7 +406,7 @@ namespace BelveTra.MepUtils
         /// </summary>
         public static List<ConnectorsAndElement> GetConnectedMepCurvesOrCap(Element element)
         {
-            List<ConnectorsAndElement> cced = new List<ConnectorsAndElement>();
+            List<ConnectorsAndElement> connectedCurvesOrCaps = new List<ConnectorsAndElement>();
             try
             {
                 if (element != null && element.Id != ElementId.InvalidElementId)
@@ -422,36 +422,36 @@ namespace BelveTra.MepUtils
                                 {
                                     if (cf.Owner is MEPCurve)
                                     {
-                                        cced.Add(new ConnectorsAndElement() { ComponentConnector = cf, ParentConnector = c });
+                                        connectedCurvesOrCaps.Add(new ConnectorsAndElement() { ComponentConnector = cf, ParentConnector = c });
                                     }
                                     else if (cf.Owner is FamilyInstance)
                                     {
                                         if (PartTypeUtils.GetPartType(cf.Owner) == PartType.Cap)
                                         {
-                                            cced.Add(new ConnectorsAndElement() { ComponentConnector = cf, ParentConnector = c });
+                                            connectedCurvesOrCaps.Add(new ConnectorsAndElement() { ComponentConnector = cf, ParentConnector = c });
                                         }
                                         else
                                         {
-                                            List<Connector> fis = ConnectorUtils.GetConnectors(cf.Owner);
-                                            if (fis != null && fis.Count == 2)
+                                            List<Connector> fittingConnectors = ConnectorUtils.GetConnectors(cf.Owner);
+                                            if (fittingConnectors != null && fittingConnectors.Count == 2)
                                             {
-                                                foreach (Connector cs1 in fis)
+                                                foreach (Connector fittingConnector in fittingConnectors)
                                                 {
-                                                    foreach (Connector cc in cs1.AllRefs)
+                                                    foreach (Connector farConnector in fittingConnector.AllRefs)
                                                     {
                                                         // Excludes both the start element and the
                                                         // intermediate fitting, so only elements beyond the
                                                         // fitting are recorded.
-                                                        if (element.UniqueId != cc.Owner.UniqueId && cf.Owner.UniqueId != cc.Owner.UniqueId)
+                                                        if (element.UniqueId != farConnector.Owner.UniqueId && cf.Owner.UniqueId != farConnector.Owner.UniqueId)
                                                         {
-                                                            if (cc.Owner is MEPCurve || PartTypeUtils.GetPartType(cc.Owner) == PartType.Cap)
+                                                            if (farConnector.Owner is MEPCurve || PartTypeUtils.GetPartType(farConnector.Owner) == PartType.Cap)
                                                             {
                                                                 // A separate entry is added for every qualifying far
                                                                 // connection, so one fitting can appear more than
                                                                 // once.
-                                                                ConnectorsAndElement ccef = new ConnectorsAndElement() { ComponentConnector = cf, ParentConnector = c };
-                                                                ccef.ChildNode = new ConnectorsAndElement() { ComponentConnector = cc, ParentConnector = cs1 };
-                                                                cced.Add(ccef);
+                                                                ConnectorsAndElement fittingEntry = new ConnectorsAndElement() { ComponentConnector = cf, ParentConnector = c };
+                                                                fittingEntry.ChildNode = new ConnectorsAndElement() { ComponentConnector = farConnector, ParentConnector = fittingConnector };
+                                                                connectedCurvesOrCaps.Add(fittingEntry);
                                                             }
                                                         }
                                                     }
@@ -466,14 +466,14 @@ namespace BelveTra.MepUtils
                 }
             }
             catch { }
-            return cced;
+            return connectedCurvesOrCaps;
         }
         /// <summary>
         /// Getting dummy Curve of fitting based on its location point, hand orientation and the points of its face edges.
         /// </summary>
         public static Curve GetFittingDummyLocationCurveByHandOrientationAndLocationPoint(FamilyInstance fitting)
         {
-            Curve cr = null;
+            Curve fittingCurve = null;
             try
             {
                 // Builds a line through the fitting from the edge points lying on its
@@ -482,17 +482,17 @@ namespace BelveTra.MepUtils
                 var points = edgePoints?.GetDistinctPoints()?.ToList();
                 if (!CollectionUtils.IsNullOrEmptyIList(points))
                 {
-                    var p1 = LocationUtils.GetLocationPointPoint(fitting);
-                    var ll = p1.NewLine(fitting.HandOrientation, false);
-                    points = points.GetOnCurve(ll);
+                    var locationPoint = LocationUtils.GetLocationPointPoint(fitting);
+                    var handOrientationLine = locationPoint.NewLine(fitting.HandOrientation, false);
+                    points = points.GetOnCurve(handOrientationLine);
                     // The two farthest points on the axis are ordered along the hand orientation,
                     // so the curve runs in that direction.
-                    var los = points.GetMostDistantTwoPoints().OrderPoints(fitting.HandOrientation);
-                    cr = los[0].NewLine(los[1], true);
+                    var mostDistantPoints = points.GetMostDistantTwoPoints().OrderPoints(fitting.HandOrientation);
+                    fittingCurve = mostDistantPoints[0].NewLine(mostDistantPoints[1], true);
                 }
             }
             catch (Exception) { }
-            return cr;
+            return fittingCurve;
         }
     }
 }

@@ -72,10 +72,10 @@ namespace BelveTra.MepUtils
                         // size offered by several segments collapses to one entry; the first
                         // segment rule that offers it wins, and the sorted dictionary yields
                         // ascending diameters.
-                        double lKey = Math.Round(sizeItem.NominalDiameter, 6);
-                        if (!sortedSizes.ContainsKey(lKey))
+                        double diameterKey = Math.Round(sizeItem.NominalDiameter, 6);
+                        if (!sortedSizes.ContainsKey(diameterKey))
                         {
-                            sortedSizes.Add(lKey, sizeItem);
+                            sortedSizes.Add(diameterKey, sizeItem);
                         }
                     }
                 }
@@ -531,9 +531,9 @@ namespace BelveTra.MepUtils
                                     double dist = c.Origin.DistanceTo(cFamilyInstance.Origin);
                                     if (dist < 0.001)
                                     {
-                                        double cRadius = ConnectorUtils.GetRadius(cFamilyInstance);
-                                        double locRadius = ConnectorUtils.GetRadius(c);
-                                        if (Math.Abs(cRadius - locRadius) < 0.001)
+                                        double fittingRadius = ConnectorUtils.GetRadius(cFamilyInstance);
+                                        double pipeRadius = ConnectorUtils.GetRadius(c);
+                                        if (Math.Abs(fittingRadius - pipeRadius) < 0.001)
                                         {
                                             if (pipeFirst)
                                             {
@@ -647,8 +647,8 @@ namespace BelveTra.MepUtils
                 RoutingConditions routingConditions = new RoutingConditions(RoutingPreferenceErrorLevel.None);
                 double pipeDiameter = pipe.GetParameterValueAsDoubleNotNullable(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
                 routingConditions.AppendCondition(new RoutingCondition(pipeDiameter));
-                ElementId eltypeId = routeManager.GetMEPPartId(RoutingPreferenceRuleGroupType.Transitions, routingConditions);
-                return CollectorUtils.GetElement(pipeType.Document, eltypeId);
+                ElementId transitionTypeId = routeManager.GetMEPPartId(RoutingPreferenceRuleGroupType.Transitions, routingConditions);
+                return CollectorUtils.GetElement(pipeType.Document, transitionTypeId);
             }
             catch (Exception)
             {
@@ -957,18 +957,18 @@ namespace BelveTra.MepUtils
         }
 
         /// <summary>
-        /// Builds a cross from four placeholders. Only pairs that include pipe1 are tested; P
-        /// receives the shared point, and both pairs' connectors at P are passed with the collinear
-        /// pair first.
+        /// Builds a cross from four placeholders. Only pairs that include pipe1 are tested;
+        /// sharedPoint receives the shared point, and both pairs' connectors at sharedPoint are passed
+        /// with the collinear pair first.
         /// </summary>
         public static bool ConnectPipePlaceholdersAtCross(Pipe pipe1, Pipe pipe2, Pipe pipe3, Pipe pipe4)
         {
             try
             {
-                XYZ P = null;
+                XYZ sharedPoint = null;
                 List<MEPCurve> sortedPipes = new List<MEPCurve>();
                 List<MEPCurve> sortedPipes1 = new List<MEPCurve>();
-                if (LocationUtils.IsCollinearLocationCurveCurves(pipe1, pipe2, ref P))
+                if (LocationUtils.IsCollinearLocationCurveCurves(pipe1, pipe2, ref sharedPoint))
                 {
                     sortedPipes.Add(pipe1);
                     sortedPipes.Add(pipe2);
@@ -976,7 +976,7 @@ namespace BelveTra.MepUtils
                     sortedPipes1.Add(pipe3);
                     sortedPipes1.Add(pipe4);
                 }
-                else if (LocationUtils.IsCollinearLocationCurveCurves(pipe1, pipe3, ref P))
+                else if (LocationUtils.IsCollinearLocationCurveCurves(pipe1, pipe3, ref sharedPoint))
                 {
                     sortedPipes.Add(pipe1);
                     sortedPipes.Add(pipe3);
@@ -984,7 +984,7 @@ namespace BelveTra.MepUtils
                     sortedPipes1.Add(pipe2);
                     sortedPipes1.Add(pipe4);
                 }
-                else if (LocationUtils.IsCollinearLocationCurveCurves(pipe1, pipe4, ref P))
+                else if (LocationUtils.IsCollinearLocationCurveCurves(pipe1, pipe4, ref sharedPoint))
                 {
                     sortedPipes.Add(pipe1);
                     sortedPipes.Add(pipe4);
@@ -993,8 +993,8 @@ namespace BelveTra.MepUtils
                     sortedPipes1.Add(pipe3);
                 }
 
-                var connectors = ConnectorUtils.GetConnectorsAtPoint(sortedPipes, P);
-                var connectors1 = ConnectorUtils.GetConnectorsAtPoint(sortedPipes1, P);
+                var connectors = ConnectorUtils.GetConnectorsAtPoint(sortedPipes, sharedPoint);
+                var connectors1 = ConnectorUtils.GetConnectorsAtPoint(sortedPipes1, sharedPoint);
 
                 var doc = pipe1.Document;
                 return PlumbingUtils.ConnectPipePlaceholdersAtCross(doc, connectors[0], connectors[1], connectors1[0], connectors1[1]);
@@ -1063,9 +1063,9 @@ namespace BelveTra.MepUtils
                 ElementUtils.SelectionFilter.ElementCategoryFilter elementFilter
                   = new ElementUtils.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_PipeCurves }, false, null);
 
-                string s = Localization.GetString("message056");
+                string statusPrompt = Localization.GetString("message056");
                 cancelled = false;
-                instRef = ElementUtils.SelectionUtils.PromptUserToSelectInModelReference(document, ObjectType.Element, elementFilter, s, ref cancelled);
+                instRef = ElementUtils.SelectionUtils.PromptUserToSelectInModelReference(document, ObjectType.Element, elementFilter, statusPrompt, ref cancelled);
                 if (cancelled)
                 {
                     return null;
@@ -1100,9 +1100,9 @@ namespace BelveTra.MepUtils
                 ElementUtils.SelectionFilter.ElementCategoryFilter elementFilter
                   = new ElementUtils.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_PipeCurves }, false, null);
 
-                string s = Localization.GetString("message056");
+                string statusPrompt = Localization.GetString("message056");
                 cancelled = false;
-                instRef = ElementUtils.SelectionUtils.PromptUserToSelectInModelReference(document, ObjectType.Element, elementFilter, s, ref cancelled);
+                instRef = ElementUtils.SelectionUtils.PromptUserToSelectInModelReference(document, ObjectType.Element, elementFilter, statusPrompt, ref cancelled);
                 if (cancelled)
                 {
                     return null;
@@ -1231,13 +1231,13 @@ namespace BelveTra.MepUtils
         {
             Connector connector = null;
 
-            var conenctors_FI = ConnectorUtils.GetUsedConnectors(fitting);
-            if (!CollectionUtils.IsNullOrEmptyIList(conenctors_FI))
+            var fittingConnectors = ConnectorUtils.GetUsedConnectors(fitting);
+            if (!CollectionUtils.IsNullOrEmptyIList(fittingConnectors))
             {
-                conenctors_FI.RemoveAll(c => c.Id == enterinfFittingToConnector.Id);
+                fittingConnectors.RemoveAll(c => c.Id == enterinfFittingToConnector.Id);
 
                 List<Tuple<Connector, Element>> nonCurveConnections = new List<Tuple<Connector, Element>>();
-                foreach (Connector c in conenctors_FI)
+                foreach (Connector c in fittingConnectors)
                 {
                     Connector childConn = null;
                     var connectedElement = ConnectorUtils.GetConnectedElement(c, ref childConn);

@@ -312,7 +312,7 @@ namespace BelveTra.MepUtils
         /// <returns>The most common piping system type (if element is pipe or connector supports).</returns>
         public static PipingSystemType GetPipingSystemType(List<Element> elements)
         {
-            PipingSystemType psyt = null;
+            PipingSystemType mostCommonSystemType = null;
 
             try
             {
@@ -322,16 +322,16 @@ namespace BelveTra.MepUtils
                     foreach (Element element in elements)
                     {
                         if (element is null) continue;
-                        PipingSystemType p = element.GetParameterValueAsElement(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM) as PipingSystemType;
-                        if (p != null) pSysTypes.Add(p);
+                        PipingSystemType pipingSystemType = element.GetParameterValueAsElement(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM) as PipingSystemType;
+                        if (pipingSystemType != null) pSysTypes.Add(pipingSystemType);
                     }
 
-                    if (!pSysTypes.IsNullOrEmptyIList()) psyt = pSysTypes.GroupBy(x => x).OrderByDescending(x => x.Count()).First().Key;
+                    if (!pSysTypes.IsNullOrEmptyIList()) mostCommonSystemType = pSysTypes.GroupBy(x => x).OrderByDescending(x => x.Count()).First().Key;
                 }
             }
             catch { }
 
-            return psyt;
+            return mostCommonSystemType;
         }
 
         public static string GetSystemName(Element e)
@@ -381,13 +381,13 @@ namespace BelveTra.MepUtils
             Material mat = null;
             if (!(mepElement is null))
             {
-                var psType = GetSystemType(mepElement);
-                if (!(psType is null))
+                var mepSystem = GetSystemType(mepElement);
+                if (!(mepSystem is null))
                 {
-                    MEPSystemType t = psType.GetElementType() as MEPSystemType;
-                    if (!(t is null))
+                    MEPSystemType systemType = mepSystem.GetElementType() as MEPSystemType;
+                    if (!(systemType is null))
                     {
-                        mat = mepElement.Document.GetElement(t.MaterialId) as Material;
+                        mat = mepElement.Document.GetElement(systemType.MaterialId) as Material;
                     }
                 }
             }

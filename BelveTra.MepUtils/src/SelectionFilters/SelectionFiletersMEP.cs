@@ -63,10 +63,10 @@ namespace BelveTra.MepUtils.SelectionFilters
                             var fi = item as FamilyInstance;
                             if (fi != null && PartTypeUtils.GetPartType(fi.Symbol) == PartType.Tee)
                             {
-                                var castedConnectedElements = ConnectorUtils.GetConnectedElements(fi);
-                                foreach (var item2 in castedConnectedElements)
+                                var teeConnectedElements = ConnectorUtils.GetConnectedElements(fi);
+                                foreach (var teeConnectedElement in teeConnectedElements)
                                 {
-                                    if (!IsRangePipe(item2 as Pipe))
+                                    if (!IsRangePipe(teeConnectedElement as Pipe))
                                     {
                                         return false;
                                     }
