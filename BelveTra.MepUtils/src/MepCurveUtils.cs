@@ -596,8 +596,7 @@ namespace BelveTra.MepUtils
             try
             {
 
-                MEPCurve crv = mepCurve;
-                ConnectorManager cmgr = crv.ConnectorManager;
+                ConnectorManager cmgr = mepCurve.ConnectorManager;
 
                 if (cmgr != null)
                 {

@@ -100,11 +100,10 @@ namespace BelveTra.MepUtils.TraverseMep.Calculation
             // Taking the smallest of the four endpoint distances makes the result independent of
             // curve direction. Example: ends at (0,0,0) and (0.5,0,0) with the far ends further
             // apart give 0.5.
-            var minDistance = DoubleUtilities.GetMin(new double[] { endPoints1[0].DistanceTo(endPoints2[0]),
+            return DoubleUtilities.GetMin(new double[] { endPoints1[0].DistanceTo(endPoints2[0]),
                                                      endPoints1[0].DistanceTo(endPoints2[1]),
                                                      endPoints1[1].DistanceTo(endPoints2[0]),
                                                      endPoints1[1].DistanceTo(endPoints2[1]) });
-            return minDistance;
         }
 
         private IMepTreeNode FindNextMepCuveNode(IMepTreeNode node)
