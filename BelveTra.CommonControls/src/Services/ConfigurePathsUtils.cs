@@ -44,57 +44,57 @@ namespace BelveTra.CommonControls.Services
             IRepository<ConfigurationPathConfig> configurationRepo = ConfigurationPathConfig.ConstructRepository(fileName, personalPath);
             try
             {
-                ConfigurationPathConfig rc = configurationRepo.Load();
+                ConfigurationPathConfig pathConfig = configurationRepo.Load();
 
-                string selectedPath = rc.GetPath();
+                string selectedPath = pathConfig.GetPath();
 
                 // Each enabled slot whose folder or file is gone is reset to the tool's
                 // application-data folder. Disabled slots keep their stale paths.
                 if (string.IsNullOrWhiteSpace(selectedPath))
                 {
-                    if (rc.Personal && !Exists(rc.PersonalPath))
+                    if (pathConfig.Personal && !Exists(pathConfig.PersonalPath))
                     {
-                        rc.PersonalPath = ApplicationData.GetApplicationDataAndToolFolder();
+                        pathConfig.PersonalPath = ApplicationData.GetApplicationDataAndToolFolder();
                     }
 
-                    if (rc.Shared && !Exists(rc.SharedPath))
+                    if (pathConfig.Shared && !Exists(pathConfig.SharedPath))
                     {
-                        rc.SharedPath = ApplicationData.GetApplicationDataAndToolFolder();
+                        pathConfig.SharedPath = ApplicationData.GetApplicationDataAndToolFolder();
                     }
 
-                    if (rc.Shared1 && !Exists(rc.SharedPath1))
+                    if (pathConfig.Shared1 && !Exists(pathConfig.SharedPath1))
                     {
-                        rc.SharedPath1 = ApplicationData.GetApplicationDataAndToolFolder();
+                        pathConfig.SharedPath1 = ApplicationData.GetApplicationDataAndToolFolder();
                     }
 
-                    if (rc.Shared2 && !Exists(rc.SharedPath2))
+                    if (pathConfig.Shared2 && !Exists(pathConfig.SharedPath2))
                     {
-                        rc.SharedPath2 = ApplicationData.GetApplicationDataAndToolFolder();
+                        pathConfig.SharedPath2 = ApplicationData.GetApplicationDataAndToolFolder();
                     }
 
-                    if (rc.Shared3 && !Exists(rc.SharedPath3))
+                    if (pathConfig.Shared3 && !Exists(pathConfig.SharedPath3))
                     {
-                        rc.SharedPath3 = ApplicationData.GetApplicationDataAndToolFolder();
+                        pathConfig.SharedPath3 = ApplicationData.GetApplicationDataAndToolFolder();
                     }
 
-                    if (rc.Shared4 && !Exists(rc.SharedPath4))
+                    if (pathConfig.Shared4 && !Exists(pathConfig.SharedPath4))
                     {
-                        rc.SharedPath4 = ApplicationData.GetApplicationDataAndToolFolder();
+                        pathConfig.SharedPath4 = ApplicationData.GetApplicationDataAndToolFolder();
                     }
 
-                    if (rc.Shared5 && !Exists(rc.SharedPath5))
+                    if (pathConfig.Shared5 && !Exists(pathConfig.SharedPath5))
                     {
-                        rc.SharedPath5 = ApplicationData.GetApplicationDataAndToolFolder();
+                        pathConfig.SharedPath5 = ApplicationData.GetApplicationDataAndToolFolder();
                     }
 
-                    if (rc.Shared6 && !Exists(rc.SharedPath6))
+                    if (pathConfig.Shared6 && !Exists(pathConfig.SharedPath6))
                     {
-                        rc.SharedPath6 = ApplicationData.GetApplicationDataAndToolFolder();
+                        pathConfig.SharedPath6 = ApplicationData.GetApplicationDataAndToolFolder();
                     }
 
                     // Saved only inside this branch, so a configuration that already resolves a
                     // path is never rewritten here.
-                    configurationRepo.Save(rc);
+                    configurationRepo.Save(pathConfig);
                 }
             }
             catch
@@ -113,9 +113,9 @@ namespace BelveTra.CommonControls.Services
             try
             {
                 IRepository<ConfigurationPathConfig> configurationRepo = ConstructPathsConfigurationRepository(personalPath);
-                ConfigurationPathConfig rc = configurationRepo.Load();
+                ConfigurationPathConfig pathConfig = configurationRepo.Load();
 
-                string selectedPath = rc.GetPath();
+                string selectedPath = pathConfig.GetPath();
 
                 if (!string.IsNullOrWhiteSpace(selectedPath))
                 {
