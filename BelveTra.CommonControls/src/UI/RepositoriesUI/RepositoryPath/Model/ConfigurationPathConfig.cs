@@ -80,9 +80,9 @@ namespace BelveTra.CommonControls.UI.RepositoriesUI.RepositoryPath.Model
         /// </summary>
         public void CreateIfNotExists()
         {
-            var on = new[] { (Personal, PersonalPath), (Shared, SharedPath), (Shared1, SharedPath1), (Shared2, SharedPath2), (Shared3, SharedPath3),
+            var locations = new[] { (Personal, PersonalPath), (Shared, SharedPath), (Shared1, SharedPath1), (Shared2, SharedPath2), (Shared3, SharedPath3),
                 (Shared4, SharedPath4), (Shared5, SharedPath5), (Shared6, SharedPath6) };
-            foreach (var (isOn, path) in on)
+            foreach (var (isOn, path) in locations)
             {
                 if (isOn && !string.IsNullOrWhiteSpace(path) && !Exists(path)) Directory.CreateDirectory(path);
             }
