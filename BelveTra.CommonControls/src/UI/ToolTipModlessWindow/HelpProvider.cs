@@ -153,11 +153,11 @@ font-family:""Segoe UI""/, Arial, sans-serif;
                 var textToBeReplaced = fullPageContent.Substring(srcStart, length);
 
                 // 5 is the length of the src=" prefix, so the link starts right after it.
-                var n = 5;
+                var srcOpenLength = 5;
 
-                var newLength = textToBeReplaced.Substring(n).IndexOf('"');
+                var linkLength = textToBeReplaced.Substring(srcOpenLength).IndexOf('"');
 
-                var link = textToBeReplaced.Substring(n, newLength);
+                var link = textToBeReplaced.Substring(srcOpenLength, linkLength);
 
                 var sourceToChange = link;
 
