@@ -39,12 +39,12 @@ namespace BelveTra.CommonControls.UI.TreeConfiguration.Converters
 
                             // Copies the RGB of the WinForms LightGreen colour into a WPF colour,
                             // with full opacity.
-                            System.Windows.Media.Color c = Color.FromRgb(
+                            System.Windows.Media.Color lightGreen = Color.FromRgb(
                                 System.Drawing.Color.LightGreen.R,
                                 System.Drawing.Color.LightGreen.G,
                                 System.Drawing.Color.LightGreen.B);
 
-                            buttonTabColorBrush = new SolidColorBrush(c);
+                            buttonTabColorBrush = new SolidColorBrush(lightGreen);
                             break;
 
                         case CustomTabControlHeaderColor.Empty:
