@@ -73,8 +73,7 @@ namespace BelveTra.CommonControls.UI.ToolTipModlessWindow
             try
             {
                 // On failure Items and LastSyncDate stay null, and IsOfflineMode stays false.
-                var helpItems = JsonDeserializer<List<HelpItem>>.DeserializeJsonFromUrl(_url);
-                itemsList.Items = helpItems;
+                itemsList.Items = JsonDeserializer<List<HelpItem>>.DeserializeJsonFromUrl(_url);
                 itemsList.LastSyncDate = DateTime.Now;
                 itemsList.IsOfflineMode = true;
             }
@@ -159,11 +158,9 @@ font-family:""Segoe UI""/, Arial, sans-serif;
 
                 var link = textToBeReplaced.Substring(srcOpenLength, linkLength);
 
-                var sourceToChange = link;
-
                 // A relative or malformed src makes the Uri constructor throw. Nothing in this
                 // method catches it.
-                var uri = new Uri(sourceToChange);
+                var uri = new Uri(link);
                 var fileName = Path.GetFileName(uri.LocalPath);
 
                 var fullPath = Path.Combine(folderPath, fileName);
@@ -172,7 +169,7 @@ font-family:""Segoe UI""/, Arial, sans-serif;
                 {
                     using (var client = new WebClient())
                     {
-                        client.DownloadFile(new Uri(sourceToChange), fullPath);
+                        client.DownloadFile(new Uri(link), fullPath);
                     }
                 }
                 catch

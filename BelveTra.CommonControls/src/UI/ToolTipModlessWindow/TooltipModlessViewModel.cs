@@ -214,8 +214,7 @@ namespace BelveTra.CommonControls.UI.ToolTipModlessWindow
                     provider = new HelpProvider();
                     // Images from every item go into one folder by file name. Two links with the
                     // same file name share one local file.
-                    var content = provider.ChangeToOfflineImages(itemsListItem.Content, _imagesPath);
-                    itemsListItem.Content = content;
+                    itemsListItem.Content = provider.ChangeToOfflineImages(itemsListItem.Content, _imagesPath);
                 }
 
                 itemsList.IsOfflineMode = true;
