@@ -23,11 +23,11 @@ namespace BelveTra.BimCore.Services.ElementProviders {
         }
 
         public IEnumerable<IBimElement> Provide() {
-            var e = ElementsProvider.Provide();
+            var elements = ElementsProvider.Provide();
             // An empty or null result is returned as it is. Filtering is deferred, so it runs each
             // time the result is enumerated.
-            if (e?.Any() == true) return e.Where(x => MultiElementsFilter.Belongs(x.E));
-            else return e;
+            if (elements?.Any() == true) return elements.Where(x => MultiElementsFilter.Belongs(x.E));
+            else return elements;
         }
     }
 }
