@@ -79,13 +79,13 @@ namespace BelveTra.Revit.FramingDimensioning.Plugin.Starts
             var viewModel = new ConfigurationSelectionMainViewModel(
                 itemsProvider.AvailableConfigurationRepository, new MainTreeViewModelProvider(itemsProvider, null, null, true, true), itemsProvider.LastConfigProvider);
             viewModel.SetSmartDimensionsTexts();
-            var UI = new ConfigurationSelectionMainView(viewModel, new ViewPositionInitializer());
+            var view = new ConfigurationSelectionMainView(viewModel, new ViewPositionInitializer());
 
-            if (_icon != null) UI.Icon = _icon;
-            BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(UI, "DimensionElements.xml");
+            if (_icon != null) view.Icon = _icon;
+            BelveTra.Common.UI.ConfigurabelWindowSettingsAutomatic.BindWindowSettingsToFile(view, "DimensionElements.xml");
 
             // Closing or cancelling the dialog gives false or null; both end as Cancelled.
-            if (UI.ShowDialog().Value != true)
+            if (view.ShowDialog().Value != true)
                 return Result.Cancelled;
 
             var configName = viewModel.SelectedConfiguration;
