@@ -173,7 +173,7 @@ namespace BelveTra.Revit.Extentions.VB
 							{
 								uiApp.ActiveUIDocument.Document.Regenerate();
 							}
-							catch (Exception exx)
+							catch (Exception)
 							{
 							}
 
@@ -181,7 +181,7 @@ namespace BelveTra.Revit.Extentions.VB
 							{
 								uiApp.ActiveUIDocument.Document.Regenerate();
 							}
-							catch (Exception exx)
+							catch (Exception)
 							{
 							}
 
@@ -214,7 +214,7 @@ namespace BelveTra.Revit.Extentions.VB
 					}
 
 				}
-				catch (Exception exx)
+				catch (Exception)
 				{
 					continue;
 				}
@@ -375,7 +375,7 @@ namespace BelveTra.Revit.Extentions.VB
 									// caught here, so the elevation stays as created.
 									ParameterUtilsAc.SetParameterValue(oNewInstance1, BuiltInParameter.INSTANCE_ELEVATION_PARAM, lp1.Z - oLevel.Elevation + Elevation_API);
 								}
-								catch (Exception exx)
+								catch (Exception)
 								{
 								}
 
@@ -391,7 +391,7 @@ namespace BelveTra.Revit.Extentions.VB
 					}
 
 				}
-				catch (Exception exx)
+				catch (Exception)
 				{
 					continue;
 				}
