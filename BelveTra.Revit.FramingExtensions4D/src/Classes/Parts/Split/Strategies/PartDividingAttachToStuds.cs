@@ -83,8 +83,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
                 horizontalDivisionCurves.Select(x => x.SplitCurve).ToList());
             
             //Removing too small BoundingPlanes so it will not split the part in 0 size sheets.
-            BoundingPlanes.RemoveAll(x => x.GetDistanceBetweenPlanes() < _doc.Application.ShortCurveTolerance || 
-                                          x.GetDistanceBetweenPlanes().IsDoublesEqual(_doc.Application.ShortCurveTolerance));
+            BoundingPlanes.RemoveAll(x => x.GetDistanceBetweenPlanes() < _document.Application.ShortCurveTolerance || 
+                                          x.GetDistanceBetweenPlanes().IsDoublesEqual(_document.Application.ShortCurveTolerance));
 
             // Header and Sill lines must be in _horizontalDivisionCurves before SplitVertically
             // runs. AddVerticalDivisionLine tests each new vertical line against them and cuts it
@@ -141,7 +141,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
             if (sheathingLayout.HorizontalSplitOnOpeningSide)
             {
                 ISplitHorizontalyOnOpeningTopBottom splitHorizontalyOnOpeningTopBottom =
-                SplitHorizontalyOnOpeningTopBottomFactory.Create(sheathingLayout, _splitByFrames, _doc, additionalOpeningOffset?.Offset);
+                SplitHorizontalyOnOpeningTopBottomFactory.Create(sheathingLayout, _splitByFrames, _document, additionalOpeningOffset?.Offset);
 
                 return splitHorizontalyOnOpeningTopBottom.Generate();
             }
@@ -179,8 +179,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
 
                                 // Bottom spanning lines become the Sill lines below; top spanning
                                 // lines become the Header lines.
-                                List<SharedOpeningSegmentWithInBetweens> frameVerticals = calc.GetBottomLinesSpanningOpenings(_doc, false);
-                                List<SharedOpeningSegmentWithInBetweens> frameHorizontalSplits = calc.GetTopLinesSpanningOpenings(_doc,
+                                List<SharedOpeningSegmentWithInBetweens> frameVerticals = calc.GetBottomLinesSpanningOpenings(_document, false);
+                                List<SharedOpeningSegmentWithInBetweens> frameHorizontalSplits = calc.GetTopLinesSpanningOpenings(_document,
                                     GLOBAL_SETTINGS.StandartHeaderStudType, false);
 
                                 foreach (SharedOpeningSegmentWithInBetweens frameHorizontalSplit in frameHorizontalSplits)

@@ -190,7 +190,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
             List<LineBeamAndSegmentUID> frameHorizontals = new List<LineBeamAndSegmentUID>();
             foreach (SplitByFrame splitByFrame in _splitByFrames)
             {
-               List<LineBeamAndSegmentUID>  horizLines = splitByFrame.Frame.GetHorizontalLinesAndBeams(_doc, true, true, false, true);
+               List<LineBeamAndSegmentUID>  horizLines = splitByFrame.Frame.GetHorizontalLinesAndBeams(_document, true, true, false, true);
                frameHorizontals.AddRange(horizLines);
             }
             // Only members with a beam that has SplitPart set to true count; a missing parameter
@@ -331,7 +331,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
                      double checkSet = PointUtils.GetDistanceWithSign(currentDivPosFromStart, currendDivisionPossitionFromEnd, direction);
                      // Stops once the next cut would fall at or past the end, or within Revit's
                      // short curve tolerance of it, so no sliver sheet is made.
-                     bool checkIfLineNotEnds = checkSet > 0 && !(checkSet <= _doc.Application.ShortCurveTolerance);
+                     bool checkIfLineNotEnds = checkSet > 0 && !(checkSet <= _document.Application.ShortCurveTolerance);
                      if (checkIfLineNotEnds)
                      {
                         Transform tf = Transform.CreateTranslation(direction * nextDivisionOffset);
@@ -484,7 +484,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
                sheathingSettings.IncludeElementsAfterMostInsideToOpening = true;
                sheathingSettings.IncludeTRotatedElement = true;
 
-               this.frameVerticals.AddRange(sbf.Frame.GetVerticalLinesAndBeams(_doc, sheathingSettings, settings,true));
+               this.frameVerticals.AddRange(sbf.Frame.GetVerticalLinesAndBeams(_document, sheathingSettings, settings,true));
             };
 
             var verticalFrameBeams = frameVerticals.FindAll(x => (x.SegmentBeam != null) && x.SegmentBeam.GetParameterValueAsBooleanNotNullable(GLOBAL_PARAMETERS.SplitPart));

@@ -25,7 +25,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
         protected SmartWallsIntegration _smartWallsIntegration;
         protected PartOrSheathingConfiguration sheathingConfig;
         protected PartJoinInfo partJoinInfo;
-        protected Document _doc;
+        protected Document _document;
         protected PartConnectionSettings startConnectionSettings;
         protected PartConnectionSettings endConnectionSettings;
         protected Model.SheathingLayout sheathingLayout;
@@ -67,7 +67,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
 
             this.partJoinInfo = partJoinInfo;
 
-            _doc = doc;
+            _document = doc;
             _splitLinesGenerator = splitLinesGenerator;
             InitPartStartEndJoinConnectionSettings();
             sheathingLayout = sheathingConfig.GetSheathingLayout(partJoinInfo);
@@ -129,7 +129,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
             // they land in the same list that GetFirstSheetWidth groups by distance.
             GenerateDataSplitOnOpeningSide();
 
-            _smartWallsIntegration = new SmartWallsIntegration(sheathingConfig.GetSplitSettings(), _doc, null, null);
+            _smartWallsIntegration = new SmartWallsIntegration(sheathingConfig.GetSplitSettings(), _document, null, null);
 
         }
 
@@ -275,7 +275,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies
                     var _nearestStudFinder = OtherElements
                         .SplitPartsNearestStudByOpeningFactory
                         .Create(splitByFrame,
-                        _doc,
+                        _document,
                        sheathingLayout.SplitVerticalyNearOpeningType);
 
                     var l = _nearestStudFinder.FindNearest(leftCurve.GetEndPoint(0),
