@@ -111,6 +111,20 @@ namespace BelveTra.Tests.CommonControls
             Assert.Equal(HelpProvider.GetDefaultPageContent("img.png"), provider.GetHelpOfflinePageSource(list, "other", _dir, "img.png"));
         }
 
+        [Fact]
+        public void OfflineImagesKeepARelativeImageAndStillSaveTheOthers()
+        {
+            var online = Path.Combine(Directory.CreateDirectory(Path.Combine(_dir, "online")).FullName, "pic.png");
+            File.WriteAllText(online, "png");
+            var link = new Uri(online).AbsoluteUri;
+            var page = "<p><img src=\"img/logo.png\" /><img src=\"" + link + "\" /></p>";
+
+            var offline = new HelpProvider().ChangeToOfflineImages(page, _dir);
+
+            Assert.Equal(page.Replace(link, Path.Combine(_dir, "pic.png")), offline);
+            Assert.True(File.Exists(Path.Combine(_dir, "pic.png")));
+        }
+
         private static Element Marked(Document doc, string mark)
         {
             var e = new Element(doc);

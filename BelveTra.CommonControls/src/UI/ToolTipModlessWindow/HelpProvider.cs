@@ -158,9 +158,9 @@ font-family:""Segoe UI""/, Arial, sans-serif;
 
                 var link = textToBeReplaced.Substring(srcOpenLength, linkLength);
 
-                // A relative or malformed src makes the Uri constructor throw. Nothing in this
-                // method catches it.
-                var uri = new Uri(link);
+                // A relative or malformed src cannot be downloaded and stays in the page as it is.
+                if (!Uri.TryCreate(link, UriKind.Absolute, out var uri))
+                    continue;
                 var fileName = Path.GetFileName(uri.LocalPath);
 
                 var fullPath = Path.Combine(folderPath, fileName);
