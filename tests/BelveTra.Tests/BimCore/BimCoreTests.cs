@@ -19,6 +19,7 @@ using BelveTra.ElementExtentions;
 using BelveTra.BimCore.Services.SortingByGrouping;
 using BelveTra.Common.Grouping;
 using BelveTra.Common.ValueProviders.Implementations;
+using BelveTra.Common.ValueProviders.Implementations.ParameterValues;
 using Xunit;
 
 namespace BelveTra.Tests.BimCore
@@ -148,6 +149,21 @@ namespace BelveTra.Tests.BimCore
             Assert.Equal(new[] { ParameterSource.Instance, ParameterSource.Instance, ParameterSource.Type, ParameterSource.Type }, infos.Select(p => p.Source).ToArray());
             Assert.Equal(2.0, infos[0][second.E]);
             Assert.Equal("A10", second[infos[1]]);
+        }
+
+        [Fact]
+        public void ParametersAskedWithHostParametersStillListTheElementsParameters()
+        {
+            var doc = new Document();
+            var wall = Wall(doc, "A2", 4.5);
+            var paramInfoProvider = new ParamInfoProvider(doc, new ParameterValueProviderFactory(), new ParameterValueEqaulityComparerFactory());
+            ElementsParametersInfoProviderLazy Provider(bool addHostParameters) => new ElementsParametersInfoProviderLazy(paramInfoProvider,
+                new ElementInstanceParametersProvider(), new ElementTypeParametersProvider(), new FamilyParametersProvider(), addHostParameters);
+
+            var infos = Provider(true).Provide(new[] { wall }).Select(p => p.Name).ToList();
+
+            Assert.Contains("Mark", infos);
+            Assert.Equal(Provider(false).Provide(new[] { wall }).Select(p => p.Name), infos);
         }
 
         [Fact]

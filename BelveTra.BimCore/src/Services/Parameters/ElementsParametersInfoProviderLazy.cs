@@ -47,6 +47,7 @@ public class ElementsParametersInfoProviderLazy : IIBimElementsParamInfosProvide
         _typeParametersProvider = typeParametersProvider;
         _familyParametersProvider = familyParametersProvider;
         _instanceCalculatedParametersProvider = new ElementInstanceCalculatedParametersProvider();
+        _hostParametersProvider = new ElementHostPredefinedParametersProvider();
         _addHostParameters = addHostParameters;
         _separateSharedParametersFromInstance = separateSharedParametersFromInstance;
     }
@@ -66,7 +67,8 @@ public class ElementsParametersInfoProviderLazy : IIBimElementsParamInfosProvide
                 // это блок для получения параметров хоста - в списке параметров будут выделенные параметры
                 if (_addHostParameters)
                     foreach (var info in _hostParametersProvider.Provide())
-                        yield return info;
+                        if (info != null)
+                            yield return info;
 
                 // Repeated elements are skipped, so their instance and type parameters are not
                 // yielded again.
