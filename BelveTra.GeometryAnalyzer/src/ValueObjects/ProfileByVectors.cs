@@ -707,12 +707,12 @@ namespace BelveTra.GeometryAnalyzer.ValueObjects
                         onRight = BoundingPlanePosition.Top;
                         break;
                     case BoundingPlanePosition.Top:
-                        onLeft = BoundingPlanePosition.Left;
-                        onRight = BoundingPlanePosition.Right;
-                        break;
-                    case BoundingPlanePosition.Bottom:
                         onLeft = BoundingPlanePosition.Right;
                         onRight = BoundingPlanePosition.Left;
+                        break;
+                    case BoundingPlanePosition.Bottom:
+                        onLeft = BoundingPlanePosition.Left;
+                        onRight = BoundingPlanePosition.Right;
                         break;
                 }
             }
