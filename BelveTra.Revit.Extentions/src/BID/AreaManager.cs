@@ -110,9 +110,8 @@ namespace BelveTra.Revit.Extentions.BID
 					if (modelCurve != null)
 					{
 						newCurves.Add(modelCurve);
+						DocumentUtils.DeleteElement(_document, item.Element);
 					}
-
-					DocumentUtils.DeleteElement(_document, item.Element);
 				}
 			}
 			else if (firstElement is ModelCurve)
@@ -127,9 +126,8 @@ namespace BelveTra.Revit.Extentions.BID
 					if (modelCurve != null)
 					{
 						newCurves.Add(modelCurve);
+						DocumentUtils.DeleteElement(_document, item.Element);
 					}
-
-					DocumentUtils.DeleteElement(_document, item.Element);
 				}
 			}
 
