@@ -394,10 +394,6 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
 
                         }
 
-                        _subTransactionHMD.Commit();
-                        if (!sharedParameterParentForm.Modal &&
-                            transactionSharedParameters != null && transactionSharedParameters.GetStatus() == TransactionStatus.Started) { transactionSharedParameters.Commit(); }
-
                         #endregion
 
 
@@ -437,6 +433,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                                 }
                             }
                         }
+
+                        _subTransactionHMD.Commit();
+                        if (!sharedParameterParentForm.Modal &&
+                            transactionSharedParameters != null && transactionSharedParameters.GetStatus() == TransactionStatus.Started) { transactionSharedParameters.Commit(); }
                         #endregion
 
                         #region [+] User experience methods
@@ -811,10 +811,6 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
 
                                     }
 
-                                    _subTransactionHMD.Commit();
-                                    if (!sharedParameterParentForm.Modal &&
-                                        transactionSharedParameters != null && transactionSharedParameters.GetStatus() == TransactionStatus.Started) { transactionSharedParameters.Commit(); }
-
                                     #endregion
 
 
@@ -856,6 +852,10 @@ namespace BelveTra.Revit.Extentions.Common.Controls.Modify2.Controllers
                                             catch { }
                                         }
                                     }
+
+                                    _subTransactionHMD.Commit();
+                                    if (!sharedParameterParentForm.Modal &&
+                                        transactionSharedParameters != null && transactionSharedParameters.GetStatus() == TransactionStatus.Started) { transactionSharedParameters.Commit(); }
                                     #endregion
 
                                     #region [+] User experience methods
