@@ -338,13 +338,6 @@ namespace BelveTra.Revit.Extentions.Common.Forms
         private void btOK_Click(object sender, EventArgs e)
         {
             RefreshParameterSet();
-            if (!string.IsNullOrEmpty(this.ParameterSet.SerializationName))
-            {
-                // Serialization runs before the external validator. A validator that cancels keeps
-                // the dialog open, but the saved set already holds the new values.
-                this.ParameterSet.Serialize(this.ParameterSet.SerializationName);
-            }
-
             if (ExternalFormValidator != null)
             {
                 var c = new System.ComponentModel.CancelEventArgs(false);
@@ -353,6 +346,13 @@ namespace BelveTra.Revit.Extentions.Common.Forms
                 {
                     return;
                 }
+            }
+
+            if (!string.IsNullOrEmpty(this.ParameterSet.SerializationName))
+            {
+                // Serialization runs after the external validator, so a validator that cancels
+                // keeps the dialog open and the saved set unchanged.
+                this.ParameterSet.Serialize(this.ParameterSet.SerializationName);
             }
 
             this.DialogResult = DialogResult.OK;
