@@ -986,7 +986,7 @@ namespace BelveTra.Revit.Extentions.Calculate.Areas
 
           if (check2Fr)
           {
-            string roonNameFrom = familyInstance.FromRoom.GetParameterValueString(BuiltInParameter.ROOM_NAME);
+            string roonNameFrom = roomFrom.GetParameterValueString(BuiltInParameter.ROOM_NAME);
             foreach (string nm in excludedRoomNames)
             {
               if (nm == roonNameFrom)
@@ -998,7 +998,7 @@ namespace BelveTra.Revit.Extentions.Calculate.Areas
           }
           if (check2To)
           {
-            string roonNameTo = familyInstance.ToRoom.GetParameterValueString(BuiltInParameter.ROOM_NAME);
+            string roonNameTo = roomTo.GetParameterValueString(BuiltInParameter.ROOM_NAME);
             foreach (string nm in excludedRoomNames)
             {
               if (nm == roonNameTo)
