@@ -76,5 +76,21 @@ namespace BelveTra.Tests.RevitExtentions
             Assert.Equal(5, ((LocationPoint)placed.Location).Point.X, 6);
             Assert.Equal(1, placed.get_Parameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM).AsDouble(), 6);
         }
+
+        [Fact]
+        public void AModelessInitOfTheTypeBrowserGivesItTheModelessElementManager()
+        {
+            var doc = new Document("Flat");
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            var browser = new InsertElements().elementBrowserSymbols;
+            var controller = new FamilySymbolController();
+            controller.Init("grouping_ie_SelectedParameters.xml", "ie_SelectedParameters.xml");
+            browser.controler = controller;
+            browser.controler4FamilySymbol = controller;
+            string category = "";
+
+            Assert.True(browser.Init(uiApp, new List<Document> { doc }, new List<ElementInfoCS>(), new HashSet<ElementInfoCS>(), null, true, ref category, true));
+            Assert.IsType<InterFerenceCheck_BidBrowserElementManager>(browser._bem);
+        }
     }
 }

@@ -254,12 +254,11 @@ namespace BelveTra.Revit.Extentions.InsertElements.ByCategory
             {
                 if (!useModlessBem)
                 {
-                    // In the modeless case no manager is created, so _bem stays null when
-                    // GenerateElementSelectionFunction is called.
                     _bem = new BidBrowserElementManagerModify2(this.bidBrowser, "AGAElementHid", uiApp, pnDynamicSection);
                 }
                 else
                 {
+                    _bem = new InterFerenceCheck_BidBrowserElementManager(this.bidBrowser, "AGAElementHid", uiApp, pnDynamicSection, BelveTra.Utilities.AppDomainUtils.ConfigAppDomain.GetComponentDisplayName(), BelveTra.Common.Excecutors.AppDomainBasedStatic.TaskExecutor.GetModellesTaskExecutor("BelveTra.Revit.Extentions.Modeless_Task_Executor"));
                 }
 
                 _bem.GenerateElementSelectionFunction();
