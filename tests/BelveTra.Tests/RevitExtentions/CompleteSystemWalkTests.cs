@@ -1,9 +1,13 @@
+using System;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using BelveTra.MepUtils;
+using BelveTra.Revit.Extentions.MEP;
 using BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker;
+using SystemGlobalParameters = BelveTra.Revit.Extentions.MEP.SystemElementsWalker.SystemGlobalParameters;
 using Xunit;
 
 namespace BelveTra.Tests.RevitExtentions
@@ -53,6 +57,43 @@ namespace BelveTra.Tests.RevitExtentions
             SystemTreeElement toElbow = Assert.Single(point2.Childs[1].Childs);
             Assert.Equal(elbow.Id, toElbow.Id);
             Assert.Equal(last.Id, Assert.Single(toElbow.Childs).Id);
+        }
+
+        [Fact]
+        public void AnElbowThatTurnsADuctUpAddsItsEstimatedDropToTheRiserLine()
+        {
+            // A supply duct along X into an elbow of radius 1 and up a riser; only the riser knows
+            // its velocity, so the elbow's drop is estimated from it.
+            var doc = new Document();
+            var ductType = new DuctType(doc);
+            ductType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Elbows, new RoutingPreferenceRule(new FamilySymbol(new Family(doc, "Elbow", BuiltInCategory.OST_DuctFitting), "Standard").Id, ""));
+            var none = ElementId.InvalidElementId;
+            Duct duct = Duct.Create(doc, none, ductType.Id, none, new XYZ(0, 0, 0), new XYZ(10, 0, 0));
+            Duct riser = Duct.Create(doc, none, ductType.Id, none, new XYZ(11, 0, 1), new XYZ(11, 0, 6));
+            foreach (Duct d in new[] { duct, riser })
+            {
+                d.ConnectorManager.Lookup(0).Direction = FlowDirectionType.In;
+                d.ConnectorManager.Lookup(1).Direction = FlowDirectionType.Out;
+                foreach (Connector c in d.ConnectorManager.Connectors)
+                    c.Radius = 0.5;
+            }
+            FamilyInstance elbow = FittingUtils.NewElbowFitting(doc, duct.ConnectorManager.Lookup(1), riser.ConnectorManager.Lookup(0));
+            foreach (Connector c in elbow.MEPModel.ConnectorManager.Connectors)
+            {
+                c.Domain = Domain.DomainHvac;
+                c.Direction = c.IsConnectedTo(duct.ConnectorManager.Lookup(1)) ? FlowDirectionType.In : FlowDirectionType.Out;
+                c.Angle = Math.PI / 2;
+            }
+            foreach (Element e in new Element[] { duct, riser, elbow })
+                e.AddParameter(new Parameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, "System Classification", StorageType.String, SystemGlobalParameters.supplyDirection + " Air"));
+            riser.AddParameter(new Parameter(BuiltInParameter.RBS_VELOCITY, "Velocity", StorageType.Double, 10.0));
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+
+            SystemTreeElement root = new SystemManager(uiApp).BuildLineTree(duct, TreeWalkDirection.Direction.Supply, false);
+
+            SystemTreeElement toRiser = Assert.Single(Assert.Single(root.Childs).Childs);
+            Assert.Equal(riser.Id, toRiser.Id);
+            Assert.True(toRiser.TotalLineDrop > 0);
         }
     }
 }

@@ -1,5 +1,7 @@
+using System;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using BelveTra.MepUtils;
@@ -65,6 +67,42 @@ namespace BelveTra.Tests.RevitExtentions
             SystemTreeElement root = new SystemManager(uiApp).BuildLineTree(_pipe1, TreeWalkDirection.Direction.Supply, false);
 
             Assert.Equal(0.5, root.PressureDrop);
+        }
+
+        [Fact]
+        public void AnElbowThatTurnsADuctUpAddsItsEstimatedDropToTheRiserLine()
+        {
+            // A supply duct along X into an elbow of radius 1 and up a riser; only the riser knows
+            // its velocity, so the elbow's drop is estimated from it.
+            var ductType = new DuctType(_doc);
+            ductType.RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Elbows, new RoutingPreferenceRule(new FamilySymbol(new Family(_doc, "Elbow", BuiltInCategory.OST_DuctFitting), "Standard").Id, ""));
+            var none = ElementId.InvalidElementId;
+            Duct duct = Duct.Create(_doc, none, ductType.Id, none, new XYZ(0, 0, 10), new XYZ(10, 0, 10));
+            Duct riser = Duct.Create(_doc, none, ductType.Id, none, new XYZ(11, 0, 11), new XYZ(11, 0, 16));
+            foreach (Duct d in new[] { duct, riser })
+            {
+                d.ConnectorManager.Lookup(0).Direction = FlowDirectionType.In;
+                d.ConnectorManager.Lookup(1).Direction = FlowDirectionType.Out;
+                foreach (Connector c in d.ConnectorManager.Connectors)
+                    c.Radius = 0.5;
+            }
+            FamilyInstance elbow = FittingUtils.NewElbowFitting(_doc, duct.ConnectorManager.Lookup(1), riser.ConnectorManager.Lookup(0));
+            foreach (Connector c in elbow.MEPModel.ConnectorManager.Connectors)
+            {
+                c.Domain = Domain.DomainHvac;
+                c.Direction = c.IsConnectedTo(duct.ConnectorManager.Lookup(1)) ? FlowDirectionType.In : FlowDirectionType.Out;
+                c.Angle = Math.PI / 2;
+            }
+            foreach (Element e in new Element[] { duct, riser, elbow })
+                e.AddParameter(new Parameter(BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, "System Classification", StorageType.String, SystemGlobalParameters.supplyDirection + " Air"));
+            riser.AddParameter(new Parameter(BuiltInParameter.RBS_VELOCITY, "Velocity", StorageType.Double, 10.0));
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(_doc) };
+
+            SystemTreeElement root = new SystemManager(uiApp).BuildLineTree(duct, TreeWalkDirection.Direction.Supply, false);
+
+            SystemTreeElement toRiser = Assert.Single(Assert.Single(root.Childs).Childs);
+            Assert.Equal(riser.Id, toRiser.Id);
+            Assert.True(toRiser.TotalLineDrop > 0);
         }
     }
 }

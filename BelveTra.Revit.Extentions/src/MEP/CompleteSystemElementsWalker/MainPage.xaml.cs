@@ -819,13 +819,13 @@ namespace BelveTra.Revit.Extentions.MEP.CompleteSystemElementsWalker
         /// </summary>
         private void CalculatePreasureDropForElbow(SystemTreeElement te, double g)
         {
-            XYZ basisXConnectorIn = te.ConnectorIn.CoordinateSystem.BasisX;
-            XYZ basisXConnectorOut = te.ConnectorOut.CoordinateSystem.BasisX;
+            XYZ basisZConnectorIn = te.ConnectorIn.CoordinateSystem.BasisZ;
+            XYZ basisZConnectorOut = te.ConnectorOut.CoordinateSystem.BasisZ;
 
-            if (basisXConnectorIn != null && basisXConnectorOut != null)
+            if (basisZConnectorIn != null && basisZConnectorOut != null)
             {
-                XYZ ptCIn = te.ConnectorIn.CoordinateSystem.Origin + 5 * basisXConnectorIn;
-                XYZ ptCOut = te.ConnectorOut.CoordinateSystem.Origin + 5 * -basisXConnectorOut;
+                XYZ ptCIn = te.ConnectorIn.CoordinateSystem.Origin + 5 * basisZConnectorIn;
+                XYZ ptCOut = te.ConnectorOut.CoordinateSystem.Origin + 5 * -basisZConnectorOut;
 
                 Line l1 = LineUtils.NewLineBound(ptCIn, te.ConnectorIn.CoordinateSystem.Origin);
                 Line l2 = LineUtils.NewLineBound(ptCOut, te.ConnectorOut.CoordinateSystem.Origin);

@@ -648,8 +648,8 @@ namespace BelveTra.Revit.Extentions.MEP.SystemElementsWalker
 
         private void CalculatePreasureDropForElbow(SystemTreeElement te, double g)
         {
-            XYZ insC = te.ConnectorIn.CoordinateSystem.BasisX;
-            XYZ outC = te.ConnectorOut.CoordinateSystem.BasisX;
+            XYZ insC = te.ConnectorIn.CoordinateSystem.BasisZ;
+            XYZ outC = te.ConnectorOut.CoordinateSystem.BasisZ;
             if (insC != null && outC != null)
             {
                 // Builds lines along both connector axes, the inlet axis and the reversed outlet
