@@ -46,9 +46,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
         private BelveTra.Common.ValueProviders.Interfaces.IValueProvider<IMeasurementBoundingLinesArgs, MeasurementBoundingInfo> _measurementBoundingInfoByParsedBeamAndViewProvider;
         private PointAndReferenceEdgeFaceInfoSearcher _referencesLookup;
         /// <summary>
-        /// These multipliers are only ever incremented, once per Measure call that finds a shared
-        /// plane, and never reset. Reusing one instance for several beams makes the total offsets
-        /// grow with each beam.
+        /// These multipliers are reset for each beam and incremented once when its total shares a
+        /// plane with one of its side dimensions.
         /// </summary>
         private int _totalHorizontalBaseOffsetMultiplier = 0;
         private int _totalVerticalBaseOffsetMultiplier = 0;
@@ -95,10 +94,12 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
 
                             if (measurementBounds != null)
                             {
-                                // The lookup is rebuilt for each beam. MeasureTotalDimension and
-                                // MeasureSideDimensions depend on it, so it must be assigned
-                                // before they are called.
+                                // The lookup and the total offset multipliers are rebuilt for each
+                                // beam. MeasureTotalDimension and MeasureSideDimensions depend on
+                                // the lookup, so it must be assigned before they are called.
                                 _referencesLookup = new PointAndReferenceEdgeFaceInfoSearcher(_docH, parsedBeamWithCutsAndReferences.AllReferences);
+                                _totalHorizontalBaseOffsetMultiplier = 0;
+                                _totalVerticalBaseOffsetMultiplier = 0;
                                 // The sorter takes the rule's base offset and the view scale, so
                                 // its spacing follows the same units as GetOffsetCoeficient.
                                 MeasurementSorter measurementSorter = new MeasurementSorter(_measureRule.BaseOffset, 1, _view.Scale);
