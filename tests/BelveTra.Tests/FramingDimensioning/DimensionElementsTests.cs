@@ -13,6 +13,7 @@ using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers.Providers;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSort.SideProviders;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.WorkshopDrawings.TextNote;
@@ -87,6 +88,19 @@ namespace BelveTra.Tests.FramingDimensioning
             Assert.IsType<SingleElementMeasurerGeneric>(measurer);
             Assert.NotEmpty(dimensions);
             Assert.Equal(new[] { 0.5, 10 }, dimensions.Select(d => System.Math.Round(d.Value.Value, 6)).OrderBy(v => v));
+        }
+
+        [Fact]
+        public void AnActiveCropWhoseShapeCannotBeReadKeepsTheSide()
+        {
+            var view = new Model().View;
+            view.CropBoxActive = true;
+            view.CropBox = null;
+            var side = new XYZ(3, 4, 0);
+
+            var provider = DimensionNotFartherThanCropOfViewFactory.Create(view)(new StandardSideProvider(side), false);
+
+            Assert.Same(side, provider.Provide(new Measurement(XYZ.BasisX, XYZ.BasisY)));
         }
     }
 }

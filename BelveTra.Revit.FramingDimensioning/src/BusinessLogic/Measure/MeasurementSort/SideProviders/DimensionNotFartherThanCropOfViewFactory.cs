@@ -34,9 +34,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSo
                 if (view?.CropBoxActive ?? false)
                 {
                     var bounds = GetCropBounds(view);
-                    // If GetCropBounds returned null, the wrapper is still built with those null
-                    // bounds.
-                    return (IMeasurementSideProvider sideProvider, bool isVertical) => new SideNotFartherThanCropProvider(sideProvider, bounds, isVertical);
+                    // If GetCropBounds returned null, the provider is handed back unchanged.
+                    return Create(bounds);
                 }
             }
             catch { }
