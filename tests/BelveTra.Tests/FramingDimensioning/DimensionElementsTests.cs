@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using BelveTra.Common.ValueProviders.Implementations;
 using BelveTra.ElementExtentions;
 using BelveTra.ElementUtils.CreateElementUtils;
+using BelveTra.Geometry;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Dimensioning;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Factories.Helpers;
@@ -13,7 +14,9 @@ using BelveTra.Revit.FramingDimensioning.BusinessLogic.Manager;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasurers.Providers;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrategies;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSort.SideProviders;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.WorkshopDrawings.TextNote;
@@ -88,6 +91,26 @@ namespace BelveTra.Tests.FramingDimensioning
             Assert.IsType<SingleElementMeasurerGeneric>(measurer);
             Assert.NotEmpty(dimensions);
             Assert.Equal(new[] { 0.5, 10 }, dimensions.Select(d => System.Math.Round(d.Value.Value, 6)).OrderBy(v => v));
+        }
+
+        [Fact]
+        public void APointBasedNestedElementIsMeasuredByItsOwnLine()
+        {
+            var model = new Model();
+            FamilyInstance Post(string name, XYZ at)
+            {
+                var type = new FamilySymbol(new Family(model.Doc, "Post", BuiltInCategory.OST_GenericModel), name);
+                type.GeometryObjects.Add(Line.CreateBound(new XYZ(0, -1, 0), new XYZ(0, 1, 0)));
+                return model.Doc.Create.NewFamilyInstance(at, type, model.Level, StructuralType.NonStructural);
+            }
+            var main = Post("A", new XYZ(0, 0, 0));
+            var nested = Post("B", new XYZ(5, 0, 0));
+            var measurable = new ElementWithFaceMeasure(new ElementOrLinkedElement(main, model.Doc), e => new List<FaceAndTransfom>(), XYZ.BasisX, XYZ.BasisY, model.View,
+                true, new List<ElementOrLinkedElement> { new ElementOrLinkedElement(nested, model.Doc) });
+
+            var measurement = new ModelLineMeasurementStrategy(XYZ.BasisY, XYZ.BasisX, model.View).Measure(new[] { measurable }).Single();
+
+            Assert.Equal(new[] { main.Id, nested.Id }, measurement.MeasureReferencecalDisret.Select(r => r.ElementId));
         }
 
         [Fact]

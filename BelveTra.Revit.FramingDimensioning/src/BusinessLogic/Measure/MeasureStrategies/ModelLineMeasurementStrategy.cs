@@ -122,7 +122,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
       // Point-based family instances are matched through their own named references, not through
       // generic geometry lines.
       if (element.Instance is FamilyInstance && element.Instance.IsElementPointBased())
-        result = GetFamilyInstanceModelLineReference(measurable, measureDirection);
+        result = GetFamilyInstanceModelLineReference(measurable, measureDirection, element);
       else
       {
         Transform elementTransform;
@@ -186,12 +186,12 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
       return result;
     }
 
-    private List<Tuple<XYZ, Reference>> GetFamilyInstanceModelLineReference(ElementMeasure measurable, XYZ measureDirection)
+    private List<Tuple<XYZ, Reference>> GetFamilyInstanceModelLineReference(ElementMeasure measurable, XYZ measureDirection, ElementOrLinkedElement element)
     {
       List<Tuple<XYZ, Reference>> result;
       try
       {
-        var fi = measurable.Element.Instance as FamilyInstance;
+        var fi = element.Instance as FamilyInstance;
         var references = new List<Reference>();
         // All references from every reference type are gathered, but the list is never read below.
         foreach (FamilyInstanceReferenceType r in Enum.GetValues(typeof(FamilyInstanceReferenceType)))
@@ -199,8 +199,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         Transform elementTransform;
         var viewDirection = measurable.ViewDirection;
         var searchModel = true;
-        var linkedTransform = measurable.Element.GetLinkedTransform();
-        var lines = measurable.Element.Instance.GetLinesAntTransformsAll(out elementTransform, searchModel, _view)
+        var linkedTransform = element.GetLinkedTransform();
+        var lines = element.Instance.GetLinesAntTransformsAll(out elementTransform, searchModel, _view)
           .Select(tp => Tuple.Create(
               tp.Item1,
               new Tuple<Transform, XYZ>(
@@ -222,7 +222,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
           var plane = PlaneUtils.NewPlane(curveDirectionNormal, curve.Origin);
           planes.Add(new Tuple<Plane, Tuple<Line, Tuple<Transform, XYZ>>>(plane, line));
         }
-        var locationMiddlePoint = linkedTransform.OfPoint(measurable.Element.Instance.GelLocationMiddlePoint());
+        var locationMiddlePoint = linkedTransform.OfPoint(element.Instance.GelLocationMiddlePoint());
         var planeIntersections = new List<Tuple<Plane, Tuple<Line, Tuple<Transform, XYZ>>>>();
         // Only lines whose plane passes through the location midpoint are kept, meaning the
         // reference planes that run through the element's placement.
@@ -240,7 +240,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrate
         }
         if (curveTuple != null)
         {
-          var reverter = measurable.Element.GetReferenceConverter();
+          var reverter = element.GetReferenceConverter();
           result = new List<Tuple<XYZ, Reference>> {
             Tuple.Create(
             curveTuple.Item2.Item2.Item1.OfPoint(curveTuple.Item2.Item1.GetMiddlePointOfCurve()),
