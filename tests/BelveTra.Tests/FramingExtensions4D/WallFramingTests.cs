@@ -129,6 +129,26 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.All(at.Zip(at.Skip(1), (a, b) => b - a), gap => Assert.Equal(45 / 304.8, gap, 6));
             }
         }
+
+        [Fact]
+        public void AnObsoleteTopPlateOnlyOnLevelLimitClearsTheFramesSlopedTopPlateRows()
+        {
+            using (var model = new FramedWallModel("Level top plate wall", 2))
+            {
+                // A configuration from before the separate sloped and level plate rows: the top
+                // plate only on level segments, and a sloped top plate row.
+                var repository = WallPlusConfigRepository.GetConfigurationsRepository();
+                var config = repository.Configurations.Single().Item;
+                config.DefaultWallFrame.ToolsSettings.TopPlateAllowOnlyOnHorizontal = true;
+                config.SlopedTopPlateSettings.Block = new CustomConnectionBase();
+                config.SlopedTopPlateSettings.Block.Definition.Items.Add(MigrateTJoinsToCustom.CreateStandard());
+                repository.Persist(config, null, config.ConfigurationName);
+                new MultiHostFramingService(new UIDocument(model.Doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+
+                Assert.Equal(0, frame.DefaultFrameInfo.SlopedTopPlateSettings.Block.Definition.Items.Single().JoinItemDefinition.Count);
+            }
+        }
     }
 
     public class StudSpacingTests

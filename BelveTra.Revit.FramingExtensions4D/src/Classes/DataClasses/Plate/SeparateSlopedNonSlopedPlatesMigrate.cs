@@ -32,7 +32,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Plate
             {
                 if (!frame.CommonWallFrameInfo.ToolsSettings.ObsoleteSlopedNonSlopedPlateSettingsMigrated)
                 {
-                    SeparateSlopedNonSlopedPlatesMigrate migrator = new SeparateSlopedNonSlopedPlatesMigrate(null, frame);
+                    SeparateSlopedNonSlopedPlatesMigrate migrator = new SeparateSlopedNonSlopedPlatesMigrate(frame.DefaultFrameInfo, frame);
                     migrator.Migrate(StudType.TopStud);
                     migrator.Migrate(StudType.TopCover);
                     migrator.Migrate(StudType.BottomStud);
