@@ -110,7 +110,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
                 trimmerBaseDecorator = new TrimmerBaseVm(this);
                 // The index carries across all four blocks, so rule suffixes stay unique and run
                 // in block order, for example 1..n for Left, then Center continues. Reading back
-                // uses block numbers 1-4, so this order must match.
+                // continues the index the same way, so this order must match.
                 int index = 1;
                 AddTrimmerBlock(joinedOpeningConfig.Trimmer.Left, ref index);
                 AddTrimmerBlock(joinedOpeningConfig.Trimmer.Center, ref index);
@@ -193,10 +193,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.V
 
                     if (!UseCutsomJoinTrimmers)
                     {
-                        joinedOpeningConfig.Trimmer.Left.UpdateFromRuleParameters(_ruleParameters, GroupName, _doc, 1);
-                        joinedOpeningConfig.Trimmer.Center.UpdateFromRuleParameters(_ruleParameters, GroupName, _doc, 2);
-                        joinedOpeningConfig.Trimmer.Right.UpdateFromRuleParameters(_ruleParameters, GroupName, _doc, 3);
-                        joinedOpeningConfig.Trimmer.CenterRotated.UpdateFromRuleParameters(_ruleParameters, GroupName, _doc, 4);
+                        int index = 1;
+                        joinedOpeningConfig.Trimmer.Left.UpdateFromRuleParameters(_ruleParameters, GroupName, _doc, index);
+                        joinedOpeningConfig.Trimmer.Center.UpdateFromRuleParameters(_ruleParameters, GroupName, _doc, index += joinedOpeningConfig.Trimmer.Left.Types.Count);
+                        joinedOpeningConfig.Trimmer.Right.UpdateFromRuleParameters(_ruleParameters, GroupName, _doc, index += joinedOpeningConfig.Trimmer.Center.Types.Count);
+                        joinedOpeningConfig.Trimmer.CenterRotated.UpdateFromRuleParameters(_ruleParameters, GroupName, _doc, index += joinedOpeningConfig.Trimmer.Right.Types.Count);
                         // The custom trimmer types are rebuilt from the freshly updated blocks, so
                         // they follow the panel values and are never edited on their own.
                         joinedOpeningConfig.Trimmer.LeftCustom = new CustomTrimmerType(joinedOpeningConfig.Trimmer.Left);
