@@ -9,6 +9,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.OpeningModel.Configurations;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.BetweenOpenings;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.VM;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
@@ -24,32 +25,7 @@ namespace BelveTra.Tests.FramingExtensions4D
             using (var model = new FramedWallModel("Window wall", 1.5))
             {
                 var doc = model.Doc;
-                // A 3 ft wide, 3 ft high window in the middle of the 10 ft wall, from 3 ft up to 6 ft,
-                // and a window opening configuration (header, trimmers, king studs and sill of the stud
-                // type) chosen for windows up to 4 ft wide, as DoorInWall does for doors.
-                var windowType = new FamilySymbol(new Family(doc, "M_Fixed", BuiltInCategory.OST_Windows), "3x3");
-                windowType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
-                windowType.AddParameter(new Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM, "Height", StorageType.Double, 3.0));
-                var window = doc.Create.NewFamilyInstance(new XYZ(5, 0, 3), windowType, model.Wall, model.Level, StructuralType.NonStructural);
-                var repository = WallPlusConfigRepository.GetConfigurationsRepository();
-                var config = repository.Configurations.Single().Item;
-                var opening = new FrameInfoOpeningConfig { ConfigurationName = "Window", OpeningType = WallOpeningType.Window };
-                opening.HeaderTypeFamilyName = opening.KingTypeFamilyName = opening.TrimmerTypeFamilyName = opening.SillTypeFamilyName = model.Stud.Family.Name;
-                opening.HeaderTypeName = opening.KingTypeName = opening.TrimmerTypeName = opening.SillTypeName = model.Stud.Name;
-                opening.HeaderTypeUID = opening.KingStudTypeUID = opening.TrimmerStudTypeUID = opening.SillTypeUID = model.Stud.UniqueId;
-                var bearing = model.Wall.GetBearingType();
-                opening.Persist(new FrameConfigurationData { ConfigurationGUID = config.GUID, ConfigurationName = config.ConfigurationName, BearingTypeOf = bearing, OpeningType = WallOpeningType.Window });
-                var range = (bearing == BearingType.NonBearing ? config.WindowOpeningsRanges.NonBearingWalls : config.WindowOpeningsRanges.BearingWalls).Ranges.Single();
-                range.To = 4;
-                range.ConfigurationGUID = new GuidAndName(opening.GUID, opening.ConfigurationName);
-                repository.Persist(config, null, config.ConfigurationName);
-
-                // Framed as cFrameLayerFrame frames the selected wall.
-                var uiDoc = new UIDocument(doc);
-                uiDoc.Selection.SetElementIds(new List<ElementId> { model.Wall.Id });
-                GLOBAL_SETTINGS.SetStaticDocument(doc);
-                var result = new MultiHostFramingService(uiDoc).FrameLayers(FrameLayerType.Frame);
-                GLOBAL_SETTINGS.SetStaticDocument(null);
+                var result = FrameWithAWindow(model, out var window);
 
                 Assert.Equal(Result.Succeeded, result);
                 double b = 45 / 304.8;
@@ -113,6 +89,62 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(window.UniqueId, frameOpening.OpeningInfo.OpeningUID);
                 Assert.False(frameOpening.OpeningInfo.IsDoor);
             }
+        }
+
+        [Fact]
+        public void StudsAlignedWithTheKingSidesAreSpacedFromTheKingStudsOuterFace()
+        {
+            using (var model = new FramedWallModel("Window wall", 1.5))
+            {
+                FrameWithAWindow(model, out _, config =>
+                {
+                    config.DefaultVerticalStudsInfo.Spacing = 1.5;
+                    // The stand-in's members have no solid, so they count as zero volume.
+                    config.DefaultWallFrame.ToolsSettings.StudsBetweenOpeningOptions.IncludeZeroVolumeElements = true;
+                    config.DefaultWallFrame.ToolsSettings.StudsBetweenOpeningOptions.AlignmentType = BetweenOpeningsStudAlignmentType.AlignWithOpeningKingSides;
+                });
+
+                // The king stud at the window's low-x side stands at 3.5 - 1.5b, its outer face at
+                // 3.5 - 2b; the next stud towards the wall end stands the first spacing from that face.
+                double b = 45 / 304.8;
+                var x = model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == model.Stud).Select(f => ((LocationCurve)f.Location).Curve)
+                    .Where(c => Math.Abs(c.GetEndPoint(0).X - c.GetEndPoint(1).X) < 1e-9).Select(c => c.GetEndPoint(0).X).ToList();
+                Assert.Equal(3.5 - 2 * b - 1.5, x.Where(v => v < 3.5 - 1.5 * b - 1e-6).Max(), 6);
+            }
+        }
+
+        /// <summary>Frames the model's wall with a window in it; <paramref name="configure"/> sets up the framing configuration.</summary>
+        private static Result FrameWithAWindow(FramedWallModel model, out FamilyInstance window, Action<FrameConfigurationInfo> configure = null)
+        {
+            var doc = model.Doc;
+            // A 3 ft wide, 3 ft high window in the middle of the 10 ft wall, from 3 ft up to 6 ft,
+            // and a window opening configuration (header, trimmers, king studs and sill of the stud
+            // type) chosen for windows up to 4 ft wide, as DoorInWall does for doors.
+            var windowType = new FamilySymbol(new Family(doc, "M_Fixed", BuiltInCategory.OST_Windows), "3x3");
+            windowType.AddParameter(new Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM, "Width", StorageType.Double, 3.0));
+            windowType.AddParameter(new Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM, "Height", StorageType.Double, 3.0));
+            window = doc.Create.NewFamilyInstance(new XYZ(5, 0, 3), windowType, model.Wall, model.Level, StructuralType.NonStructural);
+            var repository = WallPlusConfigRepository.GetConfigurationsRepository();
+            var config = repository.Configurations.Single().Item;
+            var opening = new FrameInfoOpeningConfig { ConfigurationName = "Window", OpeningType = WallOpeningType.Window };
+            opening.HeaderTypeFamilyName = opening.KingTypeFamilyName = opening.TrimmerTypeFamilyName = opening.SillTypeFamilyName = model.Stud.Family.Name;
+            opening.HeaderTypeName = opening.KingTypeName = opening.TrimmerTypeName = opening.SillTypeName = model.Stud.Name;
+            opening.HeaderTypeUID = opening.KingStudTypeUID = opening.TrimmerStudTypeUID = opening.SillTypeUID = model.Stud.UniqueId;
+            var bearing = model.Wall.GetBearingType();
+            opening.Persist(new FrameConfigurationData { ConfigurationGUID = config.GUID, ConfigurationName = config.ConfigurationName, BearingTypeOf = bearing, OpeningType = WallOpeningType.Window });
+            var range = (bearing == BearingType.NonBearing ? config.WindowOpeningsRanges.NonBearingWalls : config.WindowOpeningsRanges.BearingWalls).Ranges.Single();
+            range.To = 4;
+            range.ConfigurationGUID = new GuidAndName(opening.GUID, opening.ConfigurationName);
+            configure?.Invoke(config);
+            repository.Persist(config, null, config.ConfigurationName);
+
+            // Framed as cFrameLayerFrame frames the selected wall.
+            var uiDoc = new UIDocument(doc);
+            uiDoc.Selection.SetElementIds(new List<ElementId> { model.Wall.Id });
+            GLOBAL_SETTINGS.SetStaticDocument(doc);
+            var result = new MultiHostFramingService(uiDoc).FrameLayers(FrameLayerType.Frame);
+            GLOBAL_SETTINGS.SetStaticDocument(null);
+            return result;
         }
     }
 }

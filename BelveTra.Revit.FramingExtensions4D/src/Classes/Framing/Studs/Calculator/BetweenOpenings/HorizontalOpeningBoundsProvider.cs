@@ -139,13 +139,13 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Be
 
 						if (side == FrameSide.Left)
 						{
-							// On the left side the shift is along LeftToRight and on the right
-							// side it is against it, moving away from the opening in both cases.
-							curveForPointInsert = curveForPointInsert.CreateTransformed(Transform.CreateTranslation(_frame.CommonWallFrameInfo.FrameV.LeftToRight * offsetDistance));
+							// On the left side the shift is against LeftToRight and on the right
+							// side it is along it, moving away from the opening in both cases.
+							curveForPointInsert = curveForPointInsert.CreateTransformed(Transform.CreateTranslation(_frame.CommonWallFrameInfo.FrameV.LeftToRight.Negate() * offsetDistance));
 						}
 						else
 						{
-							curveForPointInsert = curveForPointInsert.CreateTransformed(Transform.CreateTranslation(_frame.CommonWallFrameInfo.FrameV.LeftToRight.Negate() * offsetDistance));
+							curveForPointInsert = curveForPointInsert.CreateTransformed(Transform.CreateTranslation(_frame.CommonWallFrameInfo.FrameV.LeftToRight * offsetDistance));
 						}
 					}
 				}
