@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -114,6 +116,33 @@ namespace BelveTra.Tests.FramingExtensions4D
             Assert.True(PreFrameValidation.CanBeResolvedByPicking(PreFrameValidationError.ConfigurationNameFromParameterIsInvalid));
             Assert.False(PreFrameValidation.CanBeResolvedByPicking(PreFrameValidationError.LayerFramingIsDisabled));
             Assert.False(PreFrameValidation.CanBeResolvedByPicking(PreFrameValidationError.LayerHasNoMaterialAssigned));
+        }
+
+        [Fact]
+        public void AMissingMaterialIsExplainedInTheQuestionWithItsWallType()
+        {
+            using (var model = new FramedWallModel("Validated wall", 1.5))
+            {
+                var layer = new HostObjectAttrbutesAndLayerInfo(model.Wall.WallType).LayerInfo.Single();
+                var info = new PreFrameValidationInfo();
+                info.AddValidationError(PreFrameValidationError.LayerHasNoMaterialAssigned, new FramingHost(model.Wall), layer);
+
+                // The question box is read and continued.
+                string text = null;
+                EventHandler idle = null;
+                idle = (s, e) =>
+                {
+                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
+                    if (form == null) return;
+                    Application.Idle -= idle;
+                    text = form.Controls[0].Controls.OfType<Label>().First().Text;
+                    form.Controls[0].Controls.OfType<FlowLayoutPanel>().First().Controls.OfType<Button>().First().PerformClick();
+                };
+                Application.Idle += idle;
+                Assert.True(info.Validate());
+
+                Assert.StartsWith(PreFrameValidationError.LayerHasNoMaterialAssigned.GetReportValidationString(layer, null, null) + "\n        * Framed wall", text);
+            }
         }
 
         /// <summary>Links the wall type's layer afresh (the layer link window), set up by <paramref name="set"/>.</summary>

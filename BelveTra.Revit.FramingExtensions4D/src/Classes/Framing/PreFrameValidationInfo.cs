@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BelveTra.ElementUtils;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
@@ -163,6 +164,20 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing
                             case PreFrameValidationError.LayerHasNoConfigurationAssigned:
                                 message += FramingLocalizationUtils.GetString("globalMessageLayerHasNoConfigurationAssigned",
                                     "");
+                                if (byType)
+                                    item.FrameHostTypes.ForEach(x => { message += "\n        * " + x.Name; });
+                                else
+                                    item.FrameHosts.ForEach(x =>
+                                    {
+                                        message +=
+                                            "\n        * " + x.FrameHost.ParentHost.GetHostObjectType().Name;
+                                    });
+                                break;
+                            case PreFrameValidationError.LayerHasNoMaterialAssigned:
+                                // The layer number is the first host's, as the configuration
+                                // name above is the first call's.
+                                message += item.PreFrameValidationError.GetReportValidationString(
+                                    item.FrameHosts.FirstOrDefault()?.LayerConfigs.FirstOrDefault(), null, null);
                                 if (byType)
                                     item.FrameHostTypes.ForEach(x => { message += "\n        * " + x.Name; });
                                 else
