@@ -77,10 +77,10 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Studs.Calculator.Ce
         if (unboundLine.Count < 2)
           return;
         Line line1 = LineUtils.NewLineBound(unboundLine.First<XYZ>(), unboundLine.Last<XYZ>());
-        // The links are found from the end points before the curve is replaced, so they use the
-        // moved, untrimmed line.
-        segment.TopUID = this._connectedSegmentsHelper.GetConnectedTopSegmentUid(segment.ProfileCurve.GetEndPoint());
-        segment.BottomUID = this._connectedSegmentsHelper.GetConnectedBottomSegmentUid(segment.ProfileCurve.GetStartPoint());
+        // The links are found from the trimmed line's end points, where the moved stud meets the
+        // top and bottom profile.
+        segment.TopUID = this._connectedSegmentsHelper.GetConnectedTopSegmentUid(unboundLine.Last<XYZ>());
+        segment.BottomUID = this._connectedSegmentsHelper.GetConnectedBottomSegmentUid(unboundLine.First<XYZ>());
         segment.ProfileCurve.SetCurve((Curve) line1);
       }
       catch
