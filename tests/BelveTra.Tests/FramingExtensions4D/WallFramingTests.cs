@@ -16,6 +16,8 @@ using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPlates.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Joins.CustomFramingJoins.Model;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
+using BelveTra.Revit.FramingExtensions4D.Classes.Services.Search;
+using BelveTra.Revit.FramingExtensions4D.Classes.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.XmlConfigurations;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
@@ -147,6 +149,23 @@ namespace BelveTra.Tests.FramingExtensions4D
                 var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
 
                 Assert.Equal(0, frame.DefaultFrameInfo.SlopedTopPlateSettings.Block.Definition.Items.Single().JoinItemDefinition.Count);
+            }
+        }
+
+        [Fact]
+        public void AStudOnALevelBottomPlateHasItsEarlierStartSlopeSetToZero()
+        {
+            using (var model = new FramedWallModel("Slope wall", 2))
+            {
+                new MultiHostFramingService(new UIDocument(model.Doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+                var stud = model.Doc.Elements.OfType<FamilyInstance>().First(f => Math.Abs(((LocationCurve)f.Location).Curve.GetEndPoint(0).X - 4) < 1e-9);
+                // The start slope the stud kept from a sloped bottom plate before.
+                stud.AddParameter(new Parameter(GLOBAL_PARAMETERS.SLOPE_START, StorageType.Double, 0.3));
+
+                VerticalFrameSegmentUtils.SetTopAngleParameters(stud, frame.FindVerticalSegmentByBeamUid(stud.UniqueId), frame, false);
+
+                Assert.Equal(0, stud.LookupParameter(GLOBAL_PARAMETERS.SLOPE_START).AsDouble(), 9);
             }
         }
     }

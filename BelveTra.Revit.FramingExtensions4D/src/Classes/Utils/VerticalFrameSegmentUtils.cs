@@ -29,7 +29,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                             BeamCreator.SetTopSlope(beam, topCurve, frame.CommonWallFrameInfo.FrameV,
                                 frame.IsTopRotateBySlope(topProfile), false, false, true);
                         }
-                        // SLOPE_END is written even when it is zero, unlike SLOPE_START below.
+                        // SLOPE_END is written even when it is zero, like SLOPE_START below.
                         FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.SLOPE_END, slopeEnd);
                     }
 
@@ -46,12 +46,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                                 frame.IsBottomRotateBySlope(bottomProfile), false, false, true);
                         }
 
-                        // A zero bottom slope is not written, so any existing SLOPE_START value
-                        // stays unchanged.
-                        if (!DoubleUtilities.IsDoublesEqual(slopeStart, 0))
-                        {
-                            FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.SLOPE_START, slopeStart);
-                        }
+                        FramingParameterUtils.SetParameterValue(beam, GLOBAL_PARAMETERS.SLOPE_START, slopeStart);
                     }
                 }
             }
