@@ -1,14 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Ac.Revit.Framing4D.UI.ViewModels.FrameHostTypes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelveTra.Geometry.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split;
+using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies;
+using BelveTra.Revit.FramingExtensions4D.Classes.Parts.Split.Strategies.NRound;
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile;
+using BelveTra.Revit.FramingExtensions4D.Classes.Profile.Merge;
 using BelveTra.Revit.FramingExtensions4D.Classes.Selection;
+using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.Model;
 using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM;
+using BelveTra.Revit.FramingExtensions4D.Forms.PartConfiguration.VM.SheetingDimensions;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Xunit;
 
@@ -125,6 +133,26 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(2, parts.Count);
                 Assert.Empty(PartUtils.GetAssociatedParts(model.Doc, parts[1], false, true));
             }
+        }
+
+        /// <summary>
+        /// A 4 ft square piece and, on its right, one reaching back over its top (2 ... 8 by 0 ... 6
+        /// with a notch), which the stand-in's union cannot join: merging them side by side ends.
+        /// </summary>
+        [Fact]
+        public void MergingEndsWhenTwoPiecesCannotBeUnited()
+        {
+            var fv = new FrameVectors { LeftToRight = XYZ.BasisX, BottomToTop = XYZ.BasisZ, Normal = XYZ.BasisY.Negate() };
+            Func<double, double, double, double, Line> line = (x0, z0, x1, z1) => Line.CreateBound(new XYZ(x0, 0, z0), new XYZ(x1, 0, z1));
+            var square = new ProfileCurveModel(new List<Curve> { line(0, 0, 4, 0) }, new List<Curve> { line(0, 0, 0, 4) }, new List<Curve> { line(4, 0, 4, 4) }, new List<Curve> { line(0, 4, 4, 4) });
+            var notched = new ProfileCurveModel(new List<Curve> { line(4, 0, 8, 0) }, new List<Curve> { line(4, 0, 4, 4) }, new List<Curve> { line(8, 0, 8, 6) },
+                new List<Curve> { line(4, 4, 2, 4), line(2, 4, 2, 6), line(2, 6, 8, 6) });
+            var pieces = new List<ProfileInfo> { new ProfileInfo(square, 4, 4, 1, fv), new ProfileInfo(notched, 6, 6, 2, fv) };
+            var sheet = new SheetDimensions { Width = 10, Length = 10 };
+
+            var merging = Task.Run(() => new ProfileMerger().Merge(null, pieces, sheet, fv, PartMergeType.HorizontallyOnly, new List<SplittingCurve>(), false));
+
+            Assert.True(merging.Wait(10000));
         }
     }
 }

@@ -387,11 +387,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.Merge
 
                         // mark all merged pieces for removal
                         mergePair.ForEach(i => solidsToRemove.Add(i));
+                        // Set only when the union replaced the pieces, so a pair that fails ends
+                        // the N-round loop instead of being found again.
+                        merged = true;
                     }
                     catch { }
-                    // Set even when the union failed or threw, so a pair that always fails makes
-                    // the N-round loop run again with the same pair.
-                    merged = true;
                 }
             }
 
