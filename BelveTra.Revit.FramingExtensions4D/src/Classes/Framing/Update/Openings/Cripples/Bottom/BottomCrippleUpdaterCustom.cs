@@ -143,6 +143,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
                         if (DeleteStudService.DeleteStudIfHasDeleteSetting(framingBeam, _doc, segment.ProfileCurve, onlyFramingBeam: true) ||
                             BeamCreator.IsBeamLocked(beam))
                         {
+                            i++;
                             continue;
                         }
 

@@ -149,14 +149,16 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
 						FramingBeam framingBeam = verticalFrameSegment.ProfileCurve.FramingBeamsMngr.FramingBeams[i];
 						framingBeam.RemoveSetting("SideCutOutCripple");
 						FamilyInstance familyInstance = framingBeam.GetBeam(_doc) as FamilyInstance;
-						// A beam deleted by its delete setting, or a locked beam, is skipped
-						// without advancing i, so the next item reuses the same beam slot.
+						// A beam deleted by its delete setting, or a locked beam, is skipped and
+						// its slot consumed, so the next item takes the next beam slot.
 						if (DeleteStudService.DeleteStudIfHasDeleteSetting(framingBeam, _doc, verticalFrameSegment.ProfileCurve, onlyFramingBeam: true))
 						{
+							i++;
 							continue;
 						}
 						if (BeamCreator.IsBeamLocked(familyInstance))
 						{
+							i++;
 							continue;
 						}
 						Transform transform = Transform.CreateTranslation(item.TranslationFromZeroXAxis);
