@@ -301,9 +301,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
         }
 
         /// <summary>
-        /// True when currentWallsLayer is a sheathing, paneling or siding layer, or OtherMaterial,
-        /// and is reached before any other structural layer or Frame/WoodLog core layer in walk
-        /// order. Exceptions and a layer that is never reached give false.
+        /// True when currentWallsLayer is a Frame, WoodLog or secondary frame layer and is the first
+        /// layer in walk order that is not sheathing, paneling, siding or OtherMaterial. A
+        /// sheathing-like layer, exceptions and a layer that is never reached give false.
         /// </summary>
         private static bool IsTjoinNeededForTwithGap(
             CompoundStructureLayerInfo currentWallsLayer,
@@ -362,8 +362,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Utils
                         return false;
                     }
 
-                    // Only reachable when isNotTypeOfSheathingOrPaneling is false, which already
-                    // returned above, so this branch is never taken.
+                    // Reached only for a matching layer that is not sheathing-like; of these, only
+                    // Frame, WoodLog and secondary frame layers go on to return true.
                     if (isMatchesCurrentLayer &&
                         !IsTJoinAllowedWithoutSplits(currentHostObjectLayerConfig.FramingLayerType) &&
                         !currentHostObjectLayerConfig.FramingLayerType.IsSecomdaryFrame()
