@@ -357,12 +357,12 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             {
                 if (removeParameterInfoList.Parameters != null)
                 {
-                    foreach (var parameterInfo in removeParameterInfoList.Parameters)
+                    foreach (var parameterInfo in Enumerable.Reverse(removeParameterInfoList.Parameters))
                     {
-                        // The stored extension value is not reused; each recorded entry is reset
-                        // using the element's height.
-                        double beamH = BeamUtils.GetBeamH(parameterInfo.Element);
-                        SortCopeUtilities.SetValue(parameterInfo, beamH);
+                        // Each recorded entry is reset to the extension it had before the cope,
+                        // the last first, so a chord coped twice gets its first value back.
+                        // SetValue stores its value negated.
+                        SortCopeUtilities.SetValue(parameterInfo, -parameterInfo.Value);
                     }
                 }
             }

@@ -690,13 +690,11 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             {
                 if (removeParameterInfoList.Parameters != null)
                 {
-                    // The recorded value_start and value_end are not used here. Each listed
-                    // parameter is set to the beam height instead.
-                    foreach (ParameterInfo parInfo in removeParameterInfoList.Parameters)
+                    // Each listed parameter is reset to the value recorded before the cope, the
+                    // last first, so a chord coped twice gets its first value back.
+                    foreach (ParameterInfo parInfo in Enumerable.Reverse(removeParameterInfoList.Parameters))
                     {
-                        var height = parInfo.Element.GetBeamH();                        
-
-                        parInfo.Element.SetParameterValue(parInfo.ParameterName, height);                        
+                        parInfo.Element.SetParameterValue(parInfo.ParameterName, parInfo.Value);                        
                     }
                 }
             }

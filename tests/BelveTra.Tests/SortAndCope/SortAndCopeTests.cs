@@ -263,6 +263,8 @@ namespace BelveTra.Tests.SortAndCope
             Assert.Equal(Result.Succeeded, new ExternalCommandCopingTruss(_uiApp).CopingAlong());
 
             Assert.True(Coped(post, bottom, left, right) && Coped(bottom) && Coped(left) && Coped(right));
+            // The chords meeting each other get back the extensions they had.
+            Assert.All(new[] { bottom, left, right }, c => Assert.Equal(0, Get(c, BuiltInParameter.STRUCTURAL_BEAM_END0_EXTENSION) + Get(c, BuiltInParameter.STRUCTURAL_BEAM_END1_EXTENSION), 9));
             // Truss members lie in the truss plane, where a chord's half width is half its height.
             Assert.Equal(-H / 2, Get(post, BuiltInParameter.STRUCTURAL_BEAM_END0_EXTENSION), 9);
             // The sloped web is also coped by the upright one it meets under the ridge.
