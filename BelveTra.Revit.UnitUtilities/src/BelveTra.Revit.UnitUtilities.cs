@@ -942,7 +942,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// <param name="document">The target Document</param>
         /// <param name="useDisplayUnitsForConversion">Optionally use revits current functions for getting the unit display types if not already specified in wrapper functions.</param>
         /// <returns>Numerical conversion to Millimeters with rounding adjusted for any extended decimal locations</returns>
-        public static double ConvertToMillimetersFromApiWithRounding(double number, Document document, bool useDisplayUnitsForConversion = false, bool roundOf = true)
+        public static double ConvertToMillimetersFromApiWithRounding(double number, Document document, bool useDisplayUnitsForConversion = true, bool roundOf = true)
         {
             // Fixed millimeter target, length precision.
             return ConvertFromApiWithRounding(number, UnitTypeId.Millimeters, SpecTypeId.Length, document, useDisplayUnitsForConversion, roundOf); ;
@@ -955,7 +955,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// <param name="document">The target Document</param>
         /// <param name="useDisplayUnitsForConversion">Optionally use revits current functions for getting the unit display types if not already specified in wrapper functions.</param>
         /// <returns>Numerical conversion to specified with rounding adjusted for any extended decimal locations</returns>
-        public static double ConvertToDecimalDegreesFromApiWithRounding(double number, Document document, bool useDisplayUnitsForConversion = false, bool roundOf = true)
+        public static double ConvertToDecimalDegreesFromApiWithRounding(double number, Document document, bool useDisplayUnitsForConversion = true, bool roundOf = true)
         {
             // Fixed degree target, angle precision.
             return ConvertFromApiWithRounding(number, UnitTypeId.Degrees, SpecTypeId.Angle, document, useDisplayUnitsForConversion, roundOf);
@@ -981,7 +981,7 @@ namespace BelveTra.Revit.UnitUtilities
         /// <param name="document">The target Document</param>
         /// <param name="useDisplayUnitsForConversion">Optionally use revits current functions for getting the unit display types if not already specified in wrapper functions.</param>
         /// <returns>Numerical conversion to specified with rounding adjusted for any extended decimal locations</returns>
-        public static double ConvertToLengthToMillimetersOrDecimalInchesFromApiWithRounding(this double number, Document document, bool useDisplayUnitsForConversion = false, bool roundOf = true)
+        public static double ConvertToLengthToMillimetersOrDecimalInchesFromApiWithRounding(this double number, Document document, bool useDisplayUnitsForConversion = true, bool roundOf = true)
         {
             return ConvertFromApiWithRounding(number, GetLengthDisplayUnitTypeMillimetersOrDecmalInches(document), SpecTypeId.Length, document, useDisplayUnitsForConversion, roundOf);
         }

@@ -24,6 +24,8 @@ namespace BelveTra.Tests.UnitUtilities
             Assert.Equal(2.0, 609.6.Document_Length_DUT_ToApi(mm), 9);
             Assert.Equal(457.0, MyUnit.ConvertFromApiWithRounding(1.5, SpecTypeId.Length, mm));
             Assert.Equal(1.5, 1.5.Document_Length_DUT_FromApi(ftIn), 9);
+            Assert.Equal(457.2, MyUnit.ConvertToMillimetersFromApiWithRounding(1.5, ftIn), 9);
+            Assert.Equal(18.0, 1.5.ConvertToLengthToMillimetersOrDecimalInchesFromApiWithRounding(ftIn), 9);
             Assert.Equal(0.5, MyUnit.DefaultLengthToApiByDocumentUnits(ftIn, 100, 6), 9);
             Assert.Equal(DisplayUnit.IMPERIAL, ftIn.DisplayUnitSystem);
         }
