@@ -34,6 +34,7 @@ namespace BelveTra.Revit.InsertExtensions
         /// Get Points on line.
         /// </summary>
         /// <param name="elementHost">Element as host.</param>
+        /// <param name="config">Rule whose X axis settings lay out the points.</param>
         /// <param name="isFixNumber">Number of points is fixed.</param>
         /// <param name="total">Total number.</param>
         /// <param name="distance">Type distance.</param>
@@ -44,6 +45,7 @@ namespace BelveTra.Revit.InsertExtensions
 
         public static List<XYZ> GetPointsOnLine(
             ElementHost elementHost,
+            SDRule config,
             bool isFixNumber,
             int total,
             double distance,
@@ -55,7 +57,6 @@ namespace BelveTra.Revit.InsertExtensions
         {
             try
             {
-                var config = (SDRule)null;
                 // Justification comes from the rule's own layout direction. The layoutDirection
                 // argument picks the branches further down.
                 var justification = InsertElementByFace.SetJustification(config.XAxis.LayoutDirection);
@@ -391,15 +392,15 @@ namespace BelveTra.Revit.InsertExtensions
                 // Center and gravity keep the points walked above.
                 if (justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start_End && isFixNumber == false)
                 {
-                    return SetPointsFromMaxDistance(elementHost, distance, rest, segmentLength, layoutDirection, points, startEndLast0, startEndLast1, gravityPoint, ref pointLocations);
+                    return SetPointsFromMaxDistance(elementHost, config, distance, rest, segmentLength, layoutDirection, points, startEndLast0, startEndLast1, gravityPoint, ref pointLocations);
                 }
                 else if (justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.End && isFixNumber == false)
                 {
-                    return SetPointsFromMaxDistance(elementHost, distance, rest, segmentLength, layoutDirection, points, startEndLast0, startEndLast1, gravityPoint, ref pointLocations);
+                    return SetPointsFromMaxDistance(elementHost, config, distance, rest, segmentLength, layoutDirection, points, startEndLast0, startEndLast1, gravityPoint, ref pointLocations);
                 }
                 else if (justification == FramingExtensions4D.Forms.SmartDetails.WorkShop.Justification.Start && isFixNumber == false)
                 {
-                    return SetPointsFromMaxDistance(elementHost, distance, rest, segmentLength, layoutDirection, points, startEndLast0, startEndLast1, gravityPoint, ref pointLocations);
+                    return SetPointsFromMaxDistance(elementHost, config, distance, rest, segmentLength, layoutDirection, points, startEndLast0, startEndLast1, gravityPoint, ref pointLocations);
                 }
 
                 CorrectEndPoints(ref points, startCalculatedPoint, endCalculatedPoint, layoutDirection);
@@ -450,7 +451,7 @@ namespace BelveTra.Revit.InsertExtensions
         /// Turns a maximum-spacing layout into a fixed-count one. The points already found set the
         /// count, and the search runs again through the fixed-number path.
         /// </summary>
-        private static List<XYZ> SetPointsFromMaxDistance(ElementHost elementHost, double distance, double rest, double segmentLength, FramingExtensions4D.Forms.SmartDetails.WorkShop.LayoutDirection layoutDirection,
+        private static List<XYZ> SetPointsFromMaxDistance(ElementHost elementHost, SDRule config, double distance, double rest, double segmentLength, FramingExtensions4D.Forms.SmartDetails.WorkShop.LayoutDirection layoutDirection,
             List<XYZ> points, XYZ startEndLast0, XYZ startEndLast1, XYZ gravityPoint, ref List<string> pointLocation)
         {
             var total = points.Count;
@@ -466,7 +467,7 @@ namespace BelveTra.Revit.InsertExtensions
 
             // The call passes isFixNumber as true, and the fixed-number path returns before it
             // reaches this method again, so this goes only one level deep.
-            return GetPointsOnLine(elementHost, true, total, distance, rest, segmentLength, layoutDirection, gravityPoint, ref pointLocation);
+            return GetPointsOnLine(elementHost, config, true, total, distance, rest, segmentLength, layoutDirection, gravityPoint, ref pointLocation);
         }
 
         /// <summary>

@@ -248,6 +248,18 @@ namespace BelveTra.Tests.InsertExtensions
             Assert.Equal(4, new FilteredElementCollector(doc).OfClass(typeof(Pipe)).Count());
         }
 
+        /// <summary>Three points on a 10 long wall, laid out by the rule: at its ends and in its middle.</summary>
+        [Fact]
+        public void PointsOnLineLaidOutByTheRule()
+        {
+            var host = ElementHost.GetObjectHost(Wall(new Document(), XYZ.Zero, new XYZ(10, 0, 0)));
+            var locations = new List<string>();
+
+            var points = Points.GetPointsOnLine(host, new PointSideFaces(), true, 3, 0, 0, 0, LayoutDirection.StartEnd, null, ref locations);
+
+            Assert.Equal(new[] { 0.0, 5, 10 }, points.Select(p => System.Math.Round(p.X, 6)).OrderBy(x => x));
+        }
+
         /// <summary>Elements of the searched category whose boxes come within the search distance of the host:
         /// the crossing wall, not the far wall nor the beam over the host.</summary>
         [Fact]
