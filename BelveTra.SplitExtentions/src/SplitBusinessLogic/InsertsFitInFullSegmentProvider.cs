@@ -131,11 +131,11 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
 
                                 if (curveGap.AreEqual(insertSp))
                                 {
-                                    segments.RemoveAt(1);
+                                    segments.RemoveAt(0);
                                 }
                                 else if (curveGap.AreEqual(insertEp))
                                 {
-                                    segments.RemoveAt(0);
+                                    segments.RemoveAt(1);
                                 }
 
                                 if (segments.Count > 1)
@@ -190,6 +190,11 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
                                 {
                                     adjustedSplitCurves.Add(partsAtInsertStart.FirstOrDefault());
                                     insertLenToLC.Add(partsAtInsertStart.Last());
+                                }
+                                else
+                                {
+                                    // insertSp lies on the segment's start, so all of it holds the insert.
+                                    insertLenToLC.Add(segments.FirstOrDefault());
                                 }
 
                                 // Skips past the segment holding insertSp, whose far part is

@@ -120,6 +120,19 @@ namespace BelveTra.Tests.SplitExtentions
             new SplitSegmentsByMinimalLengthFixer(SpacingType.InMiddle, 5, 0).Provide(curves);
             Assert.Equal(new List<double> { 7, 5 }, curves.Select(c => System.Math.Round(c.Length, 6)).ToList());
         }
+
+        /// <summary>Spacing 4 from the start over 20 and a window from 5 to 9 kept 1 clear: its widened start (4) lies on a joint, so the segment from 4 runs to its widened end (10) and the rest is spaced on from there.</summary>
+        [Fact]
+        public void InsertWhoseWidenedStartLiesOnAJointFillsTheSegmentAfterIt()
+        {
+            var profile = Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0));
+            var info = new ElementInfo { ProfileCurve = profile, ProfileCurveByLocationLineParam = profile, Spacing = 4 };
+            info.Inserts.Add(new HostInsert("w", null, global::BelveTra.GeometryAnalyzer.DataClasses.InsertCategory.Window, 1) { LocationCurveOnHostLC = Line.CreateBound(new XYZ(5, 0, 0), new XYZ(9, 0, 0)) });
+            InsertsFitInFullSegmentProviderArgs Args() => new InsertsFitInFullSegmentProviderArgs(SplitUtilities.SplitBySpacing(profile, 4, 0), SpacingType.Start, info);
+
+            var starts = new List<double> { 0, 4, 10, 14, 18 };
+            Assert.Equal(starts, new InsertsFitInFullSegmentProvider(null).Provide(Args()).Select(c => System.Math.Round(c.GetEndPoint(0).X, 6)).ToList());
+        }
     
         /// <summary>A floor with a shaft: the top face gets the opening, its profile the hole as an inner loop.</summary>
         [Fact]
