@@ -123,11 +123,11 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
 
                                 if (connPt.AreEqual(insertSp))
                                 {
-                                    segments.RemoveAt(1);
+                                    segments.RemoveAt(0);
                                 }
                                 else if (connPt.AreEqual(insertEp))
                                 {
-                                    segments.RemoveAt(0);
+                                    segments.RemoveAt(1);
                                 }
 
                                 if (segments.Count > 1)
@@ -155,10 +155,11 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
 
                                 // Splitting at the insert start makes the piece before the insert
                                 // a finished segment. The remainder replaces the hit segment in
-                                // place so respacing starts from it.
+                                // place so respacing starts from it. A segment the insert starts
+                                // on comes back whole and is respaced as it is.
                                 List<Curve> splitRes = segments.FirstOrDefault().SplitCurve(insertSp, Constants.DefaultShortCurveTolerance, true, true);
 
-                                if (splitRes != null)
+                                if (splitRes != null && splitRes.Count > 1)
                                 {
                                     adjustedSplitCurves.Add(splitRes.FirstOrDefault());
 

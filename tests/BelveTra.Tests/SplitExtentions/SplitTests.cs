@@ -132,6 +132,7 @@ namespace BelveTra.Tests.SplitExtentions
 
             var starts = new List<double> { 0, 4, 10, 14, 18 };
             Assert.Equal(starts, new InsertsFitInFullSegmentProvider(null).Provide(Args()).Select(c => System.Math.Round(c.GetEndPoint(0).X, 6)).ToList());
+            Assert.Equal(starts, new InsertsFitInFullSpacingSegmentProvider(null, null).Provide(Args()).Select(c => System.Math.Round(c.GetEndPoint(0).X, 6)).ToList());
         }
     
         /// <summary>A floor with a shaft: the top face gets the opening, its profile the hole as an inner loop.</summary>
