@@ -520,7 +520,7 @@ namespace BelveTra.Geometry {
         /// <summary>
         /// Expand and lenghen by given <paramref name="lengthenDistance"/> and expand vector <paramref name="expandVector"/>
         /// </summary>
-        public static void Expand( XYZ Min, XYZ Max, XYZ expandVector, double lengthenDistance ) {
+        public static void Expand( ref XYZ Min, ref XYZ Max, XYZ expandVector, double lengthenDistance ) {
             var center = ( Min + Max ) / 2;
             var dest = center + ( expandVector * 10 );
             var d1 = Min.DistanceTo( dest );

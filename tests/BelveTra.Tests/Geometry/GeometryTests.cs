@@ -100,6 +100,9 @@ namespace BelveTra.Tests.Geometry
             var box = new BoundingBoxXYZ { Min = P(0, 0), Max = P(2, 2, 2) };
             BoundingBoxUtils.Expand(box, XYZ.BasisX, 1);
             Assert.True(box.Max.IsAlmostEqualTo(P(3, 2, 2)));
+            XYZ min = P(0, 0), max = P(2, 2, 2);
+            BoundingBoxUtils.Expand(ref min, ref max, -XYZ.BasisX, 1);
+            Assert.True(min.IsAlmostEqualTo(P(-1, 0)));
             Assert.Single(new[] { P(1, 1), P(1 + 1e-10, 1) }.Distinct(new XYZIEqualityComparer()));
         }
 
