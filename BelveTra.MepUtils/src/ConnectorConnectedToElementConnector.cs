@@ -44,8 +44,8 @@ namespace BelveTra.MepUtils
 
         /// <summary>
         /// Rejoins each recorded branch to the split piece under its point by creating a takeoff
-        /// fitting, then deletes the old child element. Does nothing unless every split part is an
-        /// MEPCurve.
+        /// fitting, then deletes the old child element when it is a fitting. Does nothing unless
+        /// every split part is an MEPCurve.
         /// </summary>
         public static void Reconnect(List<ConnectorConnectedToElementConnector> connectedSideElements, List<Element> splitedParts)
         {
@@ -80,7 +80,6 @@ namespace BelveTra.MepUtils
                                 else if (item.ChildElement is MEPCurve mepcurve)
                                 {
                                     splitPart.Document.Create.NewTakeoffFitting(item.Child, splitPart);
-                                    DocumentUtils.DeleteElement(item.ChildElement);
                                 }
                             }
                         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
@@ -37,6 +38,18 @@ namespace BelveTra.Tests.MepUtils
             Assert.Equal(new[] { _pipe1.Id, _pipe2.Id }, ConnectorUtils.GetConnectedElements(_elbow).Select(e => e.Id).ToArray());
             Assert.Empty(ConnectorUtils.GetConnectedElements(_branch));
             Assert.Equal(new[] { 1 }, ConnectorUtils.GetUsedConnectors(_pipe1).Select(c => c.Id).ToArray());
+        }
+
+        [Fact]
+        public void ABranchPipeRejoinedToTheSplitPipeByATakeoffIsKept()
+        {
+            ((PipeType)_doc.GetElement(_branch.GetTypeId())).RoutingPreferenceManager.AddRule(RoutingPreferenceRuleGroupType.Junctions, new RoutingPreferenceRule(_elbow.Symbol.Id, ""));
+            var branch = new ConnectorConnectedToElementConnector { Child = _branch.ConnectorManager.Lookup(0), ChildElement = _branch, OriginOnParentLocation = new XYZ(10, 0, 0) };
+
+            ConnectorConnectedToElementConnector.Reconnect(new List<ConnectorConnectedToElementConnector> { branch }, new List<Element> { _pipe1 });
+
+            Assert.NotNull(_doc.GetElement(_branch.Id));
+            Assert.True(_branch.ConnectorManager.Lookup(0).IsConnected);
         }
 
         [Fact]
