@@ -529,7 +529,7 @@ namespace BelveTra.Geometry {
                 Min += ( expandVector * lengthenDistance );
             }
             else {
-                Max += ( expandVector.Negate() * lengthenDistance );
+                Max += ( expandVector * lengthenDistance );
             }
         }
 

@@ -103,6 +103,8 @@ namespace BelveTra.Tests.Geometry
             XYZ min = P(0, 0), max = P(2, 2, 2);
             BoundingBoxUtils.Expand(ref min, ref max, -XYZ.BasisX, 1);
             Assert.True(min.IsAlmostEqualTo(P(-1, 0)));
+            BoundingBoxUtils.Expand(ref min, ref max, XYZ.BasisX, 1);
+            Assert.True(max.IsAlmostEqualTo(P(3, 2, 2)));
             Assert.Single(new[] { P(1, 1), P(1 + 1e-10, 1) }.Distinct(new XYZIEqualityComparer()));
         }
 
