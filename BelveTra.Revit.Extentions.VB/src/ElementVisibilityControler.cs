@@ -103,9 +103,9 @@ namespace BelveTra.Revit.Extentions.VB
                     foreach (Element e in visibleInCurView)
                     {
                         // Candidates are every non-type element owned by the view that is not a
-                        // target, can be hidden there and is still shown; targets are matched with
-                        // List.Contains on Element.
-                        if (!elementsToIsolate.Contains(e) && e.CanBeHidden(view) && !e.IsHidden(view))
+                        // target, can be hidden there and is still shown; targets are matched by
+                        // id, since the collector may hand out other objects for the same elements.
+                        if (!elementsToIsolate.Exists(t => t.Id == e.Id) && e.CanBeHidden(view) && !e.IsHidden(view))
                             _hiddenElements.Add(e);
                     }
 
