@@ -620,7 +620,7 @@ namespace BelveTra.Revit.Extentions.VB
                 {
                     foreach (BelveTra.Revit.Extentions.VB.PelreLiaSerialization.Parameter oParameter in _elementViewer.Elements.Parameters)
                     {
-                        if (oParameter.IsSystem && !_availableParameters.Rows.Contains(oParameter.Name))
+                        if (oParameter.IsSystem && _availableParameters.Rows.Contains(oParameter.Name))
                         {
                         }
                         else
