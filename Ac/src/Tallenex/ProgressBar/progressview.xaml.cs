@@ -72,11 +72,10 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalClose()
         {
-            Monitor.Enter(thisLock);
-
-            Close();
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                Close();
+            }
         }
 
         /// <summary>
@@ -84,11 +83,10 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalHide()
         {
-            Monitor.Enter(thisLock);
-
-            Hide();
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                Hide();
+            }
         }
 
         /// <summary>
@@ -111,15 +109,14 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalProgressNext()
         {
-            Monitor.Enter(thisLock);            
-
-            // Counting stops at Maximum: with Maximum 5 and Value 5, further calls change nothing.
-            if (ProgressBarProgress.Maximum >= ProgressBarProgress.Value + 1)
+            lock (thisLock)
             {
-                ProgressBarProgress.Value++;
+                // Counting stops at Maximum: with Maximum 5 and Value 5, further calls change nothing.
+                if (ProgressBarProgress.Maximum >= ProgressBarProgress.Value + 1)
+                {
+                    ProgressBarProgress.Value++;
+                }
             }
-
-            Monitor.Exit(thisLock);
         }
 
         /// <summary>
@@ -128,16 +125,15 @@ namespace Tallenex.ProgressBar
         /// <param name="value">Присваиваемое значение</param>
         public void InternalProgressValue(int value)
         {
-            Monitor.Enter(thisLock);
-
-            // Values above Maximum are ignored rather than clamped, while values below Minimum are
-            // coerced up by the ProgressBar.
-            if (ProgressBarProgress.Maximum >= value)
+            lock (thisLock)
             {
-                ProgressBarProgress.Value = value;
+                // Values above Maximum are ignored rather than clamped, while values below Minimum are
+                // coerced up by the ProgressBar.
+                if (ProgressBarProgress.Maximum >= value)
+                {
+                    ProgressBarProgress.Value = value;
+                }
             }
-
-            Monitor.Exit(thisLock);
         }
 
         /// <summary>
@@ -145,13 +141,12 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalProgressMargue()
         {
-            Monitor.Enter(thisLock);
-
-            // Maximum and Value are kept, and InternalProgressInit is needed to count again, which
-            // restarts from 0.
-            ProgressBarProgress.IsIndeterminate = true;
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                // Maximum and Value are kept, and InternalProgressInit is needed to count again, which
+                // restarts from 0.
+                ProgressBarProgress.IsIndeterminate = true;
+            }
         }
 
         /// <summary>
@@ -159,13 +154,12 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalProgressStatus(string text)
         {
-            Monitor.Enter(thisLock);
-
-            // The view-model ignores null text, leaving the previous line shown; the title and
-            // comment setters behave the same.
-            ProgressVm.StatusMessage = text;
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                // The view-model ignores null text, leaving the previous line shown; the title and
+                // comment setters behave the same.
+                ProgressVm.StatusMessage = text;
+            }
         }
 
         /// <summary>
@@ -173,11 +167,10 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalProgressTitle(string text)
         {
-            Monitor.Enter(thisLock);
-
-            ProgressVm.Title = text;
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                ProgressVm.Title = text;
+            }
         }
 
         /// <summary>
@@ -185,11 +178,10 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalProgressComment(string text)
         {
-            Monitor.Enter(thisLock);
-
-            ProgressVm.CommentsMessage = text;
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                ProgressVm.CommentsMessage = text;
+            }
         }
 
         /// <summary>
@@ -198,14 +190,13 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalResetCancelButton()
         {
-            Monitor.Enter(thisLock);
-
-            // This restores the button after a confirmed cancel, and its visibility is left as it
-            // is.
-            ButtonCancel.Text = _captionCancel;
-            ButtonCancelBorder.IsEnabled = true;
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                // This restores the button after a confirmed cancel, and its visibility is left as it
+                // is.
+                ButtonCancel.Text = _captionCancel;
+                ButtonCancelBorder.IsEnabled = true;
+            }
         }
 
         /// <summary>
@@ -213,13 +204,12 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalShowCancelButton()
         {
-            Monitor.Enter(thisLock);
-
-            ButtonCancel.Text = _captionCancel;
-            ButtonCancelBorder.Visibility = Visibility.Visible;
-            ButtonCancelBorder.IsEnabled = true;
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                ButtonCancel.Text = _captionCancel;
+                ButtonCancelBorder.Visibility = Visibility.Visible;
+                ButtonCancelBorder.IsEnabled = true;
+            }
 
         }
 
@@ -228,14 +218,13 @@ namespace Tallenex.ProgressBar
         /// </summary>
         public void InternalHideCancelButton()
         {
-            Monitor.Enter(thisLock);
-
-            ButtonCancel.Text = _captionCancel;
-            // Hidden keeps the button's space, so the auto-sized window does not shrink.
-            ButtonCancelBorder.Visibility = Visibility.Hidden;
-            ButtonCancelBorder.IsEnabled = true;
-
-            Monitor.Exit(thisLock);
+            lock (thisLock)
+            {
+                ButtonCancel.Text = _captionCancel;
+                // Hidden keeps the button's space, so the auto-sized window does not shrink.
+                ButtonCancelBorder.Visibility = Visibility.Hidden;
+                ButtonCancelBorder.IsEnabled = true;
+            }
 
         }
 
