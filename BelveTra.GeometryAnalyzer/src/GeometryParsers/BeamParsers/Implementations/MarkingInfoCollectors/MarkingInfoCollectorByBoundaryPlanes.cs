@@ -24,18 +24,18 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.
 
 
         /// <summary>
-        /// Any exception discards every marking gathered so far and returns an empty list, so one
-        /// bad connection loses the markings for the whole beam.
+        /// A connection whose geometry makes a helper throw gets no marking; the markings of the
+        /// other connections are kept.
         /// </summary>
         public List<MarkingInfo> CalculateBeamMarkings(IParsedBeam parsedBeam)
         {
             List<MarkingInfo> result = new List<MarkingInfo>();
 
-            try
+            if (!CollectionUtils.IsNullOrEmptyIList(parsedBeam.ConnectedBeams))
             {
-                if (!CollectionUtils.IsNullOrEmptyIList(parsedBeam.ConnectedBeams))
+                foreach (var connected in parsedBeam.ConnectedBeams)
                 {
-                    foreach (var connected in parsedBeam.ConnectedBeams)
+                    try
                     {
                         // Keeps only the planes of this beam that the connected member's centre
                         // line crosses within its bounds (unbounded intersection off).
@@ -181,11 +181,10 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.
                             }
                         }
                     }
+                    catch
+                    {
+                    }
                 }
-            }
-            catch
-            {
-                result = new List<MarkingInfo>();
             }
 
             return result;
