@@ -883,7 +883,7 @@ namespace BelveTra.Revit.Extentions.Common.Controls
 					{
 						// Elements already hidden before isolating are skipped, so closing the
 						// form or unhiding never reveals something the user had hidden on purpose.
-						if (!elementsToIsolate.Contains(elem) && elem.CanBeHidden(view) && !elem.IsHidden(view))
+						if (!elementsToIsolate.Exists(t => t.Id == elem.Id) && elem.CanBeHidden(view) && !elem.IsHidden(view))
 						{
 							_hiddenElements.Add(elem);
 						}
