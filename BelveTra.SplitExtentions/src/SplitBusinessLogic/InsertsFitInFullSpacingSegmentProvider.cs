@@ -159,9 +159,12 @@ namespace BelveTra.SplitExtentions.SplitBusinessLogic
                                 // on comes back whole and is respaced as it is.
                                 List<Curve> splitRes = segments.FirstOrDefault().SplitCurve(insertSp, Constants.DefaultShortCurveTolerance, true, true);
 
-                                if (splitRes != null && splitRes.Count > 1)
+                                if (splitRes != null)
                                 {
-                                    adjustedSplitCurves.Add(splitRes.FirstOrDefault());
+                                    if (splitRes.Count > 1)
+                                    {
+                                        adjustedSplitCurves.Add(splitRes.FirstOrDefault());
+                                    }
 
                                     if (splitRes.Count > 0)
                                     {
