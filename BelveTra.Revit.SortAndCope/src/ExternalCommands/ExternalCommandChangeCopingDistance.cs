@@ -184,7 +184,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
             {
                 trans.Start();
                 // Truss members are reached through Members; any exception rolls back the whole
-                // change and is not reported.
+                // change, is shown to the user and makes the command return Failed.
                 foreach (var element in allElements)
                 {
                     var item = element as FamilyInstance;
@@ -207,7 +207,7 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                 }
                 trans.Commit();
             }
-            catch
+            catch (Exception ex)
             {
                 if (trans != null)
                 {
@@ -216,6 +216,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
                         trans.RollBack();
                     }
                 }
+                Autodesk.Revit.UI.TaskDialog.Show(Localization.GetString("commandChangeCopingDistance"), ex.Message);
+                rResult = Result.Failed;
             }
 
             return rResult;
