@@ -247,8 +247,8 @@ namespace BelveTra.ElementUtils
         }
 
         /// <summary>
-        /// Uses exact floating-point comparison, so an almost level bar such as Z = 1e-12 is
-        /// neither Horizontal nor Vertical and stays None. Sloped bars also stay None.
+        /// Compares at DoubleUtilities' tolerance, so an almost level bar such as Z = 1e-12 is
+        /// Horizontal, and an almost upright one Vertical. Sloped bars stay None.
         /// </summary>
         public static RebarOrientation GetRebarOrientation(Rebar rebar)
         {
@@ -260,15 +260,15 @@ namespace BelveTra.ElementUtils
             if (d == null)
                 return orientation;
 
-            if (d.X == 0 && d.Y == 0 && d.Z == 0)
+            if (d.X.IsZero() && d.Y.IsZero() && d.Z.IsZero())
             {
                 orientation = RebarOrientation.None;
             }
-            else if (d.Z == 0)
+            else if (d.Z.IsZero())
             {
                 orientation = RebarOrientation.Horizontal;
             }
-            else if (d.X == 0 && d.Y == 0)
+            else if (d.X.IsZero() && d.Y.IsZero())
             {
                 orientation = RebarOrientation.Vertical;
             }

@@ -102,5 +102,15 @@ namespace BelveTra.Tests.ElementUtils
             Assert.Equal(3, width, 9);
             Assert.Equal(4, height, 9);
         }
+
+        [Fact]
+        public void ABarWhoseEndsDifferOnlyByRoundingIsHorizontalOrVertical()
+        {
+            var (doc, _, _) = Model();
+            var level = new Rebar(doc, null, new Curve[] { Line.CreateBound(new XYZ(0, 0, 0.1 + 0.2), new XYZ(5, 0, 0.3)) });
+            var upright = new Rebar(doc, null, new Curve[] { Line.CreateBound(new XYZ(0.1 + 0.2, 0, 0), new XYZ(0.3, 0, 5)) });
+            Assert.Equal(RebarOrientation.Horizontal, RebarUtils.GetRebarOrientation(level));
+            Assert.Equal(RebarOrientation.Vertical, RebarUtils.GetRebarOrientation(upright));
+        }
     }
 }
