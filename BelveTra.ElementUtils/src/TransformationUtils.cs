@@ -357,10 +357,8 @@ namespace BelveTra.ElementUtils
 
                 Document document = view.Document;
 
-                // The count and arrayAnchorMember arguments are not used here; the call always
-                // passes 2 and Second.
                 var listNew = LinearArray.ArrayElementWithoutAssociation(
-                    document, view, id, 2, translationToAnchorMember, ArrayAnchorMember.Second);
+                    document, view, id, count, translationToAnchorMember, arrayAnchorMember);
                 foreach (ElementId Id in listNew)
                 {
                     try

@@ -112,5 +112,14 @@ namespace BelveTra.Tests.ElementUtils
             Assert.Equal(RebarOrientation.Horizontal, RebarUtils.GetRebarOrientation(level));
             Assert.Equal(RebarOrientation.Vertical, RebarUtils.GetRebarOrientation(upright));
         }
+
+        [Fact]
+        public void AnElementArrayedWithoutAssociationGetsTheCountAndAnchorAskedFor()
+        {
+            var (doc, type, level) = Model();
+            var post = CreateFamilyInstanceUtils.NewFamilyInstance(doc, XYZ.Zero, type, level, StructuralType.NonStructural);
+            var copies = TransformationUtils.ArrayElementWithoutAssociation(ViewPlan.Create(doc, new ViewFamilyType(doc, ViewFamily.FloorPlan).Id, level.Id), post.Id, 3, new XYZ(6, 0, 0), ArrayAnchorMember.Last);
+            Assert.Equal(new[] { 3.0, 6.0 }, copies.Select(c => ((LocationPoint)c.Location).Point.X));
+        }
     }
 }
