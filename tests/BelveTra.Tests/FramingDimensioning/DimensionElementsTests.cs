@@ -18,6 +18,7 @@ using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasureStrategies
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.MeasurementSort.SideProviders;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Measure;
 using BelveTra.Revit.FramingDimensioning.BusinessLogic.Model.Rule;
+using BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.WorkshopDrawings.TextNote;
 using Xunit;
@@ -124,6 +125,18 @@ namespace BelveTra.Tests.FramingDimensioning
             var provider = DimensionNotFartherThanCropOfViewFactory.Create(view)(new StandardSideProvider(side), false);
 
             Assert.Same(side, provider.Provide(new Measurement(XYZ.BasisX, XYZ.BasisY)));
+        }
+
+        [Fact]
+        public void ARectangleBesideAnEdgeDoesNotHideIt()
+        {
+            Rect Box(double x0, double x1) => new Rect(new XYZ(x0, 0, 0), new XYZ(x1, 0, 0), new XYZ(x1, 2, 0), new XYZ(x0, 2, 0));
+            var shape = new Shape(new[] { Box(0, 5) });
+
+            // The rectangle's corners project onto the ends of this edge, yet the edge lies past its side.
+            Assert.False(shape.IsHiding(Line.CreateBound(new XYZ(10, 0, 0), new XYZ(10, 1, 0))));
+            shape.Add(Box(4, 10));
+            Assert.True(shape.IsHiding(Line.CreateBound(new XYZ(2, 1, 0), new XYZ(8, 1, 0))));
         }
     }
 }

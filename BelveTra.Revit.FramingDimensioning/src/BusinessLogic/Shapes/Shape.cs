@@ -51,6 +51,7 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 		{
 			List<Tuple<double, double>> hidingParts = _innerShapes
 				.Select(s => GetHidingPart(line, s))
+				.Where(p => p != null)
 				.ToList();
 
 			IList<double> joinedParts = JoinParts(hidingParts);
@@ -93,7 +94,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 
 		/// <summary>
 		/// The span of the edge covered by one shape runs from the smallest to the largest position
-		/// of the shape's vertices projected onto the edge.
+		/// of the shape's vertices projected onto the edge. A shape that does not hide the middle of
+		/// that span lies beside the edge, and gives no span (null).
 		/// </summary>
 		private Tuple<double, double> GetHidingPart(Line line, IShape shape)
 		{
@@ -111,7 +113,8 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Shapes
 				projPoints.Add(line.EvaluatePoint(proj));
 			}
 
-			return Tuple.Create(projPoints.Min(), projPoints.Max());
+			var part = Tuple.Create(projPoints.Min(), projPoints.Max());
+			return shape.IsHiding(line.Evaluate((part.Item1 + part.Item2) / 2, true)) ? part : null;
 		}
 
 		/// <summary>
