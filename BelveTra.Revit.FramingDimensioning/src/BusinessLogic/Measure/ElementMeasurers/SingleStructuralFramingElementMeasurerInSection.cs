@@ -392,9 +392,10 @@ namespace BelveTra.Revit.FramingDimensioning.BusinessLogic.Measure.ElementMeasur
                 {
                     foreach (ICut cut in parsedBeam.Cuts)
                     {
-                        // Cutting-plane cuts have no face dimensions of their own here, and cuts
-                        // with an undefined position have no bounding plane to compare against.
-                        if (cut.Position != CutPosition.Undefined && cut.Type != CutType.CuttingPlane)
+                        // Cutting-plane cuts have no face dimensions of their own here, cuts
+                        // with an undefined position have no bounding plane to compare against,
+                        // and cuts without cut data (a drill by detail) have no faces.
+                        if (cut.Position != CutPosition.Undefined && cut.Type != CutType.CuttingPlane && cut.CutData != null)
                         {
                             var cutBoundingPlane = parsedBeam.BP.GetBoundingPlaneByPosition(cut.Position);
                             if (cutBoundingPlane != null)
