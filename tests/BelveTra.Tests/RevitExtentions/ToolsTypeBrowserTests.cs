@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.Extentions.Common.Controls;
 using Xunit;
@@ -38,6 +41,24 @@ namespace BelveTra.Tests.RevitExtentions
                 var families = browser.familyTree.Nodes.Cast<TreeNode>().SelectMany(c => c.Nodes.Cast<TreeNode>()).ToList();
                 Assert.Equal(new[] { "Double Door", "Single Door" }, families.Select(f => f.Text).OrderBy(t => t));
                 Assert.Equal(new[] { "800x2100", "900x2100" }, families.Single(f => f.Text == "Single Door").Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(t => t));
+            }
+        }
+
+        [Fact]
+        public void TwoSelectedWindowsOfOneFamilyGiveTheFamilyOneRow()
+        {
+            var doc = ModelWithTwoDoorFamiliesAndAWindowFamily();
+            var window = doc.Elements.OfType<FamilySymbol>().Single(s => s.Name == "1200x1500");
+            var level = Level.Create(doc, 0);
+            var first = doc.Create.NewFamilyInstance(XYZ.Zero, window, level, StructuralType.NonStructural);
+            var second = doc.Create.NewFamilyInstance(new XYZ(5, 0, 0), window, level, StructuralType.NonStructural);
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+
+            using (var browser = new ElementTypeBrowserControl1())
+            {
+                browser.Init(uiApp, new ElementId(BuiltInCategory.OST_Windows), new List<int> { first.Id.IntegerValue, second.Id.IntegerValue }, true);
+
+                Assert.Equal(first.Id, browser.DataTable.Rows.Cast<DataRow>().Single()["InstanceID"]);
             }
         }
     }

@@ -621,12 +621,16 @@ namespace BelveTra.Revit.Extentions.Common.Controls
                 Element el = CollectorUtils.GetElement(_uiApp.ActiveUIDocument.Document, eId);
                 // Each id must name a family instance, or the cast throws.
                 FamilyInstance selectedInstance = (FamilyInstance)el;
+                // A further instance of an already added family is skipped, so its family keeps
+                // the one entry of its first instance.
+                if (families.Any(f => f.Id == selectedInstance.Symbol.Family.Id))
+                {
+                    continue;
+                }
                 selectedInstances.Add(selectedInstance);
                 symbolNames.Add(selectedInstance.Symbol.Name);
                 families.Add(selectedInstance.Symbol.Family);
                 
-                // Each selected instance must come from a different family. A second instance of
-                // an already added family makes Add throw, and nothing in this method catches it.
                 symbolNameByFamily.Add(selectedInstance.Symbol.Family, selectedInstance.Symbol.Name);
             }
             int count = 0;
