@@ -13,8 +13,8 @@ using BelveTra.ElementUtils;
 namespace BelveTra.Revit.Extentions.Forms
 {
     /// <summary>
-    /// Filters a given set of element ids by type name. Matches are returned either as families or
-    /// as types, depending on the search mode chosen in the dialog.
+    /// Filters a given set of element ids by family name or by type name. Matches are returned
+    /// either as families or as types, depending on the search mode chosen in the dialog.
     /// </summary>
     public class MElementTypeSearchManager
     {
@@ -61,7 +61,7 @@ namespace BelveTra.Revit.Extentions.Forms
                             // Equals and DoesNotEqual compare the name case-sensitively; the other
                             // conditions lower-case both strings first. For example, "Wall"
                             // contains "wa", but "Wall" does not equal "wall".
-                            if (CompareType(SearchSettings.SearchText, type.Name, false, SearchSettings.SearchCondition))
+                            if (CompareType(SearchSettings.SearchText, type.FamilyName, false, SearchSettings.SearchCondition))
                             {
                                 // The input id is stored here, while type mode stores type.Id.
                                 // Both are ids of ElementType elements, so either set can be used

@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using Ac.Mui;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BelveTra.Revit.Extentions.Common.Controls;
+using BelveTra.Revit.Extentions.Forms;
 using Xunit;
 
 namespace BelveTra.Tests.RevitExtentions
@@ -60,6 +62,23 @@ namespace BelveTra.Tests.RevitExtentions
 
                 Assert.Equal(first.Id, browser.DataTable.Rows.Cast<DataRow>().Single()["InstanceID"]);
             }
+        }
+
+        [Fact]
+        public void TheFamilyNameSearchFindsTheTypesOfTheFamily()
+        {
+            var doc = ModelWithTwoDoorFamiliesAndAWindowFamily();
+            var types = new HashSet<ElementId>(doc.Elements.OfType<FamilySymbol>().Select(s => s.Id));
+            var request = new MSearchRequestManager
+            {
+                SearchType = Localization.GetString("comboBoxItemSearchControlSearchFamilyName"),
+                SearchCondition = Localization.GetString("comboBoxItemSearchContains"),
+                SearchText = "single"
+            };
+
+            var found = new MElementTypeSearchManager(types, request, new UIApplication { ActiveUIDocument = new UIDocument(doc) }, doc).Search();
+
+            Assert.Equal(new[] { "800x2100", "900x2100" }, found.Select(id => doc.GetElement(id).Name).OrderBy(n => n));
         }
     }
 }
