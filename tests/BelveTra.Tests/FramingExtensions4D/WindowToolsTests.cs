@@ -117,5 +117,34 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(new[] { 0.5, 2.5, 4.5 }.Select(z => Math.Round(b / 2 + z, 6)), details.Select(d => Math.Round(((LocationPoint)d.Location).Point.Z, 6)).OrderBy(z => z));
             }
         }
+
+        /// <summary>
+        /// cAddDetailsOnFace with the origin at the stud end nearer the pick: a stud picked near its
+        /// top gets its details from the top end down.
+        /// </summary>
+        [Fact]
+        public void DetailsStartFromTheStudEndNearerThePickedPoint()
+        {
+            using (var model = new FramedWallModel("Details from pick wall", 2))
+            {
+                var bracket = new FamilySymbol(new Family(model.Doc, "Bracket", BuiltInCategory.OST_StructConnections) { FamilyPlacementType = FamilyPlacementType.WorkPlaneBased }, "B1");
+                DefaultSettingsUtilities.ResetThenInitMaterialClassTypes(model.Doc);
+                var uiDoc = FramingToolsTests.Frame(model);
+                var settings = DetailOnVerticalConfig.Load(uiDoc);
+                settings.RP.ValueString = bracket.UniqueId;
+                settings.TotalAmount = 3;
+                settings.BottomStartOffset = 0.5;
+                settings.DistanceSpacing = 2;
+                settings.RpOriginPoint.ValueString = nameof(OriginPointType.StartEndPointCloserToPickedPoint);
+                var stud = FramingToolsTests.StudAt(model, 4);
+                double top = Axis(stud).GetEndPoint(1).Z;
+
+                new DetailOnVerticalConfigVm(settings).UpdateDefaultStudsSides();
+                new AdditionalDetailsCreatorSimple(model.Doc, settings, new XYZ(4, 0, top - 0.2)).Create(new List<FamilyInstance> { stud });
+
+                var details = model.Doc.Elements.OfType<FamilyInstance>().Where(f => f.Symbol == bracket).ToList();
+                Assert.Equal(new[] { 4.5, 2.5, 0.5 }.Select(z => Math.Round(top - z, 6)), details.Select(d => Math.Round(((LocationPoint)d.Location).Point.Z, 6)).OrderBy(z => z));
+            }
+        }
     }
 }

@@ -37,10 +37,11 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
         private XYZ _pickedPoint;
 
 
-        public AdditionalDetailsCreatorSimple(Document doc, DetailOnVerticalConfig configuration)
+        public AdditionalDetailsCreatorSimple(Document doc, DetailOnVerticalConfig configuration, XYZ pickedPoint = null)
         {
             _doc = doc;
             _configuration = configuration;
+            _pickedPoint = pickedPoint;
         }
 
 

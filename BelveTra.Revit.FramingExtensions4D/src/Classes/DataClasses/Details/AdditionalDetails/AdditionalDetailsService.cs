@@ -76,7 +76,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.Details.Additio
                     famsOnVerticalFace = new List<FamilyInstance>();
                     famsOnVerticalFace.Add(element);
 
-                    var detailsCreator = new AdditionalDetailsCreatorSimple(form.uiDoc.Document, form.C);
+                    var detailsCreator = new AdditionalDetailsCreatorSimple(form.uiDoc.Document, form.C, pickedPoint);
                     detailsCreator.Create(famsOnVerticalFace);
 
                     element = SelectStudOrPlate(out pickedPoint, form.uiDoc);
