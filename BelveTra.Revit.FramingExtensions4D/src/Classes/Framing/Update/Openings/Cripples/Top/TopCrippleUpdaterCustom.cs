@@ -210,6 +210,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Openings.Cri
 							// A line that fails the direction, header, overlap or length checks
 							// removes any member in this slot instead of leaving a stale one.
 							framingBeam?.RemoveAll(_doc);
+							familyInstance = null;
 						}
 						i++;
 						// Registering each placed member with the overlay manager lets later
