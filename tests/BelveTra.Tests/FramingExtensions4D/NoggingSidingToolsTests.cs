@@ -154,6 +154,28 @@ namespace BelveTra.Tests.FramingExtensions4D
             }
         }
 
+        /// <summary>
+        /// A vertical siding type with a minimum spacing: the rows are fitted to the wall, and the
+        /// frame keeps the row count its configuration gave.
+        /// </summary>
+        [Fact]
+        public void FittingTheSidingRowsToTheWallKeepsTheConfiguredRowCount()
+        {
+            using (var model = new FramedWallModel("Min spacing siding wall", 2))
+            {
+                model.Stud.AddParameter(new Parameter("Min Spacing", StorageType.Double, 3.0));
+                Save("Min spacing siding wall", ConfigurationType.VerticalSiding, c => c.VerticalNoggingsConfiguration.Noggings[0] = Row(model, StudType.VerticalNoggingStud, 1, 2),
+                    null, model.Wall.WallType, FrameLayerType.VerticalSiding);
+                var uiDoc = new UIDocument(model.Doc);
+                uiDoc.Selection.SetElementIds(new[] { model.Wall.Id });
+                new MultiHostFramingService(uiDoc).FrameLayers(FrameLayerType.VerticalSiding);
+
+                Assert.Equal(3, Members(model, Upright(0)).Count(new OnlyVerticalSidingSelectionFilter().AllowElement));
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+                Assert.Equal(2, Assert.Single(frame.VerticalNoggingManagers.Managers).Settings.Settings.Array1.Number);
+            }
+        }
+
         [Fact]
         public void TheSecondaryFramesStudsAreSpacedAgainFromAStudOfTheWallsMainFrame()
         {

@@ -579,6 +579,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                     double originalOffset = currentArray.Offset;
                     double originalArrayOffset = _currentArrayOffset;
                     double originalSpacing = currentArray.Spacing;
+                    int originalNumber = currentArray.Number;
                     if (isSiding)
                     {
                         currentArray.Offset = originalArrayOffset + _noggingHeight / 2;
@@ -614,6 +615,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
 
                     if (isSiding)
                     {
+                        currentArray.Number = originalNumber;
                         currentArray.Spacing = originalSpacing;
                         currentArray.Offset = originalOffset;
                         _currentArrayOffset = originalArrayOffset;
