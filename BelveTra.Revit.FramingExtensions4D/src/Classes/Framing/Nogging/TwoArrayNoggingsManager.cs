@@ -673,6 +673,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                 double originalArrayOffset = _currentArrayOffset;
                 double originalOffset = currentArray.Offset;
                 double originalSpacing = currentArray.Spacing;
+                int originalNumber = currentArray.Number;
                 // The first container keeps the numbers AddSequentaly gave. Each later one
                 // continues from the count so far, so numbers stay unique across containers. If
                 // the first container holds exactly one row, lastNumber stays 1 and the next
@@ -699,6 +700,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging
                     }
                     result.AddRange(containerNoggings);
                 }
+                currentArray.Number = originalNumber;
                 currentArray.Spacing = originalSpacing;
                 currentArray.Offset = originalOffset;
                 _currentArrayOffset = originalArrayOffset;
