@@ -9,6 +9,8 @@ using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.VM.Tabs;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop;
 using BelveTra.Revit.InsertExtensions;
 using BelveTra.Revit.InsertExtensions.Insertion;
+using BelveTra.Revit.InsertExtensions.Insertion.Validators;
+using BelveTra.Revit.InsertExtensions.Model.DTOs;
 using BelveTra.Revit.InsertExtensions.Searching.ElementSearchers;
 using Xunit;
 using Location = BelveTra.Revit.FramingExtensions4D.Forms.SmartDetails.WorkShop.Location;
@@ -258,6 +260,17 @@ namespace BelveTra.Tests.InsertExtensions
             var points = Points.GetPointsOnLine(host, new PointSideFaces(), true, 3, 0, 0, 0, LayoutDirection.StartEnd, null, ref locations);
 
             Assert.Equal(new[] { 0.0, 5, 10 }, points.Select(p => System.Math.Round(p.X, 6)).OrderBy(x => x));
+        }
+
+        /// <summary>No candidates left for a side of a 10 long wall: the side validator keeps none.</summary>
+        [Fact]
+        public void SideValidatorKeepsNoneOfNoCandidates()
+        {
+            var host = ElementHost.GetObjectHost(Wall(new Document(), XYZ.Zero, new XYZ(10, 0, 0)));
+
+            var valid = new OnSideValidator().GetValidInsertions(host, new PointSideFaces(), host.GetFacingOrientation(), new List<InsertInfo>());
+
+            Assert.Empty(valid);
         }
 
         /// <summary>Elements of the searched category whose boxes come within the search distance of the host:

@@ -100,7 +100,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Validators
 
         /// <summary>
         /// Keeps only the insertions nearest to the host side plane facing faceSearchingDirection.
-        /// Ties within the comparer tolerance are all kept. Min throws on an empty input.
+        /// Ties within the comparer tolerance are all kept. An empty input gives an empty result.
         /// </summary>
         public IEnumerable<InsertInfo> GetValidInsertions(ElementHostBase host, SDRule rule, XYZ faceSearchingDirection, IEnumerable<InsertInfo> insertInfos)
         {
@@ -109,7 +109,7 @@ namespace BelveTra.Revit.InsertExtensions.Insertion.Validators
             var iisWithDistances = insertInfos.Select(ii => new Tuple<InsertInfo,double>(ii, plane.DistanceTo(ii.InsertLocation)));
 
             // With distances of 0.0, 0.0 and 0.3, both zero-distance candidates survive.
-            var minDistance = iisWithDistances.Min(ii=>ii.Item2);
+            var minDistance = iisWithDistances.Select(ii => ii.Item2).DefaultIfEmpty().Min();
 
             return iisWithDistances
                 .Where(ii => numEqualityComparer.Equals(ii.Item2, minDistance))
