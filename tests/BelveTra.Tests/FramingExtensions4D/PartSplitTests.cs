@@ -154,5 +154,28 @@ namespace BelveTra.Tests.FramingExtensions4D
 
             Assert.True(merging.Wait(10000));
         }
+
+        /// <summary>
+        /// A 4 ft square piece in the corner of an 8 ft square board of 4 ft sheets, split off by a line down
+        /// from the corner it shares with the rest and a line across to that corner: both lines come back.
+        /// </summary>
+        [Fact]
+        public void TwoSplitLinesMeetingAtTheStartOfOneBothComeBack()
+        {
+            var fv = new FrameVectors { LeftToRight = XYZ.BasisX, BottomToTop = XYZ.BasisZ, Normal = XYZ.BasisY.Negate() };
+            Func<double, double, double, double, Line> line = (x0, z0, x1, z1) => Line.CreateBound(new XYZ(x0, 0, z0), new XYZ(x1, 0, z1));
+            var down = new SplittingCurve(line(4, 4, 4, 0), "Down");
+            var across = new SplittingCurve(line(0, 4, 4, 4), "Across");
+
+            var square = new ProfileCurveModel(new List<Curve> { line(0, 0, 4, 0) }, new List<Curve> { line(0, 0, 0, 4) }, new List<Curve> { line(4, 0, 4, 4) }, new List<Curve> { line(0, 4, 4, 4) });
+            var rest = new ProfileCurveModel(new List<Curve> { line(4, 0, 8, 0), line(0, 4, 4, 4) }, new List<Curve> { line(4, 0, 4, 4), line(0, 4, 0, 8) }, new List<Curve> { line(8, 0, 8, 8) }, new List<Curve> { line(0, 8, 8, 8) });
+            var pieces = new List<ProfileInfo> { new ProfileInfo(square, 4, 4, 1, fv), new ProfileInfo(rest, 8, 8, 2, fv) };
+
+            var lines = new ProfileMerger().Merge(null, pieces, new SheetDimensions { Width = 4, Length = 4 }, fv, PartMergeType.HorizontallyOnly,
+                new List<SplittingCurve> { down, across }, false);
+
+            Func<Curve, string> ends = c => string.Join(" ", new[] { c.GetEndPoint(0), c.GetEndPoint(1) }.Select(p => $"{Math.Round(p.X, 6)},{Math.Round(p.Z, 6)}").OrderBy(p => p));
+            Assert.Equal(new[] { "0,4 4,4", "4,0 4,4" }, lines.Select(x => ends(x.SplitCurve)).OrderBy(x => x));
+        }
     }
 }

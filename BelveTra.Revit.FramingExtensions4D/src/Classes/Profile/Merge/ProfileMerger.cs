@@ -116,12 +116,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Profile.Merge
                 foreach (var divisionCurve in divisionCurves)
                 {
                     // A joined curve keeps the tag of every division curve whose start point
-                    // matches one of its ends; the cast assumes division curves are lines.
+                    // matches one of its ends; the cast assumes division curves are lines. Each
+                    // match gets its own copy, so a division curve whose start two joined curves
+                    // share (a corner) keeps both.
                     if (PointUtils.IsTwoPointsEqual((divisionCurve.SplitCurve as Line).GetEndPoint(0), splittingCurve.GetEndPoint(0)) ||
                         PointUtils.IsTwoPointsEqual((divisionCurve.SplitCurve as Line).GetEndPoint(0), splittingCurve.GetEndPoint(1)))
                     {
-                        divisionCurve.SplitCurve = splittingCurve;
-                        divisionCurvesL.Add(divisionCurve);
+                        var joinedCurve = divisionCurve.CloneSplittingCurve();
+                        joinedCurve.SplitCurve = splittingCurve;
+                        divisionCurvesL.Add(joinedCurve);
                         found = true;
                     }
                 }
