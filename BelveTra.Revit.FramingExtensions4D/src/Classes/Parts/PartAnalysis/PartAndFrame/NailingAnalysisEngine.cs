@@ -397,7 +397,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                                                         {
                                                             // When no line runs along the edge, a new line is
                                                             // cut from the beam curve inside the edge strip. It
-                                                            // is added at the front of the list and then moved.
+                                                            // is added at the front of the list, with its copy at
+                                                            // the front of the originals, and then moved.
                                                             var curvesOnRegionSolid = di.NailingSource.ClipElementCurveToSolids(partEdge.EdgeSolid);
                                                             if (curvesOnRegionSolid != null)
                                                             {
@@ -406,6 +407,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Parts.PartAnalysis.PartAndF
                                                                 var point2 = ProjectionUtils.PointProjectionOnPlane(facePlane, curvesOnRegionSolid.GetEndPoint(0));
                                                                 var pushVec = vectorFrompartEdgeToInsidePart * PointUtils.GetDistanceInVerctorWithSign(point2, point, vectorFrompartEdgeToInsidePart);
                                                                 di.NailingSource.NailingCurves.Insert(0, curvesOnRegionSolid);
+                                                                di.NailingSource.NailingCurvesOriginal.Insert(0, curvesOnRegionSolid.Clone());
                                                                 MoveLineParallelToBeam(di.NailingSource, 0, pushVec, partInfo);
                                                                 di.NailingSource.EdgeInfo = partEdge;
                                                             }
