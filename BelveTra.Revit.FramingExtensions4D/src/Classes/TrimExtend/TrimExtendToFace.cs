@@ -125,12 +125,12 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.TrimExtend
                         SetStudSlopes(facePlane, extendElementFacing, extendElement, extendLine.Direction,
                             endPointExtended);
                     }
-
-                    // In this branch the in-plane cutting slope at the start is set only for
-                    // non-steel members, while the end branch below sets it for both kinds.
-                    extendElement.SetStartSlopeCuttingElementInBPlane(-AngleUtils
-                        .GetMinSlopeWithSignToCutPlane(extendLine.Direction, facePlane.Normal, extendElementFacing));
                 }
+
+                // The in-plane cutting slope at the start is set for both kinds, as the end branch
+                // below sets it at the end.
+                extendElement.SetStartSlopeCuttingElementInBPlane(-AngleUtils
+                    .GetMinSlopeWithSignToCutPlane(extendLine.Direction, facePlane.Normal, extendElementFacing));
             }
             else
             {
