@@ -451,11 +451,10 @@ namespace BelveTra.Revit.SmartAssemblies.SmartDimensions
                         smartDetailsDimensions.Add(dimInfo);
                     }
 
-                    // The placeholder entry is removed only when it is not the first entry. For
-                    // [A, P, B] with P at index 1, the result is [A, d1, d2, B]. For [P, B], P
-                    // stays and the result is [d1, d2, P, B]. When the index is Count, the
-                    // dimensions are appended.
-                    if (index != 0 && index != smartAssembliesDimensionsOnSomeSide.Count)
+                    // The placeholder entry is replaced by the dimensions. For [A, P, B] with P at
+                    // index 1, the result is [A, d1, d2, B], and for [P, B] it is [d1, d2, B].
+                    // When the index is Count, the dimensions are appended.
+                    if (index != smartAssembliesDimensionsOnSomeSide.Count)
                     {
                         smartAssembliesDimensionsOnSomeSide.RemoveAt(index);
                     }

@@ -11,7 +11,9 @@ using BelveTra.Revit.FramingDimensioning.DataAccess.DimensionRepositories;
 using BelveTra.Revit.FramingDimensioning.DataAccess.Repositories;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop;
 using BelveTra.Revit.FramingExtensions4D.Forms.SmartAssemblies.DimensioningConfig;
+using BelveTra.Revit.SmartAssemblies.SmartDimensions;
 using BelveTra.Revit.SmartAssemblies.TMP;
+using BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem;
 using BelveTra.Revit.SmartAssemblies.TMP.DimensionSystem.Config;
 using BelveTra.Revit.FramingExtensions4D.Classes.Assembly.Utils;
 using BelveTra.Revit.FramingExtensions4D.Classes.WorkShop.Managers.xx;
@@ -20,6 +22,7 @@ using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using BelveTra.Tests.FramingExtensions4D;
 using Autodesk.Revit.UI;
 using BelveTra.ElementUtils;
+using BelveTra.WorkshopDrawings.TextNote;
 using Xunit;
 
 namespace BelveTra.Tests.SmartAssemblies
@@ -78,6 +81,21 @@ namespace BelveTra.Tests.SmartAssemblies
         }
 
         private static bool Along(Dimension d, XYZ direction) => ((Line)d.Curve).Direction.CrossProduct(direction).IsZeroLength();
+
+        /// <summary>A top row whose smart dimensions slot comes first and which gets no smart dimension: the slot is
+        /// taken out and the wall's width dimension after it stays.</summary>
+        [Fact]
+        public void ASlotFirstInItsRowIsTakenOutWhenItsDimensionsGoIn()
+        {
+            var slot = new DimensionInfo(null, DimensioningType.SmartDimensions, new List<Element>(), PositionType.None);
+            var width = new DimensionInfo(null, DimensioningType.MainElement, new List<Element>(), PositionType.Top);
+            var top = new List<DimensionInfo> { slot, width };
+
+            Assert.True(SmartAssembliesToSmartDimensionsHellper.ReplacePlaceHolderWithDimensions(top, x => x.Dimension == null && x.Position == PositionType.None,
+                new List<Tuple<Dimension, DimensionMeasure>>(), DimensioningType.SmartDimensions, PositionType.Top, null, null));
+
+            Assert.Equal(new[] { width }, top);
+        }
 
         [Fact]
         public void TheSectionOfAWallWithASteelMemberIsDimensionedAroundIt()
