@@ -427,7 +427,8 @@ namespace BelveTra.Revit.SortAndCope.ExternalCommands
 								double angle2 = BelveTra.ElementUtils.BeamUtils.Angle(oMainBeam2, eBeam);
 								if (angle2 > Math.PI / 2) { angle2 = Math.PI - angle2; }
 								double h22 = BelveTra.ElementUtils.BeamUtils.GetBeamBTransformed(eBeam);
-								ext2 = h1half / Math.Sin(angle2) + (h22 / 2) / SortAndCope.Core.Core.Tangent(angle2);
+								double h2half = BelveTra.ElementUtils.BeamUtils.GetBeamBTransformed(oMainBeam2) / 2;
+								ext2 = h2half / Math.Sin(angle2) + (h22 / 2) / SortAndCope.Core.Core.Tangent(angle2);
 
 								double ExtStart = 0; double ExtEnd = 0;
 

@@ -171,6 +171,20 @@ namespace BelveTra.Tests.SortAndCope
         }
 
         [Fact]
+        public void BeamBetweenTwoMainBeamsIsCopedAtBothEndsInTheBeamsOwnDocument()
+        {
+            var wide = Type("Timber", "90x300", BuiltInCategory.OST_StructuralFraming, 2 * B);
+            FamilyInstance main1 = Beam(0, 0, 10, 0), main2 = Member(wide, new XYZ(0, 5, 3), new XYZ(10, 5, 3)), between = Beam(4, 0, 4, 5);
+
+            ExternalCommandCopingBetween.MakeCopingEPP(main1, main2, 10 * Mm);
+
+            Assert.True(Coped(between, main1, main2));
+            // The end at the wide main beam takes that beam's half width.
+            Assert.Equal(-B, Get(between, BuiltInParameter.STRUCTURAL_BEAM_END0_EXTENSION), 9);
+            Assert.Equal(-1.5 * B, Get(between, BuiltInParameter.STRUCTURAL_BEAM_END1_EXTENSION), 9);
+        }
+
+        [Fact]
         public void FirstPickedBeamIsCopedWithTheSecondAndGetsTheDistance()
         {
             FamilyInstance main = Beam(0, 0, 10, 0), joist = Beam(4, 6, 4, 0);
