@@ -457,22 +457,21 @@ namespace BelveTra.Geometry
         }
 
         /// <summary>
-        /// Vectors whose Z is about 1 are treated as vertical and give 0; the test assumes unit
-        /// length, so unnormalized input may not be caught.
+        /// Vectors whose normalized Z is about 1 or -1 are treated as vertical and give 0.
         /// </summary>
         public static double HorAngleOnPlane(XYZ vectorFrom, XYZ vectorTo, XYZ normal, XYZ point = null, Document oDocument = null)
         {
-            if (Math.Abs(vectorFrom.Z - 1) < 0.01)
+            XYZ vector1 = vectorFrom.Normalize();
+            XYZ vector2 = vectorTo.Normalize();
+            if (Math.Abs(Math.Abs(vector1.Z) - 1) < 0.01)
             {
                 return 0;
             }
-            else if (Math.Abs(vectorTo.Z - 1) < 0.01)
+            else if (Math.Abs(Math.Abs(vector2.Z) - 1) < 0.01)
             {
                 return 0;
             }
 
-            XYZ vector1 = vectorFrom.Normalize();
-            XYZ vector2 = vectorTo.Normalize();
             XYZ normDir = normal.Normalize();
 
             var angle = vector1.AngleOnPlaneTo(vector2, normDir);

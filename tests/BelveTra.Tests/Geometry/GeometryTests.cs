@@ -109,6 +109,14 @@ namespace BelveTra.Tests.Geometry
         }
 
         [Fact]
+        public void AJointWithANearlyPlumbLineHasNoHorizontalAngle()
+        {
+            var horizontal = Line.CreateBound(P(0, 0), P(1, 0));
+            Assert.Equal(0, AngleUtils.ConnectedLinesHorAngle(horizontal, Line.CreateBound(P(0, 0), P(0, 0.05, 3))));
+            Assert.Equal(0, AngleUtils.ConnectedLinesHorAngle(horizontal, Line.CreateBound(P(0, 0), P(0, 0.05, -3))));
+        }
+
+        [Fact]
         public void DiamondCentreIsInsideAndParallelLinesKeepTheirGap()
         {
             var diamond = new GeometryPolygon(new List<Curve> { Line.CreateBound(P(0, -1), P(1, 0)), Line.CreateBound(P(1, 0), P(0, 1)),
