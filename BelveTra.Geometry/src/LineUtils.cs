@@ -982,8 +982,9 @@ namespace BelveTra.Geometry
         #region Common Lines
         /// <summary>
         /// Returns the part shared by both lines along left's direction. Right is projected onto
-        /// left's plane, and the later start and the earlier end are kept. When the ordering does
-        /// not match left's direction there is no overlap, and the result is null.
+        /// left's plane and turned to run along left, and the later start and the earlier end are
+        /// kept. When the ordering does not match left's direction there is no overlap, and the
+        /// result is null.
         /// </summary>
         public static Line GetCommonLine(Line left, Line right, XYZ linesLiesOnPlaneNormal, XYZ resultLiesOnPlaneNormal, bool getCommonLineOnLeftOneNotInMiddle = false)
         {
@@ -994,7 +995,7 @@ namespace BelveTra.Geometry
                     var point1 = CurveUtils.GetEndPoint(left, 0);
                     var plane = PlaneUtils.NewPlane(linesLiesOnPlaneNormal, point1);
 
-                    right = ProjectionUtils.LineProjectationOnPlane(plane, right);
+                    right = (Line)CurveUtils.MakeCurveGoDirection(ProjectionUtils.LineProjectationOnPlane(plane, right), VectorUtils.GetVectorOfCurve(left));
 
                     var point2 = CurveUtils.GetEndPoint(left, 1);
                     var point3 = CurveUtils.GetEndPoint(right, 0);
@@ -1051,7 +1052,7 @@ namespace BelveTra.Geometry
                 var point1 = CurveUtils.GetEndPoint(left, 0);
                 var plane = PlaneUtils.NewPlane(linesLiesOnPlaneNormal, point1);
 
-                right = ProjectionUtils.LineProjectationOnPlane(plane, right);
+                right = (Line)CurveUtils.MakeCurveGoDirection(ProjectionUtils.LineProjectationOnPlane(plane, right), leftVector);
 
                 var point2 = CurveUtils.GetEndPoint(left, 1);
                 var point3 = CurveUtils.GetEndPoint(right, 0);

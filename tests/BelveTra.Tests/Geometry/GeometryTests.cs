@@ -117,6 +117,13 @@ namespace BelveTra.Tests.Geometry
         }
 
         [Fact]
+        public void LinesRunningOppositeWaysShareTheirOverlap()
+        {
+            var common = LineUtils.GetCommonLine(Line.CreateBound(P(0, 0), P(0, 10)), Line.CreateBound(P(1, 8), P(1, 2)), XYZ.BasisZ, XYZ.BasisX);
+            Assert.True(common.GetEndPoint(0).IsAlmostEqualTo(P(0.5, 2)) && common.GetEndPoint(1).IsAlmostEqualTo(P(0.5, 8)));
+        }
+
+        [Fact]
         public void DiamondCentreIsInsideAndParallelLinesKeepTheirGap()
         {
             var diamond = new GeometryPolygon(new List<Curve> { Line.CreateBound(P(0, -1), P(1, 0)), Line.CreateBound(P(1, 0), P(0, 1)),
