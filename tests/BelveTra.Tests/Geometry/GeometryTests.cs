@@ -124,6 +124,13 @@ namespace BelveTra.Tests.Geometry
         }
 
         [Fact]
+        public void ConvexHullOfASquareUnderAUnitKeepsItsCorners()
+        {
+            var hull = BelveTra.Geometry.Polygons.Polygons.PolygonXYZ.MakeConvexHull(new List<XYZ> { P(0, 0), P(0.5, 0), P(0.5, 0.5), P(0, 0.5), P(0.25, 0.25) });
+            Assert.Equal(new[] { P(0, 0), P(0.5, 0), P(0.5, 0.5), P(0, 0.5) }.Select(p => p.ToString()), hull.Select(p => p.ToString()));
+        }
+
+        [Fact]
         public void DiamondCentreIsInsideAndParallelLinesKeepTheirGap()
         {
             var diamond = new GeometryPolygon(new List<Curve> { Line.CreateBound(P(0, -1), P(1, 0)), Line.CreateBound(P(1, 0), P(0, 1)),

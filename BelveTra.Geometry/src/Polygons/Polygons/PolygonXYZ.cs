@@ -584,10 +584,8 @@ namespace BelveTra.Geometry.Polygons.Polygons
             for (; ; )
             {
                 //getting the topnode off the list;
-                int tx = (int)hull[hull.Count - 1].X;
-                // Angles use coordinates truncated to int, so the wrap works on a unit grid: (2.9,
-                // 0.4) and (2.1, 0.9) both act as (2, 0).
-                int ty = (int)hull[hull.Count - 1].Y;
+                double tx = hull[hull.Count - 1].X;
+                double ty = hull[hull.Count - 1].Y;
 
                 // start with the first node as the endpoint of the vector
                 firstPt = points[0];
@@ -598,7 +596,7 @@ namespace BelveTra.Geometry.Polygons.Polygons
                 // never picked. Every other direction scores under 360.
                 foreach (XYZ pt in points)
                 {
-                    float angle = AngleValue(tx, ty, (int)pt.X, (int)pt.Y);
+                    float angle = AngleValue(tx, ty, pt.X, pt.Y);
                     // Only directions at or past the previous sweep angle qualify, which keeps the
                     // wrap turning one way.
                     if (angle >= sweepAngle && smallestangle > angle)
@@ -610,7 +608,7 @@ namespace BelveTra.Geometry.Polygons.Polygons
                 }
 
                 // get the startnode value in relation to the last line
-                float first = AngleValue(tx, ty, (int)hull[0].X, (int)hull[0].Y);
+                float first = AngleValue(tx, ty, hull[0].X, hull[0].Y);
 
                 // determine if this is the current lowest.
                 if (first >= sweepAngle && smallestangle >= first)
@@ -732,11 +730,11 @@ namespace BelveTra.Geometry.Polygons.Polygons
         /// <param name="x2">Значения координат второй точки</param>
         /// <param name="y2">Значения координат второй точки</param>
         /// <returns>Угол</returns>
-        private static float AngleValue(int x1, int y1, int x2, int y2)
+        private static float AngleValue(double x1, double y1, double x2, double y2)
         {
-            float t1 = (float)x2 - x1;
+            float t1 = (float)(x2 - x1);
             float t3 = Math.Abs(t1);
-            float t2 = (float)y2 - y1;
+            float t2 = (float)(y2 - y1);
             float t4 = Math.Abs(t2);
 
             // This is a diamond pseudo-angle: p = dy / (|dx| + |dy|) is mapped to [0, 4) and
