@@ -168,6 +168,19 @@ namespace BelveTra.Tests.FramingExtensions4D
                 Assert.Equal(0, stud.LookupParameter(GLOBAL_PARAMETERS.SLOPE_START).AsDouble(), 9);
             }
         }
+
+        [Fact]
+        public void TheFirstBottomPlateIsTaggedRowOneAsTheFirstTopPlateIs()
+        {
+            using (var model = new FramedWallModel("Row tag wall", 2))
+            {
+                new MultiHostFramingService(new UIDocument(model.Doc)).FrameHostObjects(new List<FramingHost> { new FramingHost(model.Wall) }, FrameLayerType.Frame);
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+
+                Assert.Equal("Row1", frame.GetTopPlateSegments().SelectMany(s => s.ProfileCurve.FramingBeamsMngr.FramingBeams).First().Tag);
+                Assert.Equal("Row1", frame.GetBottomPlateSegments(true).SelectMany(s => s.ProfileCurve.FramingBeamsMngr.FramingBeams).First().Tag);
+            }
+        }
     }
 
     public class StudSpacingTests

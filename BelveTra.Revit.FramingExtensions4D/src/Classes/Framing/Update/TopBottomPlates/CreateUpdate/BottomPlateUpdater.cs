@@ -86,10 +86,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.TopBottomPla
                     foreach (var item in itemToPlace)
                     {
                         Curve insertCurve = GetInsertCurveFromUnOffsetProfile(segment, originalUnOffsetCurve, offsetTranslation, item);
-                        // Arguments are evaluated left to right, so beamIndex receives the
-                        // pre-increment value and rowNumber the incremented one. For the first
-                        // item that gives index 0 and row 1.
-                        UpdateCustomInner(segment, insertCurve, beamIndex++, beamIndex, item, offsetTranslation);
+                        // Both receive the pre-increment value, as in the top plates: for the
+                        // first item index 0 and row 0, which the tag code writes as "Row1".
+                        UpdateCustomInner(segment, insertCurve, beamIndex, beamIndex++, item, offsetTranslation);
                     }
                 }
                 else
