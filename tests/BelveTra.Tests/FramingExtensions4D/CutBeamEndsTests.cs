@@ -3,8 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BelveTra.ElementExtentions.StorageClasses.CNC;
+using BelveTra.Revit.FramingExtensions4D;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses;
+using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewModel.Noggings;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Cut;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut;
+using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Xunit;
 
@@ -94,6 +100,35 @@ namespace BelveTra.Tests.FramingExtensions4D
 
                 Assert.All(plates, p => Assert.Equal(new[] { stud.Id }, SolidSolidCutUtils.GetCuttingSolids(p)));
                 Assert.Empty(SolidSolidCutUtils.GetCuttingSolids(stud).Where(i => members.Any(m => m.Id == i)));
+            }
+        }
+
+        [Fact]
+        public void ABottomPlateCuttingAStudWithSeparateEndCutsRecordsTheInverseOnTheStudsStart()
+        {
+            using (var model = new FramedWallModel("Cut wall", 1.5))
+            {
+                var members = FrameWithMemberBodies(model);
+                var frame = Assert.Single(TotalFrameUtils.GetTotalFramesFromElement(new FramingHost(model.Wall)));
+                var stud = members.Single(f => Math.Abs(Axis(f).GetEndPoint(0).X - 3.5) < 1e-9);
+                var bottomPlate = members.OrderBy(f => Axis(f).GetEndPoint(0).Z).First(f => Math.Abs(Axis(f).GetEndPoint(0).Z - Axis(f).GetEndPoint(1).Z) < 1e-9);
+                // The stud's start stands on the bottom plate; its inverse switches, both off.
+                Assert.True(Axis(stud).GetEndPoint(0).Z < Axis(stud).GetEndPoint(1).Z);
+                stud.AddParameter(new Parameter(CncConnectionInverse.InverseStartConnection, StorageType.Integer, 0));
+                stud.AddParameter(new Parameter(CncConnectionInverse.InverseEndConnection, StorageType.Integer, 0));
+                GLOBAL_STATE.WPT = WallPlusType.Steel;
+                GLOBAL_SETTINGS.AllowSeparateCutsOnEnd = true;
+                try
+                {
+                    PlateCutterFactory.Create(BridgingCutType.BridgingElementCutsOtherElements, StudType.BottomStud, frame).Cut(bottomPlate, new[] { stud });
+                }
+                finally
+                {
+                    GLOBAL_SETTINGS.AllowSeparateCutsOnEnd = false;
+                }
+
+                Assert.Equal(1, stud.LookupParameter(CncConnectionInverse.InverseStartConnection).AsInteger());
+                Assert.Equal(0, stud.LookupParameter(CncConnectionInverse.InverseEndConnection).AsInteger());
             }
         }
     }

@@ -77,7 +77,7 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut
 
                 // A bottom plate meets studs at the stud start and a top plate at the stud end.
                 // This end is the one the stud commands are recorded on.
-                EndPointType cutEndPoint = plateType == StudType.BottomPlate
+                EndPointType cutEndPoint = plateType == StudType.BottomStud
                     ? EndPointType.Start
                     : EndPointType.End;
 
