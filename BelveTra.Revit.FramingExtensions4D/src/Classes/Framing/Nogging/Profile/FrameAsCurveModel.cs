@@ -986,11 +986,15 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
 
                 var allVerticalOpeningBounds = new List<VerticalOpeningNoggingBounds>();
 
+                // A triangular opening sets the flag for itself only, so it is set back after each.
+                var dontAddVirtualSegmentWhenOpeningHasNoKingOrTrimmers = _dontAddVirtualSegmentWhenOpeningHasNoKingOrTrimmers;
+
                 foreach (FrameOpening fOpening in _frame.FrameOpenings)
                 {
                     // The mode is threaded through each opening, so one opening can switch later
                     // openings to Long. Line 994 restores it for the cripple and trimmer pass.
                     applyBridging = this.AddOpeningVerticalsKingOrTrimmer(applyBridging, fOpening, out List<VerticalOpeningNoggingBounds> verticalBounds);
+                    _dontAddVirtualSegmentWhenOpeningHasNoKingOrTrimmers = dontAddVirtualSegmentWhenOpeningHasNoKingOrTrimmers;
 
                     // Without join mode, each opening gets its own boxes and bounds right away.
                     // With join mode, the bounds are collected and handled once after the loop.
@@ -1161,10 +1165,8 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Nogging.Profile
 
                 if (_dontAddVirtualSegmentWhenOpeningHasNoKingOrTrimmers == false)
                 {
-                    // This flag is a field and is never reset inside this method, so once any
-                    // single opening with a triangular profile sets it, every later opening in the
-                    // loop also skips its virtual segment. The joined-opening path and the block
-                    // at line 1326 read the field directly and see this carried-over value too.
+                    // A triangular profile sets the field for this opening; the opening loop in
+                    // AddOpeningVerticals sets it back before the next opening.
                     _dontAddVirtualSegmentWhenOpeningHasNoKingOrTrimmers = fOpening?.OpeningInfo?.ProfileOfOpening?.IsTriangle() == true;
                 }
 
