@@ -10,6 +10,7 @@ using BelveTra.Revit.FramingExtensions4D.Classes.DataClasses.DefaultConfig.ViewM
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.FramingServices.Cut;
 using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut;
+using BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.Cutters;
 using BelveTra.Revit.FramingExtensions4D.Classes.Mark;
 using BelveTra.Revit.FramingExtensions4D.Frame.Layers;
 using Xunit;
@@ -121,14 +122,20 @@ namespace BelveTra.Tests.FramingExtensions4D
                 try
                 {
                     PlateCutterFactory.Create(BridgingCutType.BridgingElementCutsOtherElements, StudType.BottomStud, frame).Cut(bottomPlate, new[] { stud });
+                    Assert.Equal(1, stud.LookupParameter(CncConnectionInverse.InverseStartConnection).AsInteger());
+                    Assert.Equal(0, stud.LookupParameter(CncConnectionInverse.InverseEndConnection).AsInteger());
+
+                    // Uncutting the bottom plate clears the start again and leaves a top plate's end.
+                    stud.LookupParameter(CncConnectionInverse.InverseEndConnection).Set(1);
+                    new BeamsUnCuterWithCNCInverse(StudType.BottomStud, frame, EndPointType.Both).Cut(bottomPlate, new[] { stud });
+                    Assert.Equal(0, stud.LookupParameter(CncConnectionInverse.InverseStartConnection).AsInteger());
+                    Assert.Equal(1, stud.LookupParameter(CncConnectionInverse.InverseEndConnection).AsInteger());
                 }
                 finally
                 {
                     GLOBAL_SETTINGS.AllowSeparateCutsOnEnd = false;
+                    GLOBAL_STATE.WPT = WallPlusType.WoodAndSteel;
                 }
-
-                Assert.Equal(1, stud.LookupParameter(CncConnectionInverse.InverseStartConnection).AsInteger());
-                Assert.Equal(0, stud.LookupParameter(CncConnectionInverse.InverseEndConnection).AsInteger());
             }
         }
     }

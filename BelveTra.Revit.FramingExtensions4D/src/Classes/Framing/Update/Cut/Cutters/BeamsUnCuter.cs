@@ -63,8 +63,9 @@ namespace BelveTra.Revit.FramingExtensions4D.Classes.Framing.Update.Cut.Cutters
 
         public static EndPointType GetCutEndPoint (StudType plateType)
         {
-            // Top plates give Start, and every other type, including bottom plates, gives End.
-            return plateType == StudType.TopStud ? EndPointType.Start : EndPointType.End;
+            // Bottom plates give Start, where they meet the studs, as in PlateCutterFactory, and every
+            // other type, including top plates, gives End.
+            return plateType == StudType.BottomStud ? EndPointType.Start : EndPointType.End;
         }
 
         public bool Cut<T>(T beam, IEnumerable<T> allVertical) where T : Element
