@@ -219,20 +219,20 @@ namespace BelveTra.Revit.Extentions.VB
         private void SetDefaultNames(Document doc)
         {
 
-            // Imperial documents get the "M_" family names and metric ones the "I_" names, as
-            // written. Other unit systems leave the static names unchanged.
+            // Imperial documents get the "I_" family names and metric ones the "M_" names. Other
+            // unit systems leave the static names unchanged.
             switch (doc.DisplayUnitSystem)
             {
                 case DisplayUnit.IMPERIAL:
                     {
-                        LegendFamilyNameShort = "M_SM_Legend Parameter Text";
-                        LegendDetailItemName = "M_SM_Legend Component Dimension";
+                        LegendFamilyNameShort = "I_SM_Legend Parameter Text";
+                        LegendDetailItemName = "I_SM_Legend Component Dimension";
                     }
                     break;
                 case DisplayUnit.METRIC:
                     {
-                        LegendFamilyNameShort = "I_SM_Legend Parameter Text";
-                        LegendDetailItemName = "I_SM_Legend Component Dimension";
+                        LegendFamilyNameShort = "M_SM_Legend Parameter Text";
+                        LegendDetailItemName = "M_SM_Legend Component Dimension";
                     }
                     break;
             }

@@ -30,7 +30,8 @@ namespace BelveTra.Tests.RevitExtentionsVB
                 doc.Create.NewFamilyInstance(XYZ.Zero, type, level, StructuralType.NonStructural);
             }
             var view = ViewDrafting.Create(doc, new ViewFamilyType(doc, ViewFamily.Drafting).Id);
-            var textType = new AnnotationSymbolType(new Family(doc, "I_SM_Legend Parameter Text", BuiltInCategory.OST_GenericAnnotation), "I_SM_Legend Parameter Text");
+            // A metric document's legend text is an "M_" family.
+            var textType = new AnnotationSymbolType(new Family(doc, "M_SM_Legend Parameter Text", BuiltInCategory.OST_GenericAnnotation), "M_SM_Legend Parameter Text");
             textType.AddParameter(new Parameter(BuiltInParameter.ALL_MODEL_TYPE_NAME, "Type Name", StorageType.String, textType.Name));
             var text = doc.Create.NewFamilyInstance(new XYZ(0.5, -0.5, 0), textType, view);
             text.AddParameter(new Parameter(BuiltInParameter.SYMBOL_ID_PARAM, "Type", StorageType.ElementId, textType.Id));
