@@ -1280,7 +1280,7 @@ namespace BelveTra.ElementUtils
                 XYZ vectorPoint;
                 // One unit here is one internal Revit length unit, which is one foot.
                 vectorPoint = point + vector * 1;
-                SpatialElement spatialElementAtPointA = GetSpatialElementAtPoint(spatialElement.Document, vectorPoint, false);
+                SpatialElement spatialElementAtPointA = GetSpatialElementAtPoint(spatialElement.Document, vectorPoint, spatialElement is Room);
                 if (spatialElementAtPointA != null)
                 {
                     if (spatialElementAtPointA.UniqueId == spatialElement.UniqueId)
@@ -1290,7 +1290,7 @@ namespace BelveTra.ElementUtils
                     }
                 }
                 vectorPoint = point + vector * -1;
-                SpatialElement spatialElementAtPointB = GetSpatialElementAtPoint(spatialElement.Document, vectorPoint, false);
+                SpatialElement spatialElementAtPointB = GetSpatialElementAtPoint(spatialElement.Document, vectorPoint, spatialElement is Room);
                 if (spatialElementAtPointB != null)
                 {
                     if (spatialElementAtPointB.UniqueId == spatialElement.UniqueId)
@@ -1333,10 +1333,9 @@ namespace BelveTra.ElementUtils
                 {
                     roomRet = rooms.FirstOrDefault();
                 }
-                // When roomFirst is set, the room result is returned even if it is null, so a
-                // space alone is never returned in that mode. Without roomFirst, a single room
-                // still takes priority over a space.
-                if (roomFirst || roomRet != null)
+                // With roomFirst, a room wins when present. Otherwise the space wins, and the room
+                // is used only when there is no space.
+                if (roomFirst && roomRet != null)
                 {
                     return roomRet;
                 }

@@ -89,6 +89,22 @@ namespace BelveTra.Tests.ElementUtils
         }
 
         [Fact]
+        public void AtAPointTheRoomWinsOnlyWhenAskedFirstElseTheSpaceAndEachFindsTheWayIntoItself()
+        {
+            var (doc, _, _) = Model();
+            var corners = new[] { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(10, 8, 0), new XYZ(0, 8, 0) };
+            var loop = Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 4])).ToList();
+            var space = new Autodesk.Revit.DB.Mechanical.Space(doc, loop, 0, 9);
+            Assert.Same(space, SpatialElementUtils.GetSpatialElementAtPoint(doc, new XYZ(5, 4, 1), true));
+
+            var room = new Room(doc, loop, 0, 9);
+            Assert.Same(room, SpatialElementUtils.GetSpatialElementAtPoint(doc, new XYZ(5, 4, 1), true));
+            Assert.Same(space, SpatialElementUtils.GetSpatialElementAtPoint(doc, new XYZ(5, 4, 1), false));
+            Assert.True(SpatialElementUtils.GetVector2SpaceElement(room, new XYZ(5, 0, 1), XYZ.BasisY.Negate()).IsAlmostEqualTo(XYZ.BasisY));
+            Assert.True(SpatialElementUtils.GetVector2SpaceElement(space, new XYZ(5, 0, 1), XYZ.BasisY.Negate()).IsAlmostEqualTo(XYZ.BasisY));
+        }
+
+        [Fact]
         public void AnOpeningCutByCurvesInAWallIsAsHighAsItsCurvesRise()
         {
             var (doc, _, level) = Model();
