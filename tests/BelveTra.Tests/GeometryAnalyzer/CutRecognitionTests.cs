@@ -9,6 +9,11 @@ using BelveTra.ElementUtils.CreateElementUtils;
 using BelveTra.GeometryAnalyzer.Enums;
 using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations.BeamParsers;
 using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.CutTypes;
+using BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseShoulderCuts;
+using BelveTra.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
+using BelveTra.GeometryAnalyzer.Models;
+using BelveTra.Geometry;
+using BelveTra.Geometry.Extensions;
 using Xunit;
 
 namespace BelveTra.Tests.GeometryAnalyzer
@@ -22,16 +27,17 @@ namespace BelveTra.Tests.GeometryAnalyzer
 
         private static CurveLoop Loop(List<XYZ> pts) => CurveLoop.Create(pts.Select((p, i) => (Curve)Line.CreateBound(p, pts[(i + 1) % pts.Count])).ToList());
 
-        private static List<ICut> Parse(params CurveLoop[] loops)
+        private static List<ICut> Parse(params CurveLoop[] loops) => Parse(new Document(), loops).Cuts;
+
+        private static IParsedBeamWithCuts Parse(Document doc, params CurveLoop[] loops)
         {
-            var doc = new Document();
             var type = new FamilySymbol(new Family(doc, "Timber", BuiltInCategory.OST_StructuralFraming), "45x195");
             type.AddParameter(new Parameter("b", StorageType.Double, 0.15));
             type.AddParameter(new Parameter("h", StorageType.Double, 0.64));
             type.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(loops, XYZ.BasisY, 0.15));
             var beam = CreateFamilyInstanceUtils.NewFamilyInstance(doc, Line.CreateBound(new XYZ(2, 1, 3), new XYZ(2, 11, 3)), type, Level.Create(doc, 0), StructuralType.Beam);
             var docH = new DocumentContainer(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
-            return new BeamParserForCutsHundegerProvider(docH).Provide().Parse(beam, Transform.Identity).Cuts;
+            return new BeamParserForCutsHundegerProvider(docH).Provide().Parse(beam, Transform.Identity);
         }
 
         [Fact]
@@ -75,6 +81,33 @@ namespace BelveTra.Tests.GeometryAnalyzer
             var mortise = Assert.IsType<MortiseCut>(cuts.Single(c => c.Type == CutType.MortiseRadius));
             Assert.Equal(4.5, mortise.DistanceFromStart1, 6);
             Assert.Equal(0.05, mortise.CornerRadius, 6);
+        }
+
+        [Fact]
+        public void MortiseShoulderCheckerRunsFromItsFaceAlongTheFaceNormalToThePocketSide()
+        {
+            // The detail's point lies 0.1 under the top of the beam; its other face rises at 45 degrees from the pocket's end.
+            var doc = new Document();
+            var parsed = Parse(doc, Loop(new List<XYZ> { new XYZ(0, -0.075, -0.64), new XYZ(10, -0.075, -0.64), new XYZ(10, -0.075, 0), new XYZ(0, -0.075, 0) })).ParsedBeam;
+            var type = new FamilySymbol(new Family(doc, "Mortise Shoulder", BuiltInCategory.OST_GenericModel), "Shoulder");
+            type.AddParameter(new Parameter("CNC Command", StorageType.String, "Mortise Shoulder"));
+            foreach (var (name, value) in new[] { ("CNC Length", 0.5), ("CNC Width", 0.1), ("CNC Depth", 0.1), ("CNC Rotation", 0.3) })
+                type.AddParameter(new Parameter(name, StorageType.Double, value));
+            var detail = CreateFamilyInstanceUtils.NewFamilyInstance(doc, new XYZ(2, 5, 2.9), type, StructuralType.NonStructural);
+            var face = new FaceInfo(PlaneUtils.NewPlane(new XYZ(0, 1, 1).Normalize(), new XYZ(2, 5.25, 2.9)).ConvertToPlanarFace(), detail, Transform.Identity);
+            // The pockets made write their own type into the cut info, so each parse takes a new one.
+            CutInfo Shoulder() => new CutInfo { Type = CutType.MortiseShoulder, CuttingElement = detail, CutFaces = new List<FaceInfo> { face } };
+
+            var cuts = new MortiseShoulderCutByDetailParserBTL(null).Calculate(parsed, Shoulder());
+
+            Assert.Equal(2, cuts.Count);
+            Assert.Equal(0.1 * Math.Sqrt(2), ((HousingCut)cuts[1]).CutLenght, 6);
+
+            // The tilted pocket starts half a length from the main pocket's corner (2 +- 0.05, 5.25, 2.9) along the
+            // perpendicular to the tilted edge (+-0.05, t, 0.1), t = 0.1 tan(0.3), which meets the middle section at (+-0.125, -0.25, 2.5 t).
+            var tilted = new MortiseShoulderCutByDetailParserBTL(null).CalculateWithTiltedFacePocket(parsed, Shoulder());
+            double t = 0.1 * Math.Tan(0.3);
+            Assert.Equal(0.1 - 0.25 * 2.5 * t / Math.Sqrt(0.125 * 0.125 + 0.25 * 0.25 + 6.25 * t * t), ((HousingCut)tilted[1]).CutDepth, 6);
         }
     }
 }

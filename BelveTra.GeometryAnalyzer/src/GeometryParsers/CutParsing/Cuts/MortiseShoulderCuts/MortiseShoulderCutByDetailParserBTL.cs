@@ -167,7 +167,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseShoul
                                                 // The point on the check face is projected along
                                                 // that face's normal onto the position plane. The
                                                 // two points then span the checker's length.
-                                                XYZ ocCutPositionPointOnCheckFace = ocCheckIntersecting.NewLine(ofCheckFace.P.Normal).Intersect(oCutPositionPlane, true);
+                                                XYZ ocCutPositionPointOnCheckFace = ocCheckIntersecting.NewLine(ofCheckFace.P.Normal, false).Intersect(oCutPositionPlane, true);
                                                 // The points are ordered along the right normal so
                                                 // the insertion point is always the first of the
                                                 // two.
@@ -353,7 +353,7 @@ namespace BelveTra.GeometryAnalyzer.GeometryParsers.CutParsing.Cuts.MortiseShoul
                                         // face.
                                         var ocTransform = Transform.CreateRotation(ocTransfWidth, Math.PI / 2);
                                         var ocRotateV = ocTransform.OfVector(ocV);
-                                        Curve ocRay = ocP1.NewLine(ocRotateV);
+                                        Curve ocRay = ocP1.NewLine(ocRotateV, false);
                                         // The perpendicular line is cut by the plane through the
                                         // detail location whose normal is the length direction.
                                         // That plane is the middle cross-section of the pocket.
