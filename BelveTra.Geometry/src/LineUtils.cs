@@ -995,13 +995,13 @@ namespace BelveTra.Geometry
                     var point1 = CurveUtils.GetEndPoint(left, 0);
                     var plane = PlaneUtils.NewPlane(linesLiesOnPlaneNormal, point1);
 
-                    right = (Line)CurveUtils.MakeCurveGoDirection(ProjectionUtils.LineProjectationOnPlane(plane, right), VectorUtils.GetVectorOfCurve(left));
+                    var leftVector = VectorUtils.GetVectorOfCurve(left);
+
+                    right = (Line)CurveUtils.MakeCurveGoDirection(ProjectionUtils.LineProjectationOnPlane(plane, right), leftVector);
 
                     var point2 = CurveUtils.GetEndPoint(left, 1);
                     var point3 = CurveUtils.GetEndPoint(right, 0);
                     var point4 = CurveUtils.GetEndPoint(right, 1);
-
-                    var leftVector = VectorUtils.GetVectorOfCurve(left);
 
                     var newPoint1Compare = new XYZ_ByDirectionComparer(leftVector);
                     // Of the two start points, this keeps whichever the comparer ranks later along
